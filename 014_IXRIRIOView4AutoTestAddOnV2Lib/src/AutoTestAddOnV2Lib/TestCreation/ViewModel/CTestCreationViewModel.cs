@@ -1,0 +1,61 @@
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.CheckParameterStep;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.ViewModel;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.WriteParameterStep;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
+
+namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel
+{
+	/// <summary>
+	/// Sets up a two-step test: a parameter write followed by a parameter check, in that order.
+	/// </summary>
+	public class CTestCreationViewModel : NotificationObject
+	{
+		private AutoTestAddOnV2Window m_AutoTestAddOnV2Window;
+		public CTestStepsListViewModel TestStepsListViewModel { get; init; }
+
+		public AutoTestAddOnV2Window MainWindow
+		{
+			get { return m_AutoTestAddOnV2Window; }
+			set { m_AutoTestAddOnV2Window = value; }
+		}
+
+		public FullyObservableCollection<CTestStepViewModelMain> TestStepViewModels { get; init; } = [];
+
+		public CTestCreationViewModel(AutoTestAddOnV2Window a_AutoTestAddOnV2Window, IBaseDatabase a_Database)
+		{
+			m_AutoTestAddOnV2Window = a_AutoTestAddOnV2Window;
+
+
+			// Both steps are looked up by registered type name; the write step uses a literal
+			// string, so renaming its class breaks this lookup.
+			CTestStepRegistered WriteParameterStep = CTestStepManager.GetTestStep("CWriteParameterStep");
+			CTestStepRegistered CheckParameterStep = CTestStepManager.GetTestStep(nameof(CCheckParameterStep));
+
+			TestStepViewModels.Add(
+						CTestStepManager.CreateMainViewModel(
+							new CTestStepWriteParameterExecutionModel(
+								WriteParameterStep.TestStep,
+								new CTestStepWriteParameterModel
+								{
+									Text = "Write"
+								})));
+
+			TestStepViewModels.Add(
+					CTestStepManager.CreateMainViewModel(
+						new CTestStepCheckParameterExecutionModel(
+							CheckParameterStep.TestStep,
+							new CTestStepCheckParameterModel
+							{
+								Text = "Check"
+							})));
+
+			// Built last so the list view model receives the collection after both steps were
+			// added.
+			TestStepsListViewModel = new(TestStepViewModels);
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using IXRIRIO.BaseInterfacesAndTypes;
+using System.Collections.Generic;
+
+namespace IXRIRIO.DeviceDetection
+{
+	/// <summary>
+	/// Protocol 4 probe over a Bluetooth connection.
+	/// </summary>
+	internal class CSSP4_BLE_SUS_DeviceConnection : IDeviceConnection
+	{
+		private static CSSP4_BLE_SUS_ConnectionType m_connectionType = new CSSP4_BLE_SUS_ConnectionType();
+
+		public CSSP4_BLE_SUS_DeviceConnection(CConnectionInfo a_connectionInfo, CDeviceDetection a_deviceDetection)
+		{
+			connectionInfo = a_connectionInfo;
+			m_deviceDetection = a_deviceDetection;
+		}
+
+		public CConnectionInfo connectionInfo { get; private set; }
+		private CDeviceDetection m_deviceDetection;
+
+		public IConnectionType connectionTyp
+		{
+			get
+			{
+				return m_connectionType;
+			}
+		}
+
+		public IEnumerable<CDetectedDeviceInfo> detectDevices()
+		{
+			return CSSP4DeviceDetection.detectDevices(m_deviceDetection, connectionInfo);
+		}
+	}
+}

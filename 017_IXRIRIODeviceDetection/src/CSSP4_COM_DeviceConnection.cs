@@ -1,0 +1,36 @@
+using IXRIRIO.BaseInterfacesAndTypes;
+using System.Collections.Generic;
+
+namespace IXRIRIO.DeviceDetection
+{
+	/// <summary>
+	/// Protocol 4 probe over a serial port; it shares the connection with the protocol 5 probe,
+	/// which runs earlier.
+	/// </summary>
+	internal class CSSP4_COM_DeviceConnection : IDeviceConnection
+	{
+		private static CSSP4_COM_ConnectionType m_connectionType = new CSSP4_COM_ConnectionType();
+
+		public CSSP4_COM_DeviceConnection(CConnectionInfo a_connectionInfo, CDeviceDetection a_deviceDetection)
+		{
+			connectionInfo = a_connectionInfo;
+			m_deviceDetection = a_deviceDetection;
+		}
+
+		public CConnectionInfo connectionInfo { get; private set; }
+		private CDeviceDetection m_deviceDetection;
+
+		public IConnectionType connectionTyp
+		{
+			get
+			{
+				return m_connectionType;
+			}
+		}
+
+		public IEnumerable<CDetectedDeviceInfo> detectDevices()
+		{
+			return CSSP4DeviceDetection.detectDevices(m_deviceDetection, connectionInfo);
+		}
+	}
+}

@@ -1,0 +1,35 @@
+using IXRIRIO.BaseInterfacesAndTypes;
+using System.Collections.Generic;
+
+namespace IXRIRIO.DeviceDetection
+{
+	/// <summary>
+	/// Protocol 5 probe of an emulator connection, offered only while a process named SDE runs.
+	/// </summary>
+	internal class CSSP5_EMULATOR_DeviceConnection : IDeviceConnection
+	{
+		private static CSSP5_EMULATOR_ConnectionType m_connectionType = new CSSP5_EMULATOR_ConnectionType();
+
+		public CSSP5_EMULATOR_DeviceConnection(CConnectionInfo a_connectionInfo, CDeviceDetection a_deviceDetection)
+		{
+			connectionInfo = a_connectionInfo;
+			m_deviceDetection = a_deviceDetection;
+		}
+
+		public CConnectionInfo connectionInfo { get; private set; }
+		private CDeviceDetection m_deviceDetection;
+
+		public IConnectionType connectionTyp
+		{
+			get
+			{
+				return m_connectionType;
+			}
+		}
+
+		public IEnumerable<CDetectedDeviceInfo> detectDevices()
+		{
+			return CSSP5DeviceDetection.detectDevices(m_deviceDetection, connectionInfo);
+		}
+	}
+}

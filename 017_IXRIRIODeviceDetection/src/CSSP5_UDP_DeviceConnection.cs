@@ -1,0 +1,35 @@
+using IXRIRIO.BaseInterfacesAndTypes;
+using System.Collections.Generic;
+
+namespace IXRIRIO.DeviceDetection
+{
+	/// <summary>
+	/// Protocol 5 probe over a UDP network connection.
+	/// </summary>
+	internal class CSSP5_UDP_DeviceConnection : IDeviceConnection
+	{
+		private static CSSP5_UDP_ConnectionType m_connectionType = new CSSP5_UDP_ConnectionType();
+
+		public CSSP5_UDP_DeviceConnection(CConnectionInfo a_connectionInfo, CDeviceDetection a_deviceDetection)
+		{
+			connectionInfo = a_connectionInfo;
+			m_deviceDetection = a_deviceDetection;
+		}
+
+		public CConnectionInfo connectionInfo { get; private set; }
+		private CDeviceDetection m_deviceDetection;
+
+		public IConnectionType connectionTyp
+		{
+			get
+			{
+				return m_connectionType;
+			}
+		}
+
+		public IEnumerable<CDetectedDeviceInfo> detectDevices()
+		{
+			return CSSP5DeviceDetection.detectDevices(m_deviceDetection, connectionInfo);
+		}
+	}
+}

@@ -1,0 +1,36 @@
+using System;
+
+namespace IXRIRIO.FLoad2BaseLib.HexDataComponents.MetaData
+{
+    /// <summary>
+    /// A class to represent a meta data item for a maximal number of wrond received messages to send a response back to the host.
+    /// </summary>
+    public class CMaxErrorRetriesMetaDataItem : CBaseMetaDataItem<Int32>
+    {
+        /// <summary>
+        /// The key to identify the meta data item.
+        /// </summary>
+        public const String ITEM_KEY = "MAX_ERROR_RETRIES";
+
+        #region Public methods and overrides
+
+        /// <summary>
+        /// Gets the key to access stored meta data values.
+        /// </summary>
+        public override string key
+        {
+            get { return ITEM_KEY; }
+        }
+
+        /// <summary>
+        /// Sets the internal variables according to the input a_strValue.
+        /// </summary>
+        /// <param name="a_strValue"></param>
+        public override void setValue(String a_strValue)
+        {
+            // Parse errors propagate unwrapped, as FormatException or OverflowException.
+            value = Int32.Parse(a_strValue);
+        }
+        #endregion
+    }
+}

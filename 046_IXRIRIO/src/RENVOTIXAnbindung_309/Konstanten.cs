@@ -1,0 +1,24 @@
+namespace IXRIRIO.RENVOTIXAnbindung_309
+{
+    /// <summary>
+    /// Fixed upper bounds shared across the tool; changing one changes every array or loop sized
+    /// from it.
+    /// </summary>
+    public class Konstanten
+    {
+        public const int n = 20;
+        public const int cnMaxAnzPAParameter = 60;
+        public const int cnMaxAnzFBParameter = 30;
+        public const int cnMaxAnzFBs = 48;
+        public const int cnMaxAnzZeitprogramme = 10;
+        public const int cnMaxAnzHandbetriebItems = 50;
+        public const int cnMaxAnzCOs = 13;
+        public const int cnMaxAnzPAs = 13;
+        /// <summary>
+        /// Size of the device memory image, 8192 entries.
+        /// </summary>
+        public const int cnGroesseDTAbbild = 8192;
+        public const int cnInputListSize = 17;
+        public const int cnInUseSensorsSize = 256;
+    }
+}
