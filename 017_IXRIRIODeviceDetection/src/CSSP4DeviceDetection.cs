@@ -116,8 +116,10 @@ namespace IXRIRIO.DeviceDetection
 				CSSP ssp = new CSSP();
 				ssp.connection = a_connectionInfo.connectionString;
 				
-				MemoryStream msDB = new MemoryStream(SSP4Data.SSP4Database, false);
-				ssp.loadDatabase(msDB);
+				string strDBFile = Path.GetTempFileName();
+				File.WriteAllBytes(strDBFile, SSP4Data.SSP4Database);
+				ssp.loadDatabase(strDBFile, false);
+				File.Delete(strDBFile);
 
 				// A serial number of -1 is set for every probe of this connection.
 				ssp.serialNumber = -1;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.SSP;
 
@@ -23,6 +24,11 @@ namespace IXRIRIO.DeviceDetection
             {
 				CSSP ssp = new CSSP();
 				ssp.connection = a_connectionInfo.connectionString;
+				// The standard commands such as $$DEVICE_FIRMWARE come with a loaded database.
+				string strDBFile = Path.GetTempFileName();
+				File.WriteAllBytes(strDBFile, SSP4Data.SSP4Database);
+				ssp.loadDatabase(strDBFile, false);
+				File.Delete(strDBFile);
 				ssp.baud = 9600;
 				// 0xffff is sent as the device type; the real type is taken from the answer.
 				ssp.deviceType = 0xffff;

@@ -8,7 +8,6 @@ using System.Reflection;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.SSPMonitor;
 using IXRIRIO.PureBaseTools;
-using IXRIRIO.GenericSCM2;
 using IXRIRIO.CommunicationDatabase;
 using IXRIRIO.CommunicationDatabase.SSP;
 using IXRIRIO.BaseResourceManager;
@@ -39,6 +38,16 @@ namespace IXRIRIO.SSP
         public const string SSP5_CHANGE_BAUD_ID = "$$DEVICE_CHANGE_BAUD";
         public const string SSP5_SHOW_SERIAL_NUMBER = "$$SHOW_SERIAL_NUMBER";
         public const string SSP51_DEVICE_RESET_ID = "$$DEVICE_RESET";
+
+        /// <summary>
+        /// Priorities of the log lines: failures, trace output, transport failures.
+        /// </summary>
+        public enum eLogLine
+        {
+            ErrorLogLine = 0,
+            TraceLogLine = 1,
+            TimeLogLine = 2
+        }
 
         #endregion
 
@@ -145,6 +154,10 @@ namespace IXRIRIO.SSP
         /// set even when the answer is later rejected.
         /// </summary>
         private int m_nLastAnswerSerialNumber = -1;
+        /// <summary>
+        /// The device type from the header of the last received frame, decoded big-endian.
+        /// </summary>
+        private UInt16 m_nLastAnswerDeviceType;
         /// <summary>
         /// Kommandoeigenshaften im Automatikfall(wenn kommando falsch ist)
         /// </summary>
@@ -440,6 +453,7 @@ namespace IXRIRIO.SSP
             }
         }
         public int lastAnswerSerialNumber { get { return m_nLastAnswerSerialNumber; } }
+        public UInt16 lastAnswerDeviceType { get { return m_nLastAnswerDeviceType; } }
         public bool isOpen { get { return m_bOpen; } }
         public int maxBusyRetries
         {
@@ -1505,6 +1519,7 @@ namespace IXRIRIO.SSP
                 Array.Reverse(nAdress);
                 m_nLastAnswerSerialNumber = BitConverter.ToInt32(nAdress,0);              
                 Array.Reverse(nAdress);
+                m_nLastAnswerDeviceType = (UInt16)((desiredNoiseHeaderPattern[0] << 8) | desiredNoiseHeaderPattern[1]);
                 byte[] nCHECKSUM = new byte[1];
                 if (!m_hardwareSSP.receiveData(nCHECKSUM, 1))
                 {

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+namespace IXRIRIO.BaseInterfacesAndTypes
+{
+    /// <summary>
+    /// A client connection that goes through a communication server, local or remote.
+    /// </summary>
+    public interface IRemoteClientConnection : IClientConnection
+    {
+        string language { get; set; }
+        bool isLocalConnection { get; set; }
+        bool isServerConnected { get; }
+        void connectToServer(object[] a_args);
+        void disconnectFromServer();
+        IList<CConnectionInfo> getPossibleConnections();
+        void setCommunicationParameters(SortedList<string, string> a_communicationParameters);
+        string getCommunicationParameter(string a_strParameterName);
+        IList<string> getCommunicationParameterNames();
+        void setScmTypeName(string a_strTypeName);
+    }
+}

@@ -1,0 +1,20 @@
+namespace IXRIRIO.CoreObjects
+{
+    /// <summary>
+    /// Result of a device hook: whether it succeeded.
+    /// </summary>
+    public class CSimpleActionResult
+    {
+        public CSimpleActionResult()
+            : this(true)
+        {
+        }
+
+        public CSimpleActionResult(bool a_bSuccess)
+        {
+            success = a_bSuccess;
+        }
+
+        public bool success { get; }
+    }
+}

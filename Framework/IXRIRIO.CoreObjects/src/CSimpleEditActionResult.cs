@@ -1,0 +1,29 @@
+namespace IXRIRIO.CoreObjects
+{
+    /// <summary>
+    /// Result of an edit hook: true when the edit is to be taken and processed, false when the
+    /// edit was cancelled.
+    /// </summary>
+    public class CSimpleEditActionResult : CSimpleActionResult
+    {
+        public CSimpleEditActionResult()
+            : base(true)
+        {
+        }
+
+        public CSimpleEditActionResult(bool a_bProcess)
+            : base(a_bProcess)
+        {
+        }
+
+        public static CSimpleEditActionResult Processed
+        {
+            get { return new CSimpleEditActionResult(true); }
+        }
+
+        public static CSimpleEditActionResult DoNotProcess
+        {
+            get { return new CSimpleEditActionResult(false); }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+
+namespace IXRIRIO.CoreObjects
+{
+    /// <summary>
+    /// The main settings of the current module version.
+    /// </summary>
+    public interface IBaseMainTable
+    {
+        bool alarmSystem { get; }
+        bool onlineModus { get; }
+        IBaseSdcTable currentSdcProtocolTable { get; }
+        IBaseSdcTable[] sdcProtcolTables { get; }
+        int sdcCurrentProtocolIndex { get; set; }
+        IEnumerable<IBaseParameter> fileNameParameters { get; }
+        string getIconFilename(int a_nIconIndex);
+    }
+}

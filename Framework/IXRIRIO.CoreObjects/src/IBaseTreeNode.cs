@@ -1,0 +1,36 @@
+using System.Collections.Generic;
+
+namespace IXRIRIO.CoreObjects
+{
+    /// <summary>
+    /// A node of the module tree: a directory, a parameter, a separator or a function.
+    /// </summary>
+    public interface IBaseTreeNode
+    {
+        int id { get; }
+        TTreeItemTypes treeItemType { get; }
+        string help { get; }
+
+        /// <summary>The parameter of a parameter node, else null.</summary>
+        IBaseParameter treeItemParameter { get; }
+
+        /// <summary>The directory of a directory node, else null.</summary>
+        IBaseDirectory treeItemDirectory { get; }
+
+        /// <summary>The separator of a separator node, else null.</summary>
+        IBaseSeparator treeItemSeparator { get; }
+
+        IBaseTreeNode parentTreeNode { get; }
+        IBaseDirectoryTreeNode parentDirectoryTreeNode { get; }
+        IList<IBaseTreeNode> childNodes { get; }
+
+        bool isItemVisible { get; }
+        bool isItemReadable { get; }
+        bool isItemWriteable { get; }
+        bool isItemLocked { get; }
+        bool isInvalid { get; }
+        bool hasErrorMessage { get; }
+
+        event TTreeFlagsChangedDelegate treeFlagsChangedEvent;
+    }
+}

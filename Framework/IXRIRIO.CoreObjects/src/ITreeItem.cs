@@ -1,0 +1,25 @@
+namespace IXRIRIO.CoreObjects
+{
+    /// <summary>
+    /// An item of the module tree as the device hooks and the views see it.
+    /// </summary>
+    public interface ITreeItem
+    {
+        string name { get; }
+        string shortName { get; }
+        string unit { get; }
+        string comment { get; }
+        string help { get; }
+        string errorMessage { get; }
+        int iconIndex { get; }
+
+        /// <summary>The raw value of a parameter item, the text of a constant item.</summary>
+        string Value { get; set; }
+
+        /// <summary>The raw value as a number.</summary>
+        double doubleValue { get; set; }
+
+        /// <summary>The raw value as an integer.</summary>
+        int intValue { get; set; }
+    }
+}

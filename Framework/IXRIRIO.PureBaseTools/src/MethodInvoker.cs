@@ -1,0 +1,7 @@
+namespace IXRIRIO.PureBaseTools
+{
+    /// <summary>
+    /// A parameterless method, used for invokes onto another thread.
+    /// </summary>
+    public delegate void MethodInvoker();
+}

@@ -1,0 +1,16 @@
+using System;
+using IXRIRIO.CoreObjects;
+
+namespace IXRIRIO.TV4Interfaces
+{
+    /// <summary>
+    /// A parameter of the program with the source and time of its value.
+    /// </summary>
+    public interface ITV4Parameter : IBaseParameter
+    {
+        TParameterDataSource parameterSource { get; }
+
+        /// <summary>When the value was last read from or written to the device.</summary>
+        DateTime lastDeviceTime { get; }
+    }
+}

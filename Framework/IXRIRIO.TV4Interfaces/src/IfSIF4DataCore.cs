@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using IXRIRIO.CoreObjects;
+
+namespace IXRIRIO.TV4Interfaces
+{
+    /// <summary>
+    /// The data part of a screen module (SIF) of a directory.
+    /// </summary>
+    public interface IfSIF4DataCore
+    {
+        void create(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo);
+        void updateToSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo);
+        void updateFromSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo);
+        void setLanguage(string a_language);
+    }
+}

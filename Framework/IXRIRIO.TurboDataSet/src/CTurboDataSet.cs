@@ -1,0 +1,139 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Xml;
+using System.Xml.Linq;
+
+namespace IXRIRIO.TurboDataSet
+{
+    /// <summary>
+    /// A set of named tables of named string columns, kept in an XML file:
+    /// <code>
+    /// &lt;TurboDataSet&gt;
+    ///   &lt;Table Name="_Settings"&gt;
+    ///     &lt;Column Name="ID" /&gt;
+    ///     &lt;Column Name="Value" /&gt;
+    ///     &lt;Row&gt;&lt;Item&gt;family&lt;/Item&gt;&lt;Item&gt;Trovis&lt;/Item&gt;&lt;/Row&gt;
+    ///   &lt;/Table&gt;
+    /// &lt;/TurboDataSet&gt;
+    /// </code>
+    /// The items of a row follow the column order; items missing at the end of a row are empty.
+    /// </summary>
+    public class CTurboDataSet
+    {
+        private const string ELEMENT_DATASET = "TurboDataSet";
+        private const string ELEMENT_TABLE = "Table";
+        private const string ELEMENT_COLUMN = "Column";
+        private const string ELEMENT_ROW = "Row";
+        private const string ELEMENT_ITEM = "Item";
+        private const string ATTRIBUTE_NAME = "Name";
+
+        private readonly List<CTurboDataTable> m_tables = new List<CTurboDataTable>();
+
+        /// <summary>
+        /// The tables of the set in the order they were read or added.
+        /// </summary>
+        public IEnumerable<CTurboDataTable> tables
+        {
+            get { return m_tables.AsReadOnly(); }
+        }
+
+        /// <summary>
+        /// The table of that name, or null if the set holds none.
+        /// </summary>
+        public CTurboDataTable getTable(string a_strName)
+        {
+            return m_tables.FirstOrDefault(t => t.name == a_strName);
+        }
+
+        /// <summary>
+        /// Adds a table; a table of the same name already in the set is replaced.
+        /// </summary>
+        public void addTable(CTurboDataTable a_table)
+        {
+            if (a_table == null)
+            {
+                throw new ArgumentNullException(nameof(a_table));
+            }
+            int nIndex = m_tables.FindIndex(t => t.name == a_table.name);
+            if (nIndex >= 0)
+            {
+                m_tables[nIndex] = a_table;
+            }
+            else
+            {
+                m_tables.Add(a_table);
+            }
+        }
+
+        /// <summary>
+        /// Replaces the tables of this set by those of the file.
+        /// </summary>
+        public void readXml(string a_strFileName)
+        {
+            XDocument doc = XDocument.Load(a_strFileName, LoadOptions.PreserveWhitespace);
+            XElement root = doc.Root;
+            if (root == null || root.Name.LocalName != ELEMENT_DATASET)
+            {
+                throw new InvalidDataException("'" + a_strFileName + "' is no " + ELEMENT_DATASET + " file.");
+            }
+
+            List<CTurboDataTable> tables = new List<CTurboDataTable>();
+            foreach (XElement tableElement in root.Elements(ELEMENT_TABLE))
+            {
+                CTurboDataTable table = new CTurboDataTable((string)tableElement.Attribute(ATTRIBUTE_NAME) ?? string.Empty);
+                foreach (XElement columnElement in tableElement.Elements(ELEMENT_COLUMN))
+                {
+                    table.addColumn((string)columnElement.Attribute(ATTRIBUTE_NAME) ?? string.Empty);
+                }
+                foreach (XElement rowElement in tableElement.Elements(ELEMENT_ROW))
+                {
+                    List<string> cells = rowElement.Elements(ELEMENT_ITEM).Select(e => e.Value).ToList();
+                    if (cells.Count > table.columnCount)
+                    {
+                        throw new InvalidDataException("A row of table '" + table.name + "' in '" + a_strFileName + "' has more items than the table has columns.");
+                    }
+                    table.addRow(cells);
+                }
+                tables.RemoveAll(t => t.name == table.name);
+                tables.Add(table);
+            }
+
+            m_tables.Clear();
+            m_tables.AddRange(tables);
+        }
+
+        /// <summary>
+        /// Writes all tables of this set to the file (UTF-8), replacing it.
+        /// </summary>
+        public void saveXml(string a_strFileName)
+        {
+            XElement root = new XElement(ELEMENT_DATASET);
+            foreach (CTurboDataTable table in m_tables)
+            {
+                XElement tableElement = new XElement(ELEMENT_TABLE, new XAttribute(ATTRIBUTE_NAME, table.name));
+                foreach (string strColumn in table.columns)
+                {
+                    tableElement.Add(new XElement(ELEMENT_COLUMN, new XAttribute(ATTRIBUTE_NAME, strColumn)));
+                }
+                for (int nRow = 0; nRow < table.rowCount; nRow++)
+                {
+                    XElement rowElement = new XElement(ELEMENT_ROW);
+                    for (int nColumn = 0; nColumn < table.columnCount; nColumn++)
+                    {
+                        rowElement.Add(new XElement(ELEMENT_ITEM, table.getItem(nColumn, nRow)));
+                    }
+                    tableElement.Add(rowElement);
+                }
+                root.Add(tableElement);
+            }
+            XmlWriterSettings settings = new XmlWriterSettings() { Indent = true, Encoding = new UTF8Encoding(false) };
+            using (XmlWriter writer = XmlWriter.Create(a_strFileName, settings))
+            {
+                new XDocument(root).Save(writer);
+            }
+        }
+    }
+}
