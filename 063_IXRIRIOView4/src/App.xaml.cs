@@ -1,3 +1,4 @@
+using System;
 using System.Runtime;
 using System.Windows;
 
@@ -5,15 +6,10 @@ using IXRIRIO;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.Globals;
-using IXRIRIO.GUIBaseFramework;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TV4Interfaces;
-
-using TrovisView4Logic;
 
 namespace IXRIRIO.View4;
 
@@ -24,5 +20,31 @@ public partial class App : Application {
   /// </summary>
   public App() {
     Divelements.SandDock.DockSite.ActivateProduct("YOUR-SANDDOCK-LICENSE-KEY");
+  }
+
+  /// <summary>
+  /// Creates the program's objects before the startup URI opens the main window. Dialogs of the
+  /// start (module chooser, user level) must not end the application when they close, so the
+  /// application ends only explicitly until the main window exists; the first of these dialogs
+  /// also must not stay the application's main window.
+  /// </summary>
+  protected override void OnStartup(StartupEventArgs e) {
+    ShutdownMode shutdownMode = ShutdownMode;
+    ShutdownMode = ShutdownMode.OnExplicitShutdown;
+    base.OnStartup(e);
+    try {
+      if (!CProgramm.start(e.Args)) {
+        Shutdown(0);
+        return;
+      }
+    }
+    catch (Exception x) {
+      // a module that cannot be loaded ends the program with the reason
+      CHandledExceptionDlg.show(x);
+      Shutdown(1);
+      return;
+    }
+    MainWindow = null;
+    ShutdownMode = shutdownMode;
   }
 }  // of class App

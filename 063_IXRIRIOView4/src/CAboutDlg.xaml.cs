@@ -11,8 +11,6 @@ using System.Runtime.Versioning;
 using Microsoft.Win32;
 
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.Globals;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;

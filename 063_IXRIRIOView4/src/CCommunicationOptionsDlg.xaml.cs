@@ -6,7 +6,6 @@ using System.Windows.Threading;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TV4Interfaces;

@@ -11,9 +11,7 @@ using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TurboDataSet;
-using ModuleChooserLogic;
 using System.Windows.Shell;
 
 namespace IXRIRIO.View4

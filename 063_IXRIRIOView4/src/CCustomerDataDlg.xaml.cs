@@ -8,9 +8,7 @@ using System.IO;
 using System.Diagnostics;
 
 using IXRIRIO.TrovisView4Logic;
-using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TroFileManager;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.CoreDatabaseLogic;
 

@@ -53,7 +53,7 @@ namespace IXRIRIO.View4
         public override DataTemplate SelectTemplate(object item, DependencyObject container)
         {
             CListViewEntry l_listViewEntry = item as CListViewEntry;
-            if (l_listViewEntry.treeNode.treeItemType == TTreeItemTypes.directoryTreeItem)
+            if (l_listViewEntry.treeNode.treeItemType == TTreeItemTypes.cDirectory)
             {
                 return directoryTemplate;
             }

@@ -81,7 +81,7 @@ namespace IXRIRIO.View4
 
             if (tn != null && tn.isItemVisible)
             {
-              if (tn.treeItemType == IXRIRIO.CoreObjects.TTreeItemTypes.Directory)
+              if (tn.treeItemType == IXRIRIO.CoreObjects.TTreeItemTypes.cDirectory)
               {
                 CProgramm.applicationControlManager.openDirectory(tn as IXRIRIO.CoreObjects.IBaseDirectoryTreeNode);
               }

@@ -7,11 +7,11 @@ namespace IXRIRIO.View4
   using System.Windows.Controls;
   using System.Windows.Documents;
   using System.Windows.Media;
-  using CommonWPFControls;
-  using CoreObjects;
-  using PureBaseTools;
-  using TrovisView4SettingsManager;
-  using TV4Interfaces;
+  using IXRIRIO.CommonWPFControls;
+  using IXRIRIO.CoreObjects;
+  using IXRIRIO.PureBaseTools;
+  using IXRIRIO.TrovisView4SettingsManager;
+  using IXRIRIO.TV4Interfaces;
 
   public partial class CInfoBar : UserControl
   {
@@ -64,9 +64,9 @@ namespace IXRIRIO.View4
     {
       // Can be raised off the UI thread; the call is redone on the UI thread before touching
       // handlers or controls.
-      if( this.isInvokeRequired )
+      if( ((CWPFInvokeWrapper)this).isInvokeRequired )
       {
-        this.invoke( new Action( delegate () { this.updateAddressEvent(); } ) );
+        ((CWPFInvokeWrapper)this).invoke( new Action( delegate () { this.updateAddressEvent(); } ) );
         return;
       }
 
@@ -203,9 +203,9 @@ namespace IXRIRIO.View4
 
     private void updateConnectionString()
     {
-      if( this.isInvokeRequired )
+      if( ((CWPFInvokeWrapper)this).isInvokeRequired )
       {
-        this.invoke( new Action( delegate () { this.updateConnectionString(); } ) );
+        ((CWPFInvokeWrapper)this).invoke( new Action( delegate () { this.updateConnectionString(); } ) );
         return;
       }
 

@@ -942,7 +942,7 @@ namespace IXRIRIO.View4
             //handle locked and unchanged things
             if (treeNode.isItemLocked && !treeNode.isItemWriteable && treeNode.isItemReadable && !param.executeFlag && !param.actionFlag)
             {
-                if ((param2.parameterSource == TParameterDataSource.cDevice) || (param2.parameterSource == TParameterDataSource.cCUFmain))
+                if ((param2.parameterSource == TParameterDataSource.device) || (param2.parameterSource == TParameterDataSource.combiFileAndDevice))
                 {
                     return LOCKED_AND_UNCHANGED_PARAMETER_VALUE;
                 }

@@ -16,8 +16,6 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
-using IXRIRIO.Odyssey;
-using IXRIRIO.TroDatabaseCompiler;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4DatabasePrinter;
@@ -31,7 +29,6 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Globalization;
-using IXRIRIO.IGfWPF;
 using System.Windows.Data;
 
 namespace IXRIRIO.View4 {
@@ -1184,7 +1181,7 @@ namespace IXRIRIO.View4 {
 
     private void printFrameworkElement(object a_frameworkElement) {
       CTV4DatabasePrinter locPrinter = new CTV4DatabasePrinter();
-      locPrinter.print((FrameworkElement)a_frameworkElement, CProgramm.database);
+      locPrinter.print((FrameworkElement)a_frameworkElement, CProgramm.database, TPrintOptions.DEFAULT);
     }
 
     private void doDragNDrop(object a_source, IList<IBaseTreeNode> a_nodes, TDragOperation a_operation) {
@@ -1287,6 +1284,19 @@ namespace IXRIRIO.View4 {
         m_ctrlOnlineImage.BeginAnimation(UIElement.OpacityProperty, opacityAnimation);
         m_bOnlineAnimationRunning = false;
       }
+    }
+
+    private void doubleOpacityAnimation_Completed_start(object sender, EventArgs e) {
+      // Once faded in, the online symbol keeps turning until going offline replaces the animation.
+      if (!m_bOnlineAnimationRunning) {
+        return;
+      }
+      DoubleAnimation rotateAnimation = new DoubleAnimation();
+      rotateAnimation.By = -360;
+      rotateAnimation.Duration = new Duration(new TimeSpan(0, 0, 4));
+      rotateAnimation.RepeatBehavior = RepeatBehavior.Forever;
+      setAnimationFrameRate(rotateAnimation);
+      m_rotateTransform.BeginAnimation(RotateTransform.AngleProperty, rotateAnimation);
     }
 
     private void setAnimationFrameRate(Timeline a_timeline) {
@@ -1875,21 +1885,21 @@ namespace IXRIRIO.View4 {
       int folderCount = 0;
       int subFolderNodeCount = 0;
       foreach (IBaseTreeNode i in a_nodes) {
-        if (i.treeItemType == TTreeItemTypes.folder) {
+        if (i.treeItemType == TTreeItemTypes.cDirectory) {
           folderCount++;
           subFolderNodeCount += ((IBaseDirectoryTreeNode)i).getAllTreeNodesInDirectory(true).Count;
         }
-        if (i.treeItemType == TTreeItemTypes.parameter) {
+        if (i.treeItemType == TTreeItemTypes.cParameter) {
           paramCount++;
         }
         CListViewEntry l = new CListViewEntry(CProgramm.applicationControlManager);
         l.treeNode = i;
         l.listView = m_ctrlParameterListView;
         ImageSource img = null;
-        if (i.treeItemType == TTreeItemTypes.parameter) {
+        if (i.treeItemType == TTreeItemTypes.cParameter) {
           img = l.parameterImage;
         }
-        if (i.treeItemType == TTreeItemTypes.folder) {
+        if (i.treeItemType == TTreeItemTypes.cDirectory) {
           img = l.directoryImage;
         }
         Image im = new Image() { Source = img, Height = 24, Width = 24, Margin = new Thickness(0, 0, 10, 0) };

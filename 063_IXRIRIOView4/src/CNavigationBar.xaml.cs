@@ -253,7 +253,7 @@ namespace IXRIRIO.View4
             }
             else
             {
-                imgSrc = ((CTV4DirectoryTreeNode)treeNode).directoryType.closedFolderImage;
+                imgSrc = (ImageSource)((CTV4DirectoryTreeNode)treeNode).directoryType.closedFolderImage;
             }
             return imgSrc;
         }

@@ -1,6 +1,5 @@
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.Resources;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
 using System;

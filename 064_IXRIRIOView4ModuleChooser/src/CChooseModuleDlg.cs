@@ -10,7 +10,6 @@ using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.CommonWPFControls;
 
 using IXRIRIO.BaseResourceManager;
-using IXRIRIO.LanguageResourceManager;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Windows.Threading;

@@ -1031,7 +1031,7 @@ namespace IXRIRIO.PrUtils
             }
         }
 
-        public void ShowCaption(TroDatabasePrinter.CPrLegende Legende)
+        public void ShowCaption(TV4DatabasePrinter.CPrLegende Legende)
         {
             double posx = this.m_minAbsX;
             // The legend sits above the footer area. Its top is the bottom margin, minus the

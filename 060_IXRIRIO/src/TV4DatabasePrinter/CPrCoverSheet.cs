@@ -2,12 +2,10 @@ using System;
 using System.Windows;
 using System.Windows.Documents;
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.CoreSystemLogic;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.PrUtils;
 using System.IO;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.TrovisView4Logic;
 
@@ -151,19 +149,19 @@ namespace IXRIRIO.TV4DatabasePrinter
             l_currPage.currPosX = INFO_LEFT_MARGIN;
             // WriteLongTextBlock may start new cover pages, so the page it returns replaces the
             // current one. Later writes must go to that returned page.
-            l_currPage = WriteLongTextBlock(l_currPage, m_projectData.project, true);
+            l_currPage = WriteLongTextBlock(l_currPage, m_projectData.projectName, true);
 
             l_currPage.newLine();
             l_strText = m_PrintDaten.Translate("TV4Print.Cover_Ort");
             l_currPage.WriteText(l_strText);
             l_currPage.currPosX = INFO_LEFT_MARGIN;
-            l_currPage = WriteLongTextBlock(l_currPage, m_projectData.where, true);
+            l_currPage = WriteLongTextBlock(l_currPage, m_projectData.location, true);
 
             l_currPage.newLine();
             l_strText = m_PrintDaten.Translate("TV4Print.Cover_Bearbeiter");
             l_currPage.WriteText(l_strText);
             l_currPage.currPosX = INFO_LEFT_MARGIN;
-            l_currPage = WriteLongTextBlock(l_currPage, m_projectData.who, true);
+            l_currPage = WriteLongTextBlock(l_currPage, m_projectData.author, true);
 
             l_currPage.newLine();
             l_strText = m_PrintDaten.Translate("TV4Print.Cover_Beschreibung");
@@ -171,7 +169,7 @@ namespace IXRIRIO.TV4DatabasePrinter
             l_currPage.currPosX = INFO_LEFT_MARGIN;
             // false because nothing follows the description, so no extra page is started after its
             // last chunk.
-            l_currPage = WriteLongTextBlock(l_currPage, m_projectData.more, false);
+            l_currPage = WriteLongTextBlock(l_currPage, m_projectData.description, false);
 
             // The closing separator is drawn only when more than 36 units of height are left, so
             // it does not run off the page.

@@ -563,6 +563,12 @@ public partial class CPrintSetup : Window
       return this.m_ctrlProgressBar.Value;
     }
   }
+  /// <summary>Stages of the progress bar (progressMode): 3 while the pages are written, 4 while they are combined for the preview.</summary>
+  internal static class ePrintMode
+  {
+    internal const int cPrintModePrint = 3;
+    internal const int cPrintModePreview = 4;
+  }
   internal int progressMode
   {
     get

@@ -360,7 +360,7 @@ namespace IXRIRIO.TV4DatabasePrinter
             {
                 switch (a_treeNode.treeItemType)
                 {
-                    case TTreeItemTypes.DIRECTORY:
+                    case TTreeItemTypes.cDirectory:
                         {
                             CTV4DirectoryTreeNode directoryNode = (CTV4DirectoryTreeNode)a_treeNode;
 
@@ -373,11 +373,11 @@ namespace IXRIRIO.TV4DatabasePrinter
                         }
                         break;
 
-                    case TTreeItemTypes.PARAMETER:
+                    case TTreeItemTypes.cParameter:
                         addParameter(a_treeNode, a_parameterImageProvider, myDoc);
                         break;
 
-                    case TTreeItemTypes.SEPARATOR:
+                    case TTreeItemTypes.Separator:
                         addSeparator(a_treeNode.treeItemSeparator, myDoc);
                         break;
                     default:
@@ -485,7 +485,7 @@ namespace IXRIRIO.TV4DatabasePrinter
 
         private void CountTreeItems(IBaseTreeNode a_treeNode)
         {
-            if (a_treeNode.treeItemType == TTreeItemTypes.DIRECTORY)
+            if (a_treeNode.treeItemType == TTreeItemTypes.cDirectory)
             {
                 CTV4DirectoryTreeNode directoryNode = (CTV4DirectoryTreeNode)a_treeNode;
 

@@ -26,6 +26,19 @@ namespace Divelements.SandDock {
     }
 
     /// <summary>
+    /// Each side container gets a bar at its inner edge to resize it.
+    /// </summary>
+    protected override void OnInitialized(EventArgs e) {
+      base.OnInitialized(e);
+      for (int i = Children.Count - 1; i >= 0; i--) {
+        SplitContainer sc = Children[i] as SplitContainer;
+        if (sc != null && sc.isDocked) {
+          Children.Insert(i + 1, new ResizeThumb(sc));
+        }
+      }
+    }
+
+    /// <summary>
     /// Takes the product key of the docking library; the stand-in only keeps it.
     /// </summary>
     public static void ActivateProduct(string a_strKey) {

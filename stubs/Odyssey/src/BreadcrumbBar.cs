@@ -76,7 +76,7 @@ namespace Odyssey.Controls {
     public BindingBase TraceBinding { get; set; }
 
     /// <summary>
-    /// Gives the image shown before an item when no ItemTemplate is set.
+    /// Gives the image shown before an item.
     /// </summary>
     public BindingBase ImageBinding { get; set; }
 
@@ -100,9 +100,6 @@ namespace Odyssey.Controls {
     }
 
     internal object createHeader(object a_item) {
-      if (ItemTemplate != null) {
-        return new ContentPresenter() { Content = a_item, ContentTemplate = ItemTemplate };
-      }
       StackPanel panel = new StackPanel() { Orientation = Orientation.Horizontal };
       if (ImageBinding != null) {
         ImageSource image = evaluate(a_item, ImageBinding) as ImageSource;
@@ -110,7 +107,12 @@ namespace Odyssey.Controls {
           panel.Children.Add(new Image() { Source = image, Width = 16, Height = 16, Margin = new Thickness(0, 0, 3, 0) });
         }
       }
-      panel.Children.Add(new TextBlock() { Text = getTrace(a_item), VerticalAlignment = VerticalAlignment.Center });
+      if (ItemTemplate != null) {
+        panel.Children.Add(new ContentPresenter() { Content = a_item, ContentTemplate = ItemTemplate, VerticalAlignment = VerticalAlignment.Center });
+      }
+      else {
+        panel.Children.Add(new TextBlock() { Text = getTrace(a_item), VerticalAlignment = VerticalAlignment.Center });
+      }
       return panel;
     }
 

@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+
+namespace IXRIRIO.TrovisView4Logic
+{
+    /**
+     * \brief Screen module wrapper for a GUI framework: holds the directory's data core and creates
+     * the GUI class (IfSIF4GUI) the framework-specific wrapper found.
+     **/
+    public abstract class CGUI_SIFWrapper : CSIFWrapper
+    {
+        protected IfSIF4DataCore m_IfSIFDataCore;
+        protected bool m_bVisible;
+        protected Type m_guiType;
+        private IfSIF4GUI m_sifGUI;
+
+        protected CGUI_SIFWrapper(IBaseDirectory a_Directory, IApplicationInfo a_appInfo)
+            : base(a_Directory, a_appInfo)
+        {
+            CTV4Directory tv4Directory = a_Directory as CTV4Directory;
+            if (tv4Directory != null) {
+                m_IfSIFDataCore = tv4Directory.sif;
+            }
+        }
+
+        /// <summary>
+        /// The GUI of the screen module, created on first use and joined with the data core.
+        /// </summary>
+        public IfSIF4GUI sifGUI
+        {
+            get
+            {
+                if (m_sifGUI == null && m_guiType != null) {
+                    m_sifGUI = (IfSIF4GUI)Activator.CreateInstance(m_guiType);
+                    m_sifGUI.IfSIF4DataCore = m_IfSIFDataCore;
+                }
+                return m_sifGUI;
+            }
+        }
+
+        public bool isVisible
+        {
+            get { return m_bVisible; }
+        }
+
+        public override void updateToSIF()
+        {
+            if (m_IfSIFDataCore == null) {
+                return;
+            }
+            m_IfSIFDataCore.updateToSIF(getItems(), m_appInfo);
+        }
+
+        public override void updateFromSIF()
+        {
+            if (m_IfSIFDataCore == null) {
+                return;
+            }
+            m_IfSIFDataCore.updateFromSIF(getItems(), m_appInfo);
+        }
+
+        private IList<ITreeItem> getItems()
+        {
+            CTV4Directory tv4Directory = directory as CTV4Directory;
+            return tv4Directory != null ? tv4Directory.sifItems : new List<ITreeItem>();
+        }
+    }
+}

@@ -1,0 +1,754 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.TroFileManager;
+using IXRIRIO.TrovisView4SettingsManager;
+using IXRIRIO.TV4Interfaces;
+
+namespace IXRIRIO.TrovisView4Logic
+{
+    /**
+     * \brief Control centre of the running program: the loaded module database, the add-ons, the
+     * current directory and selection, the file, the device communication and online mode, and
+     * the events the GUI shows them by. Changes made on other threads are collected and raised on
+     * the GUI thread by fireEvents.
+     **/
+    public class CTV4ApplicationControlManager : IApplicationRemoteControl
+    {
+        private readonly Dictionary<string, Delegate> m_commands = new Dictionary<string, Delegate>();
+        private readonly object m_pendingLock = new object();
+        private ITV4DirectoryTreeNode m_currentDirectory;
+        private string m_strFileName = "";
+        private bool m_bModified;
+        private bool m_bOnlineMode;
+        private Timer m_onlineTimer;
+        private int m_nOnlineCycleRunning;
+        private bool m_bAllChangedPending;
+        private bool m_bRebuildByDatabaseChange;
+        private bool m_bParametersChangedPending;
+        private bool m_bOnlineModeChangedPending;
+        private bool m_bDeviceConnectionChangedPending;
+        private COnlineProblemEventArgs.OnlineModeProblemType? m_onlineProblemPending;
+
+        public CTV4ApplicationControlManager(CTV4BaseDatabase a_database, ITrovisView4LogicProvider a_logicProvider)
+        {
+            database = a_database;
+            logicProvider = a_logicProvider;
+            addOns = new List<ITV4AddOn>();
+            addOnUserLevelFilterDict = new Dictionary<ITV4AddOn, int[]>();
+            addOnVersionFilterDict = new Dictionary<ITV4AddOn, int[]>();
+            currentSelectedTreeNodes = new List<IBaseTreeNode>();
+            communicationManager = new CTV4CommunicationManager(a_database, a_logicProvider);
+            filenameManager = new CTV4FilenameManager(this);
+            projectData = new CTroProjectData();
+            versionConversionMode = VersionConversionMode.inform;
+        }
+
+        #region static
+
+        /// <summary>
+        /// The platform side of the logic, given by the program's start with the control manager.
+        /// </summary>
+        public static ITrovisView4LogicProvider logicProvider { get; private set; }
+
+        /// <summary>
+        /// Family of an installed module, from the installed full keys ("Family\ModuleKey").
+        /// </summary>
+        public static string getFamily(string a_strModuleKey)
+        {
+            return CSettingsManager.installedModulesKeys.First(s => s.Split('\\')[1] == a_strModuleKey).Split('\\')[0];
+        }
+
+        #endregion
+
+        #region events
+
+        public event EventHandler currentDirectoryChangedEvent;
+        public event EventHandler previewCurrentDirectoryChangedEvent;
+        public event EventHandler fileNameChangedEvent;
+        public event EventHandler versionChangingEvent;
+        public event EventHandler versionChangedEvent;
+        public event EventHandler versionNotChangedEvent;
+        public event EventHandler communicationChangedEvent;
+        public event EventHandler parametersRebuildAndTreeVisualsEvent;
+        public event EventHandler isOnlineModeChangedEvent;
+        public event EventHandler isDeviceConnectionOpenChangedEvent;
+        public event EventHandler resetLayoutEvent;
+        public event EventHandler compatibilityRangeUsedEvent;
+        public event EventHandler appStartedEvent;
+        public event EventHandler<CRebuildAllEventArgs> allChangedEvent;
+        public event EventHandler<CAppClosingEventArgs> appClosingEvent;
+        public event EventHandler<COnlineProblemEventArgs> onlineModeProblemEvent;
+        public event EventHandler<CFlashGUIElementsEventArgs> flashGUIElementsEvent;
+
+        #endregion
+
+        #region callback slots of the GUI
+
+        /// <summary>
+        /// Asks the user for a file name and saves (Save As); false when the user cancelled.
+        /// </summary>
+        public Func<IBaseDirectoryTreeNode, bool> saveFileAsAskUserCallback { get; set; }
+
+        /// <summary>
+        /// Saves under the current name, asking for one when there is none; false when cancelled.
+        /// </summary>
+        public Func<IBaseDirectoryTreeNode, bool> saveFileAskUserCallback { get; set; }
+
+        public Action<object> printFrameworkElementCallback { get; set; }
+
+        public Action<object, IList<IBaseTreeNode>, TDragOperation> doDragNDropCallback { get; set; }
+
+        /// <summary>
+        /// Screen rectangle of a named GUI element.
+        /// </summary>
+        public Func<string, object> getGUIElementRectCallback { get; set; }
+
+        #endregion
+
+        public CTV4BaseDatabase database { get; private set; }
+
+        public CTV4CommunicationManager communicationManager { get; private set; }
+
+        public CTV4FilenameManager filenameManager { get; private set; }
+
+        /// <summary>
+        /// Customer data of the current file.
+        /// </summary>
+        public CTroProjectData projectData { get; private set; }
+
+        /// <summary>
+        /// Runs work on the GUI thread; set by the main window.
+        /// </summary>
+        public IInvokeObject invokeObject { get; set; }
+
+        public VersionConversionMode versionConversionMode { get; set; }
+
+        #region add-ons
+
+        public List<ITV4AddOn> addOns { get; private set; }
+
+        /// <summary>
+        /// User levels an add-on is shown for; add-ons without an entry are shown for all.
+        /// </summary>
+        public Dictionary<ITV4AddOn, int[]> addOnUserLevelFilterDict { get; private set; }
+
+        /// <summary>
+        /// Module versions an add-on is shown for; add-ons without an entry are shown for all.
+        /// </summary>
+        public Dictionary<ITV4AddOn, int[]> addOnVersionFilterDict { get; private set; }
+
+        /// <summary>
+        /// Creates the add-ons the configuration names: each from its assembly and class, handed its
+        /// settings and the database. Disabled add-ons are left out; one that cannot be created throws.
+        /// </summary>
+        public void loadAddOns(IEnumerable<CAddOnDesc> a_addOnDescs)
+        {
+            foreach (CAddOnDesc desc in a_addOnDescs) {
+                if (desc.isDisabled.GetValueOrDefault()) {
+                    continue;
+                }
+                ITV4AddOn addOn = createAddOn(desc);
+                addOn.setOtherSettings(desc.otherSettings);
+                addOn.setDatabase(database);
+                addOns.Add(addOn);
+                if (desc.userLevelFilter != null) {
+                    addOnUserLevelFilterDict[addOn] = desc.userLevelFilter;
+                }
+                if (desc.versionFilter != null) {
+                    addOnVersionFilterDict[addOn] = desc.versionFilter;
+                }
+            }
+        }
+
+        private static ITV4AddOn createAddOn(CAddOnDesc a_desc)
+        {
+            if (String.IsNullOrEmpty(a_desc.assembly) || String.IsNullOrEmpty(a_desc.type)) {
+                throw new InvalidOperationException("The add-on " + a_desc.name + " names no assembly or type.");
+            }
+            Assembly assembly = loadAddOnAssembly(a_desc.assembly);
+            Type type = assembly.GetType(a_desc.type, false) ?? assembly.GetTypes().FirstOrDefault(t => t.Name == a_desc.type);
+            if (type == null || !typeof(ITV4AddOn).IsAssignableFrom(type)) {
+                throw new InvalidOperationException("The add-on " + a_desc.name + ": " + a_desc.type + " in " + a_desc.assembly + " is no add-on class.");
+            }
+            return (ITV4AddOn)Activator.CreateInstance(type);
+        }
+
+        /// <summary>
+        /// The assembly is loaded by its name; one the program does not know is taken from the
+        /// program folder.
+        /// </summary>
+        private static Assembly loadAddOnAssembly(string a_strAssembly)
+        {
+            string strName = a_strAssembly.EndsWith(".dll", StringComparison.OrdinalIgnoreCase) ? Path.GetFileNameWithoutExtension(a_strAssembly) : a_strAssembly;
+            try {
+                return Assembly.Load(strName);
+            }
+            catch (FileNotFoundException) {
+                return Assembly.LoadFrom(Path.Combine(CWindowsSettingsManagerProvider.trovisViewInstallPath, strName + ".dll"));
+            }
+        }
+
+        /// <summary>
+        /// Starts all add-ons, then tells each that all are started.
+        /// </summary>
+        public void startAddOns()
+        {
+            foreach (ITV4AddOn addOn in addOns.ToList()) {
+                addOn.startAddOn();
+            }
+            foreach (ITV4AddOn addOn in addOns.ToList()) {
+                addOn.startAddOnsCompleted();
+            }
+        }
+
+        #endregion
+
+        #region commands
+
+        /// <summary>
+        /// Makes a method callable by name for add-ons and modules; a name registered again is replaced.
+        /// </summary>
+        public void registerCommand(string a_strName, Delegate a_command)
+        {
+            m_commands[a_strName] = a_command;
+        }
+
+        /// <summary>
+        /// Calls a registered command; unknown names throw.
+        /// </summary>
+        public object executeCommand(string a_strName, params object[] a_args)
+        {
+            Delegate command;
+            if (!m_commands.TryGetValue(a_strName, out command)) {
+                throw new KeyNotFoundException("No command " + a_strName + " is registered.");
+            }
+            return command.DynamicInvoke(a_args);
+        }
+
+        #endregion
+
+        #region program start and end
+
+        public void appStarted()
+        {
+            appStartedEvent?.Invoke(this, EventArgs.Empty);
+            fireEvents();
+        }
+
+        /// <summary>
+        /// Asks all listeners whether the program may close; false when one cancels.
+        /// </summary>
+        public bool appClosing()
+        {
+            CAppClosingEventArgs args = new CAppClosingEventArgs();
+            appClosingEvent?.Invoke(this, args);
+            if (args.cancelClosing) {
+                return false;
+            }
+            goOffline();
+            return true;
+        }
+
+        public void resetLayout()
+        {
+            resetLayoutEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        #endregion
+
+        #region directories and selection
+
+        /// <summary>
+        /// The directory the GUI lists; null until the GUI opens the first one.
+        /// </summary>
+        public ITV4DirectoryTreeNode currentDirectory
+        {
+            get { return m_currentDirectory; }
+        }
+
+        public List<IBaseTreeNode> currentSelectedTreeNodes { get; private set; }
+
+        /// <summary>
+        /// Makes the directory the current one; the events are raised only when it changes.
+        /// </summary>
+        public void setCurrentDirectory(IBaseDirectoryTreeNode a_directory)
+        {
+            ITV4DirectoryTreeNode directory = a_directory as ITV4DirectoryTreeNode;
+            if (directory == null || directory == m_currentDirectory) {
+                return;
+            }
+            previewCurrentDirectoryChangedEvent?.Invoke(this, EventArgs.Empty);
+            m_currentDirectory = directory;
+            currentSelectedTreeNodes.Clear();
+            currentDirectoryChangedEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Opens a directory the user may see; false for one that is hidden at the current user level.
+        /// </summary>
+        public bool openDirectory(IBaseDirectoryTreeNode a_directory)
+        {
+            if (a_directory == null || !a_directory.isItemVisible) {
+                return false;
+            }
+            setCurrentDirectory(a_directory);
+            return true;
+        }
+
+        /// <summary>
+        /// Opens the directory that holds the tree node, so that the node is listed.
+        /// </summary>
+        public void ensureVisibilityOfTreeNode(IBaseTreeNode a_treeNode)
+        {
+            if (a_treeNode != null && a_treeNode.parentDirectoryTreeNode != null && a_treeNode.parentDirectoryTreeNode != m_currentDirectory) {
+                openDirectory(a_treeNode.parentDirectoryTreeNode);
+            }
+        }
+
+        /// <summary>
+        /// Edits the parameters of the selected tree nodes with the GUI's dialogs; in online mode
+        /// an edited value is written to the device at once.
+        /// </summary>
+        public void editCurrentSelectedTreeNodes()
+        {
+            List<CBaseParameter> edited = new List<CBaseParameter>();
+            foreach (IBaseTreeNode treeNode in currentSelectedTreeNodes.ToList()) {
+                CBaseParameter parameter = treeNode.treeItemParameter as CBaseParameter;
+                if (parameter == null || treeNode.isItemLocked) {
+                    continue;
+                }
+                CSimpleEditActionResult result = parameter.edit(treeNode, new List<IDelayedOperation>());
+                if (result.success) {
+                    parameter.parameterSource = TParameterDataSource.userAction;
+                    edited.Add(parameter);
+                }
+            }
+            if (edited.Count == 0) {
+                return;
+            }
+            if (isOnlineMode) {
+                communicationManager.beginCommand("Write", () => communicationManager.writeParameters(edited), onCommandCompleted(null), null);
+            }
+            invalidateParameters();
+            fireEvents();
+        }
+
+        #endregion
+
+        #region events raised on the GUI thread
+
+        /// <summary>
+        /// Marks everything as changed; the GUI rebuilds at the next fireEvents.
+        /// </summary>
+        public void invalidateAll()
+        {
+            lock (m_pendingLock) {
+                m_bAllChangedPending = true;
+            }
+        }
+
+        private void invalidateParameters()
+        {
+            lock (m_pendingLock) {
+                m_bParametersChangedPending = true;
+            }
+        }
+
+        /// <summary>
+        /// Raises the events of all changes collected since the last call.
+        /// </summary>
+        public void fireEvents()
+        {
+            bool bAllChanged, bRebuildByDatabaseChange, bParametersChanged, bOnlineModeChanged, bDeviceConnectionChanged;
+            COnlineProblemEventArgs.OnlineModeProblemType? onlineProblem;
+            lock (m_pendingLock) {
+                bAllChanged = m_bAllChangedPending;
+                bRebuildByDatabaseChange = m_bRebuildByDatabaseChange;
+                bParametersChanged = m_bParametersChangedPending;
+                bOnlineModeChanged = m_bOnlineModeChangedPending;
+                bDeviceConnectionChanged = m_bDeviceConnectionChangedPending;
+                onlineProblem = m_onlineProblemPending;
+                m_bAllChangedPending = m_bRebuildByDatabaseChange = m_bParametersChangedPending = m_bOnlineModeChangedPending = m_bDeviceConnectionChangedPending = false;
+                m_onlineProblemPending = null;
+            }
+            if (bOnlineModeChanged) {
+                isOnlineModeChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+            if (bDeviceConnectionChanged) {
+                isDeviceConnectionOpenChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+            if (onlineProblem.HasValue) {
+                onlineModeProblemEvent?.Invoke(this, new COnlineProblemEventArgs(onlineProblem.Value));
+            }
+            if (bAllChanged) {
+                allChangedEvent?.Invoke(this, new CRebuildAllEventArgs(bRebuildByDatabaseChange));
+            }
+            else if (bParametersChanged) {
+                parametersRebuildAndTreeVisualsEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Timer handler of the GUI: raises the collected events.
+        /// </summary>
+        public void fireEventsTick(object a_sender, EventArgs a_args)
+        {
+            fireEvents();
+        }
+
+        /// <summary>
+        /// Asks the GUI to highlight the named elements.
+        /// </summary>
+        public void flashGUIElements(IList<string> a_strGUIElementNames)
+        {
+            flashGUIElementsEvent?.Invoke(this, new CFlashGUIElementsEventArgs(a_strGUIElementNames));
+        }
+
+        #endregion
+
+        #region file
+
+        /// <summary>
+        /// Name of the current file; empty for a new file.
+        /// </summary>
+        public string fileName
+        {
+            get { return m_strFileName; }
+            set
+            {
+                string strFileName = value ?? "";
+                if (strFileName == m_strFileName) {
+                    return;
+                }
+                m_strFileName = strFileName;
+                fileNameChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// True when values or customer data changed since the last load or save.
+        /// </summary>
+        public bool isModified()
+        {
+            return m_bModified || database.currentParameterTable.parameters.Values.OfType<CBaseParameter>().Any(p => p.modifiedFlag);
+        }
+
+        public void setModified()
+        {
+            m_bModified = true;
+        }
+
+        public void clearModified()
+        {
+            m_bModified = false;
+            foreach (CBaseParameter parameter in database.currentParameterTable.parameters.Values.OfType<CBaseParameter>()) {
+                parameter.modifiedFlag = false;
+            }
+        }
+
+        /// <summary>
+        /// Starts another instance of the program with a new file of the module.
+        /// </summary>
+        public void newFile(string a_strModuleKey, int a_nVersionNr, string[] a_strAddCommandLineArgs)
+        {
+            logicProvider.newFile(a_strModuleKey, a_nVersionNr, a_strAddCommandLineArgs);
+        }
+
+        /// <summary>
+        /// Loads a file into the database. False when the user kept unsaved changes by cancelling.
+        /// A file of another version switches the database to that version first.
+        /// </summary>
+        public bool loadFile(string a_strFileName)
+        {
+            if (!checkSaveRequired()) {
+                return false;
+            }
+            CTroFile file = new CTroFile();
+            file.readFromFile(a_strFileName);
+            int nFileVersion = CBaseDatabase.parseInt(file.headerData.version, database.versionTable.currentVersionNr);
+            if (nFileVersion != database.versionTable.currentVersionNr) {
+                changeVersion(nFileVersion);
+            }
+            file.writeToDatabase(database);
+            projectData = file.projectData;
+            clearModified();
+            fileName = a_strFileName;
+            invalidateAll();
+            fireEvents();
+            return true;
+        }
+
+        /// <summary>
+        /// Saves under the current name (asking for one when there is none); false when cancelled.
+        /// </summary>
+        public bool saveFile(IBaseDirectoryTreeNode a_directoryTreeNode)
+        {
+            return saveFileAskUserCallback != null && saveFileAskUserCallback(a_directoryTreeNode);
+        }
+
+        /// <summary>
+        /// Asks for a file name and saves; false when cancelled.
+        /// </summary>
+        public bool saveFileAs(IBaseDirectoryTreeNode a_directoryTreeNode)
+        {
+            return saveFileAsAskUserCallback != null && saveFileAsAskUserCallback(a_directoryTreeNode);
+        }
+
+        /// <summary>
+        /// Writes the values below the directory tree node (all values for the root) with the
+        /// customer data to the file, which becomes the current file.
+        /// </summary>
+        public void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode)
+        {
+            projectData.lastModifiedTime = DateTime.Now;
+            CTroFile file = new CTroFile(projectData, new CTroHeaderData(), new CTroParameterData());
+            file.readFromDatabase(database, a_directoryTreeNode);
+            file.writeToFile(a_strFileName);
+            clearModified();
+            fileName = a_strFileName;
+        }
+
+        /// <summary>
+        /// With unsaved changes, asks the user whether to save them. False when the user cancels
+        /// (or the save is cancelled), true otherwise.
+        /// </summary>
+        public bool checkSaveRequired()
+        {
+            if (!isModified()) {
+                return true;
+            }
+            IMessageBoxProvider messageBoxProvider = database.getAdditionalValue("MessageBoxProvider") as IMessageBoxProvider;
+            if (messageBoxProvider == null) {
+                return true;
+            }
+            string strQuestion = database.language == "deu"
+                ? "Die Daten wurden geändert. Sollen die Änderungen gespeichert werden?"
+                : "The data has been changed. Do you want to save the changes?";
+            switch (messageBoxProvider.Show(strQuestion, database.applicationTitle, ProviderMessageBoxButtons.YesNoCancel, ProviderMessageBoxIcon.Question)) {
+                case ProviderMessageBoxResultEx.Yes:
+                    return saveFile(database.currentTreeTable.rootNode);
+                case ProviderMessageBoxResultEx.No:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        #endregion
+
+        #region versions
+
+        /// <summary>
+        /// Converts the values to another version of the module: the database switches to that
+        /// version and takes over the values of the parameters both versions have.
+        /// </summary>
+        /// <param name="a_bDataLossWarning">Values of the old version that the new one has no parameter for.</param>
+        /// <param name="a_bValuesChanged">Values the new version took over differently.</param>
+        /// <param name="a_bHasVariableSettings">Parameters of the new version the old one lacked (they keep their defaults).</param>
+        public void convertVersion(int a_nVersionNr, out bool a_bDataLossWarning, out bool a_bValuesChanged, out bool a_bHasVariableSettings)
+        {
+            Dictionary<int, string> oldValues = database.currentParameterTable.parameters.ToDictionary(kvp => kvp.Key, kvp => ((CBaseParameter)kvp.Value).Value);
+            changeVersion(a_nVersionNr);
+
+            Dictionary<int, CBaseParameter> newParameters = database.currentParameterTable.parameters.ToDictionary(kvp => kvp.Key, kvp => (CBaseParameter)kvp.Value);
+            a_bDataLossWarning = oldValues.Keys.Any(id => !newParameters.ContainsKey(id));
+            a_bHasVariableSettings = newParameters.Keys.Any(id => !oldValues.ContainsKey(id));
+            a_bValuesChanged = false;
+            foreach (KeyValuePair<int, string> oldValue in oldValues) {
+                CBaseParameter parameter;
+                if (newParameters.TryGetValue(oldValue.Key, out parameter)) {
+                    parameter.Value = oldValue.Value;
+                    a_bValuesChanged |= parameter.Value != oldValue.Value;
+                }
+            }
+            setModified();
+            invalidateAll();
+            fireEvents();
+        }
+
+        /// <summary>
+        /// Reloads the database in another version; the current directory becomes the root.
+        /// </summary>
+        private void changeVersion(int a_nVersionNr)
+        {
+            versionChangingEvent?.Invoke(this, EventArgs.Empty);
+            database.loadDatabase(database.databaseFilename, a_nVersionNr);
+            m_currentDirectory = null;
+            setCurrentDirectory(database.currentTreeTable.rootNode);
+            lock (m_pendingLock) {
+                m_bAllChangedPending = true;
+                m_bRebuildByDatabaseChange = true;
+            }
+            versionChangedEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public CTV4VersionInfo getVersionInfo()
+        {
+            return logicProvider.getVersionInfo(database);
+        }
+
+        #endregion
+
+        #region communication
+
+        public bool isOnlineMode
+        {
+            get { return m_bOnlineMode; }
+        }
+
+        /// <summary>
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        public bool isDeviceConnectionOpen
+        {
+            get { return m_bOnlineMode || communicationManager.isCommandRunning; }
+        }
+
+        /// <summary>
+        /// Reads the values of the current directory from the device cyclically.
+        /// </summary>
+        public void goOnline()
+        {
+            if (m_bOnlineMode) {
+                return;
+            }
+            m_bOnlineMode = true;
+            lock (m_pendingLock) {
+                m_bOnlineModeChangedPending = true;
+                m_bDeviceConnectionChangedPending = true;
+            }
+            m_onlineTimer = new Timer(onlineCycle, null, 0, logicProvider.onlineTimerPeriod);
+            fireEvents();
+        }
+
+        public void goOffline()
+        {
+            if (!m_bOnlineMode) {
+                return;
+            }
+            m_bOnlineMode = false;
+            m_onlineTimer.Dispose();
+            m_onlineTimer = null;
+            lock (m_pendingLock) {
+                m_bOnlineModeChangedPending = true;
+                m_bDeviceConnectionChangedPending = true;
+            }
+            fireEvents();
+        }
+
+        private void onlineCycle(object a_state)
+        {
+            // a cycle that is still running is not started twice
+            if (Interlocked.Exchange(ref m_nOnlineCycleRunning, 1) == 1) {
+                return;
+            }
+            try {
+                ITV4DirectoryTreeNode directory = m_currentDirectory;
+                if (!m_bOnlineMode || directory == null) {
+                    return;
+                }
+                List<CBaseParameter> parameters = directory.getAllTreeNodesInDirectory(false)
+                    .Where(n => n.isItemVisible && n.isItemReadable)
+                    .Select(n => n.treeItemParameter).OfType<CBaseParameter>().ToList();
+                AsyncCommResult result = communicationManager.readParameters(parameters);
+                lock (m_pendingLock) {
+                    m_bParametersChangedPending = true;
+                    if (result != AsyncCommResult.OK) {
+                        m_onlineProblemPending = COnlineProblemEventArgs.OnlineModeProblemType.deviceBusy;
+                    }
+                }
+            }
+            catch (Exception) {
+                lock (m_pendingLock) {
+                    m_onlineProblemPending = COnlineProblemEventArgs.OnlineModeProblemType.error;
+                }
+                if (CApplicationConfig.stopOnlineModeOnError) {
+                    m_bOnlineMode = false;
+                    m_onlineTimer?.Dispose();
+                    m_onlineTimer = null;
+                    lock (m_pendingLock) {
+                        m_bOnlineModeChangedPending = true;
+                        m_bDeviceConnectionChangedPending = true;
+                    }
+                }
+            }
+            finally {
+                Interlocked.Exchange(ref m_nOnlineCycleRunning, 0);
+            }
+        }
+
+        /// <summary>
+        /// Reads all readable parameters of the module from the device.
+        /// </summary>
+        public void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag)
+        {
+            List<CBaseParameter> parameters = database.currentParameterTable.parameters.Values.OfType<CBaseParameter>().ToList();
+            beginDeviceCommand("ReadCompleteDevice", () => communicationManager.readParameters(parameters), a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Writes all writeable parameters of the module to the device.
+        /// </summary>
+        /// <param name="a_bOnlyVisible">Only parameters whose tree nodes the user sees at the current level.</param>
+        public void beginWriteCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag, bool a_bOnlyVisible)
+        {
+            IEnumerable<IBaseTreeNode> nodes = database.currentTreeTable.rootNode.getAllTreeNodesInDirectory(true);
+            if (a_bOnlyVisible) {
+                nodes = nodes.Where(n => n.isItemVisible);
+            }
+            List<CBaseParameter> parameters = nodes.Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList();
+            beginDeviceCommand("WriteCompleteDevice", () => communicationManager.writeParameters(parameters), a_callback, a_tag);
+        }
+
+        public void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag)
+        {
+            beginDeviceCommand("ConnectionDialog", () => { communicationManager.showConnectionDialog(); return AsyncCommResult.OK; }, a_callback, a_tag);
+            communicationChangedEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void beginShowServerDialog(asyncCommunicationDelegate a_callback, object a_tag)
+        {
+            beginDeviceCommand("ServerDialog", () => { communicationManager.showServerDialog(); return AsyncCommResult.OK; }, a_callback, a_tag);
+            communicationChangedEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        {
+            lock (m_pendingLock) {
+                m_bDeviceConnectionChangedPending = true;
+            }
+            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag);
+        }
+
+        /// <summary>
+        /// After a command: the changes are shown and the caller's callback runs on the GUI thread.
+        /// </summary>
+        private asyncCommunicationDelegate onCommandCompleted(asyncCommunicationDelegate a_callback)
+        {
+            return (result, bVersionConverted, tag) => {
+                lock (m_pendingLock) {
+                    m_bParametersChangedPending = true;
+                    m_bDeviceConnectionChangedPending = true;
+                }
+                if (a_callback == null) {
+                    return;
+                }
+                if (invokeObject != null && invokeObject.isInvokeRequired) {
+                    invokeObject.beginInvoke(a_callback, result, bVersionConverted, tag);
+                }
+                else {
+                    a_callback(result, bVersionConverted, tag);
+                }
+            };
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.TrovisView4SettingsManager;
+
+namespace IXRIRIO.TrovisView4Logic
+{
+    /**
+     * \brief Module database of the program. Its items are the program's own classes (directories
+     * with screen modules, parameters edited by the GUI's dialogs, tree nodes with full names).
+     **/
+    public class CTV4BaseDatabase : CBaseDatabase
+    {
+        /// <param name="a_strModuleFullKey">Family and module key, "Family\ModuleKey".</param>
+        public CTV4BaseDatabase(string a_strModuleFullKey)
+        {
+            moduleFullKey = a_strModuleFullKey;
+        }
+
+        /// <summary>
+        /// Family and module key of the loaded module, "Family\ModuleKey".
+        /// </summary>
+        public string moduleFullKey { get; private set; }
+
+        /// <summary>
+        /// Content built by the view function of a directory (see CBaseViewContentPresenter).
+        /// </summary>
+        public object guiElement { get; set; }
+
+        /// <summary>
+        /// Loads the module database from the module directory the settings name (a directory set
+        /// for the current user comes first).
+        /// </summary>
+        /// <param name="a_nVersionNr">Version to select; a negative number selects the database's current version.</param>
+        public void loadModule(int a_nVersionNr)
+        {
+            string strDirectory = CSettingsManager.getModuleDirectory(moduleFullKey, true);
+            string strDatabaseName = CSettingsManager.getModuleDatabaseName(moduleFullKey);
+            loadDatabase(Path.Combine(strDirectory, strDatabaseName), a_nVersionNr);
+        }
+
+        /// <summary>
+        /// True when the database was loaded from the installed module directory, false when from
+        /// another one (a directory set for the current user, or a file given directly).
+        /// </summary>
+        public bool loadedFromMainPath
+        {
+            get
+            {
+                string strMainDirectory = CSettingsManager.getModuleDirectory(moduleFullKey, false);
+                return !String.IsNullOrEmpty(strMainDirectory)
+                    && String.Equals(Path.GetFullPath(strMainDirectory).TrimEnd(Path.DirectorySeparatorChar), moduleDirectory.TrimEnd(Path.DirectorySeparatorChar), StringComparison.OrdinalIgnoreCase);
+            }
+        }
+
+        protected override CBaseParameter createParameter(string a_strType, int a_nId)
+        {
+            switch (a_strType) {
+                case "VALUE":
+                    return new CTV4ValueParameter(this, a_nId);
+                case "STRING":
+                    return new CTV4StringParameter(this, a_nId);
+                case "COMBO":
+                    return new CTV4ComboParameter(this, a_nId);
+                default:
+                    return base.createParameter(a_strType, a_nId);
+            }
+        }
+
+        protected override CBaseDirectory createDirectory(int a_nId)
+        {
+            return new CTV4Directory(this, a_nId);
+        }
+
+        protected override CBaseSeparator createSeparator(string a_strNameId)
+        {
+            return new CTV4Separator(this, a_strNameId);
+        }
+
+        protected override CDirectoryTreeNode createDirectoryTreeNode(int a_nId, CBaseDirectory a_directory)
+        {
+            return new CTV4DirectoryTreeNode(this, a_nId, a_directory);
+        }
+
+        protected override CParameterTreeNode createParameterTreeNode(int a_nId, CBaseParameter a_parameter)
+        {
+            return new CTV4ParameterTreeNode(this, a_nId, a_parameter);
+        }
+    }
+}

@@ -1,0 +1,73 @@
+using System.Collections.Generic;
+using System.Linq;
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+
+namespace IXRIRIO.TrovisView4Logic
+{
+    /**
+     * \brief Directory of the program's tree. A directory may carry a screen module (SIF): its
+     * data core (sif) and its GUI wrapper (sifGUI) are created on first use.
+     **/
+    public class CTV4Directory : CBaseDirectory
+    {
+        private IfSIF4DataCore m_sif;
+        private CSIFWrapper m_sifGUI;
+
+        public CTV4Directory(CBaseDatabase a_database, int a_nId)
+            : base(a_database, a_nId)
+        {
+        }
+
+        /// <summary>
+        /// Tree node of this directory, set when the tree is built.
+        /// </summary>
+        public CTV4DirectoryTreeNode treeNode { get; internal set; }
+
+        /// <summary>
+        /// Data core of the screen module; null for a directory without one.
+        /// The data core is created from the first part of SIFClassName ("DataCoreClass;GUIClass").
+        /// </summary>
+        public IfSIF4DataCore sif
+        {
+            get
+            {
+                if (m_sif == null && hasSIF) {
+                    string strCoreTypeName = SIFClassName.Split(';')[0].Trim();
+                    m_sif = CTV4ApplicationControlManager.logicProvider.createSIFDataCore(strCoreTypeName, SIFAssemblyName);
+                    m_sif.create(sifItems, database);
+                }
+                return m_sif;
+            }
+        }
+
+        /// <summary>
+        /// GUI wrapper of the screen module; null for a directory without one.
+        /// </summary>
+        public CSIFWrapper sifGUI
+        {
+            get
+            {
+                if (m_sifGUI == null && hasSIF) {
+                    m_sifGUI = CTV4ApplicationControlManager.logicProvider.createSIFWrapper(this, database);
+                }
+                return m_sifGUI;
+            }
+        }
+
+        /// <summary>
+        /// The tree items handed to the screen module: the parameters directly in this directory.
+        /// </summary>
+        public IList<ITreeItem> sifItems
+        {
+            get
+            {
+                if (treeNode == null) {
+                    return new List<ITreeItem>();
+                }
+                return treeNode.childNodes.Where(n => n.treeItemParameter is ITreeItem).Select(n => (ITreeItem)n.treeItemParameter).ToList();
+            }
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.TV4Interfaces;
+
+namespace IXRIRIO.TrovisView4Logic
+{
+    /**
+     * \brief Directory node of the program's tree; all directories of the module database are of
+     * the normal directory type.
+     **/
+    public class CTV4DirectoryTreeNode : CDirectoryTreeNode, ITV4DirectoryTreeNode
+    {
+        public CTV4DirectoryTreeNode(CBaseDatabase a_database, int a_nId, CBaseDirectory a_directory)
+            : base(a_database, a_nId, a_directory)
+        {
+            CTV4Directory tv4Directory = a_directory as CTV4Directory;
+            if (tv4Directory != null) {
+                tv4Directory.treeNode = this;
+            }
+        }
+
+        public IDirectoryType directoryType
+        {
+            get { return CNormalDirectoryType.singelton; }
+        }
+
+        /// <summary>
+        /// Names of the directories from the root down to this one, separated by '\'.
+        /// </summary>
+        public string fullName
+        {
+            get
+            {
+                ITV4TreeNode parent = parentTreeNode as ITV4TreeNode;
+                return parent == null ? directory.name : parent.fullName + "\\" + directory.name;
+            }
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.TV4Interfaces;
+
+namespace IXRIRIO.TrovisView4Logic
+{
+    /**
+     * \brief Parameter node of the program's tree.
+     **/
+    public class CTV4ParameterTreeNode : CParameterTreeNode, ITV4TreeNode
+    {
+        public CTV4ParameterTreeNode(CBaseDatabase a_database, int a_nId, CBaseParameter a_parameter)
+            : base(a_database, a_nId, a_parameter)
+        {
+        }
+
+        /// <summary>
+        /// Names of the directories from the root down to this parameter and the parameter's name,
+        /// separated by '\'.
+        /// </summary>
+        public string fullName
+        {
+            get
+            {
+                ITV4TreeNode parent = parentTreeNode as ITV4TreeNode;
+                return parent == null ? parameter.name : parent.fullName + "\\" + parameter.name;
+            }
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using System.Collections.Generic;
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.CoreObjects;
+
+namespace IXRIRIO.TrovisView4Logic
+{
+    /**
+     * \brief Value parameter of the program: its value is edited by the dialog the GUI sets as editDelegate.
+     **/
+    public class CTV4ValueParameter : CValueParameter
+    {
+        public delegate CSimpleEditActionResult editParameterDelegate(CValueParameter a_Parameter, IBaseTreeNode a_treeNode, IList<IDelayedOperation> a_delayedOperations);
+
+        /// <summary>
+        /// Edit dialog of the GUI; without one the value is not edited.
+        /// </summary>
+        public static editParameterDelegate editDelegate { get; set; }
+
+        public CTV4ValueParameter(CBaseDatabase a_database, int a_nId)
+            : base(a_database, a_nId)
+        {
+        }
+
+        protected override CSimpleEditActionResult editValue(IBaseTreeNode a_treeNode, IList<IDelayedOperation> a_delayedOperations)
+        {
+            if (editDelegate == null) {
+                return CSimpleEditActionResult.DoNotProcess;
+            }
+            return editDelegate(this, a_treeNode, a_delayedOperations);
+        }
+    }
+}

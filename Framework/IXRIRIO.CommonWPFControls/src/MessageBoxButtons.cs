@@ -1,0 +1,10 @@
+namespace IXRIRIO.CommonWPFControls {
+  public enum MessageBoxButtons {
+    OK,
+    OKCancel,
+    AbortRetryIgnore,
+    YesNoCancel,
+    YesNo,
+    RetryCancel
+  }
+}

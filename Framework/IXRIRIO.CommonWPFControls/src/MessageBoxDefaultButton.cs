@@ -1,0 +1,7 @@
+namespace IXRIRIO.CommonWPFControls {
+  public enum MessageBoxDefaultButton {
+    Button1,
+    Button2,
+    Button3
+  }
+}

@@ -1,0 +1,122 @@
+using System.Collections.Generic;
+using IXRIRIO.CoreObjects;
+
+namespace IXRIRIO.CoreDatabaseLogic
+{
+    /// <summary>
+    /// The directory of a directory node: its name and the screen module (SIF) it may show.
+    /// </summary>
+    public class CBaseDirectory : IBaseDirectory, ITreeItem
+    {
+        private string m_strNameId = "";
+        private string m_strHelpId = "";
+        private readonly Dictionary<string, string> m_userNames = new Dictionary<string, string>();
+
+        public CBaseDirectory(CBaseDatabase a_database, int a_nId)
+        {
+            database = a_database;
+            id = a_nId;
+        }
+
+        public event TDirectoryFlagsChangedDelegate directoryFlagsChangedEvent;
+
+        public CBaseDatabase database { get; }
+
+        IBaseDatabase IBaseDirectory.database
+        {
+            get { return database; }
+        }
+
+        public int id { get; }
+
+        public string nameId
+        {
+            set { m_strNameId = value ?? ""; }
+        }
+
+        public string helpId
+        {
+            set { m_strHelpId = value ?? ""; }
+        }
+
+        public string name
+        {
+            get { return m_userNames.TryGetValue(database.language, out string strName) ? strName : database.translate(m_strNameId); }
+        }
+
+        /// <summary>
+        /// The name in the current language; a directory whose name is editable takes a name that
+        /// the user gives it for that language.
+        /// </summary>
+        public string currentLanguageName
+        {
+            get { return name; }
+            set
+            {
+                if (isNameEditable)
+                {
+                    m_userNames[database.language] = value;
+                }
+            }
+        }
+
+        public bool isNameEditable { get; set; }
+
+        public string shortName
+        {
+            get { return name; }
+        }
+
+        public string unit
+        {
+            get { return ""; }
+        }
+
+        public string comment
+        {
+            get { return ""; }
+        }
+
+        public string help
+        {
+            get { return database.translate(m_strHelpId); }
+        }
+
+        public string errorMessage
+        {
+            get { return ""; }
+        }
+
+        public int iconIndex
+        {
+            get { return -1; }
+        }
+
+        public string Value
+        {
+            get { return name; }
+            set { }
+        }
+
+        public double doubleValue
+        {
+            get { return 0; }
+            set { }
+        }
+
+        public int intValue
+        {
+            get { return 0; }
+            set { }
+        }
+
+        public string SIFAssemblyName { get; set; } = "";
+
+        public string SIFClassName { get; set; } = "";
+
+        public bool hasSIF
+        {
+            get { return SIFClassName.Length > 0; }
+        }
+    }
+}

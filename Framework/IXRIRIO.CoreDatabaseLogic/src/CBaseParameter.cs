@@ -1,0 +1,361 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TurboDataSet;
+
+namespace IXRIRIO.CoreDatabaseLogic
+{
+    /// <summary>
+    /// A parameter of the module database (a row of table "_Parameters"). It keeps the raw value,
+    /// the value as the device holds it; the processed value is what the user sees, made by the
+    /// convert hooks of the parameter or by the formatting of the parameter class.
+    /// </summary>
+    public abstract class CBaseParameter : IBaseParameter, ITreeItem
+    {
+        private string m_strValue = "";
+        private string m_strNameId = "";
+        private string m_strShortNameId = "";
+        private string m_strUnitId = "";
+        private string m_strHelpId = "";
+        private string m_strCommentId = "";
+
+        protected CBaseParameter(CBaseDatabase a_database, int a_nId)
+        {
+            database = a_database;
+            id = a_nId;
+        }
+
+        public event TParameterValueChangedDelegate parameterValueChangedEvent;
+
+        public CBaseDatabase database { get; }
+
+        public int id { get; }
+
+        public string name
+        {
+            get { return database.translate(m_strNameId); }
+        }
+
+        public string shortName
+        {
+            get { return m_strShortNameId.Length == 0 ? name : database.translate(m_strShortNameId); }
+        }
+
+        public string unit
+        {
+            get { return database.translate(m_strUnitId); }
+        }
+
+        public string help
+        {
+            get { return database.translate(m_strHelpId); }
+        }
+
+        public string comment
+        {
+            get { return database.translate(m_strCommentId); }
+        }
+
+        public string defaultValue { get; private set; } = "";
+
+        public string communicationItem { get; private set; } = "";
+
+        public int readLevel { get; private set; }
+
+        public int writeLevel { get; private set; }
+
+        public bool actionFlag { get; private set; }
+
+        public bool executeFlag { get; private set; }
+
+        public bool infoFlag { get; private set; }
+
+        public bool modifiedFlag { get; set; }
+
+        public bool invalidFlag { get; set; }
+
+        public string errorMessage { get; set; } = "";
+
+        public int iconIndex { get; set; } = -1;
+
+        public TParameterDataSource parameterSource { get; set; }
+
+        public virtual bool upperLimitFlag
+        {
+            get { return false; }
+        }
+
+        public virtual bool lowerLimitFlag
+        {
+            get { return false; }
+        }
+
+        public virtual double minValue
+        {
+            get { return double.MinValue; }
+        }
+
+        public virtual double maxValue
+        {
+            get { return double.MaxValue; }
+        }
+
+        public CHookCall convertToProcessedHook { get; private set; }
+
+        public CHookCall convertToRawHook { get; private set; }
+
+        public CHookCall rangeHook { get; private set; }
+
+        public CHookCall preEditHook { get; private set; }
+
+        public CHookCall postEditHook { get; private set; }
+
+        public CHookCall preReadHook { get; private set; }
+
+        public CHookCall postReadHook { get; private set; }
+
+        public CHookCall preWriteHook { get; private set; }
+
+        public CHookCall postWriteHook { get; private set; }
+
+        /// <summary>
+        /// The raw value as text (invariant culture for numbers).
+        /// </summary>
+        public string Value
+        {
+            get { return m_strValue; }
+            set
+            {
+                string strValue = value ?? "";
+                if (strValue == m_strValue)
+                {
+                    return;
+                }
+                m_strValue = strValue;
+                modifiedFlag = true;
+                parameterValueChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public double doubleValue
+        {
+            get
+            {
+                double.TryParse(m_strValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double dValue);
+                return dValue;
+            }
+            set { Value = value.ToString("R", CultureInfo.InvariantCulture); }
+        }
+
+        public int intValue
+        {
+            get { return (int)doubleValue; }
+            set { Value = value.ToString(CultureInfo.InvariantCulture); }
+        }
+
+        /// <summary>
+        /// Reads the columns of the parameter row that every parameter class has.
+        /// </summary>
+        protected internal virtual void load(CTurboDataTable a_table, int a_nRow)
+        {
+            m_strNameId = CBaseDatabase.getItem(a_table, "Name", a_nRow);
+            m_strShortNameId = CBaseDatabase.getItem(a_table, "ShortName", a_nRow);
+            m_strUnitId = CBaseDatabase.getItem(a_table, "Unit", a_nRow);
+            m_strHelpId = CBaseDatabase.getItem(a_table, "Help", a_nRow);
+            m_strCommentId = CBaseDatabase.getItem(a_table, "Comment", a_nRow);
+            defaultValue = CBaseDatabase.getItem(a_table, "Default", a_nRow);
+            communicationItem = CBaseDatabase.getItem(a_table, "CommunicationItem", a_nRow);
+            readLevel = CBaseDatabase.parseInt(CBaseDatabase.getItem(a_table, "ReadLevel", a_nRow), 0);
+            writeLevel = CBaseDatabase.parseInt(CBaseDatabase.getItem(a_table, "WriteLevel", a_nRow), 0);
+            actionFlag = CBaseDatabase.parseBool(CBaseDatabase.getItem(a_table, "Action", a_nRow), false);
+            executeFlag = CBaseDatabase.parseBool(CBaseDatabase.getItem(a_table, "Execute", a_nRow), false);
+            infoFlag = CBaseDatabase.parseBool(CBaseDatabase.getItem(a_table, "Info", a_nRow), false);
+            convertToProcessedHook = hook(a_table, "ConvertToProcessed", a_nRow);
+            convertToRawHook = hook(a_table, "ConvertToRaw", a_nRow);
+            rangeHook = hook(a_table, "Range", a_nRow);
+            preEditHook = hook(a_table, "PreEdit", a_nRow);
+            postEditHook = hook(a_table, "PostEdit", a_nRow);
+            preReadHook = hook(a_table, "PreRead", a_nRow);
+            postReadHook = hook(a_table, "PostRead", a_nRow);
+            preWriteHook = hook(a_table, "PreWrite", a_nRow);
+            postWriteHook = hook(a_table, "PostWrite", a_nRow);
+            m_strValue = defaultValue;
+        }
+
+        private static CHookCall hook(CTurboDataTable a_table, string a_strColumn, int a_nRow)
+        {
+            string strHook = CBaseDatabase.getItem(a_table, a_strColumn, a_nRow);
+            return strHook.Trim().Length == 0 ? null : new CHookCall(strHook);
+        }
+
+        /// <summary>
+        /// All hooks of the parameter, for finding the parameters they depend on.
+        /// </summary>
+        public IEnumerable<CHookCall> hooks
+        {
+            get
+            {
+                foreach (CHookCall hookCall in new[] { convertToProcessedHook, convertToRawHook, rangeHook, preEditHook, postEditHook, preReadHook, postReadHook, preWriteHook, postWriteHook })
+                {
+                    if (hookCall != null)
+                    {
+                        yield return hookCall;
+                    }
+                }
+            }
+        }
+
+        public bool isReadable
+        {
+            get { return communicationItem.Length > 0 && database.userLevel >= readLevel; }
+        }
+
+        public bool isWriteable
+        {
+            get { return communicationItem.Length > 0 && !actionFlag && database.userLevel >= writeLevel; }
+        }
+
+        public string getProcessed()
+        {
+            return getProcessedFromRaw(m_strValue);
+        }
+
+        /// <summary>
+        /// The processed text of a raw value: the convert hook's answer, or the formatting of the
+        /// parameter class.
+        /// </summary>
+        public string getProcessedFromRaw(string a_strRaw)
+        {
+            if (convertToProcessedHook == null)
+            {
+                return formatProcessed(a_strRaw);
+            }
+            object result = database.callHook(convertToProcessedHook, this, null, new CConstantTreeItem(a_strRaw));
+            if (result is TConvertInResult convertResult)
+            {
+                iconIndex = convertResult.iconIndex;
+                return convertResult.Value;
+            }
+            return result as string ?? "";
+        }
+
+        /// <summary>
+        /// Sets the raw value from a processed text; a text that gives no raw value (outside the
+        /// range, not in the list, not a number) throws an ArgumentException.
+        /// </summary>
+        public void setProcessed(string a_strProcessed)
+        {
+            string strRaw;
+            if (convertToRawHook == null)
+            {
+                strRaw = parseProcessed(a_strProcessed);
+            }
+            else
+            {
+                object result = database.callHook(convertToRawHook, this, null, new CConstantTreeItem(a_strProcessed));
+                strRaw = result is TConvertInResult convertResult ? convertResult.Value : result as string;
+            }
+            if (strRaw == null)
+            {
+                throw new ArgumentException("No valid value for parameter " + id + ": " + a_strProcessed);
+            }
+            Value = strRaw;
+        }
+
+        /// <summary>
+        /// The processed text of a raw value when the parameter has no convert hook.
+        /// </summary>
+        protected virtual string formatProcessed(string a_strRaw)
+        {
+            return a_strRaw;
+        }
+
+        /// <summary>
+        /// The raw value of a processed text when the parameter has no convert hook; null if the
+        /// text is no valid value.
+        /// </summary>
+        protected virtual string parseProcessed(string a_strProcessed)
+        {
+            return a_strProcessed;
+        }
+
+        /// <summary>
+        /// The range string of the parameter: the answer of its range hook, or "".
+        /// </summary>
+        public string rangeString
+        {
+            get { return rangeHook == null ? "" : (database.callHook(rangeHook, this, null) as string ?? ""); }
+        }
+
+        /// <summary>
+        /// Sets the default value of the database.
+        /// </summary>
+        public void loadDefault()
+        {
+            Value = defaultValue;
+        }
+
+        /// <summary>
+        /// Edits the parameter: the pre-edit hook, the edit of the parameter class (a dialog of the
+        /// program), then the post-edit hook. A failing pre-edit hook or a cancelled edit ends
+        /// the edit with DoNotProcess.
+        /// </summary>
+        public CSimpleEditActionResult edit(IBaseTreeNode a_treeNode, IList<IDelayedOperation> a_delayedOperations)
+        {
+            if (preEditHook != null && !isSuccess(database.callHook(preEditHook, this, a_delayedOperations)))
+            {
+                return CSimpleEditActionResult.DoNotProcess;
+            }
+            CSimpleEditActionResult result = editValue(a_treeNode, a_delayedOperations);
+            if (!result.success)
+            {
+                return result;
+            }
+            return postEdit(a_delayedOperations) ? result : CSimpleEditActionResult.DoNotProcess;
+        }
+
+        /// <summary>
+        /// Runs the post-edit hook; false if the hook reports a failure.
+        /// </summary>
+        public bool postEdit(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return postEditHook == null || isSuccess(database.callHook(postEditHook, this, a_delayedOperations));
+        }
+
+        /// <summary>
+        /// The edit of the value itself; the program's parameter classes show their dialog here.
+        /// </summary>
+        protected virtual CSimpleEditActionResult editValue(IBaseTreeNode a_treeNode, IList<IDelayedOperation> a_delayedOperations)
+        {
+            return CSimpleEditActionResult.DoNotProcess;
+        }
+
+        /// <summary>
+        /// Runs one of the read/write hooks of the parameter; true when there is none or it
+        /// succeeds.
+        /// </summary>
+        public bool callCommunicationHook(CHookCall a_hook, IList<IDelayedOperation> a_delayedOperations)
+        {
+            return a_hook == null || isSuccess(database.callHook(a_hook, this, a_delayedOperations));
+        }
+
+        internal static bool isSuccess(object a_result)
+        {
+            if (a_result is CSimpleActionResult actionResult)
+            {
+                return actionResult.success;
+            }
+            if (a_result is bool bResult)
+            {
+                return bResult;
+            }
+            return a_result != null;
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
+    }
+}

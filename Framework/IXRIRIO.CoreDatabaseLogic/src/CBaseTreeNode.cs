@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using IXRIRIO.CoreObjects;
+
+namespace IXRIRIO.CoreDatabaseLogic
+{
+    /// <summary>
+    /// A node of the module tree (a row of table "_Tree").
+    /// </summary>
+    public abstract class CBaseTreeNode : IBaseTreeNode
+    {
+        private string m_strHelpId = "";
+
+        protected CBaseTreeNode(CBaseDatabase a_database, int a_nId)
+        {
+            database = a_database;
+            id = a_nId;
+        }
+
+        public event TTreeFlagsChangedDelegate treeFlagsChangedEvent;
+
+        public CBaseDatabase database { get; }
+
+        public int id { get; }
+
+        public int visibleLevel { get; set; }
+
+        public CDirectoryTreeNode parentNode { get; internal set; }
+
+        public IBaseTreeNode parentTreeNode
+        {
+            get { return parentNode; }
+        }
+
+        public IBaseDirectoryTreeNode parentDirectoryTreeNode
+        {
+            get { return parentNode; }
+        }
+
+        public IList<IBaseTreeNode> childNodes { get; } = new List<IBaseTreeNode>();
+
+        public abstract TTreeItemTypes treeItemType { get; }
+
+        public virtual IBaseParameter treeItemParameter
+        {
+            get { return null; }
+        }
+
+        public virtual IBaseDirectory treeItemDirectory
+        {
+            get { return null; }
+        }
+
+        public virtual IBaseSeparator treeItemSeparator
+        {
+            get { return null; }
+        }
+
+        public string helpId
+        {
+            set { m_strHelpId = value ?? ""; }
+        }
+
+        public virtual string help
+        {
+            get { return database.translate(m_strHelpId); }
+        }
+
+        public bool isItemVisible
+        {
+            get { return database.userLevel >= visibleLevel && (parentNode == null || parentNode.isItemVisible); }
+        }
+
+        public virtual bool isItemReadable
+        {
+            get { return childNodes.Any(n => n.isItemReadable); }
+        }
+
+        public virtual bool isItemWriteable
+        {
+            get { return childNodes.Any(n => n.isItemWriteable); }
+        }
+
+        public virtual bool isItemLocked
+        {
+            get { return false; }
+        }
+
+        public virtual bool hasErrorMessage
+        {
+            get { return false; }
+        }
+
+        public virtual bool isInvalid
+        {
+            get { return false; }
+        }
+
+        /// <summary>
+        /// Tells the listeners that visibility, readability or writeability may have changed.
+        /// </summary>
+        public void fireTreeFlagsChanged()
+        {
+            treeFlagsChangedEvent?.Invoke(this, EventArgs.Empty);
+        }
+    }
+}

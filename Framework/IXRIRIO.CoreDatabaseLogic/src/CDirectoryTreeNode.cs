@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using IXRIRIO.CoreObjects;
+
+namespace IXRIRIO.CoreDatabaseLogic
+{
+    /// <summary>
+    /// A directory node of the module tree (Type DIR).
+    /// </summary>
+    public class CDirectoryTreeNode : CBaseTreeNode, IBaseDirectoryTreeNode
+    {
+        public CDirectoryTreeNode(CBaseDatabase a_database, int a_nId, CBaseDirectory a_directory)
+            : base(a_database, a_nId)
+        {
+            directory = a_directory;
+        }
+
+        public CBaseDirectory directory { get; }
+
+        public override TTreeItemTypes treeItemType
+        {
+            get { return TTreeItemTypes.cDirectory; }
+        }
+
+        public override IBaseDirectory treeItemDirectory
+        {
+            get { return directory; }
+        }
+
+        /// <summary>
+        /// The nodes below this directory, with those of the sub-directories if asked for.
+        /// </summary>
+        public IList<IBaseTreeNode> getAllTreeNodesInDirectory(bool a_bRecursive)
+        {
+            List<IBaseTreeNode> nodes = new List<IBaseTreeNode>();
+            foreach (IBaseTreeNode node in childNodes)
+            {
+                nodes.Add(node);
+                if (a_bRecursive && node is CDirectoryTreeNode directoryNode)
+                {
+                    nodes.AddRange(directoryNode.getAllTreeNodesInDirectory(true));
+                }
+            }
+            return nodes;
+        }
+    }
+}

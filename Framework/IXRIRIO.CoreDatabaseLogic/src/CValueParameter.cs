@@ -1,0 +1,122 @@
+using System;
+using System.Globalization;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TurboDataSet;
+
+namespace IXRIRIO.CoreDatabaseLogic
+{
+    /// <summary>
+    /// A numeric parameter (Type VALUE): raw limits Min and Max, Decimals, StepWidth. Without
+    /// convert hooks the processed value is the raw value with that many decimals. A range hook
+    /// may narrow the limits: it answers "min;max" in raw values.
+    /// </summary>
+    public class CValueParameter : CBaseParameter
+    {
+        private double m_dMinValue = double.MinValue;
+        private double m_dMaxValue = double.MaxValue;
+        private int m_nDecimalPlaces;
+
+        public CValueParameter(CBaseDatabase a_database, int a_nId)
+            : base(a_database, a_nId)
+        {
+        }
+
+        protected internal override void load(CTurboDataTable a_table, int a_nRow)
+        {
+            base.load(a_table, a_nRow);
+            m_dMinValue = CBaseDatabase.parseDouble(CBaseDatabase.getItem(a_table, "Min", a_nRow), double.MinValue);
+            m_dMaxValue = CBaseDatabase.parseDouble(CBaseDatabase.getItem(a_table, "Max", a_nRow), double.MaxValue);
+            m_nDecimalPlaces = CBaseDatabase.parseInt(CBaseDatabase.getItem(a_table, "Decimals", a_nRow), 0);
+            stepWidth = CBaseDatabase.parseDouble(CBaseDatabase.getItem(a_table, "StepWidth", a_nRow), Math.Pow(10, -m_nDecimalPlaces));
+        }
+
+        public override double minValue
+        {
+            get { return rangeLimits()?.Item1 ?? m_dMinValue; }
+        }
+
+        public override double maxValue
+        {
+            get { return rangeLimits()?.Item2 ?? m_dMaxValue; }
+        }
+
+        public override bool upperLimitFlag
+        {
+            get { return Value.Length > 0 && doubleValue > maxValue; }
+        }
+
+        public override bool lowerLimitFlag
+        {
+            get { return Value.Length > 0 && doubleValue < minValue; }
+        }
+
+        public double stepWidth { get; private set; }
+
+        public int getDecimalPlaces()
+        {
+            return m_nDecimalPlaces;
+        }
+
+        private Tuple<double, double> rangeLimits()
+        {
+            if (rangeHook == null)
+            {
+                return null;
+            }
+            string[] astrParts = rangeString.Split(';');
+            if (astrParts.Length == 2
+                && double.TryParse(astrParts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double dMin)
+                && double.TryParse(astrParts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double dMax))
+            {
+                return Tuple.Create(dMin, dMax);
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The limits as processed values, "min ... max"; "" if the parameter has no limits.
+        /// </summary>
+        public string getProcessedRangeString()
+        {
+            return getProcessedRangeString(false);
+        }
+
+        public string getProcessedRangeString(bool a_bWithUnit)
+        {
+            double dMin = minValue;
+            double dMax = maxValue;
+            if (dMin == double.MinValue && dMax == double.MaxValue)
+            {
+                return "";
+            }
+            string strRange = getProcessedFromRaw(dMin.ToString("R", CultureInfo.InvariantCulture)) + " ... " + getProcessedFromRaw(dMax.ToString("R", CultureInfo.InvariantCulture));
+            return a_bWithUnit && unit.Length > 0 ? strRange + " " + unit : strRange;
+        }
+
+        protected override string formatProcessed(string a_strRaw)
+        {
+            if (!double.TryParse(a_strRaw, NumberStyles.Float, CultureInfo.InvariantCulture, out double dValue))
+            {
+                return a_strRaw;
+            }
+            return dValue.ToString("F" + m_nDecimalPlaces, CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>
+        /// A number within the limits, rounded to the decimal places; null otherwise.
+        /// </summary>
+        protected override string parseProcessed(string a_strProcessed)
+        {
+            if (!double.TryParse(a_strProcessed, NumberStyles.Float, CultureInfo.InvariantCulture, out double dValue))
+            {
+                return null;
+            }
+            dValue = Math.Round(dValue, m_nDecimalPlaces);
+            if (dValue < minValue || dValue > maxValue)
+            {
+                return null;
+            }
+            return dValue.ToString("R", CultureInfo.InvariantCulture);
+        }
+    }
+}
