@@ -690,7 +690,7 @@ namespace IXRIRIO.TrovisView4Logic
         public void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag)
         {
             List<CBaseParameter> parameters = database.currentParameterTable.parameters.Values.OfType<CBaseParameter>().ToList();
-            beginDeviceCommand("ReadCompleteDevice", () => communicationManager.readParameters(parameters), a_callback, a_tag);
+            beginDeviceCommand("ReadCompleteDevice", () => withGlobalHooks("Read", () => communicationManager.readParameters(parameters)), a_callback, a_tag);
         }
 
         /// <summary>
@@ -704,7 +704,22 @@ namespace IXRIRIO.TrovisView4Logic
                 nodes = nodes.Where(n => n.isItemVisible);
             }
             List<CBaseParameter> parameters = nodes.Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList();
-            beginDeviceCommand("WriteCompleteDevice", () => communicationManager.writeParameters(parameters), a_callback, a_tag);
+            beginDeviceCommand("WriteCompleteDevice", () => withGlobalHooks("Write", () => communicationManager.writeParameters(parameters)), a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Runs a complete device read or write between the module's global hooks (GlobalPreRead and
+        /// GlobalPostRead, GlobalPreWrite and GlobalPostWrite); a pre hook that fails cancels it.
+        /// </summary>
+        private AsyncCommResult withGlobalHooks(string a_strAction, Func<AsyncCommResult> a_work)
+        {
+            List<IDelayedOperation> delayedOperations = new List<IDelayedOperation>();
+            if (!database.callGlobalHook("GlobalPre" + a_strAction, delayedOperations)) {
+                return AsyncCommResult.UserAbort;
+            }
+            AsyncCommResult result = a_work();
+            database.callGlobalHook("GlobalPost" + a_strAction, delayedOperations);
+            return result;
         }
 
         public void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag)
