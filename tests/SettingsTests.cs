@@ -35,7 +35,7 @@ namespace IXRIRIO.Tests
             string strDatabase = CFamilyConfig.families["Positioner"].getDatabaseName("Trovis3730");
             Assert.True(File.Exists(Path.Combine(strDirectory, strDatabase)));
             Assert.False(CWindowsSettingsManagerProvider.isFamilyConfigInLocalPath(@"Positioner\Trovis3730"));
-            Assert.Empty(CSettingsManager.getInstalledAddOns(@"Positioner\Trovis3730"));
+            Assert.Contains(CSettingsManager.getInstalledAddOns(@"Positioner\Trovis3730"), a => a.name == "SearchAddOn");
         }
 
         [Fact]
@@ -70,7 +70,8 @@ namespace IXRIRIO.Tests
         {
             IList<CAddOnDesc> addOns = CSettingsManager.getInstalledAddOns(CTestConfiguration.MODULE_FULL_KEY);
 
-            Assert.Equal(new[] { "Logger", CTestConfiguration.ADDON_NAME }, addOns.Select(a => a.name).OrderBy(n => n).ToArray());
+            Assert.Contains(addOns, a => a.name == CTestConfiguration.ADDON_NAME);
+            Assert.DoesNotContain(addOns, a => a.name == "Disabled");
 
             CAddOnDesc logger = addOns.Single(a => a.name == "Logger");
             Assert.Equal("LoggerModule", logger.assembly);

@@ -1,6 +1,5 @@
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using System;
@@ -225,7 +224,7 @@ namespace IXRIRIO.StandardTrovisCommonTools3
                 if ((a_data[1].intValue & 1) == 1)
                 {
                     CDelayedActionResult Result = CMessageBox.showDelayedMessageBox(errorMessage, "Error", ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Stop, ProviderMessageBoxDefaultButton.Button1, a_delayedOperations, 0);
-                    if (Result.result == TResult.RESULT_CANCEL)
+                    if (Result.result == TResult.abort)
                         return Result;
                 }
                 // Bit 1 stores the text on the first item. The result is abort whether or not

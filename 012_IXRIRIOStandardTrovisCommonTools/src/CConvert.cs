@@ -147,10 +147,9 @@ namespace IXRIRIO.StandardTrovisCommonTools3
 
 
             // The float-to-byte cast truncates; outside 0..255 the result depends on unchecked
-            // conversion. ToString("X") writes no leading zero, so a value below 16 gives one
-            // digit, e.g. 10 → "A".
+            // conversion. Two digits per byte, e.g. 10 → "0A", as ToProcessed reads them.
             Byte l_bValue = (Byte)l_fDate;
-            l_strInputValue = l_bValue.ToString("X");
+            l_strInputValue = l_bValue.ToString("X2");
 
             // The icon code stays "00" when no condition and no default entry applies.
             String l_nIconAsString = "00";
@@ -179,18 +178,16 @@ namespace IXRIRIO.StandardTrovisCommonTools3
                   l_nIconValueDefault = l_nIconConditionValue;
                   if(l_nIcon < 0)
                   {
-                     l_nIconAsString = l_nIconConditionValue.ToString("X");
+                     l_nIconAsString = l_nIconConditionValue.ToString("X2");
                      l_bFoundIcon = true;
                      break;
                   }
                }
 
-               // Int32.Parse throws on a blank string; the default branch above only breaks when
-               // the icon index is negative, so with a non-negative index a blank entry reaches
-               // this Parse.
-               if(l_nIcon == Int32.Parse(l_strIconIndex))
+               // A blank entry is only the default and matches no icon.
+               if(l_strIconIndex.Trim() != "" && l_nIcon == Int32.Parse(l_strIconIndex))
                {
-                  l_nIconAsString = l_nIconConditionValue.ToString("X");
+                  l_nIconAsString = l_nIconConditionValue.ToString("X2");
                   l_bFoundIcon = true;
                   break;
 
@@ -201,7 +198,7 @@ namespace IXRIRIO.StandardTrovisCommonTools3
             //use default
             if(l_bFoundIcon == false && l_nIconValueDefault >=0)
             {
-               l_nIconAsString = l_nIconValueDefault.ToString("X");
+               l_nIconAsString = l_nIconValueDefault.ToString("X2");
             }
 
             // The icon code is appended after the value digits, mirroring the value-then-icon
@@ -349,10 +346,8 @@ namespace IXRIRIO.StandardTrovisCommonTools3
                   // at indices 0..3 because the stream started empty.
                   byte[] l_arrayConvertedFloatValue = l_memoryStream.GetBuffer();
                   l_binaryWriter.Close();
-                  // Each byte is formatted without padding, so 1.0 gives "3F8000" and not
-                  // "3F800000"; the result is shorter than eight digits whenever a byte is below
-                  // 0x10.
-                  l_strInputValue = l_arrayConvertedFloatValue[3].ToString("X") + l_arrayConvertedFloatValue[2].ToString("X") + l_arrayConvertedFloatValue[1].ToString("X") + l_arrayConvertedFloatValue[0].ToString("X");
+                  // Two digits per byte, so 1.0 gives "3F800000".
+                  l_strInputValue = l_arrayConvertedFloatValue[3].ToString("X2") + l_arrayConvertedFloatValue[2].ToString("X2") + l_arrayConvertedFloatValue[1].ToString("X2") + l_arrayConvertedFloatValue[0].ToString("X2");
 
             }
 
@@ -381,15 +376,15 @@ namespace IXRIRIO.StandardTrovisCommonTools3
                   l_nIconValueDefault = l_nIconConditionValue;
                   if(l_nIcon < 0)
                   {
-                     l_nIconAsString = l_nIconConditionValue.ToString("X");
+                     l_nIconAsString = l_nIconConditionValue.ToString("X2");
                      l_bFoundIcon = true;
                      break;
                   }
                }
 
-               if(l_nIcon == Int32.Parse(l_strIconIndex))
+               if(l_strIconIndex.Trim() != "" && l_nIcon == Int32.Parse(l_strIconIndex))
                {
-                  l_nIconAsString = l_nIconConditionValue.ToString("X");
+                  l_nIconAsString = l_nIconConditionValue.ToString("X2");
                   l_bFoundIcon = true;
                   break;
 
@@ -399,7 +394,7 @@ namespace IXRIRIO.StandardTrovisCommonTools3
 
             if(l_bFoundIcon == false && l_nIconValueDefault >=0)
             {
-               l_nIconAsString = l_nIconValueDefault.ToString("X");
+               l_nIconAsString = l_nIconValueDefault.ToString("X2");
             }
 
             l_strInputValue += l_nIconAsString;

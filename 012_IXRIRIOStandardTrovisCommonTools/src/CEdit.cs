@@ -8,7 +8,6 @@ using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 using TTreeItemFlags = IXRIRIO.CoreObjects.TTreeItemFlags;
 using TParameterFlags = IXRIRIO.CoreObjects.TParameterFlags;
-using IXRIRIO.TTreeDataProviderExternalAccess;
 using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.StandardTrovisCommonTools3
@@ -272,11 +271,11 @@ public class CEdit
 
         if (bCheckIfEqual)
         {
-            a_data[0].parameterFlags |= TParameterFlags.READ_ONLY;
+            a_data[0].parameterFlags |= TParameterFlags.FlagReadOnly;
         }
         else
         {
-            a_data[0].parameterFlags &= ~TParameterFlags.READ_ONLY;
+            a_data[0].parameterFlags &= ~TParameterFlags.FlagReadOnly;
         }
         return true;
     }
@@ -405,7 +404,7 @@ public class CEdit
             {
                 return CDelayedActionResult.abort();
             }
-            else if ((ProviderMessageBoxResultEx)((IList<object>)a_delayedOperations[0].results)[0] == ProviderMessageBoxResultEx.buttonYes)
+            else if ((ProviderMessageBoxResultEx)((IList<object>)a_delayedOperations[0].results)[0] == ProviderMessageBoxResultEx.Yes)
             {
                 return CDelayedActionResult.ok(1);
             }

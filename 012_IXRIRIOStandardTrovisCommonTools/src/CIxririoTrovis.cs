@@ -399,7 +399,7 @@ namespace IXRIRIO.StandardTrovisCommonTools3
                                        , CDelayedActionResult a_result)
         {
             a_result.delayedPropertyStore.Add(createDelayedMsgBoxDesc(a_strText, a_strDescText, a_strTitle, a_buttons, a_icon, a_defaultButton));
-            a_result.result = TResult.needsDelayedExecution;
+            a_result.result = TResult.delayed;
 
         }
 

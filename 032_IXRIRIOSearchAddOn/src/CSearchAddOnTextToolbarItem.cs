@@ -155,7 +155,7 @@ namespace IXRIRIO.SearchAddOn
             m_bCurrentySearching = true;
             // A folder opens itself. An entry opens its parent folder, becomes the only selection
             // and is scrolled into view.
-            if (m_lastSearchTreeNode.treeItemType == TTreeItemTypes.directoryNode)
+            if (m_lastSearchTreeNode.treeItemType == TTreeItemTypes.cDirectory)
             {
                 m_applicationRemoteControl.openDirectory((ITV4DirectoryTreeNode)m_lastSearchTreeNode);
             }
@@ -250,7 +250,7 @@ namespace IXRIRIO.SearchAddOn
             {
                 return false;
             }
-            if (a_treeNode.treeItemType == TTreeItemTypes.scrollNode)
+            if (a_treeNode.treeItemType == TTreeItemTypes.Separator)
             {
                 return false;
             }
@@ -262,7 +262,7 @@ namespace IXRIRIO.SearchAddOn
             
             Boolean bRes = false;
             
-            if (a_treeNode.treeItemType == TTreeItemTypes.entryNode)
+            if (a_treeNode.treeItemType == TTreeItemTypes.cParameter)
             {
                 bRes = a_treeNode.treeItemParameter.name.ToLowerInvariant().Contains(m_ctrlTextBox.Text.ToLowerInvariant());
                 bRes |= a_treeNode.treeItemParameter.shortName.ToLowerInvariant().Contains(m_ctrlTextBox.Text.ToLowerInvariant());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -45,6 +46,7 @@ namespace IXRIRIO.TrovisView4Logic
             addOnVersionFilterDict = new Dictionary<ITV4AddOn, int[]>();
             currentSelectedTreeNodes = new List<IBaseTreeNode>();
             communicationManager = new CTV4CommunicationManager(a_database, a_logicProvider);
+            operatingMode = new COperatingMode(a_database);
             filenameManager = new CTV4FilenameManager(this);
             projectData = new CTroProjectData();
             versionConversionMode = VersionConversionMode.inform;
@@ -117,6 +119,11 @@ namespace IXRIRIO.TrovisView4Logic
         public CTV4CommunicationManager communicationManager { get; private set; }
 
         public CTV4FilenameManager filenameManager { get; private set; }
+
+        /// <summary>
+        /// The running action and the user level, for the hooks (additional value "OperatingMode").
+        /// </summary>
+        public COperatingMode operatingMode { get; private set; }
 
         /// <summary>
         /// Customer data of the current file.
@@ -324,7 +331,7 @@ namespace IXRIRIO.TrovisView4Logic
                 if (parameter == null || treeNode.isItemLocked) {
                     continue;
                 }
-                CSimpleEditActionResult result = parameter.edit(treeNode, new List<IDelayedOperation>());
+                CSimpleEditActionResult result = operatingMode.run(TTV4Action.Edit, () => parameter.edit(treeNode, new List<IDelayedOperation>()));
                 if (result.success) {
                     parameter.parameterSource = TParameterDataSource.userAction;
                     edited.Add(parameter);
@@ -334,7 +341,7 @@ namespace IXRIRIO.TrovisView4Logic
                 return;
             }
             if (isOnlineMode) {
-                communicationManager.beginCommand("Write", () => communicationManager.writeParameters(edited), onCommandCompleted(null), null);
+                communicationManager.beginCommand("Write", () => operatingMode.run(TTV4Action.Write, () => communicationManager.writeParameters(edited)), onCommandCompleted(null), null);
             }
             invalidateParameters();
             fireEvents();
@@ -547,13 +554,15 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Converts the values to another version of the module: the database switches to that
-        /// version and takes over the values of the parameters both versions have.
+        /// version and takes over the values of the parameters both versions have; then the
+        /// module's ConvertVersion hook gets the old and the new version number.
         /// </summary>
         /// <param name="a_bDataLossWarning">Values of the old version that the new one has no parameter for.</param>
         /// <param name="a_bValuesChanged">Values the new version took over differently.</param>
         /// <param name="a_bHasVariableSettings">Parameters of the new version the old one lacked (they keep their defaults).</param>
         public void convertVersion(int a_nVersionNr, out bool a_bDataLossWarning, out bool a_bValuesChanged, out bool a_bHasVariableSettings)
         {
+            int nOldVersionNr = database.versionTable.currentVersionNr;
             Dictionary<int, string> oldValues = database.currentParameterTable.parameters.ToDictionary(kvp => kvp.Key, kvp => ((CBaseParameter)kvp.Value).Value);
             changeVersion(a_nVersionNr);
 
@@ -568,6 +577,8 @@ namespace IXRIRIO.TrovisView4Logic
                     a_bValuesChanged |= parameter.Value != oldValue.Value;
                 }
             }
+            operatingMode.run(TTV4Action.Convert, () => database.callGlobalHook("ConvertVersion", new List<IDelayedOperation>(),
+                new CConstantTreeItem(nOldVersionNr.ToString(CultureInfo.InvariantCulture)), new CConstantTreeItem(a_nVersionNr.ToString(CultureInfo.InvariantCulture))));
             setModified();
             invalidateAll();
             fireEvents();
@@ -657,7 +668,7 @@ namespace IXRIRIO.TrovisView4Logic
                 List<CBaseParameter> parameters = directory.getAllTreeNodesInDirectory(false)
                     .Where(n => n.isItemVisible && n.isItemReadable)
                     .Select(n => n.treeItemParameter).OfType<CBaseParameter>().ToList();
-                AsyncCommResult result = communicationManager.readParameters(parameters);
+                AsyncCommResult result = operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters));
                 lock (m_pendingLock) {
                     m_bParametersChangedPending = true;
                     if (result != AsyncCommResult.OK) {
@@ -690,7 +701,7 @@ namespace IXRIRIO.TrovisView4Logic
         public void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag)
         {
             List<CBaseParameter> parameters = database.currentParameterTable.parameters.Values.OfType<CBaseParameter>().ToList();
-            beginDeviceCommand("ReadCompleteDevice", () => withGlobalHooks("Read", () => communicationManager.readParameters(parameters)), a_callback, a_tag);
+            beginDeviceCommand("ReadCompleteDevice", () => operatingMode.run(TTV4Action.All, () => withGlobalHooks("Read", () => communicationManager.readParameters(parameters))), a_callback, a_tag);
         }
 
         /// <summary>
@@ -704,7 +715,7 @@ namespace IXRIRIO.TrovisView4Logic
                 nodes = nodes.Where(n => n.isItemVisible);
             }
             List<CBaseParameter> parameters = nodes.Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList();
-            beginDeviceCommand("WriteCompleteDevice", () => withGlobalHooks("Write", () => communicationManager.writeParameters(parameters)), a_callback, a_tag);
+            beginDeviceCommand("WriteCompleteDevice", () => operatingMode.run(TTV4Action.All, () => withGlobalHooks("Write", () => communicationManager.writeParameters(parameters))), a_callback, a_tag);
         }
 
         /// <summary>

@@ -80,7 +80,7 @@ namespace IXRIRIO.TrovisView4Logic
         /// Connection to the device through the communication server; null until the server
         /// dialog connected it.
         /// </summary>
-        private IRemoteClientConnection clientConnection
+        internal IRemoteClientConnection clientConnection
         {
             get
             {
@@ -295,9 +295,13 @@ namespace IXRIRIO.TrovisView4Logic
             return bErrors ? AsyncCommResult.SuccessWithErrors : AsyncCommResult.OK;
         }
 
-        private IClientConnection openConnection()
+        /// <summary>
+        /// The connection to the device, connected first if needed; throws when the module has no
+        /// connection to the communication server.
+        /// </summary>
+        internal IRemoteClientConnection openConnection()
         {
-            IClientConnection connection = clientConnection;
+            IRemoteClientConnection connection = clientConnection;
             if (connection == null) {
                 throw new InvalidOperationException("The module " + m_database.moduleKey + " has no connection to the communication server.");
             }

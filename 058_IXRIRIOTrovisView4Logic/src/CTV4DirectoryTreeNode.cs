@@ -13,7 +13,8 @@ namespace IXRIRIO.TrovisView4Logic
             : base(a_database, a_nId, a_directory)
         {
             CTV4Directory tv4Directory = a_directory as CTV4Directory;
-            if (tv4Directory != null) {
+            // a virtual node linked to the directory leaves it to its own node
+            if (tv4Directory != null && tv4Directory.treeNode == null) {
                 tv4Directory.treeNode = this;
             }
         }

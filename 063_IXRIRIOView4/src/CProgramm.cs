@@ -79,6 +79,9 @@ namespace IXRIRIO.View4
             database.setAdditionalValue("ModuleKey", database.moduleKey);
             database.setAdditionalValue("ApplicationTitle", database.applicationTitle);
             database.setAdditionalValue("DebugMode", CApplicationConfig.debug);
+            database.setAdditionalValue("OperatingMode", applicationControlManager.operatingMode);
+            // each user of the adapter gets one of its own
+            database.setAdditionalValue("EasyCommunicationAdapter", new CEasyCommunicationAdapterFactory(applicationControlManager.communicationManager));
 
             // the add-ons get the database with all additional values set
             applicationControlManager.loadAddOns(CSettingsManager.getInstalledAddOns(moduleFullKey));

@@ -1,26 +1,14 @@
-using System.Collections.Generic;
-
 namespace IXRIRIO.BaseInterfacesAndTypes
 {
     /// <summary>
-    /// The device side of a communication library. Parameters are read and written in named
-    /// groups: an async action starts on the group and getAsyncGroupState tells its progress
-    /// (0..100, 100 when done) and its result; each parameter carries its own error afterwards.
+    /// The device side of a communication library: the connection to the device and its group
+    /// reads and writes.
     /// </summary>
-    public interface IClientConnection
+    public interface IClientConnection : IClientDeviceCommunication
     {
         string connection { get; set; }
         bool isDeviceConnected { get; }
         void connectToDevice();
         void disconnectFromDevice();
-
-        void clearGroup(string a_strGroupName);
-        void clearAllGroups();
-        IList<CReadWriteParameter> getGroupMembers(string a_strGroupName);
-        void readGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_Parameters);
-        void writeGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_Parameters);
-        void readGroupCyclicRegister(string a_strGroupName, IList<CReadWriteParameter> a_Parameters);
-        void abortAsyncGroupAction(string a_strGroupName);
-        void getAsyncGroupState(string a_strGroupName, out RWParameterErrorEnum a_Error, out byte a_nProgress);
     }
 }

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.CoreDatabaseLogic
@@ -14,14 +15,17 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// <list type="bullet">
     /// <item>"_Main" (ID, Value): ModuleKey, ModuleName, ApplicationTitle, LanguageFile,
     /// OnlineModus, AlarmSystem, FileNameParameters ("id;id"), and the global hooks GlobalPreRead,
-    /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite.</item>
+    /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite, and ConvertVersion (the version conversion hook: item 0
+    /// is the version number converted from, item 1 the one converted to, then its arguments).</item>
     /// <item>"_Versions" (Nr, Name, Released), "_Levels" (ID, Name, Visible), "_Menu" (Name,
     /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden),
     /// "_Icons" (Index, File).</item>
     /// <item>"_Parameters": ID, Type (VALUE, STRING, COMBO), Name, ShortName, Unit, Help, Comment,
     /// Default, CommunicationItem, ReadLevel, WriteLevel, Action, Execute, Info, the hooks
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,
-    /// PostWrite, and the columns of the parameter class.</item>
+    /// PostWrite, Edit (edits the value in place of the program's dialog), DefaultHook (computes the
+    /// default from other parameters when defaults are loaded; at load the value is Default), and
+    /// the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
     /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable. A parent row comes before its
     /// children; the row without parent is the root.</item>
@@ -383,7 +387,11 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public object getAdditionalValue(string a_strKey)
         {
-            return m_additionalValues.TryGetValue(a_strKey, out object value) ? value : null;
+            if (!m_additionalValues.TryGetValue(a_strKey, out object value))
+            {
+                return null;
+            }
+            return value is IAdditionalValueFactory factory ? factory.createValue() : value;
         }
 
         public void setAdditionalValue(string a_strKey, object a_value)
@@ -401,14 +409,55 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// </summary>
         public object callHook(CHookCall a_hook, CBaseParameter a_owner, IList<IDelayedOperation> a_delayedOperations, params ITreeItem[] a_leadingItems)
         {
-            return a_hook.invoke(a_hook.buildArguments(this, a_owner, a_leadingItems), this, a_delayedOperations, moduleDirectory);
+            return invokeHook(a_hook, a_hook.buildArguments(this, a_owner, a_leadingItems), a_delayedOperations);
+        }
+
+        /// <summary>
+        /// Calls the hook; while it leaves delayed operations that have not run yet (message boxes),
+        /// runs them and calls the hook again with their results.
+        /// </summary>
+        private object invokeHook(CHookCall a_hook, IList<ITreeItem> a_items, IList<IDelayedOperation> a_delayedOperations)
+        {
+            IList<IDelayedOperation> delayedOperations = a_delayedOperations ?? new List<IDelayedOperation>();
+            while (true)
+            {
+                object result = a_hook.invoke(a_items, this, delayedOperations, moduleDirectory);
+                List<IDelayedOperation> pending = delayedOperations.Where(o => o.results == null).ToList();
+                if (pending.Count == 0)
+                {
+                    return result;
+                }
+                foreach (IDelayedOperation operation in pending)
+                {
+                    operation.results = runDelayedOperation(operation);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs a delayed operation. "showMessageBox" (text, description, title, buttons, icon,
+        /// default button) asks the MessageBoxProvider; without one the box has no answer (None).
+        /// </summary>
+        private object[] runDelayedOperation(IDelayedOperation a_operation)
+        {
+            if (a_operation.operationName != "showMessageBox")
+            {
+                throw new NotSupportedException("Unknown delayed operation: " + a_operation.operationName);
+            }
+            object[] args = a_operation.operationArguments;
+            IMessageBoxProvider provider = getAdditionalValue("MessageBoxProvider") as IMessageBoxProvider;
+            if (provider == null)
+            {
+                return new object[] { ProviderMessageBoxResultEx.None };
+            }
+            return new object[] { provider.Show((string)args[0], (string)args[1], (string)args[2], (ProviderMessageBoxButtons)args[3], (ProviderMessageBoxIcon)args[4], (ProviderMessageBoxDefaultButton)args[5]) };
         }
 
         /// <summary>
         /// Calls a global hook of table "_Main" (GlobalPreRead, GlobalPostRead, GlobalPreWrite,
         /// GlobalPostWrite); true if the module has none or it succeeds.
         /// </summary>
-        public bool callGlobalHook(string a_strHookId, IList<IDelayedOperation> a_delayedOperations)
+        public bool callGlobalHook(string a_strHookId, IList<IDelayedOperation> a_delayedOperations, params ITreeItem[] a_leadingItems)
         {
             string strHook = currentMainTable.getValue(a_strHookId);
             if (strHook.Trim().Length == 0)
@@ -416,15 +465,20 @@ namespace IXRIRIO.CoreDatabaseLogic
                 return true;
             }
             CHookCall hook = new CHookCall(strHook);
-            return CBaseParameter.isSuccess(hook.invoke(hook.buildArguments(this, null), this, a_delayedOperations, moduleDirectory));
+            return CBaseParameter.isSuccess(invokeHook(hook, hook.buildArguments(this, null, a_leadingItems), a_delayedOperations));
         }
 
         /// <summary>
-        /// Sets every parameter to its default value.
+        /// Sets every parameter to its default value; then the parameters with a default hook take
+        /// its answer, computed from the other parameters' new defaults.
         /// </summary>
         public void loadDefaults()
         {
             foreach (CBaseParameter parameter in currentParameterTable.parameters.Values)
+            {
+                parameter.Value = parameter.defaultValue;
+            }
+            foreach (CBaseParameter parameter in currentParameterTable.parameters.Values.OfType<CBaseParameter>().Where(p => p.defaultHook != null))
             {
                 parameter.loadDefault();
             }

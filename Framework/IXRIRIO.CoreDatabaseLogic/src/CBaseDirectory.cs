@@ -82,7 +82,14 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return database.translate(m_strHelpId); }
         }
 
-        public string errorMessage
+        public string errorMessage { get; set; } = "";
+
+        public string communicationItem
+        {
+            get { return ""; }
+        }
+
+        public string defaultValue
         {
             get { return ""; }
         }
@@ -109,6 +116,10 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return 0; }
             set { }
         }
+
+        public TParameterFlags parameterFlags { get; set; }
+
+        public TTreeItemFlags treeItemFlags { get; set; } = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
 
         public string SIFAssemblyName { get; set; } = "";
 

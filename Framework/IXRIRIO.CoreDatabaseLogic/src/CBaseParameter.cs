@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TurboDataSet;
 
@@ -81,6 +82,31 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public TParameterDataSource parameterSource { get; set; }
 
+        public IBaseTreeNode currentTreeNode
+        {
+            get { return database.currentTreeTable?.getParameterTreeNodes(this).FirstOrDefault(); }
+        }
+
+        public TParameterFlags parameterFlags { get; set; }
+
+        public TTreeItemFlags treeItemFlags { get; set; } = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
+
+        /// <summary>
+        /// Hidden by its flags: the tree does not show it.
+        /// </summary>
+        public bool isHiddenByFlags
+        {
+            get { return (parameterFlags & (TParameterFlags.FlagHide | TParameterFlags.FlagInvisible)) != 0 || (treeItemFlags & TTreeItemFlags.item_visible) == 0; }
+        }
+
+        /// <summary>
+        /// Read-only by its flags: the user can't edit it.
+        /// </summary>
+        public bool isReadOnlyByFlags
+        {
+            get { return (parameterFlags & (TParameterFlags.FlagReadOnly | TParameterFlags.FlagDisabled)) != 0 || (treeItemFlags & TTreeItemFlags.item_writeable) == 0; }
+        }
+
         public virtual bool upperLimitFlag
         {
             get { return false; }
@@ -118,6 +144,16 @@ namespace IXRIRIO.CoreDatabaseLogic
         public CHookCall preWriteHook { get; private set; }
 
         public CHookCall postWriteHook { get; private set; }
+
+        /// <summary>
+        /// Edits the value in place of the program's dialog (a dialog of the device module).
+        /// </summary>
+        public CHookCall editHook { get; private set; }
+
+        /// <summary>
+        /// Computes the default value from other parameters.
+        /// </summary>
+        public CHookCall defaultHook { get; private set; }
 
         /// <summary>
         /// The raw value as text (invariant culture for numbers).
@@ -180,6 +216,8 @@ namespace IXRIRIO.CoreDatabaseLogic
             postReadHook = hook(a_table, "PostRead", a_nRow);
             preWriteHook = hook(a_table, "PreWrite", a_nRow);
             postWriteHook = hook(a_table, "PostWrite", a_nRow);
+            editHook = hook(a_table, "Edit", a_nRow);
+            defaultHook = hook(a_table, "DefaultHook", a_nRow);
             m_strValue = defaultValue;
         }
 
@@ -196,7 +234,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get
             {
-                foreach (CHookCall hookCall in new[] { convertToProcessedHook, convertToRawHook, rangeHook, preEditHook, postEditHook, preReadHook, postReadHook, preWriteHook, postWriteHook })
+                foreach (CHookCall hookCall in new[] { convertToProcessedHook, convertToRawHook, rangeHook, preEditHook, postEditHook, preReadHook, postReadHook, preWriteHook, postWriteHook, editHook, defaultHook })
                 {
                     if (hookCall != null)
                     {
@@ -213,7 +251,7 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public bool isWriteable
         {
-            get { return communicationItem.Length > 0 && !actionFlag && database.userLevel >= writeLevel; }
+            get { return communicationItem.Length > 0 && !actionFlag && database.userLevel >= writeLevel && (parameterFlags & TParameterFlags.FlagWriteProtect) == 0 && (treeItemFlags & TTreeItemFlags.item_writeable) != 0; }
         }
 
         public string getProcessed()
@@ -289,11 +327,12 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         /// <summary>
-        /// Sets the default value of the database.
+        /// Sets the default value of the database; a parameter with a default hook takes the
+        /// hook's answer.
         /// </summary>
         public void loadDefault()
         {
-            Value = defaultValue;
+            Value = defaultHook == null ? defaultValue : database.callHook(defaultHook, this, null) as string ?? defaultValue;
         }
 
         /// <summary>
@@ -307,7 +346,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             {
                 return CSimpleEditActionResult.DoNotProcess;
             }
-            CSimpleEditActionResult result = editValue(a_treeNode, a_delayedOperations);
+            CSimpleEditActionResult result = editHook == null ? editValue(a_treeNode, a_delayedOperations) : editByHook(a_delayedOperations);
             if (!result.success)
             {
                 return result;
@@ -321,6 +360,16 @@ namespace IXRIRIO.CoreDatabaseLogic
         public bool postEdit(IList<IDelayedOperation> a_delayedOperations)
         {
             return postEditHook == null || isSuccess(database.callHook(postEditHook, this, a_delayedOperations));
+        }
+
+        /// <summary>
+        /// The edit hook edits the value itself; its answer (a CSimpleEditActionResult or a bool)
+        /// tells whether the edit is to be taken.
+        /// </summary>
+        private CSimpleEditActionResult editByHook(IList<IDelayedOperation> a_delayedOperations)
+        {
+            object answer = database.callHook(editHook, this, a_delayedOperations);
+            return answer as CSimpleEditActionResult ?? new CSimpleEditActionResult(isSuccess(answer));
         }
 
         /// <summary>

@@ -69,7 +69,15 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public bool isItemVisible
         {
-            get { return database.userLevel >= visibleLevel && (parentNode == null || parentNode.isItemVisible); }
+            get { return database.userLevel >= visibleLevel && !isItemHidden && (parentNode == null || parentNode.isItemVisible); }
+        }
+
+        /// <summary>
+        /// Hidden by the flags of its item, whatever the user level.
+        /// </summary>
+        protected virtual bool isItemHidden
+        {
+            get { return false; }
         }
 
         public virtual bool isItemReadable

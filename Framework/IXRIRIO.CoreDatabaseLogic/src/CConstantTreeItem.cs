@@ -16,6 +16,10 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public string Value { get; set; }
 
+        public TParameterFlags parameterFlags { get; set; }
+
+        public TTreeItemFlags treeItemFlags { get; set; }
+
         public double doubleValue
         {
             get
@@ -57,7 +61,14 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return ""; }
         }
 
-        public string errorMessage
+        public string errorMessage { get; set; } = "";
+
+        public string communicationItem
+        {
+            get { return ""; }
+        }
+
+        public string defaultValue
         {
             get { return ""; }
         }

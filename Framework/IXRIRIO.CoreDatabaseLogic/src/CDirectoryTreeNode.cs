@@ -16,6 +16,11 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public CBaseDirectory directory { get; }
 
+        protected override bool isItemHidden
+        {
+            get { return (directory.treeItemFlags & TTreeItemFlags.item_visible) == 0; }
+        }
+
         public override TTreeItemTypes treeItemType
         {
             get { return TTreeItemTypes.cDirectory; }

@@ -8,7 +8,8 @@ using IXRIRIO.CoreObjects;
 namespace IXRIRIO.CoreDatabaseLogic
 {
     /// <summary>
-    /// A hook named by the module database: a public static method of a device module,
+    /// A hook named by the module database: a public static method of a device module (or a public
+    /// instance method, called on one instance of its class that is kept for later calls),
     /// written as <c>Assembly:Namespace.Class.method(arg;arg;...)</c>.
     /// The method takes <c>(IList&lt;ITreeItem&gt;, IApplicationInfo)</c> or
     /// <c>(IList&lt;ITreeItem&gt;, IApplicationInfo, IList&lt;IDelayedOperation&gt;)</c>.
@@ -19,6 +20,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     public class CHookCall
     {
         private static readonly Dictionary<string, Assembly> s_loadedAssemblies = new Dictionary<string, Assembly>();
+        private static readonly Dictionary<Type, object> s_hookInstances = new Dictionary<Type, object>();
 
         private readonly string m_strAssemblyName;
         private readonly string m_strClassName;
@@ -110,7 +112,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                 : new object[] { a_items, a_applicationInfo };
             try
             {
-                return method.Invoke(null, args);
+                return method.Invoke(method.IsStatic ? null : getInstance(method.DeclaringType), args);
             }
             catch (TargetInvocationException ex) when (ex.InnerException != null)
             {
@@ -139,13 +141,31 @@ namespace IXRIRIO.CoreDatabaseLogic
             {
                 throw new CHookException(definition, new TypeLoadException("Class " + m_strClassName + " not found in " + assembly.FullName));
             }
-            m_method = type.GetMethods(BindingFlags.Public | BindingFlags.Static)
-                .FirstOrDefault(m => m.Name == m_strMethodName && (m.GetParameters().Length == 2 || m.GetParameters().Length == 3));
+            // a static method of that name comes before an instance method
+            m_method = type.GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.Instance)
+                .Where(m => m.Name == m_strMethodName && (m.GetParameters().Length == 2 || m.GetParameters().Length == 3))
+                .OrderBy(m => m.IsStatic ? 0 : 1).FirstOrDefault();
             if (m_method == null)
             {
                 throw new CHookException(definition, new MissingMethodException(type.FullName, m_strMethodName));
             }
             return m_method;
+        }
+
+        /// <summary>
+        /// The instance of the class that its instance hooks run on, created on first use.
+        /// </summary>
+        private static object getInstance(Type a_type)
+        {
+            lock (s_hookInstances)
+            {
+                if (!s_hookInstances.TryGetValue(a_type, out object instance))
+                {
+                    instance = Activator.CreateInstance(a_type);
+                    s_hookInstances[a_type] = instance;
+                }
+                return instance;
+            }
         }
 
         private static Assembly loadAssembly(string a_strName, string a_strModuleDirectory)

@@ -43,7 +43,12 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public override bool isItemLocked
         {
-            get { return database.userLevel < parameter.writeLevel; }
+            get { return database.userLevel < parameter.writeLevel || parameter.isReadOnlyByFlags; }
+        }
+
+        protected override bool isItemHidden
+        {
+            get { return parameter.isHiddenByFlags; }
         }
 
         public override bool hasErrorMessage

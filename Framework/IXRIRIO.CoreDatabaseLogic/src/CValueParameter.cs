@@ -8,7 +8,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// <summary>
     /// A numeric parameter (Type VALUE): raw limits Min and Max, Decimals, StepWidth. Without
     /// convert hooks the processed value is the raw value with that many decimals. A range hook
-    /// may narrow the limits: it answers "min;max" in raw values.
+    /// may narrow the limits: it answers raw values, "min;max" or ranges such as "0..3;18".
     /// </summary>
     public class CValueParameter : CBaseParameter
     {
@@ -57,20 +57,32 @@ namespace IXRIRIO.CoreDatabaseLogic
             return m_nDecimalPlaces;
         }
 
+        /// <summary>
+        /// The limits of the range hook's answer: items separated by ";", each a value or "a..b"
+        /// ("0..3;18", "-5..105", "min;max"); the smallest and the largest value are the limits.
+        /// Null without a hook or when an item is no number.
+        /// </summary>
         private Tuple<double, double> rangeLimits()
         {
             if (rangeHook == null)
             {
                 return null;
             }
-            string[] astrParts = rangeString.Split(';');
-            if (astrParts.Length == 2
-                && double.TryParse(astrParts[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double dMin)
-                && double.TryParse(astrParts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out double dMax))
+            double dMin = double.MaxValue;
+            double dMax = double.MinValue;
+            foreach (string strItem in rangeString.Split(';'))
             {
-                return Tuple.Create(dMin, dMax);
+                foreach (string strValue in strItem.Split(new[] { ".." }, StringSplitOptions.None))
+                {
+                    if (!double.TryParse(strValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double dValue))
+                    {
+                        return null;
+                    }
+                    dMin = Math.Min(dMin, dValue);
+                    dMax = Math.Max(dMax, dValue);
+                }
             }
-            return null;
+            return Tuple.Create(dMin, dMax);
         }
 
         /// <summary>

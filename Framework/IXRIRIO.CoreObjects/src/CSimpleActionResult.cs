@@ -15,6 +15,11 @@ namespace IXRIRIO.CoreObjects
             success = a_bSuccess;
         }
 
-        public bool success { get; }
+        public virtual bool success { get; }
+
+        public static implicit operator CSimpleActionResult(bool a_bSuccess)
+        {
+            return new CSimpleActionResult(a_bSuccess);
+        }
     }
 }

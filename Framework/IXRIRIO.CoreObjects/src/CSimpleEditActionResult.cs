@@ -16,6 +16,11 @@ namespace IXRIRIO.CoreObjects
         {
         }
 
+        public static implicit operator CSimpleEditActionResult(bool a_bProcess)
+        {
+            return new CSimpleEditActionResult(a_bProcess);
+        }
+
         public static CSimpleEditActionResult Processed
         {
             get { return new CSimpleEditActionResult(true); }

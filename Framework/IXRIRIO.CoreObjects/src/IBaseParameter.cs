@@ -7,9 +7,13 @@ namespace IXRIRIO.CoreObjects
     {
         int id { get; }
         string name { get; }
+        string shortName { get; }
         string unit { get; }
         string comment { get; }
         int iconIndex { get; }
+
+        /// <summary>The node of the current tree that shows the parameter; null when none.</summary>
+        IBaseTreeNode currentTreeNode { get; }
 
         /// <summary>The parameter starts an action in the device when written.</summary>
         bool actionFlag { get; }

@@ -6,6 +6,7 @@ namespace IXRIRIO.CoreObjects
     public interface IBaseSdcTable
     {
         string protocolName { get; }
+        string library { get; }
         bool hidden { get; }
         IBaseParameter address { get; }
         bool addressInfobar { get; }

@@ -10,7 +10,7 @@ namespace IXRIRIO.CoreObjects
         string unit { get; }
         string comment { get; }
         string help { get; }
-        string errorMessage { get; }
+        string errorMessage { get; set; }
         int iconIndex { get; }
 
         /// <summary>The raw value of a parameter item, the text of a constant item.</summary>
@@ -21,5 +21,17 @@ namespace IXRIRIO.CoreObjects
 
         /// <summary>The raw value as an integer.</summary>
         int intValue { get; set; }
+
+        /// <summary>The device item of a parameter ("" for other items).</summary>
+        string communicationItem { get; }
+
+        /// <summary>The default value of a parameter ("" for other items).</summary>
+        string defaultValue { get; }
+
+        /// <summary>State bits of a parameter (hidden, read-only, write-protected ...).</summary>
+        TParameterFlags parameterFlags { get; set; }
+
+        /// <summary>State bits of the item in the tree (visible, writeable).</summary>
+        TTreeItemFlags treeItemFlags { get; set; }
     }
 }

@@ -8,7 +8,7 @@ namespace IXRIRIO.TV4Interfaces
     /// </summary>
     public interface ITV4Parameter : IBaseParameter
     {
-        TParameterDataSource parameterSource { get; }
+        TParameterDataSource parameterSource { get; set; }
 
         /// <summary>When the value was last read from or written to the device.</summary>
         DateTime lastDeviceTime { get; }

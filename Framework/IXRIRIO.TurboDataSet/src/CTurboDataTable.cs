@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace IXRIRIO.TurboDataSet
@@ -129,9 +130,36 @@ namespace IXRIRIO.TurboDataSet
             setItem(requireColumn(a_strColumnName), a_nRow, a_strValue);
         }
 
-        internal int indexOfColumn(string a_strColumnName)
+        /// <summary>
+        /// Index of the column; -1 when the table has none of that name.
+        /// </summary>
+        public int indexOfColumn(string a_strColumnName)
         {
             return m_columns.IndexOf(a_strColumnName);
+        }
+
+        /// <summary>
+        /// The items of a row in column order.
+        /// </summary>
+        public string[] getRow(int a_nRow)
+        {
+            return m_rows[a_nRow].ToArray();
+        }
+
+        /// <summary>
+        /// Sorts the rows ascending by the column: as numbers (invariant culture) when every item of
+        /// the column is one, else as ordinal text. Rows with equal items keep their order.
+        /// </summary>
+        public void sort(string a_strColumnName)
+        {
+            int nColumn = requireColumn(a_strColumnName);
+            double dValue;
+            bool bNumeric = m_rows.All(r => double.TryParse(r[nColumn], NumberStyles.Float, CultureInfo.InvariantCulture, out dValue));
+            List<List<string>> sorted = bNumeric
+                ? m_rows.OrderBy(r => double.Parse(r[nColumn], NumberStyles.Float, CultureInfo.InvariantCulture)).ToList()
+                : m_rows.OrderBy(r => r[nColumn], StringComparer.Ordinal).ToList();
+            m_rows.Clear();
+            m_rows.AddRange(sorted);
         }
 
         internal void addRow(IList<string> a_cells)

@@ -1,0 +1,16 @@
+using System;
+
+namespace IXRIRIO.CoreObjects
+{
+    /// <summary>
+    /// State bits of a tree item that hooks set and clear; both are set at load. Without
+    /// item_visible the item is not shown, without item_writeable it can't be edited or written.
+    /// </summary>
+    [Flags]
+    public enum TTreeItemFlags
+    {
+        None = 0,
+        item_visible = 1,
+        item_writeable = 2
+    }
+}

@@ -1,0 +1,18 @@
+namespace IXRIRIO.TV4Interfaces
+{
+    /// <summary>
+    /// The action the program is running while it calls the hooks of a module. Each action has a
+    /// bit of its own. All is a read or write of the whole device (the global hooks tell which);
+    /// Read and Write are reads and writes of single parameters (online mode, an edited value),
+    /// Edit the edit of a parameter, Convert the conversion to another version.
+    /// </summary>
+    public enum TTV4Action
+    {
+        None = 0,
+        All = 1,
+        Read = 2,
+        Edit = 4,
+        Write = 8,
+        Convert = 16
+    }
+}
