@@ -2,7 +2,6 @@ using System;
 using IXRIRIO.CoreObjects;
 using System.Collections.Generic;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CoreImplementation;
 using IXRIRIO.BaseResourceManager;
 
 namespace IXRIRIO.Trovis6493_TV4

@@ -1,6 +1,5 @@
 using IXRIRIO.CoreObjects;
 using System.Collections.Generic;
-using IXRIRIO.CoreImplementation;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.Trovis6493_TV4

@@ -1,5 +1,4 @@
 using IXRIRIO.BaseResourceManager;
-using IXRIRIO.CoreImplementation;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 using System;
@@ -33,14 +32,14 @@ namespace IXRIRIO.Trovis6493_TV4
             for (int i = slot; i < slot + 6; ++i)
             {
                 ITV4Parameter parameter = (ITV4Parameter)a_data[i];
-                if ((parameter.parameterSource & TParameterDataSource.EUploaded) == TParameterDataSource.EUploaded)
+                if ((parameter.parameterSource & TParameterDataSource.device) == TParameterDataSource.device)
                 {
                     // Clears the uploaded mark so the value is not treated as freshly uploaded on
                     // the next call.
-                    parameter.parameterSource &= (~TParameterDataSource.EUploaded);
+                    parameter.parameterSource &= (~TParameterDataSource.device);
 
                     a_data[i + 6].Value = a_data[i].Value;
-                    ((ITV4Parameter)a_data[i + 6]).parameterSource = TParameterDataSource.EUploaded;
+                    ((ITV4Parameter)a_data[i + 6]).parameterSource = TParameterDataSource.device;
                 }
                 else
                 {
@@ -51,7 +50,7 @@ namespace IXRIRIO.Trovis6493_TV4
 
             for (int i = 0; i < 20; ++i)
             {
-                if ((((ITV4Parameter)a_data[slot + i]).parameterSource & TParameterDataSource.EUploaded) == TParameterDataSource.EUploaded &&
+                if ((((ITV4Parameter)a_data[slot + i]).parameterSource & TParameterDataSource.device) == TParameterDataSource.device &&
                     a_data[slot + i].Value == "?")
                 {
                     a_data[slot + i].Value = a_data[slot + i].defaultValue;
@@ -299,7 +298,7 @@ namespace IXRIRIO.Trovis6493_TV4
                 x = x.Replace("%TOVERSION%", toVersion.ToString());
                 IMessageBoxProvider msgProvider = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
 
-                msgProvider.Show(x, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.EOk, ProviderMessageBoxIcon.EWarning);
+                msgProvider.Show(x, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning);
             }
 
 

@@ -58,11 +58,20 @@ namespace IXRIRIO.Trovis6493_TV4
 
         public enum TNominalInput { NOMINAL_INPUT_NONE, NOMINAL_INPUT_W, NOMINAL_INPUT_W2, NOMINAL_INPUT_WE };
 
-        public static DependencyProperty nominalInputProperty = DependencyProperty.Register("nominalInput", typeof(TNominalInput), typeof(CNominalInputWindow), new FrameworkPropertyMetadata(TNominalInput.NOMINAL_INPUT_NONE));
+        public static DependencyProperty nominalInputProperty = DependencyProperty.Register("nominalInput", typeof(TNominalInput), typeof(CNominalInputWindow), new FrameworkPropertyMetadata(TNominalInput.NOMINAL_INPUT_NONE, onNominalInputChanged));
         public TNominalInput nominalInput
         {
             get { return (TNominalInput)GetValue(nominalInputProperty); }
             set { SetValue(nominalInputProperty, value); }
+        }
+
+        // The radio button of the nominal input shows it.
+        private static void onNominalInputChanged(DependencyObject a_sender, DependencyPropertyChangedEventArgs a_args)
+        {
+            CNominalInputWindow window = (CNominalInputWindow)a_sender;
+            window.m_ctrlWRadioButton.IsChecked = (TNominalInput)a_args.NewValue == TNominalInput.NOMINAL_INPUT_W;
+            window.m_ctrlW2RadioButton.IsChecked = (TNominalInput)a_args.NewValue == TNominalInput.NOMINAL_INPUT_W2;
+            window.m_ctrlWERadioButton.IsChecked = (TNominalInput)a_args.NewValue == TNominalInput.NOMINAL_INPUT_WE;
         }
 
         private IEasyCommunicationAdapter m_communication;
@@ -306,8 +315,7 @@ namespace IXRIRIO.Trovis6493_TV4
         }
 
         /// <summary>
-        /// The checked button is not mapped to nominalInput here. The write sends whatever value
-        /// nominalInput currently holds.
+        /// The checked button becomes nominalInput, which the next step writes.
         /// </summary>
         private void m_ctrlRadioButton_Checked(object sender, System.Windows.RoutedEventArgs e)
         {
@@ -316,6 +324,7 @@ namespace IXRIRIO.Trovis6493_TV4
                 return;
             }
 
+            nominalInput = sender == m_ctrlWRadioButton ? TNominalInput.NOMINAL_INPUT_W : (sender == m_ctrlW2RadioButton ? TNominalInput.NOMINAL_INPUT_W2 : TNominalInput.NOMINAL_INPUT_WE);
             m_bWriteNominalValue = true;
         }
     }

@@ -76,6 +76,25 @@ namespace IXRIRIO.Trovis6493_TV4
             INPUT_SIGNAL_Ni1000,                   // Ni1000
             INPUT_SIGNAL_0_1000_Ohm                // 0 - 1 Kohm Potenciometro
         };
+
+        // Output signal types in the same numbering: the four current and voltage types, then
+        // none; a type below OUTPUT_SIGNAL_NONE is one that CSignalVmA can carry.
+        public enum TOutputSignal
+        {
+            OUTPUT_SIGNAL_0_20mA,                  // 0 - 20mA
+            OUTPUT_SIGNAL_4_20mA,                  // 4 - 20mA
+            OUTPUT_SIGNAL_0_10V,                   // 0 - 10V
+            OUTPUT_SIGNAL_2_10V,                   // 2 - 10V
+            OUTPUT_SIGNAL_NONE                     // none
+        };
+
+        // Sensor signal kinds in the same numbering: from SENSOR_SIGNAL_TYPE_Ohm on the types
+        // are resistances, which CSignalOhm can carry.
+        public enum TSensorSignal
+        {
+            SENSOR_SIGNAL_TYPE_mA_V = TInputSignal.INPUT_SIGNAL_0_20mA,  // current and voltage
+            SENSOR_SIGNAL_TYPE_Ohm = TInputSignal.INPUT_SIGNAL_PT100     // resistance
+        };
         #endregion
 
         #region Methods
