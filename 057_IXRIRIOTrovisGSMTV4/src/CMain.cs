@@ -33,7 +33,7 @@ namespace IXRIRIO.TrovisGSM_TV4
         a_applicationInfo);
 
       uploadWindow.Owner = System.Windows.Application.Current.MainWindow;
-      // ShowDialog returns null only if no DialogResult is set; .Value then throws.
+      // ShowDialog gives false when the window closes without a DialogResult.
       result = uploadWindow.ShowDialog().Value;
 
       return (CSimpleActionResult)result;

@@ -23,11 +23,11 @@ namespace IXRIRIO.TrovisGSM_TV4
     
     public static DependencyProperty isProgressVisibleProperty =
       DependencyProperty.Register("isProgressVisible", typeof(bool), typeof(CUploadFileWindow),
-      new FrameworkPropertyMetadata(null));
+      new FrameworkPropertyMetadata(false));
 
     public static DependencyProperty isFileNameValidProperty =
       DependencyProperty.Register("isFileNameValid", typeof(bool), typeof(CUploadFileWindow),
-      new FrameworkPropertyMetadata(null));
+      new FrameworkPropertyMetadata(false));
 
     private IApplicationInfo m_applicationInfo;
     private IEasyCommunicationAdapter m_communication;
@@ -149,6 +149,7 @@ namespace IXRIRIO.TrovisGSM_TV4
         m_nCommand++;
         
         m_sb.AppendLine(strCommandToWrite);
+        m_bCommandInQueue = true;
         m_communication.writeAsync(strCommandToWrite, "");
       }
       else
@@ -157,6 +158,7 @@ namespace IXRIRIO.TrovisGSM_TV4
         // writing.
         m_sb.AppendLine(SSP_COMMAND_RESULT);
         
+        m_bCommandInQueue = true;
         m_communication.readAsync(SSP_COMMAND_RESULT);
       }
     }
