@@ -302,7 +302,7 @@ namespace IXRIRIO.CommonAddOn.LinksTable
                 // Several property nodes can share one parameter ID. The best-rated one wins, a
                 // tie keeps the earlier node, and no match returns null.
                 var possiblePropertyNodes = m_database.currentTreeTable.nodeList.Where
-                    (n => n.treeItemType == TTreeItemTypes.PROPERTY && n.treeItemParameter.id == nID);
+                    (n => n.treeItemType == TTreeItemTypes.cParameter && n.treeItemParameter.id == nID);
 
                 foreach (var pf in possiblePropertyNodes)
                 {

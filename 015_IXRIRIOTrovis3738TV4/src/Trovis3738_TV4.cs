@@ -148,7 +148,7 @@ namespace IXRIRIO.Trovis3738_TV4 {
             }
 
             double providedValue = 0;
-            CMathHelper.tryParseDouble(providedValueProcessed, ref providedValue);
+            CMathHelper.tryParseDouble(providedValueProcessed, out providedValue);
             providedValue /= overallMultiplier;
 
             // Unlike the processed conversion, icons come here in pairs (value, text), so a_data
@@ -278,7 +278,7 @@ namespace IXRIRIO.Trovis3738_TV4 {
 
                 // Any result other than ok, whatever the message box returned, is turned into
                 // abort.
-                if(result.result == TResult.ok) {
+                if(result.result == TResult.OK) {
                     //insert ok
                     return result;
                 }
@@ -328,14 +328,13 @@ namespace IXRIRIO.Trovis3738_TV4 {
                 if(lowerResult < lowerFlowCoef10) {
                     lowerResult = lowerFlowCoef10;
                 }
-                // The doubles are concatenated with the current culture, so the decimal separator
-                // can vary by locale.
-                return lowerFlowCoef10 + ".." + lowerResult;
+                // Invariant culture keeps '.' as the decimal separator whatever the user's locale.
+                return lowerFlowCoef10.ToString(CultureInfo.InvariantCulture) + ".." + lowerResult.ToString(CultureInfo.InvariantCulture);
             } else {
                 if(upperResult < lowerFlowCoef10) {
                     upperResult = lowerFlowCoef10;
                 }
-                return lowerFlowCoef10 + ".." + upperResult;
+                return lowerFlowCoef10.ToString(CultureInfo.InvariantCulture) + ".." + upperResult.ToString(CultureInfo.InvariantCulture);
             }
         }
 

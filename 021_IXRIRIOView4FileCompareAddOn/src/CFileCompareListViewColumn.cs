@@ -117,11 +117,11 @@ namespace IXRIRIO.View4.FileCompareAddOn
             DateTime nowDate;
 
             ITV4Parameter parameter = (ITV4Parameter)a_treeNode.treeItemParameter;
-            if ((parameter.parameterSource & TParameterSource.PROJECT) == TParameterSource.PROJECT)
+            if (parameter.parameterSource == TParameterDataSource.file)
             {
                 nowDate = m_applicationRemoteControl.projectData.lastModifiedTime;
             }
-            else if ((parameter.parameterSource & TParameterSource.DEVICE) == TParameterSource.DEVICE)
+            else if (parameter.parameterSource == TParameterDataSource.device)
             {
                 nowDate = parameter.lastDeviceTime;
             }
@@ -273,7 +273,7 @@ namespace IXRIRIO.View4.FileCompareAddOn
                 // parameters remain reachable in the tree.
                 if (!differentNodes.Contains(node) &&
                     !differentDirectoryTreeNodes.Contains(node) &&
-                    node.treeItemType != TTreeItemTypes.GROUP)
+                    node.treeItemType != TTreeItemTypes.Separator)
                 {
                     // Subscribing twice on repeated updates makes the handler run twice; since it
                     // only sets false, the result is the same.
@@ -350,7 +350,7 @@ namespace IXRIRIO.View4.FileCompareAddOn
         /// </summary>
         internal CompareResult compareTreeNodes(ITV4TreeNode a_node)
         {
-            if (a_node.treeItemType != TTreeItemTypes.PARAMETER)
+            if (a_node.treeItemType != TTreeItemTypes.cParameter)
             {
                 return CompareResult.NOT_COMPAREABLE;
             }

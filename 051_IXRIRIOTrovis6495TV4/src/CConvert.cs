@@ -44,8 +44,8 @@ public class CConvert
 		// in Volt
 		if (output == 1 || output == 4)
 		{
-			// Exact inverse of the volt formula: 100 gives (100 - 25) / 125 = 0.6.
-			result = (processed - 25.0) / 125.0;
+			// Exact inverse of the volt formula: 100 gives (100 + 25) / 125 = 1.0.
+			result = (processed + 25.0) / 125.0;
 		}
 		// in Percent
 		else

@@ -1,7 +1,6 @@
 namespace IXRIRIO.Trovis6495_TV4;
 
 using IXRIRIO.CoreObjects;
-using IXRIRIO.GUIBaseFramework;
 using System;
 using System.Collections.Generic;
 
@@ -13,13 +12,13 @@ public class CEdit
 		TSignalType type = (TSignalType)a_data[0].intValue;
 
 		// Item 2 is hidden first and shown again only for the interface signal type.
-		a_data[2].treeItemFlags &= ~TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+		a_data[2].treeItemFlags &= ~TTreeItemFlags.item_visible;
 
 		switch (type)
 		{
 			// interface
 			case TSignalType.SIGNAL_TYPE_VIA_INTERFACE:
-				a_data[2].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+				a_data[2].treeItemFlags |= TTreeItemFlags.item_visible;
 				break;
 
 			// PT100/PT1000
@@ -70,37 +69,37 @@ public class CEdit
 		int controlPointStart = 7;
 
 		// default/interface
-		a_data[defaultValue].treeItemFlags &= ~TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
-		a_data[interfaceValue].treeItemFlags &= ~TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+		a_data[defaultValue].treeItemFlags &= ~TTreeItemFlags.item_visible;
+		a_data[interfaceValue].treeItemFlags &= ~TTreeItemFlags.item_visible;
 
 		// c1, c2, c3, c4, c5
 		for (int i = 0; i <= 5; i++)
-			a_data[controlPointStart + i].treeItemFlags &= ~TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+			a_data[controlPointStart + i].treeItemFlags &= ~TTreeItemFlags.item_visible;
 
 		switch (monitoring)
 		{
 			case TSignalMonitoring.SIGNAL_MONITORING_ON:
 				{
 					if (a_bInterface)
-						a_data[interfaceValue].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+						a_data[interfaceValue].treeItemFlags |= TTreeItemFlags.item_visible;
 
 					// The first control point item appears only for a single control loop or when
 					// the operating control implies more than one loop.
 					if (controlLoops == 1 || CMain.getCountControlLoops(operatingControl) > 1)
-						a_data[controlPointStart].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+						a_data[controlPointStart].treeItemFlags |= TTreeItemFlags.item_visible;
 
 					break;
 				}
 
 			case TSignalMonitoring.SIGNAL_MONITORING_DEFAULT:
 				{
-					a_data[defaultValue].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+					a_data[defaultValue].treeItemFlags |= TTreeItemFlags.item_visible;
 
 					if (a_bInterface)
-						a_data[interfaceValue].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+						a_data[interfaceValue].treeItemFlags |= TTreeItemFlags.item_visible;
 
 					if (controlLoops == 1 || CMain.getCountControlLoops(operatingControl) > 1)
-						a_data[controlPointStart].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+						a_data[controlPointStart].treeItemFlags |= TTreeItemFlags.item_visible;
 
 					break;
 				}
@@ -134,7 +133,7 @@ public class CEdit
 					case 4:
 					case 5:
 						// Control point n maps to index 7 + n, so control point 5 uses index 12.
-						a_data[controlPointStart + controlPoint].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+						a_data[controlPointStart + controlPoint].treeItemFlags |= TTreeItemFlags.item_visible;
 						break;
 
 					default:
@@ -170,8 +169,8 @@ public class CEdit
 	{
 		int type = a_data[0].intValue;
 
-		a_data[1].treeItemFlags &= ~TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
-		a_data[3].treeItemFlags &= ~TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+		a_data[1].treeItemFlags &= ~TTreeItemFlags.item_visible;
+		a_data[3].treeItemFlags &= ~TTreeItemFlags.item_visible;
 
 		switch (type)
 		{
@@ -186,8 +185,8 @@ public class CEdit
 
 			case 2:
 				{
-					a_data[1].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
-					a_data[3].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+					a_data[1].treeItemFlags |= TTreeItemFlags.item_visible;
+					a_data[3].treeItemFlags |= TTreeItemFlags.item_visible;
 					break;
 				}
 		}
@@ -317,7 +316,7 @@ public class CEdit
 
 		// hide all
 		for (int i = 1; i <= 5; i++)
-			a_data[i].treeItemFlags &= ~TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+			a_data[i].treeItemFlags &= ~TTreeItemFlags.item_visible;
 
 		if (a_data[0].intValue == 0)
 			return true;
@@ -326,7 +325,7 @@ public class CEdit
 		// Values above 5 repeat the items 1..5, e.g. 6 shows item 1 again.
 		posRestartCondition += (a_data[0].intValue - 1) % 5;
 
-		a_data[posRestartCondition].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+		a_data[posRestartCondition].treeItemFlags |= TTreeItemFlags.item_visible;
 
 		return true;
 	}
@@ -337,16 +336,16 @@ public class CEdit
 
 		// hide all
 		for (int i = 1; i <= 9; i++)
-			a_data[i].treeItemFlags &= ~TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+			a_data[i].treeItemFlags &= ~TTreeItemFlags.item_visible;
 
 		posSortCondition = 1;
 		// Each setpoint beyond the first shows three items, so a count of 4 shows items 1..9;
 		// counts of 0 or 1 show none.
 		for (int i = 2; i <= a_data[0].intValue; i++)
 		{
-			a_data[posSortCondition].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
-			a_data[posSortCondition + 1].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
-			a_data[posSortCondition + 2].treeItemFlags |= TTreeItemFlags.TTREEITEM_FLAGS_VISIBLE;
+			a_data[posSortCondition].treeItemFlags |= TTreeItemFlags.item_visible;
+			a_data[posSortCondition + 1].treeItemFlags |= TTreeItemFlags.item_visible;
+			a_data[posSortCondition + 2].treeItemFlags |= TTreeItemFlags.item_visible;
 
 			posSortCondition += 3;
 		}

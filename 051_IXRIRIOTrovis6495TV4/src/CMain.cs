@@ -1,10 +1,10 @@
 namespace IXRIRIO.Trovis6495_TV4
 {
     using IXRIRIO.CoreObjects;
-    using IXRIRIO.LanguageResourceManager;
     using IXRIRIO.TV4Interfaces;
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Threading;
 
     public class CMain
@@ -351,7 +351,7 @@ namespace IXRIRIO.Trovis6495_TV4
 
                 // This copies the items about to be written so that the checks below only apply to
                 // inputs the user is actually writing.
-                IBaseParameter[] otherBaseParameters = new IBaseParameter[nAudHyperlinkStartIndex];
+                ITreeItem[] otherBaseParameters = new ITreeItem[nAudHyperlinkStartIndex];
                 for (int n = 0; n < nAudHyperlinkStartIndex; n++)
                 {
                     otherBaseParameters[n] = a_data[n];
@@ -626,10 +626,10 @@ namespace IXRIRIO.Trovis6495_TV4
             nIndex++;
 
             //Prepare
-            flagSODO1 &= ~TTreeItemFlags.TIF_COMMUNICATION;
-            flagSPDO2 &= ~TTreeItemFlags.TIF_COMMUNICATION;
-            flagSODO3 &= ~TTreeItemFlags.TIF_COMMUNICATION;
-            flagSODO4 &= ~TTreeItemFlags.TIF_COMMUNICATION;
+            flagSODO1 &= ~TTreeItemFlags.item_writeable;
+            flagSPDO2 &= ~TTreeItemFlags.item_writeable;
+            flagSODO3 &= ~TTreeItemFlags.item_writeable;
+            flagSODO4 &= ~TTreeItemFlags.item_writeable;
 
             //Change the TreeItemFlags, with regard to the outputSignalSO1Na, outputSignalSO2Nb, outputSignalSO1Do1 & outputSignalSO1Do2
             if (isSO1Visible)
@@ -638,16 +638,16 @@ namespace IXRIRIO.Trovis6495_TV4
                 // three-step or as two-step PWM. If SO1 is inactive, DO1 always gets it.
                 if (outputSignalSO1Do1 == TOutputSignalDO5.DO_ASSIGN_3STEP_SO1_DO1)
                 {
-                    flagSODO1 |= TTreeItemFlags.TIF_COMMUNICATION;
+                    flagSODO1 |= TTreeItemFlags.item_writeable;
                 }
                 if (outputSignalSO1Do1 == TOutputSignalDO5.DO_ASSIGN_2PWM_SO1_DO1)
                 {
-                    flagSODO1 |= TTreeItemFlags.TIF_COMMUNICATION;
+                    flagSODO1 |= TTreeItemFlags.item_writeable;
                 }
             }
             else
             {
-                flagSODO1 |= TTreeItemFlags.TIF_COMMUNICATION;
+                flagSODO1 |= TTreeItemFlags.item_writeable;
             }
 
             // DO2 is reserved only for a three-step SO1. With two-step PWM or no signal, DO2 gets
@@ -656,12 +656,12 @@ namespace IXRIRIO.Trovis6495_TV4
             {
                 if (outputSignalSO1Do2 == TOutputSignalDO6.DO_ASSIGN_3STEP_SO1_DO2)
                 {
-                    flagSPDO2 |= TTreeItemFlags.TIF_COMMUNICATION;
+                    flagSPDO2 |= TTreeItemFlags.item_writeable;
                 }
             }
             else
             {
-                flagSPDO2 |= TTreeItemFlags.TIF_COMMUNICATION;
+                flagSPDO2 |= TTreeItemFlags.item_writeable;
             }
 
             if (isSO2Visible)
@@ -670,16 +670,16 @@ namespace IXRIRIO.Trovis6495_TV4
                 // value or the DO6 two-step PWM value.
                 if (outputSignalSO1Do1 == TOutputSignalDO5.DO_ASSIGN_3STEP_SO2_DO3)
                 {
-                    flagSODO3 |= TTreeItemFlags.TIF_COMMUNICATION;
+                    flagSODO3 |= TTreeItemFlags.item_writeable;
                 }
                 if (outputSignalSO1Do2 == TOutputSignalDO6.DO_ASSIGN_2PWM_SO2_DO3)
                 {
-                    flagSODO3 |= TTreeItemFlags.TIF_COMMUNICATION;
+                    flagSODO3 |= TTreeItemFlags.item_writeable;
                 }
             }
             else
             {
-                flagSODO3 |= TTreeItemFlags.TIF_COMMUNICATION;
+                flagSODO3 |= TTreeItemFlags.item_writeable;
             }
 
             // DO4 is reserved only for a three-step SO2, in the same way as DO2 for SO1.
@@ -687,12 +687,12 @@ namespace IXRIRIO.Trovis6495_TV4
             {
                 if (outputSignalSO1Do2 == TOutputSignalDO6.DO_ASSIGN_3STEP_SO2_DO4)
                 {
-                    flagSODO4 |= TTreeItemFlags.TIF_COMMUNICATION;
+                    flagSODO4 |= TTreeItemFlags.item_writeable;
                 }
             }
             else
             {
-                flagSODO4 |= TTreeItemFlags.TIF_COMMUNICATION;
+                flagSODO4 |= TTreeItemFlags.item_writeable;
             }
 
             //Write TreeItemFlags

@@ -36,6 +36,10 @@ namespace IXRIRIO.TrovisView4Logic
         private bool m_bOnlineModeChangedPending;
         private bool m_bDeviceConnectionChangedPending;
         private COnlineProblemEventArgs.OnlineModeProblemType? m_onlineProblemPending;
+        private readonly List<ITV4DirectoryTreeNode> m_onlineDirectories = new List<ITV4DirectoryTreeNode>();
+        private readonly Dictionary<Guid, List<CFlashInfo>> m_flashInfos = new Dictionary<Guid, List<CFlashInfo>>();
+        // virtual nodes get ids below 0, which no node of the module database has
+        private int m_nLastVirtualId;
 
         public CTV4ApplicationControlManager(CTV4BaseDatabase a_database, ITrovisView4LogicProvider a_logicProvider)
         {
@@ -129,6 +133,11 @@ namespace IXRIRIO.TrovisView4Logic
         /// Customer data of the current file.
         /// </summary>
         public CTroProjectData projectData { get; private set; }
+
+        IProjectData IApplicationRemoteControl.projectData
+        {
+            get { return projectData; }
+        }
 
         /// <summary>
         /// Runs work on the GUI thread; set by the main window.
@@ -403,6 +412,18 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
+        /// Marks the parameters (with a_bAll everything) as changed and raises the collected events.
+        /// </summary>
+        public void fireEvents(bool a_bAll)
+        {
+            invalidateParameters();
+            if (a_bAll) {
+                invalidateAll();
+            }
+            fireEvents();
+        }
+
+        /// <summary>
         /// Timer handler of the GUI: raises the collected events.
         /// </summary>
         public void fireEventsTick(object a_sender, EventArgs a_args)
@@ -416,6 +437,121 @@ namespace IXRIRIO.TrovisView4Logic
         public void flashGUIElements(IList<string> a_strGUIElementNames)
         {
             flashGUIElementsEvent?.Invoke(this, new CFlashGUIElementsEventArgs(a_strGUIElementNames));
+        }
+
+        /// <summary>
+        /// Raised when the highlighted tree nodes changed (see flashInfos).
+        /// </summary>
+        public event EventHandler flashTreeNodesChangedEvent;
+
+        /// <summary>
+        /// The tree nodes to highlight, of every caller of flashTreeNodes.
+        /// </summary>
+        public IList<CFlashInfo> flashInfos
+        {
+            get
+            {
+                lock (m_flashInfos) {
+                    return m_flashInfos.Values.SelectMany(l => l).ToList();
+                }
+            }
+        }
+
+        public void flashTreeNodes(IEnumerable<CFlashInfo> a_flashInfos, Guid a_guid)
+        {
+            lock (m_flashInfos) {
+                List<CFlashInfo> flashInfos = a_flashInfos.ToList();
+                if (flashInfos.Count == 0) {
+                    m_flashInfos.Remove(a_guid);
+                }
+                else {
+                    m_flashInfos[a_guid] = flashInfos;
+                }
+            }
+            flashTreeNodesChangedEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        #endregion
+
+        #region virtual tree nodes
+
+        /// <summary>
+        /// Creates an empty virtual folder of that type as the last child of the parent.
+        /// </summary>
+        public ITV4DirectoryTreeNode createVirtualDirectory(IBaseDirectoryTreeNode a_parent, IDirectoryType a_directoryType)
+        {
+            int nId = --m_nLastVirtualId;
+            CTV4DirectoryTreeNode node = new CTV4DirectoryTreeNode(database, nId, new CTV4Directory(database, nId));
+            node.directoryType = a_directoryType;
+            addVirtualNode((CDirectoryTreeNode)a_parent, node);
+            invalidateAll();
+            return node;
+        }
+
+        /// <summary>
+        /// Adds to the virtual folder a node that stands for a parameter or directory node of the
+        /// tree (a linked directory shows as an empty folder of the given type).
+        /// </summary>
+        public void addVirtualTreeNode(ITV4DirectoryTreeNode a_directory, IBaseTreeNode a_linkedNode, IDirectoryType a_directoryType, bool a_bLast)
+        {
+            int nId = --m_nLastVirtualId;
+            if (a_linkedNode is CTV4ParameterTreeNode) {
+                addVirtualNode((CDirectoryTreeNode)a_directory, new CVirtualLinkedParameterTreeNode(database, nId, (CTV4ParameterTreeNode)a_linkedNode));
+            }
+            else if (a_linkedNode is CTV4DirectoryTreeNode) {
+                CVirtualLinkedDirectoryTreeNode node = new CVirtualLinkedDirectoryTreeNode(database, nId, (CTV4DirectoryTreeNode)a_linkedNode);
+                node.directoryType = a_directoryType;
+                addVirtualNode((CDirectoryTreeNode)a_directory, node);
+            }
+            if (a_bLast) {
+                invalidateAll();
+                fireEvents();
+            }
+        }
+
+        /// <summary>
+        /// Removes a virtual folder with its nodes, or a virtual node; nodes of the module database
+        /// can't be removed.
+        /// </summary>
+        public void deleteVirtualTreeNode(IBaseTreeNode a_node)
+        {
+            CBaseTreeNode node = (CBaseTreeNode)a_node;
+            if (node.id >= 0) {
+                throw new ArgumentException("Tree node " + node.id + " is no virtual node.");
+            }
+            node.parentNode?.removeChildNode(node);
+            IEnumerable<IBaseTreeNode> nodes = node is CDirectoryTreeNode ? ((CDirectoryTreeNode)node).getAllTreeNodesInDirectory(true).Concat(new[] { node }) : new[] { node };
+            foreach (IBaseTreeNode removed in nodes.ToList()) {
+                database.currentTreeTable.removeNode(removed);
+                lock (m_onlineDirectories) {
+                    m_onlineDirectories.Remove(removed as ITV4DirectoryTreeNode);
+                }
+            }
+            if (m_currentDirectory == node) {
+                setCurrentDirectory(database.currentTreeTable.rootNode);
+            }
+            invalidateAll();
+            fireEvents();
+        }
+
+        private void addVirtualNode(CDirectoryTreeNode a_parent, CBaseTreeNode a_node)
+        {
+            a_parent.addChildNode(a_node);
+            database.currentTreeTable.addNode(a_node);
+        }
+
+        public void addDirectoryToOnlineMode(ITV4DirectoryTreeNode a_directory)
+        {
+            lock (m_onlineDirectories) {
+                m_onlineDirectories.Add(a_directory);
+            }
+        }
+
+        public void removeDirectoryFromOnlineMode(ITV4DirectoryTreeNode a_directory)
+        {
+            lock (m_onlineDirectories) {
+                m_onlineDirectories.Remove(a_directory);
+            }
         }
 
         #endregion
@@ -623,7 +759,8 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
-        /// Reads the values of the current directory from the device cyclically.
+        /// Reads the values of the current directory and of the directories added to online mode
+        /// from the device cyclically.
         /// </summary>
         public void goOnline()
         {
@@ -665,9 +802,13 @@ namespace IXRIRIO.TrovisView4Logic
                 if (!m_bOnlineMode || directory == null) {
                     return;
                 }
-                List<CBaseParameter> parameters = directory.getAllTreeNodesInDirectory(false)
+                List<ITV4DirectoryTreeNode> directories;
+                lock (m_onlineDirectories) {
+                    directories = new[] { directory }.Concat(m_onlineDirectories).ToList();
+                }
+                List<CBaseParameter> parameters = directories.SelectMany(d => d.getAllTreeNodesInDirectory(false))
                     .Where(n => n.isItemVisible && n.isItemReadable)
-                    .Select(n => n.treeItemParameter).OfType<CBaseParameter>().ToList();
+                    .Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList();
                 AsyncCommResult result = operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters));
                 lock (m_pendingLock) {
                     m_bParametersChangedPending = true;

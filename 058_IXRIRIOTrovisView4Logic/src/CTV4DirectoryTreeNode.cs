@@ -1,3 +1,4 @@
+using System;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.TV4Interfaces;
 
@@ -19,9 +20,29 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
 
-        public IDirectoryType directoryType
+        /// <summary>
+        /// The normal type for the directories of the module database; virtual folders have the
+        /// type of the add-on that made them.
+        /// </summary>
+        public IDirectoryType directoryType { get; set; } = CNormalDirectoryType.singelton;
+
+        public event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
+
+        /// <summary>
+        /// The node's own visibility, which the handlers of isItemVisibleOverrideEvent may change.
+        /// </summary>
+        public override bool isItemVisible
         {
-            get { return CNormalDirectoryType.singelton; }
+            get
+            {
+                EventHandler<CIsItemOverrideEventArgs> handler = isItemVisibleOverrideEvent;
+                if (handler == null) {
+                    return base.isItemVisible;
+                }
+                CIsItemOverrideEventArgs args = new CIsItemOverrideEventArgs(base.isItemVisible);
+                handler(this, args);
+                return args.result;
+            }
         }
 
         /// <summary>

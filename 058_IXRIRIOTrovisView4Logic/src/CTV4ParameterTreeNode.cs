@@ -1,3 +1,4 @@
+using System;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.TV4Interfaces;
 
@@ -11,6 +12,25 @@ namespace IXRIRIO.TrovisView4Logic
         public CTV4ParameterTreeNode(CBaseDatabase a_database, int a_nId, CBaseParameter a_parameter)
             : base(a_database, a_nId, a_parameter)
         {
+        }
+
+        public event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
+
+        /// <summary>
+        /// The node's own visibility, which the handlers of isItemVisibleOverrideEvent may change.
+        /// </summary>
+        public override bool isItemVisible
+        {
+            get
+            {
+                EventHandler<CIsItemOverrideEventArgs> handler = isItemVisibleOverrideEvent;
+                if (handler == null) {
+                    return base.isItemVisible;
+                }
+                CIsItemOverrideEventArgs args = new CIsItemOverrideEventArgs(base.isItemVisible);
+                handler(this, args);
+                return args.result;
+            }
         }
 
         /// <summary>

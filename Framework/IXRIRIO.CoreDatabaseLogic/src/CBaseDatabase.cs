@@ -14,7 +14,8 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// A module database: a TurboDataSet file describing one device module.
     /// <list type="bullet">
     /// <item>"_Main" (ID, Value): ModuleKey, ModuleName, ApplicationTitle, LanguageFile,
-    /// OnlineModus, AlarmSystem, FileNameParameters ("id;id"), and the global hooks GlobalPreRead,
+    /// OnlineModus, AlarmSystem, FileNameParameters ("id;id"), Precision (tolerance within which two
+    /// converted values count as equal; none: 0), and the global hooks GlobalPreRead,
     /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite, and ConvertVersion (the version conversion hook: item 0
     /// is the version number converted from, item 1 the one converted to, then its arguments).</item>
     /// <item>"_Versions" (Nr, Name, Released), "_Levels" (ID, Name, Visible), "_Menu" (Name,

@@ -32,7 +32,14 @@ namespace IXRIRIO.CoreDatabaseLogic
             }
             onlineModus = CBaseDatabase.parseBool(getValue("OnlineModus"), false);
             alarmSystem = CBaseDatabase.parseBool(getValue("AlarmSystem"), false);
+            precision = CBaseDatabase.parseDouble(getValue("Precision"), 0);
         }
+
+        /// <summary>
+        /// Tolerance within which two converted values of the module count as equal (row
+        /// "Precision"; none: 0).
+        /// </summary>
+        public double precision { get; private set; }
 
         /// <summary>
         /// Called once the parameters exist, to link the protocols and the file name parameters.

@@ -20,6 +20,8 @@ namespace IXRIRIO.CoreDatabaseLogic
         private string m_strUnitId = "";
         private string m_strHelpId = "";
         private string m_strCommentId = "";
+        private CTurboDataTable m_table;
+        private int m_nRow;
 
         protected CBaseParameter(CBaseDatabase a_database, int a_nId)
         {
@@ -195,6 +197,8 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// </summary>
         protected internal virtual void load(CTurboDataTable a_table, int a_nRow)
         {
+            m_table = a_table;
+            m_nRow = a_nRow;
             m_strNameId = CBaseDatabase.getItem(a_table, "Name", a_nRow);
             m_strShortNameId = CBaseDatabase.getItem(a_table, "ShortName", a_nRow);
             m_strUnitId = CBaseDatabase.getItem(a_table, "Unit", a_nRow);
@@ -256,26 +260,52 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public string getProcessed()
         {
-            return getProcessedFromRaw(m_strValue);
+            return getProcessedFromRaw(m_strValue).Value;
         }
 
         /// <summary>
         /// The processed text of a raw value: the convert hook's answer, or the formatting of the
-        /// parameter class.
+        /// parameter class; with the number behind it (a text answer of the hook: the text read as
+        /// a number, else NaN).
         /// </summary>
-        public string getProcessedFromRaw(string a_strRaw)
+        public TConvertInResult getProcessedFromRaw(string a_strRaw)
         {
             if (convertToProcessedHook == null)
             {
-                return formatProcessed(a_strRaw);
+                return new TConvertInResult(formatProcessed(a_strRaw)) { convertedValue = processedNumber(a_strRaw) };
             }
             object result = database.callHook(convertToProcessedHook, this, null, new CConstantTreeItem(a_strRaw));
             if (result is TConvertInResult convertResult)
             {
                 iconIndex = convertResult.iconIndex;
-                return convertResult.Value;
+                return convertResult;
             }
-            return result as string ?? "";
+            string strProcessed = result as string ?? "";
+            return new TConvertInResult(strProcessed)
+            {
+                convertedValue = double.TryParse(strProcessed, NumberStyles.Float, CultureInfo.InvariantCulture, out double dValue) ? dValue : double.NaN
+            };
+        }
+
+        /// <summary>
+        /// The number behind the processed value of the parameter class; NaN for texts.
+        /// </summary>
+        protected virtual double processedNumber(string a_strRaw)
+        {
+            return double.NaN;
+        }
+
+        /// <summary>
+        /// The text of a column of the parameter's row in "_Parameters"; "" gives the value, null a
+        /// column the row does not have.
+        /// </summary>
+        public string getValue(string a_strColumn)
+        {
+            if (String.IsNullOrEmpty(a_strColumn))
+            {
+                return Value;
+            }
+            return m_table != null && m_table.containsColumn(a_strColumn) ? m_table.getItem(a_strColumn, m_nRow) : null;
         }
 
         /// <summary>

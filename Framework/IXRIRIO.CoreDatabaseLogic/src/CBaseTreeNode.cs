@@ -67,7 +67,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return database.translate(m_strHelpId); }
         }
 
-        public bool isItemVisible
+        public virtual bool isItemVisible
         {
             get { return database.userLevel >= visibleLevel && !isItemHidden && (parentNode == null || parentNode.isItemVisible); }
         }

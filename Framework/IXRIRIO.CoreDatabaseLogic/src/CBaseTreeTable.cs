@@ -30,6 +30,21 @@ namespace IXRIRIO.CoreDatabaseLogic
         public IDictionary<int, IBaseTreeNode> nodeDictionary { get; }
 
         /// <summary>
+        /// Takes a node that the module database does not hold (a virtual node of the program).
+        /// </summary>
+        public void addNode(IBaseTreeNode a_node)
+        {
+            nodeList.Add(a_node);
+            nodeDictionary.Add(a_node.id, a_node);
+        }
+
+        public void removeNode(IBaseTreeNode a_node)
+        {
+            nodeList.Remove(a_node);
+            nodeDictionary.Remove(a_node.id);
+        }
+
+        /// <summary>
         /// The nodes that show that parameter.
         /// </summary>
         public IEnumerable<IBaseTreeNode> getParameterTreeNodes(IBaseParameter a_parameter)

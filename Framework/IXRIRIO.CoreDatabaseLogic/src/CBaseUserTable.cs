@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using IXRIRIO.CoreObjects;
@@ -22,21 +24,53 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         /// <summary>
-        /// The translated names of all rows; a row outside the range is null. An empty range, or a
-        /// range that names no column, offers every row.
+        /// The translated names of all rows; a row outside the range is null. The range names a
+        /// column of the table (the rows where it is true are in range) or is a list of values
+        /// (items separated by ";", each a value or "a..b") that the value column must lie in. An
+        /// empty range, or one that is neither, offers every row.
         /// </summary>
         public string[] getCurrentNameColumn(int a_nParameterId, string a_strValueColumn, string a_strNameColumn, string a_strRange)
         {
-            bool bFilter = !string.IsNullOrEmpty(a_strRange) && m_table.containsColumn(a_strRange);
+            bool bColumn = !string.IsNullOrEmpty(a_strRange) && m_table.containsColumn(a_strRange);
+            List<Tuple<double, double>> valueRanges = bColumn || string.IsNullOrEmpty(a_strRange) ? null : parseValueRanges(a_strRange);
             string[] astrNames = new string[m_table.rowCount];
             for (int i = 0; i < astrNames.Length; i++)
             {
-                if (!bFilter || CBaseDatabase.parseBool(m_table.getItem(a_strRange, i), false))
+                bool bInRange = bColumn
+                    ? CBaseDatabase.parseBool(m_table.getItem(a_strRange, i), false)
+                    : valueRanges == null || isInValueRanges(valueRanges, m_table.getItem(a_strValueColumn, i));
+                if (bInRange)
                 {
                     astrNames[i] = m_database.translate(m_table.getItem(a_strNameColumn, i));
                 }
             }
             return astrNames;
+        }
+
+        /// <summary>
+        /// The ranges of a value list "0;2..4"; null when an item is no number.
+        /// </summary>
+        private static List<Tuple<double, double>> parseValueRanges(string a_strRange)
+        {
+            List<Tuple<double, double>> ranges = new List<Tuple<double, double>>();
+            foreach (string strItem in a_strRange.Split(';'))
+            {
+                string[] astrBounds = strItem.Split(new[] { ".." }, StringSplitOptions.None);
+                if (astrBounds.Length > 2
+                    || !double.TryParse(astrBounds[0], NumberStyles.Float, CultureInfo.InvariantCulture, out double dFrom)
+                    || !double.TryParse(astrBounds[astrBounds.Length - 1], NumberStyles.Float, CultureInfo.InvariantCulture, out double dTo))
+                {
+                    return null;
+                }
+                ranges.Add(Tuple.Create(dFrom, dTo));
+            }
+            return ranges;
+        }
+
+        private static bool isInValueRanges(List<Tuple<double, double>> a_ranges, string a_strValue)
+        {
+            return double.TryParse(a_strValue, NumberStyles.Float, CultureInfo.InvariantCulture, out double dValue)
+                && a_ranges.Any(r => dValue >= r.Item1 && dValue <= r.Item2);
         }
 
         /// <summary>

@@ -8,7 +8,8 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// <summary>
     /// A selection parameter (Type COMBO): the raw value is a value of the linked user table
     /// (Table, ValueColumn, NameColumn), the processed value is the name of that row. The range
-    /// hook names the range column of the table whose rows are offered. Toggle: the program
+    /// hook names the range column of the table whose rows are offered, or lists the values
+    /// offered ("0;2..4"). Toggle: the program
     /// steps through the values instead of showing a dialog.
     /// </summary>
     public class CComboParameter : CBaseParameter

@@ -16,6 +16,22 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public CBaseDirectory directory { get; }
 
+        /// <summary>
+        /// Adds a node that the module database does not hold (a virtual node of the program) as
+        /// the last child.
+        /// </summary>
+        public void addChildNode(CBaseTreeNode a_node)
+        {
+            a_node.parentNode = this;
+            childNodes.Add(a_node);
+        }
+
+        public void removeChildNode(CBaseTreeNode a_node)
+        {
+            childNodes.Remove(a_node);
+            a_node.parentNode = null;
+        }
+
         protected override bool isItemHidden
         {
             get { return (directory.treeItemFlags & TTreeItemFlags.item_visible) == 0; }

@@ -101,8 +101,13 @@ namespace IXRIRIO.CoreDatabaseLogic
             {
                 return "";
             }
-            string strRange = getProcessedFromRaw(dMin.ToString("R", CultureInfo.InvariantCulture)) + " ... " + getProcessedFromRaw(dMax.ToString("R", CultureInfo.InvariantCulture));
+            string strRange = getProcessedFromRaw(dMin.ToString("R", CultureInfo.InvariantCulture)).Value + " ... " + getProcessedFromRaw(dMax.ToString("R", CultureInfo.InvariantCulture)).Value;
             return a_bWithUnit && unit.Length > 0 ? strRange + " " + unit : strRange;
+        }
+
+        protected override double processedNumber(string a_strRaw)
+        {
+            return double.TryParse(a_strRaw, NumberStyles.Float, CultureInfo.InvariantCulture, out double dValue) ? dValue : double.NaN;
         }
 
         protected override string formatProcessed(string a_strRaw)

@@ -16,6 +16,14 @@ namespace IXRIRIO.CoreObjects
     {
         private static readonly Regex s_spec = new Regex(@"%(%|([-+ 0#]*)(\d+)?(?:\.(\d*))?([diufFeEgGxXosc]))");
 
+        /// <summary>
+        /// True when the text holds a printf spec.
+        /// </summary>
+        internal static bool hasSpec(string a_strFormat)
+        {
+            return a_strFormat != null && s_spec.IsMatch(a_strFormat);
+        }
+
         public object GetFormat(Type a_formatType)
         {
             return a_formatType == typeof(ICustomFormatter) ? this : null;
@@ -23,7 +31,7 @@ namespace IXRIRIO.CoreObjects
 
         public string Format(string a_strFormat, object a_arg, IFormatProvider a_formatProvider)
         {
-            if (a_strFormat == null || !s_spec.IsMatch(a_strFormat))
+            if (!hasSpec(a_strFormat))
             {
                 IFormattable formattable = a_arg as IFormattable;
                 return formattable != null ? formattable.ToString(a_strFormat, CultureInfo.InvariantCulture) : Convert.ToString(a_arg, CultureInfo.InvariantCulture);

@@ -9,6 +9,9 @@ namespace IXRIRIO.CoreObjects
     {
         bool alarmSystem { get; }
         bool onlineModus { get; }
+
+        /// <summary>Tolerance within which two converted values of the module count as equal.</summary>
+        double precision { get; }
         IBaseSdcTable currentSdcProtocolTable { get; }
         IBaseSdcTable[] sdcProtcolTables { get; }
         int sdcCurrentProtocolIndex { get; set; }

@@ -33,8 +33,20 @@ namespace IXRIRIO.CoreObjects
         /// <summary>The value lies below the lower limit of its range.</summary>
         bool lowerLimitFlag { get; }
 
+        /// <summary>The raw value.</summary>
+        string Value { get; }
+
         /// <summary>The value as shown to the user.</summary>
         string getProcessed();
+
+        /// <summary>A raw value as shown to the user, with the number behind it (NaN for texts).</summary>
+        TConvertInResult getProcessedFromRaw(string a_strRaw);
+
+        /// <summary>
+        /// The text of a column of the parameter's row in "_Parameters"; "" gives the value, null
+        /// a column the row does not have.
+        /// </summary>
+        string getValue(string a_strColumn);
 
         /// <summary>Sets the value from its shown form.</summary>
         void setProcessed(string a_strValue);

@@ -59,5 +59,13 @@ namespace IXRIRIO.CoreObjects
         public double convertedValue { get; set; } = double.NaN;
 
         public byte decimalPlaces { get; set; }
+
+        /// <summary>
+        /// The text of the result (null stays null).
+        /// </summary>
+        public static explicit operator string(TConvertInResult a_result)
+        {
+            return a_result?.Value;
+        }
     }
 }

@@ -31,5 +31,48 @@ namespace IXRIRIO.TV4Interfaces
         event EventHandler currentDirectoryChangedEvent;
         event EventHandler parametersRebuildAndTreeVisualsEvent;
         event EventHandler<CRebuildAllEventArgs> allChangedEvent;
+        event EventHandler isOnlineModeChangedEvent;
+
+        bool isOnlineMode { get; }
+
+        /// <summary>
+        /// The customer data of the loaded parameter file.
+        /// </summary>
+        IProjectData projectData { get; }
+
+        /// <summary>
+        /// Raises the collected changes; with a_bAll everything is rebuilt.
+        /// </summary>
+        void fireEvents(bool a_bAll);
+
+        /// <summary>
+        /// Highlights the nodes in the views; a call replaces the highlights given before under the
+        /// same guid (an empty list clears them).
+        /// </summary>
+        void flashTreeNodes(IEnumerable<CFlashInfo> a_flashInfos, Guid a_guid);
+
+        /// <summary>
+        /// Creates an empty virtual folder (not part of the module database) of that type below
+        /// the parent.
+        /// </summary>
+        ITV4DirectoryTreeNode createVirtualDirectory(IBaseDirectoryTreeNode a_parent, IDirectoryType a_directoryType);
+
+        /// <summary>
+        /// Adds to a virtual folder a node that stands for a node of the tree; a_bLast on the last
+        /// node of a batch raises the tree's events.
+        /// </summary>
+        void addVirtualTreeNode(ITV4DirectoryTreeNode a_directory, IBaseTreeNode a_linkedNode, IDirectoryType a_directoryType, bool a_bLast);
+
+        /// <summary>
+        /// Removes a virtual folder (with its nodes) or a virtual node from the tree.
+        /// </summary>
+        void deleteVirtualTreeNode(IBaseTreeNode a_node);
+
+        /// <summary>
+        /// While online, the parameters of the added directories are read besides those of the
+        /// current directory.
+        /// </summary>
+        void addDirectoryToOnlineMode(ITV4DirectoryTreeNode a_directory);
+        void removeDirectoryFromOnlineMode(ITV4DirectoryTreeNode a_directory);
     }
 }

@@ -15,9 +15,9 @@ namespace IXRIRIO.TV4Interfaces
         bool isDeleteable { get; }
 
         /// <summary>Image of the closed folder (a GUI image object).</summary>
-        object closedFolderImage { get; set; }
+        object closedFolderImage { get; }
 
         /// <summary>Image of the open folder (a GUI image object).</summary>
-        object openFolderImage { get; set; }
+        object openFolderImage { get; }
     }
 }

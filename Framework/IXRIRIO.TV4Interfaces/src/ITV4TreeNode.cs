@@ -1,3 +1,4 @@
+using System;
 using IXRIRIO.CoreObjects;
 
 namespace IXRIRIO.TV4Interfaces
@@ -9,5 +10,11 @@ namespace IXRIRIO.TV4Interfaces
     {
         /// <summary>The path of names from the root to this node.</summary>
         string fullName { get; }
+
+        /// <summary>
+        /// Raised when the node's visibility is asked: a handler may change the result (it starts as
+        /// the node's own visibility).
+        /// </summary>
+        event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
     }
 }

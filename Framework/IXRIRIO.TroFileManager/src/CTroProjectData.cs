@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TroFileManager
 {
@@ -8,7 +9,7 @@ namespace IXRIRIO.TroFileManager
     /// where and by whom, further remarks, whether its values come from one consistent source,
     /// and the files stored with it.
     /// </summary>
-    public class CTroProjectData
+    public class CTroProjectData : IProjectData
     {
         public DateTime creationTime { get; set; } = DateTime.Now;
 
