@@ -4,9 +4,7 @@ using System.Windows.Threading;
 
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.SSGUIF;
 
-using LanguageResourceManager = IXRIRIO.LanguageResourceManager;
 using IXRIRIO.CommonWPFControls;
 
 namespace IXRIRIO.View4.CommonTreeAddOn

@@ -10,9 +10,7 @@ using System.Windows.Threading;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.BaseResourceManager;
-using LanguageResourceManager = IXRIRIO.LanguageResourceManager;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.SSGUIF;
 
 namespace IXRIRIO.View4.CommonTreeAddOn
 {
@@ -104,10 +102,10 @@ namespace IXRIRIO.View4.CommonTreeAddOn
     }
 
 #pragma warning disable CA1065 // Do not raise exceptions in unexpected locations
-    public TDockSituations defaultDock { get { return TDockSituations.LEFT; } }
+    public TDockSituations defaultDock { get { return TDockSituations.dockLeft; } }
 #pragma warning restore CA1065 // Do not raise exceptions in unexpected locations
 
-    public TDockSituations allowedDocking { get { return TDockSituations.LEFT | TDockSituations.RIGHT | TDockSituations.TOP | TDockSituations.BOTTOM | TDockSituations.FLOATING | TDockSituations.MDI; } }
+    public TDockSituations allowedDocking { get { return TDockSituations.dockLeft | TDockSituations.dockRight | TDockSituations.dockTop | TDockSituations.dockBottom | TDockSituations.floating | TDockSituations.multiDock; } }
 
     public Guid mergeWithWindow { get { return Guid.Empty; } }
 
@@ -320,11 +318,11 @@ namespace IXRIRIO.View4.CommonTreeAddOn
 
     protected virtual bool isItemPartOfTree(IBaseTreeNode a_Node)
     {
-      if (a_Node.treeItemType == TTreeItemTypes.DIRECTORY && !((ITV4DirectoryTreeNode)a_Node).directoryType.isVisibleInNormalTree)
+      if (a_Node.treeItemType == TTreeItemTypes.cDirectory && !((ITV4DirectoryTreeNode)a_Node).directoryType.isVisibleInNormalTree)
       {
         return false;
       }
-      if (a_Node.treeItemType == TTreeItemTypes.ELEMENT && !((ITV4DirectoryTreeNode)a_Node.parentDirectoryTreeNode).directoryType.isVisibleInNormalTree)
+      if (a_Node.treeItemType == TTreeItemTypes.cParameter && !((ITV4DirectoryTreeNode)a_Node.parentDirectoryTreeNode).directoryType.isVisibleInNormalTree)
       {
         return false;
       }
@@ -361,7 +359,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
       // Only directories become items; elements never appear in the tree.
       foreach (IBaseTreeNode childNode in a_Node.childNodes)
       {
-        if (childNode.treeItemType == TTreeItemTypes.DIRECTORY)
+        if (childNode.treeItemType == TTreeItemTypes.cDirectory)
         {
           addTreeItems(childNode, itemCollection, a_dict);
         }
@@ -403,7 +401,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
           {
             ITV4DirectoryTreeNode node = ((TreeViewItem)m_ctrlTree.SelectedItem).Tag as ITV4DirectoryTreeNode;
             List<IBaseTreeNode> dragNodes = new List<IBaseTreeNode> { node };
-            m_applicationRemoteControl.doDragNDrop(m_ctrlTree, dragNodes, TDragOperation.Move);
+            m_applicationRemoteControl.doDragNDrop(m_ctrlTree, dragNodes, TDragOperation.move);
           }
         }
       }
@@ -620,7 +618,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
         contextMenu.Items.Add(menuEntry);
       }
 
-      CContextMenuPopupEventArgs args = new CContextMenuPopupEventArgs(contextMenu, TContextMenuPopupSource.TREE)
+      CContextMenuPopupEventArgs args = new CContextMenuPopupEventArgs(contextMenu, TContextMenuPopupSource.TreeView)
       {
         cancelPopup = false,
         addOnName = "CommonTreeAddOn",

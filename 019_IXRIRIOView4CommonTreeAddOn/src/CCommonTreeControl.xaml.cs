@@ -61,7 +61,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
 					// Within one caller's list only the first entry for a node counts, and callers
 					// are checked in dictionary order, so with overlapping requests the first
 					// caller found decides colour and tooltip.
-					CFlashInfo flashInfo = flashCaller.FirstOrDefault(ftn => ftn.node == kvp.Key);
+					CFlashInfo flashInfo = flashCaller.FirstOrDefault(ftn => ftn.treeNode == kvp.Key);
 					if (flashInfo != null)
 					{
 						// An empty colour falls back to semi-transparent orange (alpha 50 of 255).

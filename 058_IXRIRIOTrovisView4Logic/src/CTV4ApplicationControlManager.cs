@@ -116,6 +116,16 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public Func<string, object> getGUIElementRectCallback { get; set; }
 
+        /// <summary>
+        /// Prints the parameters of a directory.
+        /// </summary>
+        public Action<IBaseDirectoryTreeNode> printDirectoryCallback { get; set; }
+
+        /// <summary>
+        /// Asks for a file and exports the parameters of a directory to it.
+        /// </summary>
+        public Action<IBaseDirectoryTreeNode> exportFileDialogCallback { get; set; }
+
         #endregion
 
         public CTV4BaseDatabase database { get; private set; }
@@ -292,6 +302,97 @@ namespace IXRIRIO.TrovisView4Logic
         public List<IBaseTreeNode> currentSelectedTreeNodes { get; private set; }
 
         /// <summary>
+        /// The tree nodes copied to the clipboard.
+        /// </summary>
+        public List<IBaseTreeNode> clipboardData { get; } = new List<IBaseTreeNode>();
+
+        /// <summary>
+        /// The directory about to open (see previewOpenDirectory); null when none.
+        /// </summary>
+        public ITV4DirectoryTreeNode previewDirectory { get; private set; }
+
+        /// <summary>
+        /// The tree selected a directory that opens after a short delay: it is shown as preview.
+        /// </summary>
+        public void previewOpenDirectory(ITV4DirectoryTreeNode a_directory)
+        {
+            previewDirectory = a_directory;
+            previewCurrentDirectoryChangedEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void doDragNDrop(object a_source, IList<IBaseTreeNode> a_nodes, TDragOperation a_operation)
+        {
+            doDragNDropCallback?.Invoke(a_source, a_nodes, a_operation);
+        }
+
+        public event EventHandler<CContextMenuPopupEventArgs> contextMenuPopupEvent;
+
+        /// <summary>
+        /// Lets the add-ons add entries to a context menu before it opens.
+        /// </summary>
+        public void onContextMenuPopup(object a_sender, CContextMenuPopupEventArgs a_args)
+        {
+            contextMenuPopupEvent?.Invoke(a_sender, a_args);
+        }
+
+        public IEnumerable<CTV4ContextMenuItem> treeViewContextMenuItems { get; private set; } = new List<CTV4ContextMenuItem>();
+
+        /// <summary>
+        /// The entries of a directory's context menu: Read and Write while the module has a
+        /// protocol library and no command runs, Default offline, then Save, Print and Export.
+        /// </summary>
+        public void createTreeViewContextMenuItems(ITV4DirectoryTreeNode a_node, bool a_bOnline)
+        {
+            IBaseSdcTable protocol = database.currentMainTable.currentSdcProtocolTable;
+            bool bCommunication = protocol != null && !String.IsNullOrEmpty(protocol.library) && !communicationManager.isCommandRunning;
+            treeViewContextMenuItems = new List<CTV4ContextMenuItem>() {
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.Read, bCommunication && a_node.isItemReadable),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.Write, bCommunication && a_node.isItemWriteable),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.Separator, true),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.Default, !a_bOnline),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.SaveBegin, true),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.Save, true),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.PrintBegin, true),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.Print, a_node.directoryType.isPrintable),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.ExportBegin, true),
+                new CTV4ContextMenuItem(CTV4ContextMenuItem.TContextMenuEntryType.Export, true)
+            };
+        }
+
+        /// <summary>
+        /// Sets the parameters below the nodes to their defaults.
+        /// </summary>
+        public void setTreeNodesToDefault(IList<IBaseTreeNode> a_treeNodes)
+        {
+            foreach (CBaseParameter parameter in parametersOf(a_treeNodes, true)) {
+                parameter.loadDefault();
+            }
+            setModified();
+            invalidateParameters();
+            fireEvents();
+        }
+
+        public void printDirectory(IBaseDirectoryTreeNode a_directory)
+        {
+            printDirectoryCallback?.Invoke(a_directory);
+        }
+
+        public void exportFileDialog(IBaseDirectoryTreeNode a_directory)
+        {
+            exportFileDialogCallback?.Invoke(a_directory);
+        }
+
+        /// <summary>
+        /// The parameters of the nodes: a parameter node's own, a directory's in it (with
+        /// a_bIncludeChildren those of its subdirectories too).
+        /// </summary>
+        private static List<CBaseParameter> parametersOf(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren)
+        {
+            return a_treeNodes.SelectMany(n => n is IBaseDirectoryTreeNode ? ((IBaseDirectoryTreeNode)n).getAllTreeNodesInDirectory(a_bIncludeChildren) : new List<IBaseTreeNode>() { n })
+                .Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList();
+        }
+
+        /// <summary>
         /// Makes the directory the current one; the events are raised only when it changes.
         /// </summary>
         public void setCurrentDirectory(IBaseDirectoryTreeNode a_directory)
@@ -440,9 +541,9 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
-        /// Raised when the highlighted tree nodes changed (see flashInfos).
+        /// Raised by flashTreeNodes with the caller's new list (see also flashInfos).
         /// </summary>
-        public event EventHandler flashTreeNodesChangedEvent;
+        public event EventHandler<CFlashItemsEventArgs> flashItemsEvent;
 
         /// <summary>
         /// The tree nodes to highlight, of every caller of flashTreeNodes.
@@ -468,7 +569,7 @@ namespace IXRIRIO.TrovisView4Logic
                     m_flashInfos[a_guid] = flashInfos;
                 }
             }
-            flashTreeNodesChangedEvent?.Invoke(this, EventArgs.Empty);
+            flashItemsEvent?.Invoke(this, new CFlashItemsEventArgs(a_guid, a_flashInfos));
         }
 
         #endregion
@@ -857,6 +958,25 @@ namespace IXRIRIO.TrovisView4Logic
             }
             List<CBaseParameter> parameters = nodes.Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList();
             beginDeviceCommand("WriteCompleteDevice", () => operatingMode.run(TTV4Action.All, () => withGlobalHooks("Write", () => communicationManager.writeParameters(parameters))), a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Reads the parameters of the nodes from the device (see parametersOf); the views show the
+        /// command as usual whatever the GUI mode.
+        /// </summary>
+        public void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
+        {
+            List<CBaseParameter> parameters = parametersOf(a_treeNodes, a_bIncludeChildren);
+            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Writes the parameters of the nodes to the device (see parametersOf).
+        /// </summary>
+        public void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
+        {
+            List<CBaseParameter> parameters = parametersOf(a_treeNodes, a_bIncludeChildren);
+            beginDeviceCommand("WriteTreeNodes", () => operatingMode.run(TTV4Action.Write, () => communicationManager.writeParameters(parameters)), a_callback, a_tag);
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.TV4Interfaces;
 
@@ -8,7 +9,7 @@ namespace IXRIRIO.TrovisView4Logic
      * \brief Directory node of the program's tree; all directories of the module database are of
      * the normal directory type.
      **/
-    public class CTV4DirectoryTreeNode : CDirectoryTreeNode, ITV4DirectoryTreeNode
+    public class CTV4DirectoryTreeNode : CDirectoryTreeNode, ITV4DirectoryTreeNode, INotifyPropertyChanged
     {
         public CTV4DirectoryTreeNode(CBaseDatabase a_database, int a_nId, CBaseDirectory a_directory)
             : base(a_database, a_nId, a_directory)
@@ -25,6 +26,16 @@ namespace IXRIRIO.TrovisView4Logic
         /// type of the add-on that made them.
         /// </summary>
         public IDirectoryType directoryType { get; set; } = CNormalDirectoryType.singelton;
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Tells the views that every shown property of the node may have changed.
+        /// </summary>
+        public void updateDataBinding()
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(null));
+        }
 
         public event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
 

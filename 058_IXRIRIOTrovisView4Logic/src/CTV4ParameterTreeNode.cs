@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.TV4Interfaces;
 
@@ -7,11 +8,21 @@ namespace IXRIRIO.TrovisView4Logic
     /**
      * \brief Parameter node of the program's tree.
      **/
-    public class CTV4ParameterTreeNode : CParameterTreeNode, ITV4TreeNode
+    public class CTV4ParameterTreeNode : CParameterTreeNode, ITV4TreeNode, INotifyPropertyChanged
     {
         public CTV4ParameterTreeNode(CBaseDatabase a_database, int a_nId, CBaseParameter a_parameter)
             : base(a_database, a_nId, a_parameter)
         {
+        }
+
+        public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Tells the views that every shown property of the node may have changed.
+        /// </summary>
+        public void updateDataBinding()
+        {
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(null));
         }
 
         public event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;

@@ -36,6 +36,15 @@ namespace IXRIRIO.BaseResourceManager
         }
 
         /// <summary>
+        /// The texts of a table laid out as the table "Strings" of a language file.
+        /// </summary>
+        public CBaseLanguageResourceManager(CTurboDataTable a_table)
+            : this()
+        {
+            loadFromTable(a_table);
+        }
+
+        /// <summary>
         /// The language that getString answers in (three-letter ISO name).
         /// </summary>
         public string currentLanguage
@@ -78,8 +87,19 @@ namespace IXRIRIO.BaseResourceManager
             {
                 throw new InvalidDataException("'" + strPath + "' has no table '" + TABLE_STRINGS + "' with a column '" + COLUMN_ID + "'.");
             }
+            loadFromTable(table);
+        }
 
-            List<string> languages = table.columns.Where(c => c != COLUMN_ID).ToList();
+        /// <summary>
+        /// Adds the texts of a table with the column "ID" and one column per language.
+        /// </summary>
+        private void loadFromTable(CTurboDataTable a_table)
+        {
+            if (!a_table.containsColumn(COLUMN_ID))
+            {
+                throw new InvalidDataException("The table '" + a_table.name + "' has no column '" + COLUMN_ID + "'.");
+            }
+            List<string> languages = a_table.columns.Where(c => c != COLUMN_ID).ToList();
             foreach (string strLanguage in languages)
             {
                 if (!m_languages.Contains(strLanguage))
@@ -87,7 +107,7 @@ namespace IXRIRIO.BaseResourceManager
                     m_languages.Add(strLanguage);
                 }
             }
-            foreach (CTurboDataTableRow row in table.rows)
+            foreach (CTurboDataTableRow row in a_table.rows)
             {
                 Dictionary<string, string> texts = new Dictionary<string, string>();
                 foreach (string strLanguage in languages)

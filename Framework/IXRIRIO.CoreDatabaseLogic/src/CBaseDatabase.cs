@@ -28,7 +28,8 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// default from other parameters when defaults are loaded; at load the value is Default), and
     /// the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
-    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable. A parent row comes before its
+    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable, Individual (a directory
+    /// of parameters the user chose, which may be copied into it). A parent row comes before its
     /// children; the row without parent is the root.</item>
     /// <item>Every other table is a user table that combo parameters link to.</item>
     /// </list>
@@ -264,6 +265,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                         directory.SIFAssemblyName = getItem(a_table, "SIFAssembly", i);
                         directory.SIFClassName = getItem(a_table, "SIFClass", i);
                         directory.isNameEditable = parseBool(getItem(a_table, "NameEditable", i), false);
+                        directory.individualFlag = parseBool(getItem(a_table, "Individual", i), false);
                         CDirectoryTreeNode directoryNode = createDirectoryTreeNode(nId, directory);
                         directories[nId] = directoryNode;
                         node = directoryNode;

@@ -62,6 +62,8 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public bool isNameEditable { get; set; }
 
+        public bool individualFlag { get; set; }
+
         public string shortName
         {
             get { return name; }

@@ -11,6 +11,9 @@ namespace IXRIRIO.CoreObjects
         string SIFClassName { get; }
         string SIFAssemblyName { get; }
 
+        /// <summary>The directory holds parameters the user chose (they may be copied into it).</summary>
+        bool individualFlag { get; }
+
         event TDirectoryFlagsChangedDelegate directoryFlagsChangedEvent;
     }
 }

@@ -13,5 +13,11 @@ namespace IXRIRIO.TV4Interfaces
         }
 
         public IBaseTreeNode treeNode { get; }
+
+        /// <summary>Colour of the highlight, a name ("Red") or "#AARRGGBB"; null: the default.</summary>
+        public string color { get; set; }
+
+        /// <summary>Text shown with the highlight.</summary>
+        public string toolTip { get; set; }
     }
 }

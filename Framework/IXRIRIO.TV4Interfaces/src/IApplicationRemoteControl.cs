@@ -74,5 +74,67 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         void addDirectoryToOnlineMode(ITV4DirectoryTreeNode a_directory);
         void removeDirectoryFromOnlineMode(ITV4DirectoryTreeNode a_directory);
+
+        /// <summary>
+        /// Raised once the program has started (the main window is shown).
+        /// </summary>
+        event EventHandler appStartedEvent;
+
+        /// <summary>
+        /// Raised by flashTreeNodes with the caller's new list.
+        /// </summary>
+        event EventHandler<CFlashItemsEventArgs> flashItemsEvent;
+
+        /// <summary>
+        /// Raised by onContextMenuPopup before a context menu opens.
+        /// </summary>
+        event EventHandler<CContextMenuPopupEventArgs> contextMenuPopupEvent;
+
+        ITV4DirectoryTreeNode currentDirectory { get; }
+
+        /// <summary>
+        /// The tree nodes copied to the clipboard.
+        /// </summary>
+        List<IBaseTreeNode> clipboardData { get; }
+
+        /// <summary>
+        /// The entries made by createTreeViewContextMenuItems.
+        /// </summary>
+        IEnumerable<CTV4ContextMenuItem> treeViewContextMenuItems { get; }
+
+        /// <summary>
+        /// Shows the directory as the one about to open.
+        /// </summary>
+        void previewOpenDirectory(ITV4DirectoryTreeNode a_directory);
+
+        void doDragNDrop(object a_source, IList<IBaseTreeNode> a_nodes, TDragOperation a_operation);
+
+        /// <summary>
+        /// Makes the entries the program offers in the context menu of the directory.
+        /// </summary>
+        void createTreeViewContextMenuItems(ITV4DirectoryTreeNode a_node, bool a_bOnline);
+
+        void onContextMenuPopup(object a_sender, CContextMenuPopupEventArgs a_args);
+
+        /// <summary>
+        /// Reads the parameters of the nodes (with a_bIncludeChildren those below them too) from
+        /// the device, then calls the callback.
+        /// </summary>
+        void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null);
+
+        /// <summary>
+        /// Writes the parameters of the nodes (with a_bIncludeChildren those below them too) to the
+        /// device, then calls the callback.
+        /// </summary>
+        void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null);
+
+        /// <summary>
+        /// Sets the parameters below the nodes to their defaults.
+        /// </summary>
+        void setTreeNodesToDefault(IList<IBaseTreeNode> a_treeNodes);
+
+        bool saveFileAs(IBaseDirectoryTreeNode a_directory);
+        void printDirectory(IBaseDirectoryTreeNode a_directory);
+        void exportFileDialog(IBaseDirectoryTreeNode a_directory);
     }
 }

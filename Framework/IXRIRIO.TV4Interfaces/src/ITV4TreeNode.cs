@@ -16,5 +16,10 @@ namespace IXRIRIO.TV4Interfaces
         /// the node's own visibility).
         /// </summary>
         event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
+
+        /// <summary>
+        /// Tells the views to show the node anew (its name and state may have changed).
+        /// </summary>
+        void updateDataBinding();
     }
 }

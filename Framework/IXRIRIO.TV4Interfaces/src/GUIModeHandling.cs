@@ -1,0 +1,14 @@
+namespace IXRIRIO.TV4Interfaces
+{
+    /// <summary>
+    /// How the views are to show a communication command that an add-on starts. The logic runs
+    /// the command alike for every mode.
+    /// </summary>
+    public enum GUIModeHandling
+    {
+        Normal,
+        None,
+        NoChange,
+        MODE_BAR
+    }
+}
