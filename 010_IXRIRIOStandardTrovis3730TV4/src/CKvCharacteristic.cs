@@ -113,7 +113,7 @@ namespace IXRIRIO.StandardTrovis3730_TV4
             IOperatingMode mode = (IOperatingMode)a_info.getAdditionalValue("OperatingMode");
             // Runs only for the All action. Otherwise it reports success without changing
             // anything.
-            if (mode.getAction() == EOperatingModeAction.All)
+            if (mode.getAction() == TTV4Action.All)
             {
                 return evaluateKVCharacteristic(a_param, a_info, a_delayedOperations);
             }

@@ -522,7 +522,7 @@ namespace IXRIRIO.SdcMemoryModuleKT
                     throw new Exception("Unknown DataType:" + a_command.dataType);
            }
             Trace.WriteLine("CEEpromBlock: getData ->  a_command.rwParameter.data : " + a_command.rwParameter.data);
-            a_command.rwParameter.errorEnum = RWParameterErrorEnum.NO_ERROR;
+            a_command.rwParameter.errorEnum = RWParameterErrorEnum.OK;
             a_command.rwParameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
         }
 

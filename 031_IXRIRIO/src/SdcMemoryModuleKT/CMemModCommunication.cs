@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Diagnostics;
 using System.Collections.Generic;
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.BaseResourceManager;
 
 namespace IXRIRIO.SdcMemoryModuleKT

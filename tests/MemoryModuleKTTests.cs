@@ -1,0 +1,205 @@
+using System;
+using System.Collections.Generic;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.BaseResourceManager;
+using IXRIRIO.SdcMemoryModuleKT;
+using Xunit;
+
+namespace IXRIRIO.Tests
+{
+    /// <summary>
+    /// The EEPROM blocks of the KT memory module over a memory image that the test holds: block
+    /// tokens, the byte checksum, and the parameter commands that the SPP table entries translate to.
+    /// </summary>
+    public class MemoryModuleKTTests
+    {
+        private readonly CBaseLanguageResourceManager m_rm = new CBaseLanguageResourceManager();
+
+        /// <summary>
+        /// A memory pen holding an image: reads and writes go straight to it.
+        /// </summary>
+        private class CImagePen : IMemModCommunication
+        {
+            public readonly byte[] image;
+            public int reads;
+
+            public CImagePen(byte[] a_image)
+            {
+                image = a_image;
+            }
+
+            public string connection { get; set; }
+            public bool isMempenConnected { get { return true; } }
+            public bool isLargeMempen { get { return true; } }
+            public void connectToDevice() { }
+            public void disconnectFromDevice() { }
+            public void setCommunicationParameters(SortedList<string, string> a_communicationParameters) { }
+
+            public byte[] read(int a_nAddress, int a_nLength, bool a_bLargeEEprom, progressDelegate a_progressDelegate)
+            {
+                reads++;
+                byte[] data = new byte[a_nLength];
+                Array.Copy(image, a_nAddress, data, 0, a_nLength);
+                return data;
+            }
+
+            public void write(int a_nAddress, byte[] a_nData, bool a_bLargeEEprom, progressDelegate a_progressDelegate)
+            {
+                Array.Copy(a_nData, 0, image, a_nAddress, a_nData.Length);
+            }
+        }
+
+        private static byte byteSum(byte[] a_image, int a_nStart, int a_nEnd)
+        {
+            byte sum = 0;
+            for (int i = a_nStart; i < a_nEnd; i++)
+                sum += a_image[i];
+            return sum;
+        }
+
+        /// <summary>
+        /// Image for the block "s10=11:20": data at 11..19, their byte sum at 10.
+        /// </summary>
+        private static byte[] smallImage()
+        {
+            byte[] image = new byte[64];
+            for (int i = 11; i < 20; i++)
+                image[i] = (byte)(0x30 + i);
+            image[14] = 0x5A;
+            image[10] = byteSum(image, 11, 20);
+            return image;
+        }
+
+        private static CCommunicationCommand command(int a_nPos, string a_strType, string a_strData = null)
+        {
+            CReadWriteParameter parameter = new CReadWriteParameter();
+            parameter.id = a_nPos.ToString();
+            parameter.data = a_strData;
+            DB_ENTRY entry = new DB_ENTRY();
+            entry.nPos = a_nPos;
+            entry.strType = a_strType;
+            return new CCommunicationCommand(parameter, false, entry);
+        }
+
+        [Fact]
+        public void readBlock_checksTheByteSumAndDecodesTheValues()
+        {
+            CImagePen pen = new CImagePen(smallImage());
+            CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
+            Assert.Equal(10, block.startAddress);
+            Assert.Equal(20, block.endAddress);
+
+            block.readBlock(pen, null);
+
+            Assert.True(block.m_bRead);
+            // type 1 skips the first two bytes: entry 12 lies at address 14
+            CCommunicationCommand cmd = command(12, "1");
+            Assert.True(block.containsCommand(cmd));
+            block.getData(cmd);
+            Assert.Equal("90", cmd.rwParameter.data);
+            Assert.Equal(RWParameterErrorEnum.OK, cmd.rwParameter.errorEnum);
+        }
+
+        [Fact]
+        public void readBlock_wrongChecksum_throwsAndLeavesTheBlockUnread()
+        {
+            byte[] image = smallImage();
+            image[10]++;
+            CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
+
+            Exception exc = Assert.Throws<Exception>(() => block.readBlock(new CImagePen(image), null));
+
+            Assert.Equal("strCRCError", exc.Message);
+            Assert.False(block.m_bRead);
+        }
+
+        [Fact]
+        public void writeBlock_writesTheValueWithTheNewChecksum()
+        {
+            CImagePen pen = new CImagePen(smallImage());
+            CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
+            block.readBlock(pen, null);
+
+            // bit 3 of the byte at address 14 (0x5A: set) is cleared, the others stay
+            CCommunicationCommand cmd = command(12, "20:3", "0");
+            block.setData(cmd);
+            block.writeBlock(pen, null);
+
+            Assert.Equal(0x52, pen.image[14]);
+            Assert.Equal(byteSum(pen.image, 11, 20), pen.image[10]);
+            CEEpromBlock reread = new CEEpromBlock("s10=11:20", m_rm);
+            reread.readBlock(pen, null);
+            Assert.True(reread.m_bRead);
+        }
+
+        [Fact]
+        public void readBlock_againWithinASecond_keepsTheDataRead()
+        {
+            CImagePen pen = new CImagePen(smallImage());
+            CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
+            block.readBlock(pen, null);
+            pen.image[14] = 0x01;
+
+            block.readBlock(pen, null);
+
+            Assert.Equal(1, pen.reads);
+            Assert.Equal(0x5A, block.m_data[4]);
+        }
+
+        [Fact]
+        public void largeBlock_valuesLieAtTheirTablePosition()
+        {
+            byte[] image = new byte[4096];
+            image[2105] = 0x21;
+            image[2100] = byteSum(image, 2101, 2120);
+            CEEpromBlock block = new CEEpromBlock("l2100=2101:2120", m_rm);
+            block.readBlock(new CImagePen(image), null);
+
+            // the two skipped bytes of the address are taken back in the large memory
+            CCommunicationCommand cmd = command(2105, "1");
+            Assert.True(cmd.largeEeprom);
+            Assert.True(block.containsCommand(cmd));
+            block.getData(cmd);
+
+            Assert.Equal("33", cmd.rwParameter.data);
+            Assert.True(block.inLargEEProm);
+        }
+
+        [Fact]
+        public void containsCommand_textRunningPastTheBlock_throws()
+        {
+            CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
+
+            // address 18, 5 bytes: runs past the block end 20
+            Exception exc = Assert.Throws<Exception>(() => block.containsCommand(command(16, "15:5")));
+
+            Assert.Equal("Data overflows CRC area", exc.Message);
+            Assert.False(block.containsCommand(command(19, "1")));
+            Assert.False(block.containsCommand(command(5, "0")));
+        }
+
+        [Fact]
+        public void xlateId_choosesTheMemoryAndAddressByType()
+        {
+            Assert.Equal("s100;0", command(100, "0").XlateId("100"));
+            // from address 2043 on the large memory is used
+            Assert.Equal("s2042;0", command(2042, "0").XlateId("2042"));
+            Assert.Equal("l2043;1", command(2041, "1").XlateId("2041"));
+
+            // the offset is added to the address of type 2
+            CCommunicationCommand type2 = command(10, "2:4");
+            Assert.Equal(16, type2.address);
+            Assert.Equal(DataType.Int16Intel, type2.dataType);
+            // the length of type 21 decides the memory, not the address
+            CCommunicationCommand type21 = command(2030, "21:20");
+            Assert.Equal(2032, type21.address);
+            Assert.True(type21.largeEeprom);
+            // type 5: bit 3, the second register's distance doubled as length
+            CCommunicationCommand type5 = command(10, "5:3,13");
+            Assert.Equal(12, type5.address);
+            Assert.Equal(DataType.ErrMsgCodeFrom2Reg, type5.dataType);
+            Assert.Equal(6, type5.byteLength);
+            Assert.Equal(1 << 3, type5.mask);
+        }
+    }
+}
