@@ -143,7 +143,7 @@ namespace IXRIRIO.AssertAddOn
 			addAllParents(listError, "Red");
 			// A node flashed red is dropped from the yellow list so that errors take precedence
 			// over warnings on the same node or shared parent.
-			listWarning = listWarning.Where(fi => !listError.Any(f => f.node == fi.node)).ToList();
+			listWarning = listWarning.Where(fi => !listError.Any(f => f.treeNode == fi.treeNode)).ToList();
 			// Each colour uses its own fixed id, so every check replaces the previous flashes of
 			// that colour; empty lists clear them.
 			m_applicationRemoteControl.flashTreeNodes(listWarning, flashGUIDWarning);
@@ -160,7 +160,7 @@ namespace IXRIRIO.AssertAddOn
 			HashSet<IBaseTreeNode> hashSet = new HashSet<IBaseTreeNode>();
 			foreach (CFlashInfo item in a_list)
 			{
-				IBaseTreeNode iBaseTreeNode = item.node;
+				IBaseTreeNode iBaseTreeNode = item.treeNode;
 				while (iBaseTreeNode.parentTreeNode != null)
 				{
 					iBaseTreeNode = iBaseTreeNode.parentTreeNode;
