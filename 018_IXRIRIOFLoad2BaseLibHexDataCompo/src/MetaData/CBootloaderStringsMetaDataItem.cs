@@ -1,4 +1,3 @@
-using IXRIRIO.LanguageResourceManager;
 using System;
 using System.Collections.Generic;
 
