@@ -5,9 +5,10 @@ using System.Diagnostics;
 using System.Linq;
 using System.IO;
 using System.Runtime.Serialization;
-using System.Runtime.Serialization.Formatters.Binary;
+using IXRIRIO.GalvaVio;
 using System.Threading;
 using IXRIRIO.PureBaseTools;
+using IXRIRIO.SdcMemoryModuleKT;
 
 namespace IXRIRIO.FENTELOR
 {
@@ -62,7 +63,7 @@ namespace IXRIRIO.FENTELOR
                         // Runs before every item; on failure the item is marked not OK and its
                         // parameter gets the error text.
                         parameterError = m_ktsppscm.preCommandAction(out strPreActionError);
-                        if (parameterError != RWParameterErrorEnum.NoError)
+                        if (parameterError != RWParameterErrorEnum.OK)
                         {
                             // Fehlerbehandlung
                             CReadWriteParameter cParameter =
@@ -109,13 +110,13 @@ namespace IXRIRIO.FENTELOR
                                 if ( pair.Value.m_bValueOK == true )
                                 {
                                     parameter.data = pair.Value.m_strValue;
-                                    parameter.errorEnum = RWParameterErrorEnum.NoError;
+                                    parameter.errorEnum = RWParameterErrorEnum.OK;
                                     parameter.errorText = null;
                                     parameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
                                 }
                                 else // Lesefehler
                                 {
-                                    parameter.errorEnum = RWParameterErrorEnum.Error;
+                                    parameter.errorEnum = RWParameterErrorEnum.ERROR_COMMUNICATION;
                                     parameter.errorText = null;
                                     parameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
                                 }
@@ -251,7 +252,7 @@ namespace IXRIRIO.FENTELOR
                         // SSPS abgleichen
                         parameter.data = "";
 
-                        parameter.errorEnum = RWParameterErrorEnum.NoError;
+                        parameter.errorEnum = RWParameterErrorEnum.OK;
                         parameter.errorText = null;
                         parameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
                         continue;
@@ -283,7 +284,7 @@ namespace IXRIRIO.FENTELOR
                             item.m_hwversion = buffer[3];// EvteRia-HWVersion
 
                             // packe in HR- oder Coil -Blöcke
-                            if (item.m_MDBtype == CKTCommItem.MDBType.HoldingRegister)
+                            if (item.m_MDBtype == MDBTYPE.HR)
                                 item.AddRegistersToBlocks(ref m_55xxHRBlocks);
                             else
                                 item.AddRegistersToBlocks(ref m_55xxCoilsBlocks);

@@ -4,8 +4,6 @@ using System.Threading;
 using System.Windows;
 using Microsoft.Win32;
 
-using IXRIRIO.BaseDataBaseParser;
-using IXRIRIO.BaseDataBaseHelpers;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
@@ -239,11 +237,11 @@ namespace IXRIRIO.FENTELOR
 	                    break;
 	            }
 
-                return RWParameterErrorEnum.rwpeCommunicationNotEstablished;
+                return RWParameterErrorEnum.ERROR_NOT_CONNECTED;
 	        }
 	        m_Logger.Log("CFENTELOR::preCommandAction ==> connected");
 
-            return RWParameterErrorEnum.rwpeNoError;
+            return RWParameterErrorEnum.OK;
 	    }
 
 	    /// <summary>

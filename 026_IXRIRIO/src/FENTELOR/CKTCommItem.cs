@@ -1,4 +1,5 @@
 using IXRIRIO.PureBaseTools;
+using IXRIRIO.SdcMemoryModuleKT;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

@@ -32,6 +32,7 @@ namespace IXRIRIO.FENTELOR
         BitsInByte = 20,
         ByteWMZ1ModeOrTariff = 21,
         Int16IntelMDBRegArray = 22, //Short with length
+        ByteWMZAllBits = 23, //all bits of nSub whole registers
         TypeUnknown = -1,
 	}
 }
