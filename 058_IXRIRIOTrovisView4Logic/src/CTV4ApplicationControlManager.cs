@@ -5,11 +5,13 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TrovisView4SettingsManager;
+using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TrovisView4Logic
@@ -40,6 +42,8 @@ namespace IXRIRIO.TrovisView4Logic
         private readonly Dictionary<Guid, List<CFlashInfo>> m_flashInfos = new Dictionary<Guid, List<CFlashInfo>>();
         // virtual nodes get ids below 0, which no node of the module database has
         private int m_nLastVirtualId;
+        // the runs of beginConnectToDevice that have not been closed yet
+        private readonly HashSet<Guid> m_connectionSessions = new HashSet<Guid>();
 
         public CTV4ApplicationControlManager(CTV4BaseDatabase a_database, ITrovisView4LogicProvider a_logicProvider)
         {
@@ -92,6 +96,11 @@ namespace IXRIRIO.TrovisView4Logic
         public event EventHandler<CAppClosingEventArgs> appClosingEvent;
         public event EventHandler<COnlineProblemEventArgs> onlineModeProblemEvent;
         public event EventHandler<CFlashGUIElementsEventArgs> flashGUIElementsEvent;
+        public event EventHandler<CParameterCommunicationEventArgs> readParametersEvent;
+        public event EventHandler<CParameterCommunicationEventArgs> readOnlineParametersEvent;
+        public event EventHandler<CParameterCommunicationEventArgs> writeParametersEvent;
+        public event EventHandler<CFileOperationEventArgs> startLoadingFileEvent;
+        public event EventHandler<CFileOperationEventArgs> saveFileEvent;
 
         #endregion
 
@@ -143,6 +152,19 @@ namespace IXRIRIO.TrovisView4Logic
         /// Customer data of the current file.
         /// </summary>
         public CTroProjectData projectData { get; private set; }
+
+        /// <summary>
+        /// The user's own folder for files of the current module; created when missing.
+        /// </summary>
+        public string localModuleFilesPath
+        {
+            get
+            {
+                string strPath = Path.Combine(CWindowsSettingsManagerProvider.trovisViewLocalFilesPath, "Modules", database.moduleFullKey);
+                Directory.CreateDirectory(strPath);
+                return strPath;
+            }
+        }
 
         IProjectData IApplicationRemoteControl.projectData
         {
@@ -451,6 +473,7 @@ namespace IXRIRIO.TrovisView4Logic
                 return;
             }
             if (isOnlineMode) {
+                edited = announce(writeParametersEvent, edited);
                 communicationManager.beginCommand("Write", () => operatingMode.run(TTV4Action.Write, () => communicationManager.writeParameters(edited)), onCommandCompleted(null), null);
             }
             invalidateParameters();
@@ -582,7 +605,9 @@ namespace IXRIRIO.TrovisView4Logic
         public ITV4DirectoryTreeNode createVirtualDirectory(IBaseDirectoryTreeNode a_parent, IDirectoryType a_directoryType)
         {
             int nId = --m_nLastVirtualId;
-            CTV4DirectoryTreeNode node = new CTV4DirectoryTreeNode(database, nId, new CTV4Directory(database, nId));
+            // a folder of the user: named "New folder" until the user renames it
+            CTV4Directory directory = new CTV4Directory(database, nId) { nameId = "New folder", isNameEditable = true, individualFlag = true };
+            CTV4DirectoryTreeNode node = new CTV4DirectoryTreeNode(database, nId, directory);
             node.directoryType = a_directoryType;
             addVirtualNode((CDirectoryTreeNode)a_parent, node);
             invalidateAll();
@@ -633,6 +658,86 @@ namespace IXRIRIO.TrovisView4Logic
             }
             invalidateAll();
             fireEvents();
+        }
+
+        /// <summary>
+        /// Adds the nodes to the virtual folder: a parameter node as a linked node, a directory
+        /// node as a new folder of the type, named like it, with its parameters and subdirectories
+        /// in the same way. Raises no events.
+        /// </summary>
+        public void addVirtualTreeNodesWithSubParameters(ITV4DirectoryTreeNode a_directory, List<IBaseTreeNode> a_nodes, IDirectoryType a_directoryType)
+        {
+            foreach (IBaseTreeNode node in a_nodes) {
+                if (node is CTV4ParameterTreeNode) {
+                    addVirtualNode((CDirectoryTreeNode)a_directory, new CVirtualLinkedParameterTreeNode(database, --m_nLastVirtualId, (CTV4ParameterTreeNode)node));
+                }
+                else if (node is CDirectoryTreeNode) {
+                    ITV4DirectoryTreeNode folder = createVirtualDirectory(a_directory, a_directoryType);
+                    folder.treeItemDirectory.currentLanguageName = ((CDirectoryTreeNode)node).directory.name;
+                    addVirtualTreeNodesWithSubParameters(folder, node.childNodes.ToList(), a_directoryType);
+                }
+            }
+        }
+
+        private const string TABLE_VIRTUAL_TREE = "_VirtualTree";
+
+        /// <summary>
+        /// Writes the virtual folders of the type and their linked parameter nodes, in tree order,
+        /// as table "_VirtualTree" (Type DIR or PAR, ID, Parent, Name, Link: the id of the linked
+        /// node of the module tree).
+        /// </summary>
+        public void saveVirtualTreeToDataset(CTurboDataSet a_dataSet, IDirectoryType a_directoryType)
+        {
+            CTurboDataTable table = new CTurboDataTable(TABLE_VIRTUAL_TREE);
+            foreach (string strColumn in new[] { "Type", "ID", "Parent", "Name", "Link" }) {
+                table.addColumn(strColumn);
+            }
+            foreach (IBaseTreeNode node in database.currentTreeTable.nodeList) {
+                CTV4DirectoryTreeNode parent = node.parentTreeNode as CTV4DirectoryTreeNode;
+                CTV4DirectoryTreeNode folder = node as CTV4DirectoryTreeNode;
+                if (folder != null && folder.id < 0 && !(folder is CVirtualLinkedDirectoryTreeNode) && folder.directoryType == a_directoryType) {
+                    table.addRow(new[] { "DIR", id(folder.id), id(parent.id), folder.directory.name, "" });
+                }
+                else if (node is CVirtualLinkedParameterTreeNode && parent != null && parent.directoryType == a_directoryType) {
+                    table.addRow(new[] { "PAR", id(node.id), id(parent.id), "", id(((CVirtualLinkedParameterTreeNode)node).linkedTreeNode.id) });
+                }
+            }
+            a_dataSet.addTable(table);
+        }
+
+        /// <summary>
+        /// Makes the virtual folders of the table "_VirtualTree" again, of the type: a folder whose
+        /// parent is no folder of the table goes below the root; linked nodes the current tree
+        /// lacks are left out. Raises no events.
+        /// </summary>
+        public void loadVirtualTreeFromDataset(CTurboDataSet a_dataSet, IDirectoryType a_directoryType)
+        {
+            CTurboDataTable table = a_dataSet.getTable(TABLE_VIRTUAL_TREE);
+            if (table == null) {
+                throw new InvalidDataException("The data set holds no table " + TABLE_VIRTUAL_TREE + ".");
+            }
+            Dictionary<string, ITV4DirectoryTreeNode> folders = new Dictionary<string, ITV4DirectoryTreeNode>();
+            for (int i = 0; i < table.rowCount; i++) {
+                ITV4DirectoryTreeNode parent;
+                if (!folders.TryGetValue(table.getItem("Parent", i), out parent)) {
+                    parent = (ITV4DirectoryTreeNode)database.currentTreeTable.rootNode;
+                }
+                if (table.getItem("Type", i) == "DIR") {
+                    ITV4DirectoryTreeNode folder = createVirtualDirectory(parent, a_directoryType);
+                    folder.treeItemDirectory.currentLanguageName = table.getItem("Name", i);
+                    folders[table.getItem("ID", i)] = folder;
+                    continue;
+                }
+                IBaseTreeNode linked;
+                if (database.currentTreeTable.nodeDictionary.TryGetValue(CBaseDatabase.parseInt(table.getItem("Link", i), int.MinValue), out linked) && linked is CTV4ParameterTreeNode) {
+                    addVirtualNode((CDirectoryTreeNode)parent, new CVirtualLinkedParameterTreeNode(database, --m_nLastVirtualId, (CTV4ParameterTreeNode)linked));
+                }
+            }
+        }
+
+        private static string id(int a_nId)
+        {
+            return a_nId.ToString(CultureInfo.InvariantCulture);
         }
 
         private void addVirtualNode(CDirectoryTreeNode a_parent, CBaseTreeNode a_node)
@@ -716,6 +821,7 @@ namespace IXRIRIO.TrovisView4Logic
             }
             CTroFile file = new CTroFile();
             file.readFromFile(a_strFileName);
+            startLoadingFileEvent?.Invoke(this, new CFileOperationEventArgs(file));
             int nFileVersion = CBaseDatabase.parseInt(file.headerData.version, database.versionTable.currentVersionNr);
             if (nFileVersion != database.versionTable.currentVersionNr) {
                 changeVersion(nFileVersion);
@@ -754,6 +860,7 @@ namespace IXRIRIO.TrovisView4Logic
             projectData.lastModifiedTime = DateTime.Now;
             CTroFile file = new CTroFile(projectData, new CTroHeaderData(), new CTroParameterData());
             file.readFromDatabase(database, a_directoryTreeNode);
+            saveFileEvent?.Invoke(this, new CFileOperationEventArgs(file));
             file.writeToFile(a_strFileName);
             clearModified();
             fileName = a_strFileName;
@@ -827,7 +934,13 @@ namespace IXRIRIO.TrovisView4Logic
         private void changeVersion(int a_nVersionNr)
         {
             versionChangingEvent?.Invoke(this, EventArgs.Empty);
-            database.loadDatabase(database.databaseFilename, a_nVersionNr);
+            try {
+                database.loadDatabase(database.databaseFilename, a_nVersionNr);
+            }
+            catch (Exception) {
+                versionNotChangedEvent?.Invoke(this, EventArgs.Empty);
+                throw;
+            }
             m_currentDirectory = null;
             setCurrentDirectory(database.currentTreeTable.rootNode);
             lock (m_pendingLock) {
@@ -910,6 +1023,7 @@ namespace IXRIRIO.TrovisView4Logic
                 List<CBaseParameter> parameters = directories.SelectMany(d => d.getAllTreeNodesInDirectory(false))
                     .Where(n => n.isItemVisible && n.isItemReadable)
                     .Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList();
+                parameters = announce(readOnlineParametersEvent, parameters);
                 AsyncCommResult result = operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters));
                 lock (m_pendingLock) {
                     m_bParametersChangedPending = true;
@@ -942,7 +1056,7 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag)
         {
-            List<CBaseParameter> parameters = database.currentParameterTable.parameters.Values.OfType<CBaseParameter>().ToList();
+            List<CBaseParameter> parameters = announce(readParametersEvent, database.currentParameterTable.parameters.Values.OfType<CBaseParameter>().ToList());
             beginDeviceCommand("ReadCompleteDevice", () => operatingMode.run(TTV4Action.All, () => withGlobalHooks("Read", () => communicationManager.readParameters(parameters))), a_callback, a_tag);
         }
 
@@ -956,7 +1070,7 @@ namespace IXRIRIO.TrovisView4Logic
             if (a_bOnlyVisible) {
                 nodes = nodes.Where(n => n.isItemVisible);
             }
-            List<CBaseParameter> parameters = nodes.Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList();
+            List<CBaseParameter> parameters = announce(writeParametersEvent, nodes.Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList());
             beginDeviceCommand("WriteCompleteDevice", () => operatingMode.run(TTV4Action.All, () => withGlobalHooks("Write", () => communicationManager.writeParameters(parameters))), a_callback, a_tag);
         }
 
@@ -966,7 +1080,7 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
         {
-            List<CBaseParameter> parameters = parametersOf(a_treeNodes, a_bIncludeChildren);
+            List<CBaseParameter> parameters = announce(readParametersEvent, parametersOf(a_treeNodes, a_bIncludeChildren));
             beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag);
         }
 
@@ -975,8 +1089,85 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
         {
-            List<CBaseParameter> parameters = parametersOf(a_treeNodes, a_bIncludeChildren);
+            List<CBaseParameter> parameters = announce(writeParametersEvent, parametersOf(a_treeNodes, a_bIncludeChildren));
             beginDeviceCommand("WriteTreeNodes", () => operatingMode.run(TTV4Action.Write, () => communicationManager.writeParameters(parameters)), a_callback, a_tag);
+        }
+
+        public void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, asyncCommunicationDelegate a_callback, object a_tag)
+        {
+            beginReadTreeNodes(a_treeNodes, a_bIncludeChildren, a_bShowProgress, a_bShowErrorMessages, a_bRefreshFirmwareCache, GUIModeHandling.Normal, a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Writes the parameters of the nodes (see parametersOf); see IApplicationRemoteControl for
+        /// the range check, the read back and the dependent parameters.
+        /// </summary>
+        public void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_bReadBack, bool a_bWithDependents, object a_tag)
+        {
+            List<CBaseParameter> parameters = parametersOf(a_treeNodes, a_bIncludeChildren);
+            if (a_bWithDependents) {
+                parameters = parameters.Concat(parameters.SelectMany(p => p.getDirectCommunicationDependetParameters()).OfType<CBaseParameter>()).Distinct().ToList();
+            }
+            List<CBaseParameter> outOfRange = a_bCheckRange ? parameters.Where(p => p.upperLimitFlag || p.lowerLimitFlag).ToList() : new List<CBaseParameter>();
+            foreach (CBaseParameter parameter in outOfRange) {
+                parameter.errorMessage = "Value " + parameter.Value + " outside the range " + parameter.minValue.ToString(CultureInfo.InvariantCulture) + " ... " + parameter.maxValue.ToString(CultureInfo.InvariantCulture);
+            }
+            parameters = announce(writeParametersEvent, parameters.Except(outOfRange).ToList());
+            beginDeviceCommand("WriteTreeNodes", () => operatingMode.run(TTV4Action.Write, () => {
+                AsyncCommResult result = communicationManager.writeParameters(parameters);
+                if (a_bReadBack) {
+                    AsyncCommResult readResult = communicationManager.readParameters(parameters);
+                    result = result == AsyncCommResult.OK ? readResult : result;
+                }
+                return outOfRange.Count > 0 && result == AsyncCommResult.OK ? AsyncCommResult.SuccessWithErrors : result;
+            }), a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Connects to the device for a run of reads and writes; OK when connected.
+        /// </summary>
+        public void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, bool a_bShowErrorMessages, object a_tag)
+        {
+            beginDeviceCommand("ConnectToDevice", () => {
+                communicationManager.openConnection();
+                lock (m_connectionSessions) {
+                    m_connectionSessions.Add(a_sessionId);
+                }
+                return AsyncCommResult.OK;
+            }, a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Ends the run; the connection closes when no run is left.
+        /// </summary>
+        public void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, object a_tag)
+        {
+            beginDeviceCommand("DisconnectFromDevice", () => {
+                bool bLast;
+                lock (m_connectionSessions) {
+                    m_connectionSessions.Remove(a_sessionId);
+                    bLast = m_connectionSessions.Count == 0;
+                }
+                IClientConnection connection = communicationManager.clientConnection;
+                if (bLast && connection != null && connection.isDeviceConnected) {
+                    connection.disconnectFromDevice();
+                }
+                return AsyncCommResult.OK;
+            }, a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Tells the handlers of the event which parameters are about to be read or written; those
+        /// they remove from the list are left out.
+        /// </summary>
+        private List<CBaseParameter> announce(EventHandler<CParameterCommunicationEventArgs> a_event, List<CBaseParameter> a_parameters)
+        {
+            if (a_event == null) {
+                return a_parameters;
+            }
+            CParameterCommunicationEventArgs args = new CParameterCommunicationEventArgs(a_parameters.Cast<IBaseParameter>().ToList());
+            a_event(this, args);
+            return a_parameters.Where(p => args.communicationParameters.Contains(p)).ToList();
         }
 
         /// <summary>

@@ -256,6 +256,7 @@ namespace IXRIRIO.TrovisView4Logic
                     parameters[i].Value = readWriteParameters[i].data;
                     parameters[i].errorMessage = "";
                     parameters[i].parameterSource = TParameterDataSource.device;
+                    parameters[i].lastDeviceTime = DateTime.Now;
                     parameters[i].callCommunicationHook(parameters[i].postReadHook, delayedOperations);
                 }
                 else {
@@ -285,6 +286,8 @@ namespace IXRIRIO.TrovisView4Logic
             for (int i = 0; i < parameters.Count; i++) {
                 if (readWriteParameters[i].errorEnum == RWParameterErrorEnum.OK) {
                     parameters[i].errorMessage = "";
+                    parameters[i].parameterSource = TParameterDataSource.device;
+                    parameters[i].lastDeviceTime = DateTime.Now;
                     parameters[i].callCommunicationHook(parameters[i].postWriteHook, delayedOperations);
                 }
                 else {

@@ -356,7 +356,7 @@ namespace IXRIRIO.View4.UserTreeAddOn
                 {
                     // Only directories that are not the root can be dropped on the empty tree
                     // area.
-                    if (dropCandidate.treeItemType != TTreeItemTypes.DirectoryNode)
+                    if (dropCandidate.treeItemType != TTreeItemTypes.cDirectory)
                     {
                         e.Effects = DragDropEffects.None;
                         break;
@@ -405,7 +405,7 @@ namespace IXRIRIO.View4.UserTreeAddOn
                     {
                         // Only directories can create a cycle. Value nodes may be dropped
                         // anywhere.
-                        if ((dropCandidate.treeItemType == TTreeItemTypes.DirectoryNode)&&(dropTargetIsInSource(parentTreeViewItem.Tag as ITV4DirectoryTreeNode, dropCandidate as ITV4DirectoryTreeNode)))
+                        if ((dropCandidate.treeItemType == TTreeItemTypes.cDirectory)&&(dropTargetIsInSource(parentTreeViewItem.Tag as ITV4DirectoryTreeNode, dropCandidate as ITV4DirectoryTreeNode)))
                         {
                             e.Effects = DragDropEffects.None;
                             break;
@@ -537,11 +537,11 @@ namespace IXRIRIO.View4.UserTreeAddOn
         {
             // User tree: directories must be of the singleton user type, and value nodes count
             // only when their parent directory is of that type.
-            if (a_Node.treeItemType == TTreeItemTypes.DirectoryNode && ((ITV4DirectoryTreeNode)a_Node).directoryType != CUserTreeDirectoryType.singelton)
+            if (a_Node.treeItemType == TTreeItemTypes.cDirectory && ((ITV4DirectoryTreeNode)a_Node).directoryType != CUserTreeDirectoryType.singelton)
             {
                 return false;
             }
-            if(a_Node.treeItemType == TTreeItemTypes.ValueNode && ((ITV4DirectoryTreeNode)a_Node.parentDirectoryTreeNode).directoryType != CUserTreeDirectoryType.singelton)
+            if(a_Node.treeItemType == TTreeItemTypes.cParameter && ((ITV4DirectoryTreeNode)a_Node.parentDirectoryTreeNode).directoryType != CUserTreeDirectoryType.singelton)
             {
                 return false;
             }
@@ -960,7 +960,7 @@ namespace IXRIRIO.View4.UserTreeAddOn
             for (int loopChild = 0; loopChild < m_database.currentTreeTable.rootNode.childNodes.Count; loopChild++)
             {
                 IBaseTreeNode child = m_database.currentTreeTable.rootNode.childNodes[loopChild];
-                if (child.treeItemType == TTreeItemTypes.DirectoryNode && ((ITV4DirectoryTreeNode)child).directoryType == CUserTreeDirectoryType.singelton)
+                if (child.treeItemType == TTreeItemTypes.cDirectory && ((ITV4DirectoryTreeNode)child).directoryType == CUserTreeDirectoryType.singelton)
                 {
                     return false;
                 }
@@ -981,7 +981,7 @@ namespace IXRIRIO.View4.UserTreeAddOn
             for (int loopChild = 0; loopChild < m_database.currentTreeTable.rootNode.childNodes.Count; loopChild++)
             {
                 IBaseTreeNode child = m_database.currentTreeTable.rootNode.childNodes[loopChild];
-                if (child.treeItemType == TTreeItemTypes.DirectoryNode && ((ITV4DirectoryTreeNode)child).directoryType == CUserTreeDirectoryType.singelton)
+                if (child.treeItemType == TTreeItemTypes.cDirectory && ((ITV4DirectoryTreeNode)child).directoryType == CUserTreeDirectoryType.singelton)
                 {
                     m_applicationRemoteControl.deleteVirtualTreeNode(child);
                     loopChild--;
@@ -1141,7 +1141,7 @@ namespace IXRIRIO.View4.UserTreeAddOn
             if ((!isUserTreeEmpty()) && ((m_ctrlRecentTreeCombobox.SelectedItem == null) || a_bIgnoreSelection))
             {
                 ProviderMessageBoxResultEx result = (m_database.getAdditionalValue("MessageBoxProvider") as IMessageBoxProvider).Show(m_rm.getString("strCheckSave"), m_rm.getString("strCheckSaveDesc"),
-                                 m_database.getAdditionalValue("ApplicationTitle").ToString(), new string[] { m_rm.getString("strSaveButton"), m_rm.getString("strDontSaveButton"), m_rm.getString("strCancelButton") }, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
+                                 m_database.getAdditionalValue("ApplicationTitle").ToString(), new string[] { m_rm.getString("strSaveButton"), m_rm.getString("strDontSaveButton"), m_rm.getString("strCancelButton") }, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1, null, null);
                 // Button1 saves and passes on the result of saveAs, so cancelling the save dialog
                 // or a failed write also stops the action. Button2 discards the tree and Button3
                 // cancels it. Any other result falls through and counts as allowed.

@@ -57,9 +57,15 @@ namespace IXRIRIO.BaseResourceManager
             return m_strLanguage;
         }
 
+        /// <summary>
+        /// Raised by setLanguage after the language has changed.
+        /// </summary>
+        public event EventHandler languageChangedEvent;
+
         public virtual void setLanguage(string a_strLanguage)
         {
             m_strLanguage = a_strLanguage;
+            languageChangedEvent?.Invoke(this, EventArgs.Empty);
         }
 
         /// <summary>

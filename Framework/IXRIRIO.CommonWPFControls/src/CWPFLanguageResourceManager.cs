@@ -5,6 +5,7 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using IXRIRIO.BaseResourceManager;
+using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.CommonWPFControls {
   /// <summary>
@@ -29,6 +30,13 @@ namespace IXRIRIO.CommonWPFControls {
       }
       catch (FileNotFoundException) {
       }
+    }
+
+    /// <summary>
+    /// The texts of a table laid out as the table "Strings" of a language file.
+    /// </summary>
+    public CWPFLanguageResourceManager(CTurboDataTable a_table)
+      : base(a_table) {
     }
 
     public void translateControl(DependencyObject a_control) {

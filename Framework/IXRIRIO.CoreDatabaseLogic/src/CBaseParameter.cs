@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.CoreDatabaseLogic
@@ -12,7 +13,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// the value as the device holds it; the processed value is what the user sees, made by the
     /// convert hooks of the parameter or by the formatting of the parameter class.
     /// </summary>
-    public abstract class CBaseParameter : IBaseParameter, ITreeItem
+    public abstract class CBaseParameter : IBaseParameter, ITreeItem, ITV4Parameter
     {
         private string m_strValue = "";
         private string m_strNameId = "";
@@ -83,6 +84,22 @@ namespace IXRIRIO.CoreDatabaseLogic
         public int iconIndex { get; set; } = -1;
 
         public TParameterDataSource parameterSource { get; set; }
+
+        /// <summary>
+        /// When the value was last read from or written to the device.
+        /// </summary>
+        public DateTime lastDeviceTime { get; set; }
+
+        public void setValueAndParameterSource(string a_strValue, TParameterDataSource a_source)
+        {
+            parameterSource = a_source;
+            setProcessed(a_strValue);
+        }
+
+        public IEnumerable<IBaseParameter> getDirectCommunicationDependetParameters()
+        {
+            return hooks.SelectMany(h => h.getParameterArguments(database)).Where(p => p != this).Distinct().ToList();
+        }
 
         public IBaseTreeNode currentTreeNode
         {
@@ -314,6 +331,11 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// </summary>
         public void setProcessed(string a_strProcessed)
         {
+            Value = getRawFromProcessed(a_strProcessed);
+        }
+
+        public string getRawFromProcessed(string a_strProcessed)
+        {
             string strRaw;
             if (convertToRawHook == null)
             {
@@ -328,7 +350,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             {
                 throw new ArgumentException("No valid value for parameter " + id + ": " + a_strProcessed);
             }
-            Value = strRaw;
+            return strRaw;
         }
 
         /// <summary>

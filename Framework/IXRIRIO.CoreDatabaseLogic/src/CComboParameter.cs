@@ -12,7 +12,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// offered ("0;2..4"). Toggle: the program
     /// steps through the values instead of showing a dialog.
     /// </summary>
-    public class CComboParameter : CBaseParameter
+    public class CComboParameter : CBaseParameter, IBaseComboParameter
     {
         private string m_strTableName = "";
         private string m_strValueColumn = "Value";

@@ -9,7 +9,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// A text parameter (Type STRING): MaxLength in bytes (none: no limit), StringType ASCII,
     /// UTF8 or UTF16.
     /// </summary>
-    public class CStringParameter : CBaseParameter
+    public class CStringParameter : CBaseParameter, IBaseStringParameter
     {
         public CStringParameter(CBaseDatabase a_database, int a_nId)
             : base(a_database, a_nId)

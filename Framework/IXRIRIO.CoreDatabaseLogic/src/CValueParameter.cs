@@ -10,7 +10,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// convert hooks the processed value is the raw value with that many decimals. A range hook
     /// may narrow the limits: it answers raw values, "min;max" or ranges such as "0..3;18".
     /// </summary>
-    public class CValueParameter : CBaseParameter
+    public class CValueParameter : CBaseParameter, IBaseValueParameter
     {
         private double m_dMinValue = double.MinValue;
         private double m_dMaxValue = double.MaxValue;

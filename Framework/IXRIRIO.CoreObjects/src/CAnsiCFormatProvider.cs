@@ -8,13 +8,14 @@ namespace IXRIRIO.CoreObjects
     /// <summary>
     /// Formats values with ANSI C printf specs in String.Format:
     /// <c>String.Format(new CAnsiCFormatProvider(), "{0:%6.2f}", value)</c>. A spec is
-    /// %[flags][width][.precision]conversion with the flags - + 0 space #, the conversions
-    /// d i u f F e E g G x X o s c, and %% for a percent sign; text around the spec is kept. Numbers
-    /// are written with the invariant culture. A format without a spec is a .NET format of the value.
+    /// %[flags][width][.precision][length]conversion with the flags - + 0 space #, the conversions
+    /// d i u f F e E g G x X o s c (a length h, hh, l, ll, L is ignored), and %% for a percent
+    /// sign; text around the spec is kept. Numbers are written with the invariant culture. A format
+    /// without a spec is a .NET format of the value.
     /// </summary>
     public class CAnsiCFormatProvider : IFormatProvider, ICustomFormatter
     {
-        private static readonly Regex s_spec = new Regex(@"%(%|([-+ 0#]*)(\d+)?(?:\.(\d*))?([diufFeEgGxXosc]))");
+        private static readonly Regex s_spec = new Regex(@"%(%|([-+ 0#]*)(\d+)?(?:\.(\d*))?(?:hh|h|ll|l|L)?([diufFeEgGxXosc]))");
 
         /// <summary>
         /// True when the text holds a printf spec.

@@ -6,6 +6,9 @@ namespace IXRIRIO.CoreObjects
     public interface IBaseDirectory
     {
         string name { get; }
+
+        /// <summary>The shown name in the current language; kept when set only for an editable name.</summary>
+        string currentLanguageName { get; set; }
         IBaseDatabase database { get; }
         bool hasSIF { get; }
         string SIFClassName { get; }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace IXRIRIO.CoreObjects
 {
     /// <summary>
@@ -34,7 +36,34 @@ namespace IXRIRIO.CoreObjects
         bool lowerLimitFlag { get; }
 
         /// <summary>The raw value.</summary>
-        string Value { get; }
+        string Value { get; set; }
+
+        double doubleValue { get; set; }
+        string defaultValue { get; }
+        string communicationItem { get; }
+        string errorMessage { get; set; }
+        TParameterDataSource parameterSource { get; set; }
+        double minValue { get; }
+        double maxValue { get; }
+
+        /// <summary>The answer of the range hook; "" without one.</summary>
+        string rangeString { get; }
+
+        /// <summary>
+        /// The raw value of a shown one, without storing it; throws an ArgumentException for a text
+        /// the parameter does not take.
+        /// </summary>
+        string getRawFromProcessed(string a_strProcessed);
+
+        /// <summary>
+        /// The parameters that the hooks of this parameter name (directly).
+        /// </summary>
+        IEnumerable<IBaseParameter> getDirectCommunicationDependetParameters();
+
+        /// <summary>
+        /// Sets the shown value and the source of the value in one step.
+        /// </summary>
+        void setValueAndParameterSource(string a_strValue, TParameterDataSource a_source);
 
         /// <summary>The value as shown to the user.</summary>
         string getProcessed();

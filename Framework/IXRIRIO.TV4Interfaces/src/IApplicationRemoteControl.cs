@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.TV4Interfaces
 {
@@ -69,6 +70,22 @@ namespace IXRIRIO.TV4Interfaces
         void deleteVirtualTreeNode(IBaseTreeNode a_node);
 
         /// <summary>
+        /// Adds the nodes to the virtual folder: a parameter node as a linked node, a directory
+        /// node as a new folder of the type with its parameters and subdirectories alike.
+        /// </summary>
+        void addVirtualTreeNodesWithSubParameters(ITV4DirectoryTreeNode a_directory, List<IBaseTreeNode> a_nodes, IDirectoryType a_directoryType);
+
+        /// <summary>
+        /// Writes the virtual folders of the type with their linked nodes into the data set.
+        /// </summary>
+        void saveVirtualTreeToDataset(CTurboDataSet a_dataSet, IDirectoryType a_directoryType);
+
+        /// <summary>
+        /// Makes the virtual folders of the type that the data set holds again (raises no events).
+        /// </summary>
+        void loadVirtualTreeFromDataset(CTurboDataSet a_dataSet, IDirectoryType a_directoryType);
+
+        /// <summary>
         /// While online, the parameters of the added directories are read besides those of the
         /// current directory.
         /// </summary>
@@ -132,6 +149,64 @@ namespace IXRIRIO.TV4Interfaces
         /// Sets the parameters below the nodes to their defaults.
         /// </summary>
         void setTreeNodesToDefault(IList<IBaseTreeNode> a_treeNodes);
+
+        /// <summary>
+        /// As the other form, with GUIModeHandling.Normal.
+        /// </summary>
+        void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, asyncCommunicationDelegate a_callback, object a_tag);
+
+        /// <summary>
+        /// Raises the collected changes.
+        /// </summary>
+        void fireEvents();
+
+        /// <summary>
+        /// Raised before the database is loaded in another version.
+        /// </summary>
+        event EventHandler versionChangingEvent;
+
+        /// <summary>
+        /// Raised instead of versionChangedEvent when the version change announced by
+        /// versionChangingEvent failed.
+        /// </summary>
+        event EventHandler versionNotChangedEvent;
+
+        /// <summary>
+        /// The user's own folder for files of the current module; created when missing.
+        /// </summary>
+        string localModuleFilesPath { get; }
+
+        /// <summary>
+        /// Writes the parameters of the nodes: a_bCheckRange leaves out (with an error message)
+        /// values outside their range, a_bReadBack reads the written parameters again,
+        /// a_bWithDependents writes the parameters their hooks name too.
+        /// </summary>
+        void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_bReadBack, bool a_bWithDependents, object a_tag);
+
+        /// <summary>
+        /// Opens the device connection for a run of reads and writes (one id for the run); it stays
+        /// open until the last run is closed by beginDisconnectFromDevice.
+        /// </summary>
+        void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, bool a_bShowErrorMessages, object a_tag);
+        void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, object a_tag);
+
+        /// <summary>
+        /// Raised before parameters are read from the device (online mode: readOnlineParametersEvent)
+        /// or written to it; parameters a handler removes are not read or written.
+        /// </summary>
+        event EventHandler<CParameterCommunicationEventArgs> readParametersEvent;
+        event EventHandler<CParameterCommunicationEventArgs> readOnlineParametersEvent;
+        event EventHandler<CParameterCommunicationEventArgs> writeParametersEvent;
+
+        /// <summary>
+        /// Raised when a parameter file has been read, before its values are taken over.
+        /// </summary>
+        event EventHandler<CFileOperationEventArgs> startLoadingFileEvent;
+
+        /// <summary>
+        /// Raised when a parameter file is saved, before it is written.
+        /// </summary>
+        event EventHandler<CFileOperationEventArgs> saveFileEvent;
 
         bool saveFileAs(IBaseDirectoryTreeNode a_directory);
         void printDirectory(IBaseDirectoryTreeNode a_directory);

@@ -11,6 +11,6 @@ namespace IXRIRIO.TV4Interfaces
         TParameterDataSource parameterSource { get; set; }
 
         /// <summary>When the value was last read from or written to the device.</summary>
-        DateTime lastDeviceTime { get; }
+        DateTime lastDeviceTime { get; set; }
     }
 }

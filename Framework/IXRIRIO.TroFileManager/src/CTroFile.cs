@@ -6,6 +6,7 @@ using System.Linq;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TurboDataSet;
+using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TroFileManager
 {
@@ -15,7 +16,7 @@ namespace IXRIRIO.TroFileManager
     /// "_Parameters" (ID, Value, Processed, Type) and "_AdditionalFiles" (FileName, Data in
     /// base64). Screen modules add tables of their own to <see cref="dataSet"/>.
     /// </summary>
-    public class CTroFile
+    public class CTroFile : ITroFile
     {
         private const string TABLE_HEADER = "_Header";
         private const string TABLE_PROJECT = "_Project";

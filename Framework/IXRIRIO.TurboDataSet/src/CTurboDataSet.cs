@@ -68,13 +68,39 @@ namespace IXRIRIO.TurboDataSet
             }
         }
 
+        public int tableCount
+        {
+            get { return m_tables.Count; }
+        }
+
         /// <summary>
         /// Replaces the tables of this set by those of the file.
         /// </summary>
         public void readXml(string a_strFileName)
         {
-            XDocument doc = XDocument.Load(a_strFileName, LoadOptions.PreserveWhitespace);
-            XElement root = doc.Root;
+            readXml(a_strFileName, false);
+        }
+
+        /// <summary>
+        /// Reads the tables of the file: with a_bMerge they are added to the set (a table of the
+        /// same name is replaced), else they replace the tables of the set.
+        /// </summary>
+        public void readXml(string a_strFileName, bool a_bMerge)
+        {
+            readDocument(XDocument.Load(a_strFileName, LoadOptions.PreserveWhitespace), a_strFileName, a_bMerge);
+        }
+
+        /// <summary>
+        /// Replaces the tables of this set by those of the stream.
+        /// </summary>
+        public void readXml(Stream a_stream)
+        {
+            readDocument(XDocument.Load(a_stream, LoadOptions.PreserveWhitespace), "the stream", false);
+        }
+
+        private void readDocument(XDocument a_doc, string a_strFileName, bool a_bMerge)
+        {
+            XElement root = a_doc.Root;
             if (root == null || root.Name.LocalName != ELEMENT_DATASET)
             {
                 throw new InvalidDataException("'" + a_strFileName + "' is no " + ELEMENT_DATASET + " file.");
@@ -101,14 +127,44 @@ namespace IXRIRIO.TurboDataSet
                 tables.Add(table);
             }
 
-            m_tables.Clear();
-            m_tables.AddRange(tables);
+            if (!a_bMerge)
+            {
+                m_tables.Clear();
+            }
+            foreach (CTurboDataTable table in tables)
+            {
+                addTable(table);
+            }
         }
 
         /// <summary>
         /// Writes all tables of this set to the file (UTF-8), replacing it.
         /// </summary>
         public void saveXml(string a_strFileName)
+        {
+            using (XmlWriter writer = XmlWriter.Create(a_strFileName, writerSettings))
+            {
+                new XDocument(createDocumentRoot()).Save(writer);
+            }
+        }
+
+        /// <summary>
+        /// Writes all tables of this set to the stream (UTF-8); the stream stays open.
+        /// </summary>
+        public void saveXml(Stream a_stream)
+        {
+            using (XmlWriter writer = XmlWriter.Create(a_stream, writerSettings))
+            {
+                new XDocument(createDocumentRoot()).Save(writer);
+            }
+        }
+
+        private static XmlWriterSettings writerSettings
+        {
+            get { return new XmlWriterSettings() { Indent = true, Encoding = new UTF8Encoding(false), CloseOutput = false }; }
+        }
+
+        private XElement createDocumentRoot()
         {
             XElement root = new XElement(ELEMENT_DATASET);
             foreach (CTurboDataTable table in m_tables)
@@ -129,11 +185,7 @@ namespace IXRIRIO.TurboDataSet
                 }
                 root.Add(tableElement);
             }
-            XmlWriterSettings settings = new XmlWriterSettings() { Indent = true, Encoding = new UTF8Encoding(false) };
-            using (XmlWriter writer = XmlWriter.Create(a_strFileName, settings))
-            {
-                new XDocument(root).Save(writer);
-            }
+            return root;
         }
     }
 }

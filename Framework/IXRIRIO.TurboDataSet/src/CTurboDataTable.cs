@@ -139,6 +139,27 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
+        /// Appends a row with these items in column order; items missing at the end stay empty.
+        /// </summary>
+        public void addRow(string[] a_values)
+        {
+            if (a_values.Length > m_columns.Count)
+            {
+                throw new ArgumentException("The row has more items than the table '" + name + "' has columns.");
+            }
+            addRow((IList<string>)a_values.Select(v => v ?? string.Empty).ToList());
+        }
+
+        /// <summary>
+        /// Index of the first row whose item in the column is the value; -1 when none.
+        /// </summary>
+        public int findRowIndex(string a_strColumn, string a_strValue)
+        {
+            int nColumn = requireColumn(a_strColumn);
+            return m_rows.FindIndex(r => r[nColumn] == a_strValue);
+        }
+
+        /// <summary>
         /// The items of a row in column order.
         /// </summary>
         public string[] getRow(int a_nRow)
