@@ -40,7 +40,7 @@ namespace IXRIRIO.TestDeviceAddOn
                 // afterwards which nodes the read actually reached: only those end up with device
                 // as source.
                 testEntry.treeNode.treeItemParameter.errorMessage = null;
-                testEntry.treeNode.treeItemParameter.parameterSource = TParameterDataSource.TYPE_STANDARD;
+                testEntry.treeNode.treeItemParameter.parameterSource = TParameterDataSource.constant;
             }
 
             onProgress("Lesen der Parameter...");
@@ -98,7 +98,7 @@ namespace IXRIRIO.TestDeviceAddOn
                 return;
             }
 
-            if (parameter.parameterSource != TParameterDataSource.TYPE_DEVICE)
+            if (parameter.parameterSource != TParameterDataSource.device)
             {
                 a_entry.testResult = "Nicht getestet (wurde nicht gelesen)";
                 return;

@@ -63,7 +63,7 @@ namespace IXRIRIO.TestDeviceAddOn
                     m_workingEntries.Add(testEntry);
                     testEntry.treeNode.treeItemParameter.errorMessage = null;
                     testEntry.testResult = "Warten...";
-                    testEntry.treeNode.treeItemParameter.parameterSource = TParameterDataSource.TYPE_STANDARD;
+                    testEntry.treeNode.treeItemParameter.parameterSource = TParameterDataSource.constant;
                 }
                 else
                 {

@@ -52,12 +52,12 @@ namespace IXRIRIO.TestDeviceAddOn
                     m_workingEntries.Add(entry);
                     entry.treeNode.treeItemParameter.errorMessage = null;
 
-                    // The null error message and None source set here are what
+                    // The null error message and constant source set here are what
                     // checkCommunicationError later inspects, so they must be cleared before the
                     // first write.
                     entry.testResult = "Warten...";
 
-                    entry.treeNode.treeItemParameter.parameterSource = TParameterDataSource.None;
+                    entry.treeNode.treeItemParameter.parameterSource = TParameterDataSource.constant;
                 }
                 else
                 {
@@ -74,7 +74,7 @@ namespace IXRIRIO.TestDeviceAddOn
         /// </summary>
         private void communicationDone(AsyncCommResult a_result, bool a_bVersionConverted, object a_tag)
         {
-            if(a_result!=AsyncCommResult.Success)
+            if(a_result!=AsyncCommResult.OK)
             {
                 MethodInvoker code=delegate()
                     {
@@ -355,7 +355,7 @@ namespace IXRIRIO.TestDeviceAddOn
                 entry.testResult = "Fehler: " + entry.treeNode.treeItemParameter.errorMessage;
                 return false;
             }
-            if (entry.treeNode.treeItemParameter.parameterSource != TParameterDataSource.DataPoint)
+            if (entry.treeNode.treeItemParameter.parameterSource != TParameterDataSource.device)
             {
                 entry.testResult = "Datenpunkt wurde nicht geschrieben.";
                 return false;
@@ -372,7 +372,7 @@ namespace IXRIRIO.TestDeviceAddOn
             a_treeNode.treeItemParameter.Value = (a_treeNode.treeItemParameter.minValue + (a_treeNode.treeItemParameter.maxValue - a_treeNode.treeItemParameter.minValue) / 2).ToString(CultureInfo.InvariantCulture);
             // Set to an empty string, not null; both checks treat empty and null alike.
             a_treeNode.treeItemParameter.errorMessage = "";
-            a_treeNode.treeItemParameter.parameterSource = TParameterDataSource.None;
+            a_treeNode.treeItemParameter.parameterSource = TParameterDataSource.constant;
         }
 
         /// <summary>

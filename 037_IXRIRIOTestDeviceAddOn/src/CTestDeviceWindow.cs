@@ -8,8 +8,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.GUIBaseFramework;
-using IXRIRIO.SSGUIF;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
@@ -313,12 +311,12 @@ namespace IXRIRIO.TestDeviceAddOn
 
     public TDockSituations defaultDock
     {
-      get { return TDockSituations.bottom; }
+      get { return TDockSituations.dockBottom; }
     }
 
     public TDockSituations allowedDocking
     {
-      get { return TDockSituations.allDocking ; }
+      get { return TDockSituations.dockLeft | TDockSituations.dockTop | TDockSituations.dockRight | TDockSituations.dockBottom | TDockSituations.floating | TDockSituations.multiDock; }
     }
 
     public Guid mergeWithWindow
@@ -361,7 +359,7 @@ namespace IXRIRIO.TestDeviceAddOn
     /// </summary>
     private void addTreeNodeToList(IBaseTreeNode a_node)
     {
-      if (a_node.treeItemType == TTreeItemTypes.parameter )
+      if (a_node.treeItemType == TTreeItemTypes.cParameter )
         m_treeNodeList.Add(new CTreeNodeTestEntry(a_node));
       foreach (IBaseTreeNode node in a_node.childNodes)
       {
@@ -525,7 +523,7 @@ namespace IXRIRIO.TestDeviceAddOn
         if (m_database.currentTreeTable.nodeDictionary.ContainsKey(tid))
         {
           IBaseTreeNode node = m_database.currentTreeTable.nodeDictionary[tid];
-          if (node.treeItemType == TTreeItemTypes.parameter)
+          if (node.treeItemType == TTreeItemTypes.cParameter)
           {
             if (node.treeItemParameter.id == pid)
             {
@@ -546,7 +544,7 @@ namespace IXRIRIO.TestDeviceAddOn
       if (notloadedcount>0)
       {
         notloadednodes = notloadedcount.ToString() + " Parameter konnten nicht zugeordnet werden (TROVIS-VIEW Datenbank wurde umgebaut):" + Environment.NewLine + notloadednodes;
-        ((IMessageBoxProvider)m_database.getAdditionalValue("MessageBoxProvider")).Show("Es wurden nicht alle Parameter geladen.", notloadednodes, "TestDeviceAddOn", ProviderMessageBoxButtons.ok, ProviderMessageBoxIcon.warning, ProviderMessageBoxDefaultButton.button1);
+        ((IMessageBoxProvider)m_database.getAdditionalValue("MessageBoxProvider")).Show("Es wurden nicht alle Parameter geladen.", notloadednodes, "TestDeviceAddOn", ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
       }
       updateRepeatedParameters();
     }

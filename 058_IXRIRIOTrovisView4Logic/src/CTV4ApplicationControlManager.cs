@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
 using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreDatabaseLogic;
@@ -679,17 +680,39 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
 
+        /// <summary>
+        /// Adds to the virtual folder a value parameter that the module database does not hold
+        /// (its reads and writes are served by the add-on through the parameter events), with the
+        /// first id from a_nStartID on that the tree and the database leave free. The decimals
+        /// are the precision of the ANSI C format ("%0.3lf": 3).
+        /// </summary>
+        public ITV4TreeNode createVirtualValueParameter(string a_strName, ITV4DirectoryTreeNode a_directory, TTreeItemFlags a_flags, string a_strComment, string a_strHelp, string a_strFormat, string a_strUnit, double a_dMin, double a_dMax, double a_dDefault, string a_strCommunicationItem, int a_nStartID)
+        {
+            int nId = a_nStartID;
+            while (database.currentTreeTable.nodeDictionary.ContainsKey(nId) || database.getParameter(nId) != null) {
+                nId++;
+            }
+            Match precision = Regex.Match(a_strFormat ?? "", @"%[-+ 0#]*\d*\.(\d+)");
+            int nDecimals = precision.Success ? int.Parse(precision.Groups[1].Value, CultureInfo.InvariantCulture) : 0;
+            CTV4ValueParameter parameter = CTV4ValueParameter.createVirtual(database, nId, a_strName, a_strComment, a_strHelp, a_strUnit, nDecimals, a_dMin, a_dMax, a_dDefault, a_strCommunicationItem);
+            parameter.treeItemFlags = a_flags;
+            CTV4ParameterTreeNode node = new CTV4ParameterTreeNode(database, nId, parameter);
+            addVirtualNode((CDirectoryTreeNode)a_directory, node);
+            return node;
+        }
+
         private const string TABLE_VIRTUAL_TREE = "_VirtualTree";
 
         /// <summary>
         /// Writes the virtual folders of the type and their linked parameter nodes, in tree order,
         /// as table "_VirtualTree" (Type DIR or PAR, ID, Parent, Name, Link: the id of the linked
-        /// node of the module tree).
+        /// node of the module tree), and the value parameters made by createVirtualValueParameter
+        /// (Type VAL with their properties and value).
         /// </summary>
         public void saveVirtualTreeToDataset(CTurboDataSet a_dataSet, IDirectoryType a_directoryType)
         {
             CTurboDataTable table = new CTurboDataTable(TABLE_VIRTUAL_TREE);
-            foreach (string strColumn in new[] { "Type", "ID", "Parent", "Name", "Link" }) {
+            foreach (string strColumn in new[] { "Type", "ID", "Parent", "Name", "Link", "Comment", "Help", "Unit", "Decimals", "Min", "Max", "Default", "CommunicationItem", "Flags", "Value" }) {
                 table.addColumn(strColumn);
             }
             foreach (IBaseTreeNode node in database.currentTreeTable.nodeList) {
@@ -701,14 +724,20 @@ namespace IXRIRIO.TrovisView4Logic
                 else if (node is CVirtualLinkedParameterTreeNode && parent != null && parent.directoryType == a_directoryType) {
                     table.addRow(new[] { "PAR", id(node.id), id(parent.id), "", id(((CVirtualLinkedParameterTreeNode)node).linkedTreeNode.id) });
                 }
+                else if (node is CTV4ParameterTreeNode && parent != null && parent.id < 0 && parent.directoryType == a_directoryType) {
+                    CTV4ValueParameter parameter = (CTV4ValueParameter)((CTV4ParameterTreeNode)node).parameter;
+                    table.addRow(new[] { "VAL", id(node.id), id(parent.id), parameter.name, "", parameter.comment, parameter.help, parameter.unit, id(parameter.getDecimalPlaces()),
+                        parameter.minValue.ToString("R", CultureInfo.InvariantCulture), parameter.maxValue.ToString("R", CultureInfo.InvariantCulture),
+                        parameter.defaultValue, parameter.communicationItem, id((int)parameter.treeItemFlags), parameter.Value });
+                }
             }
             a_dataSet.addTable(table);
         }
 
         /// <summary>
-        /// Makes the virtual folders of the table "_VirtualTree" again, of the type: a folder whose
-        /// parent is no folder of the table goes below the root; linked nodes the current tree
-        /// lacks are left out. Raises no events.
+        /// Makes the virtual folders of the table "_VirtualTree" again, of the type, with their
+        /// value parameters: a folder whose parent is no folder of the table goes below the root;
+        /// linked nodes the current tree lacks are left out. Raises no events.
         /// </summary>
         public void loadVirtualTreeFromDataset(CTurboDataSet a_dataSet, IDirectoryType a_directoryType)
         {
@@ -726,6 +755,16 @@ namespace IXRIRIO.TrovisView4Logic
                     ITV4DirectoryTreeNode folder = createVirtualDirectory(parent, a_directoryType);
                     folder.treeItemDirectory.currentLanguageName = table.getItem("Name", i);
                     folders[table.getItem("ID", i)] = folder;
+                    continue;
+                }
+                if (table.getItem("Type", i) == "VAL") {
+                    CTV4ValueParameter parameter = CTV4ValueParameter.createVirtual(database, CBaseDatabase.parseInt(table.getItem("ID", i), 0), table.getItem("Name", i),
+                        table.getItem("Comment", i), table.getItem("Help", i), table.getItem("Unit", i), CBaseDatabase.parseInt(table.getItem("Decimals", i), 0),
+                        CBaseDatabase.parseDouble(table.getItem("Min", i), double.MinValue), CBaseDatabase.parseDouble(table.getItem("Max", i), double.MaxValue),
+                        CBaseDatabase.parseDouble(table.getItem("Default", i), 0), table.getItem("CommunicationItem", i));
+                    parameter.treeItemFlags = (TTreeItemFlags)CBaseDatabase.parseInt(table.getItem("Flags", i), 0);
+                    parameter.Value = table.getItem("Value", i);
+                    addVirtualNode((CDirectoryTreeNode)parent, new CTV4ParameterTreeNode(database, parameter.id, parameter));
                     continue;
                 }
                 IBaseTreeNode linked;

@@ -1,6 +1,8 @@
 using System.Collections.Generic;
+using System.Globalization;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.TrovisView4Logic
 {
@@ -19,6 +21,23 @@ namespace IXRIRIO.TrovisView4Logic
         public CTV4ValueParameter(CBaseDatabase a_database, int a_nId)
             : base(a_database, a_nId)
         {
+        }
+
+        /// <summary>
+        /// A value parameter that the module database does not hold (one that an add-on serves),
+        /// made from its properties as from a row of table "_Parameters".
+        /// </summary>
+        public static CTV4ValueParameter createVirtual(CBaseDatabase a_database, int a_nId, string a_strName, string a_strComment, string a_strHelp, string a_strUnit, int a_nDecimals, double a_dMin, double a_dMax, double a_dDefault, string a_strCommunicationItem)
+        {
+            CTurboDataTable table = new CTurboDataTable("_Parameters");
+            foreach (string strColumn in new[] { "Name", "Comment", "Help", "Unit", "Decimals", "Min", "Max", "Default", "CommunicationItem" }) {
+                table.addColumn(strColumn);
+            }
+            table.addRow(new[] { a_strName, a_strComment, a_strHelp, a_strUnit, a_nDecimals.ToString(CultureInfo.InvariantCulture),
+                a_dMin.ToString("R", CultureInfo.InvariantCulture), a_dMax.ToString("R", CultureInfo.InvariantCulture), a_dDefault.ToString("R", CultureInfo.InvariantCulture), a_strCommunicationItem });
+            CTV4ValueParameter parameter = new CTV4ValueParameter(a_database, a_nId);
+            parameter.load(table, 0);
+            return parameter;
         }
 
         protected override CSimpleEditActionResult editValue(IBaseTreeNode a_treeNode, IList<IDelayedOperation> a_delayedOperations)

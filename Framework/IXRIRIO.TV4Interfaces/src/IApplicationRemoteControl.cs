@@ -70,6 +70,12 @@ namespace IXRIRIO.TV4Interfaces
         void deleteVirtualTreeNode(IBaseTreeNode a_node);
 
         /// <summary>
+        /// Adds to the virtual folder a value parameter that the module database does not hold; its
+        /// id is the first from a_nStartID on that is free.
+        /// </summary>
+        ITV4TreeNode createVirtualValueParameter(string a_strName, ITV4DirectoryTreeNode a_directory, TTreeItemFlags a_flags, string a_strComment, string a_strHelp, string a_strFormat, string a_strUnit, double a_dMin, double a_dMax, double a_dDefault, string a_strCommunicationItem, int a_nStartID);
+
+        /// <summary>
         /// Adds the nodes to the virtual folder: a parameter node as a linked node, a directory
         /// node as a new folder of the type with its parameters and subdirectories alike.
         /// </summary>
