@@ -13,9 +13,7 @@ using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.EmulatorIOCommunication;
 using System.Collections.ObjectModel;
-using IXRIRIO.SSGUIF;
 using System.Windows.Threading;
-using IXRIRIO.CommonTools;
 using System.Net;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.CommonWPFControls;
@@ -46,6 +44,12 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
 
         #endregion
 
+        public CEmulatorIOCommunicationAddOnWindow()
+        {
+            createdDirectoryTreeNodes = new ObservableCollection<ITV4DirectoryTreeNode>();
+            InitializeComponent();
+        }
+
         #region IAddOnWindow interface
 
         public Guid guid
@@ -55,12 +59,12 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
 
         public TDockSituations defaultDock
         {
-            get { return TDockSituations.eDockRight; }
+            get { return TDockSituations.dockRight; }
         }
 
         public TDockSituations allowedDocking
         {
-            get { return TDockSituations.eDockAll; }
+            get { return TDockSituations.dockLeft | TDockSituations.dockTop | TDockSituations.dockRight | TDockSituations.dockBottom | TDockSituations.floating | TDockSituations.multiDock | TDockSituations.dockMaximized; }
         }
 
         public Guid mergeWithWindow
@@ -206,7 +210,7 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
                     // The "r" format with the invariant culture gives a round-trip text, so the
                     // value parses back to the same double whatever the UI culture is.
                     string parameterIOValue = parameterIoInfo.Value.ToString("r", CultureInfo.InvariantCulture);
-                    parameter.setValueAndParameterSource(parameterIOValue, TParameterDataSource.eOnline);
+                    parameter.setValueAndParameterSource(parameterIOValue, TParameterDataSource.device);
                     parameter.lastDeviceTime = dateTimeNow;
                 }
             }
@@ -247,7 +251,7 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
                         deviceIoInfo.Value = parameter.doubleValue;
 
                         parameter.errorMessage = null;
-                        parameter.parameterSource = TParameterDataSource.eOnline;
+                        parameter.parameterSource = TParameterDataSource.device;
                         parameter.lastDeviceTime = dateTimeNow;
 
                         if (!devCommIoInfos.ContainsKey(deviceCommunication))
@@ -324,25 +328,25 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
                 bool isAnyInput = groupedIo.Any(x => x.isInput);
                 bool isAnyOutput = groupedIo.Any(x => x.isInput == false);
 
-                TTreeItemFlags parameterFlags = TTreeItemFlags.eFlagVisible;
+                TTreeItemFlags parameterFlags = TTreeItemFlags.item_visible;
 
                 if (isAnyInput)
                 {
                     // if at least one input at local site
-                    parameterFlags |= TTreeItemFlags.eIsInput;
+                    parameterFlags |= TTreeItemFlags.item_writeable;
                 }
 
                 if (isAnyOutput)
                 {
                     // if one output
-                    parameterFlags |= TTreeItemFlags.eIsOutput;
+                    parameterFlags |= TTreeItemFlags.None;
                 }
 
                 // A name backed only by outputs cannot be written, so it is marked read-only.
                 if (isAnyOutput && isAnyInput == false)
                 {
                     // if only outputs
-                    parameterFlags |= TTreeItemFlags.eFlagReadOnly;
+                    parameterFlags &= ~TTreeItemFlags.item_writeable;
                 }
 
                 // The first IO of the group supplies the name, unit, range and decimal places,
@@ -372,8 +376,8 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
                 if (outputIoInfo != null)
                 {
                     parameter.treeItemParameter.errorMessage = null;
-                    parameter.treeItemParameter.setValueAndParameterSource(outputIoInfo.Value.ToString("r", CultureInfo.InvariantCulture), TParameterDataSource.eOnline);
-                    parameter.treeItemParameter.lastDeviceTime = DateTime.Now;
+                    parameter.treeItemParameter.setValueAndParameterSource(outputIoInfo.Value.ToString("r", CultureInfo.InvariantCulture), TParameterDataSource.device);
+                    ((ITV4Parameter)parameter.treeItemParameter).lastDeviceTime = DateTime.Now;
                 }
 
                 // create entry in dictionary
@@ -396,6 +400,11 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
             string strPort = a_strServerAddress.Substring(a_strServerAddress.IndexOf(':') + 1);
 
             return new CDeviceCommunication(new IPEndPoint(IPAddress.Parse(strIP) , int.Parse(strPort)) , new CWPFInvokeWrapper(this) , 1000 , true);
+        }
+
+        private void listBoxItem_DoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e)
+        {
+            m_applicationRemoteControl.openDirectory(((ListBoxItem)sender).DataContext as ITV4DirectoryTreeNode);
         }
 
         private void m_ctrlListBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -564,7 +573,7 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
 
             Dictionary<string, CDeviceCommunication> devComDictionary = new Dictionary<string, CDeviceCommunication>();
 
-            foreach (ITV4DirectoryTreeNode treeDirectory in m_database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.eDirectoryTreeNode &&
+            foreach (ITV4DirectoryTreeNode treeDirectory in m_database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cDirectory &&
                                                                                                             ((ITV4DirectoryTreeNode)n).directoryType == CEmulatorIOCommunicationDirectoryType.singelton))
             {
                 createdDirectoryTreeNodes.Add(treeDirectory);

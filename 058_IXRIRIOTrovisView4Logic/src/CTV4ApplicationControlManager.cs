@@ -688,10 +688,7 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public ITV4TreeNode createVirtualValueParameter(string a_strName, ITV4DirectoryTreeNode a_directory, TTreeItemFlags a_flags, string a_strComment, string a_strHelp, string a_strFormat, string a_strUnit, double a_dMin, double a_dMax, double a_dDefault, string a_strCommunicationItem, int a_nStartID)
         {
-            int nId = a_nStartID;
-            while (database.currentTreeTable.nodeDictionary.ContainsKey(nId) || database.getParameter(nId) != null) {
-                nId++;
-            }
+            int nId = freeId(a_nStartID);
             Match precision = Regex.Match(a_strFormat ?? "", @"%[-+ 0#]*\d*\.(\d+)");
             int nDecimals = precision.Success ? int.Parse(precision.Groups[1].Value, CultureInfo.InvariantCulture) : 0;
             CTV4ValueParameter parameter = CTV4ValueParameter.createVirtual(database, nId, a_strName, a_strComment, a_strHelp, a_strUnit, nDecimals, a_dMin, a_dMax, a_dDefault, a_strCommunicationItem);
@@ -758,7 +755,7 @@ namespace IXRIRIO.TrovisView4Logic
                     continue;
                 }
                 if (table.getItem("Type", i) == "VAL") {
-                    CTV4ValueParameter parameter = CTV4ValueParameter.createVirtual(database, CBaseDatabase.parseInt(table.getItem("ID", i), 0), table.getItem("Name", i),
+                    CTV4ValueParameter parameter = CTV4ValueParameter.createVirtual(database, freeId(CBaseDatabase.parseInt(table.getItem("ID", i), 0)), table.getItem("Name", i),
                         table.getItem("Comment", i), table.getItem("Help", i), table.getItem("Unit", i), CBaseDatabase.parseInt(table.getItem("Decimals", i), 0),
                         CBaseDatabase.parseDouble(table.getItem("Min", i), double.MinValue), CBaseDatabase.parseDouble(table.getItem("Max", i), double.MaxValue),
                         CBaseDatabase.parseDouble(table.getItem("Default", i), 0), table.getItem("CommunicationItem", i));
@@ -772,6 +769,18 @@ namespace IXRIRIO.TrovisView4Logic
                     addVirtualNode((CDirectoryTreeNode)parent, new CVirtualLinkedParameterTreeNode(database, --m_nLastVirtualId, (CTV4ParameterTreeNode)linked));
                 }
             }
+        }
+
+        /// <summary>
+        /// The first id from a_nStartID on that neither the tree nor the database uses.
+        /// </summary>
+        private int freeId(int a_nStartID)
+        {
+            int nId = a_nStartID;
+            while (database.currentTreeTable.nodeDictionary.ContainsKey(nId) || database.getParameter(nId) != null) {
+                nId++;
+            }
+            return nId;
         }
 
         private static string id(int a_nId)
