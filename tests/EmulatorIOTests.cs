@@ -17,6 +17,7 @@ namespace IXRIRIO.Tests
     /// The connection of the emulator IO add-on to a device emulator, played by the test on a
     /// free local port.
     /// </summary>
+    [Collection("LocalServers")]
     public class EmulatorIOTests
     {
         private const string INFO_ANSWER = "TITLE|Pump test bench\nIO|I|Flow|l/h|0|100|1|12.5\nIO|O|Flow|l/h|0|100|1|11.75\nIO|O|Pressure|bar|0|16|2|3.25\nEND\n";

@@ -8,6 +8,7 @@ using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4.FileCompareAddOn;
 using Xunit;
+using static IXRIRIO.Tests.CTestTables;
 
 namespace IXRIRIO.Tests
 {
@@ -34,24 +35,6 @@ namespace IXRIRIO.Tests
         public void Dispose()
         {
             Directory.Delete(m_strDirectory, true);
-        }
-
-        private static CTurboDataTable table(string a_strName, string[] a_astrColumns, params string[][] a_rows)
-        {
-            CTurboDataTable table = new CTurboDataTable(a_strName);
-            foreach (string strColumn in a_astrColumns)
-            {
-                table.addColumn(strColumn);
-            }
-            foreach (string[] row in a_rows)
-            {
-                table.addRow();
-                for (int i = 0; i < row.Length; i++)
-                {
-                    table.setItem(i, table.rowCount - 1, row[i]);
-                }
-            }
-            return table;
         }
 
         private CTV4BaseDatabase loadModule(string a_strModuleKey)

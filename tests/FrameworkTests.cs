@@ -7,6 +7,7 @@ using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using Xunit;
+using static IXRIRIO.Tests.CTestTables;
 
 namespace IXRIRIO.Tests
 {
@@ -41,24 +42,6 @@ namespace IXRIRIO.Tests
                 s_recordedModes.Add(operatingMode.getAction() + ":" + operatingMode.getUserLevel());
             }
             return true;
-        }
-
-        private static CTurboDataTable table(string a_strName, string[] a_astrColumns, params string[][] a_rows)
-        {
-            CTurboDataTable table = new CTurboDataTable(a_strName);
-            foreach (string strColumn in a_astrColumns)
-            {
-                table.addColumn(strColumn);
-            }
-            foreach (string[] row in a_rows)
-            {
-                table.addRow();
-                for (int i = 0; i < row.Length; i++)
-                {
-                    table.setItem(i, table.rowCount - 1, row[i]);
-                }
-            }
-            return table;
         }
 
         [Fact]

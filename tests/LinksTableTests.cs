@@ -10,6 +10,7 @@ using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
 using Xunit;
+using static IXRIRIO.Tests.CTestTables;
 
 namespace IXRIRIO.Tests
 {
@@ -48,24 +49,6 @@ namespace IXRIRIO.Tests
         public void Dispose()
         {
             Directory.Delete(m_strDirectory, true);
-        }
-
-        private static CTurboDataTable table(string a_strName, string[] a_astrColumns, params string[][] a_rows)
-        {
-            CTurboDataTable table = new CTurboDataTable(a_strName);
-            foreach (string strColumn in a_astrColumns)
-            {
-                table.addColumn(strColumn);
-            }
-            foreach (string[] row in a_rows)
-            {
-                table.addRow();
-                for (int i = 0; i < row.Length; i++)
-                {
-                    table.setItem(i, table.rowCount - 1, row[i]);
-                }
-            }
-            return table;
         }
 
         private static CLinksTable links(params string[][] a_rows)

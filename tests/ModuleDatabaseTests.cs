@@ -7,6 +7,7 @@ using IXRIRIO.CoreObjects;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TurboDataSet;
 using Xunit;
+using static IXRIRIO.Tests.CTestTables;
 
 namespace IXRIRIO.Tests
 {
@@ -52,24 +53,6 @@ namespace IXRIRIO.Tests
         {
             a_data[1].Value = a_data[0].Value;
             return new CSimpleActionResult(true);
-        }
-
-        private static CTurboDataTable table(string a_strName, string[] a_astrColumns, params string[][] a_rows)
-        {
-            CTurboDataTable table = new CTurboDataTable(a_strName);
-            foreach (string strColumn in a_astrColumns)
-            {
-                table.addColumn(strColumn);
-            }
-            foreach (string[] row in a_rows)
-            {
-                table.addRow();
-                for (int i = 0; i < row.Length; i++)
-                {
-                    table.setItem(i, table.rowCount - 1, row[i]);
-                }
-            }
-            return table;
         }
 
         private string writeModule(string a_strModuleKey, string a_strConvertHook)

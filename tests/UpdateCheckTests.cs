@@ -12,6 +12,7 @@ namespace IXRIRIO.Tests
     /// <summary>
     /// The update check of SITEx against an update server played by the test on 127.0.0.1.
     /// </summary>
+    [Collection("LocalServers")]
     public class UpdateCheckTests : IDisposable
     {
         private readonly HttpListener m_listener = new HttpListener();
