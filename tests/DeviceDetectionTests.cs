@@ -61,6 +61,11 @@ namespace IXRIRIO.Tests
             string strSDE = Path.Combine(strDir, "SDE");
             File.Copy("/bin/sleep", strSDE);
             Process sde = Process.Start(strSDE, "30");
+            // the started process carries its name only once it has replaced its image
+            for (int i = 0; i < 200 && Process.GetProcessesByName("SDE").Length == 0; i++)
+            {
+                Thread.Sleep(25);
+            }
             List<CDetectedDeviceInfo> devices = new List<CDetectedDeviceInfo>();
             Exception error = null;
             try
