@@ -196,7 +196,7 @@ namespace IXRIRIO.Tests
         public void aSilentEmulatorTimesOut()
         {
             using (CEmulator emulator = new CEmulator(r => ""))
-            using (CDeviceCommunication devComm = new CDeviceCommunication(emulator.endPoint, null, 200, true))
+            using (CDeviceCommunication devComm = new CDeviceCommunication(emulator.endPoint, null, 1000, true))
             {
                 Assert.Throws<IOException>(() => devComm.sendReceive(0, true, null));
                 Assert.False(devComm.isConnected);
