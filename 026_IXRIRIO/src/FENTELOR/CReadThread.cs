@@ -13,109 +13,26 @@ namespace IXRIRIO.FENTELOR
     /// or coils are read and the value, error and time stamp are set in the parameter. The progress
     /// delegate gets the share done after each parameter and may cancel the job.
     /// </summary>
-    class CReadThread : CCommThread
+    class CReadThread : CParameterListThread
     {
-        protected object m_jobLock = new object();
-        string m_strActionName;
-        List<CReadWriteParameter> m_ParameterList;
-        ProgressDelegate m_progressDelegate;
-        bool m_bFinished;
         Dictionary<string, CKTCommItem> m_EvteRiaItems;
         List<C55xxBlock> m_55xxHRBlocks;
         List<C55xxBlock> m_55xxCoilsBlocks;
 
         public CReadThread(CFENTELOR ktsppscm)
+            : base(ktsppscm)
         {
-            m_ktsppscm = ktsppscm;
-            m_ParameterList = new List<CReadWriteParameter>();
             m_EvteRiaItems = new Dictionary<string, CKTCommItem>();
             m_55xxHRBlocks = new List<C55xxBlock>();
             m_55xxCoilsBlocks = new List<C55xxBlock>();
-            m_bFinished = true;
         }
 
         public void readParametersFromDevice(string a_strActionName, IList<CReadWriteParameter> a_ParameterList, ProgressDelegate a_progressDelegate)
         {
-            lock (m_jobLock)
-            {
-                m_strActionName = a_strActionName;
-                m_ParameterList = new List<CReadWriteParameter>(a_ParameterList);
-                m_progressDelegate = a_progressDelegate;
-                m_bFinished = m_ParameterList.Count == 0;
-            }
+            setJob(a_strActionName, a_ParameterList, a_progressDelegate);
         }
 
-        public bool finished()
-        {
-            lock (m_jobLock)
-            {
-                return m_bFinished;
-            }
-        }
-
-        public override void threadMain()
-        {
-            m_bStop = false;
-            List<CReadWriteParameter> parameterList;
-            lock (m_jobLock)
-            {
-                if (m_bFinished)
-                {
-                    return;
-                }
-                parameterList = m_ParameterList;
-            }
-
-            // Word 2 of the header is the controller version, word 3 its hardware version; the
-            // item layout depends on both.
-            ushort[] buffer = new ushort[4];
-            CKTCommPInvoke.EvteRiaPIReadHRBlock(1, 3, buffer);
-
-            int nDone = 0;
-            foreach (CReadWriteParameter parameter in parameterList)
-            {
-                if (m_StopEvent.WaitOne(0))
-                {
-                    // Stopped from outside: the job stays pending and the next start reads it again.
-                    return;
-                }
-
-                string strPreActionError;
-                RWParameterErrorEnum parameterError = m_ktsppscm.preCommandAction(out strPreActionError);
-                if (parameterError != RWParameterErrorEnum.OK)
-                {
-                    parameter.errorEnum = parameterError;
-                    parameter.errorText = strPreActionError;
-                }
-                else
-                {
-                    readParameter(parameter, buffer[2], buffer[3]);
-                }
-                parameter.timeStamp = CPerformanceCounter.getAbsoluteMS();
-
-                nDone++;
-                if (m_progressDelegate != null)
-                {
-                    CProgressEventArgs args = new CProgressEventArgs(nDone * 100 / parameterList.Count, m_strActionName,
-                        parameter.errorEnum != RWParameterErrorEnum.OK);
-                    m_progressDelegate(m_ktsppscm, args);
-                    if (args.cancel)
-                    {
-                        break;
-                    }
-                }
-            }
-
-            lock (m_jobLock)
-            {
-                if (parameterList == m_ParameterList)
-                {
-                    m_bFinished = true;
-                }
-            }
-        }
-
-        private void readParameter(CReadWriteParameter parameter, ushort nVersion, ushort nHWVersion)
+        protected override void processParameter(CReadWriteParameter parameter, ushort nVersion, ushort nHWVersion)
         {
             try
             {
