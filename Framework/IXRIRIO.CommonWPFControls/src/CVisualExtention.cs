@@ -63,6 +63,18 @@ namespace IXRIRIO.CommonWPFControls {
       return parent;
     }
 
+    /// <summary>
+    /// The nearest element above a_child in the logical tree (a_child excluded) of the given type,
+    /// or null.
+    /// </summary>
+    public static DependencyObject getLogicalParentByType(this DependencyObject a_child, Type a_type) {
+      DependencyObject parent = a_child == null ? null : LogicalTreeHelper.GetParent(a_child);
+      while (parent != null && !a_type.IsInstanceOfType(parent)) {
+        parent = LogicalTreeHelper.GetParent(parent);
+      }
+      return parent;
+    }
+
     private static DependencyObject getParent(DependencyObject a_object) {
       if (a_object is Visual || a_object is System.Windows.Media.Media3D.Visual3D) {
         return VisualTreeHelper.GetParent(a_object);
