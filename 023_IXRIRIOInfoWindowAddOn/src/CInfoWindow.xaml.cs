@@ -10,12 +10,7 @@ using IXRIRIO.TurboDataSet;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.GUIBaseFramework;
-using IXRIRIO.BaseAlgorithms;
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.ResourceModel;
-using IXRIRIO.SSGUIF;
-using IXRIRIO.WPFLayoutEngine;
 using IXRIRIO.TrovisView4Logic;
 
 using IXRIRIO.Common;

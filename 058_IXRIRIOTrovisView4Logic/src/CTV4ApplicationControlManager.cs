@@ -127,6 +127,16 @@ namespace IXRIRIO.TrovisView4Logic
         public Func<string, object> getGUIElementRectCallback { get; set; }
 
         /// <summary>
+        /// Screen rectangle of a tree node in the views.
+        /// </summary>
+        public Func<IBaseTreeNode, object> getTreeNodeRectCallback { get; set; }
+
+        /// <summary>
+        /// Gives a tree node the keyboard focus in the views.
+        /// </summary>
+        public Action<IBaseTreeNode> focusTreeNodeCallback { get; set; }
+
+        /// <summary>
         /// Prints the parameters of a directory.
         /// </summary>
         public Action<IBaseDirectoryTreeNode> printDirectoryCallback { get; set; }
@@ -562,6 +572,28 @@ namespace IXRIRIO.TrovisView4Logic
         public void flashGUIElements(IList<string> a_strGUIElementNames)
         {
             flashGUIElementsEvent?.Invoke(this, new CFlashGUIElementsEventArgs(a_strGUIElementNames));
+        }
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of the named GUI element, null when the GUI does not know
+        /// it.
+        /// </summary>
+        public object getGUIElementRect(string a_strGUIElementName)
+        {
+            return getGUIElementRectCallback?.Invoke(a_strGUIElementName);
+        }
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of the tree node in the views, null when none shows it.
+        /// </summary>
+        public object getTreeNodeRect(IBaseTreeNode a_treeNode)
+        {
+            return getTreeNodeRectCallback?.Invoke(a_treeNode);
+        }
+
+        public void focusTreeNode(IBaseTreeNode a_treeNode)
+        {
+            focusTreeNodeCallback?.Invoke(a_treeNode);
         }
 
         /// <summary>

@@ -5,7 +5,6 @@ using IXRIRIO.BaseResourceManager;
 using System.Windows;
 using IXRIRIO.CommonAddOn.LinksTable;
 using System.IO;
-using IXRIRIO.WPFLayoutEngine;
 using IXRIRIO.PureBaseTools;
 using System.Windows.Controls.Primitives;
 using System.Windows.Controls;

@@ -103,6 +103,7 @@ namespace IXRIRIO.TWizard
         #endregion //fields
     }
 
+#if OLD_TOOLBAR_BUTTON // an older copy of CTWizardAddOnToolbarButton (CTWizardAddOnToolbarButton.cs is built)
     /// <summary>
     /// Toolbar button that opens the wizard; its order is twice the manager's order, e.g. 3 gives
     /// 6.
@@ -166,6 +167,8 @@ namespace IXRIRIO.TWizard
         private CTWizardManager m_manager;
         #endregion //fields
     }
+
+#endif
 
     /// <summary>
     /// Checkable Device menu entry whose checked state mirrors whether the wizard is shown.

@@ -125,6 +125,14 @@ namespace IXRIRIO.BaseResourceManager
         }
 
         /// <summary>
+        /// The ids of all texts loaded.
+        /// </summary>
+        public IList<string> getAllDescs()
+        {
+            return m_textsById.Keys.ToList();
+        }
+
+        /// <summary>
         /// The text of the id in the current language.
         /// </summary>
         public string getString(string a_strId)

@@ -29,9 +29,14 @@ namespace IXRIRIO.CommonWPFControls {
       IsVisibleChanged += (s, e) => updateAnimation();
     }
 
+    /// <summary>
+    /// The time of one turn in milliseconds (0 or less: 1200).
+    /// </summary>
+    public int roundTime { get; set; } = 1200;
+
     private void updateAnimation() {
       if (IsVisible) {
-        DoubleAnimation a = new DoubleAnimation(0, 360, new Duration(TimeSpan.FromSeconds(1.2))) { RepeatBehavior = RepeatBehavior.Forever };
+        DoubleAnimation a = new DoubleAnimation(0, 360, new Duration(TimeSpan.FromMilliseconds(roundTime > 0 ? roundTime : 1200))) { RepeatBehavior = RepeatBehavior.Forever };
         m_rotation.BeginAnimation(RotateTransform.AngleProperty, a);
       }
       else {

@@ -6,7 +6,8 @@ namespace IXRIRIO.TermResolver
 {
     /// <summary>
     /// Evaluates one term: literals (numbers with "." as decimal point, "..." or '...' strings,
-    /// true, false), links ("&amp;" followed by letters, digits, '.', '%', '_'), parentheses, unary !
+    /// true, false), links ("&amp;" followed by letters, digits, '.', '%', '_'), names (a letter
+    /// followed by letters, digits, '_'; resolved like links, without "&amp;"), parentheses, unary !
     /// and -, * / %, + - (+ joins texts when a side is no number), &lt; &lt;= &gt; &gt;=, == !=, &amp;&amp; ||,
     /// with the usual precedence. A fault throws a FormatException.
     /// </summary>
@@ -249,7 +250,7 @@ namespace IXRIRIO.TermResolver
             if (char.IsLetter(ch))
             {
                 int nStart = m_nPos;
-                while (m_nPos < m_strTerm.Length && char.IsLetter(m_strTerm[m_nPos]))
+                while (m_nPos < m_strTerm.Length && (char.IsLetterOrDigit(m_strTerm[m_nPos]) || m_strTerm[m_nPos] == '_'))
                 {
                     m_nPos++;
                 }
@@ -258,7 +259,7 @@ namespace IXRIRIO.TermResolver
                 {
                     return strWord == "true";
                 }
-                throw new FormatException("Unknown word '" + strWord + "'");
+                return m_resolveLink(strWord);
             }
             throw new FormatException("Unexpected '" + ch + "'");
         }
