@@ -471,7 +471,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				double num = mCN / doubleValue;
 				// Units ordered before UNIT_NLMIN are treated as per-hour and converted to seconds
 				// by 3600; the rest are per-minute and use 60.
-				if (getMedium(1).NUnit < TVolumeFlowUnit.UNIT_NLMIN)
+				if (getMedium(1).NUnit < TMediumUnit.MEDIUMUNIT_LITRE_MINUTE)
 				{
 					num /= 3600.0;
 				}

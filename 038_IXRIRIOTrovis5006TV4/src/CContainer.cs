@@ -603,8 +603,8 @@ namespace IXRIRIO.Trovis5006_TV4
 		  ++a_nOffset;
 
 		  bCylindric = (Type == TContainerType.TYPE_STEHEND) || (Type == TContainerType.TYPE_LIEGEND);
-          eSetFlags = (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.NONE;
-          eResetFlags = (bCylindric) ? TParameterFlags.NONE : TParameterFlags.VISIBLE;
+          eSetFlags = (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.None;
+          eResetFlags = (bCylindric) ? TParameterFlags.None : TParameterFlags.VISIBLE;
 		  a_params[a_nOffset].intValue = (int)m_nBottom;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
@@ -612,22 +612,22 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		  // Only the locked quantity is editable; the other two are derived from it.
 		  bool bLocked = (m_constant == TContainerConstant.D_LOCKED);
-		  eSetFlags = (bLocked) ? TParameterFlags.MODIFIABLE : TParameterFlags.NONE;
-		  eResetFlags = (bLocked) ? TParameterFlags.NONE : TParameterFlags.MODIFIABLE;
+		  eSetFlags = (bLocked) ? TParameterFlags.MODIFIABLE : TParameterFlags.None;
+		  eResetFlags = (bLocked) ? TParameterFlags.None : TParameterFlags.MODIFIABLE;
 		  bCylindric = (Type != TContainerType.TYPE_FROMCHARACTERISTIC);
-		  eSetFlags |= (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.NONE;
-		  eResetFlags |= (bCylindric) ? TParameterFlags.NONE : TParameterFlags.VISIBLE;
+		  eSetFlags |= (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.None;
+		  eResetFlags |= (bCylindric) ? TParameterFlags.None : TParameterFlags.VISIBLE;
 		  a_params[a_nOffset].doubleValue = m_D;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
 		  ++a_nOffset;
 
 		  bLocked = (m_constant == TContainerConstant.L_LOCKED);
-		  eSetFlags = (bLocked) ? TParameterFlags.MODIFIABLE : TParameterFlags.NONE;
-		  eResetFlags = (bLocked) ? TParameterFlags.NONE : TParameterFlags.MODIFIABLE;
+		  eSetFlags = (bLocked) ? TParameterFlags.MODIFIABLE : TParameterFlags.None;
+		  eResetFlags = (bLocked) ? TParameterFlags.None : TParameterFlags.MODIFIABLE;
 		  bCylindric = (Type == TContainerType.TYPE_STEHEND) || (Type == TContainerType.TYPE_LIEGEND);
-		  eSetFlags |= (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.NONE;
-		  eResetFlags |= (bCylindric) ? TParameterFlags.NONE : TParameterFlags.VISIBLE;
+		  eSetFlags |= (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.None;
+		  eResetFlags |= (bCylindric) ? TParameterFlags.None : TParameterFlags.VISIBLE;
 		  a_params[a_nOffset].doubleValue = m_L;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
@@ -637,32 +637,32 @@ namespace IXRIRIO.Trovis5006_TV4
 		  ++a_nOffset;
 
 		  bLocked = (m_constant == TContainerConstant.V_LOCKED);
-		  eSetFlags = (bLocked) ? TParameterFlags.MODIFIABLE : TParameterFlags.NONE;
-		  eResetFlags = (bLocked) ? TParameterFlags.NONE : TParameterFlags.MODIFIABLE;
+		  eSetFlags = (bLocked) ? TParameterFlags.MODIFIABLE : TParameterFlags.None;
+		  eResetFlags = (bLocked) ? TParameterFlags.None : TParameterFlags.MODIFIABLE;
 		  a_params[a_nOffset].doubleValue = m_V;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
 		  ++a_nOffset;
 
-		  eSetFlags = (m_Hmark < 0.0) ? TParameterFlags.READONLY : TParameterFlags.NONE;
-		  eResetFlags = (m_Hmark < 0.0) ? TParameterFlags.NONE : TParameterFlags.READONLY;
-		  eSetFlags |= (m_Hmark > GetH()) ? TParameterFlags.SYSTEM_MARKED : TParameterFlags.NONE;
-		  eResetFlags |= (m_Hmark > GetH()) ? TParameterFlags.NONE : TParameterFlags.SYSTEM_MARKED;
+		  eSetFlags = (m_Hmark < 0.0) ? TParameterFlags.FlagReadOnly : TParameterFlags.None;
+		  eResetFlags = (m_Hmark < 0.0) ? TParameterFlags.None : TParameterFlags.FlagReadOnly;
+		  eSetFlags |= (m_Hmark > GetH()) ? TParameterFlags.SYSTEM_MARKED : TParameterFlags.None;
+		  eResetFlags |= (m_Hmark > GetH()) ? TParameterFlags.None : TParameterFlags.SYSTEM_MARKED;
 		  a_params[a_nOffset].doubleValue = m_Hmark;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
 
 		  // A mark that is neither read-only nor beyond the vessel height loses MODIFIABLE.
-		  if ((a_params[a_nOffset].parameterFlags & TParameterFlags.READONLY) == TParameterFlags.NONE && (a_params[a_nOffset].parameterFlags & TParameterFlags.SYSTEM_MARKED) == TParameterFlags.NONE)    // READONLY
+		  if ((a_params[a_nOffset].parameterFlags & TParameterFlags.FlagReadOnly) == TParameterFlags.None && (a_params[a_nOffset].parameterFlags & TParameterFlags.SYSTEM_MARKED) == TParameterFlags.None)    // READONLY
 		  {
 			  a_params[a_nOffset].parameterFlags = a_params[a_nOffset].parameterFlags & (~TParameterFlags.MODIFIABLE);
 		  }
 		  ++a_nOffset;
 
-		  eSetFlags = (m_Vmark < 0.0) ? TParameterFlags.READONLY : TParameterFlags.NONE;
-		  eResetFlags = (m_Vmark < 0.0) ? TParameterFlags.NONE : TParameterFlags.READONLY;
-		  eSetFlags |= (m_Vmark > m_V) ? TParameterFlags.SYSTEM_MARKED : TParameterFlags.NONE;
-		  eResetFlags |= (m_Vmark > m_V) ? TParameterFlags.NONE : TParameterFlags.SYSTEM_MARKED;
+		  eSetFlags = (m_Vmark < 0.0) ? TParameterFlags.FlagReadOnly : TParameterFlags.None;
+		  eResetFlags = (m_Vmark < 0.0) ? TParameterFlags.None : TParameterFlags.FlagReadOnly;
+		  eSetFlags |= (m_Vmark > m_V) ? TParameterFlags.SYSTEM_MARKED : TParameterFlags.None;
+		  eResetFlags |= (m_Vmark > m_V) ? TParameterFlags.None : TParameterFlags.SYSTEM_MARKED;
 		  a_params[a_nOffset].doubleValue = m_Vmark;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
@@ -673,24 +673,24 @@ namespace IXRIRIO.Trovis5006_TV4
 		  ++a_nOffset;
 
 		  bCylindric = (Type == TContainerType.TYPE_STEHEND) || (Type == TContainerType.TYPE_LIEGEND);
-		  eSetFlags = (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.NONE;
-		  eResetFlags = (bCylindric) ? TParameterFlags.NONE : TParameterFlags.VISIBLE;
+		  eSetFlags = (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.None;
+		  eResetFlags = (bCylindric) ? TParameterFlags.None : TParameterFlags.VISIBLE;
       a_params[a_nOffset].intValue = (int)m_constant;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
 		  ++a_nOffset;
 
 		  bCylindric = ((Type == TContainerType.TYPE_STEHEND) || (Type == TContainerType.TYPE_LIEGEND)) && ((m_nBottom == TContainerBottom.BOTTOM_R) || (m_nBottom == TContainerBottom.BOTTOM_R_r));
-		  eSetFlags = (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.NONE;
-		  eResetFlags = (bCylindric) ? TParameterFlags.NONE : TParameterFlags.VISIBLE;
+		  eSetFlags = (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.None;
+		  eResetFlags = (bCylindric) ? TParameterFlags.None : TParameterFlags.VISIBLE;
 		  a_params[a_nOffset].doubleValue = m_R;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
 		  ++a_nOffset;
 
 		  bCylindric = ((Type == TContainerType.TYPE_STEHEND) || (Type == TContainerType.TYPE_LIEGEND)) && (m_nBottom == TContainerBottom.BOTTOM_R_r);
-		  eSetFlags = (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.NONE;
-		  eResetFlags = (bCylindric) ? TParameterFlags.NONE : TParameterFlags.VISIBLE;
+		  eSetFlags = (bCylindric) ? TParameterFlags.VISIBLE : TParameterFlags.None;
+		  eResetFlags = (bCylindric) ? TParameterFlags.None : TParameterFlags.VISIBLE;
 		  a_params[a_nOffset].doubleValue = m_r;
 		  a_params[a_nOffset].parameterFlags |= eSetFlags;
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;

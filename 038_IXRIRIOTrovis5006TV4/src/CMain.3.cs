@@ -3,11 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.DependencyEngine;
-using IXRIRIO.FactoryDataSet;
-using IXRIRIO.InstanceData;
-using IXRIRIO.InstanceManagement;
-using IXRIRIO.ReadWriteResultManager;
 using IXRIRIO.TV4Interfaces;
 using static IXRIRIO.BaseResourceManager.CBaseLanguageResourceManager;
 using static IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon;
@@ -60,7 +55,7 @@ public partial class CMain
         }
         else
         {
-            pMedium.limitInPercent = 100D;
+            pMedium.limitInPercent = 100;
         }
 
         // Media

@@ -66,10 +66,10 @@ namespace IXRIRIO.Trovis5006_TV4
         {
           // Media 1 to 4 are fixed to the defaults AR, O2, N2 and CO2, but only for new items or
           // automatic defaults, so that edits the user has made survive later passes.
-          CData.getMedium(1).setDefault("AR", 90.0, 1.669, 1393.957);
-          CData.getMedium(2).setDefault("O2", 90.0, 1.337, 1141.689);
-          CData.getMedium(3).setDefault("N2", 90.0, 1.170, 809.135);
-          CData.getMedium(4).setDefault("CO2", 90.0, 1.8474, 1178.155);
+          CData.getMedium(1).setDefault("AR", 90, 1.669, 1393.957);
+          CData.getMedium(2).setDefault("O2", 90, 1.337, 1141.689);
+          CData.getMedium(3).setDefault("N2", 90, 1.170, 809.135);
+          CData.getMedium(4).setDefault("CO2", 90, 1.8474, 1178.155);
         }
         int volume_in_percent = CData.container.limitVolumeInPercent;
         // Each fluid density mix is refreshed from the final volume limit on every pass, not only
@@ -213,10 +213,10 @@ namespace IXRIRIO.Trovis5006_TV4
           }
           if ((Action & TTV4Action.TV4_ACTION_NEW) == TTV4Action.TV4_ACTION_NEW || (Action & TTV4Action.TV4_ACTION_AUTO_DEFAULT) == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
           {
-            CData.getMedium(1).setDefault("AR", 90.0, 1.669, 1393.957);
-            CData.getMedium(2).setDefault("O2", 90.0, 1.337, 1141.689);
-            CData.getMedium(3).setDefault("N2", 90.0, 1.170, 809.135);
-            CData.getMedium(4).setDefault("CO2", 90.0, 1.8474, 1178.155);
+            CData.getMedium(1).setDefault("AR", 90, 1.669, 1393.957);
+            CData.getMedium(2).setDefault("O2", 90, 1.337, 1141.689);
+            CData.getMedium(3).setDefault("N2", 90, 1.170, 809.135);
+            CData.getMedium(4).setDefault("CO2", 90, 1.8474, 1178.155);
 
             // Clears the extra density, unit and pressure fields that this variant carries for
             // each medium, so that the gas defaults start from cubic metres at pressure 1.0.
@@ -407,10 +407,10 @@ namespace IXRIRIO.Trovis5006_TV4
           }
           if ((Action & TTV4Action.TV4_ACTION_NEW) == TTV4Action.TV4_ACTION_NEW || (Action & TTV4Action.TV4_ACTION_AUTO_DEFAULT) == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
           {
-            CData.getMedium(1).setDefault("AR", 90.0, 1.669, 1393.957);
-            CData.getMedium(2).setDefault("O2", 90.0, 1.337, 1141.689);
-            CData.getMedium(3).setDefault("N2", 90.0, 1.170, 809.135);
-            CData.getMedium(4).setDefault("CO2", 90.0, 1.8474, 1178.155);
+            CData.getMedium(1).setDefault("AR", 90, 1.669, 1393.957);
+            CData.getMedium(2).setDefault("O2", 90, 1.337, 1141.689);
+            CData.getMedium(3).setDefault("N2", 90, 1.170, 809.135);
+            CData.getMedium(4).setDefault("CO2", 90, 1.8474, 1178.155);
 
             for (int i9 = 1; i9 <= 4; i9++)
             {
@@ -542,7 +542,7 @@ namespace IXRIRIO.Trovis5006_TV4
         }
         else
         {
-          medium.limitInPercent = 100.0;
+          medium.limitInPercent = 100;
         }
 
         CData.updateMediumData(a_params, ref nParam);

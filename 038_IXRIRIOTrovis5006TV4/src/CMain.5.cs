@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using IXRIRIO.Database;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.STZ20000c_TV4;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.BaseResourceManager;
 
-using IXRIRIO.Datenbanktabellen;
 
 namespace IXRIRIO.Trovis5006_TV4
 {
@@ -437,7 +434,7 @@ namespace IXRIRIO.Trovis5006_TV4
                 // back.
                 default:
                     IMessageBoxProvider messgeBox = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                    messgeBox.Show(CStaticLanguage.rm.getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.Ok, ProviderMessageBoxIcon.None, ProviderMessageBoxDefaultButton.Button1);
+                    messgeBox.Show(CStaticLanguage.rm.getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.None, ProviderMessageBoxDefaultButton.Button1);
                     return false;
             }
             counter = 0;
@@ -545,7 +542,7 @@ namespace IXRIRIO.Trovis5006_TV4
                     break;
                 default:
                     IMessageBoxProvider messgeBox = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                    messgeBox.Show(CStaticLanguage.rm.getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.Ok, ProviderMessageBoxIcon.None, ProviderMessageBoxDefaultButton.Button1);
+                    messgeBox.Show(CStaticLanguage.rm.getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.None, ProviderMessageBoxDefaultButton.Button1);
                     return false;
             }
             counter = 0;

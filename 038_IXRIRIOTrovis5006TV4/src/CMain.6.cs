@@ -1,8 +1,5 @@
 using IXRIRIO.BaseResourceManager;
-using IXRIRIO.CommonWPFControls.Controls;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CoreObjects.Forms;
-using IXRIRIO.GUIBaseFramework.Controls.Forms;
 using IXRIRIO.TV4Interfaces;
 using System;
 using System.Collections.Generic;
@@ -41,7 +38,7 @@ namespace IXRIRIO.Trovis5006_TV4
                     a_applicationInfo.applicationTitle,
                     ProviderMessageBoxButtons.YesNo,
                     ProviderMessageBoxIcon.Information,
-                    ProviderMessageBoxDefaultButton.First) == ProviderMessageBoxResultEx.Yes;
+                    ProviderMessageBoxDefaultButton.Button1) == ProviderMessageBoxResultEx.Yes;
             }
 
             COverviewWindow overviewWindow = new COverviewWindow(a_applicationInfo);
@@ -256,7 +253,7 @@ namespace IXRIRIO.Trovis5006_TV4
                         IMessageBoxProvider messageBoxProvider = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
                         // An unknown range mode only shows a notice. checkResult keeps its initial
                         // true, so the download still goes ahead.
-                        messageBoxProvider.Show(CStaticLanguage.rm.getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton.First);
+                        messageBoxProvider.Show(CStaticLanguage.rm.getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton.Button1);
                     }
                     break;
             }
@@ -289,7 +286,7 @@ namespace IXRIRIO.Trovis5006_TV4
                     a_applicationInfo.applicationTitle,
                     ProviderMessageBoxButtons.YesNo,
                     ProviderMessageBoxIcon.Information,
-                    ProviderMessageBoxDefaultButton.First) == ProviderMessageBoxResultEx.Yes;
+                    ProviderMessageBoxDefaultButton.Button1) == ProviderMessageBoxResultEx.Yes;
             }
             COverviewWindow overviewWindow = new COverviewWindow(a_applicationInfo);
             overviewWindow.Owner = Application.Current.MainWindow;
@@ -480,7 +477,7 @@ namespace IXRIRIO.Trovis5006_TV4
                         IMessageBoxProvider messageBoxProvider = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
                         // For an unknown mode this only informs the operator, and the method still
                         // returns true.
-                        messageBoxProvider.Show(CStaticLanguage.rm.getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton.First);
+                        messageBoxProvider.Show(CStaticLanguage.rm.getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton.Button1);
                     }
                     break;
             }

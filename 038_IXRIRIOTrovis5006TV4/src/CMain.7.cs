@@ -6,9 +6,7 @@ using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreObjects;
 using System.Windows;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.DataSetCommonWindowLogic;
 using System.Collections;
-using CoreDatabaseLogic;
 
 namespace IXRIRIO.Trovis5006_TV4
 {
@@ -42,7 +40,7 @@ namespace IXRIRIO.Trovis5006_TV4
             {
                 // Expertenanwender
                 IMessageBoxProvider box = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                return box.Show(((CBaseLanguageResourceManager)CStaticLanguage.rm).getString("STR_OVERVIEW_ADJUSTMENT"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK_CANCEL, ProviderMessageBoxIcon.INFORMATION, ProviderMessageBoxDefaultButton.BUTTON1) == ProviderMessageBoxResultEx.OK;
+                return box.Show(((CBaseLanguageResourceManager)CStaticLanguage.rm).getString("STR_OVERVIEW_ADJUSTMENT"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton.Button1) == ProviderMessageBoxResultEx.OK;
             }
 
             COverviewWindow win = new COverviewWindow(a_applicationInfo);
@@ -419,7 +417,7 @@ namespace IXRIRIO.Trovis5006_TV4
                 // bReturn stays true.
                 default:
                     box2 = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                    box2.Show(((CBaseLanguageResourceManager)CStaticLanguage.rm).getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.INFORMATION, ProviderMessageBoxDefaultButton.BUTTON1);
+                    box2.Show(((CBaseLanguageResourceManager)CStaticLanguage.rm).getString("STR_MSG_6"), a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton.Button1);
                     break;
             }
             return bReturn;
@@ -524,7 +522,7 @@ namespace IXRIRIO.Trovis5006_TV4
                                 String sVer = ver.ToString(".00", CultureInfo.InvariantCulture);
                                 String msg = ((CBaseLanguageResourceManager)CStaticLanguage.rm).getString("STR_CONVERT_IMPOSSIBLE").Replace("$VERSION$", sVer);
                                 IMessageBoxProvider mb = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                                mb.Show(msg, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.WARNING, ProviderMessageBoxDefaultButton.BUTTON1);
+                                mb.Show(msg, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
   
                                 return false;
                             }
@@ -568,7 +566,7 @@ namespace IXRIRIO.Trovis5006_TV4
                         // written back unchanged and the method returns true.
                         default:
                             IMessageBoxProvider mb1 = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                            mb1.Show(fromInfo + "From version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.WARNING, ProviderMessageBoxDefaultButton.BUTTON1);
+                            mb1.Show(fromInfo + "From version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
                             break;
                     }
                     break;
@@ -594,7 +592,7 @@ namespace IXRIRIO.Trovis5006_TV4
                                 String sVer = ver.ToString(".00", CultureInfo.InvariantCulture);
                                 String msg = ((CBaseLanguageResourceManager)CStaticLanguage.rm).getString("STR_CONVERT_IMPOSSIBLE").Replace("$VERSION$", sVer);
                                 IMessageBoxProvider mb = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                                mb.Show(msg, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.WARNING, ProviderMessageBoxDefaultButton.BUTTON1);
+                                mb.Show(msg, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
   
                                 return false;
                             }
@@ -633,7 +631,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
                         default:
                             IMessageBoxProvider mb1 = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                            mb1.Show(fromInfo + "From version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.WARNING, ProviderMessageBoxDefaultButton.BUTTON1);
+                            mb1.Show(fromInfo + "From version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
                             break;
                     }
                     break;
@@ -672,7 +670,7 @@ namespace IXRIRIO.Trovis5006_TV4
                                 String sVer = ver.ToString(".00", CultureInfo.InvariantCulture);
                                 String msg = ((CBaseLanguageResourceManager)CStaticLanguage.rm).getString("STR_CONVERT_IMPOSSIBLE").Replace("$VERSION$", sVer);
                                 IMessageBoxProvider mb = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                                mb.Show(msg, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.WARNING, ProviderMessageBoxDefaultButton.BUTTON1);
+                                mb.Show(msg, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
 
                                 return false;
                             }
@@ -680,7 +678,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
                         default:
                             IMessageBoxProvider mb2 = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                            mb2.Show(fromInfo + "From version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.WARNING, ProviderMessageBoxDefaultButton.BUTTON1);
+                            mb2.Show(fromInfo + "From version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
                             break;
                     }
                     break;
@@ -714,14 +712,14 @@ namespace IXRIRIO.Trovis5006_TV4
 
                         default:
                             IMessageBoxProvider msg = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                            msg.Show(fromInfo + "From version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.WARNING, ProviderMessageBoxDefaultButton.BUTTON1);
+                            msg.Show(fromInfo + "From version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
                             break;
                     }
                     break;
 
                 default:
                     IMessageBoxProvider msg1 = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
-                    msg1.Show(fromInfo + "To version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.WARNING, ProviderMessageBoxDefaultButton.BUTTON1);
+                    msg1.Show(fromInfo + "To version not supported!", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1);
                     break;
             }
 

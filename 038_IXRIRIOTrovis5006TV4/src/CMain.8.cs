@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.Windows.Controls;
 using System.Windows.Media;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CommonTools;
-using IXRIRIO.Container;
 
 namespace IXRIRIO.Trovis5006_TV4
 {

@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.Collections;
 using System.Globalization;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.Configuration;
-using IXRIRIO.CoreTCP;
-using IXRIRIO.CE;
 
 namespace IXRIRIO.Trovis5006_TV4
 {

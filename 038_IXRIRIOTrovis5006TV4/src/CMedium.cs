@@ -658,8 +658,8 @@ namespace IXRIRIO.Trovis5006_TV4
 
             // Gas densities are read-only only when they are calculated and gas correction is
             // active; otherwise editing is enabled again.
-            TParameterFlags useFlags = ((m_nChooseDataInput == TMediumInput.INPUT_BERECHN) && (m_nGasCorrection == MEDIUM_GASCORRECTION_ACTIVE)) ? TParameterFlags.READONLY : TParameterFlags.NORMAL;
-            TParameterFlags removeFlags = (useFlags == TParameterFlags.READONLY) ? TParameterFlags.NORMAL : TParameterFlags.READONLY;
+            TParameterFlags useFlags = ((m_nChooseDataInput == TMediumInput.INPUT_BERECHN) && (m_nGasCorrection == MEDIUM_GASCORRECTION_ACTIVE)) ? TParameterFlags.FlagReadOnly : TParameterFlags.NORMAL;
+            TParameterFlags removeFlags = (useFlags == TParameterFlags.FlagReadOnly) ? TParameterFlags.NORMAL : TParameterFlags.FlagReadOnly;
 
             a_params[a_nOffset].doubleValue = m_rRho_GB;
             a_params[a_nOffset].parameterFlags |= useFlags;
@@ -680,8 +680,8 @@ namespace IXRIRIO.Trovis5006_TV4
             a_params[a_nOffset].intValue = m_nAddPressure;
             ++a_nOffset;
 
-            useFlags = (m_nAddPressure == 1) ? TParameterFlags.READONLY : TParameterFlags.NORMAL;
-            removeFlags = (useFlags == TParameterFlags.READONLY) ? TParameterFlags.NORMAL : TParameterFlags.READONLY;
+            useFlags = (m_nAddPressure == 1) ? TParameterFlags.FlagReadOnly : TParameterFlags.NORMAL;
+            removeFlags = (useFlags == TParameterFlags.FlagReadOnly) ? TParameterFlags.NORMAL : TParameterFlags.FlagReadOnly;
 
             a_params[a_nOffset].doubleValue = m_rPressure;
             a_params[a_nOffset].parameterFlags |= useFlags;
@@ -698,8 +698,8 @@ namespace IXRIRIO.Trovis5006_TV4
                 m_nChooseDataInput = TMediumInput.INPUT_VORGABE;
             }
 
-            useFlags = (m_nChooseDataInput == TMediumInput.INPUT_VORGABE) ? TParameterFlags.READONLY : TParameterFlags.NORMAL;
-            removeFlags = (useFlags == TParameterFlags.READONLY) ? TParameterFlags.NORMAL : TParameterFlags.READONLY;
+            useFlags = (m_nChooseDataInput == TMediumInput.INPUT_VORGABE) ? TParameterFlags.FlagReadOnly : TParameterFlags.NORMAL;
+            removeFlags = (useFlags == TParameterFlags.FlagReadOnly) ? TParameterFlags.NORMAL : TParameterFlags.FlagReadOnly;
 
             a_params[a_nOffset].doubleValue = m_rReferenceValueEnd;
             a_params[a_nOffset].parameterFlags |= useFlags;

@@ -1,7 +1,6 @@
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
-using IXRIRIO.CommonWpfControls;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -265,7 +264,7 @@ namespace IXRIRIO.Trovis5006_TV4
                     ProviderMessageBoxResultEx mbr = messageBoxProvider.Show(sMessage, m_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.Error);
                     // Only an Ok result deletes the old row. Any other answer cancels the save and
                     // leaves the table unchanged.
-                    if (mbr == ProviderMessageBoxResultEx.Ok)
+                    if (mbr == ProviderMessageBoxResultEx.OK)
                     {
                         a_table.deleteRow(index);
                     }

@@ -163,6 +163,20 @@ namespace IXRIRIO.BaseResourceManager
         }
 
         /// <summary>
+        /// The texts of the id in every language that has one (language, text), as a message box
+        /// shows its description in the language of the user who reads the saved answer.
+        /// </summary>
+        public ICollection<KeyValuePair<string, string>> getEntryCollection(string a_strId)
+        {
+            Dictionary<string, string> texts;
+            if (a_strId == null || !m_textsById.TryGetValue(a_strId, out texts))
+            {
+                return new List<KeyValuePair<string, string>>();
+            }
+            return texts.Where(t => !string.IsNullOrEmpty(t.Value)).ToList();
+        }
+
+        /// <summary>
         /// The languages of the loaded files that are known cultures.
         /// </summary>
         public List<CultureInfo> getAvailableLanguages()

@@ -96,6 +96,20 @@ namespace IXRIRIO.CoreDatabaseLogic
             setProcessed(a_strValue);
         }
 
+        public void setParameterSourceAccordingToCurrentAction()
+        {
+            IOperatingMode operatingMode = database.getAdditionalValue("OperatingMode") as IOperatingMode;
+            TTV4Action action = operatingMode == null ? TTV4Action.None : operatingMode.getAction();
+            if ((action & (TTV4Action.All | TTV4Action.Read)) != 0)
+            {
+                parameterSource = TParameterDataSource.device;
+            }
+            else if ((action & (TTV4Action.Edit | TTV4Action.Write)) != 0)
+            {
+                parameterSource = TParameterDataSource.userAction;
+            }
+        }
+
         public IEnumerable<IBaseParameter> getDirectCommunicationDependetParameters()
         {
             return hooks.SelectMany(h => h.getParameterArguments(database)).Where(p => p != this).Distinct().ToList();

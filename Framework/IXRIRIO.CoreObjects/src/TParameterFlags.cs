@@ -15,6 +15,15 @@ namespace IXRIRIO.CoreObjects
         FlagWriteProtect = 2,
         FlagDisabled = 8,
         FlagInvisible = 16,
-        FlagReadOnly = 64
+        FlagReadOnly = 64,
+        /// <summary>Marks of the level meter modules (5006): the parameter is offered, may be
+        /// edited, is marked as out of its limits by the module; the tree reads the Flag bits.</summary>
+        VISIBLE = 128,
+        MODIFIABLE = 256,
+        SYSTEM_MARKED = 512,
+        /// <summary>The parameter was taken over from the device browser.</summary>
+        DEVICE_BROWSE = 1024,
+        /// <summary>No mark.</summary>
+        NORMAL = 0
     }
 }

@@ -12,5 +12,11 @@ namespace IXRIRIO.TV4Interfaces
 
         /// <summary>When the value was last read from or written to the device.</summary>
         DateTime lastDeviceTime { get; set; }
+
+        /// <summary>
+        /// Marks the value as coming from what the program is doing now (the action of the
+        /// additional value "OperatingMode"): a read from the device, an edit by the user.
+        /// </summary>
+        void setParameterSourceAccordingToCurrentAction();
     }
 }

@@ -13,6 +13,13 @@ namespace IXRIRIO.TV4Interfaces
         Read = 2,
         Edit = 4,
         Write = 8,
-        Convert = 16
+        Convert = 16,
+        /// <summary>A new configuration is created (level meter modules, 5006).</summary>
+        TV4_ACTION_NEW = 32,
+        /// <summary>The default values are set.</summary>
+        TV4_ACTION_AUTO_DEFAULT = 64,
+        /// <summary>The device configuration was created or modified by the device.</summary>
+        TTV4ActionConfigCreated = 128,
+        TTV4ActionConfigModified = 256
     }
 }

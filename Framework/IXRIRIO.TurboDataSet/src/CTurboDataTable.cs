@@ -160,6 +160,22 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
+        /// Index of the first row whose item in the column (by index) is the value; -1 when none.
+        /// </summary>
+        public int findRowIndex(int a_nColumn, string a_strValue)
+        {
+            return m_rows.FindIndex(r => r[a_nColumn] == a_strValue);
+        }
+
+        /// <summary>
+        /// Removes the row; the rows after it move up by one.
+        /// </summary>
+        public void deleteRow(int a_nRow)
+        {
+            m_rows.RemoveAt(a_nRow);
+        }
+
+        /// <summary>
         /// The items of a row in column order.
         /// </summary>
         public string[] getRow(int a_nRow)
