@@ -4,14 +4,10 @@ using System.Linq;
 using System.Collections;
 
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CoreResources;
 using IXRIRIO.StandardTrovis5007_TV4.Characteristics;
-using IXRIRIO.StandardTrovis5007_TV4.Connections;
 using IXRIRIO.StandardTrovis5007_TV4.Containers;
 using IXRIRIO.StandardTrovis5007_TV4.Containers.ContainerEnds;
-using IXRIRIO.StandardTrovis5007_TV4.Containers.VolumeElements;
 using IXRIRIO.StandardTrovis5007_TV4.Media;
-using IXRIRIO.StandardTrovis5007_TV4.Parameters;
 using IXRIRIO.TrovisLogic.Services;
 using IXRIRIO.Common;
 

@@ -1,7 +1,5 @@
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.Common.Languages;
-using IXRIRIO.CoreResources;
-using IXRIRIO.StandardTrovisCommonSIF;
 
 namespace IXRIRIO.StandardTrovis5007_TV4
 {

@@ -379,7 +379,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Containers
       if (a_permissibleParameter == EPermissibleParameter.FILLING_LEVEL_CHANGED)
         m_fPermissibleVolume = (m_fPermissibleFillingLimit * volume) / 100;
 
-      if (a_permissibleParameter == EPermissibleParameter.LEVEL_CHANGED)
+      if (a_permissibleParameter == EPermissibleParameter.HEIGHT_CHANGED)
         m_fPermissibleVolume = getVolumeForLevel(m_fPermissibleHeight);
 
       if (a_permissibleParameter == EPermissibleParameter.FILLING_LEVEL_CHANGED || a_permissibleParameter == EPermissibleParameter.VOLUME_CHANGED)

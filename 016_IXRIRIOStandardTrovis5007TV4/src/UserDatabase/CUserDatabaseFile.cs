@@ -157,9 +157,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
         /// </summary>
         internal static System.Version determineUserDatabaseVersion (CTurboDataSet a_turboDataSet)
         {
-            // The table and ID column names come from the Media 6 loader. Both formats locate
-            // _Main through these names.
-            CTurboDataTable mainTable = a_turboDataSet.getTable(CUserDatabaseContentLoaderForMedia6.MAIN_TABLE_NAME);
+            // Both formats locate _Main through the names of the Media 7 loader.
+            CTurboDataTable mainTable = a_turboDataSet.getTable(CUserDatabaseContentLoaderForMedia7.MAIN_TABLE_NAME);
 
             if (mainTable is null)
             {
@@ -169,11 +168,11 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
             else
             {
 
-                if (!mainTable.containsColumn(CUserDatabaseContentLoaderForMedia6.MAIN_TABLE__ID_COLUMN_NAME))
+                if (!mainTable.containsColumn(CUserDatabaseContentLoaderForMedia7.MAIN_TABLE__ID_COLUMN_NAME))
                 {
                     throw new ArgumentException("Could not find Column 'ID' in _Main-table?");
                 }
-                int idColumnIndex = mainTable.indexOfColumn(CUserDatabaseContentLoaderForMedia6.MAIN_TABLE__ID_COLUMN_NAME);
+                int idColumnIndex = mainTable.indexOfColumn(CUserDatabaseContentLoaderForMedia7.MAIN_TABLE__ID_COLUMN_NAME);
 
                 if (!mainTable.containsColumn(CUserDatabaseContentLoaderForMedia7.MAIN_TABLE__VALUE_COLUMN_NAME))
                 {

@@ -33,5 +33,13 @@ namespace IXRIRIO.CoreObjects
 
         /// <summary>State bits of the item in the tree (visible, writeable).</summary>
         TTreeItemFlags treeItemFlags { get; set; }
+
+        /// <summary>
+        /// The upper limit of the value; an item without a range has none.
+        /// </summary>
+        double maxValue
+        {
+            get { return double.MaxValue; }
+        }
     }
 }

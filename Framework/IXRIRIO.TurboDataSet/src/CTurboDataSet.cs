@@ -32,6 +32,20 @@ namespace IXRIRIO.TurboDataSet
 
         private readonly List<CTurboDataTable> m_tables = new List<CTurboDataTable>();
 
+        public CTurboDataSet()
+        {
+        }
+
+        /// <summary>
+        /// A set with a name, kept as the attribute Name of the file's root.
+        /// </summary>
+        public CTurboDataSet(string a_strName)
+        {
+            name = a_strName;
+        }
+
+        public string name { get; private set; } = string.Empty;
+
         /// <summary>
         /// The tables of the set in the order they were read or added.
         /// </summary>
@@ -129,6 +143,7 @@ namespace IXRIRIO.TurboDataSet
 
             if (!a_bMerge)
             {
+                name = (string)root.Attribute(ATTRIBUTE_NAME) ?? string.Empty;
                 m_tables.Clear();
             }
             foreach (CTurboDataTable table in tables)
@@ -167,6 +182,10 @@ namespace IXRIRIO.TurboDataSet
         private XElement createDocumentRoot()
         {
             XElement root = new XElement(ELEMENT_DATASET);
+            if (name.Length > 0)
+            {
+                root.Add(new XAttribute(ATTRIBUTE_NAME, name));
+            }
             foreach (CTurboDataTable table in m_tables)
             {
                 XElement tableElement = new XElement(ELEMENT_TABLE, new XAttribute(ATTRIBUTE_NAME, table.name));

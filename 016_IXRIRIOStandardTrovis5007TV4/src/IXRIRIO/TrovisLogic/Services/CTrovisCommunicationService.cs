@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using IXRIRIO.CoreObjects;
-using IXRIRIO.StandardTrovis5007_TV4.Constants;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TrovisLogic.Services

@@ -1,7 +1,6 @@
 using System;
 
 using IXRIRIO.CoreObjects;
-using IXRIRIO.StandardTrovis5007_TV4.Constants;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TrovisLogic.Services
