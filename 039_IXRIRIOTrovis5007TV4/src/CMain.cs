@@ -42,7 +42,7 @@ namespace IXRIRIO.Trovis5007_TV4
             // parametersUsed is a running cursor into a_parameters: each factory call reads its
             // own block and advances it, so the container, characteristic and final volume value
             // must be read in exactly this order.
-            CContainer container = CMediaFactory.createContainerFromData(a_parameters, ref parametersUsed, EKnownParameters.PermissibleVolume);
+            CContainer container = CMediaFactory.createContainerFromData(a_parameters, ref parametersUsed, EKnownParameters.VOLUME);
             CCharacteristic characteristic = CMediaFactory.createCharacteristicFromData(a_parameters, ref parametersUsed);
             // The container needs the characteristic's grid points before isValid or
             // getLevelForVolume can be evaluated.
@@ -103,7 +103,7 @@ namespace IXRIRIO.Trovis5007_TV4
             parameters++;
             // The known parameter passed here selects which value the factory derives; this
             // handler and updateContainerDataByDiameter both pass PermissibleHeight.
-            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, EKnownParameters.PermissibleHeight, parameters);
+            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, EKnownParameters.DIAMETER_HEIGHT, parameters);
             return true;
         }
 
@@ -123,7 +123,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameters++;
-            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, EKnownParameters.PermissibleHeight, parameters);
+            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, EKnownParameters.DIAMETER_HEIGHT, parameters);
             return true;
         }
 
@@ -144,7 +144,7 @@ namespace IXRIRIO.Trovis5007_TV4
 
             parameters++;
             // Unlike the diameter variant, a height change has PermissibleDiameter derived.
-            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, EKnownParameters.PermissibleDiameter, parameters);
+            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, EKnownParameters.HEIGHT, parameters);
             return true;
         }
 
@@ -166,7 +166,7 @@ namespace IXRIRIO.Trovis5007_TV4
             parameters++;
             // The permissible variants differ only in which of filling level, height or volume is
             // taken as the given value.
-            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, EPermissibleParameter.FillingLevel, parameters);
+            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, EPermissibleParameter.FILLING_LEVEL_CHANGED, parameters);
             return true;
         }
 
@@ -186,7 +186,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameters++;
-            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, EPermissibleParameter.Height, parameters);
+            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, EPermissibleParameter.HEIGHT_CHANGED, parameters);
             return true;
         }
 
@@ -206,7 +206,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameters++;
-            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, EPermissibleParameter.Volume, parameters);
+            CMediaFactory.updateContainerDataByPermissibleValue(a_parameters, a_applicationInfo, EPermissibleParameter.VOLUME_CHANGED, parameters);
             return true;
         }
 
@@ -226,7 +226,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameters++;
-            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, EKnownParameters.PermissibleVolume, parameters);
+            CMediaFactory.updateContainerData(a_parameters, a_applicationInfo, EKnownParameters.VOLUME, parameters);
             return true;
         }
 
@@ -248,7 +248,7 @@ namespace IXRIRIO.Trovis5007_TV4
             parameters++;
             // The medium flag tells the factory which input changed, and so which medium values it
             // recomputes.
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.Active, parameters);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.NONE, parameters);
             return true;
         }
 
@@ -268,7 +268,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameters++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.ReferenceEndValue, parameters);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.REFERENCE_END_VALUE_CHANGED, parameters);
             return true;
         }
 
@@ -288,7 +288,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameters++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.MixedDensity, parameters);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.MIXED_DENSITY_CHANGED, parameters);
             return true;
         }
 
@@ -308,7 +308,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameters++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.GasColumnCorrection, parameters);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.GAS_COLUMN_CORRECTION_CHANGED, parameters);
             return true;
         }
 
@@ -328,7 +328,7 @@ namespace IXRIRIO.Trovis5007_TV4
             }
 
             parameters++;
-            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.NominalCapacity, parameters);
+            CMediaFactory.updateMediumData(a_parameters, a_applicationInfo, EMediumFlags.NOMINAL_CAPACITY_TYPE_CHANGED, parameters);
             return true;
         }
 
@@ -349,7 +349,7 @@ namespace IXRIRIO.Trovis5007_TV4
             CContainer container = CMediaFactory.createContainerFromData(a_parameters, ref parametersUsed);
             CCharacteristic characteristic = CMediaFactory.createCharacteristicFromData(a_parameters, ref parametersUsed);
             CContainerSystem containerSystem = CMediaFactory.createContainerSystemFromData(a_parameters, ref parametersUsed);
-            CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref parametersUsed, EMediumFlags.MixedDensity);
+            CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref parametersUsed, EMediumFlags.MIXED_DENSITY_CHANGED);
 
             // The container is initialised before the medium because medium.init takes the
             // container.
@@ -401,7 +401,7 @@ namespace IXRIRIO.Trovis5007_TV4
             // two init calls cannot be swapped.
             characteristic.init(container, 1000);
 
-            CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref parametersUsed, EMediumFlags.Active);
+            CMedium medium = CMediaFactory.createMediumFromData(a_parameters, ref parametersUsed, EMediumFlags.NONE);
             medium.init(container, containerSystem);
 
             // The cursor is reset to 1, skipping the guard slot, so the extract calls write the

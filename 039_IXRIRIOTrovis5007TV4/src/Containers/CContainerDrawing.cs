@@ -82,7 +82,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
     {
       get
       {
-        if ( bottom == EContainerBottomShape.SteelTank )
+        if ( bottom == EContainerBottomShape.FLAT )
           return 0; // immediate rise in the volume after the L
         else
           return radius - System.Math.Sqrt( radius * radius - ( D * D / 4 ) );
@@ -284,9 +284,9 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
         switch ( this.type )
         {
-          case EContainerType.Vertical:
-          case EContainerType.Horizontal:
-          case EContainerType.Sphere:
+          case EContainerType.VERTICAL_CYLINDER:
+          case EContainerType.HORIZONTAL_CYLINDER:
+          case EContainerType.BALL:
             // The diameter arrow is drawn along X and rotated like the cylinder body, so it stays
             // perpendicular to the axis. Custom shapes get no diameter arrow.
             var tankDICanvas = new DrawingGroup() { Transform = new RotateTransform( 90 - angle ) };
@@ -328,7 +328,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
     private double getMaxSize()
     {
       double result = H;
-      if ( type == EContainerType.Horizontal )
+      if ( type == EContainerType.HORIZONTAL_CYLINDER )
       {
         // For a lying tank the level range H covers its diameter, so its length L competes with H;
         // for other types the width D does.
@@ -376,10 +376,10 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
       Geometry circleGeometry;
       switch ( this.type )
       {
-        case EContainerType.Sphere:
+        case EContainerType.BALL:
           circleGeometry = new EllipseGeometry( a_center, radiusX, radiusX );
           break;
-        case EContainerType.CustomShape:
+        case EContainerType.CHARACTERISTIC:
           circleGeometry = new PathGeometry();
           var figCustom = new PathFigure();
           // The outline starts at the bottom centre, H/2 below the centre, and each grid level is
@@ -420,8 +420,8 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
           ((PathGeometry) circleGeometry ).Figures.Add( figCustom );
           break;
-        case EContainerType.Vertical:
-        case EContainerType.Horizontal:
+        case EContainerType.VERTICAL_CYLINDER:
+        case EContainerType.HORIZONTAL_CYLINDER:
           {
             var figCylindrical = new PathGeometry();
             // The body is drawn with its axis along Y and then rotated by 90 - angle about the
@@ -433,13 +433,13 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
             offsetY = this.H * this.height / maxSize / 2;
 
-            if ( this.type == EContainerType.Horizontal )
+            if ( this.type == EContainerType.HORIZONTAL_CYLINDER )
             {
               // A lying tank's axis spans its length L, not the level range H.
               offsetY = this.L * this.height / maxSize / 2; // circumvent bug 174227
             }
 
-            if ( this.bottom == EContainerBottomShape.SteelTank )
+            if ( this.bottom == EContainerBottomShape.FLAT )
             {
               figContour.StartPoint = new Point( a_center.X - radiusX, a_center.Y - offsetY );
 
@@ -478,7 +478,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
       else
       {
         RectangleGeometry rectangleGeometry;
-        if ( this.type != EContainerType.Horizontal && this.type != EContainerType.Sphere )
+        if ( this.type != EContainerType.HORIZONTAL_CYLINDER && this.type != EContainerType.BALL )
         {
           // This cuts away the part of the body above the permissible height. For example, H 1800
           // and Hmark 1200 remove the top third. The rectangle spans the full drawing width, so
@@ -581,7 +581,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
         drawing.radius = 0;
       }
       drawing.Hs 		= a_fMeasuringLineHeight;
-      drawing.bMCN	= ( a_nominalCapacity == ENominalCapacity.MCN );
+      drawing.bMCN	= ( a_nominalCapacity == ENominalCapacity.MAX );
       // find out how many grid points are in use.....
       drawing.gridPoints = a_characteristic.gridPoints.Count;
       // Create points list from grid points

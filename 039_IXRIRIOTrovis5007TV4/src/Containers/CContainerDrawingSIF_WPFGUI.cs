@@ -83,7 +83,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
       container.init(characteristic.gridPoints);
       bool isValid = container.isValid;
-      characteristic.init(container, 1000, 1000);
+      characteristic.init(container, 1000);
 
       Image containerImage = CContainerDrawing.drawContainerImage(container, tankManufacturer, tankModel, tankCapacity, container.measuringLineHeight, fillingHeight, userDefinedValues.nominalCapacity, characteristic);
       containerImage.Margin = new System.Windows.Thickness(5);

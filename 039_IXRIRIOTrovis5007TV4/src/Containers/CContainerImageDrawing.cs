@@ -45,7 +45,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
       double radiiIntersectionPointY = bottomRadius * Math.Sin(angle);
       // Flat ends get zero radii and a straight shell over the full length; a zero-size ArcSegment
       // is drawn as a straight line. Rectangular tanks keep the computed radii.
-      if (a_tankInfo.bottomShape == EContainerBottomShape.Flat && a_tankInfo.containerType != EContainerType.Rectangular)
+      if (a_tankInfo.bottomShape == EContainerBottomShape.FLAT && a_tankInfo.containerType != EContainerType.ANGULAR)
       {
         bottomRadius = 0;
         bottomFlangingRadius = 0;
@@ -129,7 +129,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
       PathFigure pathFigure = new (new Point(0, 0), pathSegmentCollection, false);
       PathGeometry path = new ();
       path.Figures.Add(pathFigure);
-      if (a_tankInfo.containerType == EContainerType.Vertical)
+      if (a_tankInfo.containerType == EContainerType.VERTICAL_CYLINDER)
       {
         // Rotating about the origin keeps the tank centered and puts its length along the Y axis,
         // as createFilling assumes for vertical tanks.
@@ -143,7 +143,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
     {
       // create a rectangle mask for the combined geometry, which will be intersected with the container geometry
       RectangleGeometry rectGeometry;
-      if (a_tankInfo.containerType == EContainerType.Horizontal || a_tankInfo.containerType == EContainerType.Rectangular)
+      if (a_tankInfo.containerType == EContainerType.HORIZONTAL_CYLINDER || a_tankInfo.containerType == EContainerType.ANGULAR)
       {
         // Fill height is a percentage of the diameter, measured up from the bottom at y = radius.
         // Example: scaled diameter 40 and limit 75 give 30, so the mask spans y = -10 to 20.

@@ -86,6 +86,11 @@ namespace IXRIRIO.CoreDatabaseLogic
         public TParameterDataSource parameterSource { get; set; }
 
         /// <summary>
+        /// The object (a medium, a tank, ...) the parameter belongs to: column ObjectGroup.
+        /// </summary>
+        public CObjectParameterLink objectParameterLink { get; private set; } = new CObjectParameterLink("");
+
+        /// <summary>
         /// When the value was last read from or written to the device.
         /// </summary>
         public DateTime lastDeviceTime { get; set; }
@@ -242,6 +247,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             actionFlag = CBaseDatabase.parseBool(CBaseDatabase.getItem(a_table, "Action", a_nRow), false);
             executeFlag = CBaseDatabase.parseBool(CBaseDatabase.getItem(a_table, "Execute", a_nRow), false);
             infoFlag = CBaseDatabase.parseBool(CBaseDatabase.getItem(a_table, "Info", a_nRow), false);
+            objectParameterLink = new CObjectParameterLink(CBaseDatabase.getItem(a_table, "ObjectGroup", a_nRow));
             convertToProcessedHook = hook(a_table, "ConvertToProcessed", a_nRow);
             convertToRawHook = hook(a_table, "ConvertToRaw", a_nRow);
             rangeHook = hook(a_table, "Range", a_nRow);

@@ -1,0 +1,17 @@
+using IXRIRIO.CommonWPFControls;
+
+namespace IXRIRIO.Trovis5007_TV4
+{
+    /// <summary>
+    /// The texts of the module's windows and messages, from its language file beside the program.
+    /// </summary>
+    class CStaticLanguage
+    {
+        private static readonly CWPFLanguageResourceManager m_rm = new CWPFLanguageResourceManager("Trovis5007_TV4_Languages.xml");
+
+        public static CWPFLanguageResourceManager rm
+        {
+            get { return m_rm; }
+        }
+    }
+}
