@@ -598,7 +598,9 @@ namespace IXRIRIO.StandardTrovis5007_TV4
             // physical filling limit - read only
             a_nOffset++;
 
-            //include pressure info
+            // skip use pressure data
+            a_nOffset++;
+
             a_parameters[a_nOffset].doubleValue = a_medium.demandedMinDifferentialPressure / 0.01;
             a_nOffset++;
             a_parameters[a_nOffset].doubleValue = a_medium.demandedMaxDifferentialPressure / 0.01;

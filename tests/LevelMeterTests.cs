@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.StandardTrovis5007_TV4.Containers;
+using IXRIRIO.StandardTrovis5007_TV4.UserDatabase;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.TurboDataSet;
+using Xunit;
+
+namespace IXRIRIO.Tests
+{
+    /// <summary>
+    /// The shipped level meter modules: their databases name the hooks of 039 (over the tank and
+    /// medium logic of 016) and of 038, and the framework's database calls them when a value is
+    /// edited or a default is worked out.
+    /// </summary>
+    public class LevelMeterTests : IDisposable
+    {
+        private static readonly string s_strModules = Path.Combine(AppContext.BaseDirectory, "Modules", "Level");
+        private readonly List<string> m_files = new List<string>();
+
+        public void Dispose()
+        {
+            m_files.ForEach(File.Delete);
+        }
+
+        /// <summary>
+        /// Plays the program's remote control: only its online mode is asked.
+        /// </summary>
+        public class CRemoteControl : DispatchProxy
+        {
+            public bool online;
+
+            protected override object Invoke(MethodInfo a_method, object[] a_args)
+            {
+                return a_method.Name == "get_isOnlineMode" ? online : null;
+            }
+        }
+
+        private static CBaseDatabase load(string a_strModule)
+        {
+            CBaseDatabase database = new CBaseDatabase();
+            database.language = "eng";
+            database.loadDatabase(Path.Combine(s_strModules, a_strModule, a_strModule + ".xml"));
+            database.loadDefaults();
+            return database;
+        }
+
+        private static void edit(CBaseDatabase a_database, int a_nId, double a_dValue)
+        {
+            a_database.getParameter(a_nId).doubleValue = a_dValue;
+            Assert.True(a_database.getParameter(a_nId).postEdit(new List<IDelayedOperation>()));
+        }
+
+        private static double d(CBaseDatabase a_database, int a_nId)
+        {
+            return a_database.getParameter(a_nId).doubleValue;
+        }
+
+        [Fact]
+        public void anUprightTanksVolumeFollowsItsSizeAndItsPermissibleLevelFollowsAVolume()
+        {
+            CBaseDatabase db = load("Trovis5007");
+
+            edit(db, 15, 2000); // diameter (mm); height 5000 mm
+            Assert.Equal(Math.PI * 5, d(db, 17), 3);
+            // the characteristic: ten points evenly up the tank, scaled by 100000
+            Assert.Equal(5.0 / 9 * 100000, d(db, 33), 0);
+            Assert.Equal(Math.PI * 5 / 9 * 100000, d(db, 34), 0);
+
+            edit(db, 20, Math.PI * 5 / 2); // half the volume
+            Assert.Equal(2.5, d(db, 19), 3);
+            Assert.Equal(5000, d(db, 21), 0); // 50 % in hundredths
+
+            db.getParameter(120).loadDefault(); // the level of the permissible volume
+            Assert.Equal(2.5, d(db, 120), 3);
+        }
+
+        [Fact]
+        public void aHorizontalTanksLevelIsSolvedAcrossItsDiameter()
+        {
+            CBaseDatabase db = load("Trovis5007");
+            db.getParameter(11).intValue = 1; // horizontal cylinder
+            edit(db, 15, 2000);
+
+            edit(db, 20, Math.PI * 5 / 2);
+            Assert.Equal(1.0, d(db, 19), 3); // half full at half the diameter
+        }
+
+        [Fact]
+        public void theMediumsCapacityIsItsLiquidVolumeAsStandardGas()
+        {
+            CBaseDatabase db = load("Trovis5007");
+            edit(db, 15, 2000);
+            db.getParameter(84).intValue = 0; // no pressure data
+
+            edit(db, 73, 8080000); // liquid nitrogen 808 kg/m³; standard gas 1.25 kg/m³
+
+            Assert.Equal(Math.PI * 5 * 808 / 1.25, d(db, 89), 1); // Nm³
+            Assert.Equal(0, db.getParameter(84).intValue); // the pressure data switch stays
+            Assert.True(d(db, 93) > d(db, 92)); // the full tank measures more than the empty one
+        }
+
+        [Fact]
+        public void theDensityCorrectionWorksOfflineOnly()
+        {
+            CBaseDatabase db = load("Trovis5007");
+            CRemoteControl remote = (CRemoteControl)(object)DispatchProxy.Create<IApplicationRemoteControl, CRemoteControl>();
+            db.setAdditionalValue("ApplicationRemoteControl", remote);
+
+            remote.online = true;
+            edit(db, 109, 6013); // 5 bar over the atmosphere
+            Assert.Equal(0, d(db, 101));
+
+            remote.online = false;
+            edit(db, 109, 6013);
+            Assert.True(d(db, 101) > 0);
+            Assert.True(d(db, 101) > d(db, 103)); // the liquid is denser than its gas
+        }
+
+        [Fact]
+        public void the5006RecalculatesItsTankFromTheDiameter()
+        {
+            CBaseDatabase db = load("Trovis5006");
+            db.getParameter(19).intValue = 2; // the volume follows the size
+
+            edit(db, 12, 2); // diameter 2 m, length 7 m, basket arch ends
+
+            Assert.Equal(20.925, d(db, 15), 3); // as the 5006 works it out for its defaults
+            Assert.Equal(7, d(db, 14), 3);
+            Assert.Equal(d(db, 15), d(db, 61), 6); // the top of the characteristic is the full tank
+        }
+
+        [Fact]
+        public void aUserDatabaseKeepsItsTanksAndMedia()
+        {
+            CUserDatabaseFile file = new CUserDatabaseFile();
+            CUserDatabaseTankInfo tank = new CUserDatabaseTankInfo { label = "T1", angle = 90, diameter = 2, length = 5, fillingLimit = 95, bottomShape = EContainerBottomShape.DISHED_END, mediaId = "N2", totalVolume = 15.7 };
+            CUserDatabaseMediumInfo medium = new CUserDatabaseMediumInfo { gas = "N2", mediaId = "N2", manufacturer = "M", fluidDensity = 808, standardGasDensity = 1.25, shrinkFactor = 1 };
+            file.addTankInfo(tank);
+            file.addTankInfo(tank); // a second copy is dropped
+            file.addMediumInfo(medium);
+            string strFile = Path.Combine(Path.GetTempPath(), "LevelMeterTests" + Guid.NewGuid().ToString("N") + ".xml");
+            m_files.Add(strFile);
+
+            file.Save(strFile);
+            CUserDatabaseFile loaded = CUserDatabaseFile.LoadFromXml(strFile);
+
+            Assert.Equal(tank, Assert.Single(loaded.tanksInfo));
+            Assert.Equal(medium, Assert.Single(loaded.mediaInfo));
+        }
+
+        [Fact]
+        public void aUserDatabaseOfThe5006IsReadAsMedia6()
+        {
+            // the tables the 5006 module's windows write, without a _Main table
+            CTurboDataSet data = new CTurboDataSet();
+            CTurboDataTable gas = new CTurboDataTable("Gas");
+            foreach (string c in new[] { "ID", "Hersteller", "Gas", "Druck", "DichteGN", "DichteFL", "DichteGB", "DichteGL", "Mischdichte", "Media", "Info Feld" })
+            {
+                gas.addColumn(c);
+            }
+            gas.addRow(new[] { "1", "M", "AR", "1,5", "1.669", "1393.957", "0", "0", "0", "AR", "" });
+            CTurboDataTable tank = new CTurboDataTable("Tank");
+            foreach (string c in new[] { "Kennzeichen", "Winkel", "Radius_R", "Radius_rho", "Durchmesser", "Laenge", "Bodenform", "Zul_Fuellgrad(%)", "Media" })
+            {
+                tank.addColumn(c);
+            }
+            tank.addRow(new[] { "T1", "-1", "1.6", "0.308", "2", "7", "2", "95", "AR" });
+            data.addTable(gas);
+            data.addTable(tank);
+            string strFile = Path.Combine(Path.GetTempPath(), "LevelMeterTests" + Guid.NewGuid().ToString("N") + ".xml");
+            m_files.Add(strFile);
+            data.saveXml(strFile);
+
+            CUserDatabaseFile loaded = CUserDatabaseFile.LoadFromXml(strFile);
+
+            Assert.Equal(1.5, Assert.Single(loaded.mediaInfo).operatingPressure);
+            CUserDatabaseTankInfo tankInfo = Assert.Single(loaded.tanksInfo);
+            Assert.Equal(EContainerType.BALL, tankInfo.containerType);
+            Assert.Equal(EContainerBottomShape.BASKET_ARCH, tankInfo.bottomShape);
+        }
+    }
+}
