@@ -18,7 +18,8 @@ namespace IXRIRIO.Tests
     {
         /// <summary>
         /// Serves the emulator pipe; each received request is answered by the next function of the
-        /// answer queue. The pipe is served again after the driver closes it (reconnects).
+        /// answer queue, or by the default answer once the queue is empty. The pipe is served again
+        /// after the driver closes it (reconnects).
         /// </summary>
         internal class CFakeDevice : IDisposable
         {
@@ -27,6 +28,7 @@ namespace IXRIRIO.Tests
             private volatile bool m_bStop;
             private NamedPipeServerStream m_pipe;
             public readonly Queue<Func<byte[], byte[]>> answers = new Queue<Func<byte[], byte[]>>();
+            public Func<byte[], byte[]> defaultAnswer;
             public readonly List<byte[]> requests = new List<byte[]>();
             public int connects;
 
@@ -78,7 +80,7 @@ namespace IXRIRIO.Tests
                                 lock (requests)
                                 {
                                     requests.Add(nRequest);
-                                    answer = answers.Count > 0 ? answers.Dequeue() : null;
+                                    answer = answers.Count > 0 ? answers.Dequeue() : defaultAnswer;
                                 }
                                 if (answer != null)
                                 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
@@ -56,7 +57,8 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// The communication library of the current protocol, created on first use; null when the
-        /// module has no protocol library.
+        /// module has no protocol library. The library gets the module's device database for it,
+        /// "&lt;ModuleKey&gt;_&lt;Library&gt;.xml" beside the module database, when the module ships one.
         /// </summary>
         public ISdcBaseGUI communicationInterface
         {
@@ -71,6 +73,10 @@ namespace IXRIRIO.TrovisView4Logic
                     m_communicationInterface = m_logicProvider.createCommunicationInterface(strLibrary, m_database);
                     m_communicationInterface.language = m_database.language;
                     m_strCommunicationLibrary = strLibrary;
+                    string strDeviceDatabase = Path.Combine(m_database.moduleDirectory, m_database.moduleKey + "_" + strLibrary + ".xml");
+                    if (File.Exists(strDeviceDatabase)) {
+                        m_communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "DeviceDatabase", strDeviceDatabase } });
+                    }
                 }
                 return m_communicationInterface;
             }

@@ -182,6 +182,8 @@ namespace IXRIRIO.View4 {
       CProgramm.applicationControlManager.versionChangedEvent += new EventHandler(versionTable_versionChangedEvent);
       CProgramm.applicationControlManager.communicationChangedEvent += ApplicationControlManager_communicationChangedEvent;
       CProgramm.applicationControlManager.printFrameworkElementCallback = printFrameworkElement;
+      CProgramm.applicationControlManager.printDirectoryCallback = d => CPrintCommand.print(d, TPrintOptions.DEFAULT);
+      CProgramm.applicationControlManager.exportFileDialogCallback = CExportDialogCommand.exportDialog;
       CProgramm.applicationControlManager.registerCommand("View4.OpenMainWindow", new MethodInvoker(openMainWindow));
       CProgramm.applicationControlManager.appClosingEvent += applicationControlManager_appClosingEvent;
       CProgramm.applicationControlManager.compatibilityRangeUsedEvent += compatibilityRangeUsed;

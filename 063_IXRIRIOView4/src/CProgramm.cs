@@ -175,7 +175,7 @@ namespace IXRIRIO.View4
                 a_strModuleFullKey = CSettingsManager.installedModulesKeys.FirstOrDefault(s => s.Equals(moduleKey, StringComparison.OrdinalIgnoreCase) || s.Split('\\')[1].Equals(moduleKey, StringComparison.OrdinalIgnoreCase));
                 if (a_strModuleFullKey == null)
                 {
-                    CMessageBox.Show(CGUIResourceManager.resourceManager.getString("strModuleNotInstalled").Replace("$MODULE$", moduleKey), "TROVIS-VIEW", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                    CMessageBox.Show(CGUIResourceManager.resourceManager.getString("strModuleNotInstalled").Replace("$MODULE$", moduleKey), "IXRIRIO View4", MessageBoxButtons.OK, MessageBoxIcon.Error);
                     return false;
                 }
                 if (commandLine.version != null)
@@ -193,6 +193,8 @@ namespace IXRIRIO.View4
             {
                 return false;
             }
+            // the device picked in the detection list is the one the communication connects to
+            dlg.detectedAndSelectedDevice?.setConnectionAsCurrent();
             a_strModuleFullKey = dlg.family + "\\" + dlg.moduleKey;
             a_nVersionNr = dlg.version;
             return true;

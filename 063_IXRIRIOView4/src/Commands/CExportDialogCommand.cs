@@ -11,8 +11,9 @@ using IXRIRIO.TV4Interfaces;
 namespace IXRIRIO.View4.Commands
 {
     /// <summary>
-    /// Exports the visible parameters of the whole tree as a tab separated text file: directory
-    /// path, name, value, unit, comment, and the add-on columns marked for export.
+    /// Exports the visible parameters of the whole tree (or of the directory the navigation tree
+    /// names) as a tab separated text file: directory path, name, value, unit, comment, and the
+    /// add-on columns marked for export.
     /// </summary>
     public class CExportDialogCommand : ICommand
     {
@@ -31,6 +32,11 @@ namespace IXRIRIO.View4.Commands
 
         public void Execute(object parameter)
         {
+            exportDialog(CProgramm.database.currentTreeTable.rootNode);
+        }
+
+        internal static void exportDialog(IBaseTreeNode a_directory)
+        {
             SaveFileDialog saveFileDialog = new SaveFileDialog();
             saveFileDialog.Filter = CGUIResourceManager.resourceManager.getString("strExportFilesFilter") + @"|*.txt";
             if (!string.IsNullOrEmpty(CProgramm.applicationControlManager.fileName))
@@ -43,7 +49,7 @@ namespace IXRIRIO.View4.Commands
             }
             try
             {
-                export(saveFileDialog.FileName);
+                export(saveFileDialog.FileName, a_directory);
             }
             catch (Exception x)
             {
@@ -57,6 +63,11 @@ namespace IXRIRIO.View4.Commands
         /// Also used for the /export switch of the command line.
         /// </summary>
         internal static void export(string a_strFileName)
+        {
+            export(a_strFileName, CProgramm.database.currentTreeTable.rootNode);
+        }
+
+        private static void export(string a_strFileName, IBaseTreeNode a_root)
         {
             List<IAddOnListViewColumn> exportColumns = new List<IAddOnListViewColumn>();
             foreach (ITV4AddOn addOn in CProgramm.applicationControlManager.addOns)
@@ -85,8 +96,7 @@ namespace IXRIRIO.View4.Commands
             }
             sb.AppendLine();
 
-            IBaseTreeNode root = CProgramm.database.currentTreeTable.rootNode;
-            exportNode(root, ((ITreeItem)root.treeItemDirectory).name, exportColumns, sb);
+            exportNode(a_root, ((ITreeItem)a_root.treeItemDirectory).name, exportColumns, sb);
 
             File.WriteAllText(a_strFileName, sb.ToString(), Encoding.UTF8);
         }
