@@ -4,14 +4,10 @@ using System.Linq;
 using System.Collections;
 
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CoreResources;
 using IXRIRIO.StandardTrovis5007_TV4.Characteristics;
-using IXRIRIO.StandardTrovis5007_TV4.Connections;
 using IXRIRIO.StandardTrovis5007_TV4.Containers;
 using IXRIRIO.StandardTrovis5007_TV4.Containers.ContainerEnds;
-using IXRIRIO.StandardTrovis5007_TV4.Containers.VolumeElements;
 using IXRIRIO.StandardTrovis5007_TV4.Media;
-using IXRIRIO.StandardTrovis5007_TV4.Parameters;
 using IXRIRIO.TrovisLogic.Services;
 using IXRIRIO.Common;
 
@@ -602,7 +598,9 @@ namespace IXRIRIO.StandardTrovis5007_TV4
             // physical filling limit - read only
             a_nOffset++;
 
-            //include pressure info
+            // skip use pressure data
+            a_nOffset++;
+
             a_parameters[a_nOffset].doubleValue = a_medium.demandedMinDifferentialPressure / 0.01;
             a_nOffset++;
             a_parameters[a_nOffset].doubleValue = a_medium.demandedMaxDifferentialPressure / 0.01;
