@@ -1,7 +1,6 @@
 namespace IXRIRIO.View4.LorraVia;
 
 using IXRIRIO.CoreObjects;
-using IXRIRIO.SSGUIF;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4.LorraVia.Resources;
 using System;
@@ -48,8 +47,8 @@ class LorraViaWindow : LorraViaItem, IAddOnWindow, INotifyPropertyChanged
     #region IAddOnWindow implementation
     private string m_windowTitle;
     public Guid guid => new(LORRAVIA_WINDOW_GUID);
-    public TDockSituations defaultDock => TDockSituations.eDocked;
-    public TDockSituations allowedDocking => TDockSituations.eComplete;
+    public TDockSituations defaultDock => TDockSituations.dockRight;
+    public TDockSituations allowedDocking => TDockSituations.dockLeft | TDockSituations.dockTop | TDockSituations.dockRight | TDockSituations.dockBottom | TDockSituations.floating | TDockSituations.multiDock | TDockSituations.dockMaximized;
     public Guid mergeWithWindow => Guid.Empty;
     public int order => 0;
     public object frameworkElement { get; private set; }

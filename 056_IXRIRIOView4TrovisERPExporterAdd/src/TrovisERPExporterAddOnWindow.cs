@@ -37,8 +37,8 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn
         /// A new Guid instance on every call, but always with the same value.
         /// </summary>
         public Guid guid => new Guid(TROVIS_EXPORTER_ADD_ON_WINDOW_GUID);
-        public TDockSituations defaultDock => TDockSituations.RIGHT;
-        public TDockSituations allowedDocking => TDockSituations.ALL;
+        public TDockSituations defaultDock => TDockSituations.dockRight;
+        public TDockSituations allowedDocking => TDockSituations.dockLeft | TDockSituations.dockTop | TDockSituations.dockRight | TDockSituations.dockBottom | TDockSituations.floating | TDockSituations.multiDock | TDockSituations.dockMaximized;
         public Guid mergeWithWindow => Guid.Empty;
         public int order => 0;
 

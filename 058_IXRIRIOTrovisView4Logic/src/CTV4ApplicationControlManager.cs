@@ -1172,6 +1172,21 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
+        /// Writes the parameters of the nodes as the overload with range check does, without read
+        /// back; with a_withBlockingError a parameter that could not be written fails the write
+        /// (Error instead of SuccessWithErrors). The communication libraries here write without a
+        /// device password, so a_useCurrentPassword changes nothing.
+        /// </summary>
+        public void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null)
+        {
+            asyncCommunicationDelegate callback = a_callback;
+            if (a_withBlockingError && a_callback != null) {
+                callback = (result, bVersionConverted, tag) => a_callback(result == AsyncCommResult.SuccessWithErrors ? AsyncCommResult.Error : result, bVersionConverted, tag);
+            }
+            beginWriteTreeNodes(a_treeNodes, a_bIncludeChildren, a_bShowProgress, a_bShowErrorMessages, a_bRefreshFirmwareCache, callback, a_bCheckRange, false, false, a_tag);
+        }
+
+        /// <summary>
         /// Connects to the device for a run of reads and writes; OK when connected.
         /// </summary>
         public void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, bool a_bShowErrorMessages, object a_tag)

@@ -59,7 +59,7 @@ namespace IXRIRIO.View4.LorraVia.Model
             {
                 case StringType.ASCII: stringEncoding = Encoding.ASCII; break;
                 case StringType.UTF8: stringEncoding = Encoding.UTF8; break;
-                case StringType.UNICODE: stringEncoding = Encoding.Unicode; break;
+                case StringType.UTF16: stringEncoding = Encoding.Unicode; break;
                 default: return LorraViaResources.LanguageManager.getString("UnknownStringType");
             }
 

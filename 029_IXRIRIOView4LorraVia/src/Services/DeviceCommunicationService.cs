@@ -267,13 +267,13 @@ namespace IXRIRIO.View4.LorraVia.Services
             Action<bool, string> callback = (Action<bool, string>)a_tag;
             // Abort, NoLongerNeeded and Cancelled all report as aborted; any other non-Ok result
             // reports a failed connection.
-            if (a_result == AsyncCommResult.Abort ||
+            if (a_result == AsyncCommResult.UserAbort ||
                 a_result == AsyncCommResult.NoLongerNeeded ||
-                a_result == AsyncCommResult.Cancelled)
+                a_result == AsyncCommResult.UserReset)
             {
                 callback(false, LorraViaResources.LanguageManager.getString("Aborted"));
             }
-            else if (a_result != AsyncCommResult.Ok)
+            else if (a_result != AsyncCommResult.OK)
             {
                 callback(false, LorraViaResources.LanguageManager.getString("ConnectionFailed"));
             }
@@ -294,13 +294,13 @@ namespace IXRIRIO.View4.LorraVia.Services
         private void ReadFromDeviceCallback(AsyncCommResult a_result, bool a_isVersionConverted, object a_tag)
         {
             Action<bool, string> callback = (Action<bool, string>)a_tag;
-            if (a_result == AsyncCommResult.Abort ||
+            if (a_result == AsyncCommResult.UserAbort ||
                 a_result == AsyncCommResult.NoLongerNeeded ||
-                a_result == AsyncCommResult.Cancelled)
+                a_result == AsyncCommResult.UserReset)
             {
                 callback(false, LorraViaResources.LanguageManager.getString("ReadingParametersCancelled"));
             }
-            else if (a_result != AsyncCommResult.Ok)
+            else if (a_result != AsyncCommResult.OK)
             {
                 callback(false, LorraViaResources.LanguageManager.getString("ReadingParametersFailed"));
             }
@@ -315,13 +315,13 @@ namespace IXRIRIO.View4.LorraVia.Services
         private void WriteTreeNodesToDeviceCallback(AsyncCommResult a_result, bool a_isVersionConverted, object a_tag)
         {
             Action<bool, string> callback = (Action<bool, string>)a_tag;
-            if (a_result == AsyncCommResult.Abort ||
+            if (a_result == AsyncCommResult.UserAbort ||
                 a_result == AsyncCommResult.NoLongerNeeded ||
-                a_result == AsyncCommResult.Cancelled)
+                a_result == AsyncCommResult.UserReset)
             {
                 callback(false, LorraViaResources.LanguageManager.getString("WritingParametersCancelled"));
             }
-            else if (a_result != AsyncCommResult.Ok)
+            else if (a_result != AsyncCommResult.OK)
             {
                 callback(false, LorraViaResources.LanguageManager.getString("WritingParametersFailed"));
             }

@@ -53,7 +53,7 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model
 					encoding = Encoding.UTF8;
 					break;
 
-				case StringType.Unicode:
+				case StringType.UTF16:
 					encoding = Encoding.Unicode;
 					break;
 

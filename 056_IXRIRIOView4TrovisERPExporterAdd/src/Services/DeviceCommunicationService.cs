@@ -279,13 +279,13 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Services
       var callback = (Action<bool, string>)a_tag;
       // None is treated like an abort or a timeout and is reported as aborted rather than as a
       // failure.
-      if (a_result == AsyncCommResult.CommAbort ||
-          a_result == AsyncCommResult.CommTimeout ||
+      if (a_result == AsyncCommResult.UserAbort ||
+          a_result == AsyncCommResult.Timeout ||
           a_result == AsyncCommResult.None)
       {
         callback.Invoke(false, TrovisERPExporterAddOnResources.LanguageManager.getString("Aborted"));
       }
-      else if (a_result != AsyncCommResult.CommOK)
+      else if (a_result != AsyncCommResult.OK)
       {
         callback.Invoke(false, TrovisERPExporterAddOnResources.LanguageManager.getString("ConnectionFailed"));
       } // if
@@ -300,7 +300,7 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Services
     {
       // The tag can be null when the disconnect was started from Dispose.
       var callback = (Action<bool, string>)a_tag;
-      if (a_result != AsyncCommResult.CommOK)
+      if (a_result != AsyncCommResult.OK)
       {
         callback?.Invoke(false, TrovisERPExporterAddOnResources.LanguageManager.getString("DisconnectFromDeviceFailure"));
       } // if
@@ -315,13 +315,13 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Services
     private void ReadFromDeviceCallback(AsyncCommResult a_result, bool a_isVersionConverted, object a_tag)
     {
       var callback = (Action<bool, string>)a_tag;
-      if (a_result == AsyncCommResult.CommAbort ||
-          a_result == AsyncCommResult.CommTimeout ||
+      if (a_result == AsyncCommResult.UserAbort ||
+          a_result == AsyncCommResult.Timeout ||
           a_result == AsyncCommResult.None)
       {
         callback.Invoke(false, TrovisERPExporterAddOnResources.LanguageManager.getString("ReadingParametersCancelled"));
       }
-      else if (a_result != AsyncCommResult.CommOK)
+      else if (a_result != AsyncCommResult.OK)
       {
         callback.Invoke(false, TrovisERPExporterAddOnResources.LanguageManager.getString("ReadingParametersFailed"));
       } // if
@@ -335,13 +335,13 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Services
     private void WriteTreeNodesToDeviceCallback(AsyncCommResult a_result, bool a_isVersionConverted, object a_tag)
     {
       var callback = (Action<bool, string>)a_tag;
-      if (a_result == AsyncCommResult.CommAbort ||
-          a_result == AsyncCommResult.CommTimeout ||
+      if (a_result == AsyncCommResult.UserAbort ||
+          a_result == AsyncCommResult.Timeout ||
           a_result == AsyncCommResult.None)
       {
         callback.Invoke(false, TrovisERPExporterAddOnResources.LanguageManager.getString("WritingParametersCancelled"));
       }
-      else if (a_result != AsyncCommResult.CommOK)
+      else if (a_result != AsyncCommResult.OK)
       {
         callback.Invoke(false, TrovisERPExporterAddOnResources.LanguageManager.getString("WritingParametersFailed"));
       } // if

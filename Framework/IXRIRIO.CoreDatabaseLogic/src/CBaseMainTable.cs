@@ -103,5 +103,10 @@ namespace IXRIRIO.CoreDatabaseLogic
             }
             return Path.Combine(m_database.moduleDirectory, strFile);
         }
+
+        public void globalValidate()
+        {
+            m_database.callGlobalHook("GlobalValidate", new List<IDelayedOperation>());
+        }
     }
 }

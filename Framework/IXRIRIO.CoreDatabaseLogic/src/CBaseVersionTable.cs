@@ -64,6 +64,14 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         /// <summary>
+        /// True if the module has a version with that number.
+        /// </summary>
+        public bool containsVersion(int a_nVersionNr)
+        {
+            return Array.IndexOf(m_anNrs, a_nVersionNr) >= 0;
+        }
+
+        /// <summary>
         /// After a change of version the user level must be one that the new version knows.
         /// </summary>
         public void updateUserLevelInNewVersion()

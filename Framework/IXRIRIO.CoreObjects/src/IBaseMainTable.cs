@@ -17,5 +17,11 @@ namespace IXRIRIO.CoreObjects
         int sdcCurrentProtocolIndex { get; set; }
         IEnumerable<IBaseParameter> fileNameParameters { get; }
         string getIconFilename(int a_nIconIndex);
+
+        /// <summary>
+        /// Runs the module's global validation (hook "GlobalValidate" of table "_Main"), which
+        /// checks the values against each other.
+        /// </summary>
+        void globalValidate();
     }
 }

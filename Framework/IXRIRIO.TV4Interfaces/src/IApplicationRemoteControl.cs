@@ -217,5 +217,33 @@ namespace IXRIRIO.TV4Interfaces
         bool saveFileAs(IBaseDirectoryTreeNode a_directory);
         void printDirectory(IBaseDirectoryTreeNode a_directory);
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);
+
+        /// <summary>
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
+
+        void goOffline();
+
+        /// <summary>
+        /// Reads all readable parameters of the module from the device.
+        /// </summary>
+        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag);
+
+        /// <summary>
+        /// Writes the parameters of the nodes; with a_bCheckRange values out of range are left out,
+        /// with a_bWithBlockingError an error of one parameter makes the write fail.
+        /// </summary>
+        void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null);
+
+        /// <summary>
+        /// Starts another instance of the program with a new file of the module.
+        /// </summary>
+        void newFile(string a_strModuleKey, int a_nVersionNr, string[] a_strAddCommandLineArgs);
+
+        /// <summary>
+        /// Writes the values below the directory tree node to the file, which becomes the current file.
+        /// </summary>
+        void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
     }
 }

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.View4.LorraVia.Model.MappingFile.ActivitySpecificMappingData;
 using IXRIRIO.View4.LorraVia.Resources;
 using IXRIRIO.View4.LorraVia.Services;
@@ -83,7 +83,7 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
                         {
                             TrovisViewModuleService.InvokeInDispatcherThread(() =>
                             {
-                                z_treeNode.treeItemParameter.doEdit(z_treeNode, null);
+                                ((CBaseParameter)z_treeNode.treeItemParameter).edit(z_treeNode, new List<IDelayedOperation>());
                             });
                             z_protocol.logLine($"Reset device via doEdit-Action on treenode with id '{z_treeNode.id}'.");
                         }
@@ -219,7 +219,7 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
                 IBaseParameter z_resetParameter = TrovisViewModuleService.Database.currentParameterTable.parameters[Convert.ToInt32(z_resetInfo.TV4ParameterId)];
 
                 // Get tree items/nodes based on visibility of parameters
-                var z_resetTreeNode = TrovisViewModuleService.Database.currentTreeTable.getParameterTreeNodes(z_resetParameter).Where(a_treeNode => a_treeNode.isTreeNodeVisible)
+                var z_resetTreeNode = TrovisViewModuleService.Database.currentTreeTable.getParameterTreeNodes(z_resetParameter).Where(a_treeNode => a_treeNode.isItemVisible)
                     .FirstOrDefault();
 
                 if (z_resetTreeNode == null)

@@ -1,4 +1,3 @@
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.View4.LorraVia.Resources;
 using IXRIRIO.View4.LorraVia.Services;
 

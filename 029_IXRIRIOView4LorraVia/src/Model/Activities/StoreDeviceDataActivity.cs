@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.View4.LorraVia.Resources;
 using IXRIRIO.View4.LorraVia.Services;
 

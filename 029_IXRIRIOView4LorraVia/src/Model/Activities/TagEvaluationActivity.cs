@@ -1,5 +1,4 @@
 using System.Linq;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.View4.LorraVia.Model.MappingFile.ActivitySpecificMappingData;
 using IXRIRIO.View4.LorraVia.Resources;
 using IXRIRIO.View4.LorraVia.Services;

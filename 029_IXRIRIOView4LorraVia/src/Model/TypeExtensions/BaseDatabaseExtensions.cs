@@ -23,12 +23,12 @@ namespace IXRIRIO.View4.LorraVia.Model.TypeExtensions
         {
             // Search inside the current tree table first
             IBaseTreeNode suitableTreeNode = a_database.currentTreeTable.getParameterTreeNodes(a_trovisViewParameter)
-                .Where((a_treeNode) => a_treeNode.isTreeNodeWriteable && a_treeNode.isTreeNodeVisible).FirstOrDefault();
+                .Where((a_treeNode) => a_treeNode.isItemWriteable && a_treeNode.isItemVisible).FirstOrDefault();
 
             // If none exists, use one that is not writeable
             if (suitableTreeNode == null)
                 suitableTreeNode = a_database.currentTreeTable.getParameterTreeNodes(a_trovisViewParameter)
-                    .Where((a_treeNode) => a_treeNode.isTreeNodeVisible).FirstOrDefault();
+                    .Where((a_treeNode) => a_treeNode.isItemVisible).FirstOrDefault();
 
 
             // Writeable and visible nodes are preferred over merely visible ones; invisible nodes

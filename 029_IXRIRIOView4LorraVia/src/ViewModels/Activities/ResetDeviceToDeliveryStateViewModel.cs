@@ -85,13 +85,13 @@ namespace IXRIRIO.View4.LorraVia.ViewModels.Activities
                     {
                         // The activity message is shown as a plain status entry; only a non-blank
                         // message produces one.
-                        StatusInfo statusInfo = new StatusInfo(this.ExportActivity.message, StatusSeverity.DEFAULT, Guid.NewGuid(), this);
+                        StatusInfo statusInfo = new StatusInfo(this.ExportActivity.message, StatusSeverity.Message, Guid.NewGuid(), this);
                         this.StatusInfoObjects.Add(new ExportActivityStatusInfoViewModel(statusInfo, this.ExportActivity.TrovisViewModuleService));
                     }
                 }
                 catch (Exception ex)
                 {
-                    StatusInfo statusInfo = new StatusInfo(ex.Message, StatusSeverity.ERROR, Guid.NewGuid(), this);
+                    StatusInfo statusInfo = new StatusInfo(ex.Message, StatusSeverity.Error, Guid.NewGuid(), this);
                     this.StatusInfoObjects.Add(new ExportActivityStatusInfoViewModel(statusInfo, this.ExportActivity.TrovisViewModuleService));
                     // A failure while building the list is shown and also recorded on the activity
                     // as its error.

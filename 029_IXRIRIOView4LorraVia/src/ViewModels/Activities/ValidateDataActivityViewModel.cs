@@ -114,19 +114,19 @@ namespace IXRIRIO.View4.LorraVia.ViewModels.Activities
                     {
                         // The activity error is appended after the record entries, so it counts
                         // toward the error check below.
-                        StatusInfo statusInfo = new StatusInfo(this.ExportActivity.errorMessage, StatusSeverity.ERROR, Guid.NewGuid(), this);
+                        StatusInfo statusInfo = new StatusInfo(this.ExportActivity.errorMessage, StatusSeverity.Error, Guid.NewGuid(), this);
                         this.StatusInfoObjects.Add(new ExportActivityStatusInfoViewModel(statusInfo, this.ExportActivity.TrovisViewModuleService));
                     }
                 }
                 catch (Exception ex)
                 {
-                    StatusInfo statusInfo = new StatusInfo(ex.Message, StatusSeverity.ERROR, Guid.NewGuid(), this);
+                    StatusInfo statusInfo = new StatusInfo(ex.Message, StatusSeverity.Error, Guid.NewGuid(), this);
                     this.StatusInfoObjects.Add(new ExportActivityStatusInfoViewModel(statusInfo, this.ExportActivity.TrovisViewModuleService));
                     this.ExportActivity.setError(ex.Message);
                 }
                 // Continue is enabled only when no entry has ERROR severity, including one added
                 // by the catch block above; an empty list enables it.
-                this.IsContinueButtonEnabled = this.StatusInfoObjects.Count(a_statusInfoVieModel => a_statusInfoVieModel.StatusInfo.Severity == StatusSeverity.ERROR) == 0;
+                this.IsContinueButtonEnabled = this.StatusInfoObjects.Count(a_statusInfoVieModel => a_statusInfoVieModel.StatusInfo.Severity == StatusSeverity.Error) == 0;
             });
         }
 

@@ -123,7 +123,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
                     // thread; other parameters are written to the device.
                     if (treeNode.treeItemParameter.actionFlag)
                     {
-                        TrovisViewModuleService.InvokeInDispatcherThread(a_action: () => { treeNode.treeItemParameter.doEdit(a_treeNode: treeNode); });
+                        TrovisViewModuleService.InvokeInDispatcherThread(a_action: () => { ((CBaseParameter)treeNode.treeItemParameter).edit(treeNode, new List<IDelayedOperation>()); });
 
                         protocol.logLine(text: $"Reset device via doEdit-Action on treenode with id '{treeNode.id}'.");
                     }

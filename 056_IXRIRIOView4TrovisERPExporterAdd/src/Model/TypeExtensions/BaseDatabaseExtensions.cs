@@ -15,12 +15,12 @@ internal static class BaseDatabaseExtensions
 		// Prefers the first node that is both writeable and visible; if none exists, it falls back
 		// to the first visible node. Returns null when no visible node exists.
 		IBaseTreeNode suitableTreeNode = a_database.currentTreeTable.getParameterTreeNodes(a_trovisViewParameter)
-			                                         .Where(a_treeNode => a_treeNode.isTreeNodeWriteable && a_treeNode.isTreeNodeVisible)
+			                                         .Where(a_treeNode => a_treeNode.isItemWriteable && a_treeNode.isItemVisible)
 			                                         .FirstOrDefault();
 		if (suitableTreeNode == null)
 		{
 			suitableTreeNode = a_database.currentTreeTable.getParameterTreeNodes(a_trovisViewParameter)
-												 .Where(a_treeNode => a_treeNode.isTreeNodeVisible)
+												 .Where(a_treeNode => a_treeNode.isItemVisible)
 												 .FirstOrDefault();
 		}
 
