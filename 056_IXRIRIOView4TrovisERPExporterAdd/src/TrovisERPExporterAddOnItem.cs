@@ -88,7 +88,7 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn
             // both see the same launch mode.
             m_authenticationService = await MicrosoftAuthenticationService.CreateAsync(a_commandLineArguments?.IsLaunchedByModuleChange ?? false);
 
-            m_deviceCommunicationService = new DeviceCommunicationService(Database);
+            m_deviceCommunicationService = new DeviceCommunicationService((IApplicationInfo)Database);
 
             m_trovisViewModuleService = new TrovisViewModuleService(Database, a_commandLineArguments?.IsLaunchedByModuleChange ?? false);
 

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Windows;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.SSGUIF;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 

@@ -11,9 +11,9 @@ namespace IXRIRIO.View4.LorraVia.Model
         /// <summary>
         /// One line for each item: ids, values, state.
         /// </summary>
-        public void LogDataRecordItems(IEnumerable<RenvirexExportDataRecordItem> a_items)
+        public void LogDataRecordItems(IEnumerable<RenvirexExportDataRecordItem> items)
         {
-            foreach (RenvirexExportDataRecordItem item in a_items)
+            foreach (RenvirexExportDataRecordItem item in items)
             {
                 logLine($"{item.OracleParameterId} = '{item.OracleParameterValue}' -> TV4 {item.TrovisViewParameterId} = '{item.ExportValue}' [{item.ExportState}]");
             }

@@ -97,7 +97,7 @@ namespace IXRIRIO.View4.LorraVia.Services
                     foreach (IActivity activity in m_activities)
                     {
                         activity.execute();
-                        if (activity.hasError || activity.isCancelled)
+                        if (activity.isFailed || activity.isCancelled)
                         {
                             break;
                         }

@@ -118,7 +118,7 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model
 			double numericValue = 0.0;
 			// A non-numeric value passes only when it equals the default value; numericValue then
 			// stays 0.0 for the range check below.
-			if (!CMathHelper.tryParseDouble(a_valueParameter.Value, ref numericValue) && a_valueParameter.defaultValue != a_valueParameter.Value)
+			if (!CMathHelper.tryParseDouble(a_valueParameter.Value, out numericValue) && a_valueParameter.defaultValue != a_valueParameter.Value)
 			{
 				return TrovisERPExporterAddOnResources.LanguageManager.getString("InvalidCharacters");
 			}

@@ -3,8 +3,6 @@ using System.Linq              ;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks   ;
 using IXRIRIO.BaseResourceManager;
-using IXRIRIO.CoreObjects.RecordReaders;
-using IXRIRIO.DBAccessFramework ;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Model;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq              ;
 using System.Runtime.CompilerServices;
 using IXRIRIO.BaseResourceManager;
-using IXRIRIO.CoreObjects.RecordReaders;
 using IXRIRIO.CoreObjects       ;
 using IXRIRIO.TV4Interfaces     ;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;

@@ -38,7 +38,7 @@ namespace IXRIRIO.Common
             private set
             {
                 setProperty(ref m_strErrorMessage, value);
-                raisePropertyChangedEvent(nameof(hasError));
+                raisePropertyChangedEvent(nameof(isFailed));
             }
         }
 
@@ -51,7 +51,7 @@ namespace IXRIRIO.Common
             set { setProperty(ref m_strMessage, value); }
         }
 
-        public bool hasError
+        public bool isFailed
         {
             get { return m_strErrorMessage != null; }
         }

@@ -30,7 +30,7 @@ namespace IXRIRIO.Common
             foreach (IActivity activity in m_activities)
             {
                 activity.execute();
-                if (activity.hasError)
+                if (activity.isFailed)
                 {
                     setError(activity.errorMessage);
                     return;

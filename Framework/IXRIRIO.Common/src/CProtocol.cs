@@ -53,17 +53,17 @@ namespace IXRIRIO.Common
             logLine("[/" + strSection + "]");
         }
 
-        public void LogUserInteraction(string a_text)
+        public void LogUserInteraction(string a_message)
         {
-            logLine("UserInteraction: " + a_text);
+            logLine("UserInteraction: " + a_message);
         }
 
         /// <summary>
         /// One line for each status info of the objects.
         /// </summary>
-        public void LogDataRecordItemsStatusInfoObjects(IEnumerable<INotifyStatusInfo> a_items)
+        public void LogDataRecordItemsStatusInfoObjects(IEnumerable<INotifyStatusInfo> items)
         {
-            foreach (StatusInfo statusInfo in a_items.SelectMany(i => i.GetStatusInfo()))
+            foreach (StatusInfo statusInfo in items.SelectMany(i => i.GetStatusInfo()))
             {
                 logLine(statusInfo.Severity + ": " + statusInfo.Source + ": " + statusInfo.Text);
             }

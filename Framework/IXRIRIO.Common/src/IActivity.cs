@@ -11,7 +11,7 @@ namespace IXRIRIO.Common
         string name { get; }
         string errorMessage { get; }
         string message { get; }
-        bool hasError { get; }
+        bool isFailed { get; }
         bool isCancelled { get; }
         bool isExecuted { get; }
 

@@ -1,6 +1,5 @@
 using System;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.NameSpaceProperties;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Services;
 

@@ -1,5 +1,4 @@
 using System;
-using IXRIRIO.NameSpaceFilter;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Model.MappingFile.ActivitySpecificMappingData;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Services;
@@ -19,7 +18,7 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model.Activities
             try
             {
                 // Only the first mapping entry for this activity type is used.
-                var changeUserLevelActivityMappingData = DataManagerService.DataRecord.ExportMappingFile.GetActivitySpecificMappingData<ChangeUserLevelActivityMappingData>(index: 0);
+                var changeUserLevelActivityMappingData = DataManagerService.DataRecord.ExportMappingFile.GetActivitySpecificMappingData<ChangeUserLevelActivityMappingData>(0);
 
                 TrovisViewModuleService.ChangeUserLevel(changeUserLevelActivityMappingData.TV4UserLevelValue);
             }

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.NameSpaceProperties;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Model.TypeExtensions;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Services;

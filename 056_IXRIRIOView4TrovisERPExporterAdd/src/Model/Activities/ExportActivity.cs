@@ -1,18 +1,10 @@
 using System;
 using IXRIRIO.Common;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.NameSpaceFilter;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Services;
 
 namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model.Activities
 {
-    public interface IExportActivity
-    {
-        public IDataManagerService DataManagerService { get; }
-        public Boolean IsCancelledByUserInteraction { get; }
-        public ITrovisViewModuleService TrovisViewModuleService { get; }
-    }
-
     /// <summary>
     /// Base for each export step. It checks its services for null, clears the cancel flag on every
     /// execution, and refreshes its name when the UI language changes.

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading;
-using IXRIRIO.CoreDatabaseLogic.DTOs;
+using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.View4.TrovisERPExporterAddOn.Extensions;
-using IXRIRIO.View4.TrovisERPExporterAddOn.Model.Extensions;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Model.MappingFile.ActivitySpecificMappingData;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Model.TypeExtensions;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
@@ -28,7 +26,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
     /// </summary>
     private readonly AutoResetEvent m_autoResetEvent = new(false);
     public ResetDeviceToDeliveryStateActivity(IDataManagerService a_dataManagerService, ITrovisViewModuleService a_trovisViewModuleService, IDeviceCommunicationService a_deviceCommunicationService)
-        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ResetDeviceToDeliveryStateActivityName"))
+        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString("ResetDeviceToDeliveryStateActivityName"))
     {
         m_deviceCommunicationService = a_deviceCommunicationService;
     }
@@ -44,7 +42,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
         // proceeding.
         if (m_deviceCommunicationService.IsOnline())
         {
-            setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "TrovisViewEnterdOnlineModeError"));
+            setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("TrovisViewEnterdOnlineModeError"));
             return;
         }
 
@@ -69,8 +67,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
                 .Single(a_dataRecordItem => a_dataRecordItem.ERPPropertyName == "operatingHoursCounter")
                 .TrovisViewParameterId);
 
-            var operatingHoursTreeNode = TrovisViewModuleService.Database.getSapExportSuitableTreeNode(
-                a_parameterId: operatingHoursCounterId);
+            var operatingHoursTreeNode = TrovisViewModuleService.Database.getSapExportSuitableTreeNode(operatingHoursCounterId);
 
             // The counter must be read from the device before it is compared with the limit, so
             // this call blocks until the read callback fires.
@@ -84,8 +81,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
                     // continues with whatever value the node holds.
                     if (!a_successFlag)
                         setError(error: a_errorMessage ??
-                                        TrovisERPExporterAddOnResources.LanguageManager.getString(
-                                            key: "ReadingParametersFailed"));
+                                        TrovisERPExporterAddOnResources.LanguageManager.getString("ReadingParametersFailed"));
 
                     beginReadTreeNodesAutoResetEvent.Set();
                 });
@@ -97,7 +93,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
 
             if (mappingData.FirmwareDependentResetInfo.Count <= 0)
             {
-                message = TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ResetForDeviceNotSupported");
+                message = TrovisERPExporterAddOnResources.LanguageManager.getString("ResetForDeviceNotSupported");
                 protocol.logLine(text: "The activity 'ResetDeviceToDeliveryStateActivity' was skipped. No Reset information for this device type.");
             }
             else if (firmwareDependentResetInformationValue != null &&
@@ -123,7 +119,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
                     // thread; other parameters are written to the device.
                     if (treeNode.treeItemParameter.actionFlag)
                     {
-                        TrovisViewModuleService.InvokeInDispatcherThread(a_action: () => { ((CBaseParameter)treeNode.treeItemParameter).edit(treeNode, new List<IDelayedOperation>()); });
+                        TrovisViewModuleService.InvokeInDispatcherThread(() => { ((CBaseParameter)treeNode.treeItemParameter).edit(treeNode, new List<IDelayedOperation>()); });
 
                         protocol.logLine(text: $"Reset device via doEdit-Action on treenode with id '{treeNode.id}'.");
                     }
@@ -138,7 +134,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
                                 a_errorMessage) =>
                             {
                                 if (!a_successFlag)
-                                    setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "WritingParametersToDeviceFailed") + " " + a_errorMessage);
+                                    setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("WritingParametersToDeviceFailed") + " " + a_errorMessage);
                                 
                                 protocol.logLine(text: $"Write treenode with id '{treeNode.id}' to reset device.");
                                 m_autoResetEvent.Set();
@@ -185,7 +181,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
         {
             // Any exception, including parse failures and exhausted read retries, ends the
             // activity with a localized error plus the exception message.
-            setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ResetDeviceToDeliveryStateFailure") + "\r\n" + e.Message);
+            setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("ResetDeviceToDeliveryStateFailure") + "\r\n" + e.Message);
         }
         finally
         {
@@ -195,7 +191,7 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
 
     protected override void OnLanguageChanged()
     {
-        name = TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ResetDeviceToDeliveryStateActivityName");
+        name = TrovisERPExporterAddOnResources.LanguageManager.getString("ResetDeviceToDeliveryStateActivityName");
     }
 
     /// <summary>
@@ -253,15 +249,15 @@ public class ResetDeviceToDeliveryStateActivity : ExportActivity
         {
             if (string.IsNullOrWhiteSpace(resetInformationEntry.TV4ParameterId))
             {
-                setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ResetParameterNotVisibleFailure"));
+                setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("ResetParameterNotVisibleFailure"));
                 continue;
             }
 
-            var treeNode = TrovisViewModuleService.Database.getSapExportSuitableTreeNode(a_parameterId: int.Parse(s: resetInformationEntry.TV4ParameterId));
+            var treeNode = TrovisViewModuleService.Database.getSapExportSuitableTreeNode(int.Parse(s: resetInformationEntry.TV4ParameterId));
 
             if (treeNode == null)
             {
-                setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ResetParameterNotVisibleFailure"));
+                setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("ResetParameterNotVisibleFailure"));
                 continue;
             }
 

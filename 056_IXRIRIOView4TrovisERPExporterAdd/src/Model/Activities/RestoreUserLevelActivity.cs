@@ -1,4 +1,3 @@
-using IXRIRIO.CoreDatabaseLogic.DTOs;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Services;
 
@@ -14,7 +13,7 @@ public class RestoreUserLevelActivity : ExportActivity
     /// name.
     /// </summary>
     public RestoreUserLevelActivity(IDataManagerService a_dataManagerService, ITrovisViewModuleService a_trovisViewModuleService)
-        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ChangeUserLevelActivityName")) { }
+        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString("ChangeUserLevelActivityName")) { }
 
     protected override void doWork()
     {
@@ -25,6 +24,6 @@ public class RestoreUserLevelActivity : ExportActivity
 
     protected override void OnLanguageChanged()
     {
-        name = TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ChangeUserLevelActivityName");
+        name = TrovisERPExporterAddOnResources.LanguageManager.getString("ChangeUserLevelActivityName");
     }
 }

@@ -20,7 +20,7 @@ public class StoreDeviceDataActivity : ExportActivity
     private const string TROVIS_EXPORTER_ADD_ON_ASSEMBLY_NAME = "TrovisERPExporterAddOn";
 
     public StoreDeviceDataActivity(IDataManagerService a_dataManagerService, ITrovisViewModuleService a_trovisViewModuleService, IDialogService a_dialogService)
-        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString(key: "StoreDeviceDataActivityName"))
+        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString("StoreDeviceDataActivityName"))
     {
         m_dialogService = a_dialogService;
     }
@@ -36,7 +36,7 @@ public class StoreDeviceDataActivity : ExportActivity
 
         // The whole step runs on the dispatcher thread, because it opens a save dialog and reads
         // the parameter table.
-        TrovisViewModuleService.InvokeInDispatcherThread(a_action: () =>
+        TrovisViewModuleService.InvokeInDispatcherThread(() =>
         {
             // The null-forgiving operator assumes a "tagNumber" item exists; without one, the next
             // line throws.
@@ -55,13 +55,13 @@ public class StoreDeviceDataActivity : ExportActivity
                 path2: dataRecord.MountingFileNameWithoutExtension + '.' +
                        extension);
 
-            var selectedFilePath = m_dialogService.GetFilePathViaSaveFileDialog(a_initialFilePath: filePath);
+            var selectedFilePath = m_dialogService.GetFilePathViaSaveFileDialog(filePath);
             // A cancelled or empty dialog result sets an error instead of saving, but the log is
             // still written afterward.
             if (!string.IsNullOrWhiteSpace(value: selectedFilePath))
-                TrovisViewModuleService.SaveDataSet(a_filePath: selectedFilePath);
+                TrovisViewModuleService.SaveDataSet(selectedFilePath);
             else
-                setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "SavingTroDatasetFailed"));
+                setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("SavingTroDatasetFailed"));
 
             dataRecord?.Protocol.LogSectionBegin(sectionName: "Version Info");
             dataRecord?.Protocol.logLine(text: $"Config version: {TrovisERPExporterConfigurationManager.ConfigVersion}");
@@ -77,6 +77,6 @@ public class StoreDeviceDataActivity : ExportActivity
 
     protected override void OnLanguageChanged()
     {
-        name = TrovisERPExporterAddOnResources.LanguageManager.getString(key: "StoreDeviceDataActivityName");
+        name = TrovisERPExporterAddOnResources.LanguageManager.getString("StoreDeviceDataActivityName");
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using IXRIRIO.CoreDatabaseLogic.DTOs;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Model.MappingFile.ActivitySpecificMappingData;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Services;
@@ -19,7 +18,7 @@ public class TagEvaluationActivity : ExportActivity
     internal const string LONG_TAG_COLUMN_NAME = "longTagNumber";
 
     public TagEvaluationActivity(IDataManagerService a_dataManagerService, ITrovisViewModuleService a_trovisViewModuleService)
-        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString(key: "TagEvaluationActivityName")) { }
+        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString("TagEvaluationActivityName")) { }
 
     protected override void doWork()
     {
@@ -81,6 +80,6 @@ public class TagEvaluationActivity : ExportActivity
 
     protected override void OnLanguageChanged()
     {
-        name = TrovisERPExporterAddOnResources.LanguageManager.getString(key: "TagEvaluationActivityName");
+        name = TrovisERPExporterAddOnResources.LanguageManager.getString("TagEvaluationActivityName");
     }
 }

@@ -11,7 +11,7 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model.Activities;
 public class TrovisViewModuleCheckActivity : ExportActivity
 {
     public TrovisViewModuleCheckActivity(IDataManagerService a_dataManagerService, ITrovisViewModuleService a_trovisViewModuleService)
-        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString(key: "TrovisViewModuleCheckActivityName")) { }
+        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString("TrovisViewModuleCheckActivityName")) { }
 
     /// <summary>
     /// Fails on a missing record or a stored internal error; otherwise, if the wrong module is
@@ -21,7 +21,7 @@ public class TrovisViewModuleCheckActivity : ExportActivity
     {
         if (DataManagerService.DataRecord == null)
         {
-            setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "MissingDataRecord"));
+            setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("MissingDataRecord"));
             return;
         }
 
@@ -32,8 +32,8 @@ public class TrovisViewModuleCheckActivity : ExportActivity
             return;
         }
 
-        if (!TrovisViewModuleService.IsCorrectModuleActive(a_moduleKey: DataManagerService.DataRecord.TrovisViewModuleKey,
-                a_moduleVersion: DataManagerService.DataRecord.TrovisViewModuleVersion))
+        if (!TrovisViewModuleService.IsCorrectModuleActive(DataManagerService.DataRecord.TrovisViewModuleKey,
+                DataManagerService.DataRecord.TrovisViewModuleVersion))
         {
             // While a module change is in progress no new load is started; the error names the
             // cause: wrong key, unsupported version or failed load.
@@ -42,30 +42,30 @@ public class TrovisViewModuleCheckActivity : ExportActivity
                 if (!TrovisViewModuleService.CurrentModuleKey.Equals(
                         value: DataManagerService.DataRecord.TrovisViewModuleKey,
                         comparisonType: StringComparison.InvariantCultureIgnoreCase))
-                    setError(error: string.Format(format: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "CouldNotLoadModule"),
+                    setError(error: string.Format(format: TrovisERPExporterAddOnResources.LanguageManager.getString("CouldNotLoadModule"),
                         arg0: DataManagerService.DataRecord.TrovisViewModuleKey));
-                else if (!TrovisViewModuleService.IsVersionSupported(a_version: DataManagerService.DataRecord.TrovisViewModuleVersion))
-                    setError(error: string.Format(format: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "UnsupportedTrovisViewModuleVersion"),
+                else if (!TrovisViewModuleService.IsVersionSupported(DataManagerService.DataRecord.TrovisViewModuleVersion))
+                    setError(error: string.Format(format: TrovisERPExporterAddOnResources.LanguageManager.getString("UnsupportedTrovisViewModuleVersion"),
                         arg0: DataManagerService.DataRecord.TrovisViewModuleVersion, arg1: DataManagerService.DataRecord.TrovisViewModuleKey));
                 else
-                    setError(error: string.Format(format: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "CouldNotLoadModuleWithVersion"),
+                    setError(error: string.Format(format: TrovisERPExporterAddOnResources.LanguageManager.getString("CouldNotLoadModuleWithVersion"),
                         arg0: DataManagerService.DataRecord.TrovisViewModuleKey, arg1: DataManagerService.DataRecord.TrovisViewModuleVersion));
             }
             else
             {
                 // Loads the required module and passes the serial number in the command line
                 // arguments so the export can continue with the new module.
-                TrovisERPExporterAddOnCommandLineArguments commandLineArguments = new(serialNumber: DataManagerService.DataRecord.SerialNumber,
-                    a_startViaButtonClick: true);
-                TrovisViewModuleService.LoadModule(a_moduleName: DataManagerService.DataRecord.TrovisViewModuleKey,
-                    a_version: DataManagerService.DataRecord.TrovisViewModuleVersion,
-                    a_commandLineArguments: commandLineArguments.ToString());
+                TrovisERPExporterAddOnCommandLineArguments commandLineArguments = new(a_serialNumber: DataManagerService.DataRecord.SerialNumber,
+                    a_isLaunchedByAutomaticModuleChange: true);
+                TrovisViewModuleService.LoadModule(DataManagerService.DataRecord.TrovisViewModuleKey,
+                    DataManagerService.DataRecord.TrovisViewModuleVersion,
+                    commandLineArguments.ToString());
             }
         }
     }
 
     protected override void OnLanguageChanged()
     {
-        name = TrovisERPExporterAddOnResources.LanguageManager.getString(key: "TrovisViewModuleCheckActivityName");
+        name = TrovisERPExporterAddOnResources.LanguageManager.getString("TrovisViewModuleCheckActivityName");
     }
 }

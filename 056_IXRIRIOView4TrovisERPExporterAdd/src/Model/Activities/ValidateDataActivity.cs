@@ -1,5 +1,4 @@
 using System.Threading;
-using IXRIRIO.CoreDatabaseLogic.DTOs;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 using IXRIRIO.View4.TrovisERPExporterAddOn.Services;
 
@@ -19,7 +18,7 @@ public class ValidateDataActivity : ExportActivity
     public bool IsUserConfirmationRequired { get; private set; }
 
     public ValidateDataActivity(IDataManagerService a_dataManagerService, ITrovisViewModuleService a_trovisViewModuleService)
-        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ValidateDataActivityName"))
+        : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString("ValidateDataActivityName"))
     {
 
     }
@@ -60,7 +59,7 @@ public class ValidateDataActivity : ExportActivity
 
         if (IsCancelledByUserInteraction)
         {
-            setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString(key: "CancelledByUser"));
+            setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("CancelledByUser"));
             m_protocol.logLine(text: "UserInteraction: 'ValidateDataActivity' cancelled");
         }
 
@@ -87,7 +86,7 @@ public class ValidateDataActivity : ExportActivity
 
     protected override void OnLanguageChanged()
     {
-        name = TrovisERPExporterAddOnResources.LanguageManager.getString(key: "ValidateDataActivityName");
+        name = TrovisERPExporterAddOnResources.LanguageManager.getString("ValidateDataActivityName");
     }
 
     /// <summary>

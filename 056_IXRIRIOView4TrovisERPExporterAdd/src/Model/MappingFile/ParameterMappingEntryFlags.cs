@@ -33,6 +33,11 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model.MappingFile
         /// <summary>
         /// A flag that indicates that the mapping of the ERP property value is mandatory.
         /// </summary>
-        Required = 0x10
+        Required = 0x10,
+
+        /// <summary>
+        /// A flag that indicates that the TrovisView parameter can be written; it plays no part in the export.
+        /// </summary>
+        Writable = 0x20
     }
 }
