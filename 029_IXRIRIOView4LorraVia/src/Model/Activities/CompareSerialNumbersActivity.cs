@@ -51,7 +51,8 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
 
             // The read completes asynchronously; the callback records any error before releasing
             // the waiting thread.
-            m_deviceCommunicationService.BeginRead(serialNumberDataRecordItem.TrovisViewParameterId, (a_successFlag, a_readValue, a_errorMessage) =>
+            string serialNumberItem = this.TrovisViewModuleService.Database.currentParameterTable.parameters[Int32.Parse(serialNumberDataRecordItem.TrovisViewParameterId)].communicationItem;
+            m_deviceCommunicationService.BeginRead(serialNumberItem, (a_successFlag, a_readValue, a_errorMessage) =>
             {
                 // The service message is preferred; the localized text is used when it gives none.
                 if (!a_successFlag)

@@ -30,7 +30,9 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model.Activities
         {
             var serialNumberDataRecordItem = DataManagerService.DataRecord.SourceItems.Single(a_dataRecordItem=> a_dataRecordItem.ERPPropertyName == "serialNumber");
 
-            m_deviceCommunicationService.BeginRead(serialNumberDataRecordItem.TrovisViewParameterId, (a_successFlag, a_readValue, a_errorMessage) =>
+            var serialNumberItem = TrovisViewModuleService.Database.currentParameterTable.parameters[Int32.Parse(serialNumberDataRecordItem.TrovisViewParameterId)].communicationItem;
+
+            m_deviceCommunicationService.BeginRead(serialNumberItem, (a_successFlag, a_readValue, a_errorMessage) =>
             {
                 if (!a_successFlag)
                 {
