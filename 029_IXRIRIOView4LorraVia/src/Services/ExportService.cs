@@ -86,7 +86,22 @@ namespace IXRIRIO.View4.LorraVia.Services
                 IsExportActive = true;
             }
             m_getDataRecordActivity.SerialNumber = a_serialNumber;
-            foreach (IActivity activity in m_activities)
+            return runActivitiesAsync(m_activities,
+                a_activity => a_activity == m_moduleCheckActivity && !m_trovisViewModuleService.IsCorrectModuleActive(m_dataManagerService.DataRecord.TrovisViewModuleKey, m_dataManagerService.DataRecord.TrovisViewModuleVersion),
+                () =>
+                {
+                    IsExportActive = false;
+                    ExportDone?.Invoke(this, EventArgs.Empty);
+                });
+        }
+
+        /// <summary>
+        /// Resets the activities, then runs them one after the other on a worker thread until one
+        /// fails or is cancelled, or a_isEndAfter ends the run after it; a_done runs at the end.
+        /// </summary>
+        internal static Task runActivitiesAsync(IEnumerable<IActivity> a_activities, Func<IActivity, bool> a_isEndAfter, Action a_done)
+        {
+            foreach (IActivity activity in a_activities)
             {
                 activity.reset();
             }
@@ -94,14 +109,10 @@ namespace IXRIRIO.View4.LorraVia.Services
             {
                 try
                 {
-                    foreach (IActivity activity in m_activities)
+                    foreach (IActivity activity in a_activities)
                     {
                         activity.execute();
-                        if (activity.isFailed || activity.isCancelled)
-                        {
-                            break;
-                        }
-                        if (activity == m_moduleCheckActivity && !m_trovisViewModuleService.IsCorrectModuleActive(m_dataManagerService.DataRecord.TrovisViewModuleKey, m_dataManagerService.DataRecord.TrovisViewModuleVersion))
+                        if (activity.isFailed || activity.isCancelled || a_isEndAfter(activity))
                         {
                             break;
                         }
@@ -109,8 +120,7 @@ namespace IXRIRIO.View4.LorraVia.Services
                 }
                 finally
                 {
-                    IsExportActive = false;
-                    ExportDone?.Invoke(this, EventArgs.Empty);
+                    a_done();
                 }
             });
         }

@@ -74,33 +74,13 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Services
                 IsExportActive = true;
             }
             m_getDataRecordActivity.SerialNumber = a_serialNumber;
-            foreach (IActivity activity in m_activities)
-            {
-                activity.reset();
-            }
-            return Task.Run(() =>
-            {
-                try
-                {
-                    foreach (IActivity activity in m_activities)
-                    {
-                        activity.execute();
-                        if (activity.isFailed || activity.isCancelled)
-                        {
-                            break;
-                        }
-                        if (activity == m_moduleCheckActivity && !m_trovisViewModuleService.IsCorrectModuleActive(m_dataManagerService.DataRecord.TrovisViewModuleKey, m_dataManagerService.DataRecord.TrovisViewModuleVersion))
-                        {
-                            break;
-                        }
-                    }
-                }
-                finally
+            return LorraVia.Services.ExportService.runActivitiesAsync(m_activities,
+                a_activity => a_activity == m_moduleCheckActivity && !m_trovisViewModuleService.IsCorrectModuleActive(m_dataManagerService.DataRecord.TrovisViewModuleKey, m_dataManagerService.DataRecord.TrovisViewModuleVersion),
+                () =>
                 {
                     IsExportActive = false;
                     ExportDone?.Invoke(this, EventArgs.Empty);
-                }
-            });
+                });
         }
     }
 }
