@@ -225,7 +225,6 @@ namespace IXRIRIO.TV4Interfaces
         void focusTreeNode(IBaseTreeNode a_treeNode);
 
         void goOnline();
-        void goOffline();
 
         /// <summary>
         /// Raised when the user resets the layout of the main window.
