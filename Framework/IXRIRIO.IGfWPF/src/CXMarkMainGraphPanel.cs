@@ -1,0 +1,9 @@
+namespace IXRIRIO.IGfWPF
+{
+    /// <summary>
+    /// The foreground panel of a graph control, which holds its graphs.
+    /// </summary>
+    public class CXMarkMainGraphPanel : CMainGraphPanel
+    {
+    }
+}
