@@ -21,7 +21,7 @@ namespace IXRIRIO.IGfWPF
         private IDataCore m_dataCore;
         private TDrawPointStyles m_drawPointStyle = TDrawPointStyles.DRAW_STANDARD;
         private Color m_drawPointColor = Colors.Black;
-        private DashStyle m_dashStyle = DashStyle.Solid;
+        private DashStyle m_dashStyle = DashStyle.SOLID;
 
         public IDataCore dataCore
         {
@@ -91,13 +91,13 @@ namespace IXRIRIO.IGfWPF
         {
             switch (a_dashStyle)
             {
-                case DashStyle.Dash:
+                case DashStyle.DASH:
                     return DashStyles.Dash;
-                case DashStyle.Dot:
+                case DashStyle.DOT:
                     return DashStyles.Dot;
-                case DashStyle.DashDot:
+                case DashStyle.DASHDOT:
                     return DashStyles.DashDot;
-                case DashStyle.DashDotDot:
+                case DashStyle.DASHDOTDOT:
                     return DashStyles.DashDotDot;
                 default:
                     return DashStyles.Solid;

@@ -1,15 +1,14 @@
 namespace IXRIRIO.SSGUIF
 {
     /// <summary>
-    /// The pattern a line is drawn with; the names are those written to files (e.g. the trend
-    /// viewer's "DashStyle" columns).
+    /// How the line of a graph is drawn. Screen modules and log files give it as its number.
     /// </summary>
     public enum DashStyle
     {
-        Solid,
-        Dash,
-        Dot,
-        DashDot,
-        DashDotDot
+        SOLID = 0,
+        DASH = 1,
+        DOT = 2,
+        DASHDOT = 3,
+        DASHDOTDOT = 4
     }
 }
