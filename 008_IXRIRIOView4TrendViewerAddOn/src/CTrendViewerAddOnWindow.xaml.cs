@@ -19,7 +19,6 @@ using IXRIRIO.Common;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.Graphics.CoreFoundation;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.SSGUIF;
@@ -44,7 +43,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         /// </summary>
         private void onIsOptimizationEnabledChanged() {
             foreach (IBaseTreeNode node in database.currentTreeTable.rootNode.childNodes) {
-                if (node.treeItemType == TTreeItemTypes.DIR) {
+                if (node.treeItemType == TTreeItemTypes.cDirectory) {
                     ITV4DirectoryTreeNode dirNode = node as ITV4DirectoryTreeNode;
                     if (dirNode.directoryType == CTrendViewerDirectoryType.singelton) {
                         getTrendViewerControl(dirNode).updateOptimizationSetting();
@@ -110,7 +109,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
 
         internal IApplicationRemoteControl applicationRemoteControl { get; private set; }
 
-        internal TDrawPointStyles defaultDrawPointStyle { get; private set; } = TDrawPointStyles.BOTH;
+        internal TDrawPointStyles defaultDrawPointStyle { get; private set; } = TDrawPointStyles.DRAW_WITH_DRAW_POINTS;
 
         public bool isOptimizationEnabled {
             get { return (bool)GetValue(isOptimizationEnabledProperty); }
@@ -215,10 +214,10 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
             get { return m_guid; }
         }
         public TDockSituations defaultDock {
-            get { return TDockSituations.DOCK_REMAINING_SPACE_BOTTOM; }
+            get { return TDockSituations.dockBottom; }
         }
         public TDockSituations allowedDocking {
-            get { return TDockSituations.DOCK_REMAINING_SPACE_BOTTOM | TDockSituations.DOCK_REMAINING_SPACE_CENTER;}
+            get { return TDockSituations.dockBottom | TDockSituations.dockMaximized;}
         }
         public Guid mergeWithWindow {
             get { return new Guid("7F15F2EE-D2A6-47f9-A65E-11C3E4139314");}
@@ -275,7 +274,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
             // and B are saved as 0 for A and 1 for B.
             int tabHeaderIndex = 0;
             foreach (IBaseTreeNode trendViewerDirTreeNode in database.currentTreeTable.rootNode.childNodes) {
-                if (trendViewerDirTreeNode.treeItemType == TTreeItemTypes.DIR) {
+                if (trendViewerDirTreeNode.treeItemType == TTreeItemTypes.cDirectory) {
                     ITV4DirectoryTreeNode trendViewerTV4DirTreeNode = trendViewerDirTreeNode as ITV4DirectoryTreeNode;
                     if (trendViewerTV4DirTreeNode.directoryType == CTrendViewerDirectoryType.singelton) {
                         CTabHeaderItem tabHeaderItem = getTabHeaderItem(trendViewerTV4DirTreeNode);
@@ -328,24 +327,18 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         /// count only the tabs that survive here.
         /// </summary>
         private void removeDummyGraphs(CTurboDataSet a_ds) {
-            CTurboDataTable treeTable = a_ds.getTable("_TREE");
+            CTurboDataTable treeTable = a_ds.getTable("_VirtualTree");
             for (int row = 0; row < treeTable.rowCount; row++) {
                 int id = int.Parse(treeTable.getItem("ID", row));
 
                 IBaseTreeNode node = database.currentTreeTable.nodeDictionary[id];
-                if (node.treeItemType == TTreeItemTypes.DIR) {
+                if (node.treeItemType == TTreeItemTypes.cDirectory) {
                     CTabHeaderItem tabHeaderItem = getTabHeaderItem(node as ITV4DirectoryTreeNode);
 
                     if (!tabHeaderItem.isFreezableChangeable && tabHeaderItem.isFrozen) {
-                        // LinkedID is read before the row is deleted, because after deletion the
-                        // index points to the next row.
-                        string linkedChildID = treeTable.getItem("LinkedID", row);
-
+                        // The folder's row holds its name too, so deleting the row drops the
+                        // folder; a log tab has no parameter rows.
                         treeTable.deleteRow(row);
-                        CTurboDataTable directoryLanguageDataTable = a_ds.getTable("_DIRECTORY_LANGUAGE");
-                        int directoryLanguageRow = directoryLanguageDataTable.findRowIndex("ID", linkedChildID);
-                        if (directoryLanguageRow >= 0)
-                            directoryLanguageDataTable.deleteRow(directoryLanguageRow);
 
                         // deleteRow shifts the following rows up by one, so the same index has to
                         // be read again.
@@ -471,7 +464,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         internal void deleteTrendViewerTree() {
             for (int i = 0; i < database.currentTreeTable.rootNode.childNodes.Count; i++) {
                 IBaseTreeNode node = database.currentTreeTable.rootNode.childNodes[i];
-                if ((node.treeItemType == TTreeItemTypes.DIR)
+                if ((node.treeItemType == TTreeItemTypes.cDirectory)
                     && ((node as ITV4DirectoryTreeNode).directoryType == CTrendViewerDirectoryType.singelton)) {
                     applicationRemoteControl.deleteVirtualTreeNode(node);
                     i--;
@@ -565,7 +558,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         private void startOnlineModeInControls() {
             if (m_bStartOnlineInControls) {
                 foreach (IBaseTreeNode node in database.currentTreeTable.rootNode.childNodes) {
-                    if (node.treeItemType == TTreeItemTypes.DIR) {
+                    if (node.treeItemType == TTreeItemTypes.cDirectory) {
                         if ((node as ITV4DirectoryTreeNode).directoryType == CTrendViewerDirectoryType.singelton) {
                             CTrendViewerControl trendViewerControl = getTrendViewerControl(node as ITV4DirectoryTreeNode);
                             if (!getTabHeaderItem(node as ITV4DirectoryTreeNode).isFrozen) {
@@ -589,7 +582,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         /// </summary>
         private void stopOnlineModeInControls() {
             foreach (IBaseTreeNode node in database.currentTreeTable.rootNode.childNodes) {
-                if (node.treeItemType == TTreeItemTypes.DIR) {
+                if (node.treeItemType == TTreeItemTypes.cDirectory) {
                     if ((node as ITV4DirectoryTreeNode).directoryType == CTrendViewerDirectoryType.singelton) {
                         CTrendViewerControl trendViewerControl = getTrendViewerControl(node as ITV4DirectoryTreeNode);
                         if (!getTabHeaderItem(node as ITV4DirectoryTreeNode).isFrozen) {
@@ -627,7 +620,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
 
         private void addSyncDirectories() {
             foreach (IBaseTreeNode node in database.currentTreeTable.rootNode.childNodes) {
-                if (node.treeItemType == TTreeItemTypes.DIR) {
+                if (node.treeItemType == TTreeItemTypes.cDirectory) {
                     ITV4DirectoryTreeNode dirNode = node as ITV4DirectoryTreeNode;
                     if (dirNode.directoryType == CTrendViewerDirectoryType.singelton) {
                         if (!getTabHeaderItem(dirNode).isFrozen) {
@@ -640,7 +633,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         }
 
         private void removeSyncDirectories() {
-            foreach (IBaseDirectoryTreeNode dirTreeNode in m_syncOnlineDirTreeNodes) {
+            foreach (ITV4DirectoryTreeNode dirTreeNode in m_syncOnlineDirTreeNodes) {
                 applicationRemoteControl.removeDirectoryFromOnlineMode(dirTreeNode);
             }
 
@@ -691,7 +684,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
 			List<IBaseTreeNode> dirTreeNodes = new List<IBaseTreeNode>();
 			int nOnlineChildCount = 0;
 			foreach (IBaseTreeNode node in database.currentTreeTable.rootNode.childNodes) {                
-                 if (node.treeItemType == TTreeItemTypes.DIR) {
+                 if (node.treeItemType == TTreeItemTypes.cDirectory) {
                     ITV4DirectoryTreeNode dirNode = node as ITV4DirectoryTreeNode;
                     if (dirNode.directoryType == CTrendViewerDirectoryType.singelton) {
                         if (!getTabHeaderItem(dirNode).isFrozen) {
@@ -723,7 +716,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
             MethodInvoker methodInvoker  = delegate() {
                 m_bOnlineReadWaiting = false;
                 // UP_TO_DATE counts as success. Any other result ends online mode.
-                if ((a_result == AsyncCommResult.OK) || (a_result == AsyncCommResult.UP_TO_DATE)) {
+                if ((a_result == AsyncCommResult.OK) || (a_result == AsyncCommResult.UpToDate)) {
                     checkNextIndividualRead();
                 }
                 else {
@@ -844,7 +837,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         internal Dictionary<string, string> otherSettings { get; set; }
 
         /// <summary>
-        /// A missing or empty entry keeps BOTH. An unknown name makes Enum.Parse throw.
+        /// A missing or empty entry keeps DRAW_WITH_DRAW_POINTS. An unknown name makes Enum.Parse throw.
         /// </summary>
         private void setDefaults() {
             string value;
@@ -947,7 +940,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
 
         private void applicationRemoteControl_defaultsLoadedEvent(object sender, EventArgs e) {
             foreach (IBaseTreeNode trendViewerDirTreeNode in database.currentTreeTable.rootNode.childNodes) {
-                if (trendViewerDirTreeNode.treeItemType == TTreeItemTypes.DIR) {
+                if (trendViewerDirTreeNode.treeItemType == TTreeItemTypes.cDirectory) {
                     ITV4DirectoryTreeNode trendViewerTV4DirTreeNode = trendViewerDirTreeNode as ITV4DirectoryTreeNode;
                     if (trendViewerTV4DirTreeNode.directoryType == CTrendViewerDirectoryType.singelton) {
                         if(!getTabHeaderItem(trendViewerTV4DirTreeNode).isFrozen) {
@@ -1032,7 +1025,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         private void m_applicationRemoteControl_allChangedEvent(object sender, CRebuildAllEventArgs e) {            
             if (e.rebuildAllByDatabaseChange) {
                 foreach (IBaseTreeNode trendViewerDirTreeNode in database.currentTreeTable.rootNode.childNodes) {
-                    if (trendViewerDirTreeNode.treeItemType == TTreeItemTypes.DIR) {
+                    if (trendViewerDirTreeNode.treeItemType == TTreeItemTypes.cDirectory) {
                         ITV4DirectoryTreeNode trendViewerTV4DirTreeNode = trendViewerDirTreeNode as ITV4DirectoryTreeNode;
                         if (trendViewerTV4DirTreeNode.directoryType == CTrendViewerDirectoryType.singelton) {                            
                             bool found = false;
@@ -1238,6 +1231,13 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
 			m_lastClickEditTextBlock = sender as CEditableTextBlock;
 		}
 
+        /// <summary>
+        /// The header's text block is handed to its tab header item, which puts it into edit mode.
+        /// </summary>
+        private void CEditableTextBlock_Loaded(object sender, RoutedEventArgs e) {
+            ((sender as CEditableTextBlock).DataContext as CTabHeaderItem).textBlock = sender as CEditableTextBlock;
+        }
+
         internal void loadGraph() {
             // Configure open file dialog box
             var dlg = new OpenFileDialog();
@@ -1271,63 +1271,16 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         }
 
         /// <summary>
-        /// The file must contain an _INFO table with a COMMENT row and a _MAIN table with the
-        /// listed columns; otherwise a FileFormatException is shown as a message. The new tab is
-        /// created before the graphs are read, so a failure part-way leaves the tab with the graphs
-        /// added so far.
+        /// The file is read by CTrendViewerLogFile, which names what a file lacks; a file that
+        /// can't be read is shown as a message and leaves no tab. The log's graphs are added to a
+        /// new tab as graphs without tree nodes; NaN in a range means "not given".
         /// </summary>
         private void loadSingleGraphFileFormat(string a_strFilename) {
             try {
                 CTurboDataSet ds = new CTurboDataSet();
                 ds.readXml(a_strFilename, false);
-                CTurboDataTable infoTable = ds.getTable("_INFO");
-                if (infoTable == null) {
-                    throw new FileFormatException("Missing _INFO Table");
-                }
-                else {
-                    if (!infoTable.containsColumn("Name"))
-                        throw new FileFormatException("Missing Name column in _INFO Table");
-                    if (!infoTable.containsColumn("Value"))
-                        throw new FileFormatException("Missing Value column in _INFO Table");
-                }
-
-                int row = infoTable.findRowIndex("Name", "COMMENT");
-                if (row < 0) {
-                    throw new FileFormatException("Missing COMMENT in _INFO Table");
-                }
-
-                string comment = infoTable.getItem("Value", row);
-
-                CTurboDataTable mainTable = ds.getTable("_MAIN");
-                if (mainTable == null) {
-                    throw new FileFormatException("Missing _MAIN Table");
-                }
-                else {
-                    if (!mainTable.containsColumn("ID"))
-                        throw new FileFormatException("Missing ID column in _MAIN Table");
-                    if (!mainTable.containsColumn("Name"))
-                        throw new FileFormatException("Missing Name column in _MAIN Table");
-                    if (!mainTable.containsColumn("Unit"))
-                        throw new FileFormatException("Missing Unit column in _MAIN Table");
-                    if (!mainTable.containsColumn("Color"))
-                        throw new FileFormatException("Missing Color column in _MAIN Table");
-                    if (!mainTable.containsColumn("DrawState"))
-                        throw new FileFormatException("Missing DrawState column in _MAIN Table");
-                }
-
-                CTurboDataTable axesTable = ds.getTable("_AXES");
-                double absoluteMin = Double.NaN;
-                double absoluteRange = Double.NaN;
-                double currentMin = Double.NaN;
-                double currentRange = Double.NaN;
-                // The X-axis limits come from the first row of the axes table and are applied to
-                // every graph.
-                if (axesTable != null) {
-                    absoluteMin = Double.Parse(axesTable.getItem("absoluteMin", 0), CultureInfo.InvariantCulture);
-                    absoluteRange = Double.Parse(axesTable.getItem("absoluteRange", 0), CultureInfo.InvariantCulture);
-                    currentMin = Double.Parse(axesTable.getItem("currentMin", 0), CultureInfo.InvariantCulture);
-                    currentRange = Double.Parse(axesTable.getItem("currentRange", 0), CultureInfo.InvariantCulture);
-                }
+                CTrendViewerLogFile logFile = CTrendViewerLogFile.load(ds);
+                CAxeCore xAxeCore = logFile.xAxeCore ?? NO_RANGES;
 
                 ITV4DirectoryTreeNode newTrendViewerTV4DirTreeNode = addNewTrendViewer(false);
                 (newTrendViewerTV4DirTreeNode.treeItemDirectory as ITV4Directory).currentLanguageName = Path.GetFileName(a_strFilename);
@@ -1336,163 +1289,29 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
                 CTrendViewerControl trendViewerControl = getTrendViewerControl(newTrendViewerTV4DirTreeNode);
 
                 //set comment
-                trendViewerControl.comment = comment;
+                trendViewerControl.comment = logFile.comment;
 
                 //dummy graphs
-                for (int row2 = 0; row2 < mainTable.rowCount; row2++) {
-                    int colorInt = int.Parse(mainTable.getItem("Color", row2));
-                    // The lowest byte is red, the next green and the third blue. For example, 255
-                    // gives pure red and 65280 gives pure green.
-                    Color lineColor = Color.FromRgb((byte)(colorInt & 255), (byte)((colorInt >> 8) & 255), (byte)((colorInt >> 16) & 255));
-
-                    TDrawPointStyles drawPointStyle = TDrawPointStyles.NONE;
-                    // Unknown DrawState codes leave NONE. A DrawPointStyle column, when present,
-                    // overrides the code.
-                    switch (mainTable.getItem("DrawState", row2)) {
-                        case "0":
-                            drawPointStyle = TDrawPointStyles.NONE;
-                            break;
-
-                        case "1":
-                            drawPointStyle = TDrawPointStyles.BOTH;
-                            break;
-
-                        case "2":
-                            drawPointStyle = TDrawPointStyles.GOOD;
-                            break;
-
-                        case "3":
-                            drawPointStyle = TDrawPointStyles.FAILURE;
-                            break;
-                    }
-                    if(mainTable.containsColumn("DrawPointStyle")) {
-                        drawPointStyle = (TDrawPointStyles)Enum.Parse(typeof(TDrawPointStyles), mainTable.getItem("DrawPointStyle", row2));
-                    }
-                    DashStyle dashStyle = DashStyle.SOLID;
-
-                    if (mainTable.containsColumn("DashStyle")) {
-                        dashStyle = (DashStyle)Enum.Parse(typeof(DashStyle), mainTable.getItem("DashStyle", row2));
-                    }
-
-                    // A LineColor column overrides the integer colour. The point colour defaults
-                    // to the line colour.
-                    if (mainTable.containsColumn("LineColor")) {
-                        string colorString = mainTable.getItem("LineColor", row2);
-                        lineColor = Color.FromArgb(Convert.ToByte(colorString.Substring(2, 2), 16),
-                                                   Convert.ToByte(colorString.Substring(4, 2), 16),
-                                                   Convert.ToByte(colorString.Substring(6, 2), 16),
-                                                   Convert.ToByte(colorString.Substring(8, 2), 16));
-                    }
-                    Color pointColor = lineColor;
-                    if (mainTable.containsColumn("PointColor")) {
-                        string colorString = mainTable.getItem("PointColor", row2);
-                        pointColor = Color.FromArgb(Convert.ToByte(colorString.Substring(2, 2), 16),
-                                                    Convert.ToByte(colorString.Substring(4, 2), 16),
-                                                    Convert.ToByte(colorString.Substring(6, 2), 16),
-                                                    Convert.ToByte(colorString.Substring(8, 2), 16));
-                    }
-
-                    string[] comboBoxValues = null;
-                    if (mainTable.containsColumn("ComboboxTable")) {
-                        string comboBoxTableName = mainTable.getItem("ComboboxTable", row2);
-                        if (!String.IsNullOrEmpty(comboBoxTableName)) {
-                            CTurboDataTable comboBoxTable = ds.getTable(comboBoxTableName);
-                            comboBoxValues = new string[comboBoxTable.rowCount];
-                            for (int i = 0; i < comboBoxTable.rowCount; i++) {
-                                comboBoxValues[i] = comboBoxTable.getItem("Value", i); 
-                            }
-                        }
-                    }
-                    
-                    double currentMinY = Double.NaN;
-                    double currentRangeY = Double.NaN;
-                    double absoluteMinY = Double.NaN;
-                    double absoluteRangeY = Double.NaN;
-                    string fixedYFormatString = "";
-                    if (axesTable != null) {
-                        // Each graph's Y limits come from the axes row whose ID matches its
-                        // YAxeID.
-                        int yAxesRow = axesTable.findRowIndex("ID", mainTable.getItem("YAxeID", row2));
-                        absoluteMinY = Double.Parse(axesTable.getItem("absoluteMin", yAxesRow), CultureInfo.InvariantCulture);
-                        absoluteRangeY = Double.Parse(axesTable.getItem("absoluteRange", yAxesRow), CultureInfo.InvariantCulture);
-                        currentMinY = Double.Parse(axesTable.getItem("currentMin", yAxesRow), CultureInfo.InvariantCulture);
-                        currentRangeY = Double.Parse(axesTable.getItem("currentRange", yAxesRow), CultureInfo.InvariantCulture);
-                    }
-                    if (mainTable.containsColumn("FixedYFormatString")) {
-                        fixedYFormatString = mainTable.getItem("FixedYFormatString", row2);
-                    }
-
-                    CLoggingDataCore loggingData = new CLoggingDataCore();
-                    List<TGraphPoint> graphPoints = (List<TGraphPoint>)loggingData.graphPoints;
-                    CTurboDataTable dataTable = ds.getTable(mainTable.getItem("ID", row2));
-
-                    if ((dataTable != null) && (dataTable.rowCount > 0)) {
-                        if (!dataTable.containsColumn("X"))
-                            throw new FileFormatException("Missing Column X in '" + mainTable.getItem("ID", row2) + "' Table");
-                        if (!dataTable.containsColumn("Y"))
-                            throw new FileFormatException("Missing Column Y in '" + mainTable.getItem("ID", row2) + "' Table");
-
-                        graphPoints.Capacity = dataTable.rowCount;
-
-                        for (int pointRow = 0; pointRow < dataTable.rowCount; pointRow++) {
-                            string yString = dataTable.getItem("Y", pointRow);
-                            // "---" marks a gap: the point is kept but invisible, with y set to 0.
-                            bool isVisible = (yString != "---");
-                            double y = 0;
-                            // Without a stored format, the number of decimals in the first Y value
-                            // sets the display format. For example, "12.345" gives "0.000".
-                            if (pointRow == 0 && fixedYFormatString == "" && yString.IndexOf('.') >= 0) {
-                                int myResolution = yString.Length - yString.IndexOf('.') - 1;
-                                fixedYFormatString = "0." + new string('0', myResolution);
-                            }
-                            if (isVisible) {
-                                y = Double.Parse(yString, CultureInfo.InvariantCulture);
-                            }
-                            graphPoints.Add(new TGraphPoint()
-                            {
-                                x = Double.Parse(dataTable.getItem("X", pointRow), CultureInfo.InvariantCulture) / 1000d,
-                                y = y,
-                                isVisible = isVisible
-                            });
-                        }
-
-                        loggingData.dataUpdated();
-                    }
-
-
-                    String theName = mainTable.getItem("Name", row2);
-                    String unitNums = "";
-
-                    // A name ending in " [ text ]", with the bracket not at the start, yields the
-                    // text inside. For example, "Flow [ 1.2 ]" gives "1.2". Other names give an
-                    // empty string.
-                    int brackedPos = theName.IndexOf(" [ ", StringComparison.Ordinal);
-                    if (brackedPos > 0) {
-                        int brackedPosEnd = theName.IndexOf(" ]", StringComparison.Ordinal);
-                        if (brackedPosEnd > brackedPos && brackedPosEnd + 2 == theName.Length) {
-                            unitNums = theName.Substring(brackedPos + 3, brackedPosEnd - brackedPos - 3);
-                        }
-                    }
-
-
-                    trendViewerControl.addDummyParameter(theName,
-                                                         unitNums,
-                                                         mainTable.getItem("Unit", row2),
-                                                         lineColor,
-                                                         pointColor,
-                                                         drawPointStyle,
-                                                         dashStyle,
-                                                         loggingData,
-                                                         comboBoxValues,
-                                                         fixedYFormatString,
-                                                         absoluteMin,
-                                                         absoluteRange,
-                                                         currentMin,
-                                                         currentRange,
-                                                         absoluteMinY,
-                                                         absoluteRangeY,
-                                                         currentMinY,
-                                                         currentRangeY);
+                foreach (CTrendViewerLogGraph graph in logFile.graphs) {
+                    CAxeCore yAxeCore = graph.yAxeCore ?? NO_RANGES;
+                    trendViewerControl.addDummyParameter(graph.name,
+                                                         graph.shortName,
+                                                         graph.unit,
+                                                         toColor(graph.lineColor),
+                                                         toColor(graph.pointColor),
+                                                         graph.drawPointStyle,
+                                                         graph.dashStyle,
+                                                         (CLoggingDataCore)graph.dataCore,
+                                                         graph.comboValues,
+                                                         graph.fixedYFormatString,
+                                                         xAxeCore.absoluteMin,
+                                                         xAxeCore.absoluteRange,
+                                                         xAxeCore.currentMin,
+                                                         xAxeCore.currentRange,
+                                                         yAxeCore.absoluteMin,
+                                                         yAxeCore.absoluteRange,
+                                                         yAxeCore.currentMin,
+                                                         yAxeCore.currentRange);
                 }
 
                 // Loaded log tabs are frozen and locked, so they never go online, and
@@ -1510,6 +1329,15 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
             }
 
             applicationRemoteControl.fireEvents();
+        }
+
+        /// <summary>
+        /// The ranges of an axis a log file does not give.
+        /// </summary>
+        private static readonly CAxeCore NO_RANGES = new CAxeCore() { absoluteMin = double.NaN, absoluteRange = double.NaN, currentMin = double.NaN, currentRange = double.NaN };
+
+        private static Color toColor(uint a_nColor) {
+            return Color.FromArgb((byte)(a_nColor >> 24), (byte)(a_nColor >> 16), (byte)(a_nColor >> 8), (byte)a_nColor);
         }
 
         /// <summary>

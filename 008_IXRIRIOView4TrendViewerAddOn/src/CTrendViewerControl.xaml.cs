@@ -37,21 +37,6 @@ namespace IXRIRIO.View4.TrendViewerAddOn
     /// </summary>
     public partial class CTrendViewerControl : UserControl
     {
-        #region Enums
-
-        /// <summary>
-        /// OFFLINE ignores device events; ONLINE_START waits for the first event to fix t0; ONLINE
-        /// then records points relative to t0.
-        /// </summary>
-        private enum TOnlineModeState
-        {
-            OFFLINE,
-            ONLINE_START,
-            ONLINE
-        }
-
-        #endregion
-
         #region Constants
 
         private static readonly TimeSpan ONLINE_UPDATE_TIME = new TimeSpan(0, 0, 1);
@@ -103,7 +88,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
 
         #region Variables
 
-        private TOnlineModeState m_onlineState;
+        private CTrendViewerSampler m_sampler;
 
         private DispatcherTimer m_onlineUpdateTimer;
 
@@ -142,14 +127,6 @@ namespace IXRIRIO.View4.TrendViewerAddOn
 
         private Dictionary<CTrendViewerEntry, object> m_dummyRangesDict =
             new Dictionary<CTrendViewerEntry, object>();
-
-        private HashSet<IBaseTreeNode> m_lastDeviceTimeChangedEventHashSet =
-            new HashSet<IBaseTreeNode>();
-
-        private HashSet<CPointLineGraph> m_pendingUpdateGraphs =
-            new HashSet<CPointLineGraph>();
-
-        private DateTime m_onlineStartTime = DateTime.MinValue;
 
         private Dictionary<CPureFixedAxeCore, Dictionary<string, int>> m_comboValuesDicts =
             new Dictionary<CPureFixedAxeCore, Dictionary<string, int>>();
@@ -225,179 +202,9 @@ namespace IXRIRIO.View4.TrendViewerAddOn
                 updateOrRebuild();
             }
         }
-        /// <summary>
-        /// Keeps exactly one lastDeviceTimeChanged subscription per child node: new nodes are
-        /// subscribed and nodes no longer under the tab are unsubscribed.
-        /// </summary>
-        private void updateEventHandlers()
-        {
-            foreach (IBaseTreeNode treeNode in tabHeaderItem.treeNode.childNodes)
-            {
-                if (!m_lastDeviceTimeChangedEventHashSet.Contains(treeNode))
-                {
-                    ((ITV4Parameter)treeNode.treeItemParameter).lastDeviceTimeChangedEvent += parameter_lastDeviceTimeChangedEvent;
-                    m_lastDeviceTimeChangedEventHashSet.Add(treeNode);
-                }
-            }
-
-            // Removal is collected first because the hash set cannot be modified while it is being
-            // enumerated.
-            List<IBaseTreeNode> removeNodes = new List<IBaseTreeNode>();
-            foreach (IBaseTreeNode treeNode in m_lastDeviceTimeChangedEventHashSet)
-            {
-                if (!tabHeaderItem.treeNode.childNodes.Contains(treeNode))
-                {
-                    removeNodes.Add(treeNode);
-                }
-            }
-            foreach (IBaseTreeNode treeNode in removeNodes)
-            { 
-                m_lastDeviceTimeChangedEventHashSet.Remove(treeNode);
-                ((ITV4Parameter)treeNode.treeItemParameter).lastDeviceTimeChangedEvent -= parameter_lastDeviceTimeChangedEvent;
-            }
-        }
-
-        private void parameter_lastDeviceTimeChangedEvent(object sender, EventArgs e)
-        {
-            if (m_onlineState == TOnlineModeState.OFFLINE)
-            {
-                return;
-            }
-
-            ITV4Parameter parameter = (ITV4Parameter)sender;
-            MethodInvoker mi = delegate
-            {
-                if (m_onlineState == TOnlineModeState.ONLINE_START)
-                {
-                    // The first device timestamp after going online becomes t0; every x value is
-                    // seconds relative to it.
-                    m_onlineStartTime = parameter.lastDeviceTime;
-                    comment = "t0=" + m_onlineStartTime.ToString("HH:mm:ss, " + m_onlineStartTime.ToShortDateString());
-                    m_onlineState = TOnlineModeState.ONLINE;
-                }
-                if (m_parameterGraphDict.ContainsKey(parameter.id))
-                {
-                    foreach (CPointLineGraph graph in m_parameterGraphDict[parameter.id])
-                    {
-                        bool hasError = !string.IsNullOrEmpty(parameter.errorMessage);
-                        // The window-wide error flag follows the most recent parameter event, so
-                        // one good sample clears an error set by another parameter.
-                        trendViewerAddOnWindow.hasTrendViewerOnlineError = hasError;
-                        bool isOkay = !hasError;
-
-                        double fX = (parameter.lastDeviceTime - m_onlineStartTime).TotalSeconds;
-                        if (graph.dataCore.graphPoints.Count > 0)
-                        {
-                            double fDiff = fX - graph.dataCore.graphPoints[graph.dataCore.graphPoints.Count - 1].x;
-                            if (trendViewerAddOnWindow.internalOnlineModeType == TTrendViewOnlineModeType.INDIVIDUAL_ONLINE_MODE)
-                            {
-                                if (trendViewerAddOnWindow.samplingTime != TSamplingTime.INTERVAL_0)
-                                {
-                                    // The sampling-time enum value is used as seconds, and 90% of
-                                    // it is accepted so timing jitter does not drop every other
-                                    // sample; e.g. a 10 s interval accepts points at least 9 s
-                                    // apart.
-                                    double fSimplingTimeSecs = (int)trendViewerAddOnWindow.samplingTime * 0.9;
-                                    if (fDiff < fSimplingTimeSecs)
-                                    {
-                                        // This return leaves the whole delegate, so the remaining
-                                        // graphs of this parameter get no point for this event
-                                        // either.
-                                        return;
-                                    }
-                                }
-                            }
-                        }
-
-                        double fY = 0.0;
-                        if (isOkay)
-                        {
-                            if (graph.yAxeCore.pureAxeCore is CPureFixedAxeCore)
-                            {
-                                string strParameterItem = parameter.getProcessed();
-                                // Combo values are plotted as the index of their text on the fixed
-                                // axis; text not in the axis dictionary is stored as an invisible
-                                // point.
-                                Dictionary<string, int> comboItems = m_comboValuesDicts[graph.yAxeCore.pureAxeCore as CPureFixedAxeCore];
-                                if (comboItems.ContainsKey(strParameterItem))
-                                {
-                                    fY = comboItems[strParameterItem];
-                                }
-                                else
-                                {
-                                    isOkay = false;
-                                }
-                            }
-                            else
-                            {
-                                // Non-finite converted values are kept as hidden points so gaps
-                                // show in the line instead of the axis being scaled to infinity.
-                                isOkay = true;
-                                fY = parameter.getProcessedFromRaw(parameter.Value).convertedValue;
-                                if (double.IsInfinity(fY))
-                                {
-                                    isOkay = false;
-                                }
-                                if (double.IsNaN(fY))
-                                {
-                                    isOkay = false;
-                                }
-                            }
-                        }
-
-                        // Once a graph holds 1048576 points the oldest 16384 are dropped before
-                        // appending, so memory per graph stays bounded.
-                        if (graph.dataCore.graphPoints.Count >= MAX_POINT_COUNT)
-                        {
-                            if (graph.dataCore is COptimizingLoggingDataCore)
-                            {
-                                (graph.dataCore.graphPoints as COptimizingLoggingList).RemoveRange(0, REMOVE_POINT_COUNT);
-                            }
-                            else
-                            {
-                                (graph.dataCore.graphPoints as List<TGraphPoint>).RemoveRange(0, REMOVE_POINT_COUNT);
-                            }
-                        }
-
-                        graph.dataCore.graphPoints.Add(new TGraphPoint
-                        {
-                            x = fX,
-                            y = fY,
-                            isVisible = isOkay
-                        });
-
-                        // The x axis grows for every point, the y axis only for valid ones, so
-                        // hidden points never stretch the y scale.
-                        checkMaxXAxe(fX);
-                        if (isOkay)
-                        { 
-                            checkMaxYAxe(fY, graph.yAxeCore);
-                        }
-
-                        // Graphs are only marked dirty here; the one-second timer redraws them in
-                        // a batch instead of once per sample.
-                        if (!m_pendingUpdateGraphs.Contains(graph))
-                        {
-                            m_pendingUpdateGraphs.Add(graph);
-                        }
-                    }
-                }
-            };
-
-            CWPFInvokeWrapper wrapper = new CWPFInvokeWrapper(this);
-			// Device events can arrive off the UI thread; the work is marshalled so the
-			// collections and axes are touched only on the dispatcher.
-			if (wrapper.isInvokeRequired) wrapper.invoke(mi);
-			else mi();
-        }
-
         private void onlineUpdateTimer_tick(object sender, EventArgs args)
         {
-            foreach (CPointLineGraph graph in m_pendingUpdateGraphs)
-            {
-                graph.dataUpdated();
-            }
-            m_pendingUpdateGraphs.Clear();
+            m_sampler.flushUpdates();
         }
 
         /// <summary>
@@ -494,7 +301,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
             // subscriptions synced and the value table refreshed against the final list.
             removeUnusedGraphs();
             updateYAxes();
-            updateEventHandlers();
+            m_sampler.updateSubscriptions(tabHeaderItem.treeNode.childNodes);
             updateDataTableRows();
         }
 
@@ -575,7 +382,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
         private CTrendViewerGraphProperties generateDefaultGraphSettings(IBaseTreeNode a_node)
         {
             CTrendViewerGraphProperties settings = new CTrendViewerGraphProperties();
-            settings.dashStyle = DashStyle.Solid;
+            settings.dashStyle = DashStyle.SOLID;
             settings.drawPointStyle = m_trendViewerAddOnWindow.defaultDrawPointStyle;
             ITV4Parameter param = a_node.treeItemParameter as ITV4Parameter;
 
@@ -823,7 +630,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
         /// </summary>
         private bool isValidTreeNode(IBaseTreeNode a_node)
         {
-            if (a_node.treeItemType != TTreeItemTypes.NORMAL_TYPE)
+            if (a_node.treeItemType != TTreeItemTypes.cParameter)
             {
                 return false;
             }
@@ -902,7 +709,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
                         trendViewerAddOnWindow.applicationRemoteControl.doDragNDrop(
                             m_ctrlLegendListView,
                             dragNodes,
-                            TDragOperation.Move);
+                            TDragOperation.move);
                         removeHoverItem();
                     }
                 }
@@ -957,6 +764,16 @@ namespace IXRIRIO.View4.TrendViewerAddOn
             m_xAxe.axeScrollMode = TAxeScrollMode.RIGHT_MOST;
             m_xAxe.defaultMin = 0.0;
             m_xAxe.defaultRange = 100.0;
+
+            m_sampler = new CTrendViewerSampler(m_xAxe.axeCore) { invokeObject = new CWPFInvokeWrapper(this) };
+            m_sampler.onlineStartedEvent += (s, e) => comment = "t0=" + m_sampler.onlineStartTime.ToString("HH:mm:ss, " + m_sampler.onlineStartTime.ToShortDateString());
+            m_sampler.setOnlineError = hasError => trendViewerAddOnWindow.hasTrendViewerOnlineError = hasError;
+            // In individual online mode the sampling-time enum value is used as seconds, and 90%
+            // of it is accepted so timing jitter does not drop every other sample; e.g. a 10 s
+            // interval accepts points at least 9 s apart.
+            m_sampler.minimumSampleDistance = () =>
+                trendViewerAddOnWindow.internalOnlineModeType == TTrendViewOnlineModeType.INDIVIDUAL_ONLINE_MODE && trendViewerAddOnWindow.samplingTime != TTrendViewerSamplingTimes.MAX
+                ? (int)trendViewerAddOnWindow.samplingTime * 0.9 : 0.0;
 
             m_ctrlIGfWPF.toolbar.isXLockVisible = false;
             m_ctrlIGfWPF.toolbar.isZoomAllVisible = false;
@@ -1095,166 +912,37 @@ namespace IXRIRIO.View4.TrendViewerAddOn
         }
 
         /// <summary>
-        /// Writes tables _INFO with the comment, _AXES with the x axis as id 0 and each distinct y
-        /// axis after it, and _MAIN with one row per entry; each entry's points go into a table
-        /// named by its row id.
+        /// Writes the tab as a trend log (see CTrendViewerLogFile): the comment, the x axis, and
+        /// for each entry its graph's name, unit, styling, y axis and points.
         /// </summary>
         internal void saveThisControlToDataset(CTurboDataSet a_ds)
         {
-            CTurboDataTable infoTable = new CTurboDataTable("_INFO");
-            infoTable.addColumn("Name");
-            infoTable.addColumn("Value");
-            infoTable.addRow(new string[] { "COMMENT", comment });
-            a_ds.addTable(infoTable);
-
-            CTurboDataTable axesTable = new CTurboDataTable("_AXES");
-            axesTable.addColumn("ID");
-            axesTable.addColumn("currentMin");
-            axesTable.addColumn("currentRange");
-            axesTable.addColumn("absoluteMin");
-            axesTable.addColumn("absoluteRange");
-            a_ds.addTable(axesTable);
-            List<CAxeCore> axesList = new List<CAxeCore>();
-            axesList.Add(m_ctrlIGfWPF.XAxes[0].axeCore);
-            foreach (CYAxe yAxe in m_ctrlIGfWPF.YAxes)
-            {
-                if (!axesList.Contains(yAxe.axeCore))
-                {
-                    axesList.Add(yAxe.axeCore);
-                }
-            }
-            for (int i = 0; i < axesList.Count; i++)
-            {
-                CAxeCore axeCore = axesList[i];
-                axesTable.addRow(new string[]
-                {
-                    i.ToString(),
-                    axeCore.currentMin.ToString("r", CultureInfo.InvariantCulture),
-                    axeCore.currentRange.ToString("r", CultureInfo.InvariantCulture),
-                    axeCore.absoluteMin.ToString("r", CultureInfo.InvariantCulture),
-                    axeCore.absoluteRange.ToString("r", CultureInfo.InvariantCulture)
-                });
-            }
-
-            CTurboDataTable dataTable = new CTurboDataTable("_MAIN");
-            dataTable.addColumn("ID");
-            dataTable.addColumn("Name");
-            dataTable.addColumn("Unit");
-            dataTable.addColumn("Color");
-            dataTable.addColumn("DrawState");
-            dataTable.addColumn("DrawPointStyle");
-            dataTable.addColumn("LineColor");
-            dataTable.addColumn("PointColor");
-            dataTable.addColumn("DashStyle");
-            dataTable.addColumn("ComboboxTable");
-            dataTable.addColumn("FixedYFormatString");
-            dataTable.addColumn("YAxeID");
-
-            a_ds.addTable(dataTable);
-
-            int nTableId = 1;
+            CTrendViewerLogFile logFile = new CTrendViewerLogFile() { comment = comment, xAxeCore = m_ctrlIGfWPF.XAxes[0].axeCore };
             foreach (CTrendViewerEntry entry in m_listData)
             {
                 CPointLineGraph graph = getGraphFromEntry(entry);
-                Color color = (graph.foreground as SolidColorBrush).Color;
-                // The legacy Color column packs the line color as blue, green, red in low-to-high
-                // bytes; e.g. R=255, G=0, B=0 gives 255.
-                uint c = ((uint)color.B << 16) + ((uint)color.G << 8) + ((uint)color.R << 0);
-
-                // DrawState maps styles to 0 standard, 1 with points, 2 pulses with points, 3
-                // pulses without points; unknown styles save as 1.
-                int nDrawState;
-                switch (graph.drawPointStyle)
+                CPureFixedAxeCore fixedAxeCore = graph.yAxeCore.pureAxeCore as CPureFixedAxeCore;
+                logFile.graphs.Add(new CTrendViewerLogGraph()
                 {
-                    case TDrawPointStyles.DRAW_PULSES_NO_DRAW_POINTS_BINARY:
-                    case TDrawPointStyles.DRAW_PULSES_NO_DRAW_POINTS_COMBO:
-                        nDrawState = 3;
-                        break;
-                    case TDrawPointStyles.DRAW_STANDARD:
-                        nDrawState = 0;
-                        break;
-                    case TDrawPointStyles.DRAW_WITH_DRAW_POINTS:
-                        nDrawState = 1;
-                        break;
-                    case TDrawPointStyles.DRAW_PULSES_WITH_DRAW_POINTS_BINARY:
-                    case TDrawPointStyles.DRAW_PULSES_WITH_DRAW_POINTS_COMBO:
-                        nDrawState = 2;
-                        break;
-                    default:
-                        nDrawState = 1;
-                        break;
-                }
-
-                string fixedYformat = "";
-
-                string strValueTableId = "";
-                if (graph.yAxeCore.pureAxeCore is CPureFixedAxeCore)
-                {
-                    // Combo axes write their text-to-index table under a fresh GUID name,
-                    // referenced from the ComboboxTable column.
-                    strValueTableId = "VALUES_" + Guid.NewGuid().ToString();
-                    CTurboDataTable valueTable = new CTurboDataTable(strValueTableId);
-                    valueTable.addColumn("ID");
-                    valueTable.addColumn("Value");
-
-                    foreach (KeyValuePair<string, int> kv in m_comboValuesDicts[graph.yAxeCore.pureAxeCore as CPureFixedAxeCore])
-                    {
-                        valueTable.addRow(new string[] { kv.Value.ToString(), kv.Key });
-                    }
-
-                    a_ds.addTable(valueTable);
-                }
-                else
-                {
-                    fixedYformat = graph.fixedYFormatString;
-                }
-
-                // The y axis id is its position in axesList; the x axis takes position 0, so y
-                // axes start at 1.
-                int axesId = axesList.IndexOf(graph.yAxeCore);
-
-                dataTable.addRow(new string[] {
-                    nTableId.ToString(),
-                    graph.graphName,
-                    entry.unit,
-                    c.ToString(),
-                    nDrawState.ToString(),
-                    graph.drawPointStyle.ToString(),
-                    CColorHelper.getStringFromColor(color),
-                    CColorHelper.getStringFromColor(graph.drawPointColor),
-                    graph.dashStyle.ToString(),
-                    strValueTableId,
-                    fixedYformat,
-                    axesId.ToString()
+                    name = graph.graphName,
+                    unit = entry.unit,
+                    lineColor = toArgb((graph.foreground as SolidColorBrush).Color),
+                    pointColor = toArgb(graph.drawPointColor),
+                    drawPointStyle = graph.drawPointStyle,
+                    dashStyle = graph.dashStyle,
+                    // a combo axis holds its texts in the order m_comboValuesDicts numbers them
+                    comboValues = fixedAxeCore == null ? null : fixedAxeCore.items,
+                    fixedYFormatString = graph.fixedYFormatString,
+                    yAxeCore = graph.yAxeCore,
+                    dataCore = graph.dataCore
                 });
-
-                CTurboDataTable targetTable = new CTurboDataTable(nTableId.ToString());
-                targetTable.addColumn("X");
-                targetTable.addColumn("Y");
-
-                foreach (TGraphPoint point in graph.dataCore.graphPoints)
-                {
-                    string strDataValue;
-                    if (point.isVisible)
-                    {
-                        strDataValue = point.y.ToString("r", CultureInfo.InvariantCulture);
-                    }
-                    else
-                    {
-                        strDataValue = "---";
-                    }
-                    // X is stored as whole milliseconds, truncated; e.g. 12.3456 s becomes 12345.
-                    // Hidden points store "---" instead of a y value.
-                    targetTable.addRow(new string[]
-                    {
-                        ((long)(point.x*1000.0)).ToString(),
-                        strDataValue
-                    });
-                }
-                a_ds.addTable(targetTable);
-
-                nTableId++;
             }
+            logFile.save(a_ds);
+        }
+
+        private static uint toArgb(Color a_color)
+        {
+            return ((uint)a_color.A << 24) | ((uint)a_color.R << 16) | ((uint)a_color.G << 8) | a_color.B;
         }
 
         private CPointLineGraph getGraphFromEntry(CTrendViewerEntry a_entry)
@@ -1534,7 +1222,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
                     m_xAxe.currentRange = 1.0;
                     m_xAxe.absoluteRange = 1.0;
                     
-                    checkMaxXAxe(a_dataCore.graphPoints[a_dataCore.graphPoints.Count - 1].x);
+                    CTrendViewerSampler.checkMaxXAxe(m_xAxe.axeCore, a_dataCore.graphPoints[a_dataCore.graphPoints.Count - 1].x);
                 }
             }
 
@@ -1564,69 +1252,6 @@ namespace IXRIRIO.View4.TrendViewerAddOn
             }
         }
 
-        /// <summary>
-        /// Überprüft die Maximum der X-Achse.
-        /// </summary>
-        /// <param name="a_fX">der zu überpfüfende x-Wert.</param>
-        private void checkMaxXAxe(double a_fX)
-        {
-            CAxeCore xAxeCore = m_xAxe.axeCore;
-            // Auto-scroll only when the visible window ends within 1% of the absolute range from
-            // the right edge; with absoluteRange 100 the view follows new data only if absoluteMax
-            // - currentMax < 1.
-            bool bAutoScroll = (xAxeCore.absoluteMax - xAxeCore.currentMax) < (xAxeCore.absoluteRange / 100.0);
-            if (a_fX > xAxeCore.absoluteMax)
-            {
-                // Grow the absolute range to just past the new x, plus a tenth of the visible
-                // range as headroom; e.g. absoluteMin 0, currentRange 50, x 120 gives
-                // absoluteRange 125.
-                xAxeCore.absoluteRange = a_fX - xAxeCore.absoluteMin + xAxeCore.currentRange / 10.0;
-                if (bAutoScroll)
-                {
-                    // absoluteMax already reflects the enlarged range here, so the visible window
-                    // is shifted to end exactly at the new maximum.
-                    xAxeCore.currentMin = xAxeCore.absoluteMax - xAxeCore.currentRange; 
-                }
-            }
-        }
-        /// <summary>
-        /// Überprueft und paßt die Y-Achse an.
-        /// </summary>
-        /// <param name="a_fY">der zu überprüfende y-Wert.</param>
-        /// <param name="a_AxeCore">die zu überprüfende Achse.</param>
-        private void checkMaxYAxe(double a_fY, CAxeCore a_AxeCore)
-        {
-            if (a_fY > a_AxeCore.absoluteMax)
-            {
-                // The view counts as pinned to the top edge when its maximum lies within the axis
-                // precision of the absolute maximum; only then does it grow along with the data.
-                bool bAutoScroll = Math.Abs(a_AxeCore.currentMax - a_AxeCore.absoluteMax) < a_AxeCore.currentPrecition;
-                // Extend past the new value by 5% of the old absolute range; e.g. absoluteMax 100,
-                // range 110, y 120 gives fDiff 20 + 5.5 = 25.5.
-                double fDiff = a_fY - a_AxeCore.absoluteMax + (a_AxeCore.absoluteRange * 0.05);
-                a_AxeCore.absoluteRange += fDiff;
-                if (bAutoScroll)
-                {
-                    a_AxeCore.currentRange += fDiff;
-                }
-            }
-            if (a_fY < a_AxeCore.absoluteMin)
-            {
-                // Same rule for the lower edge: the visible window follows only if its minimum
-                // sits at the absolute minimum.
-                bool bAutoScroll = Math.Abs(a_AxeCore.currentMin - a_AxeCore.absoluteMin) < a_AxeCore.currentPrecition;
-                double fDiff = a_AxeCore.absoluteMin - a_fY + (a_AxeCore.absoluteRange * 0.05);
-                // Lowering the minimum and widening the range by the same amount keeps the
-                // absolute maximum in place.
-                a_AxeCore.absoluteMin -= fDiff;
-                a_AxeCore.absoluteRange += fDiff;
-                if (bAutoScroll)
-                {
-                    a_AxeCore.currentMin -= fDiff;
-                    a_AxeCore.currentRange += fDiff;
-                }
-            }
-        }
 
         private void updateYAxes()
         {
@@ -1669,6 +1294,17 @@ namespace IXRIRIO.View4.TrendViewerAddOn
 
             // The grid always follows the first y axis.
             m_grid.yAxeCore = m_ctrlIGfWPF.YAxes[0].axeCore;
+
+            // The online samples go into the graphs of the parameters within their y axes as
+            // they stand now.
+            m_sampler.clearTargets();
+            foreach (KeyValuePair<int, IList<CPointLineGraph>> parameterGraphs in m_parameterGraphDict)
+            {
+                foreach (CPointLineGraph graph in parameterGraphs.Value)
+                {
+                    m_sampler.addTarget(parameterGraphs.Key, graph.dataCore, graph.yAxeCore);
+                }
+            }
         }
 
         private void updateRealParameterEntryYAxe(CTrendViewerEntry a_entry)
@@ -2167,21 +1803,15 @@ CTrendViewerEntry;
         internal void startOnline()
         {
             // The state is set before clearing so the first event after this sets the new t0.
-            m_onlineState = TOnlineModeState.ONLINE_START;
+            m_sampler.start();
             clearData();
             m_onlineUpdateTimer.Start();
         }
         internal void stopOnline()
         {
-            m_onlineState = TOnlineModeState.OFFLINE;
+            m_sampler.stop();
             m_onlineUpdateTimer.Stop();
         }
-
-        /// <summary>
-        /// Hard cap of points per graph before the oldest block is trimmed.
-        /// </summary>
-        const int MAX_POINT_COUNT = 1048576;
-        const int REMOVE_POINT_COUNT = 16384;
 
         private void updateDataTableRows()
         {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.IGfWPF;
-using IXRIRIO.View4.ViewBase;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.View4.TrendViewerAddOn
@@ -117,7 +116,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn
 
       if (treeNode.isItemLocked && !treeNode.isItemWriteable && treeNode.isItemReadable && !parameter.executeFlag && !parameter.actionFlag)
       {
-        if (tv4Parameter.parameterSource == TParameterDataSource.CALCULATED_VALUE || (int)tv4Parameter.parameterSource == 128)
+        if (tv4Parameter.parameterSource == TParameterDataSource.calculatedValue || (int)tv4Parameter.parameterSource == 128)
         {
           return LOCKED_AND_UNCHANGED_PARAMETER_VALUE;
         }

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.IO;
@@ -112,9 +113,28 @@ namespace IXRIRIO.View4.TrendViewerAddOn
     /// <param name="e">The event's arguments.</param>
     private void SamplingTimeMenuItem_Click(object sender, RoutedEventArgs e)
     {
-      // Every sampling time entry only switches to the individual online mode; the handler does
-      // not look at which entry was clicked.
+      // Each sampling time entry names its sampling time in its Tag and switches to the
+      // individual online mode.
+      m_trendViewerAddOnWindow.samplingTime = (TTrendViewerSamplingTimes)Enum.Parse(typeof(TTrendViewerSamplingTimes), (string)((MenuItem)sender).Tag);
       m_trendViewerAddOnWindow.onlineModeType = TTrendViewOnlineModeType.INDIVIDUAL_ONLINE_MODE;
+    }
+
+
+    private void m_ctrlOnlineWithMainAppMenuItem_Click(object sender, RoutedEventArgs e)
+    {
+      m_trendViewerAddOnWindow.onlineModeType = TTrendViewOnlineModeType.ONLINE_WITH_MAINAPP;
+    }
+
+
+    private void m_ctrlNotOptimizingMenuItem_Click(object sender, RoutedEventArgs e)
+    {
+      m_trendViewerAddOnWindow.isOptimizationEnabled = false;
+    }
+
+
+    private void m_ctrlOptimizingMenuItem_Click(object sender, RoutedEventArgs e)
+    {
+      m_trendViewerAddOnWindow.isOptimizationEnabled = true;
     }
   }
 

@@ -198,6 +198,22 @@ namespace IXRIRIO.View4.TrendViewerAddOn
     }
 
 
+    private void doubleOpacityAnimation_Completed_start(object sender, EventArgs e)
+    {
+      // Once faded in, the icon keeps turning until going offline replaces the animation.
+      if (!m_bOnlineAnimationRunning)
+      {
+        return;
+      }
+      DoubleAnimation doubleRotationAnimation = new DoubleAnimation();
+      doubleRotationAnimation.By = -360;
+      doubleRotationAnimation.Duration = new Duration(new TimeSpan(0, 0, 4));
+      doubleRotationAnimation.RepeatBehavior = RepeatBehavior.Forever;
+      setAnimationFrameRate(doubleRotationAnimation);
+      m_rotateTransform.BeginAnimation(RotateTransform.AngleProperty, doubleRotationAnimation);
+    }
+
+
     /// <summary>
     /// Sets the animation frame rate according to the hardware.
     /// </summary>

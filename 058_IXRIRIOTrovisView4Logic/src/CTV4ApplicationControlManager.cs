@@ -95,6 +95,8 @@ namespace IXRIRIO.TrovisView4Logic
         public event EventHandler appStartedEvent;
         public event EventHandler<CRebuildAllEventArgs> allChangedEvent;
         public event EventHandler<CAppClosingEventArgs> appClosingEvent;
+        public event EventHandler appNotClosingEvent;
+        public event EventHandler defaultsLoadedEvent;
         public event EventHandler<COnlineProblemEventArgs> onlineModeProblemEvent;
         public event EventHandler<CFlashGUIElementsEventArgs> flashGUIElementsEvent;
         public event EventHandler<CParameterCommunicationEventArgs> readParametersEvent;
@@ -299,6 +301,7 @@ namespace IXRIRIO.TrovisView4Logic
             CAppClosingEventArgs args = new CAppClosingEventArgs();
             appClosingEvent?.Invoke(this, args);
             if (args.cancelClosing) {
+                appNotClosingEvent?.Invoke(this, EventArgs.Empty);
                 return false;
             }
             goOffline();
@@ -393,6 +396,32 @@ namespace IXRIRIO.TrovisView4Logic
             setModified();
             invalidateParameters();
             fireEvents();
+        }
+
+        /// <summary>
+        /// Sets all parameters to their defaults (see CBaseDatabase.loadDefaults); the views show
+        /// the new values at the next fireEvents.
+        /// </summary>
+        public void loadDefaults()
+        {
+            database.loadDefaults();
+            setModified();
+            invalidateAll();
+            defaultsLoadedEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void printFrameworkElement(object a_element)
+        {
+            printFrameworkElementCallback?.Invoke(a_element);
+        }
+
+        /// <summary>
+        /// Runs the delegate once no device command runs, on the GUI thread when the invoke object
+        /// is set (see CTV4CommunicationManager.beginExecuteDelegate).
+        /// </summary>
+        public void beginExecuteDelegateInCommunicationThread(Delegate a_delegate, params object[] a_args)
+        {
+            communicationManager.beginExecuteDelegate(a_delegate, a_args, invokeObject);
         }
 
         public void printDirectory(IBaseDirectoryTreeNode a_directory)
@@ -792,6 +821,29 @@ namespace IXRIRIO.TrovisView4Logic
         {
             a_parent.addChildNode(a_node);
             database.currentTreeTable.addNode(a_node);
+        }
+
+        /// <summary>
+        /// Moves the nodes of a virtual folder before a_before (to the end of the folder for null),
+        /// in the folder and in the tree's node list, whose order the saved virtual tree keeps.
+        /// </summary>
+        public void reorderVirtualTreeNodes(IList<IBaseTreeNode> a_nodes, IBaseTreeNode a_before)
+        {
+            IList<IBaseTreeNode> nodeList = database.currentTreeTable.nodeList;
+            foreach (IBaseTreeNode node in a_nodes.Where(n => n != a_before)) {
+                IList<IBaseTreeNode> siblings = ((CBaseTreeNode)node).parentNode.childNodes;
+                siblings.Remove(node);
+                nodeList.Remove(node);
+                if (a_before != null) {
+                    siblings.Insert(siblings.IndexOf(a_before), node);
+                    nodeList.Insert(nodeList.IndexOf(a_before), node);
+                }
+                else {
+                    nodeList.Insert(nodeList.IndexOf(siblings.Count > 0 ? siblings[siblings.Count - 1] : ((CBaseTreeNode)node).parentNode) + 1, node);
+                    siblings.Add(node);
+                }
+            }
+            invalidateAll();
         }
 
         public void addDirectoryToOnlineMode(ITV4DirectoryTreeNode a_directory)

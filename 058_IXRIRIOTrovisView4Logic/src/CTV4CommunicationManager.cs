@@ -201,6 +201,27 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
+        /// Runs the delegate on a thread of its own once no command runs, handed to the thread of
+        /// the invoke object (the GUI thread) when one is given; no command runs meanwhile.
+        /// </summary>
+        public void beginExecuteDelegate(Delegate a_delegate, object[] a_args, IInvokeObject a_invokeObject)
+        {
+            Thread thread = new Thread(() => {
+                lock (m_commandLock) {
+                    if (a_invokeObject != null && a_invokeObject.isInvokeRequired) {
+                        a_invokeObject.invoke(a_delegate, a_args);
+                    }
+                    else {
+                        a_delegate.DynamicInvoke(a_args);
+                    }
+                }
+            });
+            thread.IsBackground = true;
+            thread.Name = "Communication: delegate";
+            thread.Start();
+        }
+
+        /// <summary>
         /// Runs a command on the calling thread (see beginCommand) and returns its result.
         /// </summary>
         public AsyncCommResult runCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)

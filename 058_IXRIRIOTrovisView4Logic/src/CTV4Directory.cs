@@ -10,7 +10,7 @@ namespace IXRIRIO.TrovisView4Logic
      * \brief Directory of the program's tree. A directory may carry a screen module (SIF): its
      * data core (sif) and its GUI wrapper (sifGUI) are created on first use.
      **/
-    public class CTV4Directory : CBaseDirectory
+    public class CTV4Directory : CBaseDirectory, ITV4Directory
     {
         private IfSIF4DataCore m_sif;
         private CSIFWrapper m_sifGUI;

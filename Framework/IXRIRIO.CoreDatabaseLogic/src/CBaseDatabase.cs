@@ -25,8 +25,9 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// Default, CommunicationItem, ReadLevel, WriteLevel, Action, Execute, Info, the hooks
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,
     /// PostWrite, Edit (edits the value in place of the program's dialog), DefaultHook (computes the
-    /// default from other parameters when defaults are loaded; at load the value is Default), and
-    /// the columns of the parameter class.</item>
+    /// default from other parameters when defaults are loaded; at load the value is Default),
+    /// DefaultColor (ARGB of its graphs, decimal or "0x..."), DefaultRangeMin and DefaultRangeMax
+    /// (the raw values its graphs show at first), and the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
     /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable, Individual (a directory
     /// of parameters the user chose, which may be copied into it). A parent row comes before its

@@ -85,10 +85,35 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public TParameterDataSource parameterSource { get; set; }
 
+        private DateTime m_lastDeviceTime;
+
         /// <summary>
-        /// When the value was last read from or written to the device.
+        /// When the value was last read from or written to the device; setting it raises
+        /// lastDeviceTimeChangedEvent.
         /// </summary>
-        public DateTime lastDeviceTime { get; set; }
+        public DateTime lastDeviceTime
+        {
+            get { return m_lastDeviceTime; }
+            set
+            {
+                m_lastDeviceTime = value;
+                lastDeviceTimeChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler lastDeviceTimeChangedEvent;
+
+        /// <summary>
+        /// The colour of the parameter's graphs as ARGB (0xAARRGGBB); 0 for none.
+        /// </summary>
+        public int defaultColor { get; private set; }
+
+        /// <summary>
+        /// The raw values a graph of the parameter shows at first; NaN when not given.
+        /// </summary>
+        public double defaultRangeMin { get; private set; } = double.NaN;
+
+        public double defaultRangeMax { get; private set; } = double.NaN;
 
         public void setValueAndParameterSource(string a_strValue, TParameterDataSource a_source)
         {
@@ -239,6 +264,12 @@ namespace IXRIRIO.CoreDatabaseLogic
             postWriteHook = hook(a_table, "PostWrite", a_nRow);
             editHook = hook(a_table, "Edit", a_nRow);
             defaultHook = hook(a_table, "DefaultHook", a_nRow);
+            string strColor = CBaseDatabase.getItem(a_table, "DefaultColor", a_nRow).Trim();
+            bool bHex = strColor.StartsWith("0x", StringComparison.OrdinalIgnoreCase);
+            long nColor;
+            defaultColor = long.TryParse(bHex ? strColor.Substring(2) : strColor, bHex ? NumberStyles.HexNumber : NumberStyles.Integer, CultureInfo.InvariantCulture, out nColor) ? unchecked((int)nColor) : 0;
+            defaultRangeMin = CBaseDatabase.parseDouble(CBaseDatabase.getItem(a_table, "DefaultRangeMin", a_nRow), double.NaN);
+            defaultRangeMax = CBaseDatabase.parseDouble(CBaseDatabase.getItem(a_table, "DefaultRangeMax", a_nRow), double.NaN);
             m_strValue = defaultValue;
         }
 

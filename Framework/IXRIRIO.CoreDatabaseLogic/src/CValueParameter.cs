@@ -58,6 +58,14 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         /// <summary>
+        /// The ANSI C format of the processed value: its decimal places ("%.2f" for 2).
+        /// </summary>
+        public string formatConversion
+        {
+            get { return "%." + m_nDecimalPlaces.ToString(CultureInfo.InvariantCulture) + "f"; }
+        }
+
+        /// <summary>
         /// The limits of the range hook's answer: items separated by ";", each a value or "a..b"
         /// ("0..3;18", "-5..105", "min;max"); the smallest and the largest value are the limits.
         /// Null without a hook or when an item is no number.

@@ -15,7 +15,7 @@ namespace IXRIRIO.CoreObjects
     /// </summary>
     public class CAnsiCFormatProvider : IFormatProvider, ICustomFormatter
     {
-        private static readonly Regex s_spec = new Regex(@"%(%|([-+ 0#]*)(\d+)?(?:\.(\d*))?(?:hh|h|ll|l|L)?([diufFeEgGxXosc]))");
+        internal static readonly Regex s_spec = new Regex(@"%(%|([-+ 0#]*)(\d+)?(?:\.(\d*))?(?:hh|h|ll|l|L)?([diufFeEgGxXosc]))");
 
         /// <summary>
         /// True when the text holds a printf spec.

@@ -7,5 +7,10 @@ namespace IXRIRIO.CoreObjects
     {
         /// <summary>The step by which the value is changed.</summary>
         double stepWidth { get; }
+
+        /// <summary>The ANSI C format the value is shown with (e.g. "%.2f").</summary>
+        string formatConversion { get; }
+
+        int getDecimalPlaces();
     }
 }

@@ -16,6 +16,8 @@ namespace IXRIRIO.CoreObjects
         combiFileAndDevice,
         combiFileAndMempen,
         combiFileAndIO,
-        combiFileAndHand
+        combiFileAndHand,
+        /// <summary>Computed by the program from other values.</summary>
+        calculatedValue
     }
 }

@@ -14,6 +14,8 @@ namespace IXRIRIO.TV4Interfaces
         UserReset,
         NoLongerNeeded,
         ControllerConnectBlocked,
-        DifferingValues
+        DifferingValues,
+        /// <summary>Nothing had to be read: the values were up to date.</summary>
+        UpToDate
     }
 }

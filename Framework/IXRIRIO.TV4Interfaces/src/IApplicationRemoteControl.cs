@@ -214,6 +214,46 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         event EventHandler<CFileOperationEventArgs> saveFileEvent;
 
+        /// <summary>
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
+
+        event EventHandler isDeviceConnectionOpenChangedEvent;
+
+        /// <summary>
+        /// Raised when a cycle of online mode failed.
+        /// </summary>
+        event EventHandler<COnlineProblemEventArgs> onlineModeProblemEvent;
+
+        /// <summary>
+        /// Raised when all parameters were set to their defaults.
+        /// </summary>
+        event EventHandler defaultsLoadedEvent;
+
+        /// <summary>
+        /// Raised before the program closes; a handler may cancel. appNotClosingEvent follows when
+        /// one did.
+        /// </summary>
+        event EventHandler<CAppClosingEventArgs> appClosingEvent;
+        event EventHandler appNotClosingEvent;
+
+        /// <summary>
+        /// Runs the delegate with the arguments between two device commands (so that tree changes
+        /// are ordered with the device traffic), on the GUI thread.
+        /// </summary>
+        void beginExecuteDelegateInCommunicationThread(Delegate a_delegate, params object[] a_args);
+
+        /// <summary>
+        /// Moves nodes of a virtual folder before another node of it (to its end for null).
+        /// </summary>
+        void reorderVirtualTreeNodes(IList<IBaseTreeNode> a_nodes, IBaseTreeNode a_before);
+
+        /// <summary>
+        /// Prints a GUI element (a WPF FrameworkElement) as the program prints its views.
+        /// </summary>
+        void printFrameworkElement(object a_element);
+
         bool saveFileAs(IBaseDirectoryTreeNode a_directory);
         void printDirectory(IBaseDirectoryTreeNode a_directory);
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);

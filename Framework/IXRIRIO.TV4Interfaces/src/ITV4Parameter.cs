@@ -12,5 +12,16 @@ namespace IXRIRIO.TV4Interfaces
 
         /// <summary>When the value was last read from or written to the device.</summary>
         DateTime lastDeviceTime { get; set; }
+
+        /// <summary>Raised whenever lastDeviceTime is set (each read or write of the parameter).</summary>
+        event EventHandler lastDeviceTimeChangedEvent;
+
+        /// <summary>The colour of the parameter's graphs as ARGB (0xAARRGGBB); 0 for none.</summary>
+        int defaultColor { get; }
+
+        /// <summary>The raw values a graph of the parameter shows at first; NaN when not given.</summary>
+        double defaultRangeMin { get; }
+
+        double defaultRangeMax { get; }
     }
 }
