@@ -212,8 +212,14 @@ namespace IXRIRIO.View4.TrendViewerAddOn
                         // Combo values are plotted as the index of their text on the fixed
                         // axis; text not on the axis is stored as an invisible point.
                         int nIndex = Array.IndexOf(fixedAxeCore.items, parameter.getProcessed());
-                        fY = nIndex;
-                        isOkay = nIndex >= 0;
+                        if (nIndex >= 0)
+                        {
+                            fY = nIndex;
+                        }
+                        else
+                        {
+                            isOkay = false;
+                        }
                     }
                     else
                     {

@@ -524,6 +524,18 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
 
+        /// <summary>
+        /// Marks the tree of the database as changed (virtual nodes came or went): the GUI
+        /// rebuilds at the next fireEvents as for a new database (rebuildAllByDatabaseChange).
+        /// </summary>
+        private void invalidateTree()
+        {
+            lock (m_pendingLock) {
+                m_bAllChangedPending = true;
+                m_bRebuildByDatabaseChange = true;
+            }
+        }
+
         private void invalidateParameters()
         {
             lock (m_pendingLock) {
@@ -566,13 +578,14 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
-        /// Marks the parameters (with a_bAll everything) as changed and raises the collected events.
+        /// Marks the parameters (with a_bAll the tree, as after a database change) as changed and
+        /// raises the collected events.
         /// </summary>
         public void fireEvents(bool a_bAll)
         {
             invalidateParameters();
             if (a_bAll) {
-                invalidateAll();
+                invalidateTree();
             }
             fireEvents();
         }
@@ -640,7 +653,7 @@ namespace IXRIRIO.TrovisView4Logic
             CTV4DirectoryTreeNode node = new CTV4DirectoryTreeNode(database, nId, directory);
             node.directoryType = a_directoryType;
             addVirtualNode((CDirectoryTreeNode)a_parent, node);
-            invalidateAll();
+            invalidateTree();
             return node;
         }
 
@@ -660,7 +673,7 @@ namespace IXRIRIO.TrovisView4Logic
                 addVirtualNode((CDirectoryTreeNode)a_directory, node);
             }
             if (a_bLast) {
-                invalidateAll();
+                invalidateTree();
                 fireEvents();
             }
         }
@@ -686,7 +699,7 @@ namespace IXRIRIO.TrovisView4Logic
             if (m_currentDirectory == node) {
                 setCurrentDirectory(database.currentTreeTable.rootNode);
             }
-            invalidateAll();
+            invalidateTree();
             fireEvents();
         }
 
@@ -843,7 +856,7 @@ namespace IXRIRIO.TrovisView4Logic
                     siblings.Add(node);
                 }
             }
-            invalidateAll();
+            invalidateTree();
         }
 
         public void addDirectoryToOnlineMode(ITV4DirectoryTreeNode a_directory)

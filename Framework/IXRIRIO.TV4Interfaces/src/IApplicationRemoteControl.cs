@@ -42,7 +42,8 @@ namespace IXRIRIO.TV4Interfaces
         IProjectData projectData { get; }
 
         /// <summary>
-        /// Raises the collected changes; with a_bAll everything is rebuilt.
+        /// Raises the collected changes; with a_bAll everything is rebuilt as after a change of the
+        /// database's tree (rebuildAllByDatabaseChange).
         /// </summary>
         void fireEvents(bool a_bAll);
 
