@@ -19,7 +19,7 @@ namespace IXRIRIO.Tests
     /// control manager's communication manager loads the module's protocol library, which gets the
     /// module's SSP device database, and talks to a device played over the emulator pipe.
     /// </summary>
-    public class DeviceCommunicationTests : IDisposable
+    public partial class DeviceCommunicationTests : IDisposable
     {
         private readonly string m_strSuffix = "_" + Guid.NewGuid().ToString("N");
         private readonly SSPTests.CFakeDevice m_device;

@@ -6,8 +6,8 @@ using System.Windows.Media.Animation;
 
 namespace IXRIRIO.CommonWPFControls {
   /// <summary>
-  /// Colours written as text (a name such as "Red" or "#AARRGGBB") and brushes that flash in a
-  /// colour.
+  /// Colours written as text (read: a name such as "Red" or "#AARRGGBB"; written: "0xAARRGGBB")
+  /// and brushes that flash in a colour.
   /// </summary>
   public static class CColorHelper {
     private static readonly Dictionary<Color, Brush> s_flashingBrushes = new Dictionary<Color, Brush>();
@@ -16,8 +16,12 @@ namespace IXRIRIO.CommonWPFControls {
       return (Color)ColorConverter.ConvertFromString(a_str);
     }
 
+    /// <summary>
+    /// "0x" and the colour as eight hex digits AARRGGBB, as files store colours (the readers skip
+    /// the first two characters and read four hex byte pairs).
+    /// </summary>
     public static string getStringFromColor(Color a_color) {
-      return a_color.ToString();
+      return "0x" + a_color.A.ToString("X2") + a_color.R.ToString("X2") + a_color.G.ToString("X2") + a_color.B.ToString("X2");
     }
 
     /// <summary>
