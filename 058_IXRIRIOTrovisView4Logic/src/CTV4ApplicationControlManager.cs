@@ -1189,12 +1189,13 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Reads the parameters of the nodes from the device (see parametersOf); the views show the
-        /// command as usual whatever the GUI mode.
+        /// command as usual whatever the GUI mode, with its progress unless a_bShowProgress is false
+        /// (the trend viewer's own online reads).
         /// </summary>
         public void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
         {
             List<CBaseParameter> parameters = announce(readParametersEvent, parametersOf(a_treeNodes, a_bIncludeChildren));
-            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag);
+            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag, a_bShowProgress);
         }
 
         /// <summary>
@@ -1310,12 +1311,12 @@ namespace IXRIRIO.TrovisView4Logic
             communicationChangedEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
             lock (m_pendingLock) {
                 m_bDeviceConnectionChangedPending = true;
             }
-            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag);
+            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag, a_bShowProgress);
         }
 
         /// <summary>

@@ -198,9 +198,10 @@ namespace IXRIRIO.TrovisView4Logic
         /// <param name="a_work">The work; returns the result of the command.</param>
         /// <param name="a_callback">Called with the result; may be null.</param>
         /// <param name="a_tag">Handed to the callback.</param>
-        public void beginCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        /// <param name="a_bShowProgress">False: no start event (no progress is shown).</param>
+        public void beginCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
-            Thread thread = new Thread(() => runCommand(a_strCommandName, a_work, a_callback, a_tag));
+            Thread thread = new Thread(() => runCommand(a_strCommandName, a_work, a_callback, a_tag, a_bShowProgress));
             thread.IsBackground = true;
             thread.Name = "Communication: " + a_strCommandName;
             thread.Start();
@@ -230,7 +231,7 @@ namespace IXRIRIO.TrovisView4Logic
         /// <summary>
         /// Runs a command on the calling thread (see beginCommand) and returns its result.
         /// </summary>
-        public AsyncCommResult runCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        public AsyncCommResult runCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
             AsyncCommResult result = AsyncCommResult.Error;
             string strError = null;
@@ -239,7 +240,8 @@ namespace IXRIRIO.TrovisView4Logic
                 m_bCommandRunning = true;
                 try {
                     EventHandler<CCommunicationCommandStartEventArgs> startHandler = communicationCommandStartEvent;
-                    if (startHandler != null) {
+                    // without progress no start is announced, so the GUI shows no progress dialog
+                    if (startHandler != null && a_bShowProgress) {
                         CCommunicationCommandStartEventArgs startArgs = new CCommunicationCommandStartEventArgs(new AutoResetEvent(false));
                         startHandler(this, startArgs);
                         startArgs.signalReady.WaitOne();
