@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Media;
 using IXRIRIO.IGfAllBase;
 
@@ -8,10 +9,10 @@ namespace IXRIRIO.IGfWPF
 {
     /// <summary>
     /// A scale of an axis core: marks with labels on the steps of the current range, and the axis'
-    /// name and unit. The range properties are those of the axis core. It draws again whenever the
-    /// core changes.
+    /// name and unit, in its Foreground. The range properties are those of the axis core. It draws
+    /// again whenever the core changes.
     /// </summary>
-    public abstract class CAxe : FrameworkElement
+    public abstract class CAxe : Control
     {
         protected const double MARK_LENGTH = 4.0;
 
@@ -149,7 +150,7 @@ namespace IXRIRIO.IGfWPF
         protected FormattedText createText(string a_strText)
         {
             return new FormattedText(a_strText ?? "", CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
-                new Typeface("Segoe UI"), m_bKeepScalesSmall ? 10.0 : 12.0, Brushes.Black, VisualTreeHelper.GetDpi(this).PixelsPerDip);
+                new Typeface("Segoe UI"), m_bKeepScalesSmall ? 10.0 : 12.0, Foreground, VisualTreeHelper.GetDpi(this).PixelsPerDip);
         }
 
         private void axeCore_axeChangedEvent(object sender, EventArgs e)

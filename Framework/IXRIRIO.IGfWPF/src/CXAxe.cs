@@ -15,7 +15,7 @@ namespace IXRIRIO.IGfWPF
 
         protected override void OnRender(DrawingContext a_drawingContext)
         {
-            Pen pen = new Pen(Brushes.Black, 1.0);
+            Pen pen = new Pen(Foreground, 1.0);
             double fWidth = ActualWidth;
             a_drawingContext.DrawLine(pen, new Point(0.0, 0.0), new Point(fWidth, 0.0));
             if (currentRange > 0.0)
