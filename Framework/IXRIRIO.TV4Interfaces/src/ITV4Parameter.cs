@@ -23,5 +23,11 @@ namespace IXRIRIO.TV4Interfaces
         double defaultRangeMin { get; }
 
         double defaultRangeMax { get; }
+
+        /// <summary>
+        /// Marks the value as coming from what the program is doing now (the action of the
+        /// additional value "OperatingMode"): a read from the device, an edit by the user.
+        /// </summary>
+        void setParameterSourceAccordingToCurrentAction();
     }
 }
