@@ -215,11 +215,6 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         event EventHandler<CFileOperationEventArgs> saveFileEvent;
 
-        /// <summary>
-        /// True while the device connection is in use (online mode or a running command).
-        /// </summary>
-        bool isDeviceConnectionOpen { get; }
-
         event EventHandler isDeviceConnectionOpenChangedEvent;
 
         /// <summary>

@@ -151,14 +151,6 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
-        /// Removes the row; the rows after it move up by one.
-        /// </summary>
-        public void deleteRow(int a_nRow)
-        {
-            m_rows.RemoveAt(a_nRow);
-        }
-
-        /// <summary>
         /// Index of the first row whose item in the column is the value; -1 when none.
         /// </summary>
         public int findRowIndex(string a_strColumn, string a_strValue)
