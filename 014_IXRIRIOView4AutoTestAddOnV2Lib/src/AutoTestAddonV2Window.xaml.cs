@@ -20,36 +20,27 @@ using Newtonsoft.Json;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CoreObjects.BaseDatabase;
-using IXRIRIO.E3DiagnosticLib;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.TV4InterfacesExtern;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Events;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ConfigurationFile;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Services;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Services;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Resource;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Layout;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.AddonParameters;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.AddonParameters.TrendViewer;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.Controls;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.View;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models.Interfaces;
 using TestLogViewModel = IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ViewModel.CTestLogViewModel;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM.Interfaces;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib
 {

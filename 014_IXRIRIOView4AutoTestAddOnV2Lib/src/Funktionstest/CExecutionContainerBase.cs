@@ -5,20 +5,13 @@ using log4net;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.View4.AsciiProtocol;
-using IXRIRIO.View4.AutoTestAddOnV2.Funktionstest;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData.AMLDevices;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest.Administration;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData.AMLDevices;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData.GraphProperties;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
-using IXRIRIO.View4.TestSystem.Test_Container;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using IXRIRIO.TrovisView4Logic.Ixririo.TestFramework.SemiAutomatedTest;
 
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest

@@ -1,6 +1,5 @@
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.TrovisView4SettingsManager;
 using System;
 using System.Windows.Media;

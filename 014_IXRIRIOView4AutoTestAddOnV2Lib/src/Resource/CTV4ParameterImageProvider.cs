@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Media;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.PortIO;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.CommonWPFControls;
 using System.ComponentModel.Design;

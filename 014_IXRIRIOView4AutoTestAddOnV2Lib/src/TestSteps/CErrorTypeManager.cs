@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.Error;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using IXRIRIO.TurboDataSet;
 using System.Linq;
-using IXRIRIO.TroDatabase;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities
 {

@@ -1,5 +1,4 @@
 using IXRIRIO.CoreObjects;
-using IXRIRIO.TrovisView4Logic.VirtualDatabase;
 using IXRIRIO.TV4Interfaces;
 using System.Collections.Generic;
 

@@ -4,7 +4,7 @@ using IXRIRIO.TV4Interfaces;
 using System.Threading.Tasks;
 using System.Threading;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
-using CommonAddOn.Extensions;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Extensions;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using System.Collections.Generic;
 using System.Linq;

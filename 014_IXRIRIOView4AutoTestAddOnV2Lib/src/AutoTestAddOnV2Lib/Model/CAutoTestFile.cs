@@ -3,9 +3,6 @@ using System.IO.Compression;
 using DocumentFormat.OpenXml.Wordprocessing;
 using log4net;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.TurboDataSet;
-using IXRIRIO.View4.IxririoE3DiagnosticLib.E3Diagnostic.Controller;
-using IXRIRIO.View4.IxririoE3DiagnosticLib.E3Diagnostic.Model;
-using IXRIRIO.View4.IxririoE3DiagnosticLib.E3Diagnostic.Model.DiagnosticDefinition;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Model;
 

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser;
-using IXRIRIO.TroDatabase;
 using System.Reflection;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;

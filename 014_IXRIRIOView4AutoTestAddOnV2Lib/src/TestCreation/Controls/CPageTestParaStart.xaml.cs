@@ -16,7 +16,6 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Events;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
-using TrovisCOW;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
 {

@@ -1,7 +1,5 @@
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.OnlineHelp;
-using IXRIRIO.MessageBox;
 using System;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;

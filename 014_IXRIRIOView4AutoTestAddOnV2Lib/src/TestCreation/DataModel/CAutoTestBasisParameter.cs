@@ -10,7 +10,6 @@ using IXRIRIO.TurboDataSet;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.TurboDataSet;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 using Xceed.Wpf.Toolkit;
 

@@ -1,7 +1,5 @@
-using IXRIRIO.E3DiagnosticLib;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Logging.TestSteps;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.PlugIn;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;

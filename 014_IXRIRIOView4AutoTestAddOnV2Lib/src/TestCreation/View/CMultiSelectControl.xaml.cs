@@ -4,8 +4,6 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Logging
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestExecution.DataModel;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestExecution.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
 using System;
 using System.Collections.Generic;

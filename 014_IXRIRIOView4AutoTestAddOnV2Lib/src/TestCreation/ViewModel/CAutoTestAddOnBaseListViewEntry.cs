@@ -1,6 +1,4 @@
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestExecution.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
 using System;
 using System.Collections.Generic;

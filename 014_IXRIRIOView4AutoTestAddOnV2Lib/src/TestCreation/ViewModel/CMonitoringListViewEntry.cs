@@ -1,15 +1,11 @@
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CoreObjects.IO;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.AutoTestAddOnUtilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser.Context;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel;
 
-using IXRIRIO.View4.AutoTestAddOnV2Lib.RecorderView.View;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.View;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
@@ -21,7 +17,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Runtime.CompilerServices;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.IxririoExtensions;
 using DataErrorInfo = IXRIRIO.View4.AutoTestAddOnV2Lib.IxririoExtensions.ObservableObjectExtensions.DataErrorInfo;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel

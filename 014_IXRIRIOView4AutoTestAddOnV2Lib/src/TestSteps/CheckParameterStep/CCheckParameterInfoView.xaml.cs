@@ -1,4 +1,3 @@
-using IXRIRIO.LanguageResourceManager;
 using System.Resources;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using System.Runtime.CompilerServices;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.CoreObjects;
 using System.Linq.Expressions;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;

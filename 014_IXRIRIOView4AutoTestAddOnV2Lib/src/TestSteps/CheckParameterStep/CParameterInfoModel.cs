@@ -1,8 +1,5 @@
 using Newtonsoft.Json;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.LanguageResourceManager;
-using IXRIRIO.TroDatabase;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.TestStepFolder;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

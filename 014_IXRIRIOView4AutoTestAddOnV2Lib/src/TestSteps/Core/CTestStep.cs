@@ -1,4 +1,3 @@
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.Error;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;

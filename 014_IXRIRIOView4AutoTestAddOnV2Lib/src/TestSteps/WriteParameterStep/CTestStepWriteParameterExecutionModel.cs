@@ -1,6 +1,5 @@
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.TurboDataSetLoader;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.Model;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.WriteParameterStep
 {

@@ -1,4 +1,3 @@
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.View;
 using System.Windows;
 using System.Windows.Controls;
 

@@ -1,4 +1,3 @@
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.View;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.WriteParameterStep
 {

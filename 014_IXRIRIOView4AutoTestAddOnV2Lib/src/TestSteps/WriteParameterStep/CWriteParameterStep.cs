@@ -1,5 +1,3 @@
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.Model;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.ViewModel;
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;

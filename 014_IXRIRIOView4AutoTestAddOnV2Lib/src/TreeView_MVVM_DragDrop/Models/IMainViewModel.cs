@@ -3,8 +3,6 @@ using System.Collections.Generic;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
 {
-  using TestData;
-  using IXRIRIO.E3DiagnosticLib;
   using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
   using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 

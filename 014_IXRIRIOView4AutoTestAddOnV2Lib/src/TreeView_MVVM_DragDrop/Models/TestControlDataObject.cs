@@ -1,7 +1,6 @@
 using log4net;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.Engine.Runnables.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 using System;

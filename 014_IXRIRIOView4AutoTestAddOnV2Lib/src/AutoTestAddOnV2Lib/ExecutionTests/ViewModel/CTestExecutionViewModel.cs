@@ -1,6 +1,5 @@
 #region Using Directives
 
-using AutoTestAddOnV2.AutoTestAddOnViews_MVVM;
 
 using log4net;
 
@@ -21,8 +20,7 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using AvalonDock.Layout;
 using System.Windows.Markup;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData.TestData;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.ExecutionTests.ViewModel;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ViewModel;
 using System.Windows.Documents;
 
 #endregion

@@ -1,4 +1,3 @@
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData.CTestControl;
 using System.ComponentModel;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Controls

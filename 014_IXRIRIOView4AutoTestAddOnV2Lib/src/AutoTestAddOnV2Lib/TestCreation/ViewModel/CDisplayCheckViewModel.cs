@@ -1,4 +1,3 @@
-using CAddonConfig;
 
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;

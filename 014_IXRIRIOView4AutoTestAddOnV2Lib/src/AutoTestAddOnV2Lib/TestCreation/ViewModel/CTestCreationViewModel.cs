@@ -2,7 +2,6 @@ using IXRIRIO.CoreObjects;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.CheckParameterStep;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.WriteParameterStep;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;

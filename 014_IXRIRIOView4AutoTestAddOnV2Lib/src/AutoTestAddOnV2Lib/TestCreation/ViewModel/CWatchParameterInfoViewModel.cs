@@ -1,5 +1,4 @@
 using IXRIRIO.CoreObjects;
-using IXRIRIO.TroDatabase;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;

@@ -13,7 +13,6 @@ using IXRIRIO.Common.Controls.Mvvm;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Behaviors;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Extensions;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.Model;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.CoreObjects;
@@ -21,7 +20,6 @@ using System.Collections;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Services;
 using System.Windows.Media;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core.ViewModel;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Common.ParameterStep
 {

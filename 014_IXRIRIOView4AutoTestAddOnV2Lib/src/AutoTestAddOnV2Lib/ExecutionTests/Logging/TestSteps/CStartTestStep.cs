@@ -1,5 +1,4 @@
 using IXRIRIO.CoreObjects;
-using IXRIRIO.E3_2_1.IXRIRIO.View4.AutoTestAddOnV2.CommonLib;
 using IXRIRIO.TV4Interfaces;
 using System;
 using System.Collections.Generic;
@@ -7,18 +6,13 @@ using System.Linq;
 using System.Threading.Tasks;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
-using IXRIRIO.IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
-using IXRIRIO.IXRIRIO.View4.AutoTestAddOnV2.CommonLib;
-using IXRIRIO.View4.CoreContracts;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataModel;
-using SNeuronRealEmuWrapper;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.WatchPointSavers;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing;
 using AvalonDock.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Extensions;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataModel.Base;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using System.Windows.Controls;
 

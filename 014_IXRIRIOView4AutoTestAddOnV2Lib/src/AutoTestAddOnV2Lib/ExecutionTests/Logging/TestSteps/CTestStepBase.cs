@@ -1,7 +1,6 @@
 using log4net;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing.Parameter;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using System;
 using System.Collections.Generic;

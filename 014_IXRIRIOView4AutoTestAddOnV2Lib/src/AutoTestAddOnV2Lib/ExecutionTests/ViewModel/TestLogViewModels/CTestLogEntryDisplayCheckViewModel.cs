@@ -1,4 +1,3 @@
-using CAddonConfig;
 using log4net;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;

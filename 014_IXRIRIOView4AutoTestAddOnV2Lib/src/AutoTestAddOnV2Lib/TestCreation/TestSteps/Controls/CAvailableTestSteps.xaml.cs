@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.CommonWPFControls.ListViewControl;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestSteps.Controls;
 

@@ -1,4 +1,3 @@
-using IXRIRIO.TroFileManager.SharedLib;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestSteps.ViewModel;
 using System.Windows.Controls;
 
