@@ -5,6 +5,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
     public class CWrapperTestInstruction : CWrapperTestBase
     {
         /// <summary>
+        /// A wrapper made again for a_Value keeps its hash, so its identification stays the same.
+        /// </summary>
+        public CWrapperTestInstruction(CTestLoader.RefDataContainer a_refData, CWrapperTestBase a_Value = null) : base(a_refData, a_Value?.HashTestBase)
+        {
+        }
+
+        /// <summary>
         /// Saves the shared test data at most once per file when a_dicSavedFiles is given; repeat
         /// references only raise the file's count and return false. Returns true only when a write
         /// took place.

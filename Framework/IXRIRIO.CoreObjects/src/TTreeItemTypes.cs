@@ -9,6 +9,10 @@ namespace IXRIRIO.CoreObjects
         cDirectory,
         cParameter,
         Separator,
-        cFunction
+        cFunction,
+        /// <summary>
+        /// The attributes of a tree node rather than the node itself.
+        /// </summary>
+        Attributes
     }
 }

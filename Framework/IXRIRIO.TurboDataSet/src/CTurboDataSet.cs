@@ -74,6 +74,21 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
+        /// The file the set was last read from or saved to.
+        /// </summary>
+        public string name { get; set; } = "";
+
+        /// <summary>
+        /// A new set with the tables of the file.
+        /// </summary>
+        public static CTurboDataSet createFromFile(string a_strFileName)
+        {
+            CTurboDataSet ds = new CTurboDataSet();
+            ds.readXml(a_strFileName);
+            return ds;
+        }
+
+        /// <summary>
         /// Replaces the tables of this set by those of the file.
         /// </summary>
         public void readXml(string a_strFileName)
@@ -88,6 +103,7 @@ namespace IXRIRIO.TurboDataSet
         public void readXml(string a_strFileName, bool a_bMerge)
         {
             readDocument(XDocument.Load(a_strFileName, LoadOptions.PreserveWhitespace), a_strFileName, a_bMerge);
+            name = a_strFileName;
         }
 
         /// <summary>

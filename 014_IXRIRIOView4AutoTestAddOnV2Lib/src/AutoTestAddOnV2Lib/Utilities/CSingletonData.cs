@@ -1,0 +1,22 @@
+using IXRIRIO.CommonWPFControls;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+
+namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
+
+/// <summary>
+/// What the parts of the add-on share: the module database and program the add-on window was
+/// given, its texts and the command line options.
+/// </summary>
+public class CSingletonData
+{
+    public static CSingletonData Instance { get; } = new CSingletonData();
+
+    public IBaseDatabase Database { get; set; }
+
+    public IApplicationRemoteControl AppRemoteControl { get; set; }
+
+    public CWPFLanguageResourceManager LanguageManager { get; set; }
+
+    public CCommandLineOptions CommandLineOptions { get; set; } = new CCommandLineOptions();
+}

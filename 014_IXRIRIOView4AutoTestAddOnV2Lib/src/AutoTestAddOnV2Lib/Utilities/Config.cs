@@ -1,0 +1,33 @@
+namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
+
+/// <summary>
+/// The options of the add-on: the ReportPortal server (address and key) and the test folder.
+/// </summary>
+public class Config
+{
+    /// <summary>
+    /// Where a test dropped on a control goes.
+    /// </summary>
+    public enum eInsertPosition
+    {
+        atEnd,
+        atPosition
+    }
+
+    /// <summary>
+    /// Address of the ReportPortal API, e.g. "http://127.0.0.1:8080/api".
+    /// </summary>
+    public string Url { get; set; } = "";
+    public string ApiKey { get; set; } = "";
+    public string DefaultProject { get; set; } = "";
+    public bool IsDevelopMode { get; set; }
+    public bool AllowMultipleTests { get; set; }
+    public string TestDirectory { get; set; } = "";
+    public int InsertPosition { get; set; }
+    public string HelpWebSite { get; set; } = "";
+
+    public Config Clone()
+    {
+        return (Config)MemberwiseClone();
+    }
+}
