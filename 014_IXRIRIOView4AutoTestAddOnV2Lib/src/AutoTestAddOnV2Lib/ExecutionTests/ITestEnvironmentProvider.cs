@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Logging;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing.TestSteps;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;
 
