@@ -897,7 +897,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                 
                 // The connect result is stored but not checked; execution resumes whether or not
                 // the reconnect succeeded.
-                var ret = new AutoTestAddOnV2Lib.ExecutionTests.Logging.CCommunicationHelper(m_TestExecutionControlUnit, false).ConnectToDevice(m_TestExecutionControlUnit.ConnectionId, null, false);
+                var ret = new AutoTestAddOnV2Lib.ExecutionTests.CCommunicationHelper(m_TestExecutionControlUnit, false).ConnectToDevice(m_TestExecutionControlUnit.ConnectionId, null, false);
             }
 
 

@@ -106,7 +106,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
         public class DataChangedArgs : EventArgs
         {
             public string PropertyName { get; set; }
-            public object Data { get; set; }
+            public CTestBase Data { get; set; }
         }
 
         /// <summary>
@@ -129,7 +129,15 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             }
         }
 
-        public event EventHandler<DataChangedArgs> DataChanged;
+        /// <summary>
+        /// Raised on each change of the test's data.
+        /// </summary>
+        public event Action<DataChangedArgs> OnDataChanged;
+
+        /// <summary>
+        /// How many changes the test has had since it was loaded or saved.
+        /// </summary>
+        public int DataChanged { get; private set; }
 
         protected CTestBaseEditHelper m_EditHelper;
 
@@ -164,7 +172,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 if (Header.Repetitions != value)
                 {
                     Header.Repetitions = value;
-                    OnDataChanged(nameof(Repetitions), value);
+                    RaiseDataChanged(nameof(Repetitions));
                 }
             }
         }
@@ -181,14 +189,15 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             m_EditHelper = a_helper;
         }
 
-        public void OnDataChanged(string a_strPropertyName, object a_Data = null)
+        public void RaiseDataChanged(string a_strPropertyName)
         {
-            DataChanged?.Invoke(this, new DataChangedArgs { PropertyName = a_strPropertyName, Data = a_Data });
+            DataChanged++;
+            OnDataChanged?.Invoke(new DataChangedArgs { PropertyName = a_strPropertyName, Data = this });
         }
 
         public void Changed(object sender, string strName)
         {
-            OnDataChanged(strName, sender);
+            RaiseDataChanged(strName);
         }
 
         /// <summary>
@@ -214,7 +223,28 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 }
                 var ds = new CTurboDataSet();
                 ds.readXml(a_strFileName);
-                CTurboDataTable header = ds.getTable(HEADER_TABLE);
+                var loaded = CreateFromDataSet(ds, a_strFileName);
+                if (loaded.Item1 != null)
+                {
+                    loaded.Item1.FileDate = File.GetLastWriteTime(a_strFileName);
+                }
+                return loaded;
+            }
+            catch (Exception e)
+            {
+                return (null, new CTestLoader.LoadError { State = CTestLoader.LoadError.States.Exception, Text = a_strFileName + ": " + e.Message });
+            }
+        }
+
+        /// <summary>
+        /// The test held by a_Ds (a test file or a result log that includes its test), which stands
+        /// for the file a_strFileName.
+        /// </summary>
+        public static (CTestBase, CTestLoader.LoadError) CreateFromDataSet(CTurboDataSet a_Ds, string a_strFileName)
+        {
+            try
+            {
+                CTurboDataTable header = a_Ds.getTable(HEADER_TABLE);
                 if (header == null || header.rowCount < 1)
                 {
                     return (null, new CTestLoader.LoadError { State = CTestLoader.LoadError.States.Exception, Text = "No test header in " + a_strFileName });
@@ -233,10 +263,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 {
                     return (null, new CTestLoader.LoadError { State = CTestLoader.LoadError.States.Exception, Text = "Unknown test type '" + type + "' in " + a_strFileName });
                 }
-                test.FileDate = File.GetLastWriteTime(a_strFileName);
                 test.Header.Read(header);
-                test.ExecutionTimeStatistics = new CExecutionTimeStatistics(ds);
-                test.ReadData(ds);
+                test.ExecutionTimeStatistics = new CExecutionTimeStatistics(a_Ds);
+                test.ReadData(a_Ds);
                 test.ConversionLog = CTestConversion.ConvertVersions(test);
                 return (test, new CTestLoader.LoadError());
             }
@@ -276,12 +305,27 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 FileDate = File.GetLastWriteTime(FileName);
                 ConversionLog.Clear();
             }
+            DataChanged = 0;
             if (a_RaiseDataChanged)
             {
-                OnDataChanged(nameof(SaveDataInstance), FileName);
+                OnDataChanged?.Invoke(new DataChangedArgs { PropertyName = nameof(SaveDataInstance), Data = this });
             }
             return true;
         }
+
+        /// <summary>
+        /// Adds the test's tables (header and the tables of its kind) to a_Ds, e.g. to a result log.
+        /// </summary>
+        public void SaveDataTable(CTurboDataSet a_Ds)
+        {
+            a_Ds.addTable(Header.Write(this is CTestControl ? TYPE_CONTROL : TYPE_INSTRUCTION));
+            WriteData(a_Ds);
+        }
+
+        /// <summary>
+        /// The name the test is shown and logged under.
+        /// </summary>
+        public string UsedTestName => string.IsNullOrEmpty(Header.Name) ? Path.GetFileNameWithoutExtension(FileName) : Header.Name;
 
         /// <summary>
         /// Gives the test another file, e.g. after its file was renamed.
@@ -293,7 +337,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             {
                 Header.Name = Path.GetFileNameWithoutExtension(a_strNewFileName);
             }
-            OnDataChanged(nameof(FileName), a_strNewFileName);
+            RaiseDataChanged(nameof(FileName));
         }
 
         /// <summary>

@@ -1,9 +1,7 @@
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser.Context;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.TurboDataSetLoader;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 

@@ -604,7 +604,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
 
             m_MessageBoxData = new CMessageBoxModelData()
             {
-                PressedButton = ProviderMessageBoxResultEx.OK_ID
+                PressedButton = ProviderMessageBoxResultEx.OK
             };
 
             // Wraps the previous provider, and every dialog is answered with OK.

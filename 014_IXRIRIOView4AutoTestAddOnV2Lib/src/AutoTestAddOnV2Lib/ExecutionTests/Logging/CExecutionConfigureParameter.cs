@@ -11,17 +11,17 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
 /// </summary>
 public class CExecutionConfigureParameter : CExecutionParameterBase {
    public CExecutionConfigureParameter(Funktionstest.CExecutionContainerBase a_ExecutionContainerBase,
-      TestCreation.DataModel.CConfigurationParameterItem a_ConfigurationParameterItem)
+      global::IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel.CConfigurationParameterItem a_ConfigurationParameterItem)
       : base (a_ExecutionContainerBase, a_ConfigurationParameterItem) {
    }
 
    public RParameterValueResult ReadValueResult { get; set; } = new();
    public RParameterValueResult ReadCrossReferenceParameterValueResult { get; set; } = new();
    
-   public TestCreation.DataModel.CConfigurationParameterItem ConfigurationParameterItem {
+   public global::IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel.CConfigurationParameterItem ConfigurationParameterItem {
       // The constructor stores the configuration item as ParameterItem, so this cast holds unless
       // a subclass replaces ParameterItem with another item type.
-      get => (TestCreation.DataModel.CConfigurationParameterItem) ParameterItem;
+      get => (global::IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel.CConfigurationParameterItem) ParameterItem;
    }
 
    private double m_timeWaited;

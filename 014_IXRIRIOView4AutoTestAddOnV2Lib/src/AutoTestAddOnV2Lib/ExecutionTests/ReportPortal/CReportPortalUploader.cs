@@ -5,6 +5,7 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser.Context;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using ReportPortal.Client.Abstractions.Requests;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ReportPortal.Mappings;
 using System.Collections.ObjectModel;
 using System;
 using System.Collections;

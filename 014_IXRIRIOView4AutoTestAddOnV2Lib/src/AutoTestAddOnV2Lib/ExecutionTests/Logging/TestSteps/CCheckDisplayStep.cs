@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Windows.Controls.Primitives;
-using static IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest.CTestResponse;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Logging.TestSteps;
 /// <summary>

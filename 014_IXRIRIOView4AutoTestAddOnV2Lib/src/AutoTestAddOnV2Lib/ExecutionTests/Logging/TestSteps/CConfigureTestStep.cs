@@ -8,9 +8,7 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataModel
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
-using Xceed.Wpf.Toolkit.Core.Utilities;
-using static IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing.CExecutionParameterBase;
-using IAsyncCommunications = IXRIRIO.CoreDatabaseLogic.IAsyncCommunications;
+using static IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Logging.CExecutionParameterBase;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Logging.TestSteps
 {

@@ -9,7 +9,6 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing;
-using AvalonDock.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Extensions;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
@@ -51,7 +50,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             EExecutionStatus l_TotalStatus = EExecutionStatus.NotRun;
             // Parameters are visited in index order through a loop that tolerates changes to the
             // collection while iterating.
-            foreach (CExecutionStartParameter l_Parameter in ExecutionParameters.LoopMutable(a_keyComparer: ExecutionParameterIndexComparer))
+            foreach (CExecutionStartParameter l_Parameter in ExecutionParameters.LoopMutable(comparer: ExecutionParameterIndexComparer))
             {
                 l_Parameter.ParameterStartDateTime = DateTime.Now;
 
@@ -96,7 +95,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
         /// </summary>
         public override void Cancel()
         {
-            foreach (CExecutionStartParameter l_Parameter in ExecutionParameters.LoopMutable(a_keyComparer: ExecutionParameterIndexComparer))
+            foreach (CExecutionStartParameter l_Parameter in ExecutionParameters.LoopMutable(comparer: ExecutionParameterIndexComparer))
             {
                 //Remove Testable for MessageBox-Provider
                 if (l_Parameter.ParameterItem is CWritingParameter l_WritingParameterItem)
