@@ -88,11 +88,6 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
-        /// The file the set was last read from or saved to.
-        /// </summary>
-        public string name { get; set; } = "";
-
-        /// <summary>
         /// A new set with the tables of the file.
         /// </summary>
         public static CTurboDataSet createFromFile(string a_strFileName)
@@ -117,7 +112,6 @@ namespace IXRIRIO.TurboDataSet
         public void readXml(string a_strFileName, bool a_bMerge)
         {
             readDocument(XDocument.Load(a_strFileName, LoadOptions.PreserveWhitespace), a_strFileName, a_bMerge);
-            name = a_strFileName;
         }
 
         /// <summary>
