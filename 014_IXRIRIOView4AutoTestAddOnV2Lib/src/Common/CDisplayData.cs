@@ -32,7 +32,7 @@ namespace IXRIRIO.Common
         /// </summary>
         public void getDisplayDataViaSSP(Action a_Callback, List<int> a_TreeNodeIds)
         {
-            var display = new CProcessDisplay(m_ControlUnit, a_TreeNodeIds, nameof(AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing.Display.Types.CParameterValuesToPixelsTrovis));
+            var display = new CProcessDisplay(m_ControlUnit, a_TreeNodeIds, "CParameterValuesToPixelsTrovis");
             display.ReadDisplayDataSync();
             DisplayData = new List<byte[]> { display.DisplayBytesRaw ?? Array.Empty<byte>() };
             a_Callback?.Invoke();

@@ -47,7 +47,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
             : base(a_TestExecutionControlUnit, a_test, a_nTestNumber, a_RepetitionCount, a_parent)
         {
             int number = 0;
-            foreach (CTestControl.CItemTest item in Control.ListTests.Where(t => t.Child != null))
+            foreach (CTestControl.CItemTest item in Test.ListTests.Where(t => t.Child != null))
             {
                 for (int repetition = 0; repetition < Math.Max(1, item.TestRepetition); repetition++)
                 {
@@ -56,7 +56,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
             }
         }
 
-        public CTestControl Control => (CTestControl)TestData;
+        public CTestControl Test => (CTestControl)TestData;
 
         public List<CExecutionContainerBase> ExecutionContainers { get; } = new List<CExecutionContainerBase>();
 
@@ -97,7 +97,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                     continue;
                 }
                 status = status.Merge(container.Execute());
-                if (Control.Header.StopOnError && status >= EExecutionStatus.Error)
+                if (Test.Header.StopOnError && status >= EExecutionStatus.Error)
                 {
                     break;
                 }

@@ -45,6 +45,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             public bool StopOnError { get; set; }
             public string ReportPortalProjectName { get; set; } = "";
             public uint Repetitions { get; set; } = 1;
+            /// <summary>
+            /// The module the test was made for: family, module key and version.
+            /// </summary>
+            public string ModulFamily { get; set; } = "";
+            public string ModulKey { get; set; } = "";
+            public string ModulVersion { get; set; } = "";
 
             /// <summary>
             /// Set when the file was written by an older version and should be saved again.
@@ -66,7 +72,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             }
 
             internal static readonly string[] COLUMNS = { "Type", "Name", "NameFix", "Description", "IdentTest", "SavedWithVersion",
-                "Revision", "Author", "EMail", "EnableEMail", "StopOnError", "ReportPortalProjectName", "Repetitions" };
+                "Revision", "Author", "EMail", "EnableEMail", "StopOnError", "ReportPortalProjectName", "Repetitions", "ModulFamily", "ModulKey", "ModulVersion" };
 
             internal void Read(CTurboDataTable a_Table)
             {
@@ -84,6 +90,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 StopOnError = read("StopOnError") == "True";
                 ReportPortalProjectName = read("ReportPortalProjectName");
                 Repetitions = uint.TryParse(read("Repetitions"), out uint repetitions) ? repetitions : 1;
+                ModulFamily = read("ModulFamily");
+                ModulKey = read("ModulKey");
+                ModulVersion = read("ModulVersion");
                 IsOutdated = new Version(SavedWithVersion) < SaveFormatVersion;
             }
 
@@ -95,7 +104,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                     table.addColumn(column);
                 }
                 table.addRow(new[] { a_strType, Name, NameFix.ToString(), Description, IdentTest.ToString(), SavedWithVersion,
-                    Revision.ToString(), Author, EMail, EnableEMail.ToString(), StopOnError.ToString(), ReportPortalProjectName, Repetitions.ToString() });
+                    Revision.ToString(), Author, EMail, EnableEMail.ToString(), StopOnError.ToString(), ReportPortalProjectName, Repetitions.ToString(),
+                    ModulFamily, ModulKey, ModulVersion });
                 return table;
             }
         }

@@ -80,6 +80,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
 
         protected override void ReadData(CTurboDataSet a_Ds)
         {
+            readDescriptions(a_Ds);
             CTurboDataTable table = a_Ds.getTable(TESTFILES_TABLE);
             for (int i = 0; table != null && i < table.rowCount; i++)
             {
@@ -110,6 +111,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 table.addRow(new[] { item.ID.ToString(), item.KeyNameTestFile, GetPathTestFile(item.KeyNameTestFile) ?? "", item.TestRepetition.ToString() });
             }
             a_Ds.addTable(table);
+            writeDescriptions(a_Ds);
         }
 
         public override object Clone()
@@ -119,6 +121,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             clone.IsDummy = IsDummy;
             clone.ListTests = ListTests.Select(t => t.Clone()).ToList();
             clone.DicTestFiles = new Dictionary<string, string>(DicTestFiles);
+            cloneDescriptions(clone);
             return clone;
         }
 

@@ -28,6 +28,8 @@ namespace ReportPortal.Client.Abstractions.Requests
         public string Description { get; set; }
         public string CodeReference { get; set; }
         public string TestCaseId { get; set; }
+        public bool IsRetry { get; set; }
+        public string RetryOf { get; set; }
         public DateTime StartTime { get; set; }
         public TestItemType Type { get; set; }
         public IList<ItemAttribute> Attributes { get; set; }

@@ -109,6 +109,14 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData
         }
 
         /// <summary>
+        /// Whether no property is checked.
+        /// </summary>
+        public bool IsEmpty()
+        {
+            return IsEqual(new CWatchParameterInfo(), false);
+        }
+
+        /// <summary>
         /// Writes this info as a row of its table and returns the row's index, which becomes its Id.
         /// </summary>
         public int WriteToDataSet(CTurboDataSet a_Ds)

@@ -19,4 +19,9 @@ public class CSingletonData
     public CWPFLanguageResourceManager LanguageManager { get; set; }
 
     public CCommandLineOptions CommandLineOptions { get; set; } = new CCommandLineOptions();
+
+    /// <summary>
+    /// The control unit of the tests run last.
+    /// </summary>
+    public IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest.CTestExecutionControlUnit TestExecutionControlUnit { get; set; }
 }
