@@ -198,18 +198,40 @@ namespace IXRIRIO.TrovisView4Logic
         /// <param name="a_work">The work; returns the result of the command.</param>
         /// <param name="a_callback">Called with the result; may be null.</param>
         /// <param name="a_tag">Handed to the callback.</param>
-        public void beginCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        /// <param name="a_bShowProgress">False: no start event (no progress is shown).</param>
+        public void beginCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
-            Thread thread = new Thread(() => runCommand(a_strCommandName, a_work, a_callback, a_tag));
+            Thread thread = new Thread(() => runCommand(a_strCommandName, a_work, a_callback, a_tag, a_bShowProgress));
             thread.IsBackground = true;
             thread.Name = "Communication: " + a_strCommandName;
             thread.Start();
         }
 
         /// <summary>
+        /// Runs the delegate on a thread of its own once no command runs, handed to the thread of
+        /// the invoke object (the GUI thread) when one is given; no command runs meanwhile.
+        /// </summary>
+        public void beginExecuteDelegate(Delegate a_delegate, object[] a_args, IInvokeObject a_invokeObject)
+        {
+            Thread thread = new Thread(() => {
+                lock (m_commandLock) {
+                    if (a_invokeObject != null && a_invokeObject.isInvokeRequired) {
+                        a_invokeObject.invoke(a_delegate, a_args);
+                    }
+                    else {
+                        a_delegate.DynamicInvoke(a_args);
+                    }
+                }
+            });
+            thread.IsBackground = true;
+            thread.Name = "Communication: delegate";
+            thread.Start();
+        }
+
+        /// <summary>
         /// Runs a command on the calling thread (see beginCommand) and returns its result.
         /// </summary>
-        public AsyncCommResult runCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        public AsyncCommResult runCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
             AsyncCommResult result = AsyncCommResult.Error;
             string strError = null;
@@ -218,7 +240,8 @@ namespace IXRIRIO.TrovisView4Logic
                 m_bCommandRunning = true;
                 try {
                     EventHandler<CCommunicationCommandStartEventArgs> startHandler = communicationCommandStartEvent;
-                    if (startHandler != null) {
+                    // without progress no start is announced, so the GUI shows no progress dialog
+                    if (startHandler != null && a_bShowProgress) {
                         CCommunicationCommandStartEventArgs startArgs = new CCommunicationCommandStartEventArgs(new AutoResetEvent(false));
                         startHandler(this, startArgs);
                         startArgs.signalReady.WaitOne();

@@ -42,7 +42,8 @@ namespace IXRIRIO.TV4Interfaces
         IProjectData projectData { get; }
 
         /// <summary>
-        /// Raises the collected changes; with a_bAll everything is rebuilt.
+        /// Raises the collected changes; with a_bAll everything is rebuilt as after a change of the
+        /// database's tree (rebuildAllByDatabaseChange).
         /// </summary>
         void fireEvents(bool a_bAll);
 
@@ -214,8 +215,71 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         event EventHandler<CFileOperationEventArgs> saveFileEvent;
 
+        event EventHandler isDeviceConnectionOpenChangedEvent;
+
+        /// <summary>
+        /// Raised when a cycle of online mode failed.
+        /// </summary>
+        event EventHandler<COnlineProblemEventArgs> onlineModeProblemEvent;
+
+        /// <summary>
+        /// Raised when all parameters were set to their defaults.
+        /// </summary>
+        event EventHandler defaultsLoadedEvent;
+
+        /// <summary>
+        /// Raised before the program closes; a handler may cancel. appNotClosingEvent follows when
+        /// one did.
+        /// </summary>
+        event EventHandler<CAppClosingEventArgs> appClosingEvent;
+        event EventHandler appNotClosingEvent;
+
+        /// <summary>
+        /// Runs the delegate with the arguments between two device commands (so that tree changes
+        /// are ordered with the device traffic), on the GUI thread.
+        /// </summary>
+        void beginExecuteDelegateInCommunicationThread(Delegate a_delegate, params object[] a_args);
+
+        /// <summary>
+        /// Moves nodes of a virtual folder before another node of it (to its end for null).
+        /// </summary>
+        void reorderVirtualTreeNodes(IList<IBaseTreeNode> a_nodes, IBaseTreeNode a_before);
+
+        /// <summary>
+        /// Prints a GUI element (a WPF FrameworkElement) as the program prints its views.
+        /// </summary>
+        void printFrameworkElement(object a_element);
+
         bool saveFileAs(IBaseDirectoryTreeNode a_directory);
         void printDirectory(IBaseDirectoryTreeNode a_directory);
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);
+
+        /// <summary>
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
+
+        void goOffline();
+
+        /// <summary>
+        /// Reads all readable parameters of the module from the device.
+        /// </summary>
+        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag);
+
+        /// <summary>
+        /// Writes the parameters of the nodes; with a_bCheckRange values out of range are left out,
+        /// with a_bWithBlockingError an error of one parameter makes the write fail.
+        /// </summary>
+        void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null);
+
+        /// <summary>
+        /// Starts another instance of the program with a new file of the module.
+        /// </summary>
+        void newFile(string a_strModuleKey, int a_nVersionNr, string[] a_strAddCommandLineArgs);
+
+        /// <summary>
+        /// Writes the values below the directory tree node to the file, which becomes the current file.
+        /// </summary>
+        void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
     }
 }
