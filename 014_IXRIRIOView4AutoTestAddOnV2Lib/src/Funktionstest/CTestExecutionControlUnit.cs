@@ -946,7 +946,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                 // container is executed.
                 var connectionResult = communicationHelper.ConnectToDevice(m_ConnectionId).Result;
 
-                if (connectionResult == AsyncCommResult.Success)
+                if (connectionResult == AsyncCommResult.OK)
                 {
                     Logger.Debug("Connection with device successfully established");
                 }
@@ -1444,7 +1444,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
         {
             var communicationHelper = new CCommunicationHelper(this);
             var result = communicationHelper.ReadCompleteDevice().Result;
-            if (result != AsyncCommResult.Success)
+            if (result != AsyncCommResult.OK)
             {
                 return null;
             }
@@ -1483,7 +1483,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
             {
                 // Waits up to 5000 ms and only runs when a device connection is open.
                 var disconnectResult = new CCommunicationHelper(this).DisconnectFromDevice(m_ConnectionId, null, 5000, a_ShowProgress);
-                if (disconnectResult.Result == AsyncCommResult.Success)
+                if (disconnectResult.Result == AsyncCommResult.OK)
                 {
                     _Logger.Debug("Successfully disconnected from device");
                 }

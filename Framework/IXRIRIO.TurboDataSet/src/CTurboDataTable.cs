@@ -141,7 +141,7 @@ namespace IXRIRIO.TurboDataSet
         /// <summary>
         /// Appends a row with these items in column order; items missing at the end stay empty.
         /// </summary>
-        public void addRow(string[] a_values)
+        public void addRow(params string[] a_values)
         {
             if (a_values.Length > m_columns.Count)
             {

@@ -122,7 +122,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
 
             // Starts as Aborted, so a call whose wait times out before any callback fires returns
             // Aborted unless a cancel has set Timeout.
-            m_asyncCommResult = new CAsyncCommunicationResult() { Result = AsyncCommResult.Aborted, VersionConverted = false, Tag = null };
+            m_asyncCommResult = new CAsyncCommunicationResult() { Result = AsyncCommResult.UserAbort, VersionConverted = false, Tag = null };
             m_ManualResetEvent = new ManualResetEventSlim(false);
 
             // register current communication

@@ -163,7 +163,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                         {
                             // Every node must be a PARAMETER. A single non-parameter node rejects
                             // the whole drop. An empty list passes.
-                            if (l_node.treeItemType != TTreeItemTypes.PARAMETER)
+                            if (l_node.treeItemType != TTreeItemTypes.cParameter)
                             {
                                 return false;
                             }
@@ -180,7 +180,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                         IBaseTreeNode l_node = m_base_database.currentTreeTable.nodeDictionary.GetValueOrDefault(l_item.baseParameter.treeId);
                         // Entries dragged from a list are accepted only while their treeId still
                         // resolves in the current data set to a PARAMETER node.
-                        if ((l_node == null) || (l_node.treeItemType != TTreeItemTypes.PARAMETER))
+                        if ((l_node == null) || (l_node.treeItemType != TTreeItemTypes.cParameter))
                         {
                             return false;
                         }

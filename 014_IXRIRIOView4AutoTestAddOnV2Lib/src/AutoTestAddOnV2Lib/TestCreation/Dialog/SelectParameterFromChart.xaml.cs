@@ -189,7 +189,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
                     {
                         try
                         {
-                            if (i.treeItemType != TTreeItemTypes.PARAMETER)
+                            if (i.treeItemType != TTreeItemTypes.cParameter)
                                 continue;
 
                             CBaseParameter l_parameter = i.treeItemParameter as CBaseParameter;
@@ -798,7 +798,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
                 {
                     foreach (var i in m_listNodes)
                     {
-                        if (i.treeItemType == TTreeItemTypes.PARAMETER && i.treeItemParameter.id == a_iID)
+                        if (i.treeItemType == TTreeItemTypes.cParameter && i.treeItemParameter.id == a_iID)
                             return i;
                     }
                 }

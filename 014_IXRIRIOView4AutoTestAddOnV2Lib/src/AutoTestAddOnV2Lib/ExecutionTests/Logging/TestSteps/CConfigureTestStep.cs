@@ -136,7 +136,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                         retryAttempts: null, resetRetryAttemptsIfCloudReadCommunicationIsSuccessful: true, throwExceptionOnError: false);
                     // SuccessWithErrors is accepted here, and the stored value is then whatever
                     // the node currently holds.
-                    if (l_CrossReferenceParameterResult.Result != AsyncCommResult.Success && l_CrossReferenceParameterResult.Result != AsyncCommResult.SuccessWithErrors)
+                    if (l_CrossReferenceParameterResult.Result != AsyncCommResult.OK && l_CrossReferenceParameterResult.Result != AsyncCommResult.SuccessWithErrors)
                     {
                         addLog_Error_ParameterRead(a_ExecutionConfigureParameter);
                         return;
@@ -230,7 +230,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             CAsyncCommunicationResult a_AsyncCommunicationResult)
         {
             var l_AsyncCommResult = a_AsyncCommunicationResult.Result;
-            bool l_IsSuccess = l_AsyncCommResult == AsyncCommResult.Success;
+            bool l_IsSuccess = l_AsyncCommResult == AsyncCommResult.OK;
             // DifferingValues is grouped with SuccessWithErrors, so it counts as an error below
             // and also skips the post-write delay.
             bool l_IsSuccessWithErrors = l_AsyncCommResult == AsyncCommResult.SuccessWithErrors || l_AsyncCommResult == AsyncCommResult.DifferingValues;
@@ -337,7 +337,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
         {
             // A failed read is only treated as an error when the node also has an error message; a
             // failed result without one falls through to the value comparison below.
-            if (a_AsyncCommunicationResult.Result != AsyncCommResult.Success
+            if (a_AsyncCommunicationResult.Result != AsyncCommResult.OK
                     && a_AsyncCommunicationResult.Result != AsyncCommResult.SuccessWithErrors && a_ParameterTreeNode.treeItemParameter.errorMessage != null)
             {
                 // The write-error ignore flag also downgrades a failed verification read, to a

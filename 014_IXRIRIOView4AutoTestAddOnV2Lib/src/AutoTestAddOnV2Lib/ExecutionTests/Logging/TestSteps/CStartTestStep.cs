@@ -212,7 +212,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             // Counts as written when the result is ok or aborted and the node has no error
             // message; anything else is a failed write. checkWriteSuccess decides whether that
             // outcome was expected.
-            if (!((a_AsyncCommunicationResult.Result == AsyncCommResult.ok || a_AsyncCommunicationResult.Result == AsyncCommResult.aborted) &&
+            if (!((a_AsyncCommunicationResult.Result == AsyncCommResult.OK || a_AsyncCommunicationResult.Result == AsyncCommResult.UserAbort) &&
                 a_ParameterTreeNode.treeItemParameter.errorMessage == null))
             {
                 if (a_ExecutionStartParameter.StartParameterItem.checkWriteSuccess)
@@ -224,7 +224,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                         return l_Status;
                 }
             }
-            else if (a_AsyncCommunicationResult.Result == AsyncCommResult.ok &&
+            else if (a_AsyncCommunicationResult.Result == AsyncCommResult.OK &&
                      a_ParameterTreeNode.treeItemParameter.errorMessage == null &&
                     !a_ExecutionStartParameter.StartParameterItem.checkWriteSuccess)
             {

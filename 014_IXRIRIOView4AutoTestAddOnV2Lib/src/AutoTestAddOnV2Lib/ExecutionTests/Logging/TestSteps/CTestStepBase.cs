@@ -137,7 +137,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 // wins; each false flag drops its check, so passing all false matches on id alone.
                 foreach (IBaseTreeNode openMBDTreeNode
                     in TestEnvironmentProvider.Database.currentTreeTable.nodeList)
-                    if (openMBDTreeNode.treeItemType == TTreeItemTypes.PARAMETER)
+                    if (openMBDTreeNode.treeItemType == TTreeItemTypes.cParameter)
                         if (Convert.ToInt32(a_ItemIdString) == openMBDTreeNode.treeItemParameter.id)
                             if (!a_bReadable || a_bReadable && openMBDTreeNode.isItemReadable)
                                 if (!a_bWritable || a_bWritable && openMBDTreeNode.isItemWriteable)
@@ -179,7 +179,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             // First() throws when no parameter node carries the id, so the null check below is
             // only reached when a matching node exists.
             var treeNode = TestEnvironmentProvider.Database.currentTreeTable.nodeList.First(
-                node => node.treeItemType == TTreeItemTypes.PARAMETER &&
+                node => node.treeItemType == TTreeItemTypes.cParameter &&
                         node.treeItemParameters.Any(p => p.id == a_ParameterId)
             );
             
@@ -318,7 +318,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 ELogLanguageKeys.LogActual_Error_ParameterWrite.ToString(),
                 ELogLanguageKeys.LogTitle_Error_ParameterWrite.ToString(),
                 ELogLanguageKeys.LogMessage_Error_ParameterWrite.ToString(),
-                parameterDetails:new Dictionary<string, string>
+                a_AdditionalMessages:new Dictionary<string, string>
                 {
                     { "parameterErrorMessage", treeNode.treeItemParameter.errorMessage }
                 }
@@ -342,7 +342,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                     ELogLanguageKeys.LogActual_Error_ParameterWrite.ToString(),
                     ELogLanguageKeys.LogTitle_Warning_ParameterWrite.ToString(),
                     ELogLanguageKeys.LogMessage_Warning_ParameterWrite.ToString(),
-                    parameterDetails: new Dictionary<string, string>
+                    a_AdditionalMessages: new Dictionary<string, string>
                     {
                         { "parameterErrorMessage", treeNode.treeItemParameter.errorMessage }
                     }
@@ -366,7 +366,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 ELogLanguageKeys.LogActual_Debug_ParameterWrite.ToString(),
                 ELogLanguageKeys.LogTitle_Error_ParameterWrite.ToString(),
                 ELogLanguageKeys.LogMessage_Error_ParameterWrite.ToString(),
-                parameterDetails: new Dictionary<string, string>
+                a_AdditionalMessages: new Dictionary<string, string>
                 {
                     { "parameterErrorMessage", treeNode.treeItemParameter.errorMessage }
                 }
@@ -388,7 +388,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 ELogLanguageKeys.LogActual_Error_ParameterPostEdit.ToString(),
                 ELogLanguageKeys.LogTitle_Error_ParameterPostEdit.ToString(),
                 ELogLanguageKeys.LogMessage_Error_ParameterPostEdit.ToString(),
-                parameterDetails: new Dictionary<string, string>
+                a_AdditionalMessages: new Dictionary<string, string>
                 {
                     { "parameterErrorMessage", treeNode.treeItemParameter.errorMessage }
                 }
@@ -410,7 +410,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 ELogLanguageKeys.LogActual_Error_ParameterPreEdit.ToString(),
                 ELogLanguageKeys.LogTitle_Error_ParameterPreEdit.ToString(),
                 ELogLanguageKeys.LogMessage_Error_ParameterPreEdit.ToString(),
-                parameterDetails: new Dictionary<string, string>
+                a_AdditionalMessages: new Dictionary<string, string>
                 {
                     { "parameterErrorMessage", treeNode.treeItemParameter.errorMessage }
                 }
@@ -435,7 +435,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 ELogLanguageKeys.LogTitle_Error_ParameterRead.ToString(),
                 ELogLanguageKeys.LogMessage_Error_ParameterRead.ToString(),
                 a_Source,
-                parameterDetails: new Dictionary<string, string>
+                a_AdditionalMessages: new Dictionary<string, string>
                 {
                     { "parameterErrorMessage", treeNode.treeItemParameter.errorMessage }
                 }
@@ -460,7 +460,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 ELogLanguageKeys.LogTitle_Error_ParameterVisible.ToString(),
                 ELogLanguageKeys.LogMessage_Error_ParameterVisible.ToString(),
                 a_Source,
-                parameterDetails: new Dictionary<string, string>
+                a_AdditionalMessages: new Dictionary<string, string>
                 {
                     { "parameterErrorMessage", treeNode.treeItemParameter.errorMessage }
                 }

@@ -88,7 +88,7 @@ public class CWatchTestStep : CTestStepBase
         while (true)
         {
             var read = new CCommunicationHelper(TestEnvironmentProvider, true).ReadParameters(new[] { treeNode });
-            if (read.Result != TV4Interfaces.AsyncCommResult.Success)
+            if (read.Result != TV4Interfaces.AsyncCommResult.OK)
             {
                 addLog_Error_ParameterRead(a_Parameter);
                 return EExecutionStatus.Error;
