@@ -1,24 +1,14 @@
 using log4net;
 using log4net.Core;
 using Newtonsoft.Json;
-using IxririoE3DiagnosticLib.Enums;
 using IXRIRIO.BaseResourceManager;
-using IXRIRIO.CertificateApiLib.Connection;
 using IXRIRIO.CommonAddOn.LinksTable;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.GUIBaseFramework;
-using IXRIRIO.SamsDbAccess.CosmosDbAccess;
-using IXRIRIO.SamsDbAccess.Helpers;
-using IXRIRIO.SamsDbAccess.RestSharpDB;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
-using IXRIRIO.TV4AddonSecurity.IxririoCertificate;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.TV4Logger;
-using IXRIRIO.TV4ToolsIndexer;
-using IXRIRIO.TV4Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;
@@ -28,10 +18,10 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Process
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ReportPortal;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Extensions;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.AddonConfig;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser.Context;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.GUI;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
-using IXRIRIO.View4.TroProcessingLib;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -956,7 +946,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                 // container is executed.
                 var connectionResult = communicationHelper.ConnectToDevice(m_ConnectionId).Result;
 
-                if (connectionResult == AsyncCommResult.Success)
+                if (connectionResult == AsyncCommResult.OK)
                 {
                     Logger.Debug("Connection with device successfully established");
                 }
@@ -1454,7 +1444,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
         {
             var communicationHelper = new CCommunicationHelper(this);
             var result = communicationHelper.ReadCompleteDevice().Result;
-            if (result != AsyncCommResult.Success)
+            if (result != AsyncCommResult.OK)
             {
                 return null;
             }
@@ -1493,7 +1483,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
             {
                 // Waits up to 5000 ms and only runs when a device connection is open.
                 var disconnectResult = new CCommunicationHelper(this).DisconnectFromDevice(m_ConnectionId, null, 5000, a_ShowProgress);
-                if (disconnectResult.Result == AsyncCommResult.Success)
+                if (disconnectResult.Result == AsyncCommResult.OK)
                 {
                     _Logger.Debug("Successfully disconnected from device");
                 }

@@ -88,6 +88,16 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
+        /// A new set with the tables of the file.
+        /// </summary>
+        public static CTurboDataSet createFromFile(string a_strFileName)
+        {
+            CTurboDataSet ds = new CTurboDataSet();
+            ds.readXml(a_strFileName);
+            return ds;
+        }
+
+        /// <summary>
         /// Replaces the tables of this set by those of the file.
         /// </summary>
         public void readXml(string a_strFileName)

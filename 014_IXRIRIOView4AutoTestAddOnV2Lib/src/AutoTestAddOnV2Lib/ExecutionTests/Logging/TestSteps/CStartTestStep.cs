@@ -1,5 +1,4 @@
 using IXRIRIO.CoreObjects;
-using IXRIRIO.E3_2_1.IXRIRIO.View4.AutoTestAddOnV2.CommonLib;
 using IXRIRIO.TV4Interfaces;
 using System;
 using System.Collections.Generic;
@@ -7,18 +6,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
-using IXRIRIO.IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
-using IXRIRIO.IXRIRIO.View4.AutoTestAddOnV2.CommonLib;
-using IXRIRIO.View4.CoreContracts;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataModel;
-using SNeuronRealEmuWrapper;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.WatchPointSavers;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing;
-using AvalonDock.Controls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Extensions;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataModel.Base;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using System.Windows.Controls;
 
@@ -57,7 +50,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             EExecutionStatus l_TotalStatus = EExecutionStatus.NotRun;
             // Parameters are visited in index order through a loop that tolerates changes to the
             // collection while iterating.
-            foreach (CExecutionStartParameter l_Parameter in ExecutionParameters.LoopMutable(a_keyComparer: ExecutionParameterIndexComparer))
+            foreach (CExecutionStartParameter l_Parameter in ExecutionParameters.LoopMutable(comparer: ExecutionParameterIndexComparer))
             {
                 l_Parameter.ParameterStartDateTime = DateTime.Now;
 
@@ -102,7 +95,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
         /// </summary>
         public override void Cancel()
         {
-            foreach (CExecutionStartParameter l_Parameter in ExecutionParameters.LoopMutable(a_keyComparer: ExecutionParameterIndexComparer))
+            foreach (CExecutionStartParameter l_Parameter in ExecutionParameters.LoopMutable(comparer: ExecutionParameterIndexComparer))
             {
                 //Remove Testable for MessageBox-Provider
                 if (l_Parameter.ParameterItem is CWritingParameter l_WritingParameterItem)
@@ -219,7 +212,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             // Counts as written when the result is ok or aborted and the node has no error
             // message; anything else is a failed write. checkWriteSuccess decides whether that
             // outcome was expected.
-            if (!((a_AsyncCommunicationResult.Result == AsyncCommResult.ok || a_AsyncCommunicationResult.Result == AsyncCommResult.aborted) &&
+            if (!((a_AsyncCommunicationResult.Result == AsyncCommResult.OK || a_AsyncCommunicationResult.Result == AsyncCommResult.UserAbort) &&
                 a_ParameterTreeNode.treeItemParameter.errorMessage == null))
             {
                 if (a_ExecutionStartParameter.StartParameterItem.checkWriteSuccess)
@@ -231,7 +224,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                         return l_Status;
                 }
             }
-            else if (a_AsyncCommunicationResult.Result == AsyncCommResult.ok &&
+            else if (a_AsyncCommunicationResult.Result == AsyncCommResult.OK &&
                      a_ParameterTreeNode.treeItemParameter.errorMessage == null &&
                     !a_ExecutionStartParameter.StartParameterItem.checkWriteSuccess)
             {
