@@ -17,6 +17,10 @@ namespace IXRIRIO.Trovis55xxGUIs
 
         public Dictionary<string, string> m_dataMap;
         /// <summary>
+        /// Shown texts of entries that are in use elsewhere (drawn red by ComboBoxItemStyleSelector).
+        /// </summary>
+        public Dictionary<string, bool> m_InUseMap = new Dictionary<string, bool>();
+        /// <summary>
         /// Callers fill m_dataMap (shown text to returned value), m_strText and m_strChoice before
         /// showing.
         /// </summary>

@@ -133,7 +133,7 @@ namespace IXRIRIO.Trovis55xxGUIs
             {
                 String error_text = String.Empty;
                 Globals.g_DBase.XMLGetTranslatedString("STR_TOOMANYFIELDS", ref error_text);
-                CMessageBox.get(a_applicationInfo).Show(error_text, String.Empty, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.Button1);
+                StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(error_text, String.Empty, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.Button1);
                 e.Cancel = true; // Don't call the OKButton click routine
                 // Keeps the window open even if the flag above were ignored.
                 DialogResult = null; // Just to be sure dialog is not closed since cancel is set.

@@ -10,6 +10,7 @@ using System.Xml;               // Everything to do with XML.
 using System.Xml.XPath;         // For XPath navigator.
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.InteropServices;
+using IXRIRIO.SdcMemoryModuleKT;
 namespace IXRIRIO.Trovis5576_TV4
 {
     //==============================================================================================
