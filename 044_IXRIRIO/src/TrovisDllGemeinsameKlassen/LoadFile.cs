@@ -31,13 +31,13 @@ namespace TrovisDllGemeinsameKlassen
         /// </summary>
         public static void StartLoadFileEvent(object sender, EventArgs e)
         {
-            CTroFile StFileManager = ((CFileOperationEventArgs)e).troFile;
+            CTroFile StFileManager = (CTroFile)((CFileOperationEventArgs)e).troFile;
             SavePreProcessedLoadedFile(StFileManager);
         }
 
         public static void SaveFileEvent(object sender, EventArgs e)
         {
-            CTroFile StFileManager = ((CFileOperationEventArgs)e).troFile;
+            CTroFile StFileManager = (CTroFile)((CFileOperationEventArgs)e).troFile;
 
 
         }

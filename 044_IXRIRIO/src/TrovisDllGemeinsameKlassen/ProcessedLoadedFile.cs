@@ -32,8 +32,8 @@ namespace TrovisDllGemeinsameKlassen
         public ProcessedLoadedFile(CTroHeaderData HeaderData,List<List<string>> lilisParameterItems)
         {
             this.database = HeaderData.database;
-            this.fileVersion = HeaderData.fileVersion;
-            this.state = HeaderData.state;
+            this.fileVersion = int.TryParse(HeaderData.fileVersion, out int nFileVersion) ? nFileVersion : 0;
+            this.state = HeaderData.state == "1" || string.Equals(HeaderData.state, "true", StringComparison.OrdinalIgnoreCase);
             this.version = HeaderData.version;
             this.lilisParameterItems = lilisParameterItems;
         }

@@ -1,9 +1,28 @@
 using System;
+using System.Collections.Generic;
+using IXRIRIO.SdcMemoryModuleKT;
 
 namespace IXRIRIO.Trovis5578_2_TV4
 {
     public static class Utility
     {
+        /// <summary>
+        /// The entry of the SPP table for a communication item; a missing one throws
+        /// KeyNotFoundException.
+        /// </summary>
+        public static DB_ENTRY GetXMLData(int nIndex, Dictionary<int, DB_ENTRY> dbSPPTabelle)
+        {
+            return dbSPPTabelle[nIndex];
+        }
+
+        /// <summary>
+        /// The entry of an SPP table keyed by the SPP id text.
+        /// </summary>
+        public static DB_ENTRY GetXMLData(int nIndex, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        {
+            return dbSPPTabelle[nIndex.ToString()];
+        }
+
         public static T CreateJaggedArray<T>(params int[] lengths)
         {
             return (T)InitializeJaggedArray(typeof(T).GetElementType(), 0, lengths);

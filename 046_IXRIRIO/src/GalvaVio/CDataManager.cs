@@ -70,51 +70,51 @@ namespace IXRIRIO.GalvaVio
         /// </summary>
         public TParameterFlags XlateOldFlags(int nOldFlags)
         {
-            TParameterFlags nFlags = TParameterFlags.F_STATE_NO;
+            TParameterFlags nFlags = TParameterFlags.None;
             // F_STATE_NO is zero, so this test is never true and the mapping starts out empty.
             if ((nOldFlags & F_STATE_NO) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_NO;
+                nFlags |= TParameterFlags.None;
             }
             if ((nOldFlags & F_STATE_INVALID) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_INVALID;
+                nFlags |= TParameterFlags.FlagInvalid;
             }
             if ((nOldFlags & F_STATE_MODIFIED) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_MODIFIED;
+                nFlags |= TParameterFlags.FlagModified;
             }
             if ((nOldFlags & F_STATE_LOWER_LIMIT) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_LOWER_LIMIT;
+                nFlags |= TParameterFlags.FlagLowerLimit;
             }
             if ((nOldFlags & F_STATE_VISIBLE) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_VISIBLE;
+                nFlags |= TParameterFlags.FlagVisible;
             }
             if ((nOldFlags & F_STATE_LOCKED) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_LOCKED;
+                nFlags |= TParameterFlags.FlagReadOnly;
             }
             if ((nOldFlags & F_STATE_READ) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_READ;
+                nFlags |= TParameterFlags.FlagRead;
             }
             if ((nOldFlags & F_STATE_WRITE) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_WRITE;
+                nFlags |= TParameterFlags.FlagWrite;
             }
             if ((nOldFlags & F_STATE_STATUS) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_STATUS;
+                nFlags |= TParameterFlags.FlagStatus;
             }
             if ((nOldFlags & F_STATE_EXECUTE) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_EXECUTE;
+                nFlags |= TParameterFlags.FlagExecute;
             }
             if ((nOldFlags & F_STATE_UPPER_LIMIT) != 0)
             {
-                nFlags |= TParameterFlags.F_STATE_UPPER_LIMIT;
+                nFlags |= TParameterFlags.FlagUpperLimit;
             }
             return nFlags;
         }
@@ -125,47 +125,47 @@ namespace IXRIRIO.GalvaVio
         public int XlateNewFlags(TParameterFlags nNewFlags)
         {
             int nFlags = F_STATE_NO;
-            if ((nNewFlags & TParameterFlags.F_STATE_NO) != 0)
+            if ((nNewFlags & TParameterFlags.None) != 0)
             {
                 nFlags |= F_STATE_NO;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_INVALID) != 0)
+            if ((nNewFlags & TParameterFlags.FlagInvalid) != 0)
             {
                 nFlags |= F_STATE_INVALID;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_MODIFIED) != 0)
+            if ((nNewFlags & TParameterFlags.FlagModified) != 0)
             {
                 nFlags |= F_STATE_MODIFIED;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_LOWER_LIMIT) != 0)
+            if ((nNewFlags & TParameterFlags.FlagLowerLimit) != 0)
             {
                 nFlags |= F_STATE_LOWER_LIMIT;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_VISIBLE) != 0)
+            if ((nNewFlags & TParameterFlags.FlagVisible) != 0)
             {
                 nFlags |= F_STATE_VISIBLE;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_LOCKED) != 0)
+            if ((nNewFlags & TParameterFlags.FlagReadOnly) != 0)
             {
                 nFlags |= F_STATE_LOCKED;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_READ) != 0)
+            if ((nNewFlags & TParameterFlags.FlagRead) != 0)
             {
                 nFlags |= F_STATE_READ;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_WRITE) != 0)
+            if ((nNewFlags & TParameterFlags.FlagWrite) != 0)
             {
                 nFlags |= F_STATE_WRITE;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_STATUS) != 0)
+            if ((nNewFlags & TParameterFlags.FlagStatus) != 0)
             {
                 nFlags |= F_STATE_STATUS;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_EXECUTE) != 0)
+            if ((nNewFlags & TParameterFlags.FlagExecute) != 0)
             {
                 nFlags |= F_STATE_EXECUTE;
             }
-            if ((nNewFlags & TParameterFlags.F_STATE_UPPER_LIMIT) != 0)
+            if ((nNewFlags & TParameterFlags.FlagUpperLimit) != 0)
             {
                 nFlags |= F_STATE_UPPER_LIMIT;
             }
@@ -320,7 +320,7 @@ namespace IXRIRIO.GalvaVio
                         if ((addFlags & F_STATE_MODIFIED) != 0)
                         {
                             if (((int)(newVar) & F_STATE_MODIFIED) == 0)
-                                item.parameterFlags = item.parameterFlags | TParameterFlags.F_STATE_MODIFIED;
+                                item.parameterFlags = item.parameterFlags | TParameterFlags.FlagModified;
                         }
 
                     }
@@ -336,7 +336,7 @@ namespace IXRIRIO.GalvaVio
                         if ((addFlags & F_STATE_MODIFIED)!= 0)
                         {
                          if(((int)(newVar1) & F_STATE_MODIFIED) == 0)
-                                item.treeItemFlags = item.treeItemFlags | TTreeItemFlags.F_STATE_MODIFIED;
+                                item.treeItemFlags = item.treeItemFlags | TTreeItemFlags.item_modified;
                         }
                     }
                 }
@@ -402,20 +402,20 @@ namespace IXRIRIO.GalvaVio
                     IBaseParameter paraPtr = (IBaseParameter)item;
                     if (paraPtr.invalidFlag)
                     {
-                        if ((item.parameterFlags & TParameterFlags.F_STATE_READ) != 0)
+                        if ((item.parameterFlags & TParameterFlags.FlagRead) != 0)
                         {
                             // Only these three raw values lead to a reset; with any other value
                             // the limit flags stay as they are.
                             if (paraPtr.intValue == 0xff || paraPtr.intValue == 0x10011 || paraPtr.intValue == 0xe1)
                             {
-                                if ((item.parameterFlags & TParameterFlags.F_STATE_UPPER_LIMIT) != 0)
+                                if ((item.parameterFlags & TParameterFlags.FlagUpperLimit) != 0)
                                 {
-                                    item.parameterFlags &= ~TParameterFlags.F_STATE_UPPER_LIMIT;
+                                    item.parameterFlags &= ~TParameterFlags.FlagUpperLimit;
                                     item.Value = item.defaultValue;
                                 }
-                                else if ((item.parameterFlags & TParameterFlags.F_STATE_LOWER_LIMIT) != 0)
+                                else if ((item.parameterFlags & TParameterFlags.FlagLowerLimit) != 0)
                                 {
-                                    item.parameterFlags &= ~TParameterFlags.F_STATE_LOWER_LIMIT;
+                                    item.parameterFlags &= ~TParameterFlags.FlagLowerLimit;
                                     item.Value = item.defaultValue;
                                 }
                             }
@@ -424,9 +424,9 @@ namespace IXRIRIO.GalvaVio
                         {
                             if (paraPtr.name == "Firmwareversion" || paraPtr.id == 2)
                             {
-                                if ((item.parameterFlags & TParameterFlags.F_STATE_UPPER_LIMIT) != 0)
+                                if ((item.parameterFlags & TParameterFlags.FlagUpperLimit) != 0)
                                 {
-                                    item.parameterFlags &= ~TParameterFlags.F_STATE_UPPER_LIMIT;
+                                    item.parameterFlags &= ~TParameterFlags.FlagUpperLimit;
                                     item.Value = paraPtr.Value = paraPtr.maxValue.ToString();
                                 }
                             }

@@ -99,6 +99,13 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public CBaseMenuTable currentMenuTable { get; private set; }
 
+        public CBaseDirectoryTable directoryTable { get; private set; } = new CBaseDirectoryTable();
+
+        IBaseDirectoryTable IBaseDatabase.directoryTable
+        {
+            get { return directoryTable; }
+        }
+
         IBaseTreeTable IBaseDatabase.currentTreeTable
         {
             get { return currentTreeTable; }
@@ -240,6 +247,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             List<IBaseTreeNode> nodes = new List<IBaseTreeNode>();
             Dictionary<int, CDirectoryTreeNode> directories = new Dictionary<int, CDirectoryTreeNode>();
             CDirectoryTreeNode root = null;
+            directoryTable = new CBaseDirectoryTable();
             string strVersion = versionTable.currentVersionNr.ToString(CultureInfo.InvariantCulture);
             for (int i = 0; a_table != null && i < a_table.rowCount; i++)
             {
@@ -268,6 +276,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                         directory.individualFlag = parseBool(getItem(a_table, "Individual", i), false);
                         CDirectoryTreeNode directoryNode = createDirectoryTreeNode(nId, directory);
                         directories[nId] = directoryNode;
+                        directoryTable.directories[nId] = directory;
                         node = directoryNode;
                         break;
                     case "PAR":

@@ -27,6 +27,11 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return database; }
         }
 
+        IBaseDatabase ITreeItem.database
+        {
+            get { return database; }
+        }
+
         public int id { get; }
 
         public string nameId
@@ -122,6 +127,18 @@ namespace IXRIRIO.CoreDatabaseLogic
         public TParameterFlags parameterFlags { get; set; }
 
         public TTreeItemFlags treeItemFlags { get; set; } = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
+
+        public TDirectoryFlags directoryFlags { get; set; } = TDirectoryFlags.FlagVisible;
+
+        public double minValue
+        {
+            get { return 0; }
+        }
+
+        public double maxValue
+        {
+            get { return 0; }
+        }
 
         public string SIFAssemblyName { get; set; } = "";
 

@@ -34,6 +34,11 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public CBaseDatabase database { get; }
 
+        IBaseDatabase ITreeItem.database
+        {
+            get { return database; }
+        }
+
         public int id { get; }
 
         public string name
@@ -109,6 +114,8 @@ namespace IXRIRIO.CoreDatabaseLogic
         public TParameterFlags parameterFlags { get; set; }
 
         public TTreeItemFlags treeItemFlags { get; set; } = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
+
+        public TDirectoryFlags directoryFlags { get; set; }
 
         /// <summary>
         /// Hidden by its flags: the tree does not show it.

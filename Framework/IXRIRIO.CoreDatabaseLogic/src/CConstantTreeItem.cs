@@ -20,6 +20,23 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public TTreeItemFlags treeItemFlags { get; set; }
 
+        public TDirectoryFlags directoryFlags { get; set; }
+
+        public IBaseDatabase database
+        {
+            get { return null; }
+        }
+
+        public double minValue
+        {
+            get { return doubleValue; }
+        }
+
+        public double maxValue
+        {
+            get { return doubleValue; }
+        }
+
         public double doubleValue
         {
             get

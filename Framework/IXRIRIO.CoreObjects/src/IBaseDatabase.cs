@@ -18,6 +18,7 @@ namespace IXRIRIO.CoreObjects
         IBaseVersionTable versionTable { get; }
         IBaseParameterTable currentParameterTable { get; }
         IBaseMenuTable currentMenuTable { get; }
+        IBaseDirectoryTable directoryTable { get; }
 
         object getAdditionalValue(string a_strKey);
         void setAdditionalValue(string a_strKey, object a_value);

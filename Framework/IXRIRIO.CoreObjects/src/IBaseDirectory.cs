@@ -3,7 +3,7 @@ namespace IXRIRIO.CoreObjects
     /// <summary>
     /// A directory of the module database; it may name a screen module (SIF).
     /// </summary>
-    public interface IBaseDirectory
+    public interface IBaseDirectory : ITreeItem
     {
         string name { get; }
 

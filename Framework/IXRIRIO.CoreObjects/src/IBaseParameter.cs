@@ -5,7 +5,7 @@ namespace IXRIRIO.CoreObjects
     /// <summary>
     /// A parameter of the module database.
     /// </summary>
-    public interface IBaseParameter
+    public interface IBaseParameter : ITreeItem
     {
         int id { get; }
         string name { get; }

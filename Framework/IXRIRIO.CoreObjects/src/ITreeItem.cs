@@ -33,5 +33,17 @@ namespace IXRIRIO.CoreObjects
 
         /// <summary>State bits of the item in the tree (visible, writeable).</summary>
         TTreeItemFlags treeItemFlags { get; set; }
+
+        /// <summary>The module database of the item (null for a constant hook argument).</summary>
+        IBaseDatabase database { get; }
+
+        /// <summary>State bits of a directory item (None for other items).</summary>
+        TDirectoryFlags directoryFlags { get; set; }
+
+        /// <summary>The lower limit of a value parameter's range.</summary>
+        double minValue { get; }
+
+        /// <summary>The upper limit of a value parameter's range.</summary>
+        double maxValue { get; }
     }
 }

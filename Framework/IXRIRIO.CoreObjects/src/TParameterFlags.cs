@@ -5,7 +5,10 @@ namespace IXRIRIO.CoreObjects
     /// <summary>
     /// State bits of a parameter that hooks set and clear. A hidden or invisible parameter is not
     /// shown in the tree, a read-only or disabled one can't be edited, a write-protected one is not
-    /// written to the device.
+    /// written to the device. The other bits are state that device hooks keep: the value lies
+    /// below (FlagLowerLimit) or above (FlagUpperLimit) its range or is otherwise out of range
+    /// (FlagRangeError), is invalid, modified, was read, written, is a status or an executed
+    /// value, or the device's interlocks show it (FlagVisible).
     /// </summary>
     [Flags]
     public enum TParameterFlags
@@ -15,6 +18,16 @@ namespace IXRIRIO.CoreObjects
         FlagWriteProtect = 2,
         FlagDisabled = 8,
         FlagInvisible = 16,
-        FlagReadOnly = 64
+        FlagLowerLimit = 4,
+        FlagInvalid = 32,
+        FlagReadOnly = 64,
+        FlagModified = 128,
+        FlagRead = 256,
+        FlagWrite = 512,
+        FlagStatus = 1024,
+        FlagExecute = 2048,
+        FlagVisible = 4096,
+        FlagRangeError = 8192,
+        FlagUpperLimit = 16384
     }
 }
