@@ -218,6 +218,23 @@ namespace IXRIRIO.Trovis5575_TV4
         //als Benutzer 0 angemeldet.
         public static Int32 g_iUserLevel = 0;
 
+        //Zustandsbits der Datenaustauschelemente (CDataManager.AddString): schreibgeschützt,
+        //individuell eingestellt
+        public static Int32 READONLY = 16;
+        public static Int32 PRIVATE = 1024;
+
+        //Bereichsgrenzen (untere und obere), die nach einer Verriegelungsberechnung begrenzt werden
+        public static Int32 NormalReadOnlyFlags = 16388;
+
+        //Bits der Sonderflags
+        public static Int32 SPECIALFLAGS_BIT0 = 1;
+        public static Int32 SPECIALFLAGS_BIT1 = 2;
+        public static Int32 SPECIALFLAGS_BIT5 = 32;
+
+        //Ab dieser Modulversion werden Parameterdateien mit den mitgelieferten alten Tabellen
+        //(OldKTSPP422.xml, Old422.xml) konsistent bearbeitet
+        public static Int32 ModulversionToBeEditedConsistentlyFromNow = 422;
+
         //Variable für Erkennung, ob gerade nach einem Upload der
         //Inhalt der Konfigseiten neu angezeigt wird.
         public static Boolean g_bUpdatingAfterUploading = false;

@@ -30,6 +30,8 @@ namespace IXRIRIO.SdcMemoryModuleKT
         CoilByte = 19,
         BitsInByte = 20,
         ByteWMZ1ModeOrTariff = 21,
+        Int16IntelMDBRegArray = 22,
+        ByteWMZAllBits = 23,
 
         /// <summary>
         /// Negative so it cannot clash with any defined type code.

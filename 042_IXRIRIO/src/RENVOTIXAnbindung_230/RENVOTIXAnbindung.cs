@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
-using TrovisDllGemeinsameKlassen.CommonFunctions;
+using static TrovisDllGemeinsameKlassen.CommonFunctions;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.SdcMemoryModuleKT;
@@ -8,7 +8,6 @@ using IXRIRIO.TV4Interfaces;
 using System.Xml;
 using System.Collections.Generic;
 using System.Text;
-using IXRIRIO.Trovis5573_TV4;
 using System.Linq;
 
 namespace IXRIRIO.RENVOTIXAnbindung_230
@@ -376,7 +375,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 				TTV4Action action = (tmpDb.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
 
 				// TV4-Upgradedialog
-				if (idBaseParAusstattung != null && action == TTV4Action.Upgrade)
+				if (idBaseParAusstattung != null && action == TTV4Action.Convert)
 				{
 					dicConvertParameters = (System.AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>);
 				}
@@ -440,21 +439,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 								if (dbEntry.strSubType != "")
 								{
-									if (nDatentyp == DataType.DT_ARRAY_BYTES || nDatentyp == DataType.DT_CHAR)
+									if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
 									{
 										nSubTypeLen = Int32.Parse(dbEntry.strSubType);
 									}
 									else
 									{
 										// DT_BYTE_HILO: Auswahl unterer oder oberer Teil des Bytes
-										if (nDatentyp == DataType.DT_BYTE_HILO)
+										if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 										{
 											nMask = Int32.Parse(dbEntry.strSubType);
 										}
 										else
 										{
 											// BOOLEAN_BITTWO
-											if (nDatentyp == DataType.DT_BOOLEAN)
+											if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 											{
 												// bit position
 												int nIndex = dbEntry.strSubType.IndexOf(',');
@@ -482,15 +481,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 								Int32 n23_16bit = 0;
 								switch (nDatentyp)
 								{
-									case DataType.DT_UINT8:
-									case DataType.DT_INT8:
+									case DataType.Byte:
+									case DataType.ByteNoOffset:
 										{
 											ITreeItem s_data = a_data[i];
 											int nPAWert = Regler.aDatentraegerabbild[dbEntry.nPos];
 											s_data.Value = nPAWert.ToString();
 										}
 										break;
-									case DataType.DT_UBIT8:
+									case DataType.BitsInByte:
 										{
 											// Reads two bytes so that bit numbers 8..15 reach the
 											// second byte. The result is 0 or 1. At the last image
@@ -500,7 +499,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											a_data[i].Value = n23_16bit.ToString();
 										}
 										break;
-									case DataType.DT_BOOLEAN:
+									case DataType.ErrMsgCodeFrom2Reg:
 										{
 											// DT_BOOLEAN uses two bits at the same bit number: one
 											// in the value word at nPos, one in the flag word at
@@ -523,7 +522,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											a_data[i].Value = nItem.ToString();
 										}
 										break;
-									case DataType.DT_BYTE_HILO:
+									case DataType.ByteWMZ1ModeOrTariff:
 										{
 											// DT_BYTE_HILO with subtype 1 takes the low seven
 											// bits, any other subtype takes the top bit. The top
@@ -538,8 +537,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											}
 										}
 										break;
-									case DataType.DT_UINT16:
-									case DataType.DT_INT16:
+									case DataType.Int16Intel:
+									case DataType.Int16IntelMDBReg:
 										{
 											// DT_INT16 is also read unsigned, so 0xFFFF reads as
 											// 65535 and not -1.
@@ -547,7 +546,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											a_data[i].Value = nPAWert.ToString();
 										}
 										break;
-									case DataType.DT_TEMP:
+									case DataType.ByteTemp:
 										{
 											int bTemp = Regler.aDatentraegerabbild[dbEntry.nPos];
 											// Image temperature byte to tree value: bytes 0..234
@@ -559,7 +558,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											a_data[i].Value = nPAWert.ToString();
 										}
 										break;
-									case DataType.DT_TIMESPAN:
+									case DataType.ByteRoomRef:
 										{
 											// Timespan bytes count half units: byte 7 reads as
 											// 3.5. Writing doubles the value and truncates, so 3.7
@@ -569,7 +568,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											a_data[i].Value = dSDCVal.ToString();
 										}
 										break;
-									case DataType.DT_SHORTTIME:
+									case DataType.DayOfYear:
 										{
 											nDay = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
 											String sDay = "";
@@ -582,14 +581,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											a_data[i].Value = sDay;
 										}
 										break;
-									case DataType.DT_CHAR:
+									case DataType.Text:
 										{
 											// String
 											String sItem = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nSubTypeLen).Trim(new[] { (char)0x00 });
 											a_data[i].Value = sItem;
 										}
 										break;
-									case DataType.DT_ARRAY_BYTES:
+									case DataType.ByteArray:
 										{
 											// Byte Array
 											StringBuilder sbHexValue = new StringBuilder(nSubTypeLen * 2);
@@ -676,21 +675,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 								if (dbEntry.strSubType != "")
 								{
-									if (nDatentyp == DataType.DT_ARRAY_BYTES || nDatentyp == DataType.DT_CHAR)
+									if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
 									{
 										nSubTypeLen = Int32.Parse(dbEntry.strSubType);
 									}
 									else
 									{
 										// DT_BYTE_HILO: Auswahl unterer oder oberer Teil des Bytes
-										if (nDatentyp == DataType.DT_BYTE_HILO)
+										if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 										{
 											nMask = Int32.Parse(dbEntry.strSubType);
 										}
 										else
 										{
 											// BOOLEAN_BITTWO
-											if (nDatentyp == DataType.DT_BOOLEAN)
+											if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 											{
 												// bit position
 												int nIndex = dbEntry.strSubType.IndexOf(',');
@@ -719,7 +718,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									// the tree. The first visible or fixed occurrence only records
 									// its index and is not written. The second reconciles the two
 									// values and is written.
-									if (((a_data[i].parameterFlags & TParameterFlags.IsFixed) == TParameterFlags.IsFixed) || ((a_data[i].parameterFlags & TParameterFlags.IsVisible) == TParameterFlags.IsVisible))
+									if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide) || ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
 									{
 										for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
 										{
@@ -750,7 +749,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 														{
 															if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nModbusID))
 															{
-																if ((a_data[bAnderePos[j,1]].parameterFlags & TParameterFlags.IsVisible) != TParameterFlags.IsVisible)
+																if ((a_data[bAnderePos[j,1]].parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible)
 																	a_data[bAnderePos[j,1]].Value = a_data[i].Value;
 															}
 														}
@@ -780,7 +779,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 												if (NrOfDifferentItems > 0) //Es wurden 2 Treeitems mit selber Modbus Adresse gefunden und Werte sind unterschiedlich
 												{
-													IEnumerable<ITreeItem> comOnlyItems = differentItems.Where(s => (s.parameterFlags & ~TParameterFlags.IsFixed) != 0);
+													IEnumerable<ITreeItem> comOnlyItems = differentItems.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
 													int NrOfOnlyComItems = comOnlyItems.Count();
 													try
 													{
@@ -795,8 +794,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										#region Datentypen einlesen
 										switch (nDatentyp)
 										{
-											case DataType.DT_UINT8:
-											case DataType.DT_INT8:
+											case DataType.Byte:
+											case DataType.ByteNoOffset:
 												{
 														try
 														{
@@ -806,7 +805,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 														catch (OverflowException)
 														{
 															//TV4 Aktion
-															if (action == TTV4Action.OfflineCopy && (paramToBeCopied.id == 6) && paramToBeCopied.intValue > 255)
+															if (action == TTV4Action.LoadFile && (paramToBeCopied.id == 6) && paramToBeCopied.intValue > 255)
 															{
 																// Offline copy of id 6: a value above 255 is split
 																// into a low part for this byte and a segment number
@@ -840,7 +839,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 														}
 												}
 												break;
-											case DataType.DT_UBIT8:
+											case DataType.BitsInByte:
 												{
 													// Example: nBit 10 gives mask 0x0400; the word at
 													// nPos/nPos+1 has that bit cleared and then set from
@@ -869,7 +868,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 													}
 												}
 												break;
-											case DataType.DT_BOOLEAN:
+											case DataType.ErrMsgCodeFrom2Reg:
 												{
 													Int32 nBoolTarget = 0;
 													Int32 nBoolTarget2 = 0;
@@ -930,7 +929,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 												}
 												break;
-											case DataType.DT_BYTE_HILO:
+											case DataType.ByteWMZ1ModeOrTariff:
 												{
 													// Keeps the other half of the byte and ORs in the
 													// new value. The value is not masked, so it must
@@ -948,8 +947,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 													}
 												}
 												break;
-											case DataType.DT_UINT16:
-											case DataType.DT_INT16:
+											case DataType.Int16Intel:
+											case DataType.Int16IntelMDBReg:
 												{
 													// Negative DT_INT16 values cannot be converted to
 													// UInt16 and throw, so the loop's catch skips that
@@ -960,7 +959,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 													System.Array.Copy(arrTempBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 												}
 												break;
-											case DataType.DT_TEMP:
+											case DataType.ByteTemp:
 												{
 													Int16 nTemp = Convert.ToInt16(paramToBeCopied.intValue);
 													// Inverse of the read conversion: -30..204 is stored
@@ -973,21 +972,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 													Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 												}
 												break;
-											case DataType.DT_TIMESPAN:
+											case DataType.ByteRoomRef:
 												{
 													dSDCVal = paramToBeCopied.doubleValue;
 													int nValue = (int)(dSDCVal * 2.0);
 													Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 												}
 												break;
-											case DataType.DT_SHORTTIME:
+											case DataType.DayOfYear:
 												{
 													UInt16 nValue = (UInt16)GetDate(paramToBeCopied.Value);
 													byte[] arrTempBytes = BitConverter.GetBytes(nValue);
 													System.Array.Copy(arrTempBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 												}
 												break;
-											case DataType.DT_CHAR:
+											case DataType.Text:
 												{
 													// String
 													byte[] buffer = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
@@ -999,7 +998,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 												}
 												break;
 
-											case DataType.DT_ARRAY_BYTES:
+											case DataType.ByteArray:
 												{
 													int nLangeAktuellerInhalt = paramToBeCopied.Value.Length;
 													string sValue = paramToBeCopied.Value;
@@ -1249,8 +1248,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 			switch (nDatentyp)
 			{
-				case DataType.DT_UINT8:
-				case DataType.DT_INT8:
+				case DataType.Byte:
+				case DataType.ByteNoOffset:
 					{
 						// Legacy text holding any hex letter is parsed as base 16, otherwise as
 						// decimal. Text of decimal digits only, such as "10", is therefore read as
@@ -1267,7 +1266,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						Regler.aDatentraegerabbild[dbEntry.nPos] = bValue;
 					}
 					break;
-				case DataType.DT_UBIT8:
+				case DataType.BitsInByte:
 					{
 						Int32 nBit = Int32.Parse(dbEntry.strSubType); // Bitposition
 						Int32 nMask= 1 << nBit; // Bitmaske
@@ -1294,7 +1293,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						}
 					}
 					break;
-				case DataType.DT_BYTE_HILO:
+				case DataType.ByteWMZ1ModeOrTariff:
 					{
 						// Legacy image: the half is chosen by parameter id instead of subtype. 832
 						// writes the low seven bits and 856 the top bit. Any other id leaves the
@@ -1313,8 +1312,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 					}
 					break;
-				case DataType.DT_UINT16:
-				case DataType.DT_INT16:
+				case DataType.Int16Intel:
+				case DataType.Int16IntelMDBReg:
 					{
 						// nValue is an int here, so GetBytes gives 4 bytes and only the low two
 						// are copied. A number outside 0..65535 throws in ToUInt16 first.
@@ -1324,7 +1323,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						System.Array.Copy(arrTempBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					}
 					break;
-				case DataType.DT_TEMP:
+				case DataType.ByteTemp:
 					{
 						Int16 nTemp = Convert.ToInt16(sValue);
 						// Same temperature encoding as the write path for current images: -30..204
@@ -1334,14 +1333,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 					}
 					break;
-				case DataType.DT_TIMESPAN:
+				case DataType.ByteRoomRef:
 					{
 						Double dSDCVal = Convert.ToDouble(sValue);
 						int nValue = (int)(dSDCVal * 2.0);
 						Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 					}
 					break;
-				case DataType.DT_SHORTTIME:
+				case DataType.DayOfYear:
 					{
 						// The int is converted with GetBytes, which gives 4 bytes, and only the
 						// first two, the low little-endian half, are copied.
@@ -1350,7 +1349,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						System.Array.Copy(arrTempBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					}
 					break;
-				case DataType.DT_CHAR:
+				case DataType.Text:
 					{
 						// String
 						int nSubTypeLen = Int32.Parse(dbEntry.strSubType);
@@ -1359,7 +1358,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							Regler.aDatentraegerabbild[dbEntry.nPos + j] = j < buffer.Length ? buffer[j] : (byte)'\0';
 					}
 					break;
-				case DataType.DT_ARRAY_BYTES:
+				case DataType.ByteArray:
 					{
 						int nSubTypeLen = Int32.Parse(dbEntry.strSubType);
 
@@ -1415,21 +1414,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 					if (dbEntry.strSubType != "")
 					{
-						if (nDatentyp == DataType.DT_ARRAY_BYTES || nDatentyp == DataType.DT_CHAR)
+						if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
 						{
 							nSubTypeLen = Int32.Parse(dbEntry.strSubType);
 						}
 						else
 						{
 							// DT_BYTE_HILO: Auswahl unterer oder oberer Teil des Bytes
-							if (nDatentyp == DataType.DT_BYTE_HILO)
+							if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 							{
 								nMask = Int32.Parse(dbEntry.strSubType);
 							}
 							else
 							{
 								// BOOLEAN_BITTWO
-								if (nDatentyp == DataType.DT_BOOLEAN)
+								if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 								{
 									// bit position
 									int nIndex = dbEntry.strSubType.IndexOf(',');
@@ -1456,14 +1455,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 						switch (nDatentyp)
 						{
-							case DataType.DT_UINT8:
-							case DataType.DT_INT8:
+							case DataType.Byte:
+							case DataType.ByteNoOffset:
 								{
 									bValue = Convert.ToByte(a_data.intValue);
 									Regler.aDatentraegerabbild[dbEntry.nPos] = bValue;
 								}
 								break;
-							case DataType.DT_UBIT8:
+							case DataType.BitsInByte:
 								{
 									if (nBit > 7)// is two bytes variable
 									{
@@ -1488,7 +1487,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									}
 								}
 								break;
-							case DataType.DT_BOOLEAN:
+							case DataType.ErrMsgCodeFrom2Reg:
 								{
 									Int32 nBoolTarget = 0;
 									Int32 nBoolTarget2 = 0;
@@ -1543,7 +1542,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 								}
 								break;
-							case DataType.DT_BYTE_HILO:
+							case DataType.ByteWMZ1ModeOrTariff:
 								{
 									if (nMask == 1)
 									{
@@ -1557,8 +1556,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									}
 								}
 								break;
-							case DataType.DT_UINT16:
-							case DataType.DT_INT16:
+							case DataType.Int16Intel:
+							case DataType.Int16IntelMDBReg:
 								{
 									UInt16 nValue = Convert.ToUInt16(a_data.intValue);
 
@@ -1567,7 +1566,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									System.Array.Copy(arrTempBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 								}
 								break;
-							case DataType.DT_TEMP:
+							case DataType.ByteTemp:
 								{
 									Int16 nTemp = Convert.ToInt16(a_data.intValue);
 									// Same temperature encoding as the bulk write: -30..204 plus
@@ -1578,7 +1577,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 								}
 								break;
-							case DataType.DT_TIMESPAN:
+							case DataType.ByteRoomRef:
 								{
 									dSDCVal = a_data.doubleValue;
 									int nValue = (int)(dSDCVal * 2.0);
@@ -1586,7 +1585,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 								}
 								break;
-							case DataType.DT_SHORTTIME:
+							case DataType.DayOfYear:
 								{
 									UInt16 nValue = (UInt16)GetDate(a_data.Value);
 									byte[] arrTempBytes = BitConverter.GetBytes(nValue);
@@ -1594,7 +1593,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 								}
 								break;
-							case DataType.DT_CHAR:
+							case DataType.Text:
 								{
 									// String
 									byte[] buffer = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
@@ -1602,7 +1601,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										Regler.aDatentraegerabbild[dbEntry.nPos + j] = j < buffer.Length ? buffer[j] : (byte)'\0';
 								}
 								break;
-							case DataType.DT_ARRAY_BYTES:
+							case DataType.ByteArray:
 								{
 									int nLangeAktuellerInhalt = a_data.Value.Length;
 									string sValue = a_data.Value;
@@ -1752,11 +1751,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						/* CO definition part */
 						if (tmpCO.bSichtbar == (byte)1)
 						{
-							a_data[nIndex].directoryFlags |= TDirectoryFlags.IsVisible;
+							a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
 						}
 						else
 						{
-							a_data[nIndex].directoryFlags &= ~TDirectoryFlags.IsVisible;
+							a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 						}
 
 						nIndex++;
@@ -1771,22 +1770,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 							if (tmpCO.bSichtbar == (byte)1)
 							{
-								a_data[nIndex].parameterFlags |= TParameterFlags.IsVisible;
+								a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
 							}
 							else
 							{
-								a_data[nIndex].parameterFlags &= ~TParameterFlags.IsVisible;
+								a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 							}
 
 							FBStruct tmpFB = tmpCO.astFBs[p];
 
 							if (tmpFB.bSichtbar == (byte)1)
 							{
-								a_data[nIndex].parameterFlags &= ~TParameterFlags.IsFixed;
+								a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
 							}
 							else
 							{
-								a_data[nIndex].parameterFlags |= TParameterFlags.IsFixed;
+								a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
 							}
 
 							/* FB definition part */
@@ -1801,14 +1800,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 								{
 									if (tmpCO.bSichtbar == (byte)1)
 									{
-										a_data[nIndex].parameterFlags |= TParameterFlags.IsVisible;
+										a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
 									}
 									else
 									{
-										a_data[nIndex].parameterFlags &= ~TParameterFlags.IsVisible;
+										a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 									}
 
-									a_data[nIndex].parameterFlags |= TParameterFlags.IsFixed;
+									a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
 									nIndex++;
 								}
 								nIndex++;
@@ -1819,20 +1818,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 								{
 									if (tmpCO.bSichtbar == (byte)1)
 									{
-										a_data[nIndex].parameterFlags |= TParameterFlags.IsVisible;
+										a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
 									}
 									else
 									{
-										a_data[nIndex].parameterFlags &= ~TParameterFlags.IsVisible;
+										a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 									}
 
 									if (tmpFB.aFBParameterSichtbar[q] == (byte)1)
 									{
-										a_data[nIndex].parameterFlags &= ~TParameterFlags.IsFixed;
+										a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
 									}
 									else
 									{
-										a_data[nIndex].parameterFlags |= TParameterFlags.IsFixed;
+										a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
 									}
 
 									nIndex++;
@@ -1850,17 +1849,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 								{
 									for (int i = 0; i < 5; i++)
 									{
-										a_data[nIndex].parameterFlags |= TParameterFlags.IsFixed;
-										a_data[nIndex].parameterFlags &= ~TParameterFlags.IsVisible; 
+										a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+										a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible; 
 										
-										if ((a_data[nIndex].parameterFlags & (TParameterFlags.IsFromModule | TParameterFlags.IsFixed)) != 0)
+										if ((a_data[nIndex].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagHide)) != 0)
 										{
 											// Error Flags und colors to default-
 											a_data[nIndex].Value = a_data[nIndex].defaultValue;
 											// XOR with All gives every flag except
 											// IsResettedFromModule, so this AND clears only that
 											// flag.
-											a_data[nIndex].parameterFlags &= (TParameterFlags.IsResettedFromModule ^ TParameterFlags.All);
+											a_data[nIndex].parameterFlags &= (TParameterFlags.FlagRangeError ^ TParameterFlags.All);
 										}
 
 										nIndex++;
@@ -1887,11 +1886,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						/* PA definition part */
 						if (tmpPA.bSichtbar == (byte)1)
 						{
-							a_data[nIndex].directoryFlags |= TDirectoryFlags.IsVisible;
+							a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
 						}
 						else
 						{
-							a_data[nIndex].directoryFlags &= ~TDirectoryFlags.IsVisible;
+							a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 						}
 						nIndex++;
 
@@ -1899,7 +1898,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						// Handle Mode is 5 but only in one object will be described - a bit ugly
 						if (nModbusID == 5)
 						{
-							a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.IsVisible;
+							a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
 						}
 
 						nIndex++;
@@ -1908,15 +1907,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						{
 							if (tmpPA.bSichtbar == (byte)1 && (tmpPA.aPAParameterSichtbar[q] == (byte)1))
 							{
-								a_data[nIndex].parameterFlags &= ~TParameterFlags.IsFixed;
-								a_data[nIndex].parameterFlags |= TParameterFlags.IsVisible;
+								a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
+								a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
 							}
 							else
 							{
-								a_data[nIndex].parameterFlags |= TParameterFlags.IsFixed;
-								a_data[nIndex].parameterFlags &= ~TParameterFlags.IsVisible;
+								a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+								a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-								TParameterFlags mask = TParameterFlags.IsFixed | TParameterFlags.IsVisible_Laiendungswert;
+								TParameterFlags mask = TParameterFlags.FlagHide | TParameterFlags.FlagInvalid;
 								string name = a_data[nIndex].name;
 								if (name != "PAPARAMETERDUMMY")
 								{
@@ -1926,12 +1925,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									{
 										if (nModbusID == aDoppelteSDCEintraegeMitAndererRange[m])
 										{
-											a_data[nIndex].parameterFlags &= ~TParameterFlags.IsVisible;
-											if ((a_data[nIndex].parameterFlags & TParameterFlags.IsFromModule) == TParameterFlags.IsFromModule)
+											a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+											if ((a_data[nIndex].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
 											{
 												// Fehlerflags und Farben auf Defaulteinstellungen zurücksetzen.
 												a_data[nIndex].parameterFlags &= ~mask;
-												a_data[nIndex].parameterFlags &= (TParameterFlags.IsResettedFromModule ^ TParameterFlags.All);
+												a_data[nIndex].parameterFlags &= (TParameterFlags.FlagRangeError ^ TParameterFlags.All);
 
 												a_data[nIndex].Value = a_data[nIndex].defaultValue;
 
@@ -1971,11 +1970,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 					if (arrTmp[o] == (byte)1)
 					{
-						a_data[nIndex].directoryFlags |= TDirectoryFlags.IsVisible;
+						a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
 					}
 					else
 					{
-						a_data[nIndex].directoryFlags &= ~TDirectoryFlags.IsVisible;
+						a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 					}
 					nIndex++;
 				}
@@ -1992,11 +1991,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 				{
 					if (arrTmp[o] == (byte)1)
 					{
-						a_data[nIndex].parameterFlags |= TParameterFlags.IsVisible;
+						a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
 					}
 					else
 					{
-						a_data[nIndex].parameterFlags &= ~TParameterFlags.IsVisible;
+						a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 					}
 					nIndex++;
 				}
@@ -2044,22 +2043,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 				// 1..7 hold the switches and limits that were read before.
 				for (o = 0; o < 4; o++)
 				{
-					a_data[nIndex + 12 + o].parameterFlags |= TParameterFlags.IsFixed;
-					a_data[nIndex + 12 + o].parameterFlags &= ~TParameterFlags.IsVisible;
+					a_data[nIndex + 12 + o].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[nIndex + 12 + o].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-					a_data[nIndex + 12 + 4 + o].parameterFlags |= TParameterFlags.IsFixed;
-					a_data[nIndex + 12 + 4 + o].parameterFlags &= ~TParameterFlags.IsVisible;
+					a_data[nIndex + 12 + 4 + o].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[nIndex + 12 + 4 + o].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 
 				if (bSearchRVorR2 && bEnableRV_R2 && nEnableRV_R2_Param == 0)
 				{
 					for (o = 0; o < 4; o++)
 					{
-						a_data[nIndex + 12 + o].parameterFlags |= TParameterFlags.IsFixed;
-						a_data[nIndex + 12 + o].parameterFlags &= ~TParameterFlags.IsVisible;
+						a_data[nIndex + 12 + o].parameterFlags |= TParameterFlags.FlagHide;
+						a_data[nIndex + 12 + o].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-						a_data[nIndex + 12 + 4 + o].parameterFlags |= TParameterFlags.IsFixed;
-						a_data[nIndex + 12 + 4 + o].parameterFlags &= ~TParameterFlags.IsVisible;
+						a_data[nIndex + 12 + 4 + o].parameterFlags |= TParameterFlags.FlagHide;
+						a_data[nIndex + 12 + 4 + o].parameterFlags &= ~TParameterFlags.FlagVisible;
 					}
 				}
 
@@ -2069,11 +2068,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 					{//Suche Parameter Konv RV/R2 Limit Konv RV/R2
 						a_data[nIndex + 12 + o].parameterFlags = a_data[nIndex + 8 + o].parameterFlags;
 
-						a_data[nIndex + 8 + o].parameterFlags |= TParameterFlags.IsFixed;
-						a_data[nIndex + 8 + o].parameterFlags &= ~TParameterFlags.IsVisible;
+						a_data[nIndex + 8 + o].parameterFlags |= TParameterFlags.FlagHide;
+						a_data[nIndex + 8 + o].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-						a_data[nIndex + 12 + 4 + o].parameterFlags |= TParameterFlags.IsFixed;
-						a_data[nIndex + 12 + 4 + o].parameterFlags &= ~TParameterFlags.IsVisible;
+						a_data[nIndex + 12 + 4 + o].parameterFlags |= TParameterFlags.FlagHide;
+						a_data[nIndex + 12 + 4 + o].parameterFlags &= ~TParameterFlags.FlagVisible;
 					}
 				}
 
@@ -2084,11 +2083,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						// wenn Rv/R2 und R3 Suche aktiv sind und nicht nach Limit gesucht wird
 						a_data[nIndex + 12 + 4 + o].parameterFlags = a_data[nIndex + 8 + o].parameterFlags;
 
-						a_data[nIndex + 8 + o].parameterFlags |= TParameterFlags.IsFixed;
-						a_data[nIndex + 8 + o].parameterFlags &= ~TParameterFlags.IsVisible;
+						a_data[nIndex + 8 + o].parameterFlags |= TParameterFlags.FlagHide;
+						a_data[nIndex + 8 + o].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-						a_data[nIndex + 12 + o].parameterFlags |= TParameterFlags.IsFixed;
-						a_data[nIndex + 12 + o].parameterFlags &= ~TParameterFlags.IsVisible;
+						a_data[nIndex + 12 + o].parameterFlags |= TParameterFlags.FlagHide;
+						a_data[nIndex + 12 + o].parameterFlags &= ~TParameterFlags.FlagVisible;
 					}
 				}
 			}
@@ -2105,16 +2104,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 				// non-numeric communication item throws and is ignored.
 				Int32 nModbusID = Int32.Parse(a_data[ni].communicationItem);
 
-				TParameterFlags mask = TParameterFlags.IsFixed | TParameterFlags.IsVisible_Laiendungswert;
+				TParameterFlags mask = TParameterFlags.FlagHide | TParameterFlags.FlagInvalid;
 				for (int m = 0; m < aSDCEintraegeFBParameterOhneRangeError.Length; m++)
 				{
 					if (nModbusID == aSDCEintraegeFBParameterOhneRangeError[m])
 					{
-						if ((a_data[ni].parameterFlags & (TParameterFlags.IsFromModule)) == (TParameterFlags.IsFromModule))
+						if ((a_data[ni].parameterFlags & (TParameterFlags.FlagRangeError)) == (TParameterFlags.FlagRangeError))
 						{
 							// Fehlerflags und Farben auf Defaulteinstellungen zurücksetzen.
 							a_data[ni].parameterFlags &= ~mask;
-							a_data[ni].parameterFlags &= (TParameterFlags.IsResettedFromModule ^ TParameterFlags.All);
+							a_data[ni].parameterFlags &= (TParameterFlags.FlagRangeError ^ TParameterFlags.All);
 						}
 					}
 				}
@@ -2146,7 +2145,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 				TTV4Action action = (tmpDb.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
 
 				// TV4-Upgradedialog
-				if (action == TTV4Action.Upgrade)
+				if (action == TTV4Action.Convert)
 				{
 					dicConvertParameters = (System.AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>);
 				}
@@ -2214,21 +2213,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 							if (dbEntry.strSubType != "")
 							{
-								if (nDatentyp == DataType.DT_ARRAY_BYTES || nDatentyp == DataType.DT_CHAR)
+								if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
 								{
 									nSubTypeLen = Int32.Parse(dbEntry.strSubType);
 								}
 								else
 								{
 									// DT_BYTE_HILO: Auswahl unterer oder oberer Teil des Bytes
-									if (nDatentyp == DataType.DT_BYTE_HILO)
+									if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 									{
 										nMask = Int32.Parse(dbEntry.strSubType);
 									}
 									else
 									{
 										// BOOLEAN_BITTWO
-										if (nDatentyp == DataType.DT_BOOLEAN)
+										if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 										{
 											// bit position
 											int nIndex = dbEntry.strSubType.IndexOf(',');
@@ -2252,8 +2251,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							int n23_16bit = 0;
 							switch (nDatentyp)
 							{
-								case DataType.DT_UINT8:
-								case DataType.DT_INT8:
+								case DataType.Byte:
+								case DataType.ByteNoOffset:
 									{
 										int nPAWert = Regler.aDatentraegerabbild[dbEntry.nPos];
 										// Same decoding as ParameterWerteAuslesen, but the results
@@ -2262,13 +2261,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										dcDefaults[(a_data[i] as IBaseParameter).id] = nPAWert.ToString();
 									}
 									break;
-								case DataType.DT_UBIT8:
+								case DataType.BitsInByte:
 									{
 										n23_16bit = (((Int32)(BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos)) & (1 << nBit)) >> nBit);
 										dcDefaults[(a_data[i] as IBaseParameter).id] = n23_16bit.ToString();
 									}
 									break;
-								case DataType.DT_BOOLEAN:
+								case DataType.ErrMsgCodeFrom2Reg:
 									{
 										Int32 nBool = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nSubTypeMask) >> nBit;
 										Int32 nBool2 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nFlagSec) & nSubTypeMask) >> nBit;
@@ -2284,7 +2283,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										dcDefaults[(a_data[i] as IBaseParameter).id] = n23_16bit.ToString();
 									}
 									break;
-								case DataType.DT_BYTE_HILO:
+								case DataType.ByteWMZ1ModeOrTariff:
 									{
 										if (nMask == 1)
 										{
@@ -2296,27 +2295,27 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										}
 									}
 									break;
-								case DataType.DT_UINT16:
-								case DataType.DT_INT16:
+								case DataType.Int16Intel:
+								case DataType.Int16IntelMDBReg:
 									{
 										Int32 nPAWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
 										dcDefaults[(a_data[i] as IBaseParameter).id] = nPAWert.ToString();
 									}
 									break;
-								case DataType.DT_TEMP:
+								case DataType.ByteTemp:
 									{
 										int bTemp = Regler.aDatentraegerabbild[dbEntry.nPos];
 										Int32 nPAWert = (0 <= bTemp && bTemp <= 234) ? (bTemp - 30) : (bTemp - 285); //RENVOTIX->Software Umrechnung// 256 - abs(Temp) &  234-30*10 = 204
 										dcDefaults[(a_data[i] as IBaseParameter).id] = nPAWert.ToString();
 									}
 									break;
-								case DataType.DT_TIMESPAN:
+								case DataType.ByteRoomRef:
 									{
 										dSDCVal = (Double)((int)Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0);
 										dcDefaults[(a_data[i] as IBaseParameter).id] = dSDCVal.ToString();
 									}
 									break;
-								case DataType.DT_SHORTTIME:
+								case DataType.DayOfYear:
 									{
 										nDay = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
 										String sDay = "";
@@ -2324,14 +2323,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										dcDefaults[(a_data[i] as IBaseParameter).id] = sDay;
 									}
 									break;
-								case DataType.DT_CHAR:
+								case DataType.Text:
 									{
 										// String
 										String sItem = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nSubTypeLen).Trim(new[] { (char)0x00 });
 										dcDefaults[(a_data[i] as IBaseParameter).id] = sItem;
 									}
 									break;
-								case DataType.DT_ARRAY_BYTES:
+								case DataType.ByteArray:
 									{
 										// Byte Array
 										StringBuilder sbHexValue = new StringBuilder(nSubTypeLen * 2);

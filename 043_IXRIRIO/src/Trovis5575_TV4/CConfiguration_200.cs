@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 using System.Threading;
 using System.Windows;
 using System.Xml.XPath;
@@ -532,7 +533,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         if (((IBaseParameter)a_data[i]).id == 6)
                         {
                             // Acts only on a protocol-specific record.
-                            if ((a_data[0].parameterFlags & (TParameterFlags.bIsProtocollSpecific)) == (TParameterFlags.bIsProtocollSpecific))
+                            if ((a_data[0].parameterFlags & (TParameterFlags.FlagLowerLimit)) == (TParameterFlags.FlagLowerLimit))
                             {
                                 // For a known 5575_8 plant, parameter 8 is set to 1. Any other
                                 // plant is reset to plant "10" and rebuilt through Anlage_Aendern.
@@ -564,7 +565,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
 
                 // download 
-                if (theAction == TTV4Action.WriteParameters)
+                if (theAction == TTV4Action.Start)
                 {
 
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent;
@@ -599,7 +600,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         RENVOTIXAnbindung.ReglerdatenImportieren(a_data, reg, m_dbSPPTabelle);
                     }
                 }
-                else if ( (theAction == TTV4Action.ReadDataBase || theAction == TTV4Action.ImportDataBase)&& CMain.m_readWholeDeviceCommand)
+                else if ( (theAction == TTV4Action.Read || theAction == TTV4Action.All)&& CMain.m_readWholeDeviceCommand)
                 { // Upload
                     // Reset first, so a whole-device read is handled only once per command.
                     CMain.m_readWholeDeviceCommand = false;
@@ -737,7 +738,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     // Protocol-specific parameters go back to their defaults after every read.
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (theAction == TTV4Action.AbortAction)
+                else if (theAction == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem Item in a_data)
                     {
@@ -1002,7 +1003,7 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 if (pitem is IBaseParameter)
                 {
-                    if ((pitem.parameterFlags & (TParameterFlags.bIsProtocollSpecific)) == (TParameterFlags.bIsProtocollSpecific))
+                    if ((pitem.parameterFlags & (TParameterFlags.FlagLowerLimit)) == (TParameterFlags.FlagLowerLimit))
                     {
                         pitem.Value = pitem.defaultValue;
                     }
@@ -1253,7 +1254,7 @@ namespace IXRIRIO.Trovis5575_TV4
             Trace.WriteLine(String.Format(">>>> PostEditFBArray BitArry={0} >>", sButtons));
             int nArraySize = abButtons.Length * abButtons[0].Length;
 
-            Utility.FillArray2(abButtons, 0, 5, 3);
+            Utility.FillArray2(abButtons, (byte)0, 5, 3);
 
             int nLength = sButtons.Length / 2;
 
@@ -1351,7 +1352,7 @@ namespace IXRIRIO.Trovis5575_TV4
             Trace.WriteLine(String.Format(">>>> PostEditFBArray BitArry={0} >>", sButtons));
             int nArraySize = abButtons.Length * abButtons[0].Length;
 
-            Utility.FillArray2(abButtons, 0, 8, 3);
+            Utility.FillArray2(abButtons, (byte)0, 8, 3);
 
             int nLength = sButtons.Length / 2;
 
@@ -2656,7 +2657,7 @@ namespace IXRIRIO.Trovis5575_TV4
             // After the locks are recalculated, unlocked read-only parameters outside their range
             // are clamped to min or max.
             var parameters = from ct in a_data
-                             where ct is IBaseParameter && ((int)ct.parameterFlags & CGlobals.NormalReadOnlyFlags) != 0 && ((int)ct.parameterFlags & (int)TParameterFlags.bIsLocked) == 0
+                             where ct is IBaseParameter && ((int)ct.parameterFlags & CGlobals.NormalReadOnlyFlags) != 0 && ((int)ct.parameterFlags & (int)TParameterFlags.FlagDisabled) == 0
                              select ct;
 
             foreach(ITreeItem k in parameters)
@@ -2802,7 +2803,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         theDeviceCommunication.readGroupAsync("PreReadOnlineGroup", pollingList);
                         
                         byte nPercent = 0;
-                        RWParameterErrorEnum eErrorType =  RWParameterErrorEnum._NOERROR;
+                        RWParameterErrorEnum eErrorType =  RWParameterErrorEnum.OK;
                         // Polls the group state every 100 ms until it reports 100 percent. There
                         // is no timeout.
                         while (nPercent < 100)
@@ -2930,7 +2931,7 @@ namespace IXRIRIO.Trovis5575_TV4
             // Online, an unlocked item is reset to its default, so the text serves as input again.
             if (bOnlineMode) // Im Onlinemodus ist das das Argument
             {
-                if ((a_data[0].parameterFlags & TParameterFlags.bIsLocked) == 0)
+                if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -3213,7 +3214,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             Trace.WriteLine(String.Format("PostReadID action {0}", action));
 
-            bool IDReading = ((int)TTV4Action.CheckAppID & (int)action) != 0;
+            bool IDReading = ((int)TTV4Action.ImportExport & (int)action) != 0;
 
             IApplicationRemoteControl theTV4 = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool bOnlineMode = theTV4.isOnlineMode;

@@ -3,25 +3,21 @@ using System.Collections.Generic;
 using System.Linq;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.ApplicationInfoWrappers;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.TrovisView4Logic;
 using TrovisDllGemeinsameKlassen;
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.SdcMemoryModuleKT;
 using System.Xml.XPath;
-using Trovis55xxGlobals;
 using IXRIRIO.Trovis55xxGUIs;
 using IXRIRIO.StandardTrovisCommonTools3;
 using System.IO;
 using IXRIRIO.RENVOTIXAnbindung_220;
-using IXRIRIO.Windows;
 using System.Windows;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
+using static IXRIRIO.GalvaVio.ModulDatenaustausch;
 
 namespace IXRIRIO.Trovis5575_TV4
 {
@@ -476,7 +472,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             // "10" and re-preset.
                             if (((IBaseParameter)a_data[i]).id == 6)
                             {
-                                if ((a_data[0].parameterFlags & ParameterFlags.ParameterFlagsMask.PARAMETER_FLAG_DEVICE_VALUE_MASK) == ParameterFlags.ParameterFlagsMask.PARAMETER_FLAG_DEVICE_VALUE_MASK)
+                                if ((a_data[0].parameterFlags & TParameterFlags.FlagLowerLimit) == TParameterFlags.FlagLowerLimit)
                                 {
 
                                     // erlaubte Anlagenabbilder aus CMain.Anlagen5575_8 finden
@@ -504,7 +500,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 
                 // On a firmware upgrade the cold-start image is saved so that constants can be
                 // reset from it afterwards. The old conversion list is dropped first.
-                if (action == TTV4Action.OperatingActionStartUpgrade) // generate abbild for kaltstart to be able to reset consts afterwards
+                if (action == TTV4Action.NewFile) // generate abbild for kaltstart to be able to reset consts afterwards
                 {
                     // A null list makes the next AbbilderVergleichen create a fresh one.
                     m_dKonvertierungen = null;
@@ -516,7 +512,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
 
                 // Hochladen
-                if (action == TTV4Action.OperatingActionLoadFile)
+                if (action == TTV4Action.Start)
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += LoadFile.StartLoadFileEvent;
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += CMain.OnReadParams;
@@ -551,7 +547,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     }
                 }
                 // ausgelesen oder übertragen
-                else if ((action == TTV4Action.OperatingActionReadDevice || action == TTV4Action.OperatingActionWriteDevice)
+                else if ((action == TTV4Action.Read || action == TTV4Action.All)
                     && CMain.m_readWholeDeviceCommand)
                 {
                     // The whole-device command is handled once and then cleared, so a later read
@@ -675,7 +671,7 @@ namespace IXRIRIO.Trovis5575_TV4
                                     a_applicationInfo.applicationTitle,
                                     new string[] { strVersionConversionCompatibleButton, strVersionConversionCompatibleCancel },
                                     MessageBoxIcon.Question,
-                                    MessageBoxDefaultButton.OK,
+                                    MessageBoxDefaultButton.Button1,
                                     null)
                                     !=
                                     MessageBoxResultEx.OK)
@@ -731,7 +727,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     // Sanitycheck ausgelesene Geraete-Parameter herstellen
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.OperatingActionStopDevice)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem parameter in a_data)
                     {
@@ -761,7 +757,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     SanityCheckGeraetAusgelesen(a_data);
                 }
                 // laden
-                else if (action == TTV4Action.OperatingActionLoadFileTrovisView)
+                else if (action == TTV4Action.LoadFile)
                 {
                     // Loading a TrovisView file arrives as two calls. The first resets the format
                     // marker to "10" and suppresses interlocks; the second does the processing.
@@ -1031,7 +1027,7 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 if( treeItem is IBaseParameter)
                 {
-                    if ((treeItem.parameterFlags & ParameterFlags.ParameterFlagsMask.PARAMETER_FLAG_DEVICE_VALUE_MASK) == ParameterFlags.ParameterFlagsMask.PARAMETER_FLAG_DEVICE_VALUE_MASK)
+                    if ((treeItem.parameterFlags & TParameterFlags.FlagLowerLimit) == TParameterFlags.FlagLowerLimit)
                     {
                         treeItem.Value = treeItem.defaultValue;
                     }
@@ -1044,7 +1040,7 @@ namespace IXRIRIO.Trovis5575_TV4
             string strMessage = "";
             IXRIRIO.Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref strMessage);
 
-            int iResponse = IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strMessage, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.OK) == ProviderMessageBoxResultEx.Yes ? 0 : 1;
+            int iResponse = IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strMessage, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button1) == ProviderMessageBoxResultEx.Yes ? 0 : 1;
 
             if (iResponse == 1)
                 return false;
@@ -2860,7 +2856,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             // Only device or changed values that are not yet converted are clamped to [minValue,
             // maxValue].
-            var parameters = a_data.Where(item => item is IBaseParameter && (item.parameterFlags & (ParameterFlags.ParameterFlagsMask.PARAMETER_FLAG_DEVICE_VALUE_MASK | ParameterFlags.ParameterFlagsMask.PARAMETER_FLAG_WAS_CHANGED)) != 0 && (item.parameterFlags & ParameterFlags.ParameterFlagsMask.PARAMETER_FLAG_WAS_CONVERTED) == 0);
+            var parameters = a_data.Where(item => item is IBaseParameter && (item.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0 && (item.parameterFlags & TParameterFlags.FlagDisabled) == 0);
             foreach (ITreeItem parameter in parameters)
             {
                 bool bChanged = false;
@@ -3106,7 +3102,7 @@ namespace IXRIRIO.Trovis5575_TV4
                                 a_applicationInfo.applicationTitle, 
                                 new string[] { strVersionConversionCompatibleButton, strVersionConversionCompatibleCancel }, 
                                 MessageBoxIcon.Question, 
-                                MessageBoxDefaultButton.OK,
+                                MessageBoxDefaultButton.Button1,
                                 null)
                                 ==
                                 MessageBoxResultEx.OK)
@@ -3184,7 +3180,7 @@ namespace IXRIRIO.Trovis5575_TV4
             if (isOnlineMode)
             {
                 // Online, a value the user did not set is reset to the default.
-                if ( (a_data[0].parameterFlags & ParameterFlags.ParameterFlagsMask.PARAMETER_FLAG_USER_VALUE_MASK) == 0 )
+                if ( (a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0 )
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -3491,7 +3487,7 @@ namespace IXRIRIO.Trovis5575_TV4
             TTV4Action action = operatingMode.getAction();
             System.Diagnostics.Trace.WriteLine(string.Format("PostReadID action {0}", action));
 
-            bool readAction = (action & TTV4Action.OperatingActionLowLevelReadMask) != 0;
+            bool readAction = (action & TTV4Action.ImportExport) != 0;
             IApplicationRemoteControl applicationRemoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool isOnlineMode = applicationRemoteControl.isOnlineMode;
             int selectedProg = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
@@ -3514,7 +3510,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             new string[] { wpfres.getString("strContinueButton"),
                                                    wpfres.getString("strCancelButton") },
                             MessageBoxIcon.Information,
-                            MessageBoxDefaultButton.Cancel,
+                            MessageBoxDefaultButton.Button2,
                             null) == MessageBoxResultEx.OK ? 0 : 1;
 
                         bool bAccept = modeButtEmodule == 0;

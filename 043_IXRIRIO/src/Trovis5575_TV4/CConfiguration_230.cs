@@ -566,7 +566,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                 // A reset discards the recorded conversions and saves a fresh cold-start image for
                 // exchange.
-                if ((int)enAction == (int)IXRIRIO.TV4Interfaces.TTV4Action.ResetData)
+                if ((int)enAction == (int)IXRIRIO.TV4Interfaces.TTV4Action.NewFile)
                 {
                     m_dKonvertierungen = null;
                     IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung.Reglerabbild lokalesAbbild = new IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung.Reglerabbild(1);
@@ -574,7 +574,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     IXRIRIO.GalvaVio.ModulDatenaustausch.KaltstartabbildAustausch.Speichern(lokalesAbbild.aDatentraegerabbild);
                 }
 
-                if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.LoadFile)
+                if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.Start)
                 {
                     ((IXRIRIO.TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<IXRIRIO.TV4Interfaces.CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
                     ((IXRIRIO.TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<IXRIRIO.TV4Interfaces.CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -606,7 +606,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     }
                 }
 
-                else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.SaveFile || enAction == IXRIRIO.TV4Interfaces.TTV4Action.SaveFileAs)
+                else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.Read || enAction == IXRIRIO.TV4Interfaces.TTV4Action.All)
                 {
                     IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung.Reglerabbild lokalesAbbild = new IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung.Reglerabbild(1);
 
@@ -749,7 +749,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     SanityCheckGeraetAusgelesen(a_data);
                 }
 
-                else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.Configuration)
+                else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem treeItemLocal in a_data)
                     {
@@ -774,7 +774,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.ApplicationUpdateinfo)
+                else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.LoadFile)
                 {
                     // ApplicationUpdateinfo comes in pairs. The first call, before loading, marks
                     // the indicator with "10". The second call, after loading, sees whether the
@@ -2797,7 +2797,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                         easyAdapterComm.readGroupAsync(sGroupname, lReadParameter);
                         byte bytePercentCompleted = 0;
-                        IXRIRIO.BaseInterfacesAndTypes.RWParameterErrorEnum eRWErrorHandler = IXRIRIO.BaseInterfacesAndTypes.RWParameterErrorEnum.RWPARAMETERERROR_NOERROR;
+                        IXRIRIO.BaseInterfacesAndTypes.RWParameterErrorEnum eRWErrorHandler = IXRIRIO.BaseInterfacesAndTypes.RWParameterErrorEnum.OK;
                         // Polls the asynchronous group read every 100 ms until it reports 100%.
                         // There is no timeout, so a stalled read blocks here.
                         while (bytePercentCompleted < 100)
@@ -3260,7 +3260,7 @@ namespace IXRIRIO.Trovis5575_TV4
             System.Diagnostics.Trace.WriteLine(string.Format("PostReadID action {0}", action));
 
             // Bitwise test, so any action that contains the Download bit counts.
-            bool bIdMismatchInDownload = ((int)IXRIRIO.TV4Interfaces.TTV4Action.Download & (int)action) != 0;
+            bool bIdMismatchInDownload = ((int)IXRIRIO.TV4Interfaces.TTV4Action.ImportExport & (int)action) != 0;
             IXRIRIO.TV4Interfaces.IApplicationRemoteControl remoteControlTemp = (IXRIRIO.TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool bOnline = remoteControlTemp.isOnlineMode;
 

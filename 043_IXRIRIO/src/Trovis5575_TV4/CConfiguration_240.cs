@@ -474,7 +474,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         {
                             // Bit 0 of the flags of the first item controls whether the plant type
                             // is checked against the 5575_8 list.
-                            if ((a_data[0].parameterFlags & 0x0001) == 1)
+                            if (((int)a_data[0].parameterFlags & 0x0001) == 1)
                             {
                                 if (CMain.Anlagen5575_8.Contains(a_data[i].intValue))
                                 {
@@ -495,7 +495,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
 
 
-                if ((int)action == (int)TTV4Action.ACTION_ONE_CLICK_PROCESS)
+                if ((int)action == (int)TTV4Action.NewFile)
                 {
                     // Previous conversions are discarded before a one-click process.
                     m_dKonvertierungen = null;
@@ -504,7 +504,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     ModulDatenaustausch.KaltstartabbildAustausch.Speichern(ist.aDatentraegerabbild);
                 }
 
-                if (action == TTV4Action.ACTION_READ_DOWNLOAD_TO_FILE)
+                if (action == TTV4Action.Start)
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -532,7 +532,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         RENVOTIXAnbindung_240.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, abbild, m_dbSPPTabelle);
                     }
                 }
-                else if ((action == TTV4Action.ACTION_READ_FROM_FILE || action == TTV4Action.ACTION_READ_DOWNLOAD_TO_DEVICE) && CMain.m_readWholeDeviceCommand)
+                else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
                     RENVOTIXAnbindung_240.RENVOTIXAnbindung.Reglerabbild Abbild = new RENVOTIXAnbindung_240.RENVOTIXAnbindung.Reglerabbild(1);
@@ -681,7 +681,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     //
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.ACTION_READ_DOWNLOAD_TO_FILE_ALL)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     foreach (var item in a_data)
                     {
@@ -708,7 +708,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if ((int)action == (int)TTV4Action.ACTION_LOAD_FILE)
+                else if ((int)action == (int)TTV4Action.LoadFile)
                 {
 
                     // A file load runs through here twice. The first call marks the indicator
@@ -946,7 +946,7 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 if (item is IBaseParameter)
                 {
-                    if ((item.parameterFlags & 0x0001) == 1)
+                    if (((int)item.parameterFlags & 0x0001) == 1)
                     {
                         // Items with flag bit 0 are reset to their default after every read.
                         item.Value = item.defaultValue;
@@ -2369,7 +2369,7 @@ namespace IXRIRIO.Trovis5575_TV4
             // Wenn ein Parameter außerhalb der Min-Max-Werte steht, 
             // bitte mit dem ersten gültigen Parameter weitermachen
 
-            IEnumerable<ITreeItem> params_to_process = a_data.Where(c => c is IBaseParameter && (c.parameterFlags & 0x4004) != 0 && (c.parameterFlags & 0x0008) == 0);
+            IEnumerable<ITreeItem> params_to_process = a_data.Where(c => c is IBaseParameter && ((int)c.parameterFlags & 0x4004) != 0 && ((int)c.parameterFlags & 0x0008) == 0);
             bool bItemChecked = false;
             foreach (var item in params_to_process)
             {
@@ -2671,7 +2671,7 @@ namespace IXRIRIO.Trovis5575_TV4
             if (bIsOnline)
             {
                 // Online, items without flag 0x0008 are reset to their default.
-                if ((a_data[0].parameterFlags & 0x0008) == 0)
+                if (((int)a_data[0].parameterFlags & 0x0008) == 0)
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -2929,7 +2929,7 @@ namespace IXRIRIO.Trovis5575_TV4
             IOperatingMode om = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
             TTV4Action action = om.getAction();
             Trace.WriteLine(String.Format("PostReadID action {0}", action));
-            bool isReadAll = ((int)action & (int)TTV4Action.ACTION_READ_DOWNLOAD_TO_FILE_ALL) != 0;
+            bool isReadAll = ((int)action & (int)TTV4Action.ReadMemoryModule) != 0;
             IApplicationRemoteControl appRemote = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool isOnline = appRemote.isOnlineMode;
 

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 using System.Windows;
 using System.Xml.XPath;
 using TrovisDllGemeinsameKlassen;
@@ -987,7 +988,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     {
                         if((item as IBaseParameter).id == 6)
                         {
-                            if (((a_data[0].parameterFlags)&(ParameterFlags.Invalid)) ==(ParameterFlags.Invalid))
+                            if (((a_data[0].parameterFlags)&(TParameterFlags.FlagInvalid)) ==(TParameterFlags.FlagInvalid))
                             {
                                 // For plants in CMain.Anlagen5575_8, only parameter 8 is set to 1.
                                 // Any other plant is reset to plant 10 and goes through
@@ -1012,7 +1013,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
 
 
-                if (myAction == TTV4Action.EDIT)
+                if (myAction == TTV4Action.NewFile)
                 {
                     // Clears the conversion list. KonvertierungenDurchfuehrenOnlineModus must not
                     // run after this until AbbilderVergleichen or KonvertierungenLaden has filled
@@ -1029,7 +1030,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                 }
 
-                if (myAction == TTV4Action.UPLOAD) // Parameter werden aktuell vom Bild geladen
+                if (myAction == TTV4Action.Start) // Parameter werden aktuell vom Bild geladen
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(LoadFile.StartLoadFileEvent);
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -1068,7 +1069,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         stReglerAbbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
                     }
                 }
-                else if ((myAction == TTV4Action.BACKUP || myAction == TTV4Action.VALIDATE) && CMain.m_readWholeDeviceCommand)
+                else if ((myAction == TTV4Action.Read || myAction == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
                     RENVOTIXAnbindung.Reglerabbild stReglerAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
@@ -1242,7 +1243,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     SanityCheckGeraetAusgelesen(a_data);
 
                 }
-                else if (myAction == TTV4Action.VERIFY) //Während dem Upload werden Parameter im TV4View geändert, diese werden vom Bild hoch intepretiert!
+                else if (myAction == TTV4Action.ReadMemoryModule) //Während dem Upload werden Parameter im TV4View geändert, diese werden vom Bild hoch intepretiert!
                 {
                     foreach (var item in  a_data)
                     {
@@ -1273,7 +1274,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     SanityCheckGeraetAusgelesen(a_data);
 
                 }
-                else if (myAction == TTV4Action.NEW) // Einlesen einer .TRO-File
+                else if (myAction == TTV4Action.LoadFile) // Einlesen einer .TRO-File
                 {
 
                     // The NEW action passes through this hook twice per file load. The first pass
@@ -1571,7 +1572,7 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 if (item is IBaseParameter)
                 {
-                    if (((item.parameterFlags & ParameterFlags.Invalid) == ParameterFlags.Invalid)) // Schutz vor Fehlern Drahtbruch,...
+                    if (((item.parameterFlags & TParameterFlags.FlagInvalid) == TParameterFlags.FlagInvalid)) // Schutz vor Fehlern Drahtbruch,...
                     {
                         item.Value = item.defaultValue;
                     }
@@ -3633,8 +3634,8 @@ namespace IXRIRIO.Trovis5575_TV4
 
             //Nach jeder Änderung werden die Ausnahmeparameter begrenzt
             IEnumerable<ITreeItem> BegrenzeListe = a_data.Where(c => c is IBaseParameter &&
-                                                                    (((int)c.parameterFlags & ((int)ParameterFlags.Primary | (int)ParameterFlags.NotModifiable)) != 0) &&
-                                                                    (((int)c.parameterFlags & (int)ParameterFlags.ReadProtection)==0));
+                                                                    (((int)c.parameterFlags & ((int)TParameterFlags.FlagLowerLimit | (int)TParameterFlags.FlagUpperLimit)) != 0) &&
+                                                                    (((int)c.parameterFlags & (int)TParameterFlags.FlagDisabled)==0));
 
             //Excel darf grenzwerte verletzen bzw LESO erfüllte Kommunikation mit dem Gerät
             foreach (ITreeItem Grenzwertverletzung in BegrenzeListe)
@@ -3952,7 +3953,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             if (bOnlineModeInitiert)
             {
-                if (((a_data[0].parameterFlags) & (ParameterFlags.ReadProtection)) == 0)		//Überspring Code falls ReadProtection (Sonderparameter Reset) gesetzt, da sonst Readprotection solcher Parameter aufgehoben wird
+                if (((a_data[0].parameterFlags) & (TParameterFlags.FlagDisabled)) == 0)		//Überspring Code falls ReadProtection (Sonderparameter Reset) gesetzt, da sonst Readprotection solcher Parameter aufgehoben wird
                 {
                     a_data[0].Value = a_data[0].defaultValue;                                   // RWprotection ist für manche Excelparameter nötig
                 }
@@ -4297,7 +4298,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             Trace.WriteLine(string.Format("PostReadID action {0}", myAction));
 
-            bool b_update = (myAction & TTV4Action.UPDATE_CHECK) == TTV4Action.UPDATE_CHECK;
+            bool b_update = (myAction & TTV4Action.ImportExport) == TTV4Action.ImportExport;
 
             IApplicationRemoteControl myRemote = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool bIstOnline = myRemote.isOnlineMode;

@@ -1,16 +1,13 @@
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.RENVOTIXAnbindung_260;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.Trovis55xxGUIs;
 using IXRIRIO.TrovisView4Logic;
-using Trovis5575Globals;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -23,8 +20,8 @@ using System.Xml.XPath;
 using TrovisDllGemeinsameKlassen;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 using static TrovisDllGemeinsameKlassen.CommonFunctions;
-using Trovis55xxGlobals;
 
 namespace IXRIRIO.Trovis5575_TV4
 {
@@ -541,7 +538,7 @@ namespace IXRIRIO.Trovis5575_TV4
           break;
         }
       }
-      if (action == TTV4Action.newFile)
+      if (action == TTV4Action.NewFile)
       {
         // A new file drops conversions left over from an earlier session and saves a fresh
         // cold-start image for exchange.
@@ -550,7 +547,7 @@ namespace IXRIRIO.Trovis5575_TV4
         RENVOTIX_260.RENVOTIXReglerKaltstart(ref kaltstartAbbild, CMain.Ist5575_8(a_applicationInfo));
         GalvaVio.ModulDatenaustausch.KaltstartabbildAustausch.Speichern(kaltstartAbbild.aDatentraegerabbild);
       }
-      if (action == TTV4Action.startApplication)
+      if (action == TTV4Action.Start)
       {
         IApplicationRemoteControl remoteControl = (IApplicationRemoteControl) a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
         remoteControl.startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(LoadFile.StartLoadFileEvent);
@@ -574,7 +571,7 @@ namespace IXRIRIO.Trovis5575_TV4
           startAbbild.stGlobals.anAAInputLis.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
         }
       }
-      else if ((action == TTV4Action.readDevice || action == TTV4Action.readDeviceComplete) && CMain.m_readWholeDeviceCommand)
+      else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
       {
         CMain.m_readWholeDeviceCommand = false;
         RENVOTIXAnbindung.Reglerabbild geraeteAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
@@ -636,7 +633,7 @@ namespace IXRIRIO.Trovis5575_TV4
               {
                 convertButton,
                 cancelButton
-              }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, (string) null) == MessageBoxResultEx.Ok;
+              }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, (string) null) == MessageBoxResultEx.OK;
             else
               convert = (int) BitConverter.ToInt16(geraeteAbbild.aDatentraegerabbild, 1578) != int.Parse(versionItem.defaultValue);
             if (convert)
@@ -674,7 +671,7 @@ namespace IXRIRIO.Trovis5575_TV4
           CConfiguration_260.m_bVerriegelungenBerechnen = true;
         CConfiguration_260.SanityCheckGeraetAusgelesen(a_data);
       }
-      else if (action == TTV4Action.readMemoryModule)
+      else if (action == TTV4Action.ReadMemoryModule)
       {
         foreach (ITreeItem treeItem in (IEnumerable<ITreeItem>) a_data)
         {
@@ -690,7 +687,7 @@ namespace IXRIRIO.Trovis5575_TV4
         }
         CConfiguration_260.SanityCheckGeraetAusgelesen(a_data);
       }
-      else if (action == TTV4Action.loadFile)
+      else if (action == TTV4Action.LoadFile)
       {
         // The load event arrives twice. The first call, before the file is applied, sets the
         // marker parameter to "10". The second call finds out whether the loaded file overwrote
@@ -899,7 +896,7 @@ namespace IXRIRIO.Trovis5575_TV4
       string text = "";
       Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref text);
       // The download is aborted unless the user confirms. Cancel is the default button.
-      if (StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(text, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2) != ProviderMessageBoxResultEx.Ok)
+      if (StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(text, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2) != ProviderMessageBoxResultEx.OK)
         return (CSimpleActionResult) false;
       float[] values = new float[128];
       CDataManager dataManager = new CDataManager(a_data);
@@ -2405,7 +2402,7 @@ namespace IXRIRIO.Trovis5575_TV4
               {
                 convertButton,
                 cancelButton
-              }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, (string) null) == MessageBoxResultEx.Ok;
+              }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, (string) null) == MessageBoxResultEx.OK;
             else
               CConfiguration_260.m_bConversionOnline = (int) BitConverter.ToInt16(geraeteAbbild.aDatentraegerabbild, 1578) != int.Parse(versionItem.defaultValue);
             CConfiguration_260.m_bConversionOnlineEntscheidung = true;
@@ -2658,7 +2655,7 @@ namespace IXRIRIO.Trovis5575_TV4
       IOperatingMode operatingMode = (IOperatingMode) a_applicationInfo.getAdditionalValue("OperatingMode");
       TTV4Action action = operatingMode.getAction();
       Trace.WriteLine(string.Format("PostReadID action {0}", (object) action));
-      bool isImportExport = (action & TTV4Action.komplExptOrImport) != 0;
+      bool isImportExport = (action & TTV4Action.ImportExport) != 0;
       IApplicationRemoteControl remoteControl = (IApplicationRemoteControl) a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
       bool isOnlineMode = remoteControl.isOnlineMode;
       int currentProtocolIndex = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
@@ -2679,7 +2676,7 @@ namespace IXRIRIO.Trovis5575_TV4
           {
             ((CBaseLanguageResourceManager) languageResourceManager).getString("strContinueButton"),
             ((CBaseLanguageResourceManager) languageResourceManager).getString("strCancelButton")
-          }, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button2, (string) null) == MessageBoxResultEx.Ok;
+          }, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button2, (string) null) == MessageBoxResultEx.OK;
           return proceed ? (CSimpleActionResult) true : (CSimpleActionResult) false;
         }
         catch (Exception ex)

@@ -8,13 +8,12 @@ using System.Linq;
 using System.Windows;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.CoreDatabaseLogic.LinkResolver;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.Trovis55xxGUIs;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TrovisView4Logic;
-using StandardTrovisCommonTools3;
+using IXRIRIO.StandardTrovisCommonTools3;
 using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
 using Microsoft.Win32;
@@ -435,7 +434,7 @@ namespace IXRIRIO.Trovis5575_TV4
 					clientDeviceCommunication.writeGroupAsync("PostEditBitArray", readParamList);
 
 					byte nProgressCnt = 0;
-					RWParameterErrorEnum parError = RWParameterErrorEnum.NO_ERROR;
+					RWParameterErrorEnum parError = RWParameterErrorEnum.OK;
 					while (nProgressCnt < 100)
 					{
 						clientDeviceCommunication.getAsyncGroupState("PostEditBitArray", out parError, out nProgressCnt);
@@ -458,7 +457,7 @@ namespace IXRIRIO.Trovis5575_TV4
 				clientDeviceCommunication.readGroupAsync("readStatusGroup", readParamList);
 
 				byte nProgressCnt2 = 0;
-				RWParameterErrorEnum parError2 = RWParameterErrorEnum.NO_ERROR;
+				RWParameterErrorEnum parError2 = RWParameterErrorEnum.OK;
 				while (nProgressCnt2 < 100)
 				{
 					clientDeviceCommunication.getAsyncGroupState("readStatusGroup", out parError2, out nProgressCnt2);
@@ -471,7 +470,7 @@ namespace IXRIRIO.Trovis5575_TV4
 				clientDeviceCommunication.writeGroupAsync("writeStatusGroup", readParamList);
 
 				nProgressCnt2 = 0;
-				parError2 = RWParameterErrorEnum.NO_ERROR;
+				parError2 = RWParameterErrorEnum.OK;
 				while (nProgressCnt2 < 100)
 				{
 					clientDeviceCommunication.getAsyncGroupState("writeStatusGroup", out parError2, out nProgressCnt2);
@@ -527,7 +526,7 @@ namespace IXRIRIO.Trovis5575_TV4
 					clientDeviceCommunication.writeGroupAsync("PostEditDay", readParamList);
 
 					byte nProgressCnt = 0;
-					RWParameterErrorEnum parError = RWParameterErrorEnum.NO_ERROR;
+					RWParameterErrorEnum parError = RWParameterErrorEnum.OK;
 					while (nProgressCnt < 100)
 					{
 						clientDeviceCommunication.getAsyncGroupState("PostEditDay", out parError, out nProgressCnt);
@@ -546,7 +545,7 @@ namespace IXRIRIO.Trovis5575_TV4
 				clientDeviceCommunication.readGroupAsync("readStatusGroupx", readParamList);
 
 				byte nProgressCnt2 = 0;
-				RWParameterErrorEnum parError2 = RWParameterErrorEnum.NO_ERROR;
+				RWParameterErrorEnum parError2 = RWParameterErrorEnum.OK;
 				while (nProgressCnt2 < 100)
 				{
 					clientDeviceCommunication.getAsyncGroupState("readStatusGroupx", out parError2, out nProgressCnt2);
@@ -559,7 +558,7 @@ namespace IXRIRIO.Trovis5575_TV4
 				clientDeviceCommunication.writeGroupAsync("writeStatusGroupx", readParamList);
 
 				nProgressCnt2 = 0;
-				parError2 = RWParameterErrorEnum.NO_ERROR;
+				parError2 = RWParameterErrorEnum.OK;
 				while (nProgressCnt2 < 100)
 				{
 					clientDeviceCommunication.getAsyncGroupState("writeStatusGroupx", out parError2, out nProgressCnt2);
@@ -762,7 +761,7 @@ namespace IXRIRIO.Trovis5575_TV4
 			clientDeviceCommunication.writeGroupAsync("UhrzeitDatum", readParamList);
 
 			byte nProgressCnt = 0;
-			RWParameterErrorEnum parError = RWParameterErrorEnum.NO_ERROR;
+			RWParameterErrorEnum parError = RWParameterErrorEnum.OK;
 			while (nProgressCnt < 100)
 			{
 				clientDeviceCommunication.getAsyncGroupState("UhrzeitDatum", out parError, out nProgressCnt);

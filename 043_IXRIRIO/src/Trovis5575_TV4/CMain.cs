@@ -5,11 +5,10 @@ using System.Windows;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.CoreDatabaseLogic.LinkResolver;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.Trovis55xxGUIs;
-using StandardTrovisCommonTools3;
+using IXRIRIO.StandardTrovisCommonTools3;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.BaseInterfacesAndTypes;
@@ -20,6 +19,7 @@ using System.Linq;
 using System.Text;
 using IXRIRIO.TrovisView4SettingsManager;
 using System.Collections;
+using CMessageBox = IXRIRIO.CommonWPFControls.CMessageBox;
 
 namespace IXRIRIO.Trovis5575_TV4
 {
@@ -145,7 +145,7 @@ namespace IXRIRIO.Trovis5575_TV4
 				clientDeviceCommunication.readGroupAsync("readStatusGroup", readParamList);
 
 				byte nProgressCnt = 0;
-				RWParameterErrorEnum parError = RWParameterErrorEnum.NO_ERROR;
+				RWParameterErrorEnum parError = RWParameterErrorEnum.OK;
 				// Blocks the calling thread, polling every 100 ms until the group reports 100
 				// percent; nothing else ends the loop, so it relies on the group always reaching
 				// 100.
@@ -164,7 +164,7 @@ namespace IXRIRIO.Trovis5575_TV4
 				bEmergeny6 = nVersion6 < 185;
 				// nVersion is taken only from an error-free read; otherwise it stays -1, and every
 				// later test against nVersion is then skipped.
-				if (commPar2.errorEnum == RWParameterErrorEnum.NO_ERROR)
+				if (commPar2.errorEnum == RWParameterErrorEnum.OK)
 					int.TryParse(commPar2.data, out nVersion);
 			}
 			else
@@ -182,7 +182,7 @@ namespace IXRIRIO.Trovis5575_TV4
 				clientDeviceCommunication.readGroupAsync("readSizeGroup", readParamList);
 
 				byte nProgressCnt = 0;
-				RWParameterErrorEnum parError = RWParameterErrorEnum.NO_ERROR;
+				RWParameterErrorEnum parError = RWParameterErrorEnum.OK;
 				while (nProgressCnt < 100)
 				{
 					clientDeviceCommunication.getAsyncGroupState("readSizeGroup", out parError, out nProgressCnt);

@@ -19,8 +19,9 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite, and ConvertVersion (the version conversion hook: item 0
     /// is the version number converted from, item 1 the one converted to, then its arguments).</item>
     /// <item>"_Versions" (Nr, Name, Released), "_Levels" (ID, Name, Visible), "_Menu" (Name,
-    /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden),
-    /// "_Icons" (Index, File).</item>
+    /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden,
+    /// and the protocol's communication settings as further columns), "_Icons" (Index, File),
+    /// "_Functions" (ID, Hook: numbered functions that hooks call, see CBaseFunctionTable).</item>
     /// <item>"_Parameters": ID, Type (VALUE, STRING, COMBO), Name, ShortName, Unit, Help, Comment,
     /// Default, CommunicationItem, ReadLevel, WriteLevel, Action, Execute, Info, the hooks
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,
@@ -100,6 +101,24 @@ namespace IXRIRIO.CoreDatabaseLogic
         public CBaseMenuTable currentMenuTable { get; private set; }
 
         public CBaseDirectoryTable directoryTable { get; private set; } = new CBaseDirectoryTable();
+
+        public CBaseFunctionTable currentFunctionTable { get; private set; }
+
+        /// <summary>
+        /// The version table that the device hooks see while the module is loaded.
+        /// </summary>
+        public CBaseVersionTable versionTableInternal
+        {
+            get { return versionTable; }
+        }
+
+        /// <summary>
+        /// The user tables of the module by name (the tables combo parameters link to).
+        /// </summary>
+        public IReadOnlyDictionary<string, CBaseUserTable> userTables
+        {
+            get { return m_userTables; }
+        }
 
         IBaseDirectoryTable IBaseDatabase.directoryTable
         {
@@ -212,6 +231,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                 m_userTables[table.name] = new CBaseUserTable(this, table);
             }
             loadParameters(ds.getTable("_Parameters"));
+            currentFunctionTable = new CBaseFunctionTable(this, ds.getTable("_Functions"));
             currentMainTable.linkParameters(ds.getTable("_Protocols"));
             loadTree(ds.getTable("_Tree"));
         }

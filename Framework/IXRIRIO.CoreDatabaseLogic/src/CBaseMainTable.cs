@@ -44,18 +44,25 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// <summary>
         /// Called once the parameters exist, to link the protocols and the file name parameters.
         /// </summary>
+        private static readonly string[] s_protocolColumns = { "Name", "Library", "Address", "AddressInfobar", "Hidden" };
+
         internal void linkParameters(CTurboDataTable a_protocolTable)
         {
             List<CBaseSdcTable> protocols = new List<CBaseSdcTable>();
             for (int i = 0; a_protocolTable != null && i < a_protocolTable.rowCount; i++)
             {
                 string strAddress = CBaseDatabase.getItem(a_protocolTable, "Address", i);
-                protocols.Add(new CBaseSdcTable(
+                CBaseSdcTable protocol = new CBaseSdcTable(
                     CBaseDatabase.getItem(a_protocolTable, "Name", i),
                     CBaseDatabase.getItem(a_protocolTable, "Library", i),
                     strAddress.Length == 0 ? null : m_database.getParameter(CBaseDatabase.parseInt(strAddress, -1)),
                     CBaseDatabase.parseBool(CBaseDatabase.getItem(a_protocolTable, "AddressInfobar", i), false),
-                    CBaseDatabase.parseBool(CBaseDatabase.getItem(a_protocolTable, "Hidden", i), false)));
+                    CBaseDatabase.parseBool(CBaseDatabase.getItem(a_protocolTable, "Hidden", i), false));
+                foreach (string strColumn in a_protocolTable.columns.Except(s_protocolColumns))
+                {
+                    protocol.communicationParameters[strColumn] = CBaseDatabase.getItem(a_protocolTable, strColumn, i);
+                }
+                protocols.Add(protocol);
             }
             if (protocols.Count == 0)
             {

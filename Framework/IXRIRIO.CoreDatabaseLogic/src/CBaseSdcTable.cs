@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
 
 namespace IXRIRIO.CoreDatabaseLogic
@@ -32,5 +33,15 @@ namespace IXRIRIO.CoreDatabaseLogic
         public bool addressInfobar { get; }
 
         public bool hidden { get; }
+
+        /// <summary>
+        /// The communication settings of the protocol by name.
+        /// </summary>
+        public IDictionary<string, string> communicationParameters { get; } = new Dictionary<string, string>();
+
+        public string getCommunicationParameterValue(string a_strName)
+        {
+            return communicationParameters.TryGetValue(a_strName, out string strValue) && strValue.Length > 0 ? strValue : null;
+        }
     }
 }

@@ -47,9 +47,9 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// <summary>
         /// The nodes that show that parameter.
         /// </summary>
-        public IEnumerable<IBaseTreeNode> getParameterTreeNodes(IBaseParameter a_parameter)
+        public IList<IBaseTreeNode> getParameterTreeNodes(IBaseParameter a_parameter)
         {
-            return nodeList.Where(n => n.treeItemParameter == a_parameter);
+            return nodeList.Where(n => n.treeItemParameter == a_parameter).ToList();
         }
 
         /// <summary>

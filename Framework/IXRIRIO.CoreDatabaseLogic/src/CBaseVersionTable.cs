@@ -33,6 +33,14 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public int currentVersionIndex { get; private set; }
 
+        /// <summary>
+        /// The parameters of the loaded version.
+        /// </summary>
+        public CBaseParameterTable currentParameterTable
+        {
+            get { return m_database.currentParameterTable; }
+        }
+
         public int currentVersionNr
         {
             get { return currentVersionIndex < 0 ? 0 : m_anNrs[currentVersionIndex]; }

@@ -80,6 +80,12 @@ namespace IXRIRIO.CoreObjects
         /// <summary>Sets the value from its shown form.</summary>
         void setProcessed(string a_strValue);
 
+        /// <summary>
+        /// Runs the parameter's post-edit hook (after its value was edited); false when the hook
+        /// refused the value.
+        /// </summary>
+        bool postEdit(IList<IDelayedOperation> a_delayedOperations);
+
         event TParameterValueChangedDelegate parameterValueChangedEvent;
     }
 }

@@ -10,5 +10,11 @@ namespace IXRIRIO.CoreObjects
         bool hidden { get; }
         IBaseParameter address { get; }
         bool addressInfobar { get; }
+
+        /// <summary>
+        /// A communication setting of the protocol (a further column of its row in "_Protocols",
+        /// such as Topic or DatabaseFile); null when the protocol sets none.
+        /// </summary>
+        string getCommunicationParameterValue(string a_strName);
     }
 }

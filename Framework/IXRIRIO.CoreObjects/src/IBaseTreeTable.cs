@@ -12,7 +12,7 @@ namespace IXRIRIO.CoreObjects
 
         /// <summary>All nodes in tree order.</summary>
         IList<IBaseTreeNode> nodeList { get; }
-        IEnumerable<IBaseTreeNode> getParameterTreeNodes(IBaseParameter a_parameter);
+        IList<IBaseTreeNode> getParameterTreeNodes(IBaseParameter a_parameter);
         IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, int a_nTreeNodeId, TDependencyResolveFlags a_flags);
     }
 }

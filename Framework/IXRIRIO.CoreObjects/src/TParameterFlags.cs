@@ -28,6 +28,7 @@ namespace IXRIRIO.CoreObjects
         FlagExecute = 2048,
         FlagVisible = 4096,
         FlagRangeError = 8192,
-        FlagUpperLimit = 16384
+        FlagUpperLimit = 16384,
+        All = -1
     }
 }

@@ -37,6 +37,13 @@ namespace IXRIRIO.TV4Interfaces
         bool isOnlineMode { get; }
 
         /// <summary>
+        /// The parameter set was changed since it was loaded, read or saved.
+        /// </summary>
+        bool isModified();
+
+        void clearModified();
+
+        /// <summary>
         /// The customer data of the loaded parameter file.
         /// </summary>
         IProjectData projectData { get; }

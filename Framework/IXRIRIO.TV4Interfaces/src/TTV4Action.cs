@@ -4,7 +4,10 @@ namespace IXRIRIO.TV4Interfaces
     /// The action the program is running while it calls the hooks of a module. Each action has a
     /// bit of its own. All is a read or write of the whole device (the global hooks tell which);
     /// Read and Write are reads and writes of single parameters (online mode, an edited value),
-    /// Edit the edit of a parameter, Convert the conversion to another version.
+    /// Edit the edit of a parameter, Convert the conversion to another version, Start the start
+    /// of the program with the module, LoadFile the load of a parameter file, ReadMemoryModule a
+    /// read of the device's memory module, ImportExport an import or export of the whole
+    /// parameter set, NewFile a new parameter set.
     /// </summary>
     public enum TTV4Action
     {
@@ -13,6 +16,11 @@ namespace IXRIRIO.TV4Interfaces
         Read = 2,
         Edit = 4,
         Write = 8,
-        Convert = 16
+        Convert = 16,
+        Start = 32,
+        LoadFile = 64,
+        ReadMemoryModule = 128,
+        ImportExport = 256,
+        NewFile = 512
     }
 }

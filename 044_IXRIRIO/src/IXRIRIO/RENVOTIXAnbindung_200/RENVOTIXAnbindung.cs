@@ -337,15 +337,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                             if (dbEntry.strSubType != "")
                             {
-                                if ((nDatentyp == (int)DataType.STM32_DATATYPE_BYTWISE_STRING) || (nDatentyp == (int)DataType.STM32_DATATYPE_STRING))
+                                if ((nDatentyp == (int)DataType.ByteArray) || (nDatentyp == (int)DataType.Text))
                                 {
                                     nMaxLength = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == (int)DataType.STM32_DATATYPE_RAMP_MODE)
+                                else if (nDatentyp == (int)DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nRampMode = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == (int)DataType.STM32_DATATYPE_BOOleAN_ANDSPECIALBITS)
+                                else if (nDatentyp == (int)DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // For BOOLEAN_ANDSPECIALBITS the subtype has the form
                                     // "bit,offset". Text before the comma is the bit number, text
@@ -367,21 +367,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             int nValue = 0;
                             switch (nDatentyp)
                             {
-                                case (int)DataType.STM32_DATATYPE_UCHAR:
-                                case (int)DataType.STM32_DATATYPE_CHAR:
+                                case (int)DataType.Byte:
+                                case (int)DataType.ByteNoOffset:
                                     {
                                         ITreeItem par = a_data[i];  // Hilfsvariable
                                         int nTmp = Regler.aDatentraegerabbild[dbEntry.nPos];
                                         par.Value = nTmp.ToString();
                                     }
                                     break;
-                                case (int)DataType.STM32_DATATYPE_BITWISE_UCHAR:
+                                case (int)DataType.BitsInByte:
                                     // The bit is read from a 16-bit little-endian word, so bit
                                     // numbers 0 to 15 can address both bytes at nPos and nPos+1.
                                     nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitMask) >> nBit_H;
                                     a_data[i].Value = nValue.ToString();
                                     break;
-                                case (int)DataType.STM32_DATATYPE_BOOleAN_ANDSPECIALBITS:
+                                case (int)DataType.ErrMsgCodeFrom2Reg:
                                     nValue = 0;
                                     // A BOOLEAN_ANDSPECIALBITS parameter is spread over two words:
                                     // the bit at nPos holds the value, and the same bit at
@@ -399,7 +399,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     }
                                     a_data[i].Value = nValue.ToString();
                                     break;
-                                case (int)DataType.STM32_DATATYPE_RAMP_MODE:
+                                case (int)DataType.ByteWMZ1ModeOrTariff:
                                     if (nRampMode == 1)
                                     {
                                         // A RAMP_MODE byte holds two parameters: subtype 1 owns
@@ -413,14 +413,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         a_data[i].Value = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x80).ToString();
                                     }
                                     break;
-                                case (int)DataType.STM32_DATATYPE_UINT:
-                                case (int)DataType.STM32_DATATYPE_INT:
+                                case (int)DataType.Int16Intel:
+                                case (int)DataType.Int16IntelMDBReg:
                                     {
                                         UInt16 lTmp = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                         a_data[i].Value = lTmp.ToString();
                                     }
                                     break;
-                                case (int)DataType.STM32_DATATYPE_SINT:
+                                case (int)DataType.ByteTemp:
                                     {
                                         long lTmp = Regler.aDatentraegerabbild[dbEntry.nPos];
                                         // SINT is stored as one byte with an offset of 30: bytes 0
@@ -432,7 +432,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     }
                                     break;
 
-                                case (int)DataType.STM32_DATATYPE_HALFSINT:
+                                case (int)DataType.ByteRoomRef:
                                     // HALFSINT stores the value doubled in one byte, giving a step
                                     // of 0.5 and a range of 0 to 127.5. For example, byte 45 reads
                                     // as 22.5.
@@ -442,14 +442,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                                 // A TIME value is stored as a 16-bit word, month in the high byte
                                 // and day in the low byte. It is shown as the day of the year.
-                                case (int)DataType.STM32_DATATYPE_TIME:
+                                case (int)DataType.DayOfYear:
                                     nValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     string strTime = "";
                                     SetDayOfYear(nValue >> 8 & 0xFF, nValue & 0xFF, ref strTime);
                                     a_data[i].Value = strTime;
                                     break;
 
-                                case (int)DataType.STM32_DATATYPE_STRING:
+                                case (int)DataType.Text:
                                     {
                                         // The string occupies a fixed field of nMaxLength bytes.
                                         // Trailing NUL padding is stripped, matching the zero fill
@@ -458,7 +458,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         a_data[i].Value = strTmp;
                                     }
                                     break;
-                                case (int)DataType.STM32_DATATYPE_BYTWISE_STRING:
+                                case (int)DataType.ByteArray:
                                     {
                                         // Each byte becomes two uppercase hex digits, so a field
                                         // of nMaxLength bytes yields a string of nMaxLength*2
@@ -518,15 +518,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                             if (dbEntry.strSubType != "")
                             {
-                                if ((nDatentyp == (int)DataType.STM32_DATATYPE_BYTWISE_STRING) || (nDatentyp == (int)DataType.STM32_DATATYPE_STRING))
+                                if ((nDatentyp == (int)DataType.ByteArray) || (nDatentyp == (int)DataType.Text))
                                 {
                                     nMaxLength = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == (int)DataType.STM32_DATATYPE_RAMP_MODE)
+                                else if (nDatentyp == (int)DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nRampMode = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == (int)DataType.STM32_DATATYPE_BOOleAN_ANDSPECIALBITS)
+                                else if (nDatentyp == (int)DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nBit = dbEntry.strSubType.IndexOf(',');
                                     nOffsetWert = int.Parse(dbEntry.strSubType.Substring(nBit + 1, dbEntry.strSubType.Length - (nBit + 1)));
@@ -544,8 +544,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             // Only parameters carrying one of the user flags take part in the
                             // duplicate handling. All others are copied directly, even at the
                             // listed addresses.
-                            if (((a_data[i].parameterFlags & TParameterFlags.TPARAMETERFLAGS_USER_ADD_1) == TParameterFlags.TPARAMETERFLAGS_USER_ADD_1) ||
-                                ((a_data[i].parameterFlags & TParameterFlags.TPARAMETERFLAGS_USER_ADD_0) == TParameterFlags.TPARAMETERFLAGS_USER_ADD_0))
+                            if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide) ||
+                                ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                             {
                                 // Addresses in aDoppelteSDCEintraegeMitAndererRange appear twice
                                 // in the tree with different ranges, but share one image location.
@@ -583,12 +583,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             {
                                 switch (nDatentyp)
                                 {
-                                    case (int)DataType.STM32_DATATYPE_UCHAR:
-                                    case (int)DataType.STM32_DATATYPE_CHAR:
+                                    case (int)DataType.Byte:
+                                    case (int)DataType.ByteNoOffset:
                                         btTmp = (byte)System.Convert.ToByte(a_data[i].intValue);
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = btTmp;
                                         break;
-                                    case (int)DataType.STM32_DATATYPE_BITWISE_UCHAR:
+                                    case (int)DataType.BitsInByte:
                                         // A bit number above 7 lies in the high byte, so the word
                                         // is rebuilt from two bytes and both are written back.
                                         // Otherwise only the low byte is changed and nPos+1 is
@@ -618,7 +618,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         }
                                         break;
 
-                                    case (int)DataType.STM32_DATATYPE_BOOleAN_ANDSPECIALBITS:
+                                    case (int)DataType.ErrMsgCodeFrom2Reg:
                                         {
                                             int nTmpNum = 0;
                                             int nTmpNum0 = 0;
@@ -683,7 +683,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         }
                                         break;
 
-                                    case (int)DataType.STM32_DATATYPE_RAMP_MODE:
+                                    case (int)DataType.ByteWMZ1ModeOrTariff:
                                         if (nRampMode == 1)
                                         {
                                             // The bits of the other ramp parameter are kept and
@@ -703,8 +703,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         }
                                         break;
 
-                                    case (int)DataType.STM32_DATATYPE_UINT:
-                                    case (int)DataType.STM32_DATATYPE_INT:
+                                    case (int)DataType.Int16Intel:
+                                    case (int)DataType.Int16IntelMDBReg:
                                         {
                                             UInt16 usTmp = System.Convert.ToUInt16(a_data[i].intValue);
                                             byte[] ausSDCBytes = BitConverter.GetBytes(usTmp);
@@ -712,7 +712,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         }
                                         break;
 
-                                    case (int)DataType.STM32_DATATYPE_SINT:
+                                    case (int)DataType.ByteTemp:
                                         {
                                             Int16 nTmp = System.Convert.ToInt16(a_data[i].intValue);
                                             // This is the inverse of the SINT read: -30 to 204
@@ -725,7 +725,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         }
                                         break;
 
-                                    case (int)DataType.STM32_DATATYPE_HALFSINT:
+                                    case (int)DataType.ByteRoomRef:
                                         {
                                             double dTmp = a_data[i].doubleValue;
                                             // The cast to UInt16 truncates rather than rounds:
@@ -736,7 +736,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         }
                                         break;
 
-                                    case (int)DataType.STM32_DATATYPE_TIME:
+                                    case (int)DataType.DayOfYear:
                                         {
                                             UInt16 usTmp = (UInt16)GetDate(a_data[i].Value);
                                             Array.Copy(BitConverter.GetBytes(usTmp), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
@@ -745,7 +745,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                                     // Beim String (technisch Char Array) wird der String von links an in den vordefinierten(nMaxLength) Bereich kopiert
                                     // Rest wird bis zum nMaxLength mit /0 aufgefüllt.
-                                    case (int)DataType.STM32_DATATYPE_STRING:
+                                    case (int)DataType.Text:
                                         {
                                             // byte Array von String
                                             byte[] aBytearray = Encoding.ASCII.GetBytes(a_data[i].Value);
@@ -757,7 +757,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         break;
 
                                     // Beim ByteWise-String wird der Hex-String von links an, an die zu setzende Position kopiert.
-                                    case (int)DataType.STM32_DATATYPE_BYTWISE_STRING:
+                                    case (int)DataType.ByteArray:
                                         {
                                             // Länge des textfeldstrings
                                             int nStringLengthOfWertEingabe = a_data[i].Value.Length;
@@ -1005,8 +1005,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             byte btTmp = 0;
             switch (nDatentyp)
             {
-                case (int)DataType.STM32_DATATYPE_UCHAR:
-                case (int)DataType.STM32_DATATYPE_CHAR:
+                case (int)DataType.Byte:
+                case (int)DataType.ByteNoOffset:
                     // Old-file byte values that contain any hex letter are parsed as hex; all
                     // others are parsed as decimal. So "10" gives 10, but "1A" gives 26.
                     if ((((sValue.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f',
@@ -1022,7 +1022,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     break;
 
                 // hier werden die parameter mit pos, die aus datenbank kommt und bitmaske als integer vorliegt verlangt
-                case (int)DataType.STM32_DATATYPE_BITWISE_UCHAR:
+                case (int)DataType.BitsInByte:
 
                     // auswertung des Bits eines bitweisen uchars
                     nBit = int.Parse(dbEntry.strSubType);
@@ -1069,11 +1069,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                 // BOOLEAN_ANDSPECIALBITS values from old files are never written. These bits keep
                 // the value they had before the import.
-                case (int)DataType.STM32_DATATYPE_BOOleAN_ANDSPECIALBITS:
+                case (int)DataType.ErrMsgCodeFrom2Reg:
 
                     break;
 
-                case (int)DataType.STM32_DATATYPE_RAMP_MODE:
+                case (int)DataType.ByteWMZ1ModeOrTariff:
                     // der Ramp-Modus wird hier über die Id des Parameters bestimmt
 
                     if (Olda_data.Id == "832")
@@ -1089,8 +1089,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                     break;
 
-                case (int)DataType.STM32_DATATYPE_UINT:
-                case (int)DataType.STM32_DATATYPE_INT:
+                case (int)DataType.Int16Intel:
+                case (int)DataType.Int16IntelMDBReg:
                     {
                         UInt16 usTmp = System.Convert.ToUInt16(sValue);
                         byte[] ausSDCBytes = BitConverter.GetBytes(usTmp);
@@ -1098,7 +1098,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     }
                     break;
 
-                case (int)DataType.STM32_DATATYPE_SINT:
+                case (int)DataType.ByteTemp:
                     {
                         Int16 nTmp = System.Convert.ToInt16(sValue);
                         // This is the same SINT encoding as in the tree-based copy. A value
@@ -1109,7 +1109,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     }
                     break;
 
-                case (int)DataType.STM32_DATATYPE_HALFSINT:
+                case (int)DataType.ByteRoomRef:
                     {
                         double dTmp = System.Convert.ToDouble(sValue);
                         UInt16 usTmp = (UInt16)(dTmp * 2);
@@ -1117,14 +1117,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     }
                     break;
 
-                case (int)DataType.STM32_DATATYPE_TIME:
+                case (int)DataType.DayOfYear:
                     {
                         UInt16 usTmp = (UInt16)(GetDate(sValue));
                         Array.Copy(BitConverter.GetBytes(usTmp), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     }
                     break;
 
-                case (int)DataType.STM32_DATATYPE_STRING:
+                case (int)DataType.Text:
                     {
                         nMaxLength = int.Parse(dbEntry.strSubType);
                         byte[] aBytearray = Encoding.ASCII.GetBytes(sValue);
@@ -1133,7 +1133,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     }
                     break;
 
-                case (int)DataType.STM32_DATATYPE_BYTWISE_STRING:
+                case (int)DataType.ByteArray:
                     {
                         nMaxLength = int.Parse(dbEntry.strSubType);
                         int nStringLengthOfWertEingabe = sValue.Length;
@@ -1181,15 +1181,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                         if (dbEntry.strSubType != "")
                         {
-                            if ((nDatentyp == (int)DataType.STM32_DATATYPE_BYTWISE_STRING) || (nDatentyp == (int)DataType.STM32_DATATYPE_STRING))
+                            if ((nDatentyp == (int)DataType.ByteArray) || (nDatentyp == (int)DataType.Text))
                             {
                                 nMaxLength = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == (int)DataType.STM32_DATATYPE_RAMP_MODE)
+                            else if (nDatentyp == (int)DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nRampMode = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == (int)DataType.STM32_DATATYPE_BOOleAN_ANDSPECIALBITS)
+                            else if (nDatentyp == (int)DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nBit = dbEntry.strSubType.IndexOf(',');
                                 nOffsetWert = int.Parse(dbEntry.strSubType.Substring(nBit + 1, dbEntry.strSubType.Length - (nBit + 1)));
@@ -1208,13 +1208,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         {
                             switch (nDatentyp)
                             {
-                                case (int)DataType.STM32_DATATYPE_UCHAR:
-                                case (int)DataType.STM32_DATATYPE_CHAR:
+                                case (int)DataType.Byte:
+                                case (int)DataType.ByteNoOffset:
                                     btTmp = (byte)System.Convert.ToByte(a_data.intValue);
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = btTmp;
                                     break;
 
-                                case (int)DataType.STM32_DATATYPE_BITWISE_UCHAR:
+                                case (int)DataType.BitsInByte:
                                     if (nBit_H > 7)
                                     {
                                         {
@@ -1237,7 +1237,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     }
                                     break;
 
-                                case (int)DataType.STM32_DATATYPE_BOOleAN_ANDSPECIALBITS:
+                                case (int)DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         int nTmpNum = 0;
                                         int nTmpNum0 = 0;
@@ -1294,7 +1294,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     }
                                     break;
 
-                                case (int)DataType.STM32_DATATYPE_RAMP_MODE:
+                                case (int)DataType.ByteWMZ1ModeOrTariff:
                                     if (nRampMode == 1)
                                     {
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & 0x80);
@@ -1307,8 +1307,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     }
                                     break;
 
-                                case (int)DataType.STM32_DATATYPE_UINT:
-                                case (int)DataType.STM32_DATATYPE_INT:
+                                case (int)DataType.Int16Intel:
+                                case (int)DataType.Int16IntelMDBReg:
                                     {
                                         UInt16 usTmp = System.Convert.ToUInt16(a_data.intValue);
                                         byte[] ausSDCBytes = BitConverter.GetBytes(usTmp);
@@ -1316,7 +1316,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     }
                                     break;
 
-                                case (int)DataType.STM32_DATATYPE_SINT:
+                                case (int)DataType.ByteTemp:
                                     {
                                         Int16 nTmp = System.Convert.ToInt16(a_data.intValue);
                                         UInt16 usTmp = ((-30 <= nTmp) && (nTmp <= 204)) ? (UInt16)(nTmp + 30) : (UInt16)(nTmp + 285);
@@ -1324,27 +1324,27 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     }
                                     break;
 
-                                case (int)DataType.STM32_DATATYPE_HALFSINT:
+                                case (int)DataType.ByteRoomRef:
                                     {
                                         double dTmp = a_data.doubleValue;
                                         UInt16 usTmp = (UInt16)(dTmp * 2);
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(usTmp);
                                         break;
                                     }
-                                case (int)DataType.STM32_DATATYPE_TIME:
+                                case (int)DataType.DayOfYear:
                                     {
                                         UInt16 usTmp = (UInt16)GetDate(a_data.Value);
                                         Array.Copy(BitConverter.GetBytes(usTmp), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                         break;
                                     }
-                                case (int)DataType.STM32_DATATYPE_STRING:
+                                case (int)DataType.Text:
                                     {
                                         byte[] aBytearray = Encoding.ASCII.GetBytes(a_data.Value);
                                         for (int i = 0; i < nMaxLength; i++)
                                             Regler.aDatentraegerabbild[dbEntry.nPos + i] = i < aBytearray.Length ? aBytearray[i] : (byte)0;
                                         break;
                                     }
-                                case (int)DataType.STM32_DATATYPE_BYTWISE_STRING:
+                                case (int)DataType.ByteArray:
                                     {
                                         int nStringLengthOfWertEingabe = a_data.Value.Length;
                                         string sStringEingabeWert = a_data.Value;
@@ -1463,11 +1463,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     RENVOTIXAnbindung.COStruct CostructCOallopnummtoEvaluate = stSichtbarkeitTmp.astCOs[n];
                     if (CostructCOallopnummtoEvaluate.bSichtbar == 1)
                     {
-                        a_data[i].directoryFlags |= TDirectoryFlags.TDIRECTORYFLAGS_ADD_0;
+                        a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[i].directoryFlags &= ~TDirectoryFlags.TDIRECTORYFLAGS_ADD_0;
+                        a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     // 2. beachte 1. Parameter der Customeroption.
@@ -1482,22 +1482,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         // Überprüfe ob die aktuelle Auswahl aller Custommeroptions sichtbar ist.
                         if (CostructCOallopnummtoEvaluate.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                         // untersuche den j-ten Function Block
                         RENVOTIXAnbindung.FBStruct FbobjtoEvaluate = CostructCOallopnummtoEvaluate.astFBs[j];
                         // ist der Function Block sichtbar?
                         if (FbobjtoEvaluate.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= (TParameterFlags.TPARAMETERFLAGS_USER_ADD_1);
+                            a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
                         }
                         // This skips the function block entry and the item after it, landing on
                         // the block's first parameter.
@@ -1511,13 +1511,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             {
                                 if (CostructCOallopnummtoEvaluate.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
-                                a_data[i++].parameterFlags |= (TParameterFlags.TPARAMETERFLAGS_USER_ADD_1);
+                                a_data[i++].parameterFlags |= (TParameterFlags.FlagHide);
                             }
                             i++;
                         }
@@ -1530,22 +1530,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             {
                                 if (CostructCOallopnummtoEvaluate.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
                                 // Wenn die dem FirmwarePara zugehörige
                                 // Sichtbarkeit 1 entspricht, räume den Ausgrauwert auf
                                 if (FbobjtoEvaluate.aFBParameterSichtbar[k] == 1)
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 // ansonsten 0
                                 else
                                 {
-                                    a_data[i].parameterFlags |= (TParameterFlags.TPARAMETERFLAGS_USER_ADD_1);
+                                    a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
                                 }
                                 i++;
                             }
@@ -1572,11 +1572,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     RENVOTIXAnbindung.PAStruct stPATmp = stSichtbarkeitTmp.astPAs[r];
                     if (stPATmp.bSichtbar == 1)
                     {
-                        a_data[i].directoryFlags |= TDirectoryFlags.TDIRECTORYFLAGS_ADD_0;
+                        a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[i].directoryFlags &= ~TDirectoryFlags.TDIRECTORYFLAGS_ADD_0;
+                        a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     i++;
                     // TIMEZONE NAME
@@ -1586,7 +1586,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     if (nTmp == 5)
                     {
                         // setze die directoryflags, i-1 ist der directoryflag der Directory Tabelle
-                        a_data[i - 1].directoryFlags |= TDirectoryFlags.TDIRECTORYFLAGS_ADD_0;
+                        a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     // i++ fuehrt die Iteration in die variablen definiton fort
                     i++;
@@ -1597,20 +1597,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         if (stPATmp.bSichtbar == 1 && stPATmp.aPAParameterSichtbar[z] == 1)
                         {
                             // räume den Ausgrauwert auf
-                            a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
 
                             // setze den Sichtbarkeitsflag auf sichtbar
-                            a_data[i].parameterFlags |= (TParameterFlags.TPARAMETERFLAGS_USER_ADD_0);
+                            a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                         }
                         else
                         {
                             // ansonsten setze die Ausgrauwerte fuer das Paraemter auf grau
-                            a_data[i].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
 
                             // setze den Sichtbarkeitsflag auf unsichtbar
-                            a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            TParameterFlags doppeltindenRLAflags = TParameterFlags.TPARAMETERFLAGS_RANGE_ERROR | TParameterFlags.TPARAMETERFLAGS_ADD_13;
+                            TParameterFlags doppeltindenRLAflags = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit;
 
                             // Verriegelungsparameter nun auch im Voll-Parameter-Modus verriegeln
                             if (a_data[i].name != "PAPARAMETERDUMMY")
@@ -1626,11 +1626,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     if (n == aDoppelteSDCEintraegeMitAndererRange[j2])
                                     {
                                         // setze den Sichtbarkeitsflag auf unsichtbar
-                                        a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
-                                        if ((a_data[i].parameterFlags & TParameterFlags.TPARAMETERFLAGS_RANGE_CHECK) == TParameterFlags.TPARAMETERFLAGS_RANGE_CHECK)
+                                        a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[i].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[i].parameterFlags &= ~doppeltindenRLAflags;
-                                            a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_RANGE_CHECK;
+                                            a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
 
                                             a_data[i].Value = a_data[i].defaultValue;
                                             if (double.Parse(a_data[i].Value) < a_data[i].minValue)
@@ -1665,11 +1665,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                 }
                 if (pa_zahlen[r] == 1)
                 {
-                    a_data[i].directoryFlags |= TDirectoryFlags.TDIRECTORYFLAGS_ADD_0;
+                    a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[i].directoryFlags &= ~TDirectoryFlags.TDIRECTORYFLAGS_ADD_0;
+                    a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 i++;
             }
@@ -1687,11 +1687,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             {
                 if (handzahlen[r] == 1)
                 {
-                    a_data[i].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[i].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 i++;
             }
@@ -1729,11 +1729,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             // Modbus-Eingänge und virtuelle Parameter zunächst ausgrauen
             for (j = 0; j < 4; j++)
             {
-                a_data[i + 12 + j].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;    //Modbus-inputs
-                a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;    //Modbus-inputs
+                a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;   //virtuel Parameter
-                a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;   //virtuel Parameter
+                a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
 
@@ -1743,10 +1743,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             {
                 for (j = 0; j < 4; j++)
                 {
-                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
-                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
-                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
-                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             if (wmz1enable && wmz2enable && Tmass == 0)
@@ -1757,10 +1757,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     // direct inputs are greyed out. Later conditions can overwrite this, so the
                     // order of the three checks matters.
                     a_data[i + 12 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
-                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
-                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
-                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
-                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             if (wmz1enable && wmz4enable && psatInput == 0)
@@ -1770,10 +1770,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     // The flags of the direct inputs are moved onto the virtual parameters, and
                     // both the direct and the Modbus inputs are greyed out.
                     a_data[i + 12 + 4 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
-                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
-                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
-                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.TPARAMETERFLAGS_USER_ADD_1;
-                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_USER_ADD_0;
+                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1791,7 +1791,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                 // Auslesen welche Parameter betrachtet werden müssen
                 int nAdresse = System.Convert.ToInt32(a_data[ni].communicationItem);
 
-                TParameterFlags Errorflags = (TParameterFlags.TPARAMETERFLAGS_RANGE_ERROR | TParameterFlags.TPARAMETERFLAGS_ADD_13);
+                TParameterFlags Errorflags = (TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit);
 
                 //  parameter flags kurze erklärung -> PARAMETERFLAGS_RANGE_ERROR //min max parameterwert bzw. !isValid
                 //  PARAMETERFLAGS_ADD_13 // default wert für parameter
@@ -1799,13 +1799,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                 {
                     if (nAdresse == aSDCEintraegeFBParameterOhneRangeError[nSDCPara])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.TPARAMETERFLAGS_RANGE_CHECK) == TParameterFlags.TPARAMETERFLAGS_RANGE_CHECK)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             // lösche die parameterflags aus dem errorflags flag
                             a_data[ni].parameterFlags &= ~Errorflags;
 
                             // lösche den not editable flag im Gui
-                            a_data[ni].parameterFlags &= ~TParameterFlags.TPARAMETERFLAGS_RANGE_CHECK;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }

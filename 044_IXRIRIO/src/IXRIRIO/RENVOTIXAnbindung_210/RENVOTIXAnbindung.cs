@@ -5,7 +5,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
     using System;
     using System.Runtime.InteropServices;
     using System.Xml;
-    using TrovisDllGemeinsameKlassen.CommonFunctions;
+    using static TrovisDllGemeinsameKlassen.CommonFunctions;
     using System.Collections.Generic;
     using System.Text;
 
@@ -384,15 +384,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             int nRange = 99999;
                             if (stTreeItem.strSubType != "")
                             {
-                                if (nDatentyp == DataType.sdc_string_len || nDatentyp == DataType.sdc_bytearr)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nBlanks = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.sdc_multiple)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nSubTyp = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.sdc_onoff)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // The sdc_onoff subtype has the form "bit,offset". For
                                     // example, "3,412" tests bit 3 (mask 8) in the value word and
@@ -417,18 +417,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             int nTemp;
                             switch (nDatentyp)
                             {
-                                case DataType.sdc_bool:
-                                case DataType.sdc_int8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     bValue = Regler.aDatentraegerabbild[stTreeItem.nPos];
                                     a_data[nRow].Value = ((int)bValue).ToString();
                                     break;
-                                case DataType.sdc_range16_bool:
+                                case DataType.BitsInByte:
                                     // ToInt16 reads two bytes little-endian, so bit numbers 8-15
                                     // address the byte at nPos+1.
                                     value = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos) & nBit) >> nPos2;
                                     a_data[nRow].Value = value.ToString();
                                     break;
-                                case DataType.sdc_onoff:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     value = 0;
                                     nWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos) & nBit) >> nPos2;
                                     // A cleared release bit is reported as 2, whatever the value
@@ -446,7 +446,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                                     a_data[nRow].Value = value.ToString();
                                     break;
-                                case DataType.sdc_multiple: // nur im Projekt ueberprueft
+                                case DataType.ByteWMZ1ModeOrTariff: // nur im Projekt ueberprueft
                                     if (nSubTyp == 1)
                                     {
                                         // Subtype 1 uses the low 7 bits, range 0-127. Any other
@@ -459,14 +459,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                         a_data[nRow].Value = (Regler.aDatentraegerabbild[stTreeItem.nPos] & 0x80).ToString();
                                     }
                                     break;
-                                case DataType.sdc_int16:
-                                case DataType.sdc_range16:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     // Read unsigned, so 0xFFFF from an unwritten position appears
                                     // as 65535, not -1.
                                     usValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                     a_data[nRow].Value = ((int)usValue).ToString();
                                     break;
-                                case DataType.sdc_int_temp: // nur im Projekt ueberprueft
+                                case DataType.ByteTemp: // nur im Projekt ueberprueft
                                     nTemp = Regler.aDatentraegerabbild[stTreeItem.nPos];
                                     // Bytes 0-234 map to -30..204. Bytes 235-255 wrap to -50..-30.
                                     // For example, 0 gives -30, 100 gives 70 and 245 gives -40.
@@ -481,13 +481,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                                     a_data[nRow].Value = nValue.ToString();
                                     break;
-                                case DataType.sdc_half:
+                                case DataType.ByteRoomRef:
                                     // The byte counts in halves. For example, 43 gives 21.5. The
                                     // decimal separator follows the current culture.
                                     dblValue = ((double)Regler.aDatentraegerabbild[stTreeItem.nPos]) / 2;
                                     a_data[nRow].Value = dblValue.ToString();
                                     break;
-                                case DataType.sdc_date: // nur im Projekt ueberprueft
+                                case DataType.DayOfYear: // nur im Projekt ueberprueft
                                     sValue = (short)BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                     stValue = "";
                                     // High byte = month, low byte = day, converted into a
@@ -495,14 +495,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     SetDayOfYear((sValue >> 8) & 0x00ff, (sValue & 0x00ff), ref stValue);
                                     a_data[nRow].Value = stValue;
                                     break;
-                                case DataType.sdc_string_len: // nur im Projekt ueberprueft  
+                                case DataType.Text: // nur im Projekt ueberprueft  
                                     // Fixed-length ASCII field of nBlanks bytes. Only NUL
                                     // characters at both ends are trimmed; 0xFF padding stays in
                                     // the text.
                                     stValue = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stTreeItem.nPos, nBlanks).Trim((char)0);
                                     a_data[nRow].Value = stValue;
                                     break;
-                                case DataType.sdc_bytearr: // nur im Projekt ueberprueft
+                                case DataType.ByteArray: // nur im Projekt ueberprueft
                                     // Each byte becomes two uppercase hex digits, so the text has
                                     // nBlanks * 2 characters.
                                     hex = new StringBuilder(nBlanks * 2);
@@ -558,15 +558,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             int nNr = 99999;
                             if (stTreeItem.strSubType != "")
                             {
-                                if (nDatentyp == DataType.sdc_string_len || nDatentyp == DataType.sdc_bytearr)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nBlanks = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.sdc_multiple)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nHandbetrieb = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.sdc_onoff)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nPos = stTreeItem.strSubType.IndexOf(',');
                                     nNr = int.Parse(stTreeItem.strSubType.Substring(nPos + 1));
@@ -585,8 +585,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                             // Only rows flagged as duplicate SDC IDs, in either range variant,
                             // take part in this check.
-                            if ((a_data[nRow].parameterFlags & TParameterFlags.TPF_SDC_DUPLICATE_ID_OTHER_RANGE) == TParameterFlags.TPF_SDC_DUPLICATE_ID_OTHER_RANGE ||
-                                (a_data[nRow].parameterFlags & TParameterFlags.TPF_SDC_DUPLICATE_ID_SAME_RANGE) == TParameterFlags.TPF_SDC_DUPLICATE_ID_SAME_RANGE)
+                            if ((a_data[nRow].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide ||
+                                (a_data[nRow].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                             {
                                 for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                 {
@@ -644,14 +644,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                                 switch (nDatentyp)
                                 {
-                                    case DataType.sdc_bool:
-                                    case DataType.sdc_int8:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         // Convert.ToByte throws for values outside 0-255, and the
                                         // row is then skipped with the byte unchanged.
                                         cData = Convert.ToByte(a_data[nRow].intValue);
                                         Regler.aDatentraegerabbild[stTreeItem.nPos] = cData;
                                         break;
-                                    case DataType.sdc_range16_bool:
+                                    case DataType.BitsInByte:
                                         // Bit numbers 8-15 need a 16-bit read-modify-write across
                                         // nPos and nPos+1 (little-endian). Lower bit numbers touch
                                         // only the byte at nPos.
@@ -676,7 +676,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             Regler.aDatentraegerabbild[stTreeItem.nPos] |= (byte)(((int)cData << nPos2));
                                         }
                                         break;
-                                    case DataType.sdc_onoff:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         nTemp0 = 0;
                                         nTemp1 = 0;
                                         // Maps the tri-state to a value bit and a release bit: 2
@@ -731,7 +731,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             Regler.aDatentraegerabbild[nNr] |= (byte)((nTemp1 << nPos2));
                                         }
                                         break;
-                                    case DataType.sdc_multiple: // nur im Projekt ueberprueft
+                                    case DataType.ByteWMZ1ModeOrTariff: // nur im Projekt ueberprueft
                                         if (nHandbetrieb == 1)
                                         {
                                             // Subtype 1 keeps bit 7 and ORs in the value. Because
@@ -749,15 +749,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             Regler.aDatentraegerabbild[stTreeItem.nPos] |= Convert.ToByte(a_data[nRow].intValue);
                                         }
                                         break;
-                                    case DataType.sdc_int16:
-                                    case DataType.sdc_range16:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         // Negative values or values above 65535 throw here, and
                                         // the row is skipped.
                                         nValue = System.Convert.ToUInt16(a_data[nRow].intValue);
                                         bArr = BitConverter.GetBytes(nValue);
                                         Array.Copy(bArr, 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
                                         break;
-                                    case DataType.sdc_int_temp: // nur im Projekt ueberprueft
+                                    case DataType.ByteTemp: // nur im Projekt ueberprueft
                                         // The inverse of the read mapping. -30..204 gives +30 (for
                                         // example, 70 gives 100). Other values give +285 (for
                                         // example, -40 gives 245). Results outside 0-255 make
@@ -774,27 +774,27 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                         }
                                         Regler.aDatentraegerabbild[stTreeItem.nPos] = System.Convert.ToByte(nValue);
                                         break;
-                                    case DataType.sdc_half: // nur im Projekt ueberprueft
+                                    case DataType.ByteRoomRef: // nur im Projekt ueberprueft
                                         dblValue = a_data[nRow].doubleValue;
                                         // The cast truncates toward zero. For example, 21.5 gives
                                         // 43, 21.7 gives 43 and 21.75 also gives 43.
                                         nValue = (int)(dblValue * 2);
                                         Regler.aDatentraegerabbild[stTreeItem.nPos] = System.Convert.ToByte(nValue);
                                         break;
-                                    case DataType.sdc_date: // nur im Projekt ueberprueft
+                                    case DataType.DayOfYear: // nur im Projekt ueberprueft
                                         // The day of year becomes month << 8 | day. The low two
                                         // bytes of the int are copied.
                                         nValue = GetDate(a_data[nRow].Value);
                                         x = BitConverter.GetBytes(nValue);
                                         Array.Copy(x, 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
                                         break;
-                                    case DataType.sdc_string_len: // nur im Projekt ueberprueft
+                                    case DataType.Text: // nur im Projekt ueberprueft
                                         bArr = System.Text.Encoding.ASCII.GetBytes(a_data[nRow].Value);
                                         // Longer text is cut to nBlanks bytes; shorter text is
                                         // padded with NUL. Non-ASCII characters become '?'.
                                         for (int i = 0; i < nBlanks; i++) Regler.aDatentraegerabbild[stTreeItem.nPos + i] = (i < bArr.Length) ? bArr[i] : (byte)0;
                                         break;
-                                    case DataType.sdc_bytearr: // nur im Projekt ueberprueft
+                                    case DataType.ByteArray: // nur im Projekt ueberprueft
                                         nnLen = a_data[nRow].Value.Length;
                                         strHelp = a_data[nRow].Value;
                                         // Short hex text is right-padded with '0'. For example,
@@ -1045,8 +1045,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
             switch (nDatentyp)
             {
-                case DataType.sdc_bool:
-                case DataType.sdc_int8:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // The value is parsed as hex only when it contains a letter a-f. For example,
                     // "1F" gives 31, but "10" stays decimal 10.
                     if (sValue.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) != -1)
@@ -1060,7 +1060,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                     Regler.aDatentraegerabbild[dbEntry.nPos] = cData;
                     break;
-                case DataType.sdc_range16_bool:
+                case DataType.BitsInByte:
                     // This method expects a plain bit-number subtype for sdc_range16_bool, with no
                     // "bit,offset" form.
                     nPos2 = int.Parse(dbEntry.strSubType);
@@ -1083,7 +1083,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         Regler.aDatentraegerabbild[dbEntry.nPos] |= (byte)(((int)cData << nPos2));
                     }
                     break;
-                case DataType.sdc_multiple: // nur im Projekt ueberprueft
+                case DataType.ByteWMZ1ModeOrTariff: // nur im Projekt ueberprueft
                     // In saved lists, the part of the byte is chosen by the parameter ID instead
                     // of the subtype. ID 832 writes the low 7 bits and ID 856 the top bit. Other
                     // IDs leave the byte unchanged.
@@ -1098,13 +1098,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         Regler.aDatentraegerabbild[dbEntry.nPos] |= Convert.ToByte(sValue);
                     }
                     break;
-                case DataType.sdc_int16:
-                case DataType.sdc_range16:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     nValue = Convert.ToUInt16(sValue);
                     bArr = BitConverter.GetBytes(nValue);
                     Array.Copy(bArr, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.sdc_int_temp: // nur im Projekt ueberprueft
+                case DataType.ByteTemp: // nur im Projekt ueberprueft
                     nTemp = Convert.ToInt16(sValue);
                     if ((nTemp >= -30) && (nTemp <= 204))
                     {
@@ -1116,24 +1116,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Convert.ToByte(nValue));
                     break;
-                case DataType.sdc_half: // nur im Projekt ueberprueft
+                case DataType.ByteRoomRef: // nur im Projekt ueberprueft
                     dblVal = Convert.ToDouble(sValue);
 
                     nValue = (int)(dblVal * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                     break;
-                case DataType.sdc_date: // nur im Projekt ueberprueft
+                case DataType.DayOfYear: // nur im Projekt ueberprueft
                     nValue = GetDate(sValue);
                     bArr = BitConverter.GetBytes(nValue);
                     Array.Copy(bArr, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.sdc_string_len: // nur im Projekt ueberprueft
+                case DataType.Text: // nur im Projekt ueberprueft
                     nBlanks = int.Parse(dbEntry.strSubType);
 
                     bArr = System.Text.Encoding.ASCII.GetBytes(sValue);
                     for (int i = 0; i < nBlanks; i++) Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < bArr.Length) ? bArr[i] : (byte)0;
                     break;
-                case DataType.sdc_bytearr: // nur im Projekt ueberprueft
+                case DataType.ByteArray: // nur im Projekt ueberprueft
                     nBlanks = int.Parse(dbEntry.strSubType);
                     nnLen = sValue.Length;
                     strHelp = sValue;
@@ -1145,22 +1145,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     break;
                 // sdc_onoff and the remaining types are not written into an image rebuilt from
                 // saved lists.
-                case DataType.sdc_onoff:
+                case DataType.ErrMsgCodeFrom2Reg:
                     //nix
                     break;
-                case DataType.sdcx_unknown:
+                case DataType.Int16IntelElement:
                     //nix
                     break;
-                case DataType.sdc_antifrost:
+                case DataType.ArrayOf12Bytes:
                     //nix
                     break;
-                case DataType.sdc_toggle:
+                case DataType.CoilByte:
                     //nix
                     break;
-                case DataType.sdc_int32:
+                case DataType.Int16IntelMDBRegArray:
                     //nix
                     break;
-                case DataType.sdc_unknown:
+                case DataType.TypeUnknown:
                     //nix
                     break;
             }
@@ -1193,15 +1193,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     int nNr = 99999;
                     if (stTreeItem.strSubType != "")
                     {
-                        if (nDatentyp == DataType.sdc_string_len || nDatentyp == DataType.sdc_bytearr)
+                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                         {
                             nBlanks = int.Parse(stTreeItem.strSubType);
                         }
-                        else if (nDatentyp == DataType.sdc_multiple)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nHandbetrieb = int.Parse(stTreeItem.strSubType);
                         }
-                        else if (nDatentyp == DataType.sdc_onoff)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nPos = stTreeItem.strSubType.IndexOf(',');
                             nNr = int.Parse(stTreeItem.strSubType.Substring(nPos + 1));
@@ -1228,12 +1228,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                         switch (nDatentyp)
                         {
-                            case DataType.sdc_bool:
-                            case DataType.sdc_int8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 cData = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stTreeItem.nPos] = cData;
                                 break;
-                            case DataType.sdc_range16_bool:
+                            case DataType.BitsInByte:
                                 if (nPos2 > 7)
                                 {
                                     int idata = 0;
@@ -1252,7 +1252,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] |= (byte)(((int)cData << nPos2));
                                 }
                                 break;
-                            case DataType.sdc_onoff:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 nTemp0 = 0;
                                 nTemp1 = 0;
                                 if (Convert.ToByte(a_data.intValue) == 2)
@@ -1301,7 +1301,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     Regler.aDatentraegerabbild[nNr] |= (byte)((nTemp1 << nPos2));
                                 }
                                 break;
-                            case DataType.sdc_multiple: // nur im Projekt ueberprueft
+                            case DataType.ByteWMZ1ModeOrTariff: // nur im Projekt ueberprueft
                                 if (nHandbetrieb == 1)
                                 {
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] &= (byte)0x80;
@@ -1313,13 +1313,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] |= Convert.ToByte(a_data.intValue);
                                 }
                                 break;
-                            case DataType.sdc_int16:
-                            case DataType.sdc_range16:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nValue = Convert.ToUInt16(a_data.intValue);
                                 bArr = BitConverter.GetBytes(nValue);
                                 Array.Copy(bArr, 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
                                 break;
-                            case DataType.sdc_int_temp: // nur im Projekt ueberprueft
+                            case DataType.ByteTemp: // nur im Projekt ueberprueft
                                 nTemp = Convert.ToInt16(a_data.intValue);
                                 if ((nTemp >= -30) && (nTemp <= 204))
                                 {
@@ -1331,22 +1331,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 }
                                 Regler.aDatentraegerabbild[stTreeItem.nPos] = (byte)(Convert.ToByte(nValue));
                                 break;
-                            case DataType.sdc_half: // nur im Projekt ueberprueft
+                            case DataType.ByteRoomRef: // nur im Projekt ueberprueft
                                 dblValue = a_data.doubleValue;
 
                                 nValue = (int)(dblValue * 2);
                                 Regler.aDatentraegerabbild[stTreeItem.nPos] = Convert.ToByte(nValue);
                                 break;
-                            case DataType.sdc_date: // nur im Projekt ueberprueft
+                            case DataType.DayOfYear: // nur im Projekt ueberprueft
                                 nValue = GetDate(a_data.Value);
                                 x = BitConverter.GetBytes(nValue);
                                 Array.Copy(x, 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
                                 break;
-                            case DataType.sdc_string_len: // nur im Projekt ueberprueft
+                            case DataType.Text: // nur im Projekt ueberprueft
                                 bArr = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < nBlanks; i++) Regler.aDatentraegerabbild[stTreeItem.nPos + i] = (i < bArr.Length) ? bArr[i] : (byte)0;
                                 break;
-                            case DataType.sdc_bytearr: // nur im Projekt ueberprueft
+                            case DataType.ByteArray: // nur im Projekt ueberprueft
                                 nnLen = a_data.Value.Length;
                                 strHelp = a_data.Value;
                                 for (int i = nnLen; i < nBlanks * 2; i++)
@@ -1464,11 +1464,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 				    COStruct stCO = stSichtbarkeit.astCOs[nI];
 				    if(stCO.bSichtbar == 1)
 				    {
-					    a_data[nDataRow].directoryFlags |= TDirectoryFlags.TF_SDC_SUBS_SHOW_IN_ROOT;
+					    a_data[nDataRow].directoryFlags |= TDirectoryFlags.FlagVisible;
 				    }
 				    else
 				    {
-					    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.TF_SDC_SUBS_SHOW_IN_ROOT);
+					    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.FlagVisible);
 				    }
 				    nDataRow++;
 				    // The row after the CO directory must have a numeric name, or ToInt32 throws.
@@ -1478,21 +1478,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 				    {
 					    if(stCO.bSichtbar == 1)
 					    {
-						    a_data[nDataRow].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE;
+						    a_data[nDataRow].parameterFlags |= TParameterFlags.FlagVisible;
 					    }
 					    else
 					    {
-						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE);
+						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
 					    }
 					    FBStruct stFB = stCO.astFBs[nJ];
 					    // A flag of 1 clears ENABLED, and any other value sets it.
 					    if(stFB.bSichtbar == 1)
 					    {
-						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED);
+						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagHide);
 					    }
 					    else
 					    {
-						    a_data[nDataRow].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
+						    a_data[nDataRow].parameterFlags |= TParameterFlags.FlagHide;
 					    }
 					    nDataRow += 2;
 					    if(stFB.nFBParameterAnzahl == 0)
@@ -1503,13 +1503,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 					        {
 						        if(stCO.bSichtbar == 1)
 						        {
-							        a_data[nDataRow].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE;
+							        a_data[nDataRow].parameterFlags |= TParameterFlags.FlagVisible;
 						        }
 						        else
 						        {
-							        a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE);
+							        a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
 						        }
-						                a_data[nDataRow++].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
+						                a_data[nDataRow++].parameterFlags |= TParameterFlags.FlagHide;
 					        }
 					        nDataRow++;
 					    }
@@ -1519,19 +1519,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 						    {
 							    if(stCO.bSichtbar == 1)
 							    {
-								    a_data[nDataRow].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE;
+								    a_data[nDataRow].parameterFlags |= TParameterFlags.FlagVisible;
 							    }
 							    else
 							    {
-								    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE);
+								    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
 							    }
 							    if(stFB.aFBParameterSichtbar[nK] == 1)
 							    {
-							        a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED);
+							        a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagHide);
 							    }
 							    else
 							    {
-							        a_data[nDataRow].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
+							        a_data[nDataRow].parameterFlags |= TParameterFlags.FlagHide;
 							    }
 							    nDataRow++;
 						    }
@@ -1552,18 +1552,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 				    PAStruct stPA = stSichtbarkeit.astPAs[nI];
 				    if(stPA.bSichtbar == 1)
 				    {
-					    a_data[nDataRow].directoryFlags |= TDirectoryFlags.TF_SDC_SUBS_SHOW_IN_ROOT;
+					    a_data[nDataRow].directoryFlags |= TDirectoryFlags.FlagVisible;
 				    }
 				    else
 				    {
-					    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.TF_SDC_SUBS_SHOW_IN_ROOT);
+					    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.FlagVisible);
 				    }
 				    nDataRow++;
 				    nPARange = Convert.ToInt32(a_data[nDataRow].name);
 				    // Parameter area 5 is always shown in the root, even when its lock flag is 0.
 				    if(nPARange == 5)
 				    {
-					    a_data[nDataRow - 1].directoryFlags |= TDirectoryFlags.TF_SDC_SUBS_SHOW_IN_ROOT;
+					    a_data[nDataRow - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
 				    }
 				    nDataRow++;
 				    for(nJ = 0; nJ < stPA.nParameterAnzahl; nJ++)
@@ -1572,14 +1572,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 					    // 1. Otherwise it is disabled and made inactive.
 					    if((stPA.bSichtbar == 1) && (stPA.aPAParameterSichtbar[nJ] == 1))
 					    {
-						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED);
-						    a_data[nDataRow].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE;
+						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagHide);
+						    a_data[nDataRow].parameterFlags |= TParameterFlags.FlagVisible;
 					    }
 					    else
 					    {
-						    a_data[nDataRow].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE);
-						    TParameterFlags neededFlags = TParameterFlags.TPF_SDCLEVEL_VISIBLE | TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
+						    a_data[nDataRow].parameterFlags |= TParameterFlags.FlagHide;
+						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+						    TParameterFlags neededFlags = TParameterFlags.FlagVisible | TParameterFlags.FlagHide;
 						    if(a_data[nDataRow].name != "PAPARAMETERDUMMY")
 						    {
 						        nNr = int.Parse(a_data[nDataRow].communicationItem);
@@ -1591,11 +1591,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 						            // minValue..maxValue.
 						            if (nNr == aDoppelteSDCEintraegeMitAndererRange[i])
 						            {
-						                a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
-						                if ((a_data[nDataRow].parameterFlags & TParameterFlags.TPF_SDCLEVEL_READABLE) == TParameterFlags.TPF_SDCLEVEL_READABLE)
+						                a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+						                if ((a_data[nDataRow].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
 						                {
 						                    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~neededFlags);
-						                    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_INVALID);
+						                    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagInvalid);
 						                    a_data[nDataRow].Value = a_data[nDataRow].defaultValue;
 						                    if (double.Parse(a_data[nDataRow].Value) < a_data[nDataRow].minValue) a_data[nDataRow].doubleValue = a_data[nDataRow].minValue;
 						                    else if (double.Parse(a_data[nDataRow].Value) > a_data[nDataRow].maxValue) a_data[nDataRow].doubleValue = a_data[nDataRow].maxValue;
@@ -1629,11 +1629,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                 if (tempZP[nI] == 1)
                 {
-                    a_data[nDataRow].directoryFlags |= TDirectoryFlags.TF_SDC_SUBS_SHOW_IN_ROOT;
+                    a_data[nDataRow].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.TF_SDC_SUBS_SHOW_IN_ROOT);
+                    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.FlagVisible);
                 }
                 nDataRow++;
             }
@@ -1650,11 +1650,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             {              
                 if (tempHandbetrieb[nI] == 1)
                 {
-                    a_data[nDataRow].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE;
+                    a_data[nDataRow].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDC_SUBS_LEVEL_ACTIVE);
+                    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
                 }
                 nDataRow++;
             }
@@ -1688,21 +1688,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             // when their switch is on and the matching input is 0.
             for (nI = 0; nI < 4; nI++)
             {
-                a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-                a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
+                a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
 
-                a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-                a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
+                a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
             }
             if (status1 && wmpikur && ninpkur == 0)
             {
                 for (nI = 0; nI < 4; nI++)
                 {
-                    a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-                    a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
+                    a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
 
-                    a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-                    a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
+                    a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
                 }
             }
             if (status1 && wmvolflow && ninpvolw == 0)
@@ -1714,11 +1714,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     // +16 in the next block.
                     a_data[nDataRow + 12 + nI].parameterFlags = a_data[nDataRow + 8 + nI].parameterFlags;
 
-                    a_data[nDataRow + 8 + nI].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-                    a_data[nDataRow + 8 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
+                    a_data[nDataRow + 8 + nI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nDataRow + 8 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
 
-                    a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-                    a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
+                    a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
                 }
             }
             if (status1 && wmpikru && ninpwork == 0)
@@ -1727,11 +1727,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 {
                     a_data[nDataRow + 12 + 4 + nI].parameterFlags = a_data[nDataRow + 8 + nI].parameterFlags;
 
-                    a_data[nDataRow + 8 + nI].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-                    a_data[nDataRow + 8 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
+                    a_data[nDataRow + 8 + nI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nDataRow + 8 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
 
-                    a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
-                    a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_VISIBLE);
+                    a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1747,15 +1747,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             try
             {
                 int nid = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags neededFlags = TParameterFlags.TPF_SDCLEVEL_VISIBLE | TParameterFlags.TPF_SDC_SUBS_LEVEL_ENABLED;
+                TParameterFlags neededFlags = TParameterFlags.FlagVisible | TParameterFlags.FlagHide;
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (nid == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.TPF_SDCLEVEL_READABLE) == TParameterFlags.TPF_SDCLEVEL_READABLE)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= (TParameterFlags)(~neededFlags);
-                            a_data[ni].parameterFlags &= (TParameterFlags)(~TParameterFlags.TPF_SDCLEVEL_INVALID);
+                            a_data[ni].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagInvalid);
                         }
                     }
 

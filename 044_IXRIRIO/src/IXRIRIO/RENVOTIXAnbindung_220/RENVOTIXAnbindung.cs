@@ -7,7 +7,7 @@ using System.Xml;
 
 using IXRIRIO.CoreObjects;
 using IXRIRIO.SdcMemoryModuleKT;
-using TrovisDllGemeinsameKlassen.CommonFunctions; 
+using static TrovisDllGemeinsameKlassen.CommonFunctions; 
 
 namespace IXRIRIO.RENVOTIXAnbindung_220
 {
@@ -383,15 +383,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                             if (stDBEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.DataString || nDatentyp == DataType.DataHexString)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nStringLength = Int32.Parse(stDBEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.DataSnapShotBelegt)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nWert_pos = Int32.Parse(stDBEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.DataTriBoolValue)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // For example, the subtype "3,120" means data bit 3 at nPos
                                     // and validity bit 3 in the word at byte 120. The mask is 1 <<
@@ -414,21 +414,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             int nWert = 0;
                             switch (nDatentyp)
                             {
-                                case DataType.DataByte:
-                                case DataType.DataCharSigned:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     ITreeItem stTreeitem = a_data[i];
                                     // Read as an unsigned byte, so a DataCharSigned value shows as
                                     // 0..255 here.
                                     int nDatenbyte = Regler.aDatentraegerabbild[stDBEntry.nPos];
                                     stTreeitem.Value = nDatenbyte.ToString();
                                     break;
-                                case DataType.DataBitWord:
+                                case DataType.BitsInByte:
                                     // The word is read little-endian and the masked bit is shifted
                                     // down, so the result is always 0 or 1.
                                     nWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stDBEntry.nPos) & nLength) >> nPosition_vorne;
                                     a_data[i].Value = nWert.ToString();
                                     break;
-                                case DataType.DataTriBoolValue:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nWert = 0;
                                     int nDatenwert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stDBEntry.nPos) & nLength) >> nPosition_vorne;
                                     // The validity bit sits at the same bit number in a second
@@ -440,7 +440,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     else nWert = nDatenwert;
                                     a_data[i].Value = nWert.ToString();
                                     break;
-                                case DataType.DataSnapShotBelegt:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Subtype 1 means the low 7 bits hold a number from 0 to 127.
                                     // Any other subtype reads only the top bit, giving 0 or 128,
                                     // not 0 or 1.
@@ -453,13 +453,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         a_data[i].Value = (Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x80).ToString();
                                     }
                                     break;
-                                case DataType.DataWord:
-                                case DataType.DataHexWord:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     // Read unsigned, 0..65535.
                                     nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDBEntry.nPos);
                                     a_data[i].Value = nWert.ToString();
                                     break;
-                                case DataType.DataCharZeroAtm:
+                                case DataType.ByteTemp:
                                     nWert = Regler.aDatentraegerabbild[stDBEntry.nPos];
                                     // Offset coding. Bytes 0..234 map to -30..204, and bytes
                                     // 235..255 map to -50..-30. For example, 50 becomes 20 and 250
@@ -471,13 +471,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     else nWert = nWert - 285;
                                     a_data[i].Value = nWert.ToString();
                                     break;
-                                case DataType.DataCharZeroOne:
+                                case DataType.ByteRoomRef:
                                     // Half steps. For example, 43 becomes 21.5. The string uses
                                     // the current culture's decimal separator.
                                     dWert = Regler.aDatentraegerabbild[stDBEntry.nPos] / 2.0;
                                     a_data[i].Value = dWert.ToString();
                                     break;
-                                case DataType.DataDate:
+                                case DataType.DayOfYear:
                                     // The high byte is the month and the low byte the day. The
                                     // tree shows the day of the year.
                                     nWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, stDBEntry.nPos);
@@ -485,13 +485,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     SetDayOfYear((nWert >> 8) & 0xFF, nWert & 0xFF, ref StrWert);
                                     a_data[i].Value = StrWert;
                                     break;
-                                case DataType.DataString:
+                                case DataType.Text:
                                     // Exactly nStringLength bytes are decoded as ASCII. Zero
                                     // padding is trimmed from both ends.
                                     string strDummy = (System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stDBEntry.nPos, nStringLength)).Trim('\0');
                                     a_data[i].Value = strDummy;
                                     break;
-                                case DataType.DataHexString:
+                                case DataType.ByteArray:
                                 	StringBuilder sb = new StringBuilder(nStringLength * 2);
                                     // Two upper-case hex digits per byte. For example, 0xAB 0x05
                                     // becomes "AB05".
@@ -551,15 +551,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             int nGueltigkeitsbitLenge = 99999;
                             if (stDBEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.DataString || nDatentyp == DataType.DataHexString)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nStringLength = Int32.Parse(stDBEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.DataSnapShotBelegt)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nWertPos = Int32.Parse(stDBEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.DataTriBoolValue)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nPositionHinten = stDBEntry.strSubType.IndexOf(',');
                                     nGueltigkeitsbitLenge = Int32.Parse(stDBEntry.strSubType.Substring(nPositionHinten + 1));
@@ -579,8 +579,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                             // Duplicate handling only applies to items flagged Error or Visible.
                             // Other items go straight to the writer.
-                            if ((((int)a_data[i].parameterFlags & (int)TParameterFlags.Error) == (int)TParameterFlags.Error) ||
-                                (((int)a_data[i].parameterFlags & (int)TParameterFlags.Visible) == (int)TParameterFlags.Visible))
+                            if ((((int)a_data[i].parameterFlags & (int)TParameterFlags.FlagHide) == (int)TParameterFlags.FlagHide) ||
+                                (((int)a_data[i].parameterFlags & (int)TParameterFlags.FlagVisible) == (int)TParameterFlags.FlagVisible))
                             {
                                 // The first occurrence is only recorded, not written. The second
                                 // one is written. If the second still holds its default while the
@@ -621,12 +621,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             {
                                 switch (nDatentyp)
                                 {
-                                    case DataType.DataByte:
-                                    case DataType.DataCharSigned:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         nWert = System.Convert.ToByte(a_data[i].intValue);
                                         Regler.aDatentraegerabbild[stDBEntry.nPos] = nWert;
                                         break;
-                                    case DataType.DataBitWord:
+                                    case DataType.BitsInByte:
                                         // Bits 8..15 lie in the second byte, so both bytes are
                                         // read, changed and written back little-endian. Bits 0..7
                                         // touch only the low byte.
@@ -653,7 +653,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             Regler.aDatentraegerabbild[stDBEntry.nPos] = (byte)(Regler.aDatentraegerabbild[stDBEntry.nPos] | (nWert << nPositionVorne));
                                         }
                                         break;
-                                    case DataType.DataTriBoolValue:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         Int32 nTriBoolWertVorne = 0;
                                         Int32 nTriBoolWertHinten = 0;
                                         // Mapping to the pair (data bit, validity bit): 2 gives
@@ -704,7 +704,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             Regler.aDatentraegerabbild[nGueltigkeitsbitLenge] = (byte)(Regler.aDatentraegerabbild[nGueltigkeitsbitLenge] | (nTriBoolWertHinten << nPositionVorne));
                                         }
                                         break;
-                                    case DataType.DataSnapShotBelegt:
+                                    case DataType.ByteWMZ1ModeOrTariff:
 
                                         // Subtype 1 replaces the low 7 bits and keeps bit 7.
                                         // Otherwise bit 7 is replaced and the low 7 bits are kept.
@@ -721,8 +721,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             Regler.aDatentraegerabbild[stDBEntry.nPos] = (byte)(Regler.aDatentraegerabbild[stDBEntry.nPos] | System.Convert.ToByte(a_data[i].intValue));
                                         }
                                         break;
-                                    case DataType.DataWord:
-                                    case DataType.DataHexWord:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         // Only the first 2 of the 4 bytes from GetBytes are
                                         // copied, which gives the low word little-endian. Negative
                                         // values throw in ToUInt16.
@@ -730,7 +730,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         byte[] str = BitConverter.GetBytes(nWordWert);
                                         System.Array.Copy(str, 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                         break;
-                                    case DataType.DataCharZeroAtm:
+                                    case DataType.ByteTemp:
                                         Int16 nIn16 = System.Convert.ToInt16(a_data[i].intValue);
                                         // Inverse of the read mapping. For example, 20 becomes 50
                                         // and -35 becomes 250. Values below -50 or above 204 make
@@ -742,28 +742,28 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         else nWert = System.Convert.ToByte(nIn16 + 285);
                                         Regler.aDatentraegerabbild[stDBEntry.nPos] = nWert;
                                         break;
-                                    case DataType.DataCharZeroOne:
+                                    case DataType.ByteRoomRef:
                                         dWert = a_data[i].doubleValue;
                                         // Truncates toward zero. For example, 21.5 becomes 43,
                                         // 21.74 becomes 43, and a negative value throws in ToByte.
                                         Int32 nZeroOneWert = (Int32)(dWert * 2);
                                         Regler.aDatentraegerabbild[stDBEntry.nPos] = System.Convert.ToByte(nZeroOneWert);
                                         break;
-                                    case DataType.DataDate:
+                                    case DataType.DayOfYear:
                                         // The day of the year becomes month and day in one word,
                                         // month in the high byte. Only its low 2 bytes are
                                         // written.
                                         Int32 nDay = GetDate(a_data[i].Value);
                                         System.Array.Copy(System.BitConverter.GetBytes(nDay), 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                         break;
-                                    case DataType.DataString:
+                                    case DataType.Text:
                                         byte[] byTempString = System.Text.Encoding.ASCII.GetBytes(a_data[i].Value);
                                         // Exactly nStringLength bytes are written. Longer text is
                                         // cut, and shorter text is padded with 0.
                                         for (int z = 0; z < nStringLength; z++)
                                             Regler.aDatentraegerabbild[stDBEntry.nPos + z] = z < byTempString.Length ? byTempString[z] : (byte)0;
                                         break;
-                                    case DataType.DataHexString:
+                                    case DataType.ByteArray:
                                         string strValue;
                 						int nLength = a_data[i].Value.Length;
 						                strValue = a_data[i].Value;
@@ -1014,8 +1014,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             byte nWert = 0;
             switch (nDatentyp)
             {
-                case DataType.DataByte:
-                case DataType.DataCharSigned:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     {
                         // Text holding a hex letter is parsed as hex, anything else as decimal.
                         // For example, "1A" becomes 26, while "10" stays 10 and not 16.
@@ -1031,7 +1031,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         Regler.aDatentraegerabbild[dbEntry.nPos] = nWert;
                     }
                     break;
-                case DataType.DataBitWord:
+                case DataType.BitsInByte:
                     {
                         byte nWertVorne = 0;
                         Int32 nPositionVorne = 0;
@@ -1063,7 +1063,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                     }
                     break;
-                case DataType.DataSnapShotBelegt:
+                case DataType.ByteWMZ1ModeOrTariff:
                     {
                         // The legacy format has no subtype for this. Id 832 writes the low 7 bits
                         // and Id 856 writes bit 7. Any other Id writes nothing.
@@ -1079,14 +1079,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         }
                     }
                     break;
-                case DataType.DataWord:
-                case DataType.DataHexWord:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     Int32 nWordWert = System.Convert.ToUInt16(sValue);
                     byte[] str2 = System.BitConverter.GetBytes(nWordWert);
                     System.Array.Copy(str2, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 
                     break;
-                case DataType.DataCharZeroAtm:
+                case DataType.ByteTemp:
                     // Same offset coding as the tree writer. For example, -35 becomes 250.
                     Int16 nIn16 = System.Convert.ToInt16(sValue);
                     if (-30 <= nIn16 && nIn16 <= 204)
@@ -1096,24 +1096,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     else nWert = System.Convert.ToByte(nIn16 + 285);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = nWert;
                     break;
-                case DataType.DataCharZeroOne:
+                case DataType.ByteRoomRef:
                     // Parsed with the current culture, then stored in half steps with truncation.
                     double dWert = System.Convert.ToDouble(sValue);
                     Int32 nZeroOneWert = (Int32)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(nZeroOneWert);
                     break;
-                case DataType.DataDate:
+                case DataType.DayOfYear:
                     Int32 nDay = GetDate(sValue);
                     System.Array.Copy(System.BitConverter.GetBytes(nDay), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.DataString:
+                case DataType.Text:
                     // The string length comes from the table subtype, not from the text.
                     Int32 nStringLength = Int32.Parse(dbEntry.strSubType);
                     byte[] byTempString = System.Text.Encoding.ASCII.GetBytes(sValue);
                     for (int z = 0; z < nStringLength; z++)
                         Regler.aDatentraegerabbild[dbEntry.nPos + z] = z < byTempString.Length ? byTempString[z] : (byte)0;
                     break;
-                case DataType.DataHexString:
+                case DataType.ByteArray:
                     string strValue;
                     Int32 nHexLength = Int32.Parse(dbEntry.strSubType);
                     Int32 nValueLength = sValue.Length;
@@ -1124,19 +1124,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     for (int j = 0; j < nHexLength; j++)
 		                Regler.aDatentraegerabbild[dbEntry.nPos+j] = Convert.ToByte(strValue.Substring(j*2, 2), 16);  
                     break;
-                case DataType.DataTriBoolValue:
+                case DataType.ErrMsgCodeFrom2Reg:
                     break;
-                case DataType.DataBcdString:
+                case DataType.Int16IntelElement:
                     break;
-                case DataType.DataCharFix:
+                case DataType.ArrayOf12Bytes:
                     break;
-                case DataType.DataCharFixSigned:
+                case DataType.CoilByte:
                     break;
-                case DataType.DataLongInt:
+                case DataType.Int16IntelMDBRegArray:
                     break;
-                case DataType.DataLongWord:
+                case DataType.ByteWMZAllBits:
                     break;
-                case DataType.DataColorPalette:
+                case DataType.TypeUnknown:
                     break;
             }
         }
@@ -1169,15 +1169,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                     if (stDBEntry.strSubType != "")
                     {
-                        if (nDatentyp == DataType.DataString || nDatentyp == DataType.DataHexString)
+                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                         {
                             nStringLength = Int32.Parse(stDBEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.DataSnapShotBelegt)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nWertPos = Int32.Parse(stDBEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.DataTriBoolValue)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nPositionHinten = stDBEntry.strSubType.IndexOf(',');
                             nGueltigkeitsbitLenge = Int32.Parse(stDBEntry.strSubType.Substring(nPositionHinten + 1));
@@ -1196,12 +1196,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.DataByte:
-                            case DataType.DataCharSigned:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 nWert = System.Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stDBEntry.nPos] = nWert;
                                 break;
-                            case DataType.DataBitWord:
+                            case DataType.BitsInByte:
                                 if (nPositionVorne > 7)
                                 {
                                     Int32 nWordDatenByte = 0;
@@ -1222,7 +1222,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     Regler.aDatentraegerabbild[stDBEntry.nPos] = (byte)(Regler.aDatentraegerabbild[stDBEntry.nPos] | (nWert << nPositionVorne));
                                 }
                                 break;
-                            case DataType.DataTriBoolValue:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 Int32 nTriBoolWertVorne = 0;
                                 Int32 nTriBoolWertHinten = 0;
                                 if (System.Convert.ToByte(a_data.intValue) == 2)
@@ -1269,7 +1269,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     Regler.aDatentraegerabbild[nGueltigkeitsbitLenge] = (byte)(Regler.aDatentraegerabbild[nGueltigkeitsbitLenge] | (nTriBoolWertHinten << nPositionVorne));
                                 }
                                 break;
-                            case DataType.DataSnapShotBelegt:
+                            case DataType.ByteWMZ1ModeOrTariff:
 
                                 if (nWertPos == 1)
                                 {
@@ -1282,14 +1282,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     Regler.aDatentraegerabbild[stDBEntry.nPos] = (byte)(Regler.aDatentraegerabbild[stDBEntry.nPos] | System.Convert.ToByte(a_data.intValue));
                                 }
                                 break;
-                            case DataType.DataWord:
-                            case DataType.DataHexWord:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 // Low word only, little-endian.
                                 Int32 dummy1 = System.Convert.ToUInt16(a_data.intValue);
                                 byte[] str = System.BitConverter.GetBytes(dummy1);
                                 System.Array.Copy(str, 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                 break;
-                            case DataType.DataCharZeroAtm:
+                            case DataType.ByteTemp:
                                 Int16 nIn16 = System.Convert.ToInt16(a_data.intValue);
                                 // -30..204 maps to 0..234, and -50..-31 maps to 235..254.
                                 if (-30 <= nIn16 && nIn16 <= 204)
@@ -1299,21 +1299,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 else nWert = System.Convert.ToByte(nIn16 + 285);
                                 Regler.aDatentraegerabbild[stDBEntry.nPos] = nWert;
                                 break;
-                            case DataType.DataCharZeroOne:
+                            case DataType.ByteRoomRef:
                                 dWert = a_data.doubleValue;
                                 Int32 nZeroOneWert = (Int32)(dWert * 2);
                                 Regler.aDatentraegerabbild[stDBEntry.nPos] = System.Convert.ToByte(nZeroOneWert);
                                 break;
-                            case DataType.DataDate:
+                            case DataType.DayOfYear:
                                 Int32 nDay = GetDate(a_data.Value);
                                 System.Array.Copy(System.BitConverter.GetBytes(nDay), 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                 break;
-                            case DataType.DataString:
+                            case DataType.Text:
                                 byte[] byTempString = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int z = 0; z < nStringLength; z++)
                                     Regler.aDatentraegerabbild[stDBEntry.nPos + z] = z < byTempString.Length ? byTempString[z] : (byte)0;
                                 break;
-                            case DataType.DataHexString:
+                            case DataType.ByteArray:
                                 string strValue;
                                 Int32 nLength = a_data.Value.Length;
                                 strValue = a_data.Value;
@@ -1448,11 +1448,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     {
                         // Per CO the layout is: directory node, then a node whose name is numeric,
                         // then its function blocks.
-                        a_data[i].directoryFlags |= (TDirectoryFlags.Visible);
+                        a_data[i].directoryFlags |= (TDirectoryFlags.FlagVisible);
                     }
                     else
                     {
-                        a_data[i].directoryFlags &= ~(TDirectoryFlags.Visible);
+                        a_data[i].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                     }
                     i++;
                     nCommItem = System.Convert.ToInt32(a_data[i].name);
@@ -1465,20 +1465,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     {
                         if (stCO.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags |= (TParameterFlags.Visible);
+                            a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                         }
                         else
                         {
-                            a_data[i].parameterFlags &= ~(TParameterFlags.Visible);
+                            a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                         }
                         FBStruct stFB = stCO.astFBs[nFB];
                         if (stFB.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags &= ~(TParameterFlags.Error);
+                            a_data[i].parameterFlags &= ~(TParameterFlags.FlagHide);
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= (TParameterFlags.Error);
+                            a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
                         }
 
                         i += 2;
@@ -1490,14 +1490,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             {
                                 if (stCO.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= (TParameterFlags.Visible);
+                                    a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~(TParameterFlags.Visible);
+                                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                 }
 
-                                a_data[i++].parameterFlags |= (TParameterFlags.Error);
+                                a_data[i++].parameterFlags |= (TParameterFlags.FlagHide);
                             }
                             i++;
                         }
@@ -1507,19 +1507,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             {
                                 if (stCO.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= (TParameterFlags.Visible);
+                                    a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~(TParameterFlags.Visible);
+                                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                 }
                                 if (stFB.aFBParameterSichtbar[nPA] == 1)
                                 {
-                                    a_data[i].parameterFlags &= ~(TParameterFlags.Error);
+                                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagHide);
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags |= (TParameterFlags.Error);
+                                    a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
                                 }
                                 i++;
                             }
@@ -1541,18 +1541,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     PAStruct stPA = l_stSichtbarkeit.astPAs[nPA];
                     if (stPA.bSichtbar == 1)
                     {
-                        a_data[i].directoryFlags |= (TDirectoryFlags.Visible);
+                        a_data[i].directoryFlags |= (TDirectoryFlags.FlagVisible);
                     }
                     else
                     {
-                        a_data[i].directoryFlags &= ~(TDirectoryFlags.Visible);
+                        a_data[i].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                     }
                     i++;
                     nCommItem = System.Convert.ToInt32(a_data[i].name);
                     // PA number 5 keeps its directory visible whatever the lock says.
                     if (nCommItem == 5)
                     {
-                        a_data[i - 1].directoryFlags |= (TDirectoryFlags.Visible);
+                        a_data[i - 1].directoryFlags |= (TDirectoryFlags.FlagVisible);
                     }
                     i++;
                     for (nCOant = 0; nCOant < stPA.nParameterAnzahl; nCOant++)
@@ -1561,15 +1561,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         // allow it.
                         if ((stPA.bSichtbar == 1 && stPA.aPAParameterSichtbar[nCOant] == 1))
                         {
-                            a_data[i].parameterFlags &= ~(TParameterFlags.Error);
-                            a_data[i].parameterFlags |= (TParameterFlags.Visible);
+                            a_data[i].parameterFlags &= ~(TParameterFlags.FlagHide);
+                            a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= (TParameterFlags.Error);
-                            a_data[i].parameterFlags &= ~(TParameterFlags.Visible);
+                            a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
+                            a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                            TParameterFlags WhspnFaultPattern = TParameterFlags.OutOfRange | TParameterFlags.Error;
+                            TParameterFlags WhspnFaultPattern = TParameterFlags.FlagInvalid | TParameterFlags.FlagHide;
                             if (a_data[i].name != "PAPARAMETERDUMMY")
                             {
                                 nCommItem = Int32.Parse(a_data[i].communicationItem);
@@ -1581,11 +1581,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 {
                                     if (nCommItem == aDoppelteSDCEintraegeMitAndererRange[z])
                                     {
-                                        a_data[i].parameterFlags &= ~(TParameterFlags.Visible);
-                                        if (((int)a_data[i].parameterFlags & (int)TParameterFlags.ValueDisplayed) == (int)TParameterFlags.ValueDisplayed)
+                                        a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                                        if (((int)a_data[i].parameterFlags & (int)TParameterFlags.FlagRangeError) == (int)TParameterFlags.FlagRangeError)
                                         {
                                             a_data[i].parameterFlags &= ~(WhspnFaultPattern);
-                                            a_data[i].parameterFlags &= ~(TParameterFlags.ValueDisplayed);
+                                            a_data[i].parameterFlags &= ~(TParameterFlags.FlagRangeError);
                                             a_data[i].Value = a_data[i].defaultValue;
                                             if (Double.Parse(a_data[i].Value) < a_data[i].minValue)
                                                 a_data[i].doubleValue = a_data[i].minValue;
@@ -1616,11 +1616,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                 }
                 if (aZPSichtbar[nZPant] == 1)
                 {
-                    a_data[i].directoryFlags |= (TDirectoryFlags.Visible);
+                    a_data[i].directoryFlags |= (TDirectoryFlags.FlagVisible);
                 }
                 else
                 {
-                    a_data[i].directoryFlags &= ~(TDirectoryFlags.Visible);
+                    a_data[i].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                 }
                 i++;
             }
@@ -1639,11 +1639,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             {
                 if (aHandSichtbar[nFBant] == 1)
                 {
-                    a_data[i].parameterFlags |= (TParameterFlags.Visible);
+                    a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                 }
                 else
                 {
-                    a_data[i].parameterFlags &= ~(TParameterFlags.Visible);
+                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
                 i++;
             }
@@ -1702,20 +1702,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             // flags into them from the first group.
             for (int NullSetzen = 0; NullSetzen < 4; NullSetzen++)
             {
-                a_data[i + 12 + NullSetzen].parameterFlags |= (TParameterFlags.Error);
-                a_data[i + 12 + NullSetzen].parameterFlags &= ~(TParameterFlags.Visible);
-                a_data[i + 12 + 4 + NullSetzen].parameterFlags |= (TParameterFlags.Error);
-                a_data[i + 12 + 4 + NullSetzen].parameterFlags &= ~(TParameterFlags.Visible);
+                a_data[i + 12 + NullSetzen].parameterFlags |= (TParameterFlags.FlagHide);
+                a_data[i + 12 + NullSetzen].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                a_data[i + 12 + 4 + NullSetzen].parameterFlags |= (TParameterFlags.FlagHide);
+                a_data[i + 12 + 4 + NullSetzen].parameterFlags &= ~(TParameterFlags.FlagVisible);
             }
 
             if(bV1 & bV3 & (nLebendigkeitV4Bit == 0))
             {
                 for (int a1b21 = 0; a1b21 < 4; a1b21++)
                 {
-                    a_data[i + 12 + a1b21].parameterFlags |= (TParameterFlags.Error);
-                    a_data[i + 12 + a1b21].parameterFlags &= ~(TParameterFlags.Visible);
-                    a_data[i + 12 + 4 + a1b21].parameterFlags |= (TParameterFlags.Error);
-                    a_data[i + 12 + 4 + a1b21].parameterFlags &= ~(TParameterFlags.Visible);
+                    a_data[i + 12 + a1b21].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 12 + a1b21].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                    a_data[i + 12 + 4 + a1b21].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 12 + 4 + a1b21].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1729,10 +1729,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     for (int a1 = 0; a1 < 4; a1++)
                     {
                         a_data[i + 12 + a1].parameterFlags = a_data[i + 8 + a1].parameterFlags;
-                        a_data[i + 8 + a1].parameterFlags |= (TParameterFlags.Error);
-                        a_data[i + 8 + a1].parameterFlags &= ~(TParameterFlags.Visible);
-                        a_data[i + 12 + 4 + a1].parameterFlags |= (TParameterFlags.Error);
-                        a_data[i + 12 + 4 + a1].parameterFlags &= ~(TParameterFlags.Visible);
+                        a_data[i + 8 + a1].parameterFlags |= (TParameterFlags.FlagHide);
+                        a_data[i + 8 + a1].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                        a_data[i + 12 + 4 + a1].parameterFlags |= (TParameterFlags.FlagHide);
+                        a_data[i + 12 + 4 + a1].parameterFlags &= ~(TParameterFlags.FlagVisible);
                     }
                 }
 
@@ -1741,10 +1741,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     for (int a2 = 0; a2 < 4; a2++)
                     {
                         a_data[i + 12 + 4 + a2].parameterFlags = a_data[i + 8 + a2].parameterFlags;
-                        a_data[i + 8 + a2].parameterFlags |= (TParameterFlags.Error);
-                        a_data[i + 8 + a2].parameterFlags &= ~(TParameterFlags.Visible);
-                        a_data[i + 12 + a2].parameterFlags |= (TParameterFlags.Error);
-                        a_data[i + 12 + a2].parameterFlags &= ~(TParameterFlags.Visible);
+                        a_data[i + 8 + a2].parameterFlags |= (TParameterFlags.FlagHide);
+                        a_data[i + 8 + a2].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                        a_data[i + 12 + a2].parameterFlags |= (TParameterFlags.FlagHide);
+                        a_data[i + 12 + a2].parameterFlags &= ~(TParameterFlags.FlagVisible);
                     }
                 }
             }
@@ -1754,8 +1754,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             {
                 for (int a1 = 0; a1 < 4; a1++)
                 {
-                    a_data[i + 8 + a1].parameterFlags |= (TParameterFlags.Error);
-                    a_data[i + 8 + a1].parameterFlags &= ~(TParameterFlags.Visible);
+                    a_data[i + 8 + a1].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 8 + a1].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
         }
@@ -1769,15 +1769,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             try
             {
                 Int32 nCommItem = Int32.Parse(a_data[ni].communicationItem);
-                    TParameterFlags WhpnFaultPattern = TParameterFlags.OutOfRange | TParameterFlags.Error;
+                    TParameterFlags WhpnFaultPattern = TParameterFlags.FlagInvalid | TParameterFlags.FlagHide;
                     for (int y = 0; y < aSDCEintraegeFBParameterOhneRangeError.Length; y++)
                     {
                         if (nCommItem == aSDCEintraegeFBParameterOhneRangeError[y])
                         {
-                            if (((int)a_data[ni].parameterFlags & (int)TParameterFlags.ValueDisplayed) == (int)TParameterFlags.ValueDisplayed)
+                            if (((int)a_data[ni].parameterFlags & (int)TParameterFlags.FlagRangeError) == (int)TParameterFlags.FlagRangeError)
                             {
                                 a_data[ni].parameterFlags &= ~(WhpnFaultPattern);
-                                a_data[ni].parameterFlags &= ~(TParameterFlags.ValueDisplayed);
+                                a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError);
                             }
                         }
                     }

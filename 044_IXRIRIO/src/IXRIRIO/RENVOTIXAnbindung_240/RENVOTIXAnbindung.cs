@@ -381,19 +381,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             // and mask 0.
                             if (stXMLDBEntry.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.STRING_TAB) || (nDatentyp == DataType.STRING))
+                                if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                                 {
                                     nParaFlagIndex = Int32.Parse(stXMLDBEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if (nDatentyp == DataType.BIT_ENTRY1)
+                                    if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nBit = Int32.Parse(stXMLDBEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if (nDatentyp == DataType.AUTO_MANU)
+                                        if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             // The subtype reads "bit,position". The bit number
                                             // applies both at nPos and at the second word, whose
@@ -414,8 +414,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE_ENTRY:
-                                case DataType.BYTE_ENTRY_INFO:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     {
                                         ITreeItem data = a_data[i];
                                         int value = Regler.aDatentraegerabbild[stXMLDBEntry.nPos];
@@ -424,7 +424,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.BIT_ENTRY:
+                                case DataType.BitsInByte:
                                     {
                                         int bitValue = 0;
 
@@ -435,7 +435,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.AUTO_MANU:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         int bitValue = 0;
                                         int bitValue1 = 0;
@@ -456,7 +456,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.BIT_ENTRY1:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Subtype 1 selects the low seven bits of the byte, giving
                                     // 0..127. Any other subtype selects bit 7 and yields 0 or 128,
                                     // not 0 or 1.
@@ -465,15 +465,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     else { a_data[i].Value = ((Regler.aDatentraegerabbild[stXMLDBEntry.nPos] & 0x80)).ToString(); }
 
                                     break;
-                                case DataType.WORD_ENTRY:
-                                case DataType.UINT:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     {
                                         UInt16 value = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stXMLDBEntry.nPos);
                                         a_data[i].Value = value.ToString();
 
                                         break;
                                     }
-                                case DataType.INT_ENTRY:
+                                case DataType.ByteTemp:
                                     {
                                         int bitValue = 0;
                                         int value = 0;
@@ -488,7 +488,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.PERCENT_VALUE:
+                                case DataType.ByteRoomRef:
                                     {
                                         // The byte holds the value in half steps, so 101 reads as
                                         // 50.5.
@@ -498,7 +498,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.TIMEBASE_ENTRY:
+                                case DataType.DayOfYear:
                                     {
                                         int value = BitConverter.ToInt16(Regler.aDatentraegerabbild, stXMLDBEntry.nPos);
                                         string strDatumReturn = "";
@@ -510,7 +510,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.STRING:
+                                case DataType.Text:
                                     {
                                         // Fixed field of nParaFlagIndex bytes. Trailing and
                                         // leading NUL padding is removed, so a field of all NULs
@@ -519,7 +519,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         a_data[i].Value = sValue;
                                         break;
                                     }
-                                case DataType.STRING_TAB:
+                                case DataType.ByteArray:
                                     {
                                         // Each byte becomes two uppercase hex digits, so a field
                                         // of 3 bytes 0xAB 0x01 0x00 reads as "AB0100".
@@ -596,19 +596,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                             if (stXMLDBEntry.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.STRING_TAB) || (nDatentyp == DataType.STRING))
+                                if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                                 {
                                     nParaFlagIndex = Int32.Parse(stXMLDBEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if (nDatentyp == DataType.BIT_ENTRY1)
+                                    if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nBit = Int32.Parse(stXMLDBEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if (nDatentyp == DataType.AUTO_MANU)
+                                        if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             nseparator = stXMLDBEntry.strSubType.IndexOf(',');
                                             nInvPosOlder = Int32.Parse(stXMLDBEntry.strSubType.Substring(nseparator + 1));
@@ -631,7 +631,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             // The duplicate handling applies only to items that are hidden
                             // (parameterFlags5) or marked with directFlag. Other items are always
                             // written.
-                            if (((a_data[i].parameterFlags & TParameterFlags.parameterFlags5) == TParameterFlags.parameterFlags5) || ((a_data[i].parameterFlags & TParameterFlags.directFlag) == TParameterFlags.directFlag))
+                            if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide) || ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                             {
                                 for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                                 {
@@ -673,7 +673,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                                     // given its value, but only if the first copy is not
                                                     // marked with directFlag.
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(ncommunicationsAdr))
-                                                        if (!((a_data[arrayOfDoppelteEintraege[j, 1]].parameterFlags & TParameterFlags.directFlag) == TParameterFlags.directFlag))
+                                                        if (!((a_data[arrayOfDoppelteEintraege[j, 1]].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                                                             a_data[arrayOfDoppelteEintraege[j, 1]].Value = a_data[i].Value;
 
                                                 }
@@ -692,14 +692,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             {
                                 switch (nDatentyp)
                                 {
-                                    case DataType.BYTE_ENTRY:
-                                    case DataType.BYTE_ENTRY_INFO:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         {
                                             nValue1 = Convert.ToByte(a_data[i].intValue);
                                             Regler.aDatentraegerabbild[stXMLDBEntry.nPos] = nValue1;
                                             break;
                                         }
-                                    case DataType.BIT_ENTRY:
+                                    case DataType.BitsInByte:
                                         {
                                             // Bit numbers above 7 go into the high byte. The word
                                             // is rebuilt little-endian so that the other 15 bits
@@ -736,7 +736,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                             break;
                                         }
-                                    case DataType.AUTO_MANU:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         {
                                             int bitValue = 0;
                                             int bitValue1 = 0;
@@ -795,7 +795,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                             break;
                                         }
-                                    case DataType.BIT_ENTRY1:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         {
                                             if (nBit == 1)
                                             {
@@ -816,8 +816,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                             }
                                             break;
                                         }
-                                    case DataType.WORD_ENTRY:
-                                    case DataType.UINT:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         {
                                             UInt16 nValueInt = Convert.ToUInt16(a_data[i].intValue);
                                             byte[] arrByteValue = BitConverter.GetBytes(nValueInt);
@@ -827,7 +827,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                             break;
                                         }
-                                    case DataType.INT_ENTRY:
+                                    case DataType.ByteTemp:
                                         {
                                             Int16 intValue = Convert.ToInt16(a_data[i].intValue);
                                             // This is the inverse of the read mapping. -30..204 is
@@ -841,7 +841,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                             break;
                                         }
-                                    case DataType.PERCENT_VALUE:
+                                    case DataType.ByteRoomRef:
                                         {
                                             dValue = a_data[i].doubleValue;
                                             // The cast truncates toward zero, so 50.5 becomes 101
@@ -852,7 +852,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                             break;
                                         }
-                                    case DataType.TIMEBASE_ENTRY:
+                                    case DataType.DayOfYear:
                                         {
                                             // Only the low two bytes of the int are stored; on a
                                             // little-endian machine that is day then month.
@@ -862,7 +862,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                             break;
                                         }
-                                    case DataType.STRING:
+                                    case DataType.Text:
                                         {
                                             byte[] asciiArray = Encoding.ASCII.GetBytes(a_data[i].Value);
 
@@ -873,7 +873,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                             for (int ind = 0; ind < nParaFlagIndex; ind++) Regler.aDatentraegerabbild[stXMLDBEntry.nPos + ind] = ind < asciiArray.Length ? asciiArray[ind] : (byte)0;
                                             break;
                                         }
-                                    case DataType.STRING_TAB:
+                                    case DataType.ByteArray:
                                         {
                                             Int32 HexStringValue = a_data[i].Value.Length;
 
@@ -1156,8 +1156,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             byte nValue1 = 0;
             switch (nDatentyp)
             {
-                case DataType.BYTE_ENTRY:
-                case DataType.BYTE_ENTRY_INFO:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     {
                         // Old files can hold bytes in hex. Any letter a..f switches to base 16, so
                         // "1F" gives 31, but "15" stays decimal 15.
@@ -1174,7 +1174,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         Regler.aDatentraegerabbild[dbEntry.nPos] = nValue1;
                         break;
                     }
-                case DataType.BIT_ENTRY:
+                case DataType.BitsInByte:
                     {
                         // BIT_ENTRY needs a numeric subtype here. In the tree paths an empty
                         // subtype silently meant bit 0.
@@ -1204,7 +1204,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                         break;
                     }
-                case DataType.BIT_ENTRY1:
+                case DataType.ByteWMZ1ModeOrTariff:
                     {
                         // The old file has no subtype here, so the parameter ID decides the half.
                         // 832 writes the low seven bits and 856 writes bit 7. Any other ID leaves
@@ -1225,8 +1225,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                         break;
                     }
-                case DataType.WORD_ENTRY:
-                case DataType.UINT:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     {
                         UInt16 nValueInt = Convert.ToUInt16(sValue);
 
@@ -1237,7 +1237,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                         break;
                     }
-                case DataType.INT_ENTRY:
+                case DataType.ByteTemp:
                     {
                         Int16 intValue = Convert.ToInt16(sValue);
                         // Same encoding as the tree path. -30..204 becomes value+30, and -50..-31
@@ -1247,7 +1247,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                         break;
                     }
-                case DataType.PERCENT_VALUE:
+                case DataType.ByteRoomRef:
                     {
                         double dValue = Convert.ToDouble(sValue);
                         // Half steps, as in the tree path. "50.5" becomes 101. The parse uses the
@@ -1258,7 +1258,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                         break;
                     }
-                case DataType.TIMEBASE_ENTRY:
+                case DataType.DayOfYear:
                     {
 
 
@@ -1269,7 +1269,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                         break;
                     }
-                case DataType.STRING:
+                case DataType.Text:
                     {
                         // For old files the field width comes straight from the subtype, and an
                         // empty subtype makes Int32.Parse throw.
@@ -1280,7 +1280,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         for (int ind = 0; ind < stringValueMaxLenth; ind++) Regler.aDatentraegerabbild[dbEntry.nPos + ind] = ind < asciiArray.Length ? asciiArray[ind] : (byte)0;
                         break;
                     }
-                case DataType.STRING_TAB:
+                case DataType.ByteArray:
                     {
                         Int32 stringValueMaxLenth = Int32.Parse(dbEntry.strSubType);
 
@@ -1340,19 +1340,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     {
                         if (stXMLDBEntry.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.STRING_TAB) || (nDatentyp == DataType.STRING))
+                            if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                             {
                                 nParaFlagIndex = Int32.Parse(stXMLDBEntry.strSubType);
                             }
                             else
                             {
-                                if (nDatentyp == DataType.BIT_ENTRY1)
+                                if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nBit = Int32.Parse(stXMLDBEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if (nDatentyp == DataType.AUTO_MANU)
+                                    if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         nseparator = stXMLDBEntry.strSubType.IndexOf(',');
                                         nInvPosOlder = Int32.Parse(stXMLDBEntry.strSubType.Substring(nseparator + 1));
@@ -1375,14 +1375,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         {
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE_ENTRY:
-                                case DataType.BYTE_ENTRY_INFO:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     {
                                         nValue = Convert.ToByte(a_data.intValue);
                                         Regler.aDatentraegerabbild[stXMLDBEntry.nPos] = nValue;
                                         break;
                                     }
-                                case DataType.BIT_ENTRY:
+                                case DataType.BitsInByte:
                                     {
                                         if (nBitPos > 7)
                                         {
@@ -1409,7 +1409,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.AUTO_MANU:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         int bitValue = 0;
                                         int bitValue1 = 0;
@@ -1462,7 +1462,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.BIT_ENTRY1:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     {
                                         if (nBit == 1)
                                         {
@@ -1478,8 +1478,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         }
                                         break;
                                     }
-                                case DataType.WORD_ENTRY:
-                                case DataType.UINT:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     {
                                         UInt16 nValueInt = Convert.ToUInt16(a_data.intValue);
                                         byte[] arrByteValue = BitConverter.GetBytes(nValueInt);
@@ -1489,7 +1489,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.INT_ENTRY:
+                                case DataType.ByteTemp:
                                     {
                                         Int16 intValue = Convert.ToInt16(a_data.intValue);
                                         // Same encoding as the bulk copy. -30..204 becomes
@@ -1501,7 +1501,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.PERCENT_VALUE:
+                                case DataType.ByteRoomRef:
                                     {
                                         dValue = a_data.doubleValue;
                                         UInt16 nValueInt = (UInt16)(dValue * 2);
@@ -1509,7 +1509,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.TIMEBASE_ENTRY:
+                                case DataType.DayOfYear:
                                     {
                                         int nValueInt = GetDate(a_data.Value);
                                         byte[] arrByteDate = BitConverter.GetBytes(nValueInt);
@@ -1517,14 +1517,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case DataType.STRING:
+                                case DataType.Text:
                                     {
                                         byte[] asciiArray = Encoding.ASCII.GetBytes(a_data.Value);
 
                                         for (int ind = 0; ind < nParaFlagIndex; ind++) Regler.aDatentraegerabbild[stXMLDBEntry.nPos + ind] = ind < asciiArray.Length ? asciiArray[ind] : (byte)0;
                                         break;
                                     }
-                                case DataType.STRING_TAB:
+                                case DataType.ByteArray:
                                     {
                                         Int32 HexStringValue = a_data.Value.Length;
 
@@ -1565,14 +1565,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             {
                 int nCommunicationItemAdr = Int32.Parse(a_data[ni].communicationItem);
 
-                TParameterFlags parameterFlagRangeErrorFBParam = TParameterFlags.parameterFlags10 | TParameterFlags.parameterErrorFlag;
+                TParameterFlags parameterFlagRangeErrorFBParam = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit;
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                     if (nCommunicationItemAdr == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.parameterTestFlag) == TParameterFlags.parameterTestFlag)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~parameterFlagRangeErrorFBParam; //Error-Flag Range löschen
-                            a_data[ni].parameterFlags &= ~TParameterFlags.parameterTestFlag;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
             }
@@ -1706,8 +1706,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                     // Each CO starts with a directory item. The next item's name must be an
                     // integer (the CO type used below), and its FBs follow after that.
-                    if (stCO.bSichtbar == 1) { a_data[i].directoryFlags |= TDirectoryFlags.directFlag; }
-                    else { a_data[i].directoryFlags &= ~TDirectoryFlags.directFlag; }
+                    if (stCO.bSichtbar == 1) { a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible; }
+                    else { a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible; }
                     i = i + 1;
                     DTtemp = Convert.ToInt32(a_data[i].name);
                     i = i + 1;
@@ -1716,12 +1716,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     {
                         // Every FB and FB parameter takes its directFlag from the CO's visibility.
                         // Its own visibility only toggles parameterFlags5.
-                        if (stCO.bSichtbar == 1) { a_data[i].parameterFlags |= TParameterFlags.directFlag; }
-                        else { a_data[i].parameterFlags &= ~TParameterFlags.directFlag; }
+                        if (stCO.bSichtbar == 1) { a_data[i].parameterFlags |= TParameterFlags.FlagVisible; }
+                        else { a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible; }
 
                         FBStruct stFB = stCO.astFBs[m];
-                        if (stFB.bSichtbar == 1) { a_data[i].parameterFlags &= ~TParameterFlags.parameterFlags5; }
-                        else { a_data[i].parameterFlags |= TParameterFlags.parameterFlags5; }
+                        if (stFB.bSichtbar == 1) { a_data[i].parameterFlags &= ~TParameterFlags.FlagHide; }
+                        else { a_data[i].parameterFlags |= TParameterFlags.FlagHide; }
 
                         // Skips the FB item and the item after it, landing on the first FB
                         // parameter.
@@ -1733,10 +1733,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         {
                             while (a_data[i].name != "FBPARAMETERENDE")
                             {
-                                if (stCO.bSichtbar == 1) { a_data[i].parameterFlags |= TParameterFlags.directFlag; }
-                                else { a_data[i].parameterFlags &= ~TParameterFlags.directFlag; }
+                                if (stCO.bSichtbar == 1) { a_data[i].parameterFlags |= TParameterFlags.FlagVisible; }
+                                else { a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible; }
 
-                                a_data[i++].parameterFlags |= TParameterFlags.parameterFlags5;
+                                a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             i++;
                         }
@@ -1744,11 +1744,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         {
                             for (j[0] = 0; j[0] < stFB.nFBParameterAnzahl; j[0]++) //FB-Parameter
                             {
-                                if (stCO.bSichtbar == 1) { a_data[i].parameterFlags |= TParameterFlags.directFlag; }
-                                else { a_data[i].parameterFlags &= ~TParameterFlags.directFlag; }
+                                if (stCO.bSichtbar == 1) { a_data[i].parameterFlags |= TParameterFlags.FlagVisible; }
+                                else { a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible; }
 
-                                if (stFB.aFBParameterSichtbar[j[0]] == 1) { a_data[i].parameterFlags &= ~TParameterFlags.parameterFlags5; }
-                                else { a_data[i].parameterFlags |= TParameterFlags.parameterFlags5; }
+                                if (stFB.aFBParameterSichtbar[j[0]] == 1) { a_data[i].parameterFlags &= ~TParameterFlags.FlagHide; }
+                                else { a_data[i].parameterFlags |= TParameterFlags.FlagHide; }
                                 i++;
                             }
 
@@ -1759,13 +1759,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             {
                                 for (int k = 0; k < 5; k++)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.parameterFlags5;
-                                    a_data[i].parameterFlags &= ~TParameterFlags.directFlag;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagHide;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                                    if ((a_data[i].parameterFlags & (TParameterFlags.parameterFlags10 | TParameterFlags.parameterErrorFlag | TParameterFlags.parameterTestFlag)) != 0)
+                                    if ((a_data[i].parameterFlags & (TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit | TParameterFlags.FlagRangeError)) != 0)
                                     {
                                         a_data[i].Value = a_data[i].defaultValue;
-                                        a_data[i].parameterFlags &= ~(TParameterFlags.parameterFlags10 | TParameterFlags.parameterErrorFlag | TParameterFlags.parameterTestFlag);  //reset des Range Errorflags
+                                        a_data[i].parameterFlags &= ~(TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit | TParameterFlags.FlagRangeError);  //reset des Range Errorflags
                                     }
                                     i++;
                                 }
@@ -1796,13 +1796,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                     // Each plant starts with a directory item followed by an item whose name is
                     // its numeric communication address.
-                    if (stPA.bSichtbar == 1) { a_data[i].directoryFlags |= TDirectoryFlags.directFlag; }
-                    else { a_data[i].directoryFlags &= ~TDirectoryFlags.directFlag; }
+                    if (stPA.bSichtbar == 1) { a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible; }
+                    else { a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible; }
                     i = i + 1;
                     nCommunicationItemAdr = Convert.ToInt32(a_data[i].name);
                     // The plant with address 5 always keeps its directory visible, whatever its
                     // lock says.
-                    if (nCommunicationItemAdr == 5) { a_data[i - 1].directoryFlags |= TDirectoryFlags.directFlag; }
+                    if (nCommunicationItemAdr == 5) { a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible; }
                     i = i + 1;
 
                     for (m = 0; m < stPA.nParameterAnzahl; m++)  //PA-parameter
@@ -1812,15 +1812,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         // visible.
                         if ((stPA.bSichtbar == 1) && (stPA.aPAParameterSichtbar[m] == 1))          
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.parameterFlags5;
-                            a_data[i].parameterFlags |= TParameterFlags.directFlag;    
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;    
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.parameterFlags5;    //sonst
-                            a_data[i].parameterFlags &= ~TParameterFlags.directFlag;      
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;    //sonst
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;      
 
-                            TParameterFlags parameterFlagRangeErrorPAParam = TParameterFlags.parameterFlags10 | TParameterFlags.parameterErrorFlag; 
+                            TParameterFlags parameterFlagRangeErrorPAParam = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit; 
 
                             // Dummy entries have no communication address and are only hidden.
                             if (a_data[i].name != "PAPARAMETERDUMMY")
@@ -1836,12 +1836,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     // later from carrying an out-of-range value.
                                     if (nCommunicationItemAdr == aDoppelteSDCEintraegeMitAndererRange[w])
                                     {
-                                        a_data[i].parameterFlags &= ~TParameterFlags.directFlag;              //Sichtbarlegung nicht mehr im Projektbrowser möglich
+                                        a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;              //Sichtbarlegung nicht mehr im Projektbrowser möglich
 
-                                        if ((a_data[i].parameterFlags & TParameterFlags.parameterTestFlag) == TParameterFlags.parameterTestFlag)
+                                        if ((a_data[i].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[i].parameterFlags &= ~parameterFlagRangeErrorPAParam; //Error-Flag Range maskieren
-                                            a_data[i].parameterFlags &= ~TParameterFlags.parameterTestFlag;
+                                            a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
 
                                             a_data[i].Value = a_data[i].defaultValue;
 
@@ -1880,8 +1880,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     i = i + 1;
                 }
 
-                if (pb[n] == 1) { a_data[i].directoryFlags |= TDirectoryFlags.directFlag; }
-                else { a_data[i].directoryFlags &= ~TDirectoryFlags.directFlag; }
+                if (pb[n] == 1) { a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible; }
+                else { a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible; }
 
                 i = i + 1;
             }
@@ -1906,8 +1906,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
             for (n = 0; n < stVerriegelungen.stHandbetrieb.nAnzahlItems; n++)
             {
-                if (pb1[n] == 1) { a_data[i].parameterFlags |= TParameterFlags.directFlag; }
-                else { a_data[i].parameterFlags &= ~TParameterFlags.directFlag; }
+                if (pb1[n] == 1) { a_data[i].parameterFlags |= TParameterFlags.FlagVisible; }
+                else { a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible; }
 
                 i = i + 1;
             }
@@ -1950,14 +1950,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
 
 
-                a_data[i + 12 + n].parameterFlags |= TParameterFlags.parameterFlags5;
-                a_data[i + 12 + n].parameterFlags &= ~TParameterFlags.directFlag;
+                a_data[i + 12 + n].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + n].parameterFlags &= ~TParameterFlags.FlagVisible;
 
 
 
 
-                a_data[i + 12 + 4 + n].parameterFlags |= TParameterFlags.parameterFlags5;
-                a_data[i + 12 + 4 + n].parameterFlags &= ~TParameterFlags.directFlag;
+                a_data[i + 12 + 4 + n].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + 4 + n].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
 
@@ -1966,11 +1966,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             {
                 for (n = 0; n < 4; n++)
                 {
-                    a_data[i + 12 + n].parameterFlags |= TParameterFlags.parameterFlags5;
-                    a_data[i + 12 + n].parameterFlags &= ~TParameterFlags.directFlag;
+                    a_data[i + 12 + n].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + n].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[i + 12 + 4 + n].parameterFlags |= TParameterFlags.parameterFlags5;
-                    a_data[i + 12 + 4 + n].parameterFlags &= ~TParameterFlags.directFlag;
+                    a_data[i + 12 + 4 + n].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + n].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // With PU and RES set and PU combo 0, group 8..11's flags move to group 12..15. Group
@@ -1980,11 +1980,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                 for (n = 0; n < 4; n++)
                 {
                     a_data[i + 12 + n].parameterFlags = a_data[i + 8 + n].parameterFlags;
-                    a_data[i + 8 + n].parameterFlags |= TParameterFlags.parameterFlags5;
-                    a_data[i + 8 + n].parameterFlags &= ~TParameterFlags.directFlag;
+                    a_data[i + 8 + n].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + n].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[i + 12 + 4 + n].parameterFlags |= TParameterFlags.parameterFlags5;
-                    a_data[i + 12 + 4 + n].parameterFlags &= ~TParameterFlags.directFlag;
+                    a_data[i + 12 + 4 + n].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + n].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // With PU and PTRL set and PTRL combo 0, group 8..11's flags move to group 16..19.
@@ -1995,11 +1995,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                 for (n = 0; n < 4; n++)
                 {
                     a_data[i + 12 + 4 + n].parameterFlags = a_data[i + 8 + n].parameterFlags;
-                    a_data[i + 8 + n].parameterFlags |= TParameterFlags.parameterFlags5;
-                    a_data[i + 8 + n].parameterFlags &= ~TParameterFlags.directFlag;
+                    a_data[i + 8 + n].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + n].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[i + 12 + n].parameterFlags |= TParameterFlags.parameterFlags5;
-                    a_data[i + 12 + n].parameterFlags &= ~TParameterFlags.directFlag;
+                    a_data[i + 12 + n].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + n].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 

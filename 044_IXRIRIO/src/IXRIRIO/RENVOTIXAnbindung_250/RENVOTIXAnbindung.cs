@@ -432,15 +432,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             // SELECTION, and a bit number for the rest.
                             if (stDBEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.TYPE_NETWORK_ADDR || nDatentyp == DataType.TYPE_STRING)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     stringLength = int.Parse(stDBEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.TYPE_BINARYVALUE_1)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nValue = int.Parse(stDBEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.TYPE_SELECTION)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nTemp = stDBEntry.strSubType.IndexOf(',');
                                     // For "3,120" the bit is 3 (mask 0x08) and the second bit of
@@ -460,21 +460,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             int zerOrOTemp;
                             switch (nDatentyp)
                             {
-                                case DataType.TYPE_UCHAR:
-                                case DataType.TYPE_CHAR: //ok wird genau wie UCHAR behandelt
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset: //ok wird genau wie UCHAR behandelt
                                     // The tree value is always shown unsigned, 0..255, for CHAR as
                                     // well as UCHAR.
                                     int nAbbildValue = Convert.ToInt32(Regler.aDatentraegerabbild[stDBEntry.nPos]);
                                     a_data[SppIndex].Value = (nAbbildValue).ToString();
                                     break;
-                                case DataType.TYPE_ARGM_ACT_S2_CONT:// processCO4ValveDirection in Trovis
+                                case DataType.BitsInByte:// processCO4ValveDirection in Trovis
                                     nRealBinaryValue = 0;
                                     // The 16-bit word is read little-endian, so bits 8..15 come
                                     // from byte nPos + 1.
                                     nRealBinaryValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stDBEntry.nPos) & nBitMask) >> nShift;
                                     a_data[SppIndex].Value = (nRealBinaryValue).ToString();
                                     break;
-                                case DataType.TYPE_SELECTION:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nRealBinaryValue = 0;
                                     zerOrOTemp = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stDBEntry.nPos) & nBitMask) >> nShift;
                                     // The value takes two bits: if the bit at the offset position
@@ -486,7 +486,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         nRealBinaryValue = zerOrOTemp;
                                     a_data[SppIndex].Value = (nRealBinaryValue).ToString();
                                     break;
-                                case DataType.TYPE_BINARYVALUE_1://Export
+                                case DataType.ByteWMZ1ModeOrTariff://Export
                                     if (nValue == 1)
                                     {
                                         // Selector 1 gives the low seven bits (0..127); any other
@@ -499,12 +499,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         a_data[SppIndex].Value = ((int)(Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x80)).ToString();
                                     }
                                     break;
-                                case DataType.TYPE_USHORT: //ok
-                                case DataType.TYPE_FLAG:
+                                case DataType.Int16Intel: //ok
+                                case DataType.Int16IntelMDBReg:
                                     Wert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDBEntry.nPos);
                                     a_data[SppIndex].Value = (Wert).ToString();
                                     break;
-                                case DataType.TYPE_TEMPVALUE:
+                                case DataType.ByteTemp:
                                     zerOrOTemp = Convert.ToInt16(Regler.aDatentraegerabbild[stDBEntry.nPos]);
 
                                     // Bytes 0..234 hold -30..204 with an offset of 30; bytes
@@ -513,13 +513,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Wert = ((zerOrOTemp >= 0) && (zerOrOTemp <= 234) ? zerOrOTemp - 30 : zerOrOTemp - 285);
                                     a_data[SppIndex].Value = (Wert).ToString();
                                     break;
-                                case DataType.TYPE_DOUBLE:
+                                case DataType.ByteRoomRef:
                                     // Half-unit steps: byte 45 gives 22.5, so the range is
                                     // 0..127.5.
                                     doubleValue = Regler.aDatentraegerabbild[stDBEntry.nPos] / 2.0;
                                     a_data[SppIndex].Value = (doubleValue).ToString();
                                     break;
-                                case DataType.TYPE_DATE:
+                                case DataType.DayOfYear:
                                     Wert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDBEntry.nPos);
 
                                     string DayValue = "";
@@ -529,13 +529,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     SetDayOfYear((Wert >> 8 & 0x0FF), (Wert & 0x0FF), ref DayValue);
                                     a_data[SppIndex].Value = DayValue;
                                     break;
-                                case DataType.TYPE_STRING:
+                                case DataType.Text:
                                     // Trailing zero bytes are removed so that a padded field gives
                                     // the plain text.
                                     tempStr = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stDBEntry.nPos, stringLength).Trim(new char[] { '\0' });
                                     a_data[SppIndex].Value = tempStr;
                                     break;
-                                case DataType.TYPE_NETWORK_ADDR:
+                                case DataType.ByteArray:
                                     StringBuilder buffer = new StringBuilder(stringLength * 2);
 
                                     for (int i = 0; i < stringLength; ++i)
@@ -598,15 +598,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             int heatingOffsetValue = 99999;
                             if (stDBEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.TYPE_NETWORK_ADDR || nDatentyp == DataType.TYPE_STRING)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     stringLength = int.Parse(stDBEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.TYPE_BINARYVALUE_1)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nValue = int.Parse(stDBEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.TYPE_SELECTION)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nTemp = stDBEntry.strSubType.IndexOf(',');
                                     heatingOffsetValue = int.Parse(stDBEntry.strSubType.Substring(nTemp + 1));
@@ -624,8 +624,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             // matched.
                             bool letzteRedondateSDCvonAusnahmenKontrolle = true;
 
-                            if ((a_data[index].parameterFlags & TParameterFlags.PARAMETER_HIDDEN) == TParameterFlags.PARAMETER_HIDDEN ||
-                                (a_data[index].parameterFlags & TParameterFlags.PARAMETER_DISPLAY_ONLY) == TParameterFlags.PARAMETER_DISPLAY_ONLY)
+                            if ((a_data[index].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide ||
+                                (a_data[index].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                             {
                                 for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                 {
@@ -656,7 +656,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                                 {
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(communicationItemZahl))
                                                     {
-                                                        if ((a_data[ausnahmeNAredundant[i, 1]].parameterFlags & TParameterFlags.PARAMETER_DISPLAY_ONLY) != TParameterFlags.PARAMETER_DISPLAY_ONLY)
+                                                        if ((a_data[ausnahmeNAredundant[i, 1]].parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible)
                                                             a_data[ausnahmeNAredundant[i, 1]].Value = a_data[index].Value;
                                                     }
                                                 }
@@ -671,12 +671,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 switch (nDatentyp)
                                 {
-                                    case DataType.TYPE_UCHAR:
-                                    case DataType.TYPE_CHAR:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         bValue = Convert.ToByte(a_data[index].intValue);
                                         Regler.aDatentraegerabbild[stDBEntry.nPos] = bValue;
                                         break;
-                                    case DataType.TYPE_ARGM_ACT_S2_CONT://processCO4ValveDirection in Trovis
+                                    case DataType.BitsInByte://processCO4ValveDirection in Trovis
                                         // With a bit number above 7 the bit lies in the second
                                         // byte, so both bytes are joined into a little-endian
                                         // word, changed and split back.
@@ -703,7 +703,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                             Regler.aDatentraegerabbild[stDBEntry.nPos] |= (byte)(bValue << nShift);
                                         }
                                         break;
-                                    case DataType.TYPE_SELECTION:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         int l1 = 0;
                                         int l2 = 0;
                                         // Value 2 is stored as (0,0), 1 as (1,1) and 0 as (0,1)
@@ -760,7 +760,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                         break;
 
-                                    case DataType.TYPE_BINARYVALUE_1:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         if (nValue == 1)//derZeitraum
                                         {
                                             // Selector 1 keeps bit 7 and ORs the value into the
@@ -776,15 +776,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                             Regler.aDatentraegerabbild[stDBEntry.nPos] |= Convert.ToByte(a_data[index].intValue);
                                         }
                                         break;
-                                    case DataType.TYPE_USHORT:
-                                    case DataType.TYPE_FLAG:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         // Convert.ToUInt16 throws for values below 0 or above
                                         // 65535, and the catch below then leaves those two bytes
                                         // unchanged.
                                         byte[] Temparr = BitConverter.GetBytes(Convert.ToUInt16(a_data[index].intValue));
                                         Array.Copy(Temparr, 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                         break;
-                                    case DataType.TYPE_TEMPVALUE:
+                                    case DataType.ByteTemp:
                                         int tempNSdcValue;
                                         int temint;
                                         tempNSdcValue = Convert.ToInt16(a_data[index].intValue);
@@ -793,27 +793,27 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         temint = (tempNSdcValue >= -30 && tempNSdcValue <= 204 ? tempNSdcValue + 30 : tempNSdcValue + 285);
                                         Regler.aDatentraegerabbild[stDBEntry.nPos] = Convert.ToByte(temint);
                                         break;
-                                    case DataType.TYPE_DOUBLE:
+                                    case DataType.ByteRoomRef:
                                         doubleValue = a_data[index].doubleValue;
                                         // The cast cuts off the fraction: 22.7 gives 45.4, stored
                                         // as 45; Convert.ToByte throws above 127.5.
                                         temint = (int)(doubleValue * 2.0);
                                         Regler.aDatentraegerabbild[stDBEntry.nPos] = Convert.ToByte(temint);
                                         break;
-                                    case DataType.TYPE_DATE:
+                                    case DataType.DayOfYear:
                                         temint = GetDate(a_data[index].Value);
                                         // Only the two low bytes of the int are copied, month high
                                         // and day low, for example day 64 gives 0x0305.
                                         Array.Copy(BitConverter.GetBytes(temint), 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                         break;
-                                    case DataType.TYPE_STRING:
+                                    case DataType.Text:
                                         byte[] tempArray = Encoding.ASCII.GetBytes(a_data[index].Value);
                                         // The text is cut or zero-padded to exactly stringLength
                                         // bytes, so the next field is never touched.
                                         for (int i = 0; i < stringLength; i++)
                                             Regler.aDatentraegerabbild[stDBEntry.nPos + i] = i < tempArray.Length ? tempArray[i] : (byte)0;
                                         break;
-                                    case DataType.TYPE_NETWORK_ADDR:
+                                    case DataType.ByteArray:
                                         int hexStringLength = a_data[index].Value.Length;
                                         string hexString = a_data[index].Value;
                                         // Short input is padded on the right with '0': length 3
@@ -1083,15 +1083,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     int heatingOffsetValue = 99999;
                     if (stDBEntry.strSubType != "")
                     {
-                        if (nDatentyp == DataType.TYPE_NETWORK_ADDR || nDatentyp == DataType.TYPE_STRING)
+                        if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                         {
                             stringLength = int.Parse(stDBEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.TYPE_BINARYVALUE_1)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nValue = int.Parse(stDBEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.TYPE_SELECTION)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nTemp = stDBEntry.strSubType.IndexOf(',');
                             heatingOffsetValue = int.Parse(stDBEntry.strSubType.Substring(nTemp + 1));
@@ -1109,12 +1109,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.TYPE_UCHAR:
-                            case DataType.TYPE_CHAR:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 bValue = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stDBEntry.nPos] = bValue;
                                 break;
-                            case DataType.TYPE_ARGM_ACT_S2_CONT://processCO4ValveDirection in Trovis
+                            case DataType.BitsInByte://processCO4ValveDirection in Trovis
                                 if (nShift > 7)
                                 {
                                     int nTempValueArgmActS2Cont = 0;
@@ -1136,7 +1136,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 }
                                 break;
 
-                            case DataType.TYPE_SELECTION:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int l1 = 0;
                                 int l2 = 0;
                                 if (Convert.ToByte(a_data.intValue) == 2)
@@ -1189,7 +1189,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 }
 
                                 break;
-                            case DataType.TYPE_BINARYVALUE_1:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nValue == 1)//derZeitraum
                                 {
                                     Regler.aDatentraegerabbild[stDBEntry.nPos] &= 0x80;
@@ -1201,34 +1201,34 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Regler.aDatentraegerabbild[stDBEntry.nPos] |= Convert.ToByte(a_data.intValue);
                                 }
                                 break;
-                            case DataType.TYPE_USHORT:
-                            case DataType.TYPE_FLAG:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 int tempint5 = Convert.ToUInt16(a_data.intValue);
                                 byte[] Temparr = BitConverter.GetBytes(tempint5);
                                 Array.Copy(Temparr, 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                 break;
-                            case DataType.TYPE_TEMPVALUE:
+                            case DataType.ByteTemp:
                                 int tempNSdcValue;
                                 int temint;
                                 tempNSdcValue = Convert.ToInt16(a_data.intValue);
                                 temint = (tempNSdcValue >= -30 && tempNSdcValue <= 204 ? tempNSdcValue + 30 : tempNSdcValue + 285);
                                 Regler.aDatentraegerabbild[stDBEntry.nPos] = Convert.ToByte(temint);
                                 break;
-                            case DataType.TYPE_DOUBLE:
+                            case DataType.ByteRoomRef:
                                 doubleValue = a_data.doubleValue;
                                 temint = (int)(doubleValue * 2.0);
                                 Regler.aDatentraegerabbild[stDBEntry.nPos] = Convert.ToByte(temint);
                                 break;
-                            case DataType.TYPE_DATE:
+                            case DataType.DayOfYear:
                                 temint = GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes(temint), 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                 break;
-                            case DataType.TYPE_STRING:
+                            case DataType.Text:
                                 byte[] tempArray = Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < stringLength; i++)
                                     Regler.aDatentraegerabbild[stDBEntry.nPos + i] = i < tempArray.Length ? tempArray[i] : (byte)0;
                                 break;
-                            case DataType.TYPE_NETWORK_ADDR:
+                            case DataType.ByteArray:
                                 int hexStringLength = a_data.Value.Length;
                                 string hexString = a_data.Value;
                                 for (int i = hexStringLength; i < stringLength * 2; i++)
@@ -1259,8 +1259,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             byte bValue = new byte();
             switch (nDatentyp)
             {
-                case DataType.TYPE_UCHAR:
-                case DataType.TYPE_CHAR:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // A value containing a-f letters is read as hex; otherwise decimal, so "10"
                     // gives 10, not 0x10.
                     if (sValue.IndexOfAny("abcdefABCDEF".ToCharArray()) != -1)
@@ -1273,7 +1273,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = bValue;
                     break;
-                case DataType.TYPE_ARGM_ACT_S2_CONT:// processCO4ValveDirection in Trovis
+                case DataType.BitsInByte:// processCO4ValveDirection in Trovis
                     int nShift = int.Parse(dbEntry.strSubType);
                     int nBitMask = 1 << nShift;
 
@@ -1298,7 +1298,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     }
 
                     break;
-                case DataType.TYPE_BINARYVALUE_1:
+                case DataType.ByteWMZ1ModeOrTariff:
                     // Which half of the byte is written is chosen by the parameter Id (832 low
                     // seven bits, 856 bit 7), not by the subtype; other Ids write nothing.
                     if (Olda_data.Id == "832")//derZeitraum
@@ -1312,35 +1312,35 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         Regler.aDatentraegerabbild[dbEntry.nPos] |= Convert.ToByte(sValue);
                     }
                     break;
-                case DataType.TYPE_USHORT:
-                case DataType.TYPE_FLAG:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     int tempint5 = Convert.ToUInt16(sValue);
                     byte[] Temparr = BitConverter.GetBytes(tempint5);
                     Array.Copy(Temparr, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.TYPE_TEMPVALUE:
+                case DataType.ByteTemp:
                     int tempNSdcValue;
                     int temint;
                     tempNSdcValue = Convert.ToInt16(sValue);
                     temint = (tempNSdcValue >= -30 && tempNSdcValue <= 204 ? tempNSdcValue + 30 : tempNSdcValue + 285);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temint);
                     break;
-                case DataType.TYPE_DOUBLE:
+                case DataType.ByteRoomRef:
                     double doubleValue = Convert.ToDouble(sValue);
                     temint = (int)(doubleValue * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temint);
                     break;
-                case DataType.TYPE_DATE:
+                case DataType.DayOfYear:
                     int nDatum = GetDate(sValue);
                     Array.Copy(BitConverter.GetBytes(nDatum), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.TYPE_STRING:
+                case DataType.Text:
                     int stringLength = int.Parse(dbEntry.strSubType);
                     byte[] tempArray = Encoding.ASCII.GetBytes(sValue);
                     for (int i = 0; i < stringLength; ++i)
                         Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < tempArray.Length ? tempArray[i] : (byte)0);
                     break;
-                case DataType.TYPE_NETWORK_ADDR:
+                case DataType.ByteArray:
 
                     int nValue = int.Parse(dbEntry.strSubType);
                     int hexStringLength = sValue.Length;
@@ -1355,17 +1355,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                 // These types are not placed in the old image, so their bytes keep their earlier
                 // value.
-                case DataType.TYPE_ARGM_ACT_S2_CONT_1:
+                case DataType.Int16IntelElement:
                     break;
-                case DataType.TYPE_BINARYVALUE_2:
+                case DataType.ArrayOf12Bytes:
                     break;
-                case DataType.TYPE_BINARYVALUE_3:
+                case DataType.CoilByte:
                     break;
-                case DataType.TYPE_BINARYVALUE:
+                case DataType.Int16IntelMDBRegArray:
                     break;
-                case DataType.TYPE_SELECTION:
+                case DataType.ErrMsgCodeFrom2Reg:
                     break;
-                case DataType.TYPE_BINARYVALUE_4:
+                case DataType.ByteWMZAllBits:
                     break;
                 default:
                     break;
@@ -1478,11 +1478,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // block in it display-only.
                     if (stCO.bSichtbar == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.DIRECTORY_HIDDEN;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.DIRECTORY_HIDDEN;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     nIndex++;
@@ -1499,11 +1499,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                         if (stCO.bSichtbar == 1) //globale Sichtbarkeitsflag
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
 
 
@@ -1513,11 +1513,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         // it.
                         if (stFB.bSichtbar == 1) //Einzelne Flag 
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_HIDDEN;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                         }
 
                         nIndex++;
@@ -1533,14 +1533,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                 if (stCO.bSichtbar == 1) //globale Sichtbarkeitsflag
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
-                                a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
+                                a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             nIndex++;
                         }
@@ -1551,20 +1551,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                 if (stCO.bSichtbar == 1) //globale Sichtbarkeitsflag
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 if (stFB.aFBParameterSichtbar[nFBParameter] == 1) // Einzelne Flags
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_HIDDEN;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 nIndex++;
                             }
@@ -1576,12 +1576,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 for (k = 0; k < 5; k++)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
-                                    if ((a_data[nIndex].parameterFlags & (TParameterFlags.PARAMETER_OUT_OF_RANGE | TParameterFlags.PARAMETER_VALUE_INVALID | TParameterFlags.PARAMETER_READ_ERROR)) != 0)
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                    if ((a_data[nIndex].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         a_data[nIndex].Value = a_data[nIndex].defaultValue;
-                                        a_data[nIndex].parameterFlags &= ~(TParameterFlags.PARAMETER_OUT_OF_RANGE | TParameterFlags.PARAMETER_VALUE_INVALID | TParameterFlags.PARAMETER_READ_ERROR);
+                                        a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit);
                                     }
                                     nIndex++;
 
@@ -1608,11 +1608,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                     if (stPA.bSichtbar == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.DIRECTORY_HIDDEN;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.DIRECTORY_HIDDEN;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     nIndex++;
@@ -1621,7 +1621,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     nPANummer = Convert.ToInt32(a_data[nIndex].name);
                     if (nPANummer == 5)
                     {
-                        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.DIRECTORY_HIDDEN;
+                        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     nIndex++;
 
@@ -1631,14 +1631,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         // and then it is always read-only; otherwise it is hidden and editable.
                         if (stPA.bSichtbar == 1 && stPA.aPAParameterSichtbar[nPAParameter] == 1)
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_HIDDEN;
-                            a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
-                            TParameterFlags paData_error_filter = TParameterFlags.PARAMETER_VALUE_INVALID | TParameterFlags.PARAMETER_READ_ERROR;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            TParameterFlags paData_error_filter = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit;
                             // Dummy placeholders have no communication item and are skipped so
                             // that int.Parse is not called on them.
                             if (a_data[nIndex].name != "PAPARAMETERDUMMY")
@@ -1648,11 +1648,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 {
                                     if (nValue == aDoppelteSDCEintraegeMitAndererRange[i])
                                     {
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
-                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.PARAMETER_OUT_OF_RANGE) == TParameterFlags.PARAMETER_OUT_OF_RANGE)
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[nIndex].parameterFlags &= ~paData_error_filter; //keine Fehlerflags mehr
-                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_OUT_OF_RANGE;//kein out of range
+                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagRangeError;//kein out of range
                                             // A hidden duplicate entry that is out of range gets
                                             // its default value, and is clamped to min or max if
                                             // the default also lies outside the range.
@@ -1687,11 +1687,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 }
                 if (zpOffsets[l] == 1)
                 {
-                    a_data[nIndex].directoryFlags |= TDirectoryFlags.DIRECTORY_HIDDEN;
+                    a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nIndex].directoryFlags &= ~TDirectoryFlags.DIRECTORY_HIDDEN;
+                    a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 nIndex++;
             }
@@ -1708,11 +1708,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             {
                 if (spa8_vent1_cond_last_adapt_lookup[l] == 1)
                 {
-                    a_data[nIndex].parameterFlags |= TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nIndex].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 nIndex++;
             }
@@ -1759,22 +1759,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             // one of them the flags of the source group.
             for (l = 0; l < 4; l++)
             {
-                a_data[nIndex + 12 + l].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                a_data[nIndex + 12 + l].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                a_data[nIndex + 12 + l].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + l].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                a_data[nIndex + 12 + 4 + l].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                a_data[nIndex + 12 + 4 + l].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                a_data[nIndex + 12 + 4 + l].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + 4 + l].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
             if (x && x4 && x5 == 0)
             {
                 for (l = 0; l < 4; l++)
                 {
-                    a_data[nIndex + 12 + l].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                    a_data[nIndex + 12 + l].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                    a_data[nIndex + 12 + l].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + l].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[nIndex + 12 + 4 + l].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                    a_data[nIndex + 12 + 4 + l].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                    a_data[nIndex + 12 + 4 + l].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + l].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1786,11 +1786,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 {
                     a_data[nIndex + 12 + l].parameterFlags = a_data[nIndex + 8 + l].parameterFlags;
 
-                    a_data[nIndex + 8 + l].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                    a_data[nIndex + 8 + l].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                    a_data[nIndex + 8 + l].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + l].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[nIndex + 12 + 4 + l].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                    a_data[nIndex + 12 + 4 + l].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                    a_data[nIndex + 12 + 4 + l].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + l].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1803,11 +1803,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 {
                     a_data[nIndex + 12 + 4 + l].parameterFlags = a_data[nIndex + 8 + l].parameterFlags;
 
-                    a_data[nIndex + 8 + l].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                    a_data[nIndex + 8 + l].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                    a_data[nIndex + 8 + l].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + l].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[nIndex + 12 + l].parameterFlags |= TParameterFlags.PARAMETER_HIDDEN;
-                    a_data[nIndex + 12 + l].parameterFlags &= ~TParameterFlags.PARAMETER_DISPLAY_ONLY;
+                    a_data[nIndex + 12 + l].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + l].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1823,16 +1823,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             try
             {
                 int nValue = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags paData_error_filter = TParameterFlags.PARAMETER_VALUE_INVALID | TParameterFlags.PARAMETER_READ_ERROR;
+                TParameterFlags paData_error_filter = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit;
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (nValue == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.PARAMETER_OUT_OF_RANGE) == TParameterFlags.PARAMETER_OUT_OF_RANGE)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~paData_error_filter; //keine Fehlerflags mehr
-                            a_data[ni].parameterFlags &= ~TParameterFlags.PARAMETER_OUT_OF_RANGE;//kein out of range
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;//kein out of range
                         }
                     }
                 }

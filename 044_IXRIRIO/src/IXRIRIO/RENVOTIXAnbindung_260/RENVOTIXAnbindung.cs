@@ -6,7 +6,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml;
-using TrovisDllGemeinsameKlassen.Globals;
 
 namespace IXRIRIO.RENVOTIXAnbindung_260
 {
@@ -428,15 +427,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             // SToeos, and a bit number for everything else.
                             if (db_data.strSubType != "")
                             {
-                                if ((DataType)Int32.Parse(db_data.strType) == DataType.STo8f64p8 || (DataType)Int32.Parse(db_data.strType) == DataType.CString)
+                                if ((DataType)Int32.Parse(db_data.strType) == DataType.ByteArray || (DataType)Int32.Parse(db_data.strType) == DataType.Text)
                                 {
                                     nStrLen = int.Parse(db_data.strSubType);
                                 }
-                                else if ((DataType)Int32.Parse(db_data.strType) == DataType.STogueltigkeit)
+                                else if ((DataType)Int32.Parse(db_data.strType) == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nFirst = int.Parse(db_data.strSubType);
                                 }
-                                else if ((DataType)Int32.Parse(db_data.strType) == DataType.SToeos)
+                                else if ((DataType)Int32.Parse(db_data.strType) == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // Subtype format "bitPos,offset", e.g. "3,250" means bit 3 at
                                     // nPos and bit 3 again at offset 250. Without a comma IndexOf
@@ -456,8 +455,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                             switch ((DataType)Int32.Parse(db_data.strType))
                             {
-                                case DataType.UINT8:
-                                case DataType.INT8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     ITreeItem aa_data = a_data[i];
                                     // INT8 is read as an unsigned byte here, so a stored 0xFF
                                     // shows as 255, not -1.
@@ -465,13 +464,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     aa_data.Value = Wert.ToString();
                                     break;
 
-                                case DataType.HB:
+                                case DataType.BitsInByte:
                                     // Always reads two bytes, so even a bit field in the last byte
                                     // of the image needs nPos + 1 to exist.
                                     i_wert = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)db_data.nPos) & bitMask) >> bitPos;
                                     a_data[i].Value = i_wert.ToString();
                                     break;
-                                case DataType.SToeos:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     i_wert = 0;
                                     int i_wert1 = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)db_data.nPos) & bitMask) >> bitPos;
                                     // The second bit lives at the subtype's offset. Together the
@@ -488,7 +487,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                     a_data[i].Value = i_wert.ToString();
                                     break;
-                                case DataType.STogueltigkeit:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Subtype 1 means this parameter owns the lower 7 bits of the
                                     // byte. Any other subtype means it owns bit 7.
                                     if (nFirst == 1) //Die Erste Abbildung von den Gültigkeiten
@@ -496,13 +495,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     else  //2.Abbildung von den Gültigkeiten
                                         a_data[i].Value = (Regler.aDatentraegerabbild[db_data.nPos] & 128).ToString();
                                     break;
-                                case DataType.UINT:
-                                case DataType.UINT16:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     int sWerteUINT16;
                                     sWerteUINT16 = System.BitConverter.ToUInt16(Regler.aDatentraegerabbild, (int)db_data.nPos);
                                     a_data[i].Value = sWerteUINT16.ToString();
                                     break;
-                                case DataType.INT:
+                                case DataType.ByteTemp:
                                     int Wert4;
                                     // Single-byte signed encoding with two ranges. Bytes 0 to 234
                                     // represent -30 to 204 (byte 50 gives 20). Bytes 235 to 255
@@ -514,12 +513,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         sWerteUINT16 = Wert4 - 285;
                                     a_data[i].Value = sWerteUINT16.ToString();
                                     break;
-                                case DataType.TEMPERATUREUNIT:
+                                case DataType.ByteRoomRef:
                                     // Stored in half-degree steps, e.g. byte 43 gives 21.5.
                                     d = Regler.aDatentraegerabbild[db_data.nPos] / 2.0;
                                     a_data[i].Value = d.ToString();
                                     break;
-                                case DataType.TDATUM:
+                                case DataType.DayOfYear:
                                     // High byte is the month and low byte the day, e.g. 0x020E is
                                     // 14 February, shown as day of year 45.
                                     int datumAsInt16 = System.BitConverter.ToInt16(Regler.aDatentraegerabbild, db_data.nPos);
@@ -527,14 +526,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     SetDayOfYear(datumAsInt16 >> 8 & 0xff, datumAsInt16 & 0xff, ref strDateSaetze);
                                     a_data[i].Value = strDateSaetze;
                                     break;
-                                case DataType.CString:
+                                case DataType.Text:
                                     string strString;
                                     // Fixed-length field padded with NUL bytes, which are trimmed
                                     // off for display. Bytes above 127 decode to '?' with ASCII.
                                     strString = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (Int32)db_data.nPos, nStrLen).Trim(new char[] { (char)0x0 });
                                     a_data[i].Value = strString;
                                     break;
-                                case DataType.STo8f64p8:
+                                case DataType.ByteArray:
                                     // Each byte becomes two hex digits, so a length of 8 gives a
                                     // 16-character string.
                                     StringBuilder sb = new StringBuilder(nStrLen * 2);
@@ -599,15 +598,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             Index = 99999;
                             if (db_data.strSubType != "")
                             {
-                                if ((DataType)Int32.Parse(db_data.strType) == DataType.STo8f64p8 || (DataType)Int32.Parse(db_data.strType) == DataType.CString)
+                                if ((DataType)Int32.Parse(db_data.strType) == DataType.ByteArray || (DataType)Int32.Parse(db_data.strType) == DataType.Text)
                                 {
                                     nStrLen = int.Parse(db_data.strSubType);
                                 }
-                                else if ((DataType)Int32.Parse(db_data.strType) == DataType.STogueltigkeit)
+                                else if ((DataType)Int32.Parse(db_data.strType) == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nFirst = int.Parse(db_data.strSubType);
                                 }
-                                else if ((DataType)Int32.Parse(db_data.strType) == DataType.SToeos)
+                                else if ((DataType)Int32.Parse(db_data.strType) == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     Pre1 = (int)db_data.strSubType.IndexOf(',');
                                     Index = int.Parse(db_data.strSubType.Substring(Pre1 + 1));
@@ -625,8 +624,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             bool zzz = true;
                             // Duplicate resolution applies only when the parameter is hidden or
                             // excluded from upload. Visible duplicates are always written.
-                            if (((int)a_data[i].parameterFlags & (int)TParameterFlags.noUpload) == (int)TParameterFlags.noUpload ||
-                                 ((int)a_data[i].parameterFlags & (int)TParameterFlags.notUserVisible) == (int)TParameterFlags.notUserVisible)
+                            if (((int)a_data[i].parameterFlags & (int)TParameterFlags.FlagHide) == (int)TParameterFlags.FlagHide ||
+                                 ((int)a_data[i].parameterFlags & (int)TParameterFlags.FlagVisible) == (int)TParameterFlags.FlagVisible)
                             {
                                 for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                                 {
@@ -668,7 +667,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                     // occurrence when that one is user-visible, so both
                                                     // tree entries match.
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(msgCommunicationItem))
-                                                        if ((((int)a_data[aDoppelteSDCEintrageMitIndizes[j, 1]].parameterFlags & (int)TParameterFlags.notUserVisible) != (int)TParameterFlags.notUserVisible))
+                                                        if ((((int)a_data[aDoppelteSDCEintrageMitIndizes[j, 1]].parameterFlags & (int)TParameterFlags.FlagVisible) != (int)TParameterFlags.FlagVisible))
                                                             a_data[aDoppelteSDCEintrageMitIndizes[j, 1]].Value = a_data[i].Value;
                                                 }
                                             }
@@ -684,15 +683,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 switch ((DataType)Int32.Parse(db_data.strType))
                                 {
-                                    case DataType.UINT8:
-                                    case DataType.INT8:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         // Convert.ToByte throws outside 0 to 255, and the catch
                                         // then leaves the old byte (0xFF after initialisation) in
                                         // place.
                                         Wert1 = System.Convert.ToByte(a_data[i].intValue);
                                         Regler.aDatentraegerabbild[db_data.nPos] = Wert1;
                                         break;
-                                    case (DataType.HB):
+                                    case (DataType.BitsInByte):
                                         // Bits 8 to 15 go into the high byte of the little-endian
                                         // word at nPos. The word is read, masked and written back
                                         // so that neighbouring bits survive.
@@ -720,7 +719,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[db_data.nPos] = (byte)(Regler.aDatentraegerabbild[db_data.nPos] | (Wert1 << bitPos));
                                         }
                                         break;
-                                    case (DataType.SToeos):
+                                    case (DataType.ErrMsgCodeFrom2Reg):
                                         int i_wert1 = 0;
                                         int i_wert2 = 0;
                                         // Inverse of the read mapping: 2 gives bits (0,0), 1 gives
@@ -768,7 +767,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[Index] = (byte)(Regler.aDatentraegerabbild[Index] | (i_wert2 << bitPos));
                                         }
                                         break;
-                                    case DataType.STogueltigkeit:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         if (nFirst == 1)
                                         {
                                             // Keeps bit 7, owned by the partner parameter, and ORs
@@ -786,15 +785,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[db_data.nPos] = (byte)(Regler.aDatentraegerabbild[db_data.nPos] | System.Convert.ToByte(a_data[i].intValue));
                                         }
                                         break;
-                                    case DataType.UINT:
-                                    case DataType.UINT16:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         // ToUInt16 rejects values outside 0 to 65535. Only the two
                                         // low bytes of the int's four are copied.
                                         int sWert1 = System.Convert.ToUInt16(a_data[i].intValue);
                                         byte[] bWerte1 = BitConverter.GetBytes(sWert1);
                                         System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, (Int32)db_data.nPos, 2);
                                         break;
-                                    case (DataType.INT):
+                                    case (DataType.ByteTemp):
                                         // Inverse of the INT read: 20 gives 50, -40 gives 245.
                                         // ToByte throws for results above 255, i.e. values above
                                         // 225 or below -285 are skipped.
@@ -805,7 +804,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             sWert1 = sWert3 + 285;
                                         Regler.aDatentraegerabbild[db_data.nPos] = System.Convert.ToByte(sWert1);
                                         break;
-                                    case (DataType.TEMPERATUREUNIT):
+                                    case (DataType.ByteRoomRef):
                                         d = a_data[i].doubleValue;
                                         // Half-degree steps, truncated toward zero: 21.5 gives 43,
                                         // and 21.7 also gives 43. Values above 127.5 or below zero
@@ -813,13 +812,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         sWert1 = (int)(d * 2);
                                         Regler.aDatentraegerabbild[db_data.nPos] = System.Convert.ToByte(sWert1);
                                         break;
-                                    case (DataType.TDATUM):
+                                    case (DataType.DayOfYear):
                                         // Day of year back to month/day, e.g. 45 gives 0x020E.
                                         // Only the low two bytes are copied.
                                         sWert1 = GetDate(a_data[i].Value);
                                         System.Array.Copy(BitConverter.GetBytes(sWert1), 0, Regler.aDatentraegerabbild, db_data.nPos, 2);
                                         break;
-                                    case (DataType.CString):
+                                    case (DataType.Text):
                                         byte[] asciiBytes;
                                         // Longer strings are cut to nStrLen, and shorter ones are
                                         // NUL-padded so old content cannot remain.
@@ -827,7 +826,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         for (int j = 0; j < nStrLen; j++)
                                             Regler.aDatentraegerabbild[db_data.nPos + j] = j < asciiBytes.Length ? asciiBytes[j] : (byte)0;
                                         break;
-                                    case (DataType.STo8f64p8):
+                                    case (DataType.ByteArray):
                                         {
                                             int Dummy;
                                             Dummy = a_data[i].Value.Length;
@@ -1071,8 +1070,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             byte nWert1 = 0;
             switch (nDatentyp)
             {
-                case DataType.UINT8:
-                case DataType.INT8:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // Any letter a to f marks the value as hex, e.g. "1F" gives 31. A plain "31"
                     // is parsed as decimal.
                     if (sValue.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) != -1)
@@ -1081,7 +1080,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         nWert1 = System.Convert.ToByte(sValue);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = nWert1;
                     break;
-                case (DataType.HB): //kommt immer einzeln, ohne zusamenhang zu anderen bits im abbild
+                case (DataType.BitsInByte): //kommt immer einzeln, ohne zusamenhang zu anderen bits im abbild
                     int bitPos = int.Parse(dbEntry.strSubType);
                     int bitMask = 1 << bitPos;    //Bitdefinition
                     if (bitPos > 7)
@@ -1102,7 +1101,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (nWert1 << bitPos));
                     }
                     break;
-                case (DataType.STogueltigkeit):
+                case (DataType.ByteWMZ1ModeOrTariff):
                     // Here the two validity halves are chosen by fixed legacy Ids rather than by
                     // the subtype. Id 832 owns the lower 7 bits and Id 856 owns bit 7. Other Ids
                     // are not written.
@@ -1117,13 +1116,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | System.Convert.ToByte(sValue));
                     }
                     break;
-                case DataType.UINT:
-                case DataType.UINT16:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     int sWert1 = System.Convert.ToUInt16(sValue);
                     byte[] bWerte1 = BitConverter.GetBytes(sWert1);
                     System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, (Int32)dbEntry.nPos, 2);
                     break;
-                case (DataType.INT):
+                case (DataType.ByteTemp):
                     int sWert3 = System.Convert.ToInt16(sValue);
                     if (-30 <= sWert3 && sWert3 <= 204)
                         sWert1 = sWert3 + 30;
@@ -1131,18 +1130,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         sWert1 = sWert3 + 285;
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(sWert1);
                     break;
-                case (DataType.TEMPERATUREUNIT):
+                case (DataType.ByteRoomRef):
                     // Parsed with the current culture, so the decimal separator depends on system
                     // settings. The caller already strips decimals from strings containing ".".
                     double d = System.Convert.ToDouble(sValue);
                     sWert1 = (int)(d * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(sWert1);
                     break;
-                case (DataType.TDATUM):
+                case (DataType.DayOfYear):
                     sWert1 = GetDate(sValue);
                     System.Array.Copy(BitConverter.GetBytes(sWert1), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case (DataType.CString):
+                case (DataType.Text):
                     int nstrLen;
                     nstrLen = int.Parse(dbEntry.strSubType);
                     byte[] asciiBytes;
@@ -1150,7 +1149,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     for (int j = 0; j < nstrLen; j++)
                         Regler.aDatentraegerabbild[dbEntry.nPos + j] = j < asciiBytes.Length ? asciiBytes[j] : (byte)0;
                     break;
-                case (DataType.STo8f64p8):
+                case (DataType.ByteArray):
                     {
                         int nstrLen1;
                         nstrLen1 = int.Parse(dbEntry.strSubType);
@@ -1197,15 +1196,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     Index = 99999;
                     if (db_data.strSubType != "")
                     {
-                        if ((DataType)Int32.Parse(db_data.strType) == DataType.STo8f64p8 || (DataType)Int32.Parse(db_data.strType) == DataType.CString)
+                        if ((DataType)Int32.Parse(db_data.strType) == DataType.ByteArray || (DataType)Int32.Parse(db_data.strType) == DataType.Text)
                         {
                             nStrLen = int.Parse(db_data.strSubType);
                         }
-                        else if ((DataType)Int32.Parse(db_data.strType) == DataType.STogueltigkeit)
+                        else if ((DataType)Int32.Parse(db_data.strType) == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nFirst = int.Parse(db_data.strSubType);
                         }
-                        else if ((DataType)Int32.Parse(db_data.strType) == DataType.SToeos)
+                        else if ((DataType)Int32.Parse(db_data.strType) == DataType.ErrMsgCodeFrom2Reg)
                         {
                             Pre1 = (int)db_data.strSubType.IndexOf(',');
                             Index = int.Parse(db_data.strSubType.Substring(Pre1 + 1));
@@ -1224,12 +1223,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     {
                         switch ((DataType)Int32.Parse(db_data.strType))
                         {
-                            case DataType.UINT8:
-                            case DataType.INT8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 Wert1 = System.Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[db_data.nPos] = Wert1;
                                 break;
-                            case (DataType.HB):
+                            case (DataType.BitsInByte):
                                 if (bitPos > 7)
                                 {
                                     ushort aa;
@@ -1248,7 +1247,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[db_data.nPos] = (byte)(Regler.aDatentraegerabbild[db_data.nPos] | (Wert1 << bitPos));
                                 }
                                 break;
-                            case (DataType.SToeos):
+                            case (DataType.ErrMsgCodeFrom2Reg):
                                 int i_wert1 = 0;
                                 int i_wert2 = 0;
                                 if (System.Convert.ToByte(a_data.intValue) == 2)
@@ -1289,7 +1288,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[Index] = (byte)(Regler.aDatentraegerabbild[Index] | (i_wert2 << bitPos));
                                 }
                                 break;
-                            case DataType.STogueltigkeit:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nFirst == 1)
                                 {
                                     Regler.aDatentraegerabbild[db_data.nPos] = (byte)(Regler.aDatentraegerabbild[db_data.nPos] & 0x80);
@@ -1302,13 +1301,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[db_data.nPos] = (byte)(Regler.aDatentraegerabbild[db_data.nPos] | System.Convert.ToByte(a_data.intValue));
                                 }
                                 break;
-                            case DataType.UINT:
-                            case DataType.UINT16:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 int sWert1 = System.Convert.ToUInt16(a_data.intValue);
                                 byte[] bWerte1 = BitConverter.GetBytes(sWert1);
                                 System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, (Int32)db_data.nPos, 2);
                                 break;
-                            case (DataType.INT):
+                            case (DataType.ByteTemp):
                                 int sWert3 = System.Convert.ToInt16(a_data.intValue);
                                 if (-30 <= sWert3 && sWert3 <= 204)
                                     sWert1 = sWert3 + 30;
@@ -1316,22 +1315,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     sWert1 = sWert3 + 285;
                                 Regler.aDatentraegerabbild[db_data.nPos] = System.Convert.ToByte(sWert1);
                                 break;
-                            case (DataType.TEMPERATUREUNIT):
+                            case (DataType.ByteRoomRef):
                                 d = a_data.doubleValue;
                                 sWert1 = (int)(d * 2);
                                 Regler.aDatentraegerabbild[db_data.nPos] = System.Convert.ToByte(sWert1);
                                 break;
-                            case (DataType.TDATUM):
+                            case (DataType.DayOfYear):
                                 sWert1 = GetDate(a_data.Value);
                                 System.Array.Copy(BitConverter.GetBytes(sWert1), 0, Regler.aDatentraegerabbild, db_data.nPos, 2);
                                 break;
-                            case (DataType.CString):
+                            case (DataType.Text):
                                 byte[] asciiBytes;
                                 asciiBytes = Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int j = 0; j < nStrLen; j++)
                                     Regler.aDatentraegerabbild[db_data.nPos + j] = j < asciiBytes.Length ? asciiBytes[j] : (byte)0;
                                 break;
-                            case (DataType.STo8f64p8):
+                            case (DataType.ByteArray):
                                 {
                                     int Dummy;
                                     Dummy = a_data.Value.Length;
@@ -1455,9 +1454,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // The level's directory item comes first. Per this code, bSichtbar 1 sets
                     // notUserVisible.
                     if (co.bSichtbar == 1)
-                        a_data[i1].directoryFlags = a_data[i1].directoryFlags | TDirectoryFlags.notUserVisible;
+                        a_data[i1].directoryFlags = a_data[i1].directoryFlags | TDirectoryFlags.FlagVisible;
                     else
-                        a_data[i1].directoryFlags = a_data[i1].directoryFlags & ~TDirectoryFlags.notUserVisible;
+                        a_data[i1].directoryFlags = a_data[i1].directoryFlags & ~TDirectoryFlags.FlagVisible;
                     i1++;
 
                     // The item after the level directory carries the level number as its name. It
@@ -1469,18 +1468,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         // The level's visibility is copied onto each block item and each block
                         // parameter.
                         if (co.bSichtbar == 1)
-                            a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.notUserVisible;    //für abschließende Container
+                            a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagVisible;    //für abschließende Container
                         else
-                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.notUserVisible;
+                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagVisible;
 
                         FBStruct fb = co.astFBs[i4];
 
                         // The block's own flag controls noUpload: 1 clears it and any other value
                         // sets it.
                         if (fb.bSichtbar == 1)
-                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.noUpload;
+                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagHide;
                         else
-                            a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.noUpload;
+                            a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagHide;
 
                         // Skips the block item and the item that follows it.
                         i1 += 2;
@@ -1494,11 +1493,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                  a_data[i1].name != "FBPARAMETERENDE")
                             {
                                 if (co.bSichtbar == 1)
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.notUserVisible;    //für abschließende Container
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagVisible;    //für abschließende Container
                                 else
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.notUserVisible;
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagVisible;
 
-                                a_data[i1++].parameterFlags |= TParameterFlags.noUpload;
+                                a_data[i1++].parameterFlags |= TParameterFlags.FlagHide;
 
                             }
                             i1++;
@@ -1511,14 +1510,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             for (i6 = 0; i6 < fb.nFBParameterAnzahl; i6++)
                             {
                                 if (co.bSichtbar == 1)
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.notUserVisible;    //für abschließende Container
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagVisible;    //für abschließende Container
                                 else
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.notUserVisible;
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagVisible;
 
                                 if (fb.aFBParameterSichtbar[i6] == 1)
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.noUpload;
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagHide;
                                 else
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.noUpload;
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagHide;
                                 i1++;
 
 
@@ -1537,12 +1536,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 for (int iTemp = 0; iTemp < (int)TrovisDllGemeinsameKlassen.Globals.TrovisView4Globals.enErlaubteEinstellungenCO4ReglerAlgorithmus.e9_AnzahlAngezeigteVerwendeteAlgorithmenParameter; iTemp++)
                                 {
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.noUpload;
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.notUserVisible;
-                                    if ((a_data[i1].parameterFlags & (TParameterFlags.readOnly | TParameterFlags.status)) != 0)
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagHide;
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagVisible;
+                                    if ((a_data[i1].parameterFlags & (TParameterFlags.FlagReadOnly | TParameterFlags.FlagStatus)) != 0)
                                     {
                                         a_data[i1].Value = a_data[i1].defaultValue;
-                                        a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~(TParameterFlags.status | TParameterFlags.readOnly);
+                                        a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~(TParameterFlags.FlagStatus | TParameterFlags.FlagReadOnly);
                                     }
                                     i1++;
                                 }
@@ -1560,12 +1559,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 for (int iTemp = 0; iTemp < (int)TrovisDllGemeinsameKlassen.Globals.TrovisView4Globals.enErlaubteEinstellungenCO4ReglerAlgorithmus.e9_AnzahlAngezeigteVerwendeteAlgorithmenParameter; iTemp++)
                                 {
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.noUpload;
-                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.notUserVisible;
-                                    if ((a_data[i1].parameterFlags & (TParameterFlags.readOnly | TParameterFlags.status)) != 0)
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagHide;
+                                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagVisible;
+                                    if ((a_data[i1].parameterFlags & (TParameterFlags.FlagReadOnly | TParameterFlags.FlagStatus)) != 0)
                                     {
                                         a_data[i1].Value = a_data[i1].defaultValue;
-                                        a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~(TParameterFlags.status | TParameterFlags.readOnly);
+                                        a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~(TParameterFlags.FlagStatus | TParameterFlags.FlagReadOnly);
                                     }
                                     i1++;
                                 }
@@ -1594,16 +1593,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     PAStruct pa = st.astPAs[i5];
 
                     if (pa.bSichtbar == 1)
-                        a_data[i1].directoryFlags = a_data[i1].directoryFlags | TDirectoryFlags.notUserVisible;
+                        a_data[i1].directoryFlags = a_data[i1].directoryFlags | TDirectoryFlags.FlagVisible;
                     else
-                        a_data[i1].directoryFlags = a_data[i1].directoryFlags & ~TDirectoryFlags.notUserVisible;
+                        a_data[i1].directoryFlags = a_data[i1].directoryFlags & ~TDirectoryFlags.FlagVisible;
                     i1++;
 
                     i9 = Convert.ToInt32(a_data[i1].name);
                     // Programme 5 stays hidden even when its table marks it visible.
                     if (i9 == 5)  ///beim biasprogramm ist das Wegblenden der parameter gewünscht , aber das programm aufruf  im 5sec takt 
                     {
-                        a_data[i1 - 1].directoryFlags = a_data[i1 - 1].directoryFlags | TDirectoryFlags.notUserVisible;
+                        a_data[i1 - 1].directoryFlags = a_data[i1 - 1].directoryFlags | TDirectoryFlags.FlagVisible;
                     }
 
                     i1++;
@@ -1615,17 +1614,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         // branch it is shown but not uploaded.
                         if (pa.bSichtbar == 1 && pa.aPAParameterSichtbar[i4] == 1)
                         {
-                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.noUpload;
-                            a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.notUserVisible;
+                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagHide;
+                            a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.noUpload;
-                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.notUserVisible;
+                            a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagHide;
+                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagVisible;
 
                             #region Error Flags setzen, wenn Parameter noupload ist
 
-                            TParameterFlags nTestError = TParameterFlags.noUpload | TParameterFlags.rangeError; ;
+                            TParameterFlags nTestError = TParameterFlags.FlagHide | TParameterFlags.FlagInvalid; ;
 
                             // "PAPARAMETERDUMMY" placeholders have no communication item and are
                             // left at noUpload.
@@ -1642,13 +1641,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // into the min/max range.
                                     if (i7 == aDoppelteSDCEintraegeMitAndererRange[nTemp])
                                     {
-                                        a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.notUserVisible;
+                                        a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagVisible;
 
-                                        if ((a_data[i1].parameterFlags & TParameterFlags.noEdit) == TParameterFlags.noEdit)
+                                        if ((a_data[i1].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             // errors löschen
                                             a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~nTestError;
-                                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.noEdit;
+                                            a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagRangeError;
 
                                             a_data[i1].Value = a_data[i1].defaultValue;
 
@@ -1688,11 +1687,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                 if (aZP[i5] == 1)
                 {
-                    a_data[i1].directoryFlags = a_data[i1].directoryFlags | TDirectoryFlags.notUserVisible;
+                    a_data[i1].directoryFlags = a_data[i1].directoryFlags | TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[i1].directoryFlags = a_data[i1].directoryFlags & ~TDirectoryFlags.notUserVisible;
+                    a_data[i1].directoryFlags = a_data[i1].directoryFlags & ~TDirectoryFlags.FlagVisible;
                 }
                 i1++;
             }
@@ -1710,11 +1709,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                 if (aHand[i5] == 1)
                 {
-                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.notUserVisible;
+                    a_data[i1].parameterFlags = a_data[i1].parameterFlags | TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.notUserVisible;
+                    a_data[i1].parameterFlags = a_data[i1].parameterFlags & ~TParameterFlags.FlagVisible;
                 }
                 i1++;
             }
@@ -1758,21 +1757,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             //NOM
             for (i4 = 0; i4 < 4; i4++)
             {
-                a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags | TParameterFlags.noUpload;
-                a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags & ~TParameterFlags.notUserVisible;
+                a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags | TParameterFlags.FlagHide;
+                a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags & ~TParameterFlags.FlagVisible;
 
-                a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags | TParameterFlags.noUpload;
-                a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags & ~TParameterFlags.notUserVisible;
+                a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags | TParameterFlags.FlagHide;
+                a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags & ~TParameterFlags.FlagVisible;
             }
 
             if (countNS == 0 && bEnabledNOMKorrSek1 && bEnabledNOMKorrSek3)
                 for (i4 = 0; i4 < 4; i4++)
                 {
-                    a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags | TParameterFlags.noUpload;
-                    a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags & ~TParameterFlags.notUserVisible;
+                    a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags & ~TParameterFlags.FlagVisible;
 
-                    a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags | TParameterFlags.noUpload;
-                    a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags & ~TParameterFlags.notUserVisible;
+                    a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags & ~TParameterFlags.FlagVisible;
                 }
 
             // With count 0 the +12 group takes over the flags of the +8 group. That group, and the
@@ -1781,11 +1780,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 for (i4 = 0; i4 < 4; i4++)
                 {
                     a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags;
-                    a_data[i1 + 8 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags | TParameterFlags.noUpload;
-                    a_data[i1 + 8 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags & ~TParameterFlags.notUserVisible;
+                    a_data[i1 + 8 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[i1 + 8 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags & ~TParameterFlags.FlagVisible;
 
-                    a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags | TParameterFlags.noUpload;
-                    a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags & ~TParameterFlags.notUserVisible;
+                    a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 12 + 4 + i4].parameterFlags & ~TParameterFlags.FlagVisible;
                 }
 
 
@@ -1795,11 +1794,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 for (i4 = 0; i4 < 4; i4++)
                 {
                     a_data[i1 + 12 + 4 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags;
-                    a_data[i1 + 8 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags | TParameterFlags.noUpload;
-                    a_data[i1 + 8 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags & ~TParameterFlags.notUserVisible;
+                    a_data[i1 + 8 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[i1 + 8 + i4].parameterFlags = a_data[i1 + 8 + i4].parameterFlags & ~TParameterFlags.FlagVisible;
 
-                    a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags | TParameterFlags.noUpload;
-                    a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags & ~TParameterFlags.notUserVisible;
+                    a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[i1 + 12 + i4].parameterFlags = a_data[i1 + 12 + i4].parameterFlags & ~TParameterFlags.FlagVisible;
                 }
         }
         /// <summary>
@@ -1811,16 +1810,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             try
             {
                 int iTemp = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags nTestError = TParameterFlags.noUpload | TParameterFlags.rangeError;
+                TParameterFlags nTestError = TParameterFlags.FlagHide | TParameterFlags.FlagInvalid;
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (iTemp == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.noEdit) == TParameterFlags.noEdit)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~nTestError;
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.noEdit;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
