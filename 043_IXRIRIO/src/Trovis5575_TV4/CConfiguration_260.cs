@@ -134,7 +134,7 @@ namespace IXRIRIO.Trovis5575_TV4
     private static void SPPDictionaryErzeugen(string sPath)
     {
       // The database file is looked up in the parent of the module directory.
-      string filename = sPath + "\\..\\" + CConfiguration_260.m_strDataBase;
+      string filename = sPath + "/../" + CConfiguration_260.m_strDataBase;
       XPathNavigator navigator = new XPathDocument(filename).CreateNavigator();
       XPathNodeIterator xpathNodeIterator = navigator.Select("/_KTSPP5575/SSP_SPP_5575_260");
       CConfiguration_260.m_dbSPPTabelle = new Dictionary<int, DB_ENTRY>();

@@ -61,7 +61,7 @@ namespace IXRIRIO.Trovis5575_TV4
 		/// </summary>
 		public static string ConvertBitArrayToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
 		{
-			string strValue = a_data[1].ToString();
+			string strValue = a_data[0].Value;
 			string strType = a_data[2].ToString();
 			string strDest;
 			int nRow = 12;
@@ -196,7 +196,7 @@ namespace IXRIRIO.Trovis5575_TV4
 			string strValue = "";
 			try
 			{
-				strValue = a_data[1].Value;
+				strValue = a_data[0].Value;
 				string strType = a_data[2].Value;
 				string strTime;
 				double dStepWidth = 15;

@@ -27,7 +27,7 @@ namespace TrovisDllGemeinsameKlassen
         /// </summary>
         public static Dictionary<int, DB_ENTRY> SPPDictionaryErzeugen(string sModulePath, string sModuleName, string sVersion)
         {
-            string sSPPXMLPath = sModulePath + "\\..\\";
+            string sSPPXMLPath = sModulePath + "/../";
             string sSPPXMLFilename = string.Format("KTSPP{0}.xml", sModuleName);
             string sSPPNodesXPath = string.Format("/_KTSPP{0}/SSP_SPP_{0}_{1}", sModuleName, sVersion);
             XPathDocument xpdSSPDocument = new XPathDocument(sSPPXMLPath + sSPPXMLFilename);

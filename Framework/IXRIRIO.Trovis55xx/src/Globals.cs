@@ -20,7 +20,7 @@ namespace IXRIRIO.Trovis55xx
 
         public static XMLDBase g_DefaultDBase = new XMLDBase();
 
-        public static String g_strLangCode = "deu";
+        public static String g_strLangCode = String.Empty;
 
         public static String g_strAppName = "";
 

@@ -325,7 +325,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             string strDBName = a_data[0].database.currentMainTable.currentSdcProtocolTable.getCommunicationParameterValue("DatabaseFilename");
             if (strDBName == null) strDBName = a_data[0].database.currentMainTable.currentSdcProtocolTable.getCommunicationParameterValue("DatabaseFile") + ".xml";
             // The database file is expected one directory above the module directory.
-            string strDBFullName = a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + strDBName;
+            string strDBFullName = a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + strDBName;
             string strTopicNummer = a_data[0].database.currentMainTable.currentSdcProtocolTable.getCommunicationParameterValue("Topic");
             XmlDocument docSDCKony = new XmlDocument();
             docSDCKony.Load(strDBFullName);
