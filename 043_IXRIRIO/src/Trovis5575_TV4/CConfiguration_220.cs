@@ -500,7 +500,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 
                 // On a firmware upgrade the cold-start image is saved so that constants can be
                 // reset from it afterwards. The old conversion list is dropped first.
-                if (action == TTV4Action.NewFile) // generate abbild for kaltstart to be able to reset consts afterwards
+                if (action == TTV4Action.TV4_ACTION_NEW) // generate abbild for kaltstart to be able to reset consts afterwards
                 {
                     // A null list makes the next AbbilderVergleichen create a fresh one.
                     m_dKonvertierungen = null;

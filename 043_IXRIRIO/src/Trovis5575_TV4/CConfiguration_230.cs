@@ -566,7 +566,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                 // A reset discards the recorded conversions and saves a fresh cold-start image for
                 // exchange.
-                if ((int)enAction == (int)IXRIRIO.TV4Interfaces.TTV4Action.NewFile)
+                if ((int)enAction == (int)IXRIRIO.TV4Interfaces.TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung.Reglerabbild lokalesAbbild = new IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung.Reglerabbild(1);

@@ -1013,7 +1013,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
 
 
-                if (myAction == TTV4Action.NewFile)
+                if (myAction == TTV4Action.TV4_ACTION_NEW)
                 {
                     // Clears the conversion list. KonvertierungenDurchfuehrenOnlineModus must not
                     // run after this until AbbilderVergleichen or KonvertierungenLaden has filled

@@ -538,7 +538,7 @@ namespace IXRIRIO.Trovis5575_TV4
           break;
         }
       }
-      if (action == TTV4Action.NewFile)
+      if (action == TTV4Action.TV4_ACTION_NEW)
       {
         // A new file drops conversions left over from an earlier session and saves a fresh
         // cold-start image for exchange.

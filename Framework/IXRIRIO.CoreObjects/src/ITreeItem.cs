@@ -35,15 +35,32 @@ namespace IXRIRIO.CoreObjects
         TTreeItemFlags treeItemFlags { get; set; }
 
         /// <summary>The module database of the item (null for a constant hook argument).</summary>
-        IBaseDatabase database { get; }
+        IBaseDatabase database
+        {
+            get { return null; }
+        }
 
         /// <summary>State bits of a directory item (None for other items).</summary>
-        TDirectoryFlags directoryFlags { get; set; }
+        TDirectoryFlags directoryFlags
+        {
+            get { return TDirectoryFlags.None; }
+            set { }
+        }
 
-        /// <summary>The lower limit of a value parameter's range.</summary>
-        double minValue { get; }
+        /// <summary>
+        /// The lower limit of the value; an item without a range has none.
+        /// </summary>
+        double minValue
+        {
+            get { return double.MinValue; }
+        }
 
-        /// <summary>The upper limit of a value parameter's range.</summary>
-        double maxValue { get; }
+        /// <summary>
+        /// The upper limit of the value; an item without a range has none.
+        /// </summary>
+        double maxValue
+        {
+            get { return double.MaxValue; }
+        }
     }
 }

@@ -18,17 +18,26 @@ namespace IXRIRIO.CoreObjects
         FlagWriteProtect = 2,
         FlagDisabled = 8,
         FlagInvisible = 16,
+        FlagReadOnly = 64,
+        /// <summary>Marks of the level meter modules (5006): the parameter is offered, may be
+        /// edited, is marked as out of its limits by the module; the tree reads the Flag bits.</summary>
+        VISIBLE = 128,
+        MODIFIABLE = 256,
+        SYSTEM_MARKED = 512,
+        /// <summary>The parameter was taken over from the device browser.</summary>
+        DEVICE_BROWSE = 1024,
+        /// <summary>No mark.</summary>
+        NORMAL = 0,
         FlagLowerLimit = 4,
         FlagInvalid = 32,
-        FlagReadOnly = 64,
-        FlagModified = 128,
-        FlagRead = 256,
-        FlagWrite = 512,
-        FlagStatus = 1024,
         FlagExecute = 2048,
         FlagVisible = 4096,
         FlagRangeError = 8192,
         FlagUpperLimit = 16384,
+        FlagModified = 32768,
+        FlagRead = 65536,
+        FlagWrite = 131072,
+        FlagStatus = 262144,
         All = -1
     }
 }

@@ -7,7 +7,7 @@ namespace IXRIRIO.TV4Interfaces
     /// Edit the edit of a parameter, Convert the conversion to another version, Start the start
     /// of the program with the module, LoadFile the load of a parameter file, ReadMemoryModule a
     /// read of the device's memory module, ImportExport an import or export of the whole
-    /// parameter set, NewFile a new parameter set.
+    /// parameter set.
     /// </summary>
     public enum TTV4Action
     {
@@ -17,10 +17,16 @@ namespace IXRIRIO.TV4Interfaces
         Edit = 4,
         Write = 8,
         Convert = 16,
-        Start = 32,
-        LoadFile = 64,
-        ReadMemoryModule = 128,
-        ImportExport = 256,
-        NewFile = 512
+        /// <summary>A new configuration is created (level meter modules, 5006).</summary>
+        TV4_ACTION_NEW = 32,
+        /// <summary>The default values are set.</summary>
+        TV4_ACTION_AUTO_DEFAULT = 64,
+        /// <summary>The device configuration was created or modified by the device.</summary>
+        TTV4ActionConfigCreated = 128,
+        TTV4ActionConfigModified = 256,
+        Start = 1024,
+        LoadFile = 2048,
+        ReadMemoryModule = 4096,
+        ImportExport = 8192
     }
 }
