@@ -226,6 +226,21 @@ namespace IXRIRIO.Trovis5575_TV4
         //Bereichsgrenzen (untere und obere), die nach einer Verriegelungsberechnung begrenzt werden
         public static Int32 NormalReadOnlyFlags = 16388;
 
+        //Zustandsbits beim Eintragen eines Rohwerts (CDataManager.AddString): geändert setzen;
+        //entfernt wird nichts (INSERT) oder die Markierung geändert (REPLACE); Schritt zum
+        //nächsten Element
+        public static Int32 RAW_DATASIZE = 2;
+        public static class ADDSTRINGFLAGS
+        {
+            public const Int32 INSERT = 0;
+            public const Int32 REPLACE = 2;
+        }
+        public static Int32 MOVEITERATOR_NEXT = 1;
+
+        //Tage eines Jahres (Tag des Jahres)
+        public static Int32 MIN_DAYYEAR = 1;
+        public static Int32 MAX_DAYYEAR = 366;
+
         //Bits der Sonderflags
         public static Int32 SPECIALFLAGS_BIT0 = 1;
         public static Int32 SPECIALFLAGS_BIT1 = 2;

@@ -449,7 +449,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 IApplicationRemoteControl remotecontrol = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
                 bool bOnlineMode = remotecontrol.isOnlineMode;
 
-                if (pAction == TTV4Action.ACTION_COLD_START)
+                if (pAction == TTV4Action.TV4_ACTION_NEW)
                 {
                     // A cold start drops any recorded conversions, then saves the cold-start image
                     // for the setup exchange.
@@ -459,7 +459,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     GalvaVio.ModulDatenaustausch.KaltstartabbildAustausch.Speichern(reglerAbbild.aDatentraegerabbild);
                 }
 
-                if (pAction == TTV4Action.ACTION_UPLOAD_FILE)
+                if (pAction == TTV4Action.Start)
                 {
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(LoadFile.StartLoadFileEvent);
 
@@ -496,7 +496,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         //verriegelungen werden ebenfalls von Datei geladen!
                     }
                 }
-                else if ((pAction == TTV4Action.ACTION_DISCONNECT_FILE || pAction == TTV4Action.ACTION_DISCONNECT) && CMain.m_readWholeDeviceCommand == true)
+                else if ((pAction == TTV4Action.Read || pAction == TTV4Action.All) && CMain.m_readWholeDeviceCommand == true)
                 {
                     CMain.m_readWholeDeviceCommand = false;
 
@@ -631,7 +631,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (pAction == TTV4Action.ACTION_MODIFIED_TIMESERIES)
+                else if (pAction == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem item in a_data)
                     {
@@ -658,7 +658,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     SanityCheckGeraetAusgelesen(a_data);
 
                 }
-                else if (pAction == TTV4Action.ACTION_LOAD_FILE)
+                else if (pAction == TTV4Action.LoadFile)
                 {
                     // ACTION_LOAD_FILE arrives twice. The first pass marks the indicator item with
                     // "10" before the file data arrives. The second pass sees whether loading
@@ -899,7 +899,7 @@ namespace IXRIRIO.Trovis5576_TV4
 			{
 				if (item is IBaseParameter)
 				{
-					if (((int)item.parameterFlags & (int)TTreeItemParameterFlag.SANITYCHECKGERAETAUSGELESEN) == (int)TTreeItemParameterFlag.SANITYCHECKGERAETAUSGELESEN)
+					if (((int)item.parameterFlags & (int)TParameterFlags.FlagLowerLimit) == (int)TParameterFlags.FlagLowerLimit)
 					{
 						item.Value = item.defaultValue;
 					}
@@ -2503,8 +2503,8 @@ namespace IXRIRIO.Trovis5576_TV4
             m_bVerriegelungenBerechnen = false;
 
             IEnumerable<ITreeItem> paraitems = a_data.Where(c => c is IBaseParameter && (
-                ((int)c.parameterFlags & (int)TTreeItemParameterFlag.MODIFIED) != 0) &&
-                ((int)c.parameterFlags & (int)TTreeItemParameterFlag.NEEDSNOTBEMODIFIED) == 0);
+                ((int)c.parameterFlags & (int)TParameterFlags.FlagUpperLimit) != 0) &&
+                ((int)c.parameterFlags & (int)TParameterFlags.FlagDisabled) == 0);
 
             bool modified;
 
@@ -2745,7 +2745,7 @@ namespace IXRIRIO.Trovis5576_TV4
             if (bOnlineMode == true)
             {
                 // Online, a parameter not flagged MODIFIED2 is reset to its default.
-                if (((int)a_data[0].parameterFlags & (int)TTreeItemParameterFlag.MODIFIED2) == 0)
+                if (((int)a_data[0].parameterFlags & (int)TParameterFlags.FlagDisabled) == 0)
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -3026,7 +3026,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             IOperatingMode operatingMode = a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode;
             TTV4Action pAction = operatingMode.getAction();
-            bool t_flags = ((TTV4Action.ACTION_DISCONNECT_FILE_NOT_NORMAL & pAction) != 0);
+            bool t_flags = ((TTV4Action.ImportExport & pAction) != 0);
 
             IApplicationRemoteControl remotecontrol = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
             bool bOnlineMode = remotecontrol.isOnlineMode;

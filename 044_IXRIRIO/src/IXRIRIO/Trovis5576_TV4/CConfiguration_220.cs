@@ -18,11 +18,11 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 using System.Threading;
 using System.Windows;
 using System.Xml;
 using System.Xml.XPath;
-using Trovis55xxGlobals;
 using TrovisDllGemeinsameKlassen;
 using CWPFLanguageResourceManager = IXRIRIO.CommonWPFControls.CWPFLanguageResourceManager;
 using CMessageBox = IXRIRIO.CommonWPFControls.CMessageBox;
@@ -461,7 +461,7 @@ namespace IXRIRIO.Trovis5576_TV4
         {
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildTemp = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
-            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+            RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
             IXRIRIO.GalvaVio.AppDatenaustausch.CompleteAbbildHeader cHeader = new IXRIRIO.GalvaVio.AppDatenaustausch.CompleteAbbildHeader();
             // Header fields: firmware version from parameter 2 and serial low word from parameter
@@ -503,7 +503,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 bool isOnline = iApplicationRemoteControl.isOnlineMode;
 
                 // Cleanup die Konvertierungen
-                if (action == TTV4Action.eSetDefaults)
+                if (action == TTV4Action.TV4_ACTION_NEW)
                 {
                     // Set defaults clears the stored conversion table and saves a fresh cold-start
                     // image for other modules.
@@ -511,11 +511,11 @@ namespace IXRIRIO.Trovis5576_TV4
 
                     // Kaltstartabbild erzeugen und ablegen
                     IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stKaltstartabbild = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
-                    IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXReglerKaltstart(ref stKaltstartabbild);
+                    RENVOTIX_220.RENVOTIXReglerKaltstart(ref stKaltstartabbild);
                     IXRIRIO.GalvaVio.ModulDatenaustausch.KaltstartabbildAustausch.Speichern(stKaltstartabbild.aDatentraegerabbild);
                 }
 
-                if (action == TTV4Action.eReadFromFile)
+                if (action == TTV4Action.Start)
                 {
                     //Startevent für das Auslesen zum KTVersionsProvider schicken
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
@@ -547,11 +547,11 @@ namespace IXRIRIO.Trovis5576_TV4
 
                         // Kaltstartabbild erzeugen und importieren
                         IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildTemp = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
-                        IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXReglerKaltstart(ref stReglerAbbildTemp);
+                        RENVOTIX_220.RENVOTIXReglerKaltstart(ref stReglerAbbildTemp);
                         IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
                     }
                 }
-                else if ((action == TTV4Action.eReadWholeDevice || action == TTV4Action.eReadFromDevice) && CMain.m_readWholeDeviceCommand) // Knopf Gesamtdaten
+                else if ((action == TTV4Action.All || action == TTV4Action.Read) && CMain.m_readWholeDeviceCommand) // Knopf Gesamtdaten
                 {
                     CMain.m_readWholeDeviceCommand = false; // reset flag
                     IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildTemp = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
@@ -591,7 +591,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             // 367 W.Vorrang
 
                             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stKaltstartAbbild = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
-                            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXReglerKaltstart(ref stKaltstartAbbild);
+                            RENVOTIX_220.RENVOTIXReglerKaltstart(ref stKaltstartAbbild);
                             // These offsets in the 512..749 range are priority and edit settings
                             // from the device and must keep their read values.
                             List<int> aiNichtInitialisiereAbbildstellen = new List<int>() { 513, 514, 515, 517, 518, 519, 521, 522, 523, 524, 525, 528, 529, 530, 531,
@@ -625,7 +625,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         }
 
                         stReglerAbbildVersionskonvertierungCheck.aDatentraegerabbild = stReglerAbbildTemp.aDatentraegerabbild;
-                        IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXVersionskonvertierung(ref stReglerAbbildVersionskonvertierungCheck);
+                        RENVOTIX_220.RENVOTIXVersionskonvertierung(ref stReglerAbbildVersionskonvertierungCheck);
                         // A conversion that changes nothing outside the ignored ranges needs no
                         // prompt and no import.
                         if (!AbbilderVergleichen(stReglerAbbildTemp.aDatentraegerabbild, stReglerAbbildVersionskonvertierungCheck.aDatentraegerabbild))
@@ -665,7 +665,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             if (bConversionOnline)
                             {
                                 stReglerAbbildTemp.aDatentraegerabbild = stReglerAbbildVersionskonvertierungCheck.aDatentraegerabbild;
-                                IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+                                RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
                                 IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
                                 // The locks were just computed from the converted image, so the
                                 // general lock step below is skipped once.
@@ -692,7 +692,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     {
                         // verriegle die eingestellen Parameter
                         IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
-                        IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+                        RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
                         IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
                     }
                     else
@@ -705,7 +705,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     // Offline aus der Datei gelesen bzw Onlineauslesen
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.eSavingBeforeParameterSet_UIThemeChanged)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     //der Entfall dieser Dateiprüfung (if (iOperatingMode.getLastFileAction() == TTV4Action.eSaveAndReadFromDevice))) konnte zum Fehler 136 führen. In diesem Fall war von Ebene 8 weg und wieder hin , die Datei war dann nicht mehr verändert, konnte aber auch nicht geladen werden, da sie ja schon geladen war.
                     foreach (ITreeItem item in a_data)
@@ -740,7 +740,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.eLoadFile) // Daten aus Datei geladen
+                else if (action == TTV4Action.LoadFile) // Daten aus Datei geladen
                 {
                     // A file load raises this action twice: the first call marks the indicator
                     // item, the second processes the loaded file.
@@ -781,7 +781,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                 // length keep their initial content.
                                 Buffer.BlockCopy(sDatenAbbild, 0, stReglerAbbildTemp.aDatentraegerabbild, 0, sDatenAbbild.Length);
 
-                                IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+                                RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
                                 IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
                                 m_bVerriegelungenBerechnen = false;
                             }
@@ -904,9 +904,9 @@ namespace IXRIRIO.Trovis5576_TV4
                                 if (int.Parse(ProcessedFile.version) < 200)
                                 {
                                     CommonFunctions.CopyFWVersionManuallyIntoReglerabbild(ref stReglerAbbildTemp, ProcessedFile);
-                                    IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXVersionskonvertierung(ref stReglerAbbildTemp);
+                                    RENVOTIX_220.RENVOTIXVersionskonvertierung(ref stReglerAbbildTemp);
                                 }
-                                IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+                                RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
                                 IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
 
                                 m_bVerriegelungenBerechnen = false;
@@ -918,7 +918,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             // verriegle die eingestellen Parameter
                             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildTemp = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
                             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
-                            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+                            RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
                             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
                         }
 
@@ -936,7 +936,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             // verriegle die eingestellen Parameter
                             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildTemp = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
                             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
-                            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+                            RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
                             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
                         }
                         else
@@ -992,7 +992,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 if(item is IBaseParameter)
                 {
-                    if ((item.parameterFlags & EParameterFlags.eReadable) == EParameterFlags.eReadable)
+                    if ((item.parameterFlags & TParameterFlags.FlagLowerLimit) == TParameterFlags.FlagLowerLimit)
                     {
                         item.Value = item.defaultValue;
                     }
@@ -2021,7 +2021,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 // Only the low 4 bits of the mode are kept, e.g. 0x23 becomes 3.
                 iMode &= 0x0F; // 15
                 dataManager.MoveIterator(-1);
-                dataManager.AddString(iMode, 0, (int)(EParameterFlags.ePersistent | EParameterFlags.eOutOfChoiceTable));
+                dataManager.AddString(iMode, 0, (int)(TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit));
 
                 // if Modelcode=2 und Impuls frei ... dann wird die Pumpe erst nach 3 min eingeschaltet
                 dataManager.EnableLock(
@@ -2326,7 +2326,7 @@ namespace IXRIRIO.Trovis5576_TV4
             
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildTemp = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
-            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXRangeVorrangRegelkreisBestimmen(ref stReglerAbbildTemp, ref iMaxBits);
+            RENVOTIX_220.RENVOTIXRangeVorrangRegelkreisBestimmen(ref stReglerAbbildTemp, ref iMaxBits);
             IXRIRIO.Trovis55xxGUIs.CComboEditDlg ced = new IXRIRIO.Trovis55xxGUIs.CComboEditDlg();
 
             for (int i = 0; i <= iMaxBits; i++)
@@ -2518,7 +2518,7 @@ namespace IXRIRIO.Trovis5576_TV4
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbild = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, stReglerAbbild, m_dbSPPTabelle);
 
-            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.QCAFBAendern(ref stReglerAbbild, iCO, index);
+            RENVOTIX_220.QCAFBAendern(ref stReglerAbbild, iCO, index);
 
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbild, m_dbSPPTabelle);
             m_bVerriegelungenBerechnen = false;
@@ -2532,10 +2532,10 @@ namespace IXRIRIO.Trovis5576_TV4
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbild = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
             // The image starts from the cold start so that fields not in the list get their
             // cold-start values.
-            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXReglerKaltstart(ref stReglerAbbild);
+            RENVOTIX_220.RENVOTIXReglerKaltstart(ref stReglerAbbild);
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, stReglerAbbild, m_dbSPPTabelle);
 
-            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXAnlageAendern(ref stReglerAbbild);
+            RENVOTIX_220.RENVOTIXAnlageAendern(ref stReglerAbbild);
 
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbild, m_dbSPPTabelle);
             m_bVerriegelungenBerechnen = false;
@@ -2616,7 +2616,7 @@ namespace IXRIRIO.Trovis5576_TV4
             // The edited value is written into the image again after the build.
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.EinzelnenParameterWertInReglerabbildKopieren(pAktuellBearbeitet, stReglerAbbild, m_dbSPPTabelle);
 
-            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.QCAFBParameterAendern(ref stReglerAbbild, iCO, index, indexOnFB);
+            RENVOTIX_220.QCAFBParameterAendern(ref stReglerAbbild, iCO, index, indexOnFB);
 
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbild, m_dbSPPTabelle);
             m_bVerriegelungenBerechnen = false;
@@ -2635,15 +2635,15 @@ namespace IXRIRIO.Trovis5576_TV4
             iDummy.Value = strWert;
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.EinzelnenParameterWertInReglerabbildKopieren(iDummy, stReglerAbbild, m_dbSPPTabelle);
 
-            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbild);
+            RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbild);
 
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbild, m_dbSPPTabelle);
             m_bVerriegelungenBerechnen = false;
 
             // Persistent or choice-table values that are not editable are clamped to [min, max].
             IEnumerable<ITreeItem> pParametersToLimit = from c in a_data
-                                                        where (c is IBaseParameter) && ((EParameterFlags.ePersistent | EParameterFlags.eOutOfChoiceTable) & c.parameterFlags) != 0
-                                                        where (EParameterFlags.eEditable & c.parameterFlags) == 0
+                                                        where (c is IBaseParameter) && ((TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit) & c.parameterFlags) != 0
+                                                        where (TParameterFlags.FlagDisabled & c.parameterFlags) == 0
                                                         select c;
 
 
@@ -2680,7 +2680,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
                 // tabelle bauen
                 IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildTemp = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
-                IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXReglerKaltstart(ref stReglerAbbildTemp);
+                RENVOTIX_220.RENVOTIXReglerKaltstart(ref stReglerAbbildTemp);
                 IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ParameterWerteAuslesen(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
                 for (int i = 1; i < a_data.Count; i++)
                 {
@@ -2758,7 +2758,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         bool bOkToRead = false;
                         clientDeviceCommunication.readGroupAsync("PreReadOnlineGroup", lisReadAll);
                         byte grpPercDone = 0;
-                        RWParameterErrorEnum grpStateError = RWParameterErrorEnum.eRWepeNone;
+                        RWParameterErrorEnum grpStateError = RWParameterErrorEnum.OK;
                         // The wait ends only when the group reaches 100 percent; a group that
                         // never finishes blocks here.
                         while (grpPercDone < 100)
@@ -2807,7 +2807,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildVersionskonvertierungCheck = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
                 stReglerAbbildVersionskonvertierungCheck.aDatentraegerabbild = stReglerAbbildTemp.aDatentraegerabbild;
-                IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXVersionskonvertierung(ref stReglerAbbildVersionskonvertierungCheck);
+                RENVOTIX_220.RENVOTIXVersionskonvertierung(ref stReglerAbbildVersionskonvertierungCheck);
                 if (!AbbilderVergleichen(stReglerAbbildTemp.aDatentraegerabbild, stReglerAbbildVersionskonvertierungCheck.aDatentraegerabbild))
                 {
                     // The conversion question is asked only once; later calls reuse the stored
@@ -2849,7 +2849,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     if (m_bConversionOnline)
                     {
                         stReglerAbbildTemp.aDatentraegerabbild = stReglerAbbildVersionskonvertierungCheck.aDatentraegerabbild;
-                        IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+                        RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
                         IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
                     }
                 }
@@ -2869,7 +2869,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
 
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
-            IXRIRIO.RENVOTIXAnbindung_220.RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
+            RENVOTIX_220.RENVOTIXGetVerriegelungen(ref stReglerAbbildTemp);
             IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbildTemp, m_dbSPPTabelle);
 
             // Online aus dem Gerät ausgelesen
@@ -2887,7 +2887,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             if (bOnline){
                 // Only non-editable parameters are reset.
-                if ((a_data[0].parameterFlags & EParameterFlags.eEditable) == 0)
+                if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -3160,7 +3160,7 @@ namespace IXRIRIO.Trovis5576_TV4
             IOperatingMode iOperatingMode = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
             TTV4Action action = ((IOperatingMode)iOperatingMode).getAction();
 
-            bool bTrovisOnlineRead = ((int)(action) & (int)TTV4Action.eReadWholeDevice) != 0;
+            bool bTrovisOnlineRead = ((int)(action) & (int)TTV4Action.All) != 0;
             IApplicationRemoteControl iApplicationRemoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool bModulOnline = iApplicationRemoteControl.isOnlineMode;
 
@@ -3220,7 +3220,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 {
                     String indexedValue = strValue.Substring(newPositionOfComma + 2);
                     dataManager.InitIterator();
-                    dataManager.AddString(indexedValue, 0, (int)(EParameterFlags.eReadable | EParameterFlags.ePersistent | EParameterFlags.eOutOfChoiceTable));
+                    dataManager.AddString(indexedValue, 0, (int)(TParameterFlags.FlagLowerLimit | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit));
                 }
             }
 

@@ -11,7 +11,7 @@ using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
+using static IXRIRIO.GalvaVio.ModulDatenaustausch;
 using IXRIRIO.RENVOTIXAnbindung_230;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.Trovis55xx;
@@ -629,7 +629,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)( a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) ));
                 bool bOnline = aIApplicationRemoteControl.isOnlineMode;
 
-                if ( enAktuelleAktion == TTV4Action.TV4_ACTION_CHECK )
+                if ( enAktuelleAktion == TTV4Action.TV4_ACTION_NEW )
                 {
 	                // Discarding the old conversions forces the next comparison to start fresh.
 	                m_dKonvertierungen = null;
@@ -639,7 +639,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 }
 
                 // Neue Anlage laden, also Nach Datei laden die Reglerparameter konsistent machen
-                if ( enAktuelleAktion == TTV4Action.TV4_ACTION_DEVICE_FILESELECT )
+                if ( enAktuelleAktion == TTV4Action.Start )
                 {
 	                ((IApplicationRemoteControl)((object)a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(LoadFile.StartLoadFileEvent);
 	                ((IApplicationRemoteControl)((object)a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -672,7 +672,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         RENVOTIXAnbindung.ReglerdatenImportieren( a_data, rdReglerabbild, m_dbSPPTabelle );
                     }
                 }
-                else if ((enAktuelleAktion == TTV4Action.TV4_ACTION_KERNEL_FILEOPEN || enAktuelleAktion == TTV4Action.TV4_ACTION_DEVICE_READ) && CMain.m_readWholeDeviceCommand)
+                else if ((enAktuelleAktion == TTV4Action.Read || enAktuelleAktion == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
 				{
 					CMain.m_readWholeDeviceCommand = false;
 
@@ -779,7 +779,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                                      messageBoxContent.Replace( "$DEVICEVERSION$", strInd ).Replace( "$MODULVERSION$", ind ),
                                                      a_applicationInfo.applicationTitle,
                                                      new string[2] {buttonLeftText, buttonRightText}, MessageBoxIcon.Warning,
-                                                     MessageBoxDefaultButton.Default, null) != MessageBoxResultEx.Left)
+                                                     MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                                 {
                                     transvers = false;
                                 }
@@ -834,7 +834,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
 				}
-				else if ( enAktuelleAktion == TTV4Action.TV4_ACTION_DEVICE_READ_ERROR )
+				else if ( enAktuelleAktion == TTV4Action.ReadMemoryModule )
                 {
                     foreach ( ITreeItem item in a_data )
                     {
@@ -864,7 +864,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     SanityCheckGeraetAusgelesen(a_data);
 
 				}
-                else if (enAktuelleAktion == TTV4Action.TV4_ACTION_SETFLAGS)
+                else if (enAktuelleAktion == TTV4Action.LoadFile)
                 {
 	                // SETFLAGS runs twice around a file load. The first call marks the marker as
 	                // the old format ("10"); the second evaluates it.
@@ -1114,7 +1114,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 {
 		            // Parameters with the GERAETAUSGELESEN flag always get their default value
 		            // after these loads.
-		            if (((int)item.parameterFlags & (int)EnParameterFlags.GERAETAUSGELESEN) == (int)EnParameterFlags.GERAETAUSGELESEN)
+		            if (((int)item.parameterFlags & (int)TParameterFlags.FlagLowerLimit) == (int)TParameterFlags.FlagLowerLimit)
                     {
 			            item.Value = item.defaultValue;
 		            }
@@ -1142,7 +1142,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                                                 ProviderMessageBoxButtons.OKCancel,
                                                                 ProviderMessageBoxIcon.Question,
                                                                 ProviderMessageBoxDefaultButton.Button2 )
-                                                                == ProviderMessageBoxResultEx.Ok;
+                                                                == ProviderMessageBoxResultEx.OK;
         
 	        if (OK)
 		        nMsgBoxErgebinis = 0;
@@ -2890,8 +2890,8 @@ namespace IXRIRIO.Trovis5576_TV4
             //Sicherstellen, dass die Proc. Values auch das Korrekte anzeigen, wenn
             //ein zu großer/kleiner Wert eingegeben wurde.
             IEnumerable< ITreeItem > tempParams = a_data.Where( c => c is IBaseParameter &&
-                ( (int)c.parameterFlags & (int)EnParameterFlags.WRITE ) != 0 &&
-                ( (int)c.parameterFlags & (int)EnParameterFlags.KEINEINGABE ) == 0 );
+                ( (int)c.parameterFlags & (int)TParameterFlags.FlagUpperLimit ) != 0 &&
+                ( (int)c.parameterFlags & (int)TParameterFlags.FlagDisabled ) == 0 );
             bool bMinMaxOverride;
             // Writable inputs outside their range are clamped, so out-of-range entries show their
             // limit.
@@ -3109,7 +3109,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                                     a_applicationInfo.applicationTitle,
                                                     new string[2] { buttonLeftText, buttonRightText },
                                                     MessageBoxIcon.Warning,
-                                                    MessageBoxDefaultButton.Default, null) != MessageBoxResultEx.Left)
+                                                    MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
 						    {
                                 m_bConversionOnline = false;
 						    }
@@ -3169,7 +3169,7 @@ namespace IXRIRIO.Trovis5576_TV4
 			if(bOnline)
 			{
 				// Online, editable entries are reset to their default value.
-				if (((int)a_data[0].parameterFlags & (int)EnParameterFlags.KEINEINGABE) == 0)
+				if (((int)a_data[0].parameterFlags & (int)TParameterFlags.FlagDisabled) == 0)
 				{
                     a_data[0].Value = a_data[0].defaultValue;
 				}
@@ -3470,7 +3470,7 @@ namespace IXRIRIO.Trovis5576_TV4
             IOperatingMode aIOperatingMode = (IOperatingMode)((object)(a_applicationInfo.getAdditionalValue("OperatingMode")));
             TTV4Action enAktuelleAktion = aIOperatingMode.getAction();
 
-            bool bActionLoadFile = ((int)enAktuelleAktion & (int)TTV4Action.TV4_ACTION_LOAD_FILE) != 0;
+            bool bActionLoadFile = ((int)enAktuelleAktion & (int)TTV4Action.ImportExport) != 0;
             IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")));
             bool bOnline = aIApplicationRemoteControl.isOnlineMode;
 
@@ -3496,9 +3496,9 @@ namespace IXRIRIO.Trovis5576_TV4
                                                                       new String[] { lrmSDCGui.getString("strContinueButton"),
                                                                                      lrmSDCGui.getString("strCancelButton") },
                                                                                      MessageBoxIcon.Question,
-                                                                                     MessageBoxDefaultButton.Right, null);
+                                                                                     MessageBoxDefaultButton.Button2, null);
                     int nMsgBoxErgebinis;
-                    if (buttonClick == MessageBoxResultEx.Left)
+                    if (buttonClick == MessageBoxResultEx.Button1)
                     {
                         nMsgBoxErgebinis = 0;
                     }

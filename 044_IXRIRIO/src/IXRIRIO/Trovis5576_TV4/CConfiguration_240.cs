@@ -14,7 +14,6 @@ using System.IO;
 using System.IO.Ports;
 using System.Runtime.Serialization;
 using IXRIRIO.SdcMemoryModuleKT;
-using IXRIRIO.Trovis55xx.Kernels;
 
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
@@ -27,9 +26,9 @@ using IXRIRIO.StandardTrovisCommonTools3;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TroFileManager;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.Trovis55xxGUIs;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 using CMessageBox = IXRIRIO.CommonWPFControls.CMessageBox;
 
 namespace IXRIRIO.Trovis5576_TV4
@@ -600,7 +599,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
                 // A new document starts from the cold-start image. Old conversion results are
                 // discarded, and the cold image is handed to the shared exchange module.
-                if (act == TTV4Action.TV4New)
+                if (act == TTV4Action.TV4_ACTION_NEW)
                 {
                     #region Vor dem Laden alle Daten auf 0 setzen
 
@@ -624,7 +623,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 // ------------------------------
                 // NORMAL
                 // ------------------------------
-                if (act == TTV4Action.open)
+                if (act == TTV4Action.Start)
                 {
                     #region Laden einer Datei
 
@@ -673,7 +672,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     // ------------------------------
                     // ------------------------------
                 }
-                else if ((act == TTV4Action.TV4ReadFromDevice || act == TTV4Action.TV4ActionExecute) && CMain.m_readWholeDeviceCommand)
+                else if ((act == TTV4Action.Read || act == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
 
@@ -861,7 +860,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     SanityCheckGeraetAusgelesen(a_data);
                     #endregion
                 }
-                else if (act == TTV4Action.TV4ViewViewpoint)
+                else if (act == TTV4Action.ReadMemoryModule)
                 {
                     // On view, the modes at these communication items are changed from 0 to 2.
                     // Items whose access throws are skipped.
@@ -894,7 +893,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (act == TTV4Action.TV4SaveAs)
+                else if (act == TTV4Action.LoadFile)
                 {
                     // Save As comes in two steps. The first call only marks the tree with the
                     // old-format marker 10 and arms the flag; the second call loads the stored
@@ -1233,7 +1232,7 @@ namespace IXRIRIO.Trovis5576_TV4
             Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref strText);
 
             bool bWeiter = StandardTrovisCommonTools3.CMessageBox.@get(a_applicationInfo).Show(strText, "", a_applicationInfo.applicationTitle,
-                ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.DefaultButton2) == ProviderMessageBoxResultEx.OK;
+                ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2) == ProviderMessageBoxResultEx.OK;
 
             if (!bWeiter)
                 return false;
@@ -1925,7 +1924,7 @@ namespace IXRIRIO.Trovis5576_TV4
             data.AddString(CGlobals.g_intSonderFlags2_200, 2, 0);
             strTemp = String.Format("{0:X2}", CGlobals.g_intSonderFlags2_200);
 
-            return CSimpleEditActionResult.Success;
+            return CSimpleEditActionResult.Processed;
         }
 
         /// <summary>
@@ -2735,7 +2734,7 @@ namespace IXRIRIO.Trovis5576_TV4
             data.MoveIterator(-1);
             data.AddString(value, 2, 0);
 
-            return CSimpleEditActionResult.Success;
+            return CSimpleEditActionResult.Processed;
         }
 
         public static TConvertInResult ConvertVorrangToProcessed(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
@@ -3466,7 +3465,7 @@ namespace IXRIRIO.Trovis5576_TV4
             string strSubTitle = data.ExtractString();
             if (isDirty)
             {
-                return CSimpleEditActionResult.Success;
+                return CSimpleEditActionResult.Processed;
             }
 
 
@@ -3518,7 +3517,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             data.InitIterator();
             data.AddString(strChoice, 2, 0);
-            return CSimpleEditActionResult.Success;
+            return CSimpleEditActionResult.Processed;
         }
 
         public static TConvertInResult ConvertLogValue_200ToProcessed(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
@@ -3756,15 +3755,15 @@ namespace IXRIRIO.Trovis5576_TV4
                         a_applicationInfo.applicationTitle,
                         new string[] { oLang.getString("strContinueButton"), oLang.getString("strCancelButton")},
                         MessageBoxIcon.Information,
-                        MessageBoxDefaultButton.DefaultButton2) == MessageBoxResultEx.Cancel)
-                        return CSimpleActionResult.Success;
+                        MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Cancel)
+                        return (CSimpleActionResult)true;
 
                     else
-                        return CSimpleActionResult.Failure;   // Vorerst das richtige Protokoll laden, noch nicht den gewünschten Bus anzeigen
+                        return (CSimpleActionResult)false;   // Vorerst das richtige Protokoll laden, noch nicht den gewünschten Bus anzeigen
                 }
                 catch (Exception ex)
                 {
-                    return CSimpleActionResult.Failure;
+                    return (CSimpleActionResult)false;
                 }
             }
             else
@@ -3775,7 +3774,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
 
                 CMessageBox.Show(strMessageNum, "", a_applicationInfo.applicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                return CSimpleActionResult.Failure;
+                return (CSimpleActionResult)false;
             }
         }
 

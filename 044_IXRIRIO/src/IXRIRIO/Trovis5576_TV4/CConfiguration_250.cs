@@ -7,6 +7,7 @@ using System.Windows;
 using System.Xml.XPath;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 
 using IXRIRIO.CoreObjects;
 using IXRIRIO.BaseInterfacesAndTypes;
@@ -479,7 +480,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 action = operatingMode.getAction();
                 IApplicationRemoteControl o_IApplicationRemoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
                 bool IsOnline = (o_IApplicationRemoteControl).isOnlineMode;
-                if (action == TTV4Action.ACTION_CLEAR_DATA)
+                if (action == TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     RENVOTIXAnbindung_250.RENVOTIXAnbindung.Reglerabbild Abbild = new RENVOTIXAnbindung_250.RENVOTIXAnbindung.Reglerabbild(1);
@@ -488,7 +489,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 }
 
 
-                if (action == TTV4Action.ACTION_COMPARE)
+                if (action == TTV4Action.Start)
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(LoadFile.StartLoadFileEvent);
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -519,7 +520,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         Abbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
                     }
                 }
-                else if ((action == TTV4Action.ACTION_READ_ALL || action == TTV4Action.ACTION_READ_COMPLETE_DIRECTORY) && CMain.m_readWholeDeviceCommand)
+                else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
                     RENVOTIXAnbindung_250.RENVOTIXAnbindung.Reglerabbild Abbild = new RENVOTIXAnbindung_250.RENVOTIXAnbindung.Reglerabbild(1);
@@ -637,7 +638,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         string szTitel = "";
                         string szButtonOk = csLang.getString("strVersionConvertButton");
                         Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref szTitel);
-                        CMessageBox.Show(szTitel, szButtonOk, MessageBoxButtons.Button1);
+                        CMessageBox.Show(szTitel, szButtonOk, MessageBoxButtons.OK);
 
                         // On a bad snapshot, later online reads in this session do not convert.
                         m_bConversionOnline = false;
@@ -658,7 +659,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.ACTION_LOAD_USER)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
 
                     foreach (ITreeItem item in a_data)
@@ -681,7 +682,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     SanityCheckGeraetAusgelesen(a_data);
                 }
 
-                else if (action == TTV4Action.ACTION_LOAD_FILE) // wird sowohl beim Laden aus TV4 als auch vom Backend kommend (LoadFile-Senden)
+                else if (action == TTV4Action.LoadFile) // wird sowohl beim Laden aus TV4 als auch vom Backend kommend (LoadFile-Senden)
                 {
                     // Loading a file calls this handler twice: the first pass marks the
                     // file-format indicator and disables recalculation, the second pass does the
@@ -935,7 +936,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 if (item is IBaseParameter)
                 {
-                    if ((item.parameterFlags & ParameterFlags.ADDITIONAL_INFO_1) == ParameterFlags.ADDITIONAL_INFO_1)
+                    if ((item.parameterFlags & TParameterFlags.FlagLowerLimit) == TParameterFlags.FlagLowerLimit)
                     {
                         item.Value = item.defaultValue;
                     }
@@ -954,7 +955,7 @@ namespace IXRIRIO.Trovis5576_TV4
             string strText = "";
             Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref strText);
 
-            int iSelectedButton = IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strText, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.Button2, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2)==ProviderMessageBoxResultEx.Button1?0:1;
+            int iSelectedButton = IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strText, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2)==ProviderMessageBoxResultEx.Button1?0:1;
             if (iSelectedButton == 1) return false;
 
             bool     bWmitMischer = false;
@@ -2766,8 +2767,8 @@ namespace IXRIRIO.Trovis5576_TV4
 
             m_bVerriegelungenBerechnen = false;
 
-            IEnumerable<ITreeItem> wertebereichKlammerText = a_data.Where(c => c is IBaseParameter && (((IBaseParameter)c).parameterFlags & (ParameterFlags.HAS_NORMAL_RANGE | ParameterFlags.DO_NOT_CHECK_VALUE_RANGE)) != 0
-                && (((IBaseParameter)c).parameterFlags & ParameterFlags.HIDDEN) == 0);
+            IEnumerable<ITreeItem> wertebereichKlammerText = a_data.Where(c => c is IBaseParameter && (((IBaseParameter)c).parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0
+                && (((IBaseParameter)c).parameterFlags & TParameterFlags.FlagDisabled) == 0);
             
             foreach (ITreeItem pkt in wertebereichKlammerText)
             {
@@ -3029,7 +3030,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 string szTitel = "";
                 string szButtonOk = csLang.getString("strVersionConvertButton");
                 Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref szTitel);
-                CMessageBox.Show(szTitel, szButtonOk, MessageBoxButtons.Button1);
+                CMessageBox.Show(szTitel, szButtonOk, MessageBoxButtons.OK);
 
                 m_bConversionOnline = false;
             }
@@ -3059,7 +3060,7 @@ namespace IXRIRIO.Trovis5576_TV4
             bool bOnlineMode = (o_IApplicationRemoteControl).isOnlineMode;
             if (bOnlineMode)
             {
-                if((a_data[0].parameterFlags & ParameterFlags.ONLINE) != ParameterFlags.ONLINE)
+                if((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) != TParameterFlags.FlagDisabled)
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -3367,7 +3368,7 @@ namespace IXRIRIO.Trovis5576_TV4
             IOperatingMode o_IOperatingMode = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
             TTV4Action iActionMode = o_IOperatingMode.getAction();
 
-            bool bCompatibleCheck = (iActionMode & TTV4Action.ACTION_COMPATIBLE_CHECK) != 0;
+            bool bCompatibleCheck = (iActionMode & TTV4Action.ImportExport) != 0;
             IApplicationRemoteControl o_IApplicationRemoteControl =
                (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool bIsOnline = (o_IApplicationRemoteControl).isOnlineMode;
@@ -3418,7 +3419,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("MSG_COM_DIFFERENCE", ref st);
                 string szBuffer = string.Format(st, sParameterTitel, iIDAuslesen, 5576);
-                CMessageBox.Show(szBuffer, "", a_applicationInfo.applicationTitle, MessageBoxButtons.Button1, MessageBoxIcon.Error);
+                CMessageBox.Show(szBuffer, "", a_applicationInfo.applicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
         }

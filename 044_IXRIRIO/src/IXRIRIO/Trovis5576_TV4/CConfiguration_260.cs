@@ -16,6 +16,7 @@ using IXRIRIO.SdcMemoryModuleKT;
 using System.Threading;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 using System.Runtime.Serialization;
 using IXRIRIO.CommonWPFControls;
 
@@ -36,7 +37,7 @@ namespace IXRIRIO.Trovis5576_TV4
         {
             // The database file sits in the parent of the module directory, hence the "\\..\\"
             // suffix.
-            string sPath2 = sPath + "\\..\\";
+            string sPath2 = sPath + "/../";
 
             XPathDocument doc = new XPathDocument(sPath2 + m_strDataBase);
             XPathNavigator nav = doc.CreateNavigator();
@@ -511,7 +512,7 @@ namespace IXRIRIO.Trovis5576_TV4
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo,
         IList<IDelayedOperation> a_delayedOperation)
         {
-            bool bWasModified = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
+            bool bWasModified = (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
 
             if (!Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             { Directory.CreateDirectory(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory); }
@@ -532,7 +533,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 bool isOnlineMode = _RemoteControl.isOnlineMode;
                 // On a device switch, any stored conversions are dropped and a fresh cold-start
                 // image is handed to the shared exchange for other modules.
-                if (action == TTV4Action.Switch_Device)
+                if (action == TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild abbild = new RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild(1);
@@ -541,7 +542,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 }
                 // These handlers are added on every Load_File action. Repeated loads therefore
                 // register the same handler more than once.
-                if (action == TTV4Action.Load_File)
+                if (action == TTV4Action.Start)
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -575,7 +576,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         abbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
                     }
                 }
-                else if ((action == TTV4Action.Read_Device || action == TTV4Action.Write_Device) && CMain.m_readWholeDeviceCommand)
+                else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
                     RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild abbild = new RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild(1);
@@ -674,7 +675,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             if (!CMain.SameDecade(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), int.Parse(tiFW.defaultValue)))
                             {
                                 conversionLock = true;
-                                if (CommonWPFControls.CMessageBox.Show(strTitle, strMessageNote.Replace("$DEVICEVERSION$", DevFW).Replace("$MODULVERSION$", FWversion), a_applicationInfo.applicationTitle, new string[] { strMessage, strButton2 }, MessageBoxIcon.Question) != MessageBoxResultEx.CommandLink1)
+                                if (CommonWPFControls.CMessageBox.Show(strTitle, strMessageNote.Replace("$DEVICEVERSION$", DevFW).Replace("$MODULVERSION$", FWversion), a_applicationInfo.applicationTitle, new string[] { strMessage, strButton2 }, MessageBoxIcon.Question) != MessageBoxResultEx.Button1)
                                 {
                                     conversionLock = false;
                                 }
@@ -708,7 +709,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         string LblButton = _TV4LanguageRM.getString("strVersionConvertButton");
                         Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref MsgError);
 
-                        CommonWPFControls.CMessageBox.Show(MsgError, LblButton, MessageBoxButtons.Ok);
+                        CommonWPFControls.CMessageBox.Show(MsgError, LblButton, MessageBoxButtons.OK);
                         // With no usable stored image, the tree is not changed from file data;
                         // only the default interlock pass below runs, on an empty image object.
                         m_bConversionOnline = false;
@@ -728,7 +729,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.Reset_Device)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem ti in a_data)
                     {
@@ -751,7 +752,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.Load_Files_Online)
+                else if (action == TTV4Action.LoadFile)
                 {
                     // Online file loading calls this hook twice. The first call marks the
                     // indicator item with "10" and suppresses interlocks. The second call sees
@@ -978,7 +979,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             // Keeps a model that was unmodified on entry from showing as modified only because of
             // this recalculation.
-            if (!bWasModified && ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified())
+            if (!bWasModified && (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified())
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
 
             return (CSimpleActionResult)true;
@@ -993,7 +994,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 if (ti is IBaseParameter)
                 {
-                    if ((ti.parameterFlags & CParameterGlobals.CParameterFlags.INVISIBLE_ERROR) == CParameterGlobals.CParameterFlags.INVISIBLE_ERROR)
+                    if ((ti.parameterFlags & TParameterFlags.FlagLowerLimit) == TParameterFlags.FlagLowerLimit)
                     {
                         ti.Value = ti.defaultValue;
                     }
@@ -2605,8 +2606,8 @@ namespace IXRIRIO.Trovis5576_TV4
 
             var numericTreeItems = from c in a_data
                                    where c is IBaseParameter &&
-                                   (c.parameterFlags & (XmlParameterFlags.EditableAtRuntime | XmlParameterFlags.InvisibleError)) != 0 &&
-                                   (c.parameterFlags & XmlParameterFlags.SaveInDevice) == 0
+                                   (c.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0 &&
+                                   (c.parameterFlags & TParameterFlags.FlagDisabled) == 0
                                    select c;
             foreach (ITreeItem ti in numericTreeItems)
             {
@@ -2751,7 +2752,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         bPerInit = false;
                         iClientDeviceCommunication.readGroupAsync("PreReadOnlineGroup", group);
                         byte percent = 0;
-                        RWParameterErrorEnum err = RWParameterErrorEnum.NOERROR;
+                        RWParameterErrorEnum err = RWParameterErrorEnum.OK;
                         // Polls every 100 ms until the group reports 100 percent. If the state
                         // never reaches 100, this loop does not end.
                         while (percent < 100)
@@ -2833,7 +2834,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         // differ.
                         if (!CMain.SameDecade(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), int.Parse(tiFW.defaultValue)))
                         {
-                            if (CommonWPFControls.CMessageBox.Show(strTitle, strMessageNote.Replace("$DEVICEVERSION$", DevFW).Replace("$MODULVERSION$", FWversion), a_applicationInfo.applicationTitle, new string[] { strMessage, strButton2 }, MessageBoxIcon.Question) != MessageBoxResultEx.CommandLink1)
+                            if (CommonWPFControls.CMessageBox.Show(strTitle, strMessageNote.Replace("$DEVICEVERSION$", DevFW).Replace("$MODULVERSION$", FWversion), a_applicationInfo.applicationTitle, new string[] { strMessage, strButton2 }, MessageBoxIcon.Question) != MessageBoxResultEx.Button1)
                             {
                                 m_bConversionOnline = false;
                             }
@@ -2867,7 +2868,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 string LblButton = _TV4LanguageRM.getString("strVersionConvertButton");
                 Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref MsgError);
 
-                CommonWPFControls.CMessageBox.Show(MsgError, LblButton, MessageBoxButtons.Ok);
+                CommonWPFControls.CMessageBox.Show(MsgError, LblButton, MessageBoxButtons.OK);
                 m_bConversionOnline = false;
             }
 
@@ -2887,7 +2888,7 @@ namespace IXRIRIO.Trovis5576_TV4
             bool isOnlineMode = _RemoteControl.isOnlineMode;
             if (isOnlineMode)
             {
-                if ((a_data[0].parameterFlags & XmlParameterFlags.SaveInDevice) == 0)
+                if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -3173,7 +3174,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     CWPFLanguageResourceManager _SdcLanguageRessource = new CWPFLanguageResourceManager("SdcBaseKTGUILanguages.xml");
                     _SdcLanguageRessource.setLanguage(a_applicationInfo.language);
                     int isFromDevice = (CommonWPFControls.CMessageBox.Show(_SdcLanguageRessource.getString("strDeviceDiffID").Replace("\\r\\n", "\r\n"), _SdcLanguageRessource.getString("strDeviceDiffIDDesc").Replace("\\r\\n", "\r\n"),
-                        a_applicationInfo.applicationTitle, new string[] { _SdcLanguageRessource.getString("strContinueButton"), _SdcLanguageRessource.getString("strCancelButton") }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.CommandLink1) ? 0 : 1;
+                        a_applicationInfo.applicationTitle, new string[] { _SdcLanguageRessource.getString("strContinueButton"), _SdcLanguageRessource.getString("strCancelButton") }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Button1) ? 0 : 1;
                     if (isFromDevice == 0)
                     {
                         return (CSimpleActionResult)true;
@@ -3190,7 +3191,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("MSG_COM_DIFFERENCE", ref strt);
                 strx = String.Format(strt, sName, iID, 5576);
-                CommonWPFControls.CMessageBox.Show(strx, "", a_applicationInfo.applicationTitle, MessageBoxButtons.Ok, MessageBoxIcon.Error);
+                CommonWPFControls.CMessageBox.Show(strx, "", a_applicationInfo.applicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return (CSimpleActionResult)false;
             }
         }

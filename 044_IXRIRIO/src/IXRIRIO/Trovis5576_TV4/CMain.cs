@@ -75,7 +75,7 @@ namespace IXRIRIO.Trovis5576_TV4
       // Function which converts a bit array to a raw string
       public static string ConvertBitArrayToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
       {
-         string strText = a_data[1].ToString();
+         string strText = a_data[0].Value;
          string strWU = a_data[2].ToString();
          string strHexByte;
          int nRings = 12;
@@ -245,7 +245,7 @@ namespace IXRIRIO.Trovis5576_TV4
          string strText = "";
          try
          {
-            strText = a_data[1].Value;
+            strText = a_data[0].Value;
             string strWU = a_data[2].Value;
             string strDecimal;
             double fSpan = 15;
@@ -452,7 +452,7 @@ namespace IXRIRIO.Trovis5576_TV4
                deviceCom.writeGroupAsync("PostEditBitArray", parameters);
 
                byte state = 0;
-               RWParameterErrorEnum error = RWParameterErrorEnum.err_OK;
+               RWParameterErrorEnum error = RWParameterErrorEnum.OK;
                // Polls every 100 ms until the group reports 100 % progress. The error out-value is
                // never checked, so there is no timeout, and a group that never finishes blocks
                // this thread.
@@ -487,7 +487,7 @@ namespace IXRIRIO.Trovis5576_TV4
             deviceCom.readGroupAsync("readStatusGroup", parameters);
 
             byte statex = 0;
-            RWParameterErrorEnum errorx = RWParameterErrorEnum.err_OK;
+            RWParameterErrorEnum errorx = RWParameterErrorEnum.OK;
             while (statex < 100)
             {
                deviceCom.getAsyncGroupState("readStatusGroup", out errorx, out statex);
@@ -500,7 +500,7 @@ namespace IXRIRIO.Trovis5576_TV4
             deviceCom.writeGroupAsync("writeStatusGroup", parameters);
 
             statex = 0;
-            errorx = RWParameterErrorEnum.err_OK;
+            errorx = RWParameterErrorEnum.OK;
             while (statex < 100)
             {
                deviceCom.getAsyncGroupState("writeStatusGroup", out errorx, out statex);
@@ -569,7 +569,7 @@ namespace IXRIRIO.Trovis5576_TV4
                deviceCom.writeGroupAsync("PostEditDay", parameters);
 
                byte state = 0;
-               RWParameterErrorEnum error = RWParameterErrorEnum.err_OK;
+               RWParameterErrorEnum error = RWParameterErrorEnum.OK;
                while (state < 100)
                {
                   deviceCom.getAsyncGroupState("PostEditDay", out error, out state);
@@ -599,7 +599,7 @@ namespace IXRIRIO.Trovis5576_TV4
             deviceCom.readGroupAsync("readStatusGroupx", parameters);
 
             byte statex = 0;
-            RWParameterErrorEnum errorx = RWParameterErrorEnum.err_OK;
+            RWParameterErrorEnum errorx = RWParameterErrorEnum.OK;
             while (statex < 100)
             {
                deviceCom.getAsyncGroupState("readStatusGroupx", out errorx, out statex);
@@ -612,7 +612,7 @@ namespace IXRIRIO.Trovis5576_TV4
             deviceCom.writeGroupAsync("writeStatusGroupx", parameters);
 
             statex = 0;
-            errorx = RWParameterErrorEnum.err_OK;
+            errorx = RWParameterErrorEnum.OK;
             while (statex < 100)
             {
                deviceCom.getAsyncGroupState("writeStatusGroupx", out errorx, out statex);
@@ -776,7 +776,7 @@ namespace IXRIRIO.Trovis5576_TV4
          deviceCom.writeGroupAsync("UhrzeitDatum", parameters);
 
          byte state = 0;
-         RWParameterErrorEnum error = RWParameterErrorEnum.err_OK;
+         RWParameterErrorEnum error = RWParameterErrorEnum.OK;
          while (state < 100)
          {
             deviceCom.getAsyncGroupState("UhrzeitDatum", out error, out state);
@@ -1115,7 +1115,7 @@ namespace IXRIRIO.Trovis5576_TV4
             deviceCom.readGroupAsync("readStatusGroup", parameters);
 
             byte status = 0;
-            RWParameterErrorEnum error = RWParameterErrorEnum.err_OK;
+            RWParameterErrorEnum error = RWParameterErrorEnum.OK;
             while (status < 100)
             {
                deviceCom.getAsyncGroupState("readStatusGroup", out error, out status);
@@ -1129,7 +1129,7 @@ namespace IXRIRIO.Trovis5576_TV4
             // the third warning text. nStatus stays -1 when id 82 could not be read, which turns
             // off the baud comparison against the device.
             bNew = nTemp < 185;
-            if (c2.errorEnum == RWParameterErrorEnum.err_OK)
+            if (c2.errorEnum == RWParameterErrorEnum.OK)
                int.TryParse(c2.data, out nStatus);
          }
          else // Speichermodul
@@ -1150,7 +1150,7 @@ namespace IXRIRIO.Trovis5576_TV4
             deviceCom.readGroupAsync("readSizeGroup", parameters);
 
             byte status = 0;
-            RWParameterErrorEnum error = RWParameterErrorEnum.err_OK;
+            RWParameterErrorEnum error = RWParameterErrorEnum.OK;
             while (status < 100)
             {
                deviceCom.getAsyncGroupState("readSizeGroup", out error, out status);
@@ -1367,7 +1367,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                                                                                   CGUIResourceManager.resourceManager.getString("strCancelButton")
                                                                                                },
                       MessageBoxIcon.Question,
-                      MessageBoxDefaultButton.Button2) != MessageBoxResultEx.Button1D)
+                      MessageBoxDefaultButton.Button2) != MessageBoxResultEx.Button1)
                   return false;
 
                // Write additional unconsistent parameters
@@ -1408,7 +1408,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                                                                                   CGUIResourceManager.resourceManager.getString("strCancelButton")
                       },
                       MessageBoxIcon.Question,
-                      MessageBoxDefaultButton.Button2) != MessageBoxResultEx.Button1D)
+                      MessageBoxDefaultButton.Button2) != MessageBoxResultEx.Button1)
                   return false;
             }
 

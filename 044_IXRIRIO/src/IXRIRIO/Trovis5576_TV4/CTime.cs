@@ -5,8 +5,6 @@ using System.Windows;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.Trovis55xx;
 using IXRIRIO.Trovis55xxGUIs;
-using IXRIRIO.CoreDatabase.Systembase;
-using Trovis5576.Globals;
 using IXRIRIO.CoreObjects;
 
 namespace IXRIRIO.Trovis5576_TV4

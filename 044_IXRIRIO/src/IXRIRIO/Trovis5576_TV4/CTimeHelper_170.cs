@@ -1,4 +1,3 @@
-using IXRIRIO.TrovisView4.Logic;
 using System;
 using System.Windows;
 
