@@ -95,6 +95,8 @@ namespace IXRIRIO.TrovisView4Logic
         public event EventHandler appStartedEvent;
         public event EventHandler<CRebuildAllEventArgs> allChangedEvent;
         public event EventHandler<CAppClosingEventArgs> appClosingEvent;
+        public event EventHandler appNotClosingEvent;
+        public event EventHandler defaultsLoadedEvent;
         public event EventHandler<COnlineProblemEventArgs> onlineModeProblemEvent;
         public event EventHandler<CFlashGUIElementsEventArgs> flashGUIElementsEvent;
         public event EventHandler<CParameterCommunicationEventArgs> readParametersEvent;
@@ -125,6 +127,16 @@ namespace IXRIRIO.TrovisView4Logic
         /// Screen rectangle of a named GUI element.
         /// </summary>
         public Func<string, object> getGUIElementRectCallback { get; set; }
+
+        /// <summary>
+        /// Screen rectangle of a tree node in the views.
+        /// </summary>
+        public Func<IBaseTreeNode, object> getTreeNodeRectCallback { get; set; }
+
+        /// <summary>
+        /// Gives a tree node the keyboard focus in the views.
+        /// </summary>
+        public Action<IBaseTreeNode> focusTreeNodeCallback { get; set; }
 
         /// <summary>
         /// Prints the parameters of a directory.
@@ -299,6 +311,7 @@ namespace IXRIRIO.TrovisView4Logic
             CAppClosingEventArgs args = new CAppClosingEventArgs();
             appClosingEvent?.Invoke(this, args);
             if (args.cancelClosing) {
+                appNotClosingEvent?.Invoke(this, EventArgs.Empty);
                 return false;
             }
             goOffline();
@@ -393,6 +406,32 @@ namespace IXRIRIO.TrovisView4Logic
             setModified();
             invalidateParameters();
             fireEvents();
+        }
+
+        /// <summary>
+        /// Sets all parameters to their defaults (see CBaseDatabase.loadDefaults); the views show
+        /// the new values at the next fireEvents.
+        /// </summary>
+        public void loadDefaults()
+        {
+            database.loadDefaults();
+            setModified();
+            invalidateAll();
+            defaultsLoadedEvent?.Invoke(this, EventArgs.Empty);
+        }
+
+        public void printFrameworkElement(object a_element)
+        {
+            printFrameworkElementCallback?.Invoke(a_element);
+        }
+
+        /// <summary>
+        /// Runs the delegate once no device command runs, on the GUI thread when the invoke object
+        /// is set (see CTV4CommunicationManager.beginExecuteDelegate).
+        /// </summary>
+        public void beginExecuteDelegateInCommunicationThread(Delegate a_delegate, params object[] a_args)
+        {
+            communicationManager.beginExecuteDelegate(a_delegate, a_args, invokeObject);
         }
 
         public void printDirectory(IBaseDirectoryTreeNode a_directory)
@@ -495,6 +534,18 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
 
+        /// <summary>
+        /// Marks the tree of the database as changed (virtual nodes came or went): the GUI
+        /// rebuilds at the next fireEvents as for a new database (rebuildAllByDatabaseChange).
+        /// </summary>
+        private void invalidateTree()
+        {
+            lock (m_pendingLock) {
+                m_bAllChangedPending = true;
+                m_bRebuildByDatabaseChange = true;
+            }
+        }
+
         private void invalidateParameters()
         {
             lock (m_pendingLock) {
@@ -537,13 +588,14 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
-        /// Marks the parameters (with a_bAll everything) as changed and raises the collected events.
+        /// Marks the parameters (with a_bAll the tree, as after a database change) as changed and
+        /// raises the collected events.
         /// </summary>
         public void fireEvents(bool a_bAll)
         {
             invalidateParameters();
             if (a_bAll) {
-                invalidateAll();
+                invalidateTree();
             }
             fireEvents();
         }
@@ -562,6 +614,28 @@ namespace IXRIRIO.TrovisView4Logic
         public void flashGUIElements(IList<string> a_strGUIElementNames)
         {
             flashGUIElementsEvent?.Invoke(this, new CFlashGUIElementsEventArgs(a_strGUIElementNames));
+        }
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of the named GUI element, null when the GUI does not know
+        /// it.
+        /// </summary>
+        public object getGUIElementRect(string a_strGUIElementName)
+        {
+            return getGUIElementRectCallback?.Invoke(a_strGUIElementName);
+        }
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of the tree node in the views, null when none shows it.
+        /// </summary>
+        public object getTreeNodeRect(IBaseTreeNode a_treeNode)
+        {
+            return getTreeNodeRectCallback?.Invoke(a_treeNode);
+        }
+
+        public void focusTreeNode(IBaseTreeNode a_treeNode)
+        {
+            focusTreeNodeCallback?.Invoke(a_treeNode);
         }
 
         /// <summary>
@@ -611,7 +685,7 @@ namespace IXRIRIO.TrovisView4Logic
             CTV4DirectoryTreeNode node = new CTV4DirectoryTreeNode(database, nId, directory);
             node.directoryType = a_directoryType;
             addVirtualNode((CDirectoryTreeNode)a_parent, node);
-            invalidateAll();
+            invalidateTree();
             return node;
         }
 
@@ -631,7 +705,7 @@ namespace IXRIRIO.TrovisView4Logic
                 addVirtualNode((CDirectoryTreeNode)a_directory, node);
             }
             if (a_bLast) {
-                invalidateAll();
+                invalidateTree();
                 fireEvents();
             }
         }
@@ -657,7 +731,7 @@ namespace IXRIRIO.TrovisView4Logic
             if (m_currentDirectory == node) {
                 setCurrentDirectory(database.currentTreeTable.rootNode);
             }
-            invalidateAll();
+            invalidateTree();
             fireEvents();
         }
 
@@ -792,6 +866,29 @@ namespace IXRIRIO.TrovisView4Logic
         {
             a_parent.addChildNode(a_node);
             database.currentTreeTable.addNode(a_node);
+        }
+
+        /// <summary>
+        /// Moves the nodes of a virtual folder before a_before (to the end of the folder for null),
+        /// in the folder and in the tree's node list, whose order the saved virtual tree keeps.
+        /// </summary>
+        public void reorderVirtualTreeNodes(IList<IBaseTreeNode> a_nodes, IBaseTreeNode a_before)
+        {
+            IList<IBaseTreeNode> nodeList = database.currentTreeTable.nodeList;
+            foreach (IBaseTreeNode node in a_nodes.Where(n => n != a_before)) {
+                IList<IBaseTreeNode> siblings = ((CBaseTreeNode)node).parentNode.childNodes;
+                siblings.Remove(node);
+                nodeList.Remove(node);
+                if (a_before != null) {
+                    siblings.Insert(siblings.IndexOf(a_before), node);
+                    nodeList.Insert(nodeList.IndexOf(a_before), node);
+                }
+                else {
+                    nodeList.Insert(nodeList.IndexOf(siblings.Count > 0 ? siblings[siblings.Count - 1] : ((CBaseTreeNode)node).parentNode) + 1, node);
+                    siblings.Add(node);
+                }
+            }
+            invalidateTree();
         }
 
         public void addDirectoryToOnlineMode(ITV4DirectoryTreeNode a_directory)
@@ -1124,12 +1221,13 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Reads the parameters of the nodes from the device (see parametersOf); the views show the
-        /// command as usual whatever the GUI mode.
+        /// command as usual whatever the GUI mode, with its progress unless a_bShowProgress is false
+        /// (the trend viewer's own online reads).
         /// </summary>
         public void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
         {
             List<CBaseParameter> parameters = announce(readParametersEvent, parametersOf(a_treeNodes, a_bIncludeChildren));
-            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag);
+            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag, a_bShowProgress);
         }
 
         /// <summary>
@@ -1260,12 +1358,12 @@ namespace IXRIRIO.TrovisView4Logic
             communicationChangedEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
             lock (m_pendingLock) {
                 m_bDeviceConnectionChangedPending = true;
             }
-            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag);
+            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag, a_bShowProgress);
         }
 
         /// <summary>
