@@ -5,7 +5,7 @@ namespace IXRIRIO.CoreObjects
     /// <summary>
     /// A parameter of the module database.
     /// </summary>
-    public interface IBaseParameter
+    public interface IBaseParameter : ITreeItem
     {
         int id { get; }
         string name { get; }
@@ -79,6 +79,12 @@ namespace IXRIRIO.CoreObjects
 
         /// <summary>Sets the value from its shown form.</summary>
         void setProcessed(string a_strValue);
+
+        /// <summary>
+        /// Runs the parameter's post-edit hook (after its value was edited); false when the hook
+        /// refused the value.
+        /// </summary>
+        bool postEdit(IList<IDelayedOperation> a_delayedOperations);
 
         event TParameterValueChangedDelegate parameterValueChangedEvent;
     }
