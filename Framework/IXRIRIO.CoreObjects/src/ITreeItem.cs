@@ -34,6 +34,27 @@ namespace IXRIRIO.CoreObjects
         /// <summary>State bits of the item in the tree (visible, writeable).</summary>
         TTreeItemFlags treeItemFlags { get; set; }
 
+        /// <summary>The module database of the item (null for a constant hook argument).</summary>
+        IBaseDatabase database
+        {
+            get { return null; }
+        }
+
+        /// <summary>State bits of a directory item (None for other items).</summary>
+        TDirectoryFlags directoryFlags
+        {
+            get { return TDirectoryFlags.None; }
+            set { }
+        }
+
+        /// <summary>
+        /// The lower limit of the value; an item without a range has none.
+        /// </summary>
+        double minValue
+        {
+            get { return double.MinValue; }
+        }
+
         /// <summary>
         /// The upper limit of the value; an item without a range has none.
         /// </summary>
