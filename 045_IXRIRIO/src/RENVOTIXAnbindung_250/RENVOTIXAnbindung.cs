@@ -284,19 +284,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             if (stXmlEntry.strSubType != "")
                             {
-                                if ((DataType)eDataType == DataType.MD_TYPE_HEX || (DataType)eDataType == DataType.MD_TYPE_ALPHANUMERIC) //alphanumerisch
+                                if ((DataType)eDataType == DataType.ByteArray || (DataType)eDataType == DataType.Text) //alphanumerisch
                                 {
                                     nBytes = Int32.Parse(stXmlEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if ((DataType)eDataType == DataType.MD_TYPE_BIT_SPECIAL)
+                                    if ((DataType)eDataType == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nSubTypeLength = Int32.Parse(stXmlEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if ((DataType)eDataType == DataType.MD_TYPE_BIT) //Bit
+                                        if ((DataType)eDataType == DataType.ErrMsgCodeFrom2Reg) //Bit
                                         {
                                             // The BIT subtype format is "bit,offset". A subtype
                                             // without a comma gives IndexOf -1, so Substring(0,-1)
@@ -318,20 +318,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             int nTempValue = 0;
                             switch ((DataType)eDataType)
                             {
-                                case DataType.MD_TYPE_CHAR:
-                                case DataType.MD_TYPE_BYTE:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     //1 Byte
                                     a_data[ni].Value = (Convert.ToUInt32(Regler.aDatentraegerabbild[stXmlEntry.nPos])).ToString();
                                     break;
 
-                                case DataType.MD_TYPE_WORD2_TWO_BIT:
+                                case DataType.BitsInByte:
                                     nTempValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stXmlEntry.nPos) & nBitMaske) >> nBit;
 
                                     a_data[ni].Value = nTempValue.ToString();
                                     break;
 
 
-                                case DataType.MD_TYPE_BIT:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         nTempValue = 0;
                                         int i = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stXmlEntry.nPos) & nBitMaske) >> nBit;
@@ -353,7 +353,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         break;
                                     }
 
-                                case DataType.MD_TYPE_BIT_SPECIAL://Bit fuer Kommando
+                                case DataType.ByteWMZ1ModeOrTariff://Bit fuer Kommando
                                     {
                                         // Subtype 1 selects the low seven bits of the byte. Any
                                         // other length selects only the top bit, which reads back
@@ -369,15 +369,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                    }
                                    break;
 
-                                case DataType.MD_TYPE_WORD:
-                                case DataType.MD_TYPE_WORD_2:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     //2Byte
                                     nTemp = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stXmlEntry.nPos);
                                     a_data[ni].Value = nTemp.ToString();
 
                                     break;
 
-                                case DataType.MD_TYPE_ZERO_KELVIN:
+                                case DataType.ByteTemp:
                                     //2Byte
                                     nSubPos = Regler.aDatentraegerabbild[stXmlEntry.nPos];
                                     // Inverse of the ZERO_KELVIN write below: bytes 0..234 map to
@@ -388,7 +388,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     break;
 
-                                case DataType.MD_TYPE_01GRD://WORD entspricht den 3Bytes in der DB
+                                case DataType.ByteRoomRef://WORD entspricht den 3Bytes in der DB
                                     //2Byte
                                     dTemp = ((double)Regler.aDatentraegerabbild[stXmlEntry.nPos] / 2.0);
                                     a_data[ni].Value = dTemp.ToString();
@@ -396,7 +396,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     break;
 
-                                case DataType.MD_TYPE_DATE:
+                                case DataType.DayOfYear:
                                     //2 Byte
                                     string strDatex = "";
 
@@ -409,7 +409,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     break;
 
-                                case DataType.MD_TYPE_ALPHANUMERIC:
+                                case DataType.Text:
                                     //Text
                                     string txt = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stXmlEntry.nPos, nBytes).Trim('\0');
                                     a_data[ni].Value = txt;
@@ -417,7 +417,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     break;
 
-                                case DataType.MD_TYPE_HEX:
+                                case DataType.ByteArray:
                                     StringBuilder hexinhalt = new StringBuilder(nBytes * 2);
                                     for (int i1 = 0; i1 < nBytes; i1++)
                                     {
@@ -483,19 +483,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             if (stXmlEntry.strSubType != "")
                             {
-                                if ((DataType)eDataType == DataType.MD_TYPE_HEX || (DataType)eDataType == DataType.MD_TYPE_ALPHANUMERIC) //alphanumerisch
+                                if ((DataType)eDataType == DataType.ByteArray || (DataType)eDataType == DataType.Text) //alphanumerisch
                                 {
                                     nBytes = Int32.Parse(stXmlEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if ((DataType)eDataType == DataType.MD_TYPE_BIT_SPECIAL)
+                                    if ((DataType)eDataType == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nSubTypeLength = Int32.Parse(stXmlEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if ((DataType)eDataType == DataType.MD_TYPE_BIT)
+                                        if ((DataType)eDataType == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             nBitPos2 = stXmlEntry.strSubType.IndexOf(',');
                                             nBit2 = Int32.Parse(stXmlEntry.strSubType.Substring(nBitPos2 + 1));
@@ -517,7 +517,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             // part in the duplicate handling. Their SPP may appear twice in the
                             // tree, and each copy must not blindly overwrite the same image
                             // position.
-                            if ((a_data[ni].parameterFlags & TParameterFlags.EVALIDATION) == TParameterFlags.EVALIDATION || (a_data[ni].parameterFlags & TParameterFlags.ERESTRICTED) == TParameterFlags.ERESTRICTED)
+                            if ((a_data[ni].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide || (a_data[ni].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                             {
                                 //Verhindert wird, dass der selbe Wert mehrmals in das Reglerabbild geschrieben wird. Möglich falsche Werte sind default.
                                 for (int i1 = 0; i1 < aDoppelteSDCEintraegeMitAndererRange.Length; i1++)
@@ -525,10 +525,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     if (nSPP == aDoppelteSDCEintraegeMitAndererRange[i1])
                                     {
                                         paramBel = false;
-                                        if ((a_data[ni].parameterFlags & (TParameterFlags.ERROR | TParameterFlags.EINVALID | TParameterFlags.EOUTOFRANGE)) != 0)
+                                        if ((a_data[ni].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                         {
                                             a_data[ni].Value = a_data[ni].defaultValue;
-                                            a_data[ni].parameterFlags &= ~(TParameterFlags.ERROR | TParameterFlags.EINVALID | TParameterFlags.EOUTOFRANGE);
+                                            a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                         }
 
                                         // The first occurrence of a duplicated SPP is only
@@ -562,7 +562,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                             {
                                                 if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nSPP))
                                                 {
-                                                    if ((a_data[nPositionDoppelteSPPs[i1, 1]].parameterFlags & TParameterFlags.ERESTRICTED) != TParameterFlags.ERESTRICTED) a_data[nPositionDoppelteSPPs[i1, 1]].Value = a_data[ni].Value;
+                                                    if ((a_data[nPositionDoppelteSPPs[i1, 1]].parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible) a_data[nPositionDoppelteSPPs[i1, 1]].Value = a_data[ni].Value;
                                                 }
                                             }
                                         }
@@ -576,15 +576,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 switch ((DataType)eDataType)
                                 {
-                                    case DataType.MD_TYPE_CHAR:
-                                    case DataType.MD_TYPE_BYTE:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
 
                                         nRet = Convert.ToByte((a_data[ni] as ITreeItem).intValue);
                                         Regler.aDatentraegerabbild[stXmlEntry.nPos] = Convert.ToByte(nRet);
                                         break;
 
 
-                                    case DataType.MD_TYPE_WORD2_TWO_BIT:
+                                    case DataType.BitsInByte:
                                         // Bit numbers above 7 need the full little-endian word.
                                         // The shift moves the value to its bit number, and nothing
                                         // masks it to one bit, so a value wider than the mask
@@ -611,7 +611,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         }
                                         break;
 
-                                    case DataType.MD_TYPE_BIT:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         {
                                             
                                                 // Three-state contact encoding spread over two
@@ -670,7 +670,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         }
                                         break;
 
-                                    case DataType.MD_TYPE_BIT_SPECIAL://Bit fuer Kommando
+                                    case DataType.ByteWMZ1ModeOrTariff://Bit fuer Kommando
                                         if (nSubTypeLength == 1)
                                         {
                                             // The top bit is kept, then the value is ORed into the
@@ -690,8 +690,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         }
                                         break;
 
-                                    case DataType.MD_TYPE_WORD:
-                                    case DataType.MD_TYPE_WORD_2:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         //in short
                                         nRet = Convert.ToUInt16((a_data[ni] as ITreeItem).intValue);
 
@@ -700,7 +700,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                         break;
 
-                                    case DataType.MD_TYPE_ZERO_KELVIN:
+                                    case DataType.ByteTemp:
                                         //in byte   
 
                                         nSubPos = Convert.ToInt16((a_data[ni] as ITreeItem).intValue);
@@ -714,7 +714,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                         break;
 
-                                    case DataType.MD_TYPE_01GRD:
+                                    case DataType.ByteRoomRef:
                                         //short entspricht einem Byte in der DB
                                         dTemp = (a_data[ni] as ITreeItem).doubleValue;
                                         // Half-degree encoding: 22.5 is stored as 45. The cast
@@ -727,7 +727,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                         break;
 
-                                    case DataType.MD_TYPE_DATE:
+                                    case DataType.DayOfYear:
                                         //in Word
 
                                         nRet = GetDate((a_data[ni] as ITreeItem).Value);
@@ -738,7 +738,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                         break;
 
-                                    case DataType.MD_TYPE_ALPHANUMERIC:
+                                    case DataType.Text:
                                         //Text
                                         byte[] textarr = Encoding.ASCII.GetBytes((a_data[ni] as ITreeItem).Value);
                                         // The field is always filled to nBytes. Extra text is cut
@@ -750,7 +750,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                         break;
 
-                                    case DataType.MD_TYPE_HEX:
+                                    case DataType.ByteArray:
                                         int Length = (a_data[ni] as ITreeItem).Value.Length; //Text in Zahlenform
                                         string hexinhalt = (a_data[ni] as ITreeItem).Value;
                                         // Short input is right-padded with '0' to 2*nBytes
@@ -809,19 +809,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                     if (stXmlEntry.strSubType != "")
                     {
-                        if ((DataType)eDataType == DataType.MD_TYPE_HEX || (DataType)eDataType == DataType.MD_TYPE_ALPHANUMERIC) //alphanumerisch
+                        if ((DataType)eDataType == DataType.ByteArray || (DataType)eDataType == DataType.Text) //alphanumerisch
                         {
                             nBytes = Int32.Parse(stXmlEntry.strSubType);
                         }
                         else
                         {
-                            if ((DataType)eDataType == DataType.MD_TYPE_BIT_SPECIAL)
+                            if ((DataType)eDataType == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nSubTypeLength = Int32.Parse(stXmlEntry.strSubType);
                             }
                             else
                             {
-                                if ((DataType)eDataType == DataType.MD_TYPE_BIT)
+                                if ((DataType)eDataType == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nBitPos2 = stXmlEntry.strSubType.IndexOf(',');
                                     nBit2 = Int32.Parse(stXmlEntry.strSubType.Substring(nBitPos2 + 1));
@@ -842,15 +842,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         byte bInhalt = 0;
                         switch ((DataType)eDataType)
                         {
-                            case DataType.MD_TYPE_CHAR:
-                            case DataType.MD_TYPE_BYTE:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
 
                                 bInhalt = Convert.ToByte(((ITreeItem)a_data).intValue);
                                 Regler.aDatentraegerabbild[stXmlEntry.nPos] = bInhalt;
                                 break;
 
 
-                            case DataType.MD_TYPE_WORD2_TWO_BIT:
+                            case DataType.BitsInByte:
                                 if (nBit > 7)
                                 {
                                     int nSubValue = 0;
@@ -873,7 +873,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 }
                                 break;
 
-                            case DataType.MD_TYPE_BIT:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 {
                                     int Ret1 = 0x0;
                                     int Ret2 = 0x0;
@@ -925,7 +925,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     }
                                 }
                                 break;
-                            case DataType.MD_TYPE_BIT_SPECIAL://Bit fuer Kommando
+                            case DataType.ByteWMZ1ModeOrTariff://Bit fuer Kommando
                                 if (nSubTypeLength == 1)
                                 {
                                     Regler.aDatentraegerabbild[stXmlEntry.nPos] &= 0x80;
@@ -939,8 +939,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 }
                                 break;
 
-                            case DataType.MD_TYPE_WORD:
-                            case DataType.MD_TYPE_WORD_2:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 //in short
                                 nRet = Convert.ToUInt16((a_data as ITreeItem).intValue);
 
@@ -949,7 +949,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                 break;
 
-                            case DataType.MD_TYPE_ZERO_KELVIN:
+                            case DataType.ByteTemp:
                                 //in byte   
 
                                 nSubPos = Convert.ToInt16((a_data as ITreeItem).intValue);
@@ -961,7 +961,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                 break;
 
-                            case DataType.MD_TYPE_01GRD:
+                            case DataType.ByteRoomRef:
                                 //short entspricht einem Byte in der DB
                                 dTemp = (a_data as ITreeItem).doubleValue;
                                 // Half-degree encoding, truncating. 22.5 becomes 45.
@@ -971,7 +971,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                 break;
 
-                            case DataType.MD_TYPE_DATE:
+                            case DataType.DayOfYear:
                                 //in Word
 
                                 nRet = GetDate((a_data as ITreeItem).Value);
@@ -982,7 +982,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                 break;
 
-                            case DataType.MD_TYPE_ALPHANUMERIC:
+                            case DataType.Text:
                                 //Text
                                 byte[] textarr = Encoding.ASCII.GetBytes((a_data as ITreeItem).Value);
                                 for (int i = 0; i < nBytes; i++) Regler.aDatentraegerabbild[stXmlEntry.nPos + i] = (i < textarr.Length) ? textarr[i] : (byte)0;
@@ -991,7 +991,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                 break;
 
-                            case DataType.MD_TYPE_HEX:
+                            case DataType.ByteArray:
                                 int Length = (a_data as ITreeItem).Value.Length; //Text in Zahlenform
                                 string hexinhalt = (a_data as ITreeItem).Value;
                                 for (int i = Length; i < nBytes * 2; i++) hexinhalt += "0";//das Array muss immer voll initialisiert weitergereicht werden
@@ -1112,11 +1112,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 COStruct crntCO = sichtbareitsListenMitTextzahlBufferstruct.astCOs[co];
                 if (crntCO.bSichtbar == 1)
                 {
-                    a_data[i].directoryFlags |= (TDirectoryFlags.ENABLED);
+                    a_data[i].directoryFlags |= (TDirectoryFlags.FlagVisible);
                 }
                 else
                 {
-                    a_data[i].directoryFlags &= ~(TDirectoryFlags.ENABLED);
+                    a_data[i].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                 }
 
                 i++;
@@ -1128,15 +1128,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 for (int fb = 0; fb < crntCO.nFBAnzahl; fb++)
                 {
                     if (crntCO.bSichtbar == 1)
-                        a_data[i].parameterFlags |= (TParameterFlags.ERESTRICTED);
+                        a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                     else
-                        a_data[i].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                        a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
                     FBStruct crntFB = crntCO.astFBs[fb];
                     if (crntFB.bSichtbar == 1)
-                        a_data[i].parameterFlags &= ~(TParameterFlags.EVALIDATION);
+                        a_data[i].parameterFlags &= ~(TParameterFlags.FlagHide);
                     else
-                        a_data[i].parameterFlags |= (TParameterFlags.EVALIDATION);
+                        a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
 
                     i += 2;//überspringen von Fb bezeichner und Zusatzbyte
                     // A count of 0 means no per-parameter list is available. Everything up to the
@@ -1146,10 +1146,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         while (a_data[i].name != "FBPARAMETERENDE")
                         {
                             if (crntCO.bSichtbar == 1)
-                                a_data[i].parameterFlags |= (TParameterFlags.ERESTRICTED);
+                                a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                             else
-                                a_data[i].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
-                            a_data[i++].parameterFlags |= (TParameterFlags.EVALIDATION);
+                                a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                            a_data[i++].parameterFlags |= (TParameterFlags.FlagHide);
                         }
                         i++;
                     }
@@ -1159,13 +1159,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         {
 
                             if (crntCO.bSichtbar == 1)
-                                a_data[i].parameterFlags |= (TParameterFlags.ERESTRICTED);
+                                a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                             else
-                                a_data[i].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                                a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
                             if (crntFB.aFBParameterSichtbar[par] == 1)
                             {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.EVALIDATION;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                             }
                             else
                             {
@@ -1192,12 +1192,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     IBaseParameter parameter = (a_data[i] as IBaseParameter);
                                     if (ausnahmenPAP.Contains(parameter.id))
                                     {
-                                        a_data[i].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                                        a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                     }
                                 }
                                 #endregion
 
-                                a_data[i].parameterFlags |= TParameterFlags.EVALIDATION;
+                                a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                             }
 
                             i++;
@@ -1211,12 +1211,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         {
                             for (int z = 0; z < 5; z++)
                             {
-                                a_data[i].parameterFlags |= (TParameterFlags.EVALIDATION);
-                                a_data[i].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
-                                if ((a_data[i].parameterFlags & (TParameterFlags.ERROR | TParameterFlags.EINVALID | TParameterFlags.EOUTOFRANGE)) != 0)
+                                a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
+                                a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                                if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                 {
                                     a_data[i].Value = a_data[i].defaultValue;
-                                    a_data[i].parameterFlags &= ~(TParameterFlags.ERROR | TParameterFlags.EINVALID | TParameterFlags.EOUTOFRANGE);
+                                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                 }
                                 i++;
                             }
@@ -1242,11 +1242,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 PAStruct crntPA = sichtbareitsListenMitTextzahlBufferstruct.astPAs[pa];
                 if (crntPA.bSichtbar == 1)
                 {
-                    a_data[i].directoryFlags |= (TDirectoryFlags.ENABLED);
+                    a_data[i].directoryFlags |= (TDirectoryFlags.FlagVisible);
                 }
                 else
                 {
-                    a_data[i].directoryFlags &= ~(TDirectoryFlags.ENABLED);
+                    a_data[i].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                 }
                 i++;
                 nSPP = Convert.ToInt32(a_data[i].name);
@@ -1254,7 +1254,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 // byte says.
                 if (nSPP == 5)
                 {
-                    a_data[i-1].directoryFlags |= (TDirectoryFlags.ENABLED);
+                    a_data[i-1].directoryFlags |= (TDirectoryFlags.FlagVisible);
                 }
 
                 i++;
@@ -1263,15 +1263,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                     if (crntPA.bSichtbar == 1 && crntPA.aPAParameterSichtbar[parameter] == 1)
                     {
-                        a_data[i].parameterFlags &= ~(TParameterFlags.EVALIDATION);
-                        a_data[i].parameterFlags |= (TParameterFlags.ERESTRICTED);
+                        a_data[i].parameterFlags &= ~(TParameterFlags.FlagHide);
+                        a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                     }
                     else
                     {
-                        a_data[i].parameterFlags |= (TParameterFlags.EVALIDATION);
-                        a_data[i].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                        a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
+                        a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                        TParameterFlags cTemp = TParameterFlags.EINVALID | TParameterFlags.EOUTOFRANGE; //Enum Flags: 16388
+                        TParameterFlags cTemp = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit; //Enum Flags: 16388
                         if (a_data[i].name != "PAPARAMETERDUMMY")
                         {
 
@@ -1281,11 +1281,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 if (nSPP == aDoppelteSDCEintraegeMitAndererRange[i1])
                                 {
-                                    a_data[i].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
-                                    if ((a_data[i].parameterFlags & TParameterFlags.ERROR) == TParameterFlags.ERROR)
+                                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                                    if ((a_data[i].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                     {
                                         a_data[i].parameterFlags &= ~cTemp;
-                                        a_data[i].parameterFlags &= ~(TParameterFlags.ERROR);
+                                        a_data[i].parameterFlags &= ~(TParameterFlags.FlagRangeError);
                                         a_data[i].Value = a_data[i].defaultValue;
                                         // Defaults outside the allowed range are clamped to min or
                                         // max.
@@ -1314,11 +1314,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                 if (zpsAsByteValueArray[co] == 1)
                 {
-                    a_data[i].directoryFlags |= (TDirectoryFlags.ENABLED);
+                    a_data[i].directoryFlags |= (TDirectoryFlags.FlagVisible);
                 }
                 else
                 {
-                    a_data[i].directoryFlags &= ~(TDirectoryFlags.ENABLED);
+                    a_data[i].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                 }
                 i++; //dann auf das anfolgende DIR_TABLE gehen
             }
@@ -1332,11 +1332,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             {
                 if (hbAsByteValueArray[co] == 1)
                 {
-                    a_data[i].parameterFlags |= (TParameterFlags.ERESTRICTED);
+                    a_data[i].parameterFlags |= (TParameterFlags.FlagVisible);
                 }
                 else
                 {
-                    a_data[i].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
                 i++;
             }
@@ -1383,20 +1383,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
             for (int nConv = 0; nConv < 4; nConv ++)
             {
-                a_data[i + 12 + nConv].parameterFlags |= (TParameterFlags.EVALIDATION);
-                a_data[i + 12 + nConv].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
-                a_data[i + 12 + 4 + nConv].parameterFlags |= (TParameterFlags.EVALIDATION);
-                a_data[i + 12 + 4 + nConv].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                a_data[i + 12 + nConv].parameterFlags |= (TParameterFlags.FlagHide);
+                a_data[i + 12 + nConv].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                a_data[i + 12 + 4 + nConv].parameterFlags |= (TParameterFlags.FlagHide);
+                a_data[i + 12 + 4 + nConv].parameterFlags &= ~(TParameterFlags.FlagVisible);
             }
 
             if (bUpdateRealTime && bUpdateIso7168 && (Iso7168 == 0))
             {
                 for (int nConv = 0; nConv < 4; nConv++)
                 {
-                    a_data[i + 12 + nConv].parameterFlags |= (TParameterFlags.EVALIDATION);
-                    a_data[i + 12 + nConv].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
-                    a_data[i + 12 + 4 + nConv].parameterFlags |= (TParameterFlags.EVALIDATION);
-                    a_data[i + 12 + 4 + nConv].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                    a_data[i + 12 + nConv].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 12 + nConv].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                    a_data[i + 12 + 4 + nConv].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 12 + 4 + nConv].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1407,10 +1407,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // The flags of group i+8 are moved to group i+12, and groups i+8 and i+16 are
                     // hidden.
                     a_data[i + 12 + nConv].parameterFlags = a_data[i + 8 + nConv].parameterFlags;
-                    a_data[i + 8 + nConv].parameterFlags |= (TParameterFlags.EVALIDATION);
-                    a_data[i + 8 + nConv].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
-                    a_data[i + 12 + 4 + nConv].parameterFlags |= (TParameterFlags.EVALIDATION);
-                    a_data[i + 12 + 4 + nConv].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                    a_data[i + 8 + nConv].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 8 + nConv].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                    a_data[i + 12 + 4 + nConv].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 12 + 4 + nConv].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1421,10 +1421,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // The flags of group i+8 are moved to group i+16, and groups i+8 and i+12 are
                     // hidden.
                     a_data[i + 12 + 4 + nConv].parameterFlags = a_data[i + 8 + nConv].parameterFlags;
-                    a_data[i + 8 + nConv].parameterFlags |= (TParameterFlags.EVALIDATION);
-                    a_data[i + 8 + nConv].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
-                    a_data[i + 12 + nConv].parameterFlags |= (TParameterFlags.EVALIDATION);
-                    a_data[i + 12 + nConv].parameterFlags &= ~(TParameterFlags.ERESTRICTED);
+                    a_data[i + 8 + nConv].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 8 + nConv].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                    a_data[i + 12 + nConv].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[i + 12 + nConv].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
         }
@@ -1438,7 +1438,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             {
 
                 int nSPP = Int32.Parse(a_data[ni].communicationItem);
-                TParameterFlags cTemp = TParameterFlags.EINVALID | TParameterFlags.EOUTOFRANGE; //Enum Flags: 16388
+                TParameterFlags cTemp = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit; //Enum Flags: 16388
 
 
                 for (int i1 = 0; i1 < aSDCEintraegeFBParameterOhneRangeError.Length; i1++)
@@ -1446,10 +1446,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     if (nSPP == aSDCEintraegeFBParameterOhneRangeError[i1])
                     {
 
-                        if ((a_data[ni].parameterFlags & TParameterFlags.ERROR) == TParameterFlags.ERROR)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~cTemp;
-                            a_data[ni].parameterFlags &= ~(TParameterFlags.ERROR);
+                            a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError);
                         }
                     }
                 }

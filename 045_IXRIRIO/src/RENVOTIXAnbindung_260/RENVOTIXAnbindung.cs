@@ -645,19 +645,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             if (stDbZeile.strSubType != "")
                             {
                                 // For string types the subtype is the byte length of the field.
-                                if (sType == DataType.ASCIICharacterString || sType == DataType.HexCharacterString)
+                                if (sType == DataType.Text || sType == DataType.ByteArray)
                                 {
                                     // Byte count of the field; a non-numeric subtype throws and
                                     // the item is skipped.
                                     Anzahl = int.Parse(stDbZeile.strSubType);
                                 }
-                                else if (sType == DataType.ParameterAddress)
+                                else if (sType == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     // The subtype picks which part of the shared byte this
                                     // parameter owns: 1 for bits 0 to 6, anything else for bit 7.
                                     nOffsetPos = int.Parse(stDbZeile.strSubType); // Zweites byte sting substring
                                 }
-                                else if (sType == DataType.BitDivBytes)
+                                else if (sType == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // Bit position and position of the second byte
                                     int nKomma = stDbZeile.strSubType.IndexOf(',');
@@ -688,20 +688,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             switch (sType)
                             {
                                 // One raw byte, 0 to 255.
-                                case DataType.UnsignedInteger:
+                                case DataType.Byte:
                                     ((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDbZeile.nPos].ToString();
                                     // Unsigned bytes are read without conversion.
                                     break;
                                 // The byte is read unsigned as well, so a stored 200 shows as 200,
                                 // not as a negative value.
-                                case DataType.SignedInteger:
+                                case DataType.ByteNoOffset:
                                     ((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDbZeile.nPos].ToString();
                                     // Same one-byte read as UnsignedInteger.
                                     break;
                                 // Takes a bit field from the 16-bit little-endian word at nPos.
                                 // Example: bytes 0x20 0x01 with bit 8 give (0x0120 & 0x100) >> 8 =
                                 // 1.
-                                case DataType.StatusInt: // like IntegerHandler but not unsigned. Covers cases like safety settings/BusActiveAfterShutdown 
+                                case DataType.BitsInByte: // like IntegerHandler but not unsigned. Covers cases like safety settings/BusActiveAfterShutdown 
                                     // ToInt16 reads nPos and nPos + 1, so nPos must be at most
                                     // 8190.
                                     nWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stDbZeile.nPos) & nBitMaske) >> nBitPos;
@@ -714,7 +714,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 // bit is 0 the value is 2, otherwise it is the first bit. This
                                 // matches the write encoding: 2 gives (0,0), 1 gives (1,1), 0
                                 // gives (0,1).
-                                case DataType.BitDivBytes:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     // Reset here because the result depends on both bits.
                                     nWert = 0;
                                     // Bit from the first word.
@@ -739,7 +739,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     break;
                                 // Two parameters share one byte: one owns the low seven bits, the
                                 // other owns bit 7.
-                                case DataType.ParameterAddress:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Subtype 1 selects the seven-bit part.
                                     if (nOffsetPos == 1) //  For SDS Offset Values (Like Weather-Compensation-Limits)
                                     {
@@ -755,9 +755,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // ParameterAddress reading ends here.
                                     break;
                                 // Two bytes, low byte first, giving 0 to 65535.
-                                case DataType.UnsignedIntegerHandler: // For Unsigned Int Handling
+                                case DataType.Int16Intel: // For Unsigned Int Handling
                                 // Handled like UnsignedIntegerHandler.
-                                case DataType.UnsignedWord:
+                                case DataType.Int16IntelMDBReg:
                                     // Reads nPos and nPos + 1.
                                     nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDbZeile.nPos);
                                     // Written to the tree as an unsigned decimal string.
@@ -767,7 +767,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 // One byte with a signed offset. Bytes 0 to 234 give -30 to 204;
                                 // bytes 235 to 255 give -50 to -30. Example: 0 → -30, 100 → 70,
                                 // 240 → -45.
-                                case DataType.SignedIntegerHandler:
+                                case DataType.ByteTemp:
                                     // The byte is read as 0 to 255 before the offset is applied.
                                     nWert = Regler.aDatentraegerabbild[stDbZeile.nPos];
                                     // Both 0 and 255 give -30; the write side stores -30 as 0.
@@ -777,7 +777,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // SignedIntegerHandler reading ends here.
                                     break;
                                 // Stored in half steps: byte 43 gives 21.5, byte 255 gives 127.5.
-                                case DataType.DoubleHandler:
+                                case DataType.ByteRoomRef:
                                     // Dividing by 2d keeps the fraction, which integer division
                                     // would drop.
                                     dRest = Regler.aDatentraegerabbild[stDbZeile.nPos] / 2d;
@@ -789,7 +789,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 // The high byte is the month, the low byte the day. They are
                                 // turned into a day of the year using the current year's month
                                 // lengths.
-                                case DataType.SpecialDate:
+                                case DataType.DayOfYear:
                                     // Two bytes, low byte first, so the day is at nPos and the
                                     // month at nPos + 1.
                                     nWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, stDbZeile.nPos);
@@ -805,7 +805,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     break;
                                 // Fixed-length field; trailing NULs from the zero padding are
                                 // removed.
-                                case DataType.ASCIICharacterString:
+                                case DataType.Text:
                                     // Reads Anzahl bytes from nPos; Anzahl = 0 yields an empty
                                     // string.
                                     string strBezeichnung = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stDbZeile.nPos, Anzahl).Trim('\0');
@@ -815,7 +815,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     break;
                                 // Each byte becomes two uppercase hex digits, so Anzahl bytes give
                                 // 2 * Anzahl characters.
-                                case DataType.HexCharacterString:
+                                case DataType.ByteArray:
                                     // The capacity matches the final length exactly.
                                     StringBuilder hexBuilder = new StringBuilder(Anzahl * 2);
 
@@ -909,19 +909,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             if (stDbZeile.strSubType != "")
                             {
                                 // For string types the subtype is the byte length of the field.
-                                if (sType == DataType.ASCIICharacterString || sType == DataType.HexCharacterString)
+                                if (sType == DataType.Text || sType == DataType.ByteArray)
                                 {
                                     // Byte count of the field; a non-numeric subtype throws and
                                     // the item is skipped.
                                     Anzahl = int.Parse(stDbZeile.strSubType);
                                 }
-                                else if (sType == DataType.ParameterAddress)
+                                else if (sType == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     // The subtype picks which part of the shared byte this
                                     // parameter owns.
                                     nOffsetPos = int.Parse(stDbZeile.strSubType); // Zweites byte sting substring
                                 }
-                                else if (sType == DataType.BitDivBytes)
+                                else if (sType == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // Bit position and position of the second byte
                                     int nKomma = stDbZeile.strSubType.IndexOf(',');
@@ -949,8 +949,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             // item's.
                             baseParameter = (IBaseParameter)a_data[i];
                             // Double entries are only written once
-                            if ((a_data[i].parameterFlags & TParameterFlags.EditorNotVisible) == TParameterFlags.EditorNotVisible
-                                || (a_data[i].parameterFlags & TParameterFlags.EditorElementsVisibility) == TParameterFlags.EditorElementsVisibility)
+                            if ((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide
+                                || (a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                             {
                                 // Only items carrying EditorNotVisible or EditorElementsVisibility
                                 // take part in duplicate pairing; other items are always written.
@@ -965,13 +965,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         bCompare = false;
                                         // An error, read-only or locked duplicate is reset to its
                                         // default and unlocked before pairing.
-                                        if ((a_data[i].parameterFlags & (TParameterFlags.EditorError | TParameterFlags.Readonly | TParameterFlags.Locked)) != 0)
+                                        if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                         {
                                             // The default replaces a value that failed validation
                                             // or could not be edited.
                                             a_data[i].Value = a_data[i].defaultValue;
                                             // All three flags are cleared together.
-                                            a_data[i].parameterFlags &= (~(TParameterFlags.EditorError | TParameterFlags.Readonly | TParameterFlags.Locked)); // Remove readonly for all permanent locked parameters
+                                            a_data[i].parameterFlags &= (~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)); // Remove readonly for all permanent locked parameters
                                         }
 
                                         // The first time this entry is seen, its index is
@@ -1011,7 +1011,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             {
                                                 // A first occurrence with EditorElementsVisibility
                                                 // keeps its own value.
-                                                if (((a_data[anDoppelteSDCEintraegeOhneAndererRange[o, 1]].parameterFlags & TParameterFlags.EditorElementsVisibility) == TParameterFlags.EditorElementsVisibility) == false)
+                                                if (((a_data[anDoppelteSDCEintraegeOhneAndererRange[o, 1]].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible) == false)
                                                 {
                                                     // The first item takes the second occurrence's
                                                     // value.
@@ -1035,10 +1035,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 {
                                     // One byte; Convert.ToByte throws for values outside 0 to 255,
                                     // which skips the item.
-                                    case DataType.UnsignedInteger:
+                                    case DataType.Byte:
                                     // Written like UnsignedInteger; a negative value throws, so
                                     // nothing signed fits here.
-                                    case DataType.SignedInteger:
+                                    case DataType.ByteNoOffset:
                                         // Checked conversion: 256 throws instead of wrapping to 0.
                                         nSingleByteValue = Convert.ToByte(baseParameter.intValue);
                                         // The whole byte is replaced.
@@ -1046,7 +1046,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         break;
                                     // Only the bit at nBitPos changes; the rest of the byte or
                                     // word is kept.
-                                    case DataType.StatusInt: // Wie IntegerHandler aber nicht unsigned. Abdeckung so für Fälle wie Sicherheitseinstellungen/BusActiveAfterShutdown 
+                                    case DataType.BitsInByte: // Wie IntegerHandler aber nicht unsigned. Abdeckung so für Fälle wie Sicherheitseinstellungen/BusActiveAfterShutdown 
                                         // Positions 8 to 15 work on the 16-bit word at nPos and
                                         // nPos + 1, low byte first.
                                         if (nBitPos > 7)
@@ -1085,7 +1085,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         break;
                                     // Encodes 0, 1 and 2 as the pair (first bit, second bit): 2 →
                                     // (0,0), 1 → (1,1), 0 → (0,1).
-                                    case DataType.BitDivBytes: // Bit spread over two bytes; strSubType holds "bit position,position of the second byte"
+                                    case DataType.ErrMsgCodeFrom2Reg: // Bit spread over two bytes; strSubType holds "bit position,position of the second byte"
                                         // Bit for the first position.
                                         int snSingleByteValue = 0;
                                         // Bit for the second position.
@@ -1151,7 +1151,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         // BitDivBytes writing ends here.
                                         break;
                                     // Ende Bit über 2 Bytes
-                                    case DataType.ParameterAddress:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         // Subtype 1 owns bits 0 to 6 of the shared byte.
                                         if (nOffsetPos == 1)//For the weather situation offset value
                                         {
@@ -1172,9 +1172,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         }
                                         break;
                                     // Two bytes, low byte first.
-                                    case DataType.UnsignedIntegerHandler: // For entering and reading UnsignedInt values taking up two bytes 
+                                    case DataType.Int16Intel: // For entering and reading UnsignedInt values taking up two bytes 
                                     // Handled like UnsignedIntegerHandler.
-                                    case DataType.UnsignedWord:
+                                    case DataType.Int16IntelMDBReg:
                                         // Values outside 0 to 65535 throw and skip the item.
                                         int uValue = Convert.ToUInt16(baseParameter.intValue);
                                         // GetBytes of an int gives four bytes; only the low two
@@ -1186,7 +1186,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // Inverse of the read mapping. -30 to 204 are stored as 0 to
                                     // 234; -50 to -31 are stored as 235 to 254. Example: 70 → 100,
                                     // -45 → 240.
-                                    case DataType.SignedIntegerHandler:
+                                    case DataType.ByteTemp:
                                         // Convert.ToInt16 throws outside -32768 to 32767.
                                         int iValue = Convert.ToInt16(baseParameter.intValue);
 
@@ -1198,7 +1198,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         break;
                                     // Half steps. The cast truncates toward zero: 21.5 → 43, 21.7
                                     // → 43.4 → 43.
-                                    case DataType.DoubleHandler:
+                                    case DataType.ByteRoomRef:
                                         // The tree value as a double.
                                         double douzValue = baseParameter.doubleValue;
                                         // Truncates, so 21.7 is stored as 43.
@@ -1209,7 +1209,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         break;
                                     // The day of the year becomes a month and a day for the
                                     // current year, with the month in the high byte.
-                                    case DataType.SpecialDate: // Can only be set and read in Format of byte1+byte2 
+                                    case DataType.DayOfYear: // Can only be set and read in Format of byte1+byte2 
                                         // GetDate throws for text that is not a number.
                                         iValue = GetDate(baseParameter.Value);
                                         // The low two bytes are copied: the day at nPos and the
@@ -1218,7 +1218,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         break;
                                     // Fixed-length field of Anzahl bytes. Longer text is cut off;
                                     // shorter text is padded with zeros.
-                                    case DataType.ASCIICharacterString:
+                                    case DataType.Text:
                                         // Characters outside ASCII become '?' with Encoding.ASCII.
                                         byte[] aNewAsciibyteArray = Encoding.ASCII.GetBytes(baseParameter.Value);
                                         // Exactly Anzahl bytes are written, whatever the text
@@ -1229,7 +1229,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         break;
                                     // Hex text is padded on the right with '0' to 2 * Anzahl
                                     // digits. Extra digits are ignored.
-                                    case DataType.HexCharacterString:
+                                    case DataType.ByteArray:
                                         // A null Value throws here and skips the item.
                                         int nLength = a_data[i].Value.Length; // Ein zu kurzer Wert wird mit '0' hinten aufgefüllt
                                         // The hex text to be padded.
@@ -1301,17 +1301,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (stDbZeile.strSubType != "")
                     {
                         // For string types the subtype is the byte length.
-                        if (sType == DataType.ASCIICharacterString || sType == DataType.HexCharacterString)
+                        if (sType == DataType.Text || sType == DataType.ByteArray)
                         {
                             // Byte count of the field.
                             Anzahl = int.Parse(stDbZeile.strSubType);
                         }
-                        else if (sType == DataType.ParameterAddress)
+                        else if (sType == DataType.ByteWMZ1ModeOrTariff)
                         {
                             // The subtype picks which part of the shared byte this parameter owns.
                             nOffsetPos = int.Parse(stDbZeile.strSubType); // Zweites byte sting substring
                         }
-                        else if (sType == DataType.BitDivBytes)
+                        else if (sType == DataType.ErrMsgCodeFrom2Reg)
                         {
                             // Bit position and position of the second byte
                             int nKomma = stDbZeile.strSubType.IndexOf(',');
@@ -1342,16 +1342,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         switch (sType)
                         {
                             // One byte, 0 to 255.
-                            case DataType.UnsignedInteger:
+                            case DataType.Byte:
                             // Written like UnsignedInteger.
-                            case DataType.SignedInteger:
+                            case DataType.ByteNoOffset:
                                 // Checked conversion; out-of-range values throw.
                                 nSingleByteValue = Convert.ToByte(a_data.intValue);
                                 // The whole byte is replaced.
                                 Regler.aDatentraegerabbild[stDbZeile.nPos] = nSingleByteValue;
                                 break;
                             // Single bit inside a byte or a 16-bit word.
-                            case DataType.StatusInt: // Wie IntegerHandler aber nicht unsigned. Abdeckung so für Fälle wie Sicherheitseinstellungen/BusActiveAfterShutdown 
+                            case DataType.BitsInByte: // Wie IntegerHandler aber nicht unsigned. Abdeckung so für Fälle wie Sicherheitseinstellungen/BusActiveAfterShutdown 
                                 // Positions 8 to 15 work on the word at nPos and nPos + 1.
                                 if (nBitPos > 7)
                                 {
@@ -1384,7 +1384,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 // StatusInt writing ends here.
                                 break;
                             // 2 → (0,0), 1 → (1,1), 0 → (0,1); other values leave both bits 0.
-                            case DataType.BitDivBytes: // Bit spread over two bytes; strSubType holds "bit position,position of the second byte"
+                            case DataType.ErrMsgCodeFrom2Reg: // Bit spread over two bytes; strSubType holds "bit position,position of the second byte"
                                 // Bit for the first position.
                                 int snSingleByteValue = 0;
                                 // Bit for the second position.
@@ -1448,7 +1448,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 // BitDivBytes writing ends here.
                                 break;
                             // Ende Bit über 2 Bytes
-                            case DataType.ParameterAddress:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 // Subtype 1 owns bits 0 to 6.
                                 if (nOffsetPos == 1)//For the weather situation offset value
                                 {
@@ -1467,9 +1467,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 // ParameterAddress writing ends here.
                                 break;
                             // Two bytes, low byte first.
-                            case DataType.UnsignedIntegerHandler: // For entering and reading UnsignedInt values taking up two bytes 
+                            case DataType.Int16Intel: // For entering and reading UnsignedInt values taking up two bytes 
                             // Handled like UnsignedIntegerHandler.
-                            case DataType.UnsignedWord:
+                            case DataType.Int16IntelMDBReg:
                                 // Values outside 0 to 65535 throw.
                                 nWert = Convert.ToUInt16(a_data.intValue);
                                 // Four bytes from an int; only two are copied.
@@ -1478,7 +1478,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 Array.Copy(exampleIntBytes, 0, Regler.aDatentraegerabbild, stDbZeile.nPos, 2);
                                 break;
                             // -30 to 204 → 0 to 234; -50 to -31 → 235 to 254.
-                            case DataType.SignedIntegerHandler:
+                            case DataType.ByteTemp:
                                 // Range-checked to Int16.
                                 int iValue = Convert.ToInt16(a_data.intValue);
                                 // Values outside -50 to 204 make the next conversion throw.
@@ -1487,7 +1487,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 Regler.aDatentraegerabbild[stDbZeile.nPos] = Convert.ToByte(nWert);
                                 break;
                             // Half steps, truncated: 21.7 → 43.
-                            case DataType.DoubleHandler:
+                            case DataType.ByteRoomRef:
                                 // The tree value as a double.
                                 dRest = a_data.doubleValue;
                                 // Truncates toward zero.
@@ -1496,14 +1496,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 Regler.aDatentraegerabbild[stDbZeile.nPos] = Convert.ToByte(nWert);
                                 break;
                             // The day of the year becomes month and day for the current year.
-                            case DataType.SpecialDate: // Can only be set and read in Format of byte1+byte2 
+                            case DataType.DayOfYear: // Can only be set and read in Format of byte1+byte2 
                                 // Throws for non-numeric text.
                                 nWert = GetDate(a_data.Value);
                                 // The day goes to nPos and the month to nPos + 1.
                                 Array.Copy(BitConverter.GetBytes(nWert), 0, Regler.aDatentraegerabbild, stDbZeile.nPos, 2);
                                 break;
                             // Exactly Anzahl bytes, zero-padded and cut off as needed.
-                            case DataType.ASCIICharacterString:
+                            case DataType.Text:
                                 // Non-ASCII characters become '?'.
                                 byte[] aNewAsciibyteArray = Encoding.ASCII.GetBytes(a_data.Value);
                                 // The whole field is written.
@@ -1512,7 +1512,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 // ASCII string writing ends here.
                                 break;
                             // Right-padded with '0' to 2 * Anzahl hex digits.
-                            case DataType.HexCharacterString:
+                            case DataType.ByteArray:
                                 // A null Value throws.
                                 int nLength = a_data.Value.Length; // Ein zu kurzer Wert wird mit '0' hinten aufgefüllt
                                 // The hex text to be padded.
@@ -1692,12 +1692,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (aktCO.bSichtbar == 1)
                     {
                         // Show the group directory.
-                        a_data[i].directoryFlags |= TDirectoryFlags.Visibility;
+                        a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
                         // Hide the group directory.
-                        a_data[i].directoryFlags &= (~TDirectoryFlags.Visibility);
+                        a_data[i].directoryFlags &= (~TDirectoryFlags.FlagVisible);
                     }
                     // Move to the entry whose name holds the group number.
                     i++;
@@ -1713,12 +1713,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         if (aktCO.bSichtbar == 1)
                         {
                             // Mark the FB as shown by the group.
-                            a_data[i].parameterFlags |= TParameterFlags.EditorElementsVisibility;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
                             // Clear the mark when the group is hidden.
-                            a_data[i].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                            a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
                         }
                         // Copy of the FB entry; only read.
                         FBStruct aktFB = aktCO.astFBs[y];
@@ -1726,12 +1726,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         if (aktFB.bSichtbar == 1)
                         {
                             // Show the FB item.
-                            a_data[i].parameterFlags &= (~TParameterFlags.EditorNotVisible);
+                            a_data[i].parameterFlags &= (~TParameterFlags.FlagHide);
                         }
                         else
                         {
                             // Hide the FB item.
-                            a_data[i].parameterFlags |= TParameterFlags.EditorNotVisible;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         // Skip the FB item and the entry after it.
                         i = i + 2;
@@ -1746,15 +1746,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 if (aktCO.bSichtbar == 1)
                                 {
                                     // Mark as shown by the group.
-                                    a_data[i].parameterFlags |= TParameterFlags.EditorElementsVisibility;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
                                     // Clear the mark.
-                                    a_data[i].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                                    a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
                                 }
                                 // Always hidden in this branch.
-                                a_data[i++].parameterFlags |= TParameterFlags.EditorNotVisible;
+                                a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             // Step past FBPARAMETERENDE.
                             i++;
@@ -1769,18 +1769,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 if (aktCO.bSichtbar == 1)
                                 {
                                     // Mark as shown by the group.
-                                    a_data[i].parameterFlags |= TParameterFlags.EditorElementsVisibility;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
                                     // Clear the mark.
-                                    a_data[i].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                                    a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
                                 }
                                 // The per-parameter flag controls EditorNotVisible.
                                 if (aktFB.aFBParameterSichtbar[j] == 1)
                                 {
                                     // Show the parameter.
-                                    a_data[i].parameterFlags &= (~TParameterFlags.EditorNotVisible);
+                                    a_data[i].parameterFlags &= (~TParameterFlags.FlagHide);
                                 }
                                 else
                                 {
@@ -1790,10 +1790,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     if (((nSdcTableEntry == 4) && (y == 12) && ((new List<int>() { 635, 636, 637, 638, 639, 640, 641, 670, 671, 672, 673 }.Contains(((ITreeItem)a_data[i] as IBaseParameter).id)))))
                                     {
                                         // Clear the group mark for these ids.
-                                        a_data[i].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                                        a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
                                     }
                                     // Hide the parameter.
-                                    a_data[i].parameterFlags |= TParameterFlags.EditorNotVisible;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 // Next parameter.
                                 i++;
@@ -1806,16 +1806,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 for (int o = 0; o < 5; o++) // Closed path control 5 Adjustement groups
                                 {                   
                                     // Hide the item.
-                                    a_data[i].parameterFlags |= TParameterFlags.EditorNotVisible;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                                     // Clear the group mark.
-                                    a_data[i].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);                                    
+                                    a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);                                    
                                     // Items in error, read-only or locked get their default value.
-                                    if ((a_data[i].parameterFlags & (TParameterFlags.EditorError | TParameterFlags.Readonly | TParameterFlags.Locked)) != 0)
+                                    if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         // Reset to the default value.
                                         a_data[i].Value = a_data[i].defaultValue;
                                         // All three flags are cleared together.
-                                        a_data[i].parameterFlags &= (~(TParameterFlags.EditorError | TParameterFlags.Readonly | TParameterFlags.Locked)); // Remove readonly for all permanent locked parameters
+                                        a_data[i].parameterFlags &= (~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)); // Remove readonly for all permanent locked parameters
                                     }
                                     // Next item.
                                     i++;
@@ -1848,12 +1848,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (aktPA.bSichtbar == 1)
                     {
                         // Show the group directory.
-                        a_data[i].directoryFlags |= TDirectoryFlags.Visibility;
+                        a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
                         // Hide the group directory.
-                        a_data[i].directoryFlags &= (~TDirectoryFlags.Visibility);
+                        a_data[i].directoryFlags &= (~TDirectoryFlags.FlagVisible);
                     }
 
                     // Move to the entry whose name holds the group number.
@@ -1864,7 +1864,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (nSdcTableEntry == 5)
                     {
                         // Group 5 is always shown, whatever its flag.
-                        a_data[i - 1].directoryFlags |= TDirectoryFlags.Visibility;
+                        a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     // Move to the first parameter.
                     i++;
@@ -1876,18 +1876,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         if (aktPA.bSichtbar == 1 && aktPA.aPAParameterSichtbar[j] == 1)
                         {
                             // Clear the hidden flag.
-                            a_data[i].parameterFlags &= (~TParameterFlags.EditorNotVisible);
+                            a_data[i].parameterFlags &= (~TParameterFlags.FlagHide);
                             // Mark as shown by the group.
-                            a_data[i].parameterFlags |= TParameterFlags.EditorElementsVisibility;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
                             // Hide the parameter.
-                            a_data[i].parameterFlags |= TParameterFlags.EditorNotVisible;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                             // Clear the group mark.
-                            a_data[i].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                            a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
                             // Cleared together with EditorError below.
-                            TParameterFlags flagsForSomeParameter = TParameterFlags.Readonly | TParameterFlags.Locked;
+                            TParameterFlags flagsForSomeParameter = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // Placeholder items have no communication entry to parse.
                             if (a_data[i].name != "PAPARAMETERDUMMY")
                             {
@@ -1902,14 +1902,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     if (nSdcTableEntry == aDoppelteSDCEintraegeMitAndererRange[k])
                                     {
                                         // Clear the group mark.
-                                        a_data[i].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                                        a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
                                         // Only items in error are reset.
-                                        if ((a_data[i].parameterFlags & TParameterFlags.EditorError) == TParameterFlags.EditorError)
+                                        if ((a_data[i].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             // Unlock the item.
                                             a_data[i].parameterFlags &= (~flagsForSomeParameter);
                                             // Clear the error flag.
-                                            a_data[i].parameterFlags &= (~TParameterFlags.EditorError);
+                                            a_data[i].parameterFlags &= (~TParameterFlags.FlagRangeError);
                                             // The default is applied, then clamped into min..max.
                                             // Example: default 5, minimum 10 gives 10.
                                             a_data[i].Value = a_data[i].defaultValue;
@@ -1957,12 +1957,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 if (aZeitprogramme[nQuelle] == 1)
                 {
                     // Show the directory.
-                    a_data[i].directoryFlags |= TDirectoryFlags.Visibility;
+                    a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
                     // Hide the directory.
-                    a_data[i].directoryFlags &= (~TDirectoryFlags.Visibility);
+                    a_data[i].directoryFlags &= (~TDirectoryFlags.FlagVisible);
                 }
                 // Step past the directory just handled.
                 i++;
@@ -1987,12 +1987,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 if (aHandbetrieb[nQuelle] == 1)
                 {
                     // Mark as shown.
-                    a_data[i].parameterFlags |= TParameterFlags.EditorElementsVisibility;
+                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
                     // Clear the mark.
-                    a_data[i].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                    a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
                 }
                 // Next item.
                 i++;
@@ -2055,13 +2055,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             for (int q = 0; q < 4; q++)
             {
                 // Hide the second block.
-                a_data[i + 12 + q].parameterFlags |= TParameterFlags.EditorNotVisible;
+                a_data[i + 12 + q].parameterFlags |= TParameterFlags.FlagHide;
                 // Clear its group mark.
-                a_data[i + 12 + q].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                a_data[i + 12 + q].parameterFlags &= (~TParameterFlags.FlagVisible);
                 // Hide the third block.
-                a_data[(i + 12 + 4) + q].parameterFlags |= TParameterFlags.EditorNotVisible;
+                a_data[(i + 12 + 4) + q].parameterFlags |= TParameterFlags.FlagHide;
                 // Clear its group mark.
-                a_data[(i + 12 + 4) + q].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                a_data[(i + 12 + 4) + q].parameterFlags &= (~TParameterFlags.FlagVisible);
             }
             // Hides the same two blocks again, so the flags do not change.
             if ((_nConvert & _nConvert3) && (nTW2Type == 0))
@@ -2070,13 +2070,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 for (int q = 0; q < 4; q++)
                 {
                     // Hide the second block again.
-                    a_data[i + 12 + q].parameterFlags |= TParameterFlags.EditorNotVisible;
+                    a_data[i + 12 + q].parameterFlags |= TParameterFlags.FlagHide;
                     // Clear its group mark again.
-                    a_data[i + 12 + q].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                    a_data[i + 12 + q].parameterFlags &= (~TParameterFlags.FlagVisible);
                     // Hide the third block again.
-                    a_data[(i + 12 + 4) + q].parameterFlags |= TParameterFlags.EditorNotVisible;
+                    a_data[(i + 12 + 4) + q].parameterFlags |= TParameterFlags.FlagHide;
                     // Clear its group mark again.
-                    a_data[(i + 12 + 4) + q].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                    a_data[(i + 12 + 4) + q].parameterFlags &= (~TParameterFlags.FlagVisible);
                 }
             }
             // The second block takes the first block's flags, and the first block is hidden. Order
@@ -2089,13 +2089,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // Copy the flags before the first block is changed.
                     a_data[i + 12 + q].parameterFlags = a_data[i + 8 + q].parameterFlags;
                     // Hide the first block.
-                    a_data[(i + 8 + q)].parameterFlags |= TParameterFlags.EditorNotVisible;
+                    a_data[(i + 8 + q)].parameterFlags |= TParameterFlags.FlagHide;
                     // Clear its group mark.
-                    a_data[(i + 8 + q)].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                    a_data[(i + 8 + q)].parameterFlags &= (~TParameterFlags.FlagVisible);
                     // Hide the third block.
-                    a_data[(i + 12 + 4) + q].parameterFlags |= TParameterFlags.EditorNotVisible;
+                    a_data[(i + 12 + 4) + q].parameterFlags |= TParameterFlags.FlagHide;
                     // Clear its group mark.
-                    a_data[(i + 12 + 4) + q].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                    a_data[(i + 12 + 4) + q].parameterFlags &= (~TParameterFlags.FlagVisible);
                 }
             }
             // The third block takes the first block's flags. If the previous branch ran, those
@@ -2108,13 +2108,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // Copy the flags before the first block is changed.
                     a_data[(i + 12 + 4) + q].parameterFlags = a_data[i + 8 + q].parameterFlags;
                     // Hide the first block.
-                    a_data[i + 8 + q].parameterFlags |= TParameterFlags.EditorNotVisible;
+                    a_data[i + 8 + q].parameterFlags |= TParameterFlags.FlagHide;
                     // Clear its group mark.
-                    a_data[i + 8 + q].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                    a_data[i + 8 + q].parameterFlags &= (~TParameterFlags.FlagVisible);
                     // Hide the second block.
-                    a_data[i + 12 + q].parameterFlags |= TParameterFlags.EditorNotVisible;
+                    a_data[i + 12 + q].parameterFlags |= TParameterFlags.FlagHide;
                     // Clear its group mark.
-                    a_data[i + 12 + q].parameterFlags &= (~TParameterFlags.EditorElementsVisibility);
+                    a_data[i + 12 + q].parameterFlags &= (~TParameterFlags.FlagVisible);
                 }
             }
 
@@ -2135,7 +2135,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 // The communication entry of the item at index ni.
                 int nSdcTableEntry = int.Parse(a_data[ni].communicationItem);
                 // Cleared together with EditorError.
-                TParameterFlags flagsForSomeParameter = TParameterFlags.Readonly | TParameterFlags.Locked;
+                TParameterFlags flagsForSomeParameter = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                 // Only entries listed in aSDCEintraegeFBParameterOhneRangeError are changed.
                 for (int k = 0; k < aSDCEintraegeFBParameterOhneRangeError.Length; k++)
@@ -2144,12 +2144,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (nSdcTableEntry == aSDCEintraegeFBParameterOhneRangeError[k])
                     {
                         // Items without an error flag are left unchanged.
-                        if ((a_data[ni].parameterFlags & TParameterFlags.EditorError) == TParameterFlags.EditorError)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             // Unlock the item.
                             a_data[ni].parameterFlags &= (~flagsForSomeParameter);
                             // The value is left as it is; only the flags change.
-                            a_data[ni].parameterFlags &= (~TParameterFlags.EditorError);
+                            a_data[ni].parameterFlags &= (~TParameterFlags.FlagRangeError);
                         }
                     }
                 }

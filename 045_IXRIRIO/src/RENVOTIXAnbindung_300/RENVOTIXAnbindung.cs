@@ -415,15 +415,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             int bitPosAdd = 99999;                                                              // Position des zweiten Bytes
                             if (dbEntry.strSubType != "")                                                       // Sub-type entnehmen
                             {                                                                                    // [bitpos & Length or step or decimal_places or bitmask or 3 array digits]
-                                if (usDataType == DataType.GSSDC_PAR_HEX || usDataType == DataType.GSSDC_PAR_ASCII)   // 16 ist hex, 15 ASCII
+                                if (usDataType == DataType.ByteArray || usDataType == DataType.Text)   // 16 ist hex, 15 ASCII
                                     usLength = Int32.Parse(dbEntry.strSubType);
                                 else
                                 {
-                                    if (usDataType == DataType.GSSDC_PAR_UNIT)
+                                    if (usDataType == DataType.ByteWMZ1ModeOrTariff)
                                         unitPos = Int32.Parse(dbEntry.strSubType);
                                     else
                                     {
-                                        if (usDataType == DataType.GSSDC_PAR_MODBUSPARITY)
+                                        if (usDataType == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             // The sub-type has the form "bit,address": the text
                                             // before the comma is the bit number, and the text
@@ -448,13 +448,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                             switch (usDataType)                                                                 // Datum auslesen
                             {                                                                                   // nach Typ
-                                case DataType.GSSDC_PAR_UINT8:                                                  // shift nicht
-                                case DataType.GSSDC_PAR_INT8:                                                   // shift nicht
+                                case DataType.Byte:                                                  // shift nicht
+                                case DataType.ByteNoOffset:                                                   // shift nicht
                                     {
                                         a_data[index].Value = (Regler.aDatentraegerabbild[dbEntry.nPos]).ToString();
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_V24PARITY:
+                                case DataType.BitsInByte:
                                     {
                                         // The value is read as a 16-bit word so that bit positions
                                         // 8..15 reach into the following byte. The result is the
@@ -463,7 +463,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         a_data[index].Value = nVal.ToString();
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_MODBUSPARITY:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         nVal = 0;
                                         int anzBits = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (dbEntry.nPos)) & schritt) >> bitPosition;
@@ -480,7 +480,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_UNIT:                                                   // if unitPos = 1
+                                case DataType.ByteWMZ1ModeOrTariff:                                                   // if unitPos = 1
                                     {
                                         // Sub-type 1 selects the low 7 bits. Any other sub-type
                                         // returns bit 7 unshifted, so the value shown is 0 or 128.
@@ -495,14 +495,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_UINT16:                                                 // shift nicht
-                                case DataType.GSSDC_PAR_FLAGS16:                                                // shift nicht
+                                case DataType.Int16Intel:                                                 // shift nicht
+                                case DataType.Int16IntelMDBReg:                                                // shift nicht
                                     {
                                         nVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                         a_data[index].Value = (nVal).ToString();
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_INT8_X30:                                               // wenn 0 <= nVal <= 234; dann shift -30; else shift: -285; dann ans Datum weitergegeben.
+                                case DataType.ByteTemp:                                               // wenn 0 <= nVal <= 234; dann shift -30; else shift: -285; dann ans Datum weitergegeben.
                                     {
                                         nVal = (Int32)Regler.aDatentraegerabbild[dbEntry.nPos];
                                         // Raw bytes 0..234 map to -30..204; bytes 235..255 map to
@@ -512,7 +512,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         a_data[index].Value = (nVal).ToString();
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_100BY2:                                                 // aDatentraegerabbild[dbEntry.nPos] durch 2 geteilt. 
+                                case DataType.ByteRoomRef:                                                 // aDatentraegerabbild[dbEntry.nPos] durch 2 geteilt. 
                                     {
                                         double douVal;
                                         // The stored byte counts half steps. Example: byte 45
@@ -521,7 +521,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         a_data[index].Value = douVal.ToString();
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_DATE:
+                                case DataType.DayOfYear:
                                     {
                                         var aggreg_count_target_2 = BitConverter.ToInt16(Regler.aDatentraegerabbild, (dbEntry.nPos));
                                         var varDatex = "";
@@ -532,7 +532,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         a_data[index].Value = varDatex;
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_ASCII:                                                  // wird nicht geshiftet
+                                case DataType.Text:                                                  // wird nicht geshiftet
                                     {
                                         // Zero padding from the writer is trimmed off both ends
                                         // before the value is shown.
@@ -540,7 +540,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         a_data[index].Value = t;
                                         break;
                                     }
-                                case DataType.GSSDC_PAR_HEX:
+                                case DataType.ByteArray:
                                     {
                                         var sb = new StringBuilder(usLength * 2);
                                         for (int j = 0; j < usLength; ++j)
@@ -601,15 +601,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             int bitPosAdd = 99999;
                             if (dbEntry.strSubType != "")
                             {
-                                if (usDataType == DataType.GSSDC_PAR_HEX || usDataType == DataType.GSSDC_PAR_ASCII)
+                                if (usDataType == DataType.ByteArray || usDataType == DataType.Text)
                                     usLength = Int32.Parse(dbEntry.strSubType);
                                 else
                                 {
-                                    if (usDataType == DataType.GSSDC_PAR_UNIT)
+                                    if (usDataType == DataType.ByteWMZ1ModeOrTariff)
                                         unitPosOffset = Int32.Parse(dbEntry.strSubType);
                                     else
                                     {
-                                        if (usDataType == DataType.GSSDC_PAR_MODBUSPARITY)
+                                        if (usDataType == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             andererBit = dbEntry.strSubType.IndexOf(',');
                                             bitPosAdd = (Int32.Parse(dbEntry.strSubType.Substring(andererBit + 1)));
@@ -627,8 +627,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             bool datenOk = true;
                             par = (IBaseParameter)a_data[index];
                             //Prüfen ob die Daten sich wiederholen. Wenn sie sich wiederholen, werden die einzelnen werte verglichen und angenähert.
-                            if (((int)a_data[index].parameterFlags & (int)TParameterFlags.Hidden) == (int)TParameterFlags.Hidden
-                               || ((int)a_data[index].parameterFlags & (int)TParameterFlags.Invisible) == (int)TParameterFlags.Invisible)
+                            if (((int)a_data[index].parameterFlags & (int)TParameterFlags.FlagVisible) == (int)TParameterFlags.FlagVisible
+                               || ((int)a_data[index].parameterFlags & (int)TParameterFlags.FlagHide) == (int)TParameterFlags.FlagHide)
                             {
                                 for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                 {
@@ -639,7 +639,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         if (((int)a_data[index].parameterFlags & 0x4005) != 0)
                                         {
                                             a_data[index].Value = a_data[index].defaultValue;
-                                            a_data[index].parameterFlags &= ~TParameterFlags.FBParameterTableError;
+                                            a_data[index].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                         }
                                         // Column 0 marks that this SDC number has already been
                                         // seen in this run. Column 1 holds the tree index of that
@@ -677,7 +677,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                                     // Hidden.
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(sdcEintrag))
                                                     {
-                                                        if (!((a_data[bDoppelteEintraegeMitAndererRange[i, 1]].parameterFlags & TParameterFlags.Hidden) == TParameterFlags.Hidden))
+                                                        if (!((a_data[bDoppelteEintraegeMitAndererRange[i, 1]].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                                                             a_data[bDoppelteEintraegeMitAndererRange[i, 1]].Value = a_data[index].Value;
                                                     }
                                                 }
@@ -693,14 +693,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             {
                                 switch (usDataType)
                                 {
-                                    case DataType.GSSDC_PAR_UINT8:
-                                    case DataType.GSSDC_PAR_INT8:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         {
                                             ucByte = Convert.ToByte(par.intValue);
                                             Regler.aDatentraegerabbild[dbEntry.nPos] = ucByte;
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_V24PARITY:
+                                    case DataType.BitsInByte:
                                         {
                                             // From bit 8 up the bit lies in the following byte, so
                                             // both bytes are read as a little-endian word,
@@ -729,7 +729,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             }
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_MODBUSPARITY:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         {
                                             int anzBitsholder = 0;
                                             int anzBitsholder2 = 0;
@@ -784,7 +784,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             }
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_UNIT:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         {
                                             // For sub-type 1, keep bit 7 and OR the value into the
                                             // low 7 bits. Otherwise keep the low 7 bits and OR the
@@ -802,15 +802,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             }
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_UINT16:
-                                    case DataType.GSSDC_PAR_FLAGS16:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         {
                                             uint usData = Convert.ToUInt16(par.intValue);
                                             byte[] usByte = BitConverter.GetBytes(usData);
                                             Array.Copy(usByte, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_INT8_X30:
+                                    case DataType.ByteTemp:
                                         {
                                             Int32 nDecimal = Convert.ToInt16(par.intValue);
                                             // Inverse of the read mapping: -30..204 become bytes
@@ -823,7 +823,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nDecimal);
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_100BY2:
+                                    case DataType.ByteRoomRef:
                                         {
 
                                             douWert = par.doubleValue;
@@ -839,7 +839,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             }
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_DATE:
+                                    case DataType.DayOfYear:
                                         {
                                             Int32 aggreg_count_target_2 = GetDate(par.Value);
                                             uint usData = Convert.ToUInt16(aggreg_count_target_2);
@@ -847,7 +847,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             Array.Copy(usByte, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_ASCII:
+                                    case DataType.Text:
                                         {
                                             Byte[] ascTxt = System.Text.Encoding.ASCII.GetBytes(par.Value);
                                             // The ASCII text is cut to usLength bytes and the rest
@@ -856,7 +856,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             for (int i = 0; i < usLength; i++) Regler.aDatentraegerabbild[dbEntry.nPos + i] = i < ascTxt.Length ? ascTxt[i] : (byte)0;
                                             break;
                                         }
-                                    case DataType.GSSDC_PAR_HEX:
+                                    case DataType.ByteArray:
                                         {
                                             int wertLen = par.Value.Length;
                                             String tmp = par.Value;
@@ -913,15 +913,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     int bitPosAdd = 99999;
                     if (dbEntry.strSubType != "")
                     {
-                        if (usDataType == DataType.GSSDC_PAR_HEX || usDataType == DataType.GSSDC_PAR_ASCII)
+                        if (usDataType == DataType.ByteArray || usDataType == DataType.Text)
                             usLength = Int32.Parse(dbEntry.strSubType);
                         else
                         {
-                            if (usDataType == DataType.GSSDC_PAR_UNIT)
+                            if (usDataType == DataType.ByteWMZ1ModeOrTariff)
                                 unitPosOffset = Int32.Parse(dbEntry.strSubType);
                             else
                             {
-                                if (usDataType == DataType.GSSDC_PAR_MODBUSPARITY)
+                                if (usDataType == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     andererBit = dbEntry.strSubType.IndexOf(',');
                                     bitPosAdd = (Int32.Parse(dbEntry.strSubType.Substring(andererBit + 1)));
@@ -941,12 +941,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         switch (usDataType)
                         {
-                            case DataType.GSSDC_PAR_UINT8:
-                            case DataType.GSSDC_PAR_INT8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 ucByte = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = ucByte;          //Parameterwert ins Datentraegerabbild schreiben
                                 break;
-                            case DataType.GSSDC_PAR_V24PARITY:
+                            case DataType.BitsInByte:
                                 if (usBitPosition > 7) //Da v24 Parameter über 2 Byte geht müssen hier Immer die Bits shiften und manuell ins Datentraegerabbild geschrieben werden
                                 {
                                     int bitholder = 0;
@@ -966,7 +966,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | ucByte << usBitPosition);
                                 }
                                 break;
-                            case DataType.GSSDC_PAR_MODBUSPARITY:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int anzBitsholder = 0;
                                 int anzBitsholder2 = 0;
                                 // Same three-way encoding as the bulk writer: 2 becomes (0,0), 1
@@ -1014,7 +1014,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     Regler.aDatentraegerabbild[bitPosAdd] = (byte)(Regler.aDatentraegerabbild[bitPosAdd] | (anzBitsholder2 << usBitPosition));
                                 }
                                 break;
-                            case DataType.GSSDC_PAR_UNIT:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (unitPosOffset == 1)
                                 {
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & 0x80);
@@ -1026,13 +1026,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte(a_data.intValue));
                                 }
                                 break;
-                            case DataType.GSSDC_PAR_UINT16:
-                            case DataType.GSSDC_PAR_FLAGS16:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 uint usData = Convert.ToUInt16(a_data.intValue);
                                 byte[] usByte = BitConverter.GetBytes(usData);
                                 Array.Copy(usByte, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
-                            case DataType.GSSDC_PAR_INT8_X30:
+                            case DataType.ByteTemp:
                                 Int32 nDecimal = Convert.ToInt16(a_data.intValue);
                                 // Same mapping as the bulk writer: -30..204 become 0..234, and
                                 // lower values wrap by adding 285. A value outside that range
@@ -1040,7 +1040,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 nDecimal = (-30 <= nDecimal && nDecimal <= 204) ? (nDecimal + 30) : (nDecimal + 285);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nDecimal);
                                 break;
-                            case DataType.GSSDC_PAR_100BY2:
+                            case DataType.ByteRoomRef:
 
                                 douWert = a_data.doubleValue;
                                 unchecked
@@ -1049,17 +1049,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(douW);
                                 }
                                 break;
-                            case DataType.GSSDC_PAR_DATE:
+                            case DataType.DayOfYear:
                                 Int32 aggreg_count_target_2 = GetDate(a_data.Value);
                                 uint usData2 = Convert.ToUInt16(aggreg_count_target_2);
                                 byte[] usByte2 = BitConverter.GetBytes(usData2);
                                 Array.Copy(usByte2, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
-                            case DataType.GSSDC_PAR_ASCII:
+                            case DataType.Text:
                                 Byte[] ascTxt = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < usLength; i++) Regler.aDatentraegerabbild[dbEntry.nPos + i] = i < ascTxt.Length ? ascTxt[i] : (byte)0;
                                 break;
-                            case DataType.GSSDC_PAR_HEX:
+                            case DataType.ByteArray:
                                 int wertLen = a_data.Value.Length;
                                 String tmp = a_data.Value;
                                 for (int i = wertLen; i < usLength * 2; i++) tmp += "0";
@@ -1191,11 +1191,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                     if (stCO.bSichtbar == 1)                                                                    // Checkt ob CO sichtbar ist. 1 = sichtbar, 0 = unsichtbar.
                     {
-                        a_data[index].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[index].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[index].directoryFlags &= ~TDirectoryFlags.Visible;
+                        a_data[index].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     // After each CO directory comes one item whose name is a number. That number
@@ -1210,22 +1210,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         // The same pattern is repeated for all FB and PA items.
                         if (stCO.bSichtbar == 1)  //  Checkt ob CO sichtbar ist (Soll, wenn 1).
                         {
-                            a_data[index].parameterFlags |= TParameterFlags.Hidden;
+                            a_data[index].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[index].parameterFlags &= ~TParameterFlags.Hidden;
+                            a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
 
                         var stFB = stCO.astFBs[nFB];                                                            // stFB ist eine Struktur Variable, in der FB abgespeichert wird.
 
                         if (stFB.bSichtbar == 1)  //  Checkt ob FB sichtbar ist (Soll, wenn 1).
                         {
-                            a_data[index].parameterFlags &= ~TParameterFlags.Invisible;
+                            a_data[index].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[index].parameterFlags |= TParameterFlags.Invisible;
+                            a_data[index].parameterFlags |= TParameterFlags.FlagHide;
                         }
 
                         // Skips the FB item and the item that follows it, and lands on the first
@@ -1240,14 +1240,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             {
                                 if (stCO.bSichtbar == 1)  //  Checkt ob CO sichtbar ist (Soll, wenn 1).
                                 {
-                                    a_data[index].parameterFlags |= TParameterFlags.Hidden;
+                                    a_data[index].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[index].parameterFlags &= ~TParameterFlags.Hidden;
+                                    a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
-                                a_data[index++].parameterFlags |= TParameterFlags.Invisible;
+                                a_data[index++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             index++;
                         }
@@ -1257,16 +1257,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             {
                                 if (stCO.bSichtbar == 1)  //  Checkt ob CO sichtbar ist (Soll, wenn 1).
                                 {
-                                    a_data[index].parameterFlags |= TParameterFlags.Hidden;
+                                    a_data[index].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[index].parameterFlags &= ~TParameterFlags.Hidden;
+                                    a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 if (stFB.aFBParameterSichtbar[nParaFB] == 1)// Checkt ob FB-Parameter sichtbar ist (Soll, wenn 1).
                                 {
-                                    a_data[index].parameterFlags &= ~TParameterFlags.Invisible;
+                                    a_data[index].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
@@ -1276,9 +1276,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                                                                 670, 671, 672, 673}.Contains((a_data[index] as IBaseParameter).id))
 
                                     {
-                                        a_data[index].parameterFlags &= ~TParameterFlags.Hidden;
+                                        a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
                                     }
-                                    a_data[index].parameterFlags |= TParameterFlags.Invisible;
+                                    a_data[index].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 index++;
                             }
@@ -1291,12 +1291,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                                 for (int ABFB = 0; ABFB < 5; ABFB++)
                                 {
-                                    a_data[index].parameterFlags |= TParameterFlags.Invisible;
-                                    a_data[index].parameterFlags &= ~TParameterFlags.Hidden;
-                                    if (((int)a_data[index].parameterFlags & (int)TParameterFlags.FBParameterTableError) != 0)
+                                    a_data[index].parameterFlags |= TParameterFlags.FlagHide;
+                                    a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                    if (((int)a_data[index].parameterFlags & (int)(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         a_data[index].Value = a_data[index].defaultValue;
-                                        a_data[index].parameterFlags &= ~TParameterFlags.FBParameterTableError;
+                                        a_data[index].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                     }
                                     index++;
                                 }
@@ -1322,11 +1322,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                     if (stPA.bSichtbar == 1)  //  Checkt ob PA sichtbar ist (Soll, wenn 1).
                     {
-                        a_data[index].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[index].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[index].directoryFlags &= ~TDirectoryFlags.Visible;
+                        a_data[index].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     index++;
@@ -1336,7 +1336,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     // lock flag says.
                     if (nPara_DE == 5)
                     {
-                        a_data[index - 1].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[index - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
 
                     index++;
@@ -1345,16 +1345,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         if (stPA.bSichtbar == 1 && stPA.aPAParameterSichtbar[nParaFB] == 1)
                         {
-                            a_data[index].parameterFlags &= ~TParameterFlags.Invisible;
-                            a_data[index].parameterFlags |= TParameterFlags.Hidden;
+                            a_data[index].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[index].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[index].parameterFlags |= TParameterFlags.Invisible;
-                            a_data[index].parameterFlags &= ~TParameterFlags.Hidden;
+                            a_data[index].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                             //Wenn der Parameter versteckt im dashboard ist, wird die Fehlermeldung mit dem neuen Default wert überschrieben (Autorisierungscode)
-                            TParameterFlags auszuschlissendeFlags = TParameterFlags.FBParameterTableError & ~TParameterFlags.Writeable;
+                            TParameterFlags auszuschlissendeFlags = (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit) & ~TParameterFlags.FlagRangeError;
                             // Dummy entries have no SDC number to parse, so they are skipped.
                             if (a_data[index].name != "PAPARAMETERDUMMY")
                             {
@@ -1365,15 +1365,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     if (nSDCData == aDoppelteSDCEintraegeMitAndererRange[i]) // checkt ob Parameter DE Eintrag doppelt ist, wenn ja, dann soll der Par. nicht schreibbar sein.
                                     {
                                         //Wenn hier vorher Hidden gesetzt wird, kann des es geschehen, dass es wegen der Errorflags CHKsum rechnet -> hier wird Hidden rausgenommen
-                                        a_data[index].parameterFlags &= ~TParameterFlags.Hidden;
+                                        a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                                         // A duplicate PA entry loses its Writeable flag and goes
                                         // back to its default, clamped to min and max. Because
                                         // Writeable is cleared here, this is done only once.
-                                        if ((a_data[index].parameterFlags & TParameterFlags.Writeable) == TParameterFlags.Writeable)
+                                        if ((a_data[index].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[index].parameterFlags &= ~auszuschlissendeFlags;
-                                            a_data[index].parameterFlags &= ~TParameterFlags.Writeable;
+                                            a_data[index].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[index].Value = a_data[index].defaultValue;
                                             if (double.Parse(a_data[index].Value) < a_data[index].minValue)
                                                 a_data[index].doubleValue = a_data[index].minValue;
@@ -1407,11 +1407,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                 if (visZp[nPA] == 1)
                 {
-                    a_data[index].directoryFlags |= TDirectoryFlags.Visible;
+                    a_data[index].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[index].directoryFlags &= ~TDirectoryFlags.Visible;
+                    a_data[index].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 index++;
             }
@@ -1431,11 +1431,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             {
                 if (visHb[nPA] == 1)
                 {
-                    a_data[index].parameterFlags |= TParameterFlags.Hidden;
+                    a_data[index].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[index].parameterFlags &= ~TParameterFlags.Hidden;
+                    a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 index++;
             }
@@ -1485,22 +1485,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             // handed the flags of the source block below.
             for (int i = 0; i < 4; i++)
             {
-                a_data[index + 12 + i].parameterFlags |= TParameterFlags.Invisible;
-                a_data[index + 12 + i].parameterFlags &= ~TParameterFlags.Hidden;
+                a_data[index + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[index + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                a_data[index + 12 + 4 + i].parameterFlags |= TParameterFlags.Invisible;
-                a_data[index + 12 + 4 + i].parameterFlags &= ~TParameterFlags.Hidden;
+                a_data[index + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[index + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
             if (gewicht1Sichtbar && bdanfang3Sichtbar && (bdende3Sichtbar == false))
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    a_data[index + 12 + i].parameterFlags |= TParameterFlags.Invisible;
-                    a_data[index + 12 + i].parameterFlags &= ~TParameterFlags.Hidden;
+                    a_data[index + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[index + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[index + 12 + 4 + i].parameterFlags |= TParameterFlags.Invisible;
-                    a_data[index + 12 + 4 + i].parameterFlags &= ~TParameterFlags.Hidden;
+                    a_data[index + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[index + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1514,11 +1514,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 {
                     a_data[index + 12 + i].parameterFlags = a_data[index + 8 + i].parameterFlags;
 
-                    a_data[index + 8 + i].parameterFlags |= TParameterFlags.Invisible;
-                    a_data[index + 8 + i].parameterFlags &= ~TParameterFlags.Hidden;
+                    a_data[index + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[index + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[index + 12 + 4 + i].parameterFlags |= TParameterFlags.Invisible;
-                    a_data[index + 12 + 4 + i].parameterFlags &= ~TParameterFlags.Hidden;
+                    a_data[index + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[index + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1528,11 +1528,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 {
                     a_data[index + 12 + 4 + i].parameterFlags = a_data[index + 8 + i].parameterFlags;
 
-                    a_data[index + 8 + i].parameterFlags |= TParameterFlags.Invisible;
-                    a_data[index + 8 + i].parameterFlags &= ~TParameterFlags.Hidden;
+                    a_data[index + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[index + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[index + 12 + i].parameterFlags |= TParameterFlags.Invisible;
-                    a_data[index + 12 + i].parameterFlags &= ~TParameterFlags.Hidden;
+                    a_data[index + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[index + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
         }
@@ -1548,7 +1548,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 int nSDCData = Int32.Parse(a_data[ni].communicationItem);
                 // This mask removes FBParameterTableError while keeping the Writeable bit out of
                 // it. Writeable is cleared in a separate step.
-                TParameterFlags auszuschlissendeFlags = TParameterFlags.FBParameterTableError & ~TParameterFlags.Writeable;
+                TParameterFlags auszuschlissendeFlags = (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit) & ~TParameterFlags.FlagRangeError;
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
@@ -1557,7 +1557,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         if (((int)a_data[ni].parameterFlags & 0x0001) == 1)
                         {
                             a_data[ni].parameterFlags &= ~auszuschlissendeFlags;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.Writeable;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }

@@ -9,7 +9,6 @@ using IXRIRIO.Trovis55xxGUIs;
 using IXRIRIO.TV4Interfaces;
 
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CoreObjects.DeviceFrameworkData2.VisualClasses;
 
 
 namespace IXRIRIO.Trovis5578_2_TV4

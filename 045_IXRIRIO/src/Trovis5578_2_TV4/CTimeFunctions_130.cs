@@ -7,13 +7,8 @@ using System.Windows;
 
 using System.Collections;
 using System.Windows.Controls;
-using IXRIRIO.Trovis5578_2Globals;
 using IXRIRIO.Trovis55xx;
-using Trovis55xxGlobals;
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.Trovis5578.Globals;
-using CommonWPFControls;
 using IXRIRIO.Trovis55xxGUIs;
 using IXRIRIO.TroFileManager;
 using System.Printing;
@@ -21,12 +16,8 @@ using System.Printing.Interop;
 using System.Windows.Xps;
 using IXRIRIO.CoreObjects;
 using System.Windows.Media.Media3D;
-using IXRIRIO.GUIBaseFramework;
-using IXRIRIO.GUIBaseFramework.Logic;
 using IXRIRIO.TrovisView4Logic;
-using IXRIRIO.BaseDeviceCommunication.Logic;
-using IXRIRIO.TroFileManager.Logic;
-using StandardTrovisCommonTools3;
+using IXRIRIO.StandardTrovisCommonTools3;
 
 
 

@@ -1,6 +1,4 @@
-using CommonWPFControls;
 using IXRIRIO.RENVOTIXAnbindung_250;
-using IXRIRIO.RENVOTIXReglerLibAnbindung_250;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -7,8 +7,8 @@ using Trovis55xxGUIs = IXRIRIO.Trovis55xxGUIs;
 
 namespace IXRIRIO.Trovis5578_3_TV4;
 
-using static IXRIRIO.Trovis5578_3_TV4.CGlobals;
-using static IXRIRIO.Trovis5578_3_TV4.Utility;
+using static IXRIRIO.Trovis5575_TV4.CGlobals;
+using static IXRIRIO.Trovis5578_2_TV4.Utility;
 
 /// <summary>
 /// Inclusive day range: a value equal to either bound counts as inside.
