@@ -190,7 +190,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 			// Only during an update is the "convertParameters" map consulted; it supplies a
 			// communication item for parameters whose tree item has none.
-			if ( params_dbCurrent != null && operatingMode == TTV4Action.update )
+			if ( params_dbCurrent != null && operatingMode == TTV4Action.Convert )
 			{
 				dcConvertParam = (Dictionary<int, String>)( AppDomain.CurrentDomain.GetData( "convertParameters" ) );
 			}
@@ -219,7 +219,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 						DB_ENTRY stDatenstruktur;
 						if ( communicationItem != -1 )
-							stDatenstruktur = Trovis5578_3_TV4.Utility.GetXMLData( communicationItem, dbSPPTabelle );
+							stDatenstruktur = Trovis5578_2_TV4.Utility.GetXMLData( communicationItem, dbSPPTabelle );
 						else
 							stDatenstruktur = GetXMLData( a_data[i], dbSPPTabelle );
 
@@ -236,13 +236,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 						if ( stDatenstruktur.strSubType != "" )
 						{
-							if ( daType == DataType.dtString || daType == DataType.dtStringTerminated )
+							if ( daType == DataType.Text || daType == DataType.ByteArray )
 							{
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
-							else if ( daType == DataType.dtbit8_ )
+							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
 								val = Int32.Parse( stDatenstruktur.strSubType );
-							else if ( daType == DataType.dtBit )
+							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								// For dtBit the text before the comma is the bit number and the
 								// text after it is the byte offset of the matching mask word. An
@@ -264,19 +264,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						int valueIn = 0;
 						switch ( daType )
 						{
-							case DataType.dtByte:
-							case DataType.dtCharAsNumber:
+							case DataType.Byte:
+							case DataType.ByteNoOffset:
 							{
 								a_data[i].Value = Convert.ToString( Regler.aDatentraegerabbild[stDatenstruktur.nPos] );
 								break;
 							}
-							case DataType.dtBit16_:
+							case DataType.BitsInByte:
 							{
 								valueIn = ( BitConverter.ToInt16( Regler.aDatentraegerabbild, stDatenstruktur.nPos ) & bitMask ) >> bitPosition;
 								a_data[i].Value = Convert.ToString( valueIn );
 								break;
 							}
-							case DataType.dtBit:
+							case DataType.ErrMsgCodeFrom2Reg:
 							{
 								valueIn = 0;
 								flagAktiv = ( ( BitConverter.ToInt16( Regler.aDatentraegerabbild, stDatenstruktur.nPos ) & bitMask ) >> bitPosition );
@@ -295,7 +295,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								a_data[i].Value = Convert.ToString( valueIn );
 								break;
 							}
-							case DataType.dtbit8_:
+							case DataType.ByteWMZ1ModeOrTariff:
 							{
 								// For dtbit8_, selector 1 gives the low 7 bits; every other
 								// selector gives bit 7 as 0 or 128, not as 0 or 1.
@@ -309,14 +309,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								}
 								break;
 							}
-							case DataType.dtUShort:
-							case DataType.dtUShortInverted:
+							case DataType.Int16Intel:
+							case DataType.Int16IntelMDBReg:
 							{
 								valueIn = BitConverter.ToUInt16( Regler.aDatentraegerabbild, stDatenstruktur.nPos );
 								a_data[i].Value = Convert.ToString( valueIn );
 								break;
 							}
-							case DataType.dtSByte:
+							case DataType.ByteTemp:
 							{
 								int iSByteIn = Regler.aDatentraegerabbild[stDatenstruktur.nPos];
 								// Signed byte with an offset of 30. Raw 0..234 maps to -30..204
@@ -326,14 +326,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								a_data[i].Value = Convert.ToString( valueIn );
 								break;
 							}
-							case DataType.dtTemperatureAsByte:
+							case DataType.ByteRoomRef:
 							{
 								// Stored in half steps: raw 45 becomes 22.5.
 								double doubleValue = ( Regler.aDatentraegerabbild[stDatenstruktur.nPos] ) / 2f;
 								a_data[i].Value = Convert.ToString( doubleValue );
 								break;
 							}
-							case DataType.dtDate:
+							case DataType.DayOfYear:
 							{
 								valueIn = BitConverter.ToInt16( Regler.aDatentraegerabbild, stDatenstruktur.nPos );
 
@@ -344,7 +344,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								a_data[i].Value = strValue;
 								break;
 							}
-							case DataType.dtString:
+							case DataType.Text:
 							{
 								// Fixed-length ASCII field; trailing NUL padding is removed.
 								String strValue =
@@ -354,7 +354,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 								break;
 							}
-							case DataType.dtStringTerminated:
+							case DataType.ByteArray:
 							{
 								// Shown as uppercase hex, two characters per byte; the byte
 								// sequence 0x1F 0x02 becomes "1F02".
@@ -411,13 +411,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 						if ( stDatenstruktur.strSubType != "" )
 						{
-							if ( daType == DataType.dtString || daType == DataType.dtStringTerminated )
+							if ( daType == DataType.Text || daType == DataType.ByteArray )
 							{
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
-							else if ( daType == DataType.dtbit8_ )
+							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
 								val = Int32.Parse( stDatenstruktur.strSubType );
-							else if ( daType == DataType.dtBit )
+							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								int len = stDatenstruktur.strSubType.IndexOf( ',' );
 
@@ -456,18 +456,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								IEnumerable<ITreeItem> enumerableVisibleEqualValue = enumerable_.Where( x => x.Value == ( (ITreeItem)paramToBeCopied ).Value );
 
 								IEnumerable<ITreeItem> enumerableVisibleEqualValueDefaultColor =
-									enumerable_.Where( x => ( x.parameterFlags & ( TParameterFlags.readOnly | TParameterFlags.valueError | TParameterFlags.rangeError ) ) == 0 );
+									enumerable_.Where( x => ( x.parameterFlags & ( TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit ) ) == 0 );
 
 								IEnumerable<ITreeItem> enumerableVisibleNotEqualValueDefaultColor
-									= enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.writeProtectHidden ) == 0 );
+									= enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.FlagHide ) == 0 );
 
-								IEnumerable<ITreeItem> enumerableInvisible = enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.invisible ) == TParameterFlags.invisible );
+								IEnumerable<ITreeItem> enumerableInvisible = enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.FlagVisible ) == TParameterFlags.FlagVisible );
 
 								// In import or update mode, if all duplicates are free of errors,
 								// the first one without writeProtectHidden is used, or else the
 								// first one. Otherwise the first error-free one is used and the
 								// flagged ones are reset to their default.
-								if ( action == TTV4Action.import || action == TTV4Action.update )
+								if ( action == TTV4Action.ImportExport || action == TTV4Action.Convert )
 								{
 									if ( enumerableVisibleEqualValueDefaultColor.Count() == enumerable_.Count() )
 									{
@@ -497,10 +497,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 										{
 											IBaseParameter baseParam = param as IBaseParameter;
 
-											if ( ( ( (ITreeItem)baseParam ).parameterFlags & ( TParameterFlags.readOnly | TParameterFlags.valueError | TParameterFlags.rangeError ) ) != 0 )
+											if ( ( ( (ITreeItem)baseParam ).parameterFlags & ( TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit ) ) != 0 )
 											{
 												( (ITreeItem)baseParam ).Value = ( (ITreeItem)baseParam ).defaultValue;
-												( (ITreeItem)baseParam ).parameterFlags &= ~( TParameterFlags.readOnly | TParameterFlags.valueError | TParameterFlags.rangeError );
+												( (ITreeItem)baseParam ).parameterFlags &= ~( TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit );
 											}
 										}
 									}
@@ -518,16 +518,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							{
 								IEnumerable<ITreeItem> enumerableVisibleEqualValue = enumerable_.Where( x => x.Value == ( (ITreeItem)paramToBeCopied ).Value );
 								IEnumerable<ITreeItem> enumerableVisibleEqualValueDefaultColor =
-									enumerable_.Where( x => ( x.parameterFlags & ( TParameterFlags.readOnly | TParameterFlags.valueError | TParameterFlags.rangeError ) ) == 0 );
+									enumerable_.Where( x => ( x.parameterFlags & ( TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit ) ) == 0 );
 
 								IEnumerable<ITreeItem> enumerableVisibleNotEqualValueDefaultColor =
-									enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.writeProtectHidden ) == 0 );
+									enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.FlagHide ) == 0 );
 
-								IEnumerable<ITreeItem> enumerableInvisible = enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.invisible ) == TParameterFlags.invisible );
+								IEnumerable<ITreeItem> enumerableInvisible = enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.FlagVisible ) == TParameterFlags.FlagVisible );
 
 								// Only update mode aligns all duplicates to the value that is
 								// chosen; other modes just take the first one.
-								if ( action == TTV4Action.update )
+								if ( action == TTV4Action.Convert )
 								{
 									if ( enumerableVisibleNotEqualValueDefaultColor.Count() != 0 )
 									{
@@ -556,12 +556,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							{
 								IEnumerable<ITreeItem> enumerableVisibleEqualValue = enumerable_.Where( x => x.Value == ( (ITreeItem)paramToBeCopied ).Value );
 								IEnumerable<ITreeItem> enumerableVisibleEqualValueDefaultColor =
-									enumerable_.Where( x => ( x.parameterFlags & ( TParameterFlags.readOnly | TParameterFlags.valueError | TParameterFlags.rangeError ) ) == 0 );
+									enumerable_.Where( x => ( x.parameterFlags & ( TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit ) ) == 0 );
 
 								IEnumerable<ITreeItem> enumerableVisibleNotEqualValueDefaultColor =
-									enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.writeProtectHidden ) == 0 );
+									enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.FlagHide ) == 0 );
 
-								IEnumerable<ITreeItem> enumerableInvisible = enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.invisible ) == TParameterFlags.invisible );
+								IEnumerable<ITreeItem> enumerableInvisible = enumerable_.Where( x => ( x.parameterFlags & TParameterFlags.FlagVisible ) == TParameterFlags.FlagVisible );
 
 								paramToBeCopied = (IBaseParameter)enumerable_.First();
 								processedCommunicationItems.Add( communicationItem );
@@ -574,8 +574,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						{
 							switch ( daType )
 							{
-								case DataType.dtByte:
-								case DataType.dtCharAsNumber:
+								case DataType.Byte:
+								case DataType.ByteNoOffset:
 								{
 									try
 									{
@@ -588,7 +588,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 										// byte. The low part goes into this byte and the high part
 										// goes to parameter id 9: 0x1234 gives byte 0x234 (which
 										// still throws) and id 9 = 1; 0x0345 gives 0x45 and 3.
-										if ( ( action == TTV4Action.replace ) && ( paramToBeCopied.id == 6 ) && ( ( (ITreeItem)paramToBeCopied ).intValue > 0xFF ) )
+										if ( ( action == TTV4Action.LoadFile ) && ( paramToBeCopied.id == 6 ) && ( ( (ITreeItem)paramToBeCopied ).intValue > 0xFF ) )
 										{
 											int tempWert = 0;
 
@@ -617,7 +617,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									}
 									break;
 								}
-								case DataType.dtBit16_:
+								case DataType.BitsInByte:
 								{
 									// Bits 8..15 need the 16-bit little-endian word built by hand,
 									// because a byte mask cannot reach them; the lower bits touch
@@ -647,7 +647,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									}
 									break;
 								}
-								case DataType.dtBit:
+								case DataType.ErrMsgCodeFrom2Reg:
 								{
 									int iValue = 0;
 									int iMask = 0;
@@ -709,7 +709,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 									break;
 								}
-								case DataType.dtbit8_:
+								case DataType.ByteWMZ1ModeOrTariff:
 								{
 									if ( val == 1 )
 									{
@@ -730,14 +730,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									}
 									break;
 								}
-								case DataType.dtUShort:
-								case DataType.dtUShortInverted:
+								case DataType.Int16Intel:
+								case DataType.Int16IntelMDBReg:
 								{
 									UInt16 uint16_param = Convert.ToUInt16( ( (ITreeItem)paramToBeCopied ).intValue );
 									Array.Copy( BitConverter.GetBytes( uint16_param ), 0, Regler.aDatentraegerabbild, stDatenstruktur.nPos, 2 );
 									break;
 								}
-								case DataType.dtSByte:
+								case DataType.ByteTemp:
 								{
 									int sbyteValue = Convert.ToInt16( ( (ITreeItem)paramToBeCopied ).intValue );
 									// Inverse of the read: -30..204 stores value+30, so 10 becomes
@@ -747,7 +747,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									Regler.aDatentraegerabbild[stDatenstruktur.nPos] = Convert.ToByte( wert7 );
 									break;
 								}
-								case DataType.dtTemperatureAsByte:
+								case DataType.ByteRoomRef:
 								{
 									// Stored in half steps and truncated: 22.7 becomes 45.
 									int wert8 = (int)( ( (ITreeItem)paramToBeCopied ).doubleValue * 2f );
@@ -755,7 +755,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 										Convert.ToByte( wert8 );
 									break;
 								}
-								case DataType.dtDate:
+								case DataType.DayOfYear:
 								{
 									// Day of year back to month<<8 | day; only the low two bytes
 									// of the int are copied.
@@ -764,7 +764,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									Array.Copy( BitConverter.GetBytes( wert8 ), 0, Regler.aDatentraegerabbild, stDatenstruktur.nPos, 2 );
 									break;
 								}
-								case DataType.dtString:
+								case DataType.Text:
 								{
 									// Padded with NUL up to the field length; longer text is cut
 									// to fit.
@@ -776,7 +776,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									}
 									break;
 								}
-								case DataType.dtStringTerminated:
+								case DataType.ByteArray:
 								{
 									int iFull = ( (ITreeItem)paramToBeCopied ).Value.Length;
 									string tString = ( (ITreeItem)paramToBeCopied ).Value;
@@ -832,13 +832,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 					if ( stDatenstruktur.strSubType != "" )
 					{
-						if ( daType == DataType.dtString || daType == DataType.dtStringTerminated )
+						if ( daType == DataType.Text || daType == DataType.ByteArray )
 						{
 							stringLength = Int32.Parse( stDatenstruktur.strSubType );
 						}
-						else if ( daType == DataType.dtbit8_ )
+						else if ( daType == DataType.ByteWMZ1ModeOrTariff )
 							val = Int32.Parse( stDatenstruktur.strSubType );
-						else if ( daType == DataType.dtBit )
+						else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 						{
 							int len = stDatenstruktur.strSubType.IndexOf( ',' );
 
@@ -858,14 +858,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 					{
 						switch ( daType )
 						{
-							case DataType.dtByte:
-							case DataType.dtCharAsNumber:
+							case DataType.Byte:
+							case DataType.ByteNoOffset:
 							{
 								byteWert = Convert.ToByte( a_data.intValue );
 								Regler.aDatentraegerabbild[stDatenstruktur.nPos] = byteWert;
 								break;
 							}
-							case DataType.dtBit16_:
+							case DataType.BitsInByte:
 							{
 								if ( bitposition > 7 )
 								{
@@ -890,7 +890,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								}
 								break;
 							}
-							case DataType.dtBit:
+							case DataType.ErrMsgCodeFrom2Reg:
 							{
 								int iValue = 0;
 								int iMask = 0;
@@ -948,7 +948,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 								break;
 							}
-							case DataType.dtbit8_:
+							case DataType.ByteWMZ1ModeOrTariff:
 							{
 								if ( val == 1 )
 								{
@@ -965,34 +965,34 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								}
 								break;
 							}
-							case DataType.dtUShort:
-							case DataType.dtUShortInverted:
+							case DataType.Int16Intel:
+							case DataType.Int16IntelMDBReg:
 							{
 								UInt16 uint16_param = Convert.ToUInt16( a_data.intValue );
 								Array.Copy( BitConverter.GetBytes( uint16_param ), 0, Regler.aDatentraegerabbild, stDatenstruktur.nPos, 2 );
 								break;
 							}
-							case DataType.dtSByte:
+							case DataType.ByteTemp:
 							{
 								int sbyteValue = Convert.ToInt16( a_data.intValue );
 								int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? (int)( sbyteValue + 30 ) : (int)( sbyteValue + 285 ) );
 								Regler.aDatentraegerabbild[stDatenstruktur.nPos] = Convert.ToByte( wert7 );
 								break;
 							}
-							case DataType.dtTemperatureAsByte:
+							case DataType.ByteRoomRef:
 							{
 								int wert8 = (int)( a_data.doubleValue * 2f );
 								Regler.aDatentraegerabbild[stDatenstruktur.nPos] =
 									Convert.ToByte( wert8 );
 								break;
 							}
-							case DataType.dtDate:
+							case DataType.DayOfYear:
 							{
 								int wert8 = GetDate( a_data.Value );
 								Array.Copy( BitConverter.GetBytes( wert8 ), 0, Regler.aDatentraegerabbild, stDatenstruktur.nPos, 2 );
 								break;
 							}
-							case DataType.dtString:
+							case DataType.Text:
 							{
 								byte[] cStaticBuffer = Encoding.ASCII.GetBytes( a_data.Value );
 								for ( int iByte = 0; iByte < stringLength; iByte++ )
@@ -1002,7 +1002,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								}
 								break;
 							}
-							case DataType.dtStringTerminated:
+							case DataType.ByteArray:
 							{
 								int iFull = a_data.Value.Length;
 								string tString = a_data.Value;
@@ -1301,11 +1301,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 					// the invisible flag; any other value clears it.
 					if ( stCOs.bSichtbar == 1 )
 					{
-						a_data[i].directoryFlags |= TDirectoryFlags.invisible;
+						a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
 					}
 					else
 					{
-						a_data[i].directoryFlags &= ~TDirectoryFlags.invisible;
+						a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 					}
 
 					i++;				// directory code in a_data[i] extrahieren
@@ -1322,11 +1322,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 					{
 						if ( stCOs.bSichtbar == 1 )
 						{
-							a_data[i].parameterFlags |= TParameterFlags.invisible;
+							a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
 						}
 						else
 						{
-							a_data[i].parameterFlags &= ~TParameterFlags.invisible;
+							a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 						}
 
 						FBStruct stFBs = stCOs.astFBs[x];
@@ -1335,11 +1335,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						// lock and any other value sets writeProtectHidden.
 						if ( stFBs.bSichtbar == 1 )
 						{
-							a_data[i].parameterFlags &= ~TParameterFlags.writeProtectHidden;
+							a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
 						}
 						else
 						{
-							a_data[i].parameterFlags |= TParameterFlags.writeProtectHidden;
+							a_data[i].parameterFlags |= TParameterFlags.FlagHide;
 						}
 
 						i++;			// ParameterOrTable code in a_data[i] extrahieren
@@ -1354,22 +1354,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							{
 								if ( stCOs.bSichtbar == 1 )
 								{
-									a_data[i].parameterFlags |= TParameterFlags.invisible;
+									a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
 								}
 								else
 								{
-									a_data[i].parameterFlags &= ~TParameterFlags.invisible;
+									a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 								}
 
 								if ( ( CO_position == 6 ) && ( x == 26 ) ) //Wenn DA, dürfen die Parameter nicht verriegelt werden
 								{
 									// In CO 6, block 26 the lock follows the block's own
 									// visibility byte: normal when it is 1, locked otherwise.
-									a_data[i++].parameterFlags |= ( ( stFBs.bSichtbar == 1 ) ? TParameterFlags.normal : TParameterFlags.writeProtectHidden );
+									a_data[i++].parameterFlags |= ( ( stFBs.bSichtbar == 1 ) ? TParameterFlags.NORMAL : TParameterFlags.FlagHide );
 								}
 								else
 								{
-									a_data[i++].parameterFlags |= TParameterFlags.writeProtectHidden;
+									a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
 								}
 							}
 							// Steps over the FBPARAMETERENDE marker itself.
@@ -1381,16 +1381,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							{
 								if ( stCOs.bSichtbar == 1 )
 								{
-									a_data[i].parameterFlags |= TParameterFlags.invisible;
+									a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
 								}
 								else
 								{
-									a_data[i].parameterFlags &= ~TParameterFlags.invisible;
+									a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 								}
 								// hier greifen Änderungen PAZeitsteuerung usw.
 								if ( stFBs.aFBParameterSichtbar[FBParameterPos] == 1 )
 								{
-									a_data[i].parameterFlags &= ~TParameterFlags.writeProtectHidden;
+									a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
 								}
 								else
 								{
@@ -1410,10 +1410,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 										}
 										.Contains( ( a_data[i] as IBaseParameter ).id )  )
 
-										a_data[i].parameterFlags &= ~TParameterFlags.invisible;  
+										a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;  
 									}
 
-									a_data[i].parameterFlags |= TParameterFlags.writeProtectHidden;
+									a_data[i].parameterFlags |= TParameterFlags.FlagHide;
 								}
 								i++;
 							}
@@ -1442,11 +1442,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 					if ( stPAs.bSichtbar == 1 )
 					{
-						a_data[i].directoryFlags |= TDirectoryFlags.invisible;
+						a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
 					}
 					else
 					{
-						a_data[i].directoryFlags &= ~TDirectoryFlags.invisible;
+						a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 					}
 
 					i++;
@@ -1455,7 +1455,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 					// and is rethrown.
 					if ( Convert.ToInt32( a_data[i].name ) == 5 )
 					{
-						a_data[i - 1].directoryFlags |= TDirectoryFlags.invisible;
+						a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
 					}
 					i++;
 
@@ -1466,15 +1466,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						// and left visible.
 						if ( ( stPAs.bSichtbar == 1 ) && ( stPAs.aPAParameterSichtbar[x] == 1 ) )
 						{
-							a_data[i].parameterFlags &= ~TParameterFlags.writeProtectHidden;
-							a_data[i].parameterFlags |= TParameterFlags.invisible;
+							a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
+							a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
 						}
 						else
 						{
-							a_data[i].parameterFlags |= TParameterFlags.writeProtectHidden;
-							a_data[i].parameterFlags &= ~TParameterFlags.invisible;
+							a_data[i].parameterFlags |= TParameterFlags.FlagHide;
+							a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-							TParameterFlags tempParameterFlags = TParameterFlags.valueError | TParameterFlags.rangeError;
+							TParameterFlags tempParameterFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
 							// PAPARAMETERDUMMY placeholders have no communication item to parse,
 							// so they are skipped.
@@ -1486,16 +1486,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								{
 									if ( ( communicationItem == aDoppelteSDCEintraegeMitAndererRange[ii] ) )
 									{
-										a_data[i].parameterFlags &= ~TParameterFlags.invisible;
+										a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 										// Casting to int and comparing with 1 only matches when
 										// readOnly is the lowest flag bit and is set. In that case
 										// the value is reset to its default and clamped into
 										// minValue..maxValue, so a locked duplicate entry carries
 										// no stale out-of-range value.
-										if ( ( ( int )a_data[i].parameterFlags & ( int )TParameterFlags.readOnly ) == 1 )
+										if ( ( ( int )a_data[i].parameterFlags & ( int )TParameterFlags.FlagRangeError ) == 1 )
 										{
 											a_data[i].parameterFlags &= ~( tempParameterFlags );
-											a_data[i].parameterFlags &= ~TParameterFlags.readOnly;
+											a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
 
 											a_data[i].Value = a_data[i].defaultValue;
 											if ( double.Parse( a_data[i].Value ) < a_data[i].minValue )
@@ -1533,11 +1533,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 				if ( aZPsSichtbar[j] == 1 )
 				{
-					a_data[i].directoryFlags |= TDirectoryFlags.invisible;
+					a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
 				}
 				else
 				{
-					a_data[i].directoryFlags &= ~TDirectoryFlags.invisible;
+					a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 				}
 
 				i++;
@@ -1560,11 +1560,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 			{
 				if ( aHandbetriebSichtbar[j] == 1 )
 				{
-					a_data[i].parameterFlags |= TParameterFlags.invisible;
+					a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
 				}
 				else
 				{
-					a_data[i].parameterFlags &= ~TParameterFlags.invisible;
+					a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 
 				i++;
@@ -1616,11 +1616,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 			// visible first. The two conditional blocks below set the same flags again.
 			for ( j = 0; j < 4; j++ )
 			{
-				a_data[i + 12 + j].parameterFlags |= TParameterFlags.writeProtectHidden;
-				a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.invisible;
+				a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+				a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-				a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.writeProtectHidden;
-				a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.invisible;
+				a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+				a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 			}
 
 			if ( bWMZUmrechnungfuerRuecklaufAktiv && bWMZPulsumrechnungRuecklaufAktiv && i_UmrechnungfuerRuecklauf == 0 )
@@ -1628,11 +1628,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 				for ( j = 0; j < 4; j++ )
 				{
 					// Umrechnung ist nicht verriegelt (aktiv)
-					a_data[i + 12 + j].parameterFlags |= TParameterFlags.writeProtectHidden;
-					a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.invisible;
+					a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-					a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.writeProtectHidden;
-					a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.invisible;
+					a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 
@@ -1641,11 +1641,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 				// Umrechnung ist nicht verriegelt (aktiv)
 				for ( j = 0; j < 4; j++ )
 				{
-					a_data[i + 12 + j].parameterFlags |= TParameterFlags.writeProtectHidden;
-					a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.invisible;
+					a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-					a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.writeProtectHidden;
-					a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.invisible;
+					a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 		}
@@ -1661,12 +1661,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 					// Same bit-0 test of readOnly as in the PA pass: for the listed items a
 					// read-only state also clears the value and range errors.
 					if ( ( communicationItem == aSDCEintraegeFBParameterOhneRangeError[ii] ) &&
-						( ( ( int )a_data[i].parameterFlags & ( int )TParameterFlags.readOnly ) == 1 ) )
+						( ( ( int )a_data[i].parameterFlags & ( int )TParameterFlags.FlagRangeError ) == 1 ) )
 					{
-						TParameterFlags tempParameterFlags = ( TParameterFlags.valueError | TParameterFlags.rangeError );
+						TParameterFlags tempParameterFlags = ( TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit );
 
 						a_data[i].parameterFlags &= ~( tempParameterFlags );
-						a_data[i].parameterFlags &= ~TParameterFlags.readOnly;
+						a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
 					}
 				}
 			}
@@ -1694,7 +1694,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 			{
 				// Without a protocol, defaults are read only in convert mode, through the
 				// convertParameters map; parameters that are not mapped are skipped.
-				if ( ( (IOperatingMode)db.getAdditionalValue( "OperatingMode" ) ).getAction() == TTV4Action.convert )
+				if ( ( (IOperatingMode)db.getAdditionalValue( "OperatingMode" ) ).getAction() == TTV4Action.Convert )
 				{
 					dcConvertParam = (Dictionary<int, String>)( AppDomain.CurrentDomain.GetData( "convertParameters" ) );
 				}
@@ -1734,7 +1734,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 						DB_ENTRY stDatenstruktur;
 						if ( communicationItem != -1 )
-							stDatenstruktur = Trovis5578_3_TV4.Utility.GetXMLData( communicationItem, dbSPPTabelle );
+							stDatenstruktur = Trovis5578_2_TV4.Utility.GetXMLData( communicationItem, dbSPPTabelle );
 						else
 							stDatenstruktur = GetXMLData( a_data[i], dbSPPTabelle );
 
@@ -1748,13 +1748,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 						if ( stDatenstruktur.strSubType != "" )
 						{
-							if ( daType == DataType.dtString || daType == DataType.dtStringTerminated )
+							if ( daType == DataType.Text || daType == DataType.ByteArray )
 							{
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
-							else if ( daType == DataType.dtbit8_ )
+							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
 								val = Int32.Parse( stDatenstruktur.strSubType );
-							else if ( daType == DataType.dtBit )
+							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								int len = stDatenstruktur.strSubType.IndexOf( ',' );
 
@@ -1772,20 +1772,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						int valueIn = 0;
 						switch ( daType )
 						{
-							case DataType.dtByte:
-							case DataType.dtCharAsNumber:
+							case DataType.Byte:
+							case DataType.ByteNoOffset:
 							{
 								dcDefaults[( a_data[i] as IBaseParameter ).id] =
 									Convert.ToString( Regler.aDatentraegerabbild[stDatenstruktur.nPos] );
 								break;
 							}
-							case DataType.dtBit16_:
+							case DataType.BitsInByte:
 							{
 								valueIn = ( BitConverter.ToInt16( Regler.aDatentraegerabbild, stDatenstruktur.nPos ) & bitMask ) >> bitPosition;
 								dcDefaults[( a_data[i] as IBaseParameter ).id] = Convert.ToString( valueIn );
 								break;
 							}
-							case DataType.dtBit:
+							case DataType.ErrMsgCodeFrom2Reg:
 							{
 								valueIn = 0;
 								int flagAktiv = ( ( BitConverter.ToInt16( Regler.aDatentraegerabbild, stDatenstruktur.nPos ) & bitMask ) >> bitPosition );
@@ -1801,7 +1801,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								dcDefaults[( a_data[i] as IBaseParameter ).id] = Convert.ToString( valueIn );
 								break;
 							}
-							case DataType.dtbit8_:
+							case DataType.ByteWMZ1ModeOrTariff:
 							{
 								if ( val == 1 )
 								{
@@ -1815,27 +1815,27 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								}
 								break;
 							}
-							case DataType.dtUShort:
-							case DataType.dtUShortInverted:
+							case DataType.Int16Intel:
+							case DataType.Int16IntelMDBReg:
 							{
 								valueIn = BitConverter.ToUInt16( Regler.aDatentraegerabbild, stDatenstruktur.nPos );
 								dcDefaults[( a_data[i] as IBaseParameter ).id] = Convert.ToString( valueIn );
 								break;
 							}
-							case DataType.dtSByte:
+							case DataType.ByteTemp:
 							{
 								int iSByteIn = Regler.aDatentraegerabbild[stDatenstruktur.nPos];
 								valueIn = ( ( 0 <= iSByteIn ) && ( iSByteIn <= 0xEA ) ? iSByteIn - 30 : iSByteIn - 285 );
 								dcDefaults[( a_data[i] as IBaseParameter ).id] = Convert.ToString( valueIn );
 								break;
 							}
-							case DataType.dtTemperatureAsByte:
+							case DataType.ByteRoomRef:
 							{
 								double doubleValue = ( Regler.aDatentraegerabbild[stDatenstruktur.nPos] ) / 2f;
 								dcDefaults[( a_data[i] as IBaseParameter ).id] = Convert.ToString( doubleValue );
 								break;
 							}
-							case DataType.dtDate:
+							case DataType.DayOfYear:
 							{
 								valueIn = BitConverter.ToInt16( Regler.aDatentraegerabbild, stDatenstruktur.nPos );
 
@@ -1844,7 +1844,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								dcDefaults[( a_data[i] as IBaseParameter ).id] = strValue;
 								break;
 							}
-							case DataType.dtString:
+							case DataType.Text:
 							{
 								String strValue =
 									Encoding.ASCII.GetString( Regler.aDatentraegerabbild, stDatenstruktur.nPos, stringLength ).Trim( '\0' );
@@ -1852,7 +1852,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 								break;
 							}
-							case DataType.dtStringTerminated:
+							case DataType.ByteArray:
 							{
 								StringBuilder hexString = new StringBuilder( stringLength * 2 );
 

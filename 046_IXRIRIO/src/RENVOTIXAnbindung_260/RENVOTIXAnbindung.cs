@@ -359,7 +359,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             // The conversion table from the AppDomain is used only while parameters are being
             // defaulted. It maps a parameter id to a slot number for items that have no
             // communicationItem.
-            if (tmpParameterTable != null && operatingMode == TTV4Action.DEFAULTING_PARAMETERS)
+            if (tmpParameterTable != null && operatingMode == TTV4Action.Convert)
             {
                 toBeRevisedParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -406,15 +406,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             // in the backup at byte 120.
                             if (stParameter.strSubType != "")
                             {
-                                if (tmpDataTypeEnumConstant == DataType.ByteArray || tmpDataTypeEnumConstant == DataType.CharArray)
+                                if (tmpDataTypeEnumConstant == DataType.ByteArray || tmpDataTypeEnumConstant == DataType.Text)
                                 {
                                     nLength = int.Parse(stParameter.strSubType);
                                 }
-                                else if (tmpDataTypeEnumConstant == DataType.Mask)
+                                else if (tmpDataTypeEnumConstant == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nMonatsByte = int.Parse(stParameter.strSubType);
                                 }
-                                else if (tmpDataTypeEnumConstant == DataType.Alternate)
+                                else if (tmpDataTypeEnumConstant == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nCommaPosition = stParameter.strSubType.IndexOf(',');
                                     nPositionBackup = int.Parse(stParameter.strSubType.Substring(nCommaPosition + 1));
@@ -430,18 +430,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                             switch (tmpDataTypeEnumConstant)
                             {
-                                case DataType.UInt8:
-                                case DataType.Int8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     a_data[i].Value = Regler.aDatentraegerabbild[stParameter.nPos].ToString();
                                     break;
-                                case DataType.Binary:
+                                case DataType.BitsInByte:
                                     // The read always takes two bytes, in the machine's byte
                                     // order. Even for a bit below 8, stParameter.nPos + 1 must
                                     // therefore lie inside the image.
                                     int temp3 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
                                     a_data[i].Value = temp3.ToString();
                                     break;
-                                case DataType.Alternate:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     int nTEMP = 0;
                                     // A backup bit of 0 means state 2, whatever the main bit
                                     // holds. Otherwise the main bit is the value, 0 or 1. This is
@@ -458,7 +458,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     }
                                     a_data[i].Value = nTEMP.ToString();
                                     break;
-                                case DataType.Mask:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Mode 1 returns the low 7 bits (0..127). Any other mode
                                     // returns the top bit unshifted, so the result is 0 or 128,
                                     // never 1.
@@ -471,14 +471,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         a_data[i].Value = (Regler.aDatentraegerabbild[stParameter.nPos] & 0x80).ToString();
                                     }
                                     break;
-                                case DataType.String14:
-                                case DataType.Int16:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     // Read as unsigned, so stored 0xFFFF appears as 65535, not -1.
                                     // String14 is stored as a plain 16-bit number.
                                     int nWERT2 = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stParameter.nPos);
                                     a_data[i].Value = nWERT2.ToString();
                                     break;
-								case DataType.Int8TempPlus30:
+								case DataType.ByteTemp:
 									int nOrigValue2 = Regler.aDatentraegerabbild[stParameter.nPos];
                                     // Bytes 0..234 mean byte - 30 (-30..204). Bytes 235..255 mean
                                     // byte - 285 (-50..-30). Example: 20 → -10, 240 → -45. The
@@ -486,14 +486,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     nWERT2 = ((nOrigValue2 >= 0) && (nOrigValue2 <= 234)) ? nOrigValue2 - 30 : nOrigValue2 - 285;
                                     a_data[i].Value = nWERT2.ToString();
                                     break;
-                                case DataType.UInt6TempPlus30:
+                                case DataType.ByteRoomRef:
                                     doubleButtons = (Regler.aDatentraegerabbild[stParameter.nPos] & 0xFF);
 									// Half-unit steps. Example: byte 45 → 22.5. The text follows
 									// the current culture's decimal separator.
 									doubleButtons = (doubleButtons / 2.0);
                                     a_data[i].Value = doubleButtons.ToString();
                                     break;
-                                case DataType.Date:
+                                case DataType.DayOfYear:
 									// High byte is the month, low byte the day, turned into a day
 									// of the year. Example: 0x0305 (month 3, day 5) → 31 + 28 + 5
 									// = 64 in a non-leap year.
@@ -502,7 +502,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     SetDayOfYear((nCombinedValue >> 8) & 0xFF, (nCombinedValue & 0xFF), ref strDate);
                                     a_data[i].Value = strDate;
                                     break;
-                                case DataType.CharArray:
+                                case DataType.Text:
                                     // Trailing and leading NUL bytes are trimmed, so a field
                                     // padded with zeros reads back as the shorter text.
                                     string strArray = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stParameter.nPos, nLength).Trim((char)0x0);
@@ -565,15 +565,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         int nPositionBackup = 99999;
                         if (stParameter.strSubType != "")
                         {
-                            if (tmpDataTypeEnumConstant == DataType.ByteArray || tmpDataTypeEnumConstant == DataType.CharArray)
+                            if (tmpDataTypeEnumConstant == DataType.ByteArray || tmpDataTypeEnumConstant == DataType.Text)
                             {
                                 nLength = int.Parse(stParameter.strSubType);
                             }
-                            else if (tmpDataTypeEnumConstant == DataType.Mask)
+                            else if (tmpDataTypeEnumConstant == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nMonatsByte = int.Parse(stParameter.strSubType);
                             }
-                            else if (tmpDataTypeEnumConstant == DataType.Alternate)
+                            else if (tmpDataTypeEnumConstant == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nCommaPosition = stParameter.strSubType.IndexOf(',');
                                 nPositionBackup = int.Parse(stParameter.strSubType.Substring(nCommaPosition + 1));
@@ -600,9 +600,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             // those flags, the first visible item is used.
                             if (aDoppelteSDCEintraegeMitAndererRange.Contains(communicationItem))
                             {
-								var validItems = allItems_Pos.Where(x => (x.parameterFlags & (TParameterFlags.VALID_MASK | TParameterFlags.READONLY_MASK | TParameterFlags.BACKUP_READONLY)) == TParameterFlags.NONE);
-								var visibleItems = allItems_Pos.Where(x => (x.parameterFlags & TParameterFlags.HIDDEN_MASK) == TParameterFlags.NONE);
-                                if (operatingModeAction == TTV4Action.FILE_READ || operatingModeAction == TTV4Action.FILE_WRITE)
+								var validItems = allItems_Pos.Where(x => (x.parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) == TParameterFlags.None);
+								var visibleItems = allItems_Pos.Where(x => (x.parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.None);
+                                if (operatingModeAction == TTV4Action.Convert || operatingModeAction == TTV4Action.ImportExport)
                                 {
                                     if (validItems.Count() == allItems_Pos.Count())
                                     {
@@ -625,10 +625,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         foreach (var item in allItems_Pos)
                                         {
                                             IBaseParameter tempBaseParam = item as IBaseParameter;
-                                            if (((tempBaseParam as ITreeItem).parameterFlags & (TParameterFlags.VALID_MASK | TParameterFlags.READONLY_MASK | TParameterFlags.BACKUP_READONLY)) != TParameterFlags.NONE)
+                                            if (((tempBaseParam as ITreeItem).parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != TParameterFlags.None)
                                             {
                                                 (tempBaseParam as ITreeItem).Value = (tempBaseParam as ITreeItem).defaultValue;
-                                                (tempBaseParam as ITreeItem).parameterFlags &= ~(TParameterFlags.VALID_MASK | TParameterFlags.READONLY_MASK | TParameterFlags.BACKUP_READONLY);
+                                                (tempBaseParam as ITreeItem).parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                             }
                                         }
                                     }
@@ -648,8 +648,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 								// visible item (or the first item if none is visible) supplies the
 								// value, and all its siblings receive that value so the tree stays
 								// consistent.
-								var visibleItems = allItems_Pos.Where(x => (x.parameterFlags & TParameterFlags.HIDDEN_MASK) == TParameterFlags.NONE);
-								if (operatingModeAction == TTV4Action.FILE_READ)
+								var visibleItems = allItems_Pos.Where(x => (x.parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.None);
+								if (operatingModeAction == TTV4Action.Convert)
                                 {
 									if (visibleItems.Count() != 0)
                                         paramToBeCopied = (IBaseParameter)visibleItems.First();
@@ -681,8 +681,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         {
                             switch (tmpDataTypeEnumConstant)
                             {
-                                case DataType.UInt8:
-                                case DataType.Int8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     try
                                     {
                                         // Convert.ToByte throws an OverflowException for values
@@ -698,7 +698,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         // byte and the high part into parameter 9. Example: 0x0345
                                         // → byte 0x45, parameter 9 = 3. For all other parameters
                                         // nWert stays 0, so 0 is written.
-                                        if (operatingModeAction == TTV4Action.AUTOMATIC_LOOP_IDENTIFICATION &&
+                                        if (operatingModeAction == TTV4Action.LoadFile &&
                                             (paramToBeCopied as IBaseParameter).id == 6 &&
                                             ((paramToBeCopied as ITreeItem).intValue) > 0x00ff)
                                         {
@@ -723,7 +723,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         Regler.aDatentraegerabbild[stParameter.nPos] = nWert;
                                     }
                                     break;
-                                case DataType.Binary:
+                                case DataType.BitsInByte:
                                     // Bits 8..15 lie in the next byte, so the two bytes are
                                     // treated as one little-endian 16-bit word. Example: bit 9 is
                                     // bit 1 of nPos + 1. The bit is cleared first so that a 0 can
@@ -749,7 +749,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     }
 
                                     break;
-                                case DataType.Alternate:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     int nWert1 = 0;
                                     int nWert2 = 0;
 
@@ -802,7 +802,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                     break;
 
-                                case DataType.Mask:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Mode 1 keeps the top bit and replaces the low 7 bits. Any
                                     // other mode keeps the low 7 bits and ORs the value in
                                     // unshifted. The value must therefore already be 0 or 128 to
@@ -818,8 +818,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         Regler.aDatentraegerabbild[stParameter.nPos] = (byte)(Regler.aDatentraegerabbild[stParameter.nPos] | System.Convert.ToByte((paramToBeCopied as ITreeItem).intValue));
                                     }
                                     break;
-                                case DataType.String14:
-                                case DataType.Int16:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     // If the conversion fails, nWERT stays 0 and 0 is written. The
                                     // single-parameter copy skips the write instead.
                                     try
@@ -831,7 +831,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     }
                                     Array.Copy(BitConverter.GetBytes((UInt16)nWERT), 0, Regler.aDatentraegerabbild, stParameter.nPos, 2);
                                     break;
-								case DataType.Int8TempPlus30:
+								case DataType.ByteTemp:
 									// Inverse of the read mapping: -30..204 → value + 30, anything
 									// else → value + 285. Example: -10 → 20, -45 → 240. A result
 									// outside 0..255, such as 210 → 495, throws and the byte is
@@ -840,20 +840,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     nWERT = (((nOrigValue >= -30) && (nOrigValue <= 204)) ? nOrigValue + 30 : nOrigValue + 285);
                                     Regler.aDatentraegerabbild[stParameter.nPos] = System.Convert.ToByte(nWERT);
                                     break;
-                                case DataType.UInt6TempPlus30:
+                                case DataType.ByteRoomRef:
                                     // The cast truncates toward zero. Example: 22.5 → 45, and 22.7
                                     // → 45 as well, so only half steps round-trip.
                                     nWERT = (int)(((paramToBeCopied as ITreeItem).doubleValue) * 2.0);
 									Regler.aDatentraegerabbild[stParameter.nPos] = System.Convert.ToByte(nWERT);
                                     break;
 
-                                case DataType.Date:
+                                case DataType.DayOfYear:
                                     // The value must be a day of the year. Example: 64 → month 3,
                                     // day 5 → 0x0305.
                                     nWERT = GetDate((paramToBeCopied as ITreeItem).Value);
                                     Array.Copy(BitConverter.GetBytes((UInt16)nWERT), 0, Regler.aDatentraegerabbild, stParameter.nPos, 2);
                                     break;
-                                case DataType.CharArray:
+                                case DataType.Text:
                                     byte[] text = Encoding.ASCII.GetBytes((paramToBeCopied as ITreeItem).Value);
                                     int i5;
                                     // Text shorter than the field is padded with zero bytes.
@@ -915,15 +915,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (stParameter.strSubType != "")
                     {
 
-                        if (tmpDataTypeEnumConstant == DataType.ByteArray || tmpDataTypeEnumConstant == DataType.CharArray)
+                        if (tmpDataTypeEnumConstant == DataType.ByteArray || tmpDataTypeEnumConstant == DataType.Text)
                         {
                             nLength = int.Parse(stParameter.strSubType);
                         }
-                        else if (tmpDataTypeEnumConstant == DataType.Mask)
+                        else if (tmpDataTypeEnumConstant == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nMonatsByte = int.Parse(stParameter.strSubType);
                         }
-                        else if (tmpDataTypeEnumConstant == DataType.Alternate)
+                        else if (tmpDataTypeEnumConstant == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nCommaPosition = stParameter.strSubType.IndexOf(',');
                             nPositionBackup = int.Parse(stParameter.strSubType.Substring(nCommaPosition + 1));
@@ -942,12 +942,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     {
                         switch (tmpDataTypeEnumConstant)
                         {
-                            case DataType.UInt8:
-                            case DataType.Int8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 nWert = System.Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stParameter.nPos] = nWert;
                                 break;
-                            case DataType.Binary:
+                            case DataType.BitsInByte:
                                 if (nOffset > 7)
                                 {
                                     int intTemp = 0;
@@ -967,7 +967,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 }
 
                                 break;
-                            case DataType.Alternate:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int nWert1 = 0;
                                 int nWert2 = 0;
 
@@ -1014,7 +1014,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                 break;
 
-                            case DataType.Mask:
+                            case DataType.ByteWMZ1ModeOrTariff:
 								if (nMonatsByte == 1)
 								{
 									Regler.aDatentraegerabbild[stParameter.nPos] = (byte)(Regler.aDatentraegerabbild[stParameter.nPos] & 0x80);
@@ -1026,27 +1026,27 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 									Regler.aDatentraegerabbild[stParameter.nPos] = (byte)(Regler.aDatentraegerabbild[stParameter.nPos] | System.Convert.ToByte(a_data.intValue));
 								}
 								break;
-							case DataType.String14:
-							case DataType.Int16:
+							case DataType.Int16Intel:
+							case DataType.Int16IntelMDBReg:
                                 // Values outside 0..65535 throw here, so nothing is written.
                                 nWERT = System.Convert.ToUInt16(a_data.intValue);
                                 Array.Copy(BitConverter.GetBytes((UInt16)nWERT), 0, Regler.aDatentraegerabbild, stParameter.nPos, 2);
                                 break;
-							case DataType.Int8TempPlus30:
+							case DataType.ByteTemp:
 								nWERT = System.Convert.ToInt16(a_data.intValue);
 								nWERT = (((nWERT >= -30) && (nWERT <= 204)) ? nWERT + 30 : nWERT + 285);
 								Regler.aDatentraegerabbild[stParameter.nPos] = System.Convert.ToByte(nWERT);
                                 break;
-                            case DataType.UInt6TempPlus30:
+                            case DataType.ByteRoomRef:
                                 nWERT = (int)(((a_data.doubleValue) * 2.0));
                                 Regler.aDatentraegerabbild[stParameter.nPos] = System.Convert.ToByte(nWERT);
                                 break;
 
-                            case DataType.Date:
+                            case DataType.DayOfYear:
                                 nWERT = GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes((UInt16)nWERT), 0, Regler.aDatentraegerabbild, stParameter.nPos, 2);
                                 break;
-                            case DataType.CharArray:
+                            case DataType.Text:
                                 byte[] text = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 int i;
                                 for (i = 0; i < nLength; i++)
@@ -1185,11 +1185,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     COStruct tempCO = stSichtbarkeit.astCOs[k];
                     if (tempCO.bSichtbar == 1)
                     {
-                        a_data[i].directoryFlags |= TDirectoryFlags.COV_VAR_SDC_SICHTBAR;
+                        a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[i].directoryFlags &= ~TDirectoryFlags.COV_VAR_SDC_SICHTBAR;
+                        a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     // Each CO is laid out as a directory item, then an item whose name is the CO
                     // number, then its function blocks.
@@ -1200,20 +1200,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     {
                         if (tempCO.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                         FBStruct tempFB = tempCO.astFBs[j];
                         if (tempFB.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.HIDDEN_MASK;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.HIDDEN_MASK;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         // Skips the FB item and the item after it, which lands on the FB's first
                         // parameter.
@@ -1227,11 +1227,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 if (tempCO.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
                                 // CO 6, FB 26 instead shows or hides the next eight items
                                 // according to parameter 20802 (1 shows them). The eight steps do
@@ -1242,17 +1242,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     {
                                         if (temp.intValue == 1)
                                         {
-                                            a_data[i++].parameterFlags &= ~TParameterFlags.HIDDEN_MASK;
+                                            a_data[i++].parameterFlags &= ~TParameterFlags.FlagHide;
                                         }
                                         else
                                         {
-                                            a_data[i++].parameterFlags |= TParameterFlags.HIDDEN_MASK;
+                                            a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    a_data[i++].parameterFlags |= TParameterFlags.HIDDEN_MASK;
+                                    a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                             }
 
@@ -1264,16 +1264,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 if (tempCO.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 if (tempFB.aFBParameterSichtbar[x] == 1)
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.HIDDEN_MASK;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
@@ -1284,10 +1284,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         List<int> tempList = new List<int>() { 635, 636, 637, 638, 639, 640, 641, 670, 671, 672, 673};
                                         if (tempList.Contains((a_data[i] as IBaseParameter).id))
                                         {
-                                            a_data[i].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                         }
                                     }
-                                    a_data[i].parameterFlags |= TParameterFlags.HIDDEN_MASK;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                                 }
 
                                 ++i;
@@ -1310,18 +1310,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     PAStruct tempPA = stSichtbarkeit.astPAs[k];
                     if (tempPA.bSichtbar == 1)
                     {
-                        a_data[i].directoryFlags |= TDirectoryFlags.COV_VAR_SDC_SICHTBAR;
+                        a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[i].directoryFlags &= ~TDirectoryFlags.COV_VAR_SDC_SICHTBAR;
+                        a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     // Each PA has a directory item, then an item named by the PA number. PA number
                     // 5 is always marked visible, whatever its flag says.
                     ++i;
                     if (System.Convert.ToInt32(a_data[i].name) == 5)
                     {
-                        a_data[i - 1].directoryFlags |= TDirectoryFlags.COV_VAR_SDC_SICHTBAR;
+                        a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     ++i;
                     for (j = 0; j < tempPA.nParameterAnzahl; j++)
@@ -1330,15 +1330,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         // are visible.
                         if (tempPA.bSichtbar == 1 && tempPA.aPAParameterSichtbar[j] == 1)
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.HIDDEN_MASK;
-                            a_data[i].parameterFlags |= TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
 
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                            a_data[i].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
-                            TParameterFlags dependBackup = TParameterFlags.READONLY_MASK | TParameterFlags.BACKUP_READONLY;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            TParameterFlags dependBackup = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // PAPARAMETERDUMMY items only fill positions and have no slot, so they
                             // are hidden but not reset.
                             if (a_data[i].name != "PAPARAMETERDUMMY")
@@ -1348,16 +1348,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 {
                                     if (nTemp == aDoppelteSDCEintraegeMitAndererRange[nIndex])
                                     {
-                                        a_data[i].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                                        a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                                         // A hidden shared-slot item that still carries the valid
                                         // flag is reset to its default and freed. The default is
                                         // then clamped into the item's current range. Example:
                                         // default 5 with range 10..40 → 10.
-                                        if (((int)(a_data[i].parameterFlags) & (int)TParameterFlags.VALID_MASK) == (int)TParameterFlags.VALID_MASK)
+                                        if (((int)(a_data[i].parameterFlags) & (int)TParameterFlags.FlagRangeError) == (int)TParameterFlags.FlagRangeError)
                                         {
                                             a_data[i].parameterFlags &= (TParameterFlags)~dependBackup;
-                                            a_data[i].parameterFlags &= ~TParameterFlags.VALID_MASK;
+                                            a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[i].Value = a_data[i].defaultValue;
 
                                             // überprüfen ob der neue default in der alten range liegt
@@ -1399,11 +1399,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                 if (ZeitprogrammeSichtbar[j] == 1)
                 {
-                    a_data[i].directoryFlags |= TDirectoryFlags.COV_VAR_SDC_SICHTBAR;
+                    a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[i].directoryFlags &= ~TDirectoryFlags.COV_VAR_SDC_SICHTBAR;
+                    a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 
                 }
                 ++i;
@@ -1426,11 +1426,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             {
                 if (HandbetriebVisible[j] == 1)
                 {
-                    a_data[i].parameterFlags |= TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[i].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                 }
                 i++;
@@ -1494,10 +1494,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             {
                 if (a_data[i + 12 + j] != null)
                 {
-                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
-                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1507,10 +1507,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 {
                     if (a_data[i + 12 + j] != null)
                     {
-                        a_data[i + 12 + j].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                        a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
-                        a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                        a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                        a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
             }
@@ -1523,10 +1523,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (a_data[i + 12 + j] != null)
                     {
                         a_data[i + 12 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
-                        a_data[i + 8 + j].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                        a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
-                        a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                        a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                        a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                     }
                 }
@@ -1540,10 +1540,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (a_data[i + 12 + 4 + j] != null)
                     {
                         a_data[i + 12 + 4 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
-                        a_data[i + 8 + j].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                        a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
-                        a_data[i + 12 + j].parameterFlags |= TParameterFlags.HIDDEN_MASK;
-                        a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.COV_VAR_SDC_SICHTBAR;
+                        a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
             }
@@ -1593,14 +1593,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             try
             {
                 int communicationItem = int.Parse(a_data[i].communicationItem);
-                TParameterFlags dependBackup = TParameterFlags.READONLY_MASK | TParameterFlags.BACKUP_READONLY;
+                TParameterFlags dependBackup = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                 for (int x = 0; x < aSDCEintraegeFBParameterOhneRangeError.Length; x++)
                 {
-                    if ((communicationItem == aSDCEintraegeFBParameterOhneRangeError[x]) && ((a_data[i].parameterFlags & TParameterFlags.VALID_MASK) == TParameterFlags.VALID_MASK))
+                    if ((communicationItem == aSDCEintraegeFBParameterOhneRangeError[x]) && ((a_data[i].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError))
                     {
                         a_data[i].parameterFlags &= ~dependBackup;
-                        a_data[i].parameterFlags &= ~TParameterFlags.VALID_MASK;
+                        a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
                     }
                 }
             }
@@ -1624,7 +1624,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             // import. Every other item is skipped.
             if (tmpBaseDatabase.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
-                if ((tmpBaseDatabase.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.FILE_IMPORT)
+                if ((tmpBaseDatabase.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.Convert)
                 {
                     toBeRevisedParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1680,15 +1680,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                             if (stParameter.strSubType != "")
                             {
-                                if (tmpDataTypeEnumConstant == DataType.ByteArray || tmpDataTypeEnumConstant == DataType.CharArray)
+                                if (tmpDataTypeEnumConstant == DataType.ByteArray || tmpDataTypeEnumConstant == DataType.Text)
                                 {
                                     nLength = int.Parse(stParameter.strSubType);
                                 }
-                                else if (tmpDataTypeEnumConstant == DataType.Mask)
+                                else if (tmpDataTypeEnumConstant == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nMonatsByte = int.Parse(stParameter.strSubType);
                                 }
-                                else if (tmpDataTypeEnumConstant == DataType.Alternate)
+                                else if (tmpDataTypeEnumConstant == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nCommaPosition = stParameter.strSubType.IndexOf(',');
                                     nPositionBackup = int.Parse(stParameter.strSubType.Substring(nCommaPosition + 1));
@@ -1705,17 +1705,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             int nWERT = 0;
                             switch (tmpDataTypeEnumConstant)
                             {
-                                case DataType.UInt8:
-                                case DataType.Int8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     // An existing entry for this id is overwritten, so when ids
                                     // repeat, the last item in the list wins.
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stParameter.nPos].ToString());
                                     break;
-                                case DataType.Binary:
+                                case DataType.BitsInByte:
                                     int temp3 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (temp3.ToString());
                                     break;
-                                case DataType.Alternate:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     int nTEMP = 0;
                                     int b1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
                                     if ((BitConverter.ToInt16(Regler.aDatentraegerabbild, nPositionBackup) & nBit) >> nOffset == 0)
@@ -1729,7 +1729,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (nTEMP.ToString());
                                     break;
 
-                                case DataType.Mask:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nMonatsByte == 1)
                                     {
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[stParameter.nPos] & 0x7f).ToString());
@@ -1739,29 +1739,29 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[stParameter.nPos] & 0x80).ToString());
                                     }
                                     break;
-                                case DataType.String14:
-                                case DataType.Int16:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nWERT = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stParameter.nPos);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (nWERT.ToString());
                                     break;
-                                case DataType.Int8TempPlus30:
+                                case DataType.ByteTemp:
                                     int nOrigValue2 = (int)Regler.aDatentraegerabbild[stParameter.nPos];
                                     nWERT = (((nOrigValue2 >= 0) && (nOrigValue2 <= 234)) ? nOrigValue2 - 30 : nOrigValue2 - 285);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (nWERT.ToString());
                                     break;
-                                case DataType.UInt6TempPlus30:
+                                case DataType.ByteRoomRef:
                                     doubleButtons = (Regler.aDatentraegerabbild[stParameter.nPos] & 0xFF);
 									doubleButtons = (doubleButtons / 2.0);
 									dcDefaults[(a_data[i] as IBaseParameter).id] = (doubleButtons.ToString());
                                     break;
 
-                                case DataType.Date:
+                                case DataType.DayOfYear:
 									int nCombinedValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos);
 									string strDate = "";
 									SetDayOfYear((nCombinedValue >> 8) & 0xFF, (nCombinedValue & 0xFF), ref strDate);
 									dcDefaults[(a_data[i] as IBaseParameter).id] = (strDate);
 									break;
-                                case DataType.CharArray:
+                                case DataType.Text:
                                     string strArray = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stParameter.nPos, nLength).Trim((char)0x0);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (strArray);
                                     break;

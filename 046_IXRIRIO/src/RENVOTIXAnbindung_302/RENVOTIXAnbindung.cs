@@ -8,7 +8,6 @@ using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.Trovis5578_3_TV4;
-using IXRIRIO.TrovisView4Logic.Logic;
 using System.Runtime.InteropServices;
 using IXRIRIO.TurboDataSet;
 using System.Collections;
@@ -303,7 +302,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
             // The V2-to-V3 map from the AppDomain is only used while database parameters are
             // loading. It supplies SDC numbers for parameters whose communicationItem is null.
-            if (baseParameter != null && currentAction == TTV4Action.taDatabaseParameterLoading)
+            if (baseParameter != null && currentAction == TTV4Action.Convert)
             {
                 convertedParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<Int32, String>;
             }
@@ -331,7 +330,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             DB_ENTRY db;
 
                             if (xsdc != -1)
-                                db = Trovis5578_3_TV4.Utility.GetXMLData(xsdc, dbSPPTabelle);
+                                db = Trovis5578_2_TV4.Utility.GetXMLData(xsdc, dbSPPTabelle);
                             else
                                 db = GetXMLData(a_data[it], dbSPPTabelle);
                             // strType holds the DataType as a number. strSubType's meaning depends
@@ -348,15 +347,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             int offset = 99999;
                             if (db.strSubType != "")
                             {
-                                if (datatype == DataType.eCharacterString || datatype == DataType.eString)
+                                if (datatype == DataType.ByteArray || datatype == DataType.Text)
                                 {
                                     Laenge = Int32.Parse(db.strSubType);
                                 }
-                                else if (datatype == DataType.eBitHi)
+                                else if (datatype == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     AktFBOffset = Int32.Parse(db.strSubType);
                                 }
-                                else if (datatype == DataType.eBitfield2)
+                                else if (datatype == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // The subtype has the form "bit,offset". For example, "3,412"
                                     // gives nBit 3, Mask 8 and a second word at byte 412. Without
@@ -376,13 +375,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                             switch (datatype)
                             {
-                                case DataType.eBit:
-                                case DataType.eByte:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     Hi = Regler.aDatentraegerabbild[db.nPos];
                                     a_data[it].Value = Hi.ToString();
                                     break;
 
-                                case DataType.eBitfield16:
+                                case DataType.BitsInByte:
                                     // ToInt16 reads the two bytes little-endian, so nBit may be
                                     // 0..15. For example, nBit 9 tests bit 1 of the second byte.
                                     Hi = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db.nPos) & Mask) >> nBit;
@@ -393,7 +392,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 // db.nPos and at offset. If the bit at offset is 0 the result is
                                 // 2; otherwise it is the bit at db.nPos, 0 or 1. The write path in
                                 // the copy methods encodes the reverse.
-                                case DataType.eBitfield2:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     Hi = 0;
                                     int res1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db.nPos) & Mask) >> nBit;
 
@@ -413,7 +412,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 // only the top bit, read as 0 or 128 rather than 0 or 1. The write
                                 // path ORs the stored value back unchanged, so 128 is the value
                                 // that sets the bit.
-                                case DataType.eBitHi:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (AktFBOffset == 1)
                                     {
                                         a_data[it].Value = ((Regler.aDatentraegerabbild[db.nPos] & 0x7f)).ToString();
@@ -424,13 +423,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     }
                                     break;
 
-                                case DataType.eWord:
-                                case DataType.eUWord:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     Hi = BitConverter.ToUInt16(Regler.aDatentraegerabbild, db.nPos);
                                     a_data[it].Value = Hi.ToString();
                                     break;
 
-                                case DataType.eTemperature:
+                                case DataType.ByteTemp:
                                     int tmp = Regler.aDatentraegerabbild[db.nPos];
                                     // Byte 0..234 holds the temperature plus 30, so it covers
                                     // -30..204; bytes 235..255 wrap to -50..-30. For example, byte
@@ -440,14 +439,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     a_data[it].Value = Hi.ToString();
                                     break;
 
-                                case DataType.eVoltage:
+                                case DataType.ByteRoomRef:
                                     FWert = (((double)(Regler.aDatentraegerabbild[db.nPos]) / 2));
                                     // The byte holds half-volt steps. For example, 25 reads as
                                     // 12.5. FWert is computed but not used here.
                                     a_data[it].Value = (((double)(Regler.aDatentraegerabbild[db.nPos]) / 2)).ToString();
                                     break;
 
-                                case DataType.eJulianDate:
+                                case DataType.DayOfYear:
                                     Hi = BitConverter.ToInt16(Regler.aDatentraegerabbild, db.nPos);
                                     string dayOfYear = "";
                                     // The image stores month in the high byte and day in the low
@@ -459,14 +458,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     a_data[it].Value = dayOfYear;
                                     break;
 
-                                case DataType.eString:
+                                case DataType.Text:
                                     // Reads exactly Laenge ASCII bytes and trims NUL padding from
                                     // both ends.
                                     string strTemp = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db.nPos, Laenge);
                                     a_data[it].Value = strTemp.Trim(Convert.ToChar(0x00));
                                     break;
 
-                                case DataType.eCharacterString:
+                                case DataType.ByteArray:
                                     // Each byte becomes two uppercase hex digits. For example,
                                     // bytes 0xAB 0x10 become "AB10".
                                     StringBuilder sb = new StringBuilder(Laenge * 2);
@@ -524,15 +523,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         int offset = 99999;
                         if ((db.strSubType != ""))
                         {
-                            if ((datatype == DataType.eCharacterString) || (datatype == DataType.eString))
+                            if ((datatype == DataType.ByteArray) || (datatype == DataType.Text))
                             {
                                 Laenge = Int32.Parse(db.strSubType);
                             }
-                            else if (datatype == DataType.eBitHi)
+                            else if (datatype == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 AktFBOffset = Int32.Parse(db.strSubType);
                             }
-                            else if (datatype == DataType.eBitfield2)
+                            else if (datatype == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 Index = db.strSubType.IndexOf(',');
                                 offset = Int32.Parse(db.strSubType.Substring(Index + 1));
@@ -567,11 +566,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 // nonHidden holds parameters with neither Invisible nor
                                 // HiddenViaException. In spite of its name, hidden holds those
                                 // without Invisible only.
-                                var nonHidden = allParams.Where(x => (x.parameterFlags & (TParameterFlags.Invisible | TParameterFlags.HiddenViaException)) == 0);
+                                var nonHidden = allParams.Where(x => (x.parameterFlags & (TParameterFlags.FlagInvisible | TParameterFlags.FlagHide)) == 0);
 
-                                var hidden = allParams.Where(x => (x.parameterFlags & TParameterFlags.Invisible) == 0);
+                                var hidden = allParams.Where(x => (x.parameterFlags & TParameterFlags.FlagInvisible) == 0);
 
-                                if (currentAction == TTV4Action.taAssistant || currentAction == TTV4Action.taConfiguration)
+                                if (currentAction == TTV4Action.Convert || currentAction == TTV4Action.ImportExport)
                                 {
 
 
@@ -603,12 +602,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         }
                                         foreach (var param in allParams)
                                         {
-                                            if ((param.parameterFlags & (TParameterFlags.Invisible | TParameterFlags.HiddenViaException)) == 0)
+                                            if ((param.parameterFlags & (TParameterFlags.FlagInvisible | TParameterFlags.FlagHide)) == 0)
                                             {
                                                 continue;
                                             }
                                             param.Value = param.defaultValue;
-                                            param.parameterFlags &= ~(TParameterFlags.Invisible | TParameterFlags.HiddenViaException);
+                                            param.parameterFlags &= ~(TParameterFlags.FlagInvisible | TParameterFlags.FlagHide);
                                         }
                                     }
                                 }
@@ -624,13 +623,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             }
                             else if (aDoppelteSDCEintraegeOhneAndererRange.Contains(xsdc))
                             {
-                                var hidden = allParams.Where(x => (x.parameterFlags & TParameterFlags.Invisible) == 0);
+                                var hidden = allParams.Where(x => (x.parameterFlags & TParameterFlags.FlagInvisible) == 0);
 
                                 // In the assistant, the first duplicate without Invisible wins, or
                                 // the first of all if each is invisible. Its value is also pushed
                                 // into every duplicate, so the tree stays consistent with the
                                 // single image location.
-                                if (currentAction == TTV4Action.taAssistant)
+                                if (currentAction == TTV4Action.Convert)
                                 {
                                     paramToBeCopied = hidden.Count() > 0 ? hidden.First() : allParams.First();
                                     foreach (var param in allParams)
@@ -663,8 +662,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                         switch (datatype)
                         {
-                            case DataType.eBit:
-                            case DataType.eByte:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 try
                                 {
                                     b = Convert.ToByte(paramToBeCopied.intValue);
@@ -679,7 +678,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     // parameter 9 to 3. From 4096 on, the split is at 12 bits, and
                                     // the low 12 bits must fit a byte or the second ToByte throws
                                     // and the parameter is skipped.
-                                    if ((currentAction == TTV4Action.taImport) && ((paramToBeCopied as IBaseParameter).id == 0x0006) && paramToBeCopied.intValue > 0xff)
+                                    if ((currentAction == TTV4Action.LoadFile) && ((paramToBeCopied as IBaseParameter).id == 0x0006) && paramToBeCopied.intValue > 0xff)
                                     {
                                         //Sonderbehandlung WM1_TW1_FROSTSTARTTEMP
                                         // es ist DIESER Parameter und er wird beim Import erstmalig gesetzt
@@ -711,7 +710,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eBitfield16:
+                            case DataType.BitsInByte:
                                 // Bit numbers 8..15 are in the second byte. The two bytes are
                                 // combined little-endian, only the mask bit is cleared, the value
                                 // is ORed in and both bytes are written back. A value above 1
@@ -742,7 +741,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eBitfield2:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int gases = 0;
                                 int re = 0;
 
@@ -808,7 +807,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eBitHi:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 // Subtype 1 keeps the top bit and ORs the value into the low seven
                                 // bits. Otherwise the low seven bits are kept and the value is
                                 // ORed in whole, so it must be 0 or 128 as the read path produced
@@ -825,8 +824,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eWord:
-                            case DataType.eUWord:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 // Hi is an int, so GetBytes returns four little-endian bytes and
                                 // only the first two are copied. That is the low 16 bits of the
                                 // value. Values above 65535 or below 0 already throw in ToUInt16,
@@ -835,7 +834,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 Array.Copy(BitConverter.GetBytes(Hi), 0, Regler.aDatentraegerabbild, db.nPos, 2);
                                 break;
 
-                            case DataType.eTemperature:
+                            case DataType.ByteTemp:
 
                                 //Dummy-Variable mit einer Konstanten von 30 Raddaddieren um den folgenden Vergleich zu vereinfachen                            
                                 int temp = Convert.ToInt16(paramToBeCopied.intValue);
@@ -848,7 +847,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 Regler.aDatentraegerabbild[db.nPos] = Convert.ToByte(Hi);
                                 break;
 
-                            case DataType.eVoltage:
+                            case DataType.ByteRoomRef:
                                 // The value is doubled and truncated. For example, 12.7 gives 25,
                                 // which reads back as 12.5. Results above 255 throw, so the byte
                                 // is left unchanged.
@@ -856,13 +855,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 Regler.aDatentraegerabbild[db.nPos] = Convert.ToByte(Hi);
                                 break;
 
-                            case DataType.eJulianDate:
+                            case DataType.DayOfYear:
                                 Hi = GetDate(paramToBeCopied.Value);
 
                                 Array.Copy(BitConverter.GetBytes(Hi), 0, Regler.aDatentraegerabbild, db.nPos, 2);
                                 break;
 
-                            case DataType.eString:
+                            case DataType.Text:
                                 // Strings longer than Laenge are cut. Shorter ones are padded with
                                 // NUL up to Laenge.
                                 var values = Encoding.ASCII.GetBytes(paramToBeCopied.Value);
@@ -873,7 +872,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eCharacterString:
+                            case DataType.ByteArray:
                                 var stringLengt = paramToBeCopied.Value.Length;
 
                                 var temp3 = paramToBeCopied.Value;
@@ -933,15 +932,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     int offset = 99999;
                     if ((db.strSubType != ""))
                     {
-                        if ((datatype == DataType.eCharacterString) || (datatype == DataType.eString))
+                        if ((datatype == DataType.ByteArray) || (datatype == DataType.Text))
                         {
                             Laenge = Int32.Parse(db.strSubType);
                         }
-                        else if (datatype == DataType.eBitHi)
+                        else if (datatype == DataType.ByteWMZ1ModeOrTariff)
                         {
                             AktFBOffset = Int32.Parse(db.strSubType);
                         }
-                        else if (datatype == DataType.eBitfield2)
+                        else if (datatype == DataType.ErrMsgCodeFrom2Reg)
                         {
                             Index = db.strSubType.IndexOf(',');
                             offset = Int32.Parse(db.strSubType.Substring(Index + 1));
@@ -963,8 +962,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     {
                         switch (datatype)
                         {
-                            case DataType.eBit:
-                            case DataType.eByte:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 try
                                 {
                                     b = Convert.ToByte(a_data.intValue);
@@ -974,7 +973,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 {
                                 }
                                 break;
-                            case DataType.eBitfield16:
+                            case DataType.BitsInByte:
                                 if (nBit > 7)
                                 {
                                     int bitFieldIntTemp = 0;
@@ -1001,7 +1000,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eBitfield2:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int gases = 0;
                                 int re = 0;
 
@@ -1059,7 +1058,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eBitHi:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (AktFBOffset == 1)
                                 {
                                     Regler.aDatentraegerabbild[db.nPos] = (byte)(Regler.aDatentraegerabbild[db.nPos] & 0x80);
@@ -1072,14 +1071,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eWord:
-                            case DataType.eUWord:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 Hi = Convert.ToUInt16(a_data.intValue);
                                 Array.Copy(BitConverter.GetBytes(Hi), 0, Regler.aDatentraegerabbild, db.nPos, 2);
 
                                 break;
 
-                            case DataType.eTemperature:
+                            case DataType.ByteTemp:
 
                                 //Dummy-Variable mit einer Konstanten von 30 Raddaddieren um den folgenden Vergleich zu vereinfachen                            
                                 int temp = Convert.ToInt16(a_data.intValue);
@@ -1087,18 +1086,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 Regler.aDatentraegerabbild[db.nPos] = Convert.ToByte(Hi);
                                 break;
 
-                            case DataType.eVoltage:
+                            case DataType.ByteRoomRef:
                                 Hi = (int)(a_data.doubleValue * 2);
                                 Regler.aDatentraegerabbild[db.nPos] = Convert.ToByte(Hi);
                                 break;
 
-                            case DataType.eJulianDate:
+                            case DataType.DayOfYear:
                                 Hi = GetDate(a_data.Value);
 
                                 Array.Copy(BitConverter.GetBytes(Hi), 0, Regler.aDatentraegerabbild, db.nPos, 2);
                                 break;
 
-                            case DataType.eString:
+                            case DataType.Text:
                                 var values = Encoding.ASCII.GetBytes(a_data.Value);
 
                                 for (int i2 = 0; i2 < Laenge; i2++)
@@ -1107,7 +1106,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 }
                                 break;
 
-                            case DataType.eCharacterString:
+                            case DataType.ByteArray:
                                 var stringLengt = a_data.Value.Length;
 
                                 var temp3 = a_data.Value;
@@ -1251,10 +1250,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     {
                         // Each chapter starts with a directory item whose visibility follows the
                         // CO flag. The next item's name holds the chapter number.
-                        a_data[i].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else {
-                        a_data[i].directoryFlags &= ~TDirectoryFlags.Visible;
+                        a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     i++;
 
@@ -1274,22 +1273,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         /******************/
                         if (currCO.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.RealParameter;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.RealParameter;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
 
                         // Display
                         FBStruct currFB = currCO.astFBs[k];
                         if (currFB.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.HiddenViaException;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.HiddenViaException;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         // Skips the frame item and the item after it to reach the first parameter
                         // of the block.
@@ -1305,11 +1304,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             {
                                 if (currCO.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.RealParameter;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.RealParameter;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 // Exactly eight items are consumed here without checking for the
@@ -1321,17 +1320,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     {
                                         if (comboMoWW.intValue == 1) //WW_SONDERFUNKTIONEN // wenn mehrere Funktionen
                                         {
-                                            a_data[i++].parameterFlags &= ~TParameterFlags.HiddenViaException;
+                                            a_data[i++].parameterFlags &= ~TParameterFlags.FlagHide;
                                         }
                                         else
                                         {
-                                            a_data[i++].parameterFlags |= TParameterFlags.HiddenViaException;
+                                            a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    a_data[i++].parameterFlags |= TParameterFlags.HiddenViaException;
+                                    a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                             }
                             i++;
@@ -1342,16 +1341,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             {
                                 if (currCO.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.RealParameter;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.RealParameter;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 if (currFB.aFBParameterSichtbar[l] == 1)
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.HiddenViaException;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
@@ -1364,10 +1363,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                                         if (lp.Contains((a_data[i] as IBaseParameter).id))
                                         {
-                                            a_data[i].parameterFlags &= ~TParameterFlags.RealParameter;
+                                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                         }
                                     }
-                                    a_data[i].parameterFlags |= TParameterFlags.HiddenViaException;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                                 }
 
                                 i++;
@@ -1395,16 +1394,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     PAStruct currPA = stSichtbarkeitCopy.astPAs[j];
                     if (currPA.bSichtbar == 1)
                     {
-                        a_data[i].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else {
-                        a_data[i].directoryFlags &= ~TDirectoryFlags.Visible;
+                        a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     i = i + 1;
                     // The chapter with number 5 is always made visible, regardless of its PA flag.
                     if (Convert.ToInt32(a_data[i].name) == 5) // Regelparameter Kesseltemperatur
                     {
-                        a_data[i - 1].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     i = i + 1;
 
@@ -1414,15 +1413,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         // Otherwise it is hidden and no longer counts as a real parameter.
                         if (currPA.bSichtbar == 1 && currPA.aPAParameterSichtbar[k] == 1)
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.HiddenViaException;
-                            a_data[i].parameterFlags |= TParameterFlags.RealParameter;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.HiddenViaException;
-                            a_data[i].parameterFlags &= ~TParameterFlags.RealParameter;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            TParameterFlags exceptionParameterFlags = TParameterFlags.HiddenViaException | TParameterFlags.Initialised;
+                            TParameterFlags exceptionParameterFlags = TParameterFlags.FlagHide | TParameterFlags.FlagUpperLimit;
 
                             #region PA ErrorFlags
                             // Dummy items carry no SDC number, so they are skipped before parsing
@@ -1434,15 +1433,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 {
                                     if (tmpI == aDoppelteSDCEintraegeMitAndererRange[it])
                                     {
-                                        a_data[i].parameterFlags &= ~TParameterFlags.RealParameter;
+                                        a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                         // A hidden duplicate-range parameter that carries an error
                                         // loses the error and the exception flags. Its value is
                                         // reset to the default and clamped to min/max. For
                                         // example, a default of 5 with min 10 ends as 10.
-                                        if (((int)a_data[i].parameterFlags & (int)TParameterFlags.ErrorFlag) == (int)TParameterFlags.ErrorFlag)
+                                        if (((int)a_data[i].parameterFlags & (int)TParameterFlags.FlagRangeError) == (int)TParameterFlags.FlagRangeError)
                                         {
                                             a_data[i].parameterFlags &= ~exceptionParameterFlags;
-                                            a_data[i].parameterFlags &= ~TParameterFlags.ErrorFlag;
+                                            a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[i].Value = a_data[i].defaultValue;
                                             if (Double.Parse(a_data[i].Value) < a_data[i].minValue)
                                             {
@@ -1482,11 +1481,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                 if (aSichtbar[j] == 1)
                 {
-                    a_data[i].directoryFlags |= TDirectoryFlags.Visible;
+                    a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
 
                 else {
-                    a_data[i].directoryFlags &= ~TDirectoryFlags.Visible;
+                    a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 i = i + 1;
             }
@@ -1505,11 +1504,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             {
                 if (aSichtbar[k] == 1)
                 {
-                    a_data[i].parameterFlags |= TParameterFlags.RealParameter;
+                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else {
 
-                    a_data[i].parameterFlags &= ~TParameterFlags.RealParameter;
+                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
 
                 i = i + 1;
@@ -1583,10 +1582,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             // group's flags into one of them.
             for (tmpI = 0; tmpI < 4; tmpI++)
             {
-                a_data[i + 12 + tmpI].parameterFlags |= TParameterFlags.HiddenViaException;
-                a_data[i + 12 + tmpI].parameterFlags &= ~TParameterFlags.RealParameter;
-                a_data[i + 12 + 4 + tmpI].parameterFlags |= TParameterFlags.HiddenViaException;
-                a_data[i + 12 + 4 + tmpI].parameterFlags &= ~TParameterFlags.RealParameter;
+                a_data[i + 12 + tmpI].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + tmpI].parameterFlags &= ~TParameterFlags.FlagVisible;
+                a_data[i + 12 + 4 + tmpI].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + 4 + tmpI].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
             if (createKap11 && createKap13 && intWwKPuAnzahl == 0)
@@ -1594,10 +1593,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                 for (tmpI = 0; tmpI < 4; tmpI++)
                 {
 
-                    a_data[i + 12 + tmpI].parameterFlags |= TParameterFlags.HiddenViaException;
-                    a_data[i + 12 + tmpI].parameterFlags &= ~TParameterFlags.RealParameter;
-                    a_data[i + 12 + 4 + tmpI].parameterFlags |= TParameterFlags.HiddenViaException;
-                    a_data[i + 12 + 4 + tmpI].parameterFlags &= ~TParameterFlags.RealParameter;
+                    a_data[i + 12 + tmpI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + tmpI].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[i + 12 + 4 + tmpI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + tmpI].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // With a cascade, boiler pumps and a boiler pump count of 0, the first target group
@@ -1607,10 +1606,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                 for (tmpI = 0; tmpI < 4; tmpI++)
                 {
                     a_data[i + 12 + tmpI].parameterFlags = a_data[i + 8 + tmpI].parameterFlags;
-                    a_data[i + 8 + tmpI].parameterFlags |= TParameterFlags.HiddenViaException;
-                    a_data[i + 8 + tmpI].parameterFlags &= ~TParameterFlags.RealParameter;
-                    a_data[i + 12 + 4 + tmpI].parameterFlags |= TParameterFlags.HiddenViaException;
-                    a_data[i + 12 + 4 + tmpI].parameterFlags &= ~TParameterFlags.RealParameter;
+                    a_data[i + 8 + tmpI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + tmpI].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[i + 12 + 4 + tmpI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + tmpI].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // With a cascade, the independent pump set and a circulation pump count of 0, the
@@ -1621,10 +1620,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                 for (tmpI = 0; tmpI < 4; tmpI++)
                 {
                     a_data[i + 12 + 4 + tmpI].parameterFlags = a_data[i + 8 + tmpI].parameterFlags;
-                    a_data[i + 8 + tmpI].parameterFlags |= TParameterFlags.HiddenViaException;
-                    a_data[i + 8 + tmpI].parameterFlags &= ~TParameterFlags.RealParameter;
-                    a_data[i + 12 + tmpI].parameterFlags |= TParameterFlags.HiddenViaException;
-                    a_data[i + 12 + tmpI].parameterFlags &= ~TParameterFlags.RealParameter;
+                    a_data[i + 8 + tmpI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + tmpI].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[i + 12 + tmpI].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + tmpI].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             #endregion Anfang_WMZ_Conversion
@@ -1641,13 +1640,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             {
                 int tmpI;
                 tmpI = Int32.Parse(a_data[i].communicationItem);
-                TParameterFlags exceptionParameterFlags = TParameterFlags.HiddenViaException | TParameterFlags.Initialised;
+                TParameterFlags exceptionParameterFlags = TParameterFlags.FlagHide | TParameterFlags.FlagUpperLimit;
                 for (int it = 0; it < aSDCEintraegeFBParameterOhneRangeError.Length; it++)
                 {
-                    if (tmpI == aSDCEintraegeFBParameterOhneRangeError[it] && ((int)a_data[i].parameterFlags & (int)TParameterFlags.ErrorFlag) == (int)TParameterFlags.ErrorFlag)
+                    if (tmpI == aSDCEintraegeFBParameterOhneRangeError[it] && ((int)a_data[i].parameterFlags & (int)TParameterFlags.FlagRangeError) == (int)TParameterFlags.FlagRangeError)
                     {
                         a_data[i].parameterFlags &= ~exceptionParameterFlags; // Löschen des Flags der Ausnahmebehandlung
-                        a_data[i].parameterFlags &= ~TParameterFlags.ErrorFlag; // Löschen des ErrorFlags
+                        a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError; // Löschen des ErrorFlags
                     }
                 }
             }
@@ -1699,7 +1698,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             if (database.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
                 var matTType = (database.getAdditionalValue("OperatingMode") as TV4Interfaces.IOperatingMode).getAction();
-                if (matTType == TTV4Action.taDatabaseParameterSaving)
+                if (matTType == TTV4Action.Convert)
                 {
                     convertedParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<Int32, String>;
                 }
@@ -1738,7 +1737,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             DB_ENTRY db;
 
                             if (xsdc != -1)
-                                db = Trovis5578_3_TV4.Utility.GetXMLData(xsdc, dbSPPTabelle);
+                                db = Trovis5578_2_TV4.Utility.GetXMLData(xsdc, dbSPPTabelle);
                             else
                                 db = GetXMLData(a_data[it], dbSPPTabelle);
                             DataType datatype = (DataType)Int32.Parse(db.strType);
@@ -1752,15 +1751,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             int offset = 99999;
                             if (db.strSubType != "")
                             {
-                                if (datatype == DataType.eCharacterString || datatype == DataType.eString)
+                                if (datatype == DataType.ByteArray || datatype == DataType.Text)
                                 {
                                     Laenge = Int32.Parse(db.strSubType);
                                 }
-                                else if (datatype == DataType.eBitHi)
+                                else if (datatype == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     AktFBOffset = Int32.Parse(db.strSubType);
                                 }
-                                else if (datatype == DataType.eBitfield2)
+                                else if (datatype == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     Index = db.strSubType.IndexOf(',');
                                     offset = Int32.Parse(db.strSubType.Substring(Index + 1));
@@ -1776,18 +1775,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                             switch (datatype)
                             {
-                                case DataType.eBit:
-                                case DataType.eByte:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     Hi = Regler.aDatentraegerabbild[db.nPos];
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = Hi.ToString();
                                     break;
 
-                                case DataType.eBitfield16:
+                                case DataType.BitsInByte:
                                     Hi = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db.nPos) & Mask) >> nBit;
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = Hi.ToString();
                                     break;
 
-                                case DataType.eBitfield2:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     Hi = 0;
                                     int res1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db.nPos) & Mask) >> nBit;
 
@@ -1801,7 +1800,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = Hi.ToString();
                                     break;
 
-                                case DataType.eBitHi:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (AktFBOffset == 1)
                                     {
                                         dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = (Regler.aDatentraegerabbild[db.nPos] & 0x7f).ToString();
@@ -1812,36 +1811,36 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     }
                                     break;
 
-                                case DataType.eWord:
-                                case DataType.eUWord:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     Hi = BitConverter.ToUInt16(Regler.aDatentraegerabbild, db.nPos);
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = Hi.ToString();
                                     break;
 
-                                case DataType.eTemperature:
+                                case DataType.ByteTemp:
                                     int tmp = Regler.aDatentraegerabbild[db.nPos];
                                     Hi = ((tmp >= 0) && (tmp <= 234)) ? (tmp - 30) : (tmp - 285);
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = Hi.ToString();
                                     break;
 
-                                case DataType.eVoltage:
+                                case DataType.ByteRoomRef:
                                     FWert = (((double)(Regler.aDatentraegerabbild[db.nPos]) / 2));
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = (((double)(Regler.aDatentraegerabbild[db.nPos]) / 2)).ToString();
                                     break;
 
-                                case DataType.eJulianDate:
+                                case DataType.DayOfYear:
                                     Hi = BitConverter.ToInt16(Regler.aDatentraegerabbild, db.nPos);
                                     string dayOfYear = "";
                                     SetDayOfYear(((Hi >> 8) & 0xff), (Hi & 0xff), ref dayOfYear);
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = dayOfYear;
                                     break;
 
-                                case DataType.eString:
+                                case DataType.Text:
                                     string strTemp = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db.nPos, Laenge);
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = strTemp.Trim(Convert.ToChar(0x00));
                                     break;
 
-                                case DataType.eCharacterString:
+                                case DataType.ByteArray:
                                     StringBuilder sb = new StringBuilder(Laenge * 2);
                                     for (var i2 = 0; i2 < Laenge; i2++)
                                     {

@@ -381,7 +381,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             var action = (db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
             // For a table export, items without their own communication number can get one from
             // the "convertParameters" map stored in the AppDomain, keyed by parameter id.
-            if (paramTab != null && action == TTV4Action.eOTTableExport)
+            if (paramTab != null && action == TTV4Action.Convert)
             {
                 // DepWerteList holen/ prüfen
                 skipItems = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -439,15 +439,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             // everything else.
                             if (stParameterData.strSubType != "")
                             {
-                                if (enumType == DataType.ondata_bytes || enumType == DataType.ondata_string)
+                                if (enumType == DataType.ByteArray || enumType == DataType.Text)
                                 {
                                     nLength = int.Parse(stParameterData.strSubType);
                                 }
-                                else if (enumType == DataType.ondata_value_number)
+                                else if (enumType == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nMaskMultiUse = int.Parse(stParameterData.strSubType);
                                 }
-                                else if (enumType == DataType.ondata_bitscene) //48399
+                                else if (enumType == DataType.ErrMsgCodeFrom2Reg) //48399
                                 {
                                     // Without a comma IndexOf returns -1. Substring(0, -1) then
                                     // throws and the item is skipped.
@@ -470,19 +470,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             switch (enumType)
                             {
                                 //48399 ondata_enum und ondata_vnumber
-                                case DataType.ondata_enum:
-                                case DataType.ondata_vnumber:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     // Single byte, 0 to 255, taken unchanged.
                                     a_data[k].Value = Regler.aDatentraegerabbild[stParameterData.nPos].ToString();
                                     break;
-                                case DataType.ondata_bitfield:
+                                case DataType.BitsInByte:
                                     // The field is read as a little-endian 16-bit word, so bit
                                     // numbers 8 to 15 reach the byte at nPos + 1. Example: bit 9
                                     // with bytes 0x00, 0x02 gives (0x0200 & 0x0200) >> 9 = 1.
                                     nByteEntry = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameterData.nPos) & nMaskMultiUse) >> nByteOffsetMultiUse;
                                     a_data[k].Value = nByteEntry.ToString();
                                     break;
-                                case DataType.ondata_bitscene:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     // The first field holds ON/OFF. The second field marks whether
                                     // a value is defined at all.
                                     nByteEntry = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameterData.nPos) & nMaskMultiUse) >> nByteOffsetMultiUse;
@@ -493,7 +493,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     }
                                     a_data[k].Value = nByteEntry.ToString();
                                     break;
-                                case DataType.ondata_value_number:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     switch (nMaskMultiUse)
                                     {
                                         case 1:
@@ -508,13 +508,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             break;
                                     }
                                     break;
-                                case DataType.ondata_short:
-                                case DataType.ondata_ushort: //48399 ondata_ushort aufgenommen
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg: //48399 ondata_ushort aufgenommen
                                     // Both short and ushort are read unsigned, 0 to 65535.
                                     nByteEntry = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stParameterData.nPos);
                                     a_data[k].Value = nByteEntry.ToString();
                                     break;
-                                case DataType.ondata_temperature:
+                                case DataType.ByteTemp:
                                     // Inverse of the write encoding. Bytes 0 to 234 stand for -30
                                     // to 204 (for example 50 gives 20). Bytes 235 to 255 stand for
                                     // -50 to -30 (for example 245 gives -40).
@@ -524,13 +524,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                         : nAngepassterTempwert - 285;
                                     a_data[k].Value = nByteEntry.ToString();
                                     break;
-                                case DataType.ondata_percent:
+                                case DataType.ByteRoomRef:
                                     double nPercentWert;
                                     // The byte counts half percent steps. Example: 75 gives 37.5.
                                     nPercentWert = Regler.aDatentraegerabbild[stParameterData.nPos] / 2.0;
                                     a_data[k].Value = nPercentWert.ToString();
                                     break;
-                                case DataType.ondata_dayofyear:
+                                case DataType.DayOfYear:
                                     // The high byte is the month and the low byte the day. The
                                     // bytes are at nPos + 1 and nPos, because BitConverter reads
                                     // little-endian.
@@ -541,13 +541,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     SetDayOfYear(nByteEntry >> 8 & 0xFF, nByteEntry & 0xFF, ref strDatum);
                                     a_data[k].Value = strDatum;
                                     break;
-                                case DataType.ondata_string:
+                                case DataType.Text:
                                     // Fixed-length ASCII field, NUL-padded. Trailing and leading
                                     // NUL characters are trimmed.
                                     a_data[k].Value = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stParameterData.nPos, nLength).Trim(new char[] { '\0' });
                                     break;
                                 // HEX-String ohne delimiter zusammsetzen
-                                case DataType.ondata_bytes:
+                                case DataType.ByteArray:
                                     // Each byte becomes two upper-case hex characters. Example:
                                     // bytes 0x0A, 0xF3 give "0AF3".
                                     StringBuilder sb = new StringBuilder(nLength * 2);
@@ -580,7 +580,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             var action = operatingMode.getAction();
             // A parameter with any of these flags counts as erroneous when choosing among
             // duplicates.
-            TParameterFlags errorFlags = TParameterFlags.CLIPPING | TParameterFlags.RANGEERROR | TParameterFlags.RANGECLIPPING;
+            TParameterFlags errorFlags = TParameterFlags.FlagRangeError | TParameterFlags.FlagUpperLimit | TParameterFlags.FlagLowerLimit;
             // für doppelte Parameter um "Dopplung zu verhindern"
             List<int> gefundenen = new List<int>();
             // Überläuft Paramtereinträge im Baum und kopiert Parameter in Reglerabbild
@@ -615,15 +615,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                         if (stParameterData.strSubType != "")
                         {
-                            if (enumType == DataType.ondata_bytes || enumType == DataType.ondata_string)
+                            if (enumType == DataType.ByteArray || enumType == DataType.Text)
                             {
                                 nLength = int.Parse(stParameterData.strSubType);
                             }
-                            else if (enumType == DataType.ondata_value_number)
+                            else if (enumType == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nMaskMultiUse = int.Parse(stParameterData.strSubType);
                             }
-                            else if (enumType == DataType.ondata_bitscene) //48399
+                            else if (enumType == DataType.ErrMsgCodeFrom2Reg) //48399
                             {
                                 // Same subtype parsing as on read. A bitscene subtype without a
                                 // comma throws and the item is skipped.
@@ -654,7 +654,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             if (aDoppelteSDCEintraegeMitAndererRange.Contains(csdPosition))
                             {
                                 IEnumerable<ITreeItem> fehlerfreie = gleicheParameter.Where(x => (x.parameterFlags & errorFlags) == 0);
-                                IEnumerable<ITreeItem> nichtGegraute = gleicheParameter.Where(x => (x.parameterFlags & TParameterFlags.DGRAYED) == 0);
+                                IEnumerable<ITreeItem> nichtGegraute = gleicheParameter.Where(x => (x.parameterFlags & TParameterFlags.FlagHide) == 0);
                                 if ((int)action == 8 || (int)action == 2)
                                 {
                                     // If all copies are free of errors, the first non-grayed copy
@@ -693,7 +693,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             }
                             else if (aDoppelteSDCEintraegeOhneAndererRange.Contains(csdPosition))
                             {
-                                IEnumerable<ITreeItem> nichtGegraute = gleicheParameter.Where(x => (x.parameterFlags & TParameterFlags.DGRAYED) == 0);
+                                IEnumerable<ITreeItem> nichtGegraute = gleicheParameter.Where(x => (x.parameterFlags & TParameterFlags.FlagHide) == 0);
                                 // For equal ranges in action 8, the chosen value is spread to all
                                 // copies, so they show the same value afterwards.
                                 if ((int)action == 8)
@@ -724,8 +724,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                         {
                             switch (enumType)
                             {
-                                case DataType.ondata_enum:
-                                case DataType.ondata_vnumber:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     try
                                     {
                                         // Convert.ToByte throws OverflowException above 255. That
@@ -766,7 +766,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     }
                                     break;
 
-                                case DataType.ondata_bitfield:
+                                case DataType.BitsInByte:
                                     // 2 Byte Bitfeld, falls Bitnummer > 7
                                     if (nByteOffsetMultiUse > 0x7)
                                     {
@@ -794,7 +794,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 /// <summary>       
                                 /// Enum transferred in a Bit-Field.
                                 /// </summary>
-                                case DataType.ondata_bitscene:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     // 2 ist "nichts definiert"; 0 ist "AUS"; 1 ist "EIN"
                                     int nBitErstePos = 0;
                                     int nBitZweitePos = 0;
@@ -840,7 +840,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     Regler.aDatentraegerabbild[nZweitePosMultiUse] = (byte)(Regler.aDatentraegerabbild[nZweitePosMultiUse] | nBitZweitePos << nByteOffsetMultiUse);
                                     break;
 
-                                case DataType.ondata_value_number:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     switch (nMaskMultiUse)
                                     {
                                         case 1:
@@ -863,14 +863,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                                 // 2 Byte Einträge
 
-                                case DataType.ondata_short:
-                                case DataType.ondata_ushort: //48399 ondata_ushort ergänzt
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg: //48399 ondata_ushort ergänzt
                                     // Einfacher Standardwert
                                     int nReturn = Convert.ToUInt16(((ITreeItem)paramToBeCopied).intValue);
                                     Array.Copy(BitConverter.GetBytes(nReturn), 0, Regler.aDatentraegerabbild, stParameterData.nPos, 2);
                                     break;
 
-                                case DataType.ondata_temperature:
+                                case DataType.ByteTemp:
                                     //----------------------
                                     // Spezialbehandlung
                                     //----------------------
@@ -885,7 +885,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     Regler.aDatentraegerabbild[stParameterData.nPos] = Convert.ToByte(nReturn);
                                     break;
 
-                                case DataType.ondata_percent:
+                                case DataType.ByteRoomRef:
                                     //----------------------
                                     // Spezialbehandlung
                                     //----------------------
@@ -895,7 +895,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     Regler.aDatentraegerabbild[stParameterData.nPos] = Convert.ToByte(nReturn);
                                     break;
 
-                                case DataType.ondata_dayofyear:
+                                case DataType.DayOfYear:
                                     //----------------------
                                     // Spezialbehandlung
                                     //----------------------
@@ -904,7 +904,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     break;
 
                                 // String-Einträge
-                                case DataType.ondata_string:
+                                case DataType.Text:
                                     // Text aus Textfeld an entsprechende Position schreiben, Auffüllen je nach Länge mit Null
                                     byte[] anInput = Encoding.ASCII.GetBytes(((ITreeItem)paramToBeCopied).Value);
 
@@ -915,7 +915,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     break;
 
                                 // HEX-String korrigieren und schreiben
-                                case DataType.ondata_bytes:
+                                case DataType.ByteArray:
 
                                     int nStringLength = ((ITreeItem)paramToBeCopied).Value.Length; // Länge ist immer nLength * 2
                                     string strTemp = ((ITreeItem)paramToBeCopied).Value;
@@ -974,15 +974,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                     if (stParameterData.strSubType != "")
                     {
-                        if (enumType == DataType.ondata_bytes || enumType == DataType.ondata_string)
+                        if (enumType == DataType.ByteArray || enumType == DataType.Text)
                         {
                             nLength = int.Parse(stParameterData.strSubType);
                         }
-                        else if (enumType == DataType.ondata_value_number)
+                        else if (enumType == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nMaskMultiUse = int.Parse(stParameterData.strSubType);
                         }
-                        else if (enumType == DataType.ondata_bitscene) //48399
+                        else if (enumType == DataType.ErrMsgCodeFrom2Reg) //48399
                         {
                             nTrennPosMultiUse = stParameterData.strSubType.IndexOf(',');
                             nZweitePosMultiUse = int.Parse(stParameterData.strSubType.Substring(nTrennPosMultiUse + 1));
@@ -1007,14 +1007,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             // Single-Byte Einträge
 
                             //48399 ondata_enum und ondata_vnumber 
-                            case DataType.ondata_enum:
-                            case DataType.ondata_vnumber:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 // Byte nachträglich im Reglerabbild überschreiben
                                 nByteEntry = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stParameterData.nPos] = nByteEntry;
                                 break;
 
-                            case DataType.ondata_bitfield:
+                            case DataType.BitsInByte:
                                 // 2 Byte Bitfeld, falls Bitnummer > 7
                                 if (nByteOffsetMultiUse > 0x7)
                                 {
@@ -1040,7 +1040,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             /// <summary>       
                             /// Enum transferred in a Bit-Field.
                             /// </summary>
-                            case DataType.ondata_bitscene:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 // 2 ist "nichts definiert"; 0 ist "AUS"; 1 ist "EIN"
                                 int nBitErstePos = 0;
                                 int nBitZweitePos = 0;
@@ -1082,7 +1082,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 Regler.aDatentraegerabbild[nZweitePosMultiUse] = (byte)(Regler.aDatentraegerabbild[nZweitePosMultiUse] | nBitZweitePos << nByteOffsetMultiUse);
                                 break;
 
-                            case DataType.ondata_value_number:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 switch (nMaskMultiUse)
                                 {
                                     case 1:
@@ -1101,14 +1101,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                             // 2 Byte Einträge
 
-                            case DataType.ondata_short:
-                            case DataType.ondata_ushort: //48399 ondata_ushort hinzugefügt
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg: //48399 ondata_ushort hinzugefügt
                                 // Einfacher Standardwert
                                 int nReturn = Convert.ToUInt16(a_data.intValue);
                                 Array.Copy(BitConverter.GetBytes(nReturn), 0, Regler.aDatentraegerabbild, stParameterData.nPos, 2);
                                 break;
 
-                            case DataType.ondata_temperature:
+                            case DataType.ByteTemp:
                                 // Same encoding as the bulk copy: -30 to 204 become 0 to 234, -50
                                 // to -31 become 235 to 254, and anything else throws.
                                 int nTemperaturWert = Convert.ToInt16(a_data.intValue);
@@ -1118,7 +1118,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 Regler.aDatentraegerabbild[stParameterData.nPos] = Convert.ToByte(nReturn);
                                 break;
 
-                            case DataType.ondata_percent:
+                            case DataType.ByteRoomRef:
                                 //----------------------
                                 // Spezialbehandlung
                                 //----------------------
@@ -1129,7 +1129,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                                 break;
 
-                            case DataType.ondata_dayofyear:
+                            case DataType.DayOfYear:
                                 //----------------------
                                 // Spezialbehandlung
                                 //----------------------
@@ -1140,7 +1140,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 break;
 
                             // String-Einträge
-                            case DataType.ondata_string:
+                            case DataType.Text:
                                 // Text aus Textfeld an entsprechende Position schreiben, Auffüllen je nach Länge mit Null
                                 byte[] anInput = Encoding.ASCII.GetBytes(a_data.Value);
 
@@ -1151,7 +1151,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 break;
 
                             // HEX-String korrigieren und schreiben
-                            case DataType.ondata_bytes:
+                            case DataType.ByteArray:
 
                                 int nStringLength = a_data.Value.Length; // Länge ist immer nLength * 2
                                 string strTemp = a_data.Value;
@@ -1192,7 +1192,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             // table, each item's own communication number is used.
             if (db.currentMainTable.sdcCurrentProtocolIndex == -1) //165565
             {
-                if ((db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.OTTableImport)
+                if ((db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.Convert)
                 {
                     // DepWerteList holen/ prüfen
                     skipItems = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -1256,15 +1256,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                             if (stParameterData.strSubType != "")
                             {
-                                if (enumType == DataType.ondata_bytes || enumType == DataType.ondata_string)
+                                if (enumType == DataType.ByteArray || enumType == DataType.Text)
                                 {
                                     nLength = int.Parse(stParameterData.strSubType);
                                 }
-                                else if (enumType == DataType.ondata_value_number)
+                                else if (enumType == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nMaskMultiUse = int.Parse(stParameterData.strSubType);
                                 }
-                                else if (enumType == DataType.ondata_bitscene) //48399
+                                else if (enumType == DataType.ErrMsgCodeFrom2Reg) //48399
                                 {
                                     nTrennPosMultiUse = stParameterData.strSubType.IndexOf(',');
                                     nZweitePosMultiUse = int.Parse(stParameterData.strSubType.Substring(nTrennPosMultiUse + 1));
@@ -1284,15 +1284,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             switch (enumType)
                             {
                                 //48399 enum und vnumber eingefügt
-                                case DataType.ondata_enum:
-                                case DataType.ondata_vnumber:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[stParameterData.nPos].ToString();
                                     break;
-                                case DataType.ondata_bitfield:
+                                case DataType.BitsInByte:
                                     nByteEntry = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameterData.nPos) & nMaskMultiUse) >> nByteOffsetMultiUse;
                                     dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nByteEntry.ToString();
                                     break;
-                                case DataType.ondata_bitscene:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nByteEntry = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameterData.nPos) & nMaskMultiUse) >> nByteOffsetMultiUse;
                                     // Wert 2 ist "nichts definiert", wenn das Bit im zweiten Bitfeld nicht gesetzt ist
                                     if (((BitConverter.ToInt16(Regler.aDatentraegerabbild, nZweitePosMultiUse) & nMaskMultiUse) >> nByteOffsetMultiUse) == 0)
@@ -1302,7 +1302,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nByteEntry.ToString();
                                     break;
 
-                                case DataType.ondata_value_number:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     switch (nMaskMultiUse)
                                     {
                                         case 1:
@@ -1313,12 +1313,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             break;
                                     }
                                     break;
-                                case DataType.ondata_short:
-                                case DataType.ondata_ushort: //48399 ondata_ushort hinzugefügt
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg: //48399 ondata_ushort hinzugefügt
                                     nByteEntry = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stParameterData.nPos);
                                     dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nByteEntry.ToString();
                                     break;
-                                case DataType.ondata_temperature:
+                                case DataType.ByteTemp:
                                     int nAngepassterTempwert = Regler.aDatentraegerabbild[stParameterData.nPos];
                                     // Bytes 0 to 234 stand for -30 to 204. Bytes 235 to 255 stand
                                     // for -50 to -30.
@@ -1327,25 +1327,25 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                         : nAngepassterTempwert - 285;
                                     dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nByteEntry.ToString();
                                     break;
-                                case DataType.ondata_percent:
+                                case DataType.ByteRoomRef:
                                     double nPercentWert;
                                     // Half percent steps. For example 75 gives 37.5.
                                     nPercentWert = Regler.aDatentraegerabbild[stParameterData.nPos] / 2.0;
                                     dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nPercentWert.ToString();
                                     break;
-                                case DataType.ondata_dayofyear:
+                                case DataType.DayOfYear:
                                     nByteEntry = BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameterData.nPos);
                                     string strDatum = "";
                                     // The high byte is the month and the low byte the day.
                                     SetDayOfYear(nByteEntry >> 8 & 0xFF, nByteEntry & 0xFF, ref strDatum);
                                     dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = strDatum;
                                     break;
-                                case DataType.ondata_string:
+                                case DataType.Text:
                                     // Fixed-length ASCII with NUL characters trimmed.
                                     dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stParameterData.nPos, nLength).Trim(new char[] { '\0' });
                                     break;
                                 // HEX-String ohne delimiter zusammsetzen
-                                case DataType.ondata_bytes:
+                                case DataType.ByteArray:
                                     StringBuilder sb = new StringBuilder(nLength * 2);
                                     for (int i2 = 0; i2 < nLength; i2++)
                                     {
@@ -1466,11 +1466,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     COStruct stCO = stVerr.astCOs[nCO];
                     if (stCO.bSichtbar == 1)
                     {
-                        a_data[iZeitsVar].directoryFlags |= TDirectoryFlags.DEVISIBLE_BIT_FLAG;
+                        a_data[iZeitsVar].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[iZeitsVar].directoryFlags &= ~TDirectoryFlags.DEVISIBLE_BIT_FLAG;
+                        a_data[iZeitsVar].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     iZeitsVar++; // jetzt wird der Name der Verteilerebene bestimmt
@@ -1485,20 +1485,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                         // their own visibility.
                         if (stCO.bSichtbar == 1)
                         {
-                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.VISIBLE;
+                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.VISIBLE;
+                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                         FBStruct stFB = stCO.astFBs[nFB];
                         if (stFB.bSichtbar == 1)
                         {
-                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.DGRAYED;
+                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.DGRAYED;
+                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         // Skips the group item and the item that follows it, to reach the first
                         // parameter of the group.
@@ -1512,11 +1512,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             {
                                 if (stCO.bSichtbar == 1)
                                 {
-                                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.VISIBLE;
+                                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.VISIBLE;
+                                    a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
                                 // In level 6, group 26, the next 8 items are enabled or grayed by
                                 // the value of parameter 20802. The marker is checked again only
@@ -1527,18 +1527,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     {
                                         if (TrennungslegerBearbeitungAktiv.intValue == 1)
                                         {
-                                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.DGRAYED;
+                                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagHide;
                                         }
                                         else
                                         {
-                                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.DGRAYED;
+                                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagHide;
                                         }
                                         iZeitsVar++;
                                     }
                                 }
                                 else
                                 {
-                                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.DGRAYED;
+                                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagHide;
                                     iZeitsVar++;
                                 }
                             }
@@ -1551,15 +1551,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             {
                                 if (stCO.bSichtbar == 1)
                                 {
-                                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.VISIBLE;
+                                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.VISIBLE;
+                                    a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
                                 if (stFB.aFBParameterSichtbar[nParam] == 1)
                                 {
-                                    a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.DGRAYED;
+                                    a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
@@ -1569,10 +1569,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     {
                                         if (paraItemsToHide.Contains((a_data[iZeitsVar] as IBaseParameter).id))
                                         {
-                                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.VISIBLE;
+                                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagVisible;
                                         }
                                     }
-                                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.DGRAYED;
+                                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 iZeitsVar++;
                             }
@@ -1597,18 +1597,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     PAStruct stPA = stVerr.astPAs[nCO];
                     if (stPA.bSichtbar == 1)
                     {
-                        a_data[iZeitsVar].directoryFlags |= TDirectoryFlags.DEVISIBLE_BIT_FLAG;
+                        a_data[iZeitsVar].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[iZeitsVar].directoryFlags &= ~TDirectoryFlags.DEVISIBLE_BIT_FLAG;
+                        a_data[iZeitsVar].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     iZeitsVar++;
                     // Group 5 is always shown, whatever its visibility flag says.
                     if (Convert.ToInt32(a_data[iZeitsVar].name) == 5)
                     {
-                        a_data[iZeitsVar - 1].directoryFlags |= TDirectoryFlags.DEVISIBLE_BIT_FLAG;
+                        a_data[iZeitsVar - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
 
                     iZeitsVar++;
@@ -1619,14 +1619,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                         // visible.
                         if (stPA.bSichtbar == 1 && stPA.aPAParameterSichtbar[nFB] == 1)
                         {
-                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.DGRAYED;
-                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.VISIBLE;
+                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.DGRAYED;
-                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.VISIBLE;
-                            TParameterFlags Flags = TParameterFlags.RANGECLIPPING | TParameterFlags.RANGEERROR;
+                            a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            TParameterFlags Flags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // PAPARAMETERDUMMY items have no communication number and are skipped
                             // here.
                             if (a_data[iZeitsVar].name != "PAPARAMETERDUMMY")
@@ -1640,11 +1640,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                         // reset to its default when it is clipped. The default is
                                         // then clamped to min and max, so the locked copy carries
                                         // no range error.
-                                        a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.VISIBLE;
-                                        if ((a_data[iZeitsVar].parameterFlags & TParameterFlags.CLIPPING) == TParameterFlags.CLIPPING)
+                                        a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[iZeitsVar].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[iZeitsVar].parameterFlags &= ~Flags;
-                                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.CLIPPING;
+                                            a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[iZeitsVar].Value = a_data[iZeitsVar].defaultValue;
                                             if (double.Parse(a_data[iZeitsVar].Value) < a_data[iZeitsVar].minValue)
                                             {
@@ -1683,11 +1683,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                 }
                 if (zpSichtbar[nCO] == 1)
                 {
-                    a_data[iZeitsVar].directoryFlags |= TDirectoryFlags.DEVISIBLE_BIT_FLAG;
+                    a_data[iZeitsVar].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[iZeitsVar].directoryFlags &= ~TDirectoryFlags.DEVISIBLE_BIT_FLAG;
+                    a_data[iZeitsVar].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 iZeitsVar++;
             }
@@ -1709,11 +1709,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             {
                 if (abySichtbar[nCO] == 1)
                 {
-                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.VISIBLE;
+                    a_data[iZeitsVar].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[iZeitsVar].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 iZeitsVar++;
             }
@@ -1766,22 +1766,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             // visible again.
             for (nParam = 0; nParam < 4; nParam++)
             {
-                a_data[iZeitsVar + 12 + nParam].parameterFlags |= TParameterFlags.DGRAYED;
-                a_data[iZeitsVar + 12 + nParam].parameterFlags &= ~TParameterFlags.VISIBLE;
+                a_data[iZeitsVar + 12 + nParam].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[iZeitsVar + 12 + nParam].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags |= TParameterFlags.DGRAYED;
-                a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags &= ~TParameterFlags.VISIBLE;
+                a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
             if (bAktiv && bAktivMBUS && nErfassungsmethode == 0)
             {
                 for (nParam = 0; nParam < 4; nParam++)
                 {
-                    a_data[iZeitsVar + 12 + nParam].parameterFlags |= TParameterFlags.DGRAYED;
-                    a_data[iZeitsVar + 12 + nParam].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[iZeitsVar + 12 + nParam].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[iZeitsVar + 12 + nParam].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags |= TParameterFlags.DGRAYED;
-                    a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1793,11 +1793,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     // flags are taken before +8 is changed, so they carry the old state of +8.
                     a_data[iZeitsVar + 12 + nParam].parameterFlags = a_data[iZeitsVar + 8 + nParam].parameterFlags;
 
-                    a_data[iZeitsVar + 8 + nParam].parameterFlags |= TParameterFlags.DGRAYED;
-                    a_data[iZeitsVar + 8 + nParam].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[iZeitsVar + 8 + nParam].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[iZeitsVar + 8 + nParam].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags |= TParameterFlags.DGRAYED;
-                    a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1809,11 +1809,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     // already been hidden, so +16 ends up hidden as well.
                     a_data[iZeitsVar + 12 + 4 + nParam].parameterFlags = a_data[iZeitsVar + 8 + nParam].parameterFlags;
 
-                    a_data[iZeitsVar + 8 + nParam].parameterFlags |= TParameterFlags.DGRAYED;
-                    a_data[iZeitsVar + 8 + nParam].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[iZeitsVar + 8 + nParam].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[iZeitsVar + 8 + nParam].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[iZeitsVar + 12 + nParam].parameterFlags |= TParameterFlags.DGRAYED;
-                    a_data[iZeitsVar + 12 + nParam].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[iZeitsVar + 12 + nParam].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[iZeitsVar + 12 + nParam].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
         }
@@ -1824,15 +1824,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             try
             {
                 int nParameterAAktuelleZeitstufe = int.Parse(a_data[nTempWert].communicationItem);
-                TParameterFlags eFlag = TParameterFlags.RANGECLIPPING | TParameterFlags.RANGEERROR;
+                TParameterFlags eFlag = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int j = 0; j < aSDCEintraegeFBParameterOhneRangeError.Length; j++)
                 {
                     if (nParameterAAktuelleZeitstufe == aSDCEintraegeFBParameterOhneRangeError[j])
                     {
-                        if ((a_data[nTempWert].parameterFlags & TParameterFlags.CLIPPING) == TParameterFlags.CLIPPING)
+                        if ((a_data[nTempWert].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[nTempWert].parameterFlags &= ~eFlag;
-                            a_data[nTempWert].parameterFlags &= ~TParameterFlags.CLIPPING;
+                            a_data[nTempWert].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }

@@ -9,7 +9,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml;
-using Ext = IXRIRIO.Trovis5578_3_TV4.Utility;
+using Ext = IXRIRIO.Trovis5578_2_TV4.Utility;
 
 namespace IXRIRIO.RENVOTIXAnbindung_307
 {
@@ -246,7 +246,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             TTV4Action action = (db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
 
             if (dictCurrParams != null
-                && action == TTV4Action.TV4Action_LoadController)
+                && action == TTV4Action.Convert)
             {
                 // overtake to-be-copied data from global cdatastore
                 cDictionary = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -299,15 +299,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                             if (stTreeItem.strSubType != "")
                             {
-                                if (nDataType == DataType.Char_String || nDataType == DataType.Bin_Array)
+                                if (nDataType == DataType.Text || nDataType == DataType.ByteArray)
                                 {
                                     nStringLength = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDataType == DataType.Native_Var_Type)
+                                else if (nDataType == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nStringLength = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDataType == DataType.Range_Error)
+                                else if (nDataType == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nKommaPos = stTreeItem.strSubType.IndexOf(',');
                                     nFinalApply = int.Parse(stTreeItem.strSubType.Substring(nKommaPos + 1));
@@ -323,18 +323,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                             int nWert = 0;
                             switch (nDataType)
                             {
-                                case DataType.global_Char:
-                                case DataType.global_Int8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     a_data[i].Value = Regler.aDatentraegerabbild[stTreeItem.nPos].ToString();
                                     break;
-                                case DataType.global_VarBits:
+                                case DataType.BitsInByte:
                                     // Reads the little-endian word at nPos even for a low-byte
                                     // bit, so nPos+1 must lie inside the image. Example: word
                                     // 0x0204 with nSubType 2 gives (0x0204 & 4) >> 2 = 1.
                                     nWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos) & nBitmask) >> nSubType;
                                     a_data[i].Value = nWert.ToString();
                                     break;
-                                case DataType.Range_Error:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         nWert = 0;
                                         // The live bit comes from the word at nPos. The bit with
@@ -358,7 +358,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         a_data[i].Value = nWert.ToString();
                                         break;
                                     }
-                                case DataType.Native_Var_Type:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     {
                                         if (nStringLength == 1)
                                         {
@@ -372,14 +372,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         }
                                         break;
                                     }
-                                case DataType.global_Int16:
-                                case DataType.Timing:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     {
                                         nWert = (ushort)(BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos));
                                         a_data[i].Value = nWert.ToString();
                                         break;
                                     }
-                                case DataType.Fix_Point:
+                                case DataType.ByteTemp:
                                     {
                                         nWert = Regler.aDatentraegerabbild[stTreeItem.nPos];
                                         // Fix_Point byte decoding: stored bytes 0..234 mean values
@@ -392,7 +392,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         a_data[i].Value = nWert.ToString();
                                         break;
                                     }
-                                case DataType.Temperatur:
+                                case DataType.ByteRoomRef:
                                     {
                                         // The byte holds twice the temperature, which gives
                                         // half-degree steps. Example: byte 45 becomes 22.5.
@@ -400,7 +400,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         a_data[i].Value = dTempValue.ToString();
                                         break;
                                     }
-                                case DataType.Virtual_Time:
+                                case DataType.DayOfYear:
                                     {
                                         nWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                         string hh = "";
@@ -411,7 +411,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         a_data[i].Value = hh;
                                         break;
                                     }
-                                case DataType.Char_String:
+                                case DataType.Text:
                                     {
                                         // The text is read over the fixed field length, and the
                                         // NUL padding left by the write side is trimmed off both
@@ -420,7 +420,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         a_data[i].Value = strOutput;
                                         break;
                                     }
-                                case DataType.Bin_Array:
+                                case DataType.ByteArray:
                                     {
                                         var hex = new StringBuilder(nStringLength * 2);
 
@@ -460,7 +460,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             int i;
 
             IOperatingMode iom = a_data[0].database.getAdditionalValue("OperatingMode") as IOperatingMode;
-            TTV4UserLevel iLevel = iom.getUserLevel();
+            int iLevel = iom.getUserLevel();
             TTV4Action iAction = iom.getAction();
 
             // Communication items that are shared by several tree entries are written only once.
@@ -496,15 +496,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                         if (stTreeItem.strSubType != "")
                         {
-                            if (nDataType == DataType.Char_String || nDataType == DataType.Bin_Array)
+                            if (nDataType == DataType.Text || nDataType == DataType.ByteArray)
                             {
                                 nStringLength = int.Parse(stTreeItem.strSubType);
                             }
-                            else if (nDataType == DataType.Native_Var_Type)
+                            else if (nDataType == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nStringLength = int.Parse(stTreeItem.strSubType);
                             }
-                            else if (nDataType == DataType.Range_Error)
+                            else if (nDataType == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nKommaPos = stTreeItem.strSubType.IndexOf(',');
                                 nFinalApply = int.Parse(stTreeItem.strSubType.Substring(nKommaPos + 1));
@@ -540,13 +540,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 if (aDoppelteSDCEintraegeMitAndererRange.Contains(nCommItem))
                                 {
                                     var visibleParams = nCorresidingParams.Where(x =>
-                                        (x.parameterFlags & (TParameterFlags.TPF_IS_UNVISIBLE | TParameterFlags.TPF_NOT_IN_USE | TParameterFlags.TPF_NOT_IN_USE_SPEC_CSV)) == 0);
+                                        (x.parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) == 0);
 
                                     var readOnlyParams = nCorresidingParams.Where(x =>
-                                        (x.parameterFlags & TParameterFlags.TPF_IS_WRITEONLY) == 0);
+                                        (x.parameterFlags & TParameterFlags.FlagHide) == 0);
 
                                     // Im Konfigurierungsmodus wird der erste bzw. Readonly gefundene Parameter übernommen.
-                                    if (iAction == TTV4Action.TV4Action_Create || iAction == TTV4Action.TV4Action_LoadUserLevel)
+                                    if (iAction == TTV4Action.Convert || iAction == TTV4Action.ImportExport)
                                     {
                                         // Alle Parameter sind in Verwendung
                                         if (visibleParams.Count() == nCorresidingParams.Count())
@@ -570,12 +570,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                             {
                                                 IBaseParameter aParam = itmObj as IBaseParameter;
 
-                                                if ((aParam.parameterFlags & (TParameterFlags.TPF_IS_UNVISIBLE | TParameterFlags.TPF_NOT_IN_USE | TParameterFlags.TPF_NOT_IN_USE_SPEC_CSV)) != 0)
+                                                if ((aParam.parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                                 {
                                                     // Wert auf Default zurück setzen
                                                     aParam.Value = aParam.defaultValue;
                                                     // Sperrflags entfernen
-                                                    aParam.parameterFlags &= ~(TParameterFlags.TPF_IS_UNVISIBLE | TParameterFlags.TPF_NOT_IN_USE | TParameterFlags.TPF_NOT_IN_USE_SPEC_CSV);
+                                                    aParam.parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                                 }
                                             }
                                         }
@@ -591,10 +591,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 else if (aDoppelteSDCEintraegeOhneAndererRange.Contains(nCommItem))
                                 {
                                     var readOnlyParams = nCorresidingParams.Where(x =>
-                                        (x.parameterFlags & TParameterFlags.TPF_IS_WRITEONLY) == 0);
+                                        (x.parameterFlags & TParameterFlags.FlagHide) == 0);
 
                                     // Im Konfigurierungsmodus wird der erste bzw. Readonly gefundene Parameter übernommen.
-                                    if (iAction == TTV4Action.TV4Action_Create)
+                                    if (iAction == TTV4Action.Convert)
                                     {
                                         paramToBeCopied = (readOnlyParams.Count() != 0) ? readOnlyParams.First() : nCorresidingParams.First();
                                         foreach (ITreeItem iBItem in nCorresidingParams)
@@ -624,8 +624,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                             switch (nDataType)
                             {
-                                case DataType.global_Char:
-                                case DataType.global_Int8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                 {
                                     try
                                     {
@@ -641,7 +641,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         // 4096 and above the masked low 12 bits can still exceed
                                         // 255, so Convert.ToByte throws again and nothing is
                                         // written.
-                                        if (iAction == TTV4Action.TV4Action_OriginMode && (paramToBeCopied as IBaseParameter).id == 6 && (paramToBeCopied as IBaseParameter).intValue > 0xff)
+                                        if (iAction == TTV4Action.LoadFile && (paramToBeCopied as IBaseParameter).id == 6 && (paramToBeCopied as IBaseParameter).intValue > 0xff)
                                         {
                                             int iHelpValue = 0;
                                             if ((paramToBeCopied as IBaseParameter).intValue >= 4096)
@@ -668,7 +668,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 }
                                 break;
 
-                                case DataType.global_VarBits:
+                                case DataType.BitsInByte:
                                     {
                                         // For bit indices 8..15 the two bytes are combined as a
                                         // little-endian word. Example: nSubType 9 gives mask
@@ -703,7 +703,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     }
                                     break;
 
-                                case DataType.Range_Error:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         int icbyte1 = 0, icbyte2 = 0;
                                         // Maps the three range states to a pair of bits. The first
@@ -763,7 +763,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     }
                                     break;
 
-                                case DataType.Native_Var_Type:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nStringLength == 1)
                                     {
                                         // With length 1 this entry owns the low 7 bits, so the top
@@ -784,8 +784,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                                     break;
 
-                                case DataType.global_Int16:
-                                case DataType.Timing:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     {
                                         nTempValue = Convert.ToUInt16((paramToBeCopied as IBaseParameter).intValue);
                                         // nTempValue is an int, so GetBytes yields four bytes, and
@@ -796,7 +796,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     }
                                     break;
 
-                                case DataType.Fix_Point:
+                                case DataType.ByteTemp:
                                     {
                                         int nValue = Convert.ToInt16((paramToBeCopied as IBaseParameter).intValue);
                                         // Inverse of the Fix_Point decoding: values -30..204 are
@@ -810,7 +810,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     }
                                     break;
 
-                                case DataType.Temperatur:
+                                case DataType.ByteRoomRef:
                                     {
                                         // Inverse of the read side. The value is doubled and
                                         // truncated toward zero, so 22.7 is stored as 45. Negative
@@ -821,7 +821,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     }
                                     break;
 
-                                case DataType.Virtual_Time:
+                                case DataType.DayOfYear:
                                     {
                                         nTempValue = GetDate((paramToBeCopied as IBaseParameter).Value);
                                         // BitConverter.GetBytes(int) returns four bytes; only the
@@ -830,7 +830,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     }
                                     break;
 
-                                case DataType.Char_String:
+                                case DataType.Text:
                                     {
                                         byte[] hexValue = Encoding.ASCII.GetBytes((paramToBeCopied as IBaseParameter).Value);
                                         // The field is always filled to its full length: the ASCII
@@ -844,7 +844,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     }
                                     break;
 
-                                case DataType.Bin_Array:
+                                case DataType.ByteArray:
                                     {
                                         int nLenHex = (paramToBeCopied as IBaseParameter).Value.Length;
 
@@ -907,15 +907,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                     if (stTreeItem.strSubType != "")
                     {
-                        if (nDataType == DataType.Char_String || nDataType == DataType.Bin_Array)
+                        if (nDataType == DataType.Text || nDataType == DataType.ByteArray)
                         {
                             nStringLength = int.Parse(stTreeItem.strSubType);
                         }
-                        else if (nDataType == DataType.Native_Var_Type)
+                        else if (nDataType == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nStringLength = int.Parse(stTreeItem.strSubType);
                         }
-                        else if (nDataType == DataType.Range_Error)
+                        else if (nDataType == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nKommaPos = stTreeItem.strSubType.IndexOf(',');
                             nFinalApply = int.Parse(stTreeItem.strSubType.Substring(nKommaPos + 1));
@@ -937,8 +937,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                         switch (nDataType)
                         {
-                            case DataType.global_Char:
-                            case DataType.global_Int8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                             {
                                 btmpwert = Convert.ToByte((a_data as ITreeItem).intValue);
                                 Regler.aDatentraegerabbild[stTreeItem.nPos] = btmpwert;
@@ -946,7 +946,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                             break;
 
-                            case DataType.global_VarBits:
+                            case DataType.BitsInByte:
                                 {
                                     if (nSubType > 7)
                                     {
@@ -972,7 +972,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                                 break;
 
-                            case DataType.Range_Error:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 {
                                     int icbyte1 = 0, icbyte2 = 0;
 
@@ -1024,7 +1024,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 }
                                 break;
 
-                            case DataType.Native_Var_Type:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nStringLength == 1)
                                 {
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] = (Byte)(Regler.aDatentraegerabbild[stTreeItem.nPos] & 0x80);
@@ -1038,8 +1038,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                                 break;
 
-                            case DataType.global_Int16:
-                            case DataType.Timing:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 {
                                     nTempValue = Convert.ToUInt16((a_data as ITreeItem).intValue);
                                     Array.Copy(BitConverter.GetBytes(nTempValue), 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
@@ -1047,7 +1047,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                                 break;
 
-                            case DataType.Fix_Point:
+                            case DataType.ByteTemp:
                                 {
                                     int nValue = Convert.ToInt16((a_data as ITreeItem).intValue);
                                     // Same Fix_Point encoding as in the bulk copy. Here an
@@ -1059,7 +1059,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                                 break;
 
-                            case DataType.Temperatur:
+                            case DataType.ByteRoomRef:
                                 {
                                     nTempValue = (int)(((a_data as ITreeItem).doubleValue) * 2);
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] = Convert.ToByte(nTempValue);
@@ -1067,7 +1067,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                                 break;
 
-                            case DataType.Virtual_Time:
+                            case DataType.DayOfYear:
                                 {
                                     nTempValue = GetDate((a_data as ITreeItem).Value);
                                     Array.Copy(BitConverter.GetBytes(nTempValue), 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
@@ -1075,7 +1075,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                                 break;
 
-                            case DataType.Char_String:
+                            case DataType.Text:
                                 {
                                     byte[] hexValue = Encoding.ASCII.GetBytes((a_data as ITreeItem).Value);
                                     for (int j = 0; j < nStringLength; j++)
@@ -1086,7 +1086,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
 
                                 break;
 
-                            case DataType.Bin_Array:
+                            case DataType.ByteArray:
                                 {
                                     int nLenHex = (a_data as ITreeItem).Value.Length;
                                     string nHex = (a_data as ITreeItem).Value;
@@ -1221,11 +1221,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                     // parameters as visible.
                     if (COEbene.bSichtbar == 1)
                     {
-                        a_data[nActiveData].directoryFlags |= TDirectoryFlags.TDF_HIDDEN;
+                        a_data[nActiveData].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nActiveData].directoryFlags &= ~TDirectoryFlags.TDF_HIDDEN;
+                        a_data[nActiveData].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     nActiveData++;
 
@@ -1238,22 +1238,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                     {
                         if (COEbene.bSichtbar == 1)
                         {
-                            a_data[nActiveData].parameterFlags |= TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                            a_data[nActiveData].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
 
                         FBStruct FBEbene = Regler.stSichtbarkeit.astCOs[nComPos].astFBs[nSubPos];
 
                         if (FBEbene.bSichtbar == 1)
                         {
-                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_IS_WRITEONLY;
+                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[nActiveData].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
+                            a_data[nActiveData].parameterFlags |= TParameterFlags.FlagHide;
                         }
 
                         // Skips the FB entry and the entry that follows it, so the index lands on
@@ -1268,11 +1268,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                             {
                                 if (COEbene.bSichtbar == 1)
                                 {
-                                    a_data[nActiveData].parameterFlags |= TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                                    a_data[nActiveData].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                                    a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 // ATTENTION!!! Spezielle Auswertung Parameterwidersprüche
@@ -1282,17 +1282,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     {
                                         if ((((paramCO24003 as IBaseParameter) != null) && (paramCO24003 as IBaseParameter).intValue == 1))
                                         {
-                                            a_data[nActiveData++].parameterFlags &= ~TParameterFlags.TPF_IS_WRITEONLY;
+                                            a_data[nActiveData++].parameterFlags &= ~TParameterFlags.FlagHide;
                                         }
                                         else
                                         {
-                                            a_data[nActiveData++].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
+                                            a_data[nActiveData++].parameterFlags |= TParameterFlags.FlagHide;
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    a_data[nActiveData++].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
+                                    a_data[nActiveData++].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                             }
                                 nActiveData++;
@@ -1303,16 +1303,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                             {
                                 if (COEbene.bSichtbar == 1)
                                 {
-                                    a_data[nActiveData].parameterFlags |= TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                                    a_data[nActiveData].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                                    a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 if (FBEbene.aFBParameterSichtbar[nFBParamPos] == 1)
                                 {
-                                    a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_IS_WRITEONLY;
+                                    a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
@@ -1322,10 +1322,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                     {
                                         if (new List<int>() { 635, 636, 637, 638, 639, 640, 641, 670, 671, 672, 673 }.Contains((a_data[nActiveData] as IBaseParameter).id))
                                         {
-                                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagVisible;
                                         }
                                     }
-                                    a_data[nActiveData].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
+                                    a_data[nActiveData].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 nActiveData++;
                             }
@@ -1347,18 +1347,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                     PAStruct PAEbene = verri.astPAs[nComPos];
                     if (PAEbene.bSichtbar == 1)
                     {
-                        a_data[nActiveData].directoryFlags |= TDirectoryFlags.TDF_HIDDEN;
+                        a_data[nActiveData].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nActiveData].directoryFlags &= ~TDirectoryFlags.TDF_HIDDEN;
+                        a_data[nActiveData].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     nActiveData++; // <Obergruppe>
 
                     // When the group ID is 5, the parent directory is always hidden.
                     if (Convert.ToInt32(a_data[nActiveData].name) == 5)
                     { // Spezialfall fehlender Prüfsumme != 0 entsprechend der Übergruppe wirkt auf die Configurationssymbolanzeige im Stationsbaum
-                        a_data[nActiveData - 1].directoryFlags |= TDirectoryFlags.TDF_HIDDEN;
+                        a_data[nActiveData - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
 
                     nActiveData++; // </Obergruppe>
@@ -1367,15 +1367,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                     {
                         if (PAEbene.bSichtbar == 1 && PAEbene.aPAParameterSichtbar[nSubPos] == 1)
                         {
-                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_IS_WRITEONLY;
-                            a_data[nActiveData].parameterFlags |= TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[nActiveData].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nActiveData].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                            a_data[nActiveData].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            TParameterFlags flagsToOverride = TParameterFlags.TPF_NOT_IN_USE | TParameterFlags.TPF_NOT_IN_USE_SPEC_CSV;
+                            TParameterFlags flagsToOverride = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // A dummy entry has no communication item, so it is skipped before
                             // parsing.
                             if (a_data[nActiveData].name != "PAPARAMETERDUMMY")
@@ -1390,13 +1390,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 {
                                     if (nCommID == aDoppelteSDCEintraegeMitAndererRange[i])
                                     {
-                                        a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                                        a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagVisible;
                                         // scrambled duplicate params
 
-                                        if ((a_data[nActiveData].parameterFlags & TParameterFlags.TPF_IS_UNVISIBLE) == TParameterFlags.TPF_IS_UNVISIBLE)
+                                        if ((a_data[nActiveData].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[nActiveData].parameterFlags &= ~flagsToOverride;
-                                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_IS_UNVISIBLE;
+                                            a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagRangeError;
 
                                             a_data[nActiveData].Value = a_data[nActiveData].defaultValue;
 
@@ -1435,11 +1435,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                 }
                 if (pbytZeitprogramme[nComPos] == 1)
                 {
-                    a_data[nActiveData].directoryFlags |= TDirectoryFlags.TDF_HIDDEN;
+                    a_data[nActiveData].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nActiveData].directoryFlags &= ~TDirectoryFlags.TDF_HIDDEN;
+                    a_data[nActiveData].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 nActiveData++;
             }
@@ -1459,11 +1459,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             {
                 if (pbytHandebetrieb[nComPos] == 1)
                 {
-                    a_data[nActiveData].parameterFlags |= TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                    a_data[nActiveData].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nActiveData].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                    a_data[nActiveData].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 nActiveData++;
             }
@@ -1506,20 +1506,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                     // changed.
                     for (nComPos = 0; nComPos < 4; nComPos++)
                     {
-                        a_data[nActiveData + 12 + nComPos].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                        a_data[nActiveData + 12 + nComPos].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
-                        a_data[nActiveData + 12 + 4 + nComPos].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                        a_data[nActiveData + 12 + 4 + nComPos].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                        a_data[nActiveData + 12 + nComPos].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nActiveData + 12 + nComPos].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[nActiveData + 12 + 4 + nComPos].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nActiveData + 12 + 4 + nComPos].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
 
                     if ((Kuehler1 == true) && (Kuehler3 == true) && umschaltungfextern == 0)
                     {
                         for (nComPos = 0; nComPos < 4; nComPos++)
                         {
-                            a_data[nActiveData + 12 + nComPos].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                            a_data[nActiveData + 12 + nComPos].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
-                            a_data[nActiveData + 12 + 4 + nComPos].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                            a_data[nActiveData + 12 + 4 + nComPos].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                            a_data[nActiveData + 12 + nComPos].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nActiveData + 12 + nComPos].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            a_data[nActiveData + 12 + 4 + nComPos].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nActiveData + 12 + 4 + nComPos].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                     }
 
@@ -1528,10 +1528,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                         for (nComPos = 0; nComPos < 4; nComPos++)
                         {
                             a_data[nActiveData + 12 + nComPos].parameterFlags = a_data[nActiveData + 8 + nComPos].parameterFlags;
-                            a_data[nActiveData + 8 + nComPos].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                            a_data[nActiveData + 8 + nComPos].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
-                            a_data[nActiveData + 12 + 4 + nComPos].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                            a_data[nActiveData + 12 + 4 + nComPos].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                            a_data[nActiveData + 8 + nComPos].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nActiveData + 8 + nComPos].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            a_data[nActiveData + 12 + 4 + nComPos].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nActiveData + 12 + 4 + nComPos].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                     }
 
@@ -1540,11 +1540,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                         for (nComPos = 0; nComPos < 4; nComPos++)
                         {
                             a_data[nActiveData + 12 + 4 + nComPos].parameterFlags = a_data[nActiveData + 8 + nComPos].parameterFlags;
-                            a_data[nActiveData + 8 + nComPos].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                            a_data[nActiveData + 8 + nComPos].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                            a_data[nActiveData + 8 + nComPos].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nActiveData + 8 + nComPos].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            a_data[nActiveData + 12 + nComPos].parameterFlags |= TParameterFlags.TPF_IS_WRITEONLY;
-                            a_data[nActiveData + 12 + nComPos].parameterFlags &= ~TParameterFlags.TPF_PROPERTY_IS_VISIBLE;
+                            a_data[nActiveData + 12 + nComPos].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nActiveData + 12 + nComPos].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                     }
 
@@ -1566,15 +1566,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             {
                 int nComItem = int.Parse(a_data[ni].communicationItem);
 
-                TParameterFlags flags = TParameterFlags.TPF_NOT_IN_USE | TParameterFlags.TPF_NOT_IN_USE_SPEC_CSV;
+                TParameterFlags flags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (nComItem == aSDCEintraegeFBParameterOhneRangeError[i] 
-                        && (a_data[ni].parameterFlags & TParameterFlags.TPF_IS_UNVISIBLE) == TParameterFlags.TPF_IS_UNVISIBLE)
+                        && (a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                     {
                         a_data[ni].parameterFlags &= ~flags;
-                        a_data[ni].parameterFlags &= ~TParameterFlags.TPF_IS_UNVISIBLE;
+                        a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                     }
                 }
             }
@@ -1596,7 +1596,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             if (db.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
                 // Aufbau über DB-Communication-ID
-                if ((db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.TV4Action_UseAsMaster)
+                if ((db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.Convert)
                 {
                     // overtake to-be-copied data from global cdatastore
                     cDictionary = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -1657,15 +1657,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                             int nFinalApply = 99999;
                             if (stTreeItem.strSubType != "")
                             {
-                                if (nDataType == DataType.Char_String || nDataType == DataType.Bin_Array)
+                                if (nDataType == DataType.Text || nDataType == DataType.ByteArray)
                                 {
                                     nStringLength = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDataType == DataType.Native_Var_Type)
+                                else if (nDataType == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nStringLength = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDataType == DataType.Range_Error)
+                                else if (nDataType == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nKommaPos = stTreeItem.strSubType.IndexOf(',');
                                     nFinalApply = int.Parse(stTreeItem.strSubType.Substring(nKommaPos + 1));
@@ -1681,17 +1681,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                             int nWert = 0;
                             switch (nDataType)
                             {
-                                case DataType.global_Char:
-                                case DataType.global_Int8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[stTreeItem.nPos].ToString();
                                     break;
 
-                                case DataType.global_VarBits:
+                                case DataType.BitsInByte:
                                     nWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos) & nBitmask) >> nSubType;
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                     break;
 
-                                case DataType.Range_Error:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         nWert = 0;
                                         int nRangeError = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos) & nBitmask) >> nSubType;
@@ -1709,7 +1709,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                         break;
                                     }
-                                case DataType.Native_Var_Type:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     {
                                         if (nStringLength == 1)
                                         {
@@ -1721,27 +1721,27 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         }
                                         break;
                                     }
-                                case DataType.global_Int16:
-                                case DataType.Timing:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     {
                                         nWert = (ushort)(BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos));
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                         break;
                                     }
-                                case DataType.Fix_Point:
+                                case DataType.ByteTemp:
                                     {
                                         nWert = Regler.aDatentraegerabbild[stTreeItem.nPos];
                                         nWert = (0 <= nWert) && (nWert <= 234) ? (nWert - 30) : (nWert - 285);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                         break;
                                     }
-                                case DataType.Temperatur:
+                                case DataType.ByteRoomRef:
                                     {
                                         dTempValue = ((double)Regler.aDatentraegerabbild[stTreeItem.nPos]) / 2;
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = dTempValue.ToString();
                                         break;
                                     }
-                                case DataType.Virtual_Time:
+                                case DataType.DayOfYear:
                                     {
                                         nWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                         string hh = "";
@@ -1749,13 +1749,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = hh;
                                         break;
                                     }
-                                case DataType.Char_String:
+                                case DataType.Text:
                                     {
                                         string strOutput = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stTreeItem.nPos, nStringLength).Trim('\0');
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = strOutput;
                                         break;
                                     }
-                                case DataType.Bin_Array:
+                                case DataType.ByteArray:
                                     {
                                         var hex = new StringBuilder(nStringLength * 2);
 

@@ -389,7 +389,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             TTV4Action action = ((database.getAdditionalValue("OperatingMode") as IOperatingMode).getAction());
             // Only in message-display mode is the conversion table from the AppDomain used to find
             // communication items for parameters that have none.
-            if (studioCurrentParameters != null && action == TTV4Action.MESSAGE_DISPLAY)
+            if (studioCurrentParameters != null && action == TTV4Action.Convert)
             {
                 studioD2STudioTV4TableCells = System.AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -428,11 +428,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             Int32 nLimit = 99999;
                             if (dbEntry.strSubType != "")
                             {
-                                if (dbDataType == DataType.ASCII || dbDataType == DataType.ASCII_TIME)
+                                if (dbDataType == DataType.Text || dbDataType == DataType.ByteArray)
                                     nLenght = Int32.Parse(dbEntry.strSubType);
-                                else if (dbDataType == DataType.DT_TERNARY)
+                                else if (dbDataType == DataType.ByteWMZ1ModeOrTariff)
                                     nDezimal = Int32.Parse(dbEntry.strSubType);
-                                else if (dbDataType == DataType.DT_CHECKBOX)
+                                else if (dbDataType == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // The subtype of a checkbox is "bit,enablePosition". For
                                     // example "3,412" means bit 3, mask 0x08, with the enable flag
@@ -452,12 +452,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             }
                             switch (dbDataType)
                             {
-                                case DataType.DT_UINT8:
-                                case DataType.DT_TIMEINFO:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     // A byte-sized type reads a single byte at nPos.
                                     a_data[i].Value = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
                                     break;
-                                case DataType.DT_BITMASK:
+                                case DataType.BitsInByte:
                                     nBit = 0;
                                     // Bit fields are always read as a 16-bit little-endian word,
                                     // so bits 8..15 use nPos+1. nPos must not be the last byte of
@@ -465,7 +465,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     nBit = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos) & nBitMask) >> nIndex;
                                     a_data[i].Value = nBit.ToString();
                                     break;
-                                case DataType.DT_CHECKBOX:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nBit = 0;
                                     Int32 nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos) & nBitMask) >> nIndex;
                                     // A checkbox has three states. It uses one bit at nPos for the
@@ -478,7 +478,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                         nBit = nValue;
                                     a_data[i].Value = nBit.ToString();
                                     break;
-                                case DataType.DT_TERNARY:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Subtype 1 reads the low seven bits. Otherwise it returns bit
                                     // 7 as 0 or 128, not as 0 or 1.
                                     if (nDezimal == 1)
@@ -488,12 +488,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
                                     break;
 
-                                case DataType.DT_UINT16:
-                                case DataType.DT_VALVE_POSITION:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nIndex = BitConverter.ToUInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos);
                                     a_data[i].Value = nIndex.ToString();
                                     break;
-                                case DataType.DT_SINT8:
+                                case DataType.ByteTemp:
                                     var b = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     // Signed byte decoding: raw 0..234 maps to -30..204, raw
                                     // 235..255 maps to -50..-30. For example raw 0 gives -30, raw
@@ -502,14 +502,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     nIndex = (b >= 0 && b <= 234 ? b - 30 : b - 285);
                                     a_data[i].Value = nIndex.ToString();
                                     break;
-                                case DataType.DT_25UINT8_HALF_PER_ONE:
+                                case DataType.ByteRoomRef:
                                     // The byte holds twice the value: raw 45 gives 22.5. On
                                     // writing, the value is doubled and truncated, so 22.7 is
                                     // stored as 45.
                                     dDblFormat = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                                     a_data[i].Value = dDblFormat.ToString();
                                     break;
-                                case DataType.DT_UINT_TIMEDATE:
+                                case DataType.DayOfYear:
                                     nIndex = BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos);
                                     string szBuffer = "";
                                     // The date word holds the month in the high byte and the day
@@ -518,13 +518,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     SetDayOfYear((nIndex >> 8) & 0xFF, nIndex & 0xFF, ref szBuffer);
                                     a_data[i].Value = szBuffer;
                                     break;
-                                case DataType.ASCII:
+                                case DataType.Text:
                                     // Text is read as fixed length nLenght with trailing zero
                                     // bytes removed.
                                     String szBuffer2 = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (int)dbEntry.nPos, nLenght).Trim('\0');
                                     a_data[i].Value = szBuffer2;
                                     break;
-                                case DataType.ASCII_TIME:
+                                case DataType.ByteArray:
                                     //hex value
                                     StringBuilder sb = new StringBuilder(nLenght * 2);
                                     // Each byte becomes two uppercase hex digits. For example 0x3A
@@ -590,11 +590,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                         Int32 nLimit = 99999;
                         if (dbEntry.strSubType != "")
                         {
-                            if (dbDataType == DataType.ASCII || dbDataType == DataType.ASCII_TIME)
+                            if (dbDataType == DataType.Text || dbDataType == DataType.ByteArray)
                                 nLenght = Int32.Parse(dbEntry.strSubType);
-                            else if (dbDataType == DataType.DT_TERNARY)
+                            else if (dbDataType == DataType.ByteWMZ1ModeOrTariff)
                                 nDezimal = Int32.Parse(dbEntry.strSubType);
-                            else if (dbDataType == DataType.DT_CHECKBOX)
+                            else if (dbDataType == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 // The subtype of a checkbox is "bit,enablePosition". nPos here is
                                 // only the comma index and is reused later as a scratch value.
@@ -628,14 +628,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             // value.
                             if (aDoppelteSDCEintraegeMitAndererRange.Contains(communicationItem)) //range muss geprüft werden
                             {
-                                TParameterFlags blockedFlags = TParameterFlags.RANGE_ERROR | TParameterFlags.NOT_ACCESSIBLE | TParameterFlags.DONT_SEND_TO_STATION;
+                                TParameterFlags blockedFlags = TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                                 var selectable = comItems.Where(x => (x.parameterFlags & blockedFlags) == 0);
 
-                                var usedParameters = comItems.Where(x => (x.parameterFlags & TParameterFlags.NOT_USED) == 0);
+                                var usedParameters = comItems.Where(x => (x.parameterFlags & TParameterFlags.FlagHide) == 0);
 
 
-                                if (action == TTV4Action.WRITE_TO_STATION || action == TTV4Action.WRITE_TO_RECIPE)
+                                if (action == TTV4Action.Convert || action == TTV4Action.ImportExport)
                                 {
                                     // When no sibling is blocked, an unused-flag-free parameter
                                     // wins and the first one is the fallback.
@@ -675,12 +675,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             }
                             else if (aDoppelteSDCEintraegeOhneAndererRange.Contains(communicationItem))
                             {
-                                var usedParameters = comItems.Where(x => (x.parameterFlags & TParameterFlags.NOT_USED) == 0);
+                                var usedParameters = comItems.Where(x => (x.parameterFlags & TParameterFlags.FlagHide) == 0);
 
                                 // These shared items have no separate range. When writing to the
                                 // station, the chosen value is copied to all siblings so the tree
                                 // stays consistent with the image.
-                                if (action == TTV4Action.WRITE_TO_STATION)
+                                if (action == TTV4Action.Convert)
                                 {
                                     paramToBeCopied = usedParameters.Count() != 0 ? (IBaseParameter)usedParameters.First() : (IBaseParameter)comItems.First();
                                     //alle gleichsetzen
@@ -706,8 +706,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                         {
                             switch (dbDataType)
                             {
-                                case DataType.DT_UINT8:
-                                case DataType.DT_TIMEINFO:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     {
                                         byte nValue = 0;
                                         try
@@ -725,7 +725,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                             // only the upper path really keeps values above 255
                                             // under 4096 safe from an exception, and in all other
                                             // cases nValue stays 0.
-                                            if (action == TTV4Action.READ_FROM_STATION && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
+                                            if (action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int validValueFlow = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
@@ -753,7 +753,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                         }
                                         break;
                                     }
-                                case DataType.DT_BITMASK:  //bitmaske
+                                case DataType.BitsInByte:  //bitmaske
                                     {
                                         // Bits 8..15 live in the high byte of a little-endian
                                         // word. The word is rebuilt from both bytes, the bit is
@@ -785,7 +785,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                         }
                                         break;
                                     }
-                                case DataType.DT_CHECKBOX:  //bitmaske check
+                                case DataType.ErrMsgCodeFrom2Reg:  //bitmaske check
                                     {
                                         Int32 nVal1 = 0;
                                         Int32 nVal2 = 0;
@@ -838,7 +838,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                         }
                                         break;
                                     }
-                                case DataType.DT_TERNARY:  //ternary
+                                case DataType.ByteWMZ1ModeOrTariff:  //ternary
                                     {
                                         // A ternary byte holds two fields: bit 7 and bits 0..6.
                                         // Subtype 1 writes the low seven bits and keeps bit 7.
@@ -856,14 +856,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                         }
                                         break;
                                     }
-                                case DataType.DT_UINT16:  //unsigned word
-                                case DataType.DT_VALVE_POSITION:
+                                case DataType.Int16Intel:  //unsigned word
+                                case DataType.Int16IntelMDBReg:
                                     {
                                         nPos = Convert.ToUInt16(paramToBeCopied.intValue);
                                         Array.Copy(BitConverter.GetBytes(nPos), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                         break;
                                     }
-                                case DataType.DT_SINT8:  //signed byte
+                                case DataType.ByteTemp:  //signed byte
                                     {
                                         var wert = Convert.ToInt16(paramToBeCopied.intValue);
                                         // Inverse of the signed-byte decoding: -30..204 is stored
@@ -877,7 +877,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
                                         break;
                                     }
-                                case DataType.DT_25UINT8_HALF_PER_ONE:
+                                case DataType.ByteRoomRef:
                                     {
                                         // The value is doubled and truncated: 22.7 becomes 45.
                                         // Values from 127.5 upwards overflow the byte and are
@@ -886,7 +886,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nPos);
                                         break;
                                     }
-                                case DataType.DT_UINT_TIMEDATE:  //uint date
+                                case DataType.DayOfYear:  //uint date
                                     {
                                         // A day of the year is converted to (month << 8) + day for
                                         // the current year. For example 32 gives 0x0201.
@@ -895,7 +895,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
                                         break;
                                     }
-                                case DataType.ASCII:  // text
+                                case DataType.Text:  // text
                                     {
                                         byte[] szBytes = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                         for (int i = 0; i < nLenght; i++)
@@ -907,7 +907,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                         }
                                         break;
                                     }
-                                case DataType.ASCII_TIME:
+                                case DataType.ByteArray:
                                     {
                                         int textLenght = paramToBeCopied.Value.Length;
                                         string szBytes = paramToBeCopied.Value;
@@ -959,11 +959,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     Int32 nLimit = 99999;
                     if (dbEntry.strSubType != "")
                     {
-                        if (dbDataType == DataType.ASCII || dbDataType == DataType.ASCII_TIME)
+                        if (dbDataType == DataType.Text || dbDataType == DataType.ByteArray)
                             nLenght = Int32.Parse(dbEntry.strSubType);
-                        else if (dbDataType == DataType.DT_TERNARY)
+                        else if (dbDataType == DataType.ByteWMZ1ModeOrTariff)
                             nDezimal = Int32.Parse(dbEntry.strSubType);
-                        else if (dbDataType == DataType.DT_CHECKBOX)
+                        else if (dbDataType == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nPos = dbEntry.strSubType.IndexOf(',');
                             nLimit = Int32.Parse(dbEntry.strSubType.Substring(nPos + 1));
@@ -982,8 +982,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     {
                         switch (dbDataType)
                         {
-                            case DataType.DT_UINT8:
-                            case DataType.DT_TIMEINFO:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 {
                                     // Unlike the bulk copy, there is no overflow recovery here;
                                     // values above 255 are not written.
@@ -991,7 +991,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = nValue;
                                     break;
                                 }
-                            case DataType.DT_BITMASK:  //bitmaske
+                            case DataType.BitsInByte:  //bitmaske
                                 {
                                     if (nBit > 7)
                                     {
@@ -1019,7 +1019,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             // Same three-state encoding as the bulk copy: value bit at nPos,
                             // enable bit at nLimit. Value 0 gives bits (0,1), 1 gives (1,1), 2
                             // gives (0,0).
-                            case DataType.DT_CHECKBOX:  //bitmaske check
+                            case DataType.ErrMsgCodeFrom2Reg:  //bitmaske check
                                 {
                                     Int32 nVal1 = 0;
                                     Int32 nVal2 = 0;
@@ -1068,7 +1068,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     }
                                     break;
                                 }
-                            case DataType.DT_TERNARY:  //ternary
+                            case DataType.ByteWMZ1ModeOrTariff:  //ternary
                                 {
                                     if (nDezimal == 1)
                                     {
@@ -1082,14 +1082,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     }
                                     break;
                                 }
-                            case DataType.DT_UINT16:  //unsigned word
-                            case DataType.DT_VALVE_POSITION:
+                            case DataType.Int16Intel:  //unsigned word
+                            case DataType.Int16IntelMDBReg:
                                 {
                                     nPos = Convert.ToUInt16(a_data.intValue);
                                     Array.Copy(BitConverter.GetBytes(nPos), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
                                 }
-                            case DataType.DT_SINT8:  //signed byte
+                            case DataType.ByteTemp:  //signed byte
                                 {
                                     var wert = Convert.ToInt16(a_data.intValue);
                                     // Same signed-byte mapping as the bulk copy; -30 is stored as
@@ -1101,20 +1101,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
                                     break;
                                 }
-                            case DataType.DT_25UINT8_HALF_PER_ONE:
+                            case DataType.ByteRoomRef:
                                 {
                                     nPos = (Int32)(a_data.doubleValue * 2.0);
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nPos);
                                     break;
                                 }
-                            case DataType.DT_UINT_TIMEDATE:  //uint date
+                            case DataType.DayOfYear:  //uint date
                                 {
                                     nPos = GetDate(a_data.Value);
                                     Array.Copy(BitConverter.GetBytes(nPos), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 
                                     break;
                                 }
-                            case DataType.ASCII:  // text
+                            case DataType.Text:  // text
                                 {
                                     byte[] szBytes = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                     for (int i = 0; i < nLenght; i++)
@@ -1123,7 +1123,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     }
                                     break;
                                 }
-                            case DataType.ASCII_TIME:
+                            case DataType.ByteArray:
                                 {
                                     int textLenght = a_data.Value.Length;
                                     string szBytes = a_data.Value;
@@ -1239,9 +1239,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 for (nCoCounter = 0; nCoCounter < stVerr.nCOAnzahl; nCoCounter++)
                 {
                     if (stVerr.astCOs[nCoCounter].bSichtbar == 1)
-                        a_data[i].directoryFlags = a_data[i].directoryFlags | TDirectoryFlags.VISIBLE;
+                        a_data[i].directoryFlags = a_data[i].directoryFlags | TDirectoryFlags.FlagVisible;
                     else
-                        a_data[i].directoryFlags = a_data[i].directoryFlags & ~TDirectoryFlags.VISIBLE;
+                        a_data[i].directoryFlags = a_data[i].directoryFlags & ~TDirectoryFlags.FlagVisible;
 
                     i++;
 
@@ -1254,15 +1254,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     {
                         //bei sichtbarem C.O
                         if (stVerr.astCOs[nCoCounter].bSichtbar == 1)
-                            a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.VISIBLE;
+                            a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.FlagVisible;
                         else
-                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.VISIBLE;
+                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagVisible;
 
                         // nicht sichtbare Funktionsblöcke werden als NOT_USED markiert
                         if (stVerr.astCOs[nCoCounter].astFBs[nFBCounter].bSichtbar == 1)
-                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.NOT_USED;
+                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagHide;
                         else
-                            a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.NOT_USED;
+                            a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.FlagHide;
 
                         // In the tree, every function block is followed by its own end entry, so
                         // two items are skipped.
@@ -1276,21 +1276,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             while (a_data[i].name != "FBPARAMETERENDE")
                             {
                                 if (stVerr.astCOs[nCoCounter].bSichtbar == 1)
-                                    a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.VISIBLE;
+                                    a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.FlagVisible;
                                 else
-                                    a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.VISIBLE;
+                                    a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagVisible;
 
                                 //Sonderfall					 
                                 if (nCountCO == 6 && nFBCounter == 26)
                                 {
                                     for (int j = 0; j < 8; j++)
                                         if (lektorParam.intValue == 1)
-                                            a_data[i++].parameterFlags &= ~TParameterFlags.NOT_USED;
+                                            a_data[i++].parameterFlags &= ~TParameterFlags.FlagHide;
                                         else
-                                            a_data[i++].parameterFlags |= TParameterFlags.NOT_USED;
+                                            a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 else
-                                    a_data[i++].parameterFlags |= TParameterFlags.NOT_USED;
+                                    a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                             }
 
                             // Skips the FBPARAMETERENDE marker.
@@ -1304,12 +1304,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             {
 
                                 if (stVerr.astCOs[nCoCounter].bSichtbar == 1)
-                                    a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.VISIBLE;
+                                    a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.FlagVisible;
                                 else
-                                    a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.VISIBLE;
+                                    a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagVisible;
 
                                 if (stVerr.astCOs[nCoCounter].astFBs[nFBCounter].aFBParameterSichtbar[nParameterCounter] == 1)
-                                    a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.NOT_USED;
+                                    a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagHide;
                                 else
                                 {
                                     //bestimmte Parameter zusätzlich unsichtbar schalten
@@ -1317,9 +1317,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     {
                                         List<int> ParameterIDs = new List<int>() { 635, 636, 637, 638, 639, 640, 641, 670, 671, 672, 673 };
                                         if (ParameterIDs.Contains((a_data[i] as IBaseParameter).id))
-                                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.VISIBLE;
+                                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagVisible;
                                     }
-                                    a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.NOT_USED;
+                                    a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.FlagHide;
                                 }
                                 i++;
                             }
@@ -1341,32 +1341,32 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 {
 
                     if (stVerr.astPAs[nCoCounter].bSichtbar == 1)
-                        a_data[i].directoryFlags = a_data[i].directoryFlags | TDirectoryFlags.VISIBLE;
+                        a_data[i].directoryFlags = a_data[i].directoryFlags | TDirectoryFlags.FlagVisible;
                     else
-                        a_data[i].directoryFlags = a_data[i].directoryFlags & ~TDirectoryFlags.VISIBLE;
+                        a_data[i].directoryFlags = a_data[i].directoryFlags & ~TDirectoryFlags.FlagVisible;
 
                     i++;
 
                     // A PA whose number entry is 5 always keeps its directory visible, whatever
                     // its visibility byte says.
                     if (Convert.ToInt32(a_data[i].name) == 5)
-                        a_data[i - 1].directoryFlags |= TDirectoryFlags.VISIBLE;
+                        a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
 
                     i++;
                     for (nParameterCounter = 0; nParameterCounter < stVerr.astPAs[nCoCounter].nParameterAnzahl; nParameterCounter++)
                     {
                         if (stVerr.astPAs[nCoCounter].bSichtbar == 1 && stVerr.astPAs[nCoCounter].aPAParameterSichtbar[nParameterCounter] == 1)
                         {                            
-                            a_data[i].parameterFlags &= ~TParameterFlags.NOT_USED;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                             //muss sichtbar sein
-                            a_data[i].parameterFlags |= TParameterFlags.VISIBLE;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.NOT_USED;
-                            a_data[i].parameterFlags &= ~TParameterFlags.VISIBLE;
+                            a_data[i].parameterFlags = a_data[i].parameterFlags | TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            TParameterFlags errorFlags = TParameterFlags.NOT_ACCESSIBLE | TParameterFlags.DONT_SEND_TO_STATION;
+                            TParameterFlags errorFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // Dummy PA slots have no communication item, and int.Parse would throw
                             // on them.
                             if (a_data[i].name != "PAPARAMETERDUMMY")
@@ -1381,13 +1381,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                 {
                                     if (nParameterNr == aDoppelteSDCEintraegeMitAndererRange[j])
                                     {
-                                        a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.VISIBLE;
+                                        a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagVisible;
                                         //falls Range_error im PA-Parameter gesetzt ist, den Error löschen
-                                        if ((a_data[i].parameterFlags & TParameterFlags.RANGE_ERROR) == TParameterFlags.RANGE_ERROR)
+                                        if ((a_data[i].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {                                            
                                             a_data[i].parameterFlags = a_data[i].parameterFlags & ~errorFlags;
 
-                                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.RANGE_ERROR;
+                                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagRangeError;
 
 
                                             a_data[i].Value = a_data[i].defaultValue;
@@ -1424,10 +1424,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 }
 
                 if (Zp_Sicht[nCoCounter] == 1)
-                    a_data[i].directoryFlags |= TDirectoryFlags.VISIBLE;
+                    a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
 
                 else
-                    a_data[i].directoryFlags &= ~TDirectoryFlags.VISIBLE;
+                    a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 
                 i++;
                 nCoCounter++;
@@ -1445,9 +1445,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             {
 
                 if (HB_Sicht[nCoCounter] == 1)
-                    a_data[i].parameterFlags |= TParameterFlags.VISIBLE;
+                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                 else
-                    a_data[i].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                 i++;
             }
@@ -1499,22 +1499,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             //Parameter vorab verbergen
             for (int j = 0; j < 4; j++)
             {
-                a_data[i + 12 + j].parameterFlags |= TParameterFlags.NOT_USED;
-                a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.VISIBLE;
+                a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.NOT_USED;
-                a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.VISIBLE;
+                a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
             if (bSatcokgn & bFluid && nReynolds_A2l == 0)
             {
                 for (int j = 0; j < 4; j++)
                 {
-                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.NOT_USED;
-                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.NOT_USED;
-                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1525,11 +1525,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     // The first target takes over the source flags, and the source group is hidden
                     // after that.
                     a_data[i + 12 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
-                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.NOT_USED;
-                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.NOT_USED;
-                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1538,11 +1538,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 for (int j = 0; j < 4; j++)
                 {
                     a_data[i + 12 + 4 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
-                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.NOT_USED;
-                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.NOT_USED;
-                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.VISIBLE;
+                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
         }
@@ -1557,16 +1557,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             try
             {
                 int nParameterNr = int.Parse(a_data[i].communicationItem);
-                TParameterFlags errorFlags = TParameterFlags.NOT_ACCESSIBLE | TParameterFlags.DONT_SEND_TO_STATION;
+                TParameterFlags errorFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int j = 0; j < aSDCEintraegeFBParameterOhneRangeError.Length; j++)                                                                               
                 {
                     if (nParameterNr == aSDCEintraegeFBParameterOhneRangeError[j])
                     {
-                        if ((a_data[i].parameterFlags & TParameterFlags.RANGE_ERROR) == TParameterFlags.RANGE_ERROR)
+                        if ((a_data[i].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[i].parameterFlags = a_data[i].parameterFlags & ~errorFlags;
 
-                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.RANGE_ERROR;
+                            a_data[i].parameterFlags = a_data[i].parameterFlags & ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -1641,11 +1641,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             Int32 nLimit = 99999;
                             if (dbEntry.strSubType != "")
                             {
-                                if (dbDataType == DataType.ASCII || dbDataType == DataType.ASCII_TIME)
+                                if (dbDataType == DataType.Text || dbDataType == DataType.ByteArray)
                                     nLenght = Int32.Parse(dbEntry.strSubType);
-                                else if (dbDataType == DataType.DT_TERNARY)
+                                else if (dbDataType == DataType.ByteWMZ1ModeOrTariff)
                                     nDezimal = Int32.Parse(dbEntry.strSubType);
-                                else if (dbDataType == DataType.DT_CHECKBOX)
+                                else if (dbDataType == DataType.ErrMsgCodeFrom2Reg)
                                 {
 
                                     nPos = dbEntry.strSubType.IndexOf(',');
@@ -1662,17 +1662,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                             }
                             switch (dbDataType)
                             {
-                                case DataType.DT_UINT8:
-                                case DataType.DT_TIMEINFO:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
                                     break;
 
-                                case DataType.DT_BITMASK:
+                                case DataType.BitsInByte:
                                     nBit = 0;
                                     nBit = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos) & nBitMask) >> nIndex;
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = nBit.ToString();
                                     break;
-                                case DataType.DT_CHECKBOX:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nBit = 0;
                                     Int32 nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos) & nBitMask) >> nIndex;
                                     // The three-state checkbox is decoded the same way as current
@@ -1683,38 +1683,38 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                         nBit = nValue;
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = nBit.ToString();
                                     break;
-                                case DataType.DT_TERNARY:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nDezimal == 1)
                                         dcDefaults[((IBaseParameter)a_data[i]).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x7f).ToString();
                                     else
                                         dcDefaults[((IBaseParameter)a_data[i]).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x80).ToString();
 
                                     break;
-                                case DataType.DT_UINT16:  //uint
-                                case DataType.DT_VALVE_POSITION:
+                                case DataType.Int16Intel:  //uint
+                                case DataType.Int16IntelMDBReg:
                                     nIndex = BitConverter.ToUInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos);
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = nIndex.ToString();
                                     break;
-                                case DataType.DT_SINT8:
+                                case DataType.ByteTemp:
                                     var b = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     nIndex = (b >= 0 && b <= 234 ? b - 30 : b - 285);
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = nIndex.ToString();
                                     break;
-                                case DataType.DT_25UINT8_HALF_PER_ONE://float coded as byte
+                                case DataType.ByteRoomRef://float coded as byte
                                     dDblFormat = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = dDblFormat.ToString();
                                     break;
-                                case DataType.DT_UINT_TIMEDATE: //uint date
+                                case DataType.DayOfYear: //uint date
                                     nIndex = BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos);
                                     string szBuffer = "";
                                     SetDayOfYear((nIndex >> 8) & 0xFF, nIndex & 0xFF, ref szBuffer);
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = szBuffer;
                                     break;
-                                case DataType.ASCII://text
+                                case DataType.Text://text
                                     String szBuffer2 = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (int)dbEntry.nPos, nLenght).Trim('\0');
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = szBuffer2;
                                     break;
-                                case DataType.ASCII_TIME:
+                                case DataType.ByteArray:
                                     //hex value
                                     StringBuilder sb = new StringBuilder(nLenght * 2);
                                     for (Int32 i2 = 0; i2 < nLenght; i2++)

@@ -182,7 +182,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             TTV4Action action = ((IOperatingMode)(database.getAdditionalValue("OperatingMode"))).getAction();
             // The id conversion table from the app domain is used only for uploadAll; for every
             // other action, parameters without a communication item are skipped.
-            if ((dictionary != null) && (action == TTV4Action.uploadAll))
+            if ((dictionary != null) && (action == TTV4Action.Convert))
             {
                 dcConvertedParameterID = (Dictionary<int, string>)AppDomain.CurrentDomain.GetData("convertParameters");
             }
@@ -228,18 +228,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         int nRange2 = 99999;
                         if (db_entry.strSubType != "")
                         {
-                            if ((Datentyp == DataType.Data_Text_String)
-                                || (Datentyp == DataType.Data_Hex_String))
+                            if ((Datentyp == DataType.Text)
+                                || (Datentyp == DataType.ByteArray))
                             {
                                 nOffset = int.Parse(db_entry.strSubType);
                             }
 
-                            else if (Datentyp == DataType.Data_Bit_255)
+                            else if (Datentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nRange = int.Parse(db_entry.strSubType);
                             }
 
-                            else if (Datentyp == DataType.Data_Bit)
+                            else if (Datentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nOffset = db_entry.strSubType.IndexOf(',');
                                 nRange2 = int.Parse(db_entry.strSubType.Substring(nOffset + 1));
@@ -255,17 +255,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         int nValue = 0;
                         switch (Datentyp)
                         {
-                            case DataType.Data_Unsigned8:
-                            case DataType.Data_Float84:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 a_data[nIndex].Value = Regler.aDatentraegerabbild[db_entry.nPos].ToString();
                                 break;
 
-                            case DataType.Data_Bit16_Bit:
+                            case DataType.BitsInByte:
                                 nValue = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos) & nBitMask) >> nShift);
                                 a_data[nIndex].Value = nValue.ToString();
                                 break;
 
-                            case DataType.Data_Bit:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 nValue = 0;
                                 int nBit1 = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos) & nBitMask) >> nShift);
                                 // A Bit value spans two words: a clear bit in the second word
@@ -281,7 +281,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 a_data[nIndex].Value = nValue.ToString();
                                 break;
 
-                            case DataType.Data_Bit_255:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nRange == 1)
                                 {
                                     // With nRange 1 the low 7 bits are the value; otherwise only
@@ -292,13 +292,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 a_data[nIndex].Value = ((Regler.aDatentraegerabbild[db_entry.nPos] & 128)).ToString();
                                 break;
 
-                            case DataType.Data_Unsigned16:
-                            case DataType.Data_Unsigned84:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nValue = (BitConverter.ToUInt16(Regler.aDatentraegerabbild, db_entry.nPos));
                                 a_data[nIndex].Value = nValue.ToString();
                                 break;
 
-                            case DataType.Data_Signed_F9_8:
+                            case DataType.ByteTemp:
                                 byte byWert = (Regler.aDatentraegerabbild[db_entry.nPos]);
                                 // This is an offset byte encoding. Bytes 0..234 map to -30..204
                                 // and 235..255 map to -50..-30. For example, byte 250 gives -35
@@ -307,13 +307,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 a_data[nIndex].Value = nValue.ToString();
                                 break;
 
-                            case DataType.Data_Float16_8:
+                            case DataType.ByteRoomRef:
                                 // The stored byte holds twice the value, so 45 reads as 22.5.
                                 double dstrValue = ((Regler.aDatentraegerabbild[db_entry.nPos] / 2.0));
                                 a_data[nIndex].Value = dstrValue.ToString();
                                 break;
 
-                            case DataType.Data_Month_Day:
+                            case DataType.DayOfYear:
                                 nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos));
                                 string strDay = "";
 
@@ -323,14 +323,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 a_data[nIndex].Value = strDay;
                                 break;
 
-                            case DataType.Data_Text_String:
+                            case DataType.Text:
                                 // Trailing and leading NUL padding is stripped from the
                                 // fixed-length field.
                                 string strTextParameter = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db_entry.nPos, nOffset).Trim(new char[1]);
                                 a_data[nIndex].Value = strTextParameter;
                                 break;
 
-                            case DataType.Data_Hex_String:
+                            case DataType.ByteArray:
                                 // print out the bytes
                                 StringBuilder sb = new StringBuilder(nOffset * 2);
                                 for (int byteIndex = 0; byteIndex < nOffset; byteIndex++)
@@ -394,18 +394,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                             int nRange2 = 99999;
                             if (db_entry.strSubType != "")
                             {
-                                if ((Datentyp == DataType.Data_Text_String)
-                                    || (Datentyp == DataType.Data_Hex_String))
+                                if ((Datentyp == DataType.Text)
+                                    || (Datentyp == DataType.ByteArray))
                                 {
                                     nOffset = int.Parse(db_entry.strSubType);
                                 }
 
-                                else if (Datentyp == DataType.Data_Bit_255)
+                                else if (Datentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nRange = int.Parse(db_entry.strSubType);
                                 }
 
-                                else if (Datentyp == DataType.Data_Bit)
+                                else if (Datentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nOffset = db_entry.strSubType.IndexOf(',');
                                     nRange2 = int.Parse(db_entry.strSubType.Substring(nOffset + 1));
@@ -432,10 +432,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 // is chosen and the flagged ones are reset to their defaults.
                                 if (aDoppelteSDCEintraegeMitAndererRange.Contains(communicationItemID))
                                 {
-                                    TParameterFlags visibleMask = TParameterFlags.initial | TParameterFlags.rangeError | TParameterFlags.directInput;
+                                    TParameterFlags visibleMask = TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                                     var visible = elements.Where(x => (x.parameterFlags & visibleMask) == 0);
-                                    var invisible = elements.Where(x => (x.parameterFlags & (TParameterFlags.error)) == 0);
-                                    if (action == TTV4Action.uploadParameter || action == TTV4Action.downloadParameter)
+                                    var invisible = elements.Where(x => (x.parameterFlags & (TParameterFlags.FlagHide)) == 0);
+                                    if (action == TTV4Action.Convert || action == TTV4Action.ImportExport)
                                     {
                                         if (visible.Count() == elements.Count())
                                         {
@@ -479,8 +479,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 }
                                 else if (aDoppelteSDCEintraegeOhneAndererRange.Contains(communicationItemID))
                                 {
-                                    var invisible = elements.Where(x => (x.parameterFlags & (TParameterFlags.error)) == 0);
-                                    if (action == TTV4Action.uploadParameter)
+                                    var invisible = elements.Where(x => (x.parameterFlags & (TParameterFlags.FlagHide)) == 0);
+                                    if (action == TTV4Action.Convert)
                                     {
                                         if (invisible.Count() > 0)
                                         {
@@ -514,8 +514,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                             {
                                 switch (Datentyp)
                                 {
-                                    case DataType.Data_Unsigned8:
-                                    case DataType.Data_Float84:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         try
                                         {
                                             by = Convert.ToByte(paramToBeCopied.intValue);
@@ -529,7 +529,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                             // written; between 256 and 4095 the low byte goes here
                                             // and the high part goes to parameter 9. For example,
                                             // 300 gives byte 44 and 1 for parameter 9.
-                                            if (action == TTV4Action.downloadAll && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
+                                            if (action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int nTmp = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
@@ -552,7 +552,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         }
                                         break;
 
-                                    case DataType.Data_Bit16_Bit:
+                                    case DataType.BitsInByte:
                                         // Shifts up to 7 change one byte; higher shifts read,
                                         // modify and write a little-endian 16-bit word so the
                                         // other bits are kept.
@@ -576,7 +576,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
 
                                         break;
 
-                                    case DataType.Data_Bit:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         int Bit1 = 0;
                                         int Bit2 = 0;
                                         // Encoding for Bit: 2 writes 0/0, 1 writes 1/1 and 0
@@ -620,7 +620,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         }
 
                                         break;
-                                    case DataType.Data_Bit_255:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         if (nRange == 1)
                                         {
                                             // The high bit (nRange 1) or the low 7 bits are kept
@@ -636,13 +636,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         }
                                         break;
 
-                                    case DataType.Data_Unsigned16:
-                                    case DataType.Data_Unsigned84:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         int nTemp2 = Convert.ToUInt16(paramToBeCopied.intValue);
                                         Array.Copy(BitConverter.GetBytes(nTemp2), 0, Regler.aDatentraegerabbild, db_entry.nPos, 2);
                                         break;
 
-                                    case DataType.Data_Signed_F9_8:
+                                    case DataType.ByteTemp:
                                         int Wert = Convert.ToInt16(paramToBeCopied.intValue);
                                         // This is the inverse of the offset encoding: -30..204
                                         // becomes 0..234 and other values get +285. For example,
@@ -652,19 +652,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         Regler.aDatentraegerabbild[db_entry.nPos] = Convert.ToByte(nTemp2);
                                         break;
 
-                                    case DataType.Data_Float16_8:
+                                    case DataType.ByteRoomRef:
                                         // Doubles are truncated after doubling, so 22.7 is stored
                                         // as 45.
                                         nTemp2 = (int)(paramToBeCopied.doubleValue * 2.0);
                                         Regler.aDatentraegerabbild[db_entry.nPos] = Convert.ToByte(nTemp2);
                                         break;
 
-                                    case DataType.Data_Month_Day:
+                                    case DataType.DayOfYear:
                                         nTemp2 = GetDate(paramToBeCopied.Value);
                                         Array.Copy(BitConverter.GetBytes(nTemp2), 0, Regler.aDatentraegerabbild, db_entry.nPos, 2);
                                         break;
 
-                                    case DataType.Data_Text_String:
+                                    case DataType.Text:
 
                                         // Der anachfolgende Tmp wird wegen eines Framework Fehlers "ASCII.GetBytes" von zwei Funktionsaufrufen in einer Zeile benötigt
                                         Byte[] Tmp = Encoding.ASCII.GetBytes(paramToBeCopied.Value);
@@ -678,7 +678,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
 
                                         break;
 
-                                    case DataType.Data_Hex_String:
+                                    case DataType.ByteArray:
                                         // Convert the HEX value from string to ASCII
                                         var iLength = paramToBeCopied.Value.Length;
                                         String hexTmp = paramToBeCopied.Value;
@@ -733,18 +733,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     int nRange2 = 99999;
                     if (db_entry.strSubType != "")
                     {
-                        if ((Datentyp == DataType.Data_Text_String)
-                            || (Datentyp == DataType.Data_Hex_String))
+                        if ((Datentyp == DataType.Text)
+                            || (Datentyp == DataType.ByteArray))
                         {
                             nOffset = int.Parse(db_entry.strSubType);
                         }
 
-                        else if (Datentyp == DataType.Data_Bit_255)
+                        else if (Datentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nRange = int.Parse(db_entry.strSubType);
                         }
 
-                        else if (Datentyp == DataType.Data_Bit)
+                        else if (Datentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nOffset = db_entry.strSubType.IndexOf(',');
                             nRange2 = int.Parse(db_entry.strSubType.Substring(nOffset + 1));
@@ -767,14 +767,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     {
                         switch (Datentyp)
                         {
-                            case DataType.Data_Unsigned8:
-                            case DataType.Data_Float84:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 by = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[db_entry.nPos] = by;
 
                                 break;
 
-                            case DataType.Data_Bit16_Bit:
+                            case DataType.BitsInByte:
                                 if (nShift <= 7)
                                 {
                                     Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(Regler.aDatentraegerabbild[db_entry.nPos] & ~nBitMask2);
@@ -795,7 +795,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
 
                                 break;
 
-                            case DataType.Data_Bit:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int Bit1 = 0;
                                 int Bit2 = 0;
                                 if (Convert.ToByte(a_data.intValue) == 2)
@@ -836,7 +836,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 }
 
                                 break;
-                            case DataType.Data_Bit_255:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nRange == 1)
                                 {
                                     Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(Regler.aDatentraegerabbild[db_entry.nPos] & 128);
@@ -849,29 +849,29 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 }
                                 break;
 
-                            case DataType.Data_Unsigned16:
-                            case DataType.Data_Unsigned84:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 int nTemp2 = Convert.ToUInt16(a_data.intValue);
                                 Array.Copy(BitConverter.GetBytes(nTemp2), 0, Regler.aDatentraegerabbild, db_entry.nPos, 2);
                                 break;
 
-                            case DataType.Data_Signed_F9_8:
+                            case DataType.ByteTemp:
                                 int Wert = Convert.ToInt16(a_data.intValue);
                                 nTemp2 = (-30 <= Wert) && (Wert <= 204) ? Wert + 30 : Wert + 285;
                                 Regler.aDatentraegerabbild[db_entry.nPos] = Convert.ToByte(nTemp2);
                                 break;
 
-                            case DataType.Data_Float16_8:
+                            case DataType.ByteRoomRef:
                                 nTemp2 = (int)(a_data.doubleValue * 2.0);
                                 Regler.aDatentraegerabbild[db_entry.nPos] = Convert.ToByte(nTemp2);
                                 break;
 
-                            case DataType.Data_Month_Day:
+                            case DataType.DayOfYear:
                                 nTemp2 = GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes(nTemp2), 0, Regler.aDatentraegerabbild, db_entry.nPos, 2);
                                 break;
 
-                            case DataType.Data_Text_String:
+                            case DataType.Text:
 
                                 // Der anachfolgende Tmp wird wegen eines Framework Fehlers "ASCII.GetBytes" von zwei Funktionsaufrufen in einer Zeile benötigt
                                 Byte[] Tmp = Encoding.ASCII.GetBytes(a_data.Value);
@@ -883,7 +883,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
 
                                 break;
 
-                            case DataType.Data_Hex_String:
+                            case DataType.ByteArray:
                                 // Convert the HEX value from string to ASCII
                                 var iLength = a_data.Value.Length;
                                 String hexTmp = a_data.Value;
@@ -1018,11 +1018,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     // Kanal-Directory
                     if (a_co.bSichtbar == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.hidden;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.hidden;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     // Get CO-ID
                     nIndex++;
@@ -1033,22 +1033,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     {
                         if (a_co.bSichtbar == 1)
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.hidden;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.hidden;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
 
                         FBStruct a_fb = a_co.astFBs[a];
                         // FB-Parameter Visible Parameter
                         if (a_fb.bSichtbar == 1)
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.error;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.error;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                         }
 
                         // Skip the FB header and the entry after it; the parameters of this FB
@@ -1063,11 +1063,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                             {
                                 if (a_co.bSichtbar == 1)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.hidden;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.hidden;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 // For CO 6, FB 26, eight consecutive parameters are unlocked only
@@ -1080,17 +1080,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                     {
                                         if (zonecount.intValue == 1)
                                         {
-                                            a_data[nIndex++].parameterFlags &= ~TParameterFlags.error;
+                                            a_data[nIndex++].parameterFlags &= ~TParameterFlags.FlagHide;
                                         }
                                         else
                                         {
-                                            a_data[nIndex++].parameterFlags |= TParameterFlags.error;
+                                            a_data[nIndex++].parameterFlags |= TParameterFlags.FlagHide;
                                         }
                                     }
                                 }
                                 else
                                 {
-                                    a_data[nIndex++].parameterFlags |= TParameterFlags.error;
+                                    a_data[nIndex++].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                             }
                             // Step over the FBPARAMETERENDE marker itself.
@@ -1102,15 +1102,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                             {
                                 if (a_co.bSichtbar == 1)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.hidden;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.hidden;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
                                 if (a_fb.aFBParameterSichtbar[nCount1] == 1)
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.error;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
@@ -1121,10 +1121,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         int[] numbers = new int[] { 635, 636, 637, 638, 639, 640, 641, 670, 671, 672, 673 };
                                         if (numbers.Contains((a_data[nIndex] as IBaseParameter).id))
                                         {
-                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.hidden;
+                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                                         }
                                     }
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.error;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 nIndex++;
                             }
@@ -1151,11 +1151,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     // Kanal-Directory
                     if (a_pa.bSichtbar == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.hidden;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.hidden;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     // Get PA-ID
                     nIndex++;
@@ -1163,7 +1163,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     // its visibility byte.
                     if (Convert.ToInt32(a_data[nIndex].name) == 5)
                     {
-                        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.hidden;
+                        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     nIndex++;
 
@@ -1174,15 +1174,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         // cleared.
                         if ((a_pa.bSichtbar == 1) && (a_pa.aPAParameterSichtbar[a] == 1))
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.error;
-                            a_data[nIndex].parameterFlags |= TParameterFlags.hidden;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.error;
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.hidden;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            TParameterFlags errorMask = TParameterFlags.rangeError | TParameterFlags.directInput;
+                            TParameterFlags errorMask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // Dummy placeholders have no communication item, so int.Parse would
                             // fail on them.
                             if (a_data[nIndex].name != "PAPARAMETERDUMMY")
@@ -1192,16 +1192,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 {
                                     if (communicationItemID == aDoppelteSDCEintraegeMitAndererRange[entry])
                                     {
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.hidden;
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                                         // Doubly mapped parameters that are still in the initial
                                         // state are reset to their default, with range and
                                         // direct-input errors cleared, and clamped to min and max.
                                         // For example, a default of 3 with minValue 5 ends up as
                                         // 5.
-                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.initial) == TParameterFlags.initial)
+                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[nIndex].parameterFlags &= ~errorMask;
-                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.initial;
+                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[nIndex].Value = a_data[nIndex].defaultValue;
                                             if (double.Parse(a_data[nIndex].Value) < a_data[nIndex].minValue)
                                             {
@@ -1234,11 +1234,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                 {
                     if (aSichtbar[ind] == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.hidden;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.hidden;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     nIndex++;
                 }
@@ -1256,11 +1256,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                 // Handbetrieb-Parameter
                 if (aSichtbar[nCount] == 1)
                 {
-                    a_data[nIndex].parameterFlags |= TParameterFlags.hidden;
+                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nIndex].parameterFlags &= ~TParameterFlags.hidden;
+                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // ENDE Handbetriebs - Verriegelungen
@@ -1297,10 +1297,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             // reset all entrys to config selector before we redecide what temp channel the panel displays
             for (int i = 0; i < 4; i++)
             {
-                a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.error;
-                a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.hidden;
-                a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.error;
-                a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.hidden;
+                a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
             // This branch only repeats the reset above, so VL/BL with channel 3 direction 0 leaves
             // both target sets locked.
@@ -1308,10 +1308,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.error;
-                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.hidden;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.error;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.hidden;
+                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             if (VLrange && RLrange && (channel4Direction == 0))
@@ -1322,10 +1322,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     // locked. If both the channel 4 and channel 5 conditions hold, the channel 5
                     // branch runs last and locks set +12 again.
                     a_data[nIndex + 12 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.error;
-                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.hidden;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.error;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.hidden;
+                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             if (VLrange && Mitteltemprange3 && (channel5Direction == 0))
@@ -1333,10 +1333,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                 for (int i = 0; i < 4; i++)
                 {
                     a_data[nIndex + 12 + 4 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.error;
-                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.hidden;
-                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.error;
-                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.hidden;
+                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // end
@@ -1350,16 +1350,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                 // Only items 117, 118 and 119 in the initial state lose their range and
                 // direct-input errors; all other items are left unchanged.
                 int communicationItemID = int.Parse(a_data[nIndex1].communicationItem);
-                var errorMask = TParameterFlags.rangeError | TParameterFlags.directInput;
+                var errorMask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int err = 0; err < aSDCEintraegeFBParameterOhneRangeError.Length; err++)
                 {
                     // communication ID is given and fatal range error
                     if (communicationItemID == aSDCEintraegeFBParameterOhneRangeError[err])
                     {
-                        if ((a_data[nIndex1].parameterFlags & TParameterFlags.initial) == TParameterFlags.initial)
+                        if ((a_data[nIndex1].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[nIndex1].parameterFlags &= ~errorMask;
-                            a_data[nIndex1].parameterFlags &= ~TParameterFlags.initial;
+                            a_data[nIndex1].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -1387,7 +1387,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             // loadDefaultParameter; with a protocol, the communication item is used directly.
             if ((database.currentMainTable.sdcCurrentProtocolIndex == -1))
             {
-                if (((IOperatingMode)(database.getAdditionalValue("OperatingMode"))).getAction() == TTV4Action.loadDefaultParameter)
+                if (((IOperatingMode)(database.getAdditionalValue("OperatingMode"))).getAction() == TTV4Action.Convert)
                 {
                     dcConvertedParameterID = (Dictionary<int, string>)AppDomain.CurrentDomain.GetData("convertParameters");
                 }
@@ -1440,18 +1440,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                             int nRange2 = 99999;
                             if (db_entry.strSubType != "")
                             {
-                                if ((Datentyp == DataType.Data_Text_String)
-                                    || (Datentyp == DataType.Data_Hex_String))
+                                if ((Datentyp == DataType.Text)
+                                    || (Datentyp == DataType.ByteArray))
                                 {
                                     nOffset = int.Parse(db_entry.strSubType);
                                 }
 
-                                else if (Datentyp == DataType.Data_Bit_255)
+                                else if (Datentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nRange = int.Parse(db_entry.strSubType);
                                 }
 
-                                else if (Datentyp == DataType.Data_Bit)
+                                else if (Datentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nOffset = db_entry.strSubType.IndexOf(',');
                                     nRange2 = int.Parse(db_entry.strSubType.Substring(nOffset + 1));
@@ -1467,19 +1467,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                             int nValue = 0;
                             switch (Datentyp)
                             {
-                                case DataType.Data_Unsigned8:
-                                case DataType.Data_Float84:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     // The dictionary is keyed by tree parameter id, so a later
                                     // occurrence of the same id overwrites an earlier one.
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = (Regler.aDatentraegerabbild[db_entry.nPos]).ToString();
                                     break;
 
-                                case DataType.Data_Bit16_Bit:
+                                case DataType.BitsInByte:
                                     nValue = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos) & nBitMask) >> nShift);
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = nValue.ToString();
                                     break;
 
-                                case DataType.Data_Bit:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nValue = 0;
                                     int nBit1 = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos) & nBitMask) >> nShift);
                                     if (((BitConverter.ToInt16(Regler.aDatentraegerabbild, nRange2) & nBitMask) >> nShift) == 0)
@@ -1493,7 +1493,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = nValue.ToString();
                                     break;
 
-                                case DataType.Data_Bit_255:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nRange == 1)
                                     {
                                         dcDefaults[(a_data[nIndex] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[db_entry.nPos] & 127)).ToString();
@@ -1502,24 +1502,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[db_entry.nPos] & 128)).ToString();
                                     break;
 
-                                case DataType.Data_Unsigned16:
-                                case DataType.Data_Unsigned84:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nValue = (BitConverter.ToUInt16(Regler.aDatentraegerabbild, db_entry.nPos));
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = nValue.ToString();
                                     break;
 
-                                case DataType.Data_Signed_F9_8:
+                                case DataType.ByteTemp:
                                     byte byWert = (Regler.aDatentraegerabbild[db_entry.nPos]);
                                     nValue = ((0 <= byWert) && (byWert <= 234)) ? byWert + -30 : byWert + -285;
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = nValue.ToString();
                                     break;
 
-                                case DataType.Data_Float16_8:
+                                case DataType.ByteRoomRef:
                                     double dValue = ((Regler.aDatentraegerabbild[db_entry.nPos] / 2.0));
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = dValue.ToString();
                                     break;
 
-                                case DataType.Data_Month_Day:
+                                case DataType.DayOfYear:
                                     nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos));
                                     string strDay = "";
 
@@ -1527,12 +1527,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = strDay;
                                     break;
 
-                                case DataType.Data_Text_String:
+                                case DataType.Text:
                                     string strTextParameter = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db_entry.nPos, nOffset).Trim(new char[1]);
                                     dcDefaults[(a_data[nIndex] as IBaseParameter).id] = strTextParameter;
                                     break;
 
-                                case DataType.Data_Hex_String:
+                                case DataType.ByteArray:
                                     // print out the bytes
                                     StringBuilder sb = new StringBuilder(nOffset * 2);
                                     for (int byteIndex = 0; byteIndex < nOffset; byteIndex++)

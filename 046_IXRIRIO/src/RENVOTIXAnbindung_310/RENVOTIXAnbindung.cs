@@ -12,7 +12,6 @@ using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TurboDataSet;
-using Trovis55xxGlobals;
 using IXRIRIO.TV4Interfaces;
 
 
@@ -253,7 +252,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			// Werden konvertierte Werte beim Lesen benötigt?
 			TTV4Action action = ((pDb.getAdditionalValue("OperatingMode") as IOperatingMode).getAction());
 			// Nur, wenn eine Parametertabelle vorhanden ist und die Operation passt
-			if (parameterTable != null && action == (TTV4Action.TV4ActionConvert))
+			if (parameterTable != null && action == (TTV4Action.Convert))
 			{
 				// Hole die konvertierte Parameter-liste
 				convertParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -285,7 +284,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					DB_ENTRY stDbEintrag;
 					// A resolved index goes to the Utility lookup. Otherwise the entry is looked
 					// up by the item's communication item.
-					if(nIndex != -1){stDbEintrag = Trovis5578_3_TV4.Utility.GetXMLData(nIndex, dbSPPTabelle);}
+					if(nIndex != -1){stDbEintrag = Trovis5578_2_TV4.Utility.GetXMLData(nIndex, dbSPPTabelle);}
 					else {stDbEintrag = GetXMLData(a_data[i], dbSPPTabelle);}
 					DataType type = (DataType)int.Parse(stDbEintrag.strType);
 					int upperLimit = 0, lowerLimit = 0, shiftValue = 0, realNPos = 0, xorRealPos = 0, unknownLength = 99999;
@@ -295,9 +294,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					// number. Example: "3" gives shiftValue 3 and mask 0x08.
 					if(stDbEintrag.strSubType != "")
 					{
-						if(type == DataType.ASCII_STRING || type == DataType.HEX_STRING) {upperLimit = int.Parse(stDbEintrag.strSubType);}
-						else if(type == DataType.BOOL_CODED) {lowerLimit = int.Parse(stDbEintrag.strSubType);}
-						else if(type == DataType.PERIOD_VARTBL)
+						if(type == DataType.Text || type == DataType.ByteArray) {upperLimit = int.Parse(stDbEintrag.strSubType);}
+						else if(type == DataType.ByteWMZ1ModeOrTariff) {lowerLimit = int.Parse(stDbEintrag.strSubType);}
+						else if(type == DataType.ErrMsgCodeFrom2Reg)
 						{
 							// "5,300" gives bit 5 (mask 0x20) in the byte at nPos and in a second
 							// byte at position 300, which is held in unknownLength. With no
@@ -316,17 +315,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					int dValue = 0;
 					switch (type)
 					{
-						case DataType.BYTE_UNSIGNED:
-						case DataType.BYTE_SIGNED:
+						case DataType.Byte:
+						case DataType.ByteNoOffset:
 							((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDbEintrag.nPos].ToString();
 							break;
-						case DataType.BOOL_CODED_16:
+						case DataType.BitsInByte:
 							// Reads a 16-bit little-endian word and extracts one bit, so the
 							// result is always 0 or 1.
 							dValue = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
 							a_data[i].Value = dValue.ToString();
 							break;
-						case DataType.PERIOD_VARTBL:
+						case DataType.ErrMsgCodeFrom2Reg:
 							dValue = 0;
 							int b1 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
 							int b2 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
@@ -336,18 +335,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 							if(b2 == 0) {dValue = 2;} else {dValue = b1;}
 							a_data[i].Value = dValue.ToString();
 							break;
-						case DataType.BOOL_CODED:
+						case DataType.ByteWMZ1ModeOrTariff:
 							// Subtype 1 exposes the low 7 bits. Any other subtype exposes only the
 							// top bit, as the raw value 0 or 128, not as 0 or 1.
 							if(lowerLimit == 1) {a_data[i].Value = (Regler.aDatentraegerabbild[stDbEintrag.nPos] & 0x7f).ToString();}
 							else {a_data[i].Value = (Regler.aDatentraegerabbild[stDbEintrag.nPos] & 0x80).ToString();}
 							break;
-						case DataType.WORD_UNSIGNED:
-						case DataType.WORD_MESSWERTZEITPROGR:
+						case DataType.Int16Intel:
+						case DataType.Int16IntelMDBReg:
 							int iValue = BitConverter.ToUInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos );
 							a_data[i].Value = iValue.ToString();
 							break;
-					   case DataType.TEMPERATUR:
+					   case DataType.ByteTemp:
 							int byteValue = Regler.aDatentraegerabbild[stDbEintrag.nPos];
 							// Temperature byte coding: bytes 0..234 mean -30..204. Bytes 235..255
 							// wrap around to -50..-30. Example: 0x50 (80) reads as 50, and 245
@@ -355,12 +354,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 							iValue = ((0 <= byteValue) && (byteValue <= 234)) ? byteValue - 30 : byteValue - 285;
 							a_data[i].Value = iValue.ToString();
 							break;
-						case DataType.HALBSCHRITTRUNDEN:
+						case DataType.ByteRoomRef:
 							// One byte holds twice the value. Example: 45 reads as 22.5.
 							double dblValue = (((int)Regler.aDatentraegerabbild[stDbEintrag.nPos]) / 2.0);
 							a_data[i].Value = dblValue.ToString();
 							break;
-						case DataType.DATEDIVDAY:
+						case DataType.DayOfYear:
 							iValue = BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos );
 							string time = "";
 							// The high byte is the month and the low byte is the day. The value is
@@ -369,13 +368,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 							SetDayOfYear( (iValue >> 8) & 0x00FF, iValue & 0x00FF, ref time);
 							a_data[i].Value = time;
 							break;
-						case DataType.ASCII_STRING:
+						case DataType.Text:
 							// The field is fixed-length (subtype bytes). Trailing NUL padding is
 							// trimmed off.
 							string outputString = Encoding.ASCII.GetString( Regler.aDatentraegerabbild, stDbEintrag.nPos, upperLimit ).Trim('\0');
 							a_data[i].Value = outputString;
 							break;
-						case DataType.HEX_STRING:
+						case DataType.ByteArray:
 							// Each byte becomes two uppercase hex digits, high nibble first.
 							// Example: 0x3C gives "3C".
 							StringBuilder strOutputBuilder = new StringBuilder(upperLimit*2);
@@ -398,7 +397,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			IBaseParameter paramToBeCopied;
 			int userModus = ((IOperatingMode)(a_data[0].database.getAdditionalValue("OperatingMode"))).getUserLevel();
 			TTV4Action operMode = ((IOperatingMode)a_data[0].database.getAdditionalValue("OperatingMode")).getAction();
-			TParameterFlags fehlerFlags = TParameterFlags.paraError00FlagsMask | TParameterFlags.paraErrorOutOfRange | TParameterFlags.paraIsDirty;
+			TParameterFlags fehlerFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit | TParameterFlags.FlagRangeError;
 			// Collects the communication items already handled, so that duplicate tree entries for
 			// the same controller position are skipped.
 			List<int> verarbeiteteParameter = new List<int>();
@@ -420,9 +419,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 						int upperLimit = 0, lowerLimit = 0, shiftValue = 0, realNPos = 0, xorRealPos = 0, unknownLength = 99999;
 						if(stDbEintrag.strSubType != "")
 						{
-							if(type == DataType.ASCII_STRING || type == DataType.HEX_STRING) {upperLimit = int.Parse(stDbEintrag.strSubType); }
-							else if(type == DataType.BOOL_CODED) {lowerLimit = int.Parse(stDbEintrag.strSubType);}
-							else if(type == DataType.PERIOD_VARTBL)
+							if(type == DataType.Text || type == DataType.ByteArray) {upperLimit = int.Parse(stDbEintrag.strSubType); }
+							else if(type == DataType.ByteWMZ1ModeOrTariff) {lowerLimit = int.Parse(stDbEintrag.strSubType);}
+							else if(type == DataType.ErrMsgCodeFrom2Reg)
 							{
 								int xorPos = stDbEintrag.strSubType.IndexOf(',');
 								unknownLength = int.Parse(stDbEintrag.strSubType.Substring(xorPos+1));
@@ -451,9 +450,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 							{
 								IEnumerable<ITreeItem> communicationValueEnumerabe = communicationParameter.Where(x => x.Value == paramToBeCopied.Value);
 								IEnumerable<ITreeItem> modusEnumerable1 = communicationParameter.Where(x => (int)(x.parameterFlags & fehlerFlags) == 0);
-								IEnumerable<ITreeItem> modusEnumerable2 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.paraHotHide) == 0);
-								IEnumerable<ITreeItem> modusEnumerable3 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.paraHideMask) == (int)(TParameterFlags.paraHideMask));
-								if(operMode == TTV4Action.TV4ActionImport || operMode == TTV4Action.TV4ActionPrint)
+								IEnumerable<ITreeItem> modusEnumerable2 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.FlagHide) == 0);
+								IEnumerable<ITreeItem> modusEnumerable3 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.FlagVisible) == (int)(TParameterFlags.FlagVisible));
+								if(operMode == TTV4Action.Convert || operMode == TTV4Action.ImportExport)
 								{
 									// Beim Importieren werden die doppelten xml-Werte auf die gleiche im Datensatz gesetzt
 									if(modusEnumerable1.Count() == communicationParameter.Count()) 
@@ -495,9 +494,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 							{	// abzugleichen
 								IEnumerable<ITreeItem> communicationValueEnumerabe = communicationParameter.Where(x => x.Value == paramToBeCopied.Value);
 								IEnumerable<ITreeItem> modusEnumerable1 = communicationParameter.Where(x => (int)(x.parameterFlags & fehlerFlags) == 0);
-								IEnumerable<ITreeItem> modusEnumerable2 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.paraHotHide) == 0);
-								IEnumerable<ITreeItem> modusEnumerable3 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.paraHideMask) == (int)(TParameterFlags.paraHideMask));
-								if(operMode == TTV4Action.TV4ActionImport)
+								IEnumerable<ITreeItem> modusEnumerable2 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.FlagHide) == 0);
+								IEnumerable<ITreeItem> modusEnumerable3 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.FlagVisible) == (int)(TParameterFlags.FlagVisible));
+								if(operMode == TTV4Action.Convert)
 								{
 									// Doppelten Parameter verarbeiten
 									paramToBeCopied = (modusEnumerable2.Count() != 0) ? (IBaseParameter)modusEnumerable2.First() : (IBaseParameter)communicationParameter.First();
@@ -516,8 +515,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 								IEnumerable<ITreeItem> communicationValueEnumerabe = communicationParameter.Where(x => x.Value == paramToBeCopied.Value);
 								// Prüfung nach Fehlerflags
 								IEnumerable<ITreeItem> modusEnumerable1 = communicationParameter.Where(x => (int)(x.parameterFlags & fehlerFlags) == 0);
-								IEnumerable<ITreeItem> modusEnumerable2 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.paraHotHide) == 0);
-								IEnumerable<ITreeItem> modusEnumerable3 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.paraHideMask) == (int)(TParameterFlags.paraHideMask));
+								IEnumerable<ITreeItem> modusEnumerable2 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.FlagHide) == 0);
+								IEnumerable<ITreeItem> modusEnumerable3 = communicationParameter.Where(x => (int)(x.parameterFlags & TParameterFlags.FlagVisible) == (int)(TParameterFlags.FlagVisible));
 								paramToBeCopied = (IBaseParameter)communicationParameter.First();
 								verarbeiteteParameter.Add(iIndex);
 							}
@@ -527,8 +526,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 						{
 							switch (type)
 							{
-								case DataType.BYTE_UNSIGNED:
-								case DataType.BYTE_SIGNED:
+								case DataType.Byte:
+								case DataType.ByteNoOffset:
 									try 
 									{
 										invProtAlarm00 = Convert.ToByte(paramToBeCopied.intValue);
@@ -537,7 +536,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 									catch (OverflowException e) 
 									{ 
 										/* Codierten Parameter mit Wert über einem Byte aufteilen */
-										if(operMode == TTV4Action.TV4ActionExport && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 0xff) 
+										if(operMode == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 0xff) 
 										{ int decompChannel6Value = 0;
 											if(paramToBeCopied.intValue >= 0x1000)
 											{
@@ -560,7 +559,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 										Regler.aDatentraegerabbild[stDbEintrag.nPos] = invProtAlarm00;
 									}
 									break;
-								case DataType.BOOL_CODED_16:
+								case DataType.BitsInByte:
 									// Bits above 7 lie in the second byte, so the word is rebuilt
 									// little-endian, the bit is cleared and then set, and both
 									// bytes are written back. Other bits in the word are kept.
@@ -585,7 +584,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 										Regler.aDatentraegerabbild[stDbEintrag.nPos] |= (byte)(invProtAlarm00 << shiftValue);
 									}
 									break;
-								case DataType.PERIOD_VARTBL:
+								case DataType.ErrMsgCodeFrom2Reg:
 									/*          -1: unbekannter Zustand
 									 *           0: Geschlossen 
 									 *           1: Offen
@@ -643,7 +642,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 										Regler.aDatentraegerabbild[unknownLength] |= (byte)(b2Value << shiftValue);
 									}
 									break;
-								case DataType.BOOL_CODED:
+								case DataType.ByteWMZ1ModeOrTariff:
 									if(lowerLimit == 1)
 									{
 										// Subtype 1 keeps the top bit and replaces the low 7.
@@ -658,12 +657,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 										Regler.aDatentraegerabbild[stDbEintrag.nPos] |= Convert.ToByte(paramToBeCopied.intValue);
 									}
 									break;
-								case DataType.WORD_UNSIGNED:
-								case DataType.WORD_MESSWERTZEITPROGR:
+								case DataType.Int16Intel:
+								case DataType.Int16IntelMDBReg:
 									UInt16 invProtAlarm01 = Convert.ToUInt16(paramToBeCopied.intValue);
 									Array.Copy( BitConverter.GetBytes(invProtAlarm01), 0, Regler.aDatentraegerabbild, stDbEintrag.nPos, 2);
 									break;
-							   case DataType.TEMPERATUR:
+							   case DataType.ByteTemp:
 									int invProtTemp = Convert.ToInt16(paramToBeCopied.intValue);
 									// The inverse of the read coding. -30..204 becomes +30, for
 									// example 20 -> 50. Anything else becomes +285, for example
@@ -672,19 +671,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 									int codeTemp = ((-30 <= invProtTemp) && (invProtTemp <= 204)) ? invProtTemp + 30 : invProtTemp + 285;
 									Regler.aDatentraegerabbild[stDbEintrag.nPos] = Convert.ToByte(codeTemp);
 									break;
-								case DataType.HALBSCHRITTRUNDEN:
+								case DataType.ByteRoomRef:
 									// Doubles and truncates toward zero. Example: 22.5 -> 45, and
 									// 22.7 -> 45.
 									int wholeSteps = (int)(paramToBeCopied.doubleValue * 2.0);
 									Regler.aDatentraegerabbild[stDbEintrag.nPos] = Convert.ToByte(wholeSteps);
 									break;
-								case DataType.DATEDIVDAY:
+								case DataType.DayOfYear:
 									// Only the low two bytes of the returned int are copied, which
 									// gives day in the low byte and month in the high byte.
 									int datensatzFormat = GetDate( paramToBeCopied.Value );
 									Array.Copy( BitConverter.GetBytes(datensatzFormat), 0, Regler.aDatentraegerabbild, stDbEintrag.nPos, 2);
 									break;
-								case DataType.ASCII_STRING:
+								case DataType.Text:
 									Byte[] tempByteOutput = Encoding.ASCII.GetBytes(paramToBeCopied.Value);
 									int n;
 									// Writes exactly upperLimit bytes. Longer text is cut off, and
@@ -693,7 +692,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 										Regler.aDatentraegerabbild[stDbEintrag.nPos+n] = (n < tempByteOutput.Length) ? tempByteOutput[n] : (byte)0;
 									}
 									break;
-								case DataType.HEX_STRING:
+								case DataType.ByteArray:
 									int k = paramToBeCopied.Value.Length;
 									string hexString = paramToBeCopied.Value;
 									// Pads the hex text on the right with '0' up to two digits per
@@ -727,9 +726,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					int upperLimit = 0, lowerLimit = 0, shiftValue = 0, realNPos = 0, xorRealPos = 0, unknownLength = 99999;
 					if(stDbEintrag.strSubType != "")
 					{
-						if(type == DataType.ASCII_STRING || type == DataType.HEX_STRING) {upperLimit = int.Parse(stDbEintrag.strSubType); }
-						else if(type == DataType.BOOL_CODED) {lowerLimit = int.Parse(stDbEintrag.strSubType);}
-						else if(type == DataType.PERIOD_VARTBL)
+						if(type == DataType.Text || type == DataType.ByteArray) {upperLimit = int.Parse(stDbEintrag.strSubType); }
+						else if(type == DataType.ByteWMZ1ModeOrTariff) {lowerLimit = int.Parse(stDbEintrag.strSubType);}
+						else if(type == DataType.ErrMsgCodeFrom2Reg)
 						{
 							int xorPos = stDbEintrag.strSubType.IndexOf(',');
 							unknownLength = int.Parse(stDbEintrag.strSubType.Substring(xorPos+1));
@@ -748,12 +747,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					{
 						switch (type)
 						{
-							case DataType.BYTE_UNSIGNED:
-							case DataType.BYTE_SIGNED:
+							case DataType.Byte:
+							case DataType.ByteNoOffset:
 								invProtAlarm00 = Convert.ToByte(a_data.intValue);
 								Regler.aDatentraegerabbild[stDbEintrag.nPos] = invProtAlarm00;
 								break;
-							case DataType.BOOL_CODED_16:
+							case DataType.BitsInByte:
 								if(shiftValue > 7)
 								{	/* 16-Bit */
 									int tempCodedWert = 0;
@@ -772,7 +771,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 									Regler.aDatentraegerabbild[stDbEintrag.nPos] |= (byte)(invProtAlarm00 << shiftValue);
 								}
 								break;
-							case DataType.PERIOD_VARTBL:
+							case DataType.ErrMsgCodeFrom2Reg:
 								/*          -1: unbekannter Zustand
 								 *           0: Geschlossen 
 								 *           1: Offen
@@ -825,7 +824,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 									Regler.aDatentraegerabbild[unknownLength] |= (byte)(b2Value << shiftValue);
 								}
 								break;
-							case DataType.BOOL_CODED:
+							case DataType.ByteWMZ1ModeOrTariff:
 								if(lowerLimit == 1)
 								{
 									Regler.aDatentraegerabbild[stDbEintrag.nPos] &= 0x80;
@@ -837,32 +836,32 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 									Regler.aDatentraegerabbild[stDbEintrag.nPos] |= Convert.ToByte(a_data.intValue);
 								}
 								break;
-							case DataType.WORD_UNSIGNED:
-							case DataType.WORD_MESSWERTZEITPROGR:
+							case DataType.Int16Intel:
+							case DataType.Int16IntelMDBReg:
 								UInt16 invProtAlarm01 = Convert.ToUInt16(a_data.intValue);
 								Array.Copy( BitConverter.GetBytes(invProtAlarm01), 0, Regler.aDatentraegerabbild, stDbEintrag.nPos, 2);
 								break;
-						   case DataType.TEMPERATUR:
+						   case DataType.ByteTemp:
 								int invProtTemp = Convert.ToInt16(a_data.intValue);
 								int codeTemp = ((-30 <= invProtTemp) && (invProtTemp <= 204)) ? invProtTemp + 30 : invProtTemp + 285;
 								Regler.aDatentraegerabbild[stDbEintrag.nPos] = Convert.ToByte(codeTemp);
 								break;
-							case DataType.HALBSCHRITTRUNDEN:
+							case DataType.ByteRoomRef:
 								int wholeSteps = (int)(a_data.doubleValue * 2.0);
 								Regler.aDatentraegerabbild[stDbEintrag.nPos] = Convert.ToByte( wholeSteps );
 								break;
-							case DataType.DATEDIVDAY:
+							case DataType.DayOfYear:
 								int datensatzFormat = GetDate( a_data.Value );
 								Array.Copy( BitConverter.GetBytes(datensatzFormat), 0, Regler.aDatentraegerabbild, stDbEintrag.nPos, 2);
 								break;
-							case DataType.ASCII_STRING:
+							case DataType.Text:
 								Byte[] tempByteOutput = Encoding.ASCII.GetBytes(a_data.Value);
 								int n;
 								for( n = 0; n < upperLimit; n++ ) {
 									Regler.aDatentraegerabbild[stDbEintrag.nPos+n] = (n < tempByteOutput.Length) ? tempByteOutput[n] : (byte)0;
 								}
 								break;
-							case DataType.HEX_STRING:
+							case DataType.ByteArray:
 								int i = a_data.Value.Length;
 								string hexString = a_data.Value;
 								for( ; i < upperLimit*2; i++) { hexString += "0"; }
@@ -949,8 +948,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					COStruct stCOVerriegelung = stCOPAVerriegelungen.astCOs[anzpacos];
 					// bSichtbar == 1 hides the CO directory. The same value sets paraHideMask on
 					// all of its FBs and parameters.
-					if(stCOVerriegelung.bSichtbar == 1) {a_data[appIndex].directoryFlags |= TDirectoryFlags.dirIsInvisible;}
-					else {a_data[appIndex].directoryFlags &= ~TDirectoryFlags.dirIsInvisible;}
+					if(stCOVerriegelung.bSichtbar == 1) {a_data[appIndex].directoryFlags |= TDirectoryFlags.FlagVisible;}
+					else {a_data[appIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;}
 					appIndex++;
 					// prüfe Verriegelungen
 					nIndex = Convert.ToInt32(a_data[appIndex].name);	// CO-Typ
@@ -958,16 +957,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					for(anzfbs = 0; anzfbs < stCOVerriegelung.nFBAnzahl; anzfbs++)
 					{
 						// prüfe Funktionsbausteine
-						if(stCOVerriegelung.bSichtbar == 1) {a_data[appIndex].parameterFlags |= TParameterFlags.paraHideMask;}
-						else {a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHideMask;}
+						if(stCOVerriegelung.bSichtbar == 1) {a_data[appIndex].parameterFlags |= TParameterFlags.FlagVisible;}
+						else {a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagVisible;}
 						FBStruct stFBVerriegelung = stCOVerriegelung.astFBs[anzfbs];				
 						if(stFBVerriegelung.bSichtbar == 1) 
 						{
-							a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHotHide;
+							a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagHide;
 						}
 						else 
 						{
-							a_data[appIndex].parameterFlags |= TParameterFlags.paraHotHide;
+							a_data[appIndex].parameterFlags |= TParameterFlags.FlagHide;
 						}
 						// Skips the FB entry and the one following it. From here the FB's
 						// parameters begin.
@@ -977,19 +976,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 						{
 							while(a_data[appIndex].name != "FBPARAMETERENDE")
 							{
-								if(stCOVerriegelung.bSichtbar == 1) {a_data[appIndex].parameterFlags |= TParameterFlags.paraHideMask;}
-								else {a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHideMask;}
+								if(stCOVerriegelung.bSichtbar == 1) {a_data[appIndex].parameterFlags |= TParameterFlags.FlagVisible;}
+								else {a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagVisible;}
 								// Sonderfall CO-Typ 6, FB 27: 8 Parameter abhängig von Parameter 20802
 								if(nIndex == 6 && anzfbs == 26) 
 								{
 									// Consumes 8 entries at once. The marker check only runs again
 									// after these 8.
 									for(int i = 0; i < 8; i++) {
-										if(parameterProtAusg00.intValue == 1) {a_data[appIndex++].parameterFlags &= ~TParameterFlags.paraHotHide;}
-										else {a_data[appIndex++].parameterFlags |= TParameterFlags.paraHotHide;}
+										if(parameterProtAusg00.intValue == 1) {a_data[appIndex++].parameterFlags &= ~TParameterFlags.FlagHide;}
+										else {a_data[appIndex++].parameterFlags |= TParameterFlags.FlagHide;}
 									}
 								}
-								else {a_data[appIndex++].parameterFlags |= TParameterFlags.paraHotHide;}
+								else {a_data[appIndex++].parameterFlags |= TParameterFlags.FlagHide;}
 							}
 							appIndex++;
 						}
@@ -997,10 +996,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 						{
 							for(anzparams = 0; anzparams < stFBVerriegelung.nFBParameterAnzahl; anzparams++)
 							{
-								if(stCOVerriegelung.bSichtbar == 1) {a_data[appIndex].parameterFlags |= TParameterFlags.paraHideMask;}
-								else {a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHideMask;}
+								if(stCOVerriegelung.bSichtbar == 1) {a_data[appIndex].parameterFlags |= TParameterFlags.FlagVisible;}
+								else {a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagVisible;}
 								//----
-								if(stFBVerriegelung.aFBParameterSichtbar[anzparams] == 1) {a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHotHide;}
+								if(stFBVerriegelung.aFBParameterSichtbar[anzparams] == 1) {a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagHide;}
 								else
 								{
 									// For CO type 4, FB index 12, the output limit parameters stay
@@ -1012,10 +1011,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 										List<int> alleAusgangParameter = new List<int>(new int[]{635,636,637,638,639,640,641,670,671,672,673});
 										if(alleAusgangParameter.Contains((a_data[appIndex] as IBaseParameter).id))
 										{
-											a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHideMask;
+											a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 										}
 									}
-									a_data[appIndex].parameterFlags |= TParameterFlags.paraHotHide;
+									a_data[appIndex].parameterFlags |= TParameterFlags.FlagHide;
 								}
 								appIndex++;
 							}
@@ -1033,13 +1032,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 				{
 					// prüfe Anlagenobjekt
 					PAStruct stPAVerriegelung = stCOPAVerriegelungen.astPAs[anzpacos];
-					if(stPAVerriegelung.bSichtbar == 1) {a_data[appIndex].directoryFlags |= TDirectoryFlags.dirIsInvisible;}
-					else {a_data[appIndex].directoryFlags &= ~TDirectoryFlags.dirIsInvisible;}
+					if(stPAVerriegelung.bSichtbar == 1) {a_data[appIndex].directoryFlags |= TDirectoryFlags.FlagVisible;}
+					else {a_data[appIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;}
 					appIndex++;
 					//very special case: Verteiler
 					if(Convert.ToInt32(a_data[appIndex].name) == 5)
 					{
-						a_data[appIndex - 1].directoryFlags |= TDirectoryFlags.dirIsInvisible;
+						a_data[appIndex - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
 					}
 					appIndex++;
 					// prüfe Verriegelungen
@@ -1051,14 +1050,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 						// reset to the default, clamped to min/max.
 						if(stPAVerriegelung.bSichtbar == 1 && stPAVerriegelung.aPAParameterSichtbar[anzparams] == 1)
 						{
-							a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHotHide;
-							a_data[appIndex].parameterFlags |= TParameterFlags.paraHideMask;
+							a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagHide;
+							a_data[appIndex].parameterFlags |= TParameterFlags.FlagVisible;
 						}
 						else
 						{
-							a_data[appIndex].parameterFlags |= TParameterFlags.paraHotHide;
-							a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHideMask;
-							TParameterFlags errorOutOfRangeFlag = TParameterFlags.paraError00FlagsMask | TParameterFlags.paraErrorOutOfRange;
+							a_data[appIndex].parameterFlags |= TParameterFlags.FlagHide;
+							a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+							TParameterFlags errorOutOfRangeFlag = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 							// Dummy entries have no communication item and would fail Int32.Parse.
 							if(a_data[appIndex].name != "PAPARAMETERDUMMY")
 							{
@@ -1067,13 +1066,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 								{
 									if(nIndex == aDoppelteSDCEintraegeMitAndererRange[i])
 									{
-										a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHideMask;
+										a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 										// Bit 0 of the flags is the condition checked before
 										// resetting. Only flagged entries are reset.
 										if(((int)(a_data[appIndex].parameterFlags) & 0x1) == 1)
 										{
 											a_data[appIndex].parameterFlags &= ~errorOutOfRangeFlag;
-											a_data[appIndex].parameterFlags &= ~TParameterFlags.paraIsDirty;
+											a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagRangeError;
 											a_data[appIndex].Value = a_data[appIndex].defaultValue;
 											if( Double.Parse(a_data[appIndex].Value) < a_data[appIndex].minValue) 
 											{
@@ -1100,8 +1099,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 				// Each time program is the next entry whose runtime type name contains
 				// "DIRECTORYTABLE". 1 hides it.
 				while(!(a_data[appIndex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))){appIndex++;}
-				if(aSichtZPs[nIndex] == 1) {a_data[appIndex].directoryFlags |= TDirectoryFlags.dirIsInvisible;}
-				else {a_data[appIndex].directoryFlags &= ~TDirectoryFlags.dirIsInvisible;}
+				if(aSichtZPs[nIndex] == 1) {a_data[appIndex].directoryFlags |= TDirectoryFlags.FlagVisible;}
+				else {a_data[appIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;}
 				appIndex++;
 			}
 			//---------------------------------------
@@ -1113,8 +1112,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			// Sichbarkeit eintragen
 			for(nIndex = 0; nIndex < Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems-1; nIndex++)
 			{
-				if(aSichtHBs[nIndex] == 1) {a_data[appIndex].parameterFlags |= TParameterFlags.paraHideMask;}
-				else {a_data[appIndex].parameterFlags &= ~TParameterFlags.paraHideMask;}
+				if(aSichtHBs[nIndex] == 1) {a_data[appIndex].parameterFlags |= TParameterFlags.FlagVisible;}
+				else {a_data[appIndex].parameterFlags &= ~TParameterFlags.FlagVisible;}
 				appIndex++;
 			}
 			// wandlung
@@ -1148,10 +1147,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			// Start state: the groups at +12 and +16 are hot-hidden but not masked.
 			for(int i = 0; i < 4; i++)
 			{
-				a_data[appIndex + 12 + i].parameterFlags |= TParameterFlags.paraHotHide;
-				a_data[appIndex + 12 + i].parameterFlags &= ~TParameterFlags.paraHideMask;
-				a_data[appIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.paraHotHide;
-				a_data[appIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.paraHideMask;
+				a_data[appIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+				a_data[appIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+				a_data[appIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+				a_data[appIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 			}
 			//
 			// ################################ calc invisibility #####################################################
@@ -1160,10 +1159,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			{
 				for(int i = 0; i < 4; i++)
 				{
-					a_data[appIndex + 12 + i].parameterFlags |= TParameterFlags.paraHotHide;
-					a_data[appIndex + 12 + i].parameterFlags &= ~TParameterFlags.paraHideMask;
-					a_data[appIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.paraHotHide;
-					a_data[appIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.paraHideMask;
+					a_data[appIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[appIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[appIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[appIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 			// make setpoint-parameter visible	
@@ -1174,10 +1173,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					// The group at +12 takes the flags of the group at +8, and +8 is hidden.
 					// Example: if +8 is visible, +12 becomes visible and +8 is hidden.
 					a_data[appIndex + 12 + i].parameterFlags = a_data[appIndex + 8 + i].parameterFlags;
-					a_data[appIndex + 8 + i].parameterFlags |= TParameterFlags.paraHotHide;
-					a_data[appIndex + 8 + i].parameterFlags &= ~TParameterFlags.paraHideMask;
-					a_data[appIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.paraHotHide;
-					a_data[appIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.paraHideMask;
+					a_data[appIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[appIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[appIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[appIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 			// make setpoint revers-parameter visible
@@ -1188,10 +1187,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					// The group at +16 takes over the flags of +8. If the previous condition also
 					// held, +8 has already been hidden, so the hidden state is copied.
 					a_data[appIndex + 12 + 4 + i].parameterFlags = a_data[appIndex + 8 + i].parameterFlags;
-					a_data[appIndex + 8 + i].parameterFlags |= TParameterFlags.paraHotHide;
-					a_data[appIndex + 8 + i].parameterFlags &= ~TParameterFlags.paraHideMask;
-					a_data[appIndex + 12 + i].parameterFlags |= TParameterFlags.paraHotHide;
-					a_data[appIndex + 12 + i].parameterFlags &= ~TParameterFlags.paraHideMask;
+					a_data[appIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[appIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[appIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[appIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 		}
@@ -1205,13 +1204,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			try
 			{
 				int pn = int.Parse(a_data[ni].communicationItem);
-				TParameterFlags errorOutOfRangeFlag = TParameterFlags.paraError00FlagsMask | TParameterFlags.paraErrorOutOfRange;
+				TParameterFlags errorOutOfRangeFlag = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 				foreach(int sdcEntry in aSDCEintraegeFBParameterOhneRangeError)
 				{
 					if(pn == sdcEntry && (((int)(a_data[ni].parameterFlags) & 0x1) == 1)) 
 					{
 						a_data[ni].parameterFlags &= ~errorOutOfRangeFlag;
-						a_data[ni].parameterFlags &= ~TParameterFlags.paraIsDirty;
+						a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
 					}
 				}			
 			}
@@ -1234,7 +1233,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			{
 				TTV4Action operatingMode =
 					((IOperatingMode)pDb.getAdditionalValue("OperatingMode")).getAction();
-				if ( operatingMode == TTV4Action.TV4ActionLevelNumberAction )
+				if ( operatingMode == TTV4Action.Convert )
 				{
 					/* Try to get registered conversion parameters */
 					convertParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -1269,14 +1268,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 						/* kein Index? */
 						if(nIndex == -1 && a_data[i].communicationItem == null){continue;}
 						DB_ENTRY stDbEintrag;
-						if(nIndex != -1){stDbEintrag = Trovis5578_3_TV4.Utility.GetXMLData(nIndex, dbSPPTabelle);}
+						if(nIndex != -1){stDbEintrag = Trovis5578_2_TV4.Utility.GetXMLData(nIndex, dbSPPTabelle);}
 						else { stDbEintrag = GetXMLData(a_data[i], dbSPPTabelle); }
 						DataType type = (DataType)int.Parse(stDbEintrag.strType);
 						int upperLimit = 0, lowerLimit = 0, shiftValue = 0, realNPos = 0, xorRealPos = 0, unknownLength = 99999;
 						if(stDbEintrag.strSubType != "") {
-							if(type == DataType.ASCII_STRING || type == DataType.HEX_STRING) {upperLimit = int.Parse(stDbEintrag.strSubType);}
-							else if(type == DataType.BOOL_CODED) {lowerLimit = int.Parse(stDbEintrag.strSubType);}
-							else if(type == DataType.PERIOD_VARTBL) {
+							if(type == DataType.Text || type == DataType.ByteArray) {upperLimit = int.Parse(stDbEintrag.strSubType);}
+							else if(type == DataType.ByteWMZ1ModeOrTariff) {lowerLimit = int.Parse(stDbEintrag.strSubType);}
+							else if(type == DataType.ErrMsgCodeFrom2Reg) {
 								int xorPos = stDbEintrag.strSubType.IndexOf(',');
 								unknownLength = int.Parse(stDbEintrag.strSubType.Substring(xorPos+1));
 								shiftValue = int.Parse(stDbEintrag.strSubType.Substring(0, xorPos));
@@ -1289,50 +1288,50 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 						}
 						int dValue = 0;
 						switch (type) {
-							case DataType.BYTE_UNSIGNED:
-							case DataType.BYTE_SIGNED:
+							case DataType.Byte:
+							case DataType.ByteNoOffset:
 								dcDefaults[((IBaseParameter)a_data[i]).id] = Regler.aDatentraegerabbild[stDbEintrag.nPos].ToString();
 								break;
-							case DataType.BOOL_CODED_16:
+							case DataType.BitsInByte:
 								dValue = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
 								dcDefaults[((IBaseParameter)a_data[i]).id] = dValue.ToString();
 								break;
-							case DataType.PERIOD_VARTBL:
+							case DataType.ErrMsgCodeFrom2Reg:
 								dValue = 0;
 								int b1 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
 								int b2 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
 								if(b2 == 0) {dValue = 2;} else {dValue = b1;}
 								dcDefaults[((IBaseParameter)a_data[i]).id] = dValue.ToString();
 								break;
-							case DataType.BOOL_CODED:
+							case DataType.ByteWMZ1ModeOrTariff:
 								if(lowerLimit == 1) {dcDefaults[((IBaseParameter)a_data[i]).id] = (Regler.aDatentraegerabbild[stDbEintrag.nPos] & 0x7f).ToString();}
 								else {dcDefaults[((IBaseParameter)a_data[i]).id] = (Regler.aDatentraegerabbild[stDbEintrag.nPos] & 0x80).ToString();}
 								break;
-							case DataType.WORD_UNSIGNED:
-							case DataType.WORD_MESSWERTZEITPROGR:
+							case DataType.Int16Intel:
+							case DataType.Int16IntelMDBReg:
 								int iValue = BitConverter.ToUInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos );
 								dcDefaults[((IBaseParameter)a_data[i]).id] = iValue.ToString();
 								break;
-						   case DataType.TEMPERATUR:
+						   case DataType.ByteTemp:
 								int byteValue = Regler.aDatentraegerabbild[stDbEintrag.nPos];
 								iValue = ((0 <= byteValue) && (byteValue <= 234)) ? byteValue - 30 : byteValue - 285;
 								dcDefaults[((IBaseParameter)a_data[i]).id] = iValue.ToString();
 								break;
-							case DataType.HALBSCHRITTRUNDEN:
+							case DataType.ByteRoomRef:
 								double dblValue = (((int)Regler.aDatentraegerabbild[stDbEintrag.nPos]) / 2.0);
 								dcDefaults[((IBaseParameter)a_data[i]).id] = dblValue.ToString();
 								break;
-							case DataType.DATEDIVDAY:
+							case DataType.DayOfYear:
 								iValue = BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos );
 								string time = "";
 								SetDayOfYear( (iValue >> 8) & 0x00FF, iValue & 0x00FF, ref time);
 								dcDefaults[((IBaseParameter)a_data[i]).id] = time;
 								break;
-							case DataType.ASCII_STRING:
+							case DataType.Text:
 								string outputString = Encoding.ASCII.GetString( Regler.aDatentraegerabbild, stDbEintrag.nPos, upperLimit ).Trim('\0');
 								dcDefaults[((IBaseParameter)a_data[i]).id] = outputString;
 								break;
-							case DataType.HEX_STRING:
+							case DataType.ByteArray:
 								StringBuilder strOutputBuilder = new StringBuilder(upperLimit*2);
 								for( int j = 0; j < upperLimit; j++ ) {
 									byte refHexByte = Regler.aDatentraegerabbild[j+stDbEintrag.nPos];

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.Internal.Parser;
 
 
 

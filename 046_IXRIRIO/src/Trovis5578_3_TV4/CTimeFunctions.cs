@@ -8,8 +8,8 @@ using Trovis55xxGUIs = IXRIRIO.Trovis55xxGUIs;
 
 namespace IXRIRIO.Trovis5578_3_TV4;
 
-using static IXRIRIO.Trovis5578_3_TV4.CGlobals;
-using static IXRIRIO.Trovis5578_3_TV4.Utility;
+using static IXRIRIO.Trovis5575_TV4.CGlobals;
+using static IXRIRIO.Trovis5578_2_TV4.Utility;
 
 public static class CTimeFunctions
 {
