@@ -365,7 +365,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             XmlDocument doc = new XmlDocument();
             // The SDC XML file is loaded from the folder one level above the module directory.
-            doc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\.." + "\\" + sdc_filename);
+            doc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + sdc_filename);
             XmlNode rootNode = doc.DocumentElement;
 
             // Finds the device list entry whose Topic matches, then reads its Tabelle name. That
