@@ -1,4 +1,5 @@
 extern alias Trovis5578_2;
+extern alias Trovis5578_3;
 
 using System;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ using _55xx;
 using Xunit;
 using RENVOTIX_300 = Trovis5578_2::IXRIRIO.Trovis5578_2_TV4.RENVOTIX_300;
 using RENVOTIXAnbindung300 = Trovis5578_2::IXRIRIO.RENVOTIXAnbindung_300.RENVOTIXAnbindung;
+using RENVOTIXAnbindung310 = Trovis5578_3::IXRIRIO.RENVOTIXAnbindung_310.RENVOTIXAnbindung;
 
 namespace IXRIRIO.Tests
 {
@@ -220,6 +222,37 @@ namespace IXRIRIO.Tests
             p(231).Value = "30";
             Assert.True(p(231).postEdit(null));
             Assert.Equal("5:30", p(232).Value);
+        }
+
+        [Fact]
+        public void theImageOfThe5578_3IsItsTreeIn8192BytesAndIsReadBack()
+        {
+            load("Trovis5578_3");
+            setDeviceValues();
+            Dictionary<int, DB_ENTRY> spp = CommonFunctions.SPPDictionaryErzeugen(m_strModuleDirectory, "5578_3", "310");
+            RENVOTIXAnbindung310.Reglerabbild controller = new RENVOTIXAnbindung310.Reglerabbild(1);
+
+            RENVOTIXAnbindung310.ReglerAbbildGenerieren(tree(), controller, spp);
+
+            byte[] image = AppDatenaustausch.GetAbbildFromCompressedString(storeAsParameter9999(controller.aDatentraegerabbild, 310));
+            Assert.Equal(8192, image.Length);
+            Assert.Equal(310, BitConverter.ToUInt16(image, 2000));
+            Assert.Equal(4096, BitConverter.ToUInt16(image, 40));
+            Assert.Equal(9, image[8190]);
+            Assert.Equal(1 << 2, BitConverter.ToInt16(image, 6200) & (1 << 2));
+            image[4200] = 240; // -45 degrees
+            image[4300] |= 1 << 2; // both bits set: not selected
+            controller.aDatentraegerabbild = image;
+            setDeviceValues();
+            p(101).Value = "0";
+
+            RENVOTIXAnbindung310.ParameterWerteAuslesen(tree(), controller, spp);
+
+            Assert.Equal("-45", p(100).Value);
+            Assert.Equal(21.5, p(101).doubleValue);
+            Assert.Equal("1", p(102).Value);
+            Assert.Equal("Haus 7", p(103).Value);
+            Assert.Equal("45", p(105).Value);
         }
     }
 }

@@ -222,7 +222,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			if(datensatzFilename == null) {datensatzFilename = stTreeItem.getCommunicationParameterValue("DatabaseFile") + ".xml";}
 			string topic = stTreeItem.getCommunicationParameterValue("Topic");
 			XmlDocument xmlDocument = new XmlDocument();
-			xmlDocument.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + datensatzFilename);
+			xmlDocument.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + datensatzFilename);
 			XmlElement root = xmlDocument.DocumentElement;
 			// Looks up the device list entry whose Topic matches. Its Tabelle text names the
 			// element type that holds the parameter positions.
