@@ -525,10 +525,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     if (nSPP == aDoppelteSDCEintraegeMitAndererRange[i1])
                                     {
                                         paramBel = false;
-                                        if ((a_data[ni].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit)) != 0)
+                                        if ((a_data[ni].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                         {
                                             a_data[ni].Value = a_data[ni].defaultValue;
-                                            a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit);
+                                            a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                         }
 
                                         // The first occurrence of a duplicated SPP is only
@@ -1213,10 +1213,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
                                 a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
-                                if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit)) != 0)
+                                if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                 {
                                     a_data[i].Value = a_data[i].defaultValue;
-                                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit);
+                                    a_data[i].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                 }
                                 i++;
                             }
@@ -1271,7 +1271,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         a_data[i].parameterFlags |= (TParameterFlags.FlagHide);
                         a_data[i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                        TParameterFlags cTemp = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit; //Enum Flags: 16388
+                        TParameterFlags cTemp = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit; //Enum Flags: 16388
                         if (a_data[i].name != "PAPARAMETERDUMMY")
                         {
 
@@ -1438,7 +1438,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             {
 
                 int nSPP = Int32.Parse(a_data[ni].communicationItem);
-                TParameterFlags cTemp = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit; //Enum Flags: 16388
+                TParameterFlags cTemp = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit; //Enum Flags: 16388
 
 
                 for (int i1 = 0; i1 < aSDCEintraegeFBParameterOhneRangeError.Length; i1++)

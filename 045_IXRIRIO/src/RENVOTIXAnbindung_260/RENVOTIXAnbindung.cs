@@ -965,13 +965,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         bCompare = false;
                                         // An error, read-only or locked duplicate is reset to its
                                         // default and unlocked before pairing.
-                                        if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit)) != 0)
+                                        if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                         {
                                             // The default replaces a value that failed validation
                                             // or could not be edited.
                                             a_data[i].Value = a_data[i].defaultValue;
                                             // All three flags are cleared together.
-                                            a_data[i].parameterFlags &= (~(TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit)); // Remove readonly for all permanent locked parameters
+                                            a_data[i].parameterFlags &= (~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)); // Remove readonly for all permanent locked parameters
                                         }
 
                                         // The first time this entry is seen, its index is
@@ -1810,12 +1810,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // Clear the group mark.
                                     a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);                                    
                                     // Items in error, read-only or locked get their default value.
-                                    if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit)) != 0)
+                                    if ((a_data[i].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         // Reset to the default value.
                                         a_data[i].Value = a_data[i].defaultValue;
                                         // All three flags are cleared together.
-                                        a_data[i].parameterFlags &= (~(TParameterFlags.FlagRangeError | TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit)); // Remove readonly for all permanent locked parameters
+                                        a_data[i].parameterFlags &= (~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)); // Remove readonly for all permanent locked parameters
                                     }
                                     // Next item.
                                     i++;
@@ -1887,7 +1887,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             // Clear the group mark.
                             a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
                             // Cleared together with EditorError below.
-                            TParameterFlags flagsForSomeParameter = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit;
+                            TParameterFlags flagsForSomeParameter = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // Placeholder items have no communication entry to parse.
                             if (a_data[i].name != "PAPARAMETERDUMMY")
                             {
@@ -2135,7 +2135,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 // The communication entry of the item at index ni.
                 int nSdcTableEntry = int.Parse(a_data[ni].communicationItem);
                 // Cleared together with EditorError.
-                TParameterFlags flagsForSomeParameter = TParameterFlags.FlagInvalid | TParameterFlags.FlagUpperLimit;
+                TParameterFlags flagsForSomeParameter = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                 // Only entries listed in aSDCEintraegeFBParameterOhneRangeError are changed.
                 for (int k = 0; k < aSDCEintraegeFBParameterOhneRangeError.Length; k++)
