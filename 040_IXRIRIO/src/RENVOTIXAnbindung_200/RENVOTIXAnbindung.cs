@@ -374,7 +374,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
          // With no resolver set, loading the file never fetches external DTDs or entities.
          l_xmlConfigFile.XmlResolver = null;
          // The database file is resolved relative to the parent of the module directory.
-         l_xmlConfigFile.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + l_strDatabaseFilename);
+         l_xmlConfigFile.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + l_strDatabaseFilename);
 
          XmlElement l_xmlRoot = l_xmlConfigFile.DocumentElement;
 

@@ -246,7 +246,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             XmlDocument xmlDig = new XmlDocument();
             var moduleDir = a_data[0].database.getAdditionalValue("ModuleDirectory").ToString();   // Verzeichnis des Moduls, die Datenbankdatei liegt eine Ebene darüber
             // The database file is looked up one directory above the module directory.
-            xmlDig.Load(moduleDir + "\\..\\"+xmlFile);
+            xmlDig.Load(moduleDir + "/../"+xmlFile);
             XmlElement xmlFileRoot = xmlDig.DocumentElement;
 
             var geraeteListe = xmlFileRoot.SelectSingleNode(string.Format("descendant::Geraeteliste[Topic='{0}']",strTopic));

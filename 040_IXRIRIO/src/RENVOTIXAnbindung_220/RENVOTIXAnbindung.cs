@@ -248,7 +248,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             dbFile1Fb1 = dbFile1Fb1 != null ? dbFile1Fb1 : datei1Fb1.getCommunicationParameterValue("DatabaseFile") + ".xml";
             string tableZeichenwerke1Fb1 = datei1Fb1.getCommunicationParameterValue("Topic");
             XmlDocument document1Fb1 = new XmlDocument();
-            document1Fb1.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + dbFile1Fb1);
+            document1Fb1.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + dbFile1Fb1);
             XmlElement root1Fb1 = document1Fb1.DocumentElement;
             XmlNode translationXml_node2 = root1Fb1.SelectSingleNode(string.Format("descendant::Geraeteliste[Topic='{0}']", tableZeichenwerke1Fb1)).SelectSingleNode("./Tabelle");
             int offsetStartreglerabbildfelder2 = int.Parse(root1Fb1.SelectSingleNode(string.Format("descendant::{0}[ID='130']", translationXml_node2.InnerXml)).SelectSingleNode("./Position").InnerXml);

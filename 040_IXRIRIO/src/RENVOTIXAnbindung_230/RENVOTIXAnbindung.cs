@@ -311,7 +311,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 			string Topic = xbfData.getCommunicationParameterValue("Topic");
 			XmlDocument XDoc = new XmlDocument();
 			// The XML is loaded from the parent of the module directory.
-			XDoc.Load((a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "\\..\\" + strDBFilename);
+			XDoc.Load((a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "/../" + strDBFilename);
 
 			XmlElement XDocEl = XDoc.DocumentElement;
 			// Looks up the table name for this Topic in the Geraeteliste. Its InnerXml is then

@@ -135,7 +135,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             string strTopic = xmlProtocolTable.getCommunicationParameterValue("Topic");
 
             XmlDocument doc = new XmlDocument();
-            ((XmlDocument)doc).Load(((a_data[0].database.getAdditionalValue("ModuleDirectory"))).ToString() + "\\..\\" + stxmlDatabaseFilename);
+            ((XmlDocument)doc).Load(((a_data[0].database.getAdditionalValue("ModuleDirectory"))).ToString() + "/../" + stxmlDatabaseFilename);
 
             XmlElement root = doc.DocumentElement;
             XmlNode xmlNodeReglerTypTable = root.SelectSingleNode(string.Format("descendant::Geraeteliste[Topic='{0}']", strTopic)).SelectSingleNode("./Tabelle");

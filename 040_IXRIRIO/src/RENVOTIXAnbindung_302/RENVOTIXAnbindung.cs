@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml;
-using ParameterEntry = IXRIRIO.Trovis5573_1_TV4.CMain.ParameterEntry;
+using ParameterEntry = TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry;
 
 namespace IXRIRIO.RENVOTIXAnbindung_302
 {
@@ -414,15 +414,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         // number for everything else.
                         if (stTreeItem.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.dnSTRING) || (nDatentyp == DataType.dnTIME))
+                            if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                             {
                                 nAnzBytes = int.Parse(stTreeItem.strSubType);
                             }
-                            else if (nDatentyp == DataType.dnEDITSELECT)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nDatumTDT = int.Parse(stTreeItem.strSubType);
                             }
-                            else if (nDatentyp == DataType.dnFLAG)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 // For a flag subtype such as "9,40", the bit is 9 and the second
                                 // word starts at byte 40. Without a comma, IndexOf returns -1,
@@ -444,13 +444,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         int nWert = 0;
                         switch (nDatentyp)
                         {
-                            case DataType.dnBYTE:
-                            case DataType.dnBYTESG010:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 {
                                     a_data[i].Value = (Regler.aDatentraegerabbild[stTreeItem.nPos]).ToString();
                                     break;
                                 }
-                            case DataType.dnBYTESINGLEBIT:
+                            case DataType.BitsInByte:
                                 {
                                     // Reads two bytes even for bits 0..7. The entry must therefore
                                     // not sit at the last image byte.
@@ -458,7 +458,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     a_data[i].Value = nWert.ToString();
                                     break;
                                 }
-                            case DataType.dnFLAG:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 {
                                     nWert = 0;
                                     int nWertA = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos) & nPosInVB) >> nPos;
@@ -477,7 +477,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     a_data[i].Value = nWert.ToString();
                                     break;
                                 }
-                            case DataType.dnEDITSELECT:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 {
                                     // Mode 1 returns the low 7 bits (0..127). Any other mode
                                     // returns only bit 7, so the text is "0" or "128".
@@ -487,8 +487,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         a_data[i].Value = ((Regler.aDatentraegerabbild[stTreeItem.nPos]) & 128).ToString();
                                     break;
                                 }
-                            case DataType.dnDWORD:
-                            case DataType.dnDWORDFLOET:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 {
                                     // Only 16 bits are read, despite the type name. The range is
                                     // 0..65535.
@@ -496,7 +496,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     a_data[i].Value = (nWert).ToString();
                                     break;
                                 }
-                            case DataType.dnINT:
+                            case DataType.ByteTemp:
                                 {
                                     byte nBvHoch = Regler.aDatentraegerabbild[stTreeItem.nPos];
 
@@ -510,14 +510,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     a_data[i].Value = (nWert).ToString();
                                     break;
                                 }
-                            case DataType.dnINTFLOAT:
+                            case DataType.ByteRoomRef:
                                 {
                                     // Each stored step is 0.5. For example, byte 43 reads 21.5.
                                     dWert = (Regler.aDatentraegerabbild[stTreeItem.nPos] / 2.0);
                                     a_data[i].Value = dWert.ToString();
                                     break;
                                 }
-                            case DataType.dnALARM:
+                            case DataType.DayOfYear:
                                 {
                                     // The high byte is the month and the low byte is the day. Both
                                     // are converted to a day of the year.
@@ -527,7 +527,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     a_data[i].Value = strDatum;
                                     break;
                                 }
-                            case DataType.dnSTRING:
+                            case DataType.Text:
                                 {
                                     // The fixed-length ASCII field is read and trailing zero
                                     // padding is removed.
@@ -536,7 +536,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     a_data[i].Value = sValue;
                                     break;
                                 }
-                            case DataType.dnTIME:
+                            case DataType.ByteArray:
                                 {
                                     // Each byte becomes two uppercase hex digits. For example,
                                     // bytes 0x12 0xA0 read as "12A0".
@@ -595,15 +595,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         int nRedWert = 99999;// Dynamische Arrays sonst gibt es den Error: Index was outside the bounds of the array
                         if (stTreeItem.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.dnSTRING) || (nDatentyp == DataType.dnTIME))
+                            if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                             {
                                 nAnzBytes = int.Parse(stTreeItem.strSubType);
                             }
-                            else if (nDatentyp == DataType.dnEDITSELECT)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nDatumTDT = int.Parse(stTreeItem.strSubType);
                             }
-                            else if (nDatentyp == DataType.dnFLAG)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nLength = stTreeItem.strSubType.IndexOf(',');
                                 nRedWert = int.Parse(stTreeItem.strSubType.Substring(nLength + 1));
@@ -671,8 +671,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         {
                             switch (nDatentyp)
                             {
-                                case DataType.dnBYTE:
-                                case DataType.dnBYTESG010:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     {
                                         // Convert.ToByte throws outside 0..255, and the item is
                                         // then left unwritten.
@@ -680,7 +680,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         Regler.aDatentraegerabbild[stTreeItem.nPos] = nNeuerWert;
                                         break;
                                     }
-                                case DataType.dnBYTESINGLEBIT:
+                                case DataType.BitsInByte:
                                     {
                                         // Bits 8..15 live in the following byte. The two bytes are
                                         // combined little-endian, patched, and split again.
@@ -705,7 +705,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         }
                                         break;
                                     }
-                                case DataType.dnFLAG:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         //Defaultwert fuer Flagbedingungen
                                         int nBit = 0;
@@ -762,7 +762,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         }
                                         break;
                                     }
-                                case DataType.dnEDITSELECT:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     {
                                         if (nDatumTDT == 1)
                                         {
@@ -779,8 +779,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         }
                                         break;
                                     }
-                                case DataType.dnDWORD:
-                                case DataType.dnDWORDFLOET:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     {
                                         int nWert = 0;
                                         // Values outside 0..65535 throw. Only the first two bytes
@@ -792,7 +792,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         Array.Copy(shortArray, 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
                                         break;
                                     }
-                                case DataType.dnINT:
+                                case DataType.ByteTemp:
                                     {
                                         int nWert = 0;
                                         int nEingabeWert = 0;
@@ -808,7 +808,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         Regler.aDatentraegerabbild[stTreeItem.nPos] = Convert.ToByte(nWert);
                                         break;
                                     }
-                                case DataType.dnINTFLOAT:
+                                case DataType.ByteRoomRef:
                                     {
                                         // Truncates to half steps. For example, 21.5 becomes 43
                                         // and 21.7 also becomes 43. Values above 127.5 or below 0
@@ -817,7 +817,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         Regler.aDatentraegerabbild[stTreeItem.nPos] = Convert.ToByte(nWert);
                                         break;
                                     }
-                                case DataType.dnALARM:
+                                case DataType.DayOfYear:
                                     {
                                         // The day-of-year text becomes (month << 8) + day. For
                                         // example, 64 in a non-leap year becomes 0x0305.
@@ -827,7 +827,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         Array.Copy(shortArray, 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
                                         break;
                                     }
-                                case DataType.dnSTRING:
+                                case DataType.Text:
                                     {
                                         // Text longer than the field is cut to nAnzBytes. Shorter
                                         // text is padded with zero bytes. Non-ASCII characters
@@ -839,7 +839,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         }
                                         break;
                                     }
-                                case DataType.dnTIME:
+                                case DataType.ByteArray:
                                     {
                                         int nLengthValue = a_data[i].Value.Length;
                                         string sNewValue = a_data[i].Value;
@@ -1100,8 +1100,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             byte nNeuerWert = 0;
             switch (nDatentyp)
             {
-                case (DataType.dnBYTE):
-                case (DataType.dnBYTESG010):
+                case (DataType.Byte):
+                case (DataType.ByteNoOffset):
                     {
                         // Text containing hex letters is parsed as hex, so "1F" becomes 31. Plain
                         // digits are parsed as decimal, so "10" stays 10.
@@ -1116,7 +1116,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         Regler.aDatentraegerabbild[dbEntry.nPos] = nNeuerWert;
                         break;
                     }
-                case (DataType.dnBYTESINGLEBIT):
+                case (DataType.BitsInByte):
                     {
 
                         // The subtype must be a plain bit number here. For example, 10 patches bit
@@ -1142,7 +1142,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         }
                         break;
                     }
-                case (DataType.dnEDITSELECT):
+                case (DataType.ByteWMZ1ModeOrTariff):
                     {
                         //Flag 856 soll von wintrovis nach alte gestartet werde und 832 soll von alte nach wintrovis gehen
                         if (Olda_data.Id == "832")
@@ -1159,13 +1159,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         }
                         break;
                     }
-                case (DataType.dnFLAG):
+                case (DataType.ErrMsgCodeFrom2Reg):
                     {
                         // Three-state flags are never written into the old image.
                         break;
                     }
-                case (DataType.dnDWORD):
-                case (DataType.dnDWORDFLOET):
+                case (DataType.Int16Intel):
+                case (DataType.Int16IntelMDBReg):
                     {
                         int nWert = 0;
                         // Same 16-bit little-endian layout as the edited image. Values outside
@@ -1176,7 +1176,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         Array.Copy(shortArray, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
                     }
-                case (DataType.dnINT):
+                case (DataType.ByteTemp):
                     {
                         int nWert = 0;
                         int nEingabeWert = 0;
@@ -1191,20 +1191,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                         break;
                     }
-                case (DataType.dnINTFLOAT):
+                case (DataType.ByteRoomRef):
                     {
                         int nWert = (int)((Convert.ToDouble(sValue)) * 2.0);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                         break;
                     }
-                case (DataType.dnALARM):
+                case (DataType.DayOfYear):
                     {
                         int nDate = GetDate(sValue);    
                         byte[] shortArray = BitConverter.GetBytes(nDate);
                         Array.Copy(shortArray, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
                     }
-                case (DataType.dnSTRING):
+                case (DataType.Text):
                     {
                         // The subtype gives the fixed field length in bytes.
                         int nLaenge = Int32.Parse(dbEntry.strSubType);
@@ -1216,7 +1216,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         }
                         break;
                     }
-                case (DataType.dnTIME):
+                case (DataType.ByteArray):
                     {
                         int nLaenge = Int32.Parse(dbEntry.strSubType);
 
@@ -1265,15 +1265,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     int nRedWert = 99999;// Dynamische Arrays sonst gibt es den Error: Index was outside the bounds of the array
                     if (stTreeItem.strSubType != "")
                     {
-                        if ((nDatentyp == DataType.dnSTRING) || (nDatentyp == DataType.dnTIME))
+                        if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                         {
                             nAnzBytes = int.Parse(stTreeItem.strSubType);
                         }
-                        else if (nDatentyp == DataType.dnEDITSELECT)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nDatumTDT = int.Parse(stTreeItem.strSubType);
                         }
-                        else if (nDatentyp == DataType.dnFLAG)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nLength = stTreeItem.strSubType.IndexOf(',');
                             nRedWert = int.Parse(stTreeItem.strSubType.Substring(nLength + 1));
@@ -1294,14 +1294,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         switch (nDatentyp)
                         {
 
-                            case DataType.dnBYTE:
-                            case DataType.dnBYTESG010:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 {
                                     nNeuerWert = Convert.ToByte(a_data.intValue);
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] = nNeuerWert;
                                     break;
                                 }
-                            case DataType.dnBYTESINGLEBIT:
+                            case DataType.BitsInByte:
                                 {
                                     if (nPos > 7)// 0-7 1.Byte
                                     {
@@ -1322,7 +1322,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     }
                                     break;
                                 }
-                            case DataType.dnFLAG:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 {
                                     //Defaultwert fuer Flagbedingungen
                                     int nBit = 0;
@@ -1377,7 +1377,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     }
                                     break;
                                 }
-                            case DataType.dnEDITSELECT:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 {
                                     if (nDatumTDT == 1)
                                     {
@@ -1391,8 +1391,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     }
                                     break;
                                 }
-                            case DataType.dnDWORD:
-                            case DataType.dnDWORDFLOET:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 {
                                     int nWert = 0;
                                     nWert = (Convert.ToUInt16(a_data.intValue));
@@ -1401,7 +1401,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     Array.Copy(shortArray, 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
                                     break;
                                 }
-                            case DataType.dnINT:
+                            case DataType.ByteTemp:
                                 {
                                     int nWert = 0;
                                     int nEingabeWert = 0;
@@ -1414,13 +1414,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] = Convert.ToByte(nWert);
                                     break;
                                 }
-                            case DataType.dnINTFLOAT:
+                            case DataType.ByteRoomRef:
                                 {
                                     int nWert = (int)((a_data.doubleValue) * 2.0);
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] = Convert.ToByte(nWert);
                                     break;
                                 }
-                            case DataType.dnALARM:
+                            case DataType.DayOfYear:
                                 {
                                     int nDate = GetDate(a_data.Value);
 
@@ -1428,7 +1428,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     Array.Copy(shortArray, 0, Regler.aDatentraegerabbild, stTreeItem.nPos, 2);
                                     break;
                                 }
-                            case DataType.dnSTRING:
+                            case DataType.Text:
                                 {
                                     byte[] bData = Encoding.ASCII.GetBytes(a_data.Value);
                                     for (int j = 0; j < nAnzBytes; j++)
@@ -1437,7 +1437,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     }
                                     break;
                                 }
-                            case DataType.dnTIME:
+                            case DataType.ByteArray:
                                 {
                                     //nAnzBytes = Byteanazahl
                                     int nLengthValue = a_data.Value.Length;
@@ -1560,11 +1560,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     // visibility. It is followed by an item whose name is the block number.
                     if (stCO.bSichtbar == (byte)1)
                     {
-                        a_data[action].directoryFlags = a_data[action].directoryFlags | TDirectoryFlags.tdfSICHTBAR;
+                        a_data[action].directoryFlags = a_data[action].directoryFlags | TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[action].directoryFlags = a_data[action].directoryFlags & ~TDirectoryFlags.tdfSICHTBAR;
+                        a_data[action].directoryFlags = a_data[action].directoryFlags & ~TDirectoryFlags.FlagVisible;
                     }
 
                     ++action;
@@ -1579,21 +1579,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     {
                         if (stCO.bSichtbar == (byte)1)
                         {
-                            a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.tpfSICHTBAR;
+                            a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfSICHTBAR;
+                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagVisible;
                         }
                         FBStruct stFB = stCO.astFBs[j];
 
                         if (stFB.bSichtbar == (byte)1)
                         {
-                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfUNSICHTBAR;
+                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.tpfUNSICHTBAR;
+                            a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagHide;
                         }
 
                         action += 2;
@@ -1606,13 +1606,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             {
                                 if (stCO.bSichtbar == (byte)1)
                                 {
-                                    a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.tpfSICHTBAR;
+                                    a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfSICHTBAR;
+                                    a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagVisible;
                                 }
-                                a_data[action++].parameterFlags |= TParameterFlags.tpfUNSICHTBAR;
+                                a_data[action++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             ++action; //FBParameterENDE übergehen
                         }
@@ -1622,22 +1622,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             {
                                 if (stCO.bSichtbar == (byte)1)
                                 {
-                                    a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.tpfSICHTBAR;
+                                    a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfSICHTBAR;
+                                    a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagVisible;
                                 }
 
                                 // Each parameter's own byte controls UNSICHTBAR. The block byte
                                 // controls SICHTBAR. Both are set independently.
                                 if (stFB.aFBParameterSichtbar[k] == (byte)1)
                                 {
-                                    a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfUNSICHTBAR;
+                                    a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
-                                    a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.tpfUNSICHTBAR;
+                                    a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagHide;
                                 }
                                 ++action;
                             } // for k
@@ -1651,8 +1651,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 {
                                     for (int a = 0; a < 5; ++a)
                                     {//FB anzahl weitere showpara  
-                                        a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.tpfUNSICHTBAR;
-                                        a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfSICHTBAR;
+                                        a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagHide;
+                                        a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagVisible;
                                         if (((int)a_data[action].parameterFlags & 16389) != 0)
                                         {
                                             a_data[action].Value = a_data[action].defaultValue;
@@ -1685,11 +1685,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                     if (stPA.bSichtbar == (byte)1)
                     {
-                        a_data[action].directoryFlags = a_data[action].directoryFlags | TDirectoryFlags.tdfSICHTBAR;
+                        a_data[action].directoryFlags = a_data[action].directoryFlags | TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[action].directoryFlags = a_data[action].directoryFlags & ~TDirectoryFlags.tdfSICHTBAR;
+                        a_data[action].directoryFlags = a_data[action].directoryFlags & ~TDirectoryFlags.FlagVisible;
                     }
 
                     ++action;
@@ -1697,7 +1697,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     // The area with number 5 is always made visible, whatever its byte says.
                     if (Convert.ToInt32(a_data[action].name) == 5)
                     {
-                        a_data[action - 1].directoryFlags = a_data[action - 1].directoryFlags | TDirectoryFlags.tdfSICHTBAR;
+                        a_data[action - 1].directoryFlags = a_data[action - 1].directoryFlags | TDirectoryFlags.FlagVisible;
                     }
 
                     ++action;
@@ -1707,14 +1707,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         // A parameter is shown only when both the area and its own byte are 1.
                         if ((stPA.bSichtbar == (byte)1) && (stPA.aPAParameterSichtbar[j] == (byte)1))
                         {
-                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfUNSICHTBAR;
-                            a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.tpfSICHTBAR;
+                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagHide;
+                            a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagVisible;
 
                         }
                         else
                         {
-                            a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.tpfUNSICHTBAR;
-                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfSICHTBAR;
+                            a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagHide;
+                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagVisible;
                             TParameterFlags colorgreen = (TParameterFlags)16388;
                             // PAPARAMETERDUMMY items have no SDC number and are only hidden.
                             if (a_data[action].name != "PAPARAMETERDUMMY")
@@ -1725,15 +1725,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 {
                                     if (nParameterID == aDoppelteSDCEintraegeMitAndererRange[a])
                                     {
-                                        a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.tpfSICHTBAR;
+                                        a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagVisible;
 
                                         // A hidden duplicated SDC entry that is read-only loses
                                         // its read-only and colour bits. Its value is then reset
                                         // to the default and clamped to minValue..maxValue.
-                                        if (((int)a_data[action].parameterFlags & (int)TParameterFlags.tpfREADONLY) == (int)TParameterFlags.tpfREADONLY)
+                                        if (((int)a_data[action].parameterFlags & (int)TParameterFlags.FlagRangeError) == (int)TParameterFlags.FlagRangeError)
                                         {//readonly
                                             a_data[action].parameterFlags = a_data[action].parameterFlags & ~colorgreen;
-                                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~(TParameterFlags.tpfREADONLY);
+                                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~(TParameterFlags.FlagRangeError);
                                             a_data[action].Value = a_data[action].defaultValue;
                                             if (double.Parse(a_data[action].Value) < a_data[action].minValue)
                                             {
@@ -1765,11 +1765,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                 if (Zizprogrammsichtbar[i] == (byte)1)
                 {
-                    a_data[action].directoryFlags |= TDirectoryFlags.tdfSICHTBAR;
+                    a_data[action].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[action].directoryFlags &= ~TDirectoryFlags.tdfSICHTBAR;
+                    a_data[action].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
 
                 ++action;
@@ -1783,12 +1783,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             {
                 if (Handbetriebsichtbar[i] == (byte)1)
                 {
-                    a_data[action].parameterFlags |= TParameterFlags.tpfSICHTBAR;
+                    a_data[action].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
 
                 {
-                    a_data[action].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                    a_data[action].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 ++action;
             }//Ende for
@@ -1834,11 +1834,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                 // flags into them.
                 for (int c = 0; c < 4; c++)
                 {
-                    a_data[(action) + 12 + c].parameterFlags |= TParameterFlags.tpfUNSICHTBAR; //alt
-                    a_data[(action) + 12 + c].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                    a_data[(action) + 12 + c].parameterFlags |= TParameterFlags.FlagHide; //alt
+                    a_data[(action) + 12 + c].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[(action) + 12 + 4 + c].parameterFlags |= TParameterFlags.tpfUNSICHTBAR; //neu
-                    a_data[(action) + 12 + 4 + c].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                    a_data[(action) + 12 + 4 + c].parameterFlags |= TParameterFlags.FlagHide; //neu
+                    a_data[(action) + 12 + 4 + c].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                 }
 
@@ -1847,11 +1847,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                 {
                     for (int c = 0; c < 4; c++)
                     {
-                        a_data[(action) + 12 + c].parameterFlags |= TParameterFlags.tpfUNSICHTBAR; //alt
-                        a_data[(action) + 12 + c].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                        a_data[(action) + 12 + c].parameterFlags |= TParameterFlags.FlagHide; //alt
+                        a_data[(action) + 12 + c].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                        a_data[(action) + 12 + 4 + c].parameterFlags |= TParameterFlags.tpfUNSICHTBAR; //neu
-                        a_data[(action) + 12 + 4 + c].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                        a_data[(action) + 12 + 4 + c].parameterFlags |= TParameterFlags.FlagHide; //neu
+                        a_data[(action) + 12 + 4 + c].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
                 // If meter 1 and the item at offset 2 are enabled and visibility 1 is 0, the old
@@ -1863,11 +1863,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     {
                         a_data[(action) + 12 + c].parameterFlags = a_data[(action) + 8 + c].parameterFlags;
 
-                        a_data[(action) + 8 + c].parameterFlags |= TParameterFlags.tpfUNSICHTBAR; //alt
-                        a_data[(action) + 8 + c].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                        a_data[(action) + 8 + c].parameterFlags |= TParameterFlags.FlagHide; //alt
+                        a_data[(action) + 8 + c].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                        a_data[(action) + 12 + 4 + c].parameterFlags |= TParameterFlags.tpfUNSICHTBAR; //neu
-                        a_data[(action) + 12 + 4 + c].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                        a_data[(action) + 12 + 4 + c].parameterFlags |= TParameterFlags.FlagHide; //neu
+                        a_data[(action) + 12 + 4 + c].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
                 // This runs after the previous step. With offset 4 enabled and visibility 3 at 0,
@@ -1878,11 +1878,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     for (int c = 0; c < 4; c++)
                     {
                         a_data[(action) + 12 + 4 + c].parameterFlags = a_data[(action) + 8 + c].parameterFlags;
-                        a_data[(action) + 8 + c].parameterFlags |= TParameterFlags.tpfUNSICHTBAR; //alt
-                        a_data[(action) + 8 + c].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                        a_data[(action) + 8 + c].parameterFlags |= TParameterFlags.FlagHide; //alt
+                        a_data[(action) + 8 + c].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                        a_data[(action) + 12 + c].parameterFlags |= TParameterFlags.tpfUNSICHTBAR; //neu
-                        a_data[(action) + 12 + c].parameterFlags &= ~TParameterFlags.tpfSICHTBAR;
+                        a_data[(action) + 12 + c].parameterFlags |= TParameterFlags.FlagHide; //neu
+                        a_data[(action) + 12 + c].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
             }//Ende if
@@ -1911,7 +1911,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                             //readonly(bit 0) und icon 0Bit14+Bit08 farblich aendern
                             a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~colorgreen;
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.tpfREADONLY;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }//Ende for
@@ -1944,7 +1944,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             // numbers.
             if (db.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
-                if ((db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.epmConvertPara)
+                if ((db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.Convert)
                 {
                     convertedParaDict = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1996,7 +1996,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             DB_ENTRY stTreeItem;
                             if (Compare != -1)
                             {
-                                stTreeItem = Trovis5573_1_TV4.Utility.GetXMLData(Compare, dbSPPTabelle);
+                                stTreeItem = Trovis5578_2_TV4.Utility.GetXMLData(Compare, dbSPPTabelle);
                             }
                             else
                             {
@@ -2014,15 +2014,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                             if (stTreeItem.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.dnSTRING) || (nDatentyp == DataType.dnTIME))
+                                if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                                 {
                                     nAnzBytes = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.dnEDITSELECT)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nDatumTDT = int.Parse(stTreeItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.dnFLAG)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nLength = stTreeItem.strSubType.IndexOf(',');
                                     nRedWert = int.Parse(stTreeItem.strSubType.Substring(nLength + 1));
@@ -2038,19 +2038,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             int nWert = 0;
                             switch (nDatentyp)
                             {
-                                case DataType.dnBYTE:
-                                case DataType.dnBYTESG010:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     {
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[stTreeItem.nPos].ToString();
                                         break;
                                     }
-                                case DataType.dnBYTESINGLEBIT:
+                                case DataType.BitsInByte:
                                     {
                                         nWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos) & nPosInVB) >> nPos;
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                         break;
                                     }
-                                case DataType.dnFLAG:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         //Defaultwert fuer Flagbedingungen
                                         nWert = 0;
@@ -2067,7 +2067,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                         break;
                                     }
-                                case DataType.dnEDITSELECT:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     {
                                         if (nDatumTDT == 1)
                                             dcDefaults[(a_data[i] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[stTreeItem.nPos]) & 127).ToString();
@@ -2075,14 +2075,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                             dcDefaults[(a_data[i] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[stTreeItem.nPos]) & 128).ToString();
                                         break;
                                     }
-                                case DataType.dnDWORD:
-                                case DataType.dnDWORDFLOET:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     {
                                         nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = (nWert).ToString();
                                         break;
                                     }
-                                case DataType.dnINT:
+                                case DataType.ByteTemp:
                                     {
                                         byte nBvHoch = Regler.aDatentraegerabbild[stTreeItem.nPos];
 
@@ -2095,13 +2095,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = (nWert).ToString();
                                         break;
                                     }
-                                case DataType.dnINTFLOAT:
+                                case DataType.ByteRoomRef:
                                     {
                                         dWert = (Regler.aDatentraegerabbild[stTreeItem.nPos] / 2.0);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = dWert.ToString();
                                         break;
                                     }
-                                case DataType.dnALARM:
+                                case DataType.DayOfYear:
                                     {
                                         nWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                         string strDatum = "";
@@ -2109,14 +2109,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = strDatum;
                                         break;
                                     }
-                                case DataType.dnSTRING:
+                                case DataType.Text:
                                     {
                                         string sValue = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stTreeItem.nPos, nAnzBytes);
                                         sValue = sValue.Trim('\0');
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = sValue;
                                         break;
                                     }
-                                case DataType.dnTIME:
+                                case DataType.ByteArray:
                                     {
                                         StringBuilder hexString = new StringBuilder(nAnzBytes * 2);
                                         for (int j = 0; j < nAnzBytes; j++)

@@ -358,7 +358,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             string nTopic = baseTable.getCommunicationParameterValue("Topic");
             System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
             // The XML database is expected one directory above the module directory.
-            xmlDoc.Load(((object)a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "\\..\\" + sFilename);
+            xmlDoc.Load(((object)a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "/../" + sFilename);
             System.Xml.XmlElement root = xmlDoc.DocumentElement;
             // The device list entry whose Topic matches names the table element that holds the
             // position definitions.

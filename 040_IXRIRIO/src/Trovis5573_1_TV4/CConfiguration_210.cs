@@ -33,7 +33,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             String sPath
         )
         {
-            XPathDocument doc = new XPathDocument(sPath + "\\..\\" + m_strDataBase);
+            XPathDocument doc = new XPathDocument(sPath + "/../" + m_strDataBase);
             XPathNodeIterator xIterator = doc.CreateNavigator().Select("/_KTSPP5573_1/" + "SSP_SPP_5573_1_210");
 
             m_dbSPPTabelle = new Dictionary<int, DB_ENTRY>();

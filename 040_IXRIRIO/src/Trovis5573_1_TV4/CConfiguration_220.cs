@@ -26,7 +26,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         // -------------------------------------- Dictionary der SPP-DB-Tabelle erzeugen -------------------------------- START
         private static void SPPDictionaryErzeugen(String sPath)
         {
-            XPathDocument XmlDoc = new XPathDocument(sPath + "\\..\\" + m_strDataBase);
+            XPathDocument XmlDoc = new XPathDocument(sPath + "/../" + m_strDataBase);
             XPathNodeIterator SPPTabelleNodeIter = XmlDoc.CreateNavigator().Select("/_KTSPP5573_1/" + m_strTable);
             m_dbSPPTabelle = new Dictionary<int, DB_ENTRY>();
             m_dbEEAdrSPPIds = new Dictionary<int, List<int>>();

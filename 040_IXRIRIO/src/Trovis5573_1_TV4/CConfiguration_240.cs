@@ -66,7 +66,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
         private static void SPPDictionaryErzeugen(String sPath)
         {
-            XPathDocument document = new XPathDocument(sPath + "\\..\\" + m_strDataBase);
+            XPathDocument document = new XPathDocument(sPath + "/../" + m_strDataBase);
             XPathNodeIterator itt = document.CreateNavigator().Select("/" + "_KTSPP5573_1" + "/SSP_SPP_5573_1_240");
             m_dbSPPTabelle = new Dictionary<int, SdcMemoryModuleKT.DB_ENTRY>();
             m_dbEEAdrSPPIds = new Dictionary<int, List<int>>();

@@ -108,7 +108,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         private static void SPPDictionaryErzeugen(string sPath)
         {
 
-            XPathDocument docAnlagenKonfigurationXPath = new XPathDocument(sPath + "\\..\\" + m_strDataBase);
+            XPathDocument docAnlagenKonfigurationXPath = new XPathDocument(sPath + "/../" + m_strDataBase);
             XPathNodeIterator xnIterator;
             XPathNavigator xNav = docAnlagenKonfigurationXPath.CreateNavigator();
 

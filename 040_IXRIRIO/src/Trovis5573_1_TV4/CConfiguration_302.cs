@@ -39,7 +39,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 		/// </summary>
 		private static void SPPDictionaryErzeugen(string sPath)
 		{
-			XPathDocument db = new XPathDocument(sPath + "\\..\\" + m_strDataBase);
+			XPathDocument db = new XPathDocument(sPath + "/../" + m_strDataBase);
 
 			XPathNodeIterator xmlnodes = db.CreateNavigator().Select("/_KTSPP5573_1/SSP_SPP_5573_1_302");
 			m_dbSPPTabelle = new Dictionary<int, IXRIRIO.SdcMemoryModuleKT.DB_ENTRY>();

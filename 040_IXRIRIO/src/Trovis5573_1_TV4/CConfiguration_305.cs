@@ -57,7 +57,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
         static void SPPDictionaryErzeugen(string sPath)
         {
-            XPathDocument lDoc = new XPathDocument(sPath + "\\..\\" + m_strDataBase);
+            XPathDocument lDoc = new XPathDocument(sPath + "/../" + m_strDataBase);
             XPathNodeIterator itemIterator = lDoc.CreateNavigator().Select("/_KTSPP5573_1/" + m_strTable);
             m_dbSPPTabelle = new Dictionary<int, DB_ENTRY>();
             m_dbEEAdrSPPIds = new Dictionary<int, List<int>>();

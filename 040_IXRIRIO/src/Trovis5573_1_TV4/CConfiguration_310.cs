@@ -98,7 +98,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         private static void SPPDictionaryErzeugen(string sPath)
         {
             // The database file sits one folder above the module directory that is passed in.
-            XPathDocument xpath = new XPathDocument(sPath + "\\..\\" + m_strDataBase);
+            XPathDocument xpath = new XPathDocument(sPath + "/../" + m_strDataBase);
             XPathNodeIterator nodesSSP_SPP_5573_1 = xpath.CreateNavigator().Select("/_KTSPP5573_1/SSP_SPP_5573_1_310");
 
             m_dbSPPTabelle = new Dictionary<int, DB_ENTRY>();

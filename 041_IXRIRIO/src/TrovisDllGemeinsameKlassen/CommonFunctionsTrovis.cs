@@ -26,7 +26,7 @@ namespace TrovisDllGemeinsameKlassen
         /// </summary>
         public static Dictionary<int, DB_ENTRY> SPPDictionaryErzeugen(string sModulePath, string sModuleName, string sVersion)
         {
-            string strSPPFile = sModulePath + "\\..\\" + string.Format("KTSPP{0}.xml", sModuleName);
+            string strSPPFile = sModulePath + "/../" + string.Format("KTSPP{0}.xml", sModuleName);
             // The element name joins module and version, so module "422" with version "5" selects
             // /_KTSPP422/SSP_SPP_422_5.
             string strXPath = string.Format("/_KTSPP{0}/SSP_SPP_{0}_{1}", sModuleName, sVersion);

@@ -5,7 +5,7 @@ using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.Trovis5573_TV4;
-using TrovisDllGemeinsameKlassen.CommonFunctions;
+using static TrovisDllGemeinsameKlassen.CommonFunctions;
 using System.Text;
 using System.Xml;
 using IXRIRIO.TV4Interfaces;
@@ -84,7 +84,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 			
 			XmlDocument XMLDoc = new XmlDocument();
-			XMLDoc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + sDatabaseFilename);
+			XMLDoc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + sDatabaseFilename);
 			// Dokument-Knoten holen
 			XmlNode root = XMLDoc.DocumentElement;
 			// in der Geraeteliste den Knoten des aktuellen Geräts finden
@@ -176,7 +176,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 			{
 				IDictionary<int, IBaseParameter> parameters = tmpDatabase.versionTableInternal.currentParameterTable.parameters;
 				var pOpModAction = (tmpDatabase.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-				if ((parameters != null) && (pOpModAction == TTV4Action.TV4Action_Parameter_Read_NOW))
+				if ((parameters != null) && (pOpModAction == TTV4Action.Convert))
 				{
 					// Daten aus einem gespeicherten Datensatz -> modifizierte Tabelle holen
 					convertTab = System.AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -217,7 +217,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							DB_ENTRY item;
 							
 							if (iCommunicationItem != -1)
-								item = IXRIRIO.Trovis5573_TV4.Utility.GetXMLData(iCommunicationItem, dbSPPTabelle);
+								item = Trovis5578_2_TV4.Utility.GetXMLData(iCommunicationItem, dbSPPTabelle);
 							else
 								item = GetXMLData(a_data[i], dbSPPTabelle);
 							
@@ -236,15 +236,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 							if (item.strSubType != "")
 							{
-								if ((nDatentyp == DataType.ASCII) || (nDatentyp == DataType.HEX))
+								if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
 								{
 									nStringlaenge = int.Parse(item.strSubType);
 								}
-								else if (nDatentyp == DataType.BIT8_SIGN_NOSIGN)
+								else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 								{
 									nVorzeichenbehaftetWert = int.Parse(item.strSubType);
 								}
-								else if (nDatentyp == DataType.BIT32_TRUSI)
+								else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 								{
 									// The subtype for this type is "bit,position", for example
 									// "3,120": bit 3, with the second bit taken from the word at
@@ -271,20 +271,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							//und trage Inhalt in die Datentabelle ein
 							switch (nDatentyp)
 							{
-								case DataType.BIT8U:
-								case DataType.BIT8_TRUSI:
+								case DataType.Byte:
+								case DataType.ByteNoOffset:
 									ITreeItem currentItem = a_data[i];
 									int aDatentraegerabbildnPos = Regler.aDatentraegerabbild[item.nPos];
 									currentItem.Value = aDatentraegerabbildnPos.ToString();
 									break;
-								case DataType.BIT32:
+								case DataType.BitsInByte:
 									// The 16-bit word at nPos is masked with 1 << bit number and
 									// shifted down. Example: word 0x0240 with bit 6 gives (0x0240
 									// & 0x40) >> 6 = 1.
 									nValue = (Convert.ToInt16(BitConverter.ToInt16(Regler.aDatentraegerabbild, item.nPos)) & nBit32Multiplikator) >> nBitNummer;
 									a_data[i].Value = nValue.ToString();
 									break;
-								case DataType.BIT32_TRUSI:
+								case DataType.ErrMsgCodeFrom2Reg:
 									nValue = 0;
 									// A three-state value is held in two bits at the same bit
 									// number: one in the word at nPos, one in the word at the
@@ -304,7 +304,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									}
 									a_data[i].Value = nValue.ToString();
 									break;
-								case DataType.BIT8_SIGN_NOSIGN:
+								case DataType.ByteWMZ1ModeOrTariff:
 									// A subtype of 1 keeps only the low 7 bits of the byte; any
 									// other subtype keeps only bit 7, which gives 0 or 128.
 									if(nVorzeichenbehaftetWert == 1)
@@ -318,12 +318,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 										a_data[i].Value = ((Regler.aDatentraegerabbild[item.nPos] &  128)).ToString();
 									}
 									break;
-								case DataType.BIT16U:
-								case DataType.BIT16TEI:
+								case DataType.Int16Intel:
+								case DataType.Int16IntelMDBReg:
 									nValue = (int)(BitConverter.ToUInt16(Regler.aDatentraegerabbild, item.nPos));
 									a_data[i].Value = nValue.ToString();
 									break;
-								case DataType.VZ:
+								case DataType.ByteTemp:
 									nValueDef = Regler.aDatentraegerabbild[item.nPos];
 									// This reverses the VZ write mapping: bytes 0..234 map to
 									// -30..204, and bytes 235..255 map to -50..-30. Example: byte
@@ -331,13 +331,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									nValue = ((nValueDef >= 0) && (nValueDef <= 234)) ? (nValueDef - 30) : (nValueDef - 285);
 									a_data[i].Value = nValue.ToString();
 									break;
-								case DataType.BIT8U_EIGHTMVZ:
+								case DataType.ByteRoomRef:
 									// The byte holds twice the value, so the step is 0.5. Example:
 									// byte 45 -> 22.5.
 									fValue = Convert.ToDouble(Regler.aDatentraegerabbild[item.nPos]) / 2;
 									a_data[i].Value = fValue.ToString();
 									break;
-								case DataType.BIT16S_DATE:
+								case DataType.DayOfYear:
 									nValue = (int)(BitConverter.ToInt16(Regler.aDatentraegerabbild, item.nPos));
 									string strDatex = "";
 									// The stored word has the month in the high byte and the day
@@ -346,14 +346,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									SetDayOfYear(((nValue >> 8) & 255),(nValue &  255), ref strDatex);
 									a_data[i].Value = strDatex;
 									break;
-								case DataType.ASCII:	// als Text
+								case DataType.Text:	// als Text
 								{
 									string stringValue =
 										System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, item.nPos, nStringlaenge).Trim((char) 0);
 									a_data[i].Value = stringValue;
 									break;
 								}
-								case DataType.HEX:
+								case DataType.ByteArray:
 								{
 									var buffer = new StringBuilder(nStringlaenge * 2);
 									for (int n = 0; n < nStringlaenge; n++)
@@ -418,15 +418,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								// s. auch oben (ParameterWerteAuslesen)
 								if (item.strSubType != "")
 								{
-									if ((nDatentyp == DataType.ASCII) || (nDatentyp == DataType.HEX))
+									if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
 									{
 										nStringlaenge = int.Parse(item.strSubType);
 									}
-									else if (nDatentyp == DataType.BIT8_SIGN_NOSIGN)
+									else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 									{
 										nVorzeichenbehaftetWert = int.Parse(item.strSubType);
 									}
-									else if (nDatentyp == DataType.BIT32_TRUSI)
+									else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 									{
 										nKommaTrenner = item.strSubType.IndexOf(',');
 										nUeberlaufDigitale = int.Parse(item.strSubType.Substring(nKommaTrenner + 1));
@@ -444,8 +444,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 								// Prüfen ob es zweifache Einträge in der SDC-Tabelle gibt die im Gerät nur einmal vorhanden sind
 								// In diesem Fall wird der erste Eintrag ins Gerät kopiert
-								if (((a_data[i].parameterFlags & TParameterFlags.PF_READ_ONLY) == TParameterFlags.PF_READ_ONLY)
-								|| ((a_data[i].parameterFlags & TParameterFlags.PF_INVISIBLE) == TParameterFlags.PF_INVISIBLE))
+								if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
+								|| ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
 								{
 
 									for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
@@ -501,7 +501,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 											var valuecount = params5573_neustwerte.Count();
 											if (valuecount > 0)
 											{
-												var params5573_neuset = params5573_neustwerte.Where(s => (s.parameterFlags & ~TParameterFlags.PF_READ_ONLY) != 0);
+												var params5573_neuset = params5573_neustwerte.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
 												var valuecount_neustset = params5573_neuset.Count();
 												try
 												{
@@ -516,8 +516,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 									switch (nDatentyp)
 									{
-									case DataType.BIT8U:
-									case DataType.BIT8_TRUSI:
+									case DataType.Byte:
+									case DataType.ByteNoOffset:
 										try
 										{
 											nDummy = Convert.ToByte(paramToBeCopied.intValue);
@@ -526,7 +526,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 										catch(System.OverflowException)
 										{
 											// besondere Behandlung von LB-Code > 255
-											if ((tmpAction == TTV4Action.TV4Action_DEVICE_DO_RESET) &&
+											if ((tmpAction == TTV4Action.LoadFile) &&
 												(paramToBeCopied.id == 6) &&
 												(paramToBeCopied.intValue > 255))
 											{
@@ -559,7 +559,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 											Regler.aDatentraegerabbild[item.nPos] = nDummy;
 										}
 										break;
-									case DataType.BIT32:
+									case DataType.BitsInByte:
 										// For bit numbers above 7, the two bytes are combined into
 										// a little-endian word so the bit can be set in the upper
 										// byte. Example: bit 9 of bytes 00 00 with value 1 gives
@@ -586,7 +586,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 											Regler.aDatentraegerabbild[item.nPos] = (byte)(Regler.aDatentraegerabbild[item.nPos] | nDummy << nBitNummer);
 										}
 										break;
-									case DataType.BIT32_TRUSI:
+									case DataType.ErrMsgCodeFrom2Reg:
 										{
 											byte nDummya = 0;
 											byte nDummyb = 0;
@@ -638,7 +638,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 											}
 										}
 										break;
-									case DataType.BIT8_SIGN_NOSIGN:
+									case DataType.ByteWMZ1ModeOrTariff:
 										if (nVorzeichenbehaftetWert == 1)
 										{
 											// vorzeichenlos
@@ -652,15 +652,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 											Regler.aDatentraegerabbild[item.nPos] = (byte)(Regler.aDatentraegerabbild[item.nPos] | Convert.ToByte(paramToBeCopied.intValue));
 										}
 										break;
-									case DataType.BIT16U:
-									case DataType.BIT16TEI:
+									case DataType.Int16Intel:
+									case DataType.Int16IntelMDBReg:
 										// The 16-bit value is written little-endian. A negative
 										// value or one above 65535 throws, and nothing is written.
 										nValuex = Convert.ToUInt16(paramToBeCopied.intValue);
 										byte[] temp16 = BitConverter.GetBytes(nValuex);
 										Array.Copy(temp16, 0, Regler.aDatentraegerabbild, item.nPos, 2);
 										break;
-									case DataType.VZ:
+									case DataType.ByteTemp:
 										nValueDef = Convert.ToInt16(paramToBeCopied.intValue);
 										// Values from -30 to 204 are stored as value + 30, which
 										// gives 0..234. Other values are stored as value + 285, so
@@ -670,7 +670,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 										nValuex		= ((-30 <= nValueDef) && (nValueDef <= 204)) ? (nValueDef + 30) : (nValueDef + 285);
 										Regler.aDatentraegerabbild[item.nPos] = Convert.ToByte(nValuex);
 										break;
-									case DataType.BIT8U_EIGHTMVZ:
+									case DataType.ByteRoomRef:
 										nValue = paramToBeCopied.doubleValue;
 										// The cast truncates toward zero, so 22.7 * 2 = 45.4 is
 										// stored as 45 and reads back as 22.5. Values above 127.5
@@ -678,19 +678,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 										nValuex = (int) ( nValue * 2);
 										Regler.aDatentraegerabbild[item.nPos]	= Convert.ToByte(nValuex);
 										break;
-									case DataType.BIT16S_DATE:
+									case DataType.DayOfYear:
 										// Day-of-year text is turned into (month << 8) + day, so
 										// "64" gives 0x0305 in a non-leap year.
 										nValuex = GetDate(paramToBeCopied.Value);
 										byte[] temp = BitConverter.GetBytes(nValuex);
 										Array.Copy(temp, 0, Regler.aDatentraegerabbild, item.nPos, 2);
 										break;
-									case DataType.ASCII:	// als Text
+									case DataType.Text:	// als Text
 										byte[] tempX	= Encoding.ASCII.GetBytes(paramToBeCopied.Value);
 										for (int j = 0; j < nStringlaenge; j++)
 											Regler.aDatentraegerabbild[item.nPos + j] = j < tempX.Length ? tempX[j] : (byte)0;
 										break;
-									case DataType.HEX:
+									case DataType.ByteArray:
 									{
 										int nLength			= paramToBeCopied.Value.Length;
 										
@@ -933,8 +933,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 			switch (nDatentyp)
 			{
-				case DataType.BIT8U:
-				case DataType.BIT8_TRUSI:
+				case DataType.Byte:
+				case DataType.ByteNoOffset:
 					// Text with any hex letter is read as hex ("1F" -> 31); anything else is read
 					// as decimal. A value such as "10" is therefore always decimal.
 					if (sValue.IndexOfAny(new[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) != -1)
@@ -947,7 +947,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 					}
 					Regler.aDatentraegerabbild[dbEntry.nPos] = cValue;
 					break;
-				case DataType.BIT32:
+				case DataType.BitsInByte:
 					int nBitNummer = int.Parse(dbEntry.strSubType);
 					int nBit32Multiplikator = 1 << nBitNummer;
 
@@ -971,7 +971,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 						Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | cValue << nBitNummer);
 					}
 					break;
-				case DataType.BIT8_SIGN_NOSIGN:
+				case DataType.ByteWMZ1ModeOrTariff:
 					// The sign handling here depends on the old id: 832 keeps bit 7, 856 keeps
 					// bits 0..6. Any other id leaves the byte unchanged.
 					if ((Olda_data.Id == "832"))
@@ -987,36 +987,36 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 						Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte(sValue));
 					}
 					break;
-				case DataType.BIT16U:
-				case DataType.BIT16TEI:
+				case DataType.Int16Intel:
+				case DataType.Int16IntelMDBReg:
 					nUintValue = Convert.ToUInt16(sValue);
 					temp = BitConverter.GetBytes(nUintValue);
 					Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					break;
-				case DataType.VZ:
+				case DataType.ByteTemp:
 				{
 					int nValueDef = Convert.ToInt16(sValue);
 					nValue = ((-30 <= nValueDef) && (nValueDef <= 204)) ? (nValueDef + 30) : (nValueDef + 285);
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 				}
 				break;
-				case DataType.BIT8U_EIGHTMVZ:
+				case DataType.ByteRoomRef:
 					fValue = Convert.ToDouble(sValue);
 					nValue = (int)(fValue * 2);
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 					break;
-				case DataType.BIT16S_DATE:
+				case DataType.DayOfYear:
 					nValue = GetDate(sValue);
 					temp	= BitConverter.GetBytes(nValue);
 					Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					break;
-				case DataType.ASCII:	// als Text
+				case DataType.Text:	// als Text
 					int nStringlaenge = int.Parse(dbEntry.strSubType);
 					byte[] tempX = Encoding.ASCII.GetBytes(sValue);
 					for (int j = 0; j < nStringlaenge; j++)
 						Regler.aDatentraegerabbild[dbEntry.nPos + j] = j < tempX.Length ? tempX[j] : (byte)0;
 					break;
-				case DataType.HEX:
+				case DataType.ByteArray:
 				{
 					nStringlaenge = int.Parse(dbEntry.strSubType);
 
@@ -1031,19 +1031,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				}
 					break;
 				// These types are not written to the old image; their bytes stay at 0xFF.
-				case DataType.BIT32_TRUSI:
+				case DataType.ErrMsgCodeFrom2Reg:
 					break;
-				case DataType.BIT16S_TRUSI:
+				case DataType.Int16IntelMDBSollIst:
 					break;
-				case DataType.BIT16S:
+				case DataType.Int16IntelElement:
 					break;
-				case DataType.BIT16IEC:
+				case DataType.ArrayOf12Bytes:
 					break;
-				case DataType.BIT8S:
+				case DataType.CoilByte:
 					break;
-				case DataType.CHECKSUM:
+				case DataType.Int16IntelMDBRegArray:
 					break;
-				case DataType.CHECKSUM_CLANGUAGE:
+				case DataType.TypeUnknown:
 					break;
 			}
 		}
@@ -1083,15 +1083,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 					if (item.strSubType != "")
 					{
 						// siehe oben (ParameterWerteAuslesen)
-						if ((nDatentyp == DataType.ASCII) || (nDatentyp == DataType.HEX))
+						if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
 						{
 							nStringlaenge = int.Parse(item.strSubType);
 						}
-						else if (nDatentyp == DataType.BIT8_SIGN_NOSIGN)
+						else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 						{
 							nVorzeichenbehaftetWert = int.Parse(item.strSubType);
 						}
-						else if (nDatentyp == DataType.BIT32_TRUSI)
+						else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 						{
 							nKommaTrenner = item.strSubType.IndexOf(',');
 							nUeberlaufDigitale = int.Parse(item.strSubType.Substring(nKommaTrenner + 1));
@@ -1113,14 +1113,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 					{
 						switch (nDatentyp)
 						{
-						case DataType.BIT8U:
-						case DataType.BIT8_TRUSI:
+						case DataType.Byte:
+						case DataType.ByteNoOffset:
 							// Unlike the full copy, a value above 255 throws and is dropped by the
 							// catch; there is no special handling for large codes.
 							nDummy = Convert.ToByte(a_data.intValue);
 							Regler.aDatentraegerabbild[item.nPos] = nDummy;
 							break;
-						case DataType.BIT32:
+						case DataType.BitsInByte:
 							if (nBitNummer > 7)
 							{
 								int nTemp = 0;
@@ -1141,7 +1141,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								Regler.aDatentraegerabbild[item.nPos] = (byte)(Regler.aDatentraegerabbild[item.nPos] | nDummy << nBitNummer);
 							}
 							break;
-						case DataType.BIT32_TRUSI:
+						case DataType.ErrMsgCodeFrom2Reg:
 							byte nDummya = 0;
 							byte nDummyb = 0;
 							if (Convert.ToByte(a_data.intValue) == 2)
@@ -1189,7 +1189,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								Regler.aDatentraegerabbild[nUeberlaufDigitale] = (byte)(Regler.aDatentraegerabbild[nUeberlaufDigitale] | nDummyb << nBitNummer);
 							}
 							break;
-						case DataType.BIT8_SIGN_NOSIGN:
+						case DataType.ByteWMZ1ModeOrTariff:
 							if (nVorzeichenbehaftetWert == 1)
 							{
 								Regler.aDatentraegerabbild[item.nPos] = (byte)(Regler.aDatentraegerabbild[item.nPos] & 128);
@@ -1201,37 +1201,37 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								Regler.aDatentraegerabbild[item.nPos] = (byte)(Regler.aDatentraegerabbild[item.nPos] | Convert.ToByte(a_data.intValue));
 							}
 							break;
-						case DataType.BIT16U:
-						case DataType.BIT16TEI:
+						case DataType.Int16Intel:
+						case DataType.Int16IntelMDBReg:
 
 							nValuex = Convert.ToUInt16(a_data.intValue);
 							byte[] temp = BitConverter.GetBytes(nValuex);
 							Array.Copy(temp, 0, Regler.aDatentraegerabbild, item.nPos, 2);
 							break;
-						case DataType.VZ:
+						case DataType.ByteTemp:
 							
 							nValueDef = Convert.ToInt16(a_data.intValue);
 							nValuex = ((-30 <= nValueDef) && (nValueDef <= 204)) ? (nValueDef + 30) : (nValueDef + 285);
 							Regler.aDatentraegerabbild[item.nPos] = Convert.ToByte(nValuex);
 							break;
-						case DataType.BIT8U_EIGHTMVZ:
+						case DataType.ByteRoomRef:
 							
 							nValue = a_data.doubleValue;
 							nValuex = (int) ( nValue * 2);
 							Regler.aDatentraegerabbild[item.nPos]	= Convert.ToByte(nValuex);
 							break;
-						case DataType.BIT16S_DATE:
+						case DataType.DayOfYear:
 							
 							nValuex = GetDate(a_data.Value);
 							byte[] temp2 = BitConverter.GetBytes(nValuex);
 							Array.Copy(temp2, 0, Regler.aDatentraegerabbild, item.nPos, 2);
 							break;
-						case DataType.ASCII:	// als Text
+						case DataType.Text:	// als Text
 							byte[] tempX	= Encoding.ASCII.GetBytes(a_data.Value);
 							for (int i = 0; i < nStringlaenge; i++)
 								Regler.aDatentraegerabbild[item.nPos + i] = i < tempX.Length ? tempX[i] : (byte)0;
 							break;
-						case DataType.HEX:
+						case DataType.ByteArray:
 						{
 							int nLength			= a_data.Value.Length;
 							var tmpXXX		= a_data.Value;
@@ -1339,11 +1339,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 						// CO-Verriegelung als sichtbar/unsichtbar setzen
 						if (SichtbarkeitsSoll.astCOs[i].bSichtbar == 1)
 						{
-							a_data[dataIn].directoryFlags |= TDirectoryFlags.DF_INVISIBLE;
+							a_data[dataIn].directoryFlags |= TDirectoryFlags.FlagVisible;
 						}
 						else
 						{
-							a_data[dataIn].directoryFlags &= ~TDirectoryFlags.DF_INVISIBLE;
+							a_data[dataIn].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 						}
 
 						dataIn++;
@@ -1357,21 +1357,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							// FB-Verriegelung als sichtbar/unsichtbar setzen
 							if (SichtbarkeitsSoll.astCOs[i].bSichtbar == 1)
 							{
-								a_data[dataIn].parameterFlags |= TParameterFlags.PF_INVISIBLE;
+								a_data[dataIn].parameterFlags |= TParameterFlags.FlagVisible;
 							}
 							else
 							{
-								a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_INVISIBLE;
+								a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagVisible;
 							}
 
 							FBStruct tmpFB = SichtbarkeitsSoll.astCOs[i].astFBs[j];
 							if (tmpFB.bSichtbar == 1)
 							{
-								a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_READ_ONLY;
+								a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagHide;
 							}
 							else
 							{
-								a_data[dataIn].parameterFlags |= TParameterFlags.PF_READ_ONLY;
+								a_data[dataIn].parameterFlags |= TParameterFlags.FlagHide;
 							}
 
 							// erste (Art) und zweite(ID) Info interessiert nicht
@@ -1386,14 +1386,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								{
 									if (SichtbarkeitsSoll.astCOs[i].bSichtbar == 1)
 									{
-										a_data[dataIn].parameterFlags |= TParameterFlags.PF_INVISIBLE;
+										a_data[dataIn].parameterFlags |= TParameterFlags.FlagVisible;
 									}
 									else
 									{
-										a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_INVISIBLE;
+										a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagVisible;
 									}
 									
-									a_data[dataIn++].parameterFlags |= TParameterFlags.PF_READ_ONLY;
+									a_data[dataIn++].parameterFlags |= TParameterFlags.FlagHide;
 								}
 								dataIn++;	// FB-Ende überspringen
 							}
@@ -1405,20 +1405,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								{
 									if (SichtbarkeitsSoll.astCOs[i].bSichtbar == 1)
 									{
-										a_data[dataIn].parameterFlags |= TParameterFlags.PF_INVISIBLE;
+										a_data[dataIn].parameterFlags |= TParameterFlags.FlagVisible;
 									}
 									else
 									{
-										a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_INVISIBLE;
+										a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagVisible;
 									}
 
 									if (tmpFB.aFBParameterSichtbar[k] == 1)
 									{
-										a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_READ_ONLY;
+										a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagHide;
 									}
 									else
 									{
-										a_data[dataIn].parameterFlags |= TParameterFlags.PF_READ_ONLY;
+										a_data[dataIn].parameterFlags |= TParameterFlags.FlagHide;
 									}
 									dataIn++;
 								}
@@ -1444,11 +1444,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 						if (SichtbarkeitsSoll.astPAs[i].bSichtbar == 1)
 						{
-							a_data[dataIn].directoryFlags |= TDirectoryFlags.DF_INVISIBLE;
+							a_data[dataIn].directoryFlags |= TDirectoryFlags.FlagVisible;
 						}
 						else
 						{
-							a_data[dataIn].directoryFlags &= ~TDirectoryFlags.DF_INVISIBLE;
+							a_data[dataIn].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 						}
 
 						dataIn++;
@@ -1459,7 +1459,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 						// even after the visibility was set just above.
 						if (nVerriegelungsCount == 5)
 						{
-							a_data[dataIn - 1].directoryFlags |= TDirectoryFlags.DF_INVISIBLE;
+							a_data[dataIn - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
 						}
 						
 						dataIn++;
@@ -1473,16 +1473,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							if ((SichtbarkeitsSoll.astPAs[i].bSichtbar == 1) &&
 								(SichtbarkeitsSoll.astPAs[i].aPAParameterSichtbar[j] == 1))
 							{
-								a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_READ_ONLY;
-								a_data[dataIn].parameterFlags |= TParameterFlags.PF_INVISIBLE;
+								a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagHide;
+								a_data[dataIn].parameterFlags |= TParameterFlags.FlagVisible;
 							}
 							else
 							{
-								a_data[dataIn].parameterFlags |= TParameterFlags.PF_READ_ONLY;
-								a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_INVISIBLE;
+								a_data[dataIn].parameterFlags |= TParameterFlags.FlagHide;
+								a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-								TParameterFlags tmpXXX = TParameterFlags.PF_SPECIAL_VALUE |
-														 TParameterFlags.PF_USER_MODIFIED;
+								TParameterFlags tmpXXX = TParameterFlags.FlagLowerLimit |
+														 TParameterFlags.FlagUpperLimit;
 								// Items named PAPARAMETERDUMMY carry no communication item, so
 								// they are skipped before int.Parse would throw on them.
 								if (a_data[dataIn].name != "PAPARAMETERDUMMY")
@@ -1494,15 +1494,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									{
 										if (communicationItem == aDoppelteSDCEintraegeMitAndererRange[i2])
 										{
-											a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_INVISIBLE;
+											a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagVisible;
 
 											// wenn das range-error-bit gesetzt ist, den Defaultwert als Aktivmessbereich holen
 											if (((a_data[dataIn].parameterFlags &
-												 TParameterFlags.PF_RANGE_ERROR) ==
-												 TParameterFlags.PF_RANGE_ERROR))
+												 TParameterFlags.FlagRangeError) ==
+												 TParameterFlags.FlagRangeError))
 											{
 												a_data[dataIn].parameterFlags &= ~(tmpXXX);
-												a_data[dataIn].parameterFlags &= ~(TParameterFlags.PF_RANGE_ERROR);
+												a_data[dataIn].parameterFlags &= ~(TParameterFlags.FlagRangeError);
 												a_data[dataIn].Value = a_data[dataIn].defaultValue;
 												
 												if (double.Parse(a_data[dataIn].Value) < a_data[dataIn].minValue)
@@ -1537,11 +1537,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 					// Verriegelung setzen
 					if (nVerriegelungSW[i] == 1)
 					{
-						a_data[dataIn].directoryFlags |= TDirectoryFlags.DF_INVISIBLE;
+						a_data[dataIn].directoryFlags |= TDirectoryFlags.FlagVisible;
 					}
 					else
 					{
-						a_data[dataIn].directoryFlags &= ~TDirectoryFlags.DF_INVISIBLE;
+						a_data[dataIn].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 					}
 
 					dataIn++;
@@ -1562,11 +1562,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				{
 					if (aHandbetriebSW[i] == 1)
 					{
-						a_data[dataIn].parameterFlags |= TParameterFlags.PF_INVISIBLE;
+						a_data[dataIn].parameterFlags |= TParameterFlags.FlagVisible;
 					}
 					else
 					{
-						a_data[dataIn].parameterFlags &= ~TParameterFlags.PF_INVISIBLE;
+						a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagVisible;
 					}
 					dataIn++;
 				}
@@ -1605,11 +1605,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				// conditions below may then copy the flags of the +8 group onto one of them.
 				for (int i = 0; i < 4; i++)
 				{
-					a_data[dataIn + 12 + i].parameterFlags	|= TParameterFlags.PF_READ_ONLY;
-					a_data[dataIn + 12 + i].parameterFlags	&= ~TParameterFlags.PF_INVISIBLE;
+					a_data[dataIn + 12 + i].parameterFlags	|= TParameterFlags.FlagHide;
+					a_data[dataIn + 12 + i].parameterFlags	&= ~TParameterFlags.FlagVisible;
 
-					a_data[dataIn + 12 + 4 + i].parameterFlags	|= TParameterFlags.PF_READ_ONLY;
-					a_data[dataIn + 12 + 4 + i].parameterFlags	&= ~TParameterFlags.PF_INVISIBLE;
+					a_data[dataIn + 12 + 4 + i].parameterFlags	|= TParameterFlags.FlagHide;
+					a_data[dataIn + 12 + 4 + i].parameterFlags	&= ~TParameterFlags.FlagVisible;
 				}
 
 
@@ -1617,11 +1617,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				{
 					for (int i = 0; i < 4; i++)	// Zeiten 1-4
 					{
-						a_data[dataIn + 12 + i].parameterFlags	|= TParameterFlags.PF_READ_ONLY;
-						a_data[dataIn + 12 + i].parameterFlags	&= ~TParameterFlags.PF_INVISIBLE;
+						a_data[dataIn + 12 + i].parameterFlags	|= TParameterFlags.FlagHide;
+						a_data[dataIn + 12 + i].parameterFlags	&= ~TParameterFlags.FlagVisible;
 
-						a_data[dataIn + 12 + 4 + i].parameterFlags	|= TParameterFlags.PF_READ_ONLY;
-						a_data[dataIn + 12 + 4 + i].parameterFlags	&= ~TParameterFlags.PF_INVISIBLE;
+						a_data[dataIn + 12 + 4 + i].parameterFlags	|= TParameterFlags.FlagHide;
+						a_data[dataIn + 12 + 4 + i].parameterFlags	&= ~TParameterFlags.FlagVisible;
 
 					}
 				}
@@ -1634,11 +1634,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 					{
 						a_data[dataIn + 12 + i].parameterFlags	= a_data[dataIn + 8 + i].parameterFlags;
 				    
-						a_data[dataIn + 8 + i].parameterFlags	|= TParameterFlags.PF_READ_ONLY;
-						a_data[dataIn + 8 + i].parameterFlags	&= ~TParameterFlags.PF_INVISIBLE;
+						a_data[dataIn + 8 + i].parameterFlags	|= TParameterFlags.FlagHide;
+						a_data[dataIn + 8 + i].parameterFlags	&= ~TParameterFlags.FlagVisible;
 
-						a_data[dataIn + 12 + 4 + i].parameterFlags	|= TParameterFlags.PF_READ_ONLY;
-						a_data[dataIn + 12 + 4 + i].parameterFlags	&= ~TParameterFlags.PF_INVISIBLE;
+						a_data[dataIn + 12 + 4 + i].parameterFlags	|= TParameterFlags.FlagHide;
+						a_data[dataIn + 12 + 4 + i].parameterFlags	&= ~TParameterFlags.FlagVisible;
 					}
 				}
 
@@ -1648,11 +1648,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 					{
 						a_data[dataIn + 12 + 4 + i].parameterFlags	= a_data[dataIn + 8 + i].parameterFlags;
 
-						a_data[dataIn + 8 + i].parameterFlags	|= TParameterFlags.PF_READ_ONLY;
-						a_data[dataIn + 8 + i].parameterFlags	&= ~TParameterFlags.PF_INVISIBLE;
+						a_data[dataIn + 8 + i].parameterFlags	|= TParameterFlags.FlagHide;
+						a_data[dataIn + 8 + i].parameterFlags	&= ~TParameterFlags.FlagVisible;
 						
-						a_data[dataIn + 12 + i].parameterFlags	|= TParameterFlags.PF_READ_ONLY;
-						a_data[dataIn + 12 + i].parameterFlags	&= ~TParameterFlags.PF_INVISIBLE;
+						a_data[dataIn + 12 + i].parameterFlags	|= TParameterFlags.FlagHide;
+						a_data[dataIn + 12 + i].parameterFlags	&= ~TParameterFlags.FlagVisible;
 					}
 				}
 			}
@@ -1668,16 +1668,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 			try
 			{
 				int tmpComu = System.Convert.ToInt32(a_data[ni].communicationItem);
-				TParameterFlags tmpXXX		= TParameterFlags.PF_SPECIAL_VALUE | TParameterFlags.PF_USER_MODIFIED;
+				TParameterFlags tmpXXX		= TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
 				for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
 				{
 					if (tmpComu == aSDCEintraegeFBParameterOhneRangeError[i])
 					{
-						if ((a_data[ni].parameterFlags & TParameterFlags.PF_RANGE_ERROR) == TParameterFlags.PF_RANGE_ERROR)
+						if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
 						{
 							a_data[ni].parameterFlags &= ~(tmpXXX);
-							a_data[ni].parameterFlags &= ~(TParameterFlags.PF_RANGE_ERROR);
+							a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError);
 						}
 					}
 				}
@@ -1707,7 +1707,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 			if (tmpDatabase.currentMainTable.sdcCurrentProtocolIndex == -1)
 			{
 				var pOpModAction = (tmpDatabase.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-				if (pOpModAction == TTV4Action.TV4Action_IO_Item_Data)
+				if (pOpModAction == TTV4Action.Convert)
 				{
 					// Daten aus einem gespeicherten Datensatz -> modifizierte Tabelle holen
 					convertTab = System.AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -1755,7 +1755,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							DB_ENTRY item;
 							
 							if (iCommunicationItem != -1)
-								item = IXRIRIO.Trovis5573_TV4.Utility.GetXMLData(iCommunicationItem, dbSPPTabelle);
+								item = Trovis5578_2_TV4.Utility.GetXMLData(iCommunicationItem, dbSPPTabelle);
 							else
 								item = GetXMLData(a_data[i], dbSPPTabelle);
 
@@ -1773,16 +1773,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 							if (item.strSubType != "")
 							{
-								if ((nDatentyp == DataType.ASCII) || (nDatentyp == DataType.HEX))
+								if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
 								{	//Bytezahl/Anzahl Zeichen
 									nStringlaenge			= int.Parse(item.strSubType);
 								}
-								else if (nDatentyp == DataType.BIT8_SIGN_NOSIGN)
+								else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 								{
 									//vorzeichenlos/vorzeichenbehaftet
 									nVorzeichenbehaftetWert	= int.Parse(item.strSubType);
 								}
-								else if (nDatentyp == DataType.BIT32_TRUSI)
+								else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 								{
 									//Bitnummer, Position des zweiten Bits
 									nKommaTrenner			= item.strSubType.IndexOf(',');
@@ -1799,18 +1799,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 							switch (nDatentyp)
 							{
-								case DataType.BIT8U:
-								case DataType.BIT8_TRUSI:
+								case DataType.Byte:
+								case DataType.ByteNoOffset:
 									// Defaults are stored by parameter id; an existing entry is
 									// overwritten.
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = Regler.aDatentraegerabbild[item.nPos].ToString();
 									break;
-								case DataType.BIT32:
+								case DataType.BitsInByte:
 									int check_16 = (int)(BitConverter.ToInt16(Regler.aDatentraegerabbild, item.nPos) &
 										nBit32Multiplikator) >> nBitNummer;
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = check_16.ToString();
 									break;
-								case DataType.BIT32_TRUSI:
+								case DataType.ErrMsgCodeFrom2Reg:
 									int check_16x = 0;
 									// This uses the same two-bit rule as ParameterWerteAuslesen:
 									// if the second bit is 0 the result is 2, otherwise it is the
@@ -1827,7 +1827,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									}
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = check_16x.ToString();
 									break;
-								case DataType.BIT8_SIGN_NOSIGN:
+								case DataType.ByteWMZ1ModeOrTariff:
 									if (nVorzeichenbehaftetWert == 1)
 									{
 										//vorzeichenlos
@@ -1839,21 +1839,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 										dcDefaults[((IBaseParameter)(a_data[i])).id] = ((Regler.aDatentraegerabbild[item.nPos] & 128)).ToString();
 									}
 									break;
-								case DataType.BIT16U:
-								case DataType.BIT16TEI:
+								case DataType.Int16Intel:
+								case DataType.Int16IntelMDBReg:
 									uint check_16_u = (uint)(BitConverter.ToUInt16(Regler.aDatentraegerabbild, item.nPos));
 									dcDefaults[((IBaseParameter)(a_data[i])).id] =	check_16_u.ToString();
 									break;
-								case DataType.VZ:
+								case DataType.ByteTemp:
 									int nValueDef = Regler.aDatentraegerabbild[item.nPos];
 									int nByte = ((nValueDef >= 0) && (nValueDef <= 234)) ? (nValueDef - 30) : (nValueDef - 285);
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = nByte.ToString();
 									break;
-								case DataType.BIT8U_EIGHTMVZ:
+								case DataType.ByteRoomRef:
 									fValue = Regler.aDatentraegerabbild[item.nPos] / 2d;
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = fValue.ToString();
 									break;
-								case DataType.BIT16S_DATE:
+								case DataType.DayOfYear:
 									// Monat im oberen, Tag im unteren Byte
 									int check16_s_strMonthDay = BitConverter.ToInt16(Regler.aDatentraegerabbild, item.nPos);
 
@@ -1864,13 +1864,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 										ref strDatex);
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = strDatex;
 									break;
-								case DataType.ASCII:	// als Text
+								case DataType.Text:	// als Text
 									string check16_a = 
 										System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild,
 											item.nPos, nStringlaenge).Trim((char)0);
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = check16_a;
 									break;
-								case DataType.HEX:
+								case DataType.ByteArray:
 									// Byte-Länge in Zeichen-Länge umgewandelt
 									var xxx16_h0 = new StringBuilder(nStringlaenge * 2);
 									{

@@ -355,7 +355,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             // The path is resolved relative to the parent of ModuleDirectory. If the device or
             // table node is missing, the chained SelectSingleNode calls throw a
             // NullReferenceException.
-            doc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + stDBFilename);
+            doc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + stDBFilename);
             XmlNode pRoot = doc.DocumentElement;
             // Topic is inserted directly into the XPath string. A Topic that contains a single
             // quote breaks the query.
@@ -476,7 +476,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             Dictionary<int, String> dcDefaults = null;
 
             // im Parametermodus werden die konvertierten Defaultwerte der lokalen Dateien herangezogen
-            if (stParameters != null && stOpMode == TV4Interfaces.TTV4Action.ParameterMode)
+            if (stParameters != null && stOpMode == TV4Interfaces.TTV4Action.Convert)
             {
                 // The "convertParameters" entry in the AppDomain data store maps parameter IDs to
                 // positions derived from local files. It is used only in parameter mode, and only
@@ -522,15 +522,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         // Ziffernanzahl oder Bitposition aus dem SubType
                         if (stXmlData.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.Ascii) || (nDatentyp == DataType.Hex))
+                            if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                             {
                                 nLen = int.Parse(stXmlData.strSubType);
                             }
-                            else if (nDatentyp == DataType.Bool)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nMax = int.Parse(stXmlData.strSubType);
                             }
-                            else if (nDatentyp == DataType.Bit_0ff_SomeOn_AllOn)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 // Example: "3,120" gives bit 3 at the entry position, with the
                                 // partner bit at image offset 120. Without a comma, IndexOf
@@ -552,12 +552,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                         switch (nDatentyp)
                         {
-                            case DataType.DecDigit:
-                            case DataType.BitAsByte:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 nWert = Regler.aDatentraegerabbild[stXmlData.nPos];
                                 a_data[i].Value = nWert.ToString();
                                 break;
-                            case DataType.BitMask:
+                            case DataType.BitsInByte:
                                 // Reads 16 bits so that bit positions 8 to 15 reach the next byte.
                                 // A position in the last image byte throws ArgumentException.
                                 nWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stXmlData.nPos) & nBitmask) >> nBitPos;
@@ -567,7 +567,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             // result is 2. Otherwise it is the primary bit. This inverts the
                             // writer's mapping: 2 becomes (0,0), 1 becomes (1,1), and 0 becomes
                             // (0,1).
-                            case DataType.Bit_0ff_SomeOn_AllOn:	// 3-Punkt-Auto
+                            case DataType.ErrMsgCodeFrom2Reg:	// 3-Punkt-Auto
                                 nWert = 0;
                                 int TestZwischenwert1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stXmlData.nPos) & nBitmask) >> nBitPos;
                                 // test keeps its 99999 sentinel when strSubType was empty, which
@@ -583,7 +583,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 }
                                 a_data[i].Value = nWert.ToString();
                                 break;
-                            case DataType.Bool:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 // The same byte holds two values: bits 0 to 6 for selector 1, and
                                 // bit 7 for the others. The bit-7 value is reported as 0 or 128,
                                 // not as 0 or 1.
@@ -592,8 +592,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 else
                                     a_data[i].Value = (Regler.aDatentraegerabbild[stXmlData.nPos] & 0x80).ToString();
                                 break;
-                            case DataType.Int16:
-                            case DataType.Int16WithDefault:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 // Read as unsigned, so stored bytes FF FF give 65535, not -1.
                                 nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stXmlData.nPos);
                                 a_data[i].Value = nWert.ToString();
@@ -601,17 +601,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             // Inverse of the writer's offset. A byte from 0 to 234 maps to -30
                             // through 204. A byte from 235 to 255 maps to -50 through -30, so 235
                             // gives -50 and 255 gives -30.
-                            case DataType.Int8WithOffset:
+                            case DataType.ByteTemp:
                                 nWert = Regler.aDatentraegerabbild[stXmlData.nPos];
                                 nWert = (nWert >= 0 && nWert <= 234) ? nWert - 30 : (nWert - 285);
                                 a_data[i].Value = nWert.ToString();
                                 break;
-                            case DataType.Double:
+                            case DataType.ByteRoomRef:
                                 // Stored in half units: a byte of 45 reads back as 22.5.
                                 dWert = ((double)Regler.aDatentraegerabbild[stXmlData.nPos] / 2.0);
                                 a_data[i].Value = dWert.ToString();
                                 break;
-                            case DataType.Date:
+                            case DataType.DayOfYear:
                                 // High byte is the month and low byte is the day, for example
                                 // 0x030F is 15 March. This is converted to a day-of-year string
                                 // using the current year's month lengths.
@@ -622,13 +622,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 SetDayOfYear(nMonat, nTag, ref strDate);
                                 a_data[i].Value = strDate;
                                 break;
-                            case DataType.Ascii:
+                            case DataType.Text:
                                 // Trailing NUL padding added by the writer is removed. Bytes of
                                 // 0xFF from an untouched area remain in the string as they are.
                                 var actual = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stXmlData.nPos, nLen).Trim('\0');
                                 a_data[i].Value = actual;
                                 break;
-                            case DataType.Hex://CAN-Controller-Adr, Fernrohwert, Baukasten(32)
+                            case DataType.ByteArray://CAN-Controller-Adr, Fernrohwert, Baukasten(32)
                                 // Each byte becomes two uppercase hex digits, for example 0x3A
                                 // becomes "3A". The result always has a length of nLen × 2.
                                 StringBuilder builder = new StringBuilder(nLen * 2);
@@ -698,15 +698,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             int test = 99999;
                             if (stXmlData.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.Ascii) || (nDatentyp == DataType.Hex))
+                                if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                                 {
                                     nLen = int.Parse(stXmlData.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bool)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nMax = int.Parse(stXmlData.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bit_0ff_SomeOn_AllOn)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nPos2 = stXmlData.strSubType.IndexOf(',');
                                     test = int.Parse(stXmlData.strSubType.Substring(nPos2 + 1));
@@ -734,8 +734,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 // The first such occurrence is not written. Each later one is
                                 // written, and if it still holds its default while the first
                                 // differs, it takes over the first occurrence's value.
-                                if ((a_data[i].parameterFlags & TParameterFlags.RENVOTIXParameter) == TParameterFlags.RENVOTIXParameter
-                                    || (a_data[i].parameterFlags & TParameterFlags.Editable) == TParameterFlags.Editable)
+                                if ((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide
+                                    || (a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                                 {
                                     for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                                     {
@@ -789,7 +789,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             var count = aDefaultVsValue.Count();
                                             if (count > 0)
                                             {
-                                                var DoppelteItems = aDefaultVsValue.Where(s => (s.parameterFlags & ~TParameterFlags.RENVOTIXParameter) != 0);    //RENVOTIXParameter 16
+                                                var DoppelteItems = aDefaultVsValue.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);    //RENVOTIXParameter 16
 
                                                 var numberCheck = DoppelteItems.Count();
                                                 try
@@ -808,8 +808,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                                     switch (nDatentyp)
                                     {
-                                        case DataType.DecDigit:
-                                        case DataType.BitAsByte:
+                                        case DataType.Byte:
+                                        case DataType.ByteNoOffset:
                                             try
                                             {
                                                 // Convert.ToByte throws OverflowException for values
@@ -821,7 +821,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             catch (OverflowException)//BSH-220
                                             {
                                                 //bsh-251
-                                                if (stOpMode == TV4Interfaces.TTV4Action.UploadMode && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)//referenzeingang renvotix10 u5
+                                                if (stOpMode == TV4Interfaces.TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)//referenzeingang renvotix10 u5
                                                 {
                                                     int nResultValue = 0;
                                                     if (!(paramToBeCopied.intValue < 4096))
@@ -846,7 +846,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                                 Regler.aDatentraegerabbild[stXmlData.nPos] = ucTmp;
                                             }
                                             break;
-                                        case DataType.BitMask:
+                                        case DataType.BitsInByte:
                                             // Positions 8 to 15 live in the next byte, so both
                                             // bytes are read and written back as a little-endian
                                             // word. Example: nBitPos 10 means bit 2 of byte nPos +
@@ -875,7 +875,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                                 Regler.aDatentraegerabbild[stXmlData.nPos] |= (byte)((ucTmp) << nBitPos);
                                             }
                                             break;
-                                        case DataType.Bit_0ff_SomeOn_AllOn:	// 3-Punkt-Auto 1Whg.
+                                        case DataType.ErrMsgCodeFrom2Reg:	// 3-Punkt-Auto 1Whg.
                                             int pkt1 = 0, pkt2 = 0;
                                             // Maps the three modes onto the primary bit (pkt1) and
                                             // the partner bit at position test (pkt2). Any value
@@ -923,7 +923,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                                 Regler.aDatentraegerabbild[test] |= (byte)((pkt2) << nBitPos);
                                             }
                                             break;
-                                        case DataType.Bool:
+                                        case DataType.ByteWMZ1ModeOrTariff:
                                             if (nMax == 1)
                                             {
                                                 // Keeps bit 7 and ORs the value into bits 0 to 6.
@@ -942,15 +942,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                                 Regler.aDatentraegerabbild[stXmlData.nPos] |= Convert.ToByte((paramToBeCopied).intValue);
                                             }
                                             break;
-                                        case DataType.Int16:
-                                        case DataType.Int16WithDefault:
+                                        case DataType.Int16Intel:
+                                        case DataType.Int16IntelMDBReg:
                                             // Values outside 0 to 65535 throw, so negative values
                                             // are not stored.
                                             nAnzahl = Convert.ToUInt16(paramToBeCopied.intValue);
                                             byte[] bytes = BitConverter.GetBytes(nAnzahl);
                                             Buffer.BlockCopy(bytes, 0, Regler.aDatentraegerabbild, stXmlData.nPos, sizeof(UInt16));  //2
                                             break;
-                                        case DataType.Int8WithOffset:
+                                        case DataType.ByteTemp:
                                             nAnzahl = Convert.ToInt16(paramToBeCopied.intValue);
                                             // Example: -30 gives 0, 204 gives 234, and -50 gives
                                             // 235. Values below -50 or above 204 with a result
@@ -958,7 +958,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             nAnzahl = (nAnzahl >= -30 && nAnzahl <= 204) ? (nAnzahl + 30) : (nAnzahl + 285);
                                             Regler.aDatentraegerabbild[stXmlData.nPos] = Convert.ToByte(nAnzahl);
                                             break;
-                                        case DataType.Double:
+                                        case DataType.ByteRoomRef:
                                             dWert = (paramToBeCopied).doubleValue;
                                             // The cast truncates toward zero: 22.7 × 2 = 45.4 is
                                             // stored as 45 and reads back as 22.5. Values of 128
@@ -966,14 +966,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             nAnzahl = (int)(dWert * 2);
                                             Regler.aDatentraegerabbild[stXmlData.nPos] = Convert.ToByte(nAnzahl);
                                             break;
-                                        case DataType.Date: //TIME
+                                        case DataType.DayOfYear: //TIME
                                             // The day of the year is packed as month << 8 | day.
                                             // Only the low two bytes are copied.
                                             nAnzahl = GetDate((paramToBeCopied).Value);
                                             bytes = BitConverter.GetBytes(nAnzahl);
                                             Buffer.BlockCopy(bytes, 0, Regler.aDatentraegerabbild, stXmlData.nPos, sizeof(UInt16));  //2
                                             break;
-                                        case DataType.Ascii:
+                                        case DataType.Text:
                                             byte[] ucAscii = System.Text.Encoding.ASCII.GetBytes((paramToBeCopied).Value);
                                             // Writes exactly nLen bytes, padding with 0 or cutting
                                             // off longer text. Characters outside ASCII become
@@ -981,7 +981,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             for (int k = 0; k < nLen; k++)
                                                 Regler.aDatentraegerabbild[stXmlData.nPos + k] = (k < ucAscii.Length) ? ucAscii[k] : (byte)0x00;
                                             break;
-                                        case DataType.Hex:
+                                        case DataType.ByteArray:
                                             // Leerstellen mit '0'-Zeichen auffüllen, damit Umwandlung von Hex.-Zeichen in Byte das ganze String geht (s.u.)
                                             int nHexLen = (paramToBeCopied).Value.Length;
                                             String strHexString = (paramToBeCopied).Value;
@@ -1247,8 +1247,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
             switch (nDatentyp)
             {
-                case DataType.DecDigit:
-                case DataType.BitAsByte:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // Any letter from a to f makes the whole string parse as hex, so "1F" becomes
                     // 31. A purely numeric string is always decimal, so "10" stays 10 and never
                     // becomes 16.
@@ -1264,7 +1264,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     break;
 
 
-                case DataType.BitMask:
+                case DataType.BitsInByte:
                     // The bit position comes directly from strSubType here. An empty subtype
                     // throws.
                     tmp = int.Parse(dbEntry.strSubType);
@@ -1289,9 +1289,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     break;
                 // Deliberately writes nothing. Three-point values are not taken from the old
                 // format.
-                case DataType.Bit_0ff_SomeOn_AllOn: // 3-Punkt-Auto
+                case DataType.ErrMsgCodeFrom2Reg: // 3-Punkt-Auto
                     break;
-                case DataType.Bool:
+                case DataType.ByteWMZ1ModeOrTariff:
                     // Only IDs "832" and "856" choose the half of the Bool byte. Other Bool IDs
                     // are skipped. ID 832 writes the low 7 bits, and ID 856 writes bit 7, which is
                     // done by ORing the raw value.
@@ -1306,36 +1306,36 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         Regler.aDatentraegerabbild[dbEntry.nPos] |= Convert.ToByte(sValue);
                     }
                     break;
-                case DataType.Int16:
-                case DataType.Int16WithDefault:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     nAnzahl = Convert.ToUInt16(sValue);
                     baWert = BitConverter.GetBytes(nAnzahl);
                     Buffer.BlockCopy(baWert, 0, Regler.aDatentraegerabbild, dbEntry.nPos, sizeof(UInt16));  //2  x
                     break;
-                case DataType.Int8WithOffset:
+                case DataType.ByteTemp:
                     nWert2 = Convert.ToInt16(sValue);
                     // Same offset scheme as the tree-based writer: -30 to 204 becomes 0 to 234,
                     // and -50 to -31 becomes 235 to 254.
                     nWert2 = (nWert2 >= -30 && nWert2 <= 204) ? (nWert2 + 30) : (nWert2 + 285);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert2);
                     break;
-                case DataType.Double:
+                case DataType.ByteRoomRef:
                     dWert = Convert.ToDouble(sValue);
                     nAnzahl = (int)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nAnzahl);
                     break;
-                case DataType.Date: //Date, TIME
+                case DataType.DayOfYear: //Date, TIME
                     nAnzahl = GetDate(sValue);
                     baWert = BitConverter.GetBytes(nAnzahl);
                     Buffer.BlockCopy(baWert, 0, Regler.aDatentraegerabbild, dbEntry.nPos, sizeof(UInt16));  //2  x
                     break;
-                case DataType.Ascii://CPU-Bezeichnung, LCD-Anzeige
+                case DataType.Text://CPU-Bezeichnung, LCD-Anzeige
                     nLen = int.Parse(dbEntry.strSubType);
                     ucAscii = System.Text.Encoding.ASCII.GetBytes(sValue);
                     for (int k = 0; k < nLen; k++)
                         Regler.aDatentraegerabbild[dbEntry.nPos + k] = (k < ucAscii.Length) ? ucAscii[k] : (byte)0x00;
                     break;
-                case DataType.Hex: //CAN-Controller-Adr, Fernrohwert, Baukasten(32)
+                case DataType.ByteArray: //CAN-Controller-Adr, Fernrohwert, Baukasten(32)
                     nLen = int.Parse(dbEntry.strSubType);
                     // Leerstellen mit '0'-Zeichen auffüllen, damit Umwandlung von Hex.-Zeichen in Byte das ganze String geht (s.u.)
                     nHexLen = (sValue).Length;
@@ -1377,15 +1377,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     // Ziffernanzahl oder Bitposition aus dem SubType
                     if (stXmlData.strSubType != "")
                     {
-                        if ((nDatentyp == DataType.Ascii) || (nDatentyp == DataType.Hex))
+                        if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                         {
                             nLen = int.Parse(stXmlData.strSubType);
                         }
-                        else if (nDatentyp == DataType.Bool)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nMax = int.Parse(stXmlData.strSubType);
                         }
-                        else if (nDatentyp == DataType.Bit_0ff_SomeOn_AllOn)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nPos2 = stXmlData.strSubType.IndexOf(',');
                             test = int.Parse(stXmlData.strSubType.Substring(nPos2 + 1));
@@ -1403,14 +1403,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.DecDigit:
-                            case DataType.BitAsByte:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 // Values outside 0 to 255 throw here, and the catch then skips the
                                 // write.
                                 ucTmp = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stXmlData.nPos] = ucTmp;
                                 break;
-                            case DataType.BitMask:
+                            case DataType.BitsInByte:
                                 if (nBitPos > 7)    //2 Byte
                                 {
                                     int val = 0;
@@ -1429,7 +1429,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     Regler.aDatentraegerabbild[stXmlData.nPos] |= (byte)((ucTmp) << nBitPos);
                                 }
                                 break;
-                            case DataType.Bit_0ff_SomeOn_AllOn: // 3-Punkt-Auto
+                            case DataType.ErrMsgCodeFrom2Reg: // 3-Punkt-Auto
                                 int pkt1 = 0, pkt2 = 0;
                                 if (Convert.ToByte(a_data.intValue) == 2)	// 2 ==> 2-Punkt-Matic ohne Tippschritt
                                 {
@@ -1473,7 +1473,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     Regler.aDatentraegerabbild[test] |= (byte)((pkt2) << nBitPos);
                                 }
                                 break;
-                            case DataType.Bool:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nMax == 1)
                                 {
                                     Regler.aDatentraegerabbild[stXmlData.nPos] &= 0x80;
@@ -1485,33 +1485,33 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     Regler.aDatentraegerabbild[stXmlData.nPos] |= Convert.ToByte(a_data.intValue);
                                 }
                                 break;
-                            case DataType.Int16:
-                            case DataType.Int16WithDefault:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nAnzahl = Convert.ToUInt16(a_data.intValue);
                                 byte[] bytes = BitConverter.GetBytes(nAnzahl);
                                 Buffer.BlockCopy(bytes, 0, Regler.aDatentraegerabbild, stXmlData.nPos, sizeof(UInt16));  //2  x
                                 break;
-                            case DataType.Int8WithOffset:
+                            case DataType.ByteTemp:
                                 nAnzahl = Convert.ToInt16(a_data.intValue);
                                 nAnzahl = (nAnzahl >= -30 && nAnzahl <= 204) ? (nAnzahl + 30) : (nAnzahl + 285);
                                 Regler.aDatentraegerabbild[stXmlData.nPos] = Convert.ToByte(nAnzahl);
                                 break;
-                            case DataType.Double:
+                            case DataType.ByteRoomRef:
                                 dWert = a_data.doubleValue;
                                 nAnzahl = (int)(dWert * 2);
                                 Regler.aDatentraegerabbild[stXmlData.nPos] = Convert.ToByte(nAnzahl);
                                 break;
-                            case DataType.Date: //Date, TIME
+                            case DataType.DayOfYear: //Date, TIME
                                 nAnzahl = GetDate(a_data.Value);
                                 bytes = BitConverter.GetBytes(nAnzahl);
                                 Buffer.BlockCopy(bytes, 0, Regler.aDatentraegerabbild, stXmlData.nPos, sizeof(UInt16));  //2  x
                                 break;
-                            case DataType.Ascii://CPU-Bezeichnung, LCD-Anzeige
+                            case DataType.Text://CPU-Bezeichnung, LCD-Anzeige
                                 byte[] ucAscii = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int k = 0; k < nLen; k++)
                                     Regler.aDatentraegerabbild[stXmlData.nPos + k] = (k < ucAscii.Length) ? ucAscii[k] : (byte)0x00;
                                 break;
-                            case DataType.Hex://CAN-Controller-Adr, Fernrohwert, Baukasten(32)
+                            case DataType.ByteArray://CAN-Controller-Adr, Fernrohwert, Baukasten(32)
                                 // Leerstellen mit '0'-Zeichen auffüllen, damit Umwandlung von Hex.-Zeichen in Byte das ganze String geht (s.u.)
                                 int nHexLen = a_data.Value.Length;
                                 String strHexString = a_data.Value;
@@ -1644,11 +1644,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     //**********************
                     if (stZeitConfiguration.bSichtbar == 1)
                     {
-                        a_data[c].directoryFlags |= (TDirectoryFlags.Editable);
+                        a_data[c].directoryFlags |= (TDirectoryFlags.FlagVisible);
                     }
                     else
                     {
-                        a_data[c].directoryFlags &= ~(TDirectoryFlags.Editable);
+                        a_data[c].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                     }
                     c++; //<Z4ListIndex-Item>
                     // Parsed only to check that the count item is numeric. The value in Length0 is
@@ -1665,11 +1665,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         // visibility below only sets or clears the RENVOTIXParameter flag.
                         if (stZeitConfiguration.bSichtbar == 1)
                         {
-                            a_data[c].parameterFlags |= (TParameterFlags.Editable);
+                            a_data[c].parameterFlags |= (TParameterFlags.FlagVisible);
                         }
                         else
                         {
-                            a_data[c].parameterFlags &= ~(TParameterFlags.Editable);
+                            a_data[c].parameterFlags &= ~(TParameterFlags.FlagVisible);
                         }
 
                         //**********************
@@ -1679,12 +1679,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                         if (stZeitFunctionBlock.bSichtbar == 1)
                         {
-                            a_data[c].parameterFlags &= ~(TParameterFlags.RENVOTIXParameter);		// RENVOTIXParameter
+                            a_data[c].parameterFlags &= ~(TParameterFlags.FlagHide);		// RENVOTIXParameter
                         }
                         else
                         {
-                            a_data[c].parameterFlags &= ~(TParameterFlags.Editable);//BSH-222
-                            a_data[c].parameterFlags |= TParameterFlags.RENVOTIXParameter;
+                            a_data[c].parameterFlags &= ~(TParameterFlags.FlagVisible);//BSH-222
+                            a_data[c].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         // Skips the block item and the following item. A non-numeric block name is
                         // said in the existing note to crash the program; the code here only
@@ -1703,13 +1703,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             {
                                 if (stZeitConfiguration.bSichtbar == 1)
                                 {
-                                    a_data[c].parameterFlags |= (TParameterFlags.Editable);
+                                    a_data[c].parameterFlags |= (TParameterFlags.FlagVisible);
                                 }
                                 else
                                 {
-                                    a_data[c].parameterFlags &= ~(TParameterFlags.Editable);
+                                    a_data[c].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                 }
-                                a_data[c++].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
+                                a_data[c++].parameterFlags |= (TParameterFlags.FlagHide);
                             }
 
                             c += 1;  // 'FBPARAMETERENDE'
@@ -1722,19 +1722,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             {
                                 if (stZeitConfiguration.bSichtbar == 1)
                                 {
-                                    a_data[c].parameterFlags |= (TParameterFlags.Editable);
+                                    a_data[c].parameterFlags |= (TParameterFlags.FlagVisible);
                                 }
                                 else
                                 {
-                                    a_data[c].parameterFlags &= ~(TParameterFlags.Editable);
+                                    a_data[c].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                 }
                                 if (stZeitFunctionBlock.aFBParameterSichtbar[k] == 1)
                                 {
-                                    a_data[c].parameterFlags &= ~(TParameterFlags.RENVOTIXParameter);
+                                    a_data[c].parameterFlags &= ~(TParameterFlags.FlagHide);
                                 }
                                 else
                                 {
-                                    a_data[c].parameterFlags |= TParameterFlags.RENVOTIXParameter;
+                                    a_data[c].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 c++;
                             }
@@ -1760,11 +1760,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     //**********************
                     if (stZeitPAConfiguration.bSichtbar == 1)
                     {
-                        a_data[c].directoryFlags |= (TDirectoryFlags.Editable);
+                        a_data[c].directoryFlags |= (TDirectoryFlags.FlagVisible);
                     }
                     else
                     {
-                        a_data[c].directoryFlags &= ~(TDirectoryFlags.Editable);
+                        a_data[c].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                     }
                     c++;
 
@@ -1773,7 +1773,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     // bSichtbar says.
                     if (Length0 == 5)//Timer
                     {
-                        a_data[c - 1].directoryFlags |= (TDirectoryFlags.Editable);
+                        a_data[c - 1].directoryFlags |= (TDirectoryFlags.FlagVisible);
                     }
                     c++;
 
@@ -1787,17 +1787,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         //**********************
                         if (stZeitPAConfiguration.bSichtbar == 1 && stZeitPAConfiguration.aPAParameterSichtbar[j] == 1)
                         {
-                            a_data[c].parameterFlags &= ~(TParameterFlags.RENVOTIXParameter);
-                            a_data[c].parameterFlags |= (TParameterFlags.Editable);
+                            a_data[c].parameterFlags &= ~(TParameterFlags.FlagHide);
+                            a_data[c].parameterFlags |= (TParameterFlags.FlagVisible);
                         }
                         else
                         {
 
-                            a_data[c].parameterFlags |= TParameterFlags.RENVOTIXParameter;
-                            a_data[c].parameterFlags &= ~(TParameterFlags.Editable);//BSH-222
+                            a_data[c].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[c].parameterFlags &= ~(TParameterFlags.FlagVisible);//BSH-222
 
                             //RENVOTIXParameter wird rausgenommen
-                            TParameterFlags excludeRENVOTIXParameter = TParameterFlags.RENVOTIXParameter | TParameterFlags.ForceRENVOTIXParameter;
+                            TParameterFlags excludeRENVOTIXParameter = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                             // The dummy item is skipped because its communicationItem would
                             // otherwise be parsed and compared like a real parameter.
@@ -1809,10 +1809,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     //nicht ausgewaehlte parameter auf parameterflags ~(non editable) setzen
                                     if (action == aDoppelteSDCEintraegeMitAndererRange[i2])
                                     {
-                                        a_data[c].parameterFlags &= ~(TParameterFlags.Editable);
+                                        a_data[c].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
                                         //so dass Übergabe und Equalitycheck klappt
-                                        if ((a_data[c].parameterFlags & TParameterFlags.RENVOTIXParameter) == TParameterFlags.RENVOTIXParameter)
+                                        if ((a_data[c].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             // For hidden parameters that share an image position
                                             // with another range, the RENVOTIX marking is removed and
@@ -1820,7 +1820,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             // and max. The writer then treats them as unchanged
                                             // duplicates.
                                             a_data[c].parameterFlags &= ~excludeRENVOTIXParameter;
-                                            a_data[c].parameterFlags &= ~TParameterFlags.ForceRENVOTIXParameter;//ausschliessen des forcing
+                                            a_data[c].parameterFlags &= ~TParameterFlags.FlagRangeError;//ausschliessen des forcing
                                             a_data[c].Value = a_data[c].defaultValue;
                                             // Double.Parse uses the current culture, so a default
                                             // such as "0.5" can fail or misparse on some locales.
@@ -1859,11 +1859,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 }
                 if (zpBytes[i] == 1)
                 {
-                    a_data[c].directoryFlags |= (TDirectoryFlags.Editable);
+                    a_data[c].directoryFlags |= (TDirectoryFlags.FlagVisible);
                 }
                 else
                 {
-                    a_data[c].directoryFlags &= ~(TDirectoryFlags.Editable);
+                    a_data[c].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                 }
                 c++;
             }
@@ -1885,11 +1885,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             {
                 if (bytesHandbetrieb[i] == 1)
                 {
-                    a_data[c].parameterFlags |= (TParameterFlags.Editable);
+                    a_data[c].parameterFlags |= (TParameterFlags.FlagVisible);
                 }
                 else
                 {
-                    a_data[c].parameterFlags &= ~(TParameterFlags.Editable);
+                    a_data[c].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
                 c++;
             }
@@ -1937,11 +1937,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             // branches below copy the flags of the group at offset 8 into one of them.
             for (int ZL = 0; ZL < 4; ZL++)
             {
-                a_data[c + 12 + ZL].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
-                a_data[c + 12 + ZL].parameterFlags &= ~(TParameterFlags.Editable);
+                a_data[c + 12 + ZL].parameterFlags |= (TParameterFlags.FlagHide);
+                a_data[c + 12 + ZL].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                a_data[c + 12 + 4 + ZL].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
-                a_data[c + 12 + 4 + ZL].parameterFlags &= ~(TParameterFlags.Editable);
+                a_data[c + 12 + 4 + ZL].parameterFlags |= (TParameterFlags.FlagHide);
+                a_data[c + 12 + 4 + ZL].parameterFlags &= ~(TParameterFlags.FlagVisible);
             }
 
             // This repeats the default hiding already done above, so it changes nothing.
@@ -1949,11 +1949,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             {
                 for (int ZL = 0; ZL < 4; ZL++)
                 {
-                    a_data[c + 12 + ZL].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
-                    a_data[c + 12 + ZL].parameterFlags &= ~(TParameterFlags.Editable);
+                    a_data[c + 12 + ZL].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[c + 12 + ZL].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                    a_data[c + 12 + 4 + ZL].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
-                    a_data[c + 12 + 4 + ZL].parameterFlags &= ~(TParameterFlags.Editable);
+                    a_data[c + 12 + 4 + ZL].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[c + 12 + 4 + ZL].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1965,11 +1965,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 {
                     a_data[c + 12 + ZL].parameterFlags = a_data[c + 8 + ZL].parameterFlags;
 
-                    a_data[c + 8 + ZL].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
-                    a_data[c + 8 + ZL].parameterFlags &= ~(TParameterFlags.Editable);
+                    a_data[c + 8 + ZL].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[c + 8 + ZL].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                    a_data[c + 12 + 4 + ZL].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
-                    a_data[c + 12 + 4 + ZL].parameterFlags &= ~(TParameterFlags.Editable);
+                    a_data[c + 12 + 4 + ZL].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[c + 12 + 4 + ZL].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
             // When both of the last two conditions hold, this block runs second. It hides group 12
@@ -1980,11 +1980,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 {
                     a_data[c + 12 + 4 + ZL].parameterFlags = a_data[c + 8 + ZL].parameterFlags;
 
-                    a_data[c + 8 + ZL].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
-                    a_data[c + 8 + ZL].parameterFlags &= ~(TParameterFlags.Editable);
+                    a_data[c + 8 + ZL].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[c + 8 + ZL].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                    a_data[c + 12 + ZL].parameterFlags |= (TParameterFlags.RENVOTIXParameter);
-                    a_data[c + 12 + ZL].parameterFlags &= ~(TParameterFlags.Editable);
+                    a_data[c + 12 + ZL].parameterFlags |= (TParameterFlags.FlagHide);
+                    a_data[c + 12 + ZL].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
         }
@@ -2002,17 +2002,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             {
                 int communicationItem = int.Parse(a_data[ni].communicationItem);
 
-                TParameterFlags stDiffParameter = (TParameterFlags.RENVOTIXParameter | TParameterFlags.ForceRENVOTIXParameter);
+                TParameterFlags stDiffParameter = (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (communicationItem == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.RENVOTIXParameter) == TParameterFlags.RENVOTIXParameter)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~stDiffParameter;
                             // Already cleared by the combined mask on the line before.
-                            a_data[ni].parameterFlags &= ~TParameterFlags.ForceRENVOTIXParameter;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -2044,7 +2044,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             if (x.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
                 var operatingmode = (x.getAdditionalValue("OperatingMode") as TV4Interfaces.IOperatingMode).getAction();
-                if (operatingmode == TV4Interfaces.TTV4Action.OfflineParameterMode)
+                if (operatingmode == TV4Interfaces.TTV4Action.Convert)
                 {
                     convertedDefaults = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, String>;
                 }
@@ -2089,7 +2089,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         DB_ENTRY stXmlData = new DB_ENTRY();
                         if (nPos != -1)
                         {
-                            stXmlData = Trovis5573_TV4.Utility.GetXMLData(nPos, dbSPPTabelle);
+                            stXmlData = Trovis5578_2_TV4.Utility.GetXMLData(nPos, dbSPPTabelle);
                         }
                         else
                             stXmlData = GetXMLData(a_data[i], dbSPPTabelle);
@@ -2103,15 +2103,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         nMax = 0;
                         if (stXmlData.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.Ascii) || (nDatentyp == DataType.Hex))
+                            if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                             {
                                 nLen = int.Parse(stXmlData.strSubType);
                             }
-                            else if (nDatentyp == DataType.Bool)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nMax = int.Parse(stXmlData.strSubType);
                             }
-                            else if (nDatentyp == DataType.Bit_0ff_SomeOn_AllOn)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nPos2 = stXmlData.strSubType.IndexOf(',');
                                 test = int.Parse(stXmlData.strSubType.Substring(nPos2 + 1));
@@ -2127,15 +2127,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                         switch (nDatentyp)
                         {
-                            case DataType.DecDigit:
-                            case DataType.BitAsByte:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[stXmlData.nPos].ToString();
                                 break;
-                            case DataType.BitMask:
+                            case DataType.BitsInByte:
                                 nWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stXmlData.nPos) & nBitmask) >> nBitPos;
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                 break;
-                            case DataType.Bit_0ff_SomeOn_AllOn:	// 3-Punkt-Auto
+                            case DataType.ErrMsgCodeFrom2Reg:	// 3-Punkt-Auto
                                 nWert = 0;
                                 int TestZwischenwert1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stXmlData.nPos) & nBitmask) >> nBitPos;
                                 int TestZwischenwert2 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, test) & nBitmask) >> nBitPos;
@@ -2149,29 +2149,29 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 }
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                 break;
-                            case DataType.Bool:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nMax == 1)
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stXmlData.nPos] & 0x7F).ToString();
                                 else
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stXmlData.nPos] & 0x80).ToString();
                                 break;
-                            case DataType.Int16:
-                            case DataType.Int16WithDefault:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stXmlData.nPos);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                 break;
-                            case DataType.Int8WithOffset:
+                            case DataType.ByteTemp:
                                 nWert = Regler.aDatentraegerabbild[stXmlData.nPos];
                                 // Same inverse offset as the reader: 0 to 234 maps to -30 through
                                 // 204, and 235 to 255 maps to -50 through -30.
                                 nWert = (nWert >= 0 && nWert <= 234) ? (nWert - 30) : (nWert - 285);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                 break;
-                            case DataType.Double:
+                            case DataType.ByteRoomRef:
                                 dWert = ((double)Regler.aDatentraegerabbild[stXmlData.nPos] / 2.0);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = dWert.ToString();
                                 break;
-                            case DataType.Date:
+                            case DataType.DayOfYear:
                                 nWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, stXmlData.nPos);
                                 nMonat = nWert >> 8 & 0xFF;
                                 nTag = nWert & 0xFF;
@@ -2179,11 +2179,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 SetDayOfYear(nMonat, nTag, ref strDate);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = strDate;
                                 break;
-                            case DataType.Ascii:
+                            case DataType.Text:
                                 var actual = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stXmlData.nPos, nLen).Trim('\0');
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = actual;
                                 break;
-                            case DataType.Hex://CAN-Controller-Adr, Fernrohwert, Baukasten(32)
+                            case DataType.ByteArray://CAN-Controller-Adr, Fernrohwert, Baukasten(32)
                                 StringBuilder builder = new StringBuilder(nLen * 2);
                                 for (int l = 0; l < nLen; l++)
                                 {

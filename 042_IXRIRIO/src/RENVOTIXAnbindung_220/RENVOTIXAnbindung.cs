@@ -6,11 +6,9 @@ using System.Text;
 using System.Xml;
 using System.Linq;
 
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TurboDataSet;
@@ -282,7 +280,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
             XmlDocument xmlDoc = new XmlDocument();
             // The XML file is expected in the parent directory of ModuleDirectory.
-            xmlDoc.Load(db.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + strDbFile);
+            xmlDoc.Load(db.getAdditionalValue("ModuleDirectory").ToString() + "/../" + strDbFile);
 
             var xmlBasis = xmlDoc.DocumentElement;
             // Finds the device list entry for this topic. Its Tabelle child names the element
@@ -378,7 +376,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
 	        // Only in Convert mode is the app-domain map "convertParameters" used. It maps a
 	        // parameter id to a communication item for items that have none of their own.
-	        if (dictCurr != null  && actComp == TTV4Action.TTV4Action_Convert) {
+	        if (dictCurr != null  && actComp == TTV4Action.Convert) {
 				dictConvert = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int,string>;
 			}
 
@@ -436,16 +434,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 	                        // bit number.
 	                        if (stEntry.strSubType != "")
 	                        {
-		                        if (nDatentyp == DataType.DT_TEXTCHAR_ZERO || nDatentyp == DataType.DT_BSTRING) // DT_BSTRING
+		                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray) // DT_BSTRING
 		                        {
 			                        nStringlaenge = int.Parse(stEntry.strSubType);
 		                        }
 	                           // 2 Zahlen ... Der Status eines Parameters wird ausgelesen
-		                        else if (nDatentyp == DataType.DT_DTTIME_ERROR)
+		                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 		                        {
 			                        nSubIndex = int.Parse(stEntry.strSubType);
 		                        }
-		                        else if(nDatentyp == DataType.DT_BOOL16) // 2 Zahlen ... die zweite ist der Index für den zweiten Wert
+		                        else if(nDatentyp == DataType.ErrMsgCodeFrom2Reg) // 2 Zahlen ... die zweite ist der Index für den zweiten Wert
 		                        {
 			                        // Example: "3,120" gives bit 3 and a mask of 0x08, with the
 			                        // second bit in the word at byte 120. With no comma, IndexOf
@@ -469,7 +467,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
 						    switch (nDatentyp)
                             {
-                                case DataType.DT_UCHAR: case DataType.DT_UCHAR_BCD:
+                                case DataType.Byte: case DataType.ByteNoOffset:
                                     {
                                         var x = a_data[nIndex];
                                         // Raw byte value. DT_UCHAR_BCD is not BCD-decoded here, so
@@ -478,13 +476,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         x.Value = nAHN.ToString();
                                     }
                                     break;
-					            case DataType.DT_BOOL8:
+					            case DataType.BitsInByte:
 						            // Reads two bytes even for bits 0..7, so nPos must be below
 						            // 4095. Example: bytes 0x00, 0x02 with bit 9 give 1.
 						            nRetVal = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos) & nNumBits) >> nBitA; //Int16->Int32
                                     a_data[nIndex].Value = nRetVal.ToString();
 						            break;
-					            case DataType.DT_BOOL16:
+					            case DataType.ErrMsgCodeFrom2Reg:
 						            // Tri-state checkbox stored as two bits at the same bit
 						            // number, one at nPos and one at nIndexBitB. If the second bit
 						            // is 0, the value is 2. Otherwise the value is the first bit,
@@ -505,7 +503,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 						            a_data[nIndex].Value = nNumByte.ToString();
 
 						            break;
-					            case DataType.DT_DTTIME_ERROR:
+					            case DataType.ByteWMZ1ModeOrTariff:
 						            // One byte holds two values. Subindex 1 is the low 7 bits,
 						            // 0..127. Any other subindex is bit 7 alone, which reads as 0
 						            // or 128.
@@ -515,12 +513,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 							            a_data[nIndex].Value = ((Regler.aDatentraegerabbild[stEntry.nPos]) & 0x80).ToString();
 
 						            break;
-					            case DataType.DT_UINT16: case DataType.DT_ZEITEG:
+					            case DataType.Int16Intel: case DataType.Int16IntelMDBReg:
 						            // Unsigned little-endian word. Bytes 0x10, 0x27 give "10000".
 						            nZahl = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stEntry.nPos);
 						            a_data[nIndex].Value = nZahl.ToString();
 						            break;
-					            case DataType.DT_INT8TEMP:
+					            case DataType.ByteTemp:
 						            nNumByte = Regler.aDatentraegerabbild[stEntry.nPos];
 
 						            // Offset temperature byte. Bytes 0..234 mean -30..204 (byte 50
@@ -529,13 +527,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 						            nZahl = (0 <= nNumByte && nNumByte <= 234) ? nNumByte - 30 : nNumByte - (256 + 29);
 						            a_data[nIndex].Value = nZahl.ToString();
 						            break;
-					            case DataType.DT_INT8FACT:
+					            case DataType.ByteRoomRef:
 						            // The byte stores twice the value. Byte 45 shows as "22.5",
 						            // formatted with the current culture.
 						            dBuf =  Regler.aDatentraegerabbild[stEntry.nPos] / 2.0;
 						            a_data[nIndex].Value = dBuf.ToString();
 						            break;
-					            case DataType.DT_DATUM: // Es wird der Display-Value geholt
+					            case DataType.DayOfYear: // Es wird der Display-Value geholt
 						            // High byte is the month, low byte the day. The display is the
 						            // day of the year, for example 0x0209 (February 9) gives "40".
 						            nZahl = BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos);
@@ -547,13 +545,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 						            SetDayOfYear((nZahl >> 8) & 0xff, (nZahl & 0x00ff), ref strDatex);
 						            a_data[nIndex].Value = strDatex;
 						            break;
-					            case DataType.DT_TEXTCHAR_ZERO:	// Hard-coded string
+					            case DataType.Text:	// Hard-coded string
 						            // Fixed-length ASCII field. Trailing and leading NUL bytes are
 						            // trimmed. Bytes above 0x7F decode as '?'.
 						            string strChar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stEntry.nPos, nStringlaenge).Trim('\0');
 						            a_data[nIndex].Value = strChar;
 						            break;
-						        case DataType.DT_BSTRING:
+						        case DataType.ByteArray:
 						            // Each byte becomes two uppercase hex digits, so a 3-byte
 						            // field gives a 6-character string.
 						            StringBuilder hex = new StringBuilder(nStringlaenge * 2);
@@ -631,15 +629,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                             if (stEntry.strSubType != "")
 	                        {
-		                        if (nDatentyp == DataType.DT_BSTRING || nDatentyp == DataType.DT_TEXTCHAR_ZERO)
+		                        if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
 		                        {
 			                        nStringlaenge = int.Parse(stEntry.strSubType);
 		                        }
-		                        else if( nDatentyp == DataType.DT_DTTIME_ERROR)
+		                        else if( nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 		                        {
 			                        nSubIndex = int.Parse(stEntry.strSubType);
 		                        }
-                                else if (nDatentyp == DataType.DT_BOOL16)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     int nKommaPos = stEntry.strSubType.IndexOf(',');
                                     nIndexBitB = int.Parse(stEntry.strSubType.Substring(nKommaPos + 1));
@@ -657,7 +655,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             paramToBeCopied = (a_data[nIndex] as IBaseParameter);
 
                             // Check for ID, take the unoccupied one
-                            if ((((ITreeItem)a_data[nIndex]).parameterFlags & TParameterFlags.isHidden) == TParameterFlags.isHidden || (((ITreeItem)a_data[nIndex]).parameterFlags & TParameterFlags.isDisabled) == TParameterFlags.isDisabled)
+                            if ((((ITreeItem)a_data[nIndex]).parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible || (((ITreeItem)a_data[nIndex]).parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
                             {
                                 for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                 {
@@ -724,7 +722,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             // flag besides isDisabled set.
                                             var emptyRangeID =
                                             from s in uniqueValRanges
-                                            where (s.parameterFlags & ~TParameterFlags.isDisabled) != 0
+                                            where (s.parameterFlags & ~TParameterFlags.FlagHide) != 0
                                             select s;
                                             var n1 = emptyRangeID.Count();
                                             try
@@ -742,8 +740,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                                 switch (nDatentyp)
                                 {
-                                    case DataType.DT_UCHAR:
-                                    case DataType.DT_UCHAR_BCD:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         {
                                             try
                                             {
@@ -758,7 +756,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             {
                                                 // Parameter 6 may hold a packed version number. The
                                                 // part above the low bits is moved into parameter 8.
-                                                if (xComp == TTV4Action.TTV4Action_ConvertToMinVersion &&
+                                                if (xComp == TTV4Action.LoadFile &&
                                                     paramToBeCopied.id == 6 &&
                                                     ((ITreeItem)paramToBeCopied).intValue > 255)
                                                 {
@@ -794,7 +792,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                                         }
                                         break;
-                                    case DataType.DT_BOOL8:
+                                    case DataType.BitsInByte:
 
                                         // Setze die entsprechenden Bits sauber - ohne andere Bits zu verstellen
                                         if (nBitA > 7)
@@ -825,7 +823,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         }
 
                                         break;
-                                    case DataType.DT_BOOL16:// Checkboxinhalt
+                                    case DataType.ErrMsgCodeFrom2Reg:// Checkboxinhalt
 
                                         // Two bits encode three states. Value 1 sets both bits.
                                         // Value 0 gives first bit 0 and second bit 1. Value 2
@@ -889,7 +887,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 											Regler.aDatentraegerabbild[nIndexBitB] = (byte)(Regler.aDatentraegerabbild[nIndexBitB] | (usZahl1 << nBitA));
                                         }
                                         break;
-                                    case DataType.DT_DTTIME_ERROR:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         // Subindex 1 keeps bit 7 and replaces the low 7 bits. The
                                         // value is ORed in, so a value of 128 or more also sets
                                         // bit 7.
@@ -909,8 +907,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         }
 
                                         break;
-                                    case DataType.DT_UINT16:
-                                    case DataType.DT_ZEITEG:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         {
                                             // Values outside 0..65535 throw, and the two bytes
                                             // stay unchanged.
@@ -923,7 +921,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             Array.Copy(datentraegerarray, 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                                         }
                                         break;
-                                    case DataType.DT_INT8TEMP:
+                                    case DataType.ByteTemp:
                                         {
                                             nZahl = Convert.ToInt16(((ITreeItem)paramToBeCopied).intValue);
                                             // Inverse of the read mapping. -30..204 add 30 (20
@@ -934,7 +932,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(nZahl);
                                         }
                                         break;
-                                    case DataType.DT_INT8FACT:
+                                    case DataType.ByteRoomRef:
                                         {
                                             dBuf = ((ITreeItem)paramToBeCopied).doubleValue;
 
@@ -946,7 +944,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(nZahl);
                                         }
                                         break;
-                                    case DataType.DT_DATUM:
+                                    case DataType.DayOfYear:
                                         {
                                             // Day of year to month<<8 | day. "40" gives 0x0209,
                                             // stored as bytes 0x09, 0x02.
@@ -955,7 +953,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             Array.Copy(datentraegerarray, 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                                         }
                                         break;
-                                    case DataType.DT_TEXTCHAR_ZERO:	// Hard-coded string
+                                    case DataType.Text:	// Hard-coded string
                                         {
                                             Byte[] uBytes = System.Text.Encoding.ASCII.GetBytes(((ITreeItem)paramToBeCopied).Value);
 
@@ -966,7 +964,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                                 Regler.aDatentraegerabbild[stEntry.nPos + nIndex2] = nIndex2 < uBytes.Length ? uBytes[nIndex2] : (Byte)0;
                                         }
                                         break;
-                                    case DataType.DT_BSTRING:
+                                    case DataType.ByteArray:
                                         {
                                             int nCurLen = ((ITreeItem)paramToBeCopied).Value.Length;
                                             String kValue = ((ITreeItem)paramToBeCopied).Value;
@@ -1164,8 +1162,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
             switch (nDatentyp)
             {
-                case DataType.DT_UCHAR:
-                case DataType.DT_UCHAR_BCD:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     {
                         byte usZahl;
                         // Text containing a-f is parsed as hex, so "1A" becomes 26. Other text is
@@ -1181,7 +1179,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         Regler.aDatentraegerabbild[dbEntry.nPos] = usZahl;
                     }
                     break;
-                case DataType.DT_BOOL8:
+                case DataType.BitsInByte:
                     int nNumBits = 0;
                     int nBitA = 0;
                     int nNumByte = 0;
@@ -1210,7 +1208,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     }
 
                     break;
-                case DataType.DT_DTTIME_ERROR:
+                case DataType.ByteWMZ1ModeOrTariff:
                     // Which part of the byte is written depends on the legacy id, not on the
                     // subtype. "832" replaces the low 7 bits and "856" ORs into bit 7. Other ids
                     // are ignored.
@@ -1225,22 +1223,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte(sValue));
                     }
                     break;
-                case DataType.DT_UINT16:
-                case DataType.DT_ZEITEG:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     {
                         int nZahl = Convert.ToUInt16(sValue);
                         byte[] datentraegerarray = BitConverter.GetBytes(nZahl);
                         Array.Copy(datentraegerarray, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     }
                     break;
-                case DataType.DT_INT8TEMP:
+                case DataType.ByteTemp:
                     {
                         int nZahl = Convert.ToInt16(sValue);
                         nZahl = (-30 <= nZahl && nZahl <= 204) ? nZahl + 30 : nZahl + (256 + 29);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nZahl);
                     }
                     break;
-                case DataType.DT_INT8FACT:
+                case DataType.ByteRoomRef:
                     {
                         // Parsed with the current culture, so "22.5" depends on the decimal
                         // separator. Values are doubled and truncated, as in
@@ -1250,7 +1248,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nZahl);
                     }
                     break;
-                case DataType.DT_DATUM:
+                case DataType.DayOfYear:
                     {
                         // Uses the same day-of-year encoding as GetDate. "40" becomes 0x0209.
                         int nZahl = GetDate(sValue);
@@ -1258,7 +1256,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         Array.Copy(datentraegerarray, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     }
                     break;
-                case DataType.DT_TEXTCHAR_ZERO:	// Hard-coded string
+                case DataType.Text:	// Hard-coded string
                     {
                         int nStringlaenge = int.Parse(dbEntry.strSubType);
 
@@ -1268,7 +1266,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             Regler.aDatentraegerabbild[dbEntry.nPos + nIndex2] = nIndex2 < uBytes.Length ? uBytes[nIndex2] : (Byte)0;
                     }
                     break;
-                case DataType.DT_BSTRING:
+                case DataType.ByteArray:
                     {
                         int nStringlaenge = int.Parse(dbEntry.strSubType);
                         int nCurLen = sValue.Length;
@@ -1280,14 +1278,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     break;
                 // Tri-state and the following types are not taken from legacy files. Their bytes
                 // keep 0xFF or whatever an earlier entry wrote.
-                case DataType.DT_BOOL16:// Checkboxinhalt
-                case DataType.DT_ERRORCODE:
-                case DataType.DT_ERRORCODE_REL_DATUM:
-                case DataType.DT_EXPLIZIT_DATUM:
-                case DataType.DT_INT16TEMP_NORM:
-                case DataType.DT_INT16TEMP_NORM_ALT:
-                case DataType.DT_UCHAR_TIMEFORMAT_MINSEC:
-                case DataType.DT_UCHAR_TIMEFORMAT_NONE:
+                case DataType.ErrMsgCodeFrom2Reg:// Checkboxinhalt
+                case DataType.Int16IntelMDBSollIst:
+                case DataType.ByteWMZAllBits:
+                case DataType.Int16IntelElement:
+                case DataType.ArrayOf12Bytes:
+                case DataType.CoilByte:
+                case DataType.Int16IntelMDBRegArray:
+                case DataType.TypeUnknown:
                 default:
                     break; //nothing to do
             }
@@ -1323,15 +1321,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     int nIndexBitB = 99999;
                     if (stEntry.strSubType != "")
                     {
-	                    if (nDatentyp == DataType.DT_TEXTCHAR_ZERO || nDatentyp == DataType.DT_BSTRING)
+	                    if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
 	                    {
 		                    nStringlaenge = int.Parse(stEntry.strSubType);
 	                    }
-		                else if (nDatentyp == DataType.DT_DTTIME_ERROR)
+		                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 	                    {
 		                    nSubIndex = int.Parse(stEntry.strSubType);
 	                    }
-	                    else if(nDatentyp == DataType.DT_BOOL16)
+	                    else if(nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 	                    {
 		                    int nIndex = stEntry.strSubType.IndexOf(',');
 		                    nIndexBitB = int.Parse(stEntry.strSubType.Substring(nIndex + 1));
@@ -1350,14 +1348,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     {
 	                    switch (nDatentyp)
                         {
-                            case DataType.DT_UCHAR: case DataType.DT_UCHAR_BCD:
+                            case DataType.Byte: case DataType.ByteNoOffset:
                                 {
                                     // Values outside 0..255 throw, and the byte stays unchanged.
                                     usZahl = Convert.ToByte(a_data.intValue);
                                     Regler.aDatentraegerabbild[stEntry.nPos] = usZahl;
                                 }
                                 break;
-                            case DataType.DT_BOOL8:
+                            case DataType.BitsInByte:
 
                                 // Setze die entsprechenden Bits sauber - ohne andere Bits zu verstellen
                                 if (nBitA > 7)
@@ -1382,7 +1380,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 }
 
                                 break;
-                            case DataType.DT_BOOL16:// Checkboxinhalt
+                            case DataType.ErrMsgCodeFrom2Reg:// Checkboxinhalt
 
                                 // Same three-state encoding: 1 sets both bits, 0 gives 0 and 1,
                                 // and 2 clears both.
@@ -1442,7 +1440,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 									Regler.aDatentraegerabbild[nIndexBitB] = (byte)(Regler.aDatentraegerabbild[nIndexBitB] | (usZahl1 << nBitA));
                                 }
                                 break;
-                            case DataType.DT_DTTIME_ERROR:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nSubIndex == 1)
                                 {
                                     Regler.aDatentraegerabbild[stEntry.nPos] = (byte)(Regler.aDatentraegerabbild[stEntry.nPos] & 0x80);
@@ -1455,8 +1453,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 }
 
                                 break;
-                            case DataType.DT_UINT16:
-                            case DataType.DT_ZEITEG:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 {
                                     // Two low-order bytes of the int are copied. Values above
                                     // 65535 throw first.
@@ -1466,7 +1464,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     Array.Copy(datentraegerarray, 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                                 }
                                 break;
-                            case DataType.DT_INT8TEMP:
+                            case DataType.ByteTemp:
                                 {
                                     int nZahl_ = Convert.ToInt16(a_data.intValue);
                                     // -30..204 add 30. Other values add 285, so -40 becomes 245.
@@ -1475,7 +1473,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(nZahl_);
                                 }
                                 break;
-                            case DataType.DT_INT8FACT:
+                            case DataType.ByteRoomRef:
                                 {
                                     dBuf = a_data.doubleValue;
 
@@ -1484,21 +1482,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(nZahl_);
                                 }
                                 break;
-                            case DataType.DT_DATUM:
+                            case DataType.DayOfYear:
                                 {
                                     int nZahl_ = GetDate(a_data.Value);
                                     byte[] datentraegerarray = BitConverter.GetBytes(nZahl_);
                                     Array.Copy(datentraegerarray, 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                                 }
                                 break;
-                            case DataType.DT_TEXTCHAR_ZERO:	// Hard-coded string
+                            case DataType.Text:	// Hard-coded string
                                 {
                                     Byte[] uBytes = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                     for (int nIndex = 0; nIndex < nStringlaenge; nIndex++)
                                         Regler.aDatentraegerabbild[stEntry.nPos + nIndex] = nIndex < uBytes.Length ? uBytes[nIndex] : (Byte)0;
                                 }
                                 break;
-                            case DataType.DT_BSTRING:
+                            case DataType.ByteArray:
                                 {
                                     int nCurLen = a_data.Value.Length;
                                     String kValue = a_data.Value;
@@ -1622,9 +1620,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     // For the CO, bSichtbar == 1 hides the directory. The same flag hides every FB
                     // item and parameter inside it.
                     if (stCO.bSichtbar == 1)
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.isHidden;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     else
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.isHidden;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 
                     nIndex++;
 
@@ -1635,18 +1633,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     for (nFBIndex = 0; nFBIndex < stCO.nFBAnzahl; nFBIndex++)
                     {
                         if (stCO.bSichtbar == 1)
-                            a_data[nIndex].parameterFlags |= TParameterFlags.isHidden;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         else
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.isHidden;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                         FBStruct stFB = stCO.astFBs[nFBIndex];
 
                         // For an FB, the meaning is the reverse: bSichtbar == 1 enables the FB
                         // item and 0 disables it.
                         if (stFB.bSichtbar == 1)
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.isDisabled;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                         else
-                            a_data[nIndex].parameterFlags |= TParameterFlags.isDisabled;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
 
                         // Ad erstes Parameter (Value) des Funktionsblockes
                         nIndex += 2;
@@ -1660,10 +1658,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             while (a_data[nIndex].name != "FBPARAMETERENDE")
                             {
                                 if (stCO.bSichtbar == 1)
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.isHidden;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.isHidden;
-                                ((ITreeItem)a_data[nIndex++]).parameterFlags |= TParameterFlags.isDisabled;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                ((ITreeItem)a_data[nIndex++]).parameterFlags |= TParameterFlags.FlagHide;
                             }
 
                             nIndex++;
@@ -1677,14 +1675,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             for (nFBParameterIndex = 0; nFBParameterIndex < stFB.nFBParameterAnzahl; nFBParameterIndex++)
                             {
                                 if (stCO.bSichtbar == 1)
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.isHidden;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.isHidden;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                                 if (stFB.aFBParameterSichtbar[nFBParameterIndex] == 1)
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.isDisabled;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                                 else
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.isDisabled;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
 
                                 nIndex++;
                             }
@@ -1710,16 +1708,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 			        // PA directories are hidden when bSichtbar == 1. The next item's name must be
 			        // an integer. The value 5 hides the directory regardless of bSichtbar.
 			        if (stPA.bSichtbar == 1)
-				        a_data[nIndex].directoryFlags |= TDirectoryFlags.isHidden;
+				        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
 			        else
-				        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.isHidden;
+				        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 
 			        nIndex++;
 
                     nSichtbarkeit = Convert.ToInt32(a_data[nIndex].name);
 			
 			        if (nSichtbarkeit == 5)
-				        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.isHidden;
+				        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
 
 			        nIndex++;
 
@@ -1729,15 +1727,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 				        // isHidden. Any other combination sets isDisabled and clears isHidden.
 				        if (stPA.bSichtbar == 1 && stPA.aPAParameterSichtbar[nParameterIndex] == 1)
 				        {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.isDisabled;
-                            a_data[nIndex].parameterFlags |= TParameterFlags.isHidden;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
 				        }
 				        else
 				        {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.isDisabled;
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.isHidden;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            TParameterFlags bitMask = (TParameterFlags.isRangeErrorMin | TParameterFlags.isRangeErrorMax);
+                            TParameterFlags bitMask = (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                             
                             // Dummy placeholders have no numeric communication item and are
                             // skipped. Any other non-numeric item throws and aborts the method.
@@ -1754,11 +1752,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         // unhidden. If it is flagged out of range, its range-error
                                         // flags are cleared and its value is reset to the default,
                                         // clamped to minValue..maxValue.
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.isHidden;
-                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.isRangeError) == TParameterFlags.isRangeError)
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[nIndex].parameterFlags &= ~(bitMask);
-                                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.isRangeError);
+                                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagRangeError);
                                             a_data[nIndex].Value = a_data[nIndex].defaultValue;
                                             // The default must parse as a double with the current
                                             // culture, or the method aborts.
@@ -1791,9 +1789,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 				while(!a_data[nIndex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
 				nIndex++;
 				if (ZP[i] == 1)
-					a_data[nIndex].directoryFlags |= TDirectoryFlags.isHidden;
+					a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
 				else
-					a_data[nIndex].directoryFlags &= ~TDirectoryFlags.isHidden;
+					a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 				nIndex++;
 			}
 
@@ -1803,9 +1801,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 			for (int i = 0; i < Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems; i++)
 			{
 				if (HB[i] == 1)
-					a_data[nIndex].parameterFlags |= TParameterFlags.isHidden;
+					a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
 				else
-					a_data[nIndex].parameterFlags &= ~TParameterFlags.isHidden;
+					a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 				nIndex++;
 			}
 
@@ -1852,10 +1850,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 			// give one of them the flags of group +8..+11.
 			for (int i = 0; i < 4; i++)
 			{//wmzSensorStepCal not shown initital
-				a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.isDisabled;
-				a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.isHidden;
-				a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.isDisabled;
-				a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.isHidden;
+				a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+				a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+				a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+				a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 			}
 			// This case sets the same flags the loop above already set, so groups +12 and +16 stay
 			// disabled.
@@ -1863,10 +1861,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 			{
 				for (int i = 0; i < 4; i++)
 				{//wmzSensorStepCal not shown initital
-					a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.isDisabled;
-					a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.isHidden;
-					a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.isDisabled;
-					a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.isHidden;
+					a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 			// Group +12 takes the flags of group +8. Group +8 is then disabled and group +16 stays
@@ -1876,10 +1874,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 				for (int i = 0; i < 4; i++)
 				{
 					a_data[nIndex + 12 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-					a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.isDisabled;
-					a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.isHidden;
-					a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.isDisabled;
-					a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.isHidden;
+					a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 			// Group +16 takes the flags of group +8. If the previous case also applied, group +8
@@ -1890,10 +1888,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 				for (int i = 0; i < 4; i++)
 				{
 					a_data[nIndex + 12 + 4 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-					a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.isDisabled;
-					a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.isHidden;
-					a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.isDisabled;
-					a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.isHidden;
+					a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
 				}
 			}
@@ -1908,16 +1906,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             try
             {
                 int nID = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags bitMask = (TParameterFlags.isRangeErrorMin | TParameterFlags.isRangeErrorMax);
+                TParameterFlags bitMask = (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
 
                 for (int nSearchIndex = 0; nSearchIndex < aSDCEintraegeFBParameterOhneRangeError.Length; nSearchIndex++)
                 {
                     if (nID == aSDCEintraegeFBParameterOhneRangeError[nSearchIndex])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.isRangeError) == TParameterFlags.isRangeError)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~(bitMask);
-                            a_data[ni].parameterFlags &= ~(TParameterFlags.isRangeError);
+                            a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError);
                         }
                     }
                 }
@@ -1945,7 +1943,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             {
                 var actComp = ((IOperatingMode)dbCurrent.getAdditionalValue("OperatingMode")).getAction();
 
-                if (actComp == TTV4Action.TTV4Action_Read)
+                if (actComp == TTV4Action.Convert)
                     dictConvert = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int,string>;
             }
             else
@@ -2003,16 +2001,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
 		                    if (stEntry.strSubType != "")
 		                    {
-			                    if (nDatentyp == DataType.DT_TEXTCHAR_ZERO || nDatentyp == DataType.DT_BSTRING) // DT_BSTRING
+			                    if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray) // DT_BSTRING
 			                    {
 				                    nStringlaenge = int.Parse(stEntry.strSubType);
 			                    }
 		                       // 2 Zahlen ... Der Status eines Parameters wird ausgelesen
-			                    else if (nDatentyp == DataType.DT_DTTIME_ERROR)
+			                    else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 			                    {
 				                    nSubIndex = int.Parse(stEntry.strSubType);
 			                    }
-			                    else if(nDatentyp == DataType.DT_BOOL16) // 2 Zahlen ... die zweite ist der Index für den zweiten Wert
+			                    else if(nDatentyp == DataType.ErrMsgCodeFrom2Reg) // 2 Zahlen ... die zweite ist der Index für den zweiten Wert
 			                    {
 				                    int nKommaPos = stEntry.strSubType.IndexOf(',');
 				                    nIndexBitB = int.Parse(stEntry.strSubType.Substring(nKommaPos + 1));
@@ -2029,16 +2027,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
 			                switch (nDatentyp)
 			                {
-				                case DataType.DT_UCHAR: case DataType.DT_UCHAR_BCD:
+				                case DataType.Byte: case DataType.ByteNoOffset:
 					                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stEntry.nPos]).ToString();
 					                break;
-				                case DataType.DT_BOOL8:
+				                case DataType.BitsInByte:
 					                // Reads a little-endian word, so nPos must be below 4095 even
 					                // for bits 0..7.
 					                nRetVal = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos) & nNumBits) >> nBitA; //Int16->Int32
 					                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = nRetVal.ToString();
 					                break;
-				                case DataType.DT_BOOL16:
+				                case DataType.ErrMsgCodeFrom2Reg:
 					                // A second bit of 0 gives 2. Otherwise the first bit, 0 or 1,
 					                // is used.
 					                nRetVal = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos) & nNumBits) >> nBitA;
@@ -2056,7 +2054,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 					                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = nNumByte.ToString();
 
 					                break;
-				                case DataType.DT_DTTIME_ERROR:
+				                case DataType.ByteWMZ1ModeOrTariff:
 					                // Subindex 1 gives the low 7 bits. Any other subindex gives
 					                // bit 7 alone, as 0 or 128.
 					                if (nSubIndex == 1)
@@ -2065,11 +2063,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 						                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[stEntry.nPos]) & 0x80).ToString();
 
 					                break;
-				                case DataType.DT_UINT16: case DataType.DT_ZEITEG:
+				                case DataType.Int16Intel: case DataType.Int16IntelMDBReg:
 					                nZahl = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stEntry.nPos);
 					                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = nZahl.ToString();
 					                break;
-				                case DataType.DT_INT8TEMP:
+				                case DataType.ByteTemp:
 					                nNumByte = Regler.aDatentraegerabbild[stEntry.nPos];
 
 					                // Bytes 0..234 mean -30..204. Bytes 235..255 mean byte minus
@@ -2078,13 +2076,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 					                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = nZahl.ToString();
 
 					                break;
-				                case DataType.DT_INT8FACT:
+				                case DataType.ByteRoomRef:
 					                // Half the byte value, formatted with the current culture.
 					                // Byte 45 gives "22.5".
 					                dBuf =  Regler.aDatentraegerabbild[stEntry.nPos] / 2.0;
 					                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = dBuf.ToString();
 					                break;
-				                case DataType.DT_DATUM: // Es wird der Display-Value geholt
+				                case DataType.DayOfYear: // Es wird der Display-Value geholt
 					                nZahl = BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos);
 
 					                // Datentraegerabbild Monat im High ByteValue und Tag im Low ByteValue
@@ -2097,12 +2095,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 					                SetDayOfYear((nZahl >> 8) & 0xff, (nZahl & 0x00ff), ref strDatex);
 					                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = strDatex;
 					                break;
-				                case DataType.DT_TEXTCHAR_ZERO:	// Hard-coded string
+				                case DataType.Text:	// Hard-coded string
 					                // NUL padding is trimmed from both ends.
 					                string strChar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stEntry.nPos, nStringlaenge).Trim('\0');
 					                dcDefaults[(a_data[nIndex] as IBaseParameter).id] = strChar;
 					                break;
-								case DataType.DT_BSTRING:
+								case DataType.ByteArray:
 									{
 										// Two uppercase hex digits per byte.
 										StringBuilder hex = new StringBuilder(nStringlaenge * 2);

@@ -8,7 +8,7 @@ using IXRIRIO.CoreObjects;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.Trovis5573_TV4;
-using TrovisDllGemeinsameKlassen.CommonFunctions;
+using static TrovisDllGemeinsameKlassen.CommonFunctions;
 using System.Xml;
 using System.Text;
 
@@ -177,7 +177,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             strSdc = strSdc != null ? strSdc : sdcTable.getCommunicationParameterValue("DatabaseFile") + ".xml";
             string strTopic = sdcTable.getCommunicationParameterValue("Topic");
             System.Xml.XmlDocument DBxmlLDS = new System.Xml.XmlDocument();
-            DBxmlLDS.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + strSdc);
+            DBxmlLDS.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + strSdc);
             System.Xml.XmlNode nodeRootLDS = DBxmlLDS.DocumentElement;
             // A missing Geraeteliste for the topic, or a missing ID 130 row, makes
             // SelectSingleNode return null, and the call chain throws. Nothing here catches that.
@@ -251,7 +251,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             TTV4Action Action = (baseDatabase.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
             // The conversion map from the AppDomain is consulted only in Parameterization mode. It
             // supplies image positions for parameters that have no communicationItem of their own.
-            if (currentParameters != null && Action == TTV4Action.Parameterization) {
+            if (currentParameters != null && Action == TTV4Action.Convert) {
                 dcConversionValues = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
             bUebliche = true;
@@ -288,12 +288,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     // selector for StatusbitBoolean, "bit,pos" for Bit, and otherwise a bit
                     // number.
                     if (dbEntry.strSubType != "") {
-                        if (nDatentyp == DataType.StringGelb || nDatentyp == DataType.StringWeiss) {
+                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray) {
                             nBitLen = int.Parse(dbEntry.strSubType);
-                        } else if (nDatentyp == DataType.StatusbitBoolean) {
+                        } else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff) {
                             nBitLenL = int.Parse(dbEntry.strSubType);
                         } else {
-                            if (nDatentyp == DataType.Bit) {
+                            if (nDatentyp == DataType.ErrMsgCodeFrom2Reg) {
                                 // Bit subtype format "bit,pos". For example "3,120" means bit 3 of
                                 // the word at nPos, paired with bit 3 of the word at 120.
                                 nBit2L = dbEntry.strSubType.IndexOf(',');
@@ -309,22 +309,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     int iValue = 0;
 
                     switch (nDatentyp) {
-                        case DataType.ByteGelb:
-                        case DataType.ByteWeiss: {
+                        case DataType.Byte:
+                        case DataType.ByteNoOffset: {
                                 ITreeItem ati = a_data[i];
                                 // One unsigned byte, 0..255, shown as is.
                                 int nTmpData = Regler.aDatentraegerabbild[dbEntry.nPos];
                                 ati.Value = nTmpData.ToString();	//byte einlesen, aus dt_Var(nPos)
                                 break;
                             }
-                        case DataType.BitfolgeZweiBits: {
+                        case DataType.BitsInByte: {
                                 // Reads a 16-bit word from nPos and takes the single bit nBit. A
                                 // bit above 7 therefore lands in byte nPos+1.
                                 iValue = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos)) & nBitMask) >> nBit;
                                 a_data[i].Value = iValue.ToString();
                                 break;
                             }
-                        case DataType.Bit: {
+                        case DataType.ErrMsgCodeFrom2Reg: {
                                 iValue = 0;
                                 // Bit uses two cells. If the same bit in the word at nPosL is 0,
                                 // the value reads as 2, whatever the main bit holds. Otherwise it
@@ -339,7 +339,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                 a_data[i].Value = iValue.ToString();
                                 break;
                             }
-                        case DataType.StatusbitBoolean: {
+                        case DataType.ByteWMZ1ModeOrTariff: {
                                 // Subtype 1 selects the low 7 bits. Any other subtype selects only
                                 // the top bit, which reads as 0 or 128, not 0 or 1.
                                 if (nBitLenL == 1) {
@@ -349,15 +349,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                 }
                                 break;
                             }
-                        case DataType.UShort:
-                        case DataType.UShortNoWrite: {
+                        case DataType.Int16Intel:
+                        case DataType.Int16IntelMDBReg: {
                                 // Unsigned 16-bit, little-endian on usual hardware, range
                                 // 0..65535.
                                 iValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                 a_data[i].Value = iValue.ToString();
                                 break;
                             }
-                        case DataType.Integer: {
+                        case DataType.ByteTemp: {
                                 int nTmpData = Regler.aDatentraegerabbild[dbEntry.nPos];
                                 // Signed byte with an offset. Raw 0..234 maps to -30..204, and raw
                                 // 235..255 maps to -50..-30. Example: raw 0 gives -30, raw 250
@@ -366,13 +366,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                 a_data[i].Value = iValue.ToString();
                                 break;
                             }
-                        case DataType.Dezimal: {
+                        case DataType.ByteRoomRef: {
                                 // Half-step values. Raw 45 gives 22.5, and the range is 0..127.5.
                                 dValue = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                                 a_data[i].Value = dValue.ToString();
                                 break;
                             }
-                        case DataType.Datum: {
+                        case DataType.DayOfYear: {
                                     // High byte is the month and low byte is the day. The day of
                                     // year is computed against the current calendar year, so dates
                                     // after February shift by one in a leap year.
@@ -382,13 +382,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     a_data[i].Value = strDatex;
                                     break;
                                 }
-                        case DataType.StringGelb: {
+                        case DataType.Text: {
                                 // Fixed-length ASCII field. Trailing NUL padding is trimmed.
                                 string sTmpData = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nBitLen).Trim((char)0x00);
                                 a_data[i].Value = sTmpData;
                                 break;
                             }
-                        case DataType.StringWeiss: {
+                        case DataType.ByteArray: {
                                 // Fixed-length binary field shown as uppercase hex, two characters
                                 // per byte. For example, 2 bytes 0x1A,0x05 give "1A05".
                                 var sb = new StringBuilder(nBitLen * 2);
@@ -449,13 +449,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     double dValue = 0.0;
                     int nPosL = 99999;
                     if (dbEntry.strSubType != "") {
-                        if (nDatentyp == DataType.StringGelb || nDatentyp == DataType.StringWeiss) {
+                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray) {
                             nBitLen = int.Parse(dbEntry.strSubType);
-                        } else if (nDatentyp == DataType.StatusbitBoolean) {
+                        } else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff) {
                             nBitLenL = int.Parse(dbEntry.strSubType);
                         }
                         else {
-                            if (nDatentyp == DataType.Bit) {
+                            if (nDatentyp == DataType.ErrMsgCodeFrom2Reg) {
                                 //strSubType in xml , getrennt:
                                 nBit2L = dbEntry.strSubType.IndexOf(',');
                                 nPosL = int.Parse(dbEntry.strSubType.Substring(nBit2L + 1));
@@ -472,7 +472,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     paramToBeCopied = (IBaseParameter)a_data[i];
                     // The duplicate handling below applies only to read-only or externally visible
                     // parameters. All others write directly.
-                    if (((a_data[i].parameterFlags & TParameterFlags.READONLY) == TParameterFlags.READONLY) || ((a_data[i].parameterFlags & TParameterFlags.EXTERNVISIBLE) == TParameterFlags.EXTERNVISIBLE)) {
+                    if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide) || ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)) {
                         //Parameter bei einem doppeltem SPP_DATABASE.XML Eintrag suchen
                         for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++) {
                             if (nParamId == aDoppelteSDCEintraegeMitAndererRange[j]) {
@@ -507,7 +507,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                                 // non-default value is pushed back into the first
                                                 // occurrence, but only when that one is not
                                                 // externally visible.
-                                                if (!((a_data[pDLoppieltAdr[j, 1]].parameterFlags & TParameterFlags.EXTERNVISIBLE) == TParameterFlags.EXTERNVISIBLE))
+                                                if (!((a_data[pDLoppieltAdr[j, 1]].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                                                     a_data[pDLoppieltAdr[j, 1]].Value = a_data[i].Value;
                                             }
                                         }
@@ -531,7 +531,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                 int nVerschiedenerWert = IVerschiedeneParams.Count();
                                 if (nVerschiedenerWert > 0)
                                 {
-                                    IEnumerable<ITreeItem> IDefaultParams = IVerschiedeneParams.Where(s => (s.parameterFlags & ~TParameterFlags.READONLY) != 0);
+                                    IEnumerable<ITreeItem> IDefaultParams = IVerschiedeneParams.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
                                     int nDefaultVerschiedenerWert = IDefaultParams.Count();
                                     if (nDefaultVerschiedenerWert > 0) {
                                         try {
@@ -545,8 +545,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         }
 
                         switch (nDatentyp) {
-                            case DataType.ByteGelb:
-                            case DataType.ByteWeiss: {
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset: {
                                     try {
                                         btMask = Convert.ToByte(paramToBeCopied.intValue);
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = btMask;
@@ -556,7 +556,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                         // the remaining bits go to parameter 8. Example: 0x0312
                                         // (786) writes 0x12 and sets parameter 8 to 3. From 4096
                                         // up, the split is at 12 bits.
-                                        if (Action == TTV4Action.Device && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255) {
+                                        if (Action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255) {
                                             int nCurrentSetpoint = 0;
                                             if ((paramToBeCopied).intValue >= 4096) {
                                                 btMask = Convert.ToByte((paramToBeCopied).intValue & 0x0FFF);
@@ -577,7 +577,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     }
                                     break;
                                 }
-                            case DataType.BitfolgeZweiBits: {
+                            case DataType.BitsInByte: {
                                     // A bit above 7 needs a 16-bit read-modify-write over nPos and
                                     // nPos+1 (low byte first). Otherwise only the single byte is
                                     // changed.
@@ -599,7 +599,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     }
                                     break;
                                 }
-                            case DataType.Bit: {
+                            case DataType.ErrMsgCodeFrom2Reg: {
                                     int btMask1 = 0;
                                     int btMask2 = 0;
                                     // Tree value mapped to the pair (main bit, nPosL bit): 2 gives
@@ -643,7 +643,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     }
                                     break;
                                 }
-                            case DataType.StatusbitBoolean: {
+                            case DataType.ByteWMZ1ModeOrTariff: {
                                     // Keeps the bit the value does not own: subtype 1 keeps the
                                     // top bit and ORs in the low value, and any other subtype
                                     // keeps the low 7 bits and ORs in the value. Values must be
@@ -658,8 +658,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     }
                                     break;
                                 }
-                            case DataType.UShort:
-                            case DataType.UShortNoWrite: {
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg: {
                                     // Convert.ToUInt16 throws for values outside 0..65535. The
                                     // exception skips only this parameter.
                                     nBitLenL = Convert.ToUInt16(paramToBeCopied.intValue);
@@ -667,7 +667,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
                                 }
-                            case DataType.Integer: {
+                            case DataType.ByteTemp: {
                                     int nTmpData = Convert.ToInt16(paramToBeCopied.intValue);
                                     // Inverse of the read mapping. -30..204 is stored as value+30,
                                     // and anything else as value+285. Example: -35 is stored as
@@ -677,7 +677,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nBitLenL);
                                     break;
                                 }
-                            case DataType.Dezimal: {
+                            case DataType.ByteRoomRef: {
                                     dValue = paramToBeCopied.doubleValue;
                                     // Doubling truncates, so 22.7 is stored as 45, which reads
                                     // back as 22.5. Values above 127.5 throw.
@@ -686,7 +686,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     // Ablageung des Wertes in die Bitfolge
                                     break;
                                 }
-                            case DataType.Datum: {
+                            case DataType.DayOfYear: {
                                     // The tree holds the day of year, and GetDate turns it back
                                     // into month<<8 | day. Only the low two bytes of the int are
                                     // copied.
@@ -694,14 +694,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     Array.Copy(BitConverter.GetBytes(nBitLenL), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
                                 }
-                            case DataType.StringGelb: {
+                            case DataType.Text: {
                                     byte[] bTmp = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                     // Copies at most nBitLen ASCII bytes and pads the rest with 0.
                                     // Longer text is cut off, and non-ASCII characters become '?'.
                                     for (int j = 0; j < nBitLen; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = (j < bTmp.Length) ? bTmp[j] : (byte)0;
                                     break;
                                 }
-                            case DataType.StringWeiss: {
+                            case DataType.ByteArray: {
                                     int nTmp = paramToBeCopied.Value.Length;
                                     string xTmp = paramToBeCopied.Value;
                                     // Pads the hex text with '0' on the right to 2*nBitLen digits.
@@ -909,8 +909,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             int iTemp;
             byte[] temp;
             switch (nDatentyp) {
-                case DataType.ByteGelb:
-                case DataType.ByteWeiss: {
+                case DataType.Byte:
+                case DataType.ByteNoOffset: {
                         // Any letter a-f selects hex parsing, so "1F" is stored as 31. Purely
                         // decimal digits parse as decimal, so "10" is stored as 10, not 16.
                         if (sValue.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) != -1) {
@@ -922,7 +922,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         Regler.aDatentraegerabbild[dbEntry.nPos] = btMask;
                         break;
                     }
-                case DataType.BitfolgeZweiBits: {
+                case DataType.BitsInByte: {
                         // BitfolgeZweiBits requires a numeric strSubType here. An empty one
                         // throws, and the caller's catch drops this entry.
                         nBit = int.Parse(dbEntry.strSubType);
@@ -943,7 +943,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         }
                         break;
                     }
-                case DataType.StatusbitBoolean: {
+                case DataType.ByteWMZ1ModeOrTariff: {
                         // The choice of bit group is made by the legacy ids 832 and 856, not by
                         // the subtype. Other ids write nothing.
                         if (Olda_data.Id == "832") {
@@ -957,38 +957,38 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         break;
                     }
 
-                case DataType.UShort:
-                case DataType.UShortNoWrite: {
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg: {
                         iTemp = Convert.ToUInt16(sValue);
                         temp = BitConverter.GetBytes(iTemp);
                         Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
                     }
-                case DataType.Integer: {
+                case DataType.ByteTemp: {
                         int nTmpData = Convert.ToInt16(sValue);
                         iTemp = (-30 <= nTmpData && nTmpData <= 204) ? nTmpData + 30 : nTmpData + 285;
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(iTemp);
                         break;
                     }
-                case DataType.Dezimal: {
+                case DataType.ByteRoomRef: {
                         double dValue = Convert.ToDouble(sValue);
                         iTemp = (int)(dValue * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(iTemp);
                         // Ablageung des Wertes in die Bitfolge
                         break;
                     }
-                case DataType.Datum: {
+                case DataType.DayOfYear: {
                         iTemp = GetDate(sValue);
                         Array.Copy(BitConverter.GetBytes(iTemp), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
                     }
-                case DataType.StringGelb: {
+                case DataType.Text: {
                         int nBitLen_ = int.Parse(dbEntry.strSubType);
                         byte[] bTmp = System.Text.Encoding.ASCII.GetBytes(sValue);
                         for (int jj = 0; jj < nBitLen_; jj++) Regler.aDatentraegerabbild[dbEntry.nPos + jj] = (jj < bTmp.Length) ? bTmp[jj] : (byte)0;
                         break;
                     }
-                case DataType.StringWeiss: {
+                case DataType.ByteArray: {
                         int nBitLen_ = int.Parse(dbEntry.strSubType);
                         int nTmp = sValue.Length;
                         string xTmp = sValue;
@@ -999,16 +999,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         }
                         break;
                     }
-                case DataType.BitfolgeBitWeissGelb: {
+                case DataType.CoilByte: {
                         break;
                     }
-                case DataType.WordHex: {
+                case DataType.Int16IntelElement: {
                         break;
                     }
-                case DataType.DoppelBit: {
+                case DataType.Int16IntelMDBSollIst: {
                         break;
                     }
-                case DataType.ByteD: {
+                case DataType.ArrayOf12Bytes: {
                         break;
                     }
             }
@@ -1043,13 +1043,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                 double dValue = 0.0;
                 int nPosL = 99999;
                 if (dbEntry.strSubType != "") {
-                    if (nDatentyp == DataType.StringGelb || nDatentyp == DataType.StringWeiss) {
+                    if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray) {
                         nBitLen = int.Parse(dbEntry.strSubType);
-                    } else if (nDatentyp == DataType.StatusbitBoolean) {
+                    } else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff) {
                         nBitLenL = int.Parse(dbEntry.strSubType);
                     }
                     else {
-                        if (nDatentyp == DataType.Bit) {
+                        if (nDatentyp == DataType.ErrMsgCodeFrom2Reg) {
                             //strSubType in xml , getrennt:
                             nBit2L = dbEntry.strSubType.IndexOf(',');
                             nPosL = int.Parse(dbEntry.strSubType.Substring(nBit2L + 1));
@@ -1067,14 +1067,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                 if (bNichtSetzen) {
 
                     switch (nDatentyp) {
-                        case DataType.ByteGelb:
-                        case DataType.ByteWeiss: {
+                        case DataType.Byte:
+                        case DataType.ByteNoOffset: {
                                 btTemp = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = btTemp;
                                 break;
                             }
 
-                        case DataType.BitfolgeZweiBits: {
+                        case DataType.BitsInByte: {
                                 if (nBit > 7) {
                                     int iTemp1 = 0;
                                     btTemp = Convert.ToByte(a_data.intValue);
@@ -1093,7 +1093,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                 }
                                 break;
                             }
-                        case DataType.Bit: {
+                        case DataType.ErrMsgCodeFrom2Reg: {
                                 int btMask1 = 0;
                                 int btMask2 = 0;
                                 if (Convert.ToByte(a_data.intValue) == 2) {
@@ -1133,7 +1133,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                 }
                                 break;
                             }
-                        case DataType.StatusbitBoolean: {
+                        case DataType.ByteWMZ1ModeOrTariff: {
                                 if (nBitLenL == 1) {
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)((Regler.aDatentraegerabbild[dbEntry.nPos]) & (0x80));
                                     btTemp = Convert.ToByte(a_data.intValue);
@@ -1147,38 +1147,38 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                 break;
                             }
 
-                        case DataType.UShort:
-                        case DataType.UShortNoWrite: {
+                        case DataType.Int16Intel:
+                        case DataType.Int16IntelMDBReg: {
                                 // Convert.ToUInt16 throws outside 0..65535, so nothing is written.
                                 nBit = Convert.ToUInt16(a_data.intValue);
                                 temp = BitConverter.GetBytes(nBit);
                                 Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
                             }
-                        case DataType.Integer: {
+                        case DataType.ByteTemp: {
                                 nBit = Convert.ToInt16(a_data.intValue);
                                 iTemp = (-30 <= nBit && nBit <= 204) ? nBit + 30 : nBit + 285;
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(iTemp);
                                 break;
                             }
-                        case DataType.Dezimal: {
+                        case DataType.ByteRoomRef: {
                                 dValue = a_data.doubleValue;
                                 iTemp = (int)(dValue * 2);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(iTemp);
                                 // Ablageung des Wertes in die Bitfolge
                                 break;
                             }
-                        case DataType.Datum: {
+                        case DataType.DayOfYear: {
                                 iTemp = GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes(iTemp), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
                             }
-                        case DataType.StringGelb: {
+                        case DataType.Text: {
                                 byte[] bTmp = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int j = 0; j < nBitLen; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = (j < bTmp.Length) ? bTmp[j] : (byte)0;
                                 break;
                             }
-                        case DataType.StringWeiss: {
+                        case DataType.ByteArray: {
                                 int nTmp = a_data.Value.Length;
                                 string xTmp = a_data.Value;
                                 for (int j = nTmp; j < nBitLen * 2; j++)
@@ -1276,9 +1276,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                 for (i = 0; i < stSichtbarkeit.nCOAnzahl; i++) {
                     COStruct stCOs = stSichtbarkeit.astCOs[i];
                     if (stCOs.bSichtbar == 1)
-                        a_data[pientry].directoryFlags |= TDirectoryFlags.EXTERNVISIBLE;
+                        a_data[pientry].directoryFlags |= TDirectoryFlags.FlagVisible;
                     else
-                        a_data[pientry].directoryFlags &= ~TDirectoryFlags.EXTERNVISIBLE;
+                        a_data[pientry].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     pientry++;		//CODirEntry mit Entry nicht mitzählen
                     // The entry after the CO directory holds the controller number in its name,
                     // and j is used for the special case below.
@@ -1288,17 +1288,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     for (k = 0; k < stCOs.nFBAnzahl; k++) {
 
                         if (stCOs.bSichtbar == 1)
-                            a_data[pientry].parameterFlags |= TParameterFlags.EXTERNVISIBLE;
+                            a_data[pientry].parameterFlags |= TParameterFlags.FlagVisible;
                         else
-                            a_data[pientry].parameterFlags &= ~TParameterFlags.EXTERNVISIBLE;
+                            a_data[pientry].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                         FBStruct stFBs = stCOs.astFBs[k];
                         // FB visibility controls READONLY, and CO visibility controls
                         // EXTERNVISIBLE.
                         if (stFBs.bSichtbar == 1)
-                            a_data[pientry].parameterFlags &= ~TParameterFlags.READONLY;
+                            a_data[pientry].parameterFlags &= ~TParameterFlags.FlagHide;
                         else
-                            a_data[pientry].parameterFlags |= TParameterFlags.READONLY;
+                            a_data[pientry].parameterFlags |= TParameterFlags.FlagHide;
 
                         pientry++;
                         // Skips two entries per FB: the FB item itself and one entry that is not
@@ -1309,10 +1309,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         if (stFBs.nFBParameterAnzahl == 0) {
                             while (!(a_data[pientry].name == "FBPARAMETERENDE")) {
                                 if (stCOs.bSichtbar == 1)
-                                    a_data[pientry].parameterFlags |= TParameterFlags.EXTERNVISIBLE;
+                                    a_data[pientry].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[pientry].parameterFlags &= ~TParameterFlags.EXTERNVISIBLE;
-                                a_data[pientry].parameterFlags |= TParameterFlags.READONLY;
+                                    a_data[pientry].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                a_data[pientry].parameterFlags |= TParameterFlags.FlagHide;
                                 pientry++;
                             }
 
@@ -1321,13 +1321,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         else {
                             for (l = 0; l < stFBs.nFBParameterAnzahl; l++) {
                                 if (stCOs.bSichtbar == 1)
-                                    a_data[pientry].parameterFlags |= TParameterFlags.EXTERNVISIBLE;
+                                    a_data[pientry].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[pientry].parameterFlags &= ~TParameterFlags.EXTERNVISIBLE;
+                                    a_data[pientry].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 if (stFBs.aFBParameterSichtbar[l] == 1)
-                                    a_data[pientry].parameterFlags &= ~TParameterFlags.READONLY;
+                                    a_data[pientry].parameterFlags &= ~TParameterFlags.FlagHide;
                                 else
-                                    a_data[pientry].parameterFlags |= TParameterFlags.READONLY;
+                                    a_data[pientry].parameterFlags |= TParameterFlags.FlagHide;
 
                                 pientry++;
                             }
@@ -1337,11 +1337,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                             if (k == 19 && stFBs.nFBParameterAnzahl == 3 && j == 9)
                                 if (a_data[pientry].name != "FBPARAMETERENDE") {
                                     for (int h = 0; h < 5; h++) {
-                                        a_data[pientry].parameterFlags |= TParameterFlags.READONLY;
-                                        a_data[pientry].parameterFlags &= ~TParameterFlags.EXTERNVISIBLE;
-                                        if ((a_data[pientry].parameterFlags & (TParameterFlags.EXTERN | TParameterFlags.EXTERNTAGGED)) != 0) {
+                                        a_data[pientry].parameterFlags |= TParameterFlags.FlagHide;
+                                        a_data[pientry].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[pientry].parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagRangeError)) != 0) {
                                             a_data[pientry].Value = a_data[pientry].defaultValue;
-                                            a_data[pientry].parameterFlags &= ~(TParameterFlags.EXTERN | TParameterFlags.EXTERNTAGGED);
+                                            a_data[pientry].parameterFlags &= ~(TParameterFlags.FlagLowerLimit | TParameterFlags.FlagRangeError);
                                         }
 
                                         pientry++;
@@ -1365,31 +1365,31 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     PAStruct stPAs = stSichtbarkeit.astPAs[i];
 
                     if (stPAs.bSichtbar == 1)
-                        a_data[pientry].directoryFlags |= TDirectoryFlags.EXTERNVISIBLE;
+                        a_data[pientry].directoryFlags |= TDirectoryFlags.FlagVisible;
                     else
-                        a_data[pientry].directoryFlags &= ~TDirectoryFlags.EXTERNVISIBLE;
+                        a_data[pientry].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     pientry++;		//PADirEntry mit Entry nicht mitzählen
                     nPA = Convert.ToInt32(a_data[pientry].name);
                     // The output directory with number 5 is always made externally visible,
                     // whatever its table entry says.
                     if (nPA == 5) {
-                        a_data[pientry - 1].directoryFlags |= TDirectoryFlags.EXTERNVISIBLE;
+                        a_data[pientry - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     pientry++;		//PADirEntry mit Reglernr nicht mitzählen
                     for (k = 0; k < stPAs.nParameterAnzahl; k++) {
                         // A PA parameter is editable and visible only when both the output and the
                         // parameter are marked visible.
                         if (stPAs.bSichtbar == 1 && stPAs.aPAParameterSichtbar[k] == 1) {
-                            a_data[pientry].parameterFlags &= ~TParameterFlags.READONLY;
-                            a_data[pientry].parameterFlags |= TParameterFlags.EXTERNVISIBLE;
+                            a_data[pientry].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[pientry].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else {
-                            a_data[pientry].parameterFlags |= TParameterFlags.READONLY;
-                            a_data[pientry].parameterFlags &= ~TParameterFlags.EXTERNVISIBLE;
+                            a_data[pientry].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[pientry].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                             TParameterFlags flagEXTERN =
-                                TParameterFlags.EXTERN |
-                                TParameterFlags.ENUMERATION;
+                                TParameterFlags.FlagLowerLimit |
+                                TParameterFlags.FlagUpperLimit;
                             // For hidden, duplicated ids that were extern-tagged, the tags are
                             // removed and the value reset to the default, clamped into
                             // minValue..maxValue.
@@ -1397,11 +1397,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                 nPA = int.Parse(a_data[pientry].communicationItem);
                                 for (int i1 = 0; i1 < aDoppelteSDCEintraegeMitAndererRange.Length; i1++) {
                                     if (nPA == aDoppelteSDCEintraegeMitAndererRange[i1]) {
-                                        a_data[pientry].parameterFlags &= ~TParameterFlags.EXTERNVISIBLE;
-                                        if ((a_data[pientry].parameterFlags & TParameterFlags.EXTERNTAGGED) == TParameterFlags.EXTERNTAGGED) {
+                                        a_data[pientry].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[pientry].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError) {
                                             a_data[pientry].parameterFlags &= ~(flagEXTERN);
 
-                                            a_data[pientry].parameterFlags &= ~TParameterFlags.EXTERNTAGGED;
+                                            a_data[pientry].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[pientry].Value = a_data[pientry].defaultValue;
                                             if (double.Parse(a_data[pientry].Value) < a_data[pientry].minValue)
                                                 a_data[pientry].doubleValue = a_data[pientry].minValue;
@@ -1430,9 +1430,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                 }
 
                 if (aSichtbarkeitenZP[i] == 1)
-                    a_data[pientry].directoryFlags |= TDirectoryFlags.EXTERNVISIBLE;
+                    a_data[pientry].directoryFlags |= TDirectoryFlags.FlagVisible;
                 else
-                    a_data[pientry].directoryFlags &= ~TDirectoryFlags.EXTERNVISIBLE;
+                    a_data[pientry].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 pientry++;
             }
 
@@ -1445,9 +1445,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             pientry++;
             for (i = 0; i < Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems; i++) {
                 if (aSichtbarkeitenHB[i] == 1)
-                    a_data[pientry].parameterFlags |= TParameterFlags.EXTERNVISIBLE;
+                    a_data[pientry].parameterFlags |= TParameterFlags.FlagVisible;
                 else
-                    a_data[pientry].parameterFlags &= ~TParameterFlags.EXTERNVISIBLE;
+                    a_data[pientry].parameterFlags &= ~TParameterFlags.FlagVisible;
                 pientry++;
             }
 
@@ -1483,23 +1483,23 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             // Both target groups start read-only with BIT0 cleared. The project switches below may
             // then copy flags in from +8..+11.
             for (i = 0; i < 4; i++) {
-                a_data[pientry + 12 + i].parameterFlags |= TParameterFlags.READONLY;
-                a_data[pientry + 12 + i].parameterFlags &= ~TParameterFlags.BIT0;
+                a_data[pientry + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[pientry + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                 //Anpassung Y1 MinMaxQ bei Y2 Projekt
-                a_data[pientry + 12 + 4 + i].parameterFlags |= TParameterFlags.READONLY;
-                a_data[pientry + 12 + 4 + i].parameterFlags &= ~TParameterFlags.BIT0;
+                a_data[pientry + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[pientry + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
 
             if (boolY2Projekt && boolSyncroDigitalProject) {
                 for (i = 0; i < 4; i++) {
-                    a_data[pientry + 12 + i].parameterFlags |= TParameterFlags.READONLY;
-                    a_data[pientry + 12 + i].parameterFlags &= ~TParameterFlags.BIT0;
+                    a_data[pientry + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[pientry + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                     //Anpassung Y1 MinMaxQ bei Y2 Projekt
-                    a_data[pientry + 12 + 4 + i].parameterFlags |= TParameterFlags.READONLY;
-                    a_data[pientry + 12 + 4 + i].parameterFlags &= ~TParameterFlags.BIT0;
+                    a_data[pientry + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[pientry + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1509,12 +1509,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     // source group.
                     a_data[pientry + 12 + i].parameterFlags = a_data[pientry + 8 + i].parameterFlags;
 
-                    a_data[pientry + 8 + i].parameterFlags |= TParameterFlags.READONLY;
-                    a_data[pientry + 8 + i].parameterFlags &= ~TParameterFlags.BIT0;
+                    a_data[pientry + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[pientry + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                     //Anpassung Y1 MinMaxQ bei Y2 Projekt
-                    a_data[pientry + 12 + 4 + i].parameterFlags |= TParameterFlags.READONLY;
-                    a_data[pientry + 12 + 4 + i].parameterFlags &= ~TParameterFlags.BIT0;
+                    a_data[pientry + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[pientry + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1523,10 +1523,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     //Anpassung Y1 MinMaxQ bei Y2 Projekt
                     a_data[pientry + 12 + 4 + i].parameterFlags = a_data[pientry + 8 + i].parameterFlags;
 
-                    a_data[pientry + 8 + i].parameterFlags |= TParameterFlags.READONLY;
-                    a_data[pientry + 8 + i].parameterFlags &= ~TParameterFlags.BIT0;
-                    a_data[pientry + 12 + i].parameterFlags |= TParameterFlags.READONLY;
-                    a_data[pientry + 12 + i].parameterFlags &= ~TParameterFlags.BIT0;
+                    a_data[pientry + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[pientry + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[pientry + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[pientry + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
         }
@@ -1539,13 +1539,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             try  {
                 int FBParam = int.Parse(a_data[ni].communicationItem);
                 TParameterFlags flagEXTERN =
-                    TParameterFlags.EXTERN |
-                    TParameterFlags.ENUMERATION;
+                    TParameterFlags.FlagLowerLimit |
+                    TParameterFlags.FlagUpperLimit;
                 for (int m = 0; m < aSDCEintraegeFBParameterOhneRangeError.Length; m++)  {
                     if (FBParam == aSDCEintraegeFBParameterOhneRangeError[m])  {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.EXTERNTAGGED) == TParameterFlags.EXTERNTAGGED)  {
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)  {
                             a_data[ni].parameterFlags &= ~(flagEXTERN);
-                            a_data[ni].parameterFlags &= ~TParameterFlags.EXTERNTAGGED;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -1567,7 +1567,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             // for parameters the conversion map covers. Every other mode returns without reading.
             if (baseDatabase.currentMainTable.sdcCurrentProtocolIndex == -1) {
                 TTV4Action nAction = (baseDatabase.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-                if (nAction == TTV4Action.Download) {
+                if (nAction == TTV4Action.Convert) {
                     dcConversionValues = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 } else {
                     return;
@@ -1608,12 +1608,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     double dValue = 0.0;
                     int nPosL = 99999;
                     if (dbEntry.strSubType != "") {
-                        if (nDatentyp == DataType.StringGelb || nDatentyp == DataType.StringWeiss) {
+                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray) {
                             nBitLen = int.Parse(dbEntry.strSubType);
-                        } else if (nDatentyp == DataType.StatusbitBoolean) {
+                        } else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff) {
                             nBitLenL = int.Parse(dbEntry.strSubType);
                         } else {
-                            if (nDatentyp == DataType.Bit) {
+                            if (nDatentyp == DataType.ErrMsgCodeFrom2Reg) {
                                 nBit2L = dbEntry.strSubType.IndexOf(',');
                                 nPosL = int.Parse(dbEntry.strSubType.Substring(nBit2L + 1));
                                 nBit = int.Parse(dbEntry.strSubType.Substring(0, nBit2L));
@@ -1627,16 +1627,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     int iValue = 0;
 
                     switch (nDatentyp) {
-                        case DataType.ByteGelb:
-                        case DataType.ByteWeiss: {
+                        case DataType.Byte:
+                        case DataType.ByteNoOffset: {
                             dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = (Regler.aDatentraegerabbild[dbEntry.nPos]).ToString();
                                 break;
                             }
-                        case DataType.BitfolgeZweiBits: {
+                        case DataType.BitsInByte: {
                             dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = (((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos)) & nBitMask) >> nBit).ToString();
                                 break;
                             }
-                        case DataType.Bit: {
+                        case DataType.ErrMsgCodeFrom2Reg: {
                                 int iValue1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitMask) >> nBit;
                                 int iValue2 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nPosL) & nBitMask) >> nBit;
                                 if (iValue2 == 0) {
@@ -1646,7 +1646,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                             }
                                 break;
                             }
-                        case DataType.StatusbitBoolean: {
+                        case DataType.ByteWMZ1ModeOrTariff: {
                                 if (nBitLenL == 1) {
                             dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x7F).ToString();
                                 } else {
@@ -1654,36 +1654,36 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                             }
                                 break;
                             }
-                        case DataType.UShort:
-                        case DataType.UShortNoWrite: {
+                        case DataType.Int16Intel:
+                        case DataType.Int16IntelMDBReg: {
                                 iValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                             dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = iValue.ToString();
                             break;
                             }
-                        case DataType.Integer: {
+                        case DataType.ByteTemp: {
                                 int nTmpData = Regler.aDatentraegerabbild[dbEntry.nPos];
                                 iValue = (0 <= nTmpData && nTmpData <= 234) ? nTmpData - 30 : nTmpData - 285;
                             dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = iValue.ToString();
                             break;
                             }
-                        case DataType.Dezimal: {
+                        case DataType.ByteRoomRef: {
                                 dValue = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                             dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = dValue.ToString();
                             break;
                             }
-                        case DataType.Datum: {
+                        case DataType.DayOfYear: {
                                 iValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                 string strDatex = "";
                                 SetDayOfYear((iValue >> 8) & 0xFF, iValue & 0xFF, ref strDatex);
                             dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = strDatex;
                                 break;
                             }
-                        case DataType.StringGelb: {
+                        case DataType.Text: {
                                 string sTmpData = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nBitLen).Trim((char)0x00);
                             dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = sTmpData;
                                 break;
                             }
-                        case DataType.StringWeiss: {
+                        case DataType.ByteArray: {
                                 var sb = new StringBuilder(nBitLen * 2);
                                 for (int j = 0; j < nBitLen; j++) {
                                     byte b = Regler.aDatentraegerabbild[j + dbEntry.nPos];

@@ -4,7 +4,7 @@ using System.IO;
 using System.Text;
 using System.Runtime.InteropServices;
 using System.Xml;
-using TrovisDllGemeinsameKlassen.CommonFunctions;
+using static TrovisDllGemeinsameKlassen.CommonFunctions;
 using System.Diagnostics;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
@@ -304,7 +304,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
             XmlDocument doc = new XmlDocument();
 
-            doc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + dbFilename);
+            doc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + dbFilename);
 
             XmlNode nodeListData = doc.DocumentElement;
 
@@ -428,7 +428,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             IOperatingMode ioA_Data = (IOperatingMode)a_data[0].database.getAdditionalValue("OperatingMode");
             TTV4Action mode = ioA_Data.getAction();
 
-            if (parameters != null && mode == TTV4Action.OpenFile_Rdf)
+            if (parameters != null && mode == TTV4Action.Convert)
             {
                 // When an Rdf file is opened, values for parameters without a communicationItem
                 // are looked up in the converted parameter table kept in the AppDomain data.
@@ -484,19 +484,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             if (dbEntry.strSubType != "")
                             {
                                 //nDatentyp-Fallunterscheidung: DT_STR, DT_HEXSTR, DT_BINBIT, DT_BIT2, ..., während DT_SPP das strSubType-Attribut leer ist
-                                if (nDatentyp == DataType.DT_STR || nDatentyp == DataType.DT_HEXSTR)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nSubTypeAnzahlSTR = int.Parse(dbEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if (nDatentyp == DataType.DT_BINBIT)
+                                    if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nSubTypeBit2Nummer = int.Parse(dbEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if (nDatentyp == DataType.DT_BIT2)
+                                        if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             nBit2Position = dbEntry.strSubType.IndexOf(',');
                                             // For DT_BIT2 the number after the comma is a byte
@@ -528,14 +528,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
 
                                 #region DT_BYTE DT_WORD 
-                                case DataType.DT_BYTE:
-                                case DataType.DT_WORD:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     a_data[i].Value = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
                                     break;
                                 #endregion
 
                                 #region DT_BIT
-                                case DataType.DT_BIT:
+                                case DataType.BitsInByte:
                                     nValue1 = 0;
                                     // Reads a little-endian word, so bit numbers 0 to 15 work. At
                                     // nPos = 4095 the read throws, and only that entry is skipped.
@@ -545,7 +545,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_BIT2
-                                case DataType.DT_BIT2:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nValue1 = 0;
                                     nValue1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nSubTypeBitPosition) >> nSubTypeBitNummer;
                                     // The second bit is taken from the word at the address parsed
@@ -566,7 +566,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_BINBIT
-                                case DataType.DT_BINBIT:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nSubTypeBit2Nummer == 1)
                                     {
                                         // DT_BINBIT splits one byte in two. Subtype 1 is the low 7
@@ -582,15 +582,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_WORDHBYTE DT_UWORD
-                                case DataType.DT_WORDHBYTE:
-                                case DataType.DT_UWORD:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nXvalue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     a_data[i].Value = (nXvalue).ToString();
                                     break;
                                 #endregion
 
                                 #region DT_WORDSHBYTE
-                                case DataType.DT_WORDSHBYTE:
+                                case DataType.ByteTemp:
                                     nXvalue = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     // DT_WORDSHBYTE stores a signed value in one byte with an
                                     // offset of 30. Bytes 0 to 234 give -30 to 204. Bytes 235 to
@@ -609,7 +609,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_BYTE2COMMA
-                                case DataType.DT_BYTE2COMMA:
+                                case DataType.ByteRoomRef:
                                     // Half-step values: the stored byte is twice the value. For
                                     // example, byte 43 reads as 21.5.
                                     nw = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
@@ -618,7 +618,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_DATE
-                                case DataType.DT_DATE:
+                                case DataType.DayOfYear:
                                     nXvalue = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     strDate = "";
                                     // The word holds the month in its high byte and the day in its
@@ -629,7 +629,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_STR
-                                case DataType.DT_STR:
+                                case DataType.Text:
                                     // Reads a fixed-length ASCII field of strSubType bytes.
                                     // Trailing and leading NUL padding is removed.
                                     strValue = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nSubTypeAnzahlSTR).Trim('\0');
@@ -638,7 +638,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_HEXSTR
-                                case DataType.DT_HEXSTR:
+                                case DataType.ByteArray:
                                     // Each byte becomes two uppercase hex digits. For example, 3
                                     // bytes 0x1A 0x00 0xFF give "1A00FF".
                                     sbHexResult = new StringBuilder(nSubTypeAnzahlSTR * 2);
@@ -720,19 +720,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 //nDatentyp-Fallunterscheidung: DT_STR, DT_HEXSTR, DT_BINBIT, DT_BIT2, ..., während DT_SPP das strSubType-Attribut leer ist
 
-                                if (nDatentyp == DataType.DT_STR || nDatentyp == DataType.DT_HEXSTR)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nSubTypeAnzahlSTR = int.Parse(dbEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if (nDatentyp == DataType.DT_BINBIT)
+                                    if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nSubTypeBit2Nummer = int.Parse(dbEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if (nDatentyp == DataType.DT_BIT2)
+                                        if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                         {
 
                                             nBit2Position = dbEntry.strSubType.IndexOf(',');
@@ -754,7 +754,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             bool bCopyToAAValue = true;
                             paramToBeCopied = (IBaseParameter)a_data[nNodePosition];
 
-                            if (((a_data[nNodePosition].parameterFlags) & TParameterFlags.PF_WriteProtected) == (TParameterFlags.PF_WriteProtected) || ((a_data[nNodePosition].parameterFlags) & TParameterFlags.PF_UsedInSupportmode) == TParameterFlags.PF_UsedInSupportmode)
+                            if (((a_data[nNodePosition].parameterFlags) & TParameterFlags.FlagHide) == (TParameterFlags.FlagHide) || ((a_data[nNodePosition].parameterFlags) & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                             {
                                 // Some SDC numbers belong to more than one tree parameter, with
                                 // different ranges. Only write-protected or support-mode entries
@@ -798,7 +798,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                                     // entry, unless that entry is in support mode.
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(sdcProtokollNr))
                                                     {	//Wert vom ersten Eintrag kopieren und danach wird das, was gerade bearbeitet wurde überschrieben
-                                                        if (!(((a_data[aDoppelteSDCEintraegeMitAndererRangeRegistriert[i, 1]].parameterFlags) & TParameterFlags.PF_UsedInSupportmode) == TParameterFlags.PF_UsedInSupportmode))
+                                                        if (!(((a_data[aDoppelteSDCEintraegeMitAndererRangeRegistriert[i, 1]].parameterFlags) & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                                                             a_data[aDoppelteSDCEintraegeMitAndererRangeRegistriert[i, 1]].Value = a_data[nNodePosition].Value;
                                                     }
 
@@ -830,7 +830,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         int nAnzahlAndererWert = paramsAndererWert.Count();
                                         if (nAnzahlAndererWert > 0)
                                         {
-                                            var paramsMitFlags = paramsAndererWert.Where(s => (s.parameterFlags & ~TParameterFlags.PF_WriteProtected) != 0);
+                                            var paramsMitFlags = paramsAndererWert.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
                                             try
                                             {
                                                 paramToBeCopied = (IBaseParameter)paramsMitFlags.First();
@@ -847,8 +847,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 
                                     #region DT_BYTE DT_WORD
-                                    case DataType.DT_BYTE:
-                                    case DataType.DT_WORD:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         {
                                             try
                                             {
@@ -862,7 +862,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                                 // the remaining high bits are moved into parameter
                                                 // id 8. For example, 300 gives 44 in the image and 1
                                                 // in id 8.
-                                                if (mode == TTV4Action.SupportMode_197 && paramToBeCopied.id == 6)
+                                                if (mode == TTV4Action.LoadFile && paramToBeCopied.id == 6)
                                                 {
                                                     // throws this exception, if value exceeds byte max           
                                                     if (paramToBeCopied.intValue > 255)
@@ -900,7 +900,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     #endregion
 
                                     #region DT_BIT
-                                    case DataType.DT_BIT:
+                                    case DataType.BitsInByte:
                                         {
                                             if (nSubTypeBitNummer > 7)
                                             {
@@ -924,7 +924,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     #endregion
 
                                     #region DT_BIT2
-                                    case DataType.DT_BIT2:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         {
                                             byte nValue1 = 0;
                                             byte nValue2 = 0;
@@ -986,7 +986,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     #endregion
 
                                     #region "DT_BINBIT"
-                                    case DataType.DT_BINBIT:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         {
 
 
@@ -1012,8 +1012,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     #region DT_WORDHBYTE DT_UWORD
 
-                                    case DataType.DT_UWORD:
-                                    case DataType.DT_WORDHBYTE:
+                                    case DataType.Int16IntelMDBReg:
+                                    case DataType.Int16Intel:
                                         {
                                             // Convert.ToUInt16 throws for negative values or
                                             // values above 65535. The image keeps its old bytes
@@ -1026,7 +1026,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     #endregion
 
                                     #region DT_WORDSHBYTE
-                                    case DataType.DT_WORDSHBYTE:
+                                    case DataType.ByteTemp:
                                         {
 
                                             int nValue3 = Convert.ToInt16(paramToBeCopied.intValue);
@@ -1053,7 +1053,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     #endregion
 
                                     #region DT_BYTE2COMMA
-                                    case DataType.DT_BYTE2COMMA:
+                                    case DataType.ByteRoomRef:
                                         {
                                             ndw = paramToBeCopied.doubleValue;
                                             // The cast to int truncates toward zero. So 21.7
@@ -1066,7 +1066,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     #endregion
 
                                     #region DT_DATE
-                                    case DataType.DT_DATE:
+                                    case DataType.DayOfYear:
                                         {
                                             int nValue1 = GetDate(paramToBeCopied.Value);
                                             byte[] abTempArray = BitConverter.GetBytes(nValue1);
@@ -1076,7 +1076,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     #endregion
 
                                     #region DT_STR
-                                    case DataType.DT_STR:
+                                    case DataType.Text:
                                         {
                                             byte[] abStrTemp = Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                             // Writes exactly nSubTypeAnzahlSTR bytes. Longer text
@@ -1090,7 +1090,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     #endregion
 
                                     #region DT_HEXSTR
-                                    case DataType.DT_HEXSTR:
+                                    case DataType.ByteArray:
                                         {
                                             int length = paramToBeCopied.Value.Length;
                                             string strDef = paramToBeCopied.Value;
@@ -1347,8 +1347,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             {
 
                 #region DT_BYTE DT_WORD
-                case DataType.DT_BYTE:
-                case DataType.DT_WORD:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     {
                         // Old files may hold byte values in hex. Text containing a to f is parsed
                         // as hex ("a0" gives 160). Anything else is parsed as decimal, so hex
@@ -1369,7 +1369,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #endregion
 
                 #region DT_BIT
-                case DataType.DT_BIT:
+                case DataType.BitsInByte:
                     {
                         int nSubTypeBitNummer = int.Parse(dbEntry.strSubType);
                         int nSubTypeBitPosition = 1 << nSubTypeBitNummer;
@@ -1397,7 +1397,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                 #region DT_BINBIT
 
-                case DataType.DT_BINBIT:
+                case DataType.ByteWMZ1ModeOrTariff:
                     {
 
                         // In the old-file path the half of the byte is chosen by parameter id, not
@@ -1418,8 +1418,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #endregion
 
                 #region DT_WORDHBYTE DT_UWORD
-                case DataType.DT_UWORD:
-                case DataType.DT_WORDHBYTE:
+                case DataType.Int16IntelMDBReg:
+                case DataType.Int16Intel:
                     {
                         nValue1 = System.Convert.ToUInt16(sValue);
                         abTempArray = BitConverter.GetBytes(nValue1);
@@ -1429,7 +1429,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #endregion
 
                 #region DT_WORDSHBYTE
-                case DataType.DT_WORDSHBYTE:
+                case DataType.ByteTemp:
                     {
 
                         int nValueX = System.Convert.ToInt16(sValue);
@@ -1448,7 +1448,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #endregion
 
                 #region DT_BYTE2COMMA
-                case DataType.DT_BYTE2COMMA:
+                case DataType.ByteRoomRef:
                     {
                         ndefdoub = System.Convert.ToDouble(sValue);
                         nValue1 = (int)(ndefdoub * 2);
@@ -1458,7 +1458,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #endregion
 
                 #region DT_DATE
-                case DataType.DT_DATE:
+                case DataType.DayOfYear:
                     {
                         nValue1 = GetDate(sValue);
                         abTempArray = BitConverter.GetBytes(nValue1);
@@ -1468,7 +1468,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #endregion
 
                 #region DT_STR
-                case DataType.DT_STR:
+                case DataType.Text:
                     {
                         nSubTypeAnzahlSTR = int.Parse(dbEntry.strSubType);
                         byte[] abStrTemp = Encoding.ASCII.GetBytes(sValue);
@@ -1480,7 +1480,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #endregion
 
                 #region DT_HEXSTR
-                case DataType.DT_HEXSTR:
+                case DataType.ByteArray:
                     {
                         nSubTypeAnzahlSTR = int.Parse(dbEntry.strSubType);
                         sValueLength = sValue.Length;
@@ -1496,7 +1496,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #region DT_BIT2
                 // DT_BIT2 is never written into an old image. Those bits keep the 0xff fill or the
                 // zeroed header value.
-                case DataType.DT_BIT2:
+                case DataType.ErrMsgCodeFrom2Reg:
                     {
                         // wird im alten Reglerabbild nicht geschrieben
                         break;
@@ -1540,19 +1540,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     if (dbEntry.strSubType != "")
                     {
                         //nDatentyp-Fallunterscheidung: DT_STR, DT_HEXSTR, DT_BINBIT, DT_BIT2, ..., während DT_SPP das strSubType-Attribut leer ist
-                        if (nDatentyp == DataType.DT_STR || nDatentyp == DataType.DT_HEXSTR)
+                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                         {
                             nSubTypeAnzahlSTR = int.Parse(dbEntry.strSubType);
                         }
                         else
                         {
-                            if (nDatentyp == DataType.DT_BINBIT)
+                            if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nSubTypeBit2Nummer = int.Parse(dbEntry.strSubType);
                             }
                             else
                             {
-                                if (nDatentyp == DataType.DT_BIT2)
+                                if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
 
                                     nBit2Position = dbEntry.strSubType.IndexOf(',');
@@ -1578,8 +1578,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         {
 
                             #region DT_BYTE DT_WORD
-                            case DataType.DT_BYTE:
-                            case DataType.DT_WORD:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 {
                                     // A value above 255 throws and the empty catch leaves the
                                     // image unchanged. The support-mode split for id 6 is not done
@@ -1591,7 +1591,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             #endregion
 
                             #region DT_BIT
-                            case DataType.DT_BIT:
+                            case DataType.BitsInByte:
                                 {
                                     if (nSubTypeBitNummer > 7)
                                     {
@@ -1615,7 +1615,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             #endregion
 
                             #region DT_BIT2
-                            case DataType.DT_BIT2:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 {
 
                                     byte nValue1 = 0;
@@ -1667,7 +1667,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             #region DT_BINBIT
 
-                            case DataType.DT_BINBIT:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 {
 
                                     if (nSubTypeBit2Nummer == 1)
@@ -1686,8 +1686,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             #endregion
 
                             #region DT_WORDHBYTE DT_UWORD
-                            case DataType.DT_UWORD:
-                            case DataType.DT_WORDHBYTE:
+                            case DataType.Int16IntelMDBReg:
+                            case DataType.Int16Intel:
                                 {
                                     int nValue1 = Convert.ToUInt16(a_data.intValue);
                                     byte[] abTempArray = BitConverter.GetBytes(nValue1);
@@ -1698,7 +1698,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             #region DT_WORDSHBYTE
 
-                            case DataType.DT_WORDSHBYTE:
+                            case DataType.ByteTemp:
                                 {
 
                                     int nValue1 = Convert.ToInt16(a_data.intValue);
@@ -1717,7 +1717,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             #endregion
 
                             #region DT_BYTE2COMMA
-                            case DataType.DT_BYTE2COMMA:
+                            case DataType.ByteRoomRef:
                                 {
 
                                     ndw = a_data.doubleValue;
@@ -1729,7 +1729,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             #endregion
 
                             #region DT_DATE
-                            case DataType.DT_DATE:
+                            case DataType.DayOfYear:
                                 {
                                     int nValue1 = GetDate(a_data.Value);
                                     byte[] abTempArray = BitConverter.GetBytes(nValue1);
@@ -1739,7 +1739,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             #endregion
 
                             #region DT_STR
-                            case DataType.DT_STR:
+                            case DataType.Text:
                                 {
                                     byte[] abStrTemp = Encoding.ASCII.GetBytes(a_data.Value);
                                     for (int i = 0; i < nSubTypeAnzahlSTR; ++i)
@@ -1750,7 +1750,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             #endregion
 
                             #region DT_HEXSTR
-                            case DataType.DT_HEXSTR:
+                            case DataType.ByteArray:
                                 {
                                     int length = a_data.Value.Length;
                                     string strDef = a_data.Value;
@@ -1881,8 +1881,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // Per controller option (CO) the layout is: directory node, id node, then per
                     // function block (FB): an FB node, one skipped node, its parameters, and an
                     // FBPARAMETERENDE marker.
-                    if (strTempCo.bSichtbar == 1) { a_data[nNodePosition].directoryFlags |= TDirectoryFlags.DF_UsedInSupportmode; }
-                    else { a_data[nNodePosition].directoryFlags &= ~TDirectoryFlags.DF_UsedInSupportmode; }
+                    if (strTempCo.bSichtbar == 1) { a_data[nNodePosition].directoryFlags |= TDirectoryFlags.FlagVisible; }
+                    else { a_data[nNodePosition].directoryFlags &= ~TDirectoryFlags.FlagVisible; }
                     ++nNodePosition; //nächstes Element im Baum
 
                     nIDold = int.Parse(a_data[nNodePosition].name);
@@ -1891,17 +1891,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     #region loop through function blocks at menue position x
                     for (int j = 0; j < strTempCo.nFBAnzahl; ++j)
                     {
-                        if (strTempCo.bSichtbar == 1) { a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_UsedInSupportmode; }          //aktiviert
-                        else { a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode; }//nicht aktiviert
+                        if (strTempCo.bSichtbar == 1) { a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagVisible; }          //aktiviert
+                        else { a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagVisible; }//nicht aktiviert
 
                         FBStruct strFb = strTempCo.astFBs[j];
                         if ((strFb.bSichtbar == 1))
                         {
-                            a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_WriteProtected;
+                            a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_WriteProtected;
+                            a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         // Skips the FB node and the one node after it, so nNodePosition lands on
                         // the first FB parameter.
@@ -1913,9 +1913,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         {//falls keine Einträge bei nFBParameterAnzahl, Parameter sind schreibgeschützt
                             while (a_data[nNodePosition].name != "FBPARAMETERENDE")
                             {
-                                if (strTempCo.bSichtbar == 1) { a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_UsedInSupportmode; }//aktiviert
-                                else { a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode; } //nicht aktiviert
-                                a_data[nNodePosition++].parameterFlags |= TParameterFlags.PF_WriteProtected;
+                                if (strTempCo.bSichtbar == 1) { a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagVisible; }//aktiviert
+                                else { a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagVisible; } //nicht aktiviert
+                                a_data[nNodePosition++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             ++nNodePosition;
                         }
@@ -1926,16 +1926,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             // FBPARAMETERENDE marker.
                             for (int k = 0; k < strFb.nFBParameterAnzahl; ++k)
                             {
-                                if (strTempCo.bSichtbar == 1) { a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_UsedInSupportmode; }//aktiviert
-                                else { a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode; }//nicht aktiviert
+                                if (strTempCo.bSichtbar == 1) { a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagVisible; }//aktiviert
+                                else { a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagVisible; }//nicht aktiviert
 
                                 if ((strFb.aFBParameterSichtbar[k] == 1))
                                 {
-                                    a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_WriteProtected;
+                                    a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
-                                    a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_WriteProtected;
+                                    a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 ++nNodePosition;
                             }
@@ -1946,12 +1946,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 for (int k = 0; k < 5; k++)
                                 {
-                                    a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                                    a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
-                                    if ((a_data[nNodePosition].parameterFlags & (TParameterFlags.PF_Combobox_OnlyDefinedValues | TParameterFlags.PF_ValueChanged | TParameterFlags.PF_IsVariableValue)) != 0)
+                                    a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagHide;
+                                    a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                    if ((a_data[nNodePosition].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         a_data[nNodePosition].Value = a_data[nNodePosition].defaultValue;
-                                        a_data[nNodePosition].parameterFlags &= ~(TParameterFlags.PF_Combobox_OnlyDefinedValues | TParameterFlags.PF_ValueChanged | TParameterFlags.PF_IsVariableValue);
+                                        a_data[nNodePosition].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                     }
                                     ++nNodePosition;
                                 }
@@ -1978,11 +1978,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     PAStruct strTempPa = Verrieg.astPAs[i];
                     if (strTempPa.bSichtbar == 1) //aktiviert
                     {
-                        a_data[nNodePosition].directoryFlags |= TDirectoryFlags.DF_UsedInSupportmode;
+                        a_data[nNodePosition].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else //nicht aktiviert
                     {
-                        a_data[nNodePosition].directoryFlags &= ~TDirectoryFlags.DF_UsedInSupportmode;
+                        a_data[nNodePosition].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     // Per parameter area (PA) the layout is: directory node, id node, then
                     // nParameterAnzahl parameter nodes.
@@ -1992,7 +1992,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // says.
                     if (nIDold == 5)
                     {
-                        a_data[nNodePosition - 1].directoryFlags |= TDirectoryFlags.DF_UsedInSupportmode;
+                        a_data[nNodePosition - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     ++nNodePosition;
 
@@ -2003,14 +2003,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         // mode.
                         if ((strTempPa.bSichtbar == 1) && (strTempPa.aPAParameterSichtbar[k] == 1)) //aktiviert
                         {
-                            a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_WriteProtected;
-                            a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_UsedInSupportmode;
+                            a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else //nicht aktiviert
                         {
-                            a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                            a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
-                            TParameterFlags nones = TParameterFlags.PF_ValueChanged | TParameterFlags.PF_IsVariableValue;
+                            a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            TParameterFlags nones = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // PAPARAMETERDUMMY has no SDC entry, so its communicationItem is not
                             // parsed.
                             if (!(a_data[nNodePosition].name.ToString() == "PAPARAMETERDUMMY"))  //bei PAPARAMETERDUMMY nicht, da auf keinen SDC-Eintrag zu verweisen ist
@@ -2027,11 +2027,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     if (sdcProtokollNr == aDoppelteSDCEintraegeMitAndererRange[j])
                                     {
                                         //doppelte communicationItems abfangen
-                                        a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
-                                        if (((a_data[nNodePosition].parameterFlags) & TParameterFlags.PF_Combobox_OnlyDefinedValues) == TParameterFlags.PF_Combobox_OnlyDefinedValues)
+                                        a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if (((a_data[nNodePosition].parameterFlags) & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[nNodePosition].parameterFlags &= ~nones;
-                                            a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_Combobox_OnlyDefinedValues;
+                                            a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[nNodePosition].Value = a_data[nNodePosition].defaultValue; //Baumeintrag auf defaultwert setzen
                                             if ((Double.Parse(a_data[nNodePosition].Value) < a_data[nNodePosition].minValue)) { a_data[nNodePosition].doubleValue = a_data[nNodePosition].minValue; }
                                             else if ((Double.Parse(a_data[nNodePosition].Value) > a_data[nNodePosition].maxValue)) { a_data[nNodePosition].doubleValue = a_data[nNodePosition].maxValue; }
@@ -2066,11 +2066,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                 if ((ureglerabbild_bl1_zpactive[i] == 1))
                 {
-                    a_data[nNodePosition].directoryFlags |= TDirectoryFlags.DF_UsedInSupportmode;
+                    a_data[nNodePosition].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nNodePosition].directoryFlags &= ~TDirectoryFlags.DF_UsedInSupportmode;
+                    a_data[nNodePosition].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 ++nNodePosition;
             }
@@ -2090,11 +2090,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             {
                 if ((ureglerabbild_bl2_handbet[i] == 1))
                 {
-                    a_data[nNodePosition].parameterFlags |= TParameterFlags.PF_UsedInSupportmode;
+                    a_data[nNodePosition].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nNodePosition].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
+                    a_data[nNodePosition].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 ++nNodePosition;
             }
@@ -2145,20 +2145,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 // move the flags of group 8 to 11 into one of them.
                 for (int i = 0; i < 4; i++)
                 {
-                    a_data[nNodePosition + 12 + i].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                    a_data[nNodePosition + 12 + i].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
-                    a_data[nNodePosition + 12 + i + 4].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                    a_data[nNodePosition + 12 + i + 4].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
+                    a_data[nNodePosition + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nNodePosition + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[nNodePosition + 12 + i + 4].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nNodePosition + 12 + i + 4].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
 
                 if (ignoreWarnings && flowMeasurement && bConfigWMZ2 == 0)
                 {
                     for (int i = 0; i < 4; i++)
                     {
-                        a_data[nNodePosition + 12 + i].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                        a_data[nNodePosition + 12 + i].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
-                        a_data[nNodePosition + 12 + i + 4].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                        a_data[nNodePosition + 12 + i + 4].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
+                        a_data[nNodePosition + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nNodePosition + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[nNodePosition + 12 + i + 4].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nNodePosition + 12 + i + 4].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
 
@@ -2169,10 +2169,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         // With heat meter 1 not configured, group 12 to 15 takes over the flags of
                         // group 8 to 11, and group 8 to 11 and group 16 to 19 are locked.
                         a_data[nNodePosition + 12 + i].parameterFlags = a_data[nNodePosition + 8 + i].parameterFlags;
-                        a_data[nNodePosition + 8 + i].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                        a_data[nNodePosition + 8 + i].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
-                        a_data[nNodePosition + 12 + 4 + i].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                        a_data[nNodePosition + 12 + 4 + i].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
+                        a_data[nNodePosition + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nNodePosition + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[nNodePosition + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nNodePosition + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
 
@@ -2184,10 +2184,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         // of group 8 to 11, and groups 8 to 11 and 12 to 15 are locked. This runs
                         // after the block above, so it wins when both apply.
                         a_data[nNodePosition + 12 + 4 + i].parameterFlags = a_data[nNodePosition + 8 + i].parameterFlags;
-                        a_data[nNodePosition + 8 + i].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                        a_data[nNodePosition + 8 + i].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
-                        a_data[nNodePosition + 12 + i].parameterFlags |= TParameterFlags.PF_WriteProtected;
-                        a_data[nNodePosition + 12 + i].parameterFlags &= ~TParameterFlags.PF_UsedInSupportmode;
+                        a_data[nNodePosition + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nNodePosition + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[nNodePosition + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nNodePosition + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
             }
@@ -2200,7 +2200,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             try
             {
                 int sdcProtokollNr = Int32.Parse(a_data[ni].communicationItem);
-                TParameterFlags nones = TParameterFlags.PF_ValueChanged | TParameterFlags.PF_IsVariableValue;
+                TParameterFlags nones = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                 // SDC entries 117 to 119 lose the combobox restriction and the changed/variable
                 // flags, so their values are not held to the defined list.
@@ -2208,10 +2208,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 {  //falls es zum 117-119 SDC-Eintrag kommt
                     if (sdcProtokollNr == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.PF_Combobox_OnlyDefinedValues) == (TParameterFlags.PF_Combobox_OnlyDefinedValues))
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == (TParameterFlags.FlagRangeError))
                         {
                             a_data[ni].parameterFlags &= ~nones;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.PF_Combobox_OnlyDefinedValues;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -2250,7 +2250,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 IOperatingMode ioA_Data = (IOperatingMode)a_data[0].database.getAdditionalValue("OperatingMode");
                 TTV4Action mode = ioA_Data.getAction();
 
-                if (mode == TTV4Action.OpenFile_Tsc)
+                if (mode == TTV4Action.Convert)
                 {
                     dictConvertedDatParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;//abfangen, falls kein TSC-File eingelesen wurde
 
@@ -2319,19 +2319,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             if (dbEntry.strSubType != "")
                             {
                                 //nDatentyp-Fallunterscheidung: DT_STR, DT_HEXSTR, DT_BINBIT, DT_BIT2, ..., während DT_SPP das strSubType-Attribut leer ist
-                                if (nDatentyp == DataType.DT_STR || nDatentyp == DataType.DT_HEXSTR)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nSubTypeAnzahlSTR = int.Parse(dbEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if (nDatentyp == DataType.DT_BINBIT)
+                                    if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nSubTypeBit2Nummer = int.Parse(dbEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if (nDatentyp == DataType.DT_BIT2)
+                                        if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             nBit2Position = dbEntry.strSubType.IndexOf(',');
                                             scaleFactor = int.Parse(dbEntry.strSubType.Substring(nBit2Position + 1));
@@ -2359,8 +2359,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
 
                                 #region DT_BYTE DT_WORD 
-                                case DataType.DT_BYTE:
-                                case DataType.DT_WORD:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     // Defaults are decoded exactly as ParameterWerteAuslesen
                                     // decodes values, but go into dcDefaults keyed by parameter id
                                     // instead of into the tree.
@@ -2369,7 +2369,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_BIT
-                                case DataType.DT_BIT:
+                                case DataType.BitsInByte:
                                     nValue1 = 0;
                                     nValue1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nSubTypeBitPosition) >> nSubTypeBitNummer;
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nValue1.ToString();
@@ -2377,7 +2377,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_BIT2
-                                case DataType.DT_BIT2:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nValue1 = 0;
                                     nValue1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nSubTypeBitPosition) >> nSubTypeBitNummer;
                                     nValue2 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)scaleFactor) & nSubTypeBitPosition) >> nSubTypeBitNummer;
@@ -2391,7 +2391,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_BINBIT
-                                case DataType.DT_BINBIT:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nSubTypeBit2Nummer == 1)
                                     {
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x7F).ToString();
@@ -2404,15 +2404,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_WORDHBYTE DT_UWORD
-                                case DataType.DT_WORDHBYTE:
-                                case DataType.DT_UWORD:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nXvalue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (nXvalue).ToString();
                                     break;
                                 #endregion
 
                                 #region DT_WORDSHBYTE
-                                case DataType.DT_WORDSHBYTE:
+                                case DataType.ByteTemp:
                                     nXvalue = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     if ((0 <= nXvalue) && (nXvalue <= 234))
                                     {
@@ -2427,14 +2427,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_BYTE2COMMA
-                                case DataType.DT_BYTE2COMMA:
+                                case DataType.ByteRoomRef:
                                     nw = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (nw).ToString();
                                     break;
                                 #endregion
 
                                 #region DT_DATE
-                                case DataType.DT_DATE:
+                                case DataType.DayOfYear:
                                     nXvalue = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     strDate = "";
                                     SetDayOfYear(nXvalue >> 8 & 0xff, nXvalue & 0xff, ref strDate);
@@ -2443,14 +2443,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 #endregion
 
                                 #region DT_STR
-                                case DataType.DT_STR:
+                                case DataType.Text:
                                     strValue = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nSubTypeAnzahlSTR).Trim('\0');
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = strValue;
                                     break;
                                 #endregion
 
                                 #region DT_HEXSTR
-                                case DataType.DT_HEXSTR:
+                                case DataType.ByteArray:
                                     sbHexResult = new System.Text.StringBuilder(nSubTypeAnzahlSTR * 2);
                                     for (int j = 0; j < nSubTypeAnzahlSTR; j++)
                                     {

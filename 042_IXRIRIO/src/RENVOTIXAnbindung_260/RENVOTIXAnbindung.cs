@@ -5,7 +5,6 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
     using IXRIRIO.CommonWPFControls;
     using IXRIRIO.CoreDatabaseLogic;
     using IXRIRIO.CoreObjects;
-    using IXRIRIO.LanguageResourceManager;
     using IXRIRIO.SdcMemoryModuleKT;
     using IXRIRIO.TroFileManager;
     using IXRIRIO.Trovis5573_TV4;
@@ -19,8 +18,6 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
     using System.Runtime.InteropServices;
     using System.Text;
     using System.Xml;
-    using Trovis5500TV4Vision;
-    using Trovis5573Globals;
     using static TrovisDllGemeinsameKlassen.CommonFunctions;
 
     #endregion
@@ -96,7 +93,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
 			XmlDocument xmlDoc = new XmlDocument();
 			// The XML file is looked up in the parent folder of the module directory.
-			xmlDoc.Load((a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "\\..\\" + device);
+			xmlDoc.Load((a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "/../" + device);
 			// xmlDarstellung auf RootItem positionieren
 			XmlNode xmlNode = xmlDoc.DocumentElement;
 			// xmlDarstellung des ausgewählten device auf den Geräterootknoten positionieren
@@ -197,7 +194,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             TTV4Action action = (baseDatabase.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
             // Only when reading offline are SDC numbers taken from "convertParameters" for
             // parameters that have no communication item.
-            if (parameters != null && action == TTV4Action.READ_OFFLINE)  // Um ggf. neue SDCs für einen RENVOTIX2xxx schreiben zu können
+            if (parameters != null && action == TTV4Action.Convert)  // Um ggf. neue SDCs für einen RENVOTIX2xxx schreiben zu können
             {
                 dcConvertedParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -246,19 +243,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                 if (dbData.strSubType != "")
                                 {
-                                    if (nDatentyp == DataType.STRING || nDatentyp == DataType.HEX_STRING)
+                                    if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                     {
                                         nStelleEinesBytes = int.Parse(dbData.strSubType);
                                     }
                                     else
                                     {
-                                        if (nDatentyp == DataType.BYTE_PATTERN)
+                                        if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                         {
                                             tmpDay = int.Parse(dbData.strSubType);
                                         }
                                         else
                                         {
-                                            if (nDatentyp == DataType.PLAUSIBILITY_CHECK)
+                                            if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                             {
                                                 // The subtype has the form "bit,offset". The part
                                                 // before the comma is the bit number. The part after
@@ -281,18 +278,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 int nInWert = 0;
                                 switch (nDatentyp)
                                 {
-                                    case DataType.BYTE:
-                                    case DataType.BYTE_WITH_SPACE:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         a_data[k].Value = (Regler.aDatentraegerabbild[dbData.nPos]).ToString();
                                         break;
-                                    case DataType.BIT_SHIFTING:
+                                    case DataType.BitsInByte:
                                         // The 16-bit word is read even for low bits. This needs
                                         // dbData.nPos + 1 to lie inside the image.
                                         nInWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbData.nPos) & stelleMasked) >> nStelle;
                                         a_data[k].Value = nInWert.ToString();
                                         break;
 
-                                    case DataType.PLAUSIBILITY_CHECK:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         nInWert = 0;
                                         tmp = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbData.nPos) & stelleMasked) >> nStelle;
                                         // A cleared validity bit reads as 2, whatever the value
@@ -311,7 +308,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         a_data[k].Value = nInWert.ToString();
                                         break;
 
-                                    case DataType.BYTE_PATTERN:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         // With subtype 1 the byte holds a 7-bit value below bit 7.
                                         // Any other subtype reads bit 7 only, giving 0 or 128.
                                         if (tmpDay == 1)
@@ -324,12 +321,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         }
                                         break;
 
-                                    case DataType.WORD:
-                                    case DataType.WORD_LH:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         nInWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbData.nPos);
                                         a_data[k].Value = nInWert.ToString();
                                         break;
-                                    case DataType.CELSIUS_TEMP:
+                                    case DataType.ByteTemp:
                                         tmp = Regler.aDatentraegerabbild[dbData.nPos];
                                         // Raw bytes 0..234 stand for -30..204 °C, as raw - 30. Raw
                                         // bytes 235..255 stand for -50..-30, as raw - 285. For
@@ -337,13 +334,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         nInWert = (0 <= tmp) && (tmp <= 234) ? tmp - 30 : tmp - 285;
                                         a_data[k].Value = nInWert.ToString();
                                         break;
-                                    case DataType.HALF_CELSIUS_TEMP:
+                                    case DataType.ByteRoomRef:
                                         // Each unit of the raw byte is half a degree, for example
                                         // 45 reads as 22.5.
                                         fVal = Regler.aDatentraegerabbild[dbData.nPos] / 2.0;
                                         a_data[k].Value = fVal.ToString();
                                         break;
-                                    case DataType.DATE:
+                                    case DataType.DayOfYear:
                                         // The word holds the month in the high byte and the day in
                                         // the low byte. This assumes little-endian byte order, as
                                         // BitConverter uses here.
@@ -356,14 +353,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         a_data[k].Value = strDate;
                                         break;
 
-                                    case DataType.STRING:
+                                    case DataType.Text:
                                         // The field is exactly nStelleEinesBytes ASCII bytes.
                                         // Trailing NUL padding is trimmed, and bytes above 127
                                         // come back as '?'.
                                         string str = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbData.nPos, nStelleEinesBytes).Trim('\0');
                                         a_data[k].Value = str;
                                         break;
-                                    case DataType.HEX_STRING: // TROVIS-2620: Darstellung der MAC als ein String und nicht als 6 einzelne Fragmente
+                                    case DataType.ByteArray: // TROVIS-2620: Darstellung der MAC als ein String und nicht als 6 einzelne Fragmente
                                         // Each byte becomes two upper-case hex digits, so six
                                         // bytes of a MAC give twelve characters with no
                                         // separators.
@@ -435,19 +432,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                             if (dbn.strSubType != "")
                             {
-                                if (nDatentyp == DataType.STRING || nDatentyp == DataType.HEX_STRING)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nStelleEinesBytes = int.Parse(dbn.strSubType);
                                 }
                                 else
                                 {
-                                    if (nDatentyp == DataType.BYTE_PATTERN)
+                                    if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         tmpDay = int.Parse(dbn.strSubType);
                                     }
                                     else
                                     {
-                                        if (nDatentyp == DataType.PLAUSIBILITY_CHECK)
+                                        if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             nStelleEinesBytes = dbn.strSubType.IndexOf(',');
                                             nDateLow = int.Parse(dbn.strSubType.Substring(nStelleEinesBytes + 1));
@@ -471,8 +468,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 // Only visible or read-only entries take part. Other entries with
                                 // the same SDC are written without this check.
-                                if (((a_data[k].parameterFlags & TParameterFlags.Readonly) == TParameterFlags.Readonly) ||
-                                        (a_data[k].parameterFlags & TParameterFlags.Visible) == TParameterFlags.Visible)
+                                if (((a_data[k].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide) ||
+                                        (a_data[k].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                                 {
                                     for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                     {
@@ -512,7 +509,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                         // to the lead when the lead is hidden.
                                                         if (aDoppelteSDCEintraegeOhneAndererRange.Contains(nSDCNumber))
                                                         {
-                                                            if ((a_data[arrLeitparameterUeberpruefen[i, 1]].parameterFlags & TParameterFlags.Visible) != TParameterFlags.Visible)
+                                                            if ((a_data[arrLeitparameterUeberpruefen[i, 1]].parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible)
                                                                 a_data[arrLeitparameterUeberpruefen[i, 1]].Value = a_data[k].Value;
                                                         }
                                                     }
@@ -547,7 +544,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         if (enuAbweichend.Count() > 0)
                                         {
                                             IEnumerable<ITreeItem> enuMitFlags = from item in enuAbweichend
-                                                                                 where (item.parameterFlags & ~TParameterFlags.Readonly) != 0
+                                                                                 where (item.parameterFlags & ~TParameterFlags.FlagHide) != 0
                                                                                  select item;
                                             try
                                             {
@@ -564,8 +561,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                 switch (nDatentyp)
                                 {
-                                    case DataType.BYTE:
-                                    case DataType.BYTE_WITH_SPACE:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         try
                                         {
                                             bVal = System.Convert.ToByte(itemToBeCopied.intValue);
@@ -574,7 +571,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         catch (OverflowException)
                                         {
                                             // SWT-3608 R_ResponseBegin bzw. R_ResponseEnd auf 4095
-                                            if (action == TTV4Action.WRITE_OFFLINE_HEATING && paramToBeCopied.id == 6 && itemToBeCopied.intValue > 255)
+                                            if (action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && itemToBeCopied.intValue > 255)
                                             {
                                                 int byResponseTime = 0;
                                                 if (itemToBeCopied.intValue >= 4096)
@@ -607,7 +604,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         }
                                         break;
 
-                                    case DataType.BIT_SHIFTING:
+                                    case DataType.BitsInByte:
                                         // For bit numbers above 7, the two bytes are joined into
                                         // one word so that the shift lands in the high byte. Only
                                         // the masked bit is replaced.
@@ -632,7 +629,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         }
                                         break;
 
-                                    case DataType.PLAUSIBILITY_CHECK:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         int nHelp1 = 0;
                                         int nHelp2 = 0;
 
@@ -691,7 +688,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                         break;
 
-                                    case DataType.BYTE_PATTERN:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         if (tmpDay == 1)
                                         {
                                             // Keeping bit 7 and ORing the value lets both
@@ -709,8 +706,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         }
                                         break;
 
-                                    case DataType.WORD:
-                                    case DataType.WORD_LH:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         // Convert.ToUInt16 throws for values outside 0..65535.
                                         // GetBytes(int) gives four bytes, of which only the low
                                         // two are copied, in little-endian order.
@@ -718,7 +715,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         byte[] temp = BitConverter.GetBytes(nWert);
                                         Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                         break;
-                                    case DataType.CELSIUS_TEMP:
+                                    case DataType.ByteTemp:
                                         int tmp1 = System.Convert.ToInt16(itemToBeCopied.intValue);
                                         // This is the inverse of the reader. -30..204 maps to +30
                                         // and everything else maps to +285, for example -35 gives
@@ -728,7 +725,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
                                         Regler.aDatentraegerabbild[dbn.nPos] = System.Convert.ToByte(nWert1);
                                         break;
-                                    case DataType.HALF_CELSIUS_TEMP:
+                                    case DataType.ByteRoomRef:
                                         fVal = itemToBeCopied.doubleValue;
                                         // The cast truncates, so 22.7 gives 45 and 22.5 again
                                         // after reading. Values above 127.5 or below 0 throw in
@@ -736,21 +733,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         nWert1 = (int)(fVal * 2);
                                         Regler.aDatentraegerabbild[dbn.nPos] = System.Convert.ToByte(nWert1);
                                         break;
-                                    case DataType.DATE:
+                                    case DataType.DayOfYear:
                                         // GetDate returns an int. Array.Copy takes only its low
                                         // two bytes, which are the day first and then the month.
                                         nWert1 = GetDate(itemToBeCopied.Value);
                                         byte[] temp1 = BitConverter.GetBytes(nWert1);
                                         Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                         break;
-                                    case DataType.STRING:
+                                    case DataType.Text:
                                         byte[] res = System.Text.Encoding.ASCII.GetBytes(itemToBeCopied.Value);
                                         // Longer text is cut at the field length and shorter text
                                         // is padded with zero bytes. Non-ASCII characters become
                                         // '?'.
                                         for (int i = 0; i < nStelleEinesBytes; i++) Regler.aDatentraegerabbild[dbn.nPos + i] = (i < res.Length) ? res[i] : (byte)0;
                                         break;
-                                    case DataType.HEX_STRING: // TROVIS-2620: MAC ist als String abgelegt und wird in Bytes gespeichert
+                                    case DataType.ByteArray: // TROVIS-2620: MAC ist als String abgelegt und wird in Bytes gespeichert
                                         int length = itemToBeCopied.Value.Length;
                                         string hex = itemToBeCopied.Value;
 
@@ -987,8 +984,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 			double fVal = 0;
 			switch (nDatentyp)
 			{
-				case DataType.BYTE:
-				case DataType.BYTE_WITH_SPACE:
+				case DataType.Byte:
+				case DataType.ByteNoOffset:
 					// A value that contains a hex letter is parsed as hexadecimal, otherwise as
 					// decimal. A hex value made only of digits, such as "10", is therefore read as
 					// 10 and not 16.
@@ -1003,7 +1000,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 					Regler.aDatentraegerabbild[dbEntry.nPos] = bVal;
 					break;
 
-				case DataType.BIT_SHIFTING:
+				case DataType.BitsInByte:
 					nStelle = int.Parse(dbEntry.strSubType);
 					stelleMasked = (1 << nStelle);
 					if (nStelle > 7)
@@ -1025,7 +1022,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 					}
 					break;
 
-				case DataType.BYTE_PATTERN:
+				case DataType.ByteWMZ1ModeOrTariff:
 					// The old format picks the half of the byte by parameter Id, not by subtype.
 					// "832" writes the low 7 bits and "856" writes bit 7. Any other Id leaves the
 					// byte as it is.
@@ -1041,13 +1038,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 					}
 					break;
 
-				case DataType.WORD:
-				case DataType.WORD_LH:
+				case DataType.Int16Intel:
+				case DataType.Int16IntelMDBReg:
 					int nWert = Convert.ToUInt16(sValue);
 					byte[] temp = BitConverter.GetBytes(nWert);
 					Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					break;
-				case DataType.CELSIUS_TEMP:
+				case DataType.ByteTemp:
 					int tmp1 = Convert.ToInt16(sValue);
 					// Same mapping as in ParameterWerteInReglerabbildKopieren, for example -10
 					// gives 20 and -40 gives 245. A value outside -50..204 throws and the entry is
@@ -1055,22 +1052,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 					int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert1);
 					break;
-				case DataType.HALF_CELSIUS_TEMP:
+				case DataType.ByteRoomRef:
 					fVal = Convert.ToDouble(sValue);
 					nWert1 = (int)(fVal * 2);
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert1);
 					break;
-				case DataType.DATE:
+				case DataType.DayOfYear:
 					nWert1 = GetDate(sValue);
 					byte[] temp1 = BitConverter.GetBytes(nWert1);
 					Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					break;
-				case DataType.STRING:
+				case DataType.Text:
 					int nLength = int.Parse(dbEntry.strSubType);
 					byte[] res = Encoding.ASCII.GetBytes(sValue);
 					for (int i = 0; i < nLength; i++) Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < res.Length) ? res[i] : (byte)0;
 					break;
-				case DataType.HEX_STRING:
+				case DataType.ByteArray:
 					int sLength = int.Parse(dbEntry.strSubType);
 					int len = sValue.Length;
 					string hex = sValue;
@@ -1119,19 +1116,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                     if (dbn.strSubType != "")
                     {
-                        if (nDatentyp == DataType.STRING || nDatentyp == DataType.HEX_STRING)
+                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                         {
                             nStelleEinesBytes = int.Parse(dbn.strSubType);
                         }
                         else
                         {
-                            if (nDatentyp == DataType.BYTE_PATTERN)
+                            if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 tmpDay = int.Parse(dbn.strSubType);
                             }
                             else
                             {
-                                if (nDatentyp == DataType.PLAUSIBILITY_CHECK)
+                                if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nStelleEinesBytes = dbn.strSubType.IndexOf(',');
                                     nDateLow = int.Parse(dbn.strSubType.Substring(nStelleEinesBytes + 1));
@@ -1155,13 +1152,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.BYTE:
-                            case DataType.BYTE_WITH_SPACE:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 bVal = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[dbn.nPos] = bVal;
                                 break;
 
-                            case DataType.BIT_SHIFTING:
+                            case DataType.BitsInByte:
                                 if (nStelle > 7)
                                 {
                                     int nInWert = 0;
@@ -1181,7 +1178,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 }
                                 break;
 
-                            case DataType.PLAUSIBILITY_CHECK:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int nHelp1 = 0;
                                 int nHelp2 = 0;
 
@@ -1233,7 +1230,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                 break;
 
-                            case DataType.BYTE_PATTERN:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (tmpDay == 1)
                                 {
                                     Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x80);
@@ -1246,32 +1243,32 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 }
                                 break;
 
-                            case DataType.WORD:
-                            case DataType.WORD_LH:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 int nWert = System.Convert.ToUInt16(a_data.intValue);
                                 byte[] temp = BitConverter.GetBytes(nWert);
                                 Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                 break;
-                            case DataType.CELSIUS_TEMP:
+                            case DataType.ByteTemp:
                                 int tmp1 = System.Convert.ToInt16(a_data.intValue);
                                 int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
                                 Regler.aDatentraegerabbild[dbn.nPos] = System.Convert.ToByte(nWert1);
                                 break;
-                            case DataType.HALF_CELSIUS_TEMP:
+                            case DataType.ByteRoomRef:
                                 fVal = a_data.doubleValue;
                                 nWert1 = (int)(fVal * 2);
                                 Regler.aDatentraegerabbild[dbn.nPos] = System.Convert.ToByte(nWert1);
                                 break;
-                            case DataType.DATE:
+                            case DataType.DayOfYear:
                                 nWert1 = GetDate(a_data.Value);
                                 byte[] temp1 = BitConverter.GetBytes(nWert1);
                                 Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                 break;
-                            case DataType.STRING:
+                            case DataType.Text:
                                 byte[] res = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < nStelleEinesBytes; i++) Regler.aDatentraegerabbild[dbn.nPos + i] = (i < res.Length) ? res[i] : (byte)0;
                                 break;
-                            case DataType.HEX_STRING: // TROVIS-2620: MAC ist als String abgelegt und wird in Bytes gespeichert
+                            case DataType.ByteArray: // TROVIS-2620: MAC ist als String abgelegt und wird in Bytes gespeichert
                                 int length = a_data.Value.Length;
                                 string hex = a_data.Value;
 
@@ -1416,11 +1413,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // Seite
                     if ((c.bSichtbar) == 1)
                     {
-                        a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.Visible;
+                        a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[ni].directoryFlags = a_data[ni].directoryFlags & (~TDirectoryFlags.Visible);
+                        a_data[ni].directoryFlags = a_data[ni].directoryFlags & (~TDirectoryFlags.FlagVisible);
                     }
                     // Verzeichnis Name
                     ni++;
@@ -1434,20 +1431,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         // Parameterblock 'Sichtbarkeit'
                         if ((c.bSichtbar) == 1)
                         {
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Visible;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Visible);
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagVisible);
                         }
                         FBStruct stFB = c.astFBs[j2];
                         if ((stFB.bSichtbar) == 1)
                         {
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Readonly);
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagHide);
                         }
                         else
                         {
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Readonly;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagHide;
                         }
 
                         // Parameterblock 'Name'  und 'Doku-Link'
@@ -1461,13 +1458,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 if ((c.bSichtbar) == 1)
                                 {
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Visible;
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Visible);
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagVisible);
                                 }
-                                a_data[ni++].parameterFlags |= TParameterFlags.Readonly;
+                                a_data[ni++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             ni++;
                         }
@@ -1478,20 +1475,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 if ((c.bSichtbar) == 1)
                                 {
 
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Visible;
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
 
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Visible);
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagVisible);
                                 }
                                 if (stFB.aFBParameterSichtbar[j1] == 1)
                                 {
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Readonly);
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagHide);
                                 }
                                 else
                                 {
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Readonly;
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagHide;
                                 }
 
                                 ni = ni + 1;
@@ -1508,18 +1505,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 // by the difference.
                                 for (int ii = 0; ii < 5; ii++)
                                 {
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Visible;
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Readonly);
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagHide);
 
                                     // In this five-item block every parameter with a range error
                                     // or clone flag goes back to its default. The Changed and
                                     // ErrorInRange flags are then cleared, so the forced-visible
                                     // block never carries an earlier out-of-range value into the
                                     // display.
-                                    if (((a_data[ni].parameterFlags & (TParameterFlags.ErrorInRange | TParameterFlags.Clone)) != 0)) // Parameters im Error; Wert wird zurückgeschrieben
+                                    if (((a_data[ni].parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)) // Parameters im Error; Wert wird zurückgeschrieben
                                     {
                                         a_data[ni].Value = a_data[ni].defaultValue;
-                                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.Changed | TParameterFlags.ErrorInRange);
+                                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit);
                                     }
                                     ni = ni + 1;
                                 }
@@ -1544,11 +1541,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // Seite und Parameter
                     if ((stPA.bSichtbar) == 1)
                     {
-                        a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.Visible;
+                        a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[ni].directoryFlags = a_data[ni].directoryFlags & (~TDirectoryFlags.Visible);
+                        a_data[ni].directoryFlags = a_data[ni].directoryFlags & (~TDirectoryFlags.FlagVisible);
                     }
                     ni++;
                     nPAAdr = System.Convert.ToInt32(a_data[ni].name);
@@ -1556,7 +1553,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // byte says.
                     if (nPAAdr == 5)
                     {
-                        a_data[ni - 1].directoryFlags = a_data[ni - 1].directoryFlags | TDirectoryFlags.Visible;
+                        a_data[ni - 1].directoryFlags = a_data[ni - 1].directoryFlags | TDirectoryFlags.FlagVisible;
                     }
                     ni++;
 
@@ -1566,14 +1563,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         // byte are 1. Otherwise it becomes read-only and hidden.
                         if ((stPA.bSichtbar) == 1 && stPA.aPAParameterSichtbar[j2] == 1)
                         {
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Readonly);
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Visible;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagHide);
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Readonly;
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Visible);
-                            TParameterFlags tPFMask = TParameterFlags.ErrorInRange | TParameterFlags.Clone;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagHide;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagVisible);
+                            TParameterFlags tPFMask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // Placeholder entries carry no SDC number and are skipped. Int32.Parse
                             // on them would throw.
                             if (a_data[ni].name != "PAPARAMETERDUMMY") // 4967: Sonderfall: bei Verstecken der Parameter erfolgte kein Resetting
@@ -1587,11 +1584,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // error value that is written back later.
                                     if (nAnzahlParameter == aDoppelteSDCEintraegeMitAndererRange[j1])
                                     {
-                                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.Visible;
-                                        if ((a_data[ni].parameterFlags & TParameterFlags.AdditionalParameter) == TParameterFlags.AdditionalParameter)
+                                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.FlagVisible;
+                                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~tPFMask);
-                                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.Changed;
+                                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.FlagRangeError;
                                             a_data[ni].Value = a_data[ni].defaultValue;
                                             if (double.Parse(a_data[ni].Value) < a_data[ni].minValue)
                                                 a_data[ni].doubleValue = a_data[ni].minValue;
@@ -1624,7 +1621,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 {
                     ni++;
                 }
-                if (abSichtbareZPAr[i] == 1) a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.Visible; else a_data[ni].directoryFlags = a_data[ni].directoryFlags & (~TDirectoryFlags.Visible);
+                if (abSichtbareZPAr[i] == 1) a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.FlagVisible; else a_data[ni].directoryFlags = a_data[ni].directoryFlags & (~TDirectoryFlags.FlagVisible);
                 ni++;
             }
 
@@ -1640,7 +1637,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             // never applied.
             for (i = 0; i < Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems - 1; i++)
             {
-                if (anHandbetriebSichtbar[i] == 1) a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.Visible; else a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.Visible);
+                if (anHandbetriebSichtbar[i] == 1) a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible; else a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~TParameterFlags.FlagVisible);
                 ni++;
             }
 
@@ -1671,20 +1668,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             // branches only copy flags into them from the group at +8.
             for (i = 0; i < 4; i++)
             {
-                a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.Readonly;
-                a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & (~TParameterFlags.Visible);
-                a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.Readonly;
-                a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & (~TParameterFlags.Visible);
+                a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.FlagHide;
+                a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & (~TParameterFlags.FlagVisible);
+                a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.FlagHide;
+                a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & (~TParameterFlags.FlagVisible);
             }
 
             if (bKWMVorhanden && bKaeltedipl1Vorhanden == false)
             {
                 for (i = 0; i < 4; i++)
                 {
-                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.Readonly;
-                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & (~TParameterFlags.Visible);
-                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.Readonly;
-                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & (~TParameterFlags.Visible);
+                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & (~TParameterFlags.FlagVisible);
+                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & (~TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1697,11 +1694,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // The copy must run before +8 is changed, or the target gets the hidden and
                     // read-only state.
                     a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags;
-                    a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags | TParameterFlags.Readonly;
-                    a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags & (~TParameterFlags.Visible);
+                    a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags & (~TParameterFlags.FlagVisible);
 
-                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.Readonly;
-                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & (~TParameterFlags.Visible);
+                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & (~TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1712,11 +1709,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 for (i = 0; i < 4; i++)
                 {
                     a_data[ni + 12 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags;
-                    a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags | TParameterFlags.Readonly;
-                    a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags & (~TParameterFlags.Visible);
+                    a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags & (~TParameterFlags.FlagVisible);
 
-                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.Readonly;
-                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & (~TParameterFlags.Visible);
+                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & (~TParameterFlags.FlagVisible);
                 }
             }
         }
@@ -1734,16 +1731,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 // lose their error, clone and changed flags. A missing or non-numeric SDC is
                 // ignored.
                 int nSDCNumber = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags tPFMask = TParameterFlags.ErrorInRange | TParameterFlags.Clone;
+                TParameterFlags tPFMask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (nSDCNumber == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.AdditionalParameter) == TParameterFlags.AdditionalParameter)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~tPFMask;
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.Changed;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -1775,7 +1772,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             if (baseDatabase.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
                 var action = (baseDatabase.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-                if (action == TTV4Action.WRITE_OFFLINE)  // Um ggf. neue SDCs für einen RENVOTIX2xxx schreiben zu können
+                if (action == TTV4Action.Convert)  // Um ggf. neue SDCs für einen RENVOTIX2xxx schreiben zu können
                 {
                     dcConvertedParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1832,19 +1829,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                             if (dbData.strSubType != "")
                             {
-                                if (nDatentyp == DataType.STRING || nDatentyp == DataType.HEX_STRING)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nStelleEinesBytes = int.Parse(dbData.strSubType);
                                 }
                                 else
                                 {
-                                    if (nDatentyp == DataType.BYTE_PATTERN)
+                                    if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         tmpDay = int.Parse(dbData.strSubType);
                                     }
                                     else
                                     {
-                                        if (nDatentyp == DataType.PLAUSIBILITY_CHECK)
+                                        if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             nStelleEinesBytes = dbData.strSubType.IndexOf(',');
                                             nDateLow = int.Parse(dbData.strSubType.Substring(nStelleEinesBytes + 1));
@@ -1863,18 +1860,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             int nInWert = 0;
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE:
-                                case DataType.BYTE_WITH_SPACE:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     // Defaults are stored by parameter Id and replace any earlier
                                     // entry. The tree values stay unchanged.
                                     dcDefaults[((IBaseParameter)a_data[k]).id] = (Regler.aDatentraegerabbild[dbData.nPos]).ToString();
                                     break;
-                                case DataType.BIT_SHIFTING:
+                                case DataType.BitsInByte:
                                     nInWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbData.nPos) & stelleMasked) >> nStelle;
                                     dcDefaults[((IBaseParameter)a_data[k]).id] = nInWert.ToString();
                                     break;
 
-                                case DataType.PLAUSIBILITY_CHECK:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nInWert = 0;
                                     tmp = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbData.nPos) & stelleMasked) >> nStelle;
                                     tmpMasked = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nDateLow) & stelleMasked) >> nStelle;
@@ -1890,7 +1887,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     dcDefaults[((IBaseParameter)a_data[k]).id] = nInWert.ToString();
                                     break;
 
-                                case DataType.BYTE_PATTERN:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (tmpDay == 1)
                                     {
                                         dcDefaults[((IBaseParameter)a_data[k]).id] = (Regler.aDatentraegerabbild[dbData.nPos] & 0x7f).ToString();    // Der Wert wird nur in der einfachen Range verwendet. Die optimale Startzeit braucht nur 0x7F
@@ -1901,34 +1898,34 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     }
                                     break;
 
-                                case DataType.WORD:
-                                case DataType.WORD_LH:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nInWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbData.nPos);
                                     dcDefaults[((IBaseParameter)a_data[k]).id] = nInWert.ToString();
                                     break;
-                                case DataType.CELSIUS_TEMP:
+                                case DataType.ByteTemp:
                                     tmp = Regler.aDatentraegerabbild[dbData.nPos];
                                     // Same temperature decoding as ParameterWerteAuslesen: raw
                                     // 0..234 gives raw - 30, and above that gives raw - 285.
                                     nInWert = (0 <= tmp) && (tmp <= 234) ? tmp - 30 : tmp - 285;
                                     dcDefaults[((IBaseParameter)a_data[k]).id] = nInWert.ToString();
                                     break;
-                                case DataType.HALF_CELSIUS_TEMP:
+                                case DataType.ByteRoomRef:
                                     fVal = Regler.aDatentraegerabbild[dbData.nPos] / 2.0;
                                     dcDefaults[((IBaseParameter)a_data[k]).id] = fVal.ToString();
                                     break;
-                                case DataType.DATE:
+                                case DataType.DayOfYear:
                                     tmp = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbData.nPos);
                                     var strDate = "";
                                     SetDayOfYear((tmp >> 8) & 0xff, tmp & 0xff, ref strDate);
                                     dcDefaults[((IBaseParameter)a_data[k]).id] = strDate;
                                     break;
 
-                                case DataType.STRING:
+                                case DataType.Text:
                                     string str = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbData.nPos, nStelleEinesBytes).Trim('\0');
                                     dcDefaults[((IBaseParameter)a_data[k]).id] = str;
                                     break;
-                                case DataType.HEX_STRING: // TROVIS-2620: Darstellung der MAC als ein String und nicht als 6 einzelne Fragmente
+                                case DataType.ByteArray: // TROVIS-2620: Darstellung der MAC als ein String und nicht als 6 einzelne Fragmente
                                     StringBuilder dbName = new StringBuilder(nStelleEinesBytes * 2);
 
                                     for (int i = 0; i < nStelleEinesBytes; i++)

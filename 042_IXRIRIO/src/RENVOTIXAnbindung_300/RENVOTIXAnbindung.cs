@@ -231,7 +231,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             // With no resolver, external entities and DTD references in the sample file are not
             // loaded.
             srcXMLDoc.XmlResolver = null;
-            srcXMLDoc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + strDatabaseFilename);
+            srcXMLDoc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + strDatabaseFilename);
             XmlNode XMLNodeRoot = srcXMLDoc.DocumentElement;
             // The device is picked by its Topic. A missing node makes SelectSingleNode return
             // null, which then throws NullReferenceException.
@@ -310,7 +310,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             IDictionary<int, IBaseParameter> pars = dbTable.versionTableInternal.currentParameterTable.parameters;
             TTV4Action curAct = (dbTable.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-            if ((null != pars) && (TTV4Action.convertOffline == curAct))
+            if ((null != pars) && (TTV4Action.Convert == curAct))
             {
                 Aenderungen = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -361,18 +361,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             // leaves bit 0 masked by nBitWert 0, so bit reads return 0.
                             if (stSdcItem.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.StringB16DestructibleFixedLength) || (nDatentyp == DataType.StringStructuredFixedLength))
+                                if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                                 {
                                     nAnzahlBytes = int.Parse(stSdcItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.LIST_READ_ONLY)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     n1 = int.Parse(stSdcItem.strSubType);
                                 }
                                 else
                                 {
                                     int n = stSdcItem.strSubType.IndexOf(',');
-                                    if (nDatentyp == DataType.SPPmuster_Word)
+                                    if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         // For "3,512" this gives n2 = 3, nBitWert = 8 and a second
                                         // word at byte 512. Without a comma, IndexOf returns -1,
@@ -393,16 +393,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             switch (nDatentyp)
                             {
 
-                                case DataType.Unsigned_short:
-                                case DataType.listEdit:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     a_data[i].Value = (Regler.aDatentraegerabbild[stSdcItem.nPos]).ToString();
                                     break;
 
-                                case DataType.Muster_Word:
+                                case DataType.BitsInByte:
                                     nVal = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> n2;
                                     a_data[i].Value = nVal.ToString();
                                     break;
-                                case DataType.SPPmuster_Word:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nVal = 0;
                                     int nValSperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> n2;
                                     // Each SPPmuster_Word bit exists twice: once in the word at
@@ -421,7 +421,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     }
                                     a_data[i].Value = (nVal).ToString();
                                     break;
-                                case DataType.LIST_READ_ONLY:
+                                case DataType.ByteWMZ1ModeOrTariff:
 
                                     // Selector 1 is the low seven bits of the byte. Any other
                                     // selector returns the top bit masked but not shifted, so the
@@ -437,15 +437,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     break;
                             
 
-                                case DataType.Unsigned_long:
-                                case DataType.Unsigned_long_DP:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     // Although the type is named long, only two bytes are read and
                                     // written, as an unsigned little-endian word, 0..65535.
                                     nVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stSdcItem.nPos);
                                     a_data[i].Value = nVal.ToString();
                                     break;
 
-                                case DataType.Double_with_sign:
+                                case DataType.ByteTemp:
                                     int vl = Regler.aDatentraegerabbild[stSdcItem.nPos];
                                     // Inverse of the write mapping: raw 0..234 maps to -30..204,
                                     // so raw 0 gives -30 and raw 234 gives 204. Raw 235..255 maps
@@ -454,14 +454,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     a_data[i].Value = nVal.ToString();
                                     break;
 
-                                case DataType.Double_Int_5th:
+                                case DataType.ByteRoomRef:
                                     // The byte holds the value doubled, so steps are 0.5. Raw 45
                                     // gives 22.5.
                                     nFliesskomma = (double)Regler.aDatentraegerabbild[stSdcItem.nPos] / 2;
                                     a_data[i].Value = nFliesskomma.ToString();
                                     break;
 
-                                case DataType.Unsigned_DateTime:
+                                case DataType.DayOfYear:
                                     nVal = BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos);
                                     string strDate = "";
                                     // The stored word holds the month in its high byte and the day
@@ -472,14 +472,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     a_data[i].Value = strDate;
                                     break;
 
-                                case DataType.StringB16DestructibleFixedLength:// altes ASCII SPP
+                                case DataType.Text:// altes ASCII SPP
 
                                     // A fixed-length ASCII field is padded with NUL bytes.
                                     // Trailing and leading NULs are trimmed when read.
                                     string sVal = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stSdcItem.nPos, nAnzahlBytes).Trim('\0');
                                     a_data[i].Value = sVal;
                                     break;
-                                case DataType.StringStructuredFixedLength:
+                                case DataType.ByteArray:
                                     StringBuilder sSpp = new StringBuilder(nAnzahlBytes * 2);
                                     for (int k = 0; k < nAnzahlBytes; k++)
                                     {
@@ -545,18 +545,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                             if (stSdcItem.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.StringB16DestructibleFixedLength) || (nDatentyp == DataType.StringStructuredFixedLength))
+                                if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                                 {
                                     nAnzahlBytes = int.Parse(stSdcItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.LIST_READ_ONLY)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     n1 = int.Parse(stSdcItem.strSubType);
                                 }
                                 else
                                 {
                                     int n = stSdcItem.strSubType.IndexOf(',');
-                                    if (nDatentyp == DataType.SPPmuster_Word)
+                                    if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         nNegativerRic = int.Parse(stSdcItem.strSubType.Substring(n + 1));
                                         n2 = int.Parse(stSdcItem.strSubType.Substring(0, n));
@@ -573,7 +573,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             IBaseParameter paramToBeCopied = (IBaseParameter)a_data[i];
                             // Duplicate handling only applies to parameters flagged as obsolete or
                             // visibility-dependent. Other parameters always write their value.
-                            if (((a_data[i].parameterFlags & TParameterFlags.fSPPValObsolet) == TParameterFlags.fSPPValObsolet) || ((a_data[i].parameterFlags & TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm) == TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm))
+                            if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide) || ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                             {
                                 
                                 for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
@@ -611,7 +611,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nSDCIndex))
                                                     {
-                                                        if (!((a_data[aDoppelSDC[j, 1]].parameterFlags & TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm) == TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm))
+                                                        if (!((a_data[aDoppelSDC[j, 1]].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                                                             a_data[aDoppelSDC[j, 1]].Value = a_data[i].Value;
                                                     }
                                                 }
@@ -638,7 +638,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         var abweichendeEintraege = gleicheEintraege.Where(x => x.Value != paramToBeCopied.Value);
                                         if (abweichendeEintraege.Count() > 0)
                                         {
-                                            var gesetzteEintraege = abweichendeEintraege.Where(s => (s.parameterFlags & ~TParameterFlags.fSPPValObsolet) != 0);
+                                            var gesetzteEintraege = abweichendeEintraege.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
                                             try
                                             {
                                                 paramToBeCopied = (IBaseParameter)gesetzteEintraege.First();
@@ -651,8 +651,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
                                 switch (nDatentyp)
                                 {
-                                    case DataType.Unsigned_short:
-                                    case DataType.listEdit:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         try
                                         {
                                             nVal = Convert.ToByte(paramToBeCopied.intValue);
@@ -667,7 +667,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             // goes into parameter id 8. For example, 0x0345 writes
                                             // byte 0x45 and sets id 8 to 3. Convert.ToByte can
                                             // still throw on the 12-bit part.
-                                            if (curAct == TTV4Action.importOffline && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
+                                            if (curAct == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int highval = 0;
                                                 if (paramToBeCopied.intValue >= 0x1000)
@@ -693,7 +693,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         }
 
                                         break;
-                                    case DataType.Muster_Word:
+                                    case DataType.BitsInByte:
                                         if (n2 > 7)
                                         {
                                             int val = 0;
@@ -715,7 +715,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nVal << n2);
                                         }
                                         break;
-                                    case DataType.SPPmuster_Word:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         byte nValSperr = 0;
                                         byte nValEntsperr = 0;
                                         // These three checks encode 0, 1 and 2 for the bit pair
@@ -769,7 +769,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                                         break;
 
-                                    case DataType.LIST_READ_ONLY:
+                                    case DataType.ByteWMZ1ModeOrTariff:
 
                                         if (n1 == 1)
                                         {
@@ -787,8 +787,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         }
                                         break;
 
-                                    case DataType.Unsigned_long:
-                                    case DataType.Unsigned_long_DP:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         // Conversion to UInt16 throws for negatives and values
                                         // above 65535. GetBytes on the int gives four bytes, and
                                         // only the low two, little-endian, are copied.
@@ -797,7 +797,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         Array.Copy(wert, 0, Regler.aDatentraegerabbild, stSdcItem.nPos, 2); /*value need to be written into Reglerabild as a 2 byte integer*/
                                         break;
 
-                                    case DataType.Double_with_sign:
+                                    case DataType.ByteTemp:
                                         int vl = Convert.ToInt16(paramToBeCopied.intValue);
                                         // Encoding: -30..204 is stored as value+30, so -30 becomes
                                         // 0 and 204 becomes 234. Any other value is stored as
@@ -808,7 +808,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         int nVal1 = ((-30 <= vl) && (vl <= 204)) ? vl + 30 : vl + 285;
                                         Regler.aDatentraegerabbild[stSdcItem.nPos] = Convert.ToByte(nVal1);
                                         break;
-                                    case DataType.Double_Int_5th:
+                                    case DataType.ByteRoomRef:
                                         double nFloat = paramToBeCopied.doubleValue;
                                         // The fraction is cut toward zero: 22.7 becomes 45 (22.5).
                                         // Results above 255 or below 0 throw, and the byte is left
@@ -816,13 +816,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         int nVal2 = (int)(nFloat * 2);
                                         Regler.aDatentraegerabbild[stSdcItem.nPos] = Convert.ToByte(nVal2);
                                         break;
-                                    case DataType.Unsigned_DateTime:
+                                    case DataType.DayOfYear:
                                         int nDate = GetDate(paramToBeCopied.Value);
                                         byte[] date = BitConverter.GetBytes(nDate);
                                         Array.Copy(date, 0, Regler.aDatentraegerabbild, stSdcItem.nPos, 2); /*value need to be written into Reglerabild as a 2 byte integer*/
 
                                         break;
-                                    case DataType.StringB16DestructibleFixedLength:
+                                    case DataType.Text:
                                         // Strings longer than the field are cut off, and shorter
                                         // ones are NUL-padded to exactly nAnzahlBytes.
                                         byte[] tmp = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
@@ -831,7 +831,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             Regler.aDatentraegerabbild[stSdcItem.nPos + j] = (j < tmp.Length) ? tmp[j] : (byte)0;
 
                                         break;
-                                    case DataType.StringStructuredFixedLength:
+                                    case DataType.ByteArray:
                                         int l = paramToBeCopied.Value.Length;
                                         string sVal = paramToBeCopied.Value;
                                         // A short hex string is padded with '0' on the right, so
@@ -908,18 +908,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                     if (stSdcItem.strSubType != "")
                     {
-                        if ((nDatentyp == DataType.StringB16DestructibleFixedLength) || (nDatentyp == DataType.StringStructuredFixedLength))
+                        if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                         {
                             nAnzahlBytes = int.Parse(stSdcItem.strSubType);
                         }
-                        else if (nDatentyp == DataType.LIST_READ_ONLY)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             n1 = int.Parse(stSdcItem.strSubType);
                         }
                         else
                         {
                             int n = stSdcItem.strSubType.IndexOf(',');
-                            if (nDatentyp == DataType.SPPmuster_Word)
+                            if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nNegativerRic = int.Parse(stSdcItem.strSubType.Substring(n + 1));
                                 n2 = int.Parse(stSdcItem.strSubType.Substring(0, n));
@@ -938,12 +938,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.Unsigned_short:
-                            case DataType.listEdit:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 nVal = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stSdcItem.nPos] = nVal;
                                 break;
-                            case DataType.Muster_Word:
+                            case DataType.BitsInByte:
                                 if (n2 > 7)
                                 {
                                     int val = 0;
@@ -962,7 +962,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nVal << n2);
                                 }
                                 break;
-                            case DataType.SPPmuster_Word:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 byte nValSperr = 0;
                                 byte nValEntsperr = 0;
                                 if (Convert.ToByte(a_data.intValue) == 2)
@@ -1008,7 +1008,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                                 break;
 
-                            case DataType.LIST_READ_ONLY:
+                            case DataType.ByteWMZ1ModeOrTariff:
 
                                 if (n1 == 1)
                                 {
@@ -1022,37 +1022,37 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
                                 break;
 
-                            case DataType.Unsigned_long:
-                            case DataType.Unsigned_long_DP:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 int nWert16 = Convert.ToUInt16(a_data.intValue);
                                 byte[] wert = BitConverter.GetBytes(nWert16);
                                 Array.Copy(wert, 0, Regler.aDatentraegerabbild, stSdcItem.nPos, 2); /*value need to be written into Reglerabild as a 2 byte integer*/
                                 break;
 
-                            case DataType.Double_with_sign:
+                            case DataType.ByteTemp:
                                 int vl = Convert.ToInt16(a_data.intValue);
                                 int nVal1 = ((-30 <= vl) && (vl <= 204)) ? vl + 30 : vl + 285;
                                 Regler.aDatentraegerabbild[stSdcItem.nPos] = Convert.ToByte(nVal1);
                                 break;
-                            case DataType.Double_Int_5th:
+                            case DataType.ByteRoomRef:
                                 double nFloat = a_data.doubleValue;
                                 int nVal2 = (int)(nFloat * 2);
                                 Regler.aDatentraegerabbild[stSdcItem.nPos] = Convert.ToByte(nVal2);
                                 break;
-                            case DataType.Unsigned_DateTime:
+                            case DataType.DayOfYear:
                                 int nDate = GetDate(a_data.Value);
                                 byte[] date = BitConverter.GetBytes(nDate);
                                 Array.Copy(date, 0, Regler.aDatentraegerabbild, stSdcItem.nPos, 2); /*value need to be written into Reglerabild as a 2 byte integer*/
 
                                 break;
-                            case DataType.StringB16DestructibleFixedLength:
+                            case DataType.Text:
                                 byte[] tmp = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
 
                                 for (int j = 0; j < nAnzahlBytes; j++)
                                     Regler.aDatentraegerabbild[stSdcItem.nPos + j] = (j < tmp.Length) ? tmp[j] : (byte)0;
 
                                 break;
-                            case DataType.StringStructuredFixedLength:
+                            case DataType.ByteArray:
                                 int l = a_data.Value.Length;
                                 string sVal = a_data.Value;
                                 for (int j = l; j < nAnzahlBytes * 2; j++)
@@ -1288,8 +1288,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             byte nVal = 0;
             switch (nDatentyp)
             {
-                case DataType.Unsigned_short:
-                case DataType.listEdit:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // Values that contain a hex letter are parsed as base 16, and all others as
                     // decimal. So "10" gives 10, but "1A" gives 26. A hex value without letters,
                     // such as "20", is read as decimal 20.
@@ -1304,7 +1304,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     Regler.aDatentraegerabbild[dbEntry.nPos] = nVal;
 
                     break;
-                case DataType.Muster_Word:
+                case DataType.BitsInByte:
                     // strSubType must be a plain bit number here. A "bit,address" subtype fails to
                     // parse and throws.
                     int nAnzBits = int.Parse(dbEntry.strSubType);
@@ -1328,7 +1328,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     }
                     break;
 
-                case DataType.LIST_READ_ONLY:
+                case DataType.ByteWMZ1ModeOrTariff:
                     // Here the legacy file's parameter id decides the half of the shared byte: 832
                     // keeps the top bit and writes the low seven bits, and 856 keeps the low seven
                     // bits and ORs in the top. Other ids write nothing.
@@ -1343,29 +1343,29 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         Regler.aDatentraegerabbild[dbEntry.nPos] |= Convert.ToByte(sValue);
                     }
                     break;
-                case DataType.Unsigned_long:
-                case DataType.Unsigned_long_DP:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     int nWert16 = Convert.ToUInt16(sValue);
                     byte[] wert = BitConverter.GetBytes(nWert16);
                     Array.Copy(wert, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2); /*value need to be written into Reglerabild as a 2 byte integer*/
                     break;
 
-                case DataType.Double_with_sign:
+                case DataType.ByteTemp:
                     int vl = Convert.ToInt16(sValue);
                     int nVal1 = ((-30 <= vl) && (vl <= 204)) ? vl + 30 : vl + 285;
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal1);
                     break;
-                case DataType.Double_Int_5th:
+                case DataType.ByteRoomRef:
                     double nFloat = Convert.ToDouble(sValue);
                     int nVal2 = (int)(nFloat * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal2);
                     break;
-                case DataType.Unsigned_DateTime:
+                case DataType.DayOfYear:
                     int nDate = GetDate(sValue);
                     byte[] date = BitConverter.GetBytes(nDate);
                     Array.Copy(date, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.StringB16DestructibleFixedLength:
+                case DataType.Text:
                     int nAnzahlBytes = int.Parse(dbEntry.strSubType);
                     byte[] tmp = System.Text.Encoding.ASCII.GetBytes(sValue);
 
@@ -1373,7 +1373,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         Regler.aDatentraegerabbild[dbEntry.nPos + j] = (j < tmp.Length) ? tmp[j] : (byte)0;
 
                     break;
-                case DataType.StringStructuredFixedLength:
+                case DataType.ByteArray:
                     nAnzahlBytes = int.Parse(dbEntry.strSubType);
                     int nLaenge = sValue.Length;
                     string strHex = sValue;
@@ -1385,19 +1385,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     break;
                 // These data types have no legacy encoding and are left at their preset image
                 // value.
-                case DataType.SPPmuster_Word:
+                case DataType.ErrMsgCodeFrom2Reg:
                     break;
-                case DataType.Muster_Byte:
+                case DataType.Int16IntelElement:
                     break;
-                case DataType.Unsigned_planned:
+                case DataType.Int16IntelMDBSollIst:
                     break;
-                case DataType.listReadOnly:
+                case DataType.ArrayOf12Bytes:
                     break;
-                case DataType.listt12:
+                case DataType.CoilByte:
                     break;
-                case DataType.lista2:
+                case DataType.Int16IntelMDBRegArray:
                     break;
-                case DataType.DoubleInt:
+                case DataType.ByteWMZAllBits:
                     break;
                 default:
                     break;
@@ -1505,11 +1505,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     COStruct stCO = sichtbarkeiten.astCOs[nFBGroup];
                     if (stCO.bSichtbar == 1)
                     {
-                        a_data[ni].directoryFlags |= TDirectoryFlags.fVis;
+                        a_data[ni].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[ni].directoryFlags &= ~(TDirectoryFlags.fVis);
+                        a_data[ni].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                     }
                     ni++;
                     // Each CO takes a directory item followed by an item whose name is the numeric
@@ -1521,20 +1521,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         if (stCO.bSichtbar == 1)
                         {
-                            a_data[ni].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[ni].parameterFlags &= ~(TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm);
+                            a_data[ni].parameterFlags &= ~(TParameterFlags.FlagVisible);
                         }
                         FBStruct stFB = stCO.astFBs[nFBID];
                         if (stFB.bSichtbar == 1)
                         {
-                            a_data[ni].parameterFlags &= ~TParameterFlags.fSPPValObsolet; // alle sichtbaren parameter muessen im parameter-changed-event gesetzt werden. somit ist dieses flag nicht nötig
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide; // alle sichtbaren parameter muessen im parameter-changed-event gesetzt werden. somit ist dieses flag nicht nötig
                         }
                         else
                         {
-                            a_data[ni].parameterFlags |= TParameterFlags.fSPPValObsolet; // alle unsichtbaren parameter muessen keinen wert im parameter-changed-event gesetzt werden. somit ist dieses flag nötig
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagHide; // alle unsichtbaren parameter muessen keinen wert im parameter-changed-event gesetzt werden. somit ist dieses flag nötig
                         }
                         // Each function block takes two list items before its parameters.
                         ni += 2;
@@ -1546,13 +1546,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             {
                                 if (stCO.bSichtbar == 1)
                                 {
-                                    a_data[ni].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[ni].parameterFlags &= ~(TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm);
+                                    a_data[ni].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                 }
-                                a_data[ni++].parameterFlags |= TParameterFlags.fSPPValObsolet;
+                                a_data[ni++].parameterFlags |= TParameterFlags.FlagHide;
                                 
                             }
                             ni++;
@@ -1563,19 +1563,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             {
                                 if (stCO.bSichtbar == 1)
                                 {
-                                    a_data[ni].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[ni].parameterFlags &= ~(TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm);
+                                    a_data[ni].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                 }
                                 if (stFB.aFBParameterSichtbar[nFBWert] == 1)
                                 {
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.fSPPValObsolet; // alle sichtbaren parameter muessen im parameter-changed-event gesetzt werden. somit ist dieses flag nicht nötig
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide; // alle sichtbaren parameter muessen im parameter-changed-event gesetzt werden. somit ist dieses flag nicht nötig
                                 }
                                 else
                                 {
-                                    a_data[ni].parameterFlags |= TParameterFlags.fSPPValObsolet; // alle unsichtbaren parameter muessen keinen wert im parameter-changed-event gesetzt werden. somit ist dieses flag nötig
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagHide; // alle unsichtbaren parameter muessen keinen wert im parameter-changed-event gesetzt werden. somit ist dieses flag nötig
                                 }
 
                                 ni++;
@@ -1587,10 +1587,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             {
                                 for (var i = 0; i < 5; i++)
                                 {
-                                    a_data[ni].parameterFlags |= TParameterFlags.fSPPValObsolet; //setze auf Unsichtbar
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagHide; //setze auf Unsichtbar
                                                                                                  
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                                    TParameterFlags resetFlags = TParameterFlags.fNoEdit | TParameterFlags.fSPP | TParameterFlags.fSPPhideEntry;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                    TParameterFlags resetFlags = TParameterFlags.FlagRangeError | TParameterFlags.FlagUpperLimit | TParameterFlags.FlagLowerLimit;
                                     if ((a_data[ni].parameterFlags & resetFlags) != 0)
                                     {
                                         a_data[ni].Value = a_data[ni].defaultValue;
@@ -1618,11 +1618,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     PAStruct stPA = sichtbarkeiten.astPAs[nFBGroup];
                     if (stPA.bSichtbar == 1)
                     {
-                        a_data[ni].directoryFlags |= TDirectoryFlags.fVis;
+                        a_data[ni].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[ni].directoryFlags &= ~(TDirectoryFlags.fVis);
+                        a_data[ni].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                     }
 
                     ni++;
@@ -1632,7 +1632,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     if (nFBID == 5)
                     {
                         // PA group 5 is always shown, whatever its own visibility byte says.
-                        a_data[ni - 1].directoryFlags |= TDirectoryFlags.fVis;
+                        a_data[ni - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
 
                     ni++;
@@ -1640,15 +1640,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         if ((stPA.bSichtbar == 1) && (stPA.aPAParameterSichtbar[nFBWert] == 1))
                         {
-                            a_data[ni].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
-                            a_data[ni].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[ni].parameterFlags |= TParameterFlags.fSPPValObsolet;
-                            a_data[ni].parameterFlags &= ~(TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm);
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[ni].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                            TParameterFlags andFlags = TParameterFlags.fSPPhideEntry | TParameterFlags.fSPP;
+                            TParameterFlags andFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // For a hidden parameter that shares an SPP index, a locked value is
                             // unlocked and reset to its default, clamped to min and max. This
                             // stops a hidden twin from carrying a stale value.
@@ -1661,11 +1661,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
 
                                     {
-                                        a_data[ni].parameterFlags &= ~(TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm);
-                                        if ((a_data[ni].parameterFlags & TParameterFlags.fNoEdit) == TParameterFlags.fNoEdit)
+                                        a_data[ni].parameterFlags &= ~(TParameterFlags.FlagVisible);
+                                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[ni].parameterFlags &= ~andFlags;
-                                            a_data[ni].parameterFlags &= ~TParameterFlags.fNoEdit;
+                                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[ni].Value = a_data[ni].defaultValue;
 
                                             if (double.Parse(a_data[ni].Value) < a_data[ni].minValue)
@@ -1700,11 +1700,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 }
                 if (stSichtbar[nFBGroup] == 1)
                 {
-                    a_data[ni].directoryFlags |= TDirectoryFlags.fVis;
+                    a_data[ni].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[ni].directoryFlags &= ~(TDirectoryFlags.fVis);
+                    a_data[ni].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                 }
                 ni++;
             }
@@ -1722,11 +1722,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             {
                 if (stSichtbar[nFBGroup] == 1)
                 {
-                    a_data[ni].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
+                    a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[ni].parameterFlags &= ~(TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm);
+                    a_data[ni].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
                 ni++;
             }
@@ -1778,20 +1778,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             // the flags of group 8 over one of them and show group 8.
             for (int j = 0; j < 4; j++)
             {
-                a_data[ni + 12 + j].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
-                a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
+                a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagVisible;
+                a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagHide;
+                a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagVisible;
+                a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagHide;
             }
             // This branch repeats the unconditional step above and changes nothing further.
             if ((bObsoletSPP &&bSensorAenderung && (nSubInteger == 0)))
             {
                 for (int j = 0; j < 4; j++)
                 {
-                    a_data[ni + 12 + j].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                    a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
-                    a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                    a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
+                    a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagHide;
+                    a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagHide;
                 }
             }
 
@@ -1800,10 +1800,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 for (int j = 0; j < 4; j++)
                 {
                     a_data[ni + 12 + j].parameterFlags = a_data[ni + 8 + j].parameterFlags;
-                    a_data[ni + 8 + j].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                    a_data[ni + 8 + j].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
-                    a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                    a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
+                    a_data[ni + 8 + j].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[ni + 8 + j].parameterFlags &= ~TParameterFlags.FlagHide;
+                    a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagHide;
                 }
             }
             if ((bObsoletSPP && bDefaultTypAppKnx && (nPreTemp == 0)))
@@ -1811,10 +1811,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 for (int j = 0; j < 4; j++)
                 {
                     a_data[ni + 12 + 4 + j].parameterFlags = a_data[ni + 8 + j].parameterFlags;
-                    a_data[ni + 8 + j].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                    a_data[ni + 8 + j].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
-                    a_data[ni + 12 + j].parameterFlags |= TParameterFlags.fSetVisibIfCOVisibAndFlagByteStimm;
-                    a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.fSPPValObsolet;
+                    a_data[ni + 8 + j].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[ni + 8 + j].parameterFlags &= ~TParameterFlags.FlagHide;
+                    a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagHide;
                 }
             }
         }
@@ -1831,15 +1831,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             {
                 int nSDCIndex = Convert.ToInt32(a_data[ni].communicationItem);
 
-                TParameterFlags andFlags = TParameterFlags.fSPPhideEntry | TParameterFlags.fSPP;
+                TParameterFlags andFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (nSDCIndex == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.fNoEdit) == TParameterFlags.fNoEdit)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~andFlags;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.fNoEdit;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -1867,7 +1867,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             {
                 IOperatingMode currentMode = dbTable.getAdditionalValue("OperatingMode") as IOperatingMode;
                 curAct = currentMode.getAction();
-                if (curAct == TTV4Action.offline)
+                if (curAct == TTV4Action.Convert)
                 {
                     Aenderungen = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1927,18 +1927,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                             if (stSdcItem.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.StringB16DestructibleFixedLength) || (nDatentyp == DataType.StringStructuredFixedLength))
+                                if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))
                                 {
                                     nAnzahlBytes = int.Parse(stSdcItem.strSubType);
                                 }
-                                else if (nDatentyp == DataType.LIST_READ_ONLY)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     n1 = int.Parse(stSdcItem.strSubType);
                                 }
                                 else
                                 {
                                     int n = stSdcItem.strSubType.IndexOf(',');
-                                    if (nDatentyp == DataType.SPPmuster_Word)
+                                    if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         nNegativerRic = int.Parse(stSdcItem.strSubType.Substring(n + 1));
                                         n2 = int.Parse(stSdcItem.strSubType.Substring(0, n));
@@ -1956,16 +1956,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             switch (nDatentyp)
                             {
 
-                                case DataType.Unsigned_short:
-                                case DataType.listEdit:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                    dcDefaults[(a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[stSdcItem.nPos].ToString();
                                 break;
 
-                                case DataType.Muster_Word:
+                                case DataType.BitsInByte:
                                     nVal = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> n2);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nVal.ToString();
                                     break;
-                                case DataType.SPPmuster_Word:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nVal = 0;
                                     int nValSperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> n2;
                                     int nValEntsperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nNegativerRic) & nBitWert) >> n2;
@@ -1979,7 +1979,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     }
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nVal.ToString();
                                     break;
-                                case DataType.LIST_READ_ONLY:
+                                case DataType.ByteWMZ1ModeOrTariff:
 
                                     if ((n1 == 1))
                                     {
@@ -1991,36 +1991,36 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     }
                                     break;
 
-                                case DataType.Unsigned_long:
-                                case DataType.Unsigned_long_DP:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stSdcItem.nPos);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nVal.ToString();
                                     break;
 
-                                case DataType.Double_with_sign:
+                                case DataType.ByteTemp:
                                     int vl = Regler.aDatentraegerabbild[stSdcItem.nPos];
                                     nVal = ((0 <= vl) && (vl <= 234)) ? vl - 30 : vl - 285; //von 0 bis 234 , echte Werte von - 30 bis +204
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nVal.ToString();
                                     break;
 
-                                case DataType.Double_Int_5th:
+                                case DataType.ByteRoomRef:
                                     nFliesskomma = (double)(Regler.aDatentraegerabbild[stSdcItem.nPos]) / 2;
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nFliesskomma.ToString();
 
                                     break;
-                                case DataType.Unsigned_DateTime:
+                                case DataType.DayOfYear:
                                     nVal = BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos);
                                     string strDate = "";
                                     SetDayOfYear((nVal >> 8) & 0xFF, nVal & 0xFF, ref strDate);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = strDate;
                                     break;
 
-                                case DataType.StringB16DestructibleFixedLength:// altes ASCII SPP
+                                case DataType.Text:// altes ASCII SPP
 
                                     string sVal = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stSdcItem.nPos, nAnzahlBytes).Trim('\0');
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = sVal;
                                     break;
-                                case DataType.StringStructuredFixedLength:
+                                case DataType.ByteArray:
                                     StringBuilder sSpp = new StringBuilder(nAnzahlBytes * 2);
                                     for (int k = 0; k < nAnzahlBytes; k++)
                                     {

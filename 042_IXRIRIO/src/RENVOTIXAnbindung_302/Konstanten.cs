@@ -1,11 +1,7 @@
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
 using System.Windows;
-using TrovisView4SettingsManager.Control;
-using static IXRIRIO.BaseDeviceCommunication.TDataDictionary;
-using static IXRIRIO.TurboDataSet.Parameter;
 
 namespace IXRIRIO.RENVOTIXAnbindung_302
 {

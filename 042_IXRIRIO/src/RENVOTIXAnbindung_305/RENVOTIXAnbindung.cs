@@ -92,7 +92,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 				XmlDocument xdoc = new XmlDocument();
 				// The database XML is expected one directory above ModuleDirectory. If
 				// DatabaseFilename is not set, the name is DatabaseFile with ".xml" appended.
-				xdoc.Load((a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "\\..\\"  + dbfn);
+				xdoc.Load((a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "/../"  + dbfn);
 				XmlNode xroot = xdoc.DocumentElement;
 				// The topic is inserted into the XPath unescaped. A topic containing a quote
 				// breaks the query. If no device matches, deviceNode is null and the next line
@@ -190,7 +190,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 // The id-to-position mapping is used only while a database file is being
                 // converted. It fills in items that have no communication item.
                 if (parameterTable != null &&
-                    executer == TTV4Action.convertDatabaseFile)
+                    executer == TTV4Action.Convert)
                     dcMapping = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
 
 
@@ -230,7 +230,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 Int32 adrMask = 0;
                                 // 99999 lies outside the image. If a BOOL3 entry has no subtype,
                                 // reading the partner throws and the item is skipped.
-                                Int32 subTypPosPartner = 99999;     // Position des zweiten Bits bei DataType.BOOL3
+                                Int32 subTypPosPartner = 99999;     // Position des zweiten Bits bei DataType.ErrMsgCodeFrom2Reg
                                 Int32 u16tmpVal = 0;
                                 double dtmpVal = 0;
 
@@ -240,15 +240,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 // other types it is a bit number, turned into a one-bit mask.
                                 if (sdcEntry.strSubType != "")
                                 {
-                                    if ((nDatentyp == DataType.STRINGHEX) || (nDatentyp == DataType.STRING))
+                                    if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                                     {
                                         subTypInt = Int32.Parse(sdcEntry.strSubType);
                                     }
-                                    else if (nDatentyp == DataType.BIT_ARRANGE)
+                                    else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         subTypInt = Int32.Parse(sdcEntry.strSubType);
                                     }
-                                    else if (nDatentyp == DataType.BOOL3)
+                                    else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         // For BOOL3 the part before the comma is the bit number;
                                         // the part after it is the byte position of the partner
@@ -270,18 +270,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                 switch (nDatentyp)
                                 {
-                                    case DataType.UInt8:
-                                    case DataType.INT8:
+                                    case DataType.ByteNoOffset:
+                                    case DataType.Byte:
                                         (a_data[i] as ITreeItem).Value = Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos].ToString();
                                         break;
-                                    case DataType.BOOL2:                        // 1 Bit von 2 relevanten Bits
+                                    case DataType.BitsInByte:                        // 1 Bit von 2 relevanten Bits
                                         // Always reads 16 bits, so bit numbers 8..15 reach the
                                         // next byte. An entry at the last byte of the image
                                         // throws.
                                         boolWert = (Int16)((BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos) & adrMask) >> subTypInt);
                                         a_data[i].Value = boolWert.ToString();
                                         break;
-                                    case DataType.BOOL3:                        // 2 Bit von 2 relevanten Bits
+                                    case DataType.ErrMsgCodeFrom2Reg:                        // 2 Bit von 2 relevanten Bits
                                         Int32 bitWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos) & adrMask) >> subTypInt;
                                         Int32 bitWertPartner = (BitConverter.ToInt16(Regler.aDatentraegerabbild, subTypPosPartner) & adrMask) >> subTypInt;
                                         // BOOL3 uses two bits at the same bit number in two words.
@@ -291,7 +291,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         boolWert = (Int16)((bitWertPartner == 0) ? 2 : bitWert);
                                         a_data[i].Value = boolWert.ToString();
                                         break;
-                                    case DataType.BIT_ARRANGE:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         // Subtype 1 is the low 7 bits of the byte. Any other
                                         // subtype is bit 7 alone, returned as 0 or 128, not as 0
                                         // or 1.
@@ -304,12 +304,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                             a_data[i].Value = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] & 0x80).ToString();
                                         }
                                         break;
-                                    case DataType.UInt16:
-                                    case DataType.INT16:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         u16tmpVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos);
                                         a_data[i].Value = u16tmpVal.ToString();
                                         break;
-                                    case DataType.TEMPERATUR:
+                                    case DataType.ByteTemp:
                                         Int32 unscaledtmpVal = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos]);
                                         // Stored bytes 0..234 map to byte - 30, so 0 gives -30 and
                                         // 130 gives 100. Bytes 235..255 map to byte - 286, so 255
@@ -319,12 +319,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         u16tmpVal = ((unscaledtmpVal >= 0) && (unscaledtmpVal <= 234)) ? (unscaledtmpVal - scaleLo) : (unscaledtmpVal - scaleUp);
                                         a_data[i].Value = u16tmpVal.ToString();
                                         break;
-                                    case DataType.WMZ_TEMP:
+                                    case DataType.ByteRoomRef:
                                         // Half-degree steps: the stored 43 gives 21.5.
                                         dtmpVal = Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] / 2.0;
                                         a_data[i].Value = dtmpVal.ToString();
                                         break;
-                                    case DataType.DATE:
+                                    case DataType.DayOfYear:
                                         // Month in the high byte and day in the low byte. Shown in
                                         // the tree as a day of the year.
                                         u16tmpVal = BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos);
@@ -333,7 +333,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         RENVOTIXAnbindung.SetDayOfYear((u16tmpVal >> 8) & 0x00FF, u16tmpVal & 0x00FF, ref strDatum2);
                                         a_data[i].Value = strDatum2;
                                         break;
-                                    case DataType.STRING:
+                                    case DataType.Text:
                                     {
                                         // Fixed-length ASCII field, subTypInt bytes long. Trailing
                                         // and leading NUL characters are cut off.
@@ -341,7 +341,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         a_data[i].Value = tmpStr;
                                         break;
                                     }
-                                    case DataType.STRINGHEX:      // Array von Bytes in Hex-Darstellung => Calibrationtool darstellung
+                                    case DataType.ByteArray:      // Array von Bytes in Hex-Darstellung => Calibrationtool darstellung
                                     {
                                         // Each byte becomes two uppercase hex digits. Example: the
                                         // bytes 0x0A 0xFF give "0AFF".
@@ -413,21 +413,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 Int32 subTypInt    = 0;
 
                                 Int32 adrMask      = 0;
-                                Int32 subTypPosPartner = 99999; // Position des zweiten Bits bei DataType.BOOL3
+                                Int32 subTypPosPartner = 99999; // Position des zweiten Bits bei DataType.ErrMsgCodeFrom2Reg
                                 Int32 u16tmpVal    = 0;
                                 double dtmpVal     = 0;
 
                                 if (sdcEntry.strSubType != "")       // also handelt es sich um eine Bit-Arithmetik : byte, word...), dataproc 
                                 {
-                                    if ((nDatentyp == DataType.STRINGHEX) || (nDatentyp == DataType.STRING))
+                                    if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                                     {
                                         subTypInt = Int32.Parse(sdcEntry.strSubType);
                                     }
-                                    else if (nDatentyp == DataType.BIT_ARRANGE)
+                                    else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         subTypInt = Int32.Parse(sdcEntry.strSubType);
                                     }
-                                    else if (nDatentyp == DataType.BOOL3)
+                                    else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         var idx3Bit = sdcEntry.strSubType.IndexOf(',');
                                         subTypPosPartner = Int32.Parse(sdcEntry.strSubType.Substring(idx3Bit + 1));
@@ -445,7 +445,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 paramToBeCopied = (IBaseParameter)a_data[i];
 
                                 // Hier wird geprüft ob die Parameter am selben Offset stehen, falls einer ausgeblendet wurde, wird der Wert des anderen übernommen.
-                                if (((a_data[i].parameterFlags & TParameterFlags.Hidden) == TParameterFlags.Hidden) || ((a_data[i].parameterFlags & TParameterFlags.UnderDevice) == TParameterFlags.UnderDevice))
+                                if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide) || ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                                 {
                                     // Hier wird geprüft ob die Parameter eine mehrfachnutzung sind
                                     for (Int32 k = 0; k < aDoppelteSDCEintraegeMitAndererRange.Length; k++)
@@ -486,7 +486,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                     else if( aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(commItem) )
                                                     {
                                                         //Unter Datenträger sichtbar sein soll
-                                                        if (!((a_data[aDoppelteSDCEintraegeMitAndererRangeErsetztAufPosDerEinmalsicht[k, 1]].parameterFlags & TParameterFlags.UnderDevice) == TParameterFlags.UnderDevice))
+                                                        if (!((a_data[aDoppelteSDCEintraegeMitAndererRangeErsetztAufPosDerEinmalsicht[k, 1]].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                                                             a_data[aDoppelteSDCEintraegeMitAndererRangeErsetztAufPosDerEinmalsicht[k, 1]].Value = a_data[i].Value;
                                                     }
 
@@ -515,7 +515,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                             if (wrong_count > 0)
                                             {
-                                                var correct_args = wrong_items.Where( s => ((s.parameterFlags & ~TParameterFlags.Hidden) != 0));
+                                                var correct_args = wrong_items.Where( s => ((s.parameterFlags & ~TParameterFlags.FlagHide) != 0));
 
                                                 Int32 correct_count = correct_args.Count();
 
@@ -538,8 +538,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                     switch (nDatentyp)
                                     {
-                                        case DataType.INT8:
-                                        case DataType.UInt8:
+                                        case DataType.Byte:
+                                        case DataType.ByteNoOffset:
                                             try
                                             {
                                             tmpVal = Convert.ToByte(paramToBeCopied.intValue);
@@ -554,7 +554,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                 // gives byte 44 and parameter 8 = 1; 4100 gives byte
                                                 // 4 and parameter 8 = 1. In every other case, tmpVal
                                                 // is still 0 and a 0 is written.
-                                                if ((action == TV4Interfaces.TTV4Action.loadFromDatabaseFile) && (paramToBeCopied.id == 6))
+                                                if ((action == TV4Interfaces.TTV4Action.LoadFile) && (paramToBeCopied.id == 6))
                                                 {
                                                     if (paramToBeCopied.intValue > 255)
                                                     {
@@ -581,7 +581,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                 Regler.aDatentraegerabbild[sdcEntry.nPos] = tmpVal;
                                             }
                                             break;
-                                        case DataType.BOOL2:                        // 1 Bit von 2 relevanten Bits
+                                        case DataType.BitsInByte:                        // 1 Bit von 2 relevanten Bits
                                             // Bit numbers above 7 lie in the next byte, so the two
                                             // bytes are combined into a 16-bit little-endian word.
                                             // Only the one bit is cleared and set; the other bits
@@ -606,7 +606,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                 Regler.aDatentraegerabbild[sdcEntry.nPos] = (byte)(Regler.aDatentraegerabbild[sdcEntry.nPos] | (tmpVal << subTypInt));
                                             }
                                             break;
-                                        case DataType.BOOL3:                        // 2 Bit von 2 relevanten Bits
+                                        case DataType.ErrMsgCodeFrom2Reg:                        // 2 Bit von 2 relevanten Bits
                                             Int32 V3=0;
                                             Int32 V4=0;
 
@@ -665,7 +665,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                 Regler.aDatentraegerabbild[subTypPosPartner]    = (byte)(Regler.aDatentraegerabbild[subTypPosPartner] | (V4 << subTypInt));
                                             }
                                             break;
-                                        case DataType.BIT_ARRANGE:
+                                        case DataType.ByteWMZ1ModeOrTariff:
 
                                             // Subtype 1 writes the low 7 bits and keeps bit 7. Any
                                             // other subtype keeps the low 7 bits and ORs the value
@@ -681,15 +681,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                 Regler.aDatentraegerabbild[sdcEntry.nPos] = (byte)(Regler.aDatentraegerabbild[sdcEntry.nPos] | (Convert.ToByte(paramToBeCopied.intValue)));
                                             }
                                             break;
-                                        case DataType.UInt16:
-                                        case DataType.INT16:
+                                        case DataType.Int16Intel:
+                                        case DataType.Int16IntelMDBReg:
                                             // A negative value, or one above 65535, throws, and
                                             // the two bytes stay unchanged.
                                             u16tmpVal = Convert.ToUInt16(paramToBeCopied.intValue);
                                             var bytes = BitConverter.GetBytes(u16tmpVal);
                                             Array.Copy(bytes, 0, Regler.aDatentraegerabbild, sdcEntry.nPos, 2);
                                             break;
-                                        case DataType.TEMPERATUR:       // Grenze !!!
+                                        case DataType.ByteTemp:       // Grenze !!!
                                             Int32 unscaledtmpVal = Convert.ToInt16(paramToBeCopied.intValue);
                                             // -30..204 is stored as value + 30, so -30 gives 0 and
                                             // 100 gives 130. Values below -30 are stored as value
@@ -706,7 +706,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                             tmpVal = Convert.ToByte(u16tmpVal);
                                             Regler.aDatentraegerabbild[sdcEntry.nPos] = tmpVal;
                                             break;
-                                        case DataType.WMZ_TEMP:
+                                        case DataType.ByteRoomRef:
                                             dtmpVal = paramToBeCopied.doubleValue;
                                             // Half-degree steps, with the fraction cut off: 21.7
                                             // gives 43. Values from 128 up overflow the byte and
@@ -715,20 +715,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                             tmpVal    = Convert.ToByte(u16tmpVal);
                                             Regler.aDatentraegerabbild[sdcEntry.nPos] = tmpVal;
                                             break;
-                                        case DataType.DATE:
+                                        case DataType.DayOfYear:
                                             // The tree value must be a day of the year. It is
                                             // written as month and day, 2 bytes.
                                             u16tmpVal     = RENVOTIXAnbindung.GetDate(paramToBeCopied.Value);
                                             Array.Copy(BitConverter.GetBytes(u16tmpVal), 0, Regler.aDatentraegerabbild, sdcEntry.nPos, 2);
                                             break;
-                                        case DataType.STRING:
+                                        case DataType.Text:
                                             // The string is cut or padded with 0 to exactly
                                             // subTypInt bytes. Non-ASCII characters become '?'.
                                             byte[] ASCIIstr = Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                             for (int j = 0; j < subTypInt; j++)
                                                 Regler.aDatentraegerabbild[sdcEntry.nPos + j] = (j < ASCIIstr.Length ) ? ASCIIstr[j] : (byte)0;
                                             break;
-                                        case DataType.STRINGHEX:      // Array von Bytes in Hex-Darstellung
+                                        case DataType.ByteArray:      // Array von Bytes in Hex-Darstellung
                                             Int32 vlen = paramToBeCopied.Value.Length;
                                             string vstr = paramToBeCopied.Value;
                                             // Short hex strings are padded on the right with '0'.
@@ -975,8 +975,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                 switch (nDatentyp)
                 {
-                    case DataType.INT8:
-                    case DataType.UInt8:
+                    case DataType.Byte:
+                    case DataType.ByteNoOffset:
                         // A value containing a hex letter is parsed as hex; anything else is
                         // parsed as decimal. So "1F" gives 31, while "10" gives 10, not 16.
                         if(!sValue.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }).Equals(-1))
@@ -989,7 +989,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         }
                         Regler.aDatentraegerabbild[dbEntry.nPos] = tmpVal;
                         break;
-                    case DataType.BOOL2:                        // 1 Bit von 2 relevanten Bits
+                    case DataType.BitsInByte:                        // 1 Bit von 2 relevanten Bits
                         subTypInt   = Int32.Parse(dbEntry.strSubType);
                         adrMask     = 1 << subTypInt;
 
@@ -1014,7 +1014,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (tmpVal << subTypInt));
                         }
                         break;
-                    case DataType.BIT_ARRANGE:
+                    case DataType.ByteWMZ1ModeOrTariff:
 
                         // Here the half of the byte is chosen by the legacy Id, not by the
                         // subtype. Id 832 writes the low 7 bits and id 856 bit 7; every other id
@@ -1030,13 +1030,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (Convert.ToByte(sValue)));
                         }
                         break;
-                    case DataType.UInt16:
-                    case DataType.INT16:
+                    case DataType.Int16Intel:
+                    case DataType.Int16IntelMDBReg:
                         u16tmpVal = Convert.ToUInt16(sValue);
                         var bytes = BitConverter.GetBytes(u16tmpVal);
                         Array.Copy(bytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
-                    case DataType.TEMPERATUR:       // Grenze !!!
+                    case DataType.ByteTemp:       // Grenze !!!
                         // Same mapping as on the tree path: -30..204 becomes value + 30, and
                         // everything else becomes value + 285, which must fit in a byte.
                         Int32 signedInt16 = Convert.ToInt16(sValue);
@@ -1046,7 +1046,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                         Regler.aDatentraegerabbild[dbEntry.nPos] = tmpVal;
                         break;
-                    case DataType.WMZ_TEMP:
+                    case DataType.ByteRoomRef:
                         dtmpVal = Convert.ToDouble(sValue);
 
                         u16tmpVal = (Int32)(dtmpVal * 2); // * konvertieren
@@ -1054,12 +1054,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                         Regler.aDatentraegerabbild[dbEntry.nPos] = tmpVal;
                         break;
-                    case DataType.DATE:
+                    case DataType.DayOfYear:
                         u16tmpVal = RENVOTIXAnbindung.GetDate(sValue);
 
                         Array.Copy(BitConverter.GetBytes(u16tmpVal), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
-                    case DataType.STRING:
+                    case DataType.Text:
                         {
                             Int32 size = Int32.Parse(dbEntry.strSubType);
                             byte[] ASCIIstr = Encoding.ASCII.GetBytes(sValue);
@@ -1067,7 +1067,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 Regler.aDatentraegerabbild[dbEntry.nPos + j] = (j < ASCIIstr.Length) ? ASCIIstr[j] : (byte)0;
                             break;
                         }
-                    case DataType.STRINGHEX:      // Array von Bytes in Hex-Darstellung
+                    case DataType.ByteArray:      // Array von Bytes in Hex-Darstellung
                         {
                             Int32 size = Int32.Parse(dbEntry.strSubType);
                             int vlen = sValue.Length;
@@ -1079,19 +1079,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 Regler.aDatentraegerabbild[dbEntry.nPos + j] = (byte)Convert.ToUInt32(vstr.Substring(j * 2, 2), 16);
                             break;
                         }
-                    case DataType.BOOL3:
+                    case DataType.ErrMsgCodeFrom2Reg:
                         break;
-                    case DataType.INT24:
+                    case DataType.Int16IntelElement:
                         break;
-                    case DataType.INT32:
+                    case DataType.Int16IntelMDBSollIst:
                         break;
-                    case DataType.FLOAT:
+                    case DataType.ArrayOf12Bytes:
                         break;
-                    case DataType.UTC:
+                    case DataType.CoilByte:
                         break;
-                    case DataType.HEX24:
+                    case DataType.Int16IntelMDBRegArray:
                         break;
-                    case DataType.SETUPPARAMETER:
+                    case DataType.ByteWMZAllBits:
                         break;
                     default:
                         break;
@@ -1122,21 +1122,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         Int32 subTypInt = 0;
 
                         Int32 adrMask = 0;
-                        Int32 subTypPosPartner = 99999; // Position des zweiten Bits bei DataType.BOOL3
+                        Int32 subTypPosPartner = 99999; // Position des zweiten Bits bei DataType.ErrMsgCodeFrom2Reg
                         Int32 u16tmpVal = 0;
                         double dtmpVal = 0;
 
                         if (sdcEntry.strSubType != "")       // also handelt es sich um eine Bit-Arithmetik : byte, word...), dataproc 
                         {
-                            if ((nDatentyp == DataType.STRINGHEX) || (nDatentyp == DataType.STRING))
+                            if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                             {
                                 subTypInt = Int32.Parse(sdcEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.BIT_ARRANGE)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 subTypInt = Int32.Parse(sdcEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.BOOL3)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 var idx3Bit = sdcEntry.strSubType.IndexOf(',');
                                 subTypPosPartner = Int32.Parse(sdcEntry.strSubType.Substring(idx3Bit + 1));
@@ -1155,12 +1155,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         {
                             switch (nDatentyp)
                             {
-                                case DataType.INT8:
-                                case DataType.UInt8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     tmpVal = Convert.ToByte(a_data.intValue);
                                     Regler.aDatentraegerabbild[sdcEntry.nPos] = tmpVal;
                                     break;
-                                case DataType.BOOL2:                        // 1 Bit von 2 relevanten Bits
+                                case DataType.BitsInByte:                        // 1 Bit von 2 relevanten Bits
                                     if (subTypInt > 7)
                                     {
                                         Int32 tmpInt = 0;
@@ -1179,7 +1179,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         Regler.aDatentraegerabbild[sdcEntry.nPos] = (byte)(Regler.aDatentraegerabbild[sdcEntry.nPos] | (tmpVal << subTypInt));
                                     }
                                     break;
-                                case DataType.BOOL3:                        // 2 Bit von 2 relevanten Bits
+                                case DataType.ErrMsgCodeFrom2Reg:                        // 2 Bit von 2 relevanten Bits
 
                                     Int32 V3 = 0;
                                     Int32 V4 = 0;
@@ -1234,7 +1234,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         Regler.aDatentraegerabbild[subTypPosPartner] = (byte)(Regler.aDatentraegerabbild[subTypPosPartner] | (V4 << subTypInt));
                                     }
                                     break;
-                                case DataType.BIT_ARRANGE:
+                                case DataType.ByteWMZ1ModeOrTariff:
 
                                     if (subTypInt == 1)
                                     {
@@ -1247,13 +1247,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         Regler.aDatentraegerabbild[sdcEntry.nPos] = (byte)(Regler.aDatentraegerabbild[sdcEntry.nPos] | (Convert.ToByte(a_data.intValue)));
                                     }
                                     break;
-                                case DataType.UInt16:
-                                case DataType.INT16:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     u16tmpVal = Convert.ToUInt16(a_data.intValue);
                                     var bytes = BitConverter.GetBytes(u16tmpVal);
                                     Array.Copy(bytes, 0, Regler.aDatentraegerabbild, sdcEntry.nPos, 2);
                                     break;
-                                case DataType.TEMPERATUR:       // Grenze !!!
+                                case DataType.ByteTemp:       // Grenze !!!
                                     Int32 unscaledtmpVal = Convert.ToInt16(a_data.intValue);
                                     Int32 scaleUp = ((unscaledtmpVal >= -30) && (unscaledtmpVal <= 204)) ? 30 : 285;
                                     //-30 - -25   30 - 35 + 0
@@ -1264,22 +1264,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     tmpVal = Convert.ToByte(u16tmpVal);
                                     Regler.aDatentraegerabbild[sdcEntry.nPos] = tmpVal;
                                     break;
-                                case DataType.WMZ_TEMP:
+                                case DataType.ByteRoomRef:
                                     dtmpVal = a_data.doubleValue;
                                     u16tmpVal = (Int32)(dtmpVal * 2);
                                     tmpVal = Convert.ToByte(u16tmpVal);
                                     Regler.aDatentraegerabbild[sdcEntry.nPos] = tmpVal;
                                     break;
-                                case DataType.DATE:
+                                case DataType.DayOfYear:
                                     u16tmpVal = RENVOTIXAnbindung.GetDate(a_data.Value);
                                     Array.Copy(BitConverter.GetBytes(u16tmpVal), 0, Regler.aDatentraegerabbild, sdcEntry.nPos, 2);
                                     break;
-                                case DataType.STRING:
+                                case DataType.Text:
                                     byte[] ASCIIstr = Encoding.ASCII.GetBytes(a_data.Value);
                                     for (int j = 0; j < subTypInt; j++)
                                         Regler.aDatentraegerabbild[sdcEntry.nPos + j] = (j < ASCIIstr.Length) ? ASCIIstr[j] : (byte)0;
                                     break;
-                                case DataType.STRINGHEX:      // Array von Bytes in Hex-Darstellung
+                                case DataType.ByteArray:      // Array von Bytes in Hex-Darstellung
                                     Int32 vlen = a_data.Value.Length;
                                     string vstr = a_data.Value;
                                     for (int j = vlen; j < subTypInt * 2; j++) vstr += "0";
@@ -1400,9 +1400,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     {
                         COStruct stCO = stVerriegelungen.astCOs[nZaehler];
                         if (stCO.bSichtbar == 1)
-                            a_data[nIndex].directoryFlags |= TDirectoryFlags.UnderDevice;
+                            a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                         else
-                            a_data[nIndex].directoryFlags &= ~TDirectoryFlags.UnderDevice;
+                            a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                         nIndex++;
                         // The item name must parse as an integer. It is kept because function
                         // block 19 of menu 9 is handled specially further down.
@@ -1412,15 +1412,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         for (nFB = 0; nFB < stCO.nFBAnzahl; nFB++)
                         {
                             if (stCO.bSichtbar == 1)
-                                a_data[nIndex].parameterFlags |= TParameterFlags.UnderDevice;
+                                a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                             else
-                                a_data[nIndex].parameterFlags &= ~TParameterFlags.UnderDevice;
+                                a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                             FBStruct stFB = stCO.astFBs[nFB];
                             if (stFB.bSichtbar == 1)
-                                a_data[nIndex].parameterFlags &= ~TParameterFlags.Hidden;
+                                a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                             else
-                                a_data[nIndex].parameterFlags |= TParameterFlags.Hidden;
+                                a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                             // A function block takes two tree items, the block item and the one
                             // after it. The first one receives the Hidden and UnderDevice flags;
                             // the second is skipped.
@@ -1434,10 +1434,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 while (a_data[nIndex].name != "FBPARAMETERENDE")
                                 {
                                     if (stCO.bSichtbar == 1)
-                                        a_data[nIndex].parameterFlags |= TParameterFlags.UnderDevice;
+                                        a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                     else
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.UnderDevice;
-                                    a_data[nIndex++].parameterFlags |= TParameterFlags.Hidden;
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                    a_data[nIndex++].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 nIndex++;
                             }
@@ -1446,14 +1446,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 for (nParameter = 0; nParameter < stFB.nFBParameterAnzahl; nParameter++)
                                 {
                                     if (stCO.bSichtbar == 1)
-                                        a_data[nIndex].parameterFlags |= TParameterFlags.UnderDevice;
+                                        a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                     else
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.UnderDevice;
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                                     if (stFB.aFBParameterSichtbar[nParameter] == 1)
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.Hidden;
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                                     else
-                                        a_data[nIndex].parameterFlags |= TParameterFlags.Hidden;
+                                        a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                                     nIndex++;
                                 }
 
@@ -1465,12 +1465,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 {
                                     for (int k = 0; k < 5; k++)
                                     {
-                                        a_data[nIndex].parameterFlags |= TParameterFlags.Hidden;
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.UnderDevice;
-                                        if ((a_data[nIndex].parameterFlags & (TParameterFlags.RangeError | TParameterFlags.ValueError | TParameterFlags.LimitError)) != 0)
+                                        a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[nIndex].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                         {
                                             a_data[nIndex].Value = a_data[nIndex].defaultValue;
-                                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.RangeError | TParameterFlags.ValueError | TParameterFlags.LimitError);
+                                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                         }
                                         nIndex++;
                                     }
@@ -1498,16 +1498,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     {
                         PAStruct stPA = stVerriegelungen.astPAs[nZaehler];
                         if (stPA.bSichtbar == 1)
-                            a_data[nIndex].directoryFlags |= TDirectoryFlags.UnderDevice;
+                            a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                         else
-                            a_data[nIndex].directoryFlags &= ~TDirectoryFlags.UnderDevice;
+                            a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                         nIndex++;
                         nPANummer = Convert.ToInt32(a_data[nIndex].name);
                         // Selection 5 keeps its directory in the device view whatever its own
                         // visibility byte says.
                         if (nPANummer == 5)
                         {
-                            a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.UnderDevice;
+                            a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                         }
                         nIndex++;
 
@@ -1517,14 +1517,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             // are 1. Otherwise it is hidden and taken out of the device view.
                             if (stPA.bSichtbar == 1 && stPA.aPAParameterSichtbar[nParameter] == 1)
                             {
-                                a_data[nIndex].parameterFlags &= ~TParameterFlags.Hidden;
-                                a_data[nIndex].parameterFlags |= TParameterFlags.UnderDevice;
+                                a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
+                                a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                             }
                             else
                             {
-                                a_data[nIndex].parameterFlags |= TParameterFlags.Hidden;
-                                a_data[nIndex].parameterFlags &= ~TParameterFlags.UnderDevice;
-                                TParameterFlags errorFlags = TParameterFlags.ValueError | TParameterFlags.LimitError;
+                                a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                                a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                TParameterFlags errorFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                                 // PAPARAMETERDUMMY items have no communication item, so they skip
                                 // the int.Parse below.
                                 if (a_data[nIndex].name != "PAPARAMETERDUMMY")
@@ -1538,11 +1538,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         // twin sees a valid value.
                                         if (commItem == aDoppelteSDCEintraegeMitAndererRange[k])
                                         {
-                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.UnderDevice;
-                                            if ((a_data[nIndex].parameterFlags & TParameterFlags.RangeError) == TParameterFlags.RangeError)
+                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                            if ((a_data[nIndex].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                             {
                                                 a_data[nIndex].parameterFlags &= ~errorFlags;
-                                                a_data[nIndex].parameterFlags &= ~TParameterFlags.RangeError;
+                                                a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                                 a_data[nIndex].Value = a_data[nIndex].defaultValue;
                                                 if (double.Parse(a_data[nIndex].Value) < a_data[nIndex].minValue)
                                                     a_data[nIndex].doubleValue = a_data[nIndex].minValue;
@@ -1573,9 +1573,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         nIndex++;
                     }
                     if (aZPSichtbar[nZaehler] == 1)
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.UnderDevice;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     else
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.UnderDevice;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     nIndex++;
                 }
 
@@ -1593,9 +1593,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 for (nZaehler = 0; nZaehler < Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems - 1; nZaehler++)
                 {
                     if (aHBSichtbar[nZaehler] == 1)
-                        a_data[nIndex].parameterFlags |= TParameterFlags.UnderDevice;
+                        a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                     else
-                        a_data[nIndex].parameterFlags &= ~TParameterFlags.UnderDevice;
+                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                     nIndex++;
                 }
 
@@ -1635,10 +1635,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 // below then copy the flags of group +8..+11 onto one of them.
                 for (nZaehler = 0; nZaehler < 4; nZaehler++)
                 {
-                    a_data[nIndex + 12 + nZaehler].parameterFlags |= TParameterFlags.Hidden;
-                    a_data[nIndex + 12 + nZaehler].parameterFlags &= ~TParameterFlags.UnderDevice;
-                    a_data[nIndex + 12 + 4 + nZaehler].parameterFlags |= TParameterFlags.Hidden;
-                    a_data[nIndex + 12 + 4 + nZaehler].parameterFlags &= ~TParameterFlags.UnderDevice;
+                    a_data[nIndex + 12 + nZaehler].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + nZaehler].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[nIndex + 12 + 4 + nZaehler].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + nZaehler].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 // For meter 2 with selection 0, this hides the same groups the start of this
                 // section already hid.
@@ -1646,10 +1646,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 {
                     for (nZaehler = 0; nZaehler < 4; nZaehler++)
                     {
-                        a_data[nIndex + 12 + nZaehler].parameterFlags |= TParameterFlags.Hidden;
-                        a_data[nIndex + 12 + nZaehler].parameterFlags &= ~TParameterFlags.UnderDevice;
-                        a_data[nIndex + 12 + 4 + nZaehler].parameterFlags |= TParameterFlags.Hidden;
-                        a_data[nIndex + 12 + 4 + nZaehler].parameterFlags &= ~TParameterFlags.UnderDevice;
+                        a_data[nIndex + 12 + nZaehler].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nIndex + 12 + nZaehler].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[nIndex + 12 + 4 + nZaehler].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nIndex + 12 + 4 + nZaehler].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
                 // When meter 1 is active with selection 0, group +12..+15 takes over the flags of
@@ -1659,10 +1659,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     for (nZaehler = 0; nZaehler < 4; nZaehler++)
                     {
                         a_data[nIndex + 12 + nZaehler].parameterFlags = a_data[nIndex + 8 + nZaehler].parameterFlags;
-                        a_data[nIndex + 8 + nZaehler].parameterFlags |= TParameterFlags.Hidden;
-                        a_data[nIndex + 8 + nZaehler].parameterFlags &= ~TParameterFlags.UnderDevice;
-                        a_data[nIndex + 12 + 4 + nZaehler].parameterFlags |= TParameterFlags.Hidden;
-                        a_data[nIndex + 12 + 4 + nZaehler].parameterFlags &= ~TParameterFlags.UnderDevice;
+                        a_data[nIndex + 8 + nZaehler].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nIndex + 8 + nZaehler].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[nIndex + 12 + 4 + nZaehler].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nIndex + 12 + 4 + nZaehler].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
                 // When meter 3 is active with selection 0, group +16..+19 takes over the flags of
@@ -1673,10 +1673,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     for (nZaehler = 0; nZaehler < 4; nZaehler++)
                     {
                         a_data[nIndex + 12 + 4 + nZaehler].parameterFlags = a_data[nIndex + 8 + nZaehler].parameterFlags;
-                        a_data[nIndex + 8 + nZaehler].parameterFlags |= TParameterFlags.Hidden;
-                        a_data[nIndex + 8 + nZaehler].parameterFlags &= ~TParameterFlags.UnderDevice;
-                        a_data[nIndex + 12 + nZaehler].parameterFlags |= TParameterFlags.Hidden;
-                        a_data[nIndex + 12 + nZaehler].parameterFlags &= ~TParameterFlags.UnderDevice;
+                        a_data[nIndex + 8 + nZaehler].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nIndex + 8 + nZaehler].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[nIndex + 12 + nZaehler].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[nIndex + 12 + nZaehler].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
                 }
             }
@@ -1691,15 +1691,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 try
                 {
                     Int32 commItem = Int32.Parse(a_data[ni].communicationItem);
-                    TParameterFlags errorFlags = TParameterFlags.ValueError | TParameterFlags.LimitError;
+                    TParameterFlags errorFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                     for (int k = 0; k < aSDCEintraegeFBParameterOhneRangeError.Length; k++)
                     {
                         if (commItem == aSDCEintraegeFBParameterOhneRangeError[k])
                         {
-                            if ((a_data[ni].parameterFlags & TParameterFlags.RangeError) == TParameterFlags.RangeError)
+                            if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                             {
                                 a_data[ni].parameterFlags &= ~errorFlags;
-                                a_data[ni].parameterFlags &= ~TParameterFlags.RangeError;
+                                a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                             }
                         }
                     }
@@ -1726,7 +1726,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 {
                     var OMode = db.getAdditionalValue("OperatingMode") as IOperatingMode;
                     var action = OMode.getAction();
-                    if (action == TTV4Action.loadFromFile)
+                    if (action == TTV4Action.Convert)
                     {
                         dcMapping = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                     }
@@ -1783,21 +1783,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 Int32 subTypInt = 0;
 
                                 Int32 adrMask = 0;
-                                Int32 subTypPosPartner = 99999;     // Position des zweiten Bits bei DataType.BOOL3
+                                Int32 subTypPosPartner = 99999;     // Position des zweiten Bits bei DataType.ErrMsgCodeFrom2Reg
                                 Int32 u16tmpVal = 0;
                                 double dtmpVal = 0;
 
                                 if (sdcEntry.strSubType != "")
                                 {
-                                    if ((nDatentyp == DataType.STRINGHEX) || (nDatentyp == DataType.STRING))
+                                    if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                                     {
                                         subTypInt = Int32.Parse(sdcEntry.strSubType);
                                     }
-                                    else if (nDatentyp == DataType.BIT_ARRANGE)
+                                    else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         subTypInt = Int32.Parse(sdcEntry.strSubType);
                                     }
-                                    else if (nDatentyp == DataType.BOOL3)
+                                    else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         var idx3Bit = sdcEntry.strSubType.IndexOf(',');
                                         subTypPosPartner = Int32.Parse(sdcEntry.strSubType.Substring(idx3Bit + 1));
@@ -1815,21 +1815,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                 switch (nDatentyp)
                                 {
-                                    case DataType.UInt8:
-                                    case DataType.INT8:
+                                    case DataType.ByteNoOffset:
+                                    case DataType.Byte:
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos].ToString();
                                         break;
-                                    case DataType.BOOL2:                        // 1 Bit von 2 relevanten Bits
+                                    case DataType.BitsInByte:                        // 1 Bit von 2 relevanten Bits
                                         boolWert = (Int16)((BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos) & adrMask) >> subTypInt);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = boolWert.ToString();
                                         break;
-                                    case DataType.BOOL3:                        // 2 Bit von 2 relevanten Bits
+                                    case DataType.ErrMsgCodeFrom2Reg:                        // 2 Bit von 2 relevanten Bits
                                         Int32 bitWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos) & adrMask) >> subTypInt;
                                         Int32 bitWertPartner = (BitConverter.ToInt16(Regler.aDatentraegerabbild, subTypPosPartner) & adrMask) >> subTypInt;
                                         boolWert = (Int16)((bitWertPartner == 0) ? 2 : bitWert);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = boolWert.ToString();
                                         break;
-                                    case DataType.BIT_ARRANGE:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         if (subTypInt == 1)
                                         {
                                             dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] & 0x7F).ToString();
@@ -1839,37 +1839,37 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                             dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] & 0x80).ToString();
                                         }
                                         break;
-                                    case DataType.UInt16:
-                                    case DataType.INT16:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         u16tmpVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = u16tmpVal.ToString();
                                         break;
-                                    case DataType.TEMPERATUR:
+                                    case DataType.ByteTemp:
                                         Int32 unscaledtmpVal = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos]);
                                         Int32 scaleUp = ((unscaledtmpVal >= 0) && (unscaledtmpVal <= 234)) ? 30 : 285;
                                         Int32 scaleLo = ((unscaledtmpVal >= 0) && (unscaledtmpVal <= 234)) ? 30 : 286;
                                         u16tmpVal = ((unscaledtmpVal >= 0) && (unscaledtmpVal <= 234)) ? (unscaledtmpVal - scaleLo) : (unscaledtmpVal - scaleUp);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = u16tmpVal.ToString();
                                         break;
-                                    case DataType.WMZ_TEMP:
+                                    case DataType.ByteRoomRef:
                                         dtmpVal = Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] / 2.0;
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = dtmpVal.ToString();
                                         break;
-                                    case DataType.DATE:
+                                    case DataType.DayOfYear:
                                         u16tmpVal = BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos);
                                         string strDatum2 = "";
 
                                         RENVOTIXAnbindung.SetDayOfYear((u16tmpVal >> 8) & 0x00FF, u16tmpVal & 0x00FF, ref strDatum2);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = strDatum2;
                                         break;
-                                    case DataType.STRING:
+                                    case DataType.Text:
                                         {
                                             String tmpStr = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos, subTypInt);
                                             tmpStr = tmpStr.Trim('\0');
                                             dcDefaults[(a_data[i] as IBaseParameter).id] = tmpStr;
                                             break;
                                         }
-                                    case DataType.STRINGHEX:      // Array von Bytes in Hex-Darstellung => Calibrationtool darstellung
+                                    case DataType.ByteArray:      // Array von Bytes in Hex-Darstellung => Calibrationtool darstellung
                                         {
                                             var builder = new StringBuilder(subTypInt * 2);
                                             for (int k = 0; k < subTypInt; k++)

@@ -1,5 +1,3 @@
-using IXRIRIO.BaseDeviceCommunication;
-using Trovis5573Globals;
 
 namespace IXRIRIO.RENVOTIXAnbindung_306
 {

@@ -190,7 +190,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             IXRIRIO.TV4Interfaces.TTV4Action action = operatingMode.getAction();
             // The conversion table is used only during a readback. It maps a parameter id to an
             // SDC address for items that carry no address of their own.
-            if (Parameters != null && action == IXRIRIO.TV4Interfaces.TTV4Action.Readback)
+            if (Parameters != null && action == IXRIRIO.TV4Interfaces.TTV4Action.Convert)
             {
                 conversionTable = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -249,15 +249,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             // in the word at byte 40.
                             if (dbEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.DB_STRING_HEX || nDatentyp == DataType.DB_STRING_ASCII)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     nLaenge = Int32.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.DB_OPEN_BIT)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nOpenBit = Int32.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.DB_FLAG)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nBitPosition2 = dbEntry.strSubType.IndexOf(',');
                                     nFlag = Int32.Parse(dbEntry.strSubType.Substring(nBitPosition2 + 1));
@@ -275,19 +275,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             int nFlagsVariable = 0;
                             switch (nDatentyp)
                             {
-                                case (DataType.DB_BYTE):
-                                case (DataType.DB_CHAR):
+                                case (DataType.Byte):
+                                case (DataType.ByteNoOffset):
                                     ((ITreeItem)a_data[ni]).Value = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
 									break;
 
-                                case (DataType.DB_UWORD_FLAG):
+                                case (DataType.BitsInByte):
                                     // The flag word is read as a little-endian 16-bit value, so
                                     // bit positions 8..15 fall in the byte at nPos+1.
                                     nFlagsVariable = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitWert) >> nBitPosition;
                                     a_data[ni].Value = nFlagsVariable.ToString();
                                     break;
 
-                                case (DataType.DB_FLAG):
+                                case (DataType.ErrMsgCodeFrom2Reg):
                                     nFlagsVariable = 0;
 									
                                     int zwischenvariable1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitWert) >> nBitPosition;
@@ -309,7 +309,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                                     break;
 
-                                case (DataType.DB_OPEN_BIT):
+                                case (DataType.ByteWMZ1ModeOrTariff):
 									if (nOpenBit == 1)
 									{
 										// Subtype 1 reads the low seven bits (0..127). Any other
@@ -324,15 +324,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                                     break;
 
-                                case (DataType.DB_INT):
-                                case (DataType.DB_UINT):
+                                case (DataType.Int16Intel):
+                                case (DataType.Int16IntelMDBReg):
                                     // INT and UINT are both read unsigned. A stored 0xFFFF shows
                                     // as 65535, not -1.
                                     UInt16 InhaltWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     a_data[ni].Value = InhaltWert.ToString();
                                     break;
 
-                                case (DataType.DB_TEMPERATUR):
+                                case (DataType.ByteTemp):
                                     int InhaltWert2 = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     // One byte holds the temperature. Bytes 0..234 map to
                                     // -30..204, and 235..255 map to -50..-30. For example, 50
@@ -341,14 +341,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     a_data[ni].Value = nTemperatur.ToString();
                                     break;
 
-                                case (DataType.DB_STUETZSTELLE):
+                                case (DataType.ByteRoomRef):
                                     // A support point is stored in half units. For example, byte
                                     // 25 shows as 12.5.
                                     double dInhaltWert = (double)Regler.aDatentraegerabbild[dbEntry.nPos] / 2;
                                     a_data[ni].Value = dInhaltWert.ToString();
                                     break;
 
-                                case (DataType.DB_DATUM):
+                                case (DataType.DayOfYear):
                                     {
                                         int nMonat;
                                         int nTag;
@@ -366,13 +366,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                                     break;
 
-                                case (DataType.DB_STRING_ASCII):
+                                case (DataType.Text):
                                     // The field is exactly nLaenge bytes. Trailing and leading NUL
                                     // padding is stripped.
                                     String strDatenASCII = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nLaenge).Trim(new char[] { '\0' });
                                     a_data[ni].Value = strDatenASCII;
                                     break;
-                                case (DataType.DB_STRING_HEX):
+                                case (DataType.ByteArray):
                                     StringBuilder stringBuilderHex = new StringBuilder(nLaenge * 2);
                                     // Each byte becomes two upper-case hex digits, high nibble
                                     // first. For example, 0xA7 gives "A7", so nLaenge 3 yields six
@@ -451,15 +451,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                
                                 if (dbEntry.strSubType != "")
                                 {
-                                    if (nDatentyp == DataType.DB_STRING_HEX || nDatentyp == DataType.DB_STRING_ASCII)
+                                    if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                     {
                                         nLaenge = Int32.Parse(dbEntry.strSubType);
                                     }
-                                    else if (nDatentyp == DataType.DB_OPEN_BIT)
+                                    else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nOpenBit = Int32.Parse(dbEntry.strSubType);
                                     }
-                                    else if (nDatentyp == DataType.DB_FLAG)
+                                    else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         nBitPosition2 = dbEntry.strSubType.IndexOf(',');
                                         nFlag = Int32.Parse(dbEntry.strSubType.Substring(nBitPosition2 + 1));
@@ -479,7 +479,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                                 // The duplicate rule applies only to items that are hidden or
                                 // flagged always visible. Other items pass unchanged.
-                                if (((a_data[ni].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.ParameterHidden) == IXRIRIO.CoreObjects.TParameterFlags.ParameterHidden) || ((a_data[ni].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.AlwaysVisible) == IXRIRIO.CoreObjects.TParameterFlags.AlwaysVisible))
+                                if (((a_data[ni].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.FlagHide) == IXRIRIO.CoreObjects.TParameterFlags.FlagHide) || ((a_data[ni].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.FlagVisible) == IXRIRIO.CoreObjects.TParameterFlags.FlagVisible))
                                 {
                                     for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                     {
@@ -520,7 +520,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                                     // visible.
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(pA))
                                                     {
-                                                        if (!((a_data[tmpDoppelte[i, 1]].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.AlwaysVisible) == IXRIRIO.CoreObjects.TParameterFlags.AlwaysVisible))
+                                                        if (!((a_data[tmpDoppelte[i, 1]].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.FlagVisible) == IXRIRIO.CoreObjects.TParameterFlags.FlagVisible))
                                                             a_data[tmpDoppelte[i, 1]].Value = a_data[ni].Value;
                                                     }
                                                 }
@@ -554,7 +554,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             if (cnt > 0)
                                             {
                                                 var messageDropped = from s in message
-                                                                     where (s.parameterFlags & ~IXRIRIO.CoreObjects.TParameterFlags.ParameterHidden) != 0
+                                                                     where (s.parameterFlags & ~IXRIRIO.CoreObjects.TParameterFlags.FlagHide) != 0
                                                                      select s;
                                               
                                                 try
@@ -569,8 +569,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     switch (nDatentyp)
                                     {
                                     
-                                        case (DataType.DB_BYTE):
-                                        case (DataType.DB_CHAR):
+                                        case (DataType.Byte):
+                                        case (DataType.ByteNoOffset):
                                             try
                                             {
                                                 // Convert.ToByte throws OverflowException above 255
@@ -587,7 +587,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                                 // above 255, is the value split. Parameter 8 then
                                                 // receives the upper part. For example, 300 writes
                                                 // 44 to this byte and sets parameter 8 to 1.
-                                                if (action == IXRIRIO.TV4Interfaces.TTV4Action.Writeback && paramToBeCopied.id == 6 && ((ITreeItem)paramToBeCopied).intValue > 255)
+                                                if (action == IXRIRIO.TV4Interfaces.TTV4Action.LoadFile && paramToBeCopied.id == 6 && ((ITreeItem)paramToBeCopied).intValue > 255)
                                                 {
                                                     int SchlepperzehntelVariable = 0;
                                                     if (((ITreeItem)paramToBeCopied).intValue >= 4096)
@@ -623,7 +623,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             }
                                             break;
 
-                                        case (DataType.DB_UWORD_FLAG):
+                                        case (DataType.BitsInByte):
                                             // Positions 8..15 lie in the second byte, so the word
                                             // is assembled little-endian, one bit is replaced, and
                                             // both bytes are stored back. For example, bit 10 with
@@ -650,7 +650,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             }
                                             break;
 
-                                        case (DataType.DB_FLAG):
+                                        case (DataType.ErrMsgCodeFrom2Reg):
                                             int vreg1 = 0;
                                             int vreg2 = 0;
                                             // This encodes the three tree states into a value bit
@@ -711,7 +711,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     
                                             break;
 
-                                        case (DataType.DB_OPEN_BIT):
+                                        case (DataType.ByteWMZ1ModeOrTariff):
                                             if (nOpenBit == 1)
                                             {
                                                 // For subtype 1 the top bit is kept and the low
@@ -728,8 +728,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             }                                            
                                             break;
 
-                                        case (DataType.DB_INT):
-                                        case (DataType.DB_UINT):
+                                        case (DataType.Int16Intel):
+                                        case (DataType.Int16IntelMDBReg):
                                             // Negative values or values above 65535 throw, and the
                                             // item is logged and skipped.
                                             UInt16 InhaltWert = Convert.ToUInt16(((ITreeItem)paramToBeCopied).intValue);
@@ -738,7 +738,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             Array.Copy(btArray, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                             break;
 
-                                        case (DataType.DB_TEMPERATUR):
+                                        case (DataType.ByteTemp):
                                             int InhaltWert2 = Convert.ToInt16(((ITreeItem)paramToBeCopied).intValue);
                                             // This is the inverse of the read mapping. -30..204 is
                                             // stored +30, and others are stored +285. For example,
@@ -748,7 +748,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                                             break;
 
-                                        case (DataType.DB_STUETZSTELLE):
+                                        case (DataType.ByteRoomRef):
                                             double dInhaltWert = ((ITreeItem)paramToBeCopied).doubleValue;
                                             // The value is doubled and the fraction truncated. For
                                             // example, 12.5 gives 25, 12.7 gives 25, and values
@@ -757,7 +757,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                                             break;
 
-                                        case (DataType.DB_DATUM):
+                                        case (DataType.DayOfYear):
                                             // The day of year is converted back to month and day
                                             // using the current year. For example, 64 gives 0x0305
                                             // in a non-leap year.
@@ -767,7 +767,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             Array.Copy(btArray2, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                             break;
                                     
-                                        case (DataType.DB_STRING_ASCII):  // ASCII mit angegebener maxLaenge (nLaenge)
+                                        case (DataType.Text):  // ASCII mit angegebener maxLaenge (nLaenge)
                                             // Extra characters beyond nLaenge are cut off, and
                                             // shorter text is padded with NUL bytes.
                                             Byte[] tmpByteArray = Encoding.ASCII.GetBytes(((ITreeItem)paramToBeCopied).Value);
@@ -775,7 +775,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                                 Regler.aDatentraegerabbild[dbEntry.nPos + ii] = (ii < tmpByteArray.Length) ? tmpByteArray[ii] : (byte)0;
                                             break;
 
-                                        case (DataType.DB_STRING_HEX):
+                                        case (DataType.ByteArray):
                                             int sIntValue = ((ITreeItem)paramToBeCopied).Value.Length;
                                             string sCalcValue = ((ITreeItem)paramToBeCopied).Value;
                                             // Short hex text is right-padded with '0'. For
@@ -1028,8 +1028,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
         {
             switch (nDatentyp)
             {
-                case DataType.DB_BYTE:
-                case DataType.DB_CHAR:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     byte nBitWert = 0;
                     // Any a–f character makes the text parse as hex. For example, "1F" gives 31,
                     // while "15" stays decimal 15.
@@ -1043,7 +1043,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = nBitWert;
                     break;
-                case DataType.DB_UWORD_FLAG:
+                case DataType.BitsInByte:
                     // The subtype is a single bit number here, so a flag subtype with a comma
                     // would throw.
                     int nBitPosition = Int32.Parse(dbEntry.strSubType);
@@ -1067,53 +1067,53 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | nBitWert << nBitPosition);
                     }
                     break;
-                case DataType.DB_FLAG:
+                case DataType.ErrMsgCodeFrom2Reg:
                     // Three-state flags are not carried over from an old image.
                     break;
-                case DataType.DB_OPEN_BIT:
+                case DataType.ByteWMZ1ModeOrTariff:
                     /* We need to identify which parameter we have, cause the open bit param are written in one register
                        Two separate writes won't work! */
-                    if (((Olda_data as ParameterEntry).Id == "832"))
+                    if ((Olda_data.Id == "832"))
                     {
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & 128);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte(sValue));
                     }
-                    if ((Olda_data as ParameterEntry).Id == "856")
+                    if (Olda_data.Id == "856")
                     {
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & 127);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte(sValue));
                     }
                     break;
-                case DataType.DB_INT:
-                case DataType.DB_UINT:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     UInt16 InhaltWert = Convert.ToUInt16(sValue);
                     Byte[] btArray = new Byte[2];
                     btArray = BitConverter.GetBytes(InhaltWert);
                     Array.Copy(btArray, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.DB_TEMPERATUR:
+                case DataType.ByteTemp:
                     int InhaltWert2 = Convert.ToInt16(sValue);
                     InhaltWert = (-30 <= InhaltWert2 && InhaltWert2 <= 204) ? (UInt16)(InhaltWert2 + 30) : (UInt16)(InhaltWert2 + 285);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                     break;
-                case DataType.DB_STUETZSTELLE:
+                case DataType.ByteRoomRef:
                     double dInhaltWert = Convert.ToDouble(sValue);
                     InhaltWert = (UInt16)(dInhaltWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                     break;
-                case DataType.DB_DATUM:
+                case DataType.DayOfYear:
                     InhaltWert = (UInt16)(GetDate(sValue));
                     Byte[] btArray2 = new Byte[2];
                     btArray2 = BitConverter.GetBytes(InhaltWert);
                     Array.Copy(btArray2, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.DB_STRING_ASCII:
+                case DataType.Text:
                     int nLaengeString  = Int32.Parse(dbEntry.strSubType);
                     byte[] tmpAarray = Encoding.ASCII.GetBytes(sValue);
                     for (int i = 0; i < nLaengeString; i++)
                         Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < tmpAarray.Length) ? tmpAarray[i] : (byte)0;
                     break; 
-                case DataType.DB_STRING_HEX:
+                case DataType.ByteArray:
                     int nLaengeStringHex  = Int32.Parse(dbEntry.strSubType);
                     int sIntValue = sValue.Length;
                     string sCalcValue = sValue;
@@ -1157,15 +1157,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                     if (dbEntry.strSubType != "")
                     {
-                        if (nDatentyp == DataType.DB_STRING_HEX || nDatentyp == DataType.DB_STRING_ASCII)
+                        if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                         {
                             nLaenge = Int32.Parse(dbEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.DB_OPEN_BIT)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nOpenBit = Int32.Parse(dbEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.DB_FLAG)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nBitPosition2 = dbEntry.strSubType.IndexOf(',');
                             nFlag = Int32.Parse(dbEntry.strSubType.Substring(nBitPosition2 + 1));
@@ -1187,13 +1187,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     {
                         switch (nDatentyp)
                         {
-                            case (DataType.DB_BYTE):
-                            case (DataType.DB_CHAR):
+                            case (DataType.Byte):
+                            case (DataType.ByteNoOffset):
                                 nWert = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = nWert;
                                 break;
 
-                            case (DataType.DB_UWORD_FLAG):
+                            case (DataType.BitsInByte):
                                 if (nBitPosition > 7)
                                 {
                                     int nBitLocalWert = 0;
@@ -1214,7 +1214,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 }
                                 break;
 
-                            case (DataType.DB_FLAG):
+                            case (DataType.ErrMsgCodeFrom2Reg):
                                 int vreg1 = 0;
                                 int vreg2 = 0;
                                 if (Convert.ToByte(a_data.intValue) == 2)
@@ -1272,7 +1272,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     break;
                                 }
 
-                            case (DataType.DB_OPEN_BIT):
+                            case (DataType.ByteWMZ1ModeOrTariff):
                                 if (nOpenBit == 1)
                                 {
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & 128);
@@ -1285,40 +1285,40 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 }
                                 break;
 
-                            case (DataType.DB_INT):
-                            case (DataType.DB_UINT):
+                            case (DataType.Int16Intel):
+                            case (DataType.Int16IntelMDBReg):
                                 UInt16 InhaltWert = Convert.ToUInt16(a_data.intValue);
                                 Byte[] btArray = new Byte[2];
                                 btArray = BitConverter.GetBytes(InhaltWert);
                                 Array.Copy(btArray, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
 
-                            case (DataType.DB_TEMPERATUR):
+                            case (DataType.ByteTemp):
                                 int InhaltWert2 = Convert.ToInt16(a_data.intValue);
                                 InhaltWert = (-30 <= InhaltWert2 && InhaltWert2 <= 204) ? (UInt16)(InhaltWert2 + 30) : (UInt16)(InhaltWert2 + 285);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                                 break;
 
-                            case (DataType.DB_STUETZSTELLE):
+                            case (DataType.ByteRoomRef):
                                 double dInhaltWert = a_data.doubleValue;
                                 InhaltWert = (UInt16)(dInhaltWert * 2);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                                 break;
 
-                            case (DataType.DB_DATUM):
+                            case (DataType.DayOfYear):
                                 InhaltWert = (UInt16)(GetDate(a_data.Value));
                                 Byte[] btArray2 = new Byte[2];
                                 btArray2 = BitConverter.GetBytes(InhaltWert);
                                 Array.Copy(btArray2, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
 
-                            case (DataType.DB_STRING_ASCII):
+                            case (DataType.Text):
                                 byte[] tmpByteArray = Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < nLaenge; i++)
                                     Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < tmpByteArray.Length) ? tmpByteArray[i] : (byte)0;
                                 break;
 
-                            case (DataType.DB_STRING_HEX):
+                            case (DataType.ByteArray):
                                 int sIntValue = a_data.Value.Length;
                                 string sCalcValue = a_data.Value;
                                 for (int i = sIntValue; i < nLaenge * 2; i++)
@@ -1497,11 +1497,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     COStruct aktuell = sichtbar.astCOs[nZaehlerCO];
                     if (aktuell.bSichtbar == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.AlwaysVisible;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.AlwaysVisible;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     ++nIndex;
@@ -1519,22 +1519,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                         // state comes from the FB lock.
                         if (aktuell.bSichtbar == 1)
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.AlwaysVisible;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
 
 
                         FBStruct aktuellFB = aktuell.astFBs[nZaehlerFB];
                         if (aktuellFB.bSichtbar == 1)
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.ParameterHidden;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.ParameterHidden;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                         }
 
                         /* FB-Eintrag und FB-Wert überspringen */
@@ -1548,14 +1548,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             {
                                 if (aktuell.bSichtbar == 1)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.AlwaysVisible;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
-                                a_data[nIndex++].parameterFlags |= TParameterFlags.ParameterHidden;
+                                a_data[nIndex++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             ++nIndex;
                         }
@@ -1567,20 +1567,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             {
                                 if (aktuell.bSichtbar == 1)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.AlwaysVisible;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 if (aktuellFB.aFBParameterSichtbar[nZaehlerFBParameter] == 1)
                                 {
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.ParameterHidden;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.ParameterHidden;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 ++nIndex;
                             }
@@ -1590,12 +1590,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             {
                                 for (int j = 0; j < 5; j++)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.ParameterHidden;
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.AlwaysVisible;
-                                    if ((a_data[nIndex].parameterFlags & (TParameterFlags.PretreatedWriteOnlyParameter | TParameterFlags.ParameterIsDisabled | TParameterFlags.NOSDC)) != 0)
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                    if ((a_data[nIndex].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         a_data[nIndex].Value = a_data[nIndex].defaultValue;
-                                        a_data[nIndex].parameterFlags &= ~(TParameterFlags.PretreatedWriteOnlyParameter | TParameterFlags.ParameterIsDisabled | TParameterFlags.NOSDC);
+                                        a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                     }
                                     ++nIndex;
                                 }
@@ -1625,11 +1625,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     PAStruct aktuell = sichtbar.astPAs[nZaehlerCO];
                     if (aktuell.bSichtbar == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.AlwaysVisible;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.AlwaysVisible;
+                        a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     ++nIndex;
@@ -1642,7 +1642,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     {
                         // The directory item of display 5 is forced visible, whatever the lock
                         // says.
-                        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.AlwaysVisible;
+                        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
 
                     ++nIndex;
@@ -1656,15 +1656,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                         // visible.
                         if ((aktuell.bSichtbar == 1) && (aktuell.aPAParameterSichtbar[nParameter] == 1))
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.ParameterHidden;
-                            a_data[nIndex].parameterFlags |= TParameterFlags.AlwaysVisible;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.ParameterHidden;
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            TParameterFlags AuslassenWenn = TParameterFlags.ParameterIsDisabled | TParameterFlags.NOSDC;
+                            TParameterFlags AuslassenWenn = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                             // Dummy placeholders have no address and are only hidden.
                             if (a_data[nIndex].name != "PAPARAMETERDUMMY")
@@ -1675,14 +1675,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 {
                                     if (nCommunicationItem == aDoppelteSDCEintraegeMitAndererRange[i])
                                     {
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                                         // Hidden duplicates that were pretreated are reset to
                                         // their default, clamped into minValue..maxValue.
-                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.PretreatedWriteOnlyParameter) == TParameterFlags.PretreatedWriteOnlyParameter)
+                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[nIndex].parameterFlags &= ~AuslassenWenn;
-                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.PretreatedWriteOnlyParameter;
+                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagRangeError;
 
                                             a_data[nIndex].Value = a_data[nIndex].defaultValue;
                                             if (double.Parse(a_data[nIndex].Value) < a_data[nIndex].minValue)
@@ -1713,11 +1713,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                 while (!(a_data[nIndex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE")) ++nIndex;
                 if (aSichtbarkeitZPs[i] == 1)
                 {
-                    a_data[nIndex].directoryFlags |= TDirectoryFlags.AlwaysVisible;
+                    a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nIndex].directoryFlags &= ~TDirectoryFlags.AlwaysVisible;
+                    a_data[nIndex].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 nIndex++; 
             }
@@ -1738,11 +1738,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             {
                 if (aSichtbarkeitHBs[i] == 1)
                 {
-                    a_data[nIndex].parameterFlags |= TParameterFlags.AlwaysVisible;
+                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nIndex].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 nIndex++;
             }
@@ -1793,22 +1793,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             for (int i = 0; i < 4; i++)
             {
                 /* Die Blöcke zunächst ausblenden */
-                a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.ParameterHidden;
-                a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.ParameterHidden;
-                a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
             if ((bSekunden && bMeter && nZero == 0))
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.ParameterHidden;
-                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.ParameterHidden;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1820,11 +1820,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     // This takes the flags of block +8 as they stand. If both conditions hold, the
                     // second copy sees block +8 already hidden.
                     a_data[nIndex + 12 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.ParameterHidden;
-                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.ParameterHidden;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1834,11 +1834,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                 for (int i = 0; i < 4; i++)
                 {
                     a_data[nIndex + 12 + 4 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.ParameterHidden;
-                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.ParameterHidden;
-                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.AlwaysVisible;
+                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
         }
@@ -1851,16 +1851,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                 // A missing or non-numeric address throws and is swallowed, leaving the flags
                 // unchanged.
                 int nCommunicationItem = Int32.Parse(a_data[ni].communicationItem);
-                TParameterFlags AuslassenWenn = TParameterFlags.ParameterIsDisabled | TParameterFlags.NOSDC;
+                TParameterFlags AuslassenWenn = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (nCommunicationItem == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.PretreatedWriteOnlyParameter) == TParameterFlags.PretreatedWriteOnlyParameter)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~AuslassenWenn;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.PretreatedWriteOnlyParameter;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -1890,7 +1890,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             if (db.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
                 IXRIRIO.TV4Interfaces.IOperatingMode operatingMode = db.getAdditionalValue("OperatingMode") as IXRIRIO.TV4Interfaces.IOperatingMode;
-                if (operatingMode.getAction() == IXRIRIO.TV4Interfaces.TTV4Action.WwExportExtended)
+                if (operatingMode.getAction() == IXRIRIO.TV4Interfaces.TTV4Action.Convert)
                 {
                     conversionTable = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1949,15 +1949,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                             if (dbEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.DB_STRING_HEX || nDatentyp == DataType.DB_STRING_ASCII)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     nLaenge = Int32.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.DB_OPEN_BIT)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nOpenBit = Int32.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.DB_FLAG)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nBitPosition2 = dbEntry.strSubType.IndexOf(',');
                                     nFlag = Int32.Parse(dbEntry.strSubType.Substring(nBitPosition2 + 1));
@@ -1974,19 +1974,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             int nWertInReglerabbild = 0;
                             switch (nDatentyp)
                             {
-                                case (DataType.DB_BYTE):
-                                case (DataType.DB_CHAR):
+                                case (DataType.Byte):
+                                case (DataType.ByteNoOffset):
                                     // Defaults are keyed by parameter id, and an existing entry is
                                     // overwritten. The decoding matches ParameterWerteAuslesen.
                                     dcDefaults[(a_data[ni] as IXRIRIO.CoreObjects.IBaseParameter).id] = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
                                     break;
 
-                                case (DataType.DB_UWORD_FLAG):
+                                case (DataType.BitsInByte):
                                     nWertInReglerabbild = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitWert) >> nBitPosition;
                                     dcDefaults[(a_data[ni] as IXRIRIO.CoreObjects.IBaseParameter).id] = nWertInReglerabbild.ToString();
                                     break;
 
-                                case (DataType.DB_FLAG):
+                                case (DataType.ErrMsgCodeFrom2Reg):
                                     nWertInReglerabbild = 0;
                                     int nFlagsVariable1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitWert) >> nBitPosition;
                                     int nFlagsVariable2 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nFlag) & nBitWert) >> nBitPosition;
@@ -2003,7 +2003,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     dcDefaults[(a_data[ni] as IXRIRIO.CoreObjects.IBaseParameter).id] = nWertInReglerabbild.ToString();
                                     break;
 
-                                case (DataType.DB_OPEN_BIT):
+                                case (DataType.ByteWMZ1ModeOrTariff):
                                     if (nOpenBit == 1)
                                     {
                                         dcDefaults[(a_data[ni] as IXRIRIO.CoreObjects.IBaseParameter).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 127).ToString();
@@ -2015,24 +2015,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                                     break;
 
-                                case (DataType.DB_INT):
-                                case (DataType.DB_UINT):
+                                case (DataType.Int16Intel):
+                                case (DataType.Int16IntelMDBReg):
                                     UInt16 InhaltWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     dcDefaults[(a_data[ni] as IXRIRIO.CoreObjects.IBaseParameter).id] = InhaltWert.ToString();
                                     break;
 
-                                case (DataType.DB_TEMPERATUR):
+                                case (DataType.ByteTemp):
                                     int InhaltWert2 = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     int nTemperatur = (0 <= InhaltWert2 && InhaltWert2 <= 234) ? InhaltWert2 - 30 : InhaltWert2 - 285;
                                     dcDefaults[(a_data[ni] as IXRIRIO.CoreObjects.IBaseParameter).id] = nTemperatur.ToString();
                                     break;
 
-                                case (DataType.DB_STUETZSTELLE):
+                                case (DataType.ByteRoomRef):
                                     double dInhaltWert = (double)Regler.aDatentraegerabbild[dbEntry.nPos] / 2;
                                     dcDefaults[(a_data[ni] as IXRIRIO.CoreObjects.IBaseParameter).id] = dInhaltWert.ToString();
                                     break;
 
-                                case (DataType.DB_DATUM):
+                                case (DataType.DayOfYear):
                                     {
                                         int nMonat;
                                         int nTag;
@@ -2047,11 +2047,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
 
                                     break;
 
-                                case (DataType.DB_STRING_ASCII):
+                                case (DataType.Text):
                                     String strDatenASCII = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nLaenge).Trim(new char[] { '\0' });
                                     dcDefaults[(a_data[ni] as IXRIRIO.CoreObjects.IBaseParameter).id] = strDatenASCII;
                                     break;
-                                case (DataType.DB_STRING_HEX):
+                                case (DataType.ByteArray):
                                     StringBuilder stringBuilderHex = new StringBuilder(nLaenge * 2);
                                     for (int value = 0; value < nLaenge; value++)
                                     {

@@ -7,14 +7,11 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml;
-using IXRIRIO.BaseDeviceCommunicationXML;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.Trovis5573_TV4;
-using IXRIRIO.Trovis5573_TV4_ViewControl;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.XmlManagement;
 using TrovisDllGemeinsameKlassen;
 
 namespace IXRIRIO.RENVOTIXAnbindung_308
@@ -305,7 +302,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
       XmlDocument xmlDoc = new XmlDocument();
 
-      xmlDoc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\..\\" + path);
+      xmlDoc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + path);
 
 
       XmlNode root = xmlDoc.DocumentElement;
@@ -390,7 +387,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       TTV4Action action = (database.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
       // Only when a device file is being converted can items without an SDC of their own be read
       // through the replacement map taken from the AppDomain data "convertParameters".
-      if (parameters != null && action == TTV4Action.deviceFileToTV4)
+      if (parameters != null && action == TTV4Action.Convert)
       {
         //Replacements des Datentraegerabbilds bei Geraetedatei->tv4 Konvertierung
         Replacements = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -427,11 +424,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
               if (stDb.strSubType != "") // fuer alle, die weitere Infos haben => ASCII/Hex, Bit
               {
-                if ((nDatentyp == DataType.HEX) || (nDatentyp == DataType.ASCII))
+                if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                   ByteSize = int.Parse(stDb.strSubType);
-                else if (nDatentyp == DataType.weekDayOfYearMask)  //OfsetAktiveTage.Tage
+                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)  //OfsetAktiveTage.Tage
                   week = int.Parse(stDb.strSubType);
-                else if (nDatentyp == DataType.BI8INVERT)
+                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                 {
                   // The BI8INVERT subtype is "bit,secondPosition". Only the part before the comma
                   // gives the bit number.
@@ -449,17 +446,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               short myDouble = 0;
               switch (nDatentyp)
               {
-                case DataType.UNI8:
-                case DataType.UNI16:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                   ((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDb.nPos].ToString();
                   break;
-                case DataType.BI8:
+                case DataType.BitsInByte:
                   // This reads a 16-bit little-endian word even for bits 0..7, so nPos + 1 must
                   // still be inside the image.
                   myDouble = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
                   a_data[i].Value = myDouble.ToString();
                   break;
-                case DataType.BI8INVERT:
+                case DataType.ErrMsgCodeFrom2Reg:
                   {
                     myDouble = 0;
                     // BI8INVERT pairs a bit at nPos with the same bit in a second word at
@@ -477,7 +474,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     a_data[i].Value = myDouble.ToString();
                     break;
                   }
-                case DataType.weekDayOfYearMask:   //OfsetaktiveTage.Tag
+                case DataType.ByteWMZ1ModeOrTariff:   //OfsetaktiveTage.Tag
                   {
                     // A subtype of 1 means the low seven bits hold a day count. Any other subtype
                     // reads only bit 7, so that value is 0 or 128, not 0 or 1.
@@ -487,12 +484,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                       a_data[i].Value = (Regler.aDatentraegerabbild[stDb.nPos] & 0x80).ToString();
                   }
                   break;
-                case DataType.UNI16Z:
-                case DataType.OFFSET: //same as UNI16
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg: //same as UNI16
                   int data = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDb.nPos);
                   a_data[i].Value = data.ToString();
                   break;
-                case DataType.UNI8Z:
+                case DataType.ByteTemp:
                   int ndata = Regler.aDatentraegerabbild[stDb.nPos];
                   // UNI8Z is an offset byte with two ranges. Bytes 0..234 map to -30..204, and
                   // bytes 235..255 map to -50..-30. For example, byte 40 reads as 10 and byte 250
@@ -500,13 +497,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                   data = ((ndata >= 0) && (ndata <= 234)) ? (ndata - 30) : (ndata - 285);
                   a_data[i].Value = data.ToString();
                   break;
-                case DataType.FLOAT: //same as UNI16/2
+                case DataType.ByteRoomRef: //same as UNI16/2
                   // FLOAT bytes hold half steps. For example, byte 45 reads as 22.5.
                   doubleData = Regler.aDatentraegerabbild[stDb.nPos] / 2.0;
                   a_data[i].Value = doubleData.ToString();
                   break;
 
-                case DataType.DATE:  //  same as uni16
+                case DataType.DayOfYear:  //  same as uni16
                   uint uidatum = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDb.nPos);
                   string strDatePar = "";
                   // The stored word holds the month in the high byte and the day in the low byte.
@@ -516,14 +513,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                   a_data[i].Value = strDatePar;
                   break;
 
-                case DataType.ASCII: //bei Datentyp 15 im sdc-Eintrag wird subType die Buchstaben mitgeliefert
+                case DataType.Text: //bei Datentyp 15 im sdc-Eintrag wird subType die Buchstaben mitgeliefert
                   // Trailing and leading NUL bytes are trimmed, so zero padding written by the
                   // copy methods reads back as the original text.
                   string strAscii = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stDb.nPos, ByteSize).Trim(new char[] { '\0' });
                   a_data[i].Value = strAscii;
                   break;
 
-                case DataType.HEX:  //bei Datentyp 16 im sdc-Eintrag wird subType auch die Buchstaben mitgeliefert
+                case DataType.ByteArray:  //bei Datentyp 16 im sdc-Eintrag wird subType auch die Buchstaben mitgeliefert
                   StringBuilder dataString = new StringBuilder(ByteSize * 2);
                   for (int k = 0; k < ByteSize; k++)
                   {
@@ -586,11 +583,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
               if (stDb.strSubType != "") // fuer alle, die weitere Infos haben => ASCII/Hex, Bit
               {
-                if ((nDatentyp == DataType.HEX) || (nDatentyp == DataType.ASCII))
+                if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                   ByteSize = int.Parse(stDb.strSubType);
-                else if (nDatentyp == DataType.weekDayOfYearMask)  //OfsetAktiveTage.Tage
+                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)  //OfsetAktiveTage.Tage
                   week = int.Parse(stDb.strSubType);
-                else if (nDatentyp == DataType.BI8INVERT)
+                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                 {
                   int commaPos = stDb.strSubType.IndexOf(',');
                   DayOfYearMaskPosIdx = int.Parse(stDb.strSubType.Substring(commaPos + 1));
@@ -612,8 +609,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               // Among items that share one of these SDC numbers, the first one met is only
               // recorded and not written. A later one is written, so the image ends up with the
               // later item's value.
-              if (((a_data[i].parameterFlags & TParameterFlags.noChange) == TParameterFlags.noChange)
-                || ((a_data[i].parameterFlags & TParameterFlags.visible) == TParameterFlags.visible))
+              if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
+                || ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
               {
                 for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                 {
@@ -647,7 +644,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                         {//if a_data[i] not default but value contained in not valid array so use myListTreeItems value
                           if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(SDC))
                           {
-                            if (!((a_data[saParameterIndexArraywerte[j, 1]].parameterFlags & TParameterFlags.visible) == TParameterFlags.visible))
+                            if (!((a_data[saParameterIndexArraywerte[j, 1]].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                               (a_data[saParameterIndexArraywerte[j, 1]]).Value = (a_data[i]).Value;
                           }
                         }
@@ -671,7 +668,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     IEnumerable<ITreeItem> differentValues = sameSdcItems.Where(x => ((ITreeItem)(x as IBaseParameter)).Value != ((ITreeItem)paramToBeCopied).Value);
                     if (differentValues.Count() > 0)
                     {
-                      IEnumerable<ITreeItem> changeableItems = differentValues.Where(s => (s.parameterFlags & ~TParameterFlags.noChange) != 0);
+                      IEnumerable<ITreeItem> changeableItems = differentValues.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
                       try
                       {
                         paramToBeCopied = (IBaseParameter)changeableItems.First();
@@ -684,8 +681,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 }
                 switch (nDatentyp)
                 {
-                  case DataType.UNI8:
-                  case DataType.UNI16:
+                  case DataType.Byte:
+                  case DataType.ByteNoOffset:
                     try
                     {
                       newByte = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue);
@@ -700,7 +697,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                       // During file conversion, an id-6 value of 256..4095 is split. The low byte
                       // is written here and the rest goes to the item with id 8. For example, 300
                       // stores 44 here and sets id 8 to 1.
-                      if ((action == TTV4Action.convertFile) && (paramToBeCopied.id == 6) && (intValue > 255))
+                      if ((action == TTV4Action.LoadFile) && (paramToBeCopied.id == 6) && (intValue > 255))
                       {
                         int highPart = 0;
                         if (intValue >= 4096)
@@ -727,7 +724,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                       Regler.aDatentraegerabbild[stDb.nPos] = newByte;
                     }
                     break;
-                  case DataType.BI8:
+                  case DataType.BitsInByte:
                     // This is the same split as the paired bits. A bit number of 8..15 needs the
                     // 16-bit word at nPos, while 0..7 touches only the byte at nPos. newByte is
                     // shifted without masking, so only 0 or 1 keeps the other bits intact.
@@ -749,7 +746,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                       Regler.aDatentraegerabbild[stDb.nPos] = (byte)(Regler.aDatentraegerabbild[stDb.nPos] | (newByte << wPosIdx));
                     }
                     break;
-                  case DataType.BI8INVERT:
+                  case DataType.ErrMsgCodeFrom2Reg:
                     {
                       // This is the write side of the paired bits. 2 clears both bits, 1 sets
                       // both, and 0 clears the first bit and sets the second. Any other value that
@@ -812,7 +809,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
                       break;
                     }
-                  case DataType.weekDayOfYearMask:  //OfsetaktiveTage.Tag
+                  case DataType.ByteWMZ1ModeOrTariff:  //OfsetaktiveTage.Tag
                     // This keeps the other part of the byte and ORs in the new value. The value is
                     // not masked, so a day count above 127 or a flag other than 0 or 128 spills
                     // into the other part.
@@ -828,13 +825,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     }
                     break;
 
-                  case DataType.UNI16Z:
-                  case DataType.OFFSET: //-    same as UNI16
+                  case DataType.Int16Intel:
+                  case DataType.Int16IntelMDBReg: //-    same as UNI16
                     UInt16 MyWord = Convert.ToUInt16(((ITreeItem)paramToBeCopied).intValue);
                     byte[] aString = BitConverter.GetBytes(MyWord);
                     Array.Copy(aString, 0, Regler.aDatentraegerabbild, stDb.nPos, 2);
                     break;
-                  case DataType.UNI8Z:
+                  case DataType.ByteTemp:
                     int ofs = Convert.ToInt16(((ITreeItem)paramToBeCopied).intValue);
                     // This is the inverse of the UNI8Z read. Values -30..204 are stored as value +
                     // 30, and anything lower is stored as value + 285. For example, -35 is stored
@@ -844,14 +841,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     Regler.aDatentraegerabbild[stDb.nPos] = Convert.ToByte(nVal);
                     break;
 
-                  case DataType.FLOAT:  //same as UNI16/2
+                  case DataType.ByteRoomRef:  //same as UNI16/2
                     doubleData = ((ITreeItem)paramToBeCopied).doubleValue;
                     // Doubled and truncated, not rounded. For example, 22.5 gives 45 and 22.7 also
                     // gives 45. Anything above 127.5 overflows the byte and the item is skipped.
                     int nVa = (int)(doubleData * 2);
                     Regler.aDatentraegerabbild[stDb.nPos] = Convert.ToByte(nVa);
                     break;
-                  case DataType.DATE:    //same as uni16
+                  case DataType.DayOfYear:    //same as uni16
                     // Only the low two bytes of the int from GetDate are copied, little-endian,
                     // which puts the day first and the month second.
                     int wPara = GetDate(((ITreeItem)paramToBeCopied).Value);
@@ -859,7 +856,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     Array.Copy(wParaArr, 0, Regler.aDatentraegerabbild, stDb.nPos, 2);
                     break;
 
-                  case DataType.ASCII:
+                  case DataType.Text:
                     byte[] bufferString = Encoding.ASCII.GetBytes(((ITreeItem)paramToBeCopied).Value);
                     // The text is cut or zero-padded to exactly ByteSize bytes, so a short value
                     // never leaves older characters behind.
@@ -869,7 +866,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                       Regler.aDatentraegerabbild[stDb.nPos + k] = (k < bufferString.Length) ? bufferString[k] : (byte)0;
                     }
                     break;
-                  case DataType.HEX:
+                  case DataType.ByteArray:
                     var hex = ((ITreeItem)paramToBeCopied).Value;
                     var l = hex.Length;
                     // The hex text is padded on the right with '0' up to two characters per byte.
@@ -1111,8 +1108,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       byte newByte = 0;
       switch (nDatentyp)
       {
-        case DataType.UNI8:
-        case DataType.UNI16:
+        case DataType.Byte:
+        case DataType.ByteNoOffset:
           // Text with any hex letter is parsed as hex, anything else as decimal. For example, "1F"
           // gives 31, but "10" gives 10 and not 16.
           if (!(sValue.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) == -1))
@@ -1125,7 +1122,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           }
           Regler.aDatentraegerabbild[dbEntry.nPos] = newByte;
           break;
-        case DataType.BI8:
+        case DataType.BitsInByte:
           int wPosIdx = int.Parse(dbEntry.strSubType);
           int BitMask = 0x1 << wPosIdx;
           if (wPosIdx > 7)
@@ -1146,7 +1143,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (newByte << wPosIdx));
           }
           break;
-        case DataType.weekDayOfYearMask:
+        case DataType.ByteWMZ1ModeOrTariff:
           // negativer Aktivbefehl = 1, positiver Aktivbefehl = 0          
           if (Olda_data.Id == "832")
           {
@@ -1163,14 +1160,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           
           break;
 
-        case DataType.UNI16Z:
-        case DataType.OFFSET: //same as UNI16
+        case DataType.Int16Intel:
+        case DataType.Int16IntelMDBReg: //same as UNI16
           int MyWord = Convert.ToUInt16(sValue);
           byte[] aString = BitConverter.GetBytes(MyWord);
           Array.Copy(aString, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
           break;
 
-        case DataType.UNI8Z:
+        case DataType.ByteTemp:
           // Same offset code as the tree writer. For example, -35 is outside -30..204, so it is
           // stored as -35 + 285 = 250, and 10 is stored as 40.
           int newVal = Convert.ToInt16(sValue);
@@ -1178,19 +1175,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(newValue1);
           break;
 
-        case DataType.FLOAT: //same as UNI16/2
+        case DataType.ByteRoomRef: //same as UNI16/2
           double fVal = Convert.ToDouble(sValue);
           // Stored in half steps and truncated. For example, "22.5" gives 45 and "22.7" also gives
           // 45.
           int myValue1 = (int)(fVal * 2);
           Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(myValue1);
           break;
-        case DataType.DATE:    //same as uni16
+        case DataType.DayOfYear:    //same as uni16
           int wFinalValue = GetDate(sValue);
           byte[] arrTemp = BitConverter.GetBytes(wFinalValue);
           Array.Copy(arrTemp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
           break;
-        case DataType.ASCII:
+        case DataType.Text:
           int wLength = int.Parse(dbEntry.strSubType);
           byte[] bufferString = System.Text.Encoding.ASCII.GetBytes(sValue);
           // The text is cut or zero-padded to exactly wLength bytes, so the next field in the
@@ -1200,7 +1197,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             Regler.aDatentraegerabbild[dbEntry.nPos + k] = (k < bufferString.Length) ? bufferString[k] : (byte)0;
           }
           break;
-        case DataType.HEX:
+        case DataType.ByteArray:
           wLength = int.Parse(dbEntry.strSubType);
           var hex = sValue;
           var l = hex.Length;
@@ -1248,11 +1245,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
           if (stDb.strSubType != "") // fuer alle, die weitere Infos haben => ASCII/Hex, Bit
           {
-            if ((nDatentyp == DataType.HEX) || (nDatentyp == DataType.ASCII))
+            if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
               ByteSize = int.Parse(stDb.strSubType);
-            else if (nDatentyp == DataType.weekDayOfYearMask)  //OfsetAktiveTage.Tage
+            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)  //OfsetAktiveTage.Tage
               week = int.Parse(stDb.strSubType);
-            else if (nDatentyp == DataType.BI8INVERT)
+            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
             {
               int commaPos = stDb.strSubType.IndexOf(',');
               DayOfYearMaskPosIdx = int.Parse(stDb.strSubType.Substring(commaPos + 1));
@@ -1269,13 +1266,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           byte newByte = 0;
           switch (nDatentyp)
           {
-            case DataType.UNI8:
-            case DataType.UNI16:
+            case DataType.Byte:
+            case DataType.ByteNoOffset:
               // A value above 255 or below 0 throws here, and nothing is written.
               newByte = Convert.ToByte(a_data.intValue);
               Regler.aDatentraegerabbild[stDb.nPos] = newByte;
               break;
-            case DataType.BI8:
+            case DataType.BitsInByte:
               if (wPosIdx > 7)
               {
                 int wTempMask = 0;
@@ -1294,7 +1291,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 Regler.aDatentraegerabbild[stDb.nPos] = (byte)(Regler.aDatentraegerabbild[stDb.nPos] | (newByte << wPosIdx));
               }
               break;
-            case DataType.BI8INVERT:
+            case DataType.ErrMsgCodeFrom2Reg:
               {
                 int connectBit1 = 0;
                 int connectBit2 = 0;
@@ -1352,7 +1349,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
                 break;
               }
-            case DataType.weekDayOfYearMask:  //OfsetaktiveTage.Tag
+            case DataType.ByteWMZ1ModeOrTariff:  //OfsetaktiveTage.Tag
               if (week == 1) // Tage
               {
                 Regler.aDatentraegerabbild[stDb.nPos] = (byte)(Regler.aDatentraegerabbild[stDb.nPos] & 0x80);
@@ -1365,37 +1362,37 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               }
               break;
 
-            case DataType.UNI16Z:
-            case DataType.OFFSET: //-    same as UNI16
+            case DataType.Int16Intel:
+            case DataType.Int16IntelMDBReg: //-    same as UNI16
               UInt16 MyWord = Convert.ToUInt16(a_data.intValue);
               byte[] aString = BitConverter.GetBytes(MyWord);
               Array.Copy(aString, 0, Regler.aDatentraegerabbild, stDb.nPos, 2);
               break;
-            case DataType.UNI8Z:
+            case DataType.ByteTemp:
               int ofs = Convert.ToInt16(a_data.intValue);
               int nVal = ((ofs >= -30) && (ofs <= 204)) ? (int)(ofs + 30) : (int)(ofs + 285);
               Regler.aDatentraegerabbild[stDb.nPos] = Convert.ToByte(nVal);
               break;
 
-            case DataType.FLOAT:  //same as UNI16/2
+            case DataType.ByteRoomRef:  //same as UNI16/2
               doubleData = a_data.doubleValue;
               int nVa = (int)(doubleData * 2);
               Regler.aDatentraegerabbild[stDb.nPos] = Convert.ToByte(nVa);
               break;
-            case DataType.DATE:    //same as uni16
+            case DataType.DayOfYear:    //same as uni16
               int wPara = GetDate(a_data.Value);
               byte[] wParaArr = BitConverter.GetBytes(wPara);
               Array.Copy(wParaArr, 0, Regler.aDatentraegerabbild, stDb.nPos, 2);
               break;
 
-            case DataType.ASCII:
+            case DataType.Text:
               byte[] bufferString = Encoding.ASCII.GetBytes(a_data.Value);
               for (int i = 0; i < ByteSize; i++)
               {
                 Regler.aDatentraegerabbild[stDb.nPos + i] = (i < bufferString.Length) ? bufferString[i] : (byte)0;
               }
               break;
-            case DataType.HEX:
+            case DataType.ByteArray:
               var hex = a_data.Value;
               var l = hex.Length;
               for (int i = l; i < ByteSize * 2; ++i)
@@ -1520,11 +1517,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
           if (stCO.bSichtbar == 1)
           {
-            a_data[nix].directoryFlags |= TDirectoryFlags.visible;
+            a_data[nix].directoryFlags |= TDirectoryFlags.FlagVisible;
           }
           else
           {
-            a_data[nix].directoryFlags = a_data[nix].directoryFlags & ~TDirectoryFlags.visible;
+            a_data[nix].directoryFlags = a_data[nix].directoryFlags & ~TDirectoryFlags.FlagVisible;
           }
           nix++;
 
@@ -1538,21 +1535,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           {
             if (stCO.bSichtbar == 1)
             {
-              a_data[nix].parameterFlags |= TParameterFlags.visible;
+              a_data[nix].parameterFlags |= TParameterFlags.FlagVisible;
             }
             else
             {
-              a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.visible;
+              a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagVisible;
             }
 
             FBStruct stFB = stCO.astFBs[d];
             if (stFB.bSichtbar == 1)
             {
-              a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.noChange;
+              a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagHide;
             }
             else
             {
-              a_data[nix].parameterFlags = a_data[nix].parameterFlags | TParameterFlags.noChange;
+              a_data[nix].parameterFlags = a_data[nix].parameterFlags | TParameterFlags.FlagHide;
             }
 
             // Skips the block's own item and the item after it to reach the first parameter.
@@ -1566,14 +1563,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               {
                 if (stCO.bSichtbar == 1)
                 {
-                  a_data[nix].parameterFlags |= TParameterFlags.visible;
+                  a_data[nix].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                  a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.visible;
+                  a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagVisible;
                 }
 
-                a_data[nix++].parameterFlags |= TParameterFlags.noChange;   // if FB is not visible all parameters are readonly
+                a_data[nix++].parameterFlags |= TParameterFlags.FlagHide;   // if FB is not visible all parameters are readonly
               }
               nix++;
             }
@@ -1583,20 +1580,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               {
                 if (stCO.bSichtbar == 1)
                 {
-                  a_data[nix].parameterFlags |= TParameterFlags.visible;
+                  a_data[nix].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                  a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.visible;
+                  a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagVisible;
                 }
 
                 if (stFB.aFBParameterSichtbar[nSDCAddr] == 1)
                 {
-                  a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.noChange;
+                  a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagHide;
                 }
                 else
                 {
-                  a_data[nix].parameterFlags = a_data[nix].parameterFlags | TParameterFlags.noChange;
+                  a_data[nix].parameterFlags = a_data[nix].parameterFlags | TParameterFlags.FlagHide;
                 }
                 nix++;
               }
@@ -1609,13 +1606,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 {
                   for (int i = 0; i < 5; i++)
                   {
-                    a_data[nix].parameterFlags |= TParameterFlags.noChange;
-                    a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.visible;
+                    a_data[nix].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagVisible;
 
-                    if ((a_data[nix].parameterFlags & (TParameterFlags.readOnly | TParameterFlags.hideValue | TParameterFlags.exportImportIgnoreFlag)) != 0)//if RO or hideValue = true
+                    if ((a_data[nix].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)//if RO or hideValue = true
                     {
                       a_data[nix].Value = a_data[nix].defaultValue;
-                      a_data[nix].parameterFlags &= ~(TParameterFlags.readOnly | TParameterFlags.hideValue | TParameterFlags.exportImportIgnoreFlag);
+                      a_data[nix].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                     }
                     nix++;
                   }
@@ -1639,11 +1636,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           PAStruct stPA = stSichtbarkeit.astPAs[c];
           if (stPA.bSichtbar == 1)
           {
-            a_data[nix].directoryFlags |= TDirectoryFlags.visible;
+            a_data[nix].directoryFlags |= TDirectoryFlags.FlagVisible;
           }
           else
           {
-            a_data[nix].directoryFlags = a_data[nix].directoryFlags & ~TDirectoryFlags.visible;
+            a_data[nix].directoryFlags = a_data[nix].directoryFlags & ~TDirectoryFlags.FlagVisible;
           }
           nix++;
 
@@ -1652,7 +1649,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           // The folder of parameter level 5 is always shown, even when its visibility byte is 0.
           if (nInt32Addr == 5)
           {
-            a_data[nix - 1].directoryFlags |= TDirectoryFlags.visible;//Ordner für Konsistenzparameter ist anzuzeigen
+            a_data[nix - 1].directoryFlags |= TDirectoryFlags.FlagVisible;//Ordner für Konsistenzparameter ist anzuzeigen
 
           }
           nix++;
@@ -1664,14 +1661,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             // Otherwise it is locked and hidden.
             if ((stPA.bSichtbar == 1) && (stPA.aPAParameterSichtbar[nSDCAddr] == 1))
             {
-              a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.noChange;
-              a_data[nix].parameterFlags |= TParameterFlags.visible;
+              a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagHide;
+              a_data[nix].parameterFlags |= TParameterFlags.FlagVisible;
             }
             else
             {
-              a_data[nix].parameterFlags |= TParameterFlags.noChange;
-              a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.visible;
-              TParameterFlags myMask = TParameterFlags.hideValue | TParameterFlags.exportImportIgnoreFlag;
+              a_data[nix].parameterFlags |= TParameterFlags.FlagHide;
+              a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagVisible;
+              TParameterFlags myMask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
               if (a_data[nix].name != "PAPARAMETERDUMMY")
               {
                 nDoppelteSDCAddr = int.Parse(a_data[nix].communicationItem);
@@ -1679,13 +1676,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 {
                   if (nDoppelteSDCAddr == aDoppelteSDCEintraegeMitAndererRange[j]) //Wie SDC-Grenxwert, aber ist ein anderer, oder kein Grenzwert
                   {//if double entry
-                    a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.visible;//if is not visible cancel that flag
+                    a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagVisible;//if is not visible cancel that flag
                     // A hidden, read-only duplicate entry is reset to its default, clamped into
                     // min..max, and its readOnly, hideValue and export-ignore flags are cleared.
-                    if ((a_data[nix].parameterFlags & TParameterFlags.readOnly) == TParameterFlags.readOnly)
+                    if ((a_data[nix].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                     {
                       a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~myMask;
-                      a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.readOnly;//if ro cancel that
+                      a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagRangeError;//if ro cancel that
                       a_data[nix].Value = a_data[nix].defaultValue;
                       if (double.Parse(a_data[nix].Value) < a_data[nix].minValue)
                         a_data[nix].doubleValue = a_data[nix].minValue;
@@ -1722,11 +1719,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
         }
         if (NotVisible[b] == 1)
         {
-          a_data[nix].directoryFlags |= TDirectoryFlags.visible;
+          a_data[nix].directoryFlags |= TDirectoryFlags.FlagVisible;
         }
         else
         {
-          a_data[nix].directoryFlags = a_data[nix].directoryFlags & ~TDirectoryFlags.visible;
+          a_data[nix].directoryFlags = a_data[nix].directoryFlags & ~TDirectoryFlags.FlagVisible;
         }
         nix++;
       }
@@ -1748,11 +1745,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
         if (NotVisible[i1] == 1)
         {
 
-          a_data[nix].parameterFlags |= TParameterFlags.visible;
+          a_data[nix].parameterFlags |= TParameterFlags.FlagVisible;
         }
         else
         {
-          a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.visible;
+          a_data[nix].parameterFlags = a_data[nix].parameterFlags & ~TParameterFlags.FlagVisible;
         }
         nix++;
       }
@@ -1802,20 +1799,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       // flags of the group at +8, which is then hidden.
       for (i1 = 0; i1 < 4; i1++)
       {
-        a_data[nix + 12 + i1].parameterFlags |= TParameterFlags.noChange;
-        a_data[nix + 12 + i1].parameterFlags = a_data[nix + 12 + i1].parameterFlags & ~TParameterFlags.visible;
-        a_data[nix + 12 + 4 + i1].parameterFlags |= TParameterFlags.noChange;
-        a_data[nix + 12 + 4 + i1].parameterFlags = a_data[nix + 12 + 4 + i1].parameterFlags & ~TParameterFlags.visible;
+        a_data[nix + 12 + i1].parameterFlags |= TParameterFlags.FlagHide;
+        a_data[nix + 12 + i1].parameterFlags = a_data[nix + 12 + i1].parameterFlags & ~TParameterFlags.FlagVisible;
+        a_data[nix + 12 + 4 + i1].parameterFlags |= TParameterFlags.FlagHide;
+        a_data[nix + 12 + 4 + i1].parameterFlags = a_data[nix + 12 + 4 + i1].parameterFlags & ~TParameterFlags.FlagVisible;
       }
 
       if ((bwmzKonversion) && (bzwmIntervall) && (wmzInhibitTime == 0))
       {
         for (int i = 0; i < 4; i++)
         {
-          a_data[nix + 12 + i].parameterFlags |= TParameterFlags.noChange;
-          a_data[nix + 12 + i].parameterFlags = a_data[nix + 12 + i].parameterFlags & ~TParameterFlags.visible;
-          a_data[nix + 12 + 4 + i].parameterFlags |= TParameterFlags.noChange;
-          a_data[nix + 12 + 4 + i].parameterFlags = a_data[nix + 12 + 4 + i].parameterFlags & ~TParameterFlags.visible;
+          a_data[nix + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+          a_data[nix + 12 + i].parameterFlags = a_data[nix + 12 + i].parameterFlags & ~TParameterFlags.FlagVisible;
+          a_data[nix + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+          a_data[nix + 12 + 4 + i].parameterFlags = a_data[nix + 12 + 4 + i].parameterFlags & ~TParameterFlags.FlagVisible;
         }
       }
 
@@ -1824,10 +1821,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
         for (int i = 0; i < 4; i++)
         {
           a_data[nix + 12 + i].parameterFlags = a_data[nix + 8 + i].parameterFlags;
-          a_data[nix + 8 + i].parameterFlags |= TParameterFlags.noChange;
-          a_data[nix + 8 + i].parameterFlags = a_data[nix + 8 + i].parameterFlags & ~TParameterFlags.visible;
-          a_data[nix + 12 + 4 + i].parameterFlags |= TParameterFlags.noChange;
-          a_data[nix + 12 + 4 + i].parameterFlags = a_data[nix + 12 + 4 + i].parameterFlags & ~TParameterFlags.visible;
+          a_data[nix + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+          a_data[nix + 8 + i].parameterFlags = a_data[nix + 8 + i].parameterFlags & ~TParameterFlags.FlagVisible;
+          a_data[nix + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+          a_data[nix + 12 + 4 + i].parameterFlags = a_data[nix + 12 + 4 + i].parameterFlags & ~TParameterFlags.FlagVisible;
         }
       }
       // This check comes last, so if it also applies, group +16 takes group +8's flags and group
@@ -1837,10 +1834,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
         for (int i = 0; i < 4; i++)
         {
           a_data[nix + 12 + 4 + i].parameterFlags = a_data[nix + 8 + i].parameterFlags;
-          a_data[nix + 8 + i].parameterFlags |= TParameterFlags.noChange;
-          a_data[nix + 8 + i].parameterFlags = a_data[nix + 8 + i].parameterFlags & ~TParameterFlags.visible;
-          a_data[nix + 12 + i].parameterFlags |= TParameterFlags.noChange;
-          a_data[nix + 12 + i].parameterFlags = a_data[nix + 12 + i].parameterFlags & ~TParameterFlags.visible;
+          a_data[nix + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+          a_data[nix + 8 + i].parameterFlags = a_data[nix + 8 + i].parameterFlags & ~TParameterFlags.FlagVisible;
+          a_data[nix + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+          a_data[nix + 12 + i].parameterFlags = a_data[nix + 12 + i].parameterFlags & ~TParameterFlags.FlagVisible;
         }
       }
     }
@@ -1856,15 +1853,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       try
       {
         int nSDCAddr = int.Parse(a_data[ni].communicationItem);
-        TParameterFlags myMask = TParameterFlags.hideValue | TParameterFlags.exportImportIgnoreFlag;
+        TParameterFlags myMask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
         for (int j = 0; j < aSDCEintraegeFBParameterOhneRangeError.Length; j++)
         {
           if (nSDCAddr == aSDCEintraegeFBParameterOhneRangeError[j]) //Wie SDC-Grenxwert, aber ist ein anderer, oder kein Grenzwert
           {//if double entry
-            if ((a_data[ni].parameterFlags & TParameterFlags.readOnly) == TParameterFlags.readOnly)
+            if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
             {
               a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~myMask;
-              a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.readOnly;
+              a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~TParameterFlags.FlagRangeError;
             }
           }
         }
@@ -1887,7 +1884,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       if (database.currentMainTable.sdcCurrentProtocolIndex == -1)
       {
         TTV4Action action = (database.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-        if (action == TTV4Action.deviceToFile)
+        if (action == TTV4Action.Convert)
         {
           //Replacements des Datentraegerabbilds bei Geraetedatei->tv4 Konvertierung
           Replacements = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
@@ -1932,11 +1929,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
               if (stDb.strSubType != "") // fuer alle, die weitere Infos haben => ASCII/Hex, Bit
               {
-                if ((nDatentyp == DataType.HEX) || (nDatentyp == DataType.ASCII))
+                if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                   ByteSize = int.Parse(stDb.strSubType);
-                else if (nDatentyp == DataType.weekDayOfYearMask)  //OfsetAktiveTage.Tage
+                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)  //OfsetAktiveTage.Tage
                   week = int.Parse(stDb.strSubType);
-                else if (nDatentyp == DataType.BI8INVERT)
+                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                 {
                   wPosIdx = stDb.strSubType.IndexOf(',');
                   DayOfYearMaskPosIdx = int.Parse(stDb.strSubType.Substring(wPosIdx + 1));
@@ -1952,15 +1949,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               short myDouble = 0;
               switch (nDatentyp)
               {
-                case DataType.UNI8:
-                case DataType.UNI16:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                   dcDefaults[(a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[stDb.nPos].ToString();
                   break;
-                case DataType.BI8:
+                case DataType.BitsInByte:
                   myDouble = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
                   dcDefaults[(a_data[i] as IBaseParameter).id] = myDouble.ToString();
                   break;
-                case DataType.BI8INVERT:
+                case DataType.ErrMsgCodeFrom2Reg:
                   {
                     myDouble = 0;
                     short tmp = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
@@ -1973,7 +1970,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     myDouble.ToString();
                     break;
                   }
-                case DataType.weekDayOfYearMask:   //OfsetaktiveTage.Tag
+                case DataType.ByteWMZ1ModeOrTariff:   //OfsetaktiveTage.Tag
                   {
                     if (week == 1)//Tage
                       dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stDb.nPos] & 0x7F).ToString();
@@ -1981,36 +1978,36 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                       dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stDb.nPos] & 0x80).ToString();
                   }
                   break;
-                case DataType.UNI16Z:
-                case DataType.OFFSET: //same as UNI16
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg: //same as UNI16
                   int data = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDb.nPos);
                   dcDefaults[(a_data[i] as IBaseParameter).id] = data.ToString();
                   break;
-                case DataType.UNI8Z:
+                case DataType.ByteTemp:
                   int ofs = Regler.aDatentraegerabbild[stDb.nPos];
                   // Same UNI8Z decoding as ParameterWerteAuslesen. For example, byte 250 gives
                   // -35.
                   data = ((ofs >= 0) && (ofs <= 234)) ? (ofs - 30) : (ofs - 285);
                   dcDefaults[(a_data[i] as IBaseParameter).id] = data.ToString();
                   break;
-                case DataType.FLOAT: //same as UNI16/2
+                case DataType.ByteRoomRef: //same as UNI16/2
                   doubleData = Regler.aDatentraegerabbild[stDb.nPos] / 2.0;
                   dcDefaults[(a_data[i] as IBaseParameter).id] = doubleData.ToString();
                   break;
 
-                case DataType.DATE:  //  same as uni16
+                case DataType.DayOfYear:  //  same as uni16
                   data = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDb.nPos);
                   string strDatePar = "";
                   SetDayOfYear((int)((data >> 8) & 0x00FF), (int)(data & 0x00FF), ref strDatePar);
                   dcDefaults[(a_data[i] as IBaseParameter).id] = strDatePar;
                   break;
 
-                case DataType.ASCII: //bei Datentyp 15 im sdc-Eintrag wird subType die Buchstaben mitgeliefert
+                case DataType.Text: //bei Datentyp 15 im sdc-Eintrag wird subType die Buchstaben mitgeliefert
                   string strAscii = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stDb.nPos, ByteSize).Trim(new char[] { '\0' });
                   dcDefaults[(a_data[i] as IBaseParameter).id] = strAscii;
                   break;
 
-                case DataType.HEX:  //bei Datentyp 16 im sdc-Eintrag wird subType auch die Buchstaben mitgeliefert
+                case DataType.ByteArray:  //bei Datentyp 16 im sdc-Eintrag wird subType auch die Buchstaben mitgeliefert
                   StringBuilder dataString = new StringBuilder(ByteSize * 2);
                   for (int k = 0; k < ByteSize; k++)
                   {

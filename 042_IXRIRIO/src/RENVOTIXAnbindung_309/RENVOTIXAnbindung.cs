@@ -7,8 +7,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using TrovisDllGemeinsameKlassen;
-using TV55XX_GlobalsDLL;
-using Trovis5573_Globals_DLL;
 using IXRIRIO.Trovis5573_TV4;
 
 namespace IXRIRIO.RENVOTIXAnbindung_309
@@ -180,8 +178,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             byte[] bValueBuffer; Int32 strLengh;
             switch (nDatentyp)
             {
-                case DataType.Char:
-                case DataType.UChar:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // The string is parsed as hexadecimal only if it contains a letter from a to
                     // f. This means "12" is stored as decimal 12, not as 0x12.
                     if (sValue.IndexOfAny("abcdefABCDEF".ToCharArray()) == -1)
@@ -194,7 +192,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = bWert;
                     break;
-                case DataType.Bit_UInt16:
+                case DataType.BitsInByte:
                     int nBitNr = Int32.Parse(dbEntry.strSubType);
                     int nBitValue = (1 << nBitNr);
 
@@ -222,7 +220,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (bWert << nBitNr));
                     }
                     break;
-                case DataType.Bit_Char:
+                case DataType.ByteWMZ1ModeOrTariff:
                     // Only IDs 832 and 856 are handled for this type. 832 keeps bit 7 and ORs the
                     // value into the lower bits. 856 keeps the lower seven bits and ORs the value
                     // in. Any other ID leaves the byte unchanged.
@@ -237,13 +235,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)((Regler.aDatentraegerabbild[dbEntry.nPos]) | (Convert.ToByte(sValue)));
                     }
                     break;
-                case DataType.Int16:
-                case DataType.Life:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     iWert = Convert.ToUInt16(sValue);
                     baWert = BitConverter.GetBytes(iWert);
                     Array.Copy(baWert, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.Temp:
+                case DataType.ByteTemp:
                     iWert = Convert.ToInt16(sValue);
                     // Temperatures are stored in one byte with an offset. Values from -30 to 204
                     // map to bytes 0 to 234 (for example 20 becomes 50). Any other value gets 285
@@ -252,16 +250,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     nBytePositions = (-30 <= iWert && iWert <= 204) ? iWert + 30 : iWert + 285;
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nBytePositions);
                     break;
-                case DataType.Half:
+                case DataType.ByteRoomRef:
                     dWert = Convert.ToDouble(sValue);
                     nBytePositions = (int)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nBytePositions);
                     break;
-                case DataType.MyDate:
+                case DataType.DayOfYear:
                     nBytePositions = GetDate(sValue);
                     Array.Copy(BitConverter.GetBytes(nBytePositions), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.FeldASCII:
+                case DataType.Text:
                     strLengh = Int32.Parse(dbEntry.strSubType);
                     // Exactly strSubType bytes are written. Shorter text is zero-filled, and
                     // longer text is truncated without a terminator.
@@ -269,7 +267,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     for (int i = 0; i < strLengh; i++)
                         Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < bValueBuffer.Length) ? bValueBuffer[i] : (byte)0;
                     break;
-                case DataType.FeldBYTE:
+                case DataType.ByteArray:
                     strLengh = Int32.Parse(dbEntry.strSubType);
                     int iWertLength = sValue.Length;
                     string strWert = sValue;
@@ -281,17 +279,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     for (int i = 0; i < strLengh; i++)
                         Regler.aDatentraegerabbild[dbEntry.nPos + i] = Convert.ToByte(strWert.Substring(i * 2, 2), 16);
                     break;
-                case DataType.BerechnungsCodeUINT16:
+                case DataType.Int16IntelElement:
                     break;
-                case DataType.BerechnungsCodeUINT8:
+                case DataType.Int16IntelMDBSollIst:
                     break;
-                case DataType.Bit_UCHAR:
+                case DataType.ArrayOf12Bytes:
                     break;
-                case DataType.Bit_UINT8_I_PAKET:
+                case DataType.CoilByte:
                     break;
-                case DataType.Bit_Int16:
+                case DataType.ErrMsgCodeFrom2Reg:
                     break;
-                case DataType.Bit_UInt16_I_PAKET:
+                case DataType.Int16IntelMDBRegArray:
                     break;
                 default:
                     break;
@@ -469,7 +467,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             // On a read action, parameters with no communication item can still be mapped. The
             // mapping comes from a dictionary that another part of the application placed in the
             // AppDomain under "convertParameters".
-            if ((btData != null) && (nAction == TTV4Action.readData))
+            if ((btData != null) && (nAction == TTV4Action.Convert))
             {
                 myDictionaryFromDataBaseFile = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -525,15 +523,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             // number.
                             if (db_Entry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.FeldBYTE || nDatentyp == DataType.FeldASCII)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     nStrLength = Int32.Parse(db_Entry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bit_Char)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nBitPos = Int32.Parse(db_Entry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bit_Int16)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // Bit_Int16 subtypes have the form "bit,pos". For example,
                                     // "3,120" means bit 3, with the partner bit in the word at
@@ -554,15 +552,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             Int32 nWert = 0;
                             switch (nDatentyp)
                             {
-                                case DataType.Char:
-                                case DataType.UChar:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     a_data[j].Value = (Regler.aDatentraegerabbild[db_Entry.nPos]).ToString();
                                     break;
-                                case DataType.Bit_UInt16:
+                                case DataType.BitsInByte:
                                     nWert = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, db_Entry.nPos) & nBitValue) >> nBitNr);
                                     a_data[j].Value = nWert.ToString();
                                     break;
-                                case DataType.Bit_Int16:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nWert = 0;
                                     // The state is spread over two words. If the partner bit is
                                     // clear, the value is 2 (SPP_Ein). Otherwise it is the primary
@@ -580,7 +578,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     }
                                     a_data[j].Value = nWert.ToString();
                                     break;
-                                case DataType.Bit_Char:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Selector 1 reads the lower seven bits. Any other selector
                                     // returns bit 7 as 0 or 128, not as 0 or 1.
                                     if (nBitPos == 1)
@@ -592,12 +590,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                         a_data[j].Value = ((Regler.aDatentraegerabbild[db_Entry.nPos]) & (0x80)).ToString();
                                     }
                                     break;
-                                case DataType.Int16:
-                                case DataType.Life:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, db_Entry.nPos);
                                     a_data[j].Value = nWert.ToString();
                                     break;
-                                case DataType.Temp:
+                                case DataType.ByteTemp:
                                     nBitPos = (Regler.aDatentraegerabbild[db_Entry.nPos]);
                                     // This is the inverse of the write-side temperature offset.
                                     // Bytes 0 to 234 give -30 to 204, and the remaining bytes 235
@@ -605,24 +603,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     nWert = (0 <= nBitPos && nBitPos <= 234) ? nBitPos - 30 : nBitPos - 285;
                                     a_data[j].Value = nWert.ToString();
                                     break;
-                                case DataType.Half:
+                                case DataType.ByteRoomRef:
                                     // Half-steps are stored doubled, so byte 43 reads as 21.5.
                                     dWert = ((Regler.aDatentraegerabbild[db_Entry.nPos]) / 2.0);
                                     a_data[j].Value = dWert.ToString();
                                     break;
-                                case DataType.MyDate:
+                                case DataType.DayOfYear:
                                     nWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, db_Entry.nPos);
                                     string strDatum = "";
                                     SetDayOfYear(((nWert >> 8) & 255), (nWert & 255), ref strDatum);
                                     a_data[j].Value = strDatum;
                                     break;
-                                case DataType.FeldASCII:
+                                case DataType.Text:
                                     // The field is read with a fixed length, and trailing zero
                                     // padding is removed.
                                     string strASCII = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db_Entry.nPos, nStrLength).Trim('\0');
                                     a_data[j].Value = strASCII;
                                     break;
-                                case DataType.FeldBYTE:
+                                case DataType.ByteArray:
                                     StringBuilder str = new StringBuilder(nStrLength * 2);
 
                                     for (var idx = 0; idx < nStrLength; idx++)
@@ -635,15 +633,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     }
                                     a_data[j].Value = str.ToString();
                                     break;
-                                case DataType.BerechnungsCodeUINT16:
+                                case DataType.Int16IntelElement:
                                     break;
-                                case DataType.BerechnungsCodeUINT8:
+                                case DataType.Int16IntelMDBSollIst:
                                     break;
-                                case DataType.Bit_UCHAR:
+                                case DataType.ArrayOf12Bytes:
                                     break;
-                                case DataType.Bit_UINT8_I_PAKET:
+                                case DataType.CoilByte:
                                     break;
-                                case DataType.Bit_UInt16_I_PAKET:
+                                case DataType.Int16IntelMDBRegArray:
                                     break;
                                 default:
                                     break;
@@ -696,15 +694,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             int nDoppelteSDCEigenschaft = 99999;
                             if (db_Entry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.FeldBYTE || nDatentyp == DataType.FeldASCII)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     nStrLength = Int32.Parse(db_Entry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bit_Char)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     bitNr2 = Int32.Parse(db_Entry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bit_Int16)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nKommaPos = db_Entry.strSubType.IndexOf(',');
                                     nDoppelteSDCEigenschaft = Int32.Parse(db_Entry.strSubType.Substring(nKommaPos + 1));
@@ -730,7 +728,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             // skipped. When a later one is found, it is converted. If the values
                             // differ, it either takes the first item's value or copies its own
                             // value across.
-                            if (((TParameterFlags)a_data[j].parameterFlags).HasFlag(TParameterFlags.TupdateableFalse) || ((TParameterFlags)a_data[j].parameterFlags).HasFlag(TParameterFlags.TenableDisplayedFalse))
+                            if (((TParameterFlags)a_data[j].parameterFlags).HasFlag(TParameterFlags.FlagHide) || ((TParameterFlags)a_data[j].parameterFlags).HasFlag(TParameterFlags.FlagVisible))
                             {
                                 for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                 {
@@ -764,7 +762,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                                 {
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nMainNum))
                                                     {
-                                                        if (!((((TParameterFlags)a_data[doppelteSDCEintraegeMitUnterschiedlichenWerten[i, 1]].parameterFlags).HasFlag(TParameterFlags.TenableDisplayedFalse))))
+                                                        if (!((((TParameterFlags)a_data[doppelteSDCEintraegeMitUnterschiedlichenWerten[i, 1]].parameterFlags).HasFlag(TParameterFlags.FlagVisible))))
                                                             a_data[doppelteSDCEintraegeMitUnterschiedlichenWerten[i, 1]].Value = a_data[j].Value;
                                                     }
                                                 }
@@ -792,7 +790,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                         int numOfAllItemsWithSameCommunicationItemAndDifferentValues = allItemsWithSameCommunicationItemAndDifferentValues.Count();
                                         if (numOfAllItemsWithSameCommunicationItemAndDifferentValues > 0)
                                         {
-                                            var allItemsWithSameCommunicationItemAndWritingPermissions = allItemsWithSameCommunicationItemAndDifferentValues.Where(s => (((TParameterFlags)(s.parameterFlags)) & (~TParameterFlags.TupdateableFalse)) != 0);
+                                            var allItemsWithSameCommunicationItemAndWritingPermissions = allItemsWithSameCommunicationItemAndDifferentValues.Where(s => (((TParameterFlags)(s.parameterFlags)) & (~TParameterFlags.FlagHide)) != 0);
                                             var numOfallItemsWithSameCommunicationItemAndWritingPermissions = allItemsWithSameCommunicationItemAndWritingPermissions.Count();
                                             try
                                             {
@@ -807,8 +805,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
 
                                 switch (nDatentyp)
                                 {
-                                    case DataType.Char:
-                                    case DataType.UChar:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         // Values that do not fit in a byte throw
                                         // OverflowException. The handler writes whatever bWert
                                         // holds at that point.
@@ -820,7 +818,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                         catch (OverflowException)
                                         {
                                             //**V4.76 Hack for parameter ATGZon
-                                            if ((nAction == TTV4Action.writeData) && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
+                                            if ((nAction == TTV4Action.LoadFile) && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int MWert = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
@@ -842,7 +840,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                             Regler.aDatentraegerabbild[db_Entry.nPos] = bWert;
                                         }
                                         break;
-                                    case DataType.Bit_UInt16:
+                                    case DataType.BitsInByte:
                                         if (nBitNr > 7)
                                         {
                                             int nBitPos = 0;
@@ -864,7 +862,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                             Regler.aDatentraegerabbild[db_Entry.nPos] = (byte)(Regler.aDatentraegerabbild[db_Entry.nPos] | (bWert << nBitNr));
                                         }
                                         break;
-                                    case DataType.Bit_Int16:
+                                    case DataType.ErrMsgCodeFrom2Reg:
 
                                         int nBitPos0, nBitPos1;
                                         nBitPos0 = 0;
@@ -926,7 +924,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
 
                                         }
                                         break;
-                                    case DataType.Bit_Char:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         // Selector 1 keeps bit 7 and ORs the value in. Otherwise
                                         // the lower seven bits are kept. The OR does not clear old
                                         // value bits.
@@ -941,8 +939,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                             Regler.aDatentraegerabbild[db_Entry.nPos] = (byte)(Regler.aDatentraegerabbild[db_Entry.nPos] | (Convert.ToByte(paramToBeCopied.intValue)));
                                         }
                                         break;
-                                    case DataType.Int16:
-                                    case DataType.Life:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         // The value is stored little-endian in two bytes. It must
                                         // be between 0 and 65535, or Convert throws and the item
                                         // is skipped.
@@ -950,30 +948,30 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                         baWert = BitConverter.GetBytes(iWert);
                                         Array.Copy(baWert, 0, Regler.aDatentraegerabbild, db_Entry.nPos, 2);
                                         break;
-                                    case DataType.Temp:
+                                    case DataType.ByteTemp:
                                         iWert = Convert.ToInt16(paramToBeCopied.intValue);
                                         nBytePositions = (-30 <= iWert && iWert <= 204) ? iWert + 30 : iWert + 285;
                                         Regler.aDatentraegerabbild[db_Entry.nPos] = Convert.ToByte(nBytePositions);
                                         break;
-                                    case DataType.Half:
+                                    case DataType.ByteRoomRef:
                                         dWert = paramToBeCopied.doubleValue;
                                         // The value is doubled and truncated, so 21.5 becomes 43
                                         // and 21.7 also becomes 43.
                                         nBytePositions = (int)(dWert * 2);
                                         Regler.aDatentraegerabbild[db_Entry.nPos] = Convert.ToByte(nBytePositions);
                                         break;
-                                    case DataType.MyDate:
+                                    case DataType.DayOfYear:
                                         // The day-of-year string is converted into the month/day
                                         // word described at GetDate.
                                         nBytePositions = GetDate(paramToBeCopied.Value);
                                         Array.Copy(BitConverter.GetBytes(nBytePositions), 0, Regler.aDatentraegerabbild, db_Entry.nPos, 2);
                                         break;
-                                    case DataType.FeldASCII:
+                                    case DataType.Text:
                                         byte[] bValueBuffer = Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                         for (int i1 = 0; i1 < nStrLength; i1++)
                                             Regler.aDatentraegerabbild[db_Entry.nPos + i1] = (i1 < bValueBuffer.Length) ? bValueBuffer[i1] : (byte)0;
                                         break;
-                                    case DataType.FeldBYTE:
+                                    case DataType.ByteArray:
                                         iByteLength = paramToBeCopied.Value.Length;
                                         string strWert = paramToBeCopied.Value;
                                         for (int i = iByteLength; i < nStrLength * 2; i++)
@@ -981,15 +979,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                         for (int i = 0; i < nStrLength; i++)
                                             Regler.aDatentraegerabbild[db_Entry.nPos + i] = Convert.ToByte(strWert.Substring(i * 2, 2), 16);
                                         break;
-                                    case DataType.BerechnungsCodeUINT16:
+                                    case DataType.Int16IntelElement:
                                         break;
-                                    case DataType.BerechnungsCodeUINT8:
+                                    case DataType.Int16IntelMDBSollIst:
                                         break;
-                                    case DataType.Bit_UCHAR:
+                                    case DataType.ArrayOf12Bytes:
                                         break;
-                                    case DataType.Bit_UINT8_I_PAKET:
+                                    case DataType.CoilByte:
                                         break;
-                                    case DataType.Bit_UInt16_I_PAKET:
+                                    case DataType.Int16IntelMDBRegArray:
                                         break;
                                     default:
                                         break;
@@ -1223,15 +1221,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     int nDoppelteSDCEigenschaft = 99999;
                     if (db_Entry.strSubType != "")
                     {
-                        if (nDatentyp == DataType.FeldBYTE || nDatentyp == DataType.FeldASCII)
+                        if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                         {
                             nStrLength = Int32.Parse(db_Entry.strSubType);
                         }
-                        else if (nDatentyp == DataType.Bit_Char)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nBitPos = Int32.Parse(db_Entry.strSubType);
                         }
-                        else if (nDatentyp == DataType.Bit_Int16)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nKommaPos = db_Entry.strSubType.IndexOf(',');
                             nDoppelteSDCEigenschaft = Int32.Parse(db_Entry.strSubType.Substring(nKommaPos + 1));
@@ -1255,12 +1253,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.Char:
-                            case DataType.UChar:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 bWert = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[db_Entry.nPos] = bWert;
                                 break;
-                            case DataType.Bit_UInt16:
+                            case DataType.BitsInByte:
                                 if (nBitNr > 7)
                                 {
                                     int nBitPos1 = 0;
@@ -1282,7 +1280,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     Regler.aDatentraegerabbild[db_Entry.nPos] = (byte)(Regler.aDatentraegerabbild[db_Entry.nPos] | (bWert << nBitNr));
                                 }
                                 break;
-                            case DataType.Bit_Int16:
+                            case DataType.ErrMsgCodeFrom2Reg:
 
                                 int nBitPos0, nBitPos11;
                                 nBitPos0 = 0;
@@ -1337,7 +1335,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
 
                                 }
                                 break;
-                            case DataType.Bit_Char:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 // Here the Bit_Char selector comes from nBitPos. The bit
                                 // manipulation is the same as in the bulk copy.
                                 if (nBitPos == 1)
@@ -1351,32 +1349,32 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     Regler.aDatentraegerabbild[db_Entry.nPos] = (byte)(Regler.aDatentraegerabbild[db_Entry.nPos] | (Convert.ToByte(a_data.intValue)));
                                 }
                                 break;
-                            case DataType.Int16:
-                            case DataType.Life:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 iWert = Convert.ToUInt16(a_data.intValue);
                                 baWert = BitConverter.GetBytes(iWert);
                                 Array.Copy(baWert, 0, Regler.aDatentraegerabbild, db_Entry.nPos, 2);
                                 break;
-                            case DataType.Temp:
+                            case DataType.ByteTemp:
                                 iWert = Convert.ToInt16(a_data.intValue);
                                 nBytePositions = (-30 <= iWert && iWert <= 204) ? iWert + 30 : iWert + 285;
                                 Regler.aDatentraegerabbild[db_Entry.nPos] = Convert.ToByte(nBytePositions);
                                 break;
-                            case DataType.Half:
+                            case DataType.ByteRoomRef:
                                 dWert = a_data.doubleValue;
                                 nBytePositions = (int)(dWert * 2);
                                 Regler.aDatentraegerabbild[db_Entry.nPos] = Convert.ToByte(nBytePositions);
                                 break;
-                            case DataType.MyDate:
+                            case DataType.DayOfYear:
                                 nBytePositions = GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes(nBytePositions), 0, Regler.aDatentraegerabbild, db_Entry.nPos, 2);
                                 break;
-                            case DataType.FeldASCII:
+                            case DataType.Text:
                                 byte[] bValueBuffer = Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < nStrLength; i++)
                                     Regler.aDatentraegerabbild[db_Entry.nPos + i] = (i < bValueBuffer.Length) ? bValueBuffer[i] : (byte)0;
                                 break;
-                            case DataType.FeldBYTE:
+                            case DataType.ByteArray:
                                 iByteLength = a_data.Value.Length;
                                 string strWert = a_data.Value;
                                 for (int i = iByteLength; i < nStrLength * 2; i++)
@@ -1384,15 +1382,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                 for (int i = 0; i < nStrLength; i++)
                                     Regler.aDatentraegerabbild[db_Entry.nPos + i] = Convert.ToByte(strWert.Substring(i * 2, 2), 16);
                                 break;
-                            case DataType.BerechnungsCodeUINT16:
+                            case DataType.Int16IntelElement:
                                 break;
-                            case DataType.BerechnungsCodeUINT8:
+                            case DataType.Int16IntelMDBSollIst:
                                 break;
-                            case DataType.Bit_UCHAR:
+                            case DataType.ArrayOf12Bytes:
                                 break;
-                            case DataType.Bit_UINT8_I_PAKET:
+                            case DataType.CoilByte:
                                 break;
-                            case DataType.Bit_UInt16_I_PAKET:
+                            case DataType.Int16IntelMDBRegArray:
                                 break;
                             default:
                                 break;
@@ -1507,11 +1505,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                         // A bSichtbar value of 1 sets TenableDisplayedFalse, and any other value
                         // clears it. The folder entry comes first, then an item whose name must
                         // parse as an integer, and then the function blocks.
-                        a_data[iReihenfolgeNow].directoryFlags |= TDirectoryFlags.TenableDisplayedFalse;
+                        a_data[iReihenfolgeNow].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[iReihenfolgeNow].directoryFlags &= ~TDirectoryFlags.TenableDisplayedFalse;
+                        a_data[iReihenfolgeNow].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     iReihenfolgeNow++;
@@ -1524,20 +1522,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     {
                         if (stCOs.bSichtbar == 1)
                         {
-                            a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
+                            a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TenableDisplayedFalse;
+                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                         FBStruct stFBs = stCOs.astFBs[j];
                         if (stFBs.bSichtbar == 1)
                         {
-                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagBitUnused;
+                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                         else
                         {
-                            a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TupdateableFalse;
+                            a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagHide;
                         }
 
                         // Each function block takes two tree items before its parameters.
@@ -1553,13 +1551,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             {
                                 if (stCOs.bSichtbar == 1)
                                 {
-                                    a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
+                                    a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TenableDisplayedFalse;
+                                    a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
-                                a_data[iReihenfolgeNow++].parameterFlags |= TParameterFlags.TupdateableFalse;
+                                a_data[iReihenfolgeNow++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             iReihenfolgeNow++;
                         }
@@ -1572,11 +1570,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                 {
                                     if (stCOs.bSichtbar == 1)
                                     {
-                                        a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
+                                        a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagVisible;
                                     }
                                     else
                                     {
-                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TenableDisplayedFalse;
+                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
                                     }
 
                                     // A parameter counts as enabled only when both the block flag
@@ -1584,15 +1582,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     // made updateable.
                                     if (stFBs.bSichtbar == 1 && stFBs.aFBParameterSichtbar[k] == 1)
                                     {
-                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TupdateableFalse;
-                                        a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
+                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagHide;
+                                        a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagVisible;
                                     }
                                     else
                                     {
-                                        a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TupdateableFalse;
-                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TenableDisplayedFalse;
+                                        a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagHide;
+                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                                        TParameterFlags dontChangeOrSendFlag = TParameterFlags.TenableDisplayedFalse | TParameterFlags.TpreventAutoGetOrSend;
+                                        TParameterFlags dontChangeOrSendFlag = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                                         if (a_data[iReihenfolgeNow].name != "PAPARAMETERDUMMY")
                                         {
                                             nSDCNumber = int.Parse(a_data[iReihenfolgeNow].communicationItem);
@@ -1606,11 +1604,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                             {
                                                 if (nSDCNumber == aDoppelteSDCEintraegeMitAndererRange[kk])
                                                 {
-                                                    a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TenableDisplayedFalse;
-                                                    if (((TParameterFlags)a_data[iReihenfolgeNow].parameterFlags).HasFlag(TParameterFlags.TuserWriteFalse))
+                                                    a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                                    if (((TParameterFlags)a_data[iReihenfolgeNow].parameterFlags).HasFlag(TParameterFlags.FlagRangeError))
                                                     {
                                                         a_data[iReihenfolgeNow].parameterFlags &= ~(dontChangeOrSendFlag);
-                                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TupdateableFalse;
+                                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                                         a_data[iReihenfolgeNow].Value = a_data[iReihenfolgeNow].defaultValue;
                                                         if (double.Parse(a_data[iReihenfolgeNow].Value) < a_data[iReihenfolgeNow].minValue)
                                                             a_data[iReihenfolgeNow].doubleValue = a_data[iReihenfolgeNow].minValue;
@@ -1650,20 +1648,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     PAStruct stPAs = Sicht.astPAs[i];
                     if (stPAs.bSichtbar == 1)
                     {
-                        a_data[iReihenfolgeNow].directoryFlags |= TDirectoryFlags.TenableDisplayedFalse;
+                        a_data[iReihenfolgeNow].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[iReihenfolgeNow].directoryFlags &= ~TDirectoryFlags.TenableDisplayedFalse;
+                        a_data[iReihenfolgeNow].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     iReihenfolgeNow++;
                     iReihenfolge = System.Convert.ToInt32(a_data[iReihenfolgeNow].name);
-                    // Folders whose following item is the Timer type are always hidden, whatever
-                    // their own flag says.
-                    if (iReihenfolge == (int)TreeItemTypes.Timer)
+                    // Folders whose following item is 5 are always shown, whatever their own flag
+                    // says.
+                    if (iReihenfolge == 5)
                     {
-                        a_data[iReihenfolgeNow - 1].directoryFlags |= TDirectoryFlags.TenableDisplayedFalse;
+                        a_data[iReihenfolgeNow - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
 
                     iReihenfolgeNow++;
@@ -1674,14 +1672,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                         // and the per-parameter flag must be 1.
                         if ((stPAs.bSichtbar == 1) && (stPAs.aPAParameterSichtbar[j] == 1))
                         {
-                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TupdateableFalse;
-                            a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
+                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TupdateableFalse;
-                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TenableDisplayedFalse;
-                            TParameterFlags dontChangeOrSendFlag = TParameterFlags.FlagBitUnused | TParameterFlags.TenableDisplayedFalse;
+                            a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            TParameterFlags dontChangeOrSendFlag = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                             if (a_data[iReihenfolgeNow].name != "PAPARAMETERDUMMY")
                             {
@@ -1690,11 +1688,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                 {
                                     if (nSDCNumber == aDoppelteSDCEintraegeMitAndererRange[idx])
                                     {
-                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TenableDisplayedFalse;
-                                        if (((TParameterFlags)a_data[iReihenfolgeNow].parameterFlags).HasFlag(TParameterFlags.FlagBitUnused))
+                                        a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if (((TParameterFlags)a_data[iReihenfolgeNow].parameterFlags).HasFlag(TParameterFlags.FlagRangeError))
                                         {
                                             a_data[iReihenfolgeNow].parameterFlags &= ~(dontChangeOrSendFlag);
-                                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagBitUnused;
+                                            a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[iReihenfolgeNow].Value = a_data[iReihenfolgeNow].defaultValue;
                                             if (double.Parse(a_data[iReihenfolgeNow].Value) < a_data[iReihenfolgeNow].minValue)
                                                 a_data[iReihenfolgeNow].doubleValue = a_data[iReihenfolgeNow].minValue;
@@ -1726,11 +1724,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                 }
                 if (baZeitprogramme[j] == 1)
                 {
-                    a_data[iReihenfolgeNow].directoryFlags |= TDirectoryFlags.TenableDisplayedFalse;
+                    a_data[iReihenfolgeNow].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[iReihenfolgeNow].directoryFlags &= ~TDirectoryFlags.TenableDisplayedFalse;
+                    a_data[iReihenfolgeNow].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 iReihenfolgeNow++;
 
@@ -1748,11 +1746,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             {
                 if (baHandbetrieb[i] == 1)
                 {
-                    a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
+                    a_data[iReihenfolgeNow].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.TenableDisplayedFalse;
+                    a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 iReihenfolgeNow++;
 
@@ -1798,20 +1796,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             i = 0;
             for (; i < 4; i++)
             {
-                a_data[iReihenfolgeNow + 12 + i].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
-                a_data[iReihenfolgeNow + 12 + i].parameterFlags &= ~TParameterFlags.TupdateableFalse;
-                a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
-                a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags &= ~TParameterFlags.TupdateableFalse;
+                a_data[iReihenfolgeNow + 12 + i].parameterFlags |= TParameterFlags.FlagVisible;
+                a_data[iReihenfolgeNow + 12 + i].parameterFlags &= ~TParameterFlags.FlagHide;
+                a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagVisible;
+                a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagHide;
             }
             if ((bWahl & bXT) && nYS == 0)
             {
                 i = 0;
                 for (; i < 4; i++)
                 {
-                    a_data[iReihenfolgeNow + 12 + i].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
-                    a_data[iReihenfolgeNow + 12 + i].parameterFlags &= ~TParameterFlags.TupdateableFalse;
-                    a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
-                    a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags &= ~TParameterFlags.TupdateableFalse;
+                    a_data[iReihenfolgeNow + 12 + i].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[iReihenfolgeNow + 12 + i].parameterFlags &= ~TParameterFlags.FlagHide;
+                    a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagHide;
                 }
             }
             if ((bWahl & bAxIn) && nAT == 0)
@@ -1823,10 +1821,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     // then is the group at +8 changed. Reversing the order would copy the already
                     // changed flags.
                     a_data[iReihenfolgeNow + 12 + i].parameterFlags = a_data[iReihenfolgeNow + 8 + i].parameterFlags;
-                    a_data[iReihenfolgeNow + 8 + i].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
-                    a_data[iReihenfolgeNow + 8 + i].parameterFlags &= ~TParameterFlags.TupdateableFalse;
-                    a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
-                    a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags &= ~TParameterFlags.TupdateableFalse;
+                    a_data[iReihenfolgeNow + 8 + i].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[iReihenfolgeNow + 8 + i].parameterFlags &= ~TParameterFlags.FlagHide;
+                    a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagHide;
                 }
             }
             if ((bWahl & bBxIn) && nYG == 0)
@@ -1835,10 +1833,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                 for (; i < 4; i++)
                 {
                     a_data[iReihenfolgeNow + 12 + 4 + i].parameterFlags = a_data[iReihenfolgeNow + 8 + i].parameterFlags;
-                    a_data[iReihenfolgeNow + 8 + i].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
-                    a_data[iReihenfolgeNow + 8 + i].parameterFlags &= ~TParameterFlags.TupdateableFalse;
-                    a_data[iReihenfolgeNow + 12 + i].parameterFlags |= TParameterFlags.TenableDisplayedFalse;
-                    a_data[iReihenfolgeNow + 12 + i].parameterFlags &= ~TParameterFlags.TupdateableFalse;
+                    a_data[iReihenfolgeNow + 8 + i].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[iReihenfolgeNow + 8 + i].parameterFlags &= ~TParameterFlags.FlagHide;
+                    a_data[iReihenfolgeNow + 12 + i].parameterFlags |= TParameterFlags.FlagVisible;
+                    a_data[iReihenfolgeNow + 12 + i].parameterFlags &= ~TParameterFlags.FlagHide;
                 }
             }
         }
@@ -1852,15 +1850,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             try
             {
                 var communicationItem = int.Parse(a_data[ni].communicationItem);
-                var errorFlag = TParameterFlags.FlagErrorCheck | TParameterFlags.FlagRangeCheck;
+                var errorFlag = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int idx = 0; idx < aSDCEintraegeFBParameterOhneRangeError.Length; idx++)
                 {
                     if (communicationItem == aSDCEintraegeFBParameterOhneRangeError[idx])
                     {
-                        if ((((TParameterFlags)a_data[ni].parameterFlags) & TParameterFlags.FlagBitUnused) == TParameterFlags.FlagBitUnused)
+                        if ((((TParameterFlags)a_data[ni].parameterFlags) & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~errorFlag; //dann FlagErrorCheck und FlagRangeCheck löschen
-                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagBitUnused; // Flag FlagBitUnused löschen
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError; // Flag FlagBitUnused löschen
                         }
                     }
                 }
@@ -1887,7 +1885,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
 
                 //**V4.82 Read Actiontype from device
                 TTV4Action nAction = (TTV4Action)(db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-                if (nAction == (TTV4Action.readFromFile))
+                if (nAction == (TTV4Action.Convert))
                 {
                     myDictionaryFromDataBaseFile = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1946,15 +1944,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
 
                             if (db_Entry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.FeldBYTE || nDatentyp == DataType.FeldASCII)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     nStrLength = Int32.Parse(db_Entry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bit_Char)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nBitPos = Int32.Parse(db_Entry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bit_Int16)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nBitPos2 = db_Entry.strSubType.IndexOf(',');
                                     nDoppelteSDCEigenschaft = Int32.Parse(db_Entry.strSubType.Substring(nBitPos2 + 1));
@@ -1971,15 +1969,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             Int32 nWert = 0;
                             switch (nDatentyp)
                             {
-                                case DataType.Char:
-                                case DataType.UChar:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = (Regler.aDatentraegerabbild[db_Entry.nPos]).ToString();
                                     break;
-                                case DataType.Bit_UInt16:
+                                case DataType.BitsInByte:
                                     nWert = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, db_Entry.nPos) & nBitValue) >> nBitNr);
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = nWert.ToString();
                                     break;
-                                case DataType.Bit_Int16:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nWert = 0;
                                     nBitPos = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, db_Entry.nPos) & nBitValue) >> nBitNr);
                                     nBitPos2 = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, nDoppelteSDCEigenschaft) & nBitValue) >> nBitNr);
@@ -1993,7 +1991,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     }
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = nWert.ToString();
                                     break;
-                                case DataType.Bit_Char:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitPos == 1)
                                     {
                                         dcDefaults[(a_data[j] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[db_Entry.nPos]) & (0x7F)).ToString();
@@ -2003,31 +2001,31 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                         dcDefaults[(a_data[j] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[db_Entry.nPos]) & (0x80)).ToString();
                                     }
                                     break;
-                                case DataType.Int16:
-                                case DataType.Life:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, db_Entry.nPos);
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = nWert.ToString();
                                     break;
-                                case DataType.Temp:
+                                case DataType.ByteTemp:
                                     nBitPos = (Regler.aDatentraegerabbild[db_Entry.nPos]);
                                     nWert = (0 <= nBitPos && nBitPos <= 234) ? nBitPos - 30 : nBitPos - 285;
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = nWert.ToString();
                                     break;
-                                case DataType.Half:
+                                case DataType.ByteRoomRef:
                                     dWert = ((Regler.aDatentraegerabbild[db_Entry.nPos]) / 2.0);
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = dWert.ToString();
                                     break;
-                                case DataType.MyDate:
+                                case DataType.DayOfYear:
                                     nWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, db_Entry.nPos);
                                     string strDatum = "";
                                     SetDayOfYear(((nWert >> 8) & 255), (nWert & 255), ref strDatum);
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = strDatum;
                                     break;
-                                case DataType.FeldASCII:
+                                case DataType.Text:
                                     string strASCII = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db_Entry.nPos, nStrLength).Trim('\0');
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = strASCII;
                                     break;
-                                case DataType.FeldBYTE:
+                                case DataType.ByteArray:
                                     StringBuilder str = new StringBuilder(nStrLength * 2);
 
                                     for (var idx = 0; idx < nStrLength; idx++)
@@ -2038,15 +2036,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     }
                                     dcDefaults[(a_data[j] as IBaseParameter).id] = str.ToString();
                                     break;
-                                case DataType.BerechnungsCodeUINT16:
+                                case DataType.Int16IntelElement:
                                     break;
-                                case DataType.BerechnungsCodeUINT8:
+                                case DataType.Int16IntelMDBSollIst:
                                     break;
-                                case DataType.Bit_UCHAR:
+                                case DataType.ArrayOf12Bytes:
                                     break;
-                                case DataType.Bit_UINT8_I_PAKET:
+                                case DataType.CoilByte:
                                     break;
-                                case DataType.Bit_UInt16_I_PAKET:
+                                case DataType.Int16IntelMDBRegArray:
                                     break;
                                 default:
                                     break;

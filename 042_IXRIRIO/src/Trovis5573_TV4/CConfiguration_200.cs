@@ -71,7 +71,7 @@ namespace IXRIRIO.Trovis5573_TV4
         private static void SPPDictionaryErzeugen(string sPath)
         {
             // The database file is expected one directory above the given module directory.
-            string strFilePath = sPath + "\\..\\" + m_strDataBase;
+            string strFilePath = sPath + "/../" + m_strDataBase;
 
             XPathDocument doc = new XPathDocument(strFilePath);
             XPathNavigator nav = doc.CreateNavigator();
@@ -266,7 +266,7 @@ namespace IXRIRIO.Trovis5573_TV4
                 IApplicationRemoteControl rmc = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
                 bool bApplicationIsOnlineMode = rmc.isOnlineMode;
 
-                if (m_action == TTV4Action.Clear)
+                if (m_action == TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     RENVOTIXAnbindung_200.RENVOTIXAnbindung.Reglerabbild kaltstartAbbild = new RENVOTIXAnbindung_200.RENVOTIXAnbindung.Reglerabbild(1);
@@ -276,7 +276,7 @@ namespace IXRIRIO.Trovis5573_TV4
 
                 // Each Load subscribes these handlers again without unsubscribing, so repeated
                 // loads on the same remote control add duplicate handlers.
-                if (m_action == TTV4Action.Load)
+                if (m_action == TTV4Action.Start)
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += 
                         new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
@@ -312,7 +312,7 @@ namespace IXRIRIO.Trovis5573_TV4
                     }
                 }
 
-                else if ((m_action == TTV4Action.Store || m_action == TTV4Action.Send) && CMain.m_readWholeDeviceCommand)
+                else if ((m_action == TTV4Action.Read || m_action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
 
@@ -445,7 +445,7 @@ namespace IXRIRIO.Trovis5573_TV4
                         string version = "";
                         string label2 = languageMgr.getString("strVersionConvertButton");
                         Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref version);
-                        CMessageBox.Show(version, label2, CMessageBox.BUTTONS_OK);
+                        CMessageBox.Show(version, label2, MessageBoxButtons.OK);
                         m_bConversionOnline = false;
                     }
 
@@ -466,7 +466,7 @@ namespace IXRIRIO.Trovis5573_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (m_action == TTV4Action.readFromModul)
+                else if (m_action == TTV4Action.ReadMemoryModule)
                 {
                     foreach (IXRIRIO.CoreObjects.ITreeItem parameter in a_data)
                     {
@@ -496,7 +496,7 @@ namespace IXRIRIO.Trovis5573_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (m_action == TTV4Action.LoadSuccessful)
+                else if (m_action == TTV4Action.LoadFile)
                 {
                     // LoadSuccessful arrives in two passes that alternate through
                     // m_bEventVorLadenAbgeschlossen. The first marks the NEUEVERSION432INDIKATOR
@@ -739,7 +739,7 @@ namespace IXRIRIO.Trovis5573_TV4
                 }
                 else
                 {
-                    if(m_action == TTV4Action.reset)
+                    if(m_action == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
                     {
                         SanityCheckGeraetAusgelesen(a_data);
                         return true;
@@ -802,7 +802,7 @@ namespace IXRIRIO.Trovis5573_TV4
             {
                 if (tItem is IBaseParameter)
                 {
-                    if ((tItem.parameterFlags & ParameterFlags.hidden) == ParameterFlags.hidden)
+                    if ((tItem.parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
                     {
                         tItem.Value = tItem.defaultValue;
                     }
@@ -821,7 +821,7 @@ namespace IXRIRIO.Trovis5573_TV4
             System.Diagnostics.Trace.WriteLine("PostReadVersion: action " + action);
 
             IBaseParameter IDStarRegParameter = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[4];
-            if (action == TTV4Action.Store)
+            if (action == TTV4Action.Read)
             {
                 IDStarRegParameter.intValue = (version < 304) ? 0 : 1;
             }
@@ -1932,8 +1932,8 @@ namespace IXRIRIO.Trovis5573_TV4
 
             IEnumerable<ITreeItem> readLimitationsList = from c in a_data
                                                          where c is IBaseParameter
-                                                             && ((((c as IBaseParameter).parameterFlags & ParameterFlags.editable) != 0)
-                                                             && (((c as IBaseParameter).parameterFlags & ParameterFlags.disabled) == 0))
+                                                             && ((((c as IBaseParameter).parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
+                                                             && (((c as IBaseParameter).parameterFlags & TParameterFlags.FlagDisabled) == 0))
                                                          select (c as ITreeItem);
             bool tooLowOrTooHigh;
             // Editable, enabled parameters that the interlocks pushed out of range are clamped to
@@ -2077,7 +2077,7 @@ namespace IXRIRIO.Trovis5573_TV4
                         bool bChecked = false;
                         commServer.readGroupAsync("PreReadOnlineGroup", rwpList);
                         byte progress = 0;
-                        RWParameterErrorEnum rPErEn = RWParameterErrorEnum.none;
+                        RWParameterErrorEnum rPErEn = RWParameterErrorEnum.OK;
                         // Polls every 100 ms with no timeout. If progress never reaches 100, this
                         // blocks.
                         while (progress < 100)
@@ -2200,7 +2200,7 @@ namespace IXRIRIO.Trovis5573_TV4
                 string version = "";
                 string label2 = languageMgr.getString("strVersionConvertButton");
                 Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref version);
-                CMessageBox.Show(version, label2, CMessageBox.BUTTONS_OK);
+                CMessageBox.Show(version, label2, MessageBoxButtons.OK);
                 m_bConversionOnline = false;
             }
 
@@ -2228,7 +2228,7 @@ namespace IXRIRIO.Trovis5573_TV4
             bool bApplicationIsOnlineMode = rmc.isOnlineMode;
             if (bApplicationIsOnlineMode)
             {
-                if ((a_data[0].parameterFlags & ParameterFlags.disabled) == 0)
+                if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -2481,7 +2481,7 @@ namespace IXRIRIO.Trovis5573_TV4
 
             // Unfilled bytes stay 255. Each byte pair is read little-endian, so "3412" gives
             // 0x1234; a trailing odd byte is not written.
-            Utility.FillArray1(byteArray, 255);
+            Utility.FillArray1<byte>(byteArray, 255);
 
             int byteCount = (strValue2.Length) / 2;
 
@@ -2532,7 +2532,7 @@ namespace IXRIRIO.Trovis5573_TV4
             IOperatingMode opmode = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
             TTV4Action dTV4act = opmode.getAction();
             Trace.WriteLine(String.Format("PostReadID action {0}", dTV4act));
-            bool bDirectLoad = (dTV4act & TTV4Action.onlineDirectLoad) != 0;
+            bool bDirectLoad = (dTV4act & TTV4Action.ImportExport) != 0;
 
             IApplicationRemoteControl rmc = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool bApplicationIsOnlineMode = rmc.isOnlineMode;
@@ -2562,7 +2562,7 @@ namespace IXRIRIO.Trovis5573_TV4
 
             Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("MSG_COM_DIFFERENCE", ref def);
             text = string.Format(def, value, nDeviceId, 5573);
-            CMessageBox.Show(text, "", a_applicationInfo.applicationTitle, CMessageBox.BUTTONS_OK, CMessageBox.ICON_EXCLAMATION);
+            CMessageBox.Show(text, "", a_applicationInfo.applicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             return false;
         }
 

@@ -16,7 +16,6 @@ using IXRIRIO.Trovis55xxGUIs;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.View4;
 
 namespace IXRIRIO.Trovis5573_TV4
 {
@@ -1389,8 +1388,8 @@ public class CMain
                 new String[]{CGUIResourceManager.resourceManager.getString("strWriteDeviceButton"),
                     CGUIResourceManager.resourceManager.getString("strCancelButton")},
                 MessageBoxIcon.Question,
-                MessageBoxDefaultButton.First,null
-                           ) == MessageBoxResultEx.First);
+                MessageBoxDefaultButton.Button1,null
+                           ) == MessageBoxResultEx.Button1);
 
 
 
@@ -1437,8 +1436,8 @@ public class CMain
             new String[]{CGUIResourceManager.resourceManager.getString("strWriteDeviceButton"),
                         CGUIResourceManager.resourceManager.getString("strCancelButton")},
             MessageBoxIcon.Question,
-            MessageBoxDefaultButton.First,null
-                       ) == MessageBoxResultEx.First);
+            MessageBoxDefaultButton.Button1,null
+                       ) == MessageBoxResultEx.Button1);
 
 
 
@@ -1550,10 +1549,10 @@ public class CMain
         // transfer or device write actions.
         if (parameterId == 9
 
-            && (eAction == TTV4Action.uploadDevice ||
-                 eAction == TTV4Action.writeDefaultsToDevice ||
-                 eAction == TTV4Action.readDefaultsFromDevice ||
-                 eAction == TTV4Action.writeToDevice)
+            && (eAction == TTV4Action.Read ||
+                 eAction == TTV4Action.TV4_ACTION_AUTO_DEFAULT ||
+                 eAction == TTV4Action.All ||
+                 eAction == TTV4Action.Write)
                  )
 
         {
@@ -1610,12 +1609,12 @@ public class CMain
     {
         CDataManager dataManager = new CDataManager(a_data);
 
-        CBaseFunctionTable functionTable = a_applicationInfo.getDatabase().currentFunctionTable;
+        CBaseFunctionTable functionTable = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentFunctionTable;
 
         IBaseParameter parameter = (a_data[0] as IBaseParameter);
 
         // Call 2011 returns the function values this parameter allows, separated by ';'.
-        string strKnownFunctions = functionTable.dispatchReturnOneCall(2011, null, parameter.id);
+        string strKnownFunctions = functionTable.dispatchReturnOneCall(2011, null, parameter.id, null);
 
 
         string[] osArray = strKnownFunctions.Split(';');
@@ -1633,7 +1632,7 @@ public class CMain
         dBase.userTables.TryGetValue("AA_FUNCTIONS", out userSet);
 
         // Internal version 305 or later has table rows 0..16, and older versions have 0..14.
-        int maxIndex = (a_applicationInfo.getDatabase().versionTableInternal.currentVersionNr >= 305) ? 16 : 14;
+        int maxIndex = (((CBaseDatabase)a_applicationInfo.getDatabase()).versionTableInternal.currentVersionNr >= 305) ? 16 : 14;
         string strIndex = $"0..{maxIndex}";
 
 
@@ -1691,11 +1690,11 @@ public class CMain
 
 
 
-            CBaseFunctionTable functionTable = a_applicationInfo.getDatabase().currentFunctionTable;
+            CBaseFunctionTable functionTable = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentFunctionTable;
 
             IBaseParameter parameter = (a_data[1] as IBaseParameter);
 
-            string strKnownFunctions = functionTable.dispatchReturnOneCall(2011, null, parameter.id);
+            string strKnownFunctions = functionTable.dispatchReturnOneCall(2011, null, parameter.id, null);
 
 
             string[] osArray = strKnownFunctions.Split(';');
@@ -1717,7 +1716,7 @@ public class CMain
             dBase.userTables.TryGetValue("AA_FUNCTIONS", out userSet);
 
 
-            int maxIndex = (a_applicationInfo.getDatabase().versionTableInternal.currentVersionNr >= 305) ? 16 : 14;
+            int maxIndex = (((CBaseDatabase)a_applicationInfo.getDatabase()).versionTableInternal.currentVersionNr >= 305) ? 16 : 14;
             string strIndex = $"0..{maxIndex}";
 
             string[] names = userSet.getCurrentNameColumn(0, "Value", "Name", strIndex);
@@ -1762,7 +1761,7 @@ public class CMain
 
         dBase.userTables.TryGetValue("AA_FUNCTIONS", out userSet);
 
-        int maxIndex = (a_applicationInfo.getDatabase().versionTableInternal.currentVersionNr >= 305) ? 16 : 14;
+        int maxIndex = (((CBaseDatabase)a_applicationInfo.getDatabase()).versionTableInternal.currentVersionNr >= 305) ? 16 : 14;
         string strIndex = $"0..{maxIndex}";
 
         string[] names = userSet.getCurrentNameColumn(0, "Value", "Name", strIndex);
@@ -1925,7 +1924,7 @@ public class CMain
         int version_index_current = a_applicationInfo.getDatabase().versionTable.currentVersionIndex;
         // The "Edit6" user value of the current version names the user table that holds the
         // plants.
-        String strCurrenAnlageUserSetImage = a_applicationInfo.getDatabase().versionTableInternal.getCurrentUserValue(version_index_current, "Edit6");
+        String strCurrenAnlageUserSetImage = ((CBaseDatabase)a_applicationInfo.getDatabase()).versionTableInternal.getCurrentUserValue(version_index_current, "Edit6");
 
 
         CBaseDatabase dBase = (CBaseDatabase)a_applicationInfo.getDatabase();
@@ -1970,7 +1969,7 @@ public class CMain
         MaxRangeValue = 0;
 
         int version_index_current = a_applicationInfo.getDatabase().versionTable.currentVersionIndex;
-        String strCurrenAnlageUserSetImage = a_applicationInfo.getDatabase().versionTableInternal.getCurrentUserValue(version_index_current, "Edit6");
+        String strCurrenAnlageUserSetImage = ((CBaseDatabase)a_applicationInfo.getDatabase()).versionTableInternal.getCurrentUserValue(version_index_current, "Edit6");
 
 
         CBaseDatabase dBase = (CBaseDatabase)a_applicationInfo.getDatabase();
@@ -2041,18 +2040,10 @@ public class CMain
 
 
 
-        CEditComboDlg comboEdit = new CEditComboDlg((CComboParameter)Uk0Max);
+        // The program's combo dialog, which the main window hands to the combo parameters.
+        CSimpleEditActionResult comboEdit = CTV4ComboParameter.editDelegate((CComboParameter)Uk0Max, null, a_delayedOperation);
 
-
-
-        comboEdit.Owner = System.Windows.Application.Current.MainWindow;
-        
-
-        comboEdit.ShowDialog();
-
-
-
-        if (comboEdit.DialogResult == true)
+        if (comboEdit.success)
         {
             ParamValue = (Int16)Uk0Max.intValue;
             MaxRangeValue = (Int16)((ParamValue & 0xF000) >> 12);

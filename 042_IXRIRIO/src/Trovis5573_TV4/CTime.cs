@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.MiscRAT;
 using IXRIRIO.Trovis55xxGUIs;
 using System.Linq;
 using System.Diagnostics;

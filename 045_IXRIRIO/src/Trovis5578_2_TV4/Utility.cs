@@ -4,7 +4,7 @@ using IXRIRIO.SdcMemoryModuleKT;
 
 namespace IXRIRIO.Trovis5578_2_TV4
 {
-    public static class Utility
+    public static partial class Utility
     {
         /// <summary>
         /// The entry of the SPP table for a communication item; a missing one throws

@@ -14,10 +14,12 @@ namespace IXRIRIO.CoreDatabaseLogic
         private readonly int[] m_anNrs;
         private readonly string[] m_astrNames;
         private readonly bool[] m_abReleased;
+        private readonly CTurboDataTable m_table;
 
         public CBaseVersionTable(CBaseDatabase a_database, CTurboDataTable a_table)
         {
             m_database = a_database;
+            m_table = a_table;
             int nCount = a_table == null ? 0 : a_table.rowCount;
             m_anNrs = new int[nCount];
             m_astrNames = new string[nCount];
@@ -49,6 +51,14 @@ namespace IXRIRIO.CoreDatabaseLogic
         public string currentVersionName
         {
             get { return currentVersionIndex < 0 ? "" : m_database.translate(m_astrNames[currentVersionIndex]); }
+        }
+
+        /// <summary>
+        /// A further column of "_Versions" in the row of that version index; "" without it.
+        /// </summary>
+        public string getCurrentUserValue(int a_nIndex, string a_strColumn)
+        {
+            return CBaseDatabase.getItem(m_table, a_strColumn, a_nIndex);
         }
 
         public bool isVersionReleased(int a_nIndex)

@@ -86,6 +86,9 @@ namespace IXRIRIO.CoreObjects
         /// </summary>
         bool postEdit(IList<IDelayedOperation> a_delayedOperations);
 
+        /// <summary>Runs the parameter's post-read hook, as after a read from the device.</summary>
+        bool postRead(IList<IDelayedOperation> a_delayedOperations);
+
         event TParameterValueChangedDelegate parameterValueChangedEvent;
     }
 }

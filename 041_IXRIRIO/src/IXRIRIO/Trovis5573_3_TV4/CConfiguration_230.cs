@@ -50,7 +50,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 		private static void SPPDictionaryErzeugen(string sPath)
 		{
 			// der Pfad ist der Pfad zu den .dlls. Die befinden sich im DLL Verzeichnis unter dem Appdata Verzeichnis der jeweiligen .xmls
-			string sAppDataPath = sPath + "\\..\\";
+			string sAppDataPath = sPath + "/../";
 			System.Xml.XPath.XPathDocument doc = new System.Xml.XPath.XPathDocument(sAppDataPath + m_strDataBase);
 			System.Xml.XPath.XPathNavigator nav = doc.CreateNavigator();
 			System.Xml.XPath.XPathNodeIterator iI = nav.Select("/_KTSPP5579/SSP_SPP_5573_3_230");

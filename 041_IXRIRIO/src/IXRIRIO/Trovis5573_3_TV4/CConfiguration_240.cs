@@ -2762,7 +2762,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         /// </summary>
         private static void SPPDictionaryErzeugen(string sPath)
         {
-            string sPath2 = sPath + "\\..\\";
+            string sPath2 = sPath + "/../";
 
             XmlReaderSettings settings = new XmlReaderSettings
                                              {

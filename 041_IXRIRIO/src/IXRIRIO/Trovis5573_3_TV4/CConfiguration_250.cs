@@ -108,7 +108,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         private static void SPPDictionaryErzeugen(string sPath)
         {
             // Both XML files are expected one directory above the module directory.
-            string sFullPath = sPath + "\\..\\";
+            string sFullPath = sPath + "/../";
 
             XPathDocument xmlDoc = new XPathDocument(sFullPath + CConfiguration_250.m_strDataBase);
             XPathNavigator navigator = xmlDoc.CreateNavigator();
