@@ -14,7 +14,6 @@ using System.Threading;
 using System.Collections;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.Trovis5573_TV4;
 
 namespace IXRIRIO.RENVOTIXAnbindung_210
 {

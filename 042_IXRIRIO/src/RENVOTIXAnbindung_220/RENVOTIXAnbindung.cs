@@ -13,7 +13,6 @@ using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.Trovis5573_TV4;
 
 using TrovisDllGemeinsameKlassen;
 

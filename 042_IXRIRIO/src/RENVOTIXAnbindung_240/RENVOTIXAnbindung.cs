@@ -7,7 +7,6 @@ using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.Trovis5573_TV4;
 using static TrovisDllGemeinsameKlassen.CommonFunctions;
 using System.Xml;
 using System.Text;

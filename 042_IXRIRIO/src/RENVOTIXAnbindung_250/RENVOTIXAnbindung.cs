@@ -9,7 +9,6 @@ using System.Diagnostics;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.SdcMemoryModuleKT;
-using IXRIRIO.Trovis5573_TV4;
 using System.Linq;
 using IXRIRIO.TV4Interfaces;
 

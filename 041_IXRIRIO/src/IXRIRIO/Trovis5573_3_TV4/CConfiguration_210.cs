@@ -414,7 +414,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // The modified state is captured before any change. If it was clean here and is dirty
             // at the end, it is cleared, so the plug-in's own adjustments do not mark the document
             // as changed.
-            bool IsModifiedOldS = ((IKernelControlManagerBase)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
+            bool IsModifiedOldS = ((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (!Directory.Exists(LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -438,7 +438,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                 #region Status Online-Indikator setzen
                 IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-                bool bOnlineMode = ((IKernelControlManagerBase)remoteControl2).isOnlineMode;
+                bool bOnlineMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
 
                 // Prüfen, ob  ONLINEINDIKATOR 
                 int i = 0;
@@ -461,7 +461,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 #region Reset von m_dKonvertierungen beim Laden eines leeren Abbilds
                 // A reset drops every recorded conversion and publishes a fresh cold-start image
                 // for the module exchange.
-                if (action == TTV4Action.Reset)
+                if (action == TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     RENVOTIXAnbindung.Reglerabbild reglerabbild = new RENVOTIXAnbindung.Reglerabbild(1);
@@ -472,7 +472,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                 // Each pass through this branch adds another subscription to the three events,
                 // because += does not check for an existing handler.
-                if (action == TTV4Action.LoadDevice_DownloadProcessedDataFile)
+                if (action == TTV4Action.Start)
                 {
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).startLoadingFileEvent += LoadFile.StartLoadFileEvent;
 
@@ -488,7 +488,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         RENVOTIXAnbindung.ReglerdatenImportieren(a_data, reglerabbild, m_dbSPPTabelle);
                     }
                 }
-                else if ((action == TTV4Action.LoadDevice_ReadWholeDeviceFile || action == TTV4Action.ReadWholeDevice) && CMain.m_readWholeDeviceCommand)
+                else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     #region Vollabruf + Abruf Datei
                     // The command flag is consumed here, so a later call with the same action but
@@ -641,7 +641,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     SanityCheckGeraetAusgelesen(a_data);
                     #endregion
                 }
-                else if (action == TTV4Action.CloseDevice)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     // Default-sonstiges-Wert => einmalige Meldung
                     foreach (ITreeItem item in a_data)
@@ -666,7 +666,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.LoadDevice_ReadAllDataRecords)
+                else if (action == TTV4Action.LoadFile)
                 {
                     // Doppeltes ausführen der Funktion im Datenelementauslesen verhindern
                     if (!m_bEventVorLadenAbgeschlossen)
@@ -782,7 +782,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 throw e;
             }
 
-            if (!(IsModifiedOldS) && ((IKernelControlManagerBase)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
+            if (!(IsModifiedOldS) && ((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
 
             return (CSimpleActionResult)true;
@@ -795,15 +795,15 @@ namespace IXRIRIO.Trovis5573_3_TV4
         public static void SanityCheckGeraetAusgelesen(IList<ITreeItem> a_data)
         {
             // Sperrparameter in Algorithmenbitfeldern löschen
-            TParameterFlags lock_flags = TParameterFlags.GuiIgnore | TParameterFlags.FSI | TParameterFlags.Read;
+            TParameterFlags lock_flags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit | TParameterFlags.FlagRangeError;
             foreach (ITreeItem item in a_data)
             {
                 if (item is IBaseParameter)
                 {
-                    if ((item.parameterFlags & TParameterFlags.Read) == TParameterFlags.Read)
+                    if ((item.parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                     {
                         item.parameterFlags &= ~lock_flags;
-                        item.parameterFlags &= ~TParameterFlags.Read;
+                        item.parameterFlags &= ~TParameterFlags.FlagRangeError;
                         item.Value = item.defaultValue;
                     }
                 } // else => Directory with Parameter-ID
@@ -1109,7 +1109,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
             // The mode flag read from the data is replaced by the current online state.
-            paraMode = ((IKernelControlManagerBase)remoteControl2).isOnlineMode;
+            paraMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
 
             int count = 0;
             int iDataLength = 0;
@@ -2147,7 +2147,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             paraMode = dm.ExtractInt() != 0;
 
             IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            paraMode = ((IKernelControlManagerBase)remoteControl2).isOnlineMode;
+            paraMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
             OfflineMode = dm.ExtractInt() != 0;
             // The values are processed when online or when the offline flag is zero.
             paraMode = paraMode || !OfflineMode;
@@ -2282,7 +2282,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             checkBloqueoReglerkreis13 = plugInObject.WWmitMischer();
 
             IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            OfflineMode = ((IKernelControlManagerBase)remoteControl2).isOnlineMode;
+            OfflineMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
 
             paraMode = dm.ExtractInt() != 0;
 
@@ -2742,7 +2742,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             m_bVerriegelungenBerechnen = false;
 
             // Wertebereiche des Parameterbaums durch Verriegelungen einschränken
-            IEnumerable<ITreeItem> items = a_data.Where(c => (c is IBaseParameter) && ((c.parameterFlags & (TParameterFlags.Mask | TParameterFlags.GuiLock)) != 0) && ((c.parameterFlags & TParameterFlags.MapToOutRange) == 0));
+            IEnumerable<ITreeItem> items = a_data.Where(c => (c is IBaseParameter) && ((c.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0) && ((c.parameterFlags & TParameterFlags.FlagDisabled) == 0));
             bool changed;
             foreach (ITreeItem item in items)
             {
@@ -2829,7 +2829,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         {
             #region OperatingModus und Aktion auslesen
             IApplicationRemoteControl remoteControl = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            bool bOnlineMode = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
             #endregion
 
             #region Online-Read von EEADR-Parametern
@@ -2897,7 +2897,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         // 4. Hole Status-Informationen
 
                         byte wert = 0;
-                        RWParameterErrorEnum statewert = RWParameterErrorEnum.NotInitialized;
+                        RWParameterErrorEnum statewert = RWParameterErrorEnum.OK;
 
                         // Warte, bis die Daten gelesen worden sind
                         while (wert < 100)
@@ -3052,12 +3052,12 @@ namespace IXRIRIO.Trovis5573_3_TV4
                                        IList<IDelayedOperation> a_delayedOperation)
         {
             IApplicationRemoteControl remoteControl = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            bool bOnlineMode = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
             if (bOnlineMode)
             {
                 // Online, parameters not flagged Read fall back to their default.
-                if ((a_data[0].parameterFlags & TParameterFlags.Read) != TParameterFlags.Read)
+                if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) != TParameterFlags.FlagDisabled)
                 {
                     a_data[0].Value = a_data[0].defaultValue;
                 }
@@ -3084,7 +3084,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             #region Status Online-Indikator setzen
             IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            paraMode = ((IKernelControlManagerBase)remoteControl2).isOnlineMode;
+            paraMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
             #endregion
 
             int iOffLinePump = dm.ExtractInt();
@@ -3355,9 +3355,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
             }
             IOperatingMode opMode = a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode;
             TTV4Action action = opMode.getAction();
-            bool readOperation = (action & TTV4Action.Read) == TTV4Action.Read; // Kann auch im Script aufgerufen werden
+            bool readOperation = (action & TTV4Action.ImportExport) == TTV4Action.ImportExport; // Kann auch im Script aufgerufen werden
             IApplicationRemoteControl remoteControl = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            bool bOnlineMode = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
             int iProtocolIndex = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
             // A protocol named "Speichermodul" expects 5579; any other protocol expects 5578.
@@ -3380,7 +3380,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                                          langRes.getString("strDeviceDiffIDDesc").Replace("\\r\\n", "\r\n"), 
                                          a_applicationInfo.applicationTitle, 
                                          new String[] { langRes.getString("strContinueButton"), langRes.getString("strCancelButton") }, 
-                                         MessageBoxIcon.WarningYellow, 
+                                         MessageBoxIcon.Warning, 
                                          MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Button1)
                         return (CSimpleActionResult)true;
                     return (CSimpleActionResult)false;

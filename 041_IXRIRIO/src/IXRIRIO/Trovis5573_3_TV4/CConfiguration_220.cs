@@ -1,5 +1,4 @@
 using IXRIRIO.GalvaVio;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.BaseInterfacesAndTypes;
@@ -20,6 +19,7 @@ using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 using System.Windows.Controls;
 using System.Globalization;
 using System.Reflection;
@@ -365,7 +365,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         /// </summary>
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool bWasModified = ((IKernelControlManagerBase)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
+            bool bWasModified = ((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (false == Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -387,7 +387,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 action = o.getAction();
 
                 IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-                isOnline = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+                isOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
                 Int32 IDFoundInTable = 0;
                 // Searches for the ONLINEINDIKATOR entry without a bounds check. If it is absent,
@@ -403,7 +403,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     a_data[IDFoundInTable].intValue = 0;
                 }
 
-                if (action == TTV4Action.TTV4Action_DownloadFinished)
+                if (action == TTV4Action.TV4_ACTION_NEW)
                 {
                     // After a download the recorded conversions no longer apply, so they are
                     // dropped and the cold-start image is saved for later comparisons.
@@ -417,7 +417,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 // Event handlers are added each time a Load action arrives, with no matching
                 // removal. Repeated loads subscribe the same handlers again, and they then fire
                 // more than once.
-                if (action == TTV4Action.TTV4Action_Load)
+                if (action == TTV4Action.Start)
                 {
                     ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
                     ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -432,7 +432,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         ReglerdatenImportieren(a_data, regler, m_dbSPPTabelle);
                     }
                 }
-                else if ((action == TTV4Action.TTV4Action_UploadFinished || action == TTV4Action.TTV4Action_ReadOnline) && CMain.m_readWholeDeviceCommand)
+                else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
                     Reglerabbild regler = new Reglerabbild(1);
@@ -519,9 +519,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                                 // different decades                            
                                 bConvert = true;
                                 // Conversion is kept only when the first button is chosen, which
-                                // this dialog reports as Button3Result. Any other result cancels
+                                // this dialog reports as Button1. Any other result cancels
                                 // it.
-                                if (CMessageBox.Show(strCaption, strMessage.Replace("$DEVICEVERSION$", textLastTrovisVersion).Replace("$MODULVERSION$", textKtVersion), a_applicationInfo.applicationTitle, new String[] { strOkButton, strCancelButton }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button3Result)
+                                if (CMessageBox.Show(strCaption, strMessage.Replace("$DEVICEVERSION$", textLastTrovisVersion).Replace("$MODULVERSION$", textKtVersion), a_applicationInfo.applicationTitle, new String[] { strOkButton, strCancelButton }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                                 {
                                     bConvert = false;
                                 }
@@ -554,7 +554,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                         Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref strCaption);
 
-                        CMessageBox.Show(strCaption, strCancelButton, MessageBoxButtons.Button1);
+                        CMessageBox.Show(strCaption, strCancelButton, MessageBoxButtons.OK);
 
                         // Without a usable image from the memory module, no online conversion is
                         // done.
@@ -575,7 +575,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     // Sanity-Check für die "Geräte ausgelesen"-Parameter
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if ((int)action == (int)TTV4Action.TTV4Action_RestoreOnline)
+                else if ((int)action == (int)TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem dataItem in a_data)
                     {
@@ -603,7 +603,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if ((int)action == (int)TTV4Action.TTV4Action_LoadFinished)
+                else if ((int)action == (int)TTV4Action.LoadFile)
                 {
                     // LoadFinished arrives twice per load. The first arrival only arms the flag.
                     // The second one evaluates the loaded file and then recomputes interlocks.
@@ -696,7 +696,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 throw e;
             }
             if (false == bWasModified)
-                if (((IKernelControlManagerBase)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
+                if (((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
                     ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
 
             return true;
@@ -710,8 +710,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
         /// </summary>
         public static void SanityCheckGeraetAusgelesen(IList<ITreeItem> a_data)
         {
-            var readBit = TParameterFlags.PF_changedToProcessedValue | TParameterFlags.PF_Read;
-            var clearBits = (TParameterFlags.PF_ReadOnly | TParameterFlags.PF_notChangeable);
+            var readBit = TParameterFlags.FlagRangeError | TParameterFlags.FlagRead;
+            var clearBits = (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
             foreach (var item in a_data)
             {
                 var bp = (item as IBaseParameter);
@@ -720,7 +720,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     if ((bp.parameterFlags & readBit) == readBit)
                     {
                         item.parameterFlags &= ~clearBits;
-                        item.parameterFlags &= ~TParameterFlags.PF_changedToProcessedValue;
+                        item.parameterFlags &= ~TParameterFlags.FlagRangeError;
                         item.Value = item.defaultValue;
                     }
                 }
@@ -738,7 +738,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 String strWarnText = "";
                 Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref strWarnText);
                 int dlgResult;
-                bool yesno = (ProviderMessageBoxResultEx.Yes == StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strWarnText, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YESNO, ProviderMessageBoxIcon.QUESTION, ProviderMessageBoxDefaultButton.Button2));
+                bool yesno = (ProviderMessageBoxResultEx.Yes == StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strWarnText, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2));
                 if (yesno)
                 {
                     dlgResult = 0;
@@ -988,7 +988,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnline = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            bOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
             // String in Byte wandeln (Puffer löschen, dann Werte umwandeln)
             int iSize = Ber.Length * Ber[0].Length;
@@ -1894,7 +1894,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean Valid = dataMgr.ExtractInt() != 0;
 
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            onLine = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
             // The values are used online, or offline when the stored flag is 0.
             Valid = (Boolean)(onLine || !Valid);
 
@@ -2010,7 +2010,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean a_wve = conf.GetInfo(CGlobals.CO9, CGlobals.F08);
             bOK = conf.WWmitMischer();
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnLine = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            bOnLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
             OnlineValid = (Boolean)((dataMgr.ExtractInt() != 0) ? true : false);
 
             Byte = 0;
@@ -2407,8 +2407,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             // Werte der betroffenen Parameter auf ihren Wertebereich begrenzen
             IEnumerable<ITreeItem> lZuPruefen = a_data.Where(el => (el is IBaseParameter)
-                && (el.parameterFlags & (TParameterFlags.PF_ReadOnly | TParameterFlags.PF_notChangeable)) != 0
-                && (el.parameterFlags & TParameterFlags.PF_Read) == 0);
+                && (el.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0
+                && (el.parameterFlags & TParameterFlags.FlagDisabled) == 0);
 
             foreach (ITreeItem elNeu in lZuPruefen)
             {
@@ -2488,7 +2488,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            Boolean onLine = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
             if (onLine)
             {
@@ -2616,7 +2616,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         // wenn die Versionen in derselben Dekade liegen, muss nicht nachgefragt werden
                         if (!CMain.SameDecade(BitConverter.ToInt16(regler_klein.aDatentraegerabbild, 1578), Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue)))
                         {
-                            if (CMessageBox.Show(strCaption, strMessage.Replace("$DEVICEVERSION$", strLastTrovisVersion).Replace("$MODULVERSION$", strKtVersion), a_applicationInfo.applicationTitle, new String[] { strOkButton, strCancelButton }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button3Result)
+                            if (CMessageBox.Show(strCaption, strMessage.Replace("$DEVICEVERSION$", strLastTrovisVersion).Replace("$MODULVERSION$", strKtVersion), a_applicationInfo.applicationTitle, new String[] { strOkButton, strCancelButton }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                             {
                                 m_bConversionOnline = false;
                             }
@@ -2651,7 +2651,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                 Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref strCaption);
 
-                CMessageBox.Show(strCaption, strCancelButton, MessageBoxButtons.Button1);
+                CMessageBox.Show(strCaption, strCancelButton, MessageBoxButtons.OK);
 
                 m_bConversionOnline = false;
             }
@@ -2670,11 +2670,11 @@ namespace IXRIRIO.Trovis5573_3_TV4
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            Boolean onLine = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
             if (onLine)
             {
-                if ((a_data[0].parameterFlags & TParameterFlags.PF_Read) == 0) // Parameter wurde nicht gelesen
+                if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0) // Parameter wurde nicht gelesen
                 {
                     // Defaultwert setzen
                     a_data[0].Value = a_data[0].defaultValue;
@@ -2699,7 +2699,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean bOnline = dataMgr.ExtractInt() != 0 ? true : false;
 
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnline = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            bOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
             Int32 nUseless = dataMgr.ExtractInt();
             String strName = dataMgr.ExtractString();
@@ -2960,9 +2960,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 IOperatingMode oM = (IOperatingMode)(object)a_applicationInfo.getAdditionalValue("OperatingMode");
                 TTV4Action action = oM.getAction();
 
-                Boolean bEvent = (action & TTV4Action.TTV4Action_Import) != 0;
+                Boolean bEvent = (action & TTV4Action.ImportExport) != 0;
                 IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-                Boolean onLine = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+                Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
                 Int32 szTableNrActConfig = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
                 Boolean bLinePortIsActive = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[szTableNrActConfig].protocolName != "Speichermodul";
@@ -2986,7 +2986,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         strings.setLanguage(a_applicationInfo.language);
 
                         int dlgResult;
-                        if (CMessageBox.Show(strings.getString("strDeviceDiffID").Replace("\\r\\n", "\r\n"), strings.getString("strDeviceDiffIDDesc").Replace("\\r\\n", "\r\n"), a_applicationInfo.applicationTitle, new String[] { strings.getString("strContinueButton"), strings.getString("strCancelButton") }, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2, null) == MessageBoxResultEx.Button3Result)
+                        if (CMessageBox.Show(strings.getString("strDeviceDiffID").Replace("\\r\\n", "\r\n"), strings.getString("strDeviceDiffIDDesc").Replace("\\r\\n", "\r\n"), a_applicationInfo.applicationTitle, new String[] { strings.getString("strContinueButton"), strings.getString("strCancelButton") }, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2, null) == MessageBoxResultEx.Button1)
                             dlgResult = 0;
                         else dlgResult = 1;
 
@@ -3007,7 +3007,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 {
                     Globals.g_DBase.XMLGetTranslatedString("MSG_COM_DIFFERENCE", ref szMsg);
                     szMsg = string.Format(szMsg, sModuleID, szCurID, 5578);
-                    StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(szMsg, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YESNO, ProviderMessageBoxIcon.QUESTION, ProviderMessageBoxDefaultButton.Button2);
+                    StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(szMsg, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2);
                     return false;
                 }
             }

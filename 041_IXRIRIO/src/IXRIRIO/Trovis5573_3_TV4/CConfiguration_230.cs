@@ -9,7 +9,6 @@ using System.IO;
 using IXRIRIO.CoreObjects;
 
 using IXRIRIO.GalvaVio;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
 
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.BaseResourceManager;
@@ -21,13 +20,11 @@ using IXRIRIO.TroFileManager;
 
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
-using Utility = IXRIRIO.WPFCommonTools.Utility;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 
 using IXRIRIO.RENVOTIXAnbindung_230;
 
 using IXRIRIO.SdcMemoryModuleKT;
-using IXRIRIO.Trovis55xxGlobals;
-using IXRIRIO.Trovis5573_3Globals;
 
 namespace IXRIRIO.Trovis5573_3_TV4
 {
@@ -498,7 +495,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				}
 
 				//Komplettes Kaltstart-Abbild erzeugen, falls offline gestartet wird...
-				if (action == IXRIRIO.TV4Interfaces.TTV4Action.CreateNew)
+				if (action == IXRIRIO.TV4Interfaces.TTV4Action.TV4_ACTION_NEW)
 				{
 					// A new file drops stored conversions and saves a cold-start image for later
 					// comparisons.
@@ -506,12 +503,12 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 					RENVOTIXAnbindung.Reglerabbild reglerabbildKaltstart = new RENVOTIXAnbindung.Reglerabbild(1);
 					RENVOTIX_230.RENVOTIXReglerKaltstart(ref reglerabbildKaltstart);
-					KaltstartabbildAustausch.Speichern(reglerabbildKaltstart.aDatentraegerabbild);
+					ModulDatenaustausch.KaltstartabbildAustausch.Speichern(reglerabbildKaltstart.aDatentraegerabbild);
 				}
 
 				// Loading registers the file-dialog and parameter read/write handlers. Each call
 				// adds them again, so repeated loads register them more than once.
-				if (action == IXRIRIO.TV4Interfaces.TTV4Action.Load)
+				if (action == IXRIRIO.TV4Interfaces.TTV4Action.Start)
 				{
 					//Registrieren einer Event-Funktion um die Datei-Dialoge dieser Section für "besondere" LoadFile-Files anzupassen
 					((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent
@@ -535,7 +532,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 						// kein Problem darstellen...
 					}
 				}
-				else if ((action == IXRIRIO.TV4Interfaces.TTV4Action.Open || action == IXRIRIO.TV4Interfaces.TTV4Action.ReadSelectedFromDevice) &&
+				else if ((action == IXRIRIO.TV4Interfaces.TTV4Action.Read || action == IXRIRIO.TV4Interfaces.TTV4Action.All) &&
 					CMain.m_readWholeDeviceCommand == true)// Reset after undo or user-error during startup procedure of TrovisView4
 				{
 					// The flag is reset first so the whole-device path runs at most once per
@@ -630,7 +627,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 							if (CMain.SameDecade(BitConverter.ToInt16(reglerabbild.aDatentraegerabbild, 0x62A), int.Parse(parameter.defaultValue)) == false)
 							{
 								bConvert = true;
-								if (CMessageBox.Show(title, msg1.Replace("$DEVICEVERSION$", strVersionString).Replace("$MODULVERSION$", strParamValue), a_applicationInfo.applicationTitle, new string[] { yesButtonText, noButtonText }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Ok)
+								if (CMessageBox.Show(title, msg1.Replace("$DEVICEVERSION$", strVersionString).Replace("$MODULVERSION$", strParamValue), a_applicationInfo.applicationTitle, new string[] { yesButtonText, noButtonText }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
 								{
 									bConvert = false;
 								}
@@ -661,7 +658,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 						Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref msg);
 
 						// Show messagebox
-						CMessageBox.Show(msg, title, MessageBoxButtons.Ok);
+						CMessageBox.Show(msg, title, MessageBoxButtons.OK);
 						m_bConversionOnline = false;
 					}
 
@@ -682,7 +679,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 					SanityCheckGeraetAusgelesen(a_data);
 				}
 				// If all devices are read, especially for compare with device on line
-				else if (action == IXRIRIO.TV4Interfaces.TTV4Action.ReadAll)
+				else if (action == IXRIRIO.TV4Interfaces.TTV4Action.ReadMemoryModule)
 				{
 					#region >> Erlaube das Online-Lesen trotz Px200-Fehlermeldung !
 
@@ -715,7 +712,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 					SanityCheckGeraetAusgelesen(a_data);
 				}
-				else if (action == IXRIRIO.TV4Interfaces.TTV4Action.LoadProcessed)
+				else if (action == IXRIRIO.TV4Interfaces.TTV4Action.LoadFile)
 				{
 					// LoadProcessed arrives twice. The first call only arms the flag; the second
 					// does the work and resets the flag.
@@ -827,15 +824,15 @@ namespace IXRIRIO.Trovis5573_3_TV4
 		/// </summary>
 		public static void SanityCheckGeraetAusgelesen(IList<ITreeItem> a_data)
 		{
-			TParameterFlags flags = TParameterFlags.WRITED_FROM_DEVICE | TParameterFlags.PARAMETER_MODULATED;
+			TParameterFlags flags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 			foreach (ITreeItem item in a_data)
 			{
 				if (item is IBaseParameter)
 				{
-					if ((item.parameterFlags & TParameterFlags.ONLINE) == TParameterFlags.ONLINE)
+					if ((item.parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
 					{
 						item.parameterFlags &= ~flags;
-						item.parameterFlags &= ~TParameterFlags.READED_FROM_DEVICE;
+						item.parameterFlags &= ~TParameterFlags.FlagRangeError;
 						item.Value = item.defaultValue;
 					}
 				}
@@ -2011,7 +2008,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 				doc.MoveIterator(-1);           // in case of Reptrigger ==> mod_spar32
 
-				doc.AddString(wValue, 0, (int)(IXRIRIO.CoreObjects.TParameterFlags.PARAMETER_MODULATED | IXRIRIO.CoreObjects.TParameterFlags.WRITED_FROM_DEVICE));
+				doc.AddString(wValue, 0, (int)(IXRIRIO.CoreObjects.TParameterFlags.FlagUpperLimit | IXRIRIO.CoreObjects.TParameterFlags.FlagLowerLimit));
 				// Stays editable only when the device type is 2, the mode is 1 and CO6 F10 is
 				// active.
 				doc.EnableLock(!(nGebtegr == 2 && wValue == 1) || !regler.GetInfo(CGlobals.CO6, CGlobals.F10));
@@ -2665,8 +2662,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			m_bVerriegelungenBerechnen = false;
 
 			var minmaxparam = a_data.Where(c => c is IBaseParameter
-										 && ((c.parameterFlags & (TParameterFlags.WRITED_FROM_DEVICE | TParameterFlags.PARAMETER_MODULATED)) != 0)
-										 && ((c.parameterFlags & TParameterFlags.READONLY) == 0));
+										 && ((c.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
+										 && ((c.parameterFlags & TParameterFlags.FlagDisabled) == 0));
 
 			bool aenderung;
 			foreach (ITreeItem item in minmaxparam)
@@ -2811,7 +2808,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 						bool bGelesen = false;
 						tmpIClientDeviceCommunication.readGroupAsync("PreReadOnlineGroup", list);
 						Byte state = 0;
-						RWParameterErrorEnum readResult = RWParameterErrorEnum.No_error;
+						RWParameterErrorEnum readResult = RWParameterErrorEnum.OK;
 						// Polls every 100 ms until the state reaches 100, with no time limit.
 						while (state < 100)
 						{
@@ -2898,7 +2895,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 						if (CMain.SameDecade(BitConverter.ToInt16(reglerabbild.aDatentraegerabbild, 0x62A), int.Parse(version.defaultValue)) == false)
 						{
-							if (CMessageBox.Show(title, msg1.Replace("$DEVICEVERSION$", strVersionString).Replace("$MODULVERSION$", strParamValue), a_applicationInfo.applicationTitle, new string[] { yesButtonText, noButtonText }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) == MessageBoxResultEx.Ok)
+							if (CMessageBox.Show(title, msg1.Replace("$DEVICEVERSION$", strVersionString).Replace("$MODULVERSION$", strParamValue), a_applicationInfo.applicationTitle, new string[] { yesButtonText, noButtonText }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) == MessageBoxResultEx.Button1)
 							{
 								// weiter machen...
 								m_bConversionOnline = true;
@@ -2936,7 +2933,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref msg);
 
 				// Show messagebox
-				CMessageBox.Show(msg, title, MessageBoxButtons.Ok);
+				CMessageBox.Show(msg, title, MessageBoxButtons.OK);
 				m_bConversionOnline = false;
 			}
 
@@ -2963,7 +2960,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (bOnlineConnectionIsOpen == true)
             {
-                if ((a_data[0].parameterFlags & TParameterFlags.READONLY) == 0)
+                if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
                 {
                     //Default-Werte aus Customer.XML beziehen...
                     a_data[0].Value = a_data[0].defaultValue;
@@ -3271,7 +3268,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 			IXRIRIO.TV4Interfaces.IOperatingMode operatingModeCOParameter = (IXRIRIO.TV4Interfaces.IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
 			TTV4Action action = operatingModeCOParameter.getAction();
-			bool bWriteDataBase = (action & TTV4Action.WriteSdcDataBase) != 0;
+			bool bWriteDataBase = (action & TTV4Action.ImportExport) != 0;
 			IXRIRIO.TV4Interfaces.IApplicationRemoteControl tmpApplicationRemoteControl
 			   = (IXRIRIO.TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 
@@ -3295,7 +3292,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 					var languageResourceManager = new CWPFLanguageResourceManager("SdcBaseKTGUILanguages.xml");
 					languageResourceManager.setLanguage(a_applicationInfo.language);
 
-					if (CMessageBox.Show(languageResourceManager.getString("strDeviceDiffID").Replace(@"\r\n", "\r\n"), languageResourceManager.getString("strDeviceDiffIDDesc").Replace(@"\r\n", "\r\n"), a_applicationInfo.applicationTitle, new string[] { languageResourceManager.getString("strContinueButton"), languageResourceManager.getString("strCancelButton") }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Ok)
+					if (CMessageBox.Show(languageResourceManager.getString("strDeviceDiffID").Replace(@"\r\n", "\r\n"), languageResourceManager.getString("strDeviceDiffIDDesc").Replace(@"\r\n", "\r\n"), a_applicationInfo.applicationTitle, new string[] { languageResourceManager.getString("strContinueButton"), languageResourceManager.getString("strCancelButton") }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Button1)
 						return true;
 					return false;
 				}

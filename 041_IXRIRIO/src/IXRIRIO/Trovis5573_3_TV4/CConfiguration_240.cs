@@ -14,7 +14,6 @@ using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.Trovis55xx;
 using IXRIRIO.Trovis55xxGUIs;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CommonWPFControls;
@@ -502,7 +501,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 	// The actual online state of the application overrides the flag read from the list.
 	bOnlineMode
-            = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 	int nBytes = (ar_date.Length) * (ar_date[0].Length);
 
 	    Utility.FillArray2<byte>( ar_date,  0, 5, 3 );
@@ -1506,7 +1505,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 	    IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 	    tt 
-            = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 		
 	    ff2 = (dm.ExtractInt() != 0);
 
@@ -1627,7 +1626,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 	    IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 	    bool bOnline
-            = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 	    bool bOnlineEdit = (dm.ExtractInt() != 0);
 
         float [] ar_wmz1rw = new float[9];
@@ -2057,7 +2056,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
         // Falls ein Wert außerhalb des zulässigen Bereichs liegt, wird er hier
         // auf das Minimum bzw. Maximum korrigiert.
-        IEnumerable<ITreeItem> ParaListe = a_data.Where(c => c is IBaseParameter && ((c.parameterFlags & (TParameterFlags.TYPEMASK | TParameterFlags.STANDARD)) != 0) && ((c.parameterFlags & TParameterFlags.HIDDEN) == 0));
+        IEnumerable<ITreeItem> ParaListe = a_data.Where(c => c is IBaseParameter && ((c.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0) && ((c.parameterFlags & TParameterFlags.FlagDisabled) == 0));
         bool bTurboHack;
     
         foreach(ITreeItem p in ParaListe)
@@ -2144,7 +2143,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
         bool bOnlineMode
-            = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
         if (bOnlineMode)
         {
@@ -2202,7 +2201,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     // Read-Status abfragen..
                     byte byPercentage = 0;
                     RWParameterErrorEnum error 
-                        = RWParameterErrorEnum.NO_ERROR;
+                        = RWParameterErrorEnum.OK;
                     while (byPercentage < 100)
                     {
                         devCom.getAsyncGroupState(GroupName, out error, out byPercentage);
@@ -2338,11 +2337,11 @@ namespace IXRIRIO.Trovis5573_3_TV4
         IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
         bool bOnlineMode
-            = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
         if (bOnlineMode)
         {
-            if ((a_data[0].parameterFlags & TParameterFlags.HIDDEN) == 0)
+            if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
             {
                 a_data[0].Value = a_data[0].defaultValue;
             }
@@ -2370,7 +2369,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 		IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 		bOnlineMode
-            = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 		
 		int offlineVersion =  dm.ExtractInt();
 
@@ -2669,7 +2668,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             IApplicationRemoteControl remoteControl =
                 (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool onlineRead
-                = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+                = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
             int iDataPort = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
 			var db_protocolm_main_table = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[iDataPort];
@@ -2899,7 +2898,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // The modified state is captured before anything is changed. Changes made by this
             // method alone are then cleared at the end, and an already modified document stays
             // modified.
-            bool bOldTouchedStatus = ((IKernelControlManagerBase)(IApplicationRemoteControl)
+            bool bOldTouchedStatus = ((IApplicationRemoteControl)(IApplicationRemoteControl)
                 a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
         
             if (!Directory.Exists(LoadFile.m_sPathLoadedFileBinaryDirectory))
@@ -2921,7 +2920,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 IApplicationRemoteControl remoteControl =
                     (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
                 bool bOnlineMode
-                    = ((IKernelControlManagerBase)remoteControl).isOnlineMode;
+                    = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
 
                 int idex = 0;
                 // An item named ONLINEINDIKATOR must be in the list; otherwise the index runs past
@@ -2942,14 +2941,14 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                 // A reset discards the stored conversion positions and saves a fresh cold-start
                 // image for later comparisons.
-                if (action == TTV4Action.WRITE_OVER ) // Reset
+                if (action == TTV4Action.TV4_ACTION_NEW ) // Reset
                 {
                     m_dKonvertierungen = null;
                     Reglerabbild ReglerKaltstart = new Reglerabbild(1);
                     RENVOTIX_240.RENVOTIXReglerKaltstart(ref ReglerKaltstart);
-                    KaltstartabbildAustausch.Speichern(ReglerKaltstart.aDatentraegerabbild);
+                    ModulDatenaustausch.KaltstartabbildAustausch.Speichern(ReglerKaltstart.aDatentraegerabbild);
                 }
-                if (action == TTV4Action.READ_OFFLINE) // Datenbank öffnen Offline
+                if (action == TTV4Action.Start) // Datenbank öffnen Offline
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += LoadFile.StartLoadFileEvent;
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += CMain.OnReadParams;
@@ -2964,8 +2963,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         ReglerdatenImportieren(a_data, ReglerKaltstart, m_dbSPPTabelle);
                     }
                 }
-                else if ((action == TTV4Action.READ_ONLINE_DEVICE ||
-                         action == TTV4Action.READ_ONLINE_DATABASE) &&
+                else if ((action == TTV4Action.Read ||
+                         action == TTV4Action.All) &&
                         CMain.m_readWholeDeviceCommand)
                 {    
                     // The read-whole-device command is cleared first, so this block runs once per
@@ -3113,7 +3112,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.ONLINE_KOPIEREN_EEPROM_2_EEPROM)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem item in a_data)
                     {
@@ -3141,7 +3140,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.READ_OFFLINE_FROM_DEVICE) // LoadFileDocument
+                else if (action == TTV4Action.LoadFile) // LoadFileDocument
                 {
                     // This action arrives twice per load. The first call only sets the marker and
                     // suppresses the recalculation. The second call does the work and resets the
@@ -3232,7 +3231,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             }
             // Clears the modified flag only if the document was clean before this method ran and
             // is modified now.
-            if (!bOldTouchedStatus && ((IKernelControlManagerBase)(IApplicationRemoteControl)
+            if (!bOldTouchedStatus && ((IApplicationRemoteControl)(IApplicationRemoteControl)
                 a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
                 ((IApplicationRemoteControl)
                     a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
@@ -3246,15 +3245,15 @@ namespace IXRIRIO.Trovis5573_3_TV4
         /// </summary>
         public static void SanityCheckGeraetAusgelesen(IList<ITreeItem> a_data)
         {
-            TParameterFlags flags = TParameterFlags.NO_COMMUNICATION | TParameterFlags.NODE_HAS_BEEN_CHANGED;
+            TParameterFlags flags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
             
             IEnumerable<ITreeItem> ParaListe = a_data.Where(c => c is IBaseParameter );
             foreach(ITreeItem p in ParaListe)
             {
-                if ((p.parameterFlags & TParameterFlags.ERROR) == TParameterFlags.ERROR)
+                if ((p.parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                 {
                     p.parameterFlags &= ~flags;
-		            p.parameterFlags &= ~TParameterFlags.ERROR;
+		            p.parameterFlags &= ~TParameterFlags.FlagRangeError;
                     p.Value = p.defaultValue;
                 }
             }

@@ -6,6 +6,7 @@ using System.Windows;
 using System.IO;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using BinaryFormatter = System.Runtime.Serialization.Formatters.Binary.BinaryFormatter;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.TurboDataSet;
@@ -515,7 +516,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     a_data[index].intValue = 0;
                 }
 
-                if (_action == TV4Interfaces.TTV4Action.coldStart)
+                if (_action == TV4Interfaces.TTV4Action.TV4_ACTION_NEW)
                 {
                     // Beim Ausliefern wird dieser Speicher angelegt, falls der User die Daten im OFFLINE-Modus lädt.
                     m_dKonvertierungen = null;
@@ -529,7 +530,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     ModulDatenaustausch.KaltstartabbildAustausch.Speichern(tReglerabbild.aDatentraegerabbild);
                 }
 
-                if (_action == TV4Interfaces.TTV4Action.readFromDevice)
+                if (_action == TV4Interfaces.TTV4Action.Start)
                 {
                     ((TV4Interfaces.IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
                     ((TV4Interfaces.IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -550,7 +551,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         RENVOTIXAnbindung_250.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, tReglerabbild, m_dbSPPTabelle);
                     }
                 }
-                else if ((_action == TV4Interfaces.TTV4Action.acquire || _action == TV4Interfaces.TTV4Action.acquireFromDevice) && CMain.m_readWholeDeviceCommand)
+                else if ((_action == TV4Interfaces.TTV4Action.Read || _action == TV4Interfaces.TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
 
@@ -658,7 +659,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             {
                                 result = true;
 
-                                if (CMessageBox.Show(sml, unten.Replace("$DEVICEVERSION$", _s).Replace("$MODULVERSION$", s), a_applicationInfo.applicationTitle, new string[] { ja, nein }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.okButton)
+                                if (CMessageBox.Show(sml, unten.Replace("$DEVICEVERSION$", _s).Replace("$MODULVERSION$", s), a_applicationInfo.applicationTitle, new string[] { ja, nein }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
                                 {
                                     result = false;
                                 }
@@ -690,7 +691,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         string TeilMeldung = lm.getString("strVersionConvertButton");
                         Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref strTitle);
                         // Die Überprüfung der Bedienparameter-Werte ist nicht möglich. Bitte Mittelkonfiguration initiieren!
-                        CMessageBox.Show(strTitle, TeilMeldung, MessageBoxButtons.Ok);
+                        CMessageBox.Show(strTitle, TeilMeldung, MessageBoxButtons.OK);
 
                         m_bConversionOnline = false;
                     }
@@ -709,7 +710,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     CConfiguration_250.SanityCheckGeraetAusgelesen(a_data);
                     
                 }
-                else if (_action == TV4Interfaces.TTV4Action.resetDevice)
+                else if (_action == TV4Interfaces.TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem item in a_data)
                     {
@@ -737,7 +738,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     }
                     CConfiguration_250.SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (_action == TV4Interfaces.TTV4Action.put)
+                else if (_action == TV4Interfaces.TTV4Action.LoadFile)
                 {
                     // The put action arrives twice. The first pass only arms the flag and
                     // suppresses recalculation; the second pass does the real work and resets both
@@ -848,16 +849,16 @@ namespace IXRIRIO.Trovis5573_3_TV4
         {
             // Clears the range and missing-from-database flags together with the undefined flag,
             // then falls back to the default value.
-            TParameterFlags eFilterAttribute = TParameterFlags.NotInRange | TParameterFlags.NotInDB;
+            TParameterFlags eFilterAttribute = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
             foreach (ITreeItem item in a_data)
             {
                 if (item is IBaseParameter)
                 {
-                    if ((item.parameterFlags & TParameterFlags.UndefinedValue) == TParameterFlags.UndefinedValue)
+                    if ((item.parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                     {
                         item.parameterFlags &= ~eFilterAttribute;
-                        item.parameterFlags &= ~TParameterFlags.UndefinedValue;
+                        item.parameterFlags &= ~TParameterFlags.FlagRangeError;
                         item.Value = item.defaultValue;
                     }
                 }
@@ -875,7 +876,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             string strMsg = "";
 
             Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref strMsg);
-            bool bJaClicked = StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strMsg, "", a_applicationInfo.applicationTitle, TV4Interfaces.ProviderMessageBoxButtons.OKButton, TV4Interfaces.ProviderMessageBoxIcon.Warning, TV4Interfaces.ProviderMessageBoxDefaultButton.Button2) == TV4Interfaces.ProviderMessageBoxResultEx.okButton;
+            bool bJaClicked = StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strMsg, "", a_applicationInfo.applicationTitle, TV4Interfaces.ProviderMessageBoxButtons.OK, TV4Interfaces.ProviderMessageBoxIcon.Warning, TV4Interfaces.ProviderMessageBoxDefaultButton.Button2) == TV4Interfaces.ProviderMessageBoxResultEx.OK;
             int iJaClicked;
             if (bJaClicked)
             {
@@ -2740,7 +2741,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // jetzt die Werte in die Min/Max-Grenzen zurückführen
 
             IEnumerable<ITreeItem> lBaseParameterListe = from itr in a_data
-                                                          where itr is IBaseParameter && ((itr.parameterFlags & (TParameterFlags.NotInRange | TParameterFlags.NotInDB)) != 0) && ((itr.parameterFlags & TParameterFlags.ReadOnly) == 0)
+                                                          where itr is IBaseParameter && ((itr.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0) && ((itr.parameterFlags & TParameterFlags.FlagDisabled) == 0)
                                                           select itr;
             // Values flagged out of range are clamped to maxValue or minValue; read-only items are
             // left untouched.
@@ -2899,7 +2900,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         clientDeviceCommunication.readGroupAsync("PreReadOnlineGroup", lReadWriteParameterListe);
 
                         byte ubGroupProgress = 0;
-                        BaseInterfacesAndTypes.RWParameterErrorEnum eXRD4000State = BaseInterfacesAndTypes.RWParameterErrorEnum.ok;
+                        BaseInterfacesAndTypes.RWParameterErrorEnum eXRD4000State = BaseInterfacesAndTypes.RWParameterErrorEnum.OK;
 
                         // The loop waits without a time limit until progress reaches 100, polling
                         // every 100 ms.
@@ -2994,7 +2995,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                         if (!CMain.SameDecade(BitConverter.ToInt16(tReglerabbild.aDatentraegerabbild, 0x62A), int.Parse(DeviceVersion.defaultValue)))
                         {
-                            if (CMessageBox.Show(sml, unten.Replace("$DEVICEVERSION$", _s).Replace("$MODULVERSION$", s), a_applicationInfo.applicationTitle, new string[] { ja, nein }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.okButton)
+                            if (CMessageBox.Show(sml, unten.Replace("$DEVICEVERSION$", _s).Replace("$MODULVERSION$", s), a_applicationInfo.applicationTitle, new string[] { ja, nein }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
                             {
                                 m_bConversionOnline= false;
                             } 
@@ -3029,7 +3030,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 string TeilMeldung = lm.getString("strVersionConvertButton");
                 // Die Überprüfung der Bedienparameter-Werte ist nicht möglich. Bitte Mittelkonfiguration initiieren!
                 Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref strTitle);
-                CMessageBox.Show(strTitle, TeilMeldung, MessageBoxButtons.Ok);
+                CMessageBox.Show(strTitle, TeilMeldung, MessageBoxButtons.OK);
      
                 m_bConversionOnline = false;
             }
@@ -3058,7 +3059,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (bOnlineMode) 
             {
-                if ((a_data[0].parameterFlags & TParameterFlags.ReadOnly) == 0 )
+                if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0 )
                     a_data[0].Value = a_data[0].defaultValue;
             }
 
@@ -3389,7 +3390,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             int usr = operatingMode.getUserLevel();
             TV4Interfaces.TTV4Action _action = operatingMode.getAction();
-            bool resetToDefaults = ((_action & TV4Interfaces.TTV4Action.resetToDefaults) != 0);
+            bool resetToDefaults = ((_action & TV4Interfaces.TTV4Action.ImportExport) != 0);
 
             var remoteControl = (TV4Interfaces.IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             bool bOnlineMode = remoteControl.isOnlineMode;
@@ -3427,7 +3428,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                                   a_applicationInfo.applicationTitle, 
                                   new string[] { languageManager.getString("strContinueButton"), languageManager.getString("strCancelButton") },
                                   MessageBoxIcon.Warning,
-                                  MessageBoxDefaultButton.Button2) == MessageBoxResultEx.okButton)
+                                  MessageBoxDefaultButton.Button2) == MessageBoxResultEx.Button1)
                             ButtonPressed = 0;
                         else
                             ButtonPressed = 1;
@@ -3459,7 +3460,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                      Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("MSG_COM_DIFFERENCE", ref sTitle);
                      sTextTemplate = string.Format(sTitle, sTyp, iID, stationType);
 
-                     StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(sTextTemplate, "", a_applicationInfo.applicationTitle, TV4Interfaces.ProviderMessageBoxButtons.OKButton, TV4Interfaces.ProviderMessageBoxIcon.Warning, TV4Interfaces.ProviderMessageBoxDefaultButton.Button2);
+                     StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(sTextTemplate, "", a_applicationInfo.applicationTitle, TV4Interfaces.ProviderMessageBoxButtons.OK, TV4Interfaces.ProviderMessageBoxIcon.Warning, TV4Interfaces.ProviderMessageBoxDefaultButton.Button2);
                      return false;
                 }
             }

@@ -3,9 +3,7 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.TrovisCommonTools;
 using IXRIRIO.Trovis55xxGUIs;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.Trovis55xx;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
@@ -421,7 +419,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 					// in writeGroupAsync, getAsyncGroupState and clearGroup.
 					commDevice.writeGroupAsync("PostEditBitArray", rwp);
 					byte percentwc = 0;
-					RWParameterErrorEnum rwErrorsWC = RWParameterErrorEnum.noError;
+					RWParameterErrorEnum rwErrorsWC = RWParameterErrorEnum.OK;
 					while (percentwc < 100)
 					{
 						commDevice.getAsyncGroupState("PostEditBitArray", out rwErrorsWC, out percentwc);
@@ -447,7 +445,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				commDevice.readGroupAsync("readStatusGroup", rwp);
 
 				byte percent = 0;
-				RWParameterErrorEnum rwErrors = RWParameterErrorEnum.noError;
+				RWParameterErrorEnum rwErrors = RWParameterErrorEnum.OK;
 				while (percent < 100)
 				{
 					commDevice.getAsyncGroupState("readStatusGroup", out rwErrors, out percent);
@@ -456,7 +454,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				commDevice.clearGroup("readStatusGroup");
 				commDevice.writeGroupAsync("writeStatusGroup", rwp);
 				percent = 0;
-				rwErrors = RWParameterErrorEnum.noError;
+				rwErrors = RWParameterErrorEnum.OK;
 				while (percent < 100)
 				{
 					commDevice.getAsyncGroupState("writeStatusGroup", out rwErrors, out percent);
@@ -527,7 +525,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				{
 					commDevice.writeGroupAsync("PostEditDay", rwp);
 					byte percentwc = 0;
-					RWParameterErrorEnum rwErrorsWC = RWParameterErrorEnum.noError;
+					RWParameterErrorEnum rwErrorsWC = RWParameterErrorEnum.OK;
 					while (percentwc < 100)
 					{
 						commDevice.getAsyncGroupState("PostEditDay", out rwErrorsWC, out percentwc);
@@ -551,7 +549,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				commDevice.readGroupAsync("readStatusGroupx", rwp);
 
 				byte percent = 0;
-				RWParameterErrorEnum rwErrors = RWParameterErrorEnum.noError;
+				RWParameterErrorEnum rwErrors = RWParameterErrorEnum.OK;
 				while (percent < 100)
 				{
 					commDevice.getAsyncGroupState("readStatusGroupx", out rwErrors, out percent);
@@ -560,7 +558,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				commDevice.clearGroup("readStatusGroupx");
 				commDevice.writeGroupAsync("writeStatusGroupx", rwp);
 				percent = 0;
-				rwErrors = RWParameterErrorEnum.noError;
+				rwErrors = RWParameterErrorEnum.OK;
 				while (percent < 100)
 				{
 					commDevice.getAsyncGroupState("writeStatusGroupx", out rwErrors, out percent);
@@ -743,7 +741,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			commDevice.writeGroupAsync("UhrzeitDatum", rwp);
 
 			byte percent = 0;
-			RWParameterErrorEnum rwErrors = RWParameterErrorEnum.noError;
+			RWParameterErrorEnum rwErrors = RWParameterErrorEnum.OK;
 			while (percent < 100)
 			{
 				commDevice.getAsyncGroupState("UhrzeitDatum", out rwErrors, out percent);
@@ -1150,7 +1148,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				commDevice.readGroupAsync("readStatusGroup", rwp);
 
 				byte percent = 0;
-				RWParameterErrorEnum rwErrors = RWParameterErrorEnum.noError;
+				RWParameterErrorEnum rwErrors = RWParameterErrorEnum.OK;
 				while (percent < 100)
 				{
 					commDevice.getAsyncGroupState("readStatusGroup", out rwErrors, out percent);
@@ -1164,7 +1162,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				bSoftwareMissmatch = sdcVersion < 185;
 				// nVersion stays −1 when parameter 82 cannot be read. That turns off every
 				// comparison against nVersion below.
-				if (pack82.errorEnum == RWParameterErrorEnum.noError)
+				if (pack82.errorEnum == RWParameterErrorEnum.OK)
 					int.TryParse(pack82.data, out nVersion);
 			}
 			else
@@ -1181,7 +1179,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				commDevice.readGroupAsync("readSizeGroup", rwp);
 
 				byte percent = 0;
-				RWParameterErrorEnum rwErrors = RWParameterErrorEnum.noError;
+				RWParameterErrorEnum rwErrors = RWParameterErrorEnum.OK;
 				while (percent < 100)
 				{
 					commDevice.getAsyncGroupState("readSizeGroup", out rwErrors, out percent);
