@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.FENTELOR;
 using IXRIRIO.SdcMemoryModuleKT;
@@ -10,7 +11,7 @@ namespace IXRIRIO.Tests
 {
     /// <summary>
     /// The KT 55xx communication library: its XML database, the mapping of SPP positions onto
-    /// controller registers and the memory image. No controller answers here (stand-in).
+    /// controller registers and the memory image; a controller played by the KT stand-in.
     /// </summary>
     public class FentelorTests : IDisposable
     {
@@ -21,6 +22,7 @@ namespace IXRIRIO.Tests
             "<T5578_150><SPP_ID>12</SPP_ID><Position>7</Position><Typ_SPP>1</Typ_SPP>" +
             "<Online-Read>True</Online-Read><Online-Write>False</Online-Write></T5578_150>" +
             "<T5578_150><SPP_ID>13</SPP_ID><Position>6</Position><Typ_SPP>1</Typ_SPP></T5578_150>" +
+            "<T5578_150><SPP_ID>14</SPP_ID><Position>7</Position><Typ_SPP>2:2</Typ_SPP></T5578_150>" +
             "<T5578_250><SPP_ID>12</SPP_ID><Position>99</Position><Typ_SPP>2</Typ_SPP></T5578_250>" +
             "</KTDatabase>";
 
@@ -135,6 +137,50 @@ namespace IXRIRIO.Tests
             Assert.NotNull(db.m_strError);
             DB_ENTRY entry = new DB_ENTRY();
             Assert.False(db.XMLGetItemData(12, ref entry));
+        }
+
+        private static void runJob(Action<ProgressDelegate> a_job)
+        {
+            using (ManualResetEventSlim done = new ManualResetEventSlim())
+            {
+                a_job((sender, args) => { if (args.progress == 100) done.Set(); });
+                Assert.True(done.Wait(20000));
+            }
+        }
+
+        [Fact]
+        public void valueSpanningTwoRegistersIsWrittenAndReadBackThroughTheController()
+        {
+            CFENTELOR scm = new CFENTELOR();
+            scm.setCommunicationParameter("DatabaseFilename", Path.Combine(m_strFolder, "KT.xml"));
+            scm.setCommunicationParameter("Topic", "5578_1_150");
+            scm.setCommunicationParameter("Port", "COM2");
+            scm.connectToDevice();
+            try
+            {
+                Assert.True(scm.isDeviceConnected());
+                // the controller: version 250 in header register 3; the register halves beside the value
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 1, new ushort[] { 250 });
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4003, 2, new ushort[] { 0x00AA, 0xBB00 });
+
+                // position 7 is the high byte of register 4003: the value's low byte goes there,
+                // its high byte into the low byte of 4004
+                CReadWriteParameter written = new CReadWriteParameter { id = "14", data = "4660" };
+                runJob(progress => scm.writeParametersToDeviceAsync("write", new List<CReadWriteParameter> { written }, progress));
+                Assert.Equal(RWParameterErrorEnum.OK, written.errorEnum);
+                ushort[] registers = new ushort[2];
+                CKTCommPInvoke.EvteRiaPIReadHRBlock(4003, 2, registers);
+                Assert.Equal(new ushort[] { 0x34AA, 0xBB12 }, registers);
+
+                CReadWriteParameter read = new CReadWriteParameter { id = "14" };
+                runJob(progress => scm.readParametersFromDeviceAsync("read", new List<CReadWriteParameter> { read }, progress));
+                Assert.Equal(RWParameterErrorEnum.OK, read.errorEnum);
+                Assert.Equal("4660", read.data);
+            }
+            finally
+            {
+                scm.disconnectFromDevice();
+            }
         }
 
         [Fact]

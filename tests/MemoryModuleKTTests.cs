@@ -8,45 +8,41 @@ using Xunit;
 namespace IXRIRIO.Tests
 {
     /// <summary>
-    /// The EEPROM blocks of the KT memory module over a memory image that the test holds: block
-    /// tokens, the byte checksum, and the parameter commands that the SPP table entries translate to.
+    /// The EEPROM blocks of the KT memory module, read and written through the module's own
+    /// communication (CMemModCommunication) over the serial stand-in, which plays an 8K module:
+    /// block tokens, the byte checksum, and the parameter commands that the SPP table entries
+    /// translate to.
     /// </summary>
-    public class MemoryModuleKTTests
+    public class MemoryModuleKTTests : IDisposable
     {
         private readonly CBaseLanguageResourceManager m_rm = new CBaseLanguageResourceManager();
+        private readonly CMemModCommunication m_pen;
+
+        public MemoryModuleKTTests()
+        {
+            m_pen = new CMemModCommunication(m_rm);
+            m_pen.connection = "COM3";
+            m_pen.connectToDevice();
+        }
+
+        public void Dispose()
+        {
+            m_pen.disconnectFromDevice();
+        }
 
         /// <summary>
-        /// A memory pen holding an image: reads and writes go straight to it.
+        /// Puts the first a_nLength bytes of a_image into the module from address 0 on.
         /// </summary>
-        private class CImagePen : IMemModCommunication
+        private void store(byte[] a_image, int a_nLength, bool a_bLarge)
         {
-            public readonly byte[] image;
-            public int reads;
+            byte[] data = new byte[a_nLength];
+            Array.Copy(a_image, data, a_nLength);
+            m_pen.write(0, data, a_bLarge, null);
+        }
 
-            public CImagePen(byte[] a_image)
-            {
-                image = a_image;
-            }
-
-            public string connection { get; set; }
-            public bool isMempenConnected { get { return true; } }
-            public bool isLargeMempen { get { return true; } }
-            public void connectToDevice() { }
-            public void disconnectFromDevice() { }
-            public void setCommunicationParameters(SortedList<string, string> a_communicationParameters) { }
-
-            public byte[] read(int a_nAddress, int a_nLength, bool a_bLargeEEprom, progressDelegate a_progressDelegate)
-            {
-                reads++;
-                byte[] data = new byte[a_nLength];
-                Array.Copy(image, a_nAddress, data, 0, a_nLength);
-                return data;
-            }
-
-            public void write(int a_nAddress, byte[] a_nData, bool a_bLargeEEprom, progressDelegate a_progressDelegate)
-            {
-                Array.Copy(a_nData, 0, image, a_nAddress, a_nData.Length);
-            }
+        private byte[] load(int a_nLength, bool a_bLarge)
+        {
+            return m_pen.read(0, a_nLength, a_bLarge, null);
         }
 
         private static byte byteSum(byte[] a_image, int a_nStart, int a_nEnd)
@@ -84,12 +80,12 @@ namespace IXRIRIO.Tests
         [Fact]
         public void readBlock_checksTheByteSumAndDecodesTheValues()
         {
-            CImagePen pen = new CImagePen(smallImage());
+            store(smallImage(), 64, false);
             CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
             Assert.Equal(10, block.startAddress);
             Assert.Equal(20, block.endAddress);
 
-            block.readBlock(pen, null);
+            block.readBlock(m_pen, null);
 
             Assert.True(block.m_bRead);
             // type 1 skips the first two bytes: entry 12 lies at address 14
@@ -105,9 +101,10 @@ namespace IXRIRIO.Tests
         {
             byte[] image = smallImage();
             image[10]++;
+            store(image, 64, false);
             CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
 
-            Exception exc = Assert.Throws<Exception>(() => block.readBlock(new CImagePen(image), null));
+            Exception exc = Assert.Throws<Exception>(() => block.readBlock(m_pen, null));
 
             Assert.Equal("strCRCError", exc.Message);
             Assert.False(block.m_bRead);
@@ -116,33 +113,34 @@ namespace IXRIRIO.Tests
         [Fact]
         public void writeBlock_writesTheValueWithTheNewChecksum()
         {
-            CImagePen pen = new CImagePen(smallImage());
+            store(smallImage(), 64, false);
             CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
-            block.readBlock(pen, null);
+            block.readBlock(m_pen, null);
 
             // bit 3 of the byte at address 14 (0x5A: set) is cleared, the others stay
             CCommunicationCommand cmd = command(12, "20:3", "0");
             block.setData(cmd);
-            block.writeBlock(pen, null);
+            block.writeBlock(m_pen, null);
 
-            Assert.Equal(0x52, pen.image[14]);
-            Assert.Equal(byteSum(pen.image, 11, 20), pen.image[10]);
+            byte[] image = load(64, false);
+            Assert.Equal(0x52, image[14]);
+            Assert.Equal(smallImage()[13], image[13]);
+            Assert.Equal(byteSum(image, 11, 20), image[10]);
             CEEpromBlock reread = new CEEpromBlock("s10=11:20", m_rm);
-            reread.readBlock(pen, null);
+            reread.readBlock(m_pen, null);
             Assert.True(reread.m_bRead);
         }
 
         [Fact]
         public void readBlock_againWithinASecond_keepsTheDataRead()
         {
-            CImagePen pen = new CImagePen(smallImage());
+            store(smallImage(), 64, false);
             CEEpromBlock block = new CEEpromBlock("s10=11:20", m_rm);
-            block.readBlock(pen, null);
-            pen.image[14] = 0x01;
+            block.readBlock(m_pen, null);
+            m_pen.write(14, new byte[] { 0x01 }, false, null);
 
-            block.readBlock(pen, null);
+            block.readBlock(m_pen, null);
 
-            Assert.Equal(1, pen.reads);
             Assert.Equal(0x5A, block.m_data[4]);
         }
 
@@ -152,8 +150,9 @@ namespace IXRIRIO.Tests
             byte[] image = new byte[4096];
             image[2105] = 0x21;
             image[2100] = byteSum(image, 2101, 2120);
+            store(image, 4096, true);
             CEEpromBlock block = new CEEpromBlock("l2100=2101:2120", m_rm);
-            block.readBlock(new CImagePen(image), null);
+            block.readBlock(m_pen, null);
 
             // the two skipped bytes of the address are taken back in the large memory
             CCommunicationCommand cmd = command(2105, "1");

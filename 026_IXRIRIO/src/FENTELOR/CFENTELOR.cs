@@ -434,8 +434,17 @@ namespace IXRIRIO.FENTELOR
 	        }
 	        catch (Exception ex)
 	        {
-	            MessageBox.Show("setCommunicationParameter  : " + ex.Message);
+	            showMessage("setCommunicationParameter  : " + ex.Message);
 	        }
+	    }
+
+	    /// <summary>
+	    /// The message boxes of the library stay out of the communication methods, so that these
+	    /// need no WPF.
+	    /// </summary>
+	    internal static void showMessage(string a_strMessage)
+	    {
+	        MessageBox.Show(a_strMessage);
 	    }
 
 	    public void writeParametersToDeviceAsync(string a_strActionName, IList<CReadWriteParameter> a_ParameterList,

@@ -1016,7 +1016,7 @@ namespace IXRIRIO.FENTELOR
                     }
                     catch (Exception ex)
                     {
-                        MessageBox.Show(ex.Message);
+                        CFENTELOR.showMessage(ex.Message);
                     }
                 }
 
@@ -1450,7 +1450,7 @@ namespace IXRIRIO.FENTELOR
             catch (Exception ex)
             {
                 // Any exception is shown in a message box and returned as -1.
-                MessageBox.Show(ex.Message);
+                CFENTELOR.showMessage(ex.Message);
                 return -1;
             }
         }
@@ -2372,9 +2372,9 @@ namespace IXRIRIO.FENTELOR
                         {
                             nRegValue = 0;
                             m_DataMap.TryGetValue(m_registers[0], out nRegValue);
-                            // For a value starting on a high byte, the low byte goes into register
-                            // 0 and the high byte into register 1. Each is stored unshifted.
-                            m_DataMap.Add(m_registers[jIndex], (UInt16)byte2[jIndex]);
+                            // For a value starting on a high byte, the low byte goes into the high
+                            // byte of register 0 and the high byte into the low byte of register 1.
+                            m_DataMap.Add(m_registers[jIndex], (UInt16)(byte2[jIndex] << (jIndex == 0 ? 8 : 0)));
 
                         }
                     }

@@ -87,7 +87,7 @@ namespace IXRIRIO.SdcMemoryModuleKT
             catch (Exception exc)
             {
                 string errorMessage = exc.Message;
-                MessageBox.Show($"{errorMessage} nConnect={ nConnect.ToString()}");
+                showError($"{errorMessage} nConnect={ nConnect.ToString()}");
             }
            
 
@@ -101,6 +101,14 @@ namespace IXRIRIO.SdcMemoryModuleKT
                 Trace.WriteLine($"{nameof(CMemModCommunication)}::{nameof(CMemModCommunication.connectToDevice)} failed");
                 throw new Exception(m_rm.getString("strUnableToOpenConnection")); //Unable to open connection
             }
+        }
+
+        /// <summary>
+        /// The message box stays out of connectToDevice, so that the connect itself needs no WPF.
+        /// </summary>
+        static void showError(string a_strMessage)
+        {
+            MessageBox.Show(a_strMessage);
         }
 
         public void disconnectFromDevice()
