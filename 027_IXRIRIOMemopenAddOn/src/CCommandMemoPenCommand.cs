@@ -114,7 +114,7 @@ namespace IXRIRIO.MemopenAddOn
               //ask for overwrite warning
               if (!m_easyCommAdapter.isDeviceConnectedWithMessageQueue())
               {
-                string strResult= m_easyCommAdapter.getParameterErrorEnumText(RWParameterErrorEnum.dataReadSize);
+                string strResult= m_easyCommAdapter.getParameterErrorEnumText(RWParameterErrorEnum.ERROR_NOT_CONNECTED);
                 m_messageBoxProvider.Show(strResult, m_rm.getString("strError"), ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error);
                 finalDisconnect();
                 return;
@@ -126,7 +126,7 @@ namespace IXRIRIO.MemopenAddOn
               {
                 // The second button (cancel) is the default, so pressing Enter does not overwrite
                 // the pen.
-                ProviderMessageBoxResultEx result = m_messageBoxProvider.Show(m_rm.getString("strNonEmptyPenWarning"), m_rm.getString("strNonEmptyPenWarningDesc"), m_rm.getString("strWarning"), new string[] { m_rm.getString("strOverwriteButton"), m_rm.getString("strCancelButton")}, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Second);
+                ProviderMessageBoxResultEx result = m_messageBoxProvider.Show(m_rm.getString("strNonEmptyPenWarning"), m_rm.getString("strNonEmptyPenWarningDesc"), m_rm.getString("strWarning"), new string[] { m_rm.getString("strOverwriteButton"), m_rm.getString("strCancelButton")}, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button2);
                 if (result==ProviderMessageBoxResultEx.Button1)
                 {
                   writeHeader(THeaderType.CommandPen);

@@ -1,4 +1,3 @@
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
@@ -6,7 +5,6 @@ using IXRIRIO.PureBaseTools;
 using IXRIRIO.TV4Interfaces;
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;

@@ -3,7 +3,6 @@ using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.MemopenAddOn.Properties;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TV4Interfaces;
@@ -118,19 +117,19 @@ public class CMemoPenBaseCommand {
       parameterList.Add(hardwareVersion);
 
       cm.writeGroupAsync("HeaderWriteGroup", parameterList);
-      RWParameterErrorEnum groupState = RWParameterErrorEnum.RW_PARAMETER_ERROR_ENUM_OK;
+      RWParameterErrorEnum groupState = RWParameterErrorEnum.OK;
       byte nPercent = 0;
       // Polls every 100 ms until the group reports 100 percent; the loop never ends if progress
       // stops below that.
       while(nPercent < 100) {
-         cm.getAsyncGroupState("HeaderWriteGroup", ref groupState, ref nPercent);
+         cm.getAsyncGroupState("HeaderWriteGroup", out groupState, out nPercent);
          Thread.Sleep(100);
       }
       // The group is cleared before checking errors so a failed write does not leave it
       // registered.
       cm.clearGroup("HeaderWriteGroup");
 
-      if(groupState != RWParameterErrorEnum.RW_PARAMETER_ERROR_ENUM_OK) {
+      if(groupState != RWParameterErrorEnum.OK) {
          // Only the first failing parameter is reported; a failed group with no flagged parameter
          // still returns true.
          foreach(CReadWriteParameter p in parameterList) {
@@ -167,7 +166,7 @@ public class CMemoPenBaseCommand {
          // adjustReadability is called twice without a restore.
          m_unreadableMarkedTreeNodes.Clear();
          foreach(ITV4TreeNode node in m_database.currentTreeTable.nodeList) {
-            if(node.treeItemType == TTreeItemTypes.itParameter && node.isItemWriteable == false && node.isItemReadable == true) {
+            if(node.treeItemType == TTreeItemTypes.cParameter && node.isItemWriteable == false && node.isItemReadable == true) {
                node.isItemReadableOverrideEvent += treeNode_isItemReadableOverrideEvent;
                m_unreadableMarkedTreeNodes.Add(node);
             }
@@ -392,7 +391,7 @@ public class CMemoPenBaseCommand {
       if(a_bVersionConverted)
          return;
 
-      m_invoker.invoke(new processStatMachineDelegate(processStateMachine), a_result == AsyncCommResult.success);
+      m_invoker.invoke(new processStatMachineDelegate(processStateMachine), a_result == AsyncCommResult.OK);
    }//actionCompletedCallback
 
    //------------------------------------------------------------------------

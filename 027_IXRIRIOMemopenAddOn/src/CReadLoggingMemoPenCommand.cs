@@ -3,16 +3,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Windows;
 using System.IO;
-using IXRIRIO.Common;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CommunicationDatabase;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.GUIBaseFramework;
-using IXRIRIO.GUIBaseFramework.UtilityControls;
-using IXRIRIO.BaseDeviceCommunication;
 
 namespace IXRIRIO.MemopenAddOn {
     /// <summary>

@@ -4,9 +4,7 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.BaseInterface;
 using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseDeviceCommunication;
 
 namespace IXRIRIO.MemopenAddOn {
     /// <summary>

@@ -6,7 +6,6 @@ using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.BaseDeviceCommunication;
 
 namespace IXRIRIO.MemopenAddOn {
 
@@ -57,7 +56,7 @@ namespace IXRIRIO.MemopenAddOn {
                     m_bConnected = true;
 
                     if ( !m_easyCommAdapter.isDeviceConnectedWithMessageQueue() ) {
-                        string strMessage = m_easyCommAdapter.getParameterErrorEnumText( RWParameterErrorEnum.DeviceNotConnected );
+                        string strMessage = m_easyCommAdapter.getParameterErrorEnumText( RWParameterErrorEnum.ERROR_NOT_CONNECTED );
                         m_messageBoxProvider.Show(
                             strMessage,
                             m_rm.getString("strError"),

@@ -108,7 +108,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
             m_unreadableMarkedTreeNodes.Clear();
             foreach(IBaseTreeNode treeNode in m_database.currentTreeTable.nodeList)
             {
-                if(treeNode.treeItemType == TTreeItemTypes.Device)
+                if(treeNode.treeItemType == TTreeItemTypes.cParameter)
                 {
                     if(!treeNode.isItemWriteable && treeNode.isItemReadable) 
                     {
@@ -213,7 +213,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
 
             // Runs the state machine synchronously on the application's UI thread. Any result
             // other than Success is passed as false.
-            m_invoker.invoke(new processStatMachineDelegate(processStateMachine), new object[] { Convert.ToBoolean(a_result == AsyncCommResult.Success ? 1 : 0) });
+            m_invoker.invoke(new processStatMachineDelegate(processStateMachine), new object[] { Convert.ToBoolean(a_result == AsyncCommResult.OK ? 1 : 0) });
             Trace.WriteLine("CMemoPenBaseCommand::Leaving actionCompletedCallback");
         }
 

@@ -56,7 +56,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
             m_applicationRemoteControl.beginConnectToDevice(m_connectionGUID,
                                                              actionCompletedCallback,
                                                              false,
-                                                             null);
+                                                             a_tag: null);
         }
         #endregion
 
@@ -113,7 +113,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
                     m_readOperationStep = TReadOperationStep.disconnect1;
                     m_applicationRemoteControl.beginDisconnectFromDevice(m_connectionGUID,
                                                                           actionCompletedCallback,
-                                                                          null);
+                                                                          a_tag: null);
 
                     break;
                 case TReadOperationStep.disconnect1:
@@ -129,7 +129,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
                     m_applicationRemoteControl.beginConnectToDevice(m_connectionGUID,
                                                                      actionCompletedCallback,
                                                                      true,
-                                                                     null);
+                                                                     a_tag: null);
                     break;
                 case TReadOperationStep.connect2:
                     Trace.WriteLine("third phase of reading connect2");
@@ -171,7 +171,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
             {
                 m_applicationRemoteControl.beginDisconnectFromDevice(m_connectionGUID,
                                                                       actionCompletedCallback,
-                                                                      null);
+                                                                      a_tag: null);
             }
             else
             {

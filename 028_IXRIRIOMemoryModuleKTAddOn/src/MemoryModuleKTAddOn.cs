@@ -1,6 +1,7 @@
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.MemopenAddOn;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TV4Interfaces;
 using System;

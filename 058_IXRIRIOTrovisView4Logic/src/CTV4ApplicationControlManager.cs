@@ -45,6 +45,8 @@ namespace IXRIRIO.TrovisView4Logic
         private int m_nLastVirtualId;
         // the runs of beginConnectToDevice that have not been closed yet
         private readonly HashSet<Guid> m_connectionSessions = new HashSet<Guid>();
+        // nested suspendEventSystem calls that have not been resumed yet
+        private int m_nEventSystemSuspended;
 
         public CTV4ApplicationControlManager(CTV4BaseDatabase a_database, ITrovisView4LogicProvider a_logicProvider)
         {
@@ -510,6 +512,9 @@ namespace IXRIRIO.TrovisView4Logic
             bool bAllChanged, bRebuildByDatabaseChange, bParametersChanged, bOnlineModeChanged, bDeviceConnectionChanged;
             COnlineProblemEventArgs.OnlineModeProblemType? onlineProblem;
             lock (m_pendingLock) {
+                if (m_nEventSystemSuspended > 0) {
+                    return;
+                }
                 bAllChanged = m_bAllChangedPending;
                 bRebuildByDatabaseChange = m_bRebuildByDatabaseChange;
                 bParametersChanged = m_bParametersChangedPending;
@@ -534,6 +539,27 @@ namespace IXRIRIO.TrovisView4Logic
             else if (bParametersChanged) {
                 parametersRebuildAndTreeVisualsEvent?.Invoke(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Holds the events back; the changes are still collected.
+        /// </summary>
+        public void suspendEventSystem()
+        {
+            lock (m_pendingLock) {
+                m_nEventSystemSuspended++;
+            }
+        }
+
+        /// <summary>
+        /// Ends a suspendEventSystem; after the last one the collected events are raised.
+        /// </summary>
+        public void resumeEventSystem()
+        {
+            lock (m_pendingLock) {
+                m_nEventSystemSuspended = Math.Max(0, m_nEventSystemSuspended - 1);
+            }
+            fireEvents();
         }
 
         /// <summary>
@@ -1231,6 +1257,30 @@ namespace IXRIRIO.TrovisView4Logic
             AsyncCommResult result = a_work();
             database.callGlobalHook("GlobalPost" + a_strAction, delayedOperations);
             return result;
+        }
+
+        /// <summary>
+        /// A communication parameter of the current protocol's library; null without a library.
+        /// </summary>
+        public string getCommunicationParamameter(string a_strName)
+        {
+            ISdcBaseGUI communication = communicationManager.communicationInterface;
+            return communication == null ? null : communication.getCommunicationParameter(a_strName);
+        }
+
+        public string[] getCommunicationParameterNames()
+        {
+            ISdcBaseGUI communication = communicationManager.communicationInterface;
+            IList<string> names = communication == null ? null : communication.getCommunicationParameterNames();
+            return names == null ? new string[0] : names.ToArray();
+        }
+
+        /// <summary>
+        /// Hands changed communication parameters to the current protocol's library.
+        /// </summary>
+        public void setCommunicationParams(SortedList<string, string> a_parameters)
+        {
+            communicationManager.communicationInterface?.setCommunicationParameters(a_parameters);
         }
 
         public void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag)

@@ -44,6 +44,17 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
 
+        public event EventHandler<CIsItemOverrideEventArgs> isItemReadableOverrideEvent;
+
+        /// <summary>
+        /// Whether the node is read from the device, which the handlers of
+        /// isItemReadableOverrideEvent may change.
+        /// </summary>
+        public override bool isItemReadable
+        {
+            get { return CIsItemOverrideEventArgs.ask(this, isItemReadableOverrideEvent, base.isItemReadable); }
+        }
+
         /// <summary>
         /// Names of the directories from the root down to this parameter and the parameter's name,
         /// separated by '\'.

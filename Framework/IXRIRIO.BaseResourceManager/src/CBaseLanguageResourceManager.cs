@@ -125,6 +125,14 @@ namespace IXRIRIO.BaseResourceManager
         }
 
         /// <summary>
+        /// True when the language file holds the id.
+        /// </summary>
+        public bool containsString(string a_strId)
+        {
+            return a_strId != null && m_textsById.ContainsKey(a_strId);
+        }
+
+        /// <summary>
         /// The text of the id in the current language.
         /// </summary>
         public string getString(string a_strId)

@@ -22,7 +22,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden),
     /// "_Icons" (Index, File).</item>
     /// <item>"_Parameters": ID, Type (VALUE, STRING, COMBO), Name, ShortName, Unit, Help, Comment,
-    /// Default, CommunicationItem, ReadLevel, WriteLevel, Action, Execute, Info, the hooks
+    /// Default, CommunicationItem, DefaultColor (ARGB of the parameter in graphs), ReadLevel, WriteLevel, Action, Execute, Info, the hooks
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,
     /// PostWrite, Edit (edits the value in place of the program's dialog), DefaultHook (computes the
     /// default from other parameters when defaults are loaded; at load the value is Default), and

@@ -85,6 +85,12 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public int sdcCurrentProtocolIndex { get; set; }
 
+        /// <summary>
+        /// Whether the dependencies between the tree's parameters are followed automatically; the
+        /// add-ons switch it off while they use another protocol.
+        /// </summary>
+        public bool autoTreeDep { get; set; }
+
         public IBaseSdcTable currentSdcProtocolTable
         {
             get { return sdcProtcolTables[sdcCurrentProtocolIndex]; }

@@ -65,6 +65,11 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public string communicationItem { get; private set; } = "";
 
+        /// <summary>
+        /// The colour (ARGB) the parameter is drawn with in graphs; 0: none set.
+        /// </summary>
+        public int defaultColor { get; private set; }
+
         public int readLevel { get; private set; }
 
         public int writeLevel { get; private set; }
@@ -223,6 +228,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             m_strCommentId = CBaseDatabase.getItem(a_table, "Comment", a_nRow);
             defaultValue = CBaseDatabase.getItem(a_table, "Default", a_nRow);
             communicationItem = CBaseDatabase.getItem(a_table, "CommunicationItem", a_nRow);
+            defaultColor = CBaseDatabase.parseInt(CBaseDatabase.getItem(a_table, "DefaultColor", a_nRow), 0);
             readLevel = CBaseDatabase.parseInt(CBaseDatabase.getItem(a_table, "ReadLevel", a_nRow), 0);
             writeLevel = CBaseDatabase.parseInt(CBaseDatabase.getItem(a_table, "WriteLevel", a_nRow), 0);
             actionFlag = CBaseDatabase.parseBool(CBaseDatabase.getItem(a_table, "Action", a_nRow), false);

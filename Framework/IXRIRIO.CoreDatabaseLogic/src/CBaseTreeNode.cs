@@ -85,6 +85,11 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return childNodes.Any(n => n.isItemReadable); }
         }
 
+        /// <summary>
+        /// False takes the node out of device reads (isItemReadable); true by default.
+        /// </summary>
+        public bool readFlag { get; set; } = true;
+
         public virtual bool isItemWriteable
         {
             get { return childNodes.Any(n => n.isItemWriteable); }

@@ -33,7 +33,7 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public override bool isItemReadable
         {
-            get { return parameter.isReadable; }
+            get { return parameter.isReadable && readFlag; }
         }
 
         public override bool isItemWriteable

@@ -15,6 +15,7 @@ namespace IXRIRIO.CoreObjects
         IBaseSdcTable currentSdcProtocolTable { get; }
         IBaseSdcTable[] sdcProtcolTables { get; }
         int sdcCurrentProtocolIndex { get; set; }
+        bool autoTreeDep { get; set; }
         IEnumerable<IBaseParameter> fileNameParameters { get; }
         string getIconFilename(int a_nIconIndex);
     }

@@ -7,6 +7,7 @@ namespace IXRIRIO.CoreObjects
     /// </summary>
     public interface IBaseParameterTable
     {
+        string name { get; }
         IDictionary<int, IBaseParameter> parameters { get; }
     }
 }

@@ -26,6 +26,8 @@ namespace IXRIRIO.CoreObjects
 
         bool isItemVisible { get; }
         bool isItemReadable { get; }
+        /// <summary>False takes the node out of device reads; true by default.</summary>
+        bool readFlag { get; set; }
         bool isItemWriteable { get; }
         bool isItemLocked { get; }
         bool isInvalid { get; }

@@ -193,8 +193,34 @@ namespace IXRIRIO.TV4Interfaces
         /// Opens the device connection for a run of reads and writes (one id for the run); it stays
         /// open until the last run is closed by beginDisconnectFromDevice.
         /// </summary>
-        void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, bool a_bShowErrorMessages, object a_tag);
-        void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, object a_tag);
+        void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, bool a_bShowErrorMessages = true, object a_tag = null);
+        void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, object a_tag = null);
+
+        /// <summary>
+        /// True while the device connection is in use; isDeviceConnectionOpenChangedEvent tells
+        /// when this changes.
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
+        event EventHandler isDeviceConnectionOpenChangedEvent;
+
+        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null);
+        void beginWriteCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null, bool a_bOnlyVisible = true);
+        void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag = null);
+
+        /// <summary>
+        /// The communication parameters of the current protocol's communication library: a value
+        /// by name (null when the library has none), the names, and changed values handed to it.
+        /// </summary>
+        string getCommunicationParamameter(string a_strName);
+        string[] getCommunicationParameterNames();
+        void setCommunicationParams(SortedList<string, string> a_parameters);
+
+        /// <summary>
+        /// Holds the program's events back until the matching resumeEventSystem; the changes
+        /// collected meanwhile are raised then.
+        /// </summary>
+        void suspendEventSystem();
+        void resumeEventSystem();
 
         /// <summary>
         /// Raised before parameters are read from the device (online mode: readOnlineParametersEvent)

@@ -12,5 +12,8 @@ namespace IXRIRIO.TV4Interfaces
 
         /// <summary>When the value was last read from or written to the device.</summary>
         DateTime lastDeviceTime { get; set; }
+
+        /// <summary>The colour (ARGB) the parameter is drawn with in graphs; 0: none set.</summary>
+        int defaultColor { get; }
     }
 }

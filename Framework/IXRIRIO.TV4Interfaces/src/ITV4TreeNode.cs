@@ -18,6 +18,12 @@ namespace IXRIRIO.TV4Interfaces
         event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
 
         /// <summary>
+        /// Raised when it is asked whether the node is read from the device: a handler may change
+        /// the result (it starts as the node's own answer).
+        /// </summary>
+        event EventHandler<CIsItemOverrideEventArgs> isItemReadableOverrideEvent;
+
+        /// <summary>
         /// Tells the views to show the node anew (its name and state may have changed).
         /// </summary>
         void updateDataBinding();
