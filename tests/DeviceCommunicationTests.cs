@@ -7,6 +7,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.FirmwareUpdateAddOn;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
@@ -79,6 +80,7 @@ namespace IXRIRIO.Tests
             m_database.setAdditionalValue("ModuleDirectory", m_database.moduleDirectory);
             m_database.setAdditionalValue("OperatingMode", m_applicationControlManager.operatingMode);
             m_database.setAdditionalValue("EasyCommunicationAdapter", new CEasyCommunicationAdapterFactory(m_applicationControlManager.communicationManager));
+            m_database.setAdditionalValue("ApplicationRemoteControl", m_applicationControlManager);
             m_applicationControlManager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + m_strSuffix } });
         }
 
@@ -151,6 +153,33 @@ namespace IXRIRIO.Tests
             Assert.Equal("30", m_database.getParameter(10).Value);
             Assert.Equal(TParameterDataSource.device, m_database.getParameter(10).parameterSource);
             Assert.Equal("0", m_database.getParameter(45).Value);
+        }
+
+        /// <summary>
+        /// The firmware update's first step: the firmware read from the device selects the update
+        /// lines of the module's firmware update configuration.
+        /// </summary>
+        [Fact]
+        public void theFirmwareReadFromTheDeviceSelectsTheUpdateLinesOfTheModule()
+        {
+            loadModule("Positioner", "Trovis3730");
+            clearDevice();
+            m_registers[registerOf("Firmware")] = Encoding.ASCII.GetBytes("1.10".PadRight(8, '\0'));
+            m_database.getParameter(3).Value = "";
+            CFirmwareUpdatesConfigFile configFile = new CFirmwareUpdatesConfigFile(Path.Combine(m_database.moduleDirectory, "Trovis3730_FirmwareUpdates.xml"), m_database, "eng");
+            CReadFirmwareInfosManager reader = new CReadFirmwareInfosManager(m_database, configFile, true);
+            bool bCompleted = false;
+            reader.readCompletedEvent += (s, e) => bCompleted = true;
+
+            reader.startRead(true);
+            reader.waitForComplete();
+            reader.disconnect(false);
+
+            Assert.True(bCompleted);
+            Assert.Equal("1.10", configFile.getFirmwareParameter().Value);
+            Assert.Equal(new[] { 0 }, configFile.getPossibleUpdateLineIndexes(configFile.getFirmwareParameter().Value, ""));
+            Assert.False(configFile.isUpdateAvailable(0));
+            Assert.Empty(configFile.getPossibleUpdateLineIndexes("1.00", ""));
         }
 
         [Fact]

@@ -113,7 +113,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn
 		{
 			// If the connect fails, the wizard is closed without an update; every early exit here
 			// goes through close(), which disconnects first.
-			if (a_result != AsyncCommResult.Ok)
+			if (a_result != AsyncCommResult.OK)
 			{
                 close();
 				return;

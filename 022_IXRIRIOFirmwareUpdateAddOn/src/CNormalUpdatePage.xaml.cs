@@ -9,8 +9,6 @@ using IXRIRIO.CommonWPFControls.Wizard;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.SSP;
-using IXRIRIO.GUIBaseObjects;
-using IXRIRIO.GUIInterfaces;
 
 namespace IXRIRIO.FirmwareUpdateAddOn
 {
@@ -136,8 +134,8 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                     m_rm_AddonResourceManager.getString("strWrongCommunicationProtocolTypeDesc"),
                     m_rm_AddonResourceManager.getString("strError"),
                     ProviderMessageBoxButtons.OK,
-                    ProviderMessageBoxIcon.ERROR,
-                    ProviderMessageBoxDefaultButton.BUTTON1);
+                    ProviderMessageBoxIcon.Error,
+                    ProviderMessageBoxDefaultButton.Button1);
 
                 close(true);
                 return;
@@ -153,8 +151,8 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                                 m_rm_AddonResourceManager.getString("strNotLocalConnectionMsgDesc"),
                                 m_rm_AddonResourceManager.getString("strError"),
                                 ProviderMessageBoxButtons.OK,
-                                ProviderMessageBoxIcon.ERROR,
-                                ProviderMessageBoxDefaultButton.BUTTON1);
+                                ProviderMessageBoxIcon.Error,
+                                ProviderMessageBoxDefaultButton.Button1);
 
                     close(true);
                     return;
@@ -171,8 +169,8 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                                 m_rm_AddonResourceManager.getString("strWrongConnectionTypeMsgDesc"),
                                 m_rm_AddonResourceManager.getString("strError"),
                                 ProviderMessageBoxButtons.OK,
-                                ProviderMessageBoxIcon.ERROR,
-                                ProviderMessageBoxDefaultButton.BUTTON1);
+                                ProviderMessageBoxIcon.Error,
+                                ProviderMessageBoxDefaultButton.Button1);
 
                     close(true);
                     return;

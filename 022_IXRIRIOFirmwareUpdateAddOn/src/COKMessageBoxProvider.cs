@@ -1,5 +1,4 @@
 using System;
-using IXRIRIO.BaseInterfaces;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.FirmwareUpdateAddOn
@@ -36,10 +35,10 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                     return ProviderMessageBoxResultEx.OK;
 
                 case ProviderMessageBoxButtons.YesNo:
-                    return ProviderMessageBoxResultEx.YES;
+                    return ProviderMessageBoxResultEx.Yes;
 
                 case ProviderMessageBoxButtons.YesNoCancel:
-                    return ProviderMessageBoxResultEx.YES;
+                    return ProviderMessageBoxResultEx.Yes;
 
                 default:
                     throw new NotImplementedException();
@@ -65,9 +64,9 @@ namespace IXRIRIO.FirmwareUpdateAddOn
         {
             if (a_buttons == ProviderMessageBoxButtons.OK)
             {
-                if (a_icon == ProviderMessageBoxIcon.ERROR ||
-                    a_icon == ProviderMessageBoxIcon.STOP ||
-                    a_icon == ProviderMessageBoxIcon.STOP)
+                if (a_icon == ProviderMessageBoxIcon.Error ||
+                    a_icon == ProviderMessageBoxIcon.Stop ||
+                    a_icon == ProviderMessageBoxIcon.Stop)
                 {
                     errorMessage = (a_strCaption + Environment.NewLine + a_strText).Trim();
                 }
@@ -82,10 +81,10 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                     return ProviderMessageBoxResultEx.OK;
 
                 case ProviderMessageBoxButtons.YesNo:
-                    return ProviderMessageBoxResultEx.YES;
+                    return ProviderMessageBoxResultEx.Yes;
 
                 case ProviderMessageBoxButtons.YesNoCancel:
-                    return ProviderMessageBoxResultEx.YES;
+                    return ProviderMessageBoxResultEx.Yes;
 
                 default:
                     throw new NotImplementedException();
@@ -96,9 +95,9 @@ namespace IXRIRIO.FirmwareUpdateAddOn
         {
             if (a_buttons == ProviderMessageBoxButtons.OK)
             {
-                if (a_icon == ProviderMessageBoxIcon.ERROR ||
-                    a_icon == ProviderMessageBoxIcon.STOP ||
-                    a_icon == ProviderMessageBoxIcon.STOP)
+                if (a_icon == ProviderMessageBoxIcon.Error ||
+                    a_icon == ProviderMessageBoxIcon.Stop ||
+                    a_icon == ProviderMessageBoxIcon.Stop)
                 {
                     errorMessage = (a_strCaption + Environment.NewLine + a_strText).Trim();
                 }
@@ -113,10 +112,10 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                     return ProviderMessageBoxResultEx.OK;
 
                 case ProviderMessageBoxButtons.YesNo:
-                    return ProviderMessageBoxResultEx.YES;
+                    return ProviderMessageBoxResultEx.Yes;
 
                 case ProviderMessageBoxButtons.YesNoCancel:
-                    return ProviderMessageBoxResultEx.YES;
+                    return ProviderMessageBoxResultEx.Yes;
 
                 default:
                     throw new NotImplementedException();
@@ -130,9 +129,9 @@ namespace IXRIRIO.FirmwareUpdateAddOn
         {
             if (a_buttons == ProviderMessageBoxButtons.OK)
             {
-                if (a_icon == ProviderMessageBoxIcon.ERROR ||
-                    a_icon == ProviderMessageBoxIcon.STOP ||
-                    a_icon == ProviderMessageBoxIcon.STOP)
+                if (a_icon == ProviderMessageBoxIcon.Error ||
+                    a_icon == ProviderMessageBoxIcon.Stop ||
+                    a_icon == ProviderMessageBoxIcon.Stop)
                 {
                     errorMessage = (a_strCaption + Environment.NewLine + a_strText).Trim();
                 }
@@ -147,10 +146,10 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                     return ProviderMessageBoxResultEx.OK;
 
                 case ProviderMessageBoxButtons.YesNo:
-                    return ProviderMessageBoxResultEx.YES;
+                    return ProviderMessageBoxResultEx.Yes;
 
                 case ProviderMessageBoxButtons.YesNoCancel:
-                    return ProviderMessageBoxResultEx.YES;
+                    return ProviderMessageBoxResultEx.Yes;
 
                 default:
                     throw new NotImplementedException();
@@ -181,21 +180,35 @@ namespace IXRIRIO.FirmwareUpdateAddOn
         {
             if (a_translatedDesc.Count == 1)
             {
-                if (a_icon == ProviderMessageBoxIcon.ERROR ||
-                    a_icon == ProviderMessageBoxIcon.STOP ||
-                    a_icon == ProviderMessageBoxIcon.STOP)
+                if (a_icon == ProviderMessageBoxIcon.Error ||
+                    a_icon == ProviderMessageBoxIcon.Stop ||
+                    a_icon == ProviderMessageBoxIcon.Stop)
                 {
                     errorMessage = (a_strCaption + Environment.NewLine + a_strText).Trim();
                 }
             }
 
-            return ProviderMessageBoxResultEx.BUTTON1;
+            return ProviderMessageBoxResultEx.Button1;
         }
         #endregion
 
         public void setLanguage(string a_strLanguage)
         {
 
+        }
+
+        /// <summary>
+        /// No answers are stored or loaded: every prompt is answered at once.
+        /// </summary>
+        public string saveAnswerFileNameExt { get; set; }
+
+        public void loadAnswers()
+        {
+        }
+
+        public string getAnswerDescTranslation(string a_strAnswerDesc, string a_strLanguage)
+        {
+            return a_strAnswerDesc;
         }
     }
 }

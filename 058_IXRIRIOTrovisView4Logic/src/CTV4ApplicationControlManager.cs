@@ -868,6 +868,22 @@ namespace IXRIRIO.TrovisView4Logic
             m_bModified = true;
         }
 
+        /// <summary>
+        /// Sets all parameters to their defaults; the views show them at the next event tick.
+        /// </summary>
+        public void loadDefaults()
+        {
+            database.loadDefaults();
+            setModified();
+            invalidateAll();
+        }
+
+        bool IApplicationRemoteControl.convertVersion(int a_nVersionNr, out bool a_bDataLossWarning, out bool a_bValuesChanged, out bool a_bHasVariableSettings)
+        {
+            convertVersion(a_nVersionNr, out a_bDataLossWarning, out a_bValuesChanged, out a_bHasVariableSettings);
+            return database.versionTable.currentVersionNr == a_nVersionNr;
+        }
+
         public void clearModified()
         {
             m_bModified = false;

@@ -9,6 +9,8 @@ namespace IXRIRIO.TV4Interfaces
         Normal,
         None,
         NoChange,
-        MODE_BAR
+        MODE_BAR,
+        /// <summary>Shown as a step of a sequence that the add-on runs (the firmware update).</summary>
+        EXECUTE
     }
 }

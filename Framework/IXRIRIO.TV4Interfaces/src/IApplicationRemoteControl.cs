@@ -11,7 +11,7 @@ namespace IXRIRIO.TV4Interfaces
     /// </summary>
     public interface IApplicationRemoteControl
     {
-        string fileName { get; }
+        string fileName { get; set; }
         CTV4VersionInfo getVersionInfo();
 
         /// <summary>
@@ -221,6 +221,25 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         void suspendEventSystem();
         void resumeEventSystem();
+
+        /// <summary>
+        /// The file's state: values changed since the last load or save (clearModified forgets
+        /// them), and the user's answer whether to go on with unsaved changes.
+        /// </summary>
+        void clearModified();
+        bool checkSaveRequired();
+
+        /// <summary>Sets all parameters to their defaults.</summary>
+        void loadDefaults();
+
+        /// <summary>Saves the values below the node to the file, which becomes the current file.</summary>
+        void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
+
+        /// <summary>
+        /// Converts the values to another version of the module; true when the module is at that
+        /// version afterwards.
+        /// </summary>
+        bool convertVersion(int a_nVersionNr, out bool a_bDataLossWarning, out bool a_bValuesChanged, out bool a_bHasVariableSettings);
 
         /// <summary>
         /// Raised before parameters are read from the device (online mode: readOnlineParametersEvent)

@@ -155,8 +155,21 @@ namespace IXRIRIO.TurboDataSet
         /// </summary>
         public int findRowIndex(string a_strColumn, string a_strValue)
         {
+            return findRowIndex(requireColumn(a_strColumn), a_strValue);
+        }
+
+        public int findRowIndex(int a_nColumn, string a_strValue)
+        {
+            return m_rows.FindIndex(r => r[a_nColumn] == a_strValue);
+        }
+
+        /// <summary>
+        /// Indexes of all rows whose item in the column is the value, in row order.
+        /// </summary>
+        public IList<int> findRowIndexes(string a_strColumn, string a_strValue)
+        {
             int nColumn = requireColumn(a_strColumn);
-            return m_rows.FindIndex(r => r[nColumn] == a_strValue);
+            return Enumerable.Range(0, m_rows.Count).Where(i => m_rows[i][nColumn] == a_strValue).ToList();
         }
 
         /// <summary>
