@@ -15,5 +15,11 @@ namespace IXRIRIO.TV4Interfaces
 
         /// <summary>The colour (ARGB) the parameter is drawn with in graphs; 0: none set.</summary>
         int defaultColor { get; }
+
+        /// <summary>
+        /// Marks the value as coming from what the program is doing now (the action of the
+        /// additional value "OperatingMode"): a read from the device, an edit by the user.
+        /// </summary>
+        void setParameterSourceAccordingToCurrentAction();
     }
 }
