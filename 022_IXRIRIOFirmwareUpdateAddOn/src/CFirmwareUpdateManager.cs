@@ -1282,7 +1282,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                 // m_nResetParameterIndex. A shorter resetValue or resetDuration throws
                 // IndexOutOfRangeException here or in startResetDelay.
                 resetParameter[m_nResetParameterIndex].Value = resetValue[m_nResetParameterIndex];
-                m_applicationRemoteControl.beginWriteTreeNodes(getParameterTreeNodes(new IBaseParameter[] { resetParameter[m_nResetParameterIndex] }, true), false, false, false, false, new asyncCommunicationDelegate(writeResetParameterCallback), true, false, true, null);
+                m_applicationRemoteControl.beginWriteTreeNodes(getParameterTreeNodes(new IBaseParameter[] { resetParameter[m_nResetParameterIndex] }, true), false, false, false, false, GUIModeHandling.EXECUTE, new asyncCommunicationDelegate(writeResetParameterCallback), true, false, true);
             }
             else
             {
@@ -1407,7 +1407,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                 writeLogLine("Writing:" + m_NonVersionWriteTreeNodes[m_nNonVersionWriteTreeNodeIndex-1].treeItemParameter + ":" + m_NonVersionWriteTreeNodes[m_nNonVersionWriteTreeNodeIndex-1].treeItemParameter.Value);
                 // Parameters are written one at a time, and each write waits for the previous
                 // callback. The first failure cancels the remaining writes.
-                m_applicationRemoteControl.beginWriteTreeNodes(new IBaseTreeNode[] { m_NonVersionWriteTreeNodes[m_nNonVersionWriteTreeNodeIndex - 1] }, false, false, false, false, new asyncCommunicationDelegate(nonVersionCheckedWriteCallback), false, false, false, null);
+                m_applicationRemoteControl.beginWriteTreeNodes(new IBaseTreeNode[] { m_NonVersionWriteTreeNodes[m_nNonVersionWriteTreeNodeIndex - 1] }, false, false, false, false, GUIModeHandling.EXECUTE, new asyncCommunicationDelegate(nonVersionCheckedWriteCallback), false, false, false);
             }
             else
             {
@@ -1505,7 +1505,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                 COKMessageBoxProvider okMessageProvider = new COKMessageBoxProvider();
                 m_database.setAdditionalValue("MessageBoxProvider", okMessageProvider);
                 writeLogLine("startWriteAllParametersForRestoreCallback: write all parameters to the device...");
-                m_applicationRemoteControl.beginWriteTreeNodes(new IBaseTreeNode[] { m_database.currentTreeTable.rootNode }, true, false, false, false, new asyncCommunicationDelegate(this.writeParametersForRestoreCallback), false, false, true, null);
+                m_applicationRemoteControl.beginWriteTreeNodes(new IBaseTreeNode[] { m_database.currentTreeTable.rootNode }, true, false, false, false, GUIModeHandling.EXECUTE, new asyncCommunicationDelegate(this.writeParametersForRestoreCallback), false, false, true);
                 return;
             }
             writeLogLine("startWriteAllParametersForRestore: a_result==" + a_result);

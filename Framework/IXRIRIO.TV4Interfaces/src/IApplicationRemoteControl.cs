@@ -203,14 +203,10 @@ namespace IXRIRIO.TV4Interfaces
         void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, bool a_bShowErrorMessages = true, object a_tag = null);
         void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, object a_tag = null);
 
-        /// <summary>
-        /// True while the device connection is in use; isDeviceConnectionOpenChangedEvent tells
-        /// when this changes.
-        /// </summary>
-        bool isDeviceConnectionOpen { get; }
+
+        /// <summary>Raised when isDeviceConnectionOpen changes.</summary>
         event EventHandler isDeviceConnectionOpenChangedEvent;
 
-        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null);
         void beginWriteCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null, bool a_bOnlyVisible = true);
         void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag = null);
 
@@ -229,18 +225,12 @@ namespace IXRIRIO.TV4Interfaces
         void suspendEventSystem();
         void resumeEventSystem();
 
-        /// <summary>
-        /// The file's state: values changed since the last load or save (clearModified forgets
-        /// them), and the user's answer whether to go on with unsaved changes.
-        /// </summary>
-        void clearModified();
+
+        /// <summary>The user's answer whether to go on with unsaved changes (saving them first).</summary>
         bool checkSaveRequired();
 
         /// <summary>Sets all parameters to their defaults.</summary>
         void loadDefaults();
-
-        /// <summary>Saves the values below the node to the file, which becomes the current file.</summary>
-        void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
 
         /// <summary>
         /// Converts the values to another version of the module; true when the module is at that
@@ -280,7 +270,7 @@ namespace IXRIRIO.TV4Interfaces
         /// <summary>
         /// Reads all readable parameters of the module from the device.
         /// </summary>
-        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag);
+        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null);
 
         /// <summary>
         /// Writes the parameters of the nodes; with a_bCheckRange values out of range are left out,

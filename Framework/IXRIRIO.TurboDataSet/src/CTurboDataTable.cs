@@ -155,12 +155,8 @@ namespace IXRIRIO.TurboDataSet
         /// </summary>
         public int findRowIndex(string a_strColumn, string a_strValue)
         {
-            return findRowIndex(requireColumn(a_strColumn), a_strValue);
-        }
-
-        public int findRowIndex(int a_nColumn, string a_strValue)
-        {
-            return m_rows.FindIndex(r => r[a_nColumn] == a_strValue);
+            int nColumn = requireColumn(a_strColumn);
+            return m_rows.FindIndex(r => r[nColumn] == a_strValue);
         }
 
         /// <summary>
