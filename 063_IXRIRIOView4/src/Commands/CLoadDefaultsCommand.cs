@@ -45,6 +45,7 @@ namespace IXRIRIO.View4.Commands
             }
             try
             {
+                // the list and the views show the new values at the next event tick
                 CProgramm.applicationControlManager.loadDefaults();
             }
             catch (Exception x)
