@@ -14,6 +14,7 @@ using IXRIRIO.CoreSCS;
 using IXRIRIO.SbcSCSClient;
 using IXRIRIO.CommunicationTools;
 using Microsoft.Win32;
+using IXRIRIO.PureBaseTools;
 using System.Threading;
 
 
@@ -349,9 +350,9 @@ namespace IXRIRIO.KTSPPGUI
         /// </summary>
         public virtual string getParameterErrorText(CReadWriteParameter a_readWriteParameter)
         {
-            // Only OtherError carries its own text. Every other code is mapped to a localized
+            // Only ERROR_EXCEPTION carries its own text. Every other code is mapped to a localized
             // string.
-            if (a_readWriteParameter.errorEnum == RWParameterErrorEnum.OtherError)
+            if (a_readWriteParameter.errorEnum == RWParameterErrorEnum.ERROR_EXCEPTION)
             {
                 return a_readWriteParameter.errorText;
             }
@@ -517,18 +518,7 @@ namespace IXRIRIO.KTSPPGUI
             
             if (bShowDialog)
             {
-                CServerDlg serverDialog = new CServerDlg(m_rm);
-                serverDialog.Owner = System.Windows.Application.Current.MainWindow;
-                serverDialog.serverAddress = strAddress;
-                serverDialog.serverPort = nServerPort;
-                serverDialog.connectionMethod = radio;
-                serverDialogOkPressed = (serverDialog.ShowDialog() == true);
-                if (serverDialogOkPressed)
-                {
-                    strAddress = serverDialog.serverAddress;
-                    nServerPort = serverDialog.serverPort;
-                    radio = serverDialog.connectionMethod;
-                }
+                serverDialogOkPressed = showServerDlg(ref strAddress, ref nServerPort, ref radio);
             }
 
             // A cancelled dialog leaves both the registry and the current connection untouched.
@@ -571,6 +561,27 @@ namespace IXRIRIO.KTSPPGUI
             setupConnection();
         }
 
+        /// <summary>
+        /// The server dialog with the choice so far; on OK the choice is taken over. It stays out
+        /// of showServerDialog, so that connecting without the dialog needs no WPF.
+        /// </summary>
+        private bool showServerDlg(ref string a_strAddress, ref int a_nServerPort, ref CServerDlg.TConnectionMethod a_radio)
+        {
+            CServerDlg serverDialog = new CServerDlg(m_rm);
+            serverDialog.Owner = System.Windows.Application.Current.MainWindow;
+            serverDialog.serverAddress = a_strAddress;
+            serverDialog.serverPort = a_nServerPort;
+            serverDialog.connectionMethod = a_radio;
+            bool serverDialogOkPressed = (serverDialog.ShowDialog() == true);
+            if (serverDialogOkPressed)
+            {
+                a_strAddress = serverDialog.serverAddress;
+                a_nServerPort = serverDialog.serverPort;
+                a_radio = serverDialog.connectionMethod;
+            }
+            return serverDialogOkPressed;
+        }
+
         private void connectToExternalServer(string a_strLocalStartReg, string a_strAddress, int a_nServerPort, CServerDlg.TConnectionMethod a_radio)
         {
             // Created and wired for password requests before connecting, because the connect
@@ -586,7 +597,7 @@ namespace IXRIRIO.KTSPPGUI
 
                     // The server's start data is read from HKEY_LOCAL_MACHINE, not from the user
                     // hive where the settings are kept.
-                    RegistryKey rkServer = Registry.LocalMachine.OpenSubKey(a_strLocalStartReg);
+                    CRegistrySettingsKey rkServer = CRegistrySettingsKey.localMachine(a_strLocalStartReg);
 
                     if (rkServer != null)
                     {
@@ -872,16 +883,16 @@ namespace IXRIRIO.KTSPPGUI
             switch (a_error)
             {
                 // Type No error
-                case RWParameterErrorEnum.None: return "";
+                case RWParameterErrorEnum.OK: return "";
                 // Type Other Error
-                case RWParameterErrorEnum.OtherError: return "An other error occured!";
+                case RWParameterErrorEnum.ERROR_EXCEPTION: return "An other error occured!";
                 // Type Not connected 
-                case RWParameterErrorEnum.NotConnected:
+                case RWParameterErrorEnum.ERROR_NOT_CONNECTED:
                     {
                         return m_rm.getString("strNotConnected");
                     }
                 // Type COM or USB Timeout
-                case RWParameterErrorEnum.COMTimeout:
+                case RWParameterErrorEnum.ERROR_COMMUNICATION:
                     {
                         //If ".USB" is in the Connection-String then return USB-Timeout else return COM-Timeout
                         if (remoteClientConnection.connection.ToLowerInvariant().Contains("usb"))
@@ -897,12 +908,12 @@ namespace IXRIRIO.KTSPPGUI
                         }
                     }
                 // Type Write protected
-                case RWParameterErrorEnum.WriteProtected:
+                case RWParameterErrorEnum.ERROR_WRITE_PROTECTED:
                     {
                         return m_rm.getString("strWriteProtected");
                     }
                 // Type Busy
-                case RWParameterErrorEnum.Busy:
+                case RWParameterErrorEnum.ERROR_BUSY:
                     {
                         return m_rm.getString("strBusy");
                     }
@@ -936,10 +947,18 @@ namespace IXRIRIO.KTSPPGUI
             {
                 // Errors are shown to the user and not rethrown, so showServerDialog returns
                 // normally even after they occur.
-                MessageBox.Show(e.Message);
+                showMessage(e.Message);
             }
         }
 
+
+        /// <summary>
+        /// The message box stays out of setupConnection, so that connecting needs no WPF.
+        /// </summary>
+        private static void showMessage(string a_strMessage)
+        {
+            MessageBox.Show(a_strMessage);
+        }
 
         //----------------------------------------------------------------------------------------------------------------------------------
         /// <summary>
@@ -954,7 +973,7 @@ namespace IXRIRIO.KTSPPGUI
         {
             // CreateSubKey creates the key under HKEY_CURRENT_USER\SOFTWARE if it is missing, so
             // even reading leaves an empty key behind.
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
+            CRegistrySettingsKey rk = CRegistrySettingsKey.currentUser("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
             try
             {
                 // Booleans are stored as DWORD 0 or 1 by saveBoolParam. Any nonzero value reads as
@@ -985,7 +1004,7 @@ namespace IXRIRIO.KTSPPGUI
         {
             // The value must be a registry string. A DWORD stored under this name makes the cast
             // throw InvalidCastException.
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
+            CRegistrySettingsKey rk = CRegistrySettingsKey.currentUser("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
             try
             {
                 if (rk.GetValue(a_strKeyName) == null)
@@ -1013,7 +1032,7 @@ namespace IXRIRIO.KTSPPGUI
         {
             // The value must be a DWORD, as written by saveIntParam. A string value makes the cast
             // throw InvalidCastException.
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
+            CRegistrySettingsKey rk = CRegistrySettingsKey.currentUser("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
             try
             {
                 if (rk.GetValue(a_strKeyName) == null)
@@ -1034,7 +1053,7 @@ namespace IXRIRIO.KTSPPGUI
 
         protected void saveBoolParam(string a_strName, string a_strKeyName, bool a_bValue)
         {
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
+            CRegistrySettingsKey rk = CRegistrySettingsKey.currentUser("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
             try
             {
                 // Stored as DWORD 1 or 0 so that loadBoolParam can read it back with an int cast.
@@ -1056,7 +1075,7 @@ namespace IXRIRIO.KTSPPGUI
 
         protected void saveStringParam(string a_strName, string a_strKeyName, string a_strValue)
         {
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
+            CRegistrySettingsKey rk = CRegistrySettingsKey.currentUser("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
             try
             {
                 // A null value throws ArgumentNullException, and the finally block still closes
@@ -1076,7 +1095,7 @@ namespace IXRIRIO.KTSPPGUI
 
         protected void saveIntParam(string a_strName, string a_strKeyName, int a_nValue)
         {
-            RegistryKey rk = Registry.CurrentUser.CreateSubKey("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
+            CRegistrySettingsKey rk = CRegistrySettingsKey.currentUser("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\" + a_strName);
             try
             {
                 rk.SetValue(a_strKeyName, a_nValue);

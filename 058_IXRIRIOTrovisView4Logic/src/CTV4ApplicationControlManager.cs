@@ -1347,19 +1347,17 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
-        /// A communication parameter of the current protocol's library; null without a library.
+        /// A communication setting of the current protocol (a column of its row in the module's
+        /// table "_Protocols"); null when the protocol has none.
         /// </summary>
         public string getCommunicationParamameter(string a_strName)
         {
-            ISdcBaseGUI communication = communicationManager.communicationInterface;
-            return communication == null ? null : communication.getCommunicationParameter(a_strName);
+            return database.currentMainTable.currentSdcProtocolTable.getCommunicationParameterValue(a_strName);
         }
 
         public string[] getCommunicationParameterNames()
         {
-            ISdcBaseGUI communication = communicationManager.communicationInterface;
-            IList<string> names = communication == null ? null : communication.getCommunicationParameterNames();
-            return names == null ? new string[0] : names.ToArray();
+            return ((CBaseSdcTable)database.currentMainTable.currentSdcProtocolTable).communicationParameters.Keys.ToArray();
         }
 
         /// <summary>

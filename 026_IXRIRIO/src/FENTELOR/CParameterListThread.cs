@@ -12,6 +12,7 @@ namespace IXRIRIO.FENTELOR
     abstract class CParameterListThread : CCommThread
     {
         protected object m_jobLock = new object();
+        private readonly object m_runLock = new object();
         string m_strActionName;
         List<CReadWriteParameter> m_ParameterList;
         ProgressDelegate m_progressDelegate;
@@ -43,7 +44,19 @@ namespace IXRIRIO.FENTELOR
             }
         }
 
+        /// <summary>
+        /// One run of the job at a time: start runs it on the caller's thread while the worker
+        /// thread may still run it.
+        /// </summary>
         public override void threadMain()
+        {
+            lock (m_runLock)
+            {
+                runJob();
+            }
+        }
+
+        private void runJob()
         {
             m_bStop = false;
             List<CReadWriteParameter> parameterList;

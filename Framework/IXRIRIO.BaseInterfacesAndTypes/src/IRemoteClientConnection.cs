@@ -8,7 +8,7 @@ namespace IXRIRIO.BaseInterfacesAndTypes
     public interface IRemoteClientConnection : IClientConnection
     {
         string language { get; set; }
-        bool isLocalConnection { get; set; }
+        bool isLocalConnection { get; }
         bool isServerConnected { get; }
         void connectToServer(object[] a_args);
         void disconnectFromServer();
@@ -17,5 +17,10 @@ namespace IXRIRIO.BaseInterfacesAndTypes
         string getCommunicationParameter(string a_strParameterName);
         IList<string> getCommunicationParameterNames();
         void setScmTypeName(string a_strTypeName);
+
+        /// <summary>
+        /// Raised when the server asks for a password.
+        /// </summary>
+        event RequestPasswordDelegate requestPasswordEvent;
     }
 }

@@ -204,16 +204,13 @@ namespace IXRIRIO.TV4Interfaces
         void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, bool a_bShowErrorMessages = true, object a_tag = null);
         void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, object a_tag = null);
 
-
-        /// <summary>Raised when isDeviceConnectionOpen changes.</summary>
-        event EventHandler isDeviceConnectionOpenChangedEvent;
-
         void beginWriteCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null, bool a_bOnlyVisible = true);
         void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag = null);
 
         /// <summary>
-        /// The communication parameters of the current protocol's communication library: a value
-        /// by name (null when the library has none), the names, and changed values handed to it.
+        /// The communication settings of the current protocol: a value by name (null when the
+        /// protocol has none) and the names; setCommunicationParams hands changed values to the
+        /// protocol's communication library.
         /// </summary>
         string getCommunicationParamameter(string a_strName);
         string[] getCommunicationParameterNames();
@@ -225,7 +222,6 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         void suspendEventSystem();
         void resumeEventSystem();
-
 
         /// <summary>The user's answer whether to go on with unsaved changes (saving them first).</summary>
         bool checkSaveRequired();

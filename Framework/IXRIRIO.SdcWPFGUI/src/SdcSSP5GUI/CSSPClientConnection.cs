@@ -163,6 +163,11 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
         {
         }
 
+        /// <summary>
+        /// The SSP driver asks for no password.
+        /// </summary>
+        public event RequestPasswordDelegate requestPasswordEvent { add { } remove { } }
+
         private static bool isName(string a_strName, string a_strParameter)
         {
             return String.Equals(a_strName, a_strParameter, StringComparison.OrdinalIgnoreCase);
