@@ -85,7 +85,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         /// </summary>
         public TDockSituations defaultDock
         {
-            get { return TDockSituations.RightSide; }
+            get { return TDockSituations.dockRight; }
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         /// </summary>
         public TDockSituations allowedDocking
         {
-            get { return TDockSituations.FloatingWindow | TDockSituations.RightSide; }
+            get { return TDockSituations.floating | TDockSituations.dockRight; }
         }
 
         /// <summary>
@@ -214,7 +214,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
 
             // Non-parameter nodes are cleared here but still go on to show their tree data. The
             // Parameter expander is collapsed further down, before any treeItemParameter access.
-            if (information.treeItemType != TTreeItemTypes.Parameter)
+            if (information.treeItemType != TTreeItemTypes.cParameter)
             {
                 updateEmptyInfo();
             }
@@ -306,7 +306,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
                 m_ctrlVirtualLinkedParameterButton.Visibility = Visibility.Collapsed;
             }
 
-            if (information.treeItemType != TTreeItemTypes.Parameter)
+            if (information.treeItemType != TTreeItemTypes.cParameter)
             {
                 m_ctrlParameterExpander.Visibility = Visibility.Collapsed;
                 return;
@@ -343,7 +343,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
             m_ctrlRangeTextBlock.Text = "Range:" + parameter.rangeString;
             m_ctrlDefaultRangeTextBlock.Text = "DefaultRange:" + ((IParameterLayout)parameter).defaultRangeMin.ToString() + ".." + ((IParameterLayout)parameter).defaultRangeMax.ToString();
             m_ctrlIconIndexTextBlock.Text = "IconIndex: " + parameter.iconIndex.ToString();
-            m_ctrlStatusTextBlock.Text = "Status: " + parameter.statusFlag.ToString();
+            m_ctrlStatusTextBlock.Text = "Status: " + ((CBaseParameter)parameter).parameterFlags.ToString();
             m_ctrlHasCommEntriesTextBlock.Text = "hasComm.Entries: " + parameter.hasCommunicationEntries.ToString();
             m_ctrlIsDefaultConstTextBlock.Text = "isDefaultConst: " + parameter.isDefaultValueConst.ToString();
 
@@ -382,8 +382,8 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
                 addOverwrittenFunctionButton(functionS, parameter);
             }
 
-            MethodInfo MethodInfo = parameter.GetType().GetMethod("doEdit");
-            addFunctionButton("doEdit", MethodInfo);
+            MethodInfo MethodInfo = parameter.GetType().GetMethod("edit");
+            addFunctionButton("edit", MethodInfo);
 
             updateDepList();
             updateTreeDepList();
@@ -444,10 +444,10 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
                 return;
             }
             IBaseParameter parameter = information.treeItemParameter;
-            TDependencyResolveFlags flag = TDependencyResolveFlags.None;
+            TDependencyResolveFlags flag = TDependencyResolveFlags.NONE;
             if (m_ctrlResolveAllCheckBox.IsChecked == true)
             {
-                flag = TDependencyResolveFlags.ResolveAll;
+                flag = TDependencyResolveFlags.FULL;
             }
 
             m_ctrlDirectDependentParameters.ItemsSource = parameter.getDependentParameters(m_ctrlDepSourceCombobox.SelectedItem.ToString(), flag).Select(p => p.id.ToString() + "(0x" + p.id.ToString("x8") + ")" + ":" + p.name);
@@ -460,10 +460,10 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
             {
                 return;
             }
-            TDependencyResolveFlags flag = TDependencyResolveFlags.None;
+            TDependencyResolveFlags flag = TDependencyResolveFlags.NONE;
             if (m_ctrlTreeResolveAllCheckBox.IsChecked == true)
             {
-                flag = TDependencyResolveFlags.ResolveAll;
+                flag = TDependencyResolveFlags.FULL;
             }
 
             m_ctrlTreeDirectDependentParameters.ItemsSource = m_database.currentTreeTable.getDependentParameters(m_ctrlTreeDepSourceCombobox.SelectedItem.ToString(), information.id, flag).Select(p => p.id.ToString() + "(0x" + p.id.ToString("x8") + ")" + ":" + p.name);
@@ -723,7 +723,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
                 return;
             }
 
-            if (information.treeItemType != TTreeItemTypes.Parameter)
+            if (information.treeItemType != TTreeItemTypes.cParameter)
             {
                 return;
             }
@@ -732,7 +732,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
             MethodInfo MethodInfo = ((Button)sender).Tag as MethodInfo;
             object result = null;
             // Hooks with a single parameter take the delayed-operation list and run as actions.
-            // The two-parameter doEdit runs as an edit action on the node.
+            // The two-parameter edit runs as an edit action on the node.
             if (MethodInfo.GetParameters().Length == 1)
             {
                 result = ((CTV4BaseDatabase)m_database).delayMethodInvoker.invokeActionMethod((d) =>
@@ -745,7 +745,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
                 result = ((CTV4BaseDatabase)m_database).delayMethodInvoker.invokeEditActionMethod((n, d) =>
                 {
                     return (IEditActionResult)MethodInfo.Invoke(parameter, new object[] { n, d });
-                }, information).result;
+                }, information).success;
             }
 
             if (result != null)
@@ -853,7 +853,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
                     {
                         // The first match wins. This can be a parameter ID or a directory ID,
                         // whichever node comes first in nodeList.
-                        if (treeNode.treeItemType == TTreeItemTypes.Parameter && treeNode.treeItemParameter.id == resultInt)
+                        if (treeNode.treeItemType == TTreeItemTypes.cParameter && treeNode.treeItemParameter.id == resultInt)
                         {
                             m_applicationRemoteControl.openDirectory(treeNode.parentDirectoryTreeNode);
                             m_applicationRemoteControl.currentSelectedTreeNodes.Clear();
@@ -861,7 +861,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
                             found = true;
                             break;
                         }
-                        else if (treeNode.treeItemType == TTreeItemTypes.Directory && ((IBaseDirectoryTreeNode)treeNode).directoryID == resultInt)
+                        else if (treeNode.treeItemType == TTreeItemTypes.cDirectory && ((IBaseDirectoryTreeNode)treeNode).directoryID == resultInt)
                         {
                             m_applicationRemoteControl.openDirectory(treeNode.parentDirectoryTreeNode);
                             m_applicationRemoteControl.currentSelectedTreeNodes.Clear();

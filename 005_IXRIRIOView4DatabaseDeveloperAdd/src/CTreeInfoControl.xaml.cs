@@ -61,7 +61,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         /// </summary>
         public TDockSituations defaultDock
         {
-            get { return TDockSituations.DOCK_LEFT; }
+            get { return TDockSituations.dockLeft; }
         }
 
         /// <summary>
@@ -69,8 +69,8 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         /// </summary>
         public TDockSituations allowedDocking
         {
-            // Docking is allowed on the left, left-top and top. The default is the left.
-            get { return TDockSituations.DOCK_LEFT | TDockSituations.DOCK_LEFT_TOP | TDockSituations.DOCK_TOP; }
+            // Docking is allowed on the left and top. The default is the left.
+            get { return TDockSituations.dockLeft | TDockSituations.dockTop; }
         }
 
         /// <summary>

@@ -47,9 +47,9 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
 
     public Guid guid => m_guid;
 
-    public TDockSituations defaultDock => TDockSituations.DOCKED_MAIN_WINDOW;
+    public TDockSituations defaultDock => TDockSituations.dockBottom;
 
-    public TDockSituations allowedDocking => TDockSituations.FLOATING_WINDOW | TDockSituations.DOCKED_MAIN_WINDOW | TDockSituations.DOCKED_AT_EDITING_WINDOW;
+    public TDockSituations allowedDocking => TDockSituations.floating | TDockSituations.dockBottom | TDockSituations.dockRight;
 
     public Guid mergeWithWindow => Guid.Empty;
 
@@ -91,52 +91,9 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
       m_memStream.Seek(0, SeekOrigin.Begin);
       TextReader textReader = new StreamReader(m_memStream);
 
-      CLoggingGroup loggingGroup = null;
-      while (true)
+      foreach (object item in CLoggingGroup.readLog(textReader))
       {
-        string line = textReader.ReadLine();
-        if (line is null) break;
-
-        // Trace lines with the "$$@@" marker are grouped. The first marked line after plain text
-        // opens a group and becomes its main text. Each marked line after that is a sub line. The
-        // next plain line closes the group. For example, "a", "$$@@x", "$$@@y", "b" gives "a", a
-        // group x with sub line y, then "b".
-        if (loggingGroup is null)
-        {
-          if (line.StartsWith("$$@@", StringComparison.Ordinal))
-          {
-            loggingGroup = new CLoggingGroup
-            {
-              mainText = line.Replace("$$@@", ""),
-              subText = new List<string>(),
-            };
-          }
-          else
-          {
-            m_ctrlLoggingListBox.Items.Add(line);
-          }
-        }
-        else
-        {
-          if (line.StartsWith("$$@@"))
-          {
-            loggingGroup.subText.Add(line.Replace("$$@@", ""));
-          }
-          else
-          {
-            m_ctrlLoggingListBox.Items.Add(loggingGroup);
-            loggingGroup = null;
-            m_ctrlLoggingListBox.Items.Add(line);
-          }
-        }
-      }
-
-      // A group still open at the end of the stream has no plain line to close it, so it is added
-      // here.
-      if (loggingGroup != null)
-      {
-        m_ctrlLoggingListBox.Items.Add(loggingGroup);
-        loggingGroup = null;
+        m_ctrlLoggingListBox.Items.Add(item);
       }
 
       m_textListener.Close();
@@ -388,7 +345,20 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
 
     private void m_ctrlFireEventsButton_Click(object sender, RoutedEventArgs e)
     {
-      m_applicationRemoteControl.fireEvents(alsoRebuildParameterValues: true);
+      m_applicationRemoteControl.fireEvents(true);
+    }
+
+    private void m_ctrlAddParameters_Click(object sender, RoutedEventArgs e)
+    {
+      // A virtual folder below the root with three value parameters, which the delete and save
+      // buttons work on; the read/write test serves those of them with odd ids.
+      m_newDirTreeNode = m_applicationRemoteControl.createVirtualDirectory(m_database.currentTreeTable.rootNode, CMyDirType.singelton);
+      TTreeItemFlags flags = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
+      m_newParameterTreeNode1 = m_applicationRemoteControl.createVirtualValueParameter("Parameter 1", m_newDirTreeNode, flags, "", "", "%0.0lf", "", 0, 100, 0, "Dev1", 1);
+      m_newParameterTreeNode2 = m_applicationRemoteControl.createVirtualValueParameter("Parameter 2", m_newDirTreeNode, flags, "", "", "%0.0lf", "", 0, 100, 0, "Dev2", 1);
+      m_newParameterTreeNode3 = m_applicationRemoteControl.createVirtualValueParameter("Parameter 3", m_newDirTreeNode, flags, "", "", "%0.0lf", "", 0, 100, 0, "Dev3", 1);
+
+      m_applicationRemoteControl.fireEvents(true);
     }
 
     private void m_ctrlDeleteParameter_Click(object sender, RoutedEventArgs e)
@@ -400,7 +370,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         m_applicationRemoteControl.deleteVirtualTreeNode(m_newDirTreeNode);
         m_newDirTreeNode = null;
 
-        m_applicationRemoteControl.fireEvents(alsoRebuildParameterValues: true);
+        m_applicationRemoteControl.fireEvents(true);
       }
     }
 
@@ -422,7 +392,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
 
       m_applicationRemoteControl.loadVirtualTreeFromDataset(ds, CMyDirType.singelton);
 
-      m_applicationRemoteControl.fireEvents(alsoRebuildParameterValues: true);
+      m_applicationRemoteControl.fireEvents(true);
 
     }
 
@@ -459,7 +429,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
       foreach (ITV4Parameter parameter in m_onlineParameters)
       {
         parameter.errorMessage = null;
-        parameter.setValueAndParameterSource(DateTime.Now.Second.ToString(), TParameterDataSource.ONLINE);
+        parameter.setValueAndParameterSource(DateTime.Now.Second.ToString(), TParameterDataSource.device);
         parameter.lastDeviceTime = DateTime.Now;
       }
     }
@@ -497,7 +467,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         {
           ITV4Parameter parameter = (ITV4Parameter)e.communicationParameters[i];
           parameter.errorMessage = null;
-          parameter.parameterSource = TParameterDataSource.ONLINE;
+          parameter.parameterSource = TParameterDataSource.device;
           parameter.lastDeviceTime = DateTime.Now;
 
           e.communicationParameters.RemoveAt(i);
@@ -516,7 +486,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         {
           ITV4Parameter parameter = (ITV4Parameter)e.communicationParameters[i];
           parameter.errorMessage = null;
-          parameter.setValueAndParameterSource(DateTime.Now.Second.ToString(), TParameterDataSource.ONLINE);
+          parameter.setValueAndParameterSource(DateTime.Now.Second.ToString(), TParameterDataSource.device);
           parameter.lastDeviceTime = DateTime.Now;
 
           e.communicationParameters.RemoveAt(i);
@@ -570,7 +540,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         ((ITV4TreeNode)item).isItemVisibleOverrideEvent += node_isItemVisibleOverrideEvent;
       }
 
-      m_applicationRemoteControl.fireEvents(alsoRebuildParameterValues: true);
+      m_applicationRemoteControl.fireEvents(true);
     }
 
     private void node_isItemVisibleOverrideEvent(object sender, CIsItemOverrideEventArgs e)
@@ -637,7 +607,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
         troFile.headerData.version = m_database.versionTable.currentVersionNr.ToString();
 
         
-        m_applicationRemoteControl.loadFile(openFileDialog.FileName, troFile, TTV4Action.PARAMETERVIEW_ACTION);
+        m_applicationRemoteControl.loadFile(openFileDialog.FileName, troFile, TTV4Action.None);
       }
       catch (Exception exception)
       {

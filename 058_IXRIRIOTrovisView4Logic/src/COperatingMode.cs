@@ -10,7 +10,6 @@ namespace IXRIRIO.TrovisView4Logic
     public class COperatingMode : IOperatingMode
     {
         private readonly CTV4BaseDatabase m_database;
-        private volatile TTV4Action m_action = TTV4Action.None;
 
         public COperatingMode(CTV4BaseDatabase a_database)
         {
@@ -19,7 +18,7 @@ namespace IXRIRIO.TrovisView4Logic
 
         public TTV4Action getAction()
         {
-            return m_action;
+            return m_database.tv4Action;
         }
 
         public int getUserLevel()
@@ -32,13 +31,13 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public T run<T>(TTV4Action a_action, Func<T> a_work)
         {
-            TTV4Action previous = m_action;
-            m_action = a_action;
+            TTV4Action previous = m_database.tv4Action;
+            m_database.tv4Action = a_action;
             try {
                 return a_work();
             }
             finally {
-                m_action = previous;
+                m_database.tv4Action = previous;
             }
         }
     }

@@ -10,6 +10,7 @@ using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
+using IXRIRIO.SSGUIF;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TurboDataSet;
@@ -28,6 +29,9 @@ namespace IXRIRIO.TrovisView4Logic
         private readonly Dictionary<string, Delegate> m_commands = new Dictionary<string, Delegate>();
         private readonly object m_pendingLock = new object();
         private ITV4DirectoryTreeNode m_currentDirectory;
+        private IBaseTreeNode m_currentHoverTreeNode;
+        // the selection at the last fireEvents
+        private IBaseTreeNode[] m_lastSelection = new IBaseTreeNode[0];
         private string m_strFileName = "";
         private bool m_bModified;
         private bool m_bOnlineMode;
@@ -102,6 +106,12 @@ namespace IXRIRIO.TrovisView4Logic
         public event EventHandler<CParameterCommunicationEventArgs> writeParametersEvent;
         public event EventHandler<CFileOperationEventArgs> startLoadingFileEvent;
         public event EventHandler<CFileOperationEventArgs> saveFileEvent;
+        public event EventHandler currentHoverTreeNodeChangedEvent;
+        public event EventHandler currentSelectedTreeNodesChangedEvent;
+        public event EventHandler rebuildNothingEvent;
+        public event EventHandler defaultsLoadedEvent;
+        public event EventHandler<CTroFileIDEventArgs> saveTroFileIDEvent;
+        public event EventHandler<CTroFileIDEventArgs> loadTroFileIDEvent;
 
         #endregion
 
@@ -325,6 +335,22 @@ namespace IXRIRIO.TrovisView4Logic
         public List<IBaseTreeNode> currentSelectedTreeNodes { get; private set; }
 
         /// <summary>
+        /// The tree node under the mouse, set by the views; null when none.
+        /// </summary>
+        public IBaseTreeNode currentHoverTreeNode
+        {
+            get { return m_currentHoverTreeNode; }
+            set
+            {
+                if (value == m_currentHoverTreeNode) {
+                    return;
+                }
+                m_currentHoverTreeNode = value;
+                currentHoverTreeNodeChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
         /// The tree nodes copied to the clipboard.
         /// </summary>
         public List<IBaseTreeNode> clipboardData { get; } = new List<IBaseTreeNode>();
@@ -392,7 +418,19 @@ namespace IXRIRIO.TrovisView4Logic
             }
             setModified();
             invalidateParameters();
+            defaultsLoadedEvent?.Invoke(this, EventArgs.Empty);
             fireEvents();
+        }
+
+        /// <summary>
+        /// Sets all parameters to their defaults; the views show them at the next fireEvents.
+        /// </summary>
+        public void loadDefaults()
+        {
+            database.loadDefaults();
+            setModified();
+            invalidateAll();
+            defaultsLoadedEvent?.Invoke(this, EventArgs.Empty);
         }
 
         public void printDirectory(IBaseDirectoryTreeNode a_directory)
@@ -528,11 +566,18 @@ namespace IXRIRIO.TrovisView4Logic
             if (onlineProblem.HasValue) {
                 onlineModeProblemEvent?.Invoke(this, new COnlineProblemEventArgs(onlineProblem.Value));
             }
+            if (!currentSelectedTreeNodes.SequenceEqual(m_lastSelection)) {
+                m_lastSelection = currentSelectedTreeNodes.ToArray();
+                currentSelectedTreeNodesChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
             if (bAllChanged) {
                 allChangedEvent?.Invoke(this, new CRebuildAllEventArgs(bRebuildByDatabaseChange));
             }
             else if (bParametersChanged) {
                 parametersRebuildAndTreeVisualsEvent?.Invoke(this, EventArgs.Empty);
+            }
+            else {
+                rebuildNothingEvent?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -864,17 +909,28 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public bool loadFile(string a_strFileName)
         {
+            CTroFile file = new CTroFile();
+            file.readFromFile(a_strFileName);
+            return loadFile(a_strFileName, file, TTV4Action.None);
+        }
+
+        /// <summary>
+        /// Loads a file that has been read already (see loadFile(string)), running as the action;
+        /// the ids of its parameters pass loadTroFileIDEvent.
+        /// </summary>
+        public bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action)
+        {
             if (!checkSaveRequired()) {
                 return false;
             }
-            CTroFile file = new CTroFile();
-            file.readFromFile(a_strFileName);
+            CTroFile file = (CTroFile)a_file;
             startLoadingFileEvent?.Invoke(this, new CFileOperationEventArgs(file));
             int nFileVersion = CBaseDatabase.parseInt(file.headerData.version, database.versionTable.currentVersionNr);
             if (nFileVersion != database.versionTable.currentVersionNr) {
                 changeVersion(nFileVersion);
             }
-            file.writeToDatabase(database);
+            CTroFile mapped = new CTroFile(file.projectData, file.headerData, mapIds(file.parameterData, loadTroFileIDEvent));
+            operatingMode.run(a_action, () => { mapped.writeToDatabase(database); return true; });
             projectData = file.projectData;
             clearModified();
             fileName = a_strFileName;
@@ -906,12 +962,32 @@ namespace IXRIRIO.TrovisView4Logic
         public void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode)
         {
             projectData.lastModifiedTime = DateTime.Now;
-            CTroFile file = new CTroFile(projectData, new CTroHeaderData(), new CTroParameterData());
-            file.readFromDatabase(database, a_directoryTreeNode);
+            CTroFile read = new CTroFile(projectData, new CTroHeaderData(), new CTroParameterData());
+            read.readFromDatabase(database, a_directoryTreeNode);
+            CTroFile file = new CTroFile(projectData, read.headerData, mapIds(read.parameterData, saveTroFileIDEvent));
             saveFileEvent?.Invoke(this, new CFileOperationEventArgs(file));
             file.writeToFile(a_strFileName);
             clearModified();
             fileName = a_strFileName;
+        }
+
+        /// <summary>
+        /// The parameters under the ids that the handlers of the event give them.
+        /// </summary>
+        private CTroParameterData mapIds(CTroParameterData a_parameters, EventHandler<CTroFileIDEventArgs> a_event)
+        {
+            CTroParameterData mapped = new CTroParameterData();
+            foreach (CTroParameter parameter in a_parameters) {
+                string strId = parameter.troItem;
+                int nId;
+                if (a_event != null && int.TryParse(strId, NumberStyles.Integer, CultureInfo.InvariantCulture, out nId)) {
+                    CTroFileIDEventArgs args = new CTroFileIDEventArgs(nId);
+                    a_event(this, args);
+                    strId = id(args.id);
+                }
+                mapped.add(new CTroParameter(strId, parameter.Value, parameter.processed, parameter.type));
+            }
+            return mapped;
         }
 
         /// <summary>

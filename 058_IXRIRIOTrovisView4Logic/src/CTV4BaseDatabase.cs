@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TrovisView4SettingsManager;
 
 namespace IXRIRIO.TrovisView4Logic
@@ -12,9 +13,49 @@ namespace IXRIRIO.TrovisView4Logic
     public class CTV4BaseDatabase : CBaseDatabase
     {
         /// <param name="a_strModuleFullKey">Family and module key, "Family\ModuleKey".</param>
+        private volatile TTV4Action m_tv4Action = TTV4Action.None;
+
         public CTV4BaseDatabase(string a_strModuleFullKey)
         {
             moduleFullKey = a_strModuleFullKey;
+            delayMethodInvoker = new CDelayMethodInvoker(this);
+        }
+
+        /// <summary>
+        /// Raised when the module was loaded and has no texts in the language of the program, so
+        /// that they are shown in the module's default language.
+        /// </summary>
+        public event EventHandler moduleLoadedInDefaultLanguageEvent;
+
+        public event EventHandler tv4ActionChangedEvent;
+
+        /// <summary>
+        /// The action the program runs (see COperatingMode).
+        /// </summary>
+        public TTV4Action tv4Action
+        {
+            get { return m_tv4Action; }
+            set
+            {
+                if (value == m_tv4Action) {
+                    return;
+                }
+                m_tv4Action = value;
+                tv4ActionChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Runs the hook methods of parameters and directories with their delayed operations.
+        /// </summary>
+        public CDelayMethodInvoker delayMethodInvoker { get; }
+
+        public override void loadDatabase(string a_strFilename, int a_nVersionNr)
+        {
+            base.loadDatabase(a_strFilename, a_nVersionNr);
+            if (!isLanguageAvailable(language)) {
+                moduleLoadedInDefaultLanguageEvent?.Invoke(this, EventArgs.Empty);
+            }
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using IXRIRIO.BaseInterfacesAndTypes;
@@ -24,6 +25,12 @@ namespace IXRIRIO.TrovisView4Logic
         private const string GROUP_READ = "TV4Read";
         private const string GROUP_WRITE = "TV4Write";
         private const int GROUP_POLL_INTERVAL = 20;
+
+        /// <summary>
+        /// Marks the trace lines of a group of parameters sent to the device: the first line
+        /// names the group, each further one a parameter; a line without the mark ends it.
+        /// </summary>
+        public const string TRACE_GROUP_MARK = "$$@@";
 
         private readonly CTV4BaseDatabase m_database;
         private readonly ITrovisView4LogicProvider m_logicProvider;
@@ -242,13 +249,13 @@ namespace IXRIRIO.TrovisView4Logic
         {
             List<CBaseParameter> parameters = a_parameters.Where(p => p.isReadable).Distinct().ToList();
             List<IDelayedOperation> delayedOperations = new List<IDelayedOperation>();
-            parameters = parameters.Where(p => p.callCommunicationHook(p.preReadHook, delayedOperations)).ToList();
+            parameters = parameters.Where(p => p.preRead(delayedOperations).success).ToList();
             List<CReadWriteParameter> readWriteParameters = parameters.Select(p => new CReadWriteParameter() { id = p.communicationItem }).ToList();
             if (readWriteParameters.Count == 0) {
                 return AsyncCommResult.OK;
             }
 
-            runGroup(readWriteParameters, false);
+            runTracedGroup(parameters, readWriteParameters, false);
 
             bool bErrors = false;
             for (int i = 0; i < parameters.Count; i++) {
@@ -257,7 +264,7 @@ namespace IXRIRIO.TrovisView4Logic
                     parameters[i].errorMessage = "";
                     parameters[i].parameterSource = TParameterDataSource.device;
                     parameters[i].lastDeviceTime = DateTime.Now;
-                    parameters[i].callCommunicationHook(parameters[i].postReadHook, delayedOperations);
+                    parameters[i].postRead(delayedOperations);
                 }
                 else {
                     parameters[i].errorMessage = readWriteParameters[i].errorText ?? communicationInterface.getParameterErrorText(readWriteParameters[i]);
@@ -274,13 +281,13 @@ namespace IXRIRIO.TrovisView4Logic
         {
             List<CBaseParameter> parameters = a_parameters.Where(p => p.isWriteable).Distinct().ToList();
             List<IDelayedOperation> delayedOperations = new List<IDelayedOperation>();
-            parameters = parameters.Where(p => p.callCommunicationHook(p.preWriteHook, delayedOperations)).ToList();
+            parameters = parameters.Where(p => p.preWrite(delayedOperations).success).ToList();
             List<CReadWriteParameter> readWriteParameters = parameters.Select(p => new CReadWriteParameter() { id = p.communicationItem, data = p.Value }).ToList();
             if (readWriteParameters.Count == 0) {
                 return AsyncCommResult.OK;
             }
 
-            runGroup(readWriteParameters, true);
+            runTracedGroup(parameters, readWriteParameters, true);
 
             bool bErrors = false;
             for (int i = 0; i < parameters.Count; i++) {
@@ -288,7 +295,7 @@ namespace IXRIRIO.TrovisView4Logic
                     parameters[i].errorMessage = "";
                     parameters[i].parameterSource = TParameterDataSource.device;
                     parameters[i].lastDeviceTime = DateTime.Now;
-                    parameters[i].callCommunicationHook(parameters[i].postWriteHook, delayedOperations);
+                    parameters[i].postWrite(delayedOperations);
                 }
                 else {
                     parameters[i].errorMessage = readWriteParameters[i].errorText ?? communicationInterface.getParameterErrorText(readWriteParameters[i]);
@@ -313,6 +320,26 @@ namespace IXRIRIO.TrovisView4Logic
                 communicationConnectionChangedEvent?.Invoke(this, EventArgs.Empty);
             }
             return connection;
+        }
+
+        /// <summary>
+        /// Runs the group (see runGroup) and traces it: its name and each parameter (id,
+        /// communication item, the value written) as marked lines (TRACE_GROUP_MARK), then a plain
+        /// line when it ends.
+        /// </summary>
+        private void runTracedGroup(IList<CBaseParameter> a_parameters, IList<CReadWriteParameter> a_readWriteParameters, bool a_bWrite)
+        {
+            string strGroup = a_bWrite ? GROUP_WRITE : GROUP_READ;
+            Trace.WriteLine(TRACE_GROUP_MARK + strGroup + ": " + a_parameters.Count + " parameters");
+            foreach (CBaseParameter parameter in a_parameters) {
+                Trace.WriteLine(TRACE_GROUP_MARK + parameter.id + " " + parameter.communicationItem + (a_bWrite ? " = " + parameter.Value : ""));
+            }
+            try {
+                runGroup(a_readWriteParameters, a_bWrite);
+            }
+            finally {
+                Trace.WriteLine(strGroup + " end");
+            }
         }
 
         /// <summary>

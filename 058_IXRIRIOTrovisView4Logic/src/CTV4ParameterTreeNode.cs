@@ -26,22 +26,32 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         public event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
+        public event EventHandler<CIsItemOverrideEventArgs> isItemReadableOverrideEvent;
+        public event EventHandler<CIsItemOverrideEventArgs> isItemWriteableOverrideEvent;
+        public event EventHandler<CIsItemOverrideEventArgs> isItemLockedOverrideEvent;
 
         /// <summary>
-        /// The node's own visibility, which the handlers of isItemVisibleOverrideEvent may change.
+        /// The node's own visibility, which the handlers of isItemVisibleOverrideEvent may change;
+        /// the same for readable, writeable and locked.
         /// </summary>
         public override bool isItemVisible
         {
-            get
-            {
-                EventHandler<CIsItemOverrideEventArgs> handler = isItemVisibleOverrideEvent;
-                if (handler == null) {
-                    return base.isItemVisible;
-                }
-                CIsItemOverrideEventArgs args = new CIsItemOverrideEventArgs(base.isItemVisible);
-                handler(this, args);
-                return args.result;
-            }
+            get { return CIsItemOverrideEventArgs.resultOf(isItemVisibleOverrideEvent, this, base.isItemVisible); }
+        }
+
+        public override bool isItemReadable
+        {
+            get { return CIsItemOverrideEventArgs.resultOf(isItemReadableOverrideEvent, this, base.isItemReadable); }
+        }
+
+        public override bool isItemWriteable
+        {
+            get { return CIsItemOverrideEventArgs.resultOf(isItemWriteableOverrideEvent, this, base.isItemWriteable); }
+        }
+
+        public override bool isItemLocked
+        {
+            get { return CIsItemOverrideEventArgs.resultOf(isItemLockedOverrideEvent, this, base.isItemLocked); }
         }
 
         /// <summary>

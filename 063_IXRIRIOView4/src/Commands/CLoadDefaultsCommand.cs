@@ -45,10 +45,8 @@ namespace IXRIRIO.View4.Commands
             }
             try
             {
-                CProgramm.database.loadDefaults();
-                CProgramm.applicationControlManager.setModified();
                 // the list and the views show the new values at the next event tick
-                CProgramm.applicationControlManager.invalidateAll();
+                CProgramm.applicationControlManager.loadDefaults();
             }
             catch (Exception x)
             {

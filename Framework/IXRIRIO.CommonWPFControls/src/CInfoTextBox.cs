@@ -19,6 +19,14 @@ namespace IXRIRIO.CommonWPFControls {
       get { return ToolTip as string ?? ""; }
     }
 
+    /// <summary>
+    /// The info text (the text of the ToolTip).
+    /// </summary>
+    public string textBoxInfo {
+      get { return infoText; }
+      set { ToolTip = value; }
+    }
+
     private void CInfoTextBox_Loaded(object sender, RoutedEventArgs e) {
       if (m_adorner != null) {
         return;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using IXRIRIO.CoreObjects;
 
 namespace IXRIRIO.CoreDatabaseLogic
@@ -131,5 +132,25 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get { return SIFClassName.Length > 0; }
         }
+
+        public IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, TDependencyResolveFlags a_flags)
+        {
+            IBaseTreeNode node = database.currentTreeTable.nodeList.FirstOrDefault(n => n.treeItemDirectory == this);
+            return node == null ? Enumerable.Empty<IBaseParameter>() : database.currentTreeTable.getDependentParameters(a_strAction, node.id, a_flags);
+        }
+
+        // The hooks of a directory: a directory of the module database has none, so they succeed;
+        // the directory classes of a module override them.
+        public virtual CSimpleActionResult preRead(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult postRead(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult preWrite(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult postWrite(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult preEdit(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult postEdit(IList<IDelayedOperation> a_delayedOperations) => true;
     }
 }

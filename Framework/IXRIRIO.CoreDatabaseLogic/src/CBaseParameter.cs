@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.SSGUIF;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TurboDataSet;
 
@@ -13,7 +14,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// the value as the device holds it; the processed value is what the user sees, made by the
     /// convert hooks of the parameter or by the formatting of the parameter class.
     /// </summary>
-    public abstract class CBaseParameter : IBaseParameter, ITreeItem, ITV4Parameter
+    public abstract class CBaseParameter : IBaseParameter, ITreeItem, ITV4Parameter, IParameterLayout
     {
         private string m_strValue = "";
         private string m_strNameId = "";
@@ -30,7 +31,12 @@ namespace IXRIRIO.CoreDatabaseLogic
             id = a_nId;
         }
 
+        private TParameterFlags m_parameterFlags;
+        private TTreeItemFlags m_treeItemFlags = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
+
         public event TParameterValueChangedDelegate parameterValueChangedEvent;
+
+        public event TParameterValueChangedDelegate parameterFlagsChangedEvent;
 
         public CBaseDatabase database { get; }
 
@@ -106,9 +112,25 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return database.currentTreeTable?.getParameterTreeNodes(this).FirstOrDefault(); }
         }
 
-        public TParameterFlags parameterFlags { get; set; }
+        public TParameterFlags parameterFlags
+        {
+            get { return m_parameterFlags; }
+            set
+            {
+                m_parameterFlags = value;
+                parameterFlagsChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
 
-        public TTreeItemFlags treeItemFlags { get; set; } = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
+        public TTreeItemFlags treeItemFlags
+        {
+            get { return m_treeItemFlags; }
+            set
+            {
+                m_treeItemFlags = value;
+                parameterFlagsChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
 
         /// <summary>
         /// Hidden by its flags: the tree does not show it.
@@ -263,6 +285,92 @@ namespace IXRIRIO.CoreDatabaseLogic
                     }
                 }
             }
+        }
+
+        public bool hasCommunicationEntries
+        {
+            get { return communicationItem.Length > 0; }
+        }
+
+        public bool isDefaultValueConst
+        {
+            get { return defaultHook == null; }
+        }
+
+        /// <summary>
+        /// Number of elements of an array parameter (column "Dimension"; 1: no array); element i is
+        /// the parameter with the id id + i * dimensionIDInc (column "DimensionIDInc").
+        /// </summary>
+        public int dimension
+        {
+            get { return CBaseDatabase.parseInt(getValue("Dimension"), 1); }
+        }
+
+        public int dimensionIDInc
+        {
+            get { return CBaseDatabase.parseInt(getValue("DimensionIDInc"), 1); }
+        }
+
+        /// <summary>
+        /// Colour of the parameter in graphs, ARGB (column "DefaultColor", decimal or "0x" hex;
+        /// none: opaque black).
+        /// </summary>
+        public int defaultColor
+        {
+            get
+            {
+                string strColor = getValue("DefaultColor") ?? "";
+                if (strColor.StartsWith("0x", StringComparison.OrdinalIgnoreCase) && uint.TryParse(strColor.Substring(2), NumberStyles.HexNumber, CultureInfo.InvariantCulture, out uint nColor))
+                {
+                    return unchecked((int)nColor);
+                }
+                return CBaseDatabase.parseInt(strColor, unchecked((int)0xFF000000));
+            }
+        }
+
+        /// <summary>
+        /// The range a graph shows the parameter in at first (columns "DefaultRangeMin" and
+        /// "DefaultRangeMax"; none: the limits of the parameter).
+        /// </summary>
+        public double defaultRangeMin
+        {
+            get { return CBaseDatabase.parseDouble(getValue("DefaultRangeMin"), minValue); }
+        }
+
+        public double defaultRangeMax
+        {
+            get { return CBaseDatabase.parseDouble(getValue("DefaultRangeMax"), maxValue); }
+        }
+
+        public IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, TDependencyResolveFlags a_flags)
+        {
+            IBaseTreeNode node = currentTreeNode;
+            return node == null ? Enumerable.Empty<IBaseParameter>() : database.currentTreeTable.getDependentParameters(a_strAction, node.id, a_flags);
+        }
+
+        public virtual CSimpleActionResult preRead(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(preReadHook, a_delayedOperations);
+        }
+
+        public virtual CSimpleActionResult postRead(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(postReadHook, a_delayedOperations);
+        }
+
+        public virtual CSimpleActionResult preWrite(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(preWriteHook, a_delayedOperations);
+        }
+
+        public virtual CSimpleActionResult postWrite(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(postWriteHook, a_delayedOperations);
+        }
+
+        public virtual CSimpleActionResult preEdit(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(preEditHook, a_delayedOperations);
         }
 
         public bool isReadable

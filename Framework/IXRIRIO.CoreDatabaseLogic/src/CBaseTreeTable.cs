@@ -52,6 +52,12 @@ namespace IXRIRIO.CoreDatabaseLogic
             return nodeList.Where(n => n.treeItemParameter == a_parameter);
         }
 
+        public int getNextIDOfNode(IBaseTreeNode a_node)
+        {
+            int nIndex = nodeList.IndexOf(a_node);
+            return nIndex >= 0 && nIndex + 1 < nodeList.Count ? nodeList[nIndex + 1].id : -1;
+        }
+
         /// <summary>
         /// The parameters below the node that take part in the action ("READ": readable, "WRITE":
         /// writeable), each once. FULL adds the parameters that their hooks name.

@@ -16,6 +16,11 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public CBaseDirectory directory { get; }
 
+        public int directoryID
+        {
+            get { return directory.id; }
+        }
+
         /// <summary>
         /// Adds a node that the module database does not hold (a virtual node of the program) as
         /// the last child.

@@ -3,7 +3,7 @@ namespace IXRIRIO.CoreObjects
     /// <summary>
     /// Result of a device hook: whether it succeeded.
     /// </summary>
-    public class CSimpleActionResult
+    public class CSimpleActionResult : IActionResult
     {
         public CSimpleActionResult()
             : this(true)

@@ -4,7 +4,7 @@ namespace IXRIRIO.CoreObjects
     /// Result of an edit hook: true when the edit is to be taken and processed, false when the
     /// edit was cancelled.
     /// </summary>
-    public class CSimpleEditActionResult : CSimpleActionResult
+    public class CSimpleEditActionResult : CSimpleActionResult, IEditActionResult
     {
         public CSimpleEditActionResult()
             : base(true)

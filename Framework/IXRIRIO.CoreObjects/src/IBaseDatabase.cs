@@ -12,6 +12,9 @@ namespace IXRIRIO.CoreObjects
         string language { get; set; }
         int userLevel { get; set; }
 
+        /// <summary>The version of the format of the module database.</summary>
+        Version databaseVersion { get; }
+
         IBaseTreeTable currentTreeTable { get; }
         IBaseMainTable currentMainTable { get; }
         IBaseLevelTable currentLevelTable { get; }

@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace IXRIRIO.CoreObjects
 {
     /// <summary>
@@ -16,6 +18,12 @@ namespace IXRIRIO.CoreObjects
 
         /// <summary>The directory holds parameters the user chose (they may be copied into it).</summary>
         bool individualFlag { get; }
+
+        /// <summary>
+        /// The parameters of the directory that take part in the action ("READ", "WRITE"; see
+        /// IBaseTreeTable.getDependentParameters).
+        /// </summary>
+        IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, TDependencyResolveFlags a_flags);
 
         event TDirectoryFlagsChangedDelegate directoryFlagsChangedEvent;
     }

@@ -11,5 +11,8 @@ namespace IXRIRIO.CoreObjects
         /// The nodes of this directory; with a_bRecursive also those of its sub-directories.
         /// </summary>
         IList<IBaseTreeNode> getAllTreeNodesInDirectory(bool a_bRecursive);
+
+        /// <summary>The id of the directory the node shows.</summary>
+        int directoryID { get; }
     }
 }

@@ -49,6 +49,18 @@ namespace IXRIRIO.CoreObjects
         /// <summary>The answer of the range hook; "" without one.</summary>
         string rangeString { get; }
 
+        /// <summary>The parameter is read from or written to the device (it has a communication item).</summary>
+        bool hasCommunicationEntries { get; }
+
+        /// <summary>The default value is the one of the database, no hook computes it.</summary>
+        bool isDefaultValueConst { get; }
+
+        /// <summary>
+        /// The parameters that take part in the action ("READ", "WRITE") when this parameter does
+        /// (see IBaseTreeTable.getDependentParameters).
+        /// </summary>
+        IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, TDependencyResolveFlags a_flags);
+
         /// <summary>
         /// The raw value of a shown one, without storing it; throws an ArgumentException for a text
         /// the parameter does not take.
@@ -81,5 +93,8 @@ namespace IXRIRIO.CoreObjects
         void setProcessed(string a_strValue);
 
         event TParameterValueChangedDelegate parameterValueChangedEvent;
+
+        /// <summary>Raised when the flags of the parameter change.</summary>
+        event TParameterValueChangedDelegate parameterFlagsChangedEvent;
     }
 }

@@ -14,5 +14,8 @@ namespace IXRIRIO.CoreObjects
         IList<IBaseTreeNode> nodeList { get; }
         IEnumerable<IBaseTreeNode> getParameterTreeNodes(IBaseParameter a_parameter);
         IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, int a_nTreeNodeId, TDependencyResolveFlags a_flags);
+
+        /// <summary>The id of the node that follows the node in the tree; -1 for the last one.</summary>
+        int getNextIDOfNode(IBaseTreeNode a_node);
     }
 }

@@ -13,5 +13,19 @@ namespace IXRIRIO.TV4Interfaces
         }
 
         public bool result { get; set; }
+
+        /// <summary>
+        /// The answer of the handlers for a node whose own answer is a_bResult.
+        /// </summary>
+        public static bool resultOf(EventHandler<CIsItemOverrideEventArgs> a_handlers, object a_sender, bool a_bResult)
+        {
+            if (a_handlers == null)
+            {
+                return a_bResult;
+            }
+            CIsItemOverrideEventArgs args = new CIsItemOverrideEventArgs(a_bResult);
+            a_handlers(a_sender, args);
+            return args.result;
+        }
     }
 }

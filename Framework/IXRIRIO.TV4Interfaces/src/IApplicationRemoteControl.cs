@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.SSGUIF;
 using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.TV4Interfaces
@@ -217,5 +218,64 @@ namespace IXRIRIO.TV4Interfaces
         bool saveFileAs(IBaseDirectoryTreeNode a_directory);
         void printDirectory(IBaseDirectoryTreeNode a_directory);
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);
+
+        /// <summary>
+        /// The tree node under the mouse in the views; null when none.
+        /// </summary>
+        IBaseTreeNode currentHoverTreeNode { get; }
+        event EventHandler currentHoverTreeNodeChangedEvent;
+
+        /// <summary>
+        /// Raised by fireEvents when the selected tree nodes changed since the last call.
+        /// </summary>
+        event EventHandler currentSelectedTreeNodesChangedEvent;
+
+        event EventHandler fileNameChangedEvent;
+
+        /// <summary>
+        /// Raised by fireEvents when nothing has changed that the views must rebuild.
+        /// </summary>
+        event EventHandler rebuildNothingEvent;
+
+        /// <summary>
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
+        event EventHandler isDeviceConnectionOpenChangedEvent;
+
+        event EventHandler<COnlineProblemEventArgs> onlineModeProblemEvent;
+
+        /// <summary>
+        /// Raised when the parameters were set to their defaults.
+        /// </summary>
+        event EventHandler defaultsLoadedEvent;
+
+        /// <summary>
+        /// Raised for each parameter written to a parameter file: a handler may change the id it
+        /// is stored under.
+        /// </summary>
+        event EventHandler<CTroFileIDEventArgs> saveTroFileIDEvent;
+
+        /// <summary>
+        /// Raised for each parameter read from a parameter file: a handler may change the id of
+        /// the parameter it is taken for.
+        /// </summary>
+        event EventHandler<CTroFileIDEventArgs> loadTroFileIDEvent;
+
+        /// <summary>
+        /// Marks everything as changed; the views rebuild at the next fireEvents.
+        /// </summary>
+        void invalidateAll();
+
+        /// <summary>
+        /// Starts another instance of the program with a new file of the module.
+        /// </summary>
+        void newFile(string a_strModuleKey, int a_nVersionNr, string[] a_strAddCommandLineArgs);
+
+        /// <summary>
+        /// Loads a parameter file that has been read already, running as the action; false when
+        /// the user kept unsaved changes by cancelling.
+        /// </summary>
+        bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action);
     }
 }

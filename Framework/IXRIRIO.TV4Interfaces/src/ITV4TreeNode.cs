@@ -17,6 +17,15 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         event EventHandler<CIsItemOverrideEventArgs> isItemVisibleOverrideEvent;
 
+        /// <summary>The same for whether the node is read (isItemReadable).</summary>
+        event EventHandler<CIsItemOverrideEventArgs> isItemReadableOverrideEvent;
+
+        /// <summary>The same for whether the node is written (isItemWriteable).</summary>
+        event EventHandler<CIsItemOverrideEventArgs> isItemWriteableOverrideEvent;
+
+        /// <summary>The same for whether the node is locked against edits (isItemLocked).</summary>
+        event EventHandler<CIsItemOverrideEventArgs> isItemLockedOverrideEvent;
+
         /// <summary>
         /// Tells the views to show the node anew (its name and state may have changed).
         /// </summary>

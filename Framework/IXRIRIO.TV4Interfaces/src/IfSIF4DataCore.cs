@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.TV4Interfaces
 {
@@ -12,5 +13,8 @@ namespace IXRIRIO.TV4Interfaces
         void updateToSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo);
         void updateFromSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo);
         void setLanguage(string a_language);
+
+        /// <summary>Adds the data of the screen module to a data set (export of the directory).</summary>
+        void exportToDataSet(CTurboDataSet a_dataSet);
     }
 }
