@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
@@ -77,18 +78,28 @@ namespace IXRIRIO.Tests
             Assert.True(typeof(ITV4AddOn).IsAssignableFrom(addOnType));
             Assert.Same(typeof(CLoggingGroup).Assembly, addOnType.Assembly);
             List<CBaseParameter> readable = m_database.currentParameterTable.parameters.Values.OfType<CBaseParameter>().Where(p => p.isReadable).ToList();
+            string strSuffix = "_" + Guid.NewGuid().ToString("N");
+            // The provider's constructor reads the machine registry, which exists on Windows only;
+            // loading a communication library does not use what it reads.
+            CTV4ApplicationControlManager manager = new CTV4ApplicationControlManager(m_database, (ITrovisView4LogicProvider)RuntimeHelpers.GetUninitializedObject(typeof(CWindowsTrovisView4LogicProvider)));
+            manager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + strSuffix } });
 
             AsyncCommResult result = AsyncCommResult.OK;
-            List<object> log = traceOf(() =>
+            List<object> log;
+            // a device that knows none of the module's commands
+            using (SSPTests.CFakeDevice device = new SSPTests.CFakeDevice("IXRIRIO.SSPEmulator" + strSuffix) { defaultAnswer = r => SSPTests.answer(r, 1, 0x00, 0x01) })
             {
-                TaskCompletionSource<AsyncCommResult> done = new TaskCompletionSource<AsyncCommResult>();
-                m_manager.beginReadCompleteDevice((r, bVersionConverted, tag) => done.SetResult(r), null);
-                Assert.True(done.Task.Wait(10000));
-                result = done.Task.Result;
-            });
+                log = traceOf(() =>
+                {
+                    TaskCompletionSource<AsyncCommResult> done = new TaskCompletionSource<AsyncCommResult>();
+                    manager.beginReadCompleteDevice((r, bVersionConverted, tag) => done.SetResult(r), null);
+                    Assert.True(done.Task.Wait(30000));
+                    result = done.Task.Result;
+                });
+                manager.communicationManager.shutDownCommunication();
+            }
 
-            // the module names no protocol library, so nothing reaches a device
-            Assert.Equal(AsyncCommResult.Error, result);
+            Assert.Equal(AsyncCommResult.SuccessWithErrors, result);
             CLoggingGroup group = Assert.Single(log.OfType<CLoggingGroup>());
             Assert.Equal("TV4Read: " + readable.Count + " parameters", group.mainText);
             Assert.Equal(readable.Select(p => p.id + " " + p.communicationItem), group.subText);
