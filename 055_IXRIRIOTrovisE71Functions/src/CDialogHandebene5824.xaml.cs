@@ -8,7 +8,6 @@ using System.Windows.Media;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.BaseStringHelper;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CommonWPFControls;

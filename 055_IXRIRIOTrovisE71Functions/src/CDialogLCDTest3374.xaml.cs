@@ -3,13 +3,12 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CoreDatabaseLogic.OPCClient;
 using System.Windows.Threading;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 
 
-using StandardTrovisCommonTools3;
+using IXRIRIO.StandardTrovisCommonTools3;
 
 namespace IXRIRIO.TrovisE71Functions
 {

@@ -3,13 +3,9 @@ namespace IXRIRIO.TrovisE71Functions
     using IXRIRIO.BaseResourceManager;
     using IXRIRIO.CommonWPFControls;
     using IXRIRIO.CoreObjects;
-    using IXRIRIO.CoreObjects.Gevis;
     using IXRIRIO.PureBaseTools;
     using IXRIRIO.TrovisE71Functions;
     using IXRIRIO.TrovisE71Functions.Allgemein;
-    using IXRIRIO.TrovisE71Functions.Handebene;
-    using IXRIRIO.TrovisE71Functions.Sonderbetriebszeiten;
-    using IXRIRIO.TrovisE71Functions.UhrenCockpit;
     using IXRIRIO.TV4Interfaces;
     using System;
     using System.Collections.Generic;

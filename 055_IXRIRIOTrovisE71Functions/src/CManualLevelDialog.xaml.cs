@@ -9,7 +9,6 @@ using System.Windows.Threading;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.TV4Interfaces;
 
 namespace IXRIRIO.TrovisE71Functions

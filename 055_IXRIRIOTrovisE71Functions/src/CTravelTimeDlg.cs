@@ -5,7 +5,6 @@ using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.Common.BaseCore.FormDesigner;
 using IXRIRIO.TV4Interfaces;
 using System.Threading;
 using System.Windows.Threading;
