@@ -555,13 +555,13 @@ namespace IXRIRIO.TrovisE71Functions
             {                
                 if (nPosLinebreak == -1)
                 {
-                    m_MessageBoxProvider.Show(a_EventArgs.error, "", CTrovisE71LanguageManager.ressourceManager.getString("strFehler"), IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.MBB_OK, IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon.MBI_Error, IXRIRIO.TV4Interfaces.ProviderMessageBoxDefaultButton.MBDB_Button1);
+                    m_MessageBoxProvider.Show(a_EventArgs.error, "", CTrovisE71LanguageManager.ressourceManager.getString("strFehler"), IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.OK, IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon.Error, IXRIRIO.TV4Interfaces.ProviderMessageBoxDefaultButton.Button1);
                 }
                 else
                 {
                     string strFirstMessagePart = a_EventArgs.error.Substring(0, nPosLinebreak);
                     string strSecondMessagePart = a_EventArgs.error.Substring(nPosLinebreak, a_EventArgs.error.Length - nPosLinebreak);
-                    m_MessageBoxProvider.Show(strFirstMessagePart, strSecondMessagePart, CTrovisE71LanguageManager.ressourceManager.getString("strFehler"), IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.MBB_OK, IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon.MBI_Error, IXRIRIO.TV4Interfaces.ProviderMessageBoxDefaultButton.MBDB_Button1);
+                    m_MessageBoxProvider.Show(strFirstMessagePart, strSecondMessagePart, CTrovisE71LanguageManager.ressourceManager.getString("strFehler"), IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.OK, IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon.Error, IXRIRIO.TV4Interfaces.ProviderMessageBoxDefaultButton.Button1);
                 }
             }
 

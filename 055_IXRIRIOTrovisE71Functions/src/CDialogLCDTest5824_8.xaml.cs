@@ -196,7 +196,7 @@ namespace IXRIRIO.TrovisE71Functions
             // Kein CR gefunden
             if (index == -1)
             {
-                m_MessageBoxProvider.Show(a_EventArgs.error, "", CTrovisE71LanguageManager.ressourceManager.getString("strMessageBoxFehlerTitel"), ProviderMessageBoxButtons.ok, ProviderMessageBoxIcon.error, ProviderMessageBoxDefaultButton.first);
+                m_MessageBoxProvider.Show(a_EventArgs.error, "", CTrovisE71LanguageManager.ressourceManager.getString("strMessageBoxFehlerTitel"), ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.Button1);
                 return;
             }
 
@@ -204,7 +204,7 @@ namespace IXRIRIO.TrovisE71Functions
             string vorerstText = a_EventArgs.error.Substring(0, index);
             string detailText = a_EventArgs.error.Substring(index, a_EventArgs.error.Length - index);
 
-            m_MessageBoxProvider.Show(vorerstText, detailText, CTrovisE71LanguageManager.ressourceManager.getString("strMessageBoxFehlerTitel"), ProviderMessageBoxButtons.ok, ProviderMessageBoxIcon.error, ProviderMessageBoxDefaultButton.first);
+            m_MessageBoxProvider.Show(vorerstText, detailText, CTrovisE71LanguageManager.ressourceManager.getString("strMessageBoxFehlerTitel"), ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.Button1);
         }
 
         protected void m_CommunicationAdapter_writeAsyncResultEvent(object a_Sender, IWriteItemEventArg a_EventArgs)

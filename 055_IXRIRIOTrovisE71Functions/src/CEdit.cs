@@ -931,8 +931,8 @@ namespace IXRIRIO.TrovisE71Functions
                 onOffSwitchPointList.Add(nOnPoint, nOffPoint);
             }
 
-            IList<bool?> boolList = CTimeProgramControl.convertOnOffSwitchPointsToBoolList(onOffSwitchPointList);
-            string strNewWeekday = CTimeProgramControl.convertBoolListToHexString(boolList);
+            IList<bool?> boolList = CTimeProgram.convertOnOffSwitchPointsToBoolList(onOffSwitchPointList);
+            string strNewWeekday = CTimeProgram.convertBoolListToHexString(boolList);
             a_data[0].Value = strNewWeekday;
 
             return (CSimpleActionResult)true;
@@ -953,8 +953,8 @@ namespace IXRIRIO.TrovisE71Functions
             ITreeItem a_offSwitchPoint3)
         {
 
-            IList<bool?> boolList = CTimeProgramControl.convertHexStringToBoolList(a_caller.Value);
-            SortedList<int, int> onOffSwitchPointList = CTimeProgramControl.convertBoolListToOnOffSwitchPoints(boolList);
+            IList<bool?> boolList = CTimeProgram.convertHexStringToBoolList(a_caller.Value);
+            SortedList<int, int> onOffSwitchPointList = CTimeProgram.convertBoolListToOnOffSwitchPoints(boolList);
 
             int nIndex = 0;
             // All six targets are cleared first, so a day with fewer than three periods leaves the

@@ -31,12 +31,12 @@ public partial class CTimeProgramControl : UserControl
     /// </summary>
     internal string hexEncodedString
     {
-        get => CTimeProgramControl.convertBoolListToHexString(m_ctrlBitFieldControl.bitFieldItemStates);
+        get => CTimeProgram.convertBoolListToHexString(m_ctrlBitFieldControl.bitFieldItemStates);
         set
         {
             if (string.IsNullOrEmpty(value))
                 throw new ArgumentNullException("The hex string may not be null or empty!");
-            m_ctrlBitFieldControl.bitFieldItemStates = CTimeProgramControl.convertHexStringToBoolList(value);
+            m_ctrlBitFieldControl.bitFieldItemStates = CTimeProgram.convertHexStringToBoolList(value);
             validateBitFieldItemStates(m_ctrlBitFieldControl.bitFieldItemStates);
         }
     }
@@ -121,162 +121,6 @@ public partial class CTimeProgramControl : UserControl
         ((UIElement)timeProgramControl.m_ctrlScaleControl).InvalidateVisual();
     }
 
-    private static string createTimePeriodString(int a_nPeriodStart, int a_nPeriodEnd)
-    {
-        return string.Format("{0} - {1}",
-            (object)CTimeProgramControl.createTimeString(a_nPeriodStart),
-            (object)CTimeProgramControl.createTimeString(a_nPeriodEnd));
-    }
-
-    /// <summary>
-    /// a_nTime counts quarter hours from midnight: 38 gives "09:30", and 96 gives "24:00" for a
-    /// period ending at midnight.
-    /// </summary>
-    public static string createTimeString(int a_nTime)
-    {
-        return string.Format("{0:00}:{1:00}", (object)(a_nTime * 15 / 60), (object)(a_nTime * 15 % 60));
-    }
-
-    /// <summary>
-    /// Each pair of hex digits is one byte, and bits are read most significant first: "C0" gives
-    /// true, true, then six false. With an odd length the last digit is ignored. Non-hex text
-    /// throws FormatException.
-    /// </summary>
-    public static IList<bool?> convertHexStringToBoolList(string a_strHexString)
-    {
-        if (string.IsNullOrEmpty(a_strHexString))
-            return (IList<bool?>)null;
-        byte[] numArray = new byte[a_strHexString.Length / 2];
-        for (int index = 0; index < numArray.Length; ++index)
-            numArray[index] = byte.Parse(a_strHexString.Substring(index * 2, 2), NumberStyles.HexNumber);
-        List<bool?> boolList = new List<bool?>(numArray.Length * 8);
-        int num = 0;
-        for (int index1 = 0; index1 < numArray.Length; ++index1)
-        {
-            for (int index2 = 0; index2 < 8; ++index2)
-            {
-                // Masks 128, 64, ..., 1 in turn, so bit order matches convertBoolListToHexString.
-                num = 128 >> index2;
-                boolList.Add(new bool?(((int)numArray[index1] & num) > 0));
-            }
-        }
-
-        return (IList<bool?>)boolList;
-    }
-
-    public static IList<string> convertBoolListToDisplayStringList(IList<bool?> a_boolList)
-    {
-        if (a_boolList == null || a_boolList.Count == 0)
-            return (IList<string>)null;
-        SortedList<int, int> switchPointsList = CTimeProgramControl.convertBoolListToOnOffSwitchPoints(a_boolList);
-        List<string> displayStringList = new List<string>();
-        foreach (KeyValuePair<int, int> keyValuePair in switchPointsList)
-            displayStringList.Add(CTimeProgramControl.createTimePeriodString(keyValuePair.Key, keyValuePair.Value));
-        return (IList<string>)displayStringList;
-    }
-
-    /// <summary>
-    /// Inverse of convertHexStringToBoolList, always in upper-case hex. A count that is not a
-    /// multiple of 8 drops the trailing states, and a null state counts as false.
-    /// </summary>
-    public static string convertBoolListToHexString(IList<bool?> a_boolList)
-    {
-        if (a_boolList == null || a_boolList.Count == 0)
-            return (string)null;
-        byte[] numArray = new byte[a_boolList.Count / 8];
-        int num = 0;
-        for (int index1 = 0; index1 < numArray.Length; ++index1)
-        {
-            for (int index2 = 0; index2 < 8; ++index2)
-            {
-                num = 128 >> index2;
-                if (a_boolList[index2 + index1 * 8].GetValueOrDefault())
-                    numArray[index1] |= (byte)num;
-            }
-        }
-
-        string hexString = string.Empty;
-        foreach (byte num1 in numArray)
-            hexString += string.Format("{0:x2}", (object)num1);
-        return hexString.ToUpper();
-    }
-
-    /// <summary>
-    /// Expands sorted start-to-end pairs, with the end exclusive, into exactly 96 quarter-hour
-    /// states. Null or empty input gives all false. For example, {8:12} sets indexes 8 through 11.
-    /// </summary>
-    public static IList<bool?> convertOnOffSwitchPointsToBoolList(
-        SortedList<int, int> a_onOffSwitchPointsList)
-    {
-        List<bool?> boolList = new List<bool?>();
-        if (a_onOffSwitchPointsList == null || a_onOffSwitchPointsList.Count == 0)
-        {
-            for (int index = 0; index < 96 /*0x60*/; ++index)
-                boolList.Add(new bool?(false));
-        }
-        else
-        {
-            int key = a_onOffSwitchPointsList.Keys[0];
-            int num1 = a_onOffSwitchPointsList[key];
-            int num2 = 1;
-            for (int index = 0; index < 96 /*0x60*/; ++index)
-            {
-                if (index >= key && index < num1)
-                {
-                    boolList.Add(new bool?(true));
-                }
-                else
-                {
-                    // Moves to the next pair only once the current end is passed. Pairs are
-                    // expected to be ascending and not overlapping, because only one pair is
-                    // consumed per index.
-                    if (index >= num1 && num2 < a_onOffSwitchPointsList.Count)
-                    {
-                        key = a_onOffSwitchPointsList.Keys[num2];
-                        num1 = a_onOffSwitchPointsList[key];
-                        ++num2;
-                        if (index >= key && index < num1)
-                        {
-                            boolList.Add(new bool?(true));
-                            continue;
-                        }
-                    }
-
-                    boolList.Add(new bool?(false));
-                }
-            }
-        }
-
-        return (IList<bool?>)boolList;
-    }
-
-    /// <summary>
-    /// Collapses runs of true into start-to-end pairs with the end exclusive: true at 2 and 3 gives
-    /// {2:4}. A run reaching the end closes at Count. Null states count as false, and a null list
-    /// throws.
-    /// </summary>
-    public static SortedList<int, int> convertBoolListToOnOffSwitchPoints(IList<bool?> a_boolList)
-    {
-        SortedList<int, int> onOffSwitchPoints = new SortedList<int, int>();
-        int num = 0;
-        for (int index = 0; index < a_boolList.Count; ++index)
-        {
-            if (a_boolList[index].GetValueOrDefault())
-            {
-                ++num;
-            }
-            else if (num != 0)
-            {
-                onOffSwitchPoints.Add(index - num, index);
-                num = 0;
-            }
-        }
-
-        if (num != 0)
-            onOffSwitchPoints.Add(a_boolList.Count - num, a_boolList.Count);
-        return onOffSwitchPoints;
-    }
-
     /// <summary>
     /// Rebuilds all cells, one per decoded bit. Every fourth cell gets a wider right margin so the
     /// hours are grouped visually, and each tooltip shows that quarter hour, for example "00:15 -
@@ -287,7 +131,7 @@ public partial class CTimeProgramControl : UserControl
         if (string.IsNullOrEmpty(a_strHexEncodedString))
             throw new ArgumentNullException("The hex string may not be null or empty!");
         m_ctrlBitFieldControl.bitFieldItems.Clear();
-        IList<bool?> boolList = CTimeProgramControl.convertHexStringToBoolList(a_strHexEncodedString);
+        IList<bool?> boolList = CTimeProgram.convertHexStringToBoolList(a_strHexEncodedString);
         for (int index = 0; index < boolList.Count; ++index)
             m_ctrlBitFieldControl.bitFieldItems.Add(new CBitFieldItem()
             {
@@ -295,7 +139,7 @@ public partial class CTimeProgramControl : UserControl
                 margin = index % 4 == 3
                     ? new Thickness(0.0, 0.0, 3.0, 0.0)
                     : new Thickness(0.0, 0.0, 1.0, 0.0),
-                toolTipText = CTimeProgramControl.createTimePeriodString(index, index + 1)
+                toolTipText = CTimeProgram.createTimePeriodString(index, index + 1)
             });
         validateBitFieldItemStates(m_ctrlBitFieldControl.bitFieldItemStates);
     }
@@ -326,7 +170,7 @@ public partial class CTimeProgramControl : UserControl
     {
         if (a_bitFieldStates == null || a_bitFieldStates.Count < 1)
             return false;
-        IList<string> boolListToDisplayStringList = CTimeProgramControl.convertBoolListToDisplayStringList(a_bitFieldStates);
+        IList<string> boolListToDisplayStringList = CTimeProgram.convertBoolListToDisplayStringList(a_bitFieldStates);
         switch (boolListToDisplayStringList.Count)
         {
             case 0:

@@ -127,7 +127,7 @@ namespace IXRIRIO.TrovisE71Functions.DistrictHeating
         ///          Info  - Allgemeine Information 
         ///                  - (list[0].Value) Namensgebung, wenn die Bool-Wert 1 (TRUE) ergibt, wird die Sichtbarkeit gesetzt
         ///                  - (list[1].intValue) wieviel Elemente danach auf Sichtbar gesetzt werden
-        ///                  - TTreeItemFlags.EditWhenDesign (8) wird gesetzt bzw. zurückgesetzt, die übrigen Flags bleiben erhalten
+        ///                  - TTreeItemFlags.EditWhenDesign (16) wird gesetzt bzw. zurückgesetzt, die übrigen Flags bleiben erhalten
         /// output:
         ///         gibt TRUE zurück, immer, denn die Berechnung war erfolgreich.
         /// </summary>

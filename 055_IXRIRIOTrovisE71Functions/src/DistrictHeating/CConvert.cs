@@ -31,8 +31,8 @@ namespace IXRIRIO.TrovisE71Functions.DistrictHeating
             }
 
             // konvertieren "000000000100000000000011" in einzelne Daten ("02.10","28.03")
-            IList<bool?>                                bits        = CTimeProgramControl.convertHexStringToBoolList(control);
-            IList<string>                               pierces     = CTimeProgramControl.convertBoolListToDisplayStringList(bits);
+            IList<bool?>                                bits        = CTimeProgram.convertHexStringToBoolList(control);
+            IList<string>                               pierces     = CTimeProgram.convertBoolListToDisplayStringList(bits);
 
             string                                      resultValue = string.Empty;
 
@@ -80,8 +80,8 @@ namespace IXRIRIO.TrovisE71Functions.DistrictHeating
             string[] dates = a_data[0].Value.Split(new char[] { '.' });
 
             // die Uhrzeiten von Start und Ende
-            string zeitStart = CTimeProgramControl.createTimeString(int.Parse(dates[2]));
-            string zeitEnde = CTimeProgramControl.createTimeString(int.Parse(dates[5]));
+            string zeitStart = CTimeProgram.createTimeString(int.Parse(dates[2]));
+            string zeitEnde = CTimeProgram.createTimeString(int.Parse(dates[5]));
 
             string temp = string.Empty;
             // Selector 0, 1 or 2 picks the text from item 1, 2 or 3. "100" gives "---", and any

@@ -95,6 +95,26 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return false; }
         }
 
+        /// <summary>
+        /// The item_writeable flag of the node's parameter or directory; a separator has none.
+        /// </summary>
+        public bool writeFlag
+        {
+            get
+            {
+                ITreeItem item = (ITreeItem)treeItemParameter ?? treeItemDirectory;
+                return item != null && (item.treeItemFlags & TTreeItemFlags.item_writeable) != 0;
+            }
+            set
+            {
+                ITreeItem item = (ITreeItem)treeItemParameter ?? treeItemDirectory;
+                if (item != null)
+                {
+                    item.treeItemFlags = value ? item.treeItemFlags | TTreeItemFlags.item_writeable : item.treeItemFlags & ~TTreeItemFlags.item_writeable;
+                }
+            }
+        }
+
         public virtual bool hasErrorMessage
         {
             get { return false; }

@@ -31,6 +31,9 @@ namespace IXRIRIO.CoreObjects
         bool isInvalid { get; }
         bool hasErrorMessage { get; }
 
+        /// <summary>Whether the item of the node may be written (its item_writeable flag).</summary>
+        bool writeFlag { get; set; }
+
         event TTreeFlagsChangedDelegate treeFlagsChangedEvent;
     }
 }

@@ -14,6 +14,7 @@ namespace IXRIRIO.CoreObjects
         item_visible = 1,
         item_writeable = 2,
         item_modified = 4,
-        item_invalid = 8
+        item_invalid = 8,
+        EditWhenDesign = 16
     }
 }

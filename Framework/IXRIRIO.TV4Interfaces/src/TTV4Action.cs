@@ -7,7 +7,8 @@ namespace IXRIRIO.TV4Interfaces
     /// Edit the edit of a parameter, Convert the conversion to another version, Start the start
     /// of the program with the module, LoadFile the load of a parameter file, ReadMemoryModule a
     /// read of the device's memory module, ImportExport an import or export of the whole
-    /// parameter set, NewFile a new parameter set.
+    /// parameter set, NewFile a new parameter set, TTV4_ACTION_WRITE_AS_CONFIGURATION_SET the
+    /// write of a whole configuration set (to a memory pen).
     /// </summary>
     public enum TTV4Action
     {
@@ -21,6 +22,7 @@ namespace IXRIRIO.TV4Interfaces
         LoadFile = 64,
         ReadMemoryModule = 128,
         ImportExport = 256,
-        NewFile = 512
+        NewFile = 512,
+        TTV4_ACTION_WRITE_AS_CONFIGURATION_SET = 1024
     }
 }

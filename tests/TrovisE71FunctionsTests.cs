@@ -1,0 +1,195 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using IXRIRIO.CoreDatabaseLogic;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TrovisE71Functions;
+using IXRIRIO.TrovisE71Functions.DistrictHeating;
+using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TV4Interfaces;
+using Xunit;
+
+namespace IXRIRIO.Tests
+{
+    /// <summary>
+    /// The shipped TROVIS 5610 district-heating module calls the E71 functions by name: its time
+    /// programme and special use times, the rules of its plant schemes, their defaults and ranges.
+    /// </summary>
+    public class TrovisE71FunctionsTests
+    {
+        private readonly CTV4BaseDatabase m_database;
+
+        public TrovisE71FunctionsTests()
+        {
+            m_database = new CTV4BaseDatabase(@"Controller\Trovis5610");
+            m_database.loadDatabase(Path.Combine(AppContext.BaseDirectory, "Modules", "Controller", "Trovis5610", "Trovis5610.xml"));
+            m_database.language = "eng";
+            CTV4ApplicationControlManager manager = new CTV4ApplicationControlManager(m_database, null);
+            m_database.setAdditionalValue("OperatingMode", manager.operatingMode);
+        }
+
+        private CBaseParameter parameter(int a_nId)
+        {
+            return m_database.getParameter(a_nId);
+        }
+
+        private static List<IDelayedOperation> none()
+        {
+            return new List<IDelayedOperation>();
+        }
+
+        /// <summary>
+        /// Sets the parameter as the user would and runs its post-edit hook.
+        /// </summary>
+        private bool edit(int a_nId, string a_strValue)
+        {
+            parameter(a_nId).Value = a_strValue;
+            return parameter(a_nId).postEdit(none());
+        }
+
+        /// <summary>
+        /// The switch points of a day as the device gives them, with the hook that runs after their read.
+        /// </summary>
+        private void readSwitchPoints(int a_nFirstId, params string[] a_astrPoints)
+        {
+            for (int i = 0; i < a_astrPoints.Length; i++)
+            {
+                parameter(a_nFirstId + i).Value = a_astrPoints[i];
+            }
+            Assert.True(parameter(a_nFirstId).postRead(none()).success);
+        }
+
+        [Fact]
+        public void ATimeProgrammeIsReadFromItsSwitchPointsAndASpecialUseTimeWrittenAsItsSingleItems()
+        {
+            // Monday as the device holds it: on at 06:00 and 16:00, off at 08:00 and 22:00
+            readSwitchPoints(211, "24", "32", "64", "88", "0", "0");
+
+            Assert.Equal("000000FF00000000FFFFFF00", parameter(201).Value);
+            Assert.Equal("06:00 - 08:00; 16:00 - 22:00", parameter(201).getProcessed());
+
+            // the edited special use time is split into the items written to the device
+            Assert.True(edit(301, "3.15.32.3.20.64.1"));
+            Assert.Equal(new[] { "3", "15", "32", "3", "20", "64", "1" }, Enumerable.Range(302, 7).Select(id => parameter(id).Value));
+            Assert.Equal("15.3. 08:00 - 20.3. 16:00 (Nominal)", parameter(301).getProcessed());
+
+            // and read back from them
+            parameter(304).Value = "36";
+            Assert.True(parameter(304).postRead(none()).success);
+            Assert.Equal("3.15.36.3.20.64.1", parameter(301).Value);
+        }
+
+        [Fact]
+        public void APlantSchemeWithoutHeatingCircuitRefusesTheRoomTemperatureMeasurement()
+        {
+            edit(1, ((int)TAnlage5610.Anlage_160).ToString());
+            Assert.True(edit(14, "1"));
+
+            Assert.Equal("0", parameter(14).Value);
+            Assert.False(parameter(14).currentTreeNode.isItemVisible);
+            Assert.Equal(TTreeItemFlags.None, parameter(14).treeItemFlags & (TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable));
+            Assert.Equal(TTreeItemFlags.None, parameter(13).treeItemFlags & TTreeItemFlags.item_visible);
+
+            // a scheme with heating circuit 1 takes it again
+            edit(1, ((int)TAnlage5610.Anlage_100).ToString());
+            Assert.True(edit(14, "1"));
+            Assert.Equal("1", parameter(14).Value);
+            Assert.True(parameter(14).currentTreeNode.isItemVisible);
+        }
+
+        [Fact]
+        public void TheCircuitLockAndTheRoomSensorOnTheBinaryInputClearTheMeasurementButKeepItShown()
+        {
+            edit(1, ((int)TAnlage5610.Anlage_100).ToString());
+            edit(14, "1");
+            Assert.True(edit(10, "1"));
+            Assert.Equal("0", parameter(14).Value);
+            Assert.True(parameter(14).currentTreeNode.isItemVisible);
+
+            // schemes 200 and the like follow the binary input instead of the lock
+            edit(1, ((int)TAnlage5610.Anlage_200).ToString());
+            edit(14, "1");
+            Assert.Equal("1", parameter(14).Value);
+            edit(11, "1");
+            Assert.True(edit(12, "2"));
+            Assert.Equal("0", parameter(14).Value);
+        }
+
+        [Fact]
+        public void TheGradientDefaultAndRangeNarrowOnlyForSchemesWithTheirCircuitOnTheRoomSensorAndSpeedControl()
+        {
+            Assert.Equal("14", loadedDefault(30));
+            Assert.Equal("2..32", parameter(30).rangeString);
+
+            edit(1, ((int)TAnlage5610.Anlage_110).ToString());
+            parameter(32).Value = "1";
+            parameter(33).Value = "1";
+            Assert.Equal("10", loadedDefault(30));
+            Assert.Equal("2..10", parameter(30).rangeString);
+            Assert.Equal(10, ((IBaseValueParameter)parameter(30)).maxValue);
+
+            // the free control has no such circuit
+            edit(1, ((int)TAnlage5610.Anlage_160).ToString());
+            Assert.Equal("14", loadedDefault(30));
+
+            // the maximum flow temperature follows the external circuit
+            edit(1, ((int)TAnlage5610.Anlage_100).ToString());
+            parameter(31).Value = "1";
+            Assert.Equal("500", loadedDefault(34));
+            Assert.Equal("50..500", parameter(34).rangeString);
+        }
+
+        private string loadedDefault(int a_nId)
+        {
+            parameter(a_nId).loadDefault();
+            return parameter(a_nId).Value;
+        }
+
+        [Fact]
+        public void SwitchPointsWithoutLengthOrOnAnOnPointAlreadyTakenAreLeftOut()
+        {
+            readSwitchPoints(221, "8", "12", "20", "20", "8", "40");
+
+            Assert.Equal("02:00 - 03:00", parameter(202).getProcessed());
+            Assert.Equal("---", parameter(203).getProcessed());
+        }
+
+        [Fact]
+        public void AReadFlowGuideValueLimitsTheExternalFlowOnlyForItsExactValues()
+        {
+            parameter(81).Value = "100";
+            parameter(83).Value = "1120";
+            parameter(80).Value = "110.0";
+            Assert.True(parameter(80).postRead(none()).success);
+            Assert.Equal("1120", parameter(83).Value);
+
+            parameter(80).Value = "110";
+            Assert.True(parameter(80).postRead(none()).success);
+            Assert.Equal(new[] { "100", "100" }, new[] { parameter(82).Value, parameter(83).Value });
+        }
+
+        [Fact]
+        public void TheShownFlagOfTheExternalDemandComparesTheCircuitAndOnlyKnownOperatorsAreTaken()
+        {
+            parameter(31).Value = "1";
+            Assert.Equal("True", loadedDefault(36));
+            Assert.True(edit(31, "1"));
+            Assert.Equal(TTreeItemFlags.EditWhenDesign, parameter(37).treeItemFlags & TTreeItemFlags.EditWhenDesign);
+
+            parameter(31).Value = "0";
+            Assert.Equal("False", loadedDefault(36));
+            Assert.True(edit(31, "0"));
+            Assert.Equal(TTreeItemFlags.None, parameter(37).treeItemFlags & TTreeItemFlags.EditWhenDesign);
+
+            Assert.ThrowsAny<Exception>(() => CCOPADefaults5610.BerechneLogischenAusdruck(new ITreeItem[] { new CConstantTreeItem("1"), new CConstantTreeItem("=="), new CConstantTreeItem("1") }, m_database));
+        }
+
+        [Fact]
+        public void ATimeOfDayIsShownFromItsHourAndMinuteBytes()
+        {
+            parameter(401).intValue = 0x0A05;
+            Assert.Equal("10:05", parameter(401).getProcessed());
+        }
+    }
+}
