@@ -191,5 +191,66 @@ namespace IXRIRIO.Tests
             parameter(401).intValue = 0x0A05;
             Assert.Equal("10:05", parameter(401).getProcessed());
         }
+        /// <summary>
+        /// A shipped actuator module as the program loads it.
+        /// </summary>
+        private static CTV4BaseDatabase actuator(string a_strModule)
+        {
+            CTV4BaseDatabase database = new CTV4BaseDatabase(@"Actuator\" + a_strModule);
+            database.loadDatabase(Path.Combine(AppContext.BaseDirectory, "Modules", "Actuator", a_strModule, a_strModule + ".xml"));
+            database.language = "eng";
+            database.setAdditionalValue("OperatingMode", new CTV4ApplicationControlManager(database, null).operatingMode);
+            return database;
+        }
+
+        [Fact]
+        public void AConversionOfTheActuatorKeepsAChangedCommunicationAndResetsAnOutOfRangeValueWithAWarning()
+        {
+            CTV4BaseDatabase database = actuator("Trovis5724");
+            CTV4ApplicationControlManager manager = new CTV4ApplicationControlManager(database, null);
+            database.setAdditionalValue("OperatingMode", manager.operatingMode);
+            Trovis6495Tests.CMessageBoxRecorder messages = (Trovis6495Tests.CMessageBoxRecorder)(object)System.Reflection.DispatchProxy.Create<IMessageBoxProvider, Trovis6495Tests.CMessageBoxRecorder>();
+            database.setAdditionalValue("MessageBoxProvider", messages);
+            database.loadDatabase(database.databaseFilename, 200);
+            database.getParameter(62).Value = "19200";
+
+            manager.convertVersion(210, out bool bDataLoss, out bool bChanged, out bool bVariable);
+
+            Assert.Equal(new[] { "2", "19200" }, new[] { database.getParameter(64).Value, database.getParameter(65).Value });
+            Assert.Empty(messages.texts);
+
+            database.loadDatabase(database.databaseFilename, 211);
+            database.getParameter(67).Value = "9";
+            manager.convertVersion(210, out bDataLoss, out bChanged, out bVariable);
+
+            Assert.Equal("0", database.getParameter(67).Value);
+            Assert.Equal(new[] { "Conversion" }, messages.texts);
+        }
+
+        [Fact]
+        public void ThePositioningTimeFollowsTheTravelAndIsZeroWithoutRatedStroke()
+        {
+            CTV4BaseDatabase database = actuator("Trovis5724");
+            database.getParameter(51).Value = "50";
+            Assert.True(database.getParameter(51).postEdit(none()));
+            Assert.Equal(60, database.getParameter(50).doubleValue);
+
+            database.getParameter(53).Value = "0";
+            Assert.True(database.getParameter(53).postEdit(none()));
+            Assert.Equal(0, database.getParameter(50).doubleValue);
+        }
+
+        [Fact]
+        public void ThePositionFeedbackShowsItsValueATextForAKnownValueAndTheIconOfItsSource()
+        {
+            CBaseParameter feedback = actuator("Trovis5724").getParameter(4);
+            Assert.Equal("100.0", feedback.getProcessed());
+
+            feedback.Value = "0000C84201";
+            Assert.Equal(5, feedback.getProcessedFromRaw(feedback.Value).iconIndex);
+
+            feedback.Value = "000080BF00";
+            Assert.Equal("Sensor break", feedback.getProcessed());
+        }
     }
 }

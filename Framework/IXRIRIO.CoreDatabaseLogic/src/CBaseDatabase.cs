@@ -465,8 +465,8 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         /// <summary>
-        /// Calls a method that may leave delayed operations (see invokeHook) until it leaves none
-        /// that has not run.
+        /// Calls a method that may leave delayed operations (see invokeHook), in the list or in its
+        /// delayed result, until it leaves none that has not run.
         /// </summary>
         public T runWithDelayedOperations<T>(Func<IList<IDelayedOperation>, T> a_call, IList<IDelayedOperation> a_delayedOperations)
         {
@@ -474,6 +474,15 @@ namespace IXRIRIO.CoreDatabaseLogic
             while (true)
             {
                 T result = a_call(delayedOperations);
+                // a result may ask for operations of its own (CDelayedActionResult.delayedPropertyStore)
+                CDelayedActionResult delayedResult = result as CDelayedActionResult;
+                if (delayedResult != null && delayedResult.result == TResult.delayed)
+                {
+                    foreach (IDelayedOperation operation in delayedResult.delayedPropertyStore.Where(o => !delayedOperations.Contains(o)).ToList())
+                    {
+                        delayedOperations.Add(operation);
+                    }
+                }
                 List<IDelayedOperation> pending = delayedOperations.Where(o => o.results == null).ToList();
                 if (pending.Count == 0)
                 {
