@@ -138,6 +138,16 @@ namespace IXRIRIO.TrovisView4Logic
         public Func<string, object> getGUIElementRectCallback { get; set; }
 
         /// <summary>
+        /// Screen rectangle of a tree node in the views.
+        /// </summary>
+        public Func<IBaseTreeNode, object> getTreeNodeRectCallback { get; set; }
+
+        /// <summary>
+        /// Gives a tree node the keyboard focus in the views.
+        /// </summary>
+        public Action<IBaseTreeNode> focusTreeNodeCallback { get; set; }
+
+        /// <summary>
         /// Prints the parameters of a directory.
         /// </summary>
         public Action<IBaseDirectoryTreeNode> printDirectoryCallback { get; set; }
@@ -550,6 +560,18 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
 
+        /// <summary>
+        /// Marks the tree of the database as changed (virtual nodes came or went): the GUI
+        /// rebuilds at the next fireEvents as for a new database (rebuildAllByDatabaseChange).
+        /// </summary>
+        private void invalidateTree()
+        {
+            lock (m_pendingLock) {
+                m_bAllChangedPending = true;
+                m_bRebuildByDatabaseChange = true;
+            }
+        }
+
         private void invalidateParameters()
         {
             lock (m_pendingLock) {
@@ -599,13 +621,14 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
-        /// Marks the parameters (with a_bAll everything) as changed and raises the collected events.
+        /// Marks the parameters (with a_bAll the tree, as after a database change) as changed and
+        /// raises the collected events.
         /// </summary>
         public void fireEvents(bool a_bAll)
         {
             invalidateParameters();
             if (a_bAll) {
-                invalidateAll();
+                invalidateTree();
             }
             fireEvents();
         }
@@ -624,6 +647,28 @@ namespace IXRIRIO.TrovisView4Logic
         public void flashGUIElements(IList<string> a_strGUIElementNames)
         {
             flashGUIElementsEvent?.Invoke(this, new CFlashGUIElementsEventArgs(a_strGUIElementNames));
+        }
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of the named GUI element, null when the GUI does not know
+        /// it.
+        /// </summary>
+        public object getGUIElementRect(string a_strGUIElementName)
+        {
+            return getGUIElementRectCallback?.Invoke(a_strGUIElementName);
+        }
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of the tree node in the views, null when none shows it.
+        /// </summary>
+        public object getTreeNodeRect(IBaseTreeNode a_treeNode)
+        {
+            return getTreeNodeRectCallback?.Invoke(a_treeNode);
+        }
+
+        public void focusTreeNode(IBaseTreeNode a_treeNode)
+        {
+            focusTreeNodeCallback?.Invoke(a_treeNode);
         }
 
         /// <summary>
@@ -673,7 +718,7 @@ namespace IXRIRIO.TrovisView4Logic
             CTV4DirectoryTreeNode node = new CTV4DirectoryTreeNode(database, nId, directory);
             node.directoryType = a_directoryType;
             addVirtualNode((CDirectoryTreeNode)a_parent, node);
-            invalidateAll();
+            invalidateTree();
             return node;
         }
 
@@ -693,7 +738,7 @@ namespace IXRIRIO.TrovisView4Logic
                 addVirtualNode((CDirectoryTreeNode)a_directory, node);
             }
             if (a_bLast) {
-                invalidateAll();
+                invalidateTree();
                 fireEvents();
             }
         }
@@ -719,7 +764,7 @@ namespace IXRIRIO.TrovisView4Logic
             if (m_currentDirectory == node) {
                 setCurrentDirectory(database.currentTreeTable.rootNode);
             }
-            invalidateAll();
+            invalidateTree();
             fireEvents();
         }
 
@@ -876,7 +921,7 @@ namespace IXRIRIO.TrovisView4Logic
                     siblings.Add(node);
                 }
             }
-            invalidateAll();
+            invalidateTree();
         }
 
         public void addDirectoryToOnlineMode(ITV4DirectoryTreeNode a_directory)
@@ -1240,12 +1285,13 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Reads the parameters of the nodes from the device (see parametersOf); the views show the
-        /// command as usual whatever the GUI mode.
+        /// command as usual whatever the GUI mode, with its progress unless a_bShowProgress is false
+        /// (the trend viewer's own online reads).
         /// </summary>
         public void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
         {
             List<CBaseParameter> parameters = announce(readParametersEvent, parametersOf(a_treeNodes, a_bIncludeChildren));
-            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag);
+            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag, a_bShowProgress);
         }
 
         /// <summary>
@@ -1285,6 +1331,21 @@ namespace IXRIRIO.TrovisView4Logic
                 }
                 return outOfRange.Count > 0 && result == AsyncCommResult.OK ? AsyncCommResult.SuccessWithErrors : result;
             }), a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Writes the parameters of the nodes as the overload with range check does, without read
+        /// back; with a_withBlockingError a parameter that could not be written fails the write
+        /// (Error instead of SuccessWithErrors). The communication libraries here write without a
+        /// device password, so a_useCurrentPassword changes nothing.
+        /// </summary>
+        public void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null)
+        {
+            asyncCommunicationDelegate callback = a_callback;
+            if (a_withBlockingError && a_callback != null) {
+                callback = (result, bVersionConverted, tag) => a_callback(result == AsyncCommResult.SuccessWithErrors ? AsyncCommResult.Error : result, bVersionConverted, tag);
+            }
+            beginWriteTreeNodes(a_treeNodes, a_bIncludeChildren, a_bShowProgress, a_bShowErrorMessages, a_bRefreshFirmwareCache, callback, a_bCheckRange, false, false, a_tag);
         }
 
         /// <summary>
@@ -1361,12 +1422,12 @@ namespace IXRIRIO.TrovisView4Logic
             communicationChangedEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
             lock (m_pendingLock) {
                 m_bDeviceConnectionChangedPending = true;
             }
-            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag);
+            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag, a_bShowProgress);
         }
 
         /// <summary>

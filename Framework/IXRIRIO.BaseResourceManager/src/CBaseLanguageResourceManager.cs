@@ -125,6 +125,14 @@ namespace IXRIRIO.BaseResourceManager
         }
 
         /// <summary>
+        /// The ids of all texts loaded.
+        /// </summary>
+        public IList<string> getAllDescs()
+        {
+            return m_textsById.Keys.ToList();
+        }
+
+        /// <summary>
         /// The text of the id in the current language.
         /// </summary>
         public string getString(string a_strId)
@@ -160,6 +168,20 @@ namespace IXRIRIO.BaseResourceManager
                 }
             }
             return a_strId;
+        }
+
+        /// <summary>
+        /// The texts of the id in every language that has one (language, text), as a message box
+        /// shows its description in the language of the user who reads the saved answer.
+        /// </summary>
+        public ICollection<KeyValuePair<string, string>> getEntryCollection(string a_strId)
+        {
+            Dictionary<string, string> texts;
+            if (a_strId == null || !m_textsById.TryGetValue(a_strId, out texts))
+            {
+                return new List<KeyValuePair<string, string>>();
+            }
+            return texts.Where(t => !string.IsNullOrEmpty(t.Value)).ToList();
         }
 
         /// <summary>

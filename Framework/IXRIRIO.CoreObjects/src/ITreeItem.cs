@@ -43,7 +43,12 @@ namespace IXRIRIO.CoreObjects
         /// <summary>The lower limit of a value parameter's range.</summary>
         double minValue { get; }
 
-        /// <summary>The upper limit of a value parameter's range.</summary>
-        double maxValue { get; }
+        /// <summary>
+        /// The upper limit of the value; an item without a range has none.
+        /// </summary>
+        double maxValue
+        {
+            get { return double.MaxValue; }
+        }
     }
 }

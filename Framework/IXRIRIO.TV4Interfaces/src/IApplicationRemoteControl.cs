@@ -50,7 +50,8 @@ namespace IXRIRIO.TV4Interfaces
         IProjectData projectData { get; }
 
         /// <summary>
-        /// Raises the collected changes; with a_bAll everything is rebuilt.
+        /// Raises the collected changes; with a_bAll everything is rebuilt as after a change of the
+        /// database's tree (rebuildAllByDatabaseChange).
         /// </summary>
         void fireEvents(bool a_bAll);
 
@@ -223,10 +224,33 @@ namespace IXRIRIO.TV4Interfaces
         event EventHandler<CFileOperationEventArgs> saveFileEvent;
 
         /// <summary>
-        /// True while the device connection is in use (online mode or a running command).
+        /// Edits the parameters of the selected tree nodes with the program's dialogs.
         /// </summary>
-        bool isDeviceConnectionOpen { get; }
+        void editCurrentSelectedTreeNodes();
 
+        /// <summary>
+        /// Gives a tree node the keyboard focus in the views.
+        /// </summary>
+        void focusTreeNode(IBaseTreeNode a_treeNode);
+
+        void goOnline();
+
+        /// <summary>
+        /// Raised when the user resets the layout of the main window.
+        /// </summary>
+        event EventHandler resetLayoutEvent;
+
+        /// <summary>
+        /// Highlights the named GUI elements of the main window (an empty list ends it).
+        /// </summary>
+        void flashGUIElements(IList<string> a_strGUIElementNames);
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of a named GUI element or of a tree node in the views;
+        /// null when the GUI does not show it.
+        /// </summary>
+        object getGUIElementRect(string a_strGUIElementName);
+        object getTreeNodeRect(IBaseTreeNode a_treeNode);
         event EventHandler isDeviceConnectionOpenChangedEvent;
 
         /// <summary>
@@ -300,6 +324,22 @@ namespace IXRIRIO.TV4Interfaces
         /// Marks everything as changed; the views rebuild at the next fireEvents.
         /// </summary>
         void invalidateAll();
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
+
+        void goOffline();
+
+        /// <summary>
+        /// Reads all readable parameters of the module from the device.
+        /// </summary>
+        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag);
+
+        /// <summary>
+        /// Writes the parameters of the nodes; with a_bCheckRange values out of range are left out,
+        /// with a_bWithBlockingError an error of one parameter makes the write fail.
+        /// </summary>
+        void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null);
 
         /// <summary>
         /// Starts another instance of the program with a new file of the module.
@@ -311,5 +351,8 @@ namespace IXRIRIO.TV4Interfaces
         /// the user kept unsaved changes by cancelling.
         /// </summary>
         bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action);
+        /// Writes the values below the directory tree node to the file, which becomes the current file.
+        /// </summary>
+        void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
     }
 }

@@ -23,6 +23,13 @@ namespace IXRIRIO.TV4Interfaces
         ReadMemoryModule = 128,
         ImportExport = 256,
         NewFile = 512,
-        TTV4_ACTION_WRITE_AS_CONFIGURATION_SET = 1024
+        TTV4_ACTION_WRITE_AS_CONFIGURATION_SET = 1024,
+        /// <summary>A new configuration is created (level meter modules, 5006).</summary>
+        TV4_ACTION_NEW = 32,
+        /// <summary>The default values are set.</summary>
+        TV4_ACTION_AUTO_DEFAULT = 64,
+        /// <summary>The device configuration was created or modified by the device.</summary>
+        TTV4ActionConfigCreated = 128,
+        TTV4ActionConfigModified = 256
     }
 }

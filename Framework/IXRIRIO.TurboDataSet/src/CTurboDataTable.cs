@@ -151,20 +151,28 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
-        /// Removes the row; the rows after it move up by one.
-        /// </summary>
-        public void deleteRow(int a_nRow)
-        {
-            m_rows.RemoveAt(a_nRow);
-        }
-
-        /// <summary>
         /// Index of the first row whose item in the column is the value; -1 when none.
         /// </summary>
         public int findRowIndex(string a_strColumn, string a_strValue)
         {
             int nColumn = requireColumn(a_strColumn);
             return m_rows.FindIndex(r => r[nColumn] == a_strValue);
+        }
+
+        /// <summary>
+        /// Index of the first row whose item in the column (by index) is the value; -1 when none.
+        /// </summary>
+        public int findRowIndex(int a_nColumn, string a_strValue)
+        {
+            return m_rows.FindIndex(r => r[a_nColumn] == a_strValue);
+        }
+
+        /// <summary>
+        /// Removes the row; the rows after it move up by one.
+        /// </summary>
+        public void deleteRow(int a_nRow)
+        {
+            m_rows.RemoveAt(a_nRow);
         }
 
         /// <summary>
