@@ -4,7 +4,7 @@ using IXRIRIO.TV4Interfaces;
 using System.Threading.Tasks;
 using System.Threading;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
-using CommonAddOn.Extensions;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Extensions;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using System.Collections.Generic;
 using System.Linq;
@@ -122,7 +122,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
 
             // Starts as Aborted, so a call whose wait times out before any callback fires returns
             // Aborted unless a cancel has set Timeout.
-            m_asyncCommResult = new CAsyncCommunicationResult() { Result = AsyncCommResult.Aborted, VersionConverted = false, Tag = null };
+            m_asyncCommResult = new CAsyncCommunicationResult() { Result = AsyncCommResult.UserAbort, VersionConverted = false, Tag = null };
             m_ManualResetEvent = new ManualResetEventSlim(false);
 
             // register current communication
@@ -604,7 +604,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
 
             m_MessageBoxData = new CMessageBoxModelData()
             {
-                PressedButton = ProviderMessageBoxResultEx.OK_ID
+                PressedButton = ProviderMessageBoxResultEx.OK
             };
 
             // Wraps the previous provider, and every dialog is answered with OK.
