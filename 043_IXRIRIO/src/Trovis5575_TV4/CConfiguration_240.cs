@@ -495,7 +495,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
 
 
-                if ((int)action == (int)TTV4Action.NewFile)
+                if ((int)action == (int)TTV4Action.TV4_ACTION_NEW)
                 {
                     // Previous conversions are discarded before a one-click process.
                     m_dKonvertierungen = null;
