@@ -365,7 +365,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             XmlDocument doc = new XmlDocument();
             // The SDC XML file is loaded from the folder one level above the module directory.
-            doc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "\\.." + "\\" + sdc_filename);
+            doc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + sdc_filename);
             XmlNode rootNode = doc.DocumentElement;
 
             // Finds the device list entry whose Topic matches, then reads its Tabelle name. That
@@ -639,7 +639,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         if (((int)a_data[index].parameterFlags & 0x4005) != 0)
                                         {
                                             a_data[index].Value = a_data[index].defaultValue;
-                                            a_data[index].parameterFlags &= ~TParameterFlags.FlagRangeError;
+                                            a_data[index].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                         }
                                         // Column 0 marks that this SDC number has already been
                                         // seen in this run. Column 1 holds the tree index of that
@@ -1293,10 +1293,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 {
                                     a_data[index].parameterFlags |= TParameterFlags.FlagHide;
                                     a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
-                                    if (((int)a_data[index].parameterFlags & (int)TParameterFlags.FlagRangeError) != 0)
+                                    if (((int)a_data[index].parameterFlags & (int)(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         a_data[index].Value = a_data[index].defaultValue;
-                                        a_data[index].parameterFlags &= ~TParameterFlags.FlagRangeError;
+                                        a_data[index].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                     }
                                     index++;
                                 }
@@ -1354,7 +1354,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             a_data[index].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                             //Wenn der Parameter versteckt im dashboard ist, wird die Fehlermeldung mit dem neuen Default wert überschrieben (Autorisierungscode)
-                            TParameterFlags auszuschlissendeFlags = TParameterFlags.FlagRangeError & ~TParameterFlags.FlagInvalid;
+                            TParameterFlags auszuschlissendeFlags = (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit) & ~TParameterFlags.FlagRangeError;
                             // Dummy entries have no SDC number to parse, so they are skipped.
                             if (a_data[index].name != "PAPARAMETERDUMMY")
                             {
@@ -1370,10 +1370,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         // A duplicate PA entry loses its Writeable flag and goes
                                         // back to its default, clamped to min and max. Because
                                         // Writeable is cleared here, this is done only once.
-                                        if ((a_data[index].parameterFlags & TParameterFlags.FlagInvalid) == TParameterFlags.FlagInvalid)
+                                        if ((a_data[index].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[index].parameterFlags &= ~auszuschlissendeFlags;
-                                            a_data[index].parameterFlags &= ~TParameterFlags.FlagInvalid;
+                                            a_data[index].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[index].Value = a_data[index].defaultValue;
                                             if (double.Parse(a_data[index].Value) < a_data[index].minValue)
                                                 a_data[index].doubleValue = a_data[index].minValue;
@@ -1548,7 +1548,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 int nSDCData = Int32.Parse(a_data[ni].communicationItem);
                 // This mask removes FBParameterTableError while keeping the Writeable bit out of
                 // it. Writeable is cleared in a separate step.
-                TParameterFlags auszuschlissendeFlags = TParameterFlags.FlagRangeError & ~TParameterFlags.FlagInvalid;
+                TParameterFlags auszuschlissendeFlags = (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit) & ~TParameterFlags.FlagRangeError;
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
@@ -1557,7 +1557,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         if (((int)a_data[ni].parameterFlags & 0x0001) == 1)
                         {
                             a_data[ni].parameterFlags &= ~auszuschlissendeFlags;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagInvalid;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
