@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.SSGUIF;
 using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.TV4Interfaces
@@ -290,6 +291,39 @@ namespace IXRIRIO.TV4Interfaces
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);
 
         /// <summary>
+        /// The tree node under the mouse in the views; null when none.
+        /// </summary>
+        IBaseTreeNode currentHoverTreeNode { get; }
+        event EventHandler currentHoverTreeNodeChangedEvent;
+
+        /// <summary>
+        /// Raised by fireEvents when the selected tree nodes changed since the last call.
+        /// </summary>
+        event EventHandler currentSelectedTreeNodesChangedEvent;
+
+        event EventHandler fileNameChangedEvent;
+
+        /// <summary>
+        /// Raised by fireEvents when nothing has changed that the views must rebuild.
+        /// </summary>
+        event EventHandler rebuildNothingEvent;
+
+        /// <summary>
+        /// Raised for each parameter written to a parameter file: a handler may change the id it
+        /// is stored under.
+        /// </summary>
+        event EventHandler<CTroFileIDEventArgs> saveTroFileIDEvent;
+
+        /// <summary>
+        /// Raised for each parameter read from a parameter file: a handler may change the id of
+        /// the parameter it is taken for.
+        /// </summary>
+        event EventHandler<CTroFileIDEventArgs> loadTroFileIDEvent;
+
+        /// <summary>
+        /// Marks everything as changed; the views rebuild at the next fireEvents.
+        /// </summary>
+        void invalidateAll();
         /// True while the device connection is in use (online mode or a running command).
         /// </summary>
         bool isDeviceConnectionOpen { get; }
@@ -313,6 +347,10 @@ namespace IXRIRIO.TV4Interfaces
         void newFile(string a_strModuleKey, int a_nVersionNr, string[] a_strAddCommandLineArgs);
 
         /// <summary>
+        /// Loads a parameter file that has been read already, running as the action; false when
+        /// the user kept unsaved changes by cancelling.
+        /// </summary>
+        bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action);
         /// Writes the values below the directory tree node to the file, which becomes the current file.
         /// </summary>
         void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
