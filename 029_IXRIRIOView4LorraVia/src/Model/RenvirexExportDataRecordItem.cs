@@ -10,7 +10,7 @@ using IXRIRIO.View4.LorraVia.Resources;
 namespace IXRIRIO.View4.LorraVia.Model
 {
     /// <summary>
-    /// One Oracle value of a data record with the TROVIS-VIEW parameter its mapping names: the
+    /// One Oracle value of a data record with the IXRIRIO View4 parameter its mapping names: the
     /// value to export (the Oracle value through the mapping's value table, or what a rule set) and
     /// the state of the export.
     /// </summary>
@@ -81,7 +81,7 @@ namespace IXRIRIO.View4.LorraVia.Model
         public string ExportStateManipulator { get; private set; }
 
         /// <summary>
-        /// The TROVIS-VIEW value the mapping's value table gives for the key, else the key itself.
+        /// The IXRIRIO View4 value the mapping's value table gives for the key, else the key itself.
         /// </summary>
         public string GetMappedTrovisViewValue(string a_key)
         {

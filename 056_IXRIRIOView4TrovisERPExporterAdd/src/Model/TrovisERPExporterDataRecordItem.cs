@@ -8,7 +8,7 @@ using IXRIRIO.View4.TrovisERPExporterAddOn.Resources;
 namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model
 {
     /// <summary>
-    /// One ERP property of a data record with the TROVIS-VIEW parameter its mapping names: the value
+    /// One ERP property of a data record with the IXRIRIO View4 parameter its mapping names: the value
     /// to export (the ERP value through the mapping's conversion table, or what a rule set) and the
     /// state of the export.
     /// </summary>

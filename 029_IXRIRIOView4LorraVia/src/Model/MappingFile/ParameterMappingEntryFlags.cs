@@ -12,17 +12,17 @@ namespace IXRIRIO.View4.LorraVia.Model.MappingFile
         None = 0x00,
 
         /// <summary>
-        /// The Oracle value is applied to the TROVIS-VIEW parameter.
+        /// The Oracle value is applied to the IXRIRIO View4 parameter.
         /// </summary>
         FEATURE_IMPORTED = 0x01,
 
         /// <summary>
-        /// The TROVIS-VIEW value is exported to Oracle (not done by this add-on).
+        /// The IXRIRIO View4 value is exported to Oracle (not done by this add-on).
         /// </summary>
         FEATURE_EXPORTED = 0x02,
 
         /// <summary>
-        /// The Oracle value is compared with the value of the TROVIS-VIEW parameter read from the device.
+        /// The Oracle value is compared with the value of the IXRIRIO View4 parameter read from the device.
         /// </summary>
         Compare = 0x04,
 
