@@ -15,15 +15,16 @@ namespace IXRIRIO.TV4Interfaces
         public bool result { get; set; }
 
         /// <summary>
-        /// The answer of a node after the handlers of its override event: a_bResult without handlers.
+        /// The answer of the handlers for a node whose own answer is a_bResult.
         /// </summary>
-        public static bool ask(object a_node, EventHandler<CIsItemOverrideEventArgs> a_handler, bool a_bResult)
+        public static bool resultOf(EventHandler<CIsItemOverrideEventArgs> a_handlers, object a_sender, bool a_bResult)
         {
-            if (a_handler == null) {
+            if (a_handlers == null)
+            {
                 return a_bResult;
             }
             CIsItemOverrideEventArgs args = new CIsItemOverrideEventArgs(a_bResult);
-            a_handler(a_node, args);
+            a_handlers(a_sender, args);
             return args.result;
         }
     }
