@@ -260,11 +260,6 @@ namespace IXRIRIO.TV4Interfaces
         void printDirectory(IBaseDirectoryTreeNode a_directory);
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);
 
-        /// <summary>
-        /// True while the device connection is in use (online mode or a running command).
-        /// </summary>
-        bool isDeviceConnectionOpen { get; }
-
         void goOffline();
 
         /// <summary>
