@@ -8,7 +8,8 @@ namespace IXRIRIO.CommonWPFControls {
   /// <summary>
   /// A number entered in a text box or chosen with a slider, kept within Minimum and Maximum and
   /// shown with decimalPlaces decimals. The slider moves in steps of minStepSize and is hidden
-  /// when the range is unbounded.
+  /// when the range is unbounded. hasValidValue tells whether the text box holds a number within
+  /// the range.
   /// </summary>
   public class CNumericSlider : UserControl {
     public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(CNumericSlider), new FrameworkPropertyMetadata(0.0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, onValueChanged, coerceValue));
@@ -29,6 +30,7 @@ namespace IXRIRIO.CommonWPFControls {
       DockPanel.SetDock(m_ctrlTextBox, Dock.Left);
       m_ctrlTextBox.LostKeyboardFocus += (s, e) => takeText();
       m_ctrlTextBox.KeyDown += textBox_KeyDown;
+      m_ctrlTextBox.TextChanged += (s, e) => checkText();
       m_ctrlSlider = new Slider() { Margin = new Thickness(8, 0, 0, 0), VerticalAlignment = VerticalAlignment.Center };
       m_ctrlSlider.ValueChanged += slider_ValueChanged;
       panel.Children.Add(m_ctrlTextBox);
@@ -37,6 +39,12 @@ namespace IXRIRIO.CommonWPFControls {
       updateSlider();
       updateText();
     }
+
+    public event EventHandler valueChangedEvent;
+
+    public event EventHandler hasValidValueChangedEvent;
+
+    public bool hasValidValue { get; private set; } = true;
 
     public double Value {
       get { return (double)GetValue(ValueProperty); }
@@ -91,6 +99,16 @@ namespace IXRIRIO.CommonWPFControls {
       updateText();
     }
 
+    private void checkText() {
+      double f;
+      bool bValid = (double.TryParse(m_ctrlTextBox.Text, NumberStyles.Float, CultureInfo.CurrentCulture, out f) || double.TryParse(m_ctrlTextBox.Text, NumberStyles.Float, CultureInfo.InvariantCulture, out f))
+        && f >= Minimum && f <= Maximum;
+      if (bValid != hasValidValue) {
+        hasValidValue = bValid;
+        hasValidValueChangedEvent?.Invoke(this, EventArgs.Empty);
+      }
+    }
+
     private void slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e) {
       if (m_bUpdating) {
         return;
@@ -134,6 +152,7 @@ namespace IXRIRIO.CommonWPFControls {
     private static void onValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e) {
       CNumericSlider s = (CNumericSlider)d;
       s.updateText();
+      s.valueChangedEvent?.Invoke(s, EventArgs.Empty);
       s.m_bUpdating = true;
       try {
         if (s.m_ctrlSlider.Visibility == Visibility.Visible) {
