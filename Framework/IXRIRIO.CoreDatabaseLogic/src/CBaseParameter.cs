@@ -91,12 +91,12 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public TParameterDataSource parameterSource { get; set; }
 
-        private DateTime m_lastDeviceTime;
-
         /// <summary>
         /// The object (a medium, a tank, ...) the parameter belongs to: column ObjectGroup.
         /// </summary>
         public CObjectParameterLink objectParameterLink { get; private set; } = new CObjectParameterLink("");
+
+        private DateTime m_lastDeviceTime;
 
         /// <summary>
         /// When the value was last read from or written to the device; setting it raises

@@ -13,12 +13,6 @@ namespace IXRIRIO.TV4Interfaces
         /// <summary>When the value was last read from or written to the device.</summary>
         DateTime lastDeviceTime { get; set; }
 
-        /// <summary>
-        /// Marks the value as coming from what the program is doing now (the action of the
-        /// additional value "OperatingMode"): a read from the device, an edit by the user.
-        /// </summary>
-        void setParameterSourceAccordingToCurrentAction();
-
         /// <summary>Raised whenever lastDeviceTime is set (each read or write of the parameter).</summary>
         event EventHandler lastDeviceTimeChangedEvent;
 
@@ -29,5 +23,11 @@ namespace IXRIRIO.TV4Interfaces
         double defaultRangeMin { get; }
 
         double defaultRangeMax { get; }
+
+        /// <summary>
+        /// Marks the value as coming from what the program is doing now (the action of the
+        /// additional value "OperatingMode"): a read from the device, an edit by the user.
+        /// </summary>
+        void setParameterSourceAccordingToCurrentAction();
     }
 }
