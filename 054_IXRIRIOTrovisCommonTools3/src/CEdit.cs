@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using IXRIRIO.Common;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.IGfWPF;
+using IXRIRIO.DiagramLogic;
 using IXRIRIO.StandardTrovisCommonTools3;
 using IXRIRIO.TrovisCommonTools3;
 using IXRIRIO.TrovisCommonTools3.EditLineDialog;

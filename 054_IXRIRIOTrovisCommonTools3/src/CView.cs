@@ -10,7 +10,6 @@ using System.Windows.Media.Imaging;
 using System.ComponentModel;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.PureBaseTools;
-using IXRIRIO.TrovisView4Logic.CViewWPFData;
 using IXRIRIO.Common;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CommonWPFControls;

@@ -11,7 +11,6 @@ using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.DiagramLogic;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.BaseExceptionManager;
 
 namespace IXRIRIO.TrovisCommonTools3.EditLineDialog
 {
@@ -129,7 +128,7 @@ namespace IXRIRIO.TrovisCommonTools3.EditLineDialog
                     // Constant integer items are skipped, so only editable point entries can mark
                     // the curve as modified.
                     if (m_arguments[intIndex].GetType().Name != CONST_INT_TREE_ITEM &&
-                        ((Int32)m_arguments[intIndex].parameterFlags & (Int32)E_ParameterFlags.IS_MODIFIED) == (Int32)E_ParameterFlags.IS_MODIFIED)
+                        ((Int32)m_arguments[intIndex].parameterFlags & (Int32)TParameterFlags.IS_MODIFIED) == (Int32)TParameterFlags.IS_MODIFIED)
                     {
                         return (true);
                     }

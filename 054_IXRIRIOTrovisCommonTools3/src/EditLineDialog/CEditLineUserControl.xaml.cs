@@ -13,6 +13,8 @@ using IXRIRIO.BaseResourceManager;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.StandardTrovisCommonTools3;
 using IXRIRIO.IGfWPF;
+using IXRIRIO.IGfAllBase;
+using IXRIRIO.DiagramLogic;
 
 namespace IXRIRIO.TrovisCommonTools3.EditLineDialog {
     /// <summary>

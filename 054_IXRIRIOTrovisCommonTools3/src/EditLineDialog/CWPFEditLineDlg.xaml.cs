@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using StandardTrovisCommonTools3;
+using IXRIRIO.StandardTrovisCommonTools3;
 using IXRIRIO.TrovisView4Logic;
 
 

@@ -26,10 +26,10 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,
     /// PostWrite, Edit (edits the value in place of the program's dialog), DefaultHook (computes the
     /// default from other parameters when defaults are loaded; at load the value is Default),
+    /// ObjectGroup (the object the parameter belongs to, see CObjectParameterLink),
     /// Dimension and DimensionIDInc (an array: its elements and the step of their ids),
     /// DefaultColor (ARGB of its graphs, decimal or "0x..."), DefaultRangeMin and DefaultRangeMax
-    /// (the raw values its graphs show at first), ObjectGroup (the object the parameter belongs
-    /// to, see CObjectParameterLink), and the columns of the parameter class.</item>
+    /// (the raw values its graphs show at first), and the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
     /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable, Individual (a directory
     /// of parameters the user chose, which may be copied into it). A parent row comes before its
@@ -68,6 +68,15 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         public string databaseFilename { get; private set; } = "";
+
+        /// <summary>
+        /// The format of the module database that this class reads (the tables above): its items
+        /// are shown and hidden by the override events of the tree nodes, not by flags of the tree.
+        /// </summary>
+        public Version databaseVersion
+        {
+            get { return new Version(5, 0); }
+        }
 
         public string moduleDirectory { get; private set; } = "";
 
@@ -424,10 +433,19 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// </summary>
         private object invokeHook(CHookCall a_hook, IList<ITreeItem> a_items, IList<IDelayedOperation> a_delayedOperations)
         {
+            return runWithDelayedOperations(d => a_hook.invoke(a_items, this, d, moduleDirectory), a_delayedOperations);
+        }
+
+        /// <summary>
+        /// Calls a method that may leave delayed operations (see invokeHook) until it leaves none
+        /// that has not run.
+        /// </summary>
+        public T runWithDelayedOperations<T>(Func<IList<IDelayedOperation>, T> a_call, IList<IDelayedOperation> a_delayedOperations)
+        {
             IList<IDelayedOperation> delayedOperations = a_delayedOperations ?? new List<IDelayedOperation>();
             while (true)
             {
-                object result = a_hook.invoke(a_items, this, delayedOperations, moduleDirectory);
+                T result = a_call(delayedOperations);
                 List<IDelayedOperation> pending = delayedOperations.Where(o => o.results == null).ToList();
                 if (pending.Count == 0)
                 {

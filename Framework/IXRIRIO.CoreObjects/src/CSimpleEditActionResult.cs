@@ -16,6 +16,12 @@ namespace IXRIRIO.CoreObjects
         {
         }
 
+        /// <summary>
+        /// An edit made in place: the dialog or control (IEmbeddedDialog, IEmbeddedControl) that
+        /// the program shows when it asked the hook for an inline edit; null for none.
+        /// </summary>
+        public object editObject { get; set; }
+
         public static implicit operator CSimpleEditActionResult(bool a_bProcess)
         {
             return new CSimpleEditActionResult(a_bProcess);

@@ -23,6 +23,12 @@ namespace IXRIRIO.CoreObjects
         SYSTEM_MARKED = 512,
         /// <summary>The parameter was taken over from the device browser.</summary>
         DEVICE_BROWSE = 1024,
+        /// <summary>Marks of the KT modules' hooks: the parameter may be written, may be shown,
+        /// its edit is hidden; and the parameter was changed since it was loaded.</summary>
+        IsWritable = 2048,
+        IsVisualizable = 4096,
+        HIDE_PARAMETER_EDIT = 8192,
+        IS_MODIFIED = 16384,
         /// <summary>No mark.</summary>
         NORMAL = 0
     }
