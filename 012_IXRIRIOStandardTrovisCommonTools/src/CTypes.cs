@@ -56,7 +56,15 @@ namespace IXRIRIO.StandardTrovisCommonTools3
         /// <summary>
         /// fix last value of channel
         /// </summary>
-        fixLastXAxeValue = 2048
+        fixLastXAxeValue = 2048,
+        /// <summary>
+        /// logarithmic x axis
+        /// </summary>
+        xAxeLogarithmic = 4096,
+        /// <summary>
+        /// zero lines drawn in black
+        /// </summary>
+        ShowZeroLinesBlack = 8192
     }
 
     /// <summary>
@@ -89,7 +97,15 @@ namespace IXRIRIO.StandardTrovisCommonTools3
         /// least 32 bits wide.
         /// </summary>
         AbsoluteXValues = 65536,
-        AbsoluteYValues = 131072
+        AbsoluteYValues = 131072,
+        /// <summary>
+        /// A QR view: a square graph with equal scales on both axes.
+        /// </summary>
+        IsQR = 262144,
+        /// <summary>
+        /// The user may reset the view to its default ranges.
+        /// </summary>
+        allowResetView = 524288
     };
 
 }

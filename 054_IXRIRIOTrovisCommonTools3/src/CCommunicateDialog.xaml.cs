@@ -11,6 +11,7 @@ using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.StandardTrovisCommonTools3;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.PureBaseTools;
+using CMessageBox = IXRIRIO.StandardTrovisCommonTools3.CMessageBox;
 
 namespace IXRIRIO.TrovisCommonTools3
 {
@@ -204,7 +205,7 @@ namespace IXRIRIO.TrovisCommonTools3
         {
             string left;
             string right;
-            CEdit.splitMessageBoxText(a_EventArgs.error, out left, out right);
+            StandardTrovisCommonTools3.CEdit.splitMessageBoxText(a_EventArgs.error, out left, out right);
             CMessageBox.get(m_appInfo).Show(left, right, m_strApplicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.Button1);
             m_bError = true;
             m_bCanClose = true;

@@ -22,7 +22,7 @@ namespace IXRIRIO.TrovisCommonTools3
         public static CSimpleEditActionResult SendCommandListOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperations)
         {
             IOperatingMode database = (IOperatingMode)a_applicationInfo.getDatabase();
-            if ((database.getAction() & TOperatingModeAction.eEditOnline) == TOperatingModeAction.eEditOnline)
+            if ((database.getAction() & TTV4Action.eEditOnline) == TTV4Action.eEditOnline)
             {
                 return SendCommandList(a_data, a_applicationInfo, a_delayedOperations);
             }
@@ -57,7 +57,7 @@ namespace IXRIRIO.TrovisCommonTools3
             {
                 string left;
                 string right;
-                CEdit.splitMessageBoxText(question, out left, out right);
+                StandardTrovisCommonTools3.CEdit.splitMessageBoxText(question, out left, out right);
                 if (CMessageBox.get(a_applicationInfo).Show(left, right, title, ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2) != ProviderMessageBoxResultEx.OK)
                 {
                     return false;
@@ -71,7 +71,7 @@ namespace IXRIRIO.TrovisCommonTools3
                 if (notOnAbort)
                 {
                     IOperatingMode operatingMode = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
-                    if ((operatingMode.getAction() & TOperatingModeAction.ePause) == TOperatingModeAction.ePause)
+                    if ((operatingMode.getAction() & TTV4Action.ePause) == TTV4Action.ePause)
                     {
                         return true;
                     }
@@ -165,11 +165,7 @@ namespace IXRIRIO.TrovisCommonTools3
                 }
                 else
                 {
-                    CCommunicateDialog communicateDialog = new CCommunicateDialog(o_easyCommunicationAdapter, commands, a_applicationInfo);
-                    communicateDialog.ShowDialog();
-                    communicateDialog.Dispose();
-                    // error is read after Dispose, which only detaches the event handlers.
-                    bResult = !communicateDialog.error;
+                    bResult = runCommunicateDialog(o_easyCommunicationAdapter, commands, a_applicationInfo);
                 }
                 // Every command's data is written back, so written values go back unchanged and
                 // read values replace the old ones.
@@ -186,6 +182,19 @@ namespace IXRIRIO.TrovisCommonTools3
         }
 
         /// <summary>
+        /// Runs the commands in the progress window; false after an error. (A method of its own,
+        /// so that a list run without a window needs no WPF.)
+        /// </summary>
+        private static bool runCommunicateDialog(IEasyCommunicationAdapter a_communication, List<CCommunicationCommand> a_commands, IApplicationInfo a_appInfo)
+        {
+            CCommunicateDialog communicateDialog = new CCommunicateDialog(a_communication, a_commands, a_appInfo);
+            communicateDialog.ShowDialog();
+            communicateDialog.Dispose();
+            // error is read after Dispose, which only detaches the event handlers.
+            return !communicateDialog.error;
+        }
+
+        /// <summary>
         /// Runs the commands one at a time without a window. Each command waits on the event until
         /// its result or an error arrives, then the next one is sent. If no event ever comes, this
         /// blocks forever. The handlers added here are never removed.
@@ -198,7 +207,7 @@ namespace IXRIRIO.TrovisCommonTools3
 
             a_communication.errorResultEvent += (object s, IErrorEventArg e) =>
             {
-                CEdit.splitMessageBoxText(e.error, out string left, out string right);
+                StandardTrovisCommonTools3.CEdit.splitMessageBoxText(e.error, out string left, out string right);
                 CMessageBox.get(a_appInfo).Show(left, right, a_appInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Error, ProviderMessageBoxDefaultButton.Button1);
                 bResult = false;
                 commandReadyEvent.Set();

@@ -77,15 +77,15 @@ namespace IXRIRIO.TrovisCommonTools3
 
 			// Reset view is always added, whatever the stored view flags say.
 			TGraphViewFlags viewFlags						= (TGraphViewFlags)CView.convertEnum(typeof(TGraphViewFlags), a_data[1].Value) | TGraphViewFlags.allowResetView;//always
-			a_editLineUserControl.showArrows				= ((viewFlags & TGraphViewFlags.showArrows)==TGraphViewFlags.showArrows);
+			a_editLineUserControl.showArrows				= ((viewFlags & TGraphViewFlags.ShowArrows)==TGraphViewFlags.ShowArrows);
 			a_editLineUserControl.squareSize				= ((viewFlags & TGraphViewFlags.squareSize)==TGraphViewFlags.squareSize);
 			
 			TGraphPresentationFlags presentationFlags		= (TGraphPresentationFlags)CView.convertEnum(typeof(TGraphPresentationFlags), a_data[3].Value);
-			a_editLineUserControl.showGridX					= ((presentationFlags & TGraphPresentationFlags.showGridX) == TGraphPresentationFlags.showGridX);
-			a_editLineUserControl.showGridY					= ((presentationFlags & TGraphPresentationFlags.showGridY) == TGraphPresentationFlags.showGridY);
+			a_editLineUserControl.showGridX					= ((presentationFlags & TGraphPresentationFlags.ShowGridX) == TGraphPresentationFlags.ShowGridX);
+			a_editLineUserControl.showGridY					= ((presentationFlags & TGraphPresentationFlags.ShowGridY) == TGraphPresentationFlags.ShowGridY);
 
-			a_editLineUserControl.increasing				= ((presentationFlags & TGraphPresentationFlags.increasingOnly) == TGraphPresentationFlags.increasingOnly);
-			a_editLineUserControl.decreasing				= ((presentationFlags & TGraphPresentationFlags.decreasingOnly) == TGraphPresentationFlags.decreasingOnly);
+			a_editLineUserControl.increasing				= ((presentationFlags & TGraphPresentationFlags.increasing) == TGraphPresentationFlags.increasing);
+			a_editLineUserControl.decreasing				= ((presentationFlags & TGraphPresentationFlags.decreasing) == TGraphPresentationFlags.decreasing);
 
 
 			if ((presentationFlags & TGraphPresentationFlags.xAxeLogarithmic) == TGraphPresentationFlags.xAxeLogarithmic)
@@ -134,9 +134,9 @@ namespace IXRIRIO.TrovisCommonTools3
 				Boolean isXLocked							= false;
 				// With nailedFirst or nailedLast set, the first or last point is created with its
 				// x value locked. With a single point, both rules hit that one point.
-				if (((presentationFlags & TGraphPresentationFlags.nailedFirst) == TGraphPresentationFlags.nailedFirst) && (i == 0))
+				if (((presentationFlags & TGraphPresentationFlags.fixFirstXAxeValue) == TGraphPresentationFlags.fixFirstXAxeValue) && (i == 0))
 					isXLocked								= true;
-				if (((presentationFlags & TGraphPresentationFlags.nailedLast) == TGraphPresentationFlags.nailedLast) && (i == actualEntries - 1))
+				if (((presentationFlags & TGraphPresentationFlags.fixLastXAxeValue) == TGraphPresentationFlags.fixLastXAxeValue) && (i == actualEntries - 1))
 					isXLocked								= true;
 				// Stored values are in the parameter's own units. Multiplying by the factor gives
 				// display units, and apply divides to undo this.

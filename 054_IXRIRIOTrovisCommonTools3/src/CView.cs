@@ -60,7 +60,7 @@ namespace IXRIRIO.TrovisCommonTools3
                 }
                 bg.markers = markers;
                 double dValue = 0;
-                if (CMathHelper.tryParseDouble(a_params[p].Value, ref dValue))
+                if (CMathHelper.tryParseDouble(a_params[p].Value, out dValue))
                 {
                     bg.Value = a_params[p].doubleValue;
                 }
@@ -116,7 +116,7 @@ namespace IXRIRIO.TrovisCommonTools3
                 }
                 bg.markers = markers;
                 double dValue = 0;
-                if (CMathHelper.tryParseDouble(a_params[p].Value, ref dValue))
+                if (CMathHelper.tryParseDouble(a_params[p].Value, out dValue))
                 {
                     bg.Value = a_params[p].doubleValue;
                 }
@@ -228,7 +228,7 @@ namespace IXRIRIO.TrovisCommonTools3
             if((viewFlags & TGraphViewFlags.IsQR) == TGraphViewFlags.IsQR)
             {
                 ctrlGraph.graphAspectRatio = 1;
-                viewFlags = viewFlags | TGraphViewFlags.EnforceEqualScale;
+                viewFlags = viewFlags | TGraphViewFlags.Isotrope;
             }
 
             if ((viewFlags & TGraphViewFlags.ShowLegend) == TGraphViewFlags.ShowLegend)
@@ -237,11 +237,11 @@ namespace IXRIRIO.TrovisCommonTools3
                 ctrlPointGraph.graphName = a_params[3].Value;
                 ctrlPointGraph.graphShortName = a_params[4].Value;
             }
-            ctrlGraph.isIsotrope = (viewFlags & TGraphViewFlags.EnforceEqualScale) == TGraphViewFlags.EnforceEqualScale;
-            xAxe.isArrowVisible = (viewFlags & TGraphViewFlags.ShowAxesArrows) == TGraphViewFlags.ShowAxesArrows;
-            yAxe.isArrowVisible = (viewFlags & TGraphViewFlags.ShowAxesArrows) == TGraphViewFlags.ShowAxesArrows;
-            xAxe.axeCore.absoluteScaleValues = (viewFlags & TGraphViewFlags.ShowAbsoluteScaleValues1) == TGraphViewFlags.ShowAbsoluteScaleValues1;
-            yAxe.axeCore.absoluteScaleValues = (viewFlags & TGraphViewFlags.ShowAbsoluteScaleValues2) == TGraphViewFlags.ShowAbsoluteScaleValues2;
+            ctrlGraph.isIsotrope = (viewFlags & TGraphViewFlags.Isotrope) == TGraphViewFlags.Isotrope;
+            xAxe.isArrowVisible = (viewFlags & TGraphViewFlags.ShowArrows) == TGraphViewFlags.ShowArrows;
+            yAxe.isArrowVisible = (viewFlags & TGraphViewFlags.ShowArrows) == TGraphViewFlags.ShowArrows;
+            xAxe.axeCore.absoluteScaleValues = (viewFlags & TGraphViewFlags.AbsoluteXValues) == TGraphViewFlags.AbsoluteXValues;
+            yAxe.axeCore.absoluteScaleValues = (viewFlags & TGraphViewFlags.AbsoluteYValues) == TGraphViewFlags.AbsoluteYValues;
 
             ctrlGraph.titleElement = new TextBlock() {
                 Text = a_params[1].Value,
@@ -251,7 +251,7 @@ namespace IXRIRIO.TrovisCommonTools3
             };
 
             TGraphPresentationFlags presentationFlags = (TGraphPresentationFlags)convertEnum(typeof(TGraphPresentationFlags), a_params[2].Value);
-            if ((presentationFlags & TGraphPresentationFlags.ShowAxes) != TGraphPresentationFlags.ShowAxes)
+            if ((presentationFlags & TGraphPresentationFlags.ShowAxis) != TGraphPresentationFlags.ShowAxis)
             {
                 xAxe.Visibility = System.Windows.Visibility.Collapsed;
                 yAxe.Visibility = System.Windows.Visibility.Collapsed;
@@ -262,7 +262,7 @@ namespace IXRIRIO.TrovisCommonTools3
             {
                 throw new NotSupportedException();
             }
-            if ((presentationFlags & TGraphPresentationFlags.ShowRawPointsOnly) == TGraphPresentationFlags.ShowRawPointsOnly)
+            if ((presentationFlags & TGraphPresentationFlags.ShowPoints) == TGraphPresentationFlags.ShowPoints)
             {
                 ctrlPointGraph.drawPointStyle = TDrawPointStyles.DrawStarsOnly;
             }

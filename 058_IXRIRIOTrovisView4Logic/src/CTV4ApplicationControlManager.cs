@@ -519,7 +519,7 @@ namespace IXRIRIO.TrovisView4Logic
                 if (parameter == null || treeNode.isItemLocked) {
                     continue;
                 }
-                CSimpleEditActionResult result = operatingMode.run(TTV4Action.Edit, () => parameter.edit(treeNode, new List<IDelayedOperation>()));
+                CSimpleEditActionResult result = operatingMode.run(isOnlineMode ? TTV4Action.Edit | TTV4Action.eEditOnline : TTV4Action.Edit, () => parameter.edit(treeNode, new List<IDelayedOperation>()));
                 if (result.success) {
                     parameter.parameterSource = TParameterDataSource.userAction;
                     edited.Add(parameter);
@@ -1365,7 +1365,8 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Runs a complete device read or write between the module's global hooks (GlobalPreRead and
-        /// GlobalPostRead, GlobalPreWrite and GlobalPostWrite); a pre hook that fails cancels it.
+        /// GlobalPostRead, GlobalPreWrite and GlobalPostWrite); a pre hook that fails cancels it. The
+        /// post hook of a read or write the user cancelled runs with the action marked ePause.
         /// </summary>
         private AsyncCommResult withGlobalHooks(string a_strAction, Func<AsyncCommResult> a_work)
         {
@@ -1374,7 +1375,8 @@ namespace IXRIRIO.TrovisView4Logic
                 return AsyncCommResult.UserAbort;
             }
             AsyncCommResult result = a_work();
-            database.callGlobalHook("GlobalPost" + a_strAction, delayedOperations);
+            TTV4Action action = result == AsyncCommResult.UserAbort ? operatingMode.getAction() | TTV4Action.ePause : operatingMode.getAction();
+            operatingMode.run(action, () => database.callGlobalHook("GlobalPost" + a_strAction, delayedOperations));
             return result;
         }
 

@@ -10,7 +10,7 @@ namespace IXRIRIO.TrovisView4Logic
      * \brief Module database of the program. Its items are the program's own classes (directories
      * with screen modules, parameters edited by the GUI's dialogs, tree nodes with full names).
      **/
-    public class CTV4BaseDatabase : CBaseDatabase
+    public class CTV4BaseDatabase : CBaseDatabase, IOperatingMode
     {
         /// <param name="a_strModuleFullKey">Family and module key, "Family\ModuleKey".</param>
         private volatile TTV4Action m_tv4Action = TTV4Action.None;
@@ -45,6 +45,16 @@ namespace IXRIRIO.TrovisView4Logic
             }
         }
 
+        public TTV4Action getAction()
+        {
+            return tv4Action;
+        }
+
+        public int getUserLevel()
+        {
+            return userLevel;
+        }
+
         /// <summary>
         /// Runs the hook methods of parameters and directories with their delayed operations.
         /// </summary>
@@ -64,9 +74,14 @@ namespace IXRIRIO.TrovisView4Logic
         public string moduleFullKey { get; private set; }
 
         /// <summary>
-        /// Content built by the view function of a directory (see CBaseViewContentPresenter).
+        /// Content built by the view function of a directory (see CBaseViewContentPresenter): the
+        /// additional value "guiElement" that the view hooks set.
         /// </summary>
-        public object guiElement { get; set; }
+        public object guiElement
+        {
+            get { return getAdditionalValue("guiElement"); }
+            set { setAdditionalValue("guiElement", value); }
+        }
 
         /// <summary>
         /// Loads the module database from the module directory the settings name (a directory set

@@ -39,6 +39,13 @@ namespace IXRIRIO.CommonWPFControls {
       : base(a_table) {
     }
 
+    /// <summary>
+    /// Translates an object that is a control (see translateControl); other objects stay as they are.
+    /// </summary>
+    public void translateObject(object a_object) {
+      translateControl(a_object as DependencyObject);
+    }
+
     public void translateControl(DependencyObject a_control) {
       if (a_control == null) {
         return;

@@ -31,7 +31,8 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// DefaultColor (ARGB of its graphs, decimal or "0x..."), DefaultRangeMin and DefaultRangeMax
     /// (the raw values its graphs show at first), and the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
-    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable, Individual (a directory
+    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, View (the view hook of a directory,
+    /// see CBaseDirectory.view), NameEditable, Individual (a directory
     /// of parameters the user chose, which may be copied into it). A parent row comes before its
     /// children; the row without parent is the root.</item>
     /// <item>Every other table is a user table that combo parameters link to.</item>
@@ -276,6 +277,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                         directory.helpId = getItem(a_table, "Help", i);
                         directory.SIFAssemblyName = getItem(a_table, "SIFAssembly", i);
                         directory.SIFClassName = getItem(a_table, "SIFClass", i);
+                        directory.viewHook = getItem(a_table, "View", i).Trim().Length == 0 ? null : new CHookCall(getItem(a_table, "View", i));
                         directory.isNameEditable = parseBool(getItem(a_table, "NameEditable", i), false);
                         directory.individualFlag = parseBool(getItem(a_table, "Individual", i), false);
                         CDirectoryTreeNode directoryNode = createDirectoryTreeNode(nId, directory);

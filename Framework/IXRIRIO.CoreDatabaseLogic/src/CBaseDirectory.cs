@@ -133,6 +133,24 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return SIFClassName.Length > 0; }
         }
 
+        /// <summary>
+        /// The view hook of a directory without screen module (column View of "_Tree"): it builds
+        /// the content the program shows for the directory and hands it over as the additional
+        /// value "guiElement"; null for none.
+        /// </summary>
+        public CHookCall viewHook { get; set; }
+
+        /// <summary>
+        /// The view function of the directory: calls its view hook.
+        /// </summary>
+        public void view()
+        {
+            if (viewHook != null)
+            {
+                database.callHook(viewHook, null, null);
+            }
+        }
+
         public IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, TDependencyResolveFlags a_flags)
         {
             IBaseTreeNode node = database.currentTreeTable.nodeList.FirstOrDefault(n => n.treeItemDirectory == this);

@@ -25,10 +25,10 @@ namespace IXRIRIO.CoreObjects
         DEVICE_BROWSE = 1024,
         /// <summary>Marks of the KT modules' hooks: the parameter may be written, may be shown,
         /// its edit is hidden; and the parameter was changed since it was loaded.</summary>
-        IsWritable = 2048,
-        IsVisualizable = 4096,
-        HIDE_PARAMETER_EDIT = 8192,
-        IS_MODIFIED = 16384,
+        IsWritable = 32768,
+        IsVisualizable = 65536,
+        HIDE_PARAMETER_EDIT = 131072,
+        IS_MODIFIED = 262144,
         /// <summary>No mark.</summary>
         NORMAL = 0
     }

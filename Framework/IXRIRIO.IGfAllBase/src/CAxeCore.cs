@@ -10,7 +10,7 @@ namespace IXRIRIO.IGfAllBase
     /// scale marks fall on steps of 1, 2 or 5 times a power of ten; on an axis of named steps
     /// (CPureFixedAxeCore) on multiples of its step width, labelled with the items.
     /// </summary>
-    public class CAxeCore : IAxeCore
+    public partial class CAxeCore : IAxeCore
     {
         /// <summary>
         /// The number of scale marks the label precision is taken from.
@@ -177,9 +177,8 @@ namespace IXRIRIO.IGfAllBase
                 bool bIsItem = Math.Abs(a_fValue - fIndex) < 1e-9 && fIndex >= 0 && fIndex < fixedAxeCore.items.Length;
                 return bIsItem ? fixedAxeCore.items[(int)fIndex] : "";
             }
-            double fStep = getScaleStep(DEFAULT_MARK_COUNT);
-            int nDecimals = fStep > 0.0 ? Math.Max(0, (int)-Math.Floor(Math.Log10(fStep) + 1e-9)) : 0;
-            return a_fValue.ToString("F" + nDecimals, CultureInfo.CurrentCulture);
+            int nDecimals = scaleLabelDecimals();
+            return (absoluteScaleValues ? Math.Abs(a_fValue) : a_fValue).ToString("F" + nDecimals, CultureInfo.CurrentCulture);
         }
 
         private void changed()

@@ -13,6 +13,8 @@ namespace IXRIRIO.IGfAllBase
         DRAW_PULSES_WITH_DRAW_POINTS_BINARY,
         DRAW_PULSES_NO_DRAW_POINTS_BINARY,
         DRAW_PULSES_WITH_DRAW_POINTS_COMBO,
-        DRAW_PULSES_NO_DRAW_POINTS_COMBO
+        DRAW_PULSES_NO_DRAW_POINTS_COMBO,
+        /// <summary>A mark on each point, no lines.</summary>
+        DrawStarsOnly
     }
 }

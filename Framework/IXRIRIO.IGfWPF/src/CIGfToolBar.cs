@@ -7,18 +7,24 @@ namespace IXRIRIO.IGfWPF
 {
     /// <summary>
     /// The tool bar of a graph control: "show all" sets every axis to its absolute range (see
-    /// CAxe.zoomAll), the x lock keeps the x axes as they are meanwhile.
+    /// CAxe.zoomAll), "default view" to its default range; the x and y locks keep the x or y axes
+    /// as they are meanwhile.
     /// </summary>
-    public class CIGfToolBar : ToolBar
+    public partial class CIGfToolBar : ToolBar
     {
         private readonly Button m_zoomAllButton = new Button();
         private readonly ToggleButton m_xLockButton = new ToggleButton();
+        private readonly Button m_zoomDefaultButton = new Button();
+        private readonly ToggleButton m_yLockButton = new ToggleButton();
 
         public CIGfToolBar()
         {
             m_zoomAllButton.Click += (s, e) => zoomAllEvent?.Invoke(this, EventArgs.Empty);
             Items.Add(m_zoomAllButton);
+            m_zoomDefaultButton.Click += (s, e) => zoomDefaultEvent?.Invoke(this, EventArgs.Empty);
+            Items.Add(m_zoomDefaultButton);
             Items.Add(m_xLockButton);
+            Items.Add(m_yLockButton);
             setLanguage(null);
         }
 
@@ -46,6 +52,9 @@ namespace IXRIRIO.IGfWPF
             m_zoomAllButton.Content = CIGfLanguages.getString("strZoomAll", a_strLanguage);
             m_xLockButton.Content = "X";
             m_xLockButton.ToolTip = CIGfLanguages.getString("strXLock", a_strLanguage);
+            m_zoomDefaultButton.Content = CIGfLanguages.getString("strZoomDefault", a_strLanguage);
+            m_yLockButton.Content = "Y";
+            m_yLockButton.ToolTip = CIGfLanguages.getString("strYLock", a_strLanguage);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace IXRIRIO.IGfWPF
     /// that class in the legend area. Its resources "LineGraphImage" and "ValueTableImage" are
     /// icons of a graph and of a value table.
     /// </summary>
-    public class CIGfWPF : UserControl
+    public partial class CIGfWPF : UserControl
     {
         private readonly Grid m_rootGrid = new Grid();
         private readonly ContentControl m_titleContent = new ContentControl();
@@ -40,6 +40,7 @@ namespace IXRIRIO.IGfWPF
             YAxes.CollectionChanged += axes_CollectionChanged;
             toolbar = new CIGfToolBar();
             toolbar.zoomAllEvent += toolbar_zoomAllEvent;
+            toolbar.zoomDefaultEvent += toolbar_zoomDefaultEvent;
             legendAreaStackPanel = new StackPanel() { Margin = new Thickness(4, 0, 4, 0) };
             backgroundMainGraphPanel = new CMainGraphPanel();
             m_graphArea.Children.Add(backgroundMainGraphPanel);
@@ -160,17 +161,7 @@ namespace IXRIRIO.IGfWPF
 
         private void toolbar_zoomAllEvent(object sender, EventArgs e)
         {
-            if (!toolbar.isXLocked)
-            {
-                foreach (CXAxe xAxe in XAxes)
-                {
-                    xAxe.zoomAll();
-                }
-            }
-            foreach (CYAxe yAxe in YAxes)
-            {
-                yAxe.zoomAll();
-            }
+            zoomMax(!toolbar.isXLocked);
         }
 
         private void foregroundMainGraphPanel_childrenChangedEvent(object sender, CGraphPanelChildEventArgs e)

@@ -111,8 +111,9 @@ namespace IXRIRIO.IGfWPF
                 return;
             }
             IList<TGraphPoint> points = m_dataCore.graphPoints;
-            bool bPulses = m_drawPointStyle != TDrawPointStyles.DRAW_STANDARD && m_drawPointStyle != TDrawPointStyles.DRAW_WITH_DRAW_POINTS;
+            bool bPulses = m_drawPointStyle != TDrawPointStyles.DRAW_STANDARD && m_drawPointStyle != TDrawPointStyles.DRAW_WITH_DRAW_POINTS && m_drawPointStyle != TDrawPointStyles.DrawStarsOnly;
             bool bMarks = m_drawPointStyle == TDrawPointStyles.DRAW_WITH_DRAW_POINTS
+                || m_drawPointStyle == TDrawPointStyles.DrawStarsOnly
                 || m_drawPointStyle == TDrawPointStyles.DRAW_PULSES_WITH_DRAW_POINTS_BINARY
                 || m_drawPointStyle == TDrawPointStyles.DRAW_PULSES_WITH_DRAW_POINTS_COMBO;
 
@@ -160,7 +161,10 @@ namespace IXRIRIO.IGfWPF
                 }
             }
             Pen linePen = new Pen(foreground, 1.0) { DashStyle = toMediaDashStyle(m_dashStyle) };
-            a_drawingContext.DrawGeometry(null, linePen, lines);
+            if (m_drawPointStyle != TDrawPointStyles.DrawStarsOnly)
+            {
+                a_drawingContext.DrawGeometry(null, linePen, lines);
+            }
             if (bMarks)
             {
                 a_drawingContext.DrawGeometry(null, new Pen(new SolidColorBrush(m_drawPointColor), 1.0), marks);

@@ -20,6 +20,12 @@ namespace IXRIRIO.TV4Interfaces
         TV4_ACTION_AUTO_DEFAULT = 64,
         /// <summary>The device configuration was created or modified by the device.</summary>
         TTV4ActionConfigCreated = 128,
-        TTV4ActionConfigModified = 256
+        TTV4ActionConfigModified = 256,
+        /// <summary>Beside Edit: the program is in online mode, the edited value goes to the
+        /// device at once.</summary>
+        eEditOnline = 4096,
+        /// <summary>Beside the action: it was interrupted by the user (the global post hooks of
+        /// a cancelled device read or write).</summary>
+        ePause = 8192
     }
 }
