@@ -216,6 +216,34 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         event EventHandler<CFileOperationEventArgs> saveFileEvent;
 
+        /// <summary>
+        /// Edits the parameters of the selected tree nodes with the program's dialogs.
+        /// </summary>
+        void editCurrentSelectedTreeNodes();
+
+        /// <summary>
+        /// Gives a tree node the keyboard focus in the views.
+        /// </summary>
+        void focusTreeNode(IBaseTreeNode a_treeNode);
+
+        void goOnline();
+
+        /// <summary>
+        /// Raised when the user resets the layout of the main window.
+        /// </summary>
+        event EventHandler resetLayoutEvent;
+
+        /// <summary>
+        /// Highlights the named GUI elements of the main window (an empty list ends it).
+        /// </summary>
+        void flashGUIElements(IList<string> a_strGUIElementNames);
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of a named GUI element or of a tree node in the views;
+        /// null when the GUI does not show it.
+        /// </summary>
+        object getGUIElementRect(string a_strGUIElementName);
+        object getTreeNodeRect(IBaseTreeNode a_treeNode);
         event EventHandler isDeviceConnectionOpenChangedEvent;
 
         /// <summary>
@@ -254,6 +282,11 @@ namespace IXRIRIO.TV4Interfaces
         bool saveFileAs(IBaseDirectoryTreeNode a_directory);
         void printDirectory(IBaseDirectoryTreeNode a_directory);
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);
+
+        /// <summary>
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
 
         void goOffline();
 
