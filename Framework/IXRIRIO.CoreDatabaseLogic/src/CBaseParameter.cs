@@ -40,6 +40,11 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public CBaseDatabase database { get; }
 
+        IBaseDatabase ITreeItem.database
+        {
+            get { return database; }
+        }
+
         public int id { get; }
 
         public string name
@@ -175,6 +180,8 @@ namespace IXRIRIO.CoreDatabaseLogic
                 parameterFlagsChangedEvent?.Invoke(this, EventArgs.Empty);
             }
         }
+
+        public TDirectoryFlags directoryFlags { get; set; }
 
         /// <summary>
         /// Hidden by its flags: the tree does not show it.

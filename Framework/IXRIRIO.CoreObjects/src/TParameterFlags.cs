@@ -5,7 +5,10 @@ namespace IXRIRIO.CoreObjects
     /// <summary>
     /// State bits of a parameter that hooks set and clear. A hidden or invisible parameter is not
     /// shown in the tree, a read-only or disabled one can't be edited, a write-protected one is not
-    /// written to the device.
+    /// written to the device. The other bits are state that device hooks keep: the value lies
+    /// below (FlagLowerLimit) or above (FlagUpperLimit) its range or is otherwise out of range
+    /// (FlagRangeError), is invalid, modified, was read, written, is a status or an executed
+    /// value, or the device's interlocks show it (FlagVisible).
     /// </summary>
     [Flags]
     public enum TParameterFlags
@@ -30,6 +33,17 @@ namespace IXRIRIO.CoreObjects
         HIDE_PARAMETER_EDIT = 131072,
         IS_MODIFIED = 262144,
         /// <summary>No mark.</summary>
-        NORMAL = 0
+        NORMAL = 0,
+        FlagLowerLimit = 4,
+        FlagInvalid = 32,
+        FlagExecute = 2048,
+        FlagVisible = 4096,
+        FlagRangeError = 8192,
+        FlagUpperLimit = 16384,
+        FlagModified = 32768,
+        FlagRead = 65536,
+        FlagWrite = 131072,
+        FlagStatus = 262144,
+        All = -1
     }
 }

@@ -4,7 +4,10 @@ namespace IXRIRIO.TV4Interfaces
     /// The action the program is running while it calls the hooks of a module. Each action has a
     /// bit of its own. All is a read or write of the whole device (the global hooks tell which);
     /// Read and Write are reads and writes of single parameters (online mode, an edited value),
-    /// Edit the edit of a parameter, Convert the conversion to another version.
+    /// Edit the edit of a parameter, Convert the conversion to another version, Start the start
+    /// of the program with the module, LoadFile the load of a parameter file, ReadMemoryModule a
+    /// read of the device's memory module, ImportExport an import or export of the whole
+    /// parameter set.
     /// </summary>
     public enum TTV4Action
     {
@@ -21,11 +24,15 @@ namespace IXRIRIO.TV4Interfaces
         /// <summary>The device configuration was created or modified by the device.</summary>
         TTV4ActionConfigCreated = 128,
         TTV4ActionConfigModified = 256,
+        Start = 1024,
+        LoadFile = 2048,
+        ReadMemoryModule = 4096,
+        ImportExport = 8192,
         /// <summary>Beside Edit: the program is in online mode, the edited value goes to the
         /// device at once.</summary>
-        eEditOnline = 4096,
+        eEditOnline = 16384,
         /// <summary>Beside the action: it was interrupted by the user (the global post hooks of
         /// a cancelled device read or write).</summary>
-        ePause = 8192
+        ePause = 32768
     }
 }
