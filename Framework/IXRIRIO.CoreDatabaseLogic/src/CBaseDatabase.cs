@@ -27,12 +27,13 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,
     /// PostWrite, Edit (edits the value in place of the program's dialog), DefaultHook (computes the
     /// default from other parameters when defaults are loaded; at load the value is Default),
+    /// ObjectGroup (the object the parameter belongs to, see CObjectParameterLink),
     /// Dimension and DimensionIDInc (an array: its elements and the step of their ids),
     /// DefaultColor (ARGB of its graphs, decimal or "0x..."), DefaultRangeMin and DefaultRangeMax
-    /// (the raw values its graphs show at first), ObjectGroup (the object the parameter belongs
-    /// to, see CObjectParameterLink), and the columns of the parameter class.</item>
+    /// (the raw values its graphs show at first), and the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
-    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable, Individual (a directory
+    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, View (the view hook of a directory,
+    /// see CBaseDirectory.view), NameEditable, Individual (a directory
     /// of parameters the user chose, which may be copied into it). A parent row comes before its
     /// children; the row without parent is the root.</item>
     /// <item>Every other table is a user table that combo parameters link to.</item>
@@ -304,6 +305,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                         directory.helpId = getItem(a_table, "Help", i);
                         directory.SIFAssemblyName = getItem(a_table, "SIFAssembly", i);
                         directory.SIFClassName = getItem(a_table, "SIFClass", i);
+                        directory.viewHook = getItem(a_table, "View", i).Trim().Length == 0 ? null : new CHookCall(getItem(a_table, "View", i));
                         directory.isNameEditable = parseBool(getItem(a_table, "NameEditable", i), false);
                         directory.individualFlag = parseBool(getItem(a_table, "Individual", i), false);
                         CDirectoryTreeNode directoryNode = createDirectoryTreeNode(nId, directory);
