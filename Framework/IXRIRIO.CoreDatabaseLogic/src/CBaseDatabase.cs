@@ -16,7 +16,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// <item>"_Main" (ID, Value): ModuleKey, ModuleName, ApplicationTitle, LanguageFile,
     /// OnlineModus, AlarmSystem, FileNameParameters ("id;id"), Precision (tolerance within which two
     /// converted values count as equal; none: 0), and the global hooks GlobalPreRead,
-    /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite, and ConvertVersion (the version conversion hook: item 0
+    /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite, InfobarView (builds the info bar's content), and ConvertVersion (the version conversion hook: item 0
     /// is the version number converted from, item 1 the one converted to, then its arguments).</item>
     /// <item>"_Versions" (Nr, Name, Released), "_Levels" (ID, Name, Visible), "_Menu" (Name,
     /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden,

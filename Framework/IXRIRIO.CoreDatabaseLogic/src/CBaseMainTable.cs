@@ -77,6 +77,16 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         /// <summary>
+        /// The view function of the info bar: calls the hook of row "InfobarView", which builds the
+        /// content of the info bar and hands it over as the additional value "guiElement"; without
+        /// one the info bar stays empty.
+        /// </summary>
+        public void infobarView()
+        {
+            m_database.callGlobalHook("InfobarView", null);
+        }
+
+        /// <summary>
         /// A value of table "_Main", or "" if the module sets none.
         /// </summary>
         public string getValue(string a_strId)
