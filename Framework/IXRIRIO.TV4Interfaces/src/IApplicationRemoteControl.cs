@@ -12,7 +12,7 @@ namespace IXRIRIO.TV4Interfaces
     /// </summary>
     public interface IApplicationRemoteControl
     {
-        string fileName { get; }
+        string fileName { get; set; }
         CTV4VersionInfo getVersionInfo();
 
         /// <summary>
@@ -202,8 +202,39 @@ namespace IXRIRIO.TV4Interfaces
         /// Opens the device connection for a run of reads and writes (one id for the run); it stays
         /// open until the last run is closed by beginDisconnectFromDevice.
         /// </summary>
-        void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, bool a_bShowErrorMessages, object a_tag);
-        void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, object a_tag);
+        void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, bool a_bShowErrorMessages = true, object a_tag = null);
+        void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, object a_tag = null);
+
+        void beginWriteCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null, bool a_bOnlyVisible = true);
+        void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag = null);
+
+        /// <summary>
+        /// The communication settings of the current protocol: a value by name (null when the
+        /// protocol has none) and the names; setCommunicationParams hands changed values to the
+        /// protocol's communication library.
+        /// </summary>
+        string getCommunicationParamameter(string a_strName);
+        string[] getCommunicationParameterNames();
+        void setCommunicationParams(SortedList<string, string> a_parameters);
+
+        /// <summary>
+        /// Holds the program's events back until the matching resumeEventSystem; the changes
+        /// collected meanwhile are raised then.
+        /// </summary>
+        void suspendEventSystem();
+        void resumeEventSystem();
+
+        /// <summary>The user's answer whether to go on with unsaved changes (saving them first).</summary>
+        bool checkSaveRequired();
+
+        /// <summary>Sets all parameters to their defaults.</summary>
+        void loadDefaults();
+
+        /// <summary>
+        /// Converts the values to another version of the module; true when the module is at that
+        /// version afterwards.
+        /// </summary>
+        bool convertVersion(int a_nVersionNr, out bool a_bDataLossWarning, out bool a_bValuesChanged, out bool a_bHasVariableSettings);
 
         /// <summary>
         /// Raised before parameters are read from the device (online mode: readOnlineParametersEvent)
@@ -300,7 +331,7 @@ namespace IXRIRIO.TV4Interfaces
         /// <summary>
         /// Reads all readable parameters of the module from the device.
         /// </summary>
-        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag);
+        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null);
 
         /// <summary>
         /// Writes the parameters of the nodes; with a_bCheckRange values out of range are left out,
