@@ -85,6 +85,11 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return childNodes.Any(n => n.isItemReadable); }
         }
 
+        /// <summary>
+        /// False takes the node out of device reads (isItemReadable); true by default.
+        /// </summary>
+        public bool readFlag { get; set; } = true;
+
         public virtual bool isItemWriteable
         {
             get { return childNodes.Any(n => n.isItemWriteable); }
@@ -93,6 +98,26 @@ namespace IXRIRIO.CoreDatabaseLogic
         public virtual bool isItemLocked
         {
             get { return false; }
+        }
+
+        /// <summary>
+        /// The item_writeable flag of the node's parameter or directory; a separator has none.
+        /// </summary>
+        public bool writeFlag
+        {
+            get
+            {
+                ITreeItem item = (ITreeItem)treeItemParameter ?? treeItemDirectory;
+                return item != null && (item.treeItemFlags & TTreeItemFlags.item_writeable) != 0;
+            }
+            set
+            {
+                ITreeItem item = (ITreeItem)treeItemParameter ?? treeItemDirectory;
+                if (item != null)
+                {
+                    item.treeItemFlags = value ? item.treeItemFlags | TTreeItemFlags.item_writeable : item.treeItemFlags & ~TTreeItemFlags.item_writeable;
+                }
+            }
         }
 
         public virtual bool hasErrorMessage

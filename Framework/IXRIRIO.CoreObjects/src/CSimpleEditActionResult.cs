@@ -4,7 +4,7 @@ namespace IXRIRIO.CoreObjects
     /// Result of an edit hook: true when the edit is to be taken and processed, false when the
     /// edit was cancelled.
     /// </summary>
-    public class CSimpleEditActionResult : CSimpleActionResult
+    public class CSimpleEditActionResult : CSimpleActionResult, IEditActionResult
     {
         public CSimpleEditActionResult()
             : base(true)
@@ -15,6 +15,12 @@ namespace IXRIRIO.CoreObjects
             : base(a_bProcess)
         {
         }
+
+        /// <summary>
+        /// An edit made in place: the dialog or control (IEmbeddedDialog, IEmbeddedControl) that
+        /// the program shows when it asked the hook for an inline edit; null for none.
+        /// </summary>
+        public object editObject { get; set; }
 
         public static implicit operator CSimpleEditActionResult(bool a_bProcess)
         {

@@ -26,10 +26,15 @@ namespace IXRIRIO.CoreObjects
 
         bool isItemVisible { get; }
         bool isItemReadable { get; }
+        /// <summary>False takes the node out of device reads; true by default.</summary>
+        bool readFlag { get; set; }
         bool isItemWriteable { get; }
         bool isItemLocked { get; }
         bool isInvalid { get; }
         bool hasErrorMessage { get; }
+
+        /// <summary>Whether the item of the node may be written (its item_writeable flag).</summary>
+        bool writeFlag { get; set; }
 
         event TTreeFlagsChangedDelegate treeFlagsChangedEvent;
     }
