@@ -154,17 +154,17 @@ namespace IXRIRIO.Tests
             p(8).Value = "1";
 
             p(2).Value = "303";
-            Assert.True(m_operatingMode.run(TTV4Action.Read, () => p(9).postRead(new List<IDelayedOperation>())));
+            Assert.True(m_operatingMode.run(TTV4Action.Read, () => p(9).postRead(new List<IDelayedOperation>()).success));
             Assert.Equal(0x1012, p(9).intValue);
             Assert.Equal("Plant 12.1", p(9).getProcessed());
 
             p(2).Value = "304";
-            Assert.True(m_operatingMode.run(TTV4Action.Read, () => p(9).postRead(new List<IDelayedOperation>())));
+            Assert.True(m_operatingMode.run(TTV4Action.Read, () => p(9).postRead(new List<IDelayedOperation>()).success));
             Assert.Equal(0x1013, p(9).intValue);
 
             // outside a read, a write or the defaults the shadow plant stays
             p(5).Value = "32";
-            Assert.True(m_operatingMode.run(TTV4Action.Edit, () => p(9).postRead(new List<IDelayedOperation>())));
+            Assert.True(m_operatingMode.run(TTV4Action.Edit, () => p(9).postRead(new List<IDelayedOperation>()).success));
             Assert.Equal(0x1013, p(9).intValue);
         }
     }

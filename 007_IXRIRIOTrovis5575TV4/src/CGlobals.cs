@@ -237,6 +237,10 @@ namespace IXRIRIO.Trovis5575_TV4
         }
         public static Int32 MOVEITERATOR_NEXT = 1;
 
+        //Rohwerte als Hex-Text: Zeichen eines Bytes und Basis der Umwandlung
+        public static Int32 VALUE_WIDTH = 2;
+        public static Int32 BASE_HEX = 16;
+
         //Tage eines Jahres (Tag des Jahres)
         public static Int32 MIN_DAYYEAR = 1;
         public static Int32 MAX_DAYYEAR = 366;

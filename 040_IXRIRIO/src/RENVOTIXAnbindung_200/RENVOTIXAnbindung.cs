@@ -9,7 +9,6 @@ using System.Windows;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
-using Trovis55xxGUIs;
 using IXRIRIO.Trovis5573_1_TV4;
 using IXRIRIO.SdcMemoryModuleKT;
 
@@ -401,7 +400,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
       /// parameter list keyed by communicationItem string, and parameter 130 is not written
       /// separately.
       /// </summary>
-      public static void AltesReglerAbbildGenerieren(IList<concrete> a_data, List<CMain.ParameterEntry> Olda_data,
+      public static void AltesReglerAbbildGenerieren(IList<concrete> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data,
          List<String> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<String, DB_ENTRY> dbSPPTabelle)
       {
          int i = 0;
@@ -478,7 +477,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
          var mode = ((IOperatingMode)l_database.getAdditionalValue("OperatingMode")).getAction();
 
 		 // check if it is  configuration changing from standard to engineering
-         if (parameters != null && mode == TTV4Action.changeConfiguration)
+         if (parameters != null && mode == TTV4Action.Convert)
          { convertEngineering = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>; }
 
          // a_data mixes directories and parameters. Only IBaseParameter entries are decoded.
@@ -511,7 +510,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                          // An SDC number takes precedence. The GetXMLData(item, ...) branch is
                          // used only when nSDCnumber is -1 but communicationItem is set.
                          DB_ENTRY db_entry;
-                         if (nSDCnumber != -1) { db_entry = Trovis5573_1_TV4.Utility.GetXMLData(nSDCnumber, dbSPPTabelle); }
+                         if (nSDCnumber != -1) { db_entry = Trovis5578_2_TV4.Utility.GetXMLData(nSDCnumber, dbSPPTabelle); }
                          else { db_entry = GetXMLData(a_data[i], dbSPPTabelle); }
 
                          // strType holds the DataType number as text. A missing key in the SPP
@@ -532,18 +531,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                          // string.
                          if (db_entry.strSubType != "")
                          {
-                             if (nDatentyp == DataType.VarChar || nDatentyp == DataType.Stringbuffer)
+                             if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                              {
                                  // For string types the subtype is the length in bytes.
                                  nStringLaenge = Int32.Parse(db_entry.strSubType);
                              }
-                             else if (nDatentyp == DataType.Digital)
+                             else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                              {
                                  // For Digital the subtype picks the half of the byte: 1 means
                                  // bits 0..6, anything else means bit 7.
                                  nOtherBytePos = Int32.Parse(db_entry.strSubType);
                              }
-                             else if (nDatentyp == DataType.Bit_A)
+                             else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                              {
                                  // For Bit_A the subtype is "bit,notSetPos". For example "3,120"
                                  // gives bit 3 (mask 0x08), with the matching not-set bit at byte
@@ -572,19 +571,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                          switch (nDatentyp)
                          {
 
-                            case DataType.RWByte:
-                            case DataType.ROByte:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                a_data[i].Value = (Regler.aDatentraegerabbild[db_entry.nPos]).ToString();
                                break;
 
-                            case DataType.Bit:
+                            case DataType.BitsInByte:
                                // Reads two bytes so that bit indices 8..15 work. Because of this,
                                // nPos + 1 must also lie inside the image.
                                inSet = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos) & nBitMask) >> nByte;
                                a_data[i].Value = (inSet).ToString();
                                break;
 
-                            case DataType.Bit_A:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                inSet = 0;
                                int lValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos) & nBitMask) >> nByte;
                                // Tri-state: if the not-set bit is 0 the value is 2, otherwise it
@@ -595,7 +594,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                a_data[i].Value = (inSet).ToString();
                                break;
 
-                            case DataType.Digital:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                if (nOtherBytePos == 1)
                                {
                                    // Bits 0..6: a byte of 0x85 gives 5.
@@ -608,8 +607,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                    a_data[i].Value = (Regler.aDatentraegerabbild[db_entry.nPos] & 0x80).ToString();
                                }
                                break;
-                            case DataType.RWWord:
-                            case DataType.ROWord:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
 
                                // Unsigned 16-bit in host byte order: bytes 2C 01 give 300 on
                                // little-endian hosts.
@@ -617,7 +616,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                a_data[i].Value = (iWert).ToString();
 
                                break;
-                            case DataType.ClockWord:
+                            case DataType.ByteTemp:
 
                                int iClockWert = Regler.aDatentraegerabbild[db_entry.nPos];
                                // Offset encoding. Bytes 0..234 map to -30..204, e.g. 50 gives 20.
@@ -627,13 +626,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                                a_data[i].Value = (iWert).ToString();
                                break;
-                         case DataType.RWFactor:
+                         case DataType.ByteRoomRef:
                                // Half steps: a byte of 45 gives 22.5. Values are limited to
                                // 0..127.5.
                                dWert = Regler.aDatentraegerabbild[db_entry.nPos] / 2.0;
                                a_data[i].Value = (dWert).ToString();
                                break;
-                            case DataType.DayOfMonth:
+                            case DataType.DayOfYear:
                                // The high byte is the month and the low byte is the day. For
                                // example 0x0301 is month 3, day 1, which SetDayOfYear turns into
                                // day 60 in a non-leap year.
@@ -644,13 +643,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                SetDayOfYear(nMonat, nTag, ref strDatum);
                                a_data[i].Value = (strDatum).ToString();
                                break;
-                            case DataType.VarChar:
+                            case DataType.Text:
                                // Fixed-length ASCII with zero padding. Trailing and leading NULs
                                // are trimmed, but not spaces.
                                String strEingabe = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db_entry.nPos, nStringLaenge).Trim('\0');
                                a_data[i].Value = (strEingabe).ToString();
                                break;
-                            case DataType.Stringbuffer:
+                            case DataType.ByteArray:
                                // Each byte becomes two upper-case hex digits, so the string has 2
                                // * length characters. For example bytes A0 00 give "A000".
                                l_sHex = new System.Text.StringBuilder(nStringLaenge * 2);
@@ -721,15 +720,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                    // subtype is stored in nWord.
                    if (db_entry.strSubType != "")
                    {
-                       if (nDatentyp == DataType.VarChar || nDatentyp == DataType.Stringbuffer)
+                       if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                        {
                            nStringLaenge = Int32.Parse(db_entry.strSubType);
                        }
-                       else if (nDatentyp == DataType.Digital)
+                       else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                        {
                            nWord = Int32.Parse(db_entry.strSubType);
                        }
-                       else if (nDatentyp == DataType.Bit_A)
+                       else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                        {
                            nBit = db_entry.strSubType.IndexOf(',');
                            lNotSetPos = int.Parse(db_entry.strSubType.Substring(nBit + 1));
@@ -750,8 +749,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                    // Only parameters flagged as error or visible take part in duplicate pairing.
                    // Other duplicates write directly, and the last one wins.
-                   if ((paramToBeCopied.parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.tpfIsError) == IXRIRIO.CoreObjects.TParameterFlags.tpfIsError ||
-                        (paramToBeCopied.parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.tpfIsVisible) == IXRIRIO.CoreObjects.TParameterFlags.tpfIsVisible)
+                   if ((paramToBeCopied.parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.FlagHide) == IXRIRIO.CoreObjects.TParameterFlags.FlagHide ||
+                        (paramToBeCopied.parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.FlagVisible) == IXRIRIO.CoreObjects.TParameterFlags.FlagVisible)
                    {
                        for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                        {
@@ -808,7 +807,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                    // it, and the parameter's own value is written.
                                    IEnumerable<concrete> foundedITreeItems = linq.Where(s => 
                                                                     (((int)s.parameterFlags & 
-                                                                             ~(int)IXRIRIO.CoreObjects.TParameterFlags.tpfIsError) != 0));
+                                                                             ~(int)IXRIRIO.CoreObjects.TParameterFlags.FlagHide) != 0));
                                    int iCount = foundedITreeItems.Count();
 
                                    try
@@ -824,8 +823,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                        switch (nDatentyp)
                        {
-                           case DataType.RWByte:
-                           case DataType.ROByte:
+                           case DataType.Byte:
+                           case DataType.ByteNoOffset:
 
                                try
                                {
@@ -842,7 +841,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                    // low part goes to this byte and the high part goes to
                                    // parameter id 8. For example 0x1A5 writes 0xA5 and sets id 8
                                    // to 1.
-                                   if (mode == TTV4Action.manuell && paramToBeCopied.id == 6)
+                                   if (mode == TTV4Action.LoadFile && paramToBeCopied.id == 6)
                                    {
                                      if (paramToBeCopied.intValue> 0xFF)
                                      {
@@ -870,7 +869,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                }
                                break;
 
-                           case DataType.Bit:
+                           case DataType.BitsInByte:
                                // Bit indices 8..15 span nPos and nPos + 1, so the two bytes are
                                // combined little-endian, changed, and split again.
                                if (nByte > 7)
@@ -898,7 +897,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                }
                                break;
 
-                           case DataType.Bit_A:
+                           case DataType.ErrMsgCodeFrom2Reg:
 
                                int iBitValue = 0;
                                int iNotSetBit = 0;
@@ -962,7 +961,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                }
                                break;
 
-                           case DataType.Digital:
+                           case DataType.ByteWMZ1ModeOrTariff:
 
                                // Bit 0-6  unveränderbar
                                if (nWord == 1)
@@ -981,8 +980,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                    Regler.aDatentraegerabbild[db_entry.nPos] |= (byte)(Convert.ToByte(paramToBeCopied.intValue));
                                }
                                break;
-                           case DataType.RWWord:
-                           case DataType.ROWord:
+                           case DataType.Int16Intel:
+                           case DataType.Int16IntelMDBReg:
 
                                // Values outside 0..65535 throw, and the catch skips the item with
                                // no bytes written.
@@ -994,7 +993,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                            0, Regler.aDatentraegerabbild, (int)db_entry.nPos, 2);
 
                                break;
-                           case DataType.ClockWord:
+                           case DataType.ByteTemp:
 
                                int iWert = Convert.ToInt16(paramToBeCopied.intValue);
                                // Inverse of the clock decoding. -30..204 become 0..234, e.g. 20
@@ -1004,13 +1003,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                                Regler.aDatentraegerabbild[db_entry.nPos] = Convert.ToByte(nWert);
                                break;
-                           case DataType.RWFactor:
+                           case DataType.ByteRoomRef:
                                // Half steps, truncated toward zero: 22.5 gives 45 and 22.7 gives
                                // 45.
                                int a = (int)(((double)paramToBeCopied.doubleValue) * 2);
                                Regler.aDatentraegerabbild[db_entry.nPos] = Convert.ToByte(a);
                                break;
-                            case DataType.DayOfMonth:
+                            case DataType.DayOfYear:
                                 // The Value text is a day of the year. GetDate turns it into month
                                 // * 256 + day, e.g. "60" gives 0x0301 in a non-leap year.
                                 nWert = GetDate(paramToBeCopied.Value);
@@ -1018,7 +1017,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                 Array.Copy(BitConverter.GetBytes(nWert),
                                            0, Regler.aDatentraegerabbild, (int)db_entry.nPos, 2);
                             break;
-                            case DataType.VarChar:
+                            case DataType.Text:
                                // ASCII only: characters outside ASCII become '?'. The text is cut
                                // or zero-padded to exactly nStringLaenge bytes.
                                byte[] sEingabe = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
@@ -1029,7 +1028,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                }
                                break;
 
-                            case DataType.Stringbuffer:
+                            case DataType.ByteArray:
                                int iValueLen = paramToBeCopied.Value.Length;
                                string strValWithTrailingNull = paramToBeCopied.Value;
 
@@ -1068,14 +1067,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
       /// and related areas. Items in the SPP table that are readable or writable offline are
       /// written directly. Items listed as edited are collected for a second pass.
       /// </summary>
-      public static void ParameterWerteInAltesReglerabbildKopieren(IList<concrete> a_data, List<CMain.ParameterEntry> Olda_data,
+      public static void ParameterWerteInAltesReglerabbildKopieren(IList<concrete> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data,
          List<String> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<String, DB_ENTRY> dbSPPTabelle)
       {
          // in erster schleife alle spp items ins Regleraabild kopieren
          // zweite schleife für restlichen stoff
 
-         List<CMain.ParameterEntry> lOldaData = new List<CMain.ParameterEntry>();
-         List<CMain.ParameterEntry> lNotEditedData = new List<CMain.ParameterEntry>();
+         List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lOldaData = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+         List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lNotEditedData = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
          for (int i = 0; i < Olda_data.Count; i++)
          {
@@ -1284,7 +1283,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
       /// Writes one text value by type for the old-image path. Bit_A is not handled, and its bytes
       /// stay as they were.
       /// </summary>
-      private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, Reglerabbild Regler, CMain.ParameterEntry Olda_data)
+      private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
       {
          byte byBitValue = 0;
          int nWert, nStringLaenge, nBitMask;
@@ -1293,8 +1292,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
          switch (nDatentyp)
          {
 
-            case DataType.RWByte:
-            case DataType.ROByte:
+            case DataType.Byte:
+            case DataType.ByteNoOffset:
 
                // A value that contains any of the letters a..f is parsed as hex, e.g. "1F" gives
                // 31. Otherwise it is decimal, so hex digits alone like "10" mean ten.
@@ -1310,7 +1309,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                break;
 
-            case DataType.Bit:
+            case DataType.BitsInByte:
 
                // The subtype must be numeric here. An empty subtype throws.
                int nByte = int.Parse(dbEntry.strSubType);
@@ -1338,7 +1337,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                break;
 
-            case DataType.Digital:
+            case DataType.ByteWMZ1ModeOrTariff:
 
                // Bit 0-6  unveränderbar
                if (Olda_data.Id == "832")  //Freigabe Wirtschaftsgebäude
@@ -1355,8 +1354,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                }
 
                break;
-            case DataType.RWWord:
-            case DataType.ROWord:
+            case DataType.Int16Intel:
+            case DataType.Int16IntelMDBReg:
 
                // Values outside 0..65535 throw and the item is skipped.
                nWert = Convert.ToUInt16(sValue);
@@ -1364,24 +1363,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                            0, Regler.aDatentraegerabbild, (int)dbEntry.nPos, 2);
 
                break;
-            case DataType.ClockWord:
+            case DataType.ByteTemp:
                int iWert = Convert.ToInt16(sValue);
                // Same clock offset encoding as in ParameterWerteInReglerabbildKopieren.
                nWert = (-30 <= iWert && iWert <= 204)?iWert + 30:iWert + 285;
                Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                break;
-         case DataType.RWFactor:
+         case DataType.ByteRoomRef:
                // Parses with the current culture. 22.5 gives 45.
                nWert = (int)(Convert.ToDouble(sValue) * 2);
                Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                break;
-            case DataType.DayOfMonth:
+            case DataType.DayOfYear:
             nWert = GetDate(sValue);
                System.Array.Copy(BitConverter.GetBytes(nWert),
                   0, Regler.aDatentraegerabbild, (int)dbEntry.nPos, 2);
 
             break;
-            case DataType.VarChar:
+            case DataType.Text:
                nStringLaenge = Int32.Parse(dbEntry.strSubType);
                sEingabe = System.Text.Encoding.ASCII.GetBytes(sValue);
 
@@ -1391,7 +1390,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                }
                break;
 
-            case DataType.Stringbuffer:
+            case DataType.ByteArray:
                nStringLaenge = Int32.Parse(dbEntry.strSubType);
                int iValueLen = sValue.Length;
                string strValWithTrailingNull = sValue;
@@ -1441,15 +1440,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                int lNotSetPos = 99999;
                if (db_entry.strSubType != "")
                {
-                  if (nDatentyp == DataType.VarChar || nDatentyp == DataType.Stringbuffer)
+                  if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                   {
                      nStringLaenge = Int32.Parse(db_entry.strSubType);
                   }
-                  else if (nDatentyp == DataType.Digital)
+                  else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                   {
                      nWord = Int32.Parse(db_entry.strSubType);
                   }
-                  else if (nDatentyp == DataType.Bit_A)
+                  else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                   {
                      nBit = db_entry.strSubType.IndexOf(',');
                      lNotSetPos = Int32.Parse(db_entry.strSubType.Substring(nBit + 1));
@@ -1467,8 +1466,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                {
                   switch (nDatentyp)
                   {
-                     case DataType.RWByte:
-                     case DataType.ROByte:
+                     case DataType.Byte:
+                     case DataType.ByteNoOffset:
 
                         // Values above 255 throw and nothing is written.
                         nBitValue = Convert.ToByte(a_data.intValue);
@@ -1477,7 +1476,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         break;
 
 
-                     case DataType.Bit:
+                     case DataType.BitsInByte:
                         if (nByte > 7)
                         {   //16bit manipulation
                            int m = 0;
@@ -1500,7 +1499,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                         break;
 
-                     case DataType.Bit_A:
+                     case DataType.ErrMsgCodeFrom2Reg:
 
                         int iBitValue = 0;
                         int iNotSetBit = 0;
@@ -1563,7 +1562,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                         break;
 
-                     case DataType.Digital:
+                     case DataType.ByteWMZ1ModeOrTariff:
 
                         // Bit 0-6  unveränderbar
                         if (nWord == 1)
@@ -1579,33 +1578,33 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         }
 
                         break;
-                     case DataType.RWWord:
-                     case DataType.ROWord:
+                     case DataType.Int16Intel:
+                     case DataType.Int16IntelMDBReg:
 
                         int nWert = Convert.ToUInt16(a_data.intValue);
                         System.Array.Copy(BitConverter.GetBytes(nWert),
                                     0, Regler.aDatentraegerabbild, (int)db_entry.nPos, 2);
 
                         break;
-                     case DataType.ClockWord:
+                     case DataType.ByteTemp:
 
                         int iWert = Convert.ToInt16(a_data.intValue);
                         // Same clock offset encoding, e.g. -50 gives 235 and 20 gives 50.
                         nWert = (-30 <= iWert && iWert <= 204)?iWert + 30:iWert + 285;
                         Regler.aDatentraegerabbild[db_entry.nPos] = Convert.ToByte(nWert);
                         break;
-                  case DataType.RWFactor:
+                  case DataType.ByteRoomRef:
                         // Half steps, truncated: 22.5 gives 45.
                         nWert = (int)(a_data.doubleValue * 2);
                         Regler.aDatentraegerabbild[db_entry.nPos] = Convert.ToByte(nWert);
                         break;
-                     case DataType.DayOfMonth:
+                     case DataType.DayOfYear:
                         nWert = GetDate(a_data.Value);
                         System.Array.Copy(BitConverter.GetBytes(nWert),
                            0, Regler.aDatentraegerabbild, (int)db_entry.nPos, 2);
 
                      break;
-                     case DataType.VarChar:
+                     case DataType.Text:
 
                         byte[]sEingabe = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
 
@@ -1615,7 +1614,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         }
                         break;
 
-                     case DataType.Stringbuffer:
+                     case DataType.ByteArray:
                         int iValueLen = a_data.Value.Length;
                         string strValWithTrailingNull = a_data.Value;
 
@@ -1743,11 +1742,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                  // The CO directory entry gets the visible flag from bSichtbar.
                  if (stCO.bSichtbar == 1)
                  {
-                     a_data[i].directoryFlags |= TDirectoryFlags.tfIsVisible;
+                     a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                  }
                  else
                  {
-                     a_data[i].directoryFlags &= ~TDirectoryFlags.tfIsVisible;
+                     a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                  }
                  i++;
                  // The entry after the CO directory must have a numeric name, or this throws. Its
@@ -1762,11 +1761,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                      if (stCO.bSichtbar == 1)
                      {
                          //der FB darf Sichtbar sein.
-                         a_data[i].parameterFlags |= TParameterFlags.tpfIsVisible;
+                         a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                      }
                      else
                      {
-                         a_data[i].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+                         a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                      }
 
                      FBStruct stFB;
@@ -1774,11 +1773,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                      if (stFB.bSichtbar == 1)
                      {
-                         a_data[i].parameterFlags &= ~TParameterFlags.tpfIsError;
+                         a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                      }
                      else
                      {
-                         a_data[i].parameterFlags |= TParameterFlags.tpfIsError;//d.h. ist in Reglerabbild nicht vorhanden oder verriegelt
+                         a_data[i].parameterFlags |= TParameterFlags.FlagHide;//d.h. ist in Reglerabbild nicht vorhanden oder verriegelt
                      }
 
                      // Skips the function block entry and the entry after it.
@@ -1794,14 +1793,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                              if (stCO.bSichtbar == 1)
                              {
                                  //der Parameter darf Sichtbar sein.
-                                 a_data[i].parameterFlags |= TParameterFlags.tpfIsVisible;
+                                 a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                              }
                              else
                              {
-                                 a_data[i].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+                                 a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                              }
                              //es existieren keine Sichberkeits FBParameter. d.h. Parameter wären auch verriegelt
-                             a_data[i++].parameterFlags |= TParameterFlags.tpfIsError;
+                             a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                          }
                          i++;
                      }
@@ -1815,19 +1814,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                              if (stCO.bSichtbar == 1)
                              {
                                  //der Parameter darf Sichtbar sein.
-                                 a_data[i].parameterFlags |= TParameterFlags.tpfIsVisible;
+                                 a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                              }
                              else
                              {
-                                 a_data[i].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+                                 a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                              }
                              if (stFB.aFBParameterSichtbar[l] == 1)
                              {
-                                 a_data[i].parameterFlags &= ~TParameterFlags.tpfIsError;
+                                 a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                              }
                              else
                              {
-                                 a_data[i].parameterFlags |= TParameterFlags.tpfIsError; //d.h. ist in Reglerabbild nicht vorhanden oder verriegelt
+                                 a_data[i].parameterFlags |= TParameterFlags.FlagHide; //d.h. ist in Reglerabbild nicht vorhanden oder verriegelt
                              }
                              i++;
                          }
@@ -1854,18 +1853,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                  //alle PA-Überschriften sichtbar setzen.
                  if (stPA.bSichtbar == 1)
                  {
-                     a_data[i].directoryFlags |= TDirectoryFlags.tfIsVisible;
+                     a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                  }
                  else
                  {
-                     a_data[i].directoryFlags &= ~TDirectoryFlags.tfIsVisible;
+                     a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                  }
                  i++;
                  // The entry after the PA heading must have a numeric name. A name of 5 forces its
                  // heading to visible whatever bSichtbar says.
                  if (Convert.ToInt32(a_data[i].name) == 5)
                  {
-                     a_data[i - 1].directoryFlags |= TDirectoryFlags.tfIsVisible;
+                     a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                  }
                  i++;
 
@@ -1875,14 +1874,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                      // A parameter is shown only when both the PA and its own entry are visible.
                      if (stPA.bSichtbar == 1 && stPA.aPAParameterSichtbar[k] == 1)
                      {
-                         a_data[i].parameterFlags &= ~TParameterFlags.tpfIsError;
-                         a_data[i].parameterFlags |= TParameterFlags.tpfIsVisible;
+                         a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
+                         a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                      }
                      else
                      {
-                         a_data[i].parameterFlags |= TParameterFlags.tpfIsError; //d.h. ist in Reglerabbild nicht vorhanden oder verriegelt
-                         a_data[i].parameterFlags &= ~TParameterFlags.tpfIsVisible;
-                         TParameterFlags tpfError = (TParameterFlags.tpfIsError | TParameterFlags.tpfIsWarning);
+                         a_data[i].parameterFlags |= TParameterFlags.FlagHide; //d.h. ist in Reglerabbild nicht vorhanden oder verriegelt
+                         a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                         TParameterFlags tpfError = (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
 
                          // Dummy entries have no communicationItem and are skipped.
                          if (a_data[i].name != "PAPARAMETERDUMMY")
@@ -1893,7 +1892,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                              {
                                  if (nOldSDCnummer == aDoppelteSDCEintraegeMitAndererRange[l])
                                  {
-                                     a_data[i].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+                                     a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                                      // For duplicate SDC entries that are also flagged not
                                      // sensible, the error, warning and not-sensible flags are
@@ -1901,10 +1900,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                      // min and max. Because this runs after
                                      // ParameterWerteAuslesen, it replaces the value read from the
                                      // image.
-                                     if ((((int)a_data[i].parameterFlags) & ((int)TParameterFlags.tpfIsNotSensible)) == ((int)TParameterFlags.tpfIsNotSensible))
+                                     if ((((int)a_data[i].parameterFlags) & ((int)TParameterFlags.FlagRangeError)) == ((int)TParameterFlags.FlagRangeError))
                                      {
                                          a_data[i].parameterFlags &= ~tpfError;
-                                         a_data[i].parameterFlags &= ~TParameterFlags.tpfIsNotSensible;
+                                         a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                          a_data[i].Value = a_data[i].defaultValue;
 
                                          // The default must parse as a double with the current
@@ -1943,11 +1942,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
             if (aSichtbarkeitZeitprogramme[j] == 1)
             {
-               a_data[i].directoryFlags |= TDirectoryFlags.tfIsVisible;
+               a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
             }
             else
             {
-               a_data[i].directoryFlags &= ~TDirectoryFlags.tfIsVisible;
+               a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
             }
             i++;
          }
@@ -1963,11 +1962,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
          {
              if (aSichtbarkeitHanbetrieb[j] == 1)
              {
-                 a_data[i].parameterFlags |= TParameterFlags.tpfIsVisible;
+                 a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
              }
              else
              {
-                 a_data[i].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+                 a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
              }
             i++;
          }
@@ -1998,19 +1997,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
         // source flags into one group.
         for (j = 0; j < 4; j++)
         {
-            a_data[i + 12 + j].parameterFlags |= TParameterFlags.tpfIsError;
-            a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.tpfIsVisible;
-            a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.tpfIsError;
-            a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+            a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+            a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+            a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+            a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
         }
         if(MODE_A_IsActive && PROGRAM_1_IsActive && intSetMA2==0)
         {
             for (j = 0; j < 4; j++) 
             {
-                a_data[i+12+j].parameterFlags |= TParameterFlags.tpfIsError;
-                a_data[i+12+j].parameterFlags &= ~TParameterFlags.tpfIsVisible;
-                a_data[i+12+4+j].parameterFlags |= TParameterFlags.tpfIsError;
-                a_data[i+12+4+j].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+                a_data[i+12+j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i+12+j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                a_data[i+12+4+j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i+12+4+j].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
         }
         if(MODE_A_IsActive && MODE_B_IsActive && intSetMA1==0)
@@ -2020,10 +2019,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                 // In this case the first target group takes the source flags, and the source group
                 // and the second target group are hidden.
                 a_data[i + 12 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
-                a_data[i + 8 + j].parameterFlags |= TParameterFlags.tpfIsError;
-                a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.tpfIsVisible;
-                a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.tpfIsError;
-                a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+                a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
         }
         if (MODE_A_IsActive && PROGRAM_2_IsActive && intSetMA3==0)
@@ -2033,10 +2032,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                 // In this case the second target group takes the source flags. Because this check
                 // runs last, it wins over the one above when both apply.
                 a_data[i + 12 + 4 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
-                a_data[i + 8 + j].parameterFlags |= TParameterFlags.tpfIsError;
-                a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.tpfIsVisible;
-                a_data[i + 12 + j].parameterFlags |= TParameterFlags.tpfIsError;
-                a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.tpfIsVisible;
+                a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
             } 
         }
     }
@@ -2051,16 +2050,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
          {
             int nOldSDCnummer = Int32.Parse(a_data[ni].communicationItem);
 
-            TParameterFlags tpfError = (TParameterFlags.tpfIsError | TParameterFlags.tpfIsWarning);
+            TParameterFlags tpfError = (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
              for (int l = 0; l < aSDCEintraegeFBParameterOhneRangeError.Length; l++)
              {
 
                 if (nOldSDCnummer == aSDCEintraegeFBParameterOhneRangeError[l])
                 {
-                   if ((((int)a_data[ni].parameterFlags) & ((int)TParameterFlags.tpfIsNotSensible)) == ((int)TParameterFlags.tpfIsNotSensible))
+                   if ((((int)a_data[ni].parameterFlags) & ((int)TParameterFlags.FlagRangeError)) == ((int)TParameterFlags.FlagRangeError))
                    {
                       a_data[ni].parameterFlags &= ~tpfError;
-                      a_data[ni].parameterFlags &= ~TParameterFlags.tpfIsNotSensible;
+                      a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                    }
                 }
 
@@ -2089,7 +2088,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             if (l_database.currentMainTable.sdcCurrentProtocolIndex == -1) 
             {
                 if ((l_database.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() ==
-                    TTV4Action.setDefaultValuesFromSCDrive)
+                    TTV4Action.Convert)
                 {
                     convertEngineering = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -2131,7 +2130,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             {
                                 if (nSDCnumber != -1)
                                 {
-                                    db_entry = Trovis5573_1_TV4.Utility.GetXMLData(nSDCnumber, dbSPPTabelle);
+                                    db_entry = Trovis5578_2_TV4.Utility.GetXMLData(nSDCnumber, dbSPPTabelle);
                                 }
                                 else { db_entry = GetXMLData(a_data[i], dbSPPTabelle); }
                             }
@@ -2147,15 +2146,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                             if (db_entry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.VarChar || nDatentyp == DataType.Stringbuffer)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nStringLaenge = Int32.Parse(db_entry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Digital)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nOtherBytePos = Int32.Parse(db_entry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bit_A)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nBit = db_entry.strSubType.IndexOf(',');
                                     lNotSet = Int32.Parse(db_entry.strSubType.Substring(nBit + 1));
@@ -2177,19 +2176,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             switch (nDatentyp)
                             {
 
-                                case DataType.RWByte:
-                                case DataType.ROByte:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     // The indexer sets or adds a key, so ids that are seen twice
                                     // keep the last value.
                                     dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (Regler.aDatentraegerabbild[db_entry.nPos]).ToString();
                                     break;
 
-                                case DataType.Bit:
+                                case DataType.BitsInByte:
                                     nBitValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos) & nBitMask) >> nByte;
                                     dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (nBitValue).ToString();
                                     break;
 
-                                case DataType.Bit_A:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     inSet = 0;
                                     nBitValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos) & nBitMask) >> nByte;
                                     if (((BitConverter.ToInt16(Regler.aDatentraegerabbild, lNotSet) & nBitMask) >> nByte) == 0)
@@ -2198,7 +2197,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (inSet).ToString();
                                     break;
 
-                                case DataType.Digital:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nOtherBytePos == 1)
                                     {
                                         dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (Regler.aDatentraegerabbild[db_entry.nPos] & (0xFF ^ 0x80)).ToString();
@@ -2208,14 +2207,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (Regler.aDatentraegerabbild[db_entry.nPos] & 0x80).ToString();
                                     }
                                     break;
-                                case DataType.RWWord:
-                                case DataType.ROWord:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
 
                                     nBitValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, db_entry.nPos);
                                     dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (nBitValue).ToString();
                                     break;
 
-                                case DataType.ClockWord:
+                                case DataType.ByteTemp:
 
                                     int iUhrzeitWert = Regler.aDatentraegerabbild[db_entry.nPos];
                                     // Same clock decoding as ParameterWerteAuslesen: 50 gives 20
@@ -2224,11 +2223,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                                     dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (nBitValue).ToString();
                                     break;
-                                case DataType.RWFactor:
+                                case DataType.ByteRoomRef:
                                     dWert = ((double)Regler.aDatentraegerabbild[db_entry.nPos]) / 2.0;
                                     dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (dWert).ToString();
                                     break;
-                                case DataType.DayOfMonth:
+                                case DataType.DayOfYear:
                                     // Same date handling: month in the high byte, day in the low
                                     // byte, turned into a day of the year for the current year.
                                     nBitValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, db_entry.nPos);
@@ -2238,11 +2237,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     SetDayOfYear(nMonat, nTag, ref strDatum);
                                     dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (strDatum).ToString();
                                     break;
-                                case DataType.VarChar:
+                                case DataType.Text:
                                     string strEingabe = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db_entry.nPos, nStringLaenge).Trim('\0');
                                     dcDefaults[((a_data[i] as IXRIRIO.CoreObjects.IBaseParameter).id)] = (strEingabe).ToString();
                                     break;
-                                case DataType.Stringbuffer:
+                                case DataType.ByteArray:
                                     l_sHex = new System.Text.StringBuilder(nStringLaenge * 2);
                                     for (int j = 0; j < nStringLaenge; j++)
                                     {

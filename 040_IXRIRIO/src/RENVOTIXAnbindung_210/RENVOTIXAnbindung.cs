@@ -188,19 +188,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
         private static int[] aDoppelteSDCEintraegeMitAndererRange = new int[] { 5, 9, 10, 22, 23, 24, 28, 29, 39, 40 };
         private static int[] aDoppelteSDCEintraegeOhneAndererRange = new int[] { 3041, 3042, 3050, 3051, 3052, 3099, 3100, 3101 };
 
-        private const TParameterFlags PARAMETER_ERROR = (TParameterFlags)1;
-        private const TParameterFlags PARAMETER_ENABLED = (TParameterFlags)8;
-        private const TParameterFlags PARAMETER_HIDDEN = (TParameterFlags)16;
+        private const TParameterFlags PARAMETER_ERROR = TParameterFlags.FlagRangeError;
+        private const TParameterFlags PARAMETER_ENABLED = TParameterFlags.FlagVisible;
+        private const TParameterFlags PARAMETER_HIDDEN = TParameterFlags.FlagHide;
         /// <summary>
         /// This composite mask is cleared together with the single error bit to reset all
         /// range-error bits of a parameter.
         /// </summary>
-        private const TParameterFlags PARAMETER_RANGE_ERRORS = (TParameterFlags)16388;
-        private const TDirectoryFlags DIRECTORY_VISIBLE = (TDirectoryFlags)8;
+        private const TParameterFlags PARAMETER_RANGE_ERRORS = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
+        private const TDirectoryFlags DIRECTORY_VISIBLE = TDirectoryFlags.FlagVisible;
         /// <summary>
-        /// The numeric value of the offline-convert action as the default-value reader compares it.
+        /// The offline-convert action as the default-value reader compares it.
         /// </summary>
-        private const TV4Interfaces.TTV4Action ACTION_OFFLINE_CONVERT = (TV4Interfaces.TTV4Action)9;
+        private const TV4Interfaces.TTV4Action ACTION_OFFLINE_CONVERT = TV4Interfaces.TTV4Action.Convert;
 
         #endregion
 
@@ -263,7 +263,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
         }
 
         //Reglerabbild aus den Parametern des Altgeraets erzeugen
-        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             int i;
 
@@ -299,7 +299,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
             var uiOperatingModeMenuActions = (currentDatabase.getAdditionalValue("OperatingMode") as TV4Interfaces.IOperatingMode).getAction();
 
-            if (allParameters != null && uiOperatingModeMenuActions == TV4Interfaces.TTV4Action.convert)
+            if (allParameters != null && uiOperatingModeMenuActions == TV4Interfaces.TTV4Action.Convert)
             {
                 htConvert = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -335,7 +335,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             // Paramter in conversion dictionary?
                             if (nLaufvariable != -1)
                             {
-                                dbEntry = Trovis5573_1_TV4.Utility.GetXMLData(nLaufvariable, dbSPPTabelle);
+                                dbEntry = Trovis5578_2_TV4.Utility.GetXMLData(nLaufvariable, dbSPPTabelle);
                             }
                             else  // reguläres Parameterfenster
                             {
@@ -362,15 +362,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                             if (dbEntry.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.STRING) || (nDatentyp == DataType.HEX_STRING))   //String-Value
+                                if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))   //String-Value
                                 {
                                     nSubtype = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.BIT)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nBitSubtype = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.START_CTRL_4_COLORS)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     // The four-colour subtype has the form "bit,configAddress".
                                     // Without a comma IndexOf gives -1, the second parse reads the
@@ -396,20 +396,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE_UDEC:
-                                case DataType.CHAR_UDEC:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     int ByteWert = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     a_data[iParameter].Value = ByteWert.ToString();
                                     break;
 
-                                case DataType.UC_UNION_BIT_STOP_CTRL:
+                                case DataType.BitsInByte:
                                     // The word is read signed, but masking a single bit and
                                     // shifting yields 0 or 1 for bits 0..14.
                                     iModusControl = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitValue) >> nSubtypeBit;
                                     a_data[iParameter].Value = iModusControl.ToString();
                                     break;
 
-                                case DataType.START_CTRL_4_COLORS:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     iModusControl = 0;
                                     int coded = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & (int)nBitValue) >> nSubtypeBit;
                                     // The mode is split over two words at two addresses: the coded
@@ -432,7 +432,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                                     break;
 
-                                case DataType.BIT:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitSubtype == 1)
                                     {
                                         // Subtype 1 reads the low seven bits. Any other subtype
@@ -445,26 +445,26 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     }
                                     break;
 
-                                case DataType.INT_UDEC:
-                                case DataType.UINT_UDEC:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     int nValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     a_data[iParameter].Value = nValue.ToString();
                                     break;
 
-                                case DataType.INT_SDEC: // Value [-30, 204], save [0,234]
+                                case DataType.ByteTemp: // Value [-30, 204], save [0,234]
                                     int iValue = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     // Stored byte 0..234 maps to -30..204. Bytes 235..255 map to
                                     // -50..-30. Examples: 0 → -30, 100 → 70, 240 → -45.
                                     nValue = (0 <= iValue && iValue <= 234) ? iValue - 30 : iValue - 285;
                                     a_data[iParameter].Value = nValue.ToString();
                                     break;
-                                case DataType.BYTE_UDEC2:
+                                case DataType.ByteRoomRef:
                                     // The byte holds half-units. For example, 45 → "22.5". The
                                     // text uses the current culture's decimal separator.
                                     nTemperatureValue = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                                     a_data[iParameter].Value = (nTemperatureValue).ToString();
                                     break;
-                                case DataType.DATE:
+                                case DataType.DayOfYear:
                                     nValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     string strDatum = "";
                                     //Monat und Tag werden separat umgerechnet
@@ -472,14 +472,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     a_data[iParameter].Value = strDatum;
                                     break;
 
-                                case DataType.STRING:
+                                case DataType.Text:
                                     // Reads exactly nSubtype bytes and trims zero padding at both
                                     // ends. This is ASCII, so bytes above 127 become '?'.
                                     string str = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nSubtype).Trim('\0');
                                     a_data[iParameter].Value = str;
                                     break;
 
-                                case DataType.HEX_STRING:
+                                case DataType.ByteArray:
                                     StringBuilder builder = new StringBuilder(nSubtype * 2); // each byte -> 2 Hex letter
                                     for (int i = 0; i < nSubtype; ++i)
                                     {
@@ -552,15 +552,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                         if (dbEntry.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.STRING) || (nDatentyp == DataType.HEX_STRING))   //String-Value
+                            if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))   //String-Value
                             {
                                 nSubtype = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.BIT)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nBitSubtype = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.START_CTRL_4_COLORS)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nFirstComma = dbEntry.strSubType.IndexOf(',');
                                 nBitValueConfig = int.Parse(dbEntry.strSubType.Substring(nFirstComma + 1));
@@ -648,8 +648,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             #region switch
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE_UDEC:
-                                case DataType.CHAR_UDEC:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     //einfach der Wert kopiert
                                     try
                                     {
@@ -663,7 +663,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                         // 4096) or the low 8 bits go into the byte, and the high
                                         // part is written to parameter id 8. For example, 0x0305 →
                                         // byte 0x05, status 3.
-                                        if ((action == TV4Interfaces.TTV4Action.deviceConfiguration) && ((paramToBeCopied.id == 6) && (itemToBeCopied.intValue > 0xFF)))  // SensorConfig
+                                        if ((action == TV4Interfaces.TTV4Action.LoadFile) && ((paramToBeCopied.id == 6) && (itemToBeCopied.intValue > 0xFF)))  // SensorConfig
                                         {
                                             int ChannelStatus = 0;
                                             if (itemToBeCopied.intValue >= 0x1000) // > 4095
@@ -688,7 +688,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     }
                                     break;
 
-                                case DataType.UC_UNION_BIT_STOP_CTRL:
+                                case DataType.BitsInByte:
                                     // For a bit number above 7 the target bit lies in the
                                     // following byte, so the byte pair is read and written as one
                                     // little-endian word. Other bits in both bytes are kept.
@@ -714,7 +714,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     }
                                     break;
 
-                                case DataType.START_CTRL_4_COLORS:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     int bitValueToWriteCoded = 0;
                                     int bitValueToWriteStarred = 0;
                                     // The mapping from mode to bits (coded, config) is CONFIG 2 →
@@ -765,7 +765,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     }
                                     break;
 
-                                case DataType.BIT:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitSubtype == 1)
                                     {
                                         // With subtype 1 the top bit of the byte is kept and the
@@ -782,13 +782,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     }
                                     break;
 
-                                case DataType.INT_UDEC:
-                                case DataType.UINT_UDEC:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     int nValue = Convert.ToUInt16(itemToBeCopied.intValue);
                                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
 
-                                case DataType.INT_SDEC: // value [-30, 204], save [0,234]
+                                case DataType.ByteTemp: // value [-30, 204], save [0,234]
                                     int iValue = Convert.ToInt16(itemToBeCopied.intValue);
                                     // This is the inverse of the read mapping. For example, 70 →
                                     // 100 and -45 → 240. Values outside -50..204 give a byte
@@ -798,7 +798,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                                     break;
 
-                                case DataType.BYTE_UDEC2:
+                                case DataType.ByteRoomRef:
                                     // The stored byte holds half-units. The cast truncates, so
                                     // 22.7 → 45 (22.5). Values above 127.5 overflow the byte and
                                     // the parameter is skipped.
@@ -806,13 +806,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                                     break;
 
-                                case DataType.DATE:
+                                case DataType.DayOfYear:
                                     //konvertieren von Datum zu nTag-nr
                                     nValue = GetDate(itemToBeCopied.Value);
                                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
 
-                                case DataType.STRING:
+                                case DataType.Text:
                                     //Encoding string to byte[]
                                     byte[] byStrText = Encoding.ASCII.GetBytes(itemToBeCopied.Value);
                                     //kopieren des string-inhalt in dbEntry aus dbSPPTabelle
@@ -824,7 +824,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     }
                                     break;
 
-                                case DataType.HEX_STRING:
+                                case DataType.ByteArray:
                                     int nLen = itemToBeCopied.Value.Length;
                                     string strTemp = itemToBeCopied.Value;
                                     //auffüllen mit 0 
@@ -854,10 +854,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
         #region ParameterWerteInAltesReglerabbildKopieren (old device generation copy)
         //Alte Parameterwerte aus dem Altgeraet ins Reglerabbild kopieren
-        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
-            List<CMain.ParameterEntry> liOld2No = new List<CMain.ParameterEntry>();  //Parameter ohne Eintrag in der dbSPPTabelle
-            List<CMain.ParameterEntry> liOld2New = new List<CMain.ParameterEntry>();  //Parameter zur Nachbearbeitung
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liOld2No = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();  //Parameter ohne Eintrag in der dbSPPTabelle
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liOld2New = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();  //Parameter zur Nachbearbeitung
 
             for (int iOldParameter = 0; iOldParameter < Olda_data.Count; iOldParameter++)
             {
@@ -1086,14 +1086,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
         }
         private static readonly char[] HEX_TABLE = new char[16] { '0', '1', '2', '3', '4', '5', '6', '7', '8', '9', 'A', 'B', 'C', 'D', 'E', 'F' };
 
-        private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, Reglerabbild Regler, CMain.ParameterEntry Olda_data)
+        private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
             byte byValue = 0;
 
             switch (nDatentyp)
             {
-                case DataType.BYTE_UDEC:
-                case DataType.CHAR_UDEC:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // Text containing a–f is read as hex ("FF" → 255). Digit-only text is read as
                     // decimal, so "12" gives 12, not 0x12.
                     if (sValue.IndexOfAny(new[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) != -1)  // Hex-String-Value
@@ -1108,7 +1108,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     Regler.aDatentraegerabbild[dbEntry.nPos] = byValue;
                     break;
 
-                case DataType.UC_UNION_BIT_STOP_CTRL:
+                case DataType.BitsInByte:
                     int nSubtypeBit = int.Parse(dbEntry.strSubType);
                     int nBitValue = (1 << nSubtypeBit);
                     if (nSubtypeBit > 7)
@@ -1130,7 +1130,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     }
                     break;
 
-                case DataType.BIT:
+                case DataType.ByteWMZ1ModeOrTariff:
                     // Only ids 832 and 856 are written for BIT in the old-device path. Id 832
                     // keeps the top bit and sets the low bits; id 856 keeps the low seven bits and
                     // ORs in the value.
@@ -1146,30 +1146,30 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     }
                     break;
 
-                case DataType.INT_UDEC:
-                case DataType.UINT_UDEC:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     int nValue = Convert.ToUInt16(sValue);
                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
 
-                case DataType.INT_SDEC: // Value [-30, 204], save [0,234]
+                case DataType.ByteTemp: // Value [-30, 204], save [0,234]
                     int iValue = Convert.ToInt16(sValue);
                     nValue = (-30 <= iValue && iValue <= 204) ? iValue + 30 : iValue + 285;
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                     break;
 
-                case DataType.BYTE_UDEC2:
+                case DataType.ByteRoomRef:
                     nValue = (int)(Convert.ToDouble(sValue) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                     break;
 
-                case DataType.DATE:
+                case DataType.DayOfYear:
                     //konvertieren von Datum zu nTag-nr
                     nValue = GetDate(sValue);
                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
 
-                case DataType.STRING:
+                case DataType.Text:
                     int nSubtype = int.Parse(dbEntry.strSubType);
                     //Encoding string to byte[]
                     byte[] byStrText = Encoding.ASCII.GetBytes(sValue);
@@ -1180,7 +1180,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     }
                     break;
 
-                case DataType.HEX_STRING:
+                case DataType.ByteArray:
                     nSubtype = int.Parse(dbEntry.strSubType);
                     int nLen = sValue.Length;
                     string strTemp = sValue;
@@ -1197,8 +1197,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     break;
 
                 // Four-colour mode and float values are not carried over from the old device.
-                case DataType.START_CTRL_4_COLORS:
-                case DataType.FLOAT:
+                case DataType.ErrMsgCodeFrom2Reg:
+                case DataType.Int16IntelElement:
                 default:
                     break;
             }
@@ -1238,15 +1238,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                     if (dbEntry.strSubType != "")
                     {
-                        if ((nDatentyp == DataType.STRING) || (nDatentyp == DataType.HEX_STRING))   //String-Value
+                        if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))   //String-Value
                         {
                             nSubtype = int.Parse(dbEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.BIT)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nBitSubtype = int.Parse(dbEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.START_CTRL_4_COLORS)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nFirstComma = dbEntry.strSubType.IndexOf(',');
                             nBitValueConfig = int.Parse(dbEntry.strSubType.Substring(nFirstComma + 1));
@@ -1269,14 +1269,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                         switch (nDatentyp)
                         {
-                            case DataType.BYTE_UDEC:
-                            case DataType.CHAR_UDEC:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 //einfach der Wert kopiert
                                 byValue = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = byValue;
                                 break;
 
-                            case DataType.START_CTRL_4_COLORS:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int bitValueToWriteCoded = 0;
                                 int bitValueToWriteStarred = 0;
                                 if (Convert.ToByte(a_data.intValue) == 2)  //config = starred = 0
@@ -1321,7 +1321,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 }
                                 break;
 
-                            case DataType.UC_UNION_BIT_STOP_CTRL:
+                            case DataType.BitsInByte:
                                 if (nSubtypeBit > 7)
                                 {
                                     int modValue = 0;
@@ -1341,7 +1341,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 }
                                 break;
 
-                            case DataType.BIT:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nBitSubtype == 1)
                                 {
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & 0x80);
@@ -1354,29 +1354,29 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 }
                                 break;
 
-                            case DataType.INT_UDEC:
-                            case DataType.UINT_UDEC:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 int nValue = Convert.ToUInt16(a_data.intValue);
                                 Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
 
-                            case DataType.INT_SDEC: // Value [-30, 204], save [0,234]
+                            case DataType.ByteTemp: // Value [-30, 204], save [0,234]
                                 int iValue = Convert.ToInt16(a_data.intValue);
                                 nValue = (-30 <= iValue && iValue <= 204) ? iValue + 30 : iValue + 285;
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                                 break;
 
-                            case DataType.BYTE_UDEC2:
+                            case DataType.ByteRoomRef:
                                 nValue = (int)(a_data.doubleValue * 2);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                                 break;
 
-                            case DataType.DATE:
+                            case DataType.DayOfYear:
                                 nValue = GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
 
-                            case DataType.STRING:
+                            case DataType.Text:
                                 byte[] byStrText = Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < nSubtype; i++)
                                 {
@@ -1384,7 +1384,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 }
                                 break;
 
-                            case DataType.HEX_STRING:
+                            case DataType.ByteArray:
                                 int nLen = a_data.Value.Length;
                                 string strTemp = a_data.Value;
                                 for (int i = nLen; i < (nSubtype * 2); ++i)
@@ -1805,7 +1805,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                             if (nLaufvariable != -1)
                             {
-                                dbEntry = Trovis5573_1_TV4.Utility.GetXMLData(nLaufvariable, dbSPPTabelle);
+                                dbEntry = Trovis5578_2_TV4.Utility.GetXMLData(nLaufvariable, dbSPPTabelle);
                             }
                             else  // reguläres Parameterfenster
                             {
@@ -1830,15 +1830,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                             if (dbEntry.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.STRING) || (nDatentyp == DataType.HEX_STRING))   //String-Value
+                                if ((nDatentyp == DataType.Text) || (nDatentyp == DataType.ByteArray))   //String-Value
                                 {
                                     nSubtype = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.BIT)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nBitSubtype = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.START_CTRL_4_COLORS)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nFirstComma = dbEntry.strSubType.IndexOf(',');
                                     nBitValueConfig = int.Parse(dbEntry.strSubType.Substring(nFirstComma + 1));
@@ -1859,19 +1859,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE_UDEC:
-                                case DataType.CHAR_UDEC:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     // Defaults are keyed by parameter id, so a later parameter
                                     // with the same id overwrites the earlier default.
                                     dcDefaults[(a_data[iParameter] as IBaseParameter).id] = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
                                     break;
 
-                                case DataType.UC_UNION_BIT_STOP_CTRL:
+                                case DataType.BitsInByte:
                                     iModusControl = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitValue) >> nSubtypeBit;
                                     dcDefaults[(a_data[iParameter] as IBaseParameter).id] = iModusControl.ToString();
                                     break;
 
-                                case DataType.START_CTRL_4_COLORS:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     iModusControl = 0;
                                     int coded = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & (int)nBitValue) >> nSubtypeBit;
                                     int starred = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nBitValueConfig) & (int)nBitValue) >> nSubtypeBit;
@@ -1887,7 +1887,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                                     break;
 
-                                case DataType.BIT:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitSubtype == 1)
                                     {
                                         dcDefaults[(a_data[iParameter] as IBaseParameter).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x7f).ToString();
@@ -1898,25 +1898,25 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     }
                                     break;
 
-                                case DataType.INT_UDEC:
-                                case DataType.UINT_UDEC:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     int nValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     dcDefaults[(a_data[iParameter] as IBaseParameter).id] = nValue.ToString();
                                     break;
 
-                                case DataType.INT_SDEC: // Value [-30, 204], save [0,234]
+                                case DataType.ByteTemp: // Value [-30, 204], save [0,234]
                                     int iValue = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     // Same byte mapping as the value read: 0..234 → -30..204,
                                     // 235..255 → -50..-30.
                                     nValue = (0 <= iValue && iValue <= 234) ? iValue - 30 : iValue - 285;
                                     dcDefaults[(a_data[iParameter] as IBaseParameter).id] = nValue.ToString();
                                     break;
-                                case DataType.BYTE_UDEC2:
+                                case DataType.ByteRoomRef:
                                     nTemperatureValue = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                                     dcDefaults[(a_data[iParameter] as IBaseParameter).id] = (nTemperatureValue).ToString();
                                     break;
 
-                                case DataType.DATE:
+                                case DataType.DayOfYear:
                                     nValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     string strDatum = "";
                                     //Monat und Tag werden separat umgerechnet
@@ -1924,12 +1924,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     dcDefaults[(a_data[iParameter] as IBaseParameter).id] = strDatum;
                                     break;
 
-                                case DataType.STRING:
+                                case DataType.Text:
                                     string str = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nSubtype).Trim('\0');
                                     dcDefaults[(a_data[iParameter] as IBaseParameter).id] = str;
                                     break;
 
-                                case DataType.HEX_STRING:
+                                case DataType.ByteArray:
                                     StringBuilder builder = new StringBuilder(nSubtype * 2); // each byte -> 2 Hex letter
                                     for (int i = 0; i < nSubtype; ++i)
                                     {

@@ -264,7 +264,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
         /// This builds the image from a legacy parameter list instead of the current tree. The same
         /// 0xFF fill and flag clearing is done first because the legacy pass ORs flag bits in.
         /// </summary>
-        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             int nIndex = 0;
 
@@ -312,7 +312,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             // Only while converting parameters are missing var numbers taken from the
             // id-to-var-number map stored in the AppDomain under "convertParameters". Without it,
             // entries without a communication item are skipped.
-            if (parameterTable != null && curAction == TTV4Action.ConvertParameters)
+            if (parameterTable != null && curAction == TTV4Action.Convert)
             {
                 dcDefaults = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -366,15 +366,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                            // */
                            if (stBestWert.strSubType != "")
                            {
-                               if (nDatentyp == DataType.Ascii || nDatentyp == DataType.HexCharString)
+                               if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                {
                                    nLenth = int.Parse(stBestWert.strSubType);
                                }
-                               else if (nDatentyp == DataType.Bitfeld8BitBit0ist1)
+                               else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                {
                                    nBitNoLeft = int.Parse(stBestWert.strSubType);
                                }
-                               else if (nDatentyp == DataType.BitfeldWithOtherRange)
+                               else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                {
                                    // For this type the subtype has the form "bit,restartPosition".
                                    // For example, "3,120" means bit 3 (mask 0x08) at the entry's
@@ -395,15 +395,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                            
                            switch (nDatentyp)
                            {
-                               case DataType.Unbestimmt:
-                               case DataType.UnsigedByteDez:
+                               case DataType.Byte:
+                               case DataType.ByteNoOffset:
                                    a_data[i].Value = (Regler.aDatentraegerabbild[stBestWert.nPos]).ToString();
                                    break;
 
                                // This reads a 16-bit word even for bit numbers 0..7. For bits 0..7
                                // only the low byte matters, because the mask removes the high
                                // byte.
-                               case DataType.Bitfeld4Bit:
+                               case DataType.BitsInByte:
                                    nValue = 0;
                                    nValue = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, stBestWert.nPos) & nBitMask) >> nBitNo);
                                    a_data[i].Value = nValue.ToString();
@@ -414,7 +414,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                // main bit holds. Otherwise the value is the main bit (0 or 1). The
                                // write path inverts this: 2 clears both bits, 1 sets both, 0 sets
                                // only the restart bit.
-                               case DataType.BitfeldWithOtherRange:
+                               case DataType.ErrMsgCodeFrom2Reg:
                                    nValue = 0;
                                    nFBparameterZeroFlagVarNr = 0;
                                    nFBparameterZeroFlagVarNr = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, stBestWert.nPos) & nBitMask) >> nBitNo);
@@ -433,7 +433,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                // Subtype 1 means the value lives in bits 0..6. Any other subtype
                                // means it lives in bit 7, so the value read is 0 or 128 rather
                                // than 0 or 1.
-                               case DataType.Bitfeld8BitBit0ist1:
+                               case DataType.ByteWMZ1ModeOrTariff:
                                    if (nBitNoLeft == 1)
                                    {
                                        a_data[i].Value = ((Regler.aDatentraegerabbild[stBestWert.nPos] & 0x7F)).ToString();  //Bit sieben löschen
@@ -444,8 +444,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                    }
                                    break;
 
-                               case DataType.UnsignedWordDez:
-                               case DataType.WordVarNr:
+                               case DataType.Int16Intel:
+                               case DataType.Int16IntelMDBReg:
                                    nValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stBestWert.nPos);
                                    a_data[i].Value = nValue.ToString();
                                    break;
@@ -453,7 +453,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                // Bytes 0..234 map to -30..204 by subtracting 30. Bytes 235..255
                                // map to -50..-30 by subtracting 285. For example, 20 reads as -10
                                // and 245 reads as -40. The write paths apply the inverse mapping.
-                               case DataType.UnsignedByteDezWithOffsetMinus30AndException:
+                               case DataType.ByteTemp:
                                    
                                    nValue = Regler.aDatentraegerabbild[stBestWert.nPos];
                                    if ((nValue >= 0x00) && (nValue <= 0xEA))
@@ -468,7 +468,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                    break;
 
                                // The byte holds twice the value. For example, 45 reads as 22.5.
-                               case DataType.HalbeFestpunktzahlDez:
+                               case DataType.ByteRoomRef:
                                    fValue = Regler.aDatentraegerabbild[stBestWert.nPos]/2.0;
                                    a_data[i].Value = fValue.ToString();
                                    break;
@@ -477,7 +477,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                // byte; it is shown as a day number of the current year. For
                                // example, 0x0301 (month 3, day 1) becomes "60" in a non-leap year
                                // and "61" in a leap year.
-                               case DataType.UnsignedWordDoyToMondatDezmat:
+                               case DataType.DayOfYear:
                                    nValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, stBestWert.nPos);
                                    string strDatum = "";
                                    SetDayOfYear((nValue >> 8) & 0xFF, (nValue & 0xFF), ref strDatum);
@@ -487,14 +487,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                // The field has a fixed length from the subtype. Trailing and
                                // leading NUL padding is trimmed, so a field of all zeros reads as
                                // an empty string.
-                               case DataType.Ascii:
+                               case DataType.Text:
                                    a_data[i].Value = Encoding.ASCII.GetString(Regler.aDatentraegerabbild,
                                        stBestWert.nPos, nLenth).Trim('\x0');
                                    break;
 
                                // Each byte becomes two uppercase hex digits, high nibble first.
                                // For example, 0x3C becomes "3C".
-                               case DataType.HexCharString:
+                               case DataType.ByteArray:
                                    StringBuilder res = new StringBuilder(nLenth * 2);
                                    for (int nIndex = 0; nIndex < nLenth; nIndex++)
                                    {
@@ -561,15 +561,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         // */
                         if (stBestWert.strSubType != "")
                         {
-                            if (nDatentyp == DataType.Ascii || nDatentyp == DataType.HexCharString)
+                            if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                             {
                                 nLenth = int.Parse(stBestWert.strSubType);
                             }
-                            else if (nDatentyp == DataType.Bitfeld8BitBit0ist1)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nBitNoLeft = int.Parse(stBestWert.strSubType);
                             }
-                            else if (nDatentyp == DataType.BitfeldWithOtherRange)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 // The subtype is parsed as "bit,restartPosition", the same as on
                                 // the read side. The same mask is applied at both positions.
@@ -595,7 +595,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         // Only hidden entries take part in the duplicate bookkeeping. The first
                         // hidden entry of a duplicated var number is recorded and not written. A
                         // later hidden entry with the same number is written instead.
-                        if (((a_data[i].parameterFlags & TParameterFlags.Hide) == TParameterFlags.Hide || (a_data[i].parameterFlags & TParameterFlags.HideBySdcCommission) == TParameterFlags.HideBySdcCommission))
+                        if (((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible || (a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide))
                         {
                             for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                             {
@@ -635,7 +635,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     {
                                         // If no entry passes this filter, First throws. The empty
                                         // catch then keeps the original parameter.
-                                        IEnumerable<ITreeItem> listForValuesNotDefaultEnabled = listForValuesNotDefault.Where(s => (s.parameterFlags & ~TParameterFlags.HideBySdcCommission) != 0);
+                                        IEnumerable<ITreeItem> listForValuesNotDefaultEnabled = listForValuesNotDefault.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
 
                                         try
                                         { paramToBeCopied = (IBaseParameter)(listForValuesNotDefaultEnabled.First()); }
@@ -646,8 +646,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             }
                             switch (nDatentyp)
                             {
-                                case DataType.Unbestimmt:
-                                case DataType.UnsigedByteDez:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     try
 
                                     {
@@ -660,7 +660,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         // configuration, and only when parameter id 6 does not fit
                                         // into a byte. The value is split into a low part written
                                         // here and a high part moved to parameter id 8.
-                                        if (curAction == TTV4Action.CreateConfigurationDefaultIxririo20200205 && paramToBeCopied.id == 6 && ((IBaseParameter)paramToBeCopied).intValue > 255)
+                                        if (curAction == TTV4Action.LoadFile && paramToBeCopied.id == 6 && ((IBaseParameter)paramToBeCopied).intValue > 255)
                                         {
                                             int nHmin = 0;
 
@@ -695,7 +695,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // Only the addressed bit is replaced; the other bits already in
                                 // the image are kept. A value above 1 shifts into higher bits and
                                 // can set neighbouring flags.
-                                case DataType.Bitfeld4Bit:
+                                case DataType.BitsInByte:
                                     //Bitnummer > 7: Bitfeld liegt im Word (zwei Bytes)
                                     if (nBitNo > 7)
                                     {
@@ -719,7 +719,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // Only values 0, 1 and 2 set the bits. Any other byte value leaves
                                 // both at 0, which reads back as 2 because the restart bit is
                                 // cleared.
-                                case DataType.BitfeldWithOtherRange:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     //2 -> beide Bits löschen, 1 -> beide Bits setzen, 0 -> nur Restart-Bit setzen
                                     int nBitWert = 0;
                                     int nRestartBitWert = 0;
@@ -775,7 +775,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // This mirrors the read side: with subtype 1 bit 7 is kept and the
                                 // value is OR'ed into bits 0..6, otherwise bits 0..6 are kept and
                                 // the value is expected as 0 or 128.
-                                case DataType.Bitfeld8BitBit0ist1:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitNoLeft == 1)
                                     {
                                         Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] & 0x80); //Bits sechs bis null löschen
@@ -787,8 +787,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] | Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue));
                                     }
                                     break;
-                                case DataType.UnsignedWordDez:
-                                case DataType.WordVarNr:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nValue = Convert.ToUInt16(((IBaseParameter)paramToBeCopied).intValue);
                                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, stBestWert.nPos, 2);
                                     break;
@@ -798,7 +798,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // stored as 20 and -40 as 245. Values outside -50..204 give a byte
                                 // outside 0..255, so Convert.ToByte throws and this item is
                                 // skipped.
-                                case DataType.UnsignedByteDezWithOffsetMinus30AndException:
+                                case DataType.ByteTemp:
                                     int nValue2 = Convert.ToInt16(((IBaseParameter)paramToBeCopied).intValue);
                                     if ((nValue2 >= -30) && (nValue2 <= 204))
                                     {
@@ -814,12 +814,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // The cast truncates toward zero. For example, 22.7 is stored as
                                 // 45 (read back as 22.5). Values above 127.5 or below 0 overflow
                                 // the byte, so this item is skipped.
-                                case DataType.HalbeFestpunktzahlDez:
+                                case DataType.ByteRoomRef:
                                     nValue = (int)(((IBaseParameter)paramToBeCopied).doubleValue * 2.0);
                                     Regler.aDatentraegerabbild[stBestWert.nPos] = Convert.ToByte(nValue);
                                     break;
 
-                                case DataType.UnsignedWordDoyToMondatDezmat:
+                                case DataType.DayOfYear:
                                     nValue = GetDate((((IBaseParameter)paramToBeCopied).Value));
                                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, stBestWert.nPos, 2);
                                     break;
@@ -827,7 +827,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // The text is copied up to the field length, and the rest is
                                 // filled with 0. Longer text is cut, and non-ASCII characters
                                 // become '?' under Encoding.ASCII.
-                                case DataType.Ascii:
+                                case DataType.Text:
                                     byte[] bValue = Encoding.ASCII.GetBytes((((IBaseParameter)paramToBeCopied).Value));
                                     for (int n = 0; n < nLenth; n++)
                                     {
@@ -838,7 +838,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // A short hex string is padded on the right with '0' up to two
                                 // characters per byte. For example, "AB" with length 2 is stored
                                 // as 0xAB 0x00. A longer string is cut after nLenth bytes.
-                                case DataType.HexCharString:
+                                case DataType.ByteArray:
                                     int nLen2 = (((IBaseParameter)paramToBeCopied).Value).Length;
                                     string strhValue = (((IBaseParameter)paramToBeCopied).Value);
                                     for (int n = nLen2; n < nLenth * 2; n++)
@@ -868,10 +868,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
         /// offline-writable entries, and collects entries listed as edited. The second rewrites
         /// only the edited entries, and only when they are offline-writable.
         /// </summary>
-        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
-            List<CMain.ParameterEntry> olda_dataTemp = new List<CMain.ParameterEntry>();
-            List<CMain.ParameterEntry> olda_data_Edit = new List<CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> olda_dataTemp = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> olda_data_Edit = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
                      
             for (int i = 0; i < Olda_data.Count; i++)
             {
@@ -1070,13 +1070,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
         }
 
         //fügt einen übergebenen Wert aus einem Edit.olda an den richtigen Platz im Reglerabbild
-        private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, Reglerabbild Regler, CMain.ParameterEntry Olda_data)
+        private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
             Byte val8 = 0;
             switch (nDatentyp)
             {
-                case DataType.Unbestimmt:
-                case DataType.UnsigedByteDez:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // A value containing any letter a-f is taken as hex, otherwise as decimal. For
                     // example, "1A" gives 26 and "12" gives 12. Letters outside a-f, or a value
                     // above 255, throw.
@@ -1091,7 +1091,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     Regler.aDatentraegerabbild[dbEntry.nPos] = val8;
                     break;
 
-                case DataType.Bitfeld4Bit:
+                case DataType.BitsInByte:
                     // The subtype is the bit number. Bits above 7 address the high byte of the
                     // little-endian word at nPos.
                     int nBitMaske = 1 << (int.Parse(dbEntry.strSubType));
@@ -1117,7 +1117,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                 // The old image selects the half by entry id rather than by subtype. Id 832 writes
                 // the low seven bits and id 856 writes bit 7. Any other id writes nothing.
-                case DataType.Bitfeld8BitBit0ist1:
+                case DataType.ByteWMZ1ModeOrTariff:
                     if (Olda_data.Id == "832")
                     {
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & 0x80); //Bits sechs bis null löschen
@@ -1129,14 +1129,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte(sValue));
                     }
                     break;
-                     case DataType.UnsignedWordDez:
-                     case DataType.WordVarNr:
+                     case DataType.Int16Intel:
+                     case DataType.Int16IntelMDBReg:
                     // Convert.ToUInt16 throws outside 0..65535.
                     int nValue = Convert.ToUInt16(sValue);
                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
 
-                     case DataType.UnsignedByteDezWithOffsetMinus30AndException:
+                     case DataType.ByteTemp:
                     int nValue2 = Convert.ToInt16(sValue);
                     if ((nValue2 >= -30) && (nValue2 <= 204))
                     {
@@ -1150,18 +1150,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     break;
 
                      // The input is doubled and truncated the same way: "22.7" is stored as 45.
-                     case DataType.HalbeFestpunktzahlDez:
+                     case DataType.ByteRoomRef:
                     int nValue3 = (int)((Convert.ToDouble(sValue)) * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue3);
                     break;
 
-                case DataType.UnsignedWordDoyToMondatDezmat:
+                case DataType.DayOfYear:
                     // The day number is turned back into month/day using the current year. For
                     // example, "60" gives 0x0301 in a non-leap year.
                     int nValue4 = GetDate(sValue);
                     Array.Copy(BitConverter.GetBytes(nValue4), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.Ascii:
+                case DataType.Text:
                     int nLen = int.Parse(dbEntry.strSubType);
                     byte[] bValue = Encoding.ASCII.GetBytes(sValue);
                     for (int n = 0; n < nLen; n++)
@@ -1170,7 +1170,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     }
                     break;
 
-                case DataType.HexCharString: //HexCode
+                case DataType.ByteArray: //HexCode
 
                     int nLenh = int.Parse(dbEntry.strSubType);
                     int nLen2 = sValue.Length;
@@ -1208,15 +1208,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     // Byteanzahl evaluieren
                     if (stBestWert.strSubType != "")
                     {
-                        if (nDatentyp == DataType.Ascii || nDatentyp == DataType.HexCharString)
+                        if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                         {
                             nLenth = int.Parse(stBestWert.strSubType);
                         }
-                        else if (nDatentyp == DataType.Bitfeld8BitBit0ist1)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nBitNoLeft = int.Parse(stBestWert.strSubType);
                         }
-                        else if (nDatentyp == DataType.BitfeldWithOtherRange)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nBitNo = stBestWert.strSubType.IndexOf(',');
                             nRestartVarNrPos = int.Parse(stBestWert.strSubType.Substring(nBitNo + 1));
@@ -1232,14 +1232,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                     switch (nDatentyp)
                     {
-                        case DataType.Unbestimmt:
-                        case DataType.UnsigedByteDez:
+                        case DataType.Byte:
+                        case DataType.ByteNoOffset:
                             // Convert.ToByte throws for values outside 0..255, so nothing is
                             // written then.
                             Regler.aDatentraegerabbild[stBestWert.nPos] = Convert.ToByte(a_data.intValue);
                             break;
 
-                        case DataType.Bitfeld4Bit:
+                        case DataType.BitsInByte:
                             if (nBitNo > 7)
                             {
                                 int nBackUpVar = Regler.aDatentraegerabbild[stBestWert.nPos];
@@ -1257,7 +1257,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             }
                             break;
 
-                        case DataType.BitfeldWithOtherRange:
+                        case DataType.ErrMsgCodeFrom2Reg:
                             //2 -> beide Bits löschen, 1 -> beide Bits setzen, 0 -> nur Restart-Bit setzen
                             int nBitWert = 0;
                             int nRestartBitWert = 0;
@@ -1306,7 +1306,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             }
                             break;
 
-                        case DataType.Bitfeld8BitBit0ist1:
+                        case DataType.ByteWMZ1ModeOrTariff:
                             if (nBitNoLeft == 1)
                             {
                                 Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] & 0x80); //Bits sechs bis null löschen
@@ -1319,13 +1319,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             }
                             break;
 
-                        case DataType.UnsignedWordDez:
-                        case DataType.WordVarNr:
+                        case DataType.Int16Intel:
+                        case DataType.Int16IntelMDBReg:
                             nValue = Convert.ToUInt16(a_data.intValue);
                             Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, stBestWert.nPos, 2);
                             break;
 
-                        case DataType.UnsignedByteDezWithOffsetMinus30AndException:
+                        case DataType.ByteTemp:
                             int nValue2 = Convert.ToInt16(a_data.intValue);
                             if ((nValue2 >= -30) && (nValue2 <= 204))
                             {
@@ -1338,17 +1338,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             Regler.aDatentraegerabbild[stBestWert.nPos] = Convert.ToByte(nValue);
                             break;
 
-                        case DataType.HalbeFestpunktzahlDez:
+                        case DataType.ByteRoomRef:
                             nValue = (int)(a_data.doubleValue * 2.0);
                             Regler.aDatentraegerabbild[stBestWert.nPos] = Convert.ToByte(nValue);
                             break;
 
-                        case DataType.UnsignedWordDoyToMondatDezmat:
+                        case DataType.DayOfYear:
                             nValue = GetDate(a_data.Value);
                             Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, stBestWert.nPos, 2);
                             break;
 
-                        case DataType.Ascii:
+                        case DataType.Text:
                             byte[] bValue = Encoding.ASCII.GetBytes(a_data.Value);
                             for (int n = 0; n < nLenth; n++)
                             {
@@ -1356,7 +1356,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             }
                             break;
 
-                        case DataType.HexCharString:
+                        case DataType.ByteArray:
                             int nLen2 = a_data.Value.Length;
                             string strhValue = a_data.Value;
                             for (int n = nLen2; n < nLenth * 2; n++)
@@ -1415,11 +1415,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     // clears it.
                     if (CO.bSichtbar == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.Hide;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~(TDirectoryFlags.Hide);
+                        a_data[nIndex].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                     }
                     nIndex++;
 
@@ -1434,21 +1434,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         // on the same entry.
                         if (CO.bSichtbar == 1)
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.Hide;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.Hide);
+                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagVisible);
                         }
                         FBStruct FB = CO.astFBs[i3];
 
                         if (FB.bSichtbar == 1)
                         {
-                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.HideBySdcCommission);
+                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagHide);
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.HideBySdcCommission;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         // This steps over the FB entry and the one after it to reach the first FB
                         // parameter.
@@ -1464,15 +1464,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                                 if (CO.bSichtbar == 1)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.Hide;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags &= ~(TParameterFlags.Hide);
+                                    a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                 }
 
 
-                                a_data[nIndex++].parameterFlags |= TParameterFlags.HideBySdcCommission;
+                                a_data[nIndex++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             nIndex++;
                         }
@@ -1482,20 +1482,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             {
                                 if (CO.bSichtbar == 1)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.Hide;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags &= ~(TParameterFlags.Hide);
+                                    a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagVisible);
                                 }
 
                                 if (FB.aFBParameterSichtbar[i4] == 1)
                                 {
-                                    a_data[nIndex].parameterFlags &= ~(TParameterFlags.HideBySdcCommission);
+                                    a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagHide);
                                 }
                                 else
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.HideBySdcCommission;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 nIndex++;
                             }
@@ -1517,12 +1517,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                     if (PA.bSichtbar == 1)
                     {
-                        a_data[nIndex].directoryFlags |= TDirectoryFlags.Hide;
+                        a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
 
                     }
                     else
                     {
-                        a_data[nIndex].directoryFlags &= ~(TDirectoryFlags.Hide);
+                        a_data[nIndex].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                     }
                     nIndex++;
 
@@ -1531,7 +1531,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     // bSichtbar says.
                     if (Convert.ToInt32(a_data[nIndex].name) == 5)
                     {
-                        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.Hide;
+                        a_data[nIndex - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
 
                     nIndex++;
@@ -1543,16 +1543,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         // two flags are swapped.
                         if (PA.bSichtbar == 1 && PA.aPAParameterSichtbar[i3] == 1)
                         {
-                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.HideBySdcCommission);
-                            a_data[nIndex].parameterFlags |= TParameterFlags.Hide;
+                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagHide);
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
 
-                            a_data[nIndex].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.Hide);
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                            TParameterFlags readonlyflags = TParameterFlags.ErrorIncorrectInputValue | TParameterFlags.ErrorOutOfRange;
+                            TParameterFlags readonlyflags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                             // "PAPARAMETERDUMMY" entries have no var number to check. Every other
                             // entry must have a numeric communication item or the walk throws.
@@ -1565,16 +1565,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     //doppelter Eintrag gefunden
                                     if (nVar == aDoppelteSDCEintraegeMitAndererRange[j])
                                     {
-                                        a_data[nIndex].parameterFlags &= ~(TParameterFlags.Hide);
+                                        a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
                                         // A locked duplicate with a different range is unlocked,
                                         // its error flags are cleared, it is reset to its default,
                                         // and it is clamped to its own min/max. For example, a
                                         // default of 120 with max 90 ends at 90.
-                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.Locked) == TParameterFlags.Locked)
+                                        if ((a_data[nIndex].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[nIndex].parameterFlags &= ~readonlyflags;
-                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.Locked;
+                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[nIndex].Value = a_data[nIndex].defaultValue;
 
                                             //Wert auf die Grenzen begrenzen
@@ -1613,11 +1613,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                 }
                 if (aSichtbarZP[i] == 1)
                 {
-                    a_data[nIndex].directoryFlags |= TDirectoryFlags.Hide;
+                    a_data[nIndex].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nIndex].directoryFlags &= ~(TDirectoryFlags.Hide);
+                    a_data[nIndex].directoryFlags &= ~(TDirectoryFlags.FlagVisible);
                 }
 
                 nIndex++;
@@ -1639,11 +1639,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             {
                 if (aSichtbarHandbetrieb[i] == 1)
                 {
-                    a_data[nIndex].parameterFlags |= TParameterFlags.Hide;
+                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[nIndex].parameterFlags &= ~(TParameterFlags.Hide);
+                    a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
                 nIndex++;
             }
@@ -1707,22 +1707,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             // conditions below can copy source flags into one group.
             for (int i = 0; i < 4; i++)
             {
-                a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                a_data[nIndex + 12 + i].parameterFlags &= ~(TParameterFlags.Hide);
+                a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                a_data[nIndex + 12 + 4 + i].parameterFlags &= ~(TParameterFlags.Hide);
+                a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + 4 + i].parameterFlags &= ~(TParameterFlags.FlagVisible);
             }
 
             if (WmzZpEins & WmzZpDrei & nStatus3 == 0)
             {
                 for (int i = 0; i < 4; i++)
                 {
-                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                    a_data[nIndex + 12 + i].parameterFlags &= ~(TParameterFlags.Hide);
+                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~(TParameterFlags.Hide);
+                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1733,11 +1733,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                 for (int i = 0; i < 4; i++)
                 {
                     a_data[nIndex + 12 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                    a_data[nIndex + 8 + i].parameterFlags &= ~(TParameterFlags.Hide);
+                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~(TParameterFlags.Hide);
+                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
 
@@ -1748,11 +1748,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                 for (int i = 0; i < 4; i++)
                 {
                     a_data[nIndex + 12 + 4 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                    a_data[nIndex + 8 + i].parameterFlags &= ~(TParameterFlags.Hide);
+                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + i].parameterFlags &= ~(TParameterFlags.FlagVisible);
 
-                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.HideBySdcCommission;
-                    a_data[nIndex + 12 + i].parameterFlags &= ~(TParameterFlags.Hide);
+                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + i].parameterFlags &= ~(TParameterFlags.FlagVisible);
                 }
             }
         }
@@ -1766,14 +1766,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             try
             {
                 int nNr = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags noerrorandnoHide = TParameterFlags.ErrorIncorrectInputValue | TParameterFlags.ErrorOutOfRange;
+                TParameterFlags noerrorandnoHide = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
             {
 
-                if (nNr == aSDCEintraegeFBParameterOhneRangeError[i] && ((a_data[ni].parameterFlags & TParameterFlags.Locked) == TParameterFlags.Locked))
+                if (nNr == aSDCEintraegeFBParameterOhneRangeError[i] && ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError))
                 {
                         a_data[ni].parameterFlags &= ~noerrorandnoHide;
-                        a_data[ni].parameterFlags &= ~(TParameterFlags.Locked);
+                        a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError);
                     }
                 }
             }
@@ -1795,7 +1795,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             if (db.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
                 TTV4Action curAction = ((IOperatingMode)(db.getAdditionalValue("OperatingMode"))).getAction();
-                if (curAction == TTV4Action.ReadDefaults)
+                if (curAction == TTV4Action.Convert)
                 {
                     dcSelDefaults2 = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1860,15 +1860,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             // Byteanzahl evaluieren
                             if (stBestWert.strSubType != "")
                             {
-                                if (nDatentyp == DataType.Ascii || nDatentyp == DataType.HexCharString)
+                                if (nDatentyp == DataType.Text || nDatentyp == DataType.ByteArray)
                                 {
                                     nLenth = int.Parse(stBestWert.strSubType);
                                 }
-                                else if (nDatentyp == DataType.Bitfeld8BitBit0ist1)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nBitNoLeft = int.Parse(stBestWert.strSubType);
                                 }
-                                else if (nDatentyp == DataType.BitfeldWithOtherRange)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nBitNo = stBestWert.strSubType.IndexOf(',');
                                     nRestartVarNrPos = int.Parse(stBestWert.strSubType.Substring(nBitNo + 1));
@@ -1883,18 +1883,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             }
                             switch (nDatentyp)
                             {
-                                case DataType.Unbestimmt:
-                                case DataType.UnsigedByteDez:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stBestWert.nPos]).ToString(); //Pos = Startreglerabbild-Position des Bytes
                                     break;
 
-                                case DataType.Bitfeld4Bit:
+                                case DataType.BitsInByte:
                                     nValue = 0;
                                     nValue = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, stBestWert.nPos) & nBitMask) >> nBitNo); //Bit per Bitfeldmaske ausmaskieren und nach rechts schieben
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nValue.ToString();
                                     break;
 
-                                case DataType.BitfeldWithOtherRange:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     nValue = 0;
                                     int nFBparameterZeroFlagValueaDatentraegerabbild = 0;
                                     nFBparameterZeroFlagValueaDatentraegerabbild = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, stBestWert.nPos) & nBitMask) >> nBitNo);
@@ -1913,7 +1913,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     break;
 
 
-                                case DataType.Bitfeld8BitBit0ist1:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitNoLeft == 1)
                                     {
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[stBestWert.nPos] & 0x7F)).ToString();  //Bit sieben löschen
@@ -1924,13 +1924,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     }
                                     break;
 
-                                case DataType.UnsignedWordDez:
-                                case DataType.WordVarNr:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stBestWert.nPos);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nValue.ToString();
                                     break;
 
-                            case DataType.UnsignedByteDezWithOffsetMinus30AndException:
+                            case DataType.ByteTemp:
                                 nValue = Regler.aDatentraegerabbild[stBestWert.nPos];
                                 if ((nValue >= 0x00) && (nValue <= 0xEA))
                                 {
@@ -1943,12 +1943,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = nValue.ToString();
                                 break;
 
-                            case DataType.HalbeFestpunktzahlDez:
+                            case DataType.ByteRoomRef:
                                 fValue = Regler.aDatentraegerabbild[stBestWert.nPos] / 2.0;
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = fValue.ToString();
                                 break;
 
-                            case DataType.UnsignedWordDoyToMondatDezmat:
+                            case DataType.DayOfYear:
                                 nValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, stBestWert.nPos);
                                 string strDatum = "";
                                 SetDayOfYear((nValue >> 8) & 0xFF, (nValue & 0xFF), ref strDatum);   //Tagnummer --> DatumString
@@ -1956,12 +1956,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                                 break;
 
-                            case DataType.Ascii:
+                            case DataType.Text:
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = Encoding.ASCII.GetString(Regler.aDatentraegerabbild,
                                     stBestWert.nPos, nLenth).Trim('\x0');
                                 break;
 
-                            case DataType.HexCharString:
+                            case DataType.ByteArray:
                                 StringBuilder res = new StringBuilder(nLenth * 2);
                                 for (int nIndex = 0; nIndex < nLenth; nIndex++)
                                 {

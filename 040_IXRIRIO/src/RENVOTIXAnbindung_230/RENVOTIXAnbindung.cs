@@ -336,7 +336,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
         /// Builds the image from an older file's parameter list. The fill pattern matches
         /// ReglerAbbildGenerieren, but parameter 130 is not placed separately.
         /// </summary>
-        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<Trovis5573_1_TV4.CMain.ParameterEntry> Olda_data, List<String> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<String, DB_ENTRY> dbSPPTabelle)
+        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<String> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<String, DB_ENTRY> dbSPPTabelle)
         {
             int i = 0;
 
@@ -401,7 +401,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 			TTV4Action action = (database.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
 			// Only a file upload request uses the "convertParameters" map stored in the AppDomain.
 			// It supplies SDC numbers for parameters that have no communicationItem.
-			if (parameters != null && action == TTV4Action.uploadFileRequest)
+			if (parameters != null && action == TTV4Action.Convert)
 			{
 				convertParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
 			}
@@ -434,7 +434,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						{
 							DB_ENTRY dbDBEntry;
 							if (nSDCNummer != -1)
-								dbDBEntry = Trovis5573_1_TV4.Utility.GetXMLData(nSDCNummer, dbSPPTabelle);
+								dbDBEntry = Trovis5578_2_TV4.Utility.GetXMLData(nSDCNummer, dbSPPTabelle);
 							else
 								dbDBEntry = GetXMLData(stTreeItem, dbSPPTabelle);
 							DataType nDatentyp = (DataType)Int32.Parse(dbDBEntry.strType);
@@ -450,17 +450,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							// "bit,nightPos" for the pump type, and a bit number for all others.
 							if (dbDBEntry.strSubType != "")
 							{
-								if ((nDatentyp == DataType.BinarySDC_AsciiUser) ||
-									(nDatentyp == DataType.BinarySDC_AsciiUser_Edit)
+								if ((nDatentyp == DataType.ByteArray) ||
+									(nDatentyp == DataType.Text)
 									)
 								{
 									nNrBytes = Int32.Parse(dbDBEntry.strSubType);
 								}
-								else if (nDatentyp == DataType.BitMask_Byte)
+								else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 								{
 									nSubTypeDatenByte = Int32.Parse(dbDBEntry.strSubType);
 								}
-								else if (nDatentyp == DataType.PumpSDCNormalClosedDirection)
+								else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 								{
 									int nIndex = 0;
 									nIndex = dbDBEntry.strSubType.IndexOf(',');
@@ -481,16 +481,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							Int32 nBitValue = 0;
 							switch (nDatentyp)
 							{
-								case DataType.BitSDC_short:
 								case DataType.Byte:
+								case DataType.ByteNoOffset:
 									stTreeItem.Value = Regler.aDatentraegerabbild[dbDBEntry.nPos].ToString();
 									break;
-								case DataType.BitMask_SS_short:
+								case DataType.BitsInByte:
 									// Reads 16 bits so that bit numbers 8 to 15 also work.
 									nBitValue = (((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbDBEntry.nPos)) & nMaskByte) >> nBytePosition);
 									stTreeItem.Value = nBitValue.ToString();
 									break;
-								case DataType.PumpSDCNormalClosedDirection:
+								case DataType.ErrMsgCodeFrom2Reg:
 									nBitValue = 0;
 									Int32 nBitValueUnabh = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbDBEntry.nPos)) & nMaskByte) >> nBytePosition;
 									// A cleared night bit is reported as 2, whatever the day bit
@@ -506,7 +506,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									}
 									stTreeItem.Value = nBitValue.ToString();
 									break;
-								case DataType.BitMask_Byte:
+								case DataType.ByteWMZ1ModeOrTariff:
 									// With subtype 1 the low 7 bits hold the value. Otherwise only
 									// bit 7 is kept, so the result is 0 or 128 rather than 0 or 1.
 									if (nSubTypeDatenByte == 1)
@@ -518,12 +518,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										stTreeItem.Value = ((Regler.aDatentraegerabbild[dbDBEntry.nPos]) & 0x80).ToString();
 									}
 									break;
-								case DataType.Int_short:
-								case DataType.Date_Word:
+								case DataType.Int16Intel:
+								case DataType.Int16IntelMDBReg:
 									nDatenByte = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbDBEntry.nPos);
 									stTreeItem.Value = nDatenByte.ToString();
 									break;
-								case DataType.Int_Byte:
+								case DataType.ByteTemp:
 									Int32 nColdLimit = Regler.aDatentraegerabbild[dbDBEntry.nPos];
 
 									// Signed byte encoding. Stored bytes 0 to 234 mean -30 to 204,
@@ -532,12 +532,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									nDatenByte = ((nColdLimit >= 0) && (nColdLimit <= 234)) ? nColdLimit - 30 : nColdLimit - 285;
 									stTreeItem.Value = nDatenByte.ToString();
 									break;
-								case DataType.DoubleByte:
+								case DataType.ByteRoomRef:
 									// Stored in half units. For example, 43 decodes to 21.5.
 									nDatenDouble = Regler.aDatentraegerabbild[dbDBEntry.nPos] / (double)2;
 									stTreeItem.Value = nDatenDouble.ToString();
 									break;
-								case DataType.DateSDC_short:
+								case DataType.DayOfYear:
 									nDatenByte = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbDBEntry.nPos);
 									String strDatum = "";
 									// High byte is the month and low byte is the day. They are
@@ -545,13 +545,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									SetDayOfYear((nDatenByte >> 8) & 0x00ff, nDatenByte & 0x00ff, ref strDatum);
 									stTreeItem.Value = strDatum;
 									break;
-								case DataType.BinarySDC_AsciiUser_Edit:
+								case DataType.Text:
 									String sTemp = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbDBEntry.nPos, nNrBytes);
 									// Trailing NUL bytes from the zero padding are removed.
 									sTemp = sTemp.Trim(new Char[] { (char)0 });
 									stTreeItem.Value = sTemp;
 									break;
-								case DataType.BinarySDC_AsciiUser:
+								case DataType.ByteArray:
 									// Each byte becomes two uppercase hex digits, so 2 bytes 0xAB
 									// 0x01 give "AB01".
 									StringBuilder sb = new StringBuilder(nNrBytes * 2);
@@ -611,17 +611,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 						if (dbDBEntry.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.BinarySDC_AsciiUser) ||
-                                (nDatentyp == DataType.BinarySDC_AsciiUser_Edit)
+                            if ((nDatentyp == DataType.ByteArray) ||
+                                (nDatentyp == DataType.Text)
                             )
                             {
                                 nNrBytes = Int32.Parse(dbDBEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.BitMask_Byte)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nSubTypeParameterWertByte = Int32.Parse(dbDBEntry.strSubType);
                             }
-							else if (nDatentyp == DataType.PumpSDCNormalClosedDirection)
+							else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 							{
 								int nIndex = 0;
 								nIndex = dbDBEntry.strSubType.IndexOf(',');
@@ -639,8 +639,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                         paramToBeCopied = a_data[i] as IBaseParameter;
                         // The duplicate handling applies only to FB and PA parameters. Other
                         // parameters with the same SDC number are always written.
-                        if ((((a_data[i] as IBaseParameter).parameterFlags & TParameterFlags.isFBPara) == TParameterFlags.isFBPara)
-                        || (((a_data[i] as IBaseParameter).parameterFlags & TParameterFlags.isPAPara) == TParameterFlags.isPAPara))
+                        if ((((a_data[i] as IBaseParameter).parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
+                        || (((a_data[i] as IBaseParameter).parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                         {
                             for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                             {
@@ -675,7 +675,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                                 // aDoppelteSDCEintraegeOhneAndererRange, a changed
                                                 // value is pushed back to the first occurrence
                                                 // unless that occurrence is a PA parameter.
-                                                if ((aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains<int>(n)) && (((a_data[aDoppelteSDCEintraegeMitAndererRangeCheck[j, 1]] as IBaseParameter).parameterFlags & TParameterFlags.isPAPara) != TParameterFlags.isPAPara))
+                                                if ((aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains<int>(n)) && (((a_data[aDoppelteSDCEintraegeMitAndererRangeCheck[j, 1]] as IBaseParameter).parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible))
                                                 {
                                                     (a_data[aDoppelteSDCEintraegeMitAndererRangeCheck[j, 1]] as IBaseParameter).Value = (a_data[i] as IBaseParameter).Value;
                                                 }
@@ -701,7 +701,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     IEnumerable<ITreeItem> ParameterMitUnterschiedlichemWert = ParameterMitGleichererSdcNr.Where(x => (x as IBaseParameter).Value != (paramToBeCopied as IBaseParameter).Value);
                                     if (ParameterMitUnterschiedlichemWert.Count<ITreeItem>() > 0)
                                     {
-                                        IEnumerable<ITreeItem> NichtReadOnlyParameterMitUnterschiedlichemWert = ParameterMitUnterschiedlichemWert.Where(s => (s.parameterFlags & ~TParameterFlags.isFBPara) != 0);
+                                        IEnumerable<ITreeItem> NichtReadOnlyParameterMitUnterschiedlichemWert = ParameterMitUnterschiedlichemWert.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
                                         int nGibtEsNichtReadOnlyParameter = NichtReadOnlyParameterMitUnterschiedlichemWert.Count<ITreeItem>();
                                         try
                                         {
@@ -718,8 +718,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                             }
                             switch (nDatentyp)
                             {
-                                case DataType.BitSDC_short:
                                 case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     try
                                     {
                                         nParameterWert = Convert.ToByte(paramToBeCopied.intValue);
@@ -727,7 +727,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     }
                                     catch (System.OverflowException ex)
                                     {
-										if (   (action == TTV4Action.up1000)
+										if (   (action == TTV4Action.LoadFile)
 											&&  (paramToBeCopied.id == 6)    // 6=WmzSollFpNachtK - mehr als 255K ist in /usr/sw/... nicht beschrieben
 											&&  (paramToBeCopied.intValue > 255) )
 										{
@@ -759,7 +759,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										Regler.aDatentraegerabbild[dbDBEntry.nPos] = ((Byte)nParameterWert);
                                     }
                                     break;
-                                case DataType.BitMask_SS_short:
+                                case DataType.BitsInByte:
                                     // Bit numbers 8 to 15 lie in the second byte, so both bytes
                                     // are read as one little-endian word, masked and written back.
                                     if (nBytePosition > 7)
@@ -782,7 +782,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (Int32)(nParameterWert << nBytePosition));
                                     }
                                     break;
-                                case DataType.PumpSDCNormalClosedDirection:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     int nBitNormClosNachtWert2 = 0;
                                     int nBitNormClosTagWert2 = 0;
                                     //Bit in Normal/Nacht-Tabelle kopieren
@@ -828,7 +828,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                         Regler.aDatentraegerabbild[nNachtSelArrNum] = (Byte)(Regler.aDatentraegerabbild[nNachtSelArrNum] | (Int32)(nBitNormClosNachtWert2 << nBytePosition));
                                     }
                                     break;
-                                case DataType.BitMask_Byte:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // Subtype 1 keeps bit 7 and ORs the value into the low bits.
                                     // Otherwise the low 7 bits are kept and the value is OR-ed in,
                                     // which expects 0 or 128.
@@ -843,14 +843,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (Convert.ToByte(paramToBeCopied.intValue)));
                                     }
                                     break;
-                                case DataType.Int_short:
-                                case DataType.Date_Word:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     // Two bytes in little-endian order. Values outside 0 to 65535
                                     // throw and skip the parameter.
                                     nParameterWert = Convert.ToUInt16(paramToBeCopied.intValue);
                                     Array.Copy(BitConverter.GetBytes(nParameterWert), 0, Regler.aDatentraegerabbild, dbDBEntry.nPos, 2);
                                     break;
-                                case DataType.Int_Byte:
+                                case DataType.ByteTemp:
                                     int nWert = Convert.ToInt16(paramToBeCopied.intValue);
                                     // Reverse of the read decoding. -30 to 204 become 0 to 234,
                                     // and -50 to -31 become 235 to 254. For example, -10 gives 20
@@ -859,14 +859,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     nParameterWert = ((nWert >= -30) && (nWert <= 204)) ? (nWert + 30) : (nWert + 285);
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = Convert.ToByte(nParameterWert);
                                     break;
-                                case DataType.DoubleByte:
+                                case DataType.ByteRoomRef:
                                     // Halves are kept by doubling, and the cast truncates anything
                                     // below a half. For example, 21.5 gives 43, and 21.7 gives 43
                                     // as well.
                                     nParameterWert = (int)(paramToBeCopied.doubleValue*2);
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = Convert.ToByte(nParameterWert);
                                     break;
-                                case DataType.DateSDC_short:
+                                case DataType.DayOfYear:
                                     // A day-of-year string becomes month in the high byte and day
                                     // in the low byte, so "32" gives 0x0201.
                                     nParameterWert = GetDate(paramToBeCopied.Value);
@@ -874,7 +874,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     // copied.
                                     Array.Copy(BitConverter.GetBytes(nParameterWert), 0, Regler.aDatentraegerabbild, dbDBEntry.nPos, 2);
                                     break;
-                                case DataType.BinarySDC_AsciiUser_Edit:
+                                case DataType.Text:
                                     // Longer text is cut to nNrBytes, and shorter text is padded
                                     // with 0.
                                     Byte[] arrbuff = Encoding.ASCII.GetBytes(paramToBeCopied.Value);
@@ -883,7 +883,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos + j] = (j < arrbuff.Length) ? arrbuff[j] : (Byte)0;
                                     }
                                     break;
-                                case DataType.BinarySDC_AsciiUser:
+                                case DataType.ByteArray:
                                     Int32 nStringLength = paramToBeCopied.Value.Length;
                                     String newHexString = paramToBeCopied.Value;
                                     // The hex string is padded with '0' characters to 2 * nNrBytes
@@ -916,9 +916,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
         /// writes the values listed as edited again, including values reached through
         /// "&amp;&lt;Id&gt;" references.
         /// </summary>
-        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<Trovis5573_1_TV4.CMain.ParameterEntry> Olda_data, List<String> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<String, DB_ENTRY> dbSPPTabelle)
+        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<String> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<String, DB_ENTRY> dbSPPTabelle)
         {
-            List<Trovis5573_1_TV4.CMain.ParameterEntry> liEditierteParameter = new List<Trovis5573_1_TV4.CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liEditierteParameter = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
             for (int i = 0; i < Olda_data.Count; i++)
             {
@@ -1033,7 +1033,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                 liKonsistenteVerweise.Add("&" + sFlag);
             }
 
-            foreach (Trovis5573_1_TV4.CMain.ParameterEntry editierterParameter in liEditierteParameter)
+            foreach (TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry editierterParameter in liEditierteParameter)
             {
                 if (liKonsistenteVerweise.Contains(editierterParameter.communicationItem))
                     continue;
@@ -1063,7 +1063,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     // A reference is resolved by the referenced entry's communicationItem, but the
                     // value written is the edited entry's value. Only the first matching Id is
                     // used.
-                    foreach (Trovis5573_1_TV4.CMain.ParameterEntry alterParameter in Olda_data)
+                    foreach (TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry alterParameter in Olda_data)
                     {
                         if (alterParameter.Id == sVerweisId)
                         {
@@ -1086,13 +1086,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
         /// Writes one value from an old file, given as a string, using the same encodings as the
         /// tree-based writers.
         /// </summary>
-        private static void InsertItemToOldAbbild(DataType nDatentyp, String sValue, DB_ENTRY dbEntry, Reglerabbild Regler, Trovis5573_1_TV4.CMain.ParameterEntry Olda_data)
+        private static void InsertItemToOldAbbild(DataType nDatentyp, String sValue, DB_ENTRY dbEntry, Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
             Byte nParameterWert = (Byte)0;
             switch (nDatentyp)
             {
-                case DataType.BitSDC_short:
                 case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // A value containing a letter from a to f is read as hex. Otherwise it is read
                     // as decimal, so "10" means ten and "1A" means 26.
                     if (sValue.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) != -1)
@@ -1105,7 +1105,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(nParameterWert);
                     break;
-                case DataType.BitMask_SS_short:
+                case DataType.BitsInByte:
                     // strSubType is the bit number here. A value above 7 means the bit lies in the
                     // second byte of the little-endian word.
                     int nBitNr = Int32.Parse(dbEntry.strSubType);
@@ -1128,7 +1128,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (Int32)(nParameterWert << nBitNr));
                     }
                     break;
-                case DataType.BitMask_Byte:
+                case DataType.ByteWMZ1ModeOrTariff:
 					// Only Id 832, which keeps bit 7, and Id 856, which keeps the low 7 bits, are
 					// written for BitMask_Byte. Other Ids leave the byte unchanged.
 					if (Olda_data.Id == "832") // Id 832 = Zeitprogramm
@@ -1143,28 +1143,28 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     }
 
                     break;
-                case DataType.Int_short:
-                case DataType.Date_Word:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     int nDatenByte = Convert.ToUInt16(sValue);
                     Array.Copy(BitConverter.GetBytes(nDatenByte), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.Int_Byte:
+                case DataType.ByteTemp:
                     int nWert = Convert.ToInt16(sValue);
                     // The same signed byte encoding as in the tree-based writers. -10 gives 20 and
                     // -40 gives 245.
                     nDatenByte = ((nWert >= -30) && (nWert <= 204)) ? nWert + 30 : nWert + 285;
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nDatenByte);
                     break;
-                case DataType.DoubleByte:
+                case DataType.ByteRoomRef:
                     // The same half-unit encoding: "21.5" gives 43.
                     nDatenByte = (int)(Convert.ToDouble(sValue) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nDatenByte);
                     break;
-                case DataType.DateSDC_short:
+                case DataType.DayOfYear:
                     nDatenByte = GetDate(sValue);
                     Array.Copy(BitConverter.GetBytes(nDatenByte), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.BinarySDC_AsciiUser_Edit:
+                case DataType.Text:
                     int nNrBytes = Int32.Parse(dbEntry.strSubType);
                     Byte[] arrbuff = Encoding.ASCII.GetBytes(sValue);
                     for (int j = 0; j < nNrBytes; j++)
@@ -1172,7 +1172,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                         Regler.aDatentraegerabbild[dbEntry.nPos + j] = (j < arrbuff.Length) ? arrbuff[j] : (Byte)0;
                     }
                     break;
-                case DataType.BinarySDC_AsciiUser:
+                case DataType.ByteArray:
 
                     nNrBytes = Int32.Parse(dbEntry.strSubType);
                     Int32 nStringLength = sValue.Length;
@@ -1214,17 +1214,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
                     if (dbDBEntry.strSubType != "")
                     {
-                        if ((nDatentyp == DataType.BinarySDC_AsciiUser) ||
-                            (nDatentyp == DataType.BinarySDC_AsciiUser_Edit)
+                        if ((nDatentyp == DataType.ByteArray) ||
+                            (nDatentyp == DataType.Text)
                         )
                         {
                             nNrBytes = Int32.Parse(dbDBEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.BitMask_Byte)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nSubTypeDatenByte = Int32.Parse(dbDBEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.PumpSDCNormalClosedDirection)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             int nIndex = 0;
                             nIndex = dbDBEntry.strSubType.IndexOf(',');
@@ -1245,12 +1245,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.BitSDC_short:
                             case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 nBitValue = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[dbDBEntry.nPos] = ((Byte)nBitValue);
                                 break;
-                            case DataType.BitMask_SS_short:
+                            case DataType.BitsInByte:
                                 if (nBytePosition > 7)
                                 {
                                     int nShort = 0;
@@ -1269,7 +1269,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (Int32)(nBitValue << nBytePosition));
                                 }
                                 break;
-                            case DataType.PumpSDCNormalClosedDirection:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int nBitNormClosWert = 0;
                                 int nBitNormClosNachtWert = 0;
                                 //Bit in Normal/Nacht-Tabelle kopieren
@@ -1316,7 +1316,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     Regler.aDatentraegerabbild[nNachtSelArrNum] = (Byte)(Regler.aDatentraegerabbild[nNachtSelArrNum] | (Int32)(nBitNormClosNachtWert << nBytePosition));
                                 }
                                 break;
-                            case DataType.BitMask_Byte:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nSubTypeDatenByte == 1)
                                 {
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] & 0x80);
@@ -1328,34 +1328,34 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (Convert.ToByte(a_data.intValue)));
                                 }
                                 break;
-                            case DataType.Int_short:
-                            case DataType.Date_Word:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nDatenByte = Convert.ToUInt16(a_data.intValue);
                                 Array.Copy(BitConverter.GetBytes(nDatenByte), 0, Regler.aDatentraegerabbild, dbDBEntry.nPos, 2);
                                 break;
-                            case DataType.Int_Byte:
+                            case DataType.ByteTemp:
                                 int nWert = Convert.ToInt16(a_data.intValue);
                                 // -30 to 204 become 0 to 234, and -50 to -31 become 235 to 254.
                                 nDatenByte = ((nWert >= -30) && (nWert <= 204)) ? nWert + 30 : nWert + 285;
                                 Regler.aDatentraegerabbild[dbDBEntry.nPos] = Convert.ToByte(nDatenByte);
                                 break;
-                            case DataType.DoubleByte:
+                            case DataType.ByteRoomRef:
                                 // The cast truncates, so 21.7 is stored as 43, the same as 21.5.
                                 nDatenByte = (int)(a_data.doubleValue * 2);
                                 Regler.aDatentraegerabbild[dbDBEntry.nPos] = Convert.ToByte(nDatenByte);
                                 break;
-                            case DataType.DateSDC_short:
+                            case DataType.DayOfYear:
                                 nDatenByte = GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes(nDatenByte), 0, Regler.aDatentraegerabbild, dbDBEntry.nPos, 2);
                                 break;
-                            case DataType.BinarySDC_AsciiUser_Edit:
+                            case DataType.Text:
                                 Byte[] arrbuff = Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int j = 0; j < nNrBytes; j++)
                                 {
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos + j] = (j < arrbuff.Length) ? arrbuff[j] : (Byte)0;
                                 }
                                 break;
-                            case DataType.BinarySDC_AsciiUser:
+                            case DataType.ByteArray:
                                 Int32 nStringLength = a_data.Value.Length;
                                 String newHexString = a_data.Value;
                                 for (int i1 = nStringLength; i1 < nNrBytes * 2; i1++) newHexString += "0";
@@ -1467,11 +1467,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     COStruct stCO = stVerriegelungenSichtbarkeit.astCOs[i];
                     if (stCO.bSichtbar == (Byte)1)
                     {
-                        a_data[idx].directoryFlags |= TDirectoryFlags.isVisible;
+                        a_data[idx].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[idx].directoryFlags &= ~TDirectoryFlags.isVisible;
+                        a_data[idx].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     idx++;
 
@@ -1485,21 +1485,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                         // or clears the dependent-visibility flag.
                         if (stCO.bSichtbar == (Byte)1)
                         {
-                            a_data[idx].parameterFlags |= TParameterFlags.isVisible;
+                            a_data[idx].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[idx].parameterFlags &= ~TParameterFlags.isVisible;
+                            a_data[idx].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
 
                         FBStruct stFB = stCO.astFBs[j];
                         if (stFB.bSichtbar == (Byte)1)
                         {
-                            a_data[idx].parameterFlags &= ~TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
+                            a_data[idx].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[idx].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
+                            a_data[idx].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         idx += 2;
 
@@ -1512,13 +1512,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                             {
                                 if (stCO.bSichtbar == 1)
                                 {
-                                    a_data[idx].parameterFlags |= TParameterFlags.isVisible;
+                                    a_data[idx].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[idx].parameterFlags &= ~TParameterFlags.isVisible;
+                                    a_data[idx].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
-                                a_data[idx++].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
+                                a_data[idx++].parameterFlags |= TParameterFlags.FlagHide;
 
                             }
                             idx++;
@@ -1529,19 +1529,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                             {
                                 if (stCO.bSichtbar == (Byte)1)
                                 {
-                                    a_data[idx].parameterFlags |= TParameterFlags.isVisible;
+                                    a_data[idx].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[idx].parameterFlags &= ~TParameterFlags.isVisible;
+                                    a_data[idx].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
                                 if (stFB.aFBParameterSichtbar[u] == (Byte)1)
                                 {
-                                    a_data[idx].parameterFlags &= ~TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
+                                    a_data[idx].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
-                                    a_data[idx].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
+                                    a_data[idx].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 idx++;
                             }
@@ -1552,12 +1552,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                             {
                                 for (int nNachtSel = 0; nNachtSel < 5; nNachtSel++)
                                 {
-                                    a_data[idx].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-                                    a_data[idx].parameterFlags &= ~TParameterFlags.isVisible;
-                                    if ((a_data[idx].parameterFlags & TParameterFlags.isReadOnly) > 0)
+                                    a_data[idx].parameterFlags |= TParameterFlags.FlagHide;
+                                    a_data[idx].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                    if ((a_data[idx].parameterFlags & TParameterFlags.FlagRangeError) > 0)
                                     {
                                         a_data[idx].Value = a_data[idx].defaultValue;
-                                        a_data[idx].parameterFlags &= ~(TParameterFlags.isReadOnly | TParameterFlags.isParameter);
+                                        a_data[idx].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagUpperLimit);
                                     }
                                     idx++;
                                 }
@@ -1576,11 +1576,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     PAStruct stPA = stVerriegelungenSichtbarkeit.astPAs[i];
                     if (stPA.bSichtbar == (Byte)1)
                     {
-                        a_data[idx].directoryFlags |= TDirectoryFlags.isVisible;
+                        a_data[idx].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[idx].directoryFlags &= ~TDirectoryFlags.isVisible;
+                        a_data[idx].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
 
                     idx++;
@@ -1594,15 +1594,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                         // A PA parameter is shown only when both the PA and its own bit are 1.
                         if (stPA.bSichtbar == (Byte)1 && stPA.aPAParameterSichtbar[j] == (Byte)1)
                         {
-                            a_data[idx].parameterFlags &= ~TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-                            a_data[idx].parameterFlags |= TParameterFlags.isVisible;
+                            a_data[idx].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[idx].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[idx].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-                            a_data[idx].parameterFlags &= ~TParameterFlags.isVisible;
+                            a_data[idx].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[idx].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                            TParameterFlags tParaFlags = TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter | TParameterFlags.isReadOnly;
+                            TParameterFlags tParaFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // "PAPARAMETERDUMMY" items have no communicationItem and are only
                             // hidden.
                             if (a_data[idx].name != "PAPARAMETERDUMMY")
@@ -1615,11 +1615,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     // clamped to minValue and maxValue.
                                     if (nSDCNummer == aDoppelteSDCEintraegeMitAndererRange[k])
                                     {
-                                        a_data[idx].parameterFlags &= ~TParameterFlags.isVisible;
-                                        if ((a_data[idx].parameterFlags & TParameterFlags.isReadOnly) == TParameterFlags.isReadOnly)
+                                        a_data[idx].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[idx].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[idx].parameterFlags &= ~tParaFlags;
-                                            a_data[idx].parameterFlags &= ~TParameterFlags.isReadOnly;
+                                            a_data[idx].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[idx].Value = a_data[idx].defaultValue;
                                             if (double.Parse(a_data[idx].Value) < a_data[idx].minValue)
                                                 a_data[idx].doubleValue = a_data[idx].minValue;
@@ -1649,11 +1649,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 				}
                 if (arrZPs[i] == (Byte)1)
                 {
-                    a_data[idx].directoryFlags |= TDirectoryFlags.isVisible;
+                    a_data[idx].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[idx].directoryFlags &= ~TDirectoryFlags.isVisible;
+                    a_data[idx].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 //---ZP---
                 idx++;
@@ -1669,11 +1669,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
             {
                 if (arrHands[i] == (Byte)1)
                 {
-                    a_data[idx].parameterFlags |= TParameterFlags.isVisible;
+                    a_data[idx].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[idx].parameterFlags &= ~TParameterFlags.isVisible;
+                    a_data[idx].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 idx++;
             }
@@ -1716,10 +1716,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 			for (i = 0; i < 4; i++)
 			{
 				// anfang init
-				a_data[idx + 12 + i].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-				a_data[idx + 12 + i].parameterFlags &= ~TParameterFlags.isVisible;
-				a_data[idx + 12 + 4 + i].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-				a_data[idx + 12 + 4 + i].parameterFlags &= ~TParameterFlags.isVisible;
+				a_data[idx + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+				a_data[idx + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+				a_data[idx + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+				a_data[idx + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				// ende init
 			}
 
@@ -1727,10 +1727,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 			{
 				for (i = 0; i < 4; i++)
 				{
-					a_data[idx + 12 + i].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-					a_data[idx + 12 + i].parameterFlags &= ~TParameterFlags.isVisible;
-					a_data[idx + 12 + 4 + i].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-					a_data[idx + 12 + 4 + i].parameterFlags &= ~TParameterFlags.isVisible;
+					a_data[idx + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[idx + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[idx + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[idx + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 
@@ -1741,10 +1741,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 					// Copies the flags of the first group to the second group and then hides the
 					// first group.
 					a_data[idx + 12 + i].parameterFlags = a_data[idx + 8 + i].parameterFlags;
-					a_data[idx + 8 + i].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-					a_data[idx + 8 + i].parameterFlags &= ~TParameterFlags.isVisible;
-					a_data[idx + 12 + 4 + i].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-					a_data[idx + 12 + 4 + i].parameterFlags &= ~TParameterFlags.isVisible;
+					a_data[idx + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[idx + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[idx + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[idx + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 
@@ -1755,10 +1755,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 					// The same as above, but the flags go to the third group. If both conditions
 					// hold, this block runs last, so the third group is the one left visible.
 					a_data[idx + 12 + 4 + i].parameterFlags = a_data[idx + 8 + i].parameterFlags;
-					a_data[idx + 8 + i].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-					a_data[idx + 8 + i].parameterFlags &= ~TParameterFlags.isVisible;
-					a_data[idx + 12 + i].parameterFlags |= TParameterFlags.isVisibilityNotIgnoreableDependentOnParameter;
-					a_data[idx + 12 + i].parameterFlags &= ~TParameterFlags.isVisible;
+					a_data[idx + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[idx + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+					a_data[idx + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+					a_data[idx + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
 				}
 			}
 		}
@@ -1774,14 +1774,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 			{
 				int nSDCNummer = Int32.Parse(a_data[idx].communicationItem);
 
-				TParameterFlags tParaFlags = TParameterFlags.isReadOnly | TParameterFlags.errorFlags;
+				TParameterFlags tParaFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
 				for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
 				{
-					if ((nSDCNummer == aSDCEintraegeFBParameterOhneRangeError[i]) && ((a_data[idx].parameterFlags & TParameterFlags.isReadOnly) == TParameterFlags.isReadOnly))
+					if ((nSDCNummer == aSDCEintraegeFBParameterOhneRangeError[i]) && ((a_data[idx].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError))
 					{
 						a_data[idx].parameterFlags &= ~tParaFlags;
-						a_data[idx].parameterFlags &= ~TParameterFlags.isReadOnly;
+						a_data[idx].parameterFlags &= ~TParameterFlags.FlagRangeError;
 					}
 				}
 			}
@@ -1803,7 +1803,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
             // only when the action is uploadDefaults. Without that map every parameter is skipped.
             if (database.currentMainTable.sdcCurrentProtocolIndex == -1)
 			{
-				if ((database.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.uploadDefaults)
+				if ((database.getAdditionalValue("OperatingMode") as IOperatingMode).getAction() == TTV4Action.Convert)
 				{
 					convertParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
 				}
@@ -1845,7 +1845,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						{
 							DB_ENTRY dbDBEntry;
 							if (nSDCNummer != -1)
-								dbDBEntry = Trovis5573_1_TV4.Utility.GetXMLData(nSDCNummer, dbSPPTabelle);
+								dbDBEntry = Trovis5578_2_TV4.Utility.GetXMLData(nSDCNummer, dbSPPTabelle);
 							else
 								dbDBEntry = GetXMLData(stTreeItem, dbSPPTabelle);
 							DataType nDatentyp = (DataType)Int32.Parse(dbDBEntry.strType);
@@ -1859,17 +1859,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 							if (dbDBEntry.strSubType != "")
 							{
-								if ((nDatentyp == DataType.BinarySDC_AsciiUser) ||
-									(nDatentyp == DataType.BinarySDC_AsciiUser_Edit)
+								if ((nDatentyp == DataType.ByteArray) ||
+									(nDatentyp == DataType.Text)
 									)
 								{
 									nNrBytes = Int32.Parse(dbDBEntry.strSubType);
 								}
-								else if (nDatentyp == DataType.BitMask_Byte)
+								else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
 								{
 									nSubTypeDatenByte = Int32.Parse(dbDBEntry.strSubType);
 								}
-								else if (nDatentyp == DataType.PumpSDCNormalClosedDirection)
+								else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
 								{
 									int nIndex = 0;
 									nIndex = dbDBEntry.strSubType.IndexOf(',');
@@ -1887,15 +1887,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							Int32 nBitValue = 0;
 							switch (nDatentyp)
 							{
-								case DataType.BitSDC_short:
 								case DataType.Byte:
+								case DataType.ByteNoOffset:
 									dcDefaults[(stTreeItem as IBaseParameter).id] = Regler.aDatentraegerabbild[dbDBEntry.nPos].ToString();
 									break;
-								case DataType.BitMask_SS_short:
+								case DataType.BitsInByte:
 									nBitValue = (((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbDBEntry.nPos)) & nMaskByte) >> nBytePosition);
 									dcDefaults[(stTreeItem as IBaseParameter).id] = nBitValue.ToString();
 									break;
-								case DataType.PumpSDCNormalClosedDirection:
+								case DataType.ErrMsgCodeFrom2Reg:
 									nBitValue = 0;
 									Int32 nBitValueUnabh = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbDBEntry.nPos)) & nMaskByte) >> nBytePosition;
 									// A cleared night bit is stored as 2. Otherwise the day bit is
@@ -1910,7 +1910,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									}
 									dcDefaults[(stTreeItem as IBaseParameter).id] = nBitValue.ToString();
 									break;
-								case DataType.BitMask_Byte:
+								case DataType.ByteWMZ1ModeOrTariff:
 									if (nSubTypeDatenByte == 1)
 									{
 										dcDefaults[(stTreeItem as IBaseParameter).id] = ((Regler.aDatentraegerabbild[dbDBEntry.nPos]) & 0x7f).ToString();
@@ -1921,34 +1921,34 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 										dcDefaults[(stTreeItem as IBaseParameter).id] = ((Regler.aDatentraegerabbild[dbDBEntry.nPos]) & 0x80).ToString();
 									}
 									break;
-								case DataType.Int_short:
-								case DataType.Date_Word:
+								case DataType.Int16Intel:
+								case DataType.Int16IntelMDBReg:
 									nDatenByte = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbDBEntry.nPos);
 									dcDefaults[(stTreeItem as IBaseParameter).id] = nDatenByte.ToString();
 									break;
-								case DataType.Int_Byte:
+								case DataType.ByteTemp:
 									Int32 nColdLimit = Regler.aDatentraegerabbild[dbDBEntry.nPos];
 									// Stored bytes 0 to 234 mean -30 to 204, and stored bytes 235
 									// to 255 mean -50 to -30.
 									nDatenByte = ((nColdLimit >= 0) && (nColdLimit <= 234)) ? nColdLimit - 30 : nColdLimit - 285;
 									dcDefaults[(stTreeItem as IBaseParameter).id] = nDatenByte.ToString();
 									break;
-								case DataType.DoubleByte:
+								case DataType.ByteRoomRef:
 									nDatenDouble = Regler.aDatentraegerabbild[dbDBEntry.nPos] / (double)2;
 									dcDefaults[(stTreeItem as IBaseParameter).id] = nDatenDouble.ToString();
 									break;
-								case DataType.DateSDC_short:
+								case DataType.DayOfYear:
 									nDatenByte = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbDBEntry.nPos);
 									String strDatum = "";
 									SetDayOfYear((nDatenByte >> 8) & 0x00ff, nDatenByte & 0x00ff, ref strDatum);
 									dcDefaults[(stTreeItem as IBaseParameter).id] = strDatum;
 									break;
-								case DataType.BinarySDC_AsciiUser_Edit:
+								case DataType.Text:
 									String sTemp = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbDBEntry.nPos, nNrBytes);
 									sTemp = sTemp.Trim(new Char[] { (char)0 });
 									dcDefaults[(stTreeItem as IBaseParameter).id] = sTemp;
 									break;
-								case DataType.BinarySDC_AsciiUser:
+								case DataType.ByteArray:
 									StringBuilder sb = new StringBuilder(nNrBytes * 2);
 									for (int nCount = 0; nCount < nNrBytes; ++nCount)
 									{

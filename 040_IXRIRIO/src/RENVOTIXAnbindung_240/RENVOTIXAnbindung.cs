@@ -303,7 +303,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
         /// start values as ReglerAbbildGenerieren. The table here is keyed by comm item string, not
         /// by int.
         /// </summary>
-        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> dbSPPTabelle)
+        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> dbSPPTabelle)
         {
             #region Init
             int i = 0;
@@ -372,7 +372,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             IDictionary<int, IBaseParameter> parameters = myDatabase.versionTableInternal.currentParameterTable.parameters;
             TV4Interfaces.TTV4Action myAction = (myDatabase.getAdditionalValue("OperatingMode") as TV4Interfaces.IOperatingMode).getAction();
 
-            if (parameters != null && myAction == TV4Interfaces.TTV4Action.ACTION_TROFILE_OPEN)
+            if (parameters != null && myAction == TV4Interfaces.TTV4Action.Convert)
             {
                 convertParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
 
@@ -410,7 +410,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             // for a non-null communicationItem, and it then throws on a missing
                             // key. Any exception for one entry is swallowed, so that parameter
                             // keeps its previous value.
-                            dbEntry = Trovis5573_1_TV4.Utility.GetXMLData(commItem, dbSPPTabelle);
+                            dbEntry = Trovis5578_2_TV4.Utility.GetXMLData(commItem, dbSPPTabelle);
                         }
                         else
                         {
@@ -429,15 +429,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                         if (dbEntry.strSubType != "")
                         {
-                            if (nDatentyp == (int)SdcMemoryModuleKT.DataType.CharsetType || nDatentyp == (int)SdcMemoryModuleKT.DataType.StringType)
+                            if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ByteArray || nDatentyp == (int)SdcMemoryModuleKT.DataType.Text)
                             {
                                 size = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ProTypeSensType)
+                            else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nBitAdress = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.NothWithFrostType)
+                            else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg)
                             {
                                 int pos = dbEntry.strSubType.IndexOf(',');
                                 nPlanungsStatusAdress = int.Parse(dbEntry.strSubType.Substring(pos + 1));
@@ -460,18 +460,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         int schalt = 0;
                         switch (nDatentyp)
                         {
-                            case (int)SdcMemoryModuleKT.DataType.CharType:
-                            case (int)SdcMemoryModuleKT.DataType.UnknownType:
+                            case (int)SdcMemoryModuleKT.DataType.Byte:
+                            case (int)SdcMemoryModuleKT.DataType.ByteNoOffset:
                                 a_data[i].Value = ((int)Regler.aDatentraegerabbild[dbEntry.nPos]).ToString();
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.NorminteilType:
+                            case (int)SdcMemoryModuleKT.DataType.BitsInByte:
                                 // Extracts a single bit from the little-endian 16-bit word at
                                 // nPos. This reads nPos+1 even when the bit is below 8, so nPos
                                 // must not be the last byte of the image.
                                 schalt = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nMinutenBit) >> nBit;
                                 a_data[i].Value = schalt.ToString();
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.NothWithFrostType:
+                            case (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg:
                                 schalt = 0;
                                 int x = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nMinutenBit) >> nBit;
                                 // A cleared status bit means automatic and is reported as 2. When
@@ -488,7 +488,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 }
                                 a_data[i].Value = schalt.ToString();
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.ProTypeSensType:
+                            case (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff:
                                 // A sub type of 1 selects the low seven bits of the byte. Any
                                 // other sub type selects bit 7, which reads as 0 or 128, not 0 or
                                 // 1.
@@ -497,12 +497,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 else
                                     a_data[i].Value = ((int)((uint)Regler.aDatentraegerabbild[dbEntry.nPos] & 128U)).ToString();
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.WordType:
-                            case (int)SdcMemoryModuleKT.DataType.CRC16Type:
+                            case (int)SdcMemoryModuleKT.DataType.Int16Intel:
+                            case (int)SdcMemoryModuleKT.DataType.Int16IntelMDBReg:
                                 int nZahl2 = (int)BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                 a_data[i].Value = nZahl2.ToString();
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.C20_80TextType:
+                            case (int)SdcMemoryModuleKT.DataType.ByteTemp:
                                 int nRohwert = (int)Regler.aDatentraegerabbild[dbEntry.nPos];
                                 // Reads one raw byte and maps it to a signed value. Raw 0..234
                                 // becomes raw minus 30, so 50 gives 20. Raw 235..255 becomes raw
@@ -511,12 +511,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 int nZahl4 = 0 > nRohwert || nRohwert > 234 ? nRohwert - 285 : nRohwert - 30;
                                 a_data[i].Value = nZahl4.ToString();
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.DIV2Type:
+                            case (int)SdcMemoryModuleKT.DataType.ByteRoomRef:
                                 // Stored in half units, so a raw 43 reads as 21.5.
                                 double dHalbwert = (double)Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                                 a_data[i].Value = dHalbwert.ToString();
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.VacationDateType:
+                            case (int)SdcMemoryModuleKT.DataType.DayOfYear:
                                 int nZahl = (int)BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                 string strDate = "";
                                 // The high byte is the month and the low byte is the day. The
@@ -524,13 +524,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 SetDayOfYear(nZahl >> 8 & (int)byte.MaxValue, nZahl & (int)byte.MaxValue, ref strDate);
                                 a_data[i].Value = strDate;
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.StringType:
+                            case (int)SdcMemoryModuleKT.DataType.Text:
                                 // Trailing and leading NUL padding is trimmed, so a field filled
                                 // with zeros reads as an empty string.
                                 string charString = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, size).Trim('\0');
                                 a_data[i].Value = charString;
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.CharsetType:
+                            case (int)SdcMemoryModuleKT.DataType.ByteArray:
                                 StringBuilder strHex1 = new StringBuilder(size * 2);
                                 for (int k = 0; k < size; ++k)
                                 {
@@ -588,15 +588,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         int nPlanungsStatusAdress = 99999;
                         if (dbEntry.strSubType != "")
                         {
-                            if (nDatentyp == (int)SdcMemoryModuleKT.DataType.CharsetType || nDatentyp == (int)SdcMemoryModuleKT.DataType.StringType)
+                            if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ByteArray || nDatentyp == (int)SdcMemoryModuleKT.DataType.Text)
                             {
                                 size = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ProTypeSensType)
+                            else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nBitAdress = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.NothWithFrostType)
+                            else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg)
                             {
                                 int pos = dbEntry.strSubType.IndexOf(',');
                                 nPlanungsStatusAdress = int.Parse(dbEntry.strSubType.Substring(pos + 1));
@@ -616,12 +616,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         paramToBeCopied = (IBaseParameter)a_data[i];
                         byte wert = 0;
 
-                        // Flag bits 8 and 16 mark a parameter whose comm item may appear twice in
+                        // Hidden or visible parameters take part: a comm item may appear twice in
                         // the tree. The first occurrence of each listed comm item is only
                         // recorded, and its write is postponed (boVerrieglung false). A later
                         // occurrence performs the write. This way a pair is written once, by
                         // whichever entry comes later.
-                        if (((uint)a_data[i].parameterFlags & 16U) == 16 || ((uint)a_data[i].parameterFlags & 8U) == 8)
+                        if ((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide || (a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                         {
                             for (int n = 0; n < aDoppelteSDCEintraegeMitAndererRange.Length; n++)
                             {
@@ -651,7 +651,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                                     a_data[i].intValue = a_data[aDoppelteCommItemsArray[n, 1]].intValue;
                                                 }
                                             }
-                                            else if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(comm_item) && ((uint)a_data[aDoppelteCommItemsArray[n, 1]].parameterFlags & 8U) != 8)
+                                            else if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(comm_item) && (a_data[aDoppelteCommItemsArray[n, 1]].parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible)
                                             {
                                                 a_data[aDoppelteCommItemsArray[n, 1]].Value = a_data[i].Value;
                                             }
@@ -693,8 +693,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                             switch (nDatentyp)
                             {
-                                case (int)SdcMemoryModuleKT.DataType.CharType:
-                                case (int)SdcMemoryModuleKT.DataType.UnknownType:
+                                case (int)SdcMemoryModuleKT.DataType.Byte:
+                                case (int)SdcMemoryModuleKT.DataType.ByteNoOffset:
                                     {
                                         try
                                         {
@@ -711,7 +711,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                             // sets id 8 to 3. In every other case the byte keeps
                                             // the value set before the failed conversion, which is
                                             // 0.
-                                            if (myAction == TV4Interfaces.TTV4Action.ACTION_DATABASE_DEFAULT && paramToBeCopied.id == 6 && (paramToBeCopied).intValue > 255)
+                                            if (myAction == TV4Interfaces.TTV4Action.LoadFile && paramToBeCopied.id == 6 && (paramToBeCopied).intValue > 255)
                                             {
                                                 int minuten = 0;
                                                 if ((paramToBeCopied).intValue >= 4096)
@@ -738,7 +738,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         }
                                         break;
                                     }
-                                case (int)SdcMemoryModuleKT.DataType.NorminteilType:
+                                case (int)SdcMemoryModuleKT.DataType.BitsInByte:
                                     // For bits 8 and above, the two bytes are rebuilt into a word
                                     // so the shifted value lands in the upper byte. For bits 0..7,
                                     // only the byte at nPos is touched. The value must be 0 or 1;
@@ -763,7 +763,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (wert << nBit));
                                     }
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.NothWithFrostType:
+                                case (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg:
                                     {
 
 
@@ -832,7 +832,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         break;
                                     }
-                                case (int)SdcMemoryModuleKT.DataType.ProTypeSensType:
+                                case (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff:
                                     // Auswertung Planungsart
                                     if (nBitAdress == 1)
                                     {
@@ -853,13 +853,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte((paramToBeCopied).intValue));
                                     }
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.WordType:
-                                case (int)SdcMemoryModuleKT.DataType.CRC16Type:
+                                case (int)SdcMemoryModuleKT.DataType.Int16Intel:
+                                case (int)SdcMemoryModuleKT.DataType.Int16IntelMDBReg:
                                     UInt16 nWortWert = Convert.ToUInt16((paramToBeCopied).intValue);
 
                                     Array.Copy(BitConverter.GetBytes(nWortWert), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.C20_80TextType:
+                                case (int)SdcMemoryModuleKT.DataType.ByteTemp:
                                     int nTextWert;
                                     int nTemp = Convert.ToInt16((paramToBeCopied).intValue);
                                     // Inverse of the read mapping. Values -30..204 are stored as
@@ -871,7 +871,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     nTextWert = -30 > nTemp || nTemp > 204 ? nTemp + 285 : nTemp + 30;
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nTextWert);
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.DIV2Type:
+                                case (int)SdcMemoryModuleKT.DataType.ByteRoomRef:
                                     int nHalbwert;
                                     // Stores the value in half units. 21.5 becomes 43. The (int)
                                     // cast cuts toward zero, so 21.7 also becomes 43. Negative
@@ -879,14 +879,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     nHalbwert = (int)((paramToBeCopied).doubleValue * 2.0);
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nHalbwert);
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.VacationDateType:
+                                case (int)SdcMemoryModuleKT.DataType.DayOfYear:
                                     // The day-of-year string becomes month << 8 | day and is
                                     // written little-endian. Text that is not a number makes
                                     // Convert.ToInt32 throw, which the outer catch swallows.
                                     UInt16 nZahl3 = (UInt16)GetDate((paramToBeCopied).Value);
                                     Array.Copy(BitConverter.GetBytes(nZahl3), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.StringType:
+                                case (int)SdcMemoryModuleKT.DataType.Text:
                                     byte[] asciiData = Encoding.ASCII.GetBytes((paramToBeCopied).Value);
                                     for (int j = 0; j < size; j++)
                                     {
@@ -896,7 +896,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         Regler.aDatentraegerabbild[dbEntry.nPos + j] = (j < asciiData.Length) ? asciiData[j] : (byte)0;
                                     }
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.CharsetType:
+                                case (int)SdcMemoryModuleKT.DataType.ByteArray:
                                     int len2 = (paramToBeCopied).Value.Length;
                                     string strHex = (paramToBeCopied).Value;
                                     // Pads the hex text with '0' up to size*2 characters, so a
@@ -921,10 +921,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             }
         }
 
-        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> dbSPPTabelle)
+        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> dbSPPTabelle)
         {
-            List<CMain.ParameterEntry> rest = new List<CMain.ParameterEntry>();
-            List<CMain.ParameterEntry> neuEditiert = new List<CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> rest = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> neuEditiert = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
             for (int i = 0; i < Olda_data.Count; i++)
             {
@@ -1126,13 +1126,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
         /// Writes one converted old value as text. Values are always read from text here. Any parse
         /// failure throws back to the caller's catch.
         /// </summary>
-        private static void InsertItemToOldAbbild(SdcMemoryModuleKT.DataType nDatentyp, string sValue, SdcMemoryModuleKT.DB_ENTRY dbEntry, Reglerabbild Regler, CMain.ParameterEntry Olda_data)
+        private static void InsertItemToOldAbbild(SdcMemoryModuleKT.DataType nDatentyp, string sValue, SdcMemoryModuleKT.DB_ENTRY dbEntry, Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
             byte wert = 0;
             switch (nDatentyp)
             {
-                case SdcMemoryModuleKT.DataType.CharType:
-                case SdcMemoryModuleKT.DataType.UnknownType:
+                case SdcMemoryModuleKT.DataType.Byte:
+                case SdcMemoryModuleKT.DataType.ByteNoOffset:
                     // A value containing any of a–f is read as hex. For example, "1A" gives 26.
                     // Pure digits are decimal, so "10" gives 10, never 16.
                     if (sValue.IndexOfAny("abcdefABCDEF".ToCharArray()) != -1)
@@ -1145,7 +1145,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = wert;
                     break;
-                case SdcMemoryModuleKT.DataType.NorminteilType:
+                case SdcMemoryModuleKT.DataType.BitsInByte:
 
                     // Unlike the tree copy, an empty sub type makes int.Parse throw here.
                     int nBit = int.Parse(dbEntry.strSubType);
@@ -1171,7 +1171,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (wert << nBit));
                     }
                     break;
-                case SdcMemoryModuleKT.DataType.ProTypeSensType:
+                case SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff:
                     // Here the parameter id, not the sub type, chooses which half of the byte is
                     // written. Id 832 writes the low seven bits and 856 writes bit 7. Any other id
                     // leaves the byte unchanged.
@@ -1188,13 +1188,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte(sValue));
                     }
                     break;
-                case SdcMemoryModuleKT.DataType.WordType:
-                case SdcMemoryModuleKT.DataType.CRC16Type:
+                case SdcMemoryModuleKT.DataType.Int16Intel:
+                case SdcMemoryModuleKT.DataType.Int16IntelMDBReg:
                     UInt16 nZahl2 = Convert.ToUInt16(sValue);
 
                     Array.Copy(BitConverter.GetBytes(nZahl2), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case SdcMemoryModuleKT.DataType.C20_80TextType:
+                case SdcMemoryModuleKT.DataType.ByteTemp:
                     int nTextWert;
                     int nTemp = Convert.ToInt16(sValue);
                     // Same mapping as the tree copy. -35 becomes 250 and 20 becomes 50. A result
@@ -1202,16 +1202,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     nTextWert = -30 > nTemp || nTemp > 204 ? nTemp + 285 : nTemp + 30;
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nTextWert);
                     break;
-                case SdcMemoryModuleKT.DataType.DIV2Type:
+                case SdcMemoryModuleKT.DataType.ByteRoomRef:
                     int nZahl3;
                     nZahl3 = (int)(Convert.ToDouble(sValue) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nZahl3);
                     break;
-                case SdcMemoryModuleKT.DataType.VacationDateType:
+                case SdcMemoryModuleKT.DataType.DayOfYear:
                     UInt16 nZahl4 = (UInt16)GetDate(sValue);
                     Array.Copy(BitConverter.GetBytes(nZahl4), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case SdcMemoryModuleKT.DataType.StringType:
+                case SdcMemoryModuleKT.DataType.Text:
                     int nCount2 = int.Parse(dbEntry.strSubType);
                     byte[] result2 = Encoding.ASCII.GetBytes(sValue);
                     for (int k = 0; k < nCount2; k++)
@@ -1219,7 +1219,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         Regler.aDatentraegerabbild[dbEntry.nPos + k] = (k < result2.Length) ? result2[k] : (byte)0;
                     }
                     break;
-                case SdcMemoryModuleKT.DataType.CharsetType:
+                case SdcMemoryModuleKT.DataType.ByteArray:
                     int nCount = int.Parse(dbEntry.strSubType);
                     int len2 = sValue.Length;
                     string strHex = sValue;
@@ -1258,15 +1258,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     int nPlanungsStatusAdress = 99999;
                     if (dbEntry.strSubType != "")
                     {
-                        if (nDatentyp == (int)SdcMemoryModuleKT.DataType.CharsetType || nDatentyp == (int)SdcMemoryModuleKT.DataType.StringType)
+                        if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ByteArray || nDatentyp == (int)SdcMemoryModuleKT.DataType.Text)
                         {
                             size = int.Parse(dbEntry.strSubType);
                         }
-                        else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ProTypeSensType)
+                        else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff)
                         {
                             nBitAdress = int.Parse(dbEntry.strSubType);
                         }
-                        else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.NothWithFrostType)
+                        else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg)
                         {
                             int pos = dbEntry.strSubType.IndexOf(',');
                             nPlanungsStatusAdress = int.Parse(dbEntry.strSubType.Substring(pos + 1));
@@ -1286,13 +1286,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     {
                         switch (nDatentyp)
                         {
-                            case (int)SdcMemoryModuleKT.DataType.CharType:
-                            case (int)SdcMemoryModuleKT.DataType.UnknownType:
+                            case (int)SdcMemoryModuleKT.DataType.Byte:
+                            case (int)SdcMemoryModuleKT.DataType.ByteNoOffset:
                                 byte wert = 0;
                                 wert = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = wert;
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.NorminteilType:
+                            case (int)SdcMemoryModuleKT.DataType.BitsInByte:
                                 if (nBit > 7)
                                 {
                                     int nZahl = 0;
@@ -1313,7 +1313,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (wert << nBit));
                                 }
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.NothWithFrostType:
+                            case (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg:
                                 {
 
 
@@ -1375,7 +1375,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                     break;
                                 }
-                            case (int)SdcMemoryModuleKT.DataType.ProTypeSensType:
+                            case (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff:
                                 // Auswertung Planungsart
                                 if (nBitAdress == 1)
                                 {
@@ -1390,13 +1390,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | Convert.ToByte(a_data.intValue));
                                 }
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.WordType:
-                            case (int)SdcMemoryModuleKT.DataType.CRC16Type:
+                            case (int)SdcMemoryModuleKT.DataType.Int16Intel:
+                            case (int)SdcMemoryModuleKT.DataType.Int16IntelMDBReg:
                                 UInt16 nWortWert = Convert.ToUInt16(a_data.intValue);
 
                                 Array.Copy(BitConverter.GetBytes(nWortWert), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.C20_80TextType:
+                            case (int)SdcMemoryModuleKT.DataType.ByteTemp:
                                 int nTextWert;
                                 int nTemp = Convert.ToInt16(a_data.intValue);
                                 // Same signed byte mapping as in
@@ -1406,23 +1406,23 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 nTextWert = -30 > nTemp || nTemp > 204 ? nTemp + 285 : nTemp + 30;
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nTextWert);
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.DIV2Type:
+                            case (int)SdcMemoryModuleKT.DataType.ByteRoomRef:
                                 int nZahl3;
                                 nZahl3 = (int)(a_data.doubleValue * 2);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nZahl3);
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.VacationDateType:
+                            case (int)SdcMemoryModuleKT.DataType.DayOfYear:
                                 UInt16 nZahl4 = (UInt16)GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes(nZahl4), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.StringType:
+                            case (int)SdcMemoryModuleKT.DataType.Text:
                                 byte[] result2 = Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int k = 0; k < size; k++)
                                 {
                                     Regler.aDatentraegerabbild[dbEntry.nPos + k] = (k < result2.Length) ? result2[k] : (byte)0;
                                 }
                                 break;
-                            case (int)SdcMemoryModuleKT.DataType.CharsetType:
+                            case (int)SdcMemoryModuleKT.DataType.ByteArray:
                                 int len2 = a_data.Value.Length;
                                 string strHex = a_data.Value;
                                 for (int k = len2; k < size * 2; ++k)
@@ -1524,15 +1524,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             try
             {
                 int comm_item = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags rangeError = TParameterFlags.SoftwareRangeError | TParameterFlags.UndefinedValue;
+                TParameterFlags rangeError = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (comm_item == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if (((uint)a_data[ni].parameterFlags & 1U) == 1)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~rangeError;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.Uninitialized;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                         break;
                     }
@@ -1587,9 +1587,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
 
                     if (comfortTemp.bSichtbar == 1) // ist Komforttemperatur sichtbar? (strTemp[0])
-                        a_data[ni].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[ni].directoryFlags |= TDirectoryFlags.FlagVisible;
                     else
-                        a_data[ni].directoryFlags &= ~TDirectoryFlags.Visible;
+                        a_data[ni].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     ++ni;
 
                     // The row after each CO directory has a number as its name. The 9 checked
@@ -1601,20 +1601,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     {
                         //sichtbares Nacht-EROT ueberpruefen
                         if (comfortTemp.bSichtbar == 1)
-                            a_data[ni].parameterFlags |= TParameterFlags.Visible;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                         else
-                            a_data[ni].parameterFlags &= ~TParameterFlags.Visible;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                         RENVOTIXAnbindung.FBStruct FBStruct = comfortTemp.astFBs[nParameterAnzahl]; //Klasse Nachtraum
 
                         if (FBStruct.bSichtbar == 1)
                         {
                             //ist Nacht-EROT sichtbar? (strTemp[8 + b])
-                            a_data[ni].parameterFlags &= ~TParameterFlags.RangeError;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[ni].parameterFlags |= TParameterFlags.RangeError;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
                         }
 
                         // Skips the FB row and the row after it.
@@ -1627,11 +1627,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             while (a_data[ni].name != "FBPARAMETERENDE")
                             {
                                 if (comfortTemp.bSichtbar == 1)
-                                    a_data[ni].parameterFlags |= TParameterFlags.Visible;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.Visible;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                                a_data[ni++].parameterFlags |= TParameterFlags.RangeError;
+                                a_data[ni++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             ni++;
                         }
@@ -1640,17 +1640,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             for (nPAParameterAnzahl = 0; nPAParameterAnzahl < FBStruct.nFBParameterAnzahl; ++nPAParameterAnzahl)
                             {
                                 if (comfortTemp.bSichtbar == 1)
-                                    a_data[ni].parameterFlags |= TParameterFlags.Visible;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.Visible;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                                 if (FBStruct.aFBParameterSichtbar[nPAParameterAnzahl] == 1)
                                 {
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.RangeError;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
-                                    a_data[ni].parameterFlags |= TParameterFlags.RangeError;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
                                 }
                                 ni++;
 
@@ -1661,11 +1661,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             // reported as invalid.
                             if (nParameterAnzahl == 19 && FBStruct.nFBParameterAnzahl == 3 && nTemp == 9 && a_data[ni].name != "FBPARAMETERENDE")
                             {
-                                TParameterFlags undefiniert = TParameterFlags.Uninitialized | TParameterFlags.UndefinedValue | TParameterFlags.SoftwareRangeError;
+                                TParameterFlags undefiniert = TParameterFlags.FlagRangeError | TParameterFlags.FlagUpperLimit | TParameterFlags.FlagLowerLimit;
                                 for (int j = 0; j < 5; ++j)
                                 {
-                                    a_data[ni].parameterFlags |= TParameterFlags.RangeError;
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.Visible;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
                                     if ((a_data[ni].parameterFlags & undefiniert) != 0)
                                     {
                                         a_data[ni].Value = a_data[ni].defaultValue;
@@ -1699,16 +1699,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     PAStruct PAStruct = stSichtbarkeit.astPAs[nPAU]; //Klasse pau
 
                     if (PAStruct.bSichtbar == 1)
-                        a_data[ni].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[ni].directoryFlags |= TDirectoryFlags.FlagVisible;
                     else
-                        a_data[ni].directoryFlags &= ~TDirectoryFlags.Visible;
+                        a_data[ni].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     ++ni;
 
 
                     // A section whose second row is named 5 keeps its directory visible even when
                     // bSichtbar is 0.
                     if (Convert.ToInt32(a_data[ni].name) == 5)
-                        a_data[ni - 1].directoryFlags |= TDirectoryFlags.Visible;
+                        a_data[ni - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     ++ni;
 
 
@@ -1718,15 +1718,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         // Otherwise it gets a range error.
                         if ((PAStruct.bSichtbar == 1) && (PAStruct.aPAParameterSichtbar[nParameterAnzahl] == 1))
                         {
-                            a_data[ni].parameterFlags &= ~TParameterFlags.RangeError;
-                            a_data[ni].parameterFlags |= TParameterFlags.Visible;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
 
                         }
                         else
                         {
-                            a_data[ni].parameterFlags |= TParameterFlags.RangeError;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.Visible;
-                            TParameterFlags isbEtNotRange = TParameterFlags.SoftwareRangeError | TParameterFlags.UndefinedValue;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            TParameterFlags isbEtNotRange = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                             if (a_data[ni].name != "PAPARAMETERDUMMY")
                             {
@@ -1739,11 +1739,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 {
                                     if (nComm_item == aDoppelteSDCEintraegeMitAndererRange[k])
                                     {
-                                        a_data[ni].parameterFlags &= ~TParameterFlags.Visible;
-                                        if ((a_data[ni].parameterFlags & TParameterFlags.Uninitialized) == TParameterFlags.Uninitialized)
+                                        a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[ni].parameterFlags &= ~isbEtNotRange;
-                                            a_data[ni].parameterFlags &= ~TParameterFlags.Uninitialized;
+                                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[ni].Value = a_data[ni].defaultValue;
                                             if (double.Parse(a_data[ni].Value) < a_data[ni].minValue)
                                                 a_data[ni].doubleValue = a_data[ni].minValue;
@@ -1776,9 +1776,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                 while (!((a_data[ni]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE")))
                     ++ni;
                 if (pbSichtbar[mi] == 1)
-                    a_data[ni].directoryFlags |= TDirectoryFlags.Visible;
+                    a_data[ni].directoryFlags |= TDirectoryFlags.FlagVisible;
                 else
-                    a_data[ni].directoryFlags &= ~TDirectoryFlags.Visible;
+                    a_data[ni].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 ++ni;
             }
             #endregion Verriegeln Zeitprogramme
@@ -1793,9 +1793,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             for (int mi = 0; mi < Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems; ++mi)
             {
                 if (pbHandbetrieb[mi] == 1)
-                    a_data[ni].parameterFlags |= TParameterFlags.Visible;
+                    a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                 else
-                    a_data[ni].parameterFlags &= ~TParameterFlags.Visible;
+                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
                 ++ni;
             }
 
@@ -1838,10 +1838,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                     for (int i = 0; i < 4; ++i)
                     {
-                        a_data[(ni + 12) + i].parameterFlags |= TParameterFlags.RangeError;
-                        a_data[(ni + 12) + i].parameterFlags &= ~TParameterFlags.Visible;
-                        a_data[(ni + 12) + 4 + i].parameterFlags |= TParameterFlags.RangeError;
-                        a_data[(ni + 12) + 4 + i].parameterFlags &= ~TParameterFlags.Visible;
+                        a_data[(ni + 12) + i].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[(ni + 12) + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                        a_data[(ni + 12) + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                        a_data[(ni + 12) + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                     }
 
                     //wenn Indizes der Planungsart falsch, dann auch alle Zeiten durchwühlen wg Parameteranzeige
@@ -1849,10 +1849,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     {
                         for (int i = 0; i < 4; ++i)
                         {
-                            a_data[(ni + 12) + i].parameterFlags |= TParameterFlags.RangeError;
-                            a_data[(ni + 12) + i].parameterFlags &= ~TParameterFlags.Visible;
-                            a_data[(ni + 12) + 4 + i].parameterFlags |= TParameterFlags.RangeError;
-                            a_data[(ni + 12) + 4 + i].parameterFlags &= ~TParameterFlags.Visible;
+                            a_data[(ni + 12) + i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[(ni + 12) + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            a_data[(ni + 12) + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[(ni + 12) + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                     }
                     if (boPlanungsdaten && boMinutenLuft && nIndizesLuft == 0)
@@ -1860,10 +1860,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         for (int i = 0; i < 4; ++i)
                         {
                             a_data[(ni + 12) + i].parameterFlags = a_data[(ni + 8) + i].parameterFlags;
-                            a_data[(ni + 8) + i].parameterFlags |= TParameterFlags.RangeError;
-                            a_data[(ni + 8) + i].parameterFlags &= ~TParameterFlags.Visible;
-                            a_data[(ni + 12) + 4 + i].parameterFlags |= TParameterFlags.RangeError;
-                            a_data[(ni + 12) + 4 + i].parameterFlags &= ~TParameterFlags.Visible;
+                            a_data[(ni + 8) + i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[(ni + 8) + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            a_data[(ni + 12) + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[(ni + 12) + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                     }
                     if (boPlanungsdaten && boZeitstart && nIndexRaumPowermeterAnwesend == 0)
@@ -1871,10 +1871,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         for (int i = 0; i < 4; ++i)
                         {
                             a_data[(ni + 12) + 4 + i].parameterFlags = a_data[(ni + 8) + i].parameterFlags;
-                            a_data[(ni + 8) + i].parameterFlags |= TParameterFlags.RangeError;
-                            a_data[(ni + 8) + i].parameterFlags &= ~TParameterFlags.Visible;
-                            a_data[(ni + 12) + i].parameterFlags |= TParameterFlags.RangeError;
-                            a_data[(ni + 12) + i].parameterFlags &= ~TParameterFlags.Visible;
+                            a_data[(ni + 8) + i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[(ni + 8) + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            a_data[(ni + 12) + i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[(ni + 12) + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                     }
                     break;
@@ -1903,7 +1903,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             if (myDatabase.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
                 var action = (myDatabase.getAdditionalValue("OperatingMode") as TV4Interfaces.IOperatingMode).getAction();
-                if (action == TV4Interfaces.TTV4Action.ACTION_CONVERT_RENVOTIX_TO_SDC)
+                if (action == TV4Interfaces.TTV4Action.Convert)
                     convertParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
             else
@@ -1940,7 +1940,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             SdcMemoryModuleKT.DB_ENTRY dbEntry;
                             if (commItem != -1)
                             {
-                                dbEntry = Trovis5573_1_TV4.Utility.GetXMLData(commItem, dbSPPTabelle);
+                                dbEntry = Trovis5578_2_TV4.Utility.GetXMLData(commItem, dbSPPTabelle);
                             }
                             else
                             {
@@ -1959,15 +1959,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                             if (dbEntry.strSubType != "")
                             {
-                                if (nDatentyp == (int)SdcMemoryModuleKT.DataType.CharsetType || nDatentyp == (int)SdcMemoryModuleKT.DataType.StringType)
+                                if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ByteArray || nDatentyp == (int)SdcMemoryModuleKT.DataType.Text)
                                 {
                                     size = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ProTypeSensType)
+                                else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nBitAdress = int.Parse(dbEntry.strSubType);
                                 }
-                                else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.NothWithFrostType)
+                                else if (nDatentyp == (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     int pos = dbEntry.strSubType.IndexOf(',');
                                     nPlanungsStatusAdress = int.Parse(dbEntry.strSubType.Substring(pos + 1));
@@ -1984,17 +1984,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                             int schalt = 0;
                             switch (nDatentyp)
                             {                                
-                                case (int)SdcMemoryModuleKT.DataType.CharType:
-                                case (int)SdcMemoryModuleKT.DataType.UnknownType:                                    
+                                case (int)SdcMemoryModuleKT.DataType.Byte:
+                                case (int)SdcMemoryModuleKT.DataType.ByteNoOffset:                                    
                                     // neu 03.12.2021 Zusatzcode für Konvertierung von alter .RENVOTIX
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)Regler.aDatentraegerabbild[dbEntry.nPos]).ToString();
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.NorminteilType:
+                                case (int)SdcMemoryModuleKT.DataType.BitsInByte:
                                     schalt = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nMinutenBit) >> nBit;
 
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)schalt).ToString();
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.NothWithFrostType:
+                                case (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         int wert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nMinutenBit) >> nBit;
                                         if ((BitConverter.ToInt16(Regler.aDatentraegerabbild, nPlanungsStatusAdress) & nMinutenBit) >> nBit == 0)
@@ -2010,7 +2010,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)schalt).ToString();
                                         break;
                                     }
-                                case (int)SdcMemoryModuleKT.DataType.ProTypeSensType:
+                                case (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitAdress == 1)
                                     {
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)(Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127)).ToString();
@@ -2021,36 +2021,36 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)((uint)Regler.aDatentraegerabbild[dbEntry.nPos] & 128U)).ToString();
                                     }
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.WordType:
-                                case (int)SdcMemoryModuleKT.DataType.CRC16Type:
+                                case (int)SdcMemoryModuleKT.DataType.Int16Intel:
+                                case (int)SdcMemoryModuleKT.DataType.Int16IntelMDBReg:
                                     Int32 nZahl2 = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
 
                                     // neu 03.12.2021 Zusatzcode für Konvertierung von alter .RENVOTIX
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nZahl2.ToString();
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.C20_80TextType:
+                                case (int)SdcMemoryModuleKT.DataType.ByteTemp:
                                     int nZahl = Regler.aDatentraegerabbild[dbEntry.nPos];
                                     // Same read mapping as in ParameterWerteAuslesen, so defaults
                                     // and current values decode alike.
                                     int nZahl4 = 0 > nZahl || nZahl > 234 ? nZahl - 285 : nZahl - 30;
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nZahl4.ToString();
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.DIV2Type:
+                                case (int)SdcMemoryModuleKT.DataType.ByteRoomRef:
                                     double nZahl3 = (double)Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nZahl3.ToString();
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.VacationDateType:
+                                case (int)SdcMemoryModuleKT.DataType.DayOfYear:
                                     int nValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     string strDate = "";
                                     SetDayOfYear((nValue >> 8) & 0xff, nValue & 0xff, ref strDate);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = strDate;
                                     break;
 
-                                case (int)SdcMemoryModuleKT.DataType.StringType:
+                                case (int)SdcMemoryModuleKT.DataType.Text:
                                     string charString = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, size).Trim('\0');
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = charString;
                                     break;
-                                case (int)SdcMemoryModuleKT.DataType.CharsetType:
+                                case (int)SdcMemoryModuleKT.DataType.ByteArray:
                                     StringBuilder strHex1 = new StringBuilder(size * 2);
                                     for (int k = 0; k < size; ++k)
                                     {

@@ -10,7 +10,7 @@ using IXRIRIO.CoreDatabaseLogic;
 using System.Runtime.InteropServices;
 using IXRIRIO.Trovis5573_1_TV4;
 using IXRIRIO.TV4Interfaces;
-using ParameterEntry = IXRIRIO.Trovis5573_1_TV4.CMain.ParameterEntry;
+using ParameterEntry = TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry;
 
 namespace IXRIRIO.RENVOTIXAnbindung_250
 {
@@ -356,7 +356,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             //Wenn diese Anweisungen abgearbeitet wird, dann ist das auf jeden Fall ein Update nach einem Versionswechsel /Treiberupdate:
             IDictionary<int, IBaseParameter> parameters = (bd).versionTableInternal.currentParameterTable.parameters;
             TTV4Action currAction = ((bd).getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-            if (parameters != null && currAction == TTV4Action.uploadparameter)
+            if (parameters != null && currAction == TTV4Action.Convert)
             {
                 // Only during an upload: items without a communication item can take an SDC
                 // address from the "convertParameters" table stored in the AppDomain.
@@ -405,15 +405,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             if (nEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.CONTROLLER_TYPE_CHAR_ARRAY || nDatentyp == DataType.CONTROLLER_TYPE_STRING)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     nBobbleLen = int.Parse(nEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.CONTROLLER_TYPE_BIT_INFO_7)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nBa_bits = int.Parse(nEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.CONTROLLER_TYPE_IO_PROPERTY)  // Testbetrieb
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)  // Testbetrieb
                                 {
                                     // The subtype is "bit,secondAddress"; the bit number comes
                                     // before the comma and the byte offset of the second flag word
@@ -435,17 +435,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             int value = 0;
                             switch (nDatentyp)
                             {
-                                case DataType.CONTROLLER_TYPE_INT8:
-                                case DataType.CONTROLLER_TYPE_UINT8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     a_data[i].Value = Regler.aDatentraegerabbild[nEntry.nPos].ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_CH_STATUS_BEHAVIOUR:
+                                case DataType.BitsInByte:
 
                                     value = BitConverter.ToInt16(Regler.aDatentraegerabbild, nEntry.nPos) & nMask;
                                     value >>= nBit;
                                     a_data[i].Value = value.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_IO_PROPERTY:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     value = 0;
 
                                     int nHelpInt2 = BitConverter.ToInt16(Regler.aDatentraegerabbild, nEntry.nPos) & nMask;
@@ -468,7 +468,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     a_data[i].Value = value.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_BIT_INFO_7:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     // A subtype of 1 means the low 7 bits; any other value means
                                     // the top bit, which is returned as 0 or 128 rather than 0 or
                                     // 1.
@@ -477,12 +477,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     else
                                         a_data[i].Value = ((Regler.aDatentraegerabbild[nEntry.nPos]) & 0x80).ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_INT16:
-                                case DataType.CONTROLLER_TYPE_UINT16:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nHelpInt = (BitConverter.ToUInt16(Regler.aDatentraegerabbild, nEntry.nPos));
                                     a_data[i].Value = nHelpInt.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_TEMPERATUR:
+                                case DataType.ByteTemp:
                                     nHelpInt = (int)Regler.aDatentraegerabbild[nEntry.nPos];
                                     // Temperature byte decoding: raw 0..234 maps to -30..204 by
                                     // subtracting 30; raw 235..255 maps to -50..-30 by subtracting
@@ -492,21 +492,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     a_data[i].Value = nHelpInt.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_FLOAT_05:
+                                case DataType.ByteRoomRef:
                                     lfParVal = ((double)Regler.aDatentraegerabbild[nEntry.nPos]) / 2;
                                     a_data[i].Value = lfParVal.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_DATE:
+                                case DataType.DayOfYear:
                                     nHelpInt = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, nEntry.nPos));
                                     string strDatex = "";
                                     SetDayOfYear((nHelpInt >> 8) & 0xFF, nHelpInt & 0xFF, ref strDatex);
                                     a_data[i].Value = strDatex;
                                     break;
-                                case DataType.CONTROLLER_TYPE_STRING:
+                                case DataType.Text:
                                     string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nBobbleLen).Trim('\0');
                                     a_data[i].Value = strPar;
                                     break;
-                                case DataType.CONTROLLER_TYPE_CHAR_ARRAY:  //VISIBLE_MEMORY
+                                case DataType.ByteArray:  //VISIBLE_MEMORY
                                     char[] aString = new char[nBobbleLen * 2];
                                     for (int j = 0; j < nBobbleLen; j++)
                                     {
@@ -572,15 +572,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                         if (nEntry.strSubType != "")
                         {
-                            if (nDatentyp == DataType.CONTROLLER_TYPE_CHAR_ARRAY || nDatentyp == DataType.CONTROLLER_TYPE_STRING)
+                            if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                             {
                                 nBobbleLen = int.Parse(nEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.CONTROLLER_TYPE_BIT_INFO_7)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nSubType = int.Parse(nEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.CONTROLLER_TYPE_IO_PROPERTY)  // Testbetrieb
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)  // Testbetrieb
                             {
                                 n2BitAdress = nEntry.strSubType.IndexOf(',');
                                 n2BitAdressForSpecialParams = int.Parse(nEntry.strSubType.Substring(n2BitAdress + 1));
@@ -599,7 +599,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         //Multiorganisationsinstanzierungen bei Multiorganregler beachten
 
 
-                       if((a_data[i].parameterFlags & TParameterFlags.PhysicalDevice) == TParameterFlags.PhysicalDevice ||(a_data[i].parameterFlags & TParameterFlags.Invisible) == TParameterFlags.Invisible)
+                       if((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide ||(a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                         { 
                             
                             // For parameters that are hidden or not device-visible and whose SDC
@@ -649,7 +649,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                                 if (Array.Exists(aDoppelteSDCEintraegeOhneAndererRange, x=>x==nCommunicationItem) )
                                                 {
                                                   
-                                                    if ((a_data[ editedDoubleMultiorgSDCAdresses[k,1] ].parameterFlags & TParameterFlags.Invisible)  != TParameterFlags.Invisible)
+                                                    if ((a_data[ editedDoubleMultiorgSDCAdresses[k,1] ].parameterFlags & TParameterFlags.FlagVisible)  != TParameterFlags.FlagVisible)
                                                     {
                                                         a_data[editedDoubleMultiorgSDCAdresses[k,1]].Value = a_data[i].Value;
                                                     }
@@ -681,7 +681,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     if(nonEqualValues.Count() > 0)         
                                     {
-                                        var visible = nonEqualValues.Where(s=> ( s.parameterFlags & ~TParameterFlags.PhysicalDevice) != 0);
+                                        var visible = nonEqualValues.Where(s=> ( s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
                                         var visibleCount = visible.Count();
                                         try
                                         {
@@ -699,8 +699,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                         switch (nDatentyp)
                         {
-                            case DataType.CONTROLLER_TYPE_INT8:
-                            case DataType.CONTROLLER_TYPE_UINT8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 try
                                 {
                                     bytVal = Convert.ToByte(paramToBeCopied.intValue);
@@ -718,7 +718,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     // and throw again; that exception is not caught here and skips
                                     // the parameter through the outer catch. In every other
                                     // overflow case bytVal is still 0, so 0 is written.
-                                    if(currAction == TTV4Action.downloadparameter && paramToBeCopied.id == 6 && (paramToBeCopied.intValue) > 0xFF)
+                                    if(currAction == TTV4Action.LoadFile && paramToBeCopied.id == 6 && (paramToBeCopied.intValue) > 0xFF)
                                     {
                                         int high = 0;
                                         if (paramToBeCopied.intValue >= 4096)
@@ -744,7 +744,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 }
 
                                 break;
-                            case DataType.CONTROLLER_TYPE_CH_STATUS_BEHAVIOUR:
+                            case DataType.BitsInByte:
                                 // Bits above 7 are in the second byte of a little-endian 16-bit
                                 // word, so both bytes are read, changed and written back.
                                 if (nBit > 7)
@@ -765,7 +765,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Regler.aDatentraegerabbild[nEntry.nPos] |= (byte)(bytVal << nBit);
                                 }
                                 break;
-                            case DataType.CONTROLLER_TYPE_IO_PROPERTY:
+                            case DataType.ErrMsgCodeFrom2Reg:
 
                                 int nRelHelpBit1 = 0; int nRelHelpBit2 = 0;
 
@@ -812,7 +812,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Regler.aDatentraegerabbild[n2BitAdressForSpecialParams] |= (byte)(nRelHelpBit2 << nBit);
                                 }
                                 break;
-                            case DataType.CONTROLLER_TYPE_BIT_INFO_7:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 // The other half of the byte is kept. The value is OR-ed in
                                 // unshifted, so for the top-bit case it has to be 0 or 128.
                                 if (nSubType == 1)
@@ -826,12 +826,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Regler.aDatentraegerabbild[nEntry.nPos] |= Convert.ToByte(paramToBeCopied.intValue);
                                 }
                                 break;
-                            case DataType.CONTROLLER_TYPE_INT16:
-                            case DataType.CONTROLLER_TYPE_UINT16:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nBa_bits = Convert.ToUInt16(paramToBeCopied.intValue);
                                 Array.Copy(BitConverter.GetBytes(nBa_bits), 0, Regler.aDatentraegerabbild, nEntry.nPos, 2);
                                 break;
-                            case DataType.CONTROLLER_TYPE_TEMPERATUR:
+                            case DataType.ByteTemp:
                                 int nHelp2 = Convert.ToInt16(paramToBeCopied.intValue);
                                 // Inverse of the temperature decoding: -30..204 is stored as
                                 // value+30, anything else as value+285. Example: 20 gives 50, -35
@@ -841,16 +841,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 nBa_bits = nHelp2 >= -30 && nHelp2 <= 204 ? nHelp2 + 30 : nHelp2 + 285;
                                 Regler.aDatentraegerabbild[nEntry.nPos] = Convert.ToByte(nBa_bits);
                                 break;
-                            case DataType.CONTROLLER_TYPE_FLOAT_05:
+                            case DataType.ByteRoomRef:
                                 nBa_bits = (int)(paramToBeCopied.doubleValue * 2);
                                 Regler.aDatentraegerabbild[nEntry.nPos] = Convert.ToByte(nBa_bits);
                                 break;
-                            case DataType.CONTROLLER_TYPE_DATE:
+                            case DataType.DayOfYear:
                                 nBa_bits = GetDate(paramToBeCopied.Value);
 
                                 Array.Copy(BitConverter.GetBytes(nBa_bits), 0, Regler.aDatentraegerabbild, nEntry.nPos, 2);
                                 break;
-                            case DataType.CONTROLLER_TYPE_STRING:
+                            case DataType.Text:
                                 byte[] aString = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                 // Stored ASCII is padded with zero bytes to the fixed length;
                                 // longer text is cut off. The reader removes the zero bytes again.
@@ -859,7 +859,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Regler.aDatentraegerabbild[nEntry.nPos + j] = (j < aString.Length) ? aString[j] : (byte)0;
                                 }
                                 break;
-                            case DataType.CONTROLLER_TYPE_CHAR_ARRAY:  //VISIBLE_MEMORY
+                            case DataType.ByteArray:  //VISIBLE_MEMORY
                                 int nCurrValueLen = paramToBeCopied.Value.Length;
                                 string strValue = paramToBeCopied.Value;
                                 // Hex strings that are too short are padded on the right with '0'
@@ -1081,8 +1081,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             byte bytVal = 0;
             switch (nDatentyp)
             {
-                case DataType.CONTROLLER_TYPE_INT8:
-                case DataType.CONTROLLER_TYPE_UINT8:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // A decimal string that contains a hex letter is read as hex. A pure-digit hex
                     // string such as "10" is still read as decimal 10.
                     if (sValue.IndexOfAny("abcdefABCDEF".ToCharArray()) != -1)
@@ -1095,7 +1095,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = bytVal;
                     break;
-                case DataType.CONTROLLER_TYPE_CH_STATUS_BEHAVIOUR:
+                case DataType.BitsInByte:
                     int nBit = int.Parse(dbEntry.strSubType);
                     int nMask = 0x01 << nBit;
                     if (nBit > 7)
@@ -1116,7 +1116,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         Regler.aDatentraegerabbild[dbEntry.nPos] |= (byte)(bytVal << nBit);
                     }
                     break;
-                case DataType.CONTROLLER_TYPE_BIT_INFO_7:
+                case DataType.ByteWMZ1ModeOrTariff:
 
                     // For the BIT_INFO_7 type in old files, only ids 832 (low 7 bits) and 856 (top
                     // bit) are written; any other id leaves the byte unchanged.
@@ -1132,25 +1132,25 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         Regler.aDatentraegerabbild[dbEntry.nPos] |= Convert.ToByte(sValue);
                     }
                     break;
-                case DataType.CONTROLLER_TYPE_INT16:
-                case DataType.CONTROLLER_TYPE_UINT16:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     int nHelp = Convert.ToUInt16(sValue);
                     Array.Copy(BitConverter.GetBytes(nHelp), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.CONTROLLER_TYPE_TEMPERATUR:
+                case DataType.ByteTemp:
                     int nHelp2 = Convert.ToInt16(sValue);
                     nHelp = nHelp2 >= -30 && nHelp2 <= 204 ? nHelp2 + 30 : nHelp2 + 285;
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nHelp);
                     break;
-                case DataType.CONTROLLER_TYPE_FLOAT_05:
+                case DataType.ByteRoomRef:
                     nHelp = (int)(Convert.ToDouble(sValue) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nHelp);
                     break;
-                case DataType.CONTROLLER_TYPE_DATE:
+                case DataType.DayOfYear:
                     nHelp = GetDate(sValue);
                     Array.Copy(BitConverter.GetBytes(nHelp), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.CONTROLLER_TYPE_STRING:
+                case DataType.Text:
                     int nLen = int.Parse(dbEntry.strSubType);
                     byte[] aString = System.Text.Encoding.ASCII.GetBytes(sValue);
                     for (int i = 0; i < nLen; i++)
@@ -1158,7 +1158,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < aString.Length) ? aString[i] : (byte)0;
                     }
                     break;
-                case DataType.CONTROLLER_TYPE_CHAR_ARRAY:
+                case DataType.ByteArray:
                     int nBobbleLen = int.Parse(dbEntry.strSubType);
                     int nCurrValueLen = sValue.Length;
                     string strValue = sValue;
@@ -1202,15 +1202,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                     if (nEntry.strSubType != "")
                     {
-                        if (nDatentyp == DataType.CONTROLLER_TYPE_CHAR_ARRAY || nDatentyp == DataType.CONTROLLER_TYPE_STRING)
+                        if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                         {
                             nBobbleLen = int.Parse(nEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.CONTROLLER_TYPE_BIT_INFO_7)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nSubType = int.Parse(nEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.CONTROLLER_TYPE_IO_PROPERTY)  // Testbetrieb
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)  // Testbetrieb
                         {
                             n2BitAdress = nEntry.strSubType.IndexOf(',');
                             n2BitAdressForSpecialParams = int.Parse(nEntry.strSubType.Substring(n2BitAdress + 1));
@@ -1229,12 +1229,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.CONTROLLER_TYPE_INT8:
-                            case DataType.CONTROLLER_TYPE_UINT8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 bytVal = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[nEntry.nPos] = bytVal;
                                 break;
-                            case DataType.CONTROLLER_TYPE_CH_STATUS_BEHAVIOUR:
+                            case DataType.BitsInByte:
                                 if (nBit > 7)
                                 {
                                     int nRelHelp = 0;
@@ -1253,7 +1253,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Regler.aDatentraegerabbild[nEntry.nPos] |= (byte)(bytVal << nBit);
                                 }
                                 break;
-                            case DataType.CONTROLLER_TYPE_IO_PROPERTY:
+                            case DataType.ErrMsgCodeFrom2Reg:
 
                                 int nRelHelpBit1 = 0; int nRelHelpBit2 = 0;
 
@@ -1297,7 +1297,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Regler.aDatentraegerabbild[n2BitAdressForSpecialParams] |= (byte)(nRelHelpBit2 << nBit);
                                 }
                                 break;
-                            case DataType.CONTROLLER_TYPE_BIT_INFO_7:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nSubType == 1)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos] &= 0x80;
@@ -1309,32 +1309,32 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     Regler.aDatentraegerabbild[nEntry.nPos] |= Convert.ToByte(a_data.intValue);
                                 }
                                 break;
-                            case DataType.CONTROLLER_TYPE_INT16:
-                            case DataType.CONTROLLER_TYPE_UINT16:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nBa_bits = Convert.ToUInt16(a_data.intValue);
                                 Array.Copy(BitConverter.GetBytes(nBa_bits), 0, Regler.aDatentraegerabbild, nEntry.nPos, 2);
                                 break;
-                            case DataType.CONTROLLER_TYPE_TEMPERATUR:
+                            case DataType.ByteTemp:
                                 int nHelp2 = Convert.ToInt16(a_data.intValue);
                                 nBa_bits = nHelp2 >= -30 && nHelp2 <= 204 ? nHelp2 + 30 : nHelp2 + 285;
                                 Regler.aDatentraegerabbild[nEntry.nPos] = Convert.ToByte(nBa_bits);
                                 break;
-                            case DataType.CONTROLLER_TYPE_FLOAT_05:
+                            case DataType.ByteRoomRef:
                                 nBa_bits = (int)(a_data.doubleValue * 2);
                                 Regler.aDatentraegerabbild[nEntry.nPos] = Convert.ToByte(nBa_bits);
                                 break;
-                            case DataType.CONTROLLER_TYPE_DATE:
+                            case DataType.DayOfYear:
                                 nBa_bits = GetDate(a_data.Value);
                                 Array.Copy(BitConverter.GetBytes(nBa_bits), 0, Regler.aDatentraegerabbild, nEntry.nPos, 2);
                                 break;
-                            case DataType.CONTROLLER_TYPE_STRING:
+                            case DataType.Text:
                                 byte[] aString = System.Text.Encoding.ASCII.GetBytes(((ITreeItem)a_data).Value);
                                 for (int i = 0; i < nBobbleLen; i++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + i] = (i < aString.Length) ? aString[i] : (byte)0;
                                 }
                                 break;
-                            case DataType.CONTROLLER_TYPE_CHAR_ARRAY:
+                            case DataType.ByteArray:
                                 int nCurrValueLen = ((ITreeItem)a_data).Value.Length;
                                 string strValue = ((ITreeItem)a_data).Value;
                                 for (int i = nCurrValueLen; i < nBobbleLen * 2; i++)
@@ -1438,9 +1438,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // for visible items and PhysicalDevice marks items hidden by the controller;
                     // the checks in the copy methods rely on this reading.
                     if (stCO.bSichtbar == 1)
-                        a_data[nIndex].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.Invisible;
+                        a_data[nIndex].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
                     else
-                        a_data[nIndex].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.Invisible;
+                        a_data[nIndex].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
 
 
                     // x-tra-Behandlung jedes CO
@@ -1454,16 +1454,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     for (nGruppenStart = 0; nGruppenStart < stCO.nFBAnzahl; nGruppenStart++)
                     {
                         if (stCO.bSichtbar == 1)
-                            a_data[nIndex].parameterFlags |= TParameterFlags.Invisible;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         else
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.Invisible;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                         FBStruct stFB = stCO.astFBs[nGruppenStart];
 
                         if (stFB.bSichtbar == 1)
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.PhysicalDevice;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                         else
-                            a_data[nIndex].parameterFlags |= TParameterFlags.PhysicalDevice;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
 
 
 
@@ -1477,11 +1477,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 // geht nur mit Reglereditierbarkeit
                                 if (stCO.bSichtbar == 1)
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.Invisible;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.Invisible;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                                a_data[nIndex++].parameterFlags |= TParameterFlags.PhysicalDevice;
+                                a_data[nIndex++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             nIndex++;   // Endmarker FB übergehen (FBPARAMETERENDE)
                         }
@@ -1493,15 +1493,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
 
                                 if (stCO.bSichtbar == 1)
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.Invisible;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.Invisible;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
 
                                 if (stFB.aFBParameterSichtbar[nFBParametersSeen] == 1)
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.PhysicalDevice;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
                                 else
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.PhysicalDevice;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
 
                                 nIndex++;
                             }
@@ -1513,13 +1513,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 for (int k = 0; k < 5; k++)
                                 {
-                                    a_data[nIndex].parameterFlags |= TParameterFlags.PhysicalDevice;
-                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.Invisible;
+                                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                                    if ((a_data[nIndex].parameterFlags & (TParameterFlags.ReadOnly | TParameterFlags.Disable | TParameterFlags.RangeError)) != 0)
+                                    if ((a_data[nIndex].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         a_data[nIndex].Value = a_data[nIndex].defaultValue;
-                                        a_data[nIndex].parameterFlags &= ~(TParameterFlags.ReadOnly | TParameterFlags.Disable | TParameterFlags.RangeError);
+                                        a_data[nIndex].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                     }
                                     nIndex++;
                                 }
@@ -1544,16 +1544,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 {
                     PAStruct stPA = oldstruct.astPAs[i];
                     if (stPA.bSichtbar == 1)
-                        a_data[nIndex].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.Invisible;
+                        a_data[nIndex].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
                     else
-                        a_data[nIndex].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.Invisible;
+                        a_data[nIndex].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
 
                     nIndex++;	// Name des PA übergehen
 
                     // A PA whose number is 5 is always marked Invisible, whatever its struct flag
                     // says.
                     if (Convert.ToInt32(a_data[nIndex].name) == 5)
-                        a_data[nIndex - 1].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.Invisible;
+                        a_data[nIndex - 1].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
                     nIndex++;									// Startmarker PA Tabelle übergehen
 
                     //	jeden Parameter der sichtbaren PAs auf sichtbar stellen
@@ -1562,14 +1562,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     {
                         if (stPA.bSichtbar == 1 && stPA.aPAParameterSichtbar[j] == 1)
                         {
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.PhysicalDevice;
-                            a_data[nIndex].parameterFlags |= TParameterFlags.Invisible;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[nIndex].parameterFlags |= TParameterFlags.PhysicalDevice;
-                            a_data[nIndex].parameterFlags &= ~TParameterFlags.Invisible;
-                            TParameterFlags mask = TParameterFlags.Disable | TParameterFlags.RangeError;
+                            a_data[nIndex].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            TParameterFlags mask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             //Besondere Behandlung für nicht sichtbare Params, wenn sie editierbar sind:
                             if (a_data[nIndex].name != "PAPARAMETERDUMMY")
                             {
@@ -1584,14 +1584,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     if(nCommunicationItem == aDoppelteSDCEintraegeMitAndererRange[k] )
                                     {
                                         //Falls PA editierbar ist, doppelte Paramater aber unsichtbar sind
-                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.Invisible;    
-                                        if (((a_data[nIndex].parameterFlags & TParameterFlags.ReadOnly)) == TParameterFlags.ReadOnly)
+                                        a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;    
+                                        if (((a_data[nIndex].parameterFlags & TParameterFlags.FlagRangeError)) == TParameterFlags.FlagRangeError)
                                         {
                                             //!!!!!!!!!!!!!!!!!!!!! riskant
                                             a_data[nIndex].parameterFlags &= ~(mask);
 
 
-                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.ReadOnly;
+                                            a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagRangeError;
 
                                             a_data[nIndex].Value = a_data[nIndex].defaultValue;
 
@@ -1630,9 +1630,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 while (!(((ITreeItem)a_data[nIndex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))) nIndex++;
 
                 if (visible[i] == 1)
-                    a_data[nIndex].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.Invisible;
+                    a_data[nIndex].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
                 else
-                    a_data[nIndex].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.Invisible;
+                    a_data[nIndex].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
                 nIndex++;
             }
             //////////
@@ -1648,9 +1648,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             for (i = 0; i < (Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems - 1); i++)
             {
                 if (aCOParameterVisible[i] == 1)
-                    a_data[nIndex].parameterFlags |= TParameterFlags.Invisible;
+                    a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                 else
-                    a_data[nIndex].parameterFlags &= ~TParameterFlags.Invisible;
+                    a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
                 nIndex++;
             }
 
@@ -1701,20 +1701,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             // copies the flags of block +8 into one of them.
             for (i = 0; i < 4; i++)
             {
-                a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.PhysicalDevice;
-                a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.Invisible;
-                a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.PhysicalDevice;
-                a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.Invisible;
+                a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
             if (boUnitID && boCSU && nComboToken == 0)
             {
                 for (i = 0; i < 4; i++)
                 {
-                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.PhysicalDevice;
-                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.Invisible;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.PhysicalDevice;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.Invisible;
+                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1723,10 +1723,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 for (i = 0; i < 4; i++)
                 {
                     a_data[nIndex + 12 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.PhysicalDevice;
-                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.Invisible;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.PhysicalDevice;
-                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.Invisible;
+                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + 4 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1735,10 +1735,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 for (i = 0; i < 4; i++)
                 {
                     a_data[nIndex + 12 + 4 + i].parameterFlags = a_data[nIndex + 8 + i].parameterFlags;
-                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.PhysicalDevice;
-                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.Invisible;
-                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.PhysicalDevice;
-                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.Invisible;
+                    a_data[nIndex + 8 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 8 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[nIndex + 12 + i].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[nIndex + 12 + i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
         }
@@ -1750,7 +1750,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         static private void ErrorFlagsFBParameterUeberpruefen(ref IList<ITreeItem> a_data, int ni)
         {
             int nCommunicationItem = 0;
-            TParameterFlags fbOffset = TParameterFlags.Disable | TParameterFlags.RangeError;
+            TParameterFlags fbOffset = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
             try
             {
                 nCommunicationItem = int.Parse(a_data[ni].communicationItem);
@@ -1759,10 +1759,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 {
                     if (nCommunicationItem == aSDCEintraegeFBParameterOhneRangeError[k])
                     {
-                        if (((int)((a_data[ni].parameterFlags & TParameterFlags.ReadOnly))) == 1)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~(fbOffset);
-                            a_data[ni].parameterFlags &= ~TParameterFlags.ReadOnly;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
 
                         }
                     }
@@ -1796,7 +1796,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             {
                 //Offlinemodus
                 TTV4Action currAction = ((bd).getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-                if (currAction == TTV4Action.convertparameter)
+                if (currAction == TTV4Action.Convert)
                 {
                     conversionTable = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1854,15 +1854,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             if (nEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.CONTROLLER_TYPE_CHAR_ARRAY || nDatentyp == DataType.CONTROLLER_TYPE_STRING)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
                                     nBobbleLen = int.Parse(nEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.CONTROLLER_TYPE_BIT_INFO_7)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nSubType = int.Parse(nEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.CONTROLLER_TYPE_IO_PROPERTY)  // Testbetrieb
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)  // Testbetrieb
                                 {
                                     n2BitAdress = nEntry.strSubType.IndexOf(',');
                                     n2BitAdressForSpecialParams = int.Parse(nEntry.strSubType.Substring(n2BitAdress + 1));
@@ -1879,18 +1879,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             int value = 0;
                             switch (nDatentyp)
                             {
-                                case DataType.CONTROLLER_TYPE_INT8:
-                                case DataType.CONTROLLER_TYPE_UINT8:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = Regler.aDatentraegerabbild[nEntry.nPos].ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_CH_STATUS_BEHAVIOUR:
+                                case DataType.BitsInByte:
 
                                     value = BitConverter.ToInt16(Regler.aDatentraegerabbild, nEntry.nPos) & nMask;
                                     value >>= nBit;
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = value.ToString();
 
                                     break;
-                                case DataType.CONTROLLER_TYPE_IO_PROPERTY:
+                                case DataType.ErrMsgCodeFrom2Reg:
 
                                     value = 0;
 
@@ -1908,38 +1908,38 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = value.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_BIT_INFO_7:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (nSubType == 1)
                                         dcDefaults[((a_data[i] as IBaseParameter)).id] = ((Regler.aDatentraegerabbild[nEntry.nPos]) & 0x7F).ToString();
                                     else
                                         dcDefaults[((a_data[i] as IBaseParameter)).id] = ((Regler.aDatentraegerabbild[nEntry.nPos]) & 0x80).ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_INT16:
-                                case DataType.CONTROLLER_TYPE_UINT16:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     nHelpInt = (BitConverter.ToUInt16(Regler.aDatentraegerabbild, nEntry.nPos));
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = nHelpInt.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_TEMPERATUR:
+                                case DataType.ByteTemp:
                                     nHelpInt = (int)Regler.aDatentraegerabbild[nEntry.nPos];
                                     nHelpInt = nHelpInt >= 0 && nHelpInt <= 234 ? nHelpInt - 30 : nHelpInt - 285;
 
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = nHelpInt.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_FLOAT_05:
+                                case DataType.ByteRoomRef:
                                     lfParVal = ((double)Regler.aDatentraegerabbild[nEntry.nPos]) / 2;
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = lfParVal.ToString();
                                     break;
-                                case DataType.CONTROLLER_TYPE_DATE:
+                                case DataType.DayOfYear:
                                     nHelpInt = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, nEntry.nPos));
                                     string strDatex = "";
                                     SetDayOfYear((nHelpInt >> 8) & 0xFF, nHelpInt & 0xFF, ref strDatex);
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = strDatex;
                                     break;
-                                case DataType.CONTROLLER_TYPE_STRING:
+                                case DataType.Text:
                                     string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nBobbleLen).Trim('\0');
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = strPar;
                                     break;
-                                case DataType.CONTROLLER_TYPE_CHAR_ARRAY:  //VISIBLE_MEMORY
+                                case DataType.ByteArray:  //VISIBLE_MEMORY
                                     char[] aString = new char[nBobbleLen * 2];
                                     for (int j = 0; j < nBobbleLen; j++)
                                     {

@@ -9,7 +9,6 @@ using System.Text;
 using System.Data;
 using System.Diagnostics;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TV4Interfaces; 
@@ -376,7 +375,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             if (myDB.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
                 TV4Interfaces.TTV4Action action = (myDB.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
-                if (action == TV4Interfaces.TTV4Action.SDC_TO_DIAL_VIEW)
+                if (action == TV4Interfaces.TTV4Action.Convert)
                     dicConvertParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
             else isHeader = true;
@@ -424,15 +423,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         // single-bit mask, e.g. subtype "10" -> nMin 10, nMax 0x400.
                         if (stEntry.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.BYTE_STRING) || (nDatentyp == DataType.ASCII_STRING))
+                            if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                             {
                                 nMin = int.Parse(stEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.BITFIELD8)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nSubTyp = int.Parse(stEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.STATE)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nOffset = stEntry.strSubType.IndexOf(',');
                                 // For STATE, the number after the comma is the absolute image
@@ -450,18 +449,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                         switch (nDatentyp)
                         {
-                            case DataType.U8:
-                            case DataType.S8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = Convert.ToString(Regler.aDatentraegerabbild[stEntry.nPos]);
                                 break;
-                            case DataType.BITFIELD:
+                            case DataType.BitsInByte:
                                 nTempWert = 0;
                                 // Reads a little-endian 16-bit word so that bit indices 8..15
                                 // reach into the next byte. The result is 0 or 1.
                                 nTempWert = (byte)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos) & nMax) >> nMin);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = Convert.ToString(nTempWert);
                                 break;
-                            case DataType.STATE:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 nTempWert = 0;
                                 // STATE is stored as two bits: the value bit at nPos and a
                                 // companion bit at the second offset. When the companion bit is 0,
@@ -474,7 +473,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = Convert.ToString(nTempWert);
                                 break;
-                            case DataType.BITFIELD8:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nSubTyp == 1)
                                 {
                                     // BITFIELD8 splits one byte: subtype 1 is the low 7 bits
@@ -487,12 +486,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = Convert.ToString((Regler.aDatentraegerabbild[stEntry.nPos] & 0x80));
                                 }
                                 break;
-                            case DataType.U16:
-                            case DataType.ANALOG_INPUT:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nTempWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stEntry.nPos);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = Convert.ToString(nTempWert);
                                 break;
-                            case DataType.S16:
+                            case DataType.ByteTemp:
                                 nTempWert = 0;
                                 byte bTemp = Regler.aDatentraegerabbild[stEntry.nPos];
                                 // S16 is stored in one byte with an offset: bytes 0x00..0xEA map
@@ -501,13 +500,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 nTempWert = bTemp >= 0x00 && bTemp <= 0xEA ? (bTemp - 30) : (bTemp - 285);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = Convert.ToString(nTempWert);
                                 break;
-                            case DataType.HALFBYTE:
+                            case DataType.ByteRoomRef:
                                 // HALFBYTE stores the value doubled, giving 0.5 steps: byte 43 ->
                                 // 21.5.
                                 dblTempWert = (Regler.aDatentraegerabbild[stEntry.nPos] / 2.0);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = Convert.ToString(dblTempWert);
                                 break;
-                            case DataType.PERIODDAY:
+                            case DataType.DayOfYear:
                                 // PERIODDAY holds the month in the high byte and the day in the
                                 // low byte. It is shown as a day of the year, e.g. 0x0305 -> 64
                                 // (65 in a leap year).
@@ -516,13 +515,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 SetDayOfYear((nTempWert & 0xFF00) >> 8, (nTempWert & 0x00FF), ref strDatum);
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = strDatum;
                                 break;
-                            case DataType.ASCII_STRING:
+                            case DataType.Text:
                                 // Fixed-length field of nMin bytes. Trailing NUL padding is
                                 // trimmed.
                                 string strWert = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stEntry.nPos, nMin).Trim('\0');
                                 dcDefaults[(a_data[i] as IBaseParameter).id] = strWert;
                                 break;
-                            case DataType.BYTE_STRING:
+                            case DataType.ByteArray:
                                 StringBuilder sbByteStringHex = new StringBuilder(nMin * 2);
                                 for (int pos = 0; pos < nMin; ++pos)
                                 {
@@ -563,7 +562,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             Dictionary<int, string> dicConvertParameters = null;
             // The conversion map is used only when loading a recipe from XML. It supplies an item
             // for parameters that have no communicationItem of their own.
-            if (parameters != null && action == TV4Interfaces.TTV4Action.RECIPE_FROM_XML)
+            if (parameters != null && action == TV4Interfaces.TTV4Action.Convert)
                 dicConvertParameters = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
 
             for (int i = 0; i < a_data.Count; i++)
@@ -597,15 +596,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         double dblTempWert = 0.0;
                         if (stEntry.strSubType != "")
                         {
-                            if ((nDatentyp == DataType.BYTE_STRING) || (nDatentyp == DataType.ASCII_STRING))
+                            if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                             {
                                 nMin = int.Parse(stEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.BITFIELD8)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nSubTyp = int.Parse(stEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.STATE)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nOffset = stEntry.strSubType.IndexOf(',');
                                 maxLen = int.Parse(stEntry.strSubType.Substring(nOffset + 1));
@@ -621,18 +620,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                         switch (nDatentyp)
                         {
-                            case DataType.U8:
-                            case DataType.S8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 // U8 and S8 are both shown as the raw unsigned byte, so S8 values
                                 // above 127 appear as 128..255.
                                 a_data[i].Value = (Regler.aDatentraegerabbild[stEntry.nPos]).ToString();
                                 break;
-                            case DataType.BITFIELD:
+                            case DataType.BitsInByte:
                                 nTempWert = 0;
                                 nTempWert = (byte)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos) & nMax) >> nMin);
                                 a_data[i].Value = nTempWert.ToString();
                                 break;
-                            case DataType.STATE:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 nTempWert = 0;
                                 byte nTempSubWert = (byte)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos) & nMax) >> nMin);
                                 if (((BitConverter.ToInt16(Regler.aDatentraegerabbild, maxLen) & nMax) >> nMin) == 0)
@@ -642,7 +641,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                 a_data[i].Value = nTempWert.ToString();
                                 break;
-                            case DataType.BITFIELD8:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nSubTyp == 1)
                                 {
                                     a_data[i].Value = (Regler.aDatentraegerabbild[stEntry.nPos] & 0x7F).ToString();
@@ -652,32 +651,32 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     a_data[i].Value = (Regler.aDatentraegerabbild[stEntry.nPos] & 0x80).ToString();
                                 }
                                 break;
-                            case DataType.U16:
-                            case DataType.ANALOG_INPUT:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 nTempWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stEntry.nPos);
                                 a_data[i].Value = nTempWert.ToString();
                                 break;
-                            case DataType.S16:
+                            case DataType.ByteTemp:
                                 nTempWert = 0;
                                 byte bTemp = Regler.aDatentraegerabbild[stEntry.nPos];
                                 nTempWert = bTemp >= 0x00 && bTemp <= 0xEA ? (bTemp - 30) : (bTemp - 285);
                                 a_data[i].Value = nTempWert.ToString();
                                 break;
-                            case DataType.HALFBYTE:
+                            case DataType.ByteRoomRef:
                                 dblTempWert = (Regler.aDatentraegerabbild[stEntry.nPos] / 2.0);
                                 a_data[i].Value = dblTempWert.ToString();
                                 break;
-                            case DataType.PERIODDAY:
+                            case DataType.DayOfYear:
                                 nTempWert = BitConverter.ToInt16(Regler.aDatentraegerabbild, stEntry.nPos);
                                 string strDatum = "";
                                 SetDayOfYear((nTempWert & 0xFF00) >> 8, (nTempWert & 0x00FF), ref strDatum);
                                 a_data[i].Value = strDatum;
                                 break;
-                            case DataType.ASCII_STRING:
+                            case DataType.Text:
                                 string strWert = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stEntry.nPos, nMin).Trim('\0');
                                 a_data[i].Value = strWert;
                                 break;
-                            case DataType.BYTE_STRING:
+                            case DataType.ByteArray:
                                 StringBuilder sbByteStringHex = new StringBuilder(nMin * 2);
                                 for (int pos = 0; pos < nMin; ++pos)
                                 {
@@ -743,15 +742,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             nMin = 0; nMax = 0; nOffset = -1; nMaske = -1; nSubTyp = -1; nDataTyp = -1; maxLen = 99999;
                             if (stEntry.strSubType != "")
                             {
-                                if ((nDatentyp == DataType.BYTE_STRING) || (nDatentyp == DataType.ASCII_STRING))
+                                if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                                 {
                                     nMin = int.Parse(stEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.BITFIELD8)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
                                     nSubTyp = int.Parse(stEntry.strSubType);
                                 }
-                                else if (nDatentyp == DataType.STATE)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nOffset = stEntry.strSubType.IndexOf(',');
                                     maxLen = int.Parse(stEntry.strSubType.Substring(nOffset + 1));
@@ -770,8 +769,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             byte nTempWert = 0;
                             // Duplicate reconciliation applies only to hidden or reset parameters.
                             // Visible ones are always written directly.
-                            if (((a_data[i].parameterFlags) & TParameterFlags.NOT_VISIBLE) == TParameterFlags.NOT_VISIBLE ||
-                                ((a_data[i].parameterFlags) & TParameterFlags.RESET_FLAG) == TParameterFlags.RESET_FLAG)
+                            if (((a_data[i].parameterFlags) & TParameterFlags.FlagHide) == TParameterFlags.FlagHide ||
+                                ((a_data[i].parameterFlags) & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                             {
                                 for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                                 {
@@ -805,7 +804,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                     // For same-range items, a changed value is copied
                                                     // back to the first occurrence, unless that
                                                     // occurrence is reset-flagged.
-                                                    if (((a_data[anEintraegeGesetzt[j, 1]].parameterFlags) & TParameterFlags.RESET_FLAG) != TParameterFlags.RESET_FLAG)
+                                                    if (((a_data[anEintraegeGesetzt[j, 1]].parameterFlags) & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible)
                                                         a_data[anEintraegeGesetzt[j, 1]].Value = a_data[i].Value;
                                                 }
                                             }
@@ -829,7 +828,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         IEnumerable<ITreeItem> NotVisParameters = AnzahlCommunicationItems.Where(x => (x as IBaseParameter).Value != paramToBeCopied.Value);
                                         if (NotVisParameters.Count() > 0)
                                         {
-                                            IEnumerable<ITreeItem> VisParameters = NotVisParameters.Where(s => (s.parameterFlags & ~TParameterFlags.NOT_VISIBLE) != 0);
+                                            IEnumerable<ITreeItem> VisParameters = NotVisParameters.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
                                             int nr = VisParameters.Count();
                                             try
                                             {
@@ -841,8 +840,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 }
                                 switch (nDatentyp)
                                 {
-                                    case DataType.U8:
-                                    case DataType.S8:
+                                    case DataType.Byte:
+                                    case DataType.ByteNoOffset:
                                         try
                                         {
                                             // Values outside 0..255 throw OverflowException. The
@@ -856,7 +855,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             // HMI id 6 carries the scaling unit above its low
                                             // byte, e.g. 0x305 -> byte 0x05 and parameter id 8 set
                                             // to 3.
-                                            if (action == TV4Interfaces.TTV4Action.HMI_VIEW_TO_SDC && (paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255))//HMI Id 6 enthält zusätzlich die scaling_unit
+                                            if (action == TV4Interfaces.TTV4Action.LoadFile && (paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255))//HMI Id 6 enthält zusätzlich die scaling_unit
                                             {
                                                 int nVierteByte = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
@@ -878,7 +877,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[stEntry.nPos] = nTempWert;
                                         }
                                         break;
-                                    case DataType.BITFIELD:
+                                    case DataType.BitsInByte:
                                         // Bit indices 8..15 lie in the second byte. The
                                         // little-endian word is rebuilt, the one bit replaced, and
                                         // both bytes written back.
@@ -902,7 +901,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[stEntry.nPos] |= (byte)(nTempWert << nMin);
                                         }
                                         break;
-                                    case DataType.STATE:
+                                    case DataType.ErrMsgCodeFrom2Reg:
                                         {
                                             int nWert0 = 0, nWert1 = 0;
 
@@ -955,7 +954,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             }
                                             break;
                                         }
-                                    case DataType.BITFIELD8:
+                                    case DataType.ByteWMZ1ModeOrTariff:
                                         if (nSubTyp == 1)
                                         {
                                             // Subtype 1 keeps bit 7 and ORs the value into the low
@@ -970,8 +969,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[stEntry.nPos] |= (System.Convert.ToByte(paramToBeCopied.intValue));
                                         }
                                         break;
-                                    case DataType.U16:
-                                    case DataType.ANALOG_INPUT:
+                                    case DataType.Int16Intel:
+                                    case DataType.Int16IntelMDBReg:
                                         {
                                             int uitempWert = 0;
 
@@ -982,7 +981,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             System.Array.Copy(BitConverter.GetBytes(uitempWert), 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                                         }
                                         break;
-                                    case DataType.S16:
+                                    case DataType.ByteTemp:
                                         {
                                             int nTempval = System.Convert.ToInt16(paramToBeCopied.intValue);
                                             // Inverse of the S16 read: -30..204 is stored as v +
@@ -993,7 +992,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[stEntry.nPos] = System.Convert.ToByte(nTempval);
                                         }
                                         break;
-                                    case DataType.HALFBYTE:
+                                    case DataType.ByteRoomRef:
                                         {
                                             int uitempWert = 0 ;
 
@@ -1003,7 +1002,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[stEntry.nPos] = System.Convert.ToByte(uitempWert);
                                         }
                                         break;
-                                    case DataType.PERIODDAY:
+                                    case DataType.DayOfYear:
                                         {
                                             int uitempWert = 0;
 
@@ -1013,7 +1012,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             System.Array.Copy(BitConverter.GetBytes(uitempWert), 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                                         }
                                         break;
-                                    case DataType.ASCII_STRING:
+                                    case DataType.Text:
                                         {
                                             byte[] kopie = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                             // Truncated to nMin bytes and zero-padded. Non-ASCII
@@ -1024,7 +1023,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             }
                                         }
                                         break;
-                                    case DataType.BYTE_STRING:
+                                    case DataType.ByteArray:
                                         int lenOfAsStr = paramToBeCopied.Value.Length;
                                         string pAsStr = paramToBeCopied.Value;
                                         // Hex text is right-padded with '0' to 2*nMin characters:
@@ -1052,12 +1051,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
         }
 
         //kopiert ALLE geänderten Parameter aus alten Datensätzen ausgehend von a_data(muss!!! aktuellen (Name2023) Header enthalten) in den Binären array des Reglerabbildes
-        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             // Old-dataset path. Values come from the current parameter table by old id; positions
             // come from the SPP table keyed by communicationItem string.
-            List<CMain.ParameterEntry> lisOhneSimatic_communicationItem = new List<CMain.ParameterEntry>();
-            List<CMain.ParameterEntry> lisEditierteAltSDC = new List<CMain.ParameterEntry>();//enthält alle Altdatensatzparameter, welche in liEditierteWerteLautDatei enthalten sind
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lisOhneSimatic_communicationItem = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lisEditierteAltSDC = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();//enthält alle Altdatensatzparameter, welche in liEditierteWerteLautDatei enthalten sind
 
             for (int i = 0; i < Olda_data.Count; i++)
             {
@@ -1237,13 +1236,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
         /// ParameterWerteInReglerabbildKopieren, apart from the U8 and BITFIELD8 handling noted
         /// below.
         /// </summary>
-        private static void InsertItemToOldAbbild( DataType nDatentyp, string strBereinigterParamWert, DB_ENTRY stEntry, Reglerabbild Regler, CMain.ParameterEntry Olda_data)
+        private static void InsertItemToOldAbbild( DataType nDatentyp, string strBereinigterParamWert, DB_ENTRY stEntry, Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
             byte nTempWert = 0;
             switch (nDatentyp)
             {
-                case DataType.U8:
-                case DataType.S8:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // Text containing a hex letter is parsed as hexadecimal ("1F" -> 31);
                     // otherwise it is parsed as decimal. A pure-digit hex value such as "10" is
                     // therefore read as ten.
@@ -1257,7 +1256,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(strBereinigterParamWert);
                     }
                     break;
-                case DataType.BITFIELD:
+                case DataType.BitsInByte:
                     {
                         int nMin = 0; int nMax = 0;
                         nMin = int.Parse(stEntry.strSubType);
@@ -1282,7 +1281,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         }
                     }
                     break;
-                case DataType.BITFIELD8:
+                case DataType.ByteWMZ1ModeOrTariff:
                     // Old datasets choose the BITFIELD8 half by parameter id rather than by
                     // subtype: 832 writes the low 7 bits, 856 writes bit 7. Other ids write
                     // nothing.
@@ -1297,36 +1296,36 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         Regler.aDatentraegerabbild[stEntry.nPos] |= (Convert.ToByte(strBereinigterParamWert));
                     }
                     break;
-                case DataType.U16:
-                case DataType.ANALOG_INPUT:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     {
                         int uitempWert = 0;
                         uitempWert = Convert.ToUInt16(strBereinigterParamWert);
                         Array.Copy(BitConverter.GetBytes(uitempWert), 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                     }
                     break;
-                case DataType.S16:
+                case DataType.ByteTemp:
                     {
                         int nTempval = Convert.ToInt16(strBereinigterParamWert);
                         nTempval = nTempval >= -30 && nTempval <= 204 ? (nTempval + 30) : (nTempval + 285);
                         Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(nTempval);
                     }
                     break;
-                case DataType.HALFBYTE:
+                case DataType.ByteRoomRef:
                     {
                         int uitempWert = 0;
                         uitempWert = (int)(Convert.ToDouble(strBereinigterParamWert) * 2);
                         Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(uitempWert);
                     }
                     break;
-                case DataType.PERIODDAY:
+                case DataType.DayOfYear:
                     {
                         int uitempWert = 0;
                         uitempWert = GetDate(strBereinigterParamWert);
                         Array.Copy(BitConverter.GetBytes(uitempWert), 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                     }
                     break;
-                case DataType.ASCII_STRING:
+                case DataType.Text:
                     {
                         int nMin = int.Parse(stEntry.strSubType);
                         byte[] kopie = System.Text.Encoding.ASCII.GetBytes(strBereinigterParamWert);
@@ -1336,7 +1335,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         }
                     }
                     break;
-                case DataType.BYTE_STRING:
+                case DataType.ByteArray:
                     int nMin_bs = int.Parse(stEntry.strSubType);
                     int lenOfAsStr = strBereinigterParamWert.Length;
                     string pAsStr = strBereinigterParamWert;
@@ -1384,15 +1383,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     nMin = 0; nMax = 0; nOffset = -1; nMaske = -1; nSubTyp = -1; nDataTyp = -1; maxLen = 99999;
                     if (stEntry.strSubType != "")
                     {
-                        if ((nDatentyp == DataType.BYTE_STRING) || (nDatentyp == DataType.ASCII_STRING))
+                        if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                         {
                             nMin = int.Parse(stEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.BITFIELD8)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nSubTyp = int.Parse(stEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.STATE)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nOffset = stEntry.strSubType.IndexOf(',');
                             maxLen = int.Parse(stEntry.strSubType.Substring(nOffset + 1));
@@ -1413,14 +1412,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.U8:
-                            case DataType.S8:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 {
                                     nTempWert = System.Convert.ToByte(a_data.intValue);
                                     Regler.aDatentraegerabbild[stEntry.nPos] = nTempWert;
                                 }
                                 break;
-                            case DataType.BITFIELD:
+                            case DataType.BitsInByte:
                                 if (nMin > 7)
                                 {
                                     int nEntry = 0;
@@ -1439,7 +1438,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[stEntry.nPos] |= (byte)(nTempWert << nMin);
                                 }
                                 break;
-                            case DataType.STATE:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 {
                                     int nWert0 = 0, nWert1 = 0;
 
@@ -1486,7 +1485,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     }
                                     break;
                                 }
-                            case DataType.BITFIELD8:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nSubTyp == 1)
                                 {
                                     Regler.aDatentraegerabbild[stEntry.nPos] &= 0x80;
@@ -1498,8 +1497,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[stEntry.nPos] |= (System.Convert.ToByte(a_data.intValue));
                                 }
                                 break;
-                            case DataType.U16:
-                            case DataType.ANALOG_INPUT:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 {
                                     int uitempWert = 0;
 
@@ -1507,7 +1506,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     System.Array.Copy(BitConverter.GetBytes(uitempWert), 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                                 }
                                 break;
-                            case DataType.S16:
+                            case DataType.ByteTemp:
                                 {
                                     int nTempval = System.Convert.ToInt16(a_data.intValue);
                                     nTempval = nTempval >= -30 && nTempval <= 204 ? (nTempval + 30) : (nTempval + 285);
@@ -1515,7 +1514,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[stEntry.nPos] = System.Convert.ToByte(nTempval);
                                 }
                                 break;
-                            case DataType.HALFBYTE:
+                            case DataType.ByteRoomRef:
                                 {
                                     int uitempWert = 0;
 
@@ -1523,7 +1522,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[stEntry.nPos] = System.Convert.ToByte(uitempWert);
                                 }
                                 break;
-                            case DataType.PERIODDAY:
+                            case DataType.DayOfYear:
                                 {
                                     int uitempWert = 0;
 
@@ -1531,7 +1530,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     System.Array.Copy(BitConverter.GetBytes(uitempWert), 0, Regler.aDatentraegerabbild, stEntry.nPos, 2);
                                 }
                                 break;
-                            case DataType.ASCII_STRING:
+                            case DataType.Text:
                                 {
                                     byte[] kopie = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                     for (int zaehler = 0; zaehler < nMin; zaehler++)
@@ -1540,7 +1539,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     }
                                 }
                                 break;
-                            case DataType.BYTE_STRING:
+                            case DataType.ByteArray:
                                 int lenOfAsStr = a_data.Value.Length;
                                 string pAsStr = a_data.Value;
                                 for (int i1 = lenOfAsStr; i1 < nMin*2; i1++)
@@ -1725,7 +1724,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
         /// <param name="liEditierteWerteLautDatei">Die Ids der geänderten Parameter</param>
         /// <param name="Regler">Reglerabbild Struktur, die in das binäre Reglerabbild im RENVOTIX-Format eingetragen wird</param>
         /// 
-        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             int anz = 0;
 
@@ -1801,9 +1800,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // A CO flag of 1 sets RESET_FLAG on the CO directory and on all of its FBs and
                     // parameters; 0 clears it.
                     if (tempCO.bSichtbar == 1)
-                        a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.RESET_FLAG;
+                        a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.FlagVisible;
                     else
-                        a_data[ni].directoryFlags = a_data[ni].directoryFlags & ~(TDirectoryFlags.RESET_FLAG);
+                        a_data[ni].directoryFlags = a_data[ni].directoryFlags & ~(TDirectoryFlags.FlagVisible);
                     
                     ni++;
                     comId = System.Convert.ToInt32(a_data[ni].name);
@@ -1815,15 +1814,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         //FB Struktur holen, Sichtbarkeit aus dem bSichtbarkeits-Feld prüfen
                         //und den Directory-Eintrag im HMI-Datensatz sichtbar / unsichtbar setzen
                         if (tempCO.bSichtbar == 1)
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.RESET_FLAG;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                         else
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagVisible);
                         
                         FBStruct tempFB = tempCO.astFBs[anzFBsDurchlaufen];
                         if (tempFB.bSichtbar == 1)
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.NOT_VISIBLE);
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagHide);
                         else
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.NOT_VISIBLE;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagHide;
                         
                         // Skips the FB item and the item that follows it.
                         ni += 2;
@@ -1835,11 +1834,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             while (!(a_data[ni].name == "FBPARAMETERENDE"))// alle Parameter bis einschließlich FBParameterEnde zählen
                             {
                                 if (tempCO.bSichtbar == 1)
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.RESET_FLAG;
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                                 else
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagVisible);
 
-                                a_data[ni++].parameterFlags |= TParameterFlags.NOT_VISIBLE;
+                                a_data[ni++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             ni++;
                         }
@@ -1849,14 +1848,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             for (int anzParamtersDurchlaufen = 0; anzParamtersDurchlaufen < tempFB.nFBParameterAnzahl; anzParamtersDurchlaufen++)
                             {
                                 if (tempCO.bSichtbar == 1)
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.RESET_FLAG;
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                                 else
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagVisible);
 
                                 if (tempFB.aFBParameterSichtbar[anzParamtersDurchlaufen] == 1)
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.NOT_VISIBLE);
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagHide);
                                 else
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.NOT_VISIBLE;
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagHide;
 
                                 ni++;
                             }
@@ -1869,13 +1868,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 for (int i = 0; i < 5; i++)
                                 {
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagHide;
+                                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagVisible);
 
-                                    if ( (a_data[ni].parameterFlags & TParameterFlags.VISIBLE) != 0)
+                                    if ( (a_data[ni].parameterFlags & TParameterFlags.FlagLowerLimit) != 0)
                                     {
                                         a_data[ni].Value = a_data[ni].defaultValue;
-                                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.NOT_VISIBLE_DEFAULT);
+                                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagUpperLimit);
                                     }
 
                                     ni++;
@@ -1900,16 +1899,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     PAStruct tempPA = verriegelungen.astPAs[anzPAsDurchlaufen];
                     
                     if (tempPA.bSichtbar == 1)
-                        a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.RESET_FLAG;
+                        a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.FlagVisible;
                     else
-                        a_data[ni].directoryFlags = a_data[ni].directoryFlags & ~(TDirectoryFlags.RESET_FLAG);
+                        a_data[ni].directoryFlags = a_data[ni].directoryFlags & ~(TDirectoryFlags.FlagVisible);
                     
                     ni++;
                     // The PA whose name item is 5 always gets RESET_FLAG on its directory,
                     // whatever its own flag says.
                     if (System.Convert.ToInt32(a_data[ni].name) == 5)
                     {
-                        a_data[ni-1].directoryFlags = a_data[ni-1].directoryFlags | TDirectoryFlags.RESET_FLAG;
+                        a_data[ni-1].directoryFlags = a_data[ni-1].directoryFlags | TDirectoryFlags.FlagVisible;
                     }
                     ++ni;
 
@@ -1919,16 +1918,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         // flagged visible.
                         if ((tempPA.bSichtbar == 1) && (tempPA.aPAParameterSichtbar[i] == 1))
                         {
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.NOT_VISIBLE);
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.RESET_FLAG;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagHide);
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagHide;
+                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagVisible);
 
                             //alle Parameter die ausgeblendet werden müssen und einen Range Error haben müssen zurückgesetzt werden!
-                            TParameterFlags ParamErrorFlags = TParameterFlags.RANGE_ERROR | TParameterFlags.NOT_VISIBLE_DEFAULT;
+                            TParameterFlags ParamErrorFlags = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             if (a_data[ni].name != "PAPARAMETERDUMMY")
                             {
                                 int nTemp = int.Parse(a_data[ni].communicationItem);
@@ -1939,11 +1938,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 {
                                     if (nTemp == aDoppelteSDCEintraegeMitAndererRange[j])
                                     {
-                                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.NOT_VISIBLE);
-                                        if (((a_data[ni].parameterFlags) & TParameterFlags.RANGE_ERROR) == TParameterFlags.RANGE_ERROR)
+                                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagHide);
+                                        if (((a_data[ni].parameterFlags) & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~ParamErrorFlags);
-                                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.RANGE_ERROR);
+                                            a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagRangeError);
                                             a_data[ni].Value = a_data[ni].defaultValue;
                                             if (Double.Parse(a_data[ni].Value) < a_data[ni].minValue)
                                                 a_data[ni].doubleValue = a_data[ni].minValue;
@@ -1984,9 +1983,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 while (!(a_data[ni].GetType().ToString().ToUpper().Contains("DirectoryTable".ToUpper()))) ++ni;
 
                 if(abSichtbarkeitZP[i])
-                    a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.RESET_FLAG;
+                    a_data[ni].directoryFlags = a_data[ni].directoryFlags | TDirectoryFlags.FlagVisible;
                 else
-                    a_data[ni].directoryFlags = a_data[ni].directoryFlags & ~(TDirectoryFlags.RESET_FLAG);
+                    a_data[ni].directoryFlags = a_data[ni].directoryFlags & ~(TDirectoryFlags.FlagVisible);
 
                 ++ni;
             }
@@ -2001,9 +2000,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             for (int j = 0; j < (verriegelungen.stHandbetrieb.nAnzahlItems -1); ++j)
             {
                 if (abSichtbarkeitHand[j] == 1)
-                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.RESET_FLAG;
+                    a_data[ni].parameterFlags = a_data[ni].parameterFlags | TParameterFlags.FlagVisible;
                 else
-                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                    a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagVisible);
 
                 ++ni;
             }
@@ -2039,19 +2038,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 // bring one back.
                 for (int i = 0; i < 4; i++)
                 {
-                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & ~(TParameterFlags.RESET_FLAG);
-                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & ~(TParameterFlags.FlagVisible);
+                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.FlagHide;
+                    a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & ~(TParameterFlags.FlagVisible);
                 }
                 if (wmz1 && wmz4 && nKopieMenge3 == 0)
                 {
                     for (int i = 0; i < 4; i++)
                     {
-                        a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                        a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & ~(TParameterFlags.RESET_FLAG);
-                        a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                        a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                        a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.FlagHide;
+                        a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & ~(TParameterFlags.FlagVisible);
+                        a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.FlagHide;
+                        a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & ~(TParameterFlags.FlagVisible);
                     }
                 }
                 // Group +12 takes the flags of group +8 when flags 1 and 2 are set and quantity 1
@@ -2061,10 +2060,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     for (int i = 0; i < 4; i++)
                     {
                         a_data[ni + 12 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags;
-                        a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                        a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags & ~(TParameterFlags.RESET_FLAG);
-                        a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                        a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                        a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags | TParameterFlags.FlagHide;
+                        a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags & ~(TParameterFlags.FlagVisible);
+                        a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags | TParameterFlags.FlagHide;
+                        a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 12 + 4 + i].parameterFlags & ~(TParameterFlags.FlagVisible);
                     }
                 }
                 // Group +16 takes the flags of group +8 when flags 1 and 3 are set and quantity 2
@@ -2074,10 +2073,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     for (int i = 0; i < 4; i++)
                     {
                         a_data[ni + 12 + 4 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags;
-                        a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                        a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags & ~(TParameterFlags.RESET_FLAG);
-                        a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.NOT_VISIBLE;
-                        a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & ~(TParameterFlags.RESET_FLAG);
+                        a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags | TParameterFlags.FlagHide;
+                        a_data[ni + 8 + i].parameterFlags = a_data[ni + 8 + i].parameterFlags & ~(TParameterFlags.FlagVisible);
+                        a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags | TParameterFlags.FlagHide;
+                        a_data[ni + 12 + i].parameterFlags = a_data[ni + 12 + i].parameterFlags & ~(TParameterFlags.FlagVisible);
                     }                  
                 }
             }
@@ -2097,13 +2096,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             try
             {
                 int nCommunicationItem = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags FBparamFlags = TParameterFlags.RANGE_ERROR | TParameterFlags.NOT_VISIBLE_DEFAULT;
+                TParameterFlags FBparamFlags = TParameterFlags.FlagRangeError | TParameterFlags.FlagUpperLimit;
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
-                    if ((nCommunicationItem == aSDCEintraegeFBParameterOhneRangeError[i]) && (((a_data[ni].parameterFlags & TParameterFlags.NOT_VISIBLE )) == TParameterFlags.NOT_VISIBLE))
+                    if ((nCommunicationItem == aSDCEintraegeFBParameterOhneRangeError[i]) && (((a_data[ni].parameterFlags & TParameterFlags.FlagHide )) == TParameterFlags.FlagHide))
                     {
                         a_data[ni].parameterFlags = a_data[ni].parameterFlags & (~FBparamFlags);
-                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.RANGE_ERROR);
+                        a_data[ni].parameterFlags = a_data[ni].parameterFlags & ~(TParameterFlags.FlagRangeError);
                     }
                 }
             }

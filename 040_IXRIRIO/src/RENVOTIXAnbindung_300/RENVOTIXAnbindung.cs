@@ -103,7 +103,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
         /// flag areas as ReglerAbbildGenerieren. Values come from the current parameter table,
         /// addressed by the ids in Olda_data.
         /// </summary>
-        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei,RENVOTIXAnbindung.Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei,RENVOTIXAnbindung.Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             int i = 0;
             //Datenträgerabbild löschen
@@ -161,7 +161,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             if (parameters != null)
             {
-                if (action == TTV4Action.ParameterConversion)
+                if (action == TTV4Action.Convert)
                 {
                     dicConvert = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -211,15 +211,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         // reading a wrong byte.
                         int nATZ=99999;
                         if (stLocalData.strSubType != "")
-                            if ((nDatentyp == DataType.cAscii) || (nDatentyp == DataType.cOctet))
+                            if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                             {
                                 nStrLen = int.Parse(stLocalData.strSubType);
                             }
-                            else if (nDatentyp == DataType.cBoolean)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nABZ = int.Parse(stLocalData.strSubType);
                             }
-                            else if (nDatentyp == DataType.cBit2BitInvers)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 // The subtype has the form "bit,offset". The part before the comma
                                 // is the bit number, and the part after it is the image offset of
@@ -240,14 +240,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             }
                         switch (nDatentyp)
                         {
-                            case DataType.cUByte: 
-                            case DataType.cByte:  
+                            case DataType.Byte: 
+                            case DataType.ByteNoOffset:  
                                 {
                                     int nTmp = Regler.aDatentraegerabbild[stLocalData.nPos];
                                     a_data[i].Value = nTmp.ToString();
                                 }
                                 break;
-                            case DataType.cBit:
+                            case DataType.BitsInByte:
                                 {
                                     // Always reads a 16-bit little-endian word, even for bits
                                     // 0..7. The byte after nPos must therefore exist, and an entry
@@ -261,7 +261,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             // word at nATZ is the control bit. If the control bit is 0 the value
                             // is 2, whatever the first bit holds. Otherwise the value is the first
                             // bit, 0 or 1.
-                            case DataType.cBit2BitInvers: 
+                            case DataType.ErrMsgCodeFrom2Reg: 
                                 {
                                     nTagWert = 0;                                    
                                     int nINStmp=(((BitConverter.ToInt16(Regler.aDatentraegerabbild, stLocalData.nPos)) & nBit) >> nPos);
@@ -275,14 +275,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             // The byte holds two fields. If the subtype is 1 the field is the low
                             // 7 bits, otherwise it is the top bit. The top-bit field reads as 0 or
                             // 128, not 0 or 1.
-                            case DataType.cBoolean:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nABZ == 1)
                                     a_data[i].Value= ( Regler.aDatentraegerabbild[stLocalData.nPos] & 0x7f).ToString();
                                 else
                                     a_data[i].Value= ( Regler.aDatentraegerabbild[stLocalData.nPos] & 0x80).ToString();
                                     break;
-                            case DataType.cWord: 
-                            case DataType.cUWord: 
+                            case DataType.Int16Intel: 
+                            case DataType.Int16IntelMDBReg: 
                                 {
                                     UInt16 nTmp2 = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stLocalData.nPos);
                                     a_data[i].Value = nTmp2.ToString();
@@ -291,7 +291,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             // Byte-to-temperature mapping. Bytes 0..234 mean -30..204 (byte minus
                             // 30). Bytes 235..255 mean -50..-30 (byte minus 285). Example: 0 reads
                             // -30, 100 reads 70, 245 reads -40.
-                            case DataType.cLlogTemp: 
+                            case DataType.ByteTemp: 
                                 {
                                     int nTmp =  Regler.aDatentraegerabbild[stLocalData.nPos];
                                     int nTRtmp = (nTmp >= 0 && nTmp <= 234 ? nTmp - 30 : nTmp - 285);
@@ -299,7 +299,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
                                 break;
                             // The byte holds the value in half steps. Example: 45 reads as 22.5.
-                            case DataType.cLlogT_II: //4:
+                            case DataType.ByteRoomRef: //4:
                                 {
                                     dLogic_WKlaer_I = (Regler.aDatentraegerabbild[stLocalData.nPos] / 2.0);
                                     a_data[i].Value = dLogic_WKlaer_I.ToString();
@@ -308,7 +308,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             // The date word holds the month in the high byte and the day in the
                             // low byte. It is shown as a day of the year, so 0x0305 reads as 64 in
                             // a common year.
-                            case DataType.cDate: //10:
+                            case DataType.DayOfYear: //10:
                                 {
                                     //Datum einlesen (entspricht WORD im Abbild + 100*WORD im Abbild)
                                     int nTmpWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stLocalData.nPos));
@@ -317,7 +317,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 				    a_data[i].Value = strDatumTmp;
                                 }
                                 break;
-                            case DataType.cOctet: 
+                            case DataType.Text: 
                                 {
                                     // Reading trims trailing and leading '\0', so a field filled
                                     // entirely with zeros reads as an empty string.
@@ -327,7 +327,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 break;
                             // The bytes are shown as upper-case hex, two characters per byte.
                             // Example: bytes 0x1A, 0x20 read as "1A20".
-                            case DataType.cAscii: 
+                            case DataType.ByteArray: 
                                 {
                                     StringBuilder sb1 = new StringBuilder(nStrLen * 2);
                                     for (int j = 0; j < nStrLen; j++)
@@ -341,19 +341,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 break;
                             // These types have no image encoding. Their list value stays
                             // unchanged.
-                            case DataType.cLlogT_I:
+                            case DataType.Int16IntelElement:
                                     break;
-                            case DataType.cLlogT:
+                            case DataType.Int16IntelMDBSollIst:
                                     break;
-                            case DataType.cTage:
+                            case DataType.ArrayOf12Bytes:
                                     break;
-                            case DataType.cStunden:
+                            case DataType.CoilByte:
                                     break;
-                            case DataType.cMinuten:
+                            case DataType.Int16IntelMDBRegArray:
                                     break;
-                            case DataType.cSekunden:
+                            case DataType.ByteWMZAllBits:
                                     break;
-                            case DataType.cLogic:
+                            case DataType.TypeUnknown:
                                     break;                    
                         }
                     }
@@ -398,15 +398,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         int nATZ = 99999;
 		    
                         if (stLocalData.strSubType != "")
-                            if ((nDatentyp == DataType.cAscii) || (nDatentyp == DataType.cOctet))
+                            if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                             {
                                 nStrLen = int.Parse(stLocalData.strSubType);
                             }
-                            else if (nDatentyp == DataType.cBoolean)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nABZ = int.Parse(stLocalData.strSubType);
                             }
-                            else if (nDatentyp == DataType.cBit2BitInvers)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nBitPos = stLocalData.strSubType.IndexOf(',');
                                 nATZ = int.Parse(stLocalData.strSubType.Substring(nBitPos + 1));
@@ -423,8 +423,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         Byte nTmpByte = 0;
                         // Duplicate handling applies only to entries that are visible or flagged
                         // out of range. Other entries fall straight through and are written.
-                        if ((a_data[i].parameterFlags & TParameterFlags.FlagOutOfRange) == TParameterFlags.FlagOutOfRange ||
-                            (a_data[i].parameterFlags & TParameterFlags.FlagParameterVisible) == TParameterFlags.FlagParameterVisible)
+                        if ((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide ||
+                            (a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                         {
                             for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
                             { //Doppelte SPP individuell behandeln
@@ -460,7 +460,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             {
                                                 if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nSDCParam))
                                                 {
-                                                    if ((a_data[nDoppelteSDCEintraegeMitAndererRange[j, 1]].parameterFlags & TParameterFlags.FlagParameterVisible) != TParameterFlags.FlagParameterVisible)
+                                                    if ((a_data[nDoppelteSDCEintraegeMitAndererRange[j, 1]].parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible)
                                                         a_data[nDoppelteSDCEintraegeMitAndererRange[j, 1]].Value = a_data[i].Value;
                                                 }
                                             }
@@ -486,7 +486,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     var differs = b.Where(x => x.Value != paramToBeCopied.Value);
                                     if (differs.Count() > 0)
                                     {
-                                        var sdcParams = differs.Where(s => (s.parameterFlags & ~TParameterFlags.FlagOutOfRange) != 0);
+                                        var sdcParams = differs.Where(s => (s.parameterFlags & ~TParameterFlags.FlagHide) != 0);
                                         int numSDCParams = sdcParams.Count();
                                         try
                                         {
@@ -501,8 +501,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 		                    
                             switch (nDatentyp)
                             {
-                                case DataType.cUByte: 
-                                case DataType.cByte: 
+                                case DataType.Byte: 
+                                case DataType.ByteNoOffset: 
                                     try
                                     {
                                         nTmpByte = Convert.ToByte(paramToBeCopied.intValue);
@@ -515,7 +515,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         // goes into parameter id 8. Example: 300 stores 0x2C here
                                         // and sets id 8 to 1. In every other case nTmpByte stays
                                         // 0, and 0 is written.
-                                        if (action == TTV4Action.ParameterEditing  && paramToBeCopied.id == 6)
+                                        if (action == TTV4Action.LoadFile  && paramToBeCopied.id == 6)
                                         {
                                             if (paramToBeCopied.intValue > 255)
                                             {
@@ -547,7 +547,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     }
                                     break;
                                 
-                                case DataType.cBit:                                     
+                                case DataType.BitsInByte:                                     
                                     // Bits 8..15 live in the second byte. The two bytes are
                                     // combined little-endian, the one bit is changed, and both
                                     // bytes are stored back. Example: bit 9 at offset 40 changes
@@ -578,7 +578,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 // 0), 1 writes (1, 1), and 0 writes (0, 1). Any other value keeps
                                 // both at their initial 0. Both words are changed only at bit
                                 // nPos, so their other bits are kept.
-                                case DataType.cBit2BitInvers: 
+                                case DataType.ErrMsgCodeFrom2Reg: 
                                 	int nTagWert = 0;
                                     int nTmpVarbits = 0;
                                     
@@ -624,7 +624,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     }
                                     
                                     break;
-                                case DataType.cBoolean: 
+                                case DataType.ByteWMZ1ModeOrTariff: 
                                     // Keeps the other field's bits and ORs in the new value. For
                                     // the top-bit field, a value of 1 lands in the low field, so
                                     // this field must be written as 0 or 128.
@@ -640,13 +640,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     }
                                     break;
                                 
-                                case DataType.cWord: 
-                                case DataType.cUWord:
+                                case DataType.Int16Intel: 
+                                case DataType.Int16IntelMDBReg:
                                     UInt16 n16Tmp = Convert.ToUInt16(paramToBeCopied.intValue);
                                     Array.Copy(BitConverter.GetBytes(n16Tmp), 0, Regler.aDatentraegerabbild, stLocalData.nPos, 2);
                                     break;
                                 
-                                case DataType.cLlogTemp: 
+                                case DataType.ByteTemp: 
                                     int nTRtmp =  Convert.ToInt16(paramToBeCopied.intValue);
                                     // Inverse of the read mapping. Values -30..204 are stored as
                                     // value + 30, and anything else as value + 285. Example: -40
@@ -656,14 +656,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     int nVal = (nTRtmp >= -30 && nTRtmp <= 204 ? nTRtmp + 30 : nTRtmp + 285); //(-30 .. +290)
                                     Regler.aDatentraegerabbild[stLocalData.nPos] =  Convert.ToByte(nVal);
                                     break;
-                                case DataType.cLlogT_II:
+                                case DataType.ByteRoomRef:
                                     // The cast truncates toward zero, so 22.7 becomes 45 and is
                                     // read back as 22.5. Anything above 127.5 or below 0 overflows
                                     // Convert.ToByte and the parameter is skipped.
                                     int dLogic_WKlaer_I = (int)(paramToBeCopied.doubleValue * 2);
                                     Regler.aDatentraegerabbild[stLocalData.nPos] = Convert.ToByte(dLogic_WKlaer_I);
                                     break;
-                                case DataType.cDate:
+                                case DataType.DayOfYear:
                                     {
                                         // GetDate returns an int, but only its two low bytes are
                                         // copied, which are the day and the month in little-endian
@@ -675,7 +675,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 // ASCII text is stored in a fixed-length field. Shorter text is
                                 // filled with 0 bytes, which the read side trims away again.
                                 // Longer text is cut at nStrLen.
-                                case DataType.cOctet: 
+                                case DataType.Text: 
                                     byte[] bstrTemp = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                     for (int j = 0; j < nStrLen; j++)
                                     {
@@ -686,7 +686,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 // characters per byte. Example: "1A2" with length 2 becomes "1A20"
                                 // and is stored as 0x1A, 0x20. Characters beyond 2 × length are
                                 // ignored, and a non-hex pair throws.
-                                case DataType.cAscii: 
+                                case DataType.ByteArray: 
                                     int nOriginalLength = paramToBeCopied.Value.Length; 
                                     string strHelp = paramToBeCopied.Value;
                                     for (int j = nOriginalLength; j < nStrLen * 2; j++)
@@ -698,13 +698,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         Regler.aDatentraegerabbild[stLocalData.nPos + j] = Convert.ToByte(strHelp.Substring(j * 2, 2), 16);
                                     }
                                     break;
-                                case DataType.cLlogT_I:
-                                case DataType.cLlogT: 
-                                case DataType.cTage: 
-                                case DataType.cStunden: 
-                                case DataType.cMinuten: 
-                                case DataType.cSekunden: 
-                                case DataType.cLogic: 
+                                case DataType.Int16IntelElement:
+                                case DataType.Int16IntelMDBSollIst: 
+                                case DataType.ArrayOf12Bytes: 
+                                case DataType.CoilByte: 
+                                case DataType.Int16IntelMDBRegArray: 
+                                case DataType.ByteWMZAllBits: 
+                                case DataType.TypeUnknown: 
                                     break;    
 
                             }
@@ -723,10 +723,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
         /// second pass writes those edited entries, where needed through the entry whose id equals
         /// their communication item without the '&amp;'.
         /// </summary>
-        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, RENVOTIXAnbindung.Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, RENVOTIXAnbindung.Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
-            List<CMain.ParameterEntry> liNichtILenEintraege = new List<CMain.ParameterEntry>();
-            List<CMain.ParameterEntry> liEintraegeZuSchreiben = new List<CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liNichtILenEintraege = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liEintraegeZuSchreiben = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
             for (int i = 0; i < Olda_data.Count; i++)
             {
                     try
@@ -930,14 +930,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
         /// Writes one old-format value given as text. It mirrors the typed cases of
         /// ParameterWerteInReglerabbildKopieren, but parses the value from the string.
         /// </summary>
-        private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, RENVOTIXAnbindung.Reglerabbild Regler, CMain.ParameterEntry Olda_data)
+        private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, RENVOTIXAnbindung.Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
 
             Byte bTempByte = 0;
             switch (nDatentyp)
             {
-                case DataType.cUByte:
-                case DataType.cByte:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     //Ist der Practise or SDCEintrag in hex oder in normaler Zahlendarstellung?
                     if (sValue.IndexOfAny(new char[] {'a','b','c','d','e','f','A','B','C','D','E','F'}) != -1) //HEXADEZIMAL
                     {
@@ -949,7 +949,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = bTempByte;
                     break;
-                case DataType.cBit: 
+                case DataType.BitsInByte: 
                     // The subtype must be a plain bit number here. A "bit,offset" subtype throws.
                     int nPosInBytes = int.Parse(dbEntry.strSubType);
                     int nBitBitPossision = 1 << (nPosInBytes);
@@ -971,7 +971,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (bTempByte << (nPosInBytes)));
                     }
                     break;
-                case DataType.cBoolean: 
+                case DataType.ByteWMZ1ModeOrTariff: 
                     // The field is chosen by parameter id, not by subtype: 832 is the low 7 bits
                     // and 856 is the top bit. Any other boolean id leaves the byte unchanged.
                     if (Olda_data.Id == "832")
@@ -986,29 +986,29 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     }
                     break;
 
-                case DataType.cWord: 
-                case DataType.cUWord:
+                case DataType.Int16Intel: 
+                case DataType.Int16IntelMDBReg:
                     UInt16 n16Tmp = Convert.ToUInt16(sValue);
                     Array.Copy(BitConverter.GetBytes(n16Tmp), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.cLlogTemp: 
+                case DataType.ByteTemp: 
                     // Convert.ToInt16 rejects text with a decimal point, but the caller has
                     // already cut fractions off.
                     int nTRtmp = Convert.ToInt16(sValue);
                     int nVal = (nTRtmp >= -30 && nTRtmp <= 204 ? nTRtmp + 30 : nTRtmp + 285);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal);
                     break;
-                case DataType.cLlogT_II: 
+                case DataType.ByteRoomRef: 
                     int dLogic_WKlaer_I = (int)(Convert.ToDouble(sValue) * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(dLogic_WKlaer_I);
                     break;
-                case DataType.cDate: 
+                case DataType.DayOfYear: 
                     {
                         int nDatumint = GetDate(sValue);
                         Array.Copy(BitConverter.GetBytes(nDatumint), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
                     }
-                case DataType.cOctet: 
+                case DataType.Text: 
                     int nStrLen2 = int.Parse(dbEntry.strSubType); 
                     byte[] bstrTemp = System.Text.Encoding.ASCII.GetBytes(sValue);
                     for (int j = 0; j < nStrLen2; j++)
@@ -1016,7 +1016,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         Regler.aDatentraegerabbild[dbEntry.nPos + j] = (j < bstrTemp.Length) ? bstrTemp[j] : (byte)(0);
                     }
                     break;
-                case DataType.cAscii: 
+                case DataType.ByteArray: 
                     int nStrLen3 = int.Parse(dbEntry.strSubType); 
                     int nOriginalLength = sValue.Length; 
                     string strHelp = sValue;
@@ -1029,13 +1029,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(strHelp.Substring(j * 2, 2), 16);
                     }
                     break;
-                case DataType.cLlogT_I:
-                case DataType.cLlogT:
-                case DataType.cTage:
-                case DataType.cStunden:
-                case DataType.cMinuten:
-                case DataType.cSekunden:
-                case DataType.cLogic:
+                case DataType.Int16IntelElement:
+                case DataType.Int16IntelMDBSollIst:
+                case DataType.ArrayOf12Bytes:
+                case DataType.CoilByte:
+                case DataType.Int16IntelMDBRegArray:
+                case DataType.ByteWMZAllBits:
+                case DataType.TypeUnknown:
                     break;
             }
         }
@@ -1064,15 +1064,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     int nABZ = 0;
                     int nATZ = 99999;
                     if (stLocalData.strSubType != "")
-                        if ((nDatentyp == DataType.cAscii) || (nDatentyp == DataType.cOctet))
+                        if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                         {
                             nStrLen = int.Parse(stLocalData.strSubType);
                         }
-                        else if (nDatentyp == DataType.cBoolean)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             nABZ = int.Parse(stLocalData.strSubType);
                         }
-                        else if (nDatentyp == DataType.cBit2BitInvers)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nBitPos = stLocalData.strSubType.IndexOf(',');
                             nATZ = int.Parse(stLocalData.strSubType.Substring(nBitPos + 1));
@@ -1091,12 +1091,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.cUByte:
-                            case DataType.cByte:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 bTmp = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stLocalData.nPos] = bTmp;
                                 break;
-                            case DataType.cBit:
+                            case DataType.BitsInByte:
                                 if (nPos > 7)
                                 {
                                     int n16BitWert = 0;
@@ -1116,7 +1116,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
                                 break;
 
-                            case DataType.cBit2BitInvers:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 int nTagWert = 0;
                                 int nTmpVarbits = 0;
 
@@ -1162,7 +1162,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
 
                                 break;
-                            case DataType.cBoolean:
+                            case DataType.ByteWMZ1ModeOrTariff:
 
                                 if (nABZ == 1)
                                 {
@@ -1176,29 +1176,29 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
                                 break;
 
-                            case DataType.cWord:
-                            case DataType.cUWord:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 UInt16 n16Tmp = Convert.ToUInt16(a_data.intValue);
                                 Array.Copy(BitConverter.GetBytes(n16Tmp), 0, Regler.aDatentraegerabbild, stLocalData.nPos, 2);
                                 break;
 
-                            case DataType.cLlogTemp:
+                            case DataType.ByteTemp:
                                 int nTRtmp = Convert.ToInt16(a_data.intValue);
                                 int nVal = (nTRtmp >= -30 && nTRtmp <= 204 ? nTRtmp + 30 : nTRtmp + 285); //(-30 .. +290)
                                 Regler.aDatentraegerabbild[stLocalData.nPos] = Convert.ToByte(nVal);
                                 break;
 
-                            case DataType.cLlogT_II:
+                            case DataType.ByteRoomRef:
                                 int dLogic_WKlaer_I = (int)(a_data.doubleValue * 2);
                                 Regler.aDatentraegerabbild[stLocalData.nPos] = Convert.ToByte(dLogic_WKlaer_I);
                                 break;
-                            case DataType.cDate:
+                            case DataType.DayOfYear:
                                 {
                                     int nDatumint = GetDate(a_data.Value);
                                     Array.Copy(BitConverter.GetBytes(nDatumint), 0, Regler.aDatentraegerabbild, stLocalData.nPos, 2);
                                     break;
                                 }
-                            case DataType.cOctet:
+                            case DataType.Text:
                                 byte[] bstrTemp = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int j = 0; j < nStrLen; j++)
                                 {
@@ -1206,7 +1206,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                                 }
                                 break;
-                            case DataType.cAscii:
+                            case DataType.ByteArray:
                                 int nOriginalLength = a_data.Value.Length;
                                 string strHelp = a_data.Value;
                                 for (int j = nOriginalLength; j < nStrLen * 2; j++)
@@ -1218,13 +1218,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     Regler.aDatentraegerabbild[stLocalData.nPos + j] = Convert.ToByte(strHelp.Substring(j * 2, 2), 16);
                                 }
                                 break;
-                            case DataType.cLlogT_I:
-                            case DataType.cLlogT:
-                            case DataType.cTage:
-                            case DataType.cStunden:
-                            case DataType.cMinuten:
-                            case DataType.cSekunden:
-                            case DataType.cLogic:
+                            case DataType.Int16IntelElement:
+                            case DataType.Int16IntelMDBSollIst:
+                            case DataType.ArrayOf12Bytes:
+                            case DataType.CoilByte:
+                            case DataType.Int16IntelMDBRegArray:
+                            case DataType.ByteWMZAllBits:
+                            case DataType.TypeUnknown:
                                 break;
 
                         }
@@ -1308,7 +1308,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             // parameter is skipped.
             if (database.currentMainTable.sdcCurrentProtocolIndex == -1) //kein Reglers Kontakt
             {
-                if (((IOperatingMode)(database.getAdditionalValue("OperatingMode"))).getAction() == TTV4Action.DefaultConversion)
+                if (((IOperatingMode)(database.getAdditionalValue("OperatingMode"))).getAction() == TTV4Action.Convert)
                 {
                     dicConvert = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1356,15 +1356,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         double dLogic_WKlaer_I = 0;
                         int nATZ = 99999;
                         if (stLocalData.strSubType != "")
-                            if ((nDatentyp == DataType.cAscii) || (nDatentyp == DataType.cOctet))
+                            if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
                             {
                                 nStrLen = int.Parse(stLocalData.strSubType);
                             }
-                            else if (nDatentyp == DataType.cBoolean)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nABZ = int.Parse(stLocalData.strSubType);
                             }
-                            else if (nDatentyp == DataType.cBit2BitInvers)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nBitPos = stLocalData.strSubType.IndexOf(',');
                                 nATZ = int.Parse(stLocalData.strSubType.Substring(nBitPos + 1));
@@ -1378,8 +1378,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             }
                         switch (nDatentyp)
                         {
-                            case DataType.cUByte:
-                            case DataType.cByte:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 {
                                     int nTmp = Regler.aDatentraegerabbild[stLocalData.nPos];
                                     // The indexer adds or replaces, so repeated ids keep the last
@@ -1387,13 +1387,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     dcDefaults[ID] = nTmp.ToString();
                                 }
                                 break;
-                            case DataType.cBit:
+                            case DataType.BitsInByte:
                                 {
                                     nTagWert = (((BitConverter.ToInt16(Regler.aDatentraegerabbild, stLocalData.nPos)) & nBit) >> nPos);
                                     dcDefaults[ID] = nTagWert.ToString();
                                 }
                                 break;
-                            case DataType.cBit2BitInvers:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 {
                                     nTagWert = 0;
                                     int nINStmp = (((BitConverter.ToInt16(Regler.aDatentraegerabbild, stLocalData.nPos)) & nBit) >> nPos);
@@ -1404,33 +1404,33 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     dcDefaults[ID] = nTagWert.ToString();
                                 }
                                 break;
-                            case DataType.cBoolean:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (nABZ == 1)
                                     dcDefaults[ID] = (Regler.aDatentraegerabbild[stLocalData.nPos] & 0x7f).ToString();
                                 else
                                     dcDefaults[ID] = (Regler.aDatentraegerabbild[stLocalData.nPos] & 0x80).ToString();
                                 break;
-                            case DataType.cWord:
-                            case DataType.cUWord:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 {
                                     UInt16 nTmp2 = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stLocalData.nPos);
                                     dcDefaults[ID] = nTmp2.ToString();
                                 }
                                 break;
-                            case DataType.cLlogTemp:
+                            case DataType.ByteTemp:
                                 {
                                     int nTmp = Regler.aDatentraegerabbild[stLocalData.nPos];
                                     int nTRtmp = (nTmp >= 0 && nTmp <= 234 ? nTmp - 30 : nTmp - 285);
                                     dcDefaults[ID] = nTRtmp.ToString();
                                 }
                                 break;
-                            case DataType.cLlogT_II:
+                            case DataType.ByteRoomRef:
                                 {
                                     dLogic_WKlaer_I = (Regler.aDatentraegerabbild[stLocalData.nPos] / 2.0);
                                     dcDefaults[ID] = dLogic_WKlaer_I.ToString();
                                 }
                                 break;
-                            case DataType.cDate:
+                            case DataType.DayOfYear:
                                 {
                                     int nTmpWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stLocalData.nPos));
                                     string strDatumTmp = "";
@@ -1438,13 +1438,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     dcDefaults[ID] = strDatumTmp;
                                 }
                                 break;
-                            case DataType.cOctet:
+                            case DataType.Text:
                                 {
                                     string strData1 = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stLocalData.nPos, nStrLen).Trim('\0');
                                     dcDefaults[ID] = strData1;
                                 }
                                 break;
-                            case DataType.cAscii:
+                            case DataType.ByteArray:
                                 {
                                     StringBuilder sb1 = new StringBuilder(nStrLen * 2);
                                     for (int j = 0; j < nStrLen; j++)
@@ -1652,15 +1652,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 	    try
 	    {
 		    Int32 nSDCParam = Convert.ToInt32(a_data[ni].communicationItem);
-		    TParameterFlags mask = TParameterFlags.FlagParameterNegativeRangeError | TParameterFlags.FlagParameterPositiveRangeError;
+		    TParameterFlags mask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 		    for (int j = 0; j < aSDCEintraegeFBParameterOhneRangeError.Length; j++) 
 		    {
 			    if (nSDCParam == aSDCEintraegeFBParameterOhneRangeError[j]) 
 			    {
-				    if ((a_data[ni].parameterFlags & TParameterFlags.FlagFBParameterFromSDC) == TParameterFlags.FlagFBParameterFromSDC )
+				    if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError )
 				    { //Range-Error-Flags löschen!
 					    a_data[ni].parameterFlags &= ~mask;
-					    a_data[ni].parameterFlags &= ~(TParameterFlags.FlagFBParameterFromSDC);
+					    a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError);
 				    }
 			    }
 		    }
@@ -1717,9 +1717,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     // control-statement flag. The second holds the control number as its name, or
                     // 0.
                     if (stVerriegelungenFI.astCOs[j].bSichtbar == 1)
-                        a_data[ni++].directoryFlags |= TDirectoryFlags.FlagDirectoryHasControlStatement;
+                        a_data[ni++].directoryFlags |= TDirectoryFlags.FlagVisible;
                     else
-                        a_data[ni++].directoryFlags &= ~TDirectoryFlags.FlagDirectoryHasControlStatement;
+                        a_data[ni++].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     if (Int32.TryParse(a_data[ni++].name, out nPos[3]) == false) { nPos[3] = 0; };
 
                     for (nT = 0; nT < stVerriegelungenFI.astCOs[j].nFBAnzahl; ++nT) 
@@ -1728,16 +1728,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         // The first entry of a function block takes visibility from its control
                         // and greying from the block. The cursor then steps over two entries.
                         if (stVerriegelungenFI.astCOs[j].bSichtbar == 1)
-                            a_data[ni].parameterFlags |= TParameterFlags.FlagParameterVisible;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                         else
-                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
                         #endregion
                         RENVOTIXAnbindung.FBStruct stFBFI = stVerriegelungenFI.astCOs[j].astFBs[nT];
                         #region MarkerPara
                         if (stFBFI.bSichtbar == 1)
-                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagOutOfRange;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide;
                         else
-                            a_data[ni].parameterFlags |= TParameterFlags.FlagOutOfRange;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
                         #endregion
                         ni += 2;
                         // A block with no parameter count greys every entry up to FBPARAMETERENDE
@@ -1748,12 +1748,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             {
                                 #region MarkerDir
                                 if (stVerriegelungenFI.astCOs[j].bSichtbar == 1)
-                                    a_data[ni].parameterFlags |= TParameterFlags.FlagParameterVisible;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 #endregion
                                 #region MarkerPara
-                                a_data[ni++].parameterFlags |= TParameterFlags.FlagOutOfRange;
+                                a_data[ni++].parameterFlags |= TParameterFlags.FlagHide;
                                 #endregion
                             }
                             ++ni;
@@ -1764,15 +1764,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             {
                                 #region MarkerDir
                                 if (stVerriegelungenFI.astCOs[j].bSichtbar == 1)
-                                    a_data[ni].parameterFlags |= TParameterFlags.FlagParameterVisible;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 #endregion
                                 #region MarkerPara
                                 if (stFBFI.aFBParameterSichtbar[nL] == 1)
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagOutOfRange;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide;
                                 else
-                                    a_data[ni].parameterFlags |= TParameterFlags.FlagOutOfRange;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
                                 #endregion
                                 ni++;
                             }
@@ -1784,16 +1784,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 for (int y = 0; y < 5; y++)
                                 {
                                     #region MarkerIntern
-                                    a_data[ni].parameterFlags |= TParameterFlags.FlagOutOfRange;
+                                    a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
                                     #endregion
                                     #region MarkerDir
-                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                                    a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
                                     #endregion
                                     #region MarkerRange (out)
-                                    if ((a_data[ni].parameterFlags & (TParameterFlags.FlagFBParameterFromSDC | TParameterFlags.FlagParameterNegativeRangeError | TParameterFlags.FlagParameterPositiveRangeError)) != 0)
+                                    if ((a_data[ni].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                     {
                                         a_data[ni].Value = a_data[ni].defaultValue;
-                                        a_data[ni].parameterFlags &= ~(TParameterFlags.FlagFBParameterFromSDC | TParameterFlags.FlagParameterNegativeRangeError | TParameterFlags.FlagParameterPositiveRangeError);
+                                        a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                     }
                                     #endregion
                                     ni++;
@@ -1818,9 +1818,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     #region MarkerDir
                     RENVOTIXAnbindung.PAStruct stPAFI = stVerriegelungenFI.astPAs[j];
                     if (stPAFI.bSichtbar == 1)
-                        a_data[ni].directoryFlags |= TDirectoryFlags.FlagDirectoryHasControlStatement;
+                        a_data[ni].directoryFlags |= TDirectoryFlags.FlagVisible;
                     else
-                        a_data[ni].directoryFlags &= ~TDirectoryFlags.FlagDirectoryHasControlStatement;
+                        a_data[ni].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     #endregion
                     // A practice uses two entries before its parameters. The directory entry and
                     // the name holding its number. Number 5 always gets the control-statement
@@ -1829,7 +1829,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     if (Int32.TryParse(a_data[ni].name, out nPos[3]) == false) { nPos[3] = 0; };
                     if (nPos[3] == 5)
                     {
-                        a_data[ni - 1].directoryFlags |= TDirectoryFlags.FlagDirectoryHasControlStatement;
+                        a_data[ni - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     ++ni;
                     for (nT = 0; nT < stPAFI.nParameterAnzahl; ++nT)
@@ -1839,15 +1839,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         // visible.
                         if (stPAFI.bSichtbar == 1 && stPAFI.aPAParameterSichtbar[nT] == 1)
                         {
-                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagOutOfRange;
-                            a_data[ni].parameterFlags |= TParameterFlags.FlagParameterVisible;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[ni].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                            a_data[ni].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
                             #region MarkerRange (out)
-                            nMask = TParameterFlags.FlagParameterNegativeRangeError | TParameterFlags.FlagParameterPositiveRangeError;
+                            nMask = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // Hidden duplicate SDC parameters that came from the SDC go back to
                             // their default, clamped into min..max. This keeps an out-of-range
                             // value from being written back later.
@@ -1858,11 +1858,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 { //Doppelte SPP individuell behandeln
                                     if (nSDCParam == aDoppelteSDCEintraegeMitAndererRange[q])
                                     {
-                                        a_data[ni].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
-                                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagFBParameterFromSDC) == TParameterFlags.FlagFBParameterFromSDC)
+                                        a_data[ni].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         { //ist SDC-Eintrag
                                             a_data[ni].parameterFlags &= ~nMask;
-                                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagFBParameterFromSDC;
+                                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[ni].Value = a_data[ni].defaultValue;
                                             //sonderbehandlung von SSC-Params (außerhalb des Wertebereiches nach Neueinstellung)
                                             if (double.Parse(a_data[ni].Value) < a_data[ni].minValue)
@@ -1893,11 +1893,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     ++ni;
                 if (bPAStrukturFI[j] == 1)
                 {
-                    a_data[ni].directoryFlags |= TDirectoryFlags.FlagDirectoryHasControlStatement;
+                    a_data[ni].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[ni].directoryFlags &= ~TDirectoryFlags.FlagDirectoryHasControlStatement;
+                    a_data[ni].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 ++ni;
             }
@@ -1911,11 +1911,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             { //E10
                 if (bZPStruktFI[j] == 1)
                 {
-                    a_data[ni++].parameterFlags |= TParameterFlags.FlagParameterVisible;
+                    a_data[ni++].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[ni++].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                    a_data[ni++].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // The WMZ block is optional. Without ANFANGWMZCONVERSION the walk ends here.
@@ -1942,19 +1942,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             // group's flags onto one of them and grey the source instead.
             for (j = 0; j < 4; j++)
             { //ausgrauen
-                a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
-                a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
             if ((bAnlegeFI && bAuflegeFI) && nI == 0)
             {
                 for (j = 0; j < 4; j++)
                 { //ausgrauen
-                    a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                    a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
-                    a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                    a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                    a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // The first target group takes over the source flags. The source and the second group
@@ -1964,10 +1964,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 for (j = 0; j < 4; j++)
                 { //ausgrauen
                     a_data[ni + 12 + j].parameterFlags = a_data[ni + 8 + j].parameterFlags;
-                    a_data[ni + 8 + j].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                    a_data[ni + 8 + j].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
-                    a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                    a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                    a_data[ni + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[ni + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[ni + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[ni + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             // This is checked after the previous rule. When both apply, the second target group
@@ -1977,10 +1977,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 for (j = 0; j < 4; j++)
                 {//ausgrauen
                     a_data[ni + 12 + 4 + j].parameterFlags = a_data[ni + 8 + j].parameterFlags;
-                    a_data[ni + 8 + j].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                    a_data[ni + 8 + j].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
-                    a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagOutOfRange;
-                    a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagParameterVisible;
+                    a_data[ni + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[ni + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
+                    a_data[ni + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[ni + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
         }

@@ -619,9 +619,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
                         bool bTrue = true;
                         byte nNeuerWert = 0;
-                        // Only items with flag bit 8 or 16 take part in the duplicate handling.
-                        // All other items are written directly.
-                        if ((((int)a_data[i].parameterFlags & 16) == 16) || (((int)a_data[i].parameterFlags & 8) == 8))
+                        // Only hidden or visible items take part in the duplicate handling. All
+                        // other items are written directly.
+                        if (((a_data[i].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide) || ((a_data[i].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible))
                         {
                             //Doppelts Byteeintraege 
                             for (int c = 0; c < aDoppelteSDCEintraegeMitAndererRange.Length; c++)
@@ -656,8 +656,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                                 // An edited later item pushes its text value back
                                                 // onto the first item. This happens only for numbers
                                                 // in both lists, and only while the first item lacks
-                                                // flag bit 8.
-                                                if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nSdcNr) && ((((int)a_data[aDoppelts[c,1]].parameterFlags & 8) != 8)))
+                                                // FlagVisible.
+                                                if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nSdcNr) && ((a_data[aDoppelts[c,1]].parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible))
                                                 {//Alle Sdc Einträge die zueinander passen sollten haben zueinender den gleichen Wert
                                                     a_data[aDoppelts[c,1]].Value = a_data[i].Value;
                                                 }
@@ -1653,10 +1653,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     {//FB anzahl weitere showpara  
                                         a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagHide;
                                         a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagVisible;
-                                        if (((int)a_data[action].parameterFlags & 16389) != 0)
+                                        if ((a_data[action].parameterFlags & (TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
                                         {
                                             a_data[action].Value = a_data[action].defaultValue;
-                                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~((TParameterFlags)16390);
+                                            a_data[action].parameterFlags = a_data[action].parameterFlags & ~(TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit);
                                         }
                                         ++action;
                                     }
@@ -1715,7 +1715,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         {
                             a_data[action].parameterFlags = a_data[action].parameterFlags | TParameterFlags.FlagHide;
                             a_data[action].parameterFlags = a_data[action].parameterFlags & ~TParameterFlags.FlagVisible;
-                            TParameterFlags colorgreen = (TParameterFlags)16388;
+                            TParameterFlags colorgreen = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                             // PAPARAMETERDUMMY items have no SDC number and are only hidden.
                             if (a_data[action].name != "PAPARAMETERDUMMY")
                             {
@@ -1900,13 +1900,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             {
                 int nSdcEintrag = Int32.Parse(a_data[ni].communicationItem);
 
-                TParameterFlags colorgreen = (TParameterFlags)16388;
+                TParameterFlags colorgreen = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int a = 0; a < aSDCEintraegeFBParameterOhneRangeError.Length; a++)
                 {
                     if (nSdcEintrag == aSDCEintraegeFBParameterOhneRangeError[a])
                     {
-                        // Bit 0 of the parameter flags is the read-only bit.
-                        if (((int)a_data[ni].parameterFlags & 0x0001) == 0x0001)
+                        // The read-only mark (FlagRangeError, as in the later versions).
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {//Read-only schreiben
 
                             //readonly(bit 0) und icon 0Bit14+Bit08 farblich aendern

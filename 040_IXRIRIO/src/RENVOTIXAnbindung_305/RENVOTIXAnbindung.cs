@@ -151,7 +151,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
         /// fill and the same zeroed bit areas as the new layout, and then places each old entry at
         /// its new position.
         /// </summary>
-        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei,
+        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei,
             Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             // Das alte Datenträgerabbild wird hier wieder sequenziell in das neue Reglerabbild an die neuen Positionen eingesetzt
@@ -226,7 +226,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 // The mapping from parameter number to image position is only taken from the
                 // AppDomain during an online import. In every other case a position must come from
                 // the parameter's own communication item.
-                if ((currentParameterTable.parameters != null) && (action == TTV4Action.OnlineImport))
+                if ((currentParameterTable.parameters != null) && (action == TTV4Action.Convert))
                     dcParamnummerSDCEintrag = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
 
@@ -276,11 +276,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             // it is the bit index.
                             if (dbEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.CHAR_STRING || nDatentyp == DataType.ASCII_STRING__10)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                     nNumOfDatabyte = int.Parse(dbEntry.strSubType);
-                                else if (nDatentyp == DataType.DAYOFWEEK)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     nDayofYear = int.Parse(dbEntry.strSubType);
-                                else if (nDatentyp == DataType.COIL_INDICATION)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nIndexOfSep = dbEntry.strSubType.IndexOf(',');
                                     nPosStatus = int.Parse(dbEntry.strSubType.Substring(nIndexOfSep + 1));
@@ -300,13 +300,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE:
-                                case DataType.BYTE__ALTERNATIVE:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     {
                                         a_data[j].Value = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
                                         break;
                                     }
-                                case DataType.COIL: // wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
+                                case DataType.BitsInByte: // wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
                                     {
                                         // Reads a 16-bit word, low byte first, and isolates one
                                         // bit. The result is 0 or 1.
@@ -316,7 +316,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.COIL_INDICATION:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         // auszulesende Koordinaten
                                         Value_ = 0;
@@ -342,7 +342,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.DAYOFWEEK:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     {
                                         // Subtype 1 gives the low 7 bits. Any other subtype gives
                                         // bit 7 masked in place, so the result is either 0 or 128
@@ -354,8 +354,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.INTEGER_BIG_ENDIAN:
-                                case DataType.INTEGER_BIG_ENDIAN_SIGNED_RANGE: // SD Card
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg: // SD Card
                                     {
                                         // Despite the type name, the value is read low byte first
                                         // as an unsigned 16-bit number. The bytes 2C 01 give 300.
@@ -365,7 +365,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.BYTE_TEMPERATURE:
+                                case DataType.ByteTemp:
                                     {
                                         int val = Regler.aDatentraegerabbild[dbEntry.nPos];
 
@@ -379,7 +379,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.BYTE_POSITION:
+                                case DataType.ByteRoomRef:
                                     {
                                         // Wert in den sdc umrechnen
                                         dValRed = (double)(Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0);
@@ -389,7 +389,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         break;
                                     }
                                 // Datum vom/bis
-                                case DataType.FROM__DATE:
+                                case DataType.DayOfYear:
                                     {
                                         // The date word holds the month in the high byte and the
                                         // day in the low byte. 0x020E gives month 2, day 14, which
@@ -406,7 +406,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.ASCII_STRING__10:
+                                case DataType.Text:
                                     {
                                         // Exactly nNumOfDatabyte bytes are read, and trailing NUL
                                         // padding is removed.
@@ -415,7 +415,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.CHAR_STRING:
+                                case DataType.ByteArray:
                                     {
                                         // Each byte becomes two hex characters, so 3 bytes give a
                                         // 6-character string.
@@ -484,11 +484,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                         if (Datensatz.strSubType != "")
                         {
-                            if (nDatentyp == DataType.CHAR_STRING || nDatentyp == DataType.ASCII_STRING__10)
+                            if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 nNumOfDatabyte = int.Parse(Datensatz.strSubType);
-                            else if (nDatentyp == DataType.DAYOFWEEK)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 nDayofYear = int.Parse(Datensatz.strSubType);
-                            else if (nDatentyp == DataType.COIL_INDICATION)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nIndex = Datensatz.strSubType.IndexOf(',');
                                 nPosStatus = int.Parse(Datensatz.strSubType.Substring(nIndex + 1));
@@ -511,8 +511,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                         // The duplicate handling only applies when the entry is hidden or flagged
                         // as an error. A visible entry is always copied directly.
-                        if (((int)(a_data[j].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden) == (int)IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden) ||
-                        (((int)(a_data[j].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error) == (int)IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error)))
+                        if (((int)(a_data[j].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.FlagVisible) == (int)IXRIRIO.CoreObjects.TParameterFlags.FlagVisible) ||
+                        (((int)(a_data[j].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.FlagHide) == (int)IXRIRIO.CoreObjects.TParameterFlags.FlagHide)))
                         {
                             for (int j2 = 0; j2 < aDoppelteSDCEintraegeMitAndererRange.Length; j2++)
                             {
@@ -544,7 +544,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                     a_data[j].intValue = a_data[vorhandeneDoppelteSDCEintraege[j2, 1]].intValue;
                                             }
                                             else if ((from c in aDoppelteSDCEintraegeOhneAndererRange select (c)).Contains(PositionInDerListe) &&
-                                                ((int)(a_data[vorhandeneDoppelteSDCEintraege[j2, 1]].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden) != (int)IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden))
+                                                ((int)(a_data[vorhandeneDoppelteSDCEintraege[j2, 1]].parameterFlags & IXRIRIO.CoreObjects.TParameterFlags.FlagVisible) != (int)IXRIRIO.CoreObjects.TParameterFlags.FlagVisible))
                                             {
                                                 // At a position that shares the same range, a
                                                 // visible first entry takes over this entry's
@@ -580,7 +580,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     {
                                         // The flag test ignores ITEM_Error, so an entry that only
                                         // carries the error flag is never chosen.
-                                        IEnumerable<ITreeItem> linq_2 = from s in test where ((int)s.parameterFlags & ~(int)IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error) != 0 select s;
+                                        IEnumerable<ITreeItem> linq_2 = from s in test where ((int)s.parameterFlags & ~(int)IXRIRIO.CoreObjects.TParameterFlags.FlagHide) != 0 select s;
 
                                         int nocount = linq_2.Count();
 
@@ -599,8 +599,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE:
-                                case DataType.BYTE__ALTERNATIVE:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     {
                                         try
                                         {
@@ -612,7 +612,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         catch (System.OverflowException e)
                                         {
                                             // Sonderfall UH2, wer den Sollwert > 255 einträgt
-                                            if ((action == TTV4Action.OnlineExport) && (paramToBeCopied.id == 6) && (((ITreeItem)paramToBeCopied).intValue > 0xff))
+                                            if ((action == TTV4Action.LoadFile) && (paramToBeCopied.id == 6) && (((ITreeItem)paramToBeCopied).intValue > 0xff))
                                             {
                                                 int nVal = 0;
 
@@ -647,7 +647,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.COIL: // wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
+                                case DataType.BitsInByte: // wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
                                     {
                                         // Bits 8 to 15 lie in the second byte. The 16-bit word is
                                         // assembled low byte first, one bit is replaced, and both
@@ -680,7 +680,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.COIL_INDICATION:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         int nTestSoll = 0;
                                         int nTestStatus = 0;
@@ -741,7 +741,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         break;
                                     }
 
-                                case DataType.DAYOFWEEK:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     {
                                         // Subtype 1 keeps bit 7 and ORs the value into the low
                                         // bits. Other subtypes keep the low 7 bits and OR the
@@ -758,8 +758,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         }
                                         break;
                                     }
-                                case DataType.INTEGER_BIG_ENDIAN:
-                                case DataType.INTEGER_BIG_ENDIAN_SIGNED_RANGE: // SD Card
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg: // SD Card
                                     {
                                         // Stored as unsigned 16 bits, low byte first. Negative
                                         // values or values above 65535 throw and skip the entry.
@@ -769,7 +769,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         break;
                                     }
 
-                                case DataType.BYTE_TEMPERATURE:
+                                case DataType.ByteTemp:
                                     {
                                         int nVal = Convert.ToInt16(((ITreeItem)paramToBeCopied).intValue);
 
@@ -783,7 +783,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         break;
                                     }
 
-                                case DataType.BYTE_POSITION:
+                                case DataType.ByteRoomRef:
                                     {
                                         // The value is doubled and truncated. 12.5 gives 25, and
                                         // 12.7 also gives 25.
@@ -794,7 +794,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     }
 
                                 // Datum vom, Datum bis
-                                case DataType.FROM__DATE:
+                                case DataType.DayOfYear:
                                     {
                                         // Turns a day of year into the month and day word. Day 45
                                         // gives 0x020E. Only the two low bytes of the integer are
@@ -805,7 +805,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         break;
                                     }
 
-                                case DataType.ASCII_STRING__10:
+                                case DataType.Text:
                                     {
                                         byte[] abEingabe = System.Text.Encoding.ASCII.GetBytes(((ITreeItem)paramToBeCopied).Value);
 
@@ -818,7 +818,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.CHAR_STRING:
+                                case DataType.ByteArray:
                                     {
                                         int anz = ((ITreeItem)paramToBeCopied).Value.Length;
                                         string value = ((ITreeItem)paramToBeCopied).Value;
@@ -853,15 +853,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
         /// edited values again, so that they win over anything written earlier to the same
         /// position.
         /// </summary>
-        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, 
+        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, 
             Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
 
             int j = 0;
 
-            List <CMain.ParameterEntry> liPositionenOhneId = new List <CMain.ParameterEntry>();
+            List <TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liPositionenOhneId = new List <TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
-            List <CMain.ParameterEntry> liVarManuellGeaendert = new List <CMain.ParameterEntry>();
+            List <TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liVarManuellGeaendert = new List <TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
             for (int i = 0; i < Olda_data.Count; i++)
             {
@@ -1118,14 +1118,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
         /// ParameterWerteInReglerabbildKopieren, except that the value is parsed from text.
         /// </summary>
         static void InsertItemToOldAbbild(IXRIRIO.SdcMemoryModuleKT.DataType nDatentyp, string sValue, IXRIRIO.SdcMemoryModuleKT.DB_ENTRY dbEntry,
-            Reglerabbild Regler, CMain.ParameterEntry Olda_data)
+            Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
             byte nVal8Bit = 0;
 
             switch (nDatentyp)
             {
-                case DataType.BYTE:
-                case DataType.BYTE__ALTERNATIVE:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     {
                         // A letter a to f anywhere in the value makes it parse as hex, so "1A"
                         // gives 26. Without such a letter it parses as decimal, so "10" gives 10
@@ -1139,7 +1139,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         Regler.aDatentraegerabbild[dbEntry.nPos] = nVal8Bit;
                         break;
                     }
-                case DataType.COIL:// wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
+                case DataType.BitsInByte:// wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
                     {
                         // The subtype is the bit index. Indices above 7 are changed in the second
                         // byte of the word.
@@ -1172,7 +1172,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         }
                         break;
                     }
-                case DataType.DAYOFWEEK:
+                case DataType.ByteWMZ1ModeOrTariff:
                     {
                         // Here the half of the byte is chosen by parameter id and not by subtype.
                         // Id 832 keeps bit 7 and ORs into the low bits, and id 856 keeps the low 7
@@ -1189,15 +1189,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         }
                         break;
                     }
-                case DataType.INTEGER_BIG_ENDIAN:
-                case DataType.INTEGER_BIG_ENDIAN_SIGNED_RANGE: // SD Card
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg: // SD Card
                     {
                         int nVal = Convert.ToUInt16(sValue);
                         // Muss auf little endian geswitcht werden
                         Array.Copy(BitConverter.GetBytes(nVal), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
                     }
-                case DataType.BYTE_TEMPERATURE:
+                case DataType.ByteTemp:
                     {
                         int nVal = Convert.ToInt16(sValue);
 
@@ -1211,7 +1211,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         break;
                     }
 
-                case DataType.BYTE_POSITION:
+                case DataType.ByteRoomRef:
                     {
                         // Text such as "12.5" becomes the byte 25. Parsing follows the current
                         // culture.
@@ -1221,14 +1221,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         break;
                     }
 
-                case DataType.FROM__DATE:   // Datum vom, Datum bis
+                case DataType.DayOfYear:   // Datum vom, Datum bis
                     {
                         int nVal = GetDate(sValue);
                         Array.Copy(BitConverter.GetBytes(nVal), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                         break;
                     }
 
-                case DataType.ASCII_STRING__10:
+                case DataType.Text:
                     {
                         int nNumOfBytes = int.Parse(dbEntry.strSubType);
                         byte[] abEingabe = System.Text.Encoding.ASCII.GetBytes(sValue);
@@ -1239,7 +1239,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         }
                         break;
                     }
-                case DataType.CHAR_STRING:
+                case DataType.ByteArray:
                     {
                         int nNumOfBytes = int.Parse(dbEntry.strSubType);
                         int anz = sValue.Length;
@@ -1289,11 +1289,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     if (Datensatz.strSubType != "")
                     {
 
-                        if (nDatentyp == DataType.CHAR_STRING || nDatentyp == DataType.ASCII_STRING__10)
+                        if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                             nNumOfDatabyte = int.Parse(Datensatz.strSubType);
-                        else if (nDatentyp == DataType.DAYOFWEEK)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             nDayofYear = int.Parse(Datensatz.strSubType);
-                        else if (nDatentyp == DataType.COIL_INDICATION)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             nIndex = Datensatz.strSubType.IndexOf(',');
                             nPosStatus = int.Parse(Datensatz.strSubType.Substring(nIndex + 1));
@@ -1313,15 +1313,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.BYTE:
-                            case DataType.BYTE__ALTERNATIVE:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 {
                                     // Der Wert der Positionen ist auszulesen und wieder an den richtigen Wert zuzuweisen.
                                     byByteToBeCopied = Convert.ToByte(a_data.intValue);
                                     Regler.aDatentraegerabbild[Datensatz.nPos] = byByteToBeCopied;
                                     break;
                                 }
-                            case DataType.COIL:// wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
+                            case DataType.BitsInByte:// wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
                                 {
                                     if (nBitIndex > 7)
                                     {
@@ -1349,7 +1349,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     }
                                     break;
                                 }
-                            case DataType.COIL_INDICATION:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 {
                                     int nTestSoll = 0;
                                     int nTestStatus = 0;
@@ -1406,7 +1406,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                     break;
                                 }
-                            case DataType.DAYOFWEEK:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 {
                                     if (nDayofYear == 1)
                                     {
@@ -1420,8 +1420,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     }
                                     break;
                                 }
-                            case DataType.INTEGER_BIG_ENDIAN:
-                            case DataType.INTEGER_BIG_ENDIAN_SIGNED_RANGE: // SD Card
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg: // SD Card
                                 {
                                     int nVal = Convert.ToUInt16(a_data.intValue);
                                     // Muss auf little endian geswitcht werden
@@ -1429,7 +1429,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     break;
                                 }
 
-                            case DataType.BYTE_TEMPERATURE:
+                            case DataType.ByteTemp:
                                 {
                                     int nVal = Convert.ToInt16(a_data.intValue);
 
@@ -1445,7 +1445,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     break;
                                 }
 
-                            case DataType.BYTE_POSITION:
+                            case DataType.ByteRoomRef:
                                 {
                                     int nVal = (int)(a_data.doubleValue * 2);
 
@@ -1454,7 +1454,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 }
 
                             // Datum vom, Datum bis
-                            case DataType.FROM__DATE:
+                            case DataType.DayOfYear:
                                 {
                                     int nVal = GetDate(a_data.Value);
                                     Array.Copy(BitConverter.GetBytes(nVal), 0, Regler.aDatentraegerabbild, Datensatz.nPos, 2);
@@ -1462,7 +1462,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     break;
                                 }
 
-                            case DataType.ASCII_STRING__10:
+                            case DataType.Text:
                                 {
                                     byte[] abEingabe = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
 
@@ -1473,7 +1473,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                     break;
                                 }
-                            case DataType.CHAR_STRING:
+                            case DataType.ByteArray:
                                 {
                                     int anz = ((ITreeItem)a_data).Value.Length;
                                     string value = ((ITreeItem)a_data).Value;
@@ -1794,9 +1794,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     // A value of 1 in bSichtbar hides the directory. A hidden CO hides each of its
                     // parameters as well.
                     if (co.bSichtbar == 1)
-                        a_data[i].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.ITEM_Hidden;
+                        a_data[i].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
                     else
-                        a_data[i].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.ITEM_Hidden;
+                        a_data[i].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
 
                     i++;
 
@@ -1809,11 +1809,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     {
                         if (co.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                            a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden);
+                            a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible);
                         }
 
                         FBStruct fb = co.astFBs[n];
@@ -1822,11 +1822,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         // is marked as an error.
                         if (fb.bSichtbar == 1)
                         {
-                            a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error);
+                            a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.FlagHide);
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
+                            a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
                         }
 
                         i += 2; // header überspringen
@@ -1840,14 +1840,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                 if (co.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                                    a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden);
+                                    a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible);
                                 }
 
-                                a_data[i++].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
+                                a_data[i++].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
                             }
                             i += 1;
                         }
@@ -1857,12 +1857,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             {
                                 if (co.bSichtbar == 1)
                                 {
-                                    a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                                    a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
 
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden);
+                                    a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible);
                                 }
 
 
@@ -1870,11 +1870,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 // everything else sets it.
                                 if (fb.aFBParameterSichtbar[l] == 1)
                                 {
-                                    a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error);
+                                    a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.FlagHide);
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
+                                    a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
                                 }
 
                                 i++;
@@ -1900,18 +1900,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 {
                                     for (int j2 = 0; j2 < 5; j2++)
                                     {
-                                        a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                                        a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                                        a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                                        a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
 
                                         // Always true, because the error flag was set just before.
                                         // All five values are therefore reset and lose their
                                         // changed markers.
-                                        if (((int)a_data[i].parameterFlags & (int)(IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden |
-                                            IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error |
-                                            IXRIRIO.CoreObjects.TParameterFlags.ITEM_Readonly)) != 0)
+                                        if (((int)a_data[i].parameterFlags & (int)(IXRIRIO.CoreObjects.TParameterFlags.FlagVisible |
+                                            IXRIRIO.CoreObjects.TParameterFlags.FlagHide |
+                                            IXRIRIO.CoreObjects.TParameterFlags.FlagRangeError)) != 0)
                                         {
                                             a_data[i].Value = a_data[i].defaultValue;
-                                            a_data[i].parameterFlags &= ~(IXRIRIO.CoreObjects.TParameterFlags.ITEM_HasDefaultValue | IXRIRIO.CoreObjects.TParameterFlags.ITEM_ValueChanged);
+                                            a_data[i].parameterFlags &= ~(IXRIRIO.CoreObjects.TParameterFlags.FlagLowerLimit | IXRIRIO.CoreObjects.TParameterFlags.FlagUpperLimit);
                                         }
 
                                         i += 1;
@@ -1938,15 +1938,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     PAStruct pa = stRefValue.astPAs[m];
 
                     if (pa.bSichtbar == 1)
-                        a_data[i].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.ITEM_Hidden;
+                        a_data[i].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
                     else
-                        a_data[i].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.ITEM_Hidden;
+                        a_data[i].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
 
                     i++;
 
                     // Pa rename
                     if (System.Convert.ToInt32(a_data[i].name) == 5)
-                        a_data[i - 1].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.ITEM_Hidden;
+                        a_data[i - 1].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
 
                     i++;
 
@@ -1956,16 +1956,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         // visible. Otherwise it is marked as an error, but not hidden.
                         if (pa.bSichtbar == 1 && pa.aPAParameterSichtbar[n] == 1)
                         {
-                            a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error);
-                            a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                            a_data[i].parameterFlags &= (~IXRIRIO.CoreObjects.TParameterFlags.FlagHide);
+                            a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                            a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                            a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
 
-                            IXRIRIO.CoreObjects.TParameterFlags delParameterFlag = IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error |
-                                IXRIRIO.CoreObjects.TParameterFlags.ITEM_Readonly;
+                            IXRIRIO.CoreObjects.TParameterFlags delParameterFlag = IXRIRIO.CoreObjects.TParameterFlags.FlagLowerLimit |
+                                IXRIRIO.CoreObjects.TParameterFlags.FlagUpperLimit;
                             // Dummy entries have no communication item and are left out of the
                             // check.
                             if (a_data[i].name != "PAPARAMETERDUMMY")
@@ -1976,14 +1976,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 {
                                     if (SDCEintrag == aDoppelteSDCEintraegeMitAndererRange[j2])
                                     {
-                                        a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                                        a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
                                         // A parameter at a shared position that was hard-changed
                                         // gets its error and read-only flags cleared. Its value is
                                         // reset to the default and clamped to its min and max.
-                                        if ((((int)a_data[i].parameterFlags & (int)(IXRIRIO.CoreObjects.TParameterFlags.ITEM_HardChanged)) & (int)TParameterFlags.ITEM_HardChanged) == (int)TParameterFlags.ITEM_HardChanged)
+                                        if ((((int)a_data[i].parameterFlags & (int)(IXRIRIO.CoreObjects.TParameterFlags.FlagRangeError)) & (int)TParameterFlags.FlagRangeError) == (int)TParameterFlags.FlagRangeError)
                                         {
                                             a_data[i].parameterFlags &= ~delParameterFlag;
-                                            a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Readonly;
+                                            a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagRangeError;
                                             a_data[i].Value = a_data[i].defaultValue;
                                             if (double.Parse(a_data[i].Value) < a_data[i].minValue)
                                                 a_data[i].doubleValue = a_data[i].minValue;
@@ -2015,9 +2015,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     i++;
 
                 if (anZeitprogramme[k3] == 1)
-                    a_data[i].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.ITEM_Hidden;
+                    a_data[i].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
                 else
-                    a_data[i].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.ITEM_Hidden;
+                    a_data[i].directoryFlags &= ~IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
 
                 i++;
             }
@@ -2034,9 +2034,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
             for (int h = 0; h < Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems - 1; h++)
             {
                 if (anHandbetrieb[h] == 1)
-                    a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                    a_data[i].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
                 else
-                    a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                    a_data[i].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
 
                 i++;
             }
@@ -2075,10 +2075,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
             // initiale Flags auf Default 
             for (int j2 = 0; j2 < 4; j2++)
             {
-                a_data[i + 12 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                a_data[i + 12 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
-                a_data[i + 12 + 4 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                a_data[i + 12 + 4 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                a_data[i + 12 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                a_data[i + 12 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
+                a_data[i + 12 + 4 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                a_data[i + 12 + 4 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
             }
 
             // Wenn der HK  verfuegt wird, und die Option vorgabe Zeit ein 2 installiert ist, dann auch den Menuelauf fuer Zeiteinschaltpunkte verfuegen.
@@ -2086,10 +2086,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
             {
                 for (int j2 = 0; j2 < 4; j2++)
                 {
-                    a_data[i + 12 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                    a_data[i + 12 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
-                    a_data[i + 12 + 4 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                    a_data[i + 12 + 4 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                    a_data[i + 12 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                    a_data[i + 12 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
+                    a_data[i + 12 + 4 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
                 }
             }                                    
             // Wenn der Heizkreisindex gueltig ist und der sichtbarkeitsorderer ein Item zum Sehen verdammt ungleich 0 ist, 
@@ -2099,10 +2099,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 for (int j2 = 0; j2 < 4; j2++)
                 {
                     a_data[i + 12 + j2].parameterFlags = a_data[i + 8 + j2].parameterFlags;
-                    a_data[i + 8 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                    a_data[i + 8 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
-                    a_data[i + 12 + 4 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                    a_data[i + 12 + 4 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                    a_data[i + 8 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                    a_data[i + 8 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
+                    a_data[i + 12 + 4 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
                 }
             }
             // Wenn Programmzeit Heitzkreis 2 verfuegt ist, dann aktualisiere den Parameter fuer HK1 prog 2 auch mit dem Wert von Prog2
@@ -2111,10 +2111,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 for (int j2 = 0; j2 < 4; j2++)
                 {
                     a_data[i + 12 + 4 + j2].parameterFlags = a_data[i + 8 + j2].parameterFlags;
-                    a_data[i + 8 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                    a_data[i + 8 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
-                    a_data[i + 12 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
-                    a_data[i + 12 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Hidden;
+                    a_data[i + 8 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                    a_data[i + 8 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
+                    a_data[i + 12 + j2].parameterFlags |= IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
+                    a_data[i + 12 + j2].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagVisible;
                 }
             }
         }
@@ -2132,16 +2132,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                 int nSDCEintrag = int.Parse(a_data[ni].communicationItem);
 
-                IXRIRIO.CoreObjects.TParameterFlags delParameterFlag = IXRIRIO.CoreObjects.TParameterFlags.ITEM_Error;
+                IXRIRIO.CoreObjects.TParameterFlags delParameterFlag = IXRIRIO.CoreObjects.TParameterFlags.FlagHide;
 
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (nSDCEintrag == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if (((int)a_data[ni].parameterFlags & (int)(IXRIRIO.CoreObjects.TParameterFlags.ITEM_HardChanged)) == (int)TParameterFlags.ITEM_HardChanged)
+                        if (((int)a_data[ni].parameterFlags & (int)(IXRIRIO.CoreObjects.TParameterFlags.FlagRangeError)) == (int)TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~delParameterFlag;
-                            a_data[ni].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.ITEM_Readonly;
+                            a_data[ni].parameterFlags &= ~IXRIRIO.CoreObjects.TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -2171,7 +2171,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 IOperatingMode operatingModeClient = database.getAdditionalValue("OperatingMode") as IOperatingMode;
                 TTV4Action action = operatingModeClient.getAction();
 
-                if (action == TTV4Action.OfflineImport)
+                if (action == TTV4Action.Convert)
                     dcParamnummerSDCEintrag = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
 
@@ -2219,11 +2219,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                             if (dbEntry.strSubType != "")
                             {
-                                if (nDatentyp == DataType.CHAR_STRING || nDatentyp == DataType.ASCII_STRING__10)
+                                if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                     nNumOfDatabyte = int.Parse(dbEntry.strSubType);
-                                else if (nDatentyp == DataType.DAYOFWEEK)
+                                else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                     nDayofYear = int.Parse(dbEntry.strSubType);
-                                else if (nDatentyp == DataType.COIL_INDICATION)
+                                else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nIndexOfSep = dbEntry.strSubType.IndexOf(',');
                                     nPosStatus = int.Parse(dbEntry.strSubType.Substring(nIndexOfSep + 1));
@@ -2242,15 +2242,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                             switch (nDatentyp)
                             {
-                                case DataType.BYTE:
-                                case DataType.BYTE__ALTERNATIVE:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     {
                                         // An existing entry for the id is overwritten, so for ids
                                         // that occur twice the last entry in tree order wins.
                                         dcDefaults[(a_data[j] as IBaseParameter).id] = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
                                         break;
                                     }
-                                case DataType.COIL: // wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
+                                case DataType.BitsInByte: // wird nicht mehr benutzt für Kompatibilitätsgründe und aus Legacy mit verwendet
                                     {
                                         Value_ = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBit) >> nBitIndex;
 
@@ -2258,7 +2258,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.COIL_INDICATION:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         // auszulesende Koordinaten
                                         Value_ = 0;
@@ -2280,7 +2280,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.DAYOFWEEK:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     {
                                         if (nDayofYear == 1)
                                             dcDefaults[(a_data[j] as IBaseParameter).id] = ((Regler.aDatentraegerabbild[dbEntry.nPos]) & 0x7f).ToString();
@@ -2289,8 +2289,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.INTEGER_BIG_ENDIAN:
-                                case DataType.INTEGER_BIG_ENDIAN_SIGNED_RANGE: // SD Card
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg: // SD Card
                                     {
                                         Value_ = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
 
@@ -2298,7 +2298,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.BYTE_TEMPERATURE:
+                                case DataType.ByteTemp:
                                     {
                                         int val = Regler.aDatentraegerabbild[dbEntry.nPos];
 
@@ -2312,7 +2312,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.BYTE_POSITION:
+                                case DataType.ByteRoomRef:
                                     {
                                         // Wert in den sdc umrechnen
                                         dValRed = (double)(Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0);
@@ -2322,7 +2322,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         break;
                                     }
                                 // Datum vom/bis
-                                case DataType.FROM__DATE:
+                                case DataType.DayOfYear:
                                     {
                                         Value_ = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                         string strDatex = "";
@@ -2336,14 +2336,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         break;
                                     }
-                                case DataType.ASCII_STRING__10:
+                                case DataType.Text:
                                     {
                                         string strWert = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nNumOfDatabyte).Trim('\0');
                                         dcDefaults[(a_data[j] as IBaseParameter).id] = strWert;
 
                                         break;
                                     }
-                                case DataType.CHAR_STRING:
+                                case DataType.ByteArray:
                                     {
 
                                         StringBuilder stb = new StringBuilder(nNumOfDatabyte * 2);

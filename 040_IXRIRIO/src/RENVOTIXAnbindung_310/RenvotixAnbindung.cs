@@ -374,7 +374,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
         /// Same preparation as ReglerAbbildGenerieren, but values come from an older file's entry
         /// list keyed by string items. The parameter 130 header write is not done here.
         /// </summary>
-        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, RENVOTIXAnbindung.Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, RENVOTIXAnbindung.Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
 
             for (int i = 0; i < 4096; i++)
@@ -437,7 +437,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             TV4Interfaces.TTV4Action operatingAction = (db.getAdditionalValue("OperatingMode") as TV4Interfaces.IOperatingMode).getAction();
             // In NewCompatible mode, parameters without a communication item can still be mapped
             // through the app-domain "convertParameters" table.
-            if (dcParam != null && operatingAction == TV4Interfaces.TTV4Action.NewCompatible)
+            if (dcParam != null && operatingAction == TV4Interfaces.TTV4Action.Convert)
             {
                 dcConvertValues = System.AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
             }
@@ -463,7 +463,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         DB_ENTRY dbEntry;
                         if (Entrie_ind != -1)
                         {
-                            dbEntry = Trovis5573_1_TV4.Utility.GetXMLData(Entrie_ind, dbSPPTabelle);
+                            dbEntry = Trovis5578_2_TV4.Utility.GetXMLData(Entrie_ind, dbSPPTabelle);
                         }
                         else
                         {
@@ -480,15 +480,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         // bit index.
                         if (dbEntry.strSubType != "")
                         {
-                            if (nDatentyp == DataType.NMB_TYPE_OCT_STR || nDatentyp == DataType.NMB_TYPE_ASC_STR_LF)
+                            if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                             {
                                 nStrLength = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.NMB_TYPE_FLAG_8_0_7)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 iTemperatureTemp = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.NMB_TYPE_FLAG_16_2)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 temp_1 = dbEntry.strSubType.IndexOf(',');
                                 // For FLAG_16_2 the text after the comma is a second image offset
@@ -510,11 +510,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         switch (nDatentyp)
                         {
 
-                            case DataType.NMB_TYPE_BYTE:
-                            case DataType.NMB_TYPE_BYTE_VALUE_WITH_ERROR:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 a_data[anzahl].Value = (Regler.aDatentraegerabbild[dbEntry.nPos]).ToString();
                                 break;
-                            case DataType.NMB_TYPE_FLAG_16_2:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 IntberechnungValueTemp = 0;
                                 // ToInt16 reads two bytes, so nPos must be at most 4094.
                                 temp_3 = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos)) & mask) >> mask_shift;
@@ -532,13 +532,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 }
                                 a_data[anzahl].Value = IntberechnungValueTemp.ToString();
                                 break;
-                            case DataType.NMB_TYPE_FLAG_8_1_1:
+                            case DataType.BitsInByte:
                                 // Always reads 16 bits, so a bit index from 0 to 15 works
                                 // regardless of which byte holds it.
                                 IntberechnungValueTemp = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & mask) >> mask_shift);
                                 a_data[anzahl].Value = IntberechnungValueTemp.ToString();
                                 break;
-                            case DataType.NMB_TYPE_FLAG_8_0_7:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 // Sub-type 1 selects the low 7 bits. Any other value selects the
                                 // top bit, returned as 0 or 128 rather than 0 or 1.
                                 if (iTemperatureTemp == 1)
@@ -550,26 +550,26 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                     a_data[anzahl].Value = ((Regler.aDatentraegerabbild[dbEntry.nPos]) & 0x80).ToString();
                                 }
                                 break;
-                            case DataType.NMB_TYPE_WORD:
-                            case DataType.NMB_TYPE_WORD_VALUE_WITH_ERROR:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 ret = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                 a_data[anzahl].Value = ret.ToString();
                                 break;
-                            case DataType.NMB_TYPE_TEMPERATURE:
+                            case DataType.ByteTemp:
                                 temp_0 = Regler.aDatentraegerabbild[dbEntry.nPos];
                                 // Stored bytes 0–234 mean −30 to 204. Bytes 235–255 wrap to −50 to
                                 // −30. For example, byte 50 is 20 and byte 240 is −45.
                                 ret = 0 <= temp_0 && temp_0 <= 234 ? temp_0 - 30 : temp_0 - 285;
                                 a_data[anzahl].Value = ret.ToString();
                                 break;
-                            case DataType.NMB_TYPE_TEMPERATURE_4Bit:
+                            case DataType.ByteRoomRef:
                                 temp_1 = Regler.aDatentraegerabbild[dbEntry.nPos];
                                 double temp_2 = (double)temp_1;
                                 // The byte holds half-degree steps: 45 gives 22.5. The result is
                                 // formatted with the current culture's decimal separator.
                                 a_data[anzahl].Value = (temp_2 / 2).ToString();
                                 break;
-                            case DataType.NMB_TYPE_DATE:
+                            case DataType.DayOfYear:
                                 // The high byte is the month and the low byte is the day. The
                                 // value is shown as a day-of-year number.
                                 ret = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
@@ -577,13 +577,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 SetDayOfYear((ret >> 8) & 0xFF, ret & 0xFF, ref strDX);
                                 a_data[anzahl].Value = strDX;
                                 break;
-                            case DataType.NMB_TYPE_ASC_STR_LF:
+                            case DataType.Text:
                                 // Trailing NUL padding written by the encoder is removed. Embedded
                                 // 0xFF bytes from an unwritten slot stay in the string.
                                 string strTemp = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nStrLength).Trim('\0');
                                 a_data[anzahl].Value = strTemp;
                                 break;
-                            case DataType.NMB_TYPE_OCT_STR:
+                            case DataType.ByteArray:
                                 StringBuilder builder = new StringBuilder(nStrLength * 2);
                                 for (int i = 0; i < nStrLength; i++)
                                 {
@@ -636,15 +636,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         if (dbEntry.strSubType != "")
                         {
 
-                            if (nDatentyp == DataType.NMB_TYPE_OCT_STR || nDatentyp == DataType.NMB_TYPE_ASC_STR_LF)
+                            if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                             {
                                 nStrLength = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.NMB_TYPE_FLAG_8_0_7)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 iTemperatureTemp = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.NMB_TYPE_FLAG_16_2)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 temp_1 = dbEntry.strSubType.IndexOf(',');
                                 iLowerRange = int.Parse(dbEntry.strSubType.Substring(temp_1 + 1));
@@ -662,7 +662,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         byte Conversionbyte = 0;
                         // Duplicate resolution applies only to locked parameters. Unlocked
                         // duplicates are all written, and the last one in tree order wins.
-                        if ((a_data[anzahl].parameterFlags & TParameterFlags.NoExpNotChangeable) == TParameterFlags.NoExpNotChangeable || (a_data[anzahl].parameterFlags & TParameterFlags.NoExpNoNoModify) == TParameterFlags.NoExpNoNoModify)
+                        if ((a_data[anzahl].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide || (a_data[anzahl].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible)
                         {
                             for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                             {
@@ -700,7 +700,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                                 // changed value is copied back to the first
                                                 // occurrence, but only if that one is not
                                                 // NoExpNoNoModify.
-                                                if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains<int>(EntrieNr) && (a_data[aDoppelteSDCEintraegeMitAndererRangeTemperature[i, 1]].parameterFlags & TParameterFlags.NoExpNoNoModify) != TParameterFlags.NoExpNoNoModify)
+                                                if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains<int>(EntrieNr) && (a_data[aDoppelteSDCEintraegeMitAndererRangeTemperature[i, 1]].parameterFlags & TParameterFlags.FlagVisible) != TParameterFlags.FlagVisible)
                                                 {
                                                     a_data[aDoppelteSDCEintraegeMitAndererRangeTemperature[i, 1]].Value = a_data[anzahl].Value;
                                                 }
@@ -732,7 +732,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                     if (collection2.Count<ITreeItem>() > 0)
                                     {
                                         IEnumerable<ITreeItem> source = from s in collection2
-                                                                        where (s.parameterFlags & ~TParameterFlags.NoExpNotChangeable) != 0
+                                                                        where (s.parameterFlags & ~TParameterFlags.FlagHide) != 0
                                                                         select s;
                                         // The result of this count is discarded; it has no effect.
                                         source.Count<ITreeItem>();
@@ -748,8 +748,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                             }
                             switch (nDatentyp)
                             {
-                                case DataType.NMB_TYPE_BYTE:
-                                case DataType.NMB_TYPE_BYTE_VALUE_WITH_ERROR:
+                                case DataType.Byte:
+                                case DataType.ByteNoOffset:
                                     try
                                     {
                                         // Values above 255 or below 0 throw OverflowException here
@@ -764,7 +764,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                         // above the byte. The low part goes into this slot and the
                                         // high part is moved into parameter 8. For example, 300
                                         // writes 44 and sets parameter 8 to 1.
-                                        if (operatingMode == TV4Interfaces.TTV4Action.Conversion && paramToBeCopied.id == 6 && ((ITreeItem)paramToBeCopied).intValue > 255)
+                                        if (operatingMode == TV4Interfaces.TTV4Action.LoadFile && paramToBeCopied.id == 6 && ((ITreeItem)paramToBeCopied).intValue > 255)
                                         {
                                             int iZfBitMasked = 0;
                                             if (((ITreeItem)paramToBeCopied).intValue >= 4096)
@@ -793,7 +793,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = Conversionbyte;
                                         break;
                                     }
-                                case DataType.NMB_TYPE_FLAG_8_1_1:
+                                case DataType.BitsInByte:
                                     // Indices 0–7 touch only byte nPos. Higher indices do a
                                     // read-modify-write of the little-endian word at nPos and nPos
                                     // + 1.
@@ -819,7 +819,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                         Regler.aDatentraegerabbild[dbEntry.nPos + 1] = (byte)(temp_0 >> 8);
                                         break;
                                     }
-                                case DataType.NMB_TYPE_FLAG_16_2:
+                                case DataType.ErrMsgCodeFrom2Reg:
                                     {
                                         temp_1 = 0;
                                         second_Bit = 0;
@@ -878,7 +878,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                         }
                                         break;
                                     }
-                                case DataType.NMB_TYPE_FLAG_8_0_7:
+                                case DataType.ByteWMZ1ModeOrTariff:
                                     if (iTemperatureTemp == 1)
                                     {
                                         // Keeps the top bit and ORs in the 7-bit value. A value of
@@ -896,14 +896,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)((int)(Regler.aDatentraegerabbild[dbEntry.nPos]) | (int)Convert.ToByte(((ITreeItem)paramToBeCopied).intValue));
                                         break;
                                     }
-                                case DataType.NMB_TYPE_WORD:
-                                case DataType.NMB_TYPE_WORD_VALUE_WITH_ERROR:
+                                case DataType.Int16Intel:
+                                case DataType.Int16IntelMDBReg:
                                     temp_3 = Convert.ToUInt16(((ITreeItem)paramToBeCopied).intValue);
                                     // temp_3 is an int, so GetBytes yields four bytes. Only the
                                     // low two are copied, in little-endian order.
                                     Array.Copy(BitConverter.GetBytes(temp_3), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
-                                case DataType.NMB_TYPE_TEMPERATURE:
+                                case DataType.ByteTemp:
                                     temp_0 = Convert.ToInt16(((ITreeItem)paramToBeCopied).intValue);
                                     // Inverse of the reader: −30 to 204 map to 0–234. Values below
                                     // −30 add 285, so −45 becomes 240. Values outside the byte
@@ -911,19 +911,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                     temp_3 = -30 <= temp_0 && temp_0 <= 204 ? temp_0 + 30 : temp_0 + 285;
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temp_3);
                                     break;
-                                case DataType.NMB_TYPE_TEMPERATURE_4Bit:
+                                case DataType.ByteRoomRef:
                                     // Truncates toward zero, so 22.7 is stored as 45, which reads
                                     // back as 22.5.
                                     temp_3 = (int)(((ITreeItem)paramToBeCopied).doubleValue * 2);
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temp_3);
                                     break;
-                                case DataType.NMB_TYPE_DATE:
+                                case DataType.DayOfYear:
                                     // Parses a day-of-year number and packs it as (month << 8) +
                                     // day, using the current year's month lengths.
                                     temp_3 = GetDate(((ITreeItem)paramToBeCopied).Value);
                                     Array.Copy(BitConverter.GetBytes(temp_3), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                     break;
-                                case DataType.NMB_TYPE_ASC_STR_LF:
+                                case DataType.Text:
                                     {
                                         byte[] bytes = Encoding.ASCII.GetBytes(((ITreeItem)paramToBeCopied).Value);
                                         // Exactly nStrLength bytes are written. Longer text is
@@ -934,7 +934,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                         }
                                         break;
                                     }
-                                case DataType.NMB_TYPE_OCT_STR:
+                                case DataType.ByteArray:
                                     {
                                         int numEntriesToInsert = ((ITreeItem)paramToBeCopied).Value.Length;
                                         string Conversionstring = ((ITreeItem)paramToBeCopied).Value;
@@ -966,10 +966,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
         /// ORed into the zeroed header bytes. Other parameters are written by their string item
         /// when that item is in the offline table. Edited entries get a second pass.
         /// </summary>
-        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<CMain.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, RENVOTIXAnbindung.Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
+        public static void ParameterWerteInAltesReglerabbildKopieren(IList<ITreeItem> a_data, List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, RENVOTIXAnbindung.Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
-            List<CMain.ParameterEntry> konsistenzparameter = new List<CMain.ParameterEntry>();
-            List<CMain.ParameterEntry> relevanteEintraegenochNichtErledigt = new List<CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> konsistenzparameter = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> relevanteEintraegenochNichtErledigt = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
             for (int anzahl = 0; anzahl < Olda_data.Count; anzahl++)
             {
@@ -1163,13 +1163,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
         /// String-based counterpart of the typed writers, used for old-file values. A parse failure
         /// throws to the caller, whose loop swallows it.
         /// </summary>
-        private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, RENVOTIXAnbindung.Reglerabbild Regler, CMain.ParameterEntry Olda_data)
+        private static void InsertItemToOldAbbild(DataType nDatentyp, string sValue, DB_ENTRY dbEntry, RENVOTIXAnbindung.Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
             byte Conversionbyte = 0;
             switch (nDatentyp)
             {
-                case DataType.NMB_TYPE_BYTE:
-                case DataType.NMB_TYPE_BYTE_VALUE_WITH_ERROR:
+                case DataType.Byte:
+                case DataType.ByteNoOffset:
                     // Values containing a letter a–f are parsed as hex, so "1A" gives 26. Purely
                     // decimal digits are always read as decimal, so "10" stays 10.
                     if (sValue.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) != -1) //weil man Hex-Zugriffe manchmal auch sdcDatenbank wandeln muß
@@ -1182,7 +1182,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     }
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Conversionbyte;
                     break;
-                case DataType.NMB_TYPE_FLAG_8_1_1:
+                case DataType.BitsInByte:
                     int mask_shift = int.Parse(dbEntry.strSubType);
                     int mask = 1 << mask_shift;
 
@@ -1205,7 +1205,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         Regler.aDatentraegerabbild[dbEntry.nPos + 1] = (byte)(temp_0 >> 8);
                     }
                     break;
-                case DataType.NMB_TYPE_FLAG_8_0_7:
+                case DataType.ByteWMZ1ModeOrTariff:
                     // The 7-bit or top-bit choice is made by parameter id here, not by sub-type.
                     // Any FLAG_8_0_7 id other than 832 or 856 is not written.
                     if (Olda_data.Id == "832")
@@ -1219,26 +1219,26 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)((int)(Regler.aDatentraegerabbild[dbEntry.nPos]) | (int)Convert.ToByte(sValue));
                     }
                     break;
-                case DataType.NMB_TYPE_WORD:
-                case DataType.NMB_TYPE_WORD_VALUE_WITH_ERROR:
+                case DataType.Int16Intel:
+                case DataType.Int16IntelMDBReg:
                     int ret = Convert.ToUInt16(sValue);
                     Array.Copy(BitConverter.GetBytes(ret), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.NMB_TYPE_TEMPERATURE:
+                case DataType.ByteTemp:
                     ret = Convert.ToInt16(sValue);
                     ret = -30 <= ret && ret <= 204 ? ret + 30 : ret + 285;
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(ret);
                     break;
-                case DataType.NMB_TYPE_TEMPERATURE_4Bit:
+                case DataType.ByteRoomRef:
                     ret = (int)(Convert.ToDouble(sValue) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(ret);
                     break;
-                case DataType.NMB_TYPE_DATE:
+                case DataType.DayOfYear:
                     ret = GetDate(sValue);
 
                     Array.Copy(BitConverter.GetBytes(ret), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
-                case DataType.NMB_TYPE_ASC_STR_LF:
+                case DataType.Text:
                     int nStrLength = int.Parse(dbEntry.strSubType);
                     byte[] bytes = Encoding.ASCII.GetBytes(sValue);
                     for (int i = 0; i < nStrLength; i++)
@@ -1246,7 +1246,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < bytes.Length) ? bytes[i] : (byte)0;
                     }
                     break;
-                case DataType.NMB_TYPE_OCT_STR:
+                case DataType.ByteArray:
                     nStrLength = int.Parse(dbEntry.strSubType);
                     int numEntriesToInsert = sValue.Length;
                     string Conversionstring = sValue;
@@ -1289,15 +1289,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     int iTemperatureTemp = 0, iLowerRange = 99999;
                     if (dbEntry.strSubType != "")
                     {
-                        if (nDatentyp == DataType.NMB_TYPE_OCT_STR || nDatentyp == DataType.NMB_TYPE_ASC_STR_LF)
+                        if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                         {
                             nStrLength = int.Parse(dbEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.NMB_TYPE_FLAG_8_0_7)
+                        else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
                             iTemperatureTemp = int.Parse(dbEntry.strSubType);
                         }
-                        else if (nDatentyp == DataType.NMB_TYPE_FLAG_16_2)
+                        else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                         {
                             temp_1 = dbEntry.strSubType.IndexOf(',');
                             iLowerRange = int.Parse(dbEntry.strSubType.Substring(temp_1 + 1));
@@ -1315,14 +1315,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     {
                         switch (nDatentyp)
                         {
-                            case DataType.NMB_TYPE_BYTE:
-                            case DataType.NMB_TYPE_BYTE_VALUE_WITH_ERROR:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 // Unlike the bulk copy, an overflow here has no conversion
                                 // fallback; the exception leaves the slot untouched.
                                 Conversionbyte = Convert.ToByte((a_data).intValue);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Conversionbyte;
                                 break;
-                            case DataType.NMB_TYPE_FLAG_8_1_1:
+                            case DataType.BitsInByte:
                                 if (mask_shift <= 7)
                                 {
                                     temp_0 = Regler.aDatentraegerabbild[dbEntry.nPos] & (~mask);
@@ -1342,7 +1342,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                     Regler.aDatentraegerabbild[dbEntry.nPos + 1] = (byte)(temp_0 >> 8);
                                 }
                                 break;
-                            case DataType.NMB_TYPE_FLAG_16_2:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 temp_1 = 0;
                                 second_Bit = 0;
 
@@ -1392,7 +1392,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                     Regler.aDatentraegerabbild[iLowerRange + 1] = (byte)(temp_3 >> 8);
                                 }
                                 break;
-                            case DataType.NMB_TYPE_FLAG_8_0_7:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (iTemperatureTemp == 1)
                                 {
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = unchecked((byte)((int)(Regler.aDatentraegerabbild[dbEntry.nPos]) & 0x80));
@@ -1404,32 +1404,32 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)((int)(Regler.aDatentraegerabbild[dbEntry.nPos]) | (int)Convert.ToByte((a_data).intValue));
                                 }
                                 break;
-                            case DataType.NMB_TYPE_WORD:
-                            case DataType.NMB_TYPE_WORD_VALUE_WITH_ERROR:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 temp_3 = Convert.ToUInt16((a_data).intValue);
                                 Array.Copy(BitConverter.GetBytes(temp_3), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
-                            case DataType.NMB_TYPE_TEMPERATURE:
+                            case DataType.ByteTemp:
                                 temp_0 = Convert.ToInt16((a_data).intValue);
                                 temp_3 = -30 <= temp_0 && temp_0 <= 204 ? temp_0 + 30 : temp_0 + 285;
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temp_3);
                                 break;
-                            case DataType.NMB_TYPE_TEMPERATURE_4Bit:
+                            case DataType.ByteRoomRef:
                                 temp_3 = (int)((a_data).doubleValue * 2);
                                 Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temp_3);
                                 break;
-                            case DataType.NMB_TYPE_DATE:
+                            case DataType.DayOfYear:
                                 temp_3 = GetDate((a_data).Value);
                                 Array.Copy(BitConverter.GetBytes(temp_3), 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                                 break;
-                            case DataType.NMB_TYPE_ASC_STR_LF:
+                            case DataType.Text:
                                 byte[] bytes = Encoding.ASCII.GetBytes((a_data).Value);
                                 for (int i = 0; i < nStrLength; i++)
                                 {
                                     Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < bytes.Length) ? bytes[i] : (byte)0;
                                 }
                                 break;
-                            case DataType.NMB_TYPE_OCT_STR:
+                            case DataType.ByteArray:
                                 {
                                     int numEntriesToInsert = (a_data).Value.Length;
                                     string Conversionstring = (a_data).Value;
@@ -1550,11 +1550,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     // flag marks all its parameters NoExpNoNoModify.
                     if (COSruct.bSichtbar == 0x01)
                     {
-                        a_data[i++].directoryFlags |= TDirectoryFlags.Invisible;
+                        a_data[i++].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[i++].directoryFlags &= ~TDirectoryFlags.Invisible;
+                        a_data[i++].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     // The item after the directory holds the group number as its name. That number
                     // identifies the special block handled below.
@@ -1567,21 +1567,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 
                         if (COSruct.bSichtbar == 0x01)
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.NoExpNoNoModify;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                         }
                         FBStruct FBStruct = COSruct.astFBs[k];
 
                         if (FBStruct.bSichtbar == 0x01)
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.NoExpNotChangeable;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.NoExpNotChangeable;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                         }
                         // Skips the block item and the one following it to reach the block's first
                         // parameter.
@@ -1595,13 +1595,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                             {
                                 if (COSruct.bSichtbar == 0x01)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.NoExpNoNoModify;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
-                                a_data[i++].parameterFlags |= TParameterFlags.NoExpNotChangeable;
+                                a_data[i++].parameterFlags |= TParameterFlags.FlagHide;
                             }
                             i++;
                         }
@@ -1611,22 +1611,22 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                             {
                                 if (COSruct.bSichtbar == 0x01)
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.NoExpNoNoModify;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                                 }
 
                                 // In function blocks, 0x01 means changeable. This is the opposite
                                 // sense of the group flags.
                                 if (FBStruct.aFBParameterSichtbar[j] == 0x01)
                                 {
-                                    a_data[i].parameterFlags &= ~TParameterFlags.NoExpNotChangeable;
+                                    a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
                                 }
                                 else
                                 {
-                                    a_data[i].parameterFlags |= TParameterFlags.NoExpNotChangeable;
+                                    a_data[i].parameterFlags |= TParameterFlags.FlagHide;
                                 }
 
                                 i++;
@@ -1640,9 +1640,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 {
                                     for (temp = 0; temp < 5; temp++)
                                     {
-                                        a_data[i].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                                        a_data[i].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
-                                        TParameterFlags errorFlags = TParameterFlags.ErrExpErrorCode | TParameterFlags.ErrExpRangeError | TParameterFlags.ErrExpDependencyError;
+                                        a_data[i].parameterFlags |= TParameterFlags.FlagHide;
+                                        a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        TParameterFlags errorFlags = TParameterFlags.FlagRangeError | TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                                         if ((a_data[i].parameterFlags & errorFlags) != 0)
                                         {
                                             a_data[i].Value = a_data[i].defaultValue;
@@ -1674,16 +1674,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 
                     if (PAStruct.bSichtbar == 0x01)
                     {
-                        a_data[i++].directoryFlags |= TDirectoryFlags.Invisible;
+                        a_data[i++].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     else
                     {
-                        a_data[i++].directoryFlags &= ~TDirectoryFlags.Invisible;
+                        a_data[i++].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                     }
                     // Group 5's directory is always hidden, whatever its flag says.
                     if (Convert.ToInt32(a_data[i].name) == 5)
                     {
-                        a_data[i - 1].directoryFlags |= TDirectoryFlags.Invisible;
+                        a_data[i - 1].directoryFlags |= TDirectoryFlags.FlagVisible;
                     }
                     i++;
 
@@ -1696,14 +1696,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         // are 0x01.
                         if (PAStruct.bSichtbar == 0x01 && PAStruct.aPAParameterSichtbar[j] == 0x01)
                         {
-                            a_data[i].parameterFlags &= ~TParameterFlags.NoExpNotChangeable;
-                            a_data[i].parameterFlags |= TParameterFlags.NoExpNoNoModify;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                         }
                         else
                         {
-                            a_data[i].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                            a_data[i].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
-                            TParameterFlags erasureFlags1 = TParameterFlags.ErrExpRangeError | TParameterFlags.ErrExpDependencyError;
+                            a_data[i].parameterFlags |= TParameterFlags.FlagHide;
+                            a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                            TParameterFlags erasureFlags1 = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
                             // "PAPARAMETERDUMMY" placeholders have no numeric communication item,
                             // so they must skip the lookup.
@@ -1718,11 +1718,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                     // copy does not keep an invalid value.
                                     if (iEntryNumber == aDoppelteSDCEintraegeMitAndererRange[k])
                                     {
-                                        a_data[i].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
-                                        if ((a_data[i].parameterFlags & TParameterFlags.ErrExpErrorCode) == TParameterFlags.ErrExpErrorCode)
+                                        a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
+                                        if ((a_data[i].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                                         {
                                             a_data[i].parameterFlags &= ~erasureFlags1;
-                                            a_data[i].parameterFlags &= ~TParameterFlags.ErrExpErrorCode;
+                                            a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[i].Value = a_data[i].defaultValue;
                                             if (double.Parse(a_data[i].Value) < a_data[i].minValue)
                                             {
@@ -1762,11 +1762,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 
                 if (vizStd[m] == 0x01)
                 {
-                    a_data[i].directoryFlags |= TDirectoryFlags.Invisible;
+                    a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
                 else
                 {
-                    a_data[i].directoryFlags &= ~TDirectoryFlags.Invisible;
+                    a_data[i].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
 
 
@@ -1789,12 +1789,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 
                 if (vizSt[m] == 0x01)
                 {
-                    a_data[i].parameterFlags |= TParameterFlags.NoExpNoNoModify;
+                    a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                 }
                 else
                 {
 
-                    a_data[i].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                    a_data[i].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 i++;
             }
@@ -1845,11 +1845,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             {
                 // Items +12..+15 and +16..+19 start out locked. The branches below may then copy
                 // active flags into them.
-                a_data[i + 12 + j].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
 
 
@@ -1857,11 +1857,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             {
                 for (j = 0; j < 4; j++)
                 {
-                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1873,12 +1873,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     a_data[i + 12 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
 
                     //unsichtbare Parameter in SOG setzen:
-                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                     //unsichtbare Paramter in SPLIT setzen:
-                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                    a_data[i + 12 + 4 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + 4 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             if ((bTGW & bSGW) & (V994 == 0))
@@ -1889,12 +1889,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     a_data[i + 12 + 4 + j].parameterFlags = a_data[i + 8 + j].parameterFlags;
 
                     //unsichtbare Parameter in SGW setzen:
-                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                    a_data[i + 8 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 8 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                     //unsichtbare Paramter in SPLIT setzen:
-                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.NoExpNotChangeable;
-                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.NoExpNoNoModify;
+                    a_data[i + 12 + j].parameterFlags |= TParameterFlags.FlagHide;
+                    a_data[i + 12 + j].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1909,15 +1909,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             try
             {
                 int iItemNr = int.Parse(a_data[ni].communicationItem);
-                TParameterFlags ErrorFlagstoCheck = TParameterFlags.ErrExpRangeError | TParameterFlags.ErrExpDependencyError;
+                TParameterFlags ErrorFlagstoCheck = TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
                 for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
                 {
                     if (iItemNr == aSDCEintraegeFBParameterOhneRangeError[i])
                     {
-                        if ((a_data[ni].parameterFlags & TParameterFlags.ErrExpErrorCode) == TParameterFlags.ErrExpErrorCode)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~ErrorFlagstoCheck;
-                            a_data[ni].parameterFlags &= ~TParameterFlags.ErrExpErrorCode;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError;
                         }
                     }
                 }
@@ -1941,7 +1941,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             // through the "convertParameters" mapping. In any other mode, no parameter is mapped.
             if (db.currentMainTable.sdcCurrentProtocolIndex == -1)
             {
-                if ((db.getAdditionalValue("OperatingMode") as TV4Interfaces.IOperatingMode).getAction() == TV4Interfaces.TTV4Action.OldCompatible)
+                if ((db.getAdditionalValue("OperatingMode") as TV4Interfaces.IOperatingMode).getAction() == TV4Interfaces.TTV4Action.Convert)
                 {
                     dcConvertValues = System.AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
                 }
@@ -1984,7 +1984,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         DB_ENTRY dbEntry;
                         if (Entrie_ind != -1)
                         {
-                            dbEntry = Trovis5573_1_TV4.Utility.GetXMLData(Entrie_ind, dbSPPTabelle);
+                            dbEntry = Trovis5578_2_TV4.Utility.GetXMLData(Entrie_ind, dbSPPTabelle);
                         }
                         else
                         {
@@ -1994,15 +1994,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         int nStrLength = 0, mask_shift = 0, mask = 0, temp_1 = 0, temp_3 = 0, temp_0 = 0, iTemperatureTemp = 0, iLowerRange = 99999;
                         if (dbEntry.strSubType != "")
                         {
-                            if (nDatentyp == DataType.NMB_TYPE_OCT_STR || nDatentyp == DataType.NMB_TYPE_ASC_STR_LF)
+                            if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                             {
                                 nStrLength = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.NMB_TYPE_FLAG_8_0_7)
+                            else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 iTemperatureTemp = int.Parse(dbEntry.strSubType);
                             }
-                            else if (nDatentyp == DataType.NMB_TYPE_FLAG_16_2)
+                            else if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 temp_1 = dbEntry.strSubType.IndexOf(',');
                                 iLowerRange = int.Parse(dbEntry.strSubType.Substring(temp_1 + 1));
@@ -2018,11 +2018,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         int IntberechnungValueTemp = 0, ret = 0;
                         switch (nDatentyp)
                         {
-                            case DataType.NMB_TYPE_BYTE:
-                            case DataType.NMB_TYPE_BYTE_VALUE_WITH_ERROR:
+                            case DataType.Byte:
+                            case DataType.ByteNoOffset:
                                 dcDefaults[((a_data[anzahl] as IBaseParameter)).id] = (Regler.aDatentraegerabbild[dbEntry.nPos]).ToString();
                                 break;
-                            case DataType.NMB_TYPE_FLAG_16_2:
+                            case DataType.ErrMsgCodeFrom2Reg:
                                 IntberechnungValueTemp = 0;
                                 temp_3 = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos)) & mask) >> mask_shift;
 
@@ -2036,11 +2036,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 }
                                 dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = IntberechnungValueTemp.ToString();
                                 break;
-                            case DataType.NMB_TYPE_FLAG_8_1_1:
+                            case DataType.BitsInByte:
                                 IntberechnungValueTemp = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & mask) >> mask_shift);
                                 dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = IntberechnungValueTemp.ToString();
                                 break;
-                            case DataType.NMB_TYPE_FLAG_8_0_7:
+                            case DataType.ByteWMZ1ModeOrTariff:
                                 if (iTemperatureTemp == 1)
                                 {
                                     dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = ((Regler.aDatentraegerabbild[dbEntry.nPos]) & 0x7F).ToString();
@@ -2051,32 +2051,32 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                     dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = ((Regler.aDatentraegerabbild[dbEntry.nPos]) & 0x80).ToString();
                                 }
                                 break;
-                            case DataType.NMB_TYPE_WORD:
-                            case DataType.NMB_TYPE_WORD_VALUE_WITH_ERROR:
+                            case DataType.Int16Intel:
+                            case DataType.Int16IntelMDBReg:
                                 ret = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                 dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = ret.ToString();
                                 break;
-                            case DataType.NMB_TYPE_TEMPERATURE:
+                            case DataType.ByteTemp:
                                 temp_0 = Regler.aDatentraegerabbild[dbEntry.nPos];
                                 ret = 0 <= temp_0 && temp_0 <= 234 ? temp_0 - 30 : temp_0 - 285;
                                 dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = ret.ToString();
                                 break;
-                            case DataType.NMB_TYPE_TEMPERATURE_4Bit:
+                            case DataType.ByteRoomRef:
                                 temp_1 = Regler.aDatentraegerabbild[dbEntry.nPos];
                                 double temp_2 = (double)temp_1;
                                 dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = (temp_2 / 2).ToString();
                                 break;
-                            case DataType.NMB_TYPE_DATE:
+                            case DataType.DayOfYear:
                                 ret = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                 string strDX = "";
                                 SetDayOfYear((ret >> 8) & 0xFF, ret & 0xFF, ref strDX);
                                 dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = strDX;
                                 break;
-                            case DataType.NMB_TYPE_ASC_STR_LF:
+                            case DataType.Text:
                                 string strTemp = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nStrLength).Trim('\0');
                                 dcDefaults[((a_data[anzahl]) as IBaseParameter).id] = strTemp;
                                 break;
-                            case DataType.NMB_TYPE_OCT_STR:
+                            case DataType.ByteArray:
                                 StringBuilder builder = new StringBuilder(nStrLength * 2);
                                 for (int i = 0; i < nStrLength; i++)
                                 {

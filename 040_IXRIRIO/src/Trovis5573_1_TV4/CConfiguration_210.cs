@@ -371,7 +371,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         /// 
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool a_bModified = ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl) as IKernelControlManagerBase).isModified();
+            bool a_bModified = ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl) as IApplicationRemoteControl).isModified();
 
             // SPD Datei muss erzeugt werden auch bei Offline
             // allerdings muss der Idirectory nicht geladen werden
@@ -397,7 +397,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 bool b_onlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
                 #endregion
 
-                if (action == TTV4Action.TTV4Action_Initialization)// new configuration wizard because no nae configuration file is defined
+                if (action == TTV4Action.TV4_ACTION_NEW)// new configuration wizard because no nae configuration file is defined
                 {
                     m_dKonvertierungen = null;
                     RENVOTIXAnbindung.Reglerabbild aktReglerabbild = new RENVOTIXAnbindung.Reglerabbild(1);
@@ -406,7 +406,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 }
 
-                if (action == TTV4Action.TTV4Action_New)
+                if (action == TTV4Action.Start)
                 {
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -437,7 +437,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     }
 
                 }
-                else if (((action == TTV4Action.TTV4Action_Reading) || (action == TTV4Action.TTV4Action_CompleteDirectory)) && CMain.m_readWholeDeviceCommand)
+                else if (((action == TTV4Action.Read) || (action == TTV4Action.All)) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
                     Reglerabbild aktReglerabbild = new Reglerabbild(1);
@@ -510,7 +510,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             if (!CMain.SameDecade(System.BitConverter.ToInt16(aktReglerabbild.aDatentraegerabbild, 1578), int.Parse(titem.defaultValue)))
                             {
                                 bKonvertieren = true;
-                                if (CMessageBox.Show(strMainText, strText.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strModulVersion), a_applicationInfo.applicationTitle, new string[] { strAccept, strDecline }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.FirstButton)
+                                if (CMessageBox.Show(strMainText, strText.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strModulVersion), a_applicationInfo.applicationTitle, new string[] { strAccept, strDecline }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                                 {
                                     bKonvertieren = false;
                                 }
@@ -552,7 +552,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     // damit werden die EEprom Parameter auch noch online gesetzt
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.TTV4Action_ReadingEE)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem item in a_data)
                     {
@@ -580,7 +580,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     // damit werden die Online Parameter auch noch gesetzt
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.TTV4Action_Writing)
+                else if (action == TTV4Action.LoadFile)
                 {
                     if (!m_bEventVorLadenAbgeschlossen)
                     {
@@ -678,7 +678,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 // erweiterte Standorte erstmal mit den alten Daten befruchten
                                 // dann können bei den gelesenen Werten alle neuen Parameter noch reinlaufen
                                 Dictionary<string, DB_ENTRY> dOld422SPPDB = AltesSPPDictionaryErzeugen((a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString() + "\\OldKTSPP422.xml");
-                                List<CMain.ParameterEntry> altListe = GetTreeListeParameterEntries((a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString() + "\\Old422.xml");
+                                List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> altListe = GetTreeListeParameterEntries((a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString() + "\\Old422.xml");
 
                                 // and weil die Anlage als Werttabelle benutzt wird
                                 // muss jetzt der Wert entsprechend gemapped werden
@@ -802,7 +802,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 }
                 else
                 {
-                    if (action == TTV4Action.TTV4Action_ImportToWriteModified)
+                    if (action == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
                     {
                         SanityCheckGeraetAusgelesen(a_data);
                         return true;
@@ -865,7 +865,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             {
                 if (item is IBaseParameter)
                 {
-                    if ((item.parameterFlags & PARAMETER_FLAG.EE_ADDRESS) == PARAMETER_FLAG.EE_ADDRESS)
+                    if ((item.parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
                     {
                         item.Value = item.defaultValue;
                     }
@@ -892,7 +892,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref message);
 
             if (IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(message, "", a_applicationInfo.applicationTitle,
-                ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton.Button2) != ProviderMessageBoxResultEx.FirstButton)
+                ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Information, ProviderMessageBoxDefaultButton.Button2) != ProviderMessageBoxResultEx.OK)
             {
                 return false;
             }
@@ -1049,7 +1049,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             TTV4Action action = ((a_applicationInfo.getDatabase().getAdditionalValue("OperatingMode")) as IOperatingMode).getAction();
             Trace.WriteLine("PostReadVersion: action " + action.ToString());
             IBaseParameter p = a_applicationInfo.getDatabase().currentParameterTable.parameters[4];
-            if (action == TTV4Action.TTV4Action_Reading)
+            if (action == TTV4Action.Read)
             {
                 p.intValue = (nVersionNum >= 304) ? 1 : 0;
             }
@@ -1067,7 +1067,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             data.MoveIterator(1);
 
-            data.AddString(strVersion, (uint)2, (uint)0);
+            data.AddString(strVersion, 2, 0);
 
             return true;
         }
@@ -1301,14 +1301,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             string strLog = string.Format("{0:X2}", val__);
 
-            iter.AddString(((val__ & (0x01 << userTable[9])) > 0) ? 1 : 0, (uint)2, (uint)0);// Mischerbetrieb
-            iter.AddString(((val__ & (0x01 << userTable[16])) > 0) ? 1 : 0, (uint)2, (uint)0);// Mischer 1
-            iter.AddString(((val__ & (0x01 << userTable[10])) > 0) ? 1 : 0, (uint)2, (uint)0);// Mischer 2 kombiniert
+            iter.AddString(((val__ & (0x01 << userTable[9])) > 0) ? 1 : 0, 2, 0);// Mischerbetrieb
+            iter.AddString(((val__ & (0x01 << userTable[16])) > 0) ? 1 : 0, 2, 0);// Mischer 1
+            iter.AddString(((val__ & (0x01 << userTable[10])) > 0) ? 1 : 0, 2, 0);// Mischer 2 kombiniert
 
             iter.MoveIterator((int)1);
-            iter.AddString(((val__ & (0x01 << userTable[9])) > 0) ? 1 : 0, (uint)2, (uint)0);// Mischerbetrieb
-            iter.AddString(((val__ & (0x01 << 12)) > 0) ? 1 : 0, (uint)2, (uint)0);// STB 1
-            iter.AddString(((val__ & (0x01 << 13)) > 0) ? 1 : 0, (uint)2, (uint)0);// STB 2
+            iter.AddString(((val__ & (0x01 << userTable[9])) > 0) ? 1 : 0, 2, 0);// Mischerbetrieb
+            iter.AddString(((val__ & (0x01 << 12)) > 0) ? 1 : 0, 2, 0);// STB 1
+            iter.AddString(((val__ & (0x01 << 13)) > 0) ? 1 : 0, 2, 0);// STB 2
 
             return true;
         }
@@ -2516,8 +2516,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             // eventuell abgehackte Werte prüfen
             foreach (var item in a_data.Where(c => c is IBaseParameter
-                                                   && ((c.parameterFlags & PARAMETER_FLAG.EDITABLE) != 0)
-                                                   && ((c.parameterFlags & PARAMETER_FLAG.LOGIC_ASK) == 0)))
+                                                   && ((c.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0)
+                                                   && ((c.parameterFlags & TParameterFlags.FlagDisabled) == 0)))
             {
                 bool setZero = false;
                 if (item.doubleValue > item.maxValue)
@@ -2652,7 +2652,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         deviceCommunication.readGroupAsync("PreReadOnlineGroup", lisReadParameter);
 
                         byte state = 0;
-                        RWParameterErrorEnum error = RWParameterErrorEnum.PARAMETER_ERROR_NONE;
+                        RWParameterErrorEnum error = RWParameterErrorEnum.OK;
                         while (state < 100)
                         {
                             deviceCommunication.getAsyncGroupState("PreReadOnlineGroup", out error, out state);
@@ -2723,7 +2723,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                         if (!CMain.SameDecade(System.BitConverter.ToInt16(aktReglerabbild.aDatentraegerabbild, 1578), int.Parse(titem.defaultValue)))
                         {
-                            if (CMessageBox.Show(strMainText, strText.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strMessageTitle), a_applicationInfo.applicationTitle, new string[] { strAccept, strDecline }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.FirstButton)
+                            if (CMessageBox.Show(strMainText, strText.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strMessageTitle), a_applicationInfo.applicationTitle, new string[] { strAccept, strDecline }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                             {
                                 m_bConversionOnline = false;
                             }
@@ -2770,7 +2770,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             // Datenbank zu übernehmen. Dann stimmt auch der Anlagengrafikstatus (in den ICfgParam Funktionen)
 
             if ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode &&
-                 ((a_data[0].parameterFlags & PARAMETER_FLAG.LOGIC_ASK) == 0))
+                 ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0))
             {
                 a_data[0].Value = a_data[0].defaultValue;
             }
@@ -3025,7 +3025,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             TTV4Action action = ((a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode)).getAction();
             Trace.WriteLine(string.Format("PostReadID action {0}", action));
 
-            bool skipChecking = ((int)action & ((int)TTV4Action.TTV4Action_CompleteDirectory)) != 0;//Komplettes Einlesen aller Parameter
+            bool skipChecking = ((int)action & ((int)TTV4Action.ImportExport)) != 0;//Komplettes Einlesen aller Parameter
 
             bool b_onlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
 
@@ -3045,7 +3045,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     CWPFLanguageResourceManager lr = new CWPFLanguageResourceManager("SdcBaseKTGUILanguages.xml");
                     lr.setLanguage(a_applicationInfo.language);
 
-                    if (CMessageBox.Show(lr.getString("strDeviceDiffID").Replace("\\r\\n", "\r\n"), lr.getString("strDeviceDiffIDDesc").Replace("\\r\\n", "\r\n"), a_applicationInfo.applicationTitle, new String[] { lr.getString("strContinueButton"), lr.getString("strCancelButton") }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button2, null) == MessageBoxResultEx.FirstButton)
+                    if (CMessageBox.Show(lr.getString("strDeviceDiffID").Replace("\\r\\n", "\r\n"), lr.getString("strDeviceDiffIDDesc").Replace("\\r\\n", "\r\n"), a_applicationInfo.applicationTitle, new String[] { lr.getString("strContinueButton"), lr.getString("strCancelButton") }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button2, null) == MessageBoxResultEx.Button1)
                     {
                         return true;
                     }
@@ -3250,16 +3250,16 @@ namespace IXRIRIO.Trovis5573_1_TV4
         /// <summary>
         /// Liefert die Parameter mit Kommunikationseintrag in der Reihenfolge des Baums
         /// </summary>
-        static public List<CMain.ParameterEntry> GetTreeListeParameterEntries(string sPath)
+        static public List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(string sPath)
         {
-            List<CMain.ParameterEntry> liParameterEntries = new List<CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liParameterEntries = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
-            Dictionary<String, CMain.ParameterEntry> dInfos = new Dictionary<String, CMain.ParameterEntry>();
+            Dictionary<String, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> dInfos = new Dictionary<String, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
             XPathDocument doc = new XPathDocument(sPath);
             XPathNodeIterator xIterator = doc.CreateNavigator().Select("/*" + "/_PARAMETER");
             while (xIterator.MoveNext())
             {
-                CMain.ParameterEntry pe = new CMain.ParameterEntry();
+                TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry pe = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
                 XPathNodeIterator child = xIterator.Current.SelectChildren(XPathNodeType.Element);
                 while (child.MoveNext())
                 {

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Xml.XPath;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CommonWPFControls;
@@ -314,7 +313,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         // -------------------------------------- PostUpLoad Event  ------------------------------------------------------- START
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool bReglerDatenGeaendert = ((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
+            bool bReglerDatenGeaendert = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (!Directory.Exists(LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -331,17 +330,17 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 int nUserLevel = om.getUserLevel();
                 TTV4Action nAction = om.getAction();
                 Trace.WriteLine(string.Format("ccccc {0}", nAction));
-                bool bOnlineMode = ((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
+                bool bOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
-                if (nAction == TTV4Action.CREATE)
+                if (nAction == TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     RENVOTIXAnbindung.Reglerabbild reglerAbbildKS = new RENVOTIXAnbindung.Reglerabbild(1);
                     RENVOTIX_220.RENVOTIXReglerKaltstart(ref reglerAbbildKS);
-                    KaltstartabbildAustausch.Speichern(reglerAbbildKS.aDatentraegerabbild);
+                    ModulDatenaustausch.KaltstartabbildAustausch.Speichern(reglerAbbildKS.aDatentraegerabbild);
                 }
 
-                if (nAction == TTV4Action.UPLOAD)
+                if (nAction == TTV4Action.Start)
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))
                         .startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(
@@ -373,7 +372,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         Utility.SetShadowAnlage(vlgTemp, nAnlage, nSchattenAnlage1, nSchattenAnlage2, nSchattenAnlage3);
                     }
                 }
-                else if ((nAction == TTV4Action.ANALYSE || nAction == TTV4Action.DOWNLOAD) && CMain.m_readWholeDeviceCommand)
+                else if ((nAction == TTV4Action.Read || nAction == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
                     RENVOTIXAnbindung.Reglerabbild reglerAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
@@ -434,7 +433,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             if (!CMain.SameDecade(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578), int.Parse(version.defaultValue)))
                             {
                                 bConvert = true;
-                                if (CMessageBox.Show(strVersConvCompatible, strVersConvCompatibleDesc.Replace("$DEVICEVERSION$", strVersionsnummerDevice).Replace("$MODULVERSION$", strVersionsnummerModul), a_applicationInfo.applicationTitle, new string[] { strVersConvButton, strCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Custom1)
+                                if (CMessageBox.Show(strVersConvCompatible, strVersConvCompatibleDesc.Replace("$DEVICEVERSION$", strVersionsnummerDevice).Replace("$MODULVERSION$", strVersionsnummerModul), a_applicationInfo.applicationTitle, new string[] { strVersConvButton, strCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                                     bConvert = false;
                             }
                             if (bConvert)
@@ -468,7 +467,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (nAction == TTV4Action.UPLOAD_1)
+                else if (nAction == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem item in a_data)
                     {
@@ -494,7 +493,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (nAction == TTV4Action.OPEN)
+                else if (nAction == TTV4Action.LoadFile)
                 {
                     if (m_bEventVorLadenAbgeschlossen == false)
                     {
@@ -572,7 +571,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 Dictionary<string, DB_ENTRY> dictAltesSPP = AltesSPPDictionaryErzeugen(
                                     (a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString() +
                                     "\\OldKTSPP422.xml");
-                                List<CMain.ParameterEntry> lAltenAbbild_TreeList = GetTreeListeParameterEntries(
+                                List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lAltenAbbild_TreeList = GetTreeListeParameterEntries(
                                     (a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString() +
                                     "\\Old422.xml");
                                 List<string> lInkonsistenzVariablenNamen = new List<string>();
@@ -691,7 +690,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SanityCheckGeraetAusgelesen(a_data);
                     }
                 }
-                else if (nAction == TTV4Action.NEW_CONNECTION)
+                else if (nAction == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
                 {
                     SanityCheckGeraetAusgelesen(a_data);
                     return true;
@@ -733,7 +732,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 throw e;
             }
             
-            if (bReglerDatenGeaendert == false && ((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified() == true)
+            if (bReglerDatenGeaendert == false && ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified() == true)
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
             return true;
         }
@@ -939,7 +938,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             Trace.WriteLine("PostReadVersion: action "+nAction.ToString());
             
             IBaseParameter wmzParameter = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[4];
-            if (nAction == TTV4Action.ANALYSE)
+            if (nAction == TTV4Action.Read)
                 wmzParameter.intValue = (nVersion >= 304) ? 1 : 0;
             
             // Versionsnummerntausch (Modulversion eingelesen; Versionsnummer des Reglerabbildes angezeigt)
@@ -970,7 +969,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             ctlData.MoveIterator(334);
             string BitArry = ctlData.ExtractString();
             ctlData.ExtractInt();
-            bool bIsOnlineMode = ((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
+            bool bIsOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             System.Diagnostics.Trace.WriteLine(string.Format(">>>> PostEditFBArray BitArry={0} >>", BitArry));
             Utility.FillArray2<byte>(byArr, 0, 5, 3);
             int nLength = BitArry.Length / 2;
@@ -1632,7 +1631,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             int nArrayLength = ctlData.ExtractInt();
 
 
-            bool bIsOnlineMode = ((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
+            bool bIsOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             bool bLogger = ctlData.ExtractInt() != 0;
             if (bIsOnlineMode || !bLogger)
             {
@@ -1733,7 +1732,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             obj.setup_co_daten();
             bool bPA66Vorgabe = obj.GetInfo(CGlobals.CO9, CGlobals.F08);
             bCo4Active = obj.WWmitMischer();
-            bool bIsOnlineMode = ((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
+            bool bIsOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             bool bLogger = ctlData.ExtractInt() != 0;
             System.Diagnostics.Trace.WriteLine("PostEditM2Param_190 Called with bCo4Active ={0} -(Onlin)", bCo4Active.ToString());
             int nCount = 0;
@@ -2111,7 +2110,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         // ------------------------------------- CPreReadDirectoryOnline ------------ START
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            if (((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode)
+            if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode)
             {
                 if ((DateTime.Now - m_dtLetztesAuslesen).TotalSeconds > 60.0)
                 {
@@ -2233,7 +2232,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             if (CMessageBox.Show(strVersConvCompatible,
                                     strVersConvCompatibleDesc.Replace("$DEVICEVERSION$", strVersionsnummerDevice).Replace("$MODULVERSION$", strVersionsnummerModul),
                                     a_applicationInfo.applicationTitle, new string[] { strVersConvButton, strCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) !=
-                                MessageBoxResultEx.Custom1)
+                                MessageBoxResultEx.Button1)
                                 m_bConversionOnline = false;
                             else
                                 m_bConversionOnline = true;
@@ -2271,7 +2270,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            if (((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode)
+            if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode)
             {
                 if (((int)a_data[0].parameterFlags & 8) == 0)
                 {
@@ -2295,7 +2294,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             string sItemEdit = ctlData.ExtractString();
             string sNameEdit = ctlData.ExtractString();
             int nMode = ctlData.ExtractInt();
-            bool bIsOnlineMode = ((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
+            bool bIsOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             int nEEAdr = ctlData.ExtractInt();
             string strHilfe = ctlData.ExtractString();
             if (bIsOnlineMode)
@@ -2503,8 +2502,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
             IOperatingMode om = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
             TTV4Action nAction = om.getAction();
             System.Diagnostics.Trace.WriteLine(string.Format("PostReadID action {0}", nAction));
-            int sonderractSecDev = ((int)TTV4Action.UPLOAD_0) & (int)nAction;
-            bool bIsOnlineMode = ((IKernelControlManagerBase)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
+            int sonderractSecDev = ((int)TTV4Action.ImportExport) & (int)nAction;
+            bool bIsOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             int mainsec = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
             bool bCoDTSecond = !(a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[mainsec].protocolName == "Speichermodul");
             if(nID == 5573)
@@ -2523,7 +2522,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                                    MessageBoxIcon.Warning,
                                                    MessageBoxDefaultButton.Button2,
                                                    null);
-                    if (result == MessageBoxResultEx.Custom1)
+                    if (result == MessageBoxResultEx.Button1)
                                   return true;
                     else
                              return false;
@@ -2731,15 +2730,15 @@ namespace IXRIRIO.Trovis5573_1_TV4
         // ------------------------------------- Tabelle für Konvertierungen bearbeiten (Online-Modus) ---------- ENDE
 
         // ------------------------------------- Alten Abbild TreeListe laden ---------- START
-        public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(string sPath)
+        public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(string sPath)
         {
-            List<CMain.ParameterEntry> listeParameter = new List<CMain.ParameterEntry>();
-            Dictionary<string, CMain.ParameterEntry> treeParameterDict = new Dictionary<string, CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> listeParameter = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> treeParameterDict = new Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
             XPathDocument alterTreeParameter = new XPathDocument(sPath);
             XPathNodeIterator paraNode = alterTreeParameter.CreateNavigator().Select("/*/_PARAMETER");
             while (paraNode.MoveNext())
             {
-                CMain.ParameterEntry prmEntry = new CMain.ParameterEntry();
+                TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry prmEntry = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
                 XPathNodeIterator children = paraNode.Current.SelectChildren(XPathNodeType.Element);
                 while (children.MoveNext())
                 {

@@ -11,7 +11,6 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
 using IXRIRIO.RENVOTIXAnbindung_230;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.Trovis55xx;
@@ -337,7 +336,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         [Obsolete]
         static public CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool bKernelMangerFlagWasSet = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isModified();
+            bool bKernelMangerFlagWasSet = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isModified();
             if (!System.IO.Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
                 System.IO.Directory.CreateDirectory(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory);
@@ -358,9 +357,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 Trace.WriteLine(string.Format("ccccc {0}", action.ToString()));
 
 
-                bool bOnlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isOnlineMode;
+                bool bOnlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
 
-                if (action == TTV4Action.START)
+                if (action == TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
 
@@ -368,12 +367,12 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     RENVOTIX_230.RENVOTIXReglerKaltstart(ref tempAbbild);
 
                     // weiterverwendbaren Kaltstart im KT Verzeichnis speichern
-                    KaltstartabbildAustausch.Speichern(tempAbbild.aDatentraegerabbild);
+                    ModulDatenaustausch.KaltstartabbildAustausch.Speichern(tempAbbild.aDatentraegerabbild);
                 }
 
                 // The file-load handlers are subscribed on each LOAD_FILE call, so repeated loads
                 // add duplicate subscriptions.
-                if (action == TTV4Action.LOAD_FILE) // 1)
+                if (action == TTV4Action.Start) // 1)
                 {
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
@@ -408,8 +407,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         Utility.SetShadowAnlage(temp, segmentMonitor, feldMonitor, kaskadenMonitor, antriebMonitor);
                     }
                 }
-                else if ((action == TTV4Action.READ || // 2)
-                          action == TTV4Action.RESET_RESET) // 4)
+                else if ((action == TTV4Action.Read || // 2)
+                          action == TTV4Action.All) // 4)
                          && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
@@ -497,7 +496,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             if (!CMain.SameDecade(BitConverter.ToInt16(tempAbbild.aDatentraegerabbild, 1578), Int32.Parse(tiFirmwareVersion.defaultValue)))
                             {
                                 bConvert = true;
-                                if (CMessageBox.Show(strCaption, strMessageRevision.Replace("$DEVICEVERSION$", strDeviceVersionMessage).Replace("$MODULVERSION$", strModulversion), a_applicationInfo.applicationTitle, new string[] { strMessageName, strDeviceVersion }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.OK)
+                                if (CMessageBox.Show(strCaption, strMessageRevision.Replace("$DEVICEVERSION$", strDeviceVersionMessage).Replace("$MODULVERSION$", strModulversion), a_applicationInfo.applicationTitle, new string[] { strMessageName, strDeviceVersion }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                                     bConvert = false;
                             }
 
@@ -548,7 +547,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == (TTV4Action)18)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem item in a_data)
                     {
@@ -571,7 +570,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.READ_FILE)
+                else if (action == TTV4Action.LoadFile)
                 {
                     // READ_FILE arrives twice. The first pass only marks the indicator item with
                     // 10 and arms the flag; the second pass does the actual processing.
@@ -668,7 +667,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                                 RENVOTIXAnbindung.Reglerabbild tempAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
                                 Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> dbOldSPPTabelle = AltesSPPDictionaryErzeugen(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + @"\OldKTSPP422.xml");
-                                List<CMain.ParameterEntry> aEntryList = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + @"\Old422.xml");
+                                List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> aEntryList = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + @"\Old422.xml");
                                 List<string> aliWriteString = new List<string>();
                                 Dictionary<string, List<int>> dicIds = new Dictionary<string, List<int>>();
                                 // Groups the entries of the old tree list by their communication
@@ -799,7 +798,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SanityCheckGeraetAusgelesen(a_data);
                     }
                 }
-                else if (action == TTV4Action.READ_DIRECTORY_ONLINE)
+                else if (action == TTV4Action.ImportExport)
                 {
                     SanityCheckGeraetAusgelesen(a_data);
                     return true;
@@ -850,7 +849,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             }
 
             // If the kernel manager flag was not set before this operation and it is now, then clear it again
-            if (!bKernelMangerFlagWasSet && (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isModified())
+            if (!bKernelMangerFlagWasSet && (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isModified())
             {
                 (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).clearModified();
             }
@@ -1065,7 +1064,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             // die Werte, welche dieser Parameter mit bezieht, müssen gepeichert werden weil beim Offline Edit keine Reihenfolge besteht
             bCo4Active = pConfData.WWmitMischer();
 
-            bool bModeOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isOnlineMode;
+            bool bModeOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
             bool bEditOnline = pDataManager.ExtractInt() != 0;
 
             Trace.WriteLine("PostEditM2Param_190 Called with bCo4Active ={0} -(Onlin)", bCo4Active.ToString());
@@ -1131,7 +1130,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             // Only modify this setting when called via KernelController
             Trace.WriteLine("PostReadVersion: action " + action.ToString());
             IBaseParameter temp = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[4];
-            if (action == TTV4Action.READ)
+            if (action == TTV4Action.Read)
             {
                 // Parameter 4 is changed only on READ actions.
                 temp.intValue = ioVersion >= 304 ? 1 : 0;
@@ -1169,7 +1168,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             bool bEditOnline = pDataManager.ExtractInt() != 0;
 
             // The stored online flag is overwritten with the actual mode.
-            bEditOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isOnlineMode;
+            bEditOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
             Trace.WriteLine(string.Format(">>>> PostEditFBArray BitArry={0} >>", sWriteString));
 
             // cleanup PostEditFB CO info data
@@ -1928,7 +1927,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             int index = pDataManager.ExtractInt();
 
-            bool bModeOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isOnlineMode;
+            bool bModeOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
 
             bDownLoad = pDataManager.ExtractInt() != 0;
 
@@ -2457,7 +2456,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         static public CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
             // nur einmal für alle Parameter lesen
-            if ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isOnlineMode)
+            if ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode)
             {
                 // The device is read online at most once every 60 seconds across all parameters;
                 // m_dtLetztesAuslesen is updated only after a read attempt.
@@ -2588,7 +2587,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         // m_bConversionOnline keeps its previous value.
                         if (!CMain.SameDecade(BitConverter.ToInt16(tempAbbild.aDatentraegerabbild, 1578), Int32.Parse(tiFirmwareVersion.defaultValue)))
                         {
-                            if (CMessageBox.Show(strCaption, strMessageRevision.Replace("$DEVICEVERSION$", strDeviceVersionMessage).Replace("$MODULVERSION$", strModulversion), a_applicationInfo.applicationTitle, new string[] { strMessageName, strDeviceVersion }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.OK)
+                            if (CMessageBox.Show(strCaption, strMessageRevision.Replace("$DEVICEVERSION$", strDeviceVersionMessage).Replace("$MODULVERSION$", strModulversion), a_applicationInfo.applicationTitle, new string[] { strMessageName, strDeviceVersion }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                                 m_bConversionOnline = false;
                             else
                                 m_bConversionOnline = true;
@@ -2645,7 +2644,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         static public CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
             // wenn online, dann nur bei doppelten Eintragen den default Wert schreiben!!!
-            if ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isOnlineMode)
+            if ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode)
                 if (((int)a_data[0].parameterFlags & 0x8) == 0)
                 {
                     // default wert schreiben, wird aber nicht akzeptiert weil noch nicht offline gepeichert
@@ -2670,7 +2669,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             pDataManager.ExtractString();
             pDataManager.ExtractInt();
             // testing if online or offline
-            bool bModeOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isOnlineMode;
+            bool bModeOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
             pDataManager.ExtractInt();
             string sText = pDataManager.ExtractString();
 
@@ -2911,7 +2910,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             TTV4Action iToken = (a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
             Trace.WriteLine(string.Format("PostReadID action {0}", iToken));
             bool bOnlyReadDevice = (0 != (0x800 & (int)iToken));
-            bool bModeOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IKernelControlManagerBase).isOnlineMode;
+            bool bModeOnline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
 
             // is this a offline selection 
             int iActiveTable = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
@@ -2930,7 +2929,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     if (CMessageBox.Show(m_pStringTable.getString("strDeviceDiffID").Replace("\\r\\n", "\r\n"), m_pStringTable.getString("strDeviceDiffIDDesc").Replace("\\r\\n", "\r\n"),
                                         a_applicationInfo.applicationTitle, new String[] { m_pStringTable.getString("strContinueButton"), m_pStringTable.getString("strCancelButton") },
-                                        MessageBoxIcon.Question, MessageBoxDefaultButton.Button2, null) == MessageBoxResultEx.OK)
+                                        MessageBoxIcon.Question, MessageBoxDefaultButton.Button2, null) == MessageBoxResultEx.Button1)
                     {
                         return true;
                     }
@@ -3182,11 +3181,11 @@ namespace IXRIRIO.Trovis5573_1_TV4
             RENVOTIXAnbindung.ParameterWerteAuslesen(lDirectoryListe, tempAbbild, m_dbSPPTabelle);
         }
 
-        public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(String sPath)
+        public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(String sPath)
         {
-            List<CMain.ParameterEntry> liReturn = new List<CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liReturn = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
-            Dictionary<string, CMain.ParameterEntry> dicTemp = new Dictionary<string, CMain.ParameterEntry>();
+            Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> dicTemp = new Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
             XPathDocument pathDocument = new XPathDocument(sPath);
             XPathNavigator navigator = pathDocument.CreateNavigator();
 
@@ -3194,7 +3193,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             while (nodeIterator.MoveNext())
             {
-                CMain.ParameterEntry pmStTemp = default(CMain.ParameterEntry);
+                TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry pmStTemp = default(TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry);
                 XPathNodeIterator childNodeIterator = nodeIterator.Current.SelectChildren(XPathNodeType.Element);
 
                 while (childNodeIterator.MoveNext())

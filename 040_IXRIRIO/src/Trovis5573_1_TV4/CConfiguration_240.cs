@@ -12,7 +12,6 @@ using System.Runtime.Serialization;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.Trovis5573_1Globals240;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.TroFileManager;
@@ -340,7 +339,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                                                )
 		{
 			// Es darf ausgelesene .tro nicht "verfälscht" werden. isModified wird vom TV4 genutzt, um zu verhindern, dass versehentlich Dateien überschrieben werden
-            IKernelControlManagerBase controlManager = (IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
+            IApplicationRemoteControl controlManager = (IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             bool bIstModifiziert = controlManager.isModified();
 
             if (!Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
@@ -358,7 +357,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 Trace.WriteLine(String.Format(">>>>>> UpdateAfterUpload_200 <<<<<<{0}",'\n'));
 
                 IOperatingMode loOperatingMode = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
-                uint onlyCommsLoadOrSave = loOperatingMode.getUserLevel();
+                int onlyCommsLoadOrSave = loOperatingMode.getUserLevel();
 
                 TTV4Action action = loOperatingMode.getAction();
                 String strAction = String.Format("ccccc {0}", action);
@@ -366,7 +365,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 bool bOnlineMode = controlManager.isOnlineMode;
 
                 // Kaltstart ausgeführt, dann ersten Eintrag des Reglerneustart Array auslesen
-                if (action == TTV4Action.KaltstartRegler)
+                if (action == TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     RENVOTIXAnbindung.Reglerabbild tliLilisSpeicherabbild = new RENVOTIXAnbindung.Reglerabbild(1);
@@ -374,7 +373,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     ModulDatenaustausch.KaltstartabbildAustausch.Speichern(tliLilisSpeicherabbild.aDatentraegerabbild);
                 }
 
-                if (action == TTV4Action.Load)
+                if (action == TTV4Action.Start)
                 {
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).startLoadingFileEvent += TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent;
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).readParametersEvent += CMain.OnReadParams;
@@ -404,7 +403,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         Utility.SetShadowAnlage(lOptAnlage, nVersion, nAnlNrIntern, nShadowFBAnzahl, nMAsterFBAnzahl);
                     }
                 }
-                else if ((action == TTV4Action.Upload || action == TTV4Action.WholeDeviceRead) && CMain.m_readWholeDeviceCommand)
+                else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     // Kein vollständiges Laden mehr anstoßen, nur beim exklusiven "Komplettes Gerät auslesen" machen
                     CMain.m_readWholeDeviceCommand = false;
@@ -510,7 +509,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.ClearFile)
+                else if (action == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem parameter in a_data)
                     {
@@ -536,7 +535,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (action == TTV4Action.AutoRecognitionFile)
+                else if (action == TTV4Action.LoadFile)
                 {
                     if (!m_bEventVorLadenAbgeschlossen)
                     {
@@ -640,7 +639,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 RENVOTIXAnbindung.Reglerabbild tlildirektVerbindung = new RENVOTIXAnbindung.Reglerabbild(1);
                                 Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> m_dbAltesSPPTabelle = AltesSPPDictionaryErzeugen(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\" + "OldKTSPP422.xml");
                                 // Parameter erzeugen
-                                List <CMain.ParameterEntry> lstTreeListeParameterEntries = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\" + "Old422.xml");
+                                List <TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lstTreeListeParameterEntries = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\" + "Old422.xml");
                                 
                                 // Mehrfachfelder aus den Parametern bestimmen
                                 List<string> lstMehrfachFelderId = new List<string>();
@@ -764,7 +763,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 }
                 else
                 {
-                    if ((int)action == 0x0009)
+                    if (action == TTV4Action.ImportExport)
                     {
                         SanityCheckGeraetAusgelesen(a_data);
                         return true;
@@ -843,7 +842,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             String sTemp = "";
             Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref sTemp);
             if (StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(sTemp, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo,
-                    ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.YesButton) == ProviderMessageBoxResultEx.Yes)
+                    ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button1) == ProviderMessageBoxResultEx.Yes)
             {
                 bool bCo4Active = true;
                 int i;
@@ -1049,7 +1048,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             Trace.WriteLine("PostReadVersion: action " + eAction.ToString());
 
             IBaseParameter asInit_Update = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[4];
-	        if (eAction == TTV4Action.Upload)
+	        if (eAction == TTV4Action.Read)
 	        {
 				asInit_Update.intValue = nTemp < 304 ? 0 : 1;
 	        }
@@ -2630,7 +2629,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						lp5ClientDeviceCommunication.readGroupAsync("PreReadOnlineGroup", liReadWriteParameterList);
 						{
 							byte progress = 0;
-							RWParameterErrorEnum error = RWParameterErrorEnum.AsyncGroupNoError;
+							RWParameterErrorEnum error = RWParameterErrorEnum.OK;
 							while (progress < 100)
 							{
 								lp5ClientDeviceCommunication.getAsyncGroupState("PreReadOnlineGroup", out error, out progress);
@@ -3009,7 +3008,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             TTV4Action action = ((IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode")).getAction();
             Trace.WriteLine(String.Format("PostReadID action {0}", action));
-            bool onlyCommsLoad = ((int)action & 0x0800) != 0;
+            bool onlyCommsLoad = ((int)action & (int)TTV4Action.ImportExport) != 0;
 
             bool bOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
@@ -3247,16 +3246,16 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			RENVOTIXAnbindung.ParameterWerteAuslesen(lDirectoryListe, pParameterAbbild, m_dbSPPTabelle);
 		}
 
-        public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(String sPath)
+        public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(String sPath)
         {
-            List<CMain.ParameterEntry> retEntries = new List<CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> retEntries = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
-            Dictionary<String, CMain.ParameterEntry> mapID2Parameter_Old = new Dictionary<String, CMain.ParameterEntry>();
+            Dictionary<String, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> mapID2Parameter_Old = new Dictionary<String, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
             XPathDocument document = new XPathDocument(sPath);
             XPathNodeIterator itt = document.CreateNavigator().Select("/*/_PARAMETER");
             while (itt.MoveNext())
             {
-                CMain.ParameterEntry entry = new CMain.ParameterEntry();
+                TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry entry = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
                 XPathNodeIterator itt2 = itt.Current.SelectChildren(XPathNodeType.Element);
                 while (itt2.MoveNext())
                 {

@@ -503,7 +503,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 
                 // Reset
-                if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.RESET)
+                if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild objKaltstart = new IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild(1);
@@ -512,7 +512,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 }
 
                 // Download
-                if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.DOWNLOAD)
+                if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.Start)
                 {
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IXRIRIO.TV4Interfaces.IApplicationRemoteControl).startLoadingFileEvent += TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent;
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IXRIRIO.TV4Interfaces.IApplicationRemoteControl).readParametersEvent += CMain.OnReadParams;
@@ -547,7 +547,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 else
                 {
                     #region Read
-                    if ((enAction == IXRIRIO.TV4Interfaces.TTV4Action.READ || enAction == IXRIRIO.TV4Interfaces.TTV4Action.READ_ALL) && CMain.m_readWholeDeviceCommand)
+                    if ((enAction == IXRIRIO.TV4Interfaces.TTV4Action.Read || enAction == IXRIRIO.TV4Interfaces.TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                     {
                         CMain.m_readWholeDeviceCommand = false;
                         IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild objRegler = new IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild(1);
@@ -623,7 +623,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 {
                                     bVerriegelungenBerechnen = true;
                                     if (CommonWPFControls.CMessageBox.Show(FW_Convert_text1, FW_Convert_text2.Replace("$DEVICEVERSION$", strModulversion_Datei).Replace("$MODULVERSION$", strModulversion_Real), a_applicationInfo.applicationTitle, 
-                                        new string[] { FW_Convert_text3, FW_Convert_text4 }, (IXRIRIO.CommonWPFControls.MessageBoxIcon)4, (IXRIRIO.CommonWPFControls.MessageBoxDefaultButton)0, (string)null) != (IXRIRIO.CommonWPFControls.MessageBoxResultEx)4)
+                                        new string[] { FW_Convert_text3, FW_Convert_text4 }, IXRIRIO.CommonWPFControls.MessageBoxIcon.Question, IXRIRIO.CommonWPFControls.MessageBoxDefaultButton.Button1, (string)null) != IXRIRIO.CommonWPFControls.MessageBoxResultEx.Button1)
                                     {
                                         bVerriegelungenBerechnen = false;
                                     }
@@ -664,7 +664,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     }
                     #endregion
                     #region Force Element Import
-                    else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.READ_ELEMENT_WITH_DEVICE_DOWNLOAD)
+                    else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.ReadMemoryModule)
                     {
                         foreach (ITreeItem item in a_data)
                         {
@@ -690,7 +690,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     }
                     #endregion
                     #region Prepare And Clear CGlobals
-                    else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.PREPARE_DOWNLOAD_AND_CLEAR_CGLOBALSONLINE)
+                    else if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.LoadFile)
                     {
                         if (!m_bEventVorLadenAbgeschlossen)
                         {
@@ -790,7 +790,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 
                                     Dictionary<string, IXRIRIO.SdcMemoryModuleKT.DB_ENTRY> stAltesSPPTabelle = AltesSPPDictionaryErzeugen(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\OldKTSPP422.xml");
-                                    List<CMain.ParameterEntry> liEntries = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
+                                    List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liEntries = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
                                     List<string> lHiddenIDsMitMaster = new List<string>();
                                     Dictionary<string, List<int>> lMasterSlaveGruppen = new Dictionary<string, List<int>>();
                                     for (int i = 0; i < liEntries.Count; i++)
@@ -918,7 +918,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     #region Other actions
                     else
                     {
-                        if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.TEST_SYSTEM)
+                        if (enAction == IXRIRIO.TV4Interfaces.TTV4Action.TV4_ACTION_AUTO_DEFAULT)
                         {
                             SanityCheckGeraetAusgelesen(a_data);
                             return (IXRIRIO.CoreObjects.CSimpleActionResult)true;
@@ -1002,9 +1002,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
             string strMessageTitle = a_applicationInfo.applicationTitle;
             IXRIRIO.Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref strMessageText);
             if (IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strMessageText, "", strMessageTitle,
-                    (IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons)1,
-                    (IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon)3,
-                    (IXRIRIO.TV4Interfaces.ProviderMessageBoxDefaultButton)1) == (IXRIRIO.TV4Interfaces.ProviderMessageBoxResultEx)0)
+                    IXRIRIO.TV4Interfaces.ProviderMessageBoxButtons.OKCancel,
+                    IXRIRIO.TV4Interfaces.ProviderMessageBoxIcon.Question,
+                    IXRIRIO.TV4Interfaces.ProviderMessageBoxDefaultButton.Button2) == IXRIRIO.TV4Interfaces.ProviderMessageBoxResultEx.OK)
             {
                 icheckchoice = 0;
             }
@@ -1226,7 +1226,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             IBaseParameter pr_param = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[4];
 
-            if (action == IXRIRIO.TV4Interfaces.TTV4Action.READ)
+            if (action == IXRIRIO.TV4Interfaces.TTV4Action.Read)
             {
                 pr_param.intValue = (iFwVersion >= 304) ? 1 : 0;
             }
@@ -2945,7 +2945,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         if (!CMain.SameDecade(BitConverter.ToInt16(objRegler.aDatentraegerabbild, 1578), int.Parse(FwVersionReal.defaultValue)))
                         {
                             if (CommonWPFControls.CMessageBox.Show(FW_Convert_text1, FW_Convert_text2.Replace("$DEVICEVERSION$", strModulversion_Datei).Replace("$MODULVERSION$", strModulversion_Real), a_applicationInfo.applicationTitle,
-                                new string[] { FW_Convert_text3, FW_Convert_text4 }, (IXRIRIO.CommonWPFControls.MessageBoxIcon)4, (IXRIRIO.CommonWPFControls.MessageBoxDefaultButton)0, (string)null) != (IXRIRIO.CommonWPFControls.MessageBoxResultEx)4)
+                                new string[] { FW_Convert_text3, FW_Convert_text4 }, IXRIRIO.CommonWPFControls.MessageBoxIcon.Question, IXRIRIO.CommonWPFControls.MessageBoxDefaultButton.Button1, (string)null) != IXRIRIO.CommonWPFControls.MessageBoxResultEx.Button1)
                             {
                                 m_bConversionOnline = false;
                             }
@@ -3244,7 +3244,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             IXRIRIO.TV4Interfaces.TTV4Action action = (a_applicationInfo.getAdditionalValue("OperatingMode") as IXRIRIO.TV4Interfaces.IOperatingMode).getAction();
             System.Diagnostics.Trace.WriteLine(string.Format("PostReadID action {0}", action));
-            bool bSpezialDownload = (2048 & (int)action) != 0;
+            bool bSpezialDownload = ((int)IXRIRIO.TV4Interfaces.TTV4Action.ImportExport & (int)action) != 0;
             bool onlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IXRIRIO.TV4Interfaces.IApplicationRemoteControl).isOnlineMode;
 
             int nProtocolIndex = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
@@ -3269,9 +3269,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                                            sModulDescription.Replace(@"\r\n", "\r\n"),
                                                            a_applicationInfo.applicationTitle,
                                                            new string[] { sContinueButton, sCancelButton },
-                                                           (IXRIRIO.CommonWPFControls.MessageBoxIcon)3,
-                                                           (IXRIRIO.CommonWPFControls.MessageBoxDefaultButton)1,
-                                                           (string)null) == (IXRIRIO.CommonWPFControls.MessageBoxResultEx)4)
+                                                           IXRIRIO.CommonWPFControls.MessageBoxIcon.Exclamation,
+                                                           IXRIRIO.CommonWPFControls.MessageBoxDefaultButton.Button2,
+                                                           (string)null) == IXRIRIO.CommonWPFControls.MessageBoxResultEx.Button1)
                     {
                         return (IXRIRIO.CoreObjects.CSimpleActionResult)true;
                     }
@@ -3292,7 +3292,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                      "",
                                   a_applicationInfo.applicationTitle,
                                   IXRIRIO.CommonWPFControls.MessageBoxButtons.OK,
-                                  (IXRIRIO.CommonWPFControls.MessageBoxIcon)1);
+                                  IXRIRIO.CommonWPFControls.MessageBoxIcon.Error);
                 return (IXRIRIO.CoreObjects.CSimpleActionResult)false;
             }
         }
@@ -3501,16 +3501,16 @@ namespace IXRIRIO.Trovis5573_1_TV4
             IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.ParameterWerteAuslesen(lDirectoryListe, objRegler, m_dbSPPTabelle);
         }
 
-        public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(string sPath)
+        public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(string sPath)
         {
-            List<CMain.ParameterEntry> liRetValue = new List<CMain.ParameterEntry>();
-            Dictionary<string, CMain.ParameterEntry> parameterIDs = new Dictionary<string, CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liRetValue = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> parameterIDs = new Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
             XPathDocument parameterXPathDoc = new XPathDocument(sPath);
             XPathNodeIterator xnIterator = parameterXPathDoc.CreateNavigator().Select("/*/_PARAMETER");
             while (xnIterator.MoveNext())
             {
-                CMain.ParameterEntry entry = new CMain.ParameterEntry();
+                TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry entry = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
                 XPathNodeIterator xNodeIt = xnIterator.Current.SelectChildren(XPathNodeType.Element);
                 while (xNodeIt.MoveNext())
                 {

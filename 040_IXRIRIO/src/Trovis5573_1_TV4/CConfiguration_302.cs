@@ -9,18 +9,13 @@ using System.Xml.XPath;
 
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.CoreDataManagement;
 using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.CoreDataType;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CWPFPresentation;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.RENVOTIXAnbindung_302;
-using IXRIRIO.TrovisDLLCommonClasses;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.Trovis55xx;
-using IXRIRIO.Trovis55xxGlobals;
 using IXRIRIO.Trovis55xxGUIs;
 using TrovisDllGemeinsameKlassen;
 
@@ -473,7 +468,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 				bool isOnlineMode = ((TV4Interfaces.IApplicationRemoteControl) a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
-				if (action == TTV4Action.taChangeUserLevel)
+				if (action == TTV4Action.TV4_ACTION_NEW)
 				{
 					// Konvertierungsliste zurücksetzen, da man angemeldet ist
 					m_dKonvertierungen = null;
@@ -484,7 +479,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				}
 				
 
-				if (action == TTV4Action.taLoadFile)
+				if (action == TTV4Action.Start)
 				{
 					((TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += LoadFile.StartLoadFileEvent;
 					((TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += CMain.OnReadParams;
@@ -515,8 +510,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						Utility.SetShadowAnlage(pid2, nAnlage, nFBFrom, nFBTo, nFBUBMin);  
 					}
 				}
-				else if ((action == TTV4Action.taDeviceModified ||
-				         action == TTV4Action.taClearDevice) && CMain.m_readWholeDeviceCommand)
+				else if ((action == TTV4Action.Read ||
+				         action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
 				{
 					{
 						// Reset first so the whole-device path runs once per read command.
@@ -614,7 +609,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                                     MessageBoxIcon.Information,
                                                     MessageBoxDefaultButton.Button1,
                                                     null)
-                                        != MessageBoxResultEx.Ok)
+                                        != MessageBoxResultEx.Button1)
                                     {
                                         konvertiere = false;
                                     }
@@ -665,7 +660,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SanityCheckGeraetAusgelesen(a_data);
                     }
 				}
-				else if (action == TTV4Action.taDeviceSwitchOver)
+				else if (action == TTV4Action.ReadMemoryModule)
 				{
 					//Start MKS-31027:1
 					foreach (ITreeItem ti in a_data)
@@ -690,7 +685,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 					SanityCheckGeraetAusgelesen(a_data);
 				}
-				else if (action == TTV4Action.taLoadFileEx)
+				else if (action == TTV4Action.LoadFile)
 				{
 					//
 					// Damit die Neuladefunktion beim Fernparameter ausführen funktioniert muss hier der loadedFlag beachtet werden.
@@ -804,7 +799,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 								RENVOTIXAnbindung.Reglerabbild aktuellesReglerAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
 
 								Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> dbAltesSPPTabelle = AltesSPPDictionaryErzeugen(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\OldKTSPP422.xml");
-								List<CMain.ParameterEntry> lFilterParameter = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
+								List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lFilterParameter = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
 								List<string> lAlleHashs = new List<string>();
 								Dictionary<string, List<int>> dAlleHashsUndInts = new Dictionary<string, List<int>>();
 
@@ -940,7 +935,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						SanityCheckGeraetAusgelesen(a_data);
 					}
 				}
-				else if (action == TTV4Action.taDiffComparison)
+				else if (action == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
 				{
 					SanityCheckGeraetAusgelesen(a_data);
 					// A diff comparison only resets missing-command values and skips the image
@@ -1012,7 +1007,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				if (ti is IBaseParameter)
 				{
 					// Items flagged as missing a command value are reset to their defaults.
-					if ((ti.parameterFlags & TParameterFlags.pfMissingCommandValue) == TParameterFlags.pfMissingCommandValue)
+					if ((ti.parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
 					{
 						ti.Value = ti.defaultValue;
 					}
@@ -1258,7 +1253,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			Trace.WriteLine("PostReadVersion: action " + actions.ToString());
 
 			ITreeItem kaltStart = a_applicationInfo.getDatabase().currentParameterTable.parameters[4];
-			if (actions == TTV4Action.taDeviceModified)
+			if (actions == TTV4Action.Read)
 			kaltStart.intValue = (nProdVersion >= 304) ? 1 : 0;
 
 			// Below 300 the product number itself is shown as the software version.
@@ -2800,8 +2795,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			m_bVerriegelungenBerechnen = false;
 			// Only unlocked parameters that are read/write protected or modified are clamped.
 			// Locked ones keep whatever the import wrote.
-			foreach (ITreeItem ti in a_data.Where(c => c is IBaseParameter && (c.parameterFlags & (TParameterFlags.pfReadWriteProtected |TParameterFlags.pfIsModified)) != 0
-			                                      	&& (c.parameterFlags & TParameterFlags.pfLocked) == 0))
+			foreach (ITreeItem ti in a_data.Where(c => c is IBaseParameter && (c.parameterFlags & (TParameterFlags.FlagLowerLimit |TParameterFlags.FlagUpperLimit)) != 0
+			                                      	&& (c.parameterFlags & TParameterFlags.FlagDisabled) == 0))
 			{
 				bool bIsInLimit = false;
 				if (ti.doubleValue > ti.maxValue)
@@ -2953,7 +2948,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						// waiting too short means that there are multiple readings of the same parameter group requested
 						// which would waste communication power
 						byte percent_done = 0;
-						BaseInterfacesAndTypes.RWParameterErrorEnum errorCode = BaseInterfacesAndTypes.RWParameterErrorEnum.rpeSuccess;
+						BaseInterfacesAndTypes.RWParameterErrorEnum errorCode = BaseInterfacesAndTypes.RWParameterErrorEnum.OK;
 						// Polls every 100 ms until the group reports 100 percent, with no timeout.
 						// bGroupFinished becomes true once the loop body runs at least once.
 						while (percent_done < 100)
@@ -3046,7 +3041,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 												MessageBoxIcon.Information,
 												MessageBoxDefaultButton.Button1,
 												null)
-									!= MessageBoxResultEx.Ok)
+									!= MessageBoxResultEx.Button1)
 							{
 								// Konvertieren wird abgebrochen
 								m_bConversionOnline = false;
@@ -3103,7 +3098,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 		{
 			if (((TV4Interfaces.IApplicationRemoteControl) a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode)
 			{
-				if ((a_data[0].parameterFlags & TParameterFlags.pfLocked) != TParameterFlags.pfLocked)
+				if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) != TParameterFlags.FlagDisabled)
 				{
 					a_data[0].Value = a_data[0].defaultValue;
 				}	
@@ -3386,7 +3381,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			}
 			TTV4Action actions = ((IOperatingMode) a_applicationInfo.getAdditionalValue("OperatingMode")).getAction();
 			Trace.WriteLine(string.Format("PostReadID action {0}",actions));
-			bool IsDiffAction = ((int)actions & ((int)TTV4Action.taCompare)) != 0;
+			bool IsDiffAction = ((int)actions & ((int)TTV4Action.ImportExport)) != 0;
 			bool bIsOnlineMode = ((TV4Interfaces.IApplicationRemoteControl) a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode; 
 
 			//
@@ -3423,7 +3418,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 											   IXRIRIO.CommonWPFControls.MessageBoxIcon.Question,
 											   IXRIRIO.CommonWPFControls.MessageBoxDefaultButton.Button2,
 											   null)
-										   == IXRIRIO.CommonWPFControls.MessageBoxResultEx.Ok)
+										   == IXRIRIO.CommonWPFControls.MessageBoxResultEx.Button1)
 					{
 						return true;
 					}
@@ -3710,17 +3705,17 @@ namespace IXRIRIO.Trovis5573_1_TV4
         }
         
 		// Datenbankzugriff, um Treeitems anhand der lDirectoryListe zu finden
-		public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(string sPath)
+		public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(string sPath)
 		{
 
-			List<CMain.ParameterEntry> lParameterEntries = new List<CMain.ParameterEntry>();
-			Dictionary<string, CMain.ParameterEntry> mParameterDB = new Dictionary<string, CMain.ParameterEntry>();
+			List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lParameterEntries = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+			Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> mParameterDB = new Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
 			XPathDocument db = new XPathDocument(sPath);
 			XPathNodeIterator xmlnodes = db.CreateNavigator().Select("/*/_PARAMETER");
 			while (xmlnodes.MoveNext())
 			{
-				CMain.ParameterEntry dbParameterEntry = new CMain.ParameterEntry();
+				TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry dbParameterEntry = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
 				XPathNodeIterator xmlChilds = xmlnodes.Current.SelectChildren(XPathNodeType.Element);
 				while (xmlChilds.MoveNext())
 				{

@@ -15,14 +15,12 @@ using IXRIRIO.StandardTrovisCommonTools3;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TroFileManager;
-using IXRIRIO.GalvaVio.AppDatenaustausch;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.RENVOTIXAnbindung_305;
 using System.Xml.XPath;
 using IXRIRIO.BaseInterfacesAndTypes;
 using System.Threading;
 using IXRIRIO.BaseResourceManager;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
 using System.Linq;
 using CMessageBox = IXRIRIO.CommonWPFControls.CMessageBox;
 
@@ -362,7 +360,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool origCommSnap = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
+            bool origCommSnap = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
 
             if (!Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -383,19 +381,19 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 TTV4Action lApplicationAction = lOp.getAction();
 
                 Trace.WriteLine(string.Format("ccccc {0}", lApplicationAction));
-                bool isOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+                bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
 
                 // Create open values factory setting after deletion of database
-                if (lApplicationAction == IXRIRIO.TV4Interfaces.TTV4Action.ConvertFactory)
+                if (lApplicationAction == IXRIRIO.TV4Interfaces.TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     RENVOTIXAnbindung.Reglerabbild lStructKaltStart = new RENVOTIXAnbindung.Reglerabbild(1);
                     IXRIRIO.Trovis5573_1_TV4.RENVOTIX_305.RENVOTIXReglerKaltstart(ref lStructKaltStart);
-                    KaltstartabbildAustausch.Speichern(lStructKaltStart.aDatentraegerabbild);
+                    ModulDatenaustausch.KaltstartabbildAustausch.Speichern(lStructKaltStart.aDatentraegerabbild);
                 }
 
                 // Datei öffnen
-                if (lApplicationAction == TTV4Action.Load)
+                if (lApplicationAction == TTV4Action.Start)
                 {
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new System.EventHandler<CFileOperationEventArgs>(LoadFile.StartLoadFileEvent);
 
@@ -426,7 +424,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         Utility.SetShadowAnlage(lParameter, nFirmWareVersion, nFuehlerKanalKonf, nFuehlerlosigkeitSWG, nAblInputSigFunktion);
                     }
                 }
-                else if ((lApplicationAction == TTV4Action.ReadCompleteDevice || lApplicationAction == TTV4Action.RefreshCompleteParameterData) && CMain.m_readWholeDeviceCommand)
+                else if ((lApplicationAction == TTV4Action.Read || lApplicationAction == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     CMain.m_readWholeDeviceCommand = false;
 
@@ -509,7 +507,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             {
                                 convert = true;
 
-                                if (CMessageBox.Show(strVersionConversionCompatibleTitle,strVersionConversionCompatibleDesc.Replace("$DEVICEVERSION$", strDeviceSPPVersion).Replace("$MODULVERSION$", lSPPVersionString), a_applicationInfo.applicationTitle, new string[] { strVersionConvertButton, strCancelButton }, MessageBoxIcon.QuestionMark, MessageBoxDefaultButton.FirstButton, null) != MessageBoxResultEx.First) 
+                                if (CMessageBox.Show(strVersionConversionCompatibleTitle,strVersionConversionCompatibleDesc.Replace("$DEVICEVERSION$", strDeviceSPPVersion).Replace("$MODULVERSION$", lSPPVersionString), a_applicationInfo.applicationTitle, new string[] { strVersionConvertButton, strCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1) 
                                 {
                                     convert = false;
                                 }
@@ -553,7 +551,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (lApplicationAction == TTV4Action.Download)
+                else if (lApplicationAction == TTV4Action.ReadMemoryModule)
                 {
                     foreach (ITreeItem item in a_data)
                     {
@@ -575,7 +573,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (lApplicationAction == TTV4Action.Start)
+                else if (lApplicationAction == TTV4Action.LoadFile)
                 {
                     // Nach zwei Events können wir endlich loslegen
                     if (!m_bEventVorLadenAbgeschlossen)
@@ -661,7 +659,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                                 RENVOTIXAnbindung.Reglerabbild a_StructAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
                                 Dictionary<string, DB_ENTRY> sppTable = AltesSPPDictionaryErzeugen(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\OldKTSPP422.xml");
-                                List<CMain.ParameterEntry> sppParaTable = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
+                                List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> sppParaTable = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
 
                                 List<string> attachedBytesList = new List<string>();
                                 Dictionary<string, List<int>> attachedFBs = new Dictionary<string, List<int>>();
@@ -782,7 +780,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SanityCheckGeraetAusgelesen(a_data);
                     }
                 }
-                else if (lApplicationAction == TTV4Action.Initialize)
+                else if (lApplicationAction == TTV4Action.ImportExport)
                 {
                     SanityCheckGeraetAusgelesen(a_data);
                     return true;
@@ -826,7 +824,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             {
                 throw ex5;
             }
-            if ((!origCommSnap && ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified()))
+            if ((!origCommSnap && ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified()))
             {
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
             }
@@ -837,7 +835,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         {
             foreach (ITreeItem item in a_data)
             {
-                if (item is IBaseParameter && ((item.parameterFlags & BaseParameterType.Variante_0x0001) == BaseParameterType.Variante_0x0001))
+                if (item is IBaseParameter && ((item.parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide))
                 {
                     item.Value = item.defaultValue;
                 }
@@ -849,7 +847,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         {
             string lMessage = "";
             Globals.g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref  lMessage);
-            if (IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(lMessage, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.QuestionMark, ProviderMessageBoxDefaultButton.SecondButton) == ProviderMessageBoxResultEx.Yes)
+            if (IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(lMessage, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2) == ProviderMessageBoxResultEx.Yes)
             {
                 bool co4_aktiv = true;
                 int n;
@@ -1035,7 +1033,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             Trace.WriteLine("PostReadVersion: action " + lApplicationAction.ToString());
 
             IBaseParameter lParameter = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[4];
-            if (lApplicationAction == TTV4Action.Upload)
+            if (lApplicationAction == TTV4Action.Read)
             {
                 lParameter.intValue = version >= 304 ? 1 : 0;
             }
@@ -1069,7 +1067,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             bool downLoad;
             string sFlag = a_CDataList.ExtractString();
             downLoad = a_CDataList.ExtractInt() != 0;
-            downLoad = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            downLoad = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
 
             Trace.WriteLine(string.Format(">>>> PostEditFBArray BitArry={0} >>", sFlag));
             int dim1 = dwBuffer.Length;
@@ -1929,7 +1927,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             a_CDataList.ExtractInt();
 
-            bool lOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool lOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
             lDownload = a_CDataList.ExtractInt() != 0;
             // Prüfen ob Datei geladen oder online ausgelesen wird
 
@@ -2050,7 +2048,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             lObj5573_1.GetInfo(CGlobals.CO9, CGlobals.F08);  // Mischer-Heizung CO9 in Anlage 40
             co4_aktiv = lObj5573_1.WWmitMischer();
 
-            bool lOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool lOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
             bool lDownload = a_CDataList.ExtractInt() != 0;
 
             Trace.WriteLine("PostEditM2Param_190 Called with bCo4Active ={0} -(Onlin)", co4_aktiv.ToString());
@@ -2420,7 +2418,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             m_bVerriegelungenBerechnen = false;
 
-            foreach (ITreeItem item in a_data.Where(c => c is IBaseParameter && (((int)c.parameterFlags & 0x4004) != 0) && ((c.parameterFlags & BaseParameterType.ParameterSperre_0x0008) == 0)))
+            foreach (ITreeItem item in a_data.Where(c => c is IBaseParameter && ((c.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0) && ((c.parameterFlags & TParameterFlags.FlagDisabled) == 0)))
             {
                 bool limited = false;
                 if (((item.doubleValue) > ((item.maxValue))))
@@ -2495,7 +2493,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         //Called for PreReadOnline
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            if (((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode)
+            if (((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode)
             {
                 if ((DateTime.Now - m_dtLetztesAuslesen).TotalSeconds > 60)
                 {
@@ -2612,7 +2610,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                         if (!CMain.SameDecade(BitConverter.ToInt16(lStructAbbild5573.aDatentraegerabbild, 1578), int.Parse(lCompatibleVersionItem.defaultValue)))
                         {
-                            if (CMessageBox.Show(strVersionConversionCompatibleTitle, strVersionConversionCompatibleDesc.Replace("$DEVICEVERSION$", strDeviceSPPVersion).Replace("$MODULVERSION$", lSPPVersionString), a_applicationInfo.applicationTitle, new string[] { strVersionConvertButton, strCancelButton }, MessageBoxIcon.QuestionMark, MessageBoxDefaultButton.FirstButton, null) != MessageBoxResultEx.First)
+                            if (CMessageBox.Show(strVersionConversionCompatibleTitle, strVersionConversionCompatibleDesc.Replace("$DEVICEVERSION$", strDeviceSPPVersion).Replace("$MODULVERSION$", lSPPVersionString), a_applicationInfo.applicationTitle, new string[] { strVersionConvertButton, strCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                             {
                                 m_bConversionOnline = false;
                             }
@@ -2653,8 +2651,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
         //Stope doing something at online auslesen
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool isOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
-            if (isOnlineMode && (a_data[0].parameterFlags & BaseParameterType.ParameterSperre_0x0008) == 0)
+            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            if (isOnlineMode && (a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
             {
                 a_data[0].Value = a_data[0].defaultValue;
             }
@@ -2675,7 +2673,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             a_CDataList.ExtractString();
             a_CDataList.ExtractInt();
-            bool isOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
 
 
             a_CDataList.ExtractInt();
@@ -2904,8 +2902,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
             TTV4Action lApplicationAction = ((IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode")).getAction();
             Trace.WriteLine(string.Format("PostReadID action {0}", 
                 lApplicationAction));
-            bool bSingleRWMode = (((int)lApplicationAction & (int)TTV4Action.ReadWriteLoad) != 0);
-            bool isOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bSingleRWMode = (((int)lApplicationAction & (int)TTV4Action.ImportExport) != 0);
+            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
             bool a_lft = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex].protocolName != "Speichermodul";
 
             if(nSPP_Count == 5573)
@@ -2918,7 +2916,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 {
                     CWPFLanguageResourceManager lLangResMgr = new CWPFLanguageResourceManager("SdcBaseKTGUILanguages.xml");
                     lLangResMgr.setLanguage(a_applicationInfo.language);
-                    if (CMessageBox.Show(lLangResMgr.getString("strDeviceDiffID").Replace(@"\r\n", "\r\n"), lLangResMgr.getString("strDeviceDiffIDDesc").Replace(@"\r\n", "\r\n"), a_applicationInfo.applicationTitle, new string[] { lLangResMgr.getString("strContinueButton"), lLangResMgr.getString("strCancelButton") }, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.SecondButton, null) == MessageBoxResultEx.First)
+                    if (CMessageBox.Show(lLangResMgr.getString("strDeviceDiffID").Replace(@"\r\n", "\r\n"), lLangResMgr.getString("strDeviceDiffIDDesc").Replace(@"\r\n", "\r\n"), a_applicationInfo.applicationTitle, new string[] { lLangResMgr.getString("strContinueButton"), lLangResMgr.getString("strCancelButton") }, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2, null) == MessageBoxResultEx.Button1)
                     {
                         return true;
                     }
@@ -3148,17 +3146,17 @@ namespace IXRIRIO.Trovis5573_1_TV4
         #region ReadOldDLL
 
 
-        public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(string sPath)
+        public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(string sPath)
         {
-            List<CMain.ParameterEntry> Ret = new List<CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> Ret = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
-            Dictionary<string, CMain.ParameterEntry> parameterDictionary = new Dictionary<string, CMain.ParameterEntry>();
+            Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> parameterDictionary = new Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
             XPathDocument lDoc = new XPathDocument(sPath);
             XPathNodeIterator parameterItemIterator = lDoc.CreateNavigator().Select("/*/_PARAMETER");
             while (parameterItemIterator.MoveNext())
             {
-                CMain.ParameterEntry newItem = new CMain.ParameterEntry();
+                TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry newItem = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
 
                 XPathNodeIterator itemEntries = parameterItemIterator.Current.SelectChildren(XPathNodeType.Element);
                 while (itemEntries.MoveNext())

@@ -382,7 +382,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool bVerriegelungenSind = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
+            bool bVerriegelungenSind = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
 
             if (!Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -401,12 +401,12 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 TTV4Action nAction = operatingMode.getAction();
                 System.Diagnostics.Trace.WriteLine(string.Format("ccccc {0}", nAction));
 
-                bool bOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+                bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
                 
-                // Action value 512 is handled as a reset: the stored conversions are dropped and a
-                // fresh cold-start image is saved. This check is separate from the if/else chain
-                // below, so a later branch can still run for the same action.
-                if ((int)nAction == 512)
+                // A reset (a new configuration, which the image copy wrote as action 512): the
+                // stored conversions are dropped and a fresh cold-start image is saved. This check
+                // is separate from the if/else chain below, so a later branch can still run.
+                if (nAction == TTV4Action.TV4_ACTION_NEW)
                 {
                     // Reset erkannt: Konvertierungen löschen
                     m_dKonvertierungen = null;
@@ -415,7 +415,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     RENVOTIX_308.RENVOTIXReglerKaltstart(ref stKaltstartabbild);
                     ModulDatenaustausch.KaltstartabbildAustausch.Speichern(stKaltstartabbild.aDatentraegerabbild);
                 }
-                if (nAction == TTV4Action.TTV4ActionReadDevice)
+                if (nAction == TTV4Action.Start)
                 {
 
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
@@ -456,7 +456,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     }
                 }
 
-                else if ((nAction == TTV4Action.TTV4ActionSingleRead || nAction == TTV4Action.TTV4ActionConvertOffline) && CMain.m_readWholeDeviceCommand)
+                else if ((nAction == TTV4Action.Read || nAction == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
                 {
                     {
                         CMain.m_readWholeDeviceCommand = false;
@@ -607,7 +607,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SanityCheckGeraetAusgelesen(a_data);
                     }
                 }
-                else if (nAction == TTV4Action.TTV4ActionWriteDevice)
+                else if (nAction == TTV4Action.ReadMemoryModule)
                 {
                     // zur Onlinereset-Kennzeichnung alle Werte mit 2 zurücksetzen
                     foreach (ITreeItem item in a_data)
@@ -638,7 +638,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     }
                     SanityCheckGeraetAusgelesen(a_data);
                 }
-                else if (nAction == TTV4Action.TTV4ActionLoadTrofile)
+                else if (nAction == TTV4Action.LoadFile)
                 {
                     // 1. Event auf Prozess VorLadeEvent : Parameterkonsistenzen reinschreiben ===================
                     if (!m_bEventVorLadenAbgeschlossen)
@@ -743,7 +743,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 RENVOTIXAnbindung.Reglerabbild stAltesAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
 
                                 Dictionary<string, DB_ENTRY> dbAltSPPTabelle = AltesSPPDictionaryErzeugen(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\OldKTSPP422.xml");
-                                List<CMain.ParameterEntry> lTreeItemsParameterEntryList = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
+                                List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> lTreeItemsParameterEntryList = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
 
 
                                 List<string> AlleAktuellenKonsistenzIDsListe = new List<string>();
@@ -881,7 +881,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 }
                 else
                 {
-                    if (nAction == TTV4Action.TTV4ActionConvertToRAW)
+                    if (nAction == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
                     {
                         SanityCheckGeraetAusgelesen(a_data);
                         return true;
@@ -937,7 +937,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             // Compares the modified state before and after this method. If the device was
             // unmodified on entry and only the recalculation here marked it modified, that mark is
             // cleared.
-            if (!bVerriegelungenSind && ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified())
+            if (!bVerriegelungenSind && ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified())
             {
                 // consitency items from database should not count for modifying the device configuration
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
@@ -951,7 +951,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             foreach(ITreeItem item in a_data)
             {
                 // Werte Speicherung(1) , ggf Editierbar(2) oder write only(4):
-                if (item is IBaseParameter && (item.parameterFlags & 1) == 1)
+                if (item is IBaseParameter && (item.parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
                 {
                     item.Value = item.defaultValue;
                 }
@@ -1182,7 +1182,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             IBaseParameter pAnlagenNummer = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[4];
 
 
-            if (nAction == TTV4Action.TTV4ActionSingleRead)
+            if (nAction == TTV4Action.Read)
             {
                 ((ITreeItem)pAnlagenNummer).intValue = (nVersion >= 304 ? 1 : 0);
             }
@@ -1220,7 +1220,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             string strBitArray = m_pDataManager.ExtractString();
             bool bPumtype = (0 != m_pDataManager.ExtractInt());
 
-            bool bOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
 
             System.Diagnostics.Trace.WriteLine(string.Format(">>>> PostEditFBArray BitArry={0} >>", strBitArray));
 
@@ -2076,7 +2076,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             bPa5 = m_pUnit5573_1.GetInfo(CGlobals.CO6, 12);
             m_pDataManager.ExtractInt();
 
-            bool bOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
 
             bDownload = m_pDataManager.ExtractInt() != 0;          // PreReadDevice existiert nicht und dessen Value kann auch nicht in AboveBelowItem geschrieben werden
             if (bOnlineMode || !bDownload)
@@ -2195,7 +2195,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             m_pUnit5573_1.GetInfo(CGlobals.CO9, CGlobals.F08);
             bCo4Active = m_pUnit5573_1.WWmitMischer();
 
-            bool bOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
 
             bool bDownload = m_pDataManager.ExtractInt() != 0;     // PreReadDevice existiert nicht und dessen Value kann auch nicht in AboveBelowItem geschrieben werden
 
@@ -2621,8 +2621,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
             // Items that allow value entry (bits in 16388) and have no flag 8 are clamped to their
             // min/max range.
             foreach (ITreeItem item in a_data.Where(c => c is IBaseParameter     //Werte Eingabe erlaubt(16388)
-                                                         && (c.parameterFlags & (UInt32)16388) != 0     // String- und Options-parameter sind immer eingabeerlaubt aber nicht begrenzt
-                                                         && (c.parameterFlags & (UInt32)8) == 0))  // Wertebegrenzung
+                                                         && (c.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0     // String- und Options-parameter sind immer eingabeerlaubt aber nicht begrenzt
+                                                         && (c.parameterFlags & TParameterFlags.FlagDisabled) == 0))  // Wertebegrenzung
             {
                 bool bLimit = false;
                 if (item.doubleValue > item.maxValue)
@@ -2703,7 +2703,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
             // Im Onlinefall die Aktuellen Werte auslesen
-            if (((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode)
+            if (((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode)
             {
                 // Reads online at most once every 60 seconds. Duplicate communication IDs are read
                 // only once, and at most 3 parameters are read per call.
@@ -2752,7 +2752,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         bool onlineState = false;
                         clientCommunication.readGroupAsync("PreReadOnlineGroup", onlineReadParameters);
                         System.Byte state = 0;
-                        RWParameterErrorEnum speed = RWParameterErrorEnum.RW_NO_ERROR;
+                        RWParameterErrorEnum speed = RWParameterErrorEnum.OK;
                         // Polls the group state every 100 ms until it reaches 100. There is no
                         // time limit.
                         while (state < 100)
@@ -2885,8 +2885,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
 
-            if (((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode &&
-                 ((a_data[0].parameterFlags & (UInt32)8) == 0))
+            if (((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode &&
+                 ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0))
             {
                 a_data[0].Value = a_data[0].defaultValue;
             }
@@ -2910,7 +2910,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             int CommMT;
             CommMT = m_pDataManager.ExtractInt();
 
-            bool bOnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
 
             m_pDataManager.ExtractInt();
             string strText = m_pDataManager.ExtractString();
@@ -3163,8 +3163,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             TTV4Action nAction = ((IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode")).getAction();
             System.Diagnostics.Trace.WriteLine(String.Format("PostReadID action {0}", nAction));
-            bool bDownloadFlg = (((int)nAction & 2048) != 0);      // True Rangehandling beim Runterladen-> Parameter versteckt und Werte von unten setzen
-            bool OnlineMode = ((IKernelControlManagerBase)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bDownloadFlg = (((int)nAction & (int)TTV4Action.ImportExport) != 0);      // True Rangehandling beim Runterladen-> Parameter versteckt und Werte von unten setzen
+            bool OnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
             // prüfen ob Gerät hinter jetzigem 550 USB ist.
             int nProtocol = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
 
@@ -3446,17 +3446,17 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 
 
-        public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(string sPath)
+        public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(string sPath)
         {
-            List<CMain.ParameterEntry> ttLocalAllDevicesList = new List<CMain.ParameterEntry>();
-            Dictionary<string, CMain.ParameterEntry> leParameterDictionary = new Dictionary<string, CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> ttLocalAllDevicesList = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> leParameterDictionary = new Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 
             XPathDocument xPathDoc = new XPathDocument(sPath);
             XPathNodeIterator nodeIter = xPathDoc.CreateNavigator().Select("/*/_PARAMETER");
             // go through each node in the tree table node : the item must be element!
             while (nodeIter.MoveNext())
             {
-                CMain.ParameterEntry localParamEntry = new CMain.ParameterEntry();
+                TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry localParamEntry = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
 
                 XPathNodeIterator cIter = nodeIter.Current.SelectChildren(XPathNodeType.Element);
 

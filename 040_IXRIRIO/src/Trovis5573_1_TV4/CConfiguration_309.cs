@@ -1,27 +1,15 @@
 using Microsoft.Win32;
-using IXRIRIO.BaseDeviceCommunication;
-using IXRIRIO.BaseDeviceCommunication.Activity;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.CoreTypes;
-using IXRIRIO.DrawableObjects;
-using IXRIRIO.KTBaseFormeditor;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.GalvaVio.ModulDatenaustausch;
-using IXRIRIO.GalvaVio.Querdaten;
-using IXRIRIO.KTControlManager;
-using IXRIRIO.LanguageResourceManager;
 using IXRIRIO.RENVOTIXAnbindung_309;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.TV4LogicInterfaces;
-using IXRIRIO.TV4LogicServices.ViewIntegration;
 using IXRIRIO.TrovisView4Logic;
-using IXRIRIO.Trovis55xxGlobals;
 using IXRIRIO.Trovis55xxGUIs;
 using System;
 using System.Collections.Generic;
@@ -330,17 +318,17 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 				var bOnlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
 
-				if (uiAction == TTV4Action.Profile_FileLoadingStarted)
+				if (uiAction == TTV4Action.TV4_ACTION_NEW)
 				{
 					m_dKonvertierungen = null;
 
 					var oRegler = new RENVOTIXAnbindung.Reglerabbild(1);
 
 					RENVOTIX_309.RENVOTIXReglerKaltstart(ref oRegler);
-					KaltstartabbildAustausch.Speichern(oRegler.aDatentraegerabbild);
+					ModulDatenaustausch.KaltstartabbildAustausch.Speichern(oRegler.aDatentraegerabbild);
 				}
 
-				if (uiAction == TTV4Action.Profile_FileLoadingCompleted)
+				if (uiAction == TTV4Action.Start)
 				{
 					(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).startLoadingFileEvent += TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent;
 					(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).readParametersEvent += CMain.OnReadParams;
@@ -372,7 +360,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 					}
 				}
 				else
-				if ((uiAction == TTV4Action.Parameters_ImportTable || uiAction == TTV4Action.Profile_NestedFileLoadingCompleted) && CMain.m_readWholeDeviceCommand)
+				if ((uiAction == TTV4Action.Read || uiAction == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
 				{
 					CMain.m_readWholeDeviceCommand = false;
 
@@ -447,7 +435,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 							if (!CMain.SameDecade(BitConverter.ToInt16(oRegler.aDatentraegerabbild, 1578), Int32.Parse(pFw.defaultValue)))
 							{
 								bStatus = true;
-								if (CMessageBox.Show(sTitle, sInstructions.Replace("$DEVICEVERSION$", m_strVersionStringLoaded).Replace("$MODULVERSION$", m_strVersionStringModul), a_applicationInfo.applicationTitle, new string[] { tstrVersionConvertButton, tstrCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
+								if (CMessageBox.Show(sTitle, sInstructions.Replace("$DEVICEVERSION$", m_strVersionStringLoaded).Replace("$MODULVERSION$", m_strVersionStringModul), a_applicationInfo.applicationTitle, new string[] { tstrVersionConvertButton, tstrCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
 								{
 									bStatus = false;
 								}
@@ -492,7 +480,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 					SanityCheckGeraetAusgelesen(a_data);
 				}
 				else
-				if (uiAction == TTV4Action.Parameters_ReadingCompleted)
+				if (uiAction == TTV4Action.ReadMemoryModule)
 				{
 					foreach (var oDaten in a_data)
 					{
@@ -519,7 +507,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				}
 				else
                     // Coil
-				if (uiAction == TTV4Action.Log_CoilDataReadingCompleted)
+				if (uiAction == TTV4Action.LoadFile)
 				{
 					if (!m_bEventVorLadenAbgeschlossen) // Zweiter Durchlauf am Anfang des Lesevorgangs von RAMEEAdress
 					{
@@ -723,7 +711,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 					}
 				}
 				else
-					if (uiAction == TTV4Action.Profile_UserResetCompleted_DefaultsMustBeSetInDataManager)
+					if (uiAction == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
 				{
 					SanityCheckGeraetAusgelesen(a_data);
 					return true;
@@ -786,7 +774,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			{
 				if (oDaten is IBaseParameter)
 				{
-					if ((oDaten.parameterFlags & ParameterFlags.GetInherited) == ParameterFlags.GetInherited)
+					if ((oDaten.parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
 					{
 						oDaten.Value = oDaten.defaultValue;
 					}
@@ -799,7 +787,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 			string tstr0 = "";
 			g_DBase.XMLGetTranslatedString("STR_CHECKDOWNLOAD", ref tstr0);
-			if (IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get( a_applicationInfo ).Show(tstr0, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2) != 0)
+			if (IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get( a_applicationInfo ).Show(tstr0, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2) != ProviderMessageBoxResultEx.OK)
 			{
                 return false;
 			}
@@ -985,7 +973,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 			var pParmTable = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable;
 			IBaseParameter pAnlageItem = pParmTable.parameters[4];
-			if (action == TTV4Action.Parameters_ImportTable)
+			if (action == TTV4Action.Read)
 			{
 				(pAnlageItem as ITreeItem).intValue = (nValue >= 304) ? 1 : 0;
 			}
@@ -2225,7 +2213,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			m_bVerriegelungenBerechnen = false;
 
 			// Falls Werte außerhalb eingeschränkten Range neu berechnet werden, ggf. auf minValue/maxValue beschränken.
-			foreach (ITreeItem daten in (a_data.Where(c => c is IBaseParameter && (c.parameterFlags & ParameterFlags.DoNotSetValueToDevice) != 0 && (c.parameterFlags & ParameterFlags.ItemIsPassword) != ParameterFlags.ItemIsPassword)))
+			foreach (ITreeItem daten in (a_data.Where(c => c is IBaseParameter && (c.parameterFlags & (TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit)) != 0 && (c.parameterFlags & TParameterFlags.FlagDisabled) != TParameterFlags.FlagDisabled)))
 			{
 				bool begrenztDummy = false;
 
@@ -2427,7 +2415,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 						if (!CMain.SameDecade(BitConverter.ToInt16(oRegler.aDatentraegerabbild, 1578), Int32.Parse(pFw.defaultValue)))
 						{
-							if (CMessageBox.Show(sTitle, sInstructions.Replace("$DEVICEVERSION$", m_strVersionStringLoaded).Replace("$MODULVERSION$", m_strVersionStringModul), a_applicationInfo.applicationTitle, new string[] { tstrVersionConvertButton, tstrCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
+							if (CMessageBox.Show(sTitle, sInstructions.Replace("$DEVICEVERSION$", m_strVersionStringLoaded).Replace("$MODULVERSION$", m_strVersionStringModul), a_applicationInfo.applicationTitle, new string[] { tstrVersionConvertButton, tstrCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
 							{
 								m_bConversionOnline = false; // Konvertieren nicht durchführen
 							}
@@ -2484,7 +2472,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 		{
 			if ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode)
 			{
-				if ((a_data[0].parameterFlags & ParameterFlags.ItemIsPassword) != ParameterFlags.ItemIsPassword)
+				if ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) != TParameterFlags.FlagDisabled)
 				{
 					a_data[0].Value = a_data[0].defaultValue;
 				}
@@ -2715,7 +2703,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			}
 			TTV4Action _action = (a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
 			Trace.WriteLine(String.Format("PostReadID action {0}", _action));
-			bool is_ident_Selection = ((int)TTV4Action.Background_DeviceScanStarted & (int)_action) != 0;
+			bool is_ident_Selection = ((int)TTV4Action.ImportExport & (int)_action) != 0;
 			bool check_onoffline = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
 			int residx = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
 			bool isprofile = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[residx].protocolName != "Speichermodul";
@@ -2731,7 +2719,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				{
 					CWPFLanguageResourceManager rm_language = new CWPFLanguageResourceManager("SdcBaseKTGUILanguages.xml");
 					rm_language.setLanguage(a_applicationInfo.language);
-					if (CMessageBox.Show(rm_language.getString("strDeviceDiffID").Replace(@"\r\n", "\r\n"), rm_language.getString("strDeviceDiffIDDesc").Replace(@"\r\n", "\r\n"), a_applicationInfo.applicationTitle, new string[] { rm_language.getString("strContinueButton"), rm_language.getString("strCancelButton") }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) != MessageBoxResultEx.OK)
+					if (CMessageBox.Show(rm_language.getString("strDeviceDiffID").Replace(@"\r\n", "\r\n"), rm_language.getString("strDeviceDiffIDDesc").Replace(@"\r\n", "\r\n"), a_applicationInfo.applicationTitle, new string[] { rm_language.getString("strContinueButton"), rm_language.getString("strCancelButton") }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) != MessageBoxResultEx.Button1)
 					{
 						return false;
 					}
@@ -2925,15 +2913,15 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			RENVOTIXAnbindung.ParameterWerteAuslesen(lDirectoryListe, oRegler, m_dbSPPTabelle);
 		}
 
-		public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(string sPath)
+		public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(string sPath)
 		{
-			List<CMain.ParameterEntry> liParameterEntries = new List<CMain.ParameterEntry>();
-			Dictionary<string, CMain.ParameterEntry> diParameter = new Dictionary<string, CMain.ParameterEntry>();
+			List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liParameterEntries = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+			Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> diParameter = new Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
 			XPathDocument doc = new XPathDocument(sPath);
 			XPathNodeIterator DataNodes = doc.CreateNavigator().Select("/*/_PARAMETER");
 			while (DataNodes.MoveNext())
 			{
-				CMain.ParameterEntry tEntry = new CMain.ParameterEntry();
+				TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry tEntry = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
 				XPathNodeIterator children = DataNodes.Current.SelectChildren(XPathNodeType.Element);
 				while (children.MoveNext())
 				{

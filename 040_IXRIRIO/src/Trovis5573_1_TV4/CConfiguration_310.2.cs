@@ -6,7 +6,7 @@ using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.RENVOTIXAnbindung_310;
-using IXRIRIO.TrovisDllGemeinsameKlassen;
+using TrovisDllGemeinsameKlassen;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.CommonWPFControls;
@@ -82,7 +82,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 Trace.WriteLine(String.Format("ccccc {0}", eventCurrentAction));
                 bool bOnlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
                 // Action 512 drops any stored conversions and saves a fresh cold-start image.
-                if (eventCurrentAction == (TTV4Action)512)
+                if (eventCurrentAction == TTV4Action.TV4_ACTION_NEW)
                 {
                     m_dKonvertierungen = null;
                     var abbild = new RENVOTIXAnbindung.Reglerabbild(1);
@@ -90,7 +90,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     IXRIRIO.GalvaVio.ModulDatenaustausch.KaltstartabbildAustausch.Speichern(abbild.aDatentraegerabbild);
                 }
 
-                if (eventCurrentAction == (TTV4Action)1)
+                if (eventCurrentAction == TTV4Action.Start)
                 {
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).startLoadingFileEvent += LoadFile.StartLoadFileEvent;
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).readParametersEvent += CMain.OnReadParams;
@@ -129,7 +129,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 else
                 {       //Aktualisierung nach Behandlung von Kommunikationsfehler. und nach Geraetelesen
-                    if (((eventCurrentAction == (TTV4Action)2) || (eventCurrentAction == (TTV4Action)4)) && CMain.m_readWholeDeviceCommand)
+                    if (((eventCurrentAction == TTV4Action.Read) || (eventCurrentAction == TTV4Action.All)) && CMain.m_readWholeDeviceCommand)
                     {
                         //Im Fall des Kommunikationsfehlers wird das Menue unter Umstaenden nicht neu geladen, deswegen das Flag zurücksetzen. Falls Gerät korrekt 
                         //wurde die Menuestruktur neu geladen
@@ -202,7 +202,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 {
                                     conv = true;
                                     if (CMessageBox.Show(strCaption, strText.Replace("$DEVICEVERSION$", DeviceVersion).Replace("$MODULVERSION$", MsgVersion),
-                                        a_applicationInfo.applicationTitle, new string[] { strConv, strSonst }, (MessageBoxIcon)4, (MessageBoxDefaultButton)0, null) != (MessageBoxResultEx)4)
+                                        a_applicationInfo.applicationTitle, new string[] { strConv, strSonst }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                                     {
                                         conv = false;
                                     }
@@ -226,7 +226,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             string strText = "";
                             string strConv = mResources.getString("strVersionConvertButton");
                             IXRIRIO.Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref strText);
-                            CMessageBox.Show(strText, strConv, (MessageBoxButtons)0);
+                            CMessageBox.Show(strText, strConv, MessageBoxButtons.OK);
                             m_bConversionOnline = false;
                         }
 
@@ -246,7 +246,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SanityCheckGeraetAusgelesen(a_data);
 
                     } //if((eventCurrentAction==ApplyCommError) || (eventCurrentAction==ReadDevice))
-                    else if (eventCurrentAction == (TTV4Action)18)
+                    else if (eventCurrentAction == TTV4Action.ReadMemoryModule)
                     {
                         foreach (ITreeItem tItem in a_data)
                         {
@@ -278,7 +278,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SanityCheckGeraetAusgelesen(a_data);
                     }
 
-                    else if (eventCurrentAction == (TTV4Action)128)
+                    else if (eventCurrentAction == TTV4Action.LoadFile)
                     {
                         if (!m_bEventVorLadenAbgeschlossen)
                         {
@@ -365,7 +365,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                                     RENVOTIXAnbindung.Reglerabbild altesAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
                                     Dictionary<string, DB_ENTRY> dbSPPTabelle422 = AltesSPPDictionaryErzeugen(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\OldKTSPP422.xml");
-                                    List<CMain.ParameterEntry> liEntriesOldTree = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
+                                    List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liEntriesOldTree = GetTreeListeParameterEntries(a_applicationInfo.getAdditionalValue("ModuleDirectory").ToString() + "\\Old422.xml");
 
 
                                     List<string> liRelevanteEintraeOldEntries = new List<string>();
@@ -489,7 +489,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             SanityCheckGeraetAusgelesen(a_data);
                         }
                     }
-                    else if (eventCurrentAction == (TTV4Action)9)
+                    else if (eventCurrentAction == TTV4Action.ImportExport)
                     {
                         SanityCheckGeraetAusgelesen(a_data);
                         return true;

@@ -5,7 +5,7 @@ using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.Trovis55xxGUIs;
-using IXRIRIO.TrovisDllGemeinsameKlassen;
+using TrovisDllGemeinsameKlassen;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using System.Collections.Generic;
@@ -908,7 +908,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             IBaseParameter pVersion = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[4];
             // Sets flag parameter 4 only for action 2 (1 when the version is at least 304); other
             // actions leave it alone.
-            if (action == (TTV4Action)2)
+            if (action == TTV4Action.Read)
                 pVersion.intValue = (nVersion >= 304 ? 1 : 0);
 
             // Versions below 300 are shown as the plain number instead of the version string the
@@ -2464,7 +2464,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             IOperatingMode activeMode = a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode;
             TTV4Action action = activeMode.getAction();
             Trace.WriteLine(string.Format("PostReadID action {0}", action));
-            bool bUploadAction = (2048 & (int)action) != 0;
+            bool bUploadAction = ((int)TTV4Action.ImportExport & (int)action) != 0;
             bool bOnlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
             int iDeviceProtocolIndex = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
             bool isSpeichermodulProtocol =
@@ -2490,8 +2490,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         mDiffIDResources.getString("strDeviceDiffIDDesc").Replace("\\r\\n", "\r\n"),
                         a_applicationInfo.applicationTitle,
                         new string[]{mDiffIDResources.getString("strContinueButton"),mDiffIDResources.getString("strCancelButton")},
-                        (MessageBoxIcon)3, (MessageBoxDefaultButton)1, null) ==
-                        (MessageBoxResultEx)4)       //'&Fortsetzen, &Abbrechen'
+                        MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button2, null) ==
+                        MessageBoxResultEx.Button1)       //'&Fortsetzen, &Abbrechen'
                     {
                         return true;
                     }
@@ -2509,7 +2509,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             else
             {
                 IXRIRIO.Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("MSG_COM_DIFFERENCE", ref strInfo);
-                CMessageBox.Show(string.Format(strInfo, strIDName, intType, 5573), "", a_applicationInfo.applicationTitle, (MessageBoxButtons)0, (MessageBoxIcon)1);
+                CMessageBox.Show(string.Format(strInfo, strIDName, intType, 5573), "", a_applicationInfo.applicationTitle, MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;
             }
         } // End of PostReadID
@@ -2859,7 +2859,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         if (!CMain.SameDecade(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), int.Parse(versionTreeItem.defaultValue)))
                         {
                             if (CMessageBox.Show(strCaption, strText.Replace("$DEVICEVERSION$", DeviceVersion).Replace("$MODULVERSION$", MsgVersion),
-                                a_applicationInfo.applicationTitle, new string[] { strConv, strSonst }, (MessageBoxIcon)4, (MessageBoxDefaultButton)0, null) != (MessageBoxResultEx)4)
+                                a_applicationInfo.applicationTitle, new string[] { strConv, strSonst }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                             {
                                 m_bConversionOnline = false;
                             }
@@ -2885,7 +2885,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 string strText = "";
                 string strConv = mResources.getString("strVersionConvertButton");
                 IXRIRIO.Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref strText);
-                CMessageBox.Show(strText, strConv, (MessageBoxButtons)0);
+                CMessageBox.Show(strText, strConv, MessageBoxButtons.OK);
                 m_bConversionOnline = false;
             }
 
@@ -2898,15 +2898,15 @@ namespace IXRIRIO.Trovis5573_1_TV4
         }
 
 
-        public static List<CMain.ParameterEntry> GetTreeListeParameterEntries(string sPath)
+        public static List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> GetTreeListeParameterEntries(string sPath)
         {
-            List<CMain.ParameterEntry> liGefilterterTreeEintrag = new List<CMain.ParameterEntry>();
-            Dictionary<string, CMain.ParameterEntry> dLookUp = new Dictionary<string, CMain.ParameterEntry>();
+            List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> liGefilterterTreeEintrag = new List<TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
+            Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry> dLookUp = new Dictionary<string, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry>();
             XPathDocument xpath = new XPathDocument(sPath);
             XPathNodeIterator nodes = xpath.CreateNavigator().Select("/*/_PARAMETER");
             while (nodes.MoveNext())
             {
-                CMain.ParameterEntry stCurrentParameterEntry = new CMain.ParameterEntry();
+                TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry stCurrentParameterEntry = new TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry();
                 XPathNodeIterator nodesChidren = nodes.Current.SelectChildren(XPathNodeType.Element);
                 while (nodesChidren.MoveNext())
                 {
@@ -3036,7 +3036,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             int nAntwort;
             if (IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(strMeldung, "", a_applicationInfo.applicationTitle,
-                    (ProviderMessageBoxButtons)1, (ProviderMessageBoxIcon)3, (ProviderMessageBoxDefaultButton)1) == (ProviderMessageBoxResultEx)0)
+                    ProviderMessageBoxButtons.OKCancel, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button2) == ProviderMessageBoxResultEx.OK)
             {
                 nAntwort = 0;
             }

@@ -20,7 +20,6 @@ using IXRIRIO.Trovis55xxGUIs;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TrovisView4SettingsManager;
 
-using IXRIRIO.View4;
 using IXRIRIO.Trovis55xx;
 
 
@@ -409,7 +408,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 {
                     clientDeviceCommunication.writeGroupAsync("PostEditBitArray", parameterList);
                     byte percent = 0;
-                    RWParameterErrorEnum error = RWParameterErrorEnum.noError;
+                    RWParameterErrorEnum error = RWParameterErrorEnum.OK;
                     // Polls every 100 ms until the group reports 100 percent. The error output is
                     // not checked.
                     while (percent < 100) //Timeout
@@ -431,7 +430,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 clientDeviceCommunication.readGroupAsync("readStatusGroup", parameterList);
                 byte percentR = 0;
-                RWParameterErrorEnum errorR = RWParameterErrorEnum.noError;
+                RWParameterErrorEnum errorR = RWParameterErrorEnum.OK;
                 while (percentR < 100) //Timeout
                 {
                     clientDeviceCommunication.getAsyncGroupState("readStatusGroup", out errorR, out percentR);
@@ -441,7 +440,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 clientDeviceCommunication.clearGroup("readStatusGroup");
                 clientDeviceCommunication.writeGroupAsync("writeStatusGroup", parameterList);
                 percentR = 0;
-                errorR = RWParameterErrorEnum.noError;
+                errorR = RWParameterErrorEnum.OK;
                 while (percentR < 100) //Timeout
                 {
                     clientDeviceCommunication.getAsyncGroupState("writeStatusGroup", out errorR, out percentR);
@@ -500,7 +499,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 {
                     clientDeviceCommunication.writeGroupAsync("PostEditDay", parameterList);
                     byte percent = 0;
-                    RWParameterErrorEnum error = RWParameterErrorEnum.noError;
+                    RWParameterErrorEnum error = RWParameterErrorEnum.OK;
                     while (percent < 100) //Timeout
                     {
                         clientDeviceCommunication.getAsyncGroupState("PostEditDay", out error, out percent);
@@ -520,7 +519,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 clientDeviceCommunication.readGroupAsync("readStatusGroupx", parameterList);
                 byte percentR = 0;
-                RWParameterErrorEnum errorR = RWParameterErrorEnum.noError;
+                RWParameterErrorEnum errorR = RWParameterErrorEnum.OK;
                 while (percentR < 100) //Timeout
                 {
                     clientDeviceCommunication.getAsyncGroupState("readStatusGroupx", out errorR, out percentR);
@@ -531,7 +530,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 clientDeviceCommunication.writeGroupAsync("writeStatusGroupx", parameterList);
                 percentR = 0;
-                errorR = RWParameterErrorEnum.noError;
+                errorR = RWParameterErrorEnum.OK;
                 while (percentR < 100) //Timeout
                 {
                     clientDeviceCommunication.getAsyncGroupState("writeStatusGroupx", out errorR, out percentR);
@@ -693,7 +692,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             clientDeviceCommunication.writeGroupAsync("UhrzeitDatum", parameterList);
             byte percent = 0;
-            RWParameterErrorEnum error = RWParameterErrorEnum.noError;
+            RWParameterErrorEnum error = RWParameterErrorEnum.OK;
             while (percent < 100) //Timeout
             {
                 clientDeviceCommunication.getAsyncGroupState("UhrzeitDatum", out error, out percent);
@@ -1046,7 +1045,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 clientDeviceCommunication.readGroupAsync("readStatusGroup", parameterList);
                 byte percentR = 0;
-                RWParameterErrorEnum errorR = RWParameterErrorEnum.noError;
+                RWParameterErrorEnum errorR = RWParameterErrorEnum.OK;
                 while (percentR < 100) //Timeout
                 {
                     clientDeviceCommunication.getAsyncGroupState("readStatusGroup", out errorR, out percentR);
@@ -1063,7 +1062,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 bOldMBVersion = (readVal < 185); //id is not known or not granted by device
                 // Id 82 is used only when it was read without error. Otherwise deviceTimeout stays
                 // -1 and disables the device-baud checks below.
-                if (readWriteParamMBWriteTimeout.errorEnum == RWParameterErrorEnum.noError)
+                if (readWriteParamMBWriteTimeout.errorEnum == RWParameterErrorEnum.OK)
                 {
                     Int32.TryParse(readWriteParamMBWriteTimeout.data, out deviceTimeout);
                 }
@@ -1084,7 +1083,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 clientDeviceCommunication.readGroupAsync("readSizeGroup", parameterList);
                 byte percentR = 0;
-                RWParameterErrorEnum errorR = RWParameterErrorEnum.noError;
+                RWParameterErrorEnum errorR = RWParameterErrorEnum.OK;
                 while (percentR < 100) //Timeout
                 {
                     clientDeviceCommunication.getAsyncGroupState("readSizeGroup", out errorR, out percentR);
@@ -1240,7 +1239,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 strMismatch2 + "(" + strTemp1 + ")" + "\r\n" + strMismatch3 + strTemp + "\r\n" + strAdvertisement;
 
                 if (CMessageBox.Show(CGUIResourceManager.resourceManager.getString("strWriteCompleteDeviceMsg"), strAdvertisement,
-                    a_applicationInfo.applicationTitle, new string[] { CGUIResourceManager.resourceManager.getString("strWriteDeviceButton"), CGUIResourceManager.resourceManager.getString("strCancelButton") }, MessageBoxIcon.Question, MessageBoxDefaultButton.First) == MessageBoxResultEx.Yes)
+                    a_applicationInfo.applicationTitle, new string[] { CGUIResourceManager.resourceManager.getString("strWriteDeviceButton"), CGUIResourceManager.resourceManager.getString("strCancelButton") }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == MessageBoxResultEx.Button1)
                 {
                     // On confirmation, the project values are aligned to the PC settings before
                     // writing. USB leaves the station unchanged. Transparent mode forces baud 1,
@@ -1269,7 +1268,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 string strAdvertisement3 = CGUIResourceManager.resourceManager.getString("strWriteCompleteDeviceMsgDesc") + strTemp + "\r\n" + strAdvertisement;
 
                 if (CMessageBox.Show(CGUIResourceManager.resourceManager.getString("strWriteCompleteDeviceMsg"), strAdvertisement3,
-                    a_applicationInfo.applicationTitle, new string[] { CGUIResourceManager.resourceManager.getString("strWriteDeviceButton"), CGUIResourceManager.resourceManager.getString("strCancelButton") }, MessageBoxIcon.Question, MessageBoxDefaultButton.First) == MessageBoxResultEx.Yes)
+                    a_applicationInfo.applicationTitle, new string[] { CGUIResourceManager.resourceManager.getString("strWriteDeviceButton"), CGUIResourceManager.resourceManager.getString("strCancelButton") }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) == MessageBoxResultEx.Button1)
                 {
                     return true;
                 }
@@ -1413,7 +1412,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             if (a_Id == 9)
             {
-                if  (  action_mode == TTV4Action.loadValues || action_mode == TTV4Action.loadUserData || action_mode == TTV4Action.loadProcess || action_mode == TTV4Action.loadSettings)
+                if  (  action_mode == TTV4Action.Read || action_mode == TTV4Action.TV4_ACTION_AUTO_DEFAULT || action_mode == TTV4Action.All || action_mode == TTV4Action.Write)
                 {
                         IBaseParameter param_anlage = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[9];
                         int orig_anlage = (((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[2] as ITreeItem).intValue;
@@ -1450,7 +1449,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CBaseFunctionTable currentFunctionTable = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentFunctionTable; // all tables
 
             IBaseParameter itemCp = (a_data[0] as IBaseParameter);
-            string AParam = currentFunctionTable.dispatchReturnOneCall(2011, null, itemCp.id); // function table from database
+            string AParam = currentFunctionTable.dispatchReturnOneCall(2011, null, itemCp.id, null); // function table from database
             string[] arrAParams = AParam.Split(';');
 
             dataManager.InitIterator();
@@ -1517,7 +1516,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 CBaseFunctionTable currentFunctionTable = ((CBaseDatabase)a_applicationInfo.getDatabase()).currentFunctionTable; // all tables
                 IBaseParameter itemCp = (a_data[1] as IBaseParameter);
-                string AParam = currentFunctionTable.dispatchReturnOneCall(2011, null, itemCp.id); // function table from database
+                string AParam = currentFunctionTable.dispatchReturnOneCall(2011, null, itemCp.id, null); // function table from database
                 string[] arrAParams = AParam.Split(';');
                 int gotValue = dataManager.ExtractInt(); //raw Data                                                          
                 tCIR.Value = gotValue.ToString();
@@ -1722,7 +1721,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CBaseUserTable table;
             ((CBaseDatabase)a_applicationInfo.getDatabase()).userTables.TryGetValue(strParameter, out table); // function table from database
 
-            string[] arrAValues = table.getCurrentNameColumn(0, "Value", "Name", ((ITreeItem)origAnlage)?.rangeString);
+            string[] arrAValues = table.getCurrentNameColumn(0, "Value", "Name", ((IBaseParameter)origAnlage)?.rangeString);
             for (int i = 0; i < arrAValues.Length; i++)
             {
                 if (!string.IsNullOrEmpty(arrAValues[i]))
@@ -1759,7 +1758,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CBaseUserTable table;
             ((CBaseDatabase)a_applicationInfo.getDatabase()).userTables.TryGetValue(strParameter, out table); // function table from database
 
-            string[] arrAValues = table.getCurrentNameColumn(0, "Value", "Name", ((ITreeItem)(a_data[1] as IBaseParameter))?.rangeString); //use Anlage to get Ranges
+            string[] arrAValues = table.getCurrentNameColumn(0, "Value", "Name", (a_data[1] as IBaseParameter)?.rangeString); //use Anlage to get Ranges
             for (int i = 0; i < arrAValues.Length; i++)
             {
                 if (!string.IsNullOrEmpty(arrAValues[i]))
@@ -1792,7 +1791,6 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             String currentValue = dataManager.ExtractString();
             dataManager.ExtractInt();
-            CEditComboDlg dlg;
             short anlageType = (short)dataManager.ExtractInt();
 
             short origAnlage = (short)System.Convert.ToUInt16(currentValue); // anlage_id 
@@ -1805,11 +1803,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             ((ITreeItem)pp).intValue = valueAnlage;
 
-            dlg = new CEditComboDlg((CComboParameter)pp);
-            dlg.Owner = Application.Current.MainWindow;
-            dlg.ShowDialog();
+            // The program's combo dialog, which the main window hands to the combo parameters.
+            CSimpleEditActionResult comboEdit = CTV4ComboParameter.editDelegate((CComboParameter)pp, null, a_delayedOperation);
 
-            if (dlg.DialogResult.GetValueOrDefault())
+            if (comboEdit.success)
             {
                 valueAnlage = (Int16)((ITreeItem)pp).intValue;
                 anlageType = (short)((valueAnlage & 0xF000) >> 12);

@@ -7,7 +7,6 @@ using IXRIRIO.CoreDatabaseLogic;
 using System.Xml;
 using System.Diagnostics;
 using IXRIRIO.SdcMemoryModuleKT;
-using IXRIRIO.Trovis5573_TV4;
 using System.Runtime.InteropServices;
 using TrovisDllGemeinsameKlassen;
 using System.Resources;

@@ -10,7 +10,6 @@ using System.Xml;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.SdcMemoryModuleKT;
-using IXRIRIO.Trovis5573_TV4;
 using IXRIRIO.TV4Interfaces;
 using TrovisDllGemeinsameKlassen;
 
@@ -147,7 +146,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
     public struct GlobalsStruct
     {
       [MarshalAs(UnmanagedType.ByValArray, SizeConst = 17)]
-      public byte[] anAAInputLis;
+      public byte[] anAAInputList;
       [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
       public byte[] anInUseSensors;
 
@@ -156,7 +155,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       /// </summary>
       public GlobalsStruct(int size)
       {
-        anAAInputLis = new byte[17];
+        anAAInputList = new byte[17];
         anInUseSensors = new byte[256];
       }
     }

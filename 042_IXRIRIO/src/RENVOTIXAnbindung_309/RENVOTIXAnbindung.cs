@@ -7,7 +7,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using TrovisDllGemeinsameKlassen;
-using IXRIRIO.Trovis5573_TV4;
 
 namespace IXRIRIO.RENVOTIXAnbindung_309
 {
@@ -130,13 +129,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
         public struct GlobalsStruct
         { 
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 17)]
-            public byte[] anAAInputLis;
+            public byte[] anAAInputList;
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 256)]
             public byte[] anInUseSensors;
 
             public GlobalsStruct(int size)
             {
-                anAAInputLis = new byte[17];
+                anAAInputList = new byte[17];
                 anInUseSensors = new byte[256];
             }
         }

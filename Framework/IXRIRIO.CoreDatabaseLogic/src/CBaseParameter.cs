@@ -567,11 +567,6 @@ namespace IXRIRIO.CoreDatabaseLogic
             return CSimpleEditActionResult.DoNotProcess;
         }
 
-        public bool postRead(IList<IDelayedOperation> a_delayedOperations)
-        {
-            return callCommunicationHook(postReadHook, a_delayedOperations);
-        }
-
         /// <summary>
         /// Runs one of the read/write hooks of the parameter; true when there is none or it
         /// succeeds.

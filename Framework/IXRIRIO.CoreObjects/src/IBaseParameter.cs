@@ -99,7 +99,7 @@ namespace IXRIRIO.CoreObjects
         bool postEdit(IList<IDelayedOperation> a_delayedOperations);
 
         /// <summary>Runs the parameter's post-read hook, as after a read from the device.</summary>
-        bool postRead(IList<IDelayedOperation> a_delayedOperations);
+        CSimpleActionResult postRead(IList<IDelayedOperation> a_delayedOperations);
 
         event TParameterValueChangedDelegate parameterValueChangedEvent;
 

@@ -1365,7 +1365,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 					MessageBoxResultEx ret = CMessageBox.Show(CGUIResourceManager.resourceManager.getString("strWriteCompleteDeviceMsg"),
 											   strMismatch, a_applicationInfo.applicationTitle, new string[] { CGUIResourceManager.resourceManager.getString("strWriteDeviceButton"),
 							CGUIResourceManager.resourceManager.getString("strCancelButton") }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null);
-					bool bWrite = (ret == MessageBoxResultEx.OK) ? true : false;
+					bool bWrite = (ret == MessageBoxResultEx.Button1) ? true : false;
 
 					if (bWrite)
 					{
@@ -1408,7 +1408,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 					MessageBoxResultEx ret = CMessageBox.Show(CGUIResourceManager.resourceManager.getString("strWriteCompleteDeviceMsg"),
 											   strMismatch, a_applicationInfo.applicationTitle, new string[] { CGUIResourceManager.resourceManager.getString("strWriteDeviceButton"),
 							CGUIResourceManager.resourceManager.getString("strCancelButton") }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null);
-					bool bWrite = (ret == MessageBoxResultEx.OK) ? true : false;
+					bool bWrite = (ret == MessageBoxResultEx.Button1) ? true : false;
 
 					if (bWrite)
 					{

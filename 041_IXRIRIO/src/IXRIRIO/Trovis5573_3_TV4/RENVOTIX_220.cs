@@ -1,12 +1,12 @@
 using System;
-using static IXRIRIO.Trovis5573_3_TV4.NativeMethods;
 using Reglerabbild = IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild;
 
 namespace IXRIRIO.Trovis5573_3_TV4
 {
     /// <summary>
     /// The firmware library of version 220: each call goes to its x64 build on a 64-bit operating
-    /// system, else to its x86 build.
+    /// system, else to its x86 build. The NativeMethods of the part that builds this file (040, 041)
+    /// are named in its project file.
     /// </summary>
     internal class RENVOTIX_220
     {
