@@ -1575,7 +1575,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
         /// </summary>
         public string windowTitle => m_rm.getString("strAutoTestAddOnWindowV2Title");
 
-        public IXRIRIO.SSGUIF.TSize requestedSize => new IXRIRIO.SSGUIF.TSize(300, 100);
+        public TSize requestedSize => new TSize(300, 100);
 
         /// <summary>
         /// see IAddOnWindow.

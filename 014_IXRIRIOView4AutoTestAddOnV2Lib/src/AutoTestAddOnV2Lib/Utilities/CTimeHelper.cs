@@ -14,7 +14,8 @@ public static class CTimeHelper
     public enum TypeStatisticItem
     {
         Time,
-        Single
+        Single,
+        Init
     }
 
     /// <summary>
@@ -40,11 +41,12 @@ public static class CTimeHelper
         }
 
         /// <summary>
-        /// Records the span of timer a_strName, or a_Span when given.
+        /// Records the span of timer a_strName, or a_Span when given; a_strInfoExt is added to the info.
         /// </summary>
-        public TimeSpan BuildTimeSpan(TypeStatisticItem a_Type, string a_strName, string a_strInfo = "", TimeSpan? a_Span = null)
+        public TimeSpan BuildTimeSpan(TypeStatisticItem a_Type, string a_strName, string a_strInfo = "", TimeSpan? a_Span = null, string a_strInfoExt = null)
         {
             TimeSpan span = a_Span ?? (m_Timers.TryGetValue(a_strName, out Stopwatch timer) ? timer.Elapsed : TimeSpan.Zero);
+            a_strInfo = string.IsNullOrEmpty(a_strInfoExt) ? a_strInfo : (a_strInfo + " " + a_strInfoExt).Trim();
             if (Active)
             {
                 m_Spans.Add((a_Type, a_strName, a_strInfo, span));

@@ -8,7 +8,6 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.View;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
-using DataErrorInfo = IXRIRIO.View4.AutoTestAddOnV2Lib.IxririoExtensions.ObservableObjectExtensions.DataErrorInfo;
 using static IXRIRIO.View4.AutoTestAddOnV2Lib.TestData.CTestControl;
 
 

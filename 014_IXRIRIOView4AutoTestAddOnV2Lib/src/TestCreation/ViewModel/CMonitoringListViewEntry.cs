@@ -17,7 +17,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using System.Runtime.CompilerServices;
-using DataErrorInfo = IXRIRIO.View4.AutoTestAddOnV2Lib.IxririoExtensions.ObservableObjectExtensions.DataErrorInfo;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
 {
@@ -410,6 +409,28 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
         public IAutoTestAddOnParameter parameter { get { return this.baseParameter; } }
 
         public IBaseTreeNode treeNode { get; private set; }
+
+        /// <summary>
+        /// The entry's value is its expected values: raw values separated by commas.
+        /// </summary>
+        public string rawValue
+        {
+            get { return string.Join(",", rawExpectedValues); }
+            set { rawExpectedValues = value.Split(',', StringSplitOptions.RemoveEmptyEntries).ToList(); }
+        }
+
+        public string processedValue
+        {
+            get { return m_monitoringParameter.ExpectedValuesStr; }
+            set { m_monitoringParameter.ExpectedValuesStr = value; }
+        }
+
+        public string processedComboValue => processedValue;
+
+        /// <summary>
+        /// The entry can be checked only while its tree node is valid.
+        /// </summary>
+        public bool hasValidEntries => isTreeNodeValid;
 
         /// <summary>
         /// A combo parameter gets a ComboBox, any other parameter a TextBox, and a missing tree

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
 {
   using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
+  using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
   using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 
   /// <summary>

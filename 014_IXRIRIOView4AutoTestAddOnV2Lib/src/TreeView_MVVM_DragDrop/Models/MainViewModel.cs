@@ -11,6 +11,7 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.Events;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -1274,7 +1275,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
         /// previous roots (only when the add flag is set), then every current root, then an
         /// optional extra test. Returns false when there is no execution control unit.
         /// </summary>
-        public bool SyncRootTestsToTestExecution(bool a_FlagAddTestToList, List<DataObjectBase> a_listRootTestsBeforeModification, TestData.CTestLoader? a_LoaderViaTestExecution = null, IXRIRIO.E3DiagnosticLib.CTimeHelper.Statistics a_timeStat = null)
+        public bool SyncRootTestsToTestExecution(bool a_FlagAddTestToList, List<DataObjectBase> a_listRootTestsBeforeModification, TestData.CTestLoader? a_LoaderViaTestExecution = null, AutoTestAddOnV2Lib.Utilities.CTimeHelper.Statistics a_timeStat = null)
         {
             SetWaitCursor(true);
             try
@@ -1316,13 +1317,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                     // in order to use the UI thread friendly method of TestExecutionExecutionViewModel
                     // we have to do the whole process separately
                     List<CExecutionContainerBase> typTestList = m_instTestExecution.ExecutionControlUnit.createExecutionContainersFromTests(listTest);
-                    a_timeStat?.BuildTimeSpan(IXRIRIO.E3DiagnosticLib.CTimeHelper.TypeStatisticItem.Single, "_TestExecutionMainModel_createExecutionContainers", "", null, "Tests=" + listTest.Count.ToString());
+                    a_timeStat?.BuildTimeSpan(AutoTestAddOnV2Lib.Utilities.CTimeHelper.TypeStatisticItem.Single, "_TestExecutionMainModel_createExecutionContainers", "", null, "Tests=" + listTest.Count.ToString());
 
                     a_timeStat?.SetTimer("_TestExecutionMainModel_SetTests");
                     m_instTestExecution.ExecutionViewModel.SetTests(typTestList, false);
-                    a_timeStat?.BuildTimeSpan(IXRIRIO.E3DiagnosticLib.CTimeHelper.TypeStatisticItem.Single, "_TestExecutionMainModel_SetTests", "", null, "Container=" + typTestList.Count.ToString());
+                    a_timeStat?.BuildTimeSpan(AutoTestAddOnV2Lib.Utilities.CTimeHelper.TypeStatisticItem.Single, "_TestExecutionMainModel_SetTests", "", null, "Container=" + typTestList.Count.ToString());
 
-                    a_timeStat?.BuildTimeSpan(IXRIRIO.E3DiagnosticLib.CTimeHelper.TypeStatisticItem.Single, "_TestExecutionMainModel", "");
+                    a_timeStat?.BuildTimeSpan(AutoTestAddOnV2Lib.Utilities.CTimeHelper.TypeStatisticItem.Single, "_TestExecutionMainModel", "");
 
                     // bIsEqual is always false here, so execution and design are always flagged as
                     // not equal.
@@ -1336,7 +1337,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                     {
                         m_instTestExecution.ExecutionViewModel.TestExecutionAndDesignAreEqual = false;
                     }
-                    a_timeStat?.BuildTimeSpan(IXRIRIO.E3DiagnosticLib.CTimeHelper.TypeStatisticItem.Single, "_FlagsTestExecutionMainModel", "");
+                    a_timeStat?.BuildTimeSpan(AutoTestAddOnV2Lib.Utilities.CTimeHelper.TypeStatisticItem.Single, "_FlagsTestExecutionMainModel", "");
                     bool bNewTestLoaded = false;
                     // The tree is only refreshed when the set of root test names changed in count
                     // or content.

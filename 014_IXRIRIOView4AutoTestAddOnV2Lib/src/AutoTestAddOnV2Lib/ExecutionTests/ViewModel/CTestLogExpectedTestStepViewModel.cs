@@ -7,7 +7,6 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
     using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.View;
    
     using System.Collections.Generic;
-    using Xceed.Wpf.Toolkit.Primitives;
 
     /// <summary>
     /// Step node that collects the Expected-source entries of the test's expected-value parameters.

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using static IXRIRIO.View4.AutoTestAddOnV2Lib.TestData.CTestControl;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Controls
 {

@@ -10,7 +10,6 @@ using Color = System.Windows.Media.Color;
 using Clipboard = System.Windows.Clipboard;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using Size = System.Windows.Size;
-using Xceed.Wpf.Toolkit.Primitives;
 using System.Windows.Media.Effects;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Controls

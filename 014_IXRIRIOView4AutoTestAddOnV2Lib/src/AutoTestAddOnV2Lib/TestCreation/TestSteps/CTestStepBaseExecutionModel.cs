@@ -44,6 +44,16 @@ public class CTestStepBaseExecutionModel : CManagedTurboDataTable, INotifyProper
     }
 
     #endregion
+
+    /// <summary>
+    /// A new run state of the same step and model, with a copy of the log entries.
+    /// </summary>
+    public override object Clone()
+    {
+        CTestStepBaseExecutionModel clone = (CTestStepBaseExecutionModel)MemberwiseClone();
+        clone.PropertyChanged = null;
+        return clone;
+    }
     
     public event PropertyChangedEventHandler? PropertyChanged;
     

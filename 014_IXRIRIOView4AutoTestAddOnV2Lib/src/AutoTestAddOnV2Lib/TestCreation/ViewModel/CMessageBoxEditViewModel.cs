@@ -8,7 +8,6 @@ using System.ComponentModel;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using Xceed.Wpf.Toolkit.PropertyGrid.Converters;
 using static IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.CSingletonData;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel

@@ -1,4 +1,5 @@
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
+using static IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData.CTestConversion;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using System.Collections.Generic;
 using System.Linq;

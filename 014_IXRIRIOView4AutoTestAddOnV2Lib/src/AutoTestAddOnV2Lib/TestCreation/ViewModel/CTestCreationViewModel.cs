@@ -1,8 +1,9 @@
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TrovisView4Logic;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.CheckParameterStep;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Core;
-using IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.WriteParameterStep;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestSteps;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestSteps.CheckParameterStep;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestSteps.Model;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestSteps.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
 
@@ -22,7 +23,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
 			set { m_AutoTestAddOnV2Window = value; }
 		}
 
-		public FullyObservableCollection<CTestStepViewModelMain> TestStepViewModels { get; init; } = [];
+		public FullyObservableCollection<CTestStepBaseMainViewModel> TestStepViewModels { get; init; } = [];
 
 		public CTestCreationViewModel(AutoTestAddOnV2Window a_AutoTestAddOnV2Window, IBaseDatabase a_Database)
 		{
@@ -31,13 +32,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
 
 			// Both steps are looked up by registered type name; the write step uses a literal
 			// string, so renaming its class breaks this lookup.
-			CTestStepRegistered WriteParameterStep = CTestStepManager.GetTestStep("CWriteParameterStep");
-			CTestStepRegistered CheckParameterStep = CTestStepManager.GetTestStep(nameof(CCheckParameterStep));
+			CTestStepBase WriteParameterStep = CTestStepManager.GetTestStep("CWriteParameterStep");
+			CTestStepBase CheckParameterStep = CTestStepManager.GetTestStep(nameof(CCheckParameterStep));
 
 			TestStepViewModels.Add(
 						CTestStepManager.CreateMainViewModel(
-							new CTestStepWriteParameterExecutionModel(
-								WriteParameterStep.TestStep,
+							CTestStepManager.CreateExecutionModel(
+								WriteParameterStep,
 								new CTestStepWriteParameterModel
 								{
 									Text = "Write"
@@ -45,8 +46,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
 
 			TestStepViewModels.Add(
 					CTestStepManager.CreateMainViewModel(
-						new CTestStepCheckParameterExecutionModel(
-							CheckParameterStep.TestStep,
+						CTestStepManager.CreateExecutionModel(
+							CheckParameterStep,
 							new CTestStepCheckParameterModel
 							{
 								Text = "Check"

@@ -1,3 +1,4 @@
+using IXRIRIO.TroDatabase;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
