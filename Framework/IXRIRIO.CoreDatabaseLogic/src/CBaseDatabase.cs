@@ -16,7 +16,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// <item>"_Main" (ID, Value): ModuleKey, ModuleName, ApplicationTitle, LanguageFile,
     /// OnlineModus, AlarmSystem, FileNameParameters ("id;id"), Precision (tolerance within which two
     /// converted values count as equal; none: 0), and the global hooks GlobalPreRead,
-    /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite, and ConvertVersion (the version conversion hook: item 0
+    /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite, InfobarView (builds the info bar's content), and ConvertVersion (the version conversion hook: item 0
     /// is the version number converted from, item 1 the one converted to, then its arguments).</item>
     /// <item>"_Versions" (Nr, Name, Released), "_Levels" (ID, Name, Visible), "_Menu" (Name,
     /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden,
@@ -27,11 +27,13 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,
     /// PostWrite, Edit (edits the value in place of the program's dialog), DefaultHook (computes the
     /// default from other parameters when defaults are loaded; at load the value is Default),
+    /// ObjectGroup (the object the parameter belongs to, see CObjectParameterLink),
+    /// Dimension and DimensionIDInc (an array: its elements and the step of their ids),
     /// DefaultColor (ARGB of its graphs, decimal or "0x..."), DefaultRangeMin and DefaultRangeMax
-    /// (the raw values its graphs show at first), ObjectGroup (the object the parameter belongs
-    /// to, see CObjectParameterLink), and the columns of the parameter class.</item>
+    /// (the raw values its graphs show at first), and the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
-    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable, Individual (a directory
+    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, View (the view hook of a directory,
+    /// see CBaseDirectory.view), NameEditable, Individual (a directory
     /// of parameters the user chose, which may be copied into it). A parent row comes before its
     /// children; the row without parent is the root.</item>
     /// <item>Every other table is a user table that combo parameters link to.</item>
@@ -68,6 +70,15 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         public string databaseFilename { get; private set; } = "";
+
+        /// <summary>
+        /// The format of the module database that this class reads (the tables above): its items
+        /// are shown and hidden by the override events of the tree nodes, not by flags of the tree.
+        /// </summary>
+        public Version databaseVersion
+        {
+            get { return new Version(5, 0); }
+        }
 
         public string moduleDirectory { get; private set; } = "";
 
@@ -294,6 +305,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                         directory.helpId = getItem(a_table, "Help", i);
                         directory.SIFAssemblyName = getItem(a_table, "SIFAssembly", i);
                         directory.SIFClassName = getItem(a_table, "SIFClass", i);
+                        directory.viewHook = getItem(a_table, "View", i).Trim().Length == 0 ? null : new CHookCall(getItem(a_table, "View", i));
                         directory.isNameEditable = parseBool(getItem(a_table, "NameEditable", i), false);
                         directory.individualFlag = parseBool(getItem(a_table, "Individual", i), false);
                         CDirectoryTreeNode directoryNode = createDirectoryTreeNode(nId, directory);
@@ -452,10 +464,28 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// </summary>
         private object invokeHook(CHookCall a_hook, IList<ITreeItem> a_items, IList<IDelayedOperation> a_delayedOperations)
         {
+            return runWithDelayedOperations(d => a_hook.invoke(a_items, this, d, moduleDirectory), a_delayedOperations);
+        }
+
+        /// <summary>
+        /// Calls a method that may leave delayed operations (see invokeHook), in the list or in its
+        /// delayed result, until it leaves none that has not run.
+        /// </summary>
+        public T runWithDelayedOperations<T>(Func<IList<IDelayedOperation>, T> a_call, IList<IDelayedOperation> a_delayedOperations)
+        {
             IList<IDelayedOperation> delayedOperations = a_delayedOperations ?? new List<IDelayedOperation>();
             while (true)
             {
-                object result = a_hook.invoke(a_items, this, delayedOperations, moduleDirectory);
+                T result = a_call(delayedOperations);
+                // a result may ask for operations of its own (CDelayedActionResult.delayedPropertyStore)
+                CDelayedActionResult delayedResult = result as CDelayedActionResult;
+                if (delayedResult != null && delayedResult.result == TResult.delayed)
+                {
+                    foreach (IDelayedOperation operation in delayedResult.delayedPropertyStore.Where(o => !delayedOperations.Contains(o)).ToList())
+                    {
+                        delayedOperations.Add(operation);
+                    }
+                }
                 List<IDelayedOperation> pending = delayedOperations.Where(o => o.results == null).ToList();
                 if (pending.Count == 0)
                 {

@@ -26,6 +26,12 @@ namespace IXRIRIO.CoreObjects
         SYSTEM_MARKED = 512,
         /// <summary>The parameter was taken over from the device browser.</summary>
         DEVICE_BROWSE = 1024,
+        /// <summary>Marks of the KT modules' hooks: the parameter may be written, may be shown,
+        /// its edit is hidden; and the parameter was changed since it was loaded.</summary>
+        IsWritable = 524288,
+        IsVisualizable = 1048576,
+        HIDE_PARAMETER_EDIT = 2097152,
+        IS_MODIFIED = 4194304,
         /// <summary>No mark.</summary>
         NORMAL = 0,
         FlagLowerLimit = 4,

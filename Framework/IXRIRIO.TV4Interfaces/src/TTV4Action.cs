@@ -7,7 +7,8 @@ namespace IXRIRIO.TV4Interfaces
     /// Edit the edit of a parameter, Convert the conversion to another version, Start the start
     /// of the program with the module, LoadFile the load of a parameter file, ReadMemoryModule a
     /// read of the device's memory module, ImportExport an import or export of the whole
-    /// parameter set.
+    /// parameter set, TTV4_ACTION_WRITE_AS_CONFIGURATION_SET the write of a whole configuration set
+    /// (to a memory pen).
     /// </summary>
     public enum TTV4Action
     {
@@ -27,6 +28,13 @@ namespace IXRIRIO.TV4Interfaces
         Start = 1024,
         LoadFile = 2048,
         ReadMemoryModule = 4096,
-        ImportExport = 8192
+        ImportExport = 8192,
+        TTV4_ACTION_WRITE_AS_CONFIGURATION_SET = 16384,
+        /// <summary>Beside Edit: the program is in online mode, the edited value goes to the
+        /// device at once.</summary>
+        eEditOnline = 32768,
+        /// <summary>Beside the action: it was interrupted by the user (the global post hooks of
+        /// a cancelled device read or write).</summary>
+        ePause = 65536
     }
 }
