@@ -49,12 +49,12 @@ namespace IXRIRIO.Trovis3730_SIF {
     public override void exportToDataSet(CTurboDataSet a_dataSet) {
       CTurboDataTable dataTable = new CTurboDataTable("PRESSURE_DATALOGGER");
       m_ctrlValueTableControl.exportToDatasetTable(dataTable, new CExportOptions {
-        decimalSeparator = TExportDecimalSeparator.dot,
+        decimalSeparator = TExportDecimalSeparator.DOT,
         hasInvisiblePoints = false,
         hasMoreThanOneGraph = true,
         hasTimeXAxe = false,
-        invisiblePoints = TExportInvisiblePoints.notExported,
-        XColumns = TExportXColumns.oneSameForAll
+        invisiblePoints = TExportInvisiblePoints.SKIP,
+        XColumns = TExportXColumns.ONE_X_COLUMN
       });
       a_dataSet.addTable(dataTable);
     }

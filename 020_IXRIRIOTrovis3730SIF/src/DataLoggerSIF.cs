@@ -407,7 +407,7 @@ namespace IXRIRIO.Trovis3730_SIF
                 hasMoreThanOneGraph = true,
                 hasTimeXAxe = false,
                 invisiblePoints = TExportInvisiblePoints.SKIP,
-                XColumns = TExportXColumns.SINGLE
+                XColumns = TExportXColumns.ONE_X_COLUMN
             } );
             a_dataSet.addTable( exportTable );
         }

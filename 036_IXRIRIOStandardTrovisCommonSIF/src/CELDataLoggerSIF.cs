@@ -196,7 +196,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                     hasMoreThanOneGraph = true,
                     hasTimeXAxe = false,
                     invisiblePoints = TExportInvisiblePoints.UNCHANGED_VALUE,
-                    XColumns = TExportXColumns.ONE_XCOLUMN_EACH_THREE_COLUMNS
+                    XColumns = TExportXColumns.ONE_X_COLUMN
                 };
 
             CExporter exporter = new CExporter();
@@ -313,12 +313,12 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         // processed units by way of text.
                         if (valueParam.minValue > -1e30)
                         {
-                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(valueParam.minValue.ToString("r")), ref fMin);
+                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(valueParam.minValue.ToString("r")).Value, out fMin);
                         }
                         double fMax = 100;
                         if (valueParam.maxValue < 1e30)
                         {
-                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(valueParam.maxValue.ToString("r")), ref fMax);
+                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(valueParam.maxValue.ToString("r")).Value, out fMax);
                         }
                         double fDefaultMin = valueParam.defaultRangeMin;
                         if (double.IsNaN(fDefaultMin))
@@ -327,7 +327,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         }
                         else
                         {
-                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(fDefaultMin.ToString("r")), ref fDefaultMin);
+                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(fDefaultMin.ToString("r")).Value, out fDefaultMin);
                         }
                         
                         double fDefaultMax = valueParam.defaultRangeMax;
@@ -337,7 +337,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         }
                         else
                         {
-                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(fDefaultMax.ToString("r")), ref fDefaultMax);
+                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(fDefaultMax.ToString("r")).Value, out fDefaultMax);
                         }
 
                         // Further value parameters in the same group can only widen the axis range
@@ -928,7 +928,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             foreach (var param in parameters)
             {
                 var groupId = parameterGroupsDict[param.id];
-                dataCoreDict.Add(param.id, new CSimpleDataCore());
+                dataCoreDict.Add(param.id, new CLoggingDataCore());
             }
         }
 
@@ -1047,7 +1047,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         }
                         var param = parameterTable[m_nParameterArrayStartIndex + i];
                         param.intValue = value;
-                        param.parameterSource = TParameterDataSource.ONLINE;
+                        param.parameterSource = TParameterDataSource.device;
                     }
                 }
             };
@@ -1106,7 +1106,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
                     if (param is IBaseValueParameter)
                     {
-                        bIsShown = CMathHelper.tryParseDouble(strValue, ref yVal);
+                        bIsShown = CMathHelper.tryParseDouble(strValue, out yVal);
                     }
                     else if (param is IBaseComboParameter)
                     {

@@ -66,12 +66,12 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
             var a_exportOptions = new CExportOptions
             {
-                decimalSeparator = TExportDecimalSeparator.EXPORT_DOT,
+                decimalSeparator = TExportDecimalSeparator.DOT,
                 hasInvisiblePoints = false,
                 hasMoreThanOneGraph = false,
                 hasTimeXAxe = false,
-                invisiblePoints = TExportInvisiblePoints.INVISIBLE_POINT_NONE,
-                XColumns = TExportXColumns.EXPORT_ONE_X_COLUMN
+                invisiblePoints = TExportInvisiblePoints.SKIP,
+                XColumns = TExportXColumns.ONE_X_COLUMN
             };
 
             var exporter = new CExporter();
@@ -175,7 +175,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             ((IBaseParameter)visualParameter).parameterSource = a_source;
             // Fixed values are cleared of the modified flag so resetting to zero does not mark the
             // parameter as user-changed.
-            if (a_source == TParameterDataSource.FIXED)
+            if (a_source == TParameterDataSource.constant)
             {
                 ((IBaseParameter)visualParameter).modifiedFlag = false;
             }
@@ -203,7 +203,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             {
                 for (int i = 0; i < intervalCount; i++)
                 {
-                    setData(i, 0.0, TParameterDataSource.FIXED);
+                    setData(i, 0.0, TParameterDataSource.constant);
                 }
             }
             ));
@@ -414,10 +414,10 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             clientConnection.readGroupAsync(strGroupID, rwParameters.Cast<CReadWriteParameter>().ToList());
 
             byte nState = 0;
-            RWParameterErrorEnum groupErrorState = RWParameterErrorEnum.NO_ERROR;
+            RWParameterErrorEnum groupErrorState = RWParameterErrorEnum.OK;
             // Loops until the group state reaches 100 or reports an error; the one-second wait
             // keeps cancellation and progress checks running even if no event arrives.
-            while (nState < 100 && groupErrorState == RWParameterErrorEnum.NO_ERROR)
+            while (nState < 100 && groupErrorState == RWParameterErrorEnum.OK)
             {
                 if (isCommunicationAborted == true)
                 {
@@ -467,11 +467,11 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                     IsValid = double.TryParse(data, NumberStyles.Float, CultureInfo.InvariantCulture, out result);
                     if (IsValid)
                     {
-                        setData(i, result, TParameterDataSource.READ_FROM_COMM);
+                        setData(i, result, TParameterDataSource.device);
                     }
                     else
                     {
-                        setData(i, 0, TParameterDataSource.FIXED);
+                        setData(i, 0, TParameterDataSource.constant);
                     }
                     i++;
                 }

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.BaseAlgorithms;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.IGfAllBase;

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Text;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.SSGUIF;
-using IXRIRIO.BaseAlgorithms;
 
 namespace IXRIRIO.StandardTrovisCommonSIF
 {
@@ -281,7 +280,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                     parseNewGraphInfoCommParameters(a_params, ref a_nPos, graphInfos[i]);
                 }
                                 
-                graphInfos[i].dataCore = new CSimpleDataCore();
+                graphInfos[i].dataCore = new CLoggingDataCore();
             }
         }
 
@@ -431,7 +430,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                 hasInvisiblePoints = false,
                 hasMoreThanOneGraph = true,
                 hasTimeXAxe = false,
-                invisiblePoints = TExportInvisiblePoints.IGNORE,
+                invisiblePoints = TExportInvisiblePoints.SKIP,
                 XColumns = TExportXColumns.EACH_GRAPH_HAS_SEPERATE_XCOLUMN
             };
             CExporter exporter = new CExporter();
@@ -535,9 +534,9 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             string groupID = Guid.NewGuid().ToString();
             clientConnection.readGroupAsync(groupID, rwParameters.Distinct().Cast<CReadWriteParameter>().ToList());
 
-            int nProgress = 0;
-            RWParameterErrorEnum result = RWParameterErrorEnum.ExecutionSucceeded;
-            while (nProgress < 100 && result == RWParameterErrorEnum.ExecutionSucceeded)
+            byte nProgress = 0;
+            RWParameterErrorEnum result = RWParameterErrorEnum.OK;
+            while (nProgress < 100 && result == RWParameterErrorEnum.OK)
             {
                 if (isCommunicationAborted)
                 {
@@ -799,7 +798,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                     for (int i = 0; i < graphInfo.parameterCount; i++)
                     {
                         IBaseParameter XParameter = applicationInfo.getDatabase().currentParameterTable.parameters[graphInfo.arrayParameterX + i];
-                        XParameter.loadDefault(true, false);
+                        XParameter.loadDefault();
                     }
                 }
 
@@ -808,7 +807,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                     for (int i = 0; i < graphInfo.parameterCount; i++)
                     {
                         IBaseParameter YParameter = applicationInfo.getDatabase().currentParameterTable.parameters[graphInfo.arrayParameterY + i];
-                        YParameter.loadDefault(true, false);
+                        YParameter.loadDefault();
                     }
                 }
             }
@@ -1134,7 +1133,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
                                 IBaseParameter XParameter = applicationInfo.getDatabase().currentParameterTable.parameters[graphInfo.arrayParameterX + i];
                                 XParameter.doubleValue = xResult;
-                                XParameter.parameterSource = TParameterDataSource.TDS_ARRAY;
+                                XParameter.parameterSource = TParameterDataSource.device;
                                 // The point shows the processed parameter value, so the
                                 // parameter's own conversion applies instead of convertFactorX.
                                 graphPoints[i].x = double.Parse(XParameter.getProcessed().Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture);
@@ -1156,7 +1155,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
                             IBaseParameter YParameter = applicationInfo.getDatabase().currentParameterTable.parameters[graphInfo.arrayParameterY + i];
                             YParameter.doubleValue = yResult;
-                            YParameter.parameterSource = TParameterDataSource.TDS_ARRAY;
+                            YParameter.parameterSource = TParameterDataSource.device;
                             graphPoints[i].y = double.Parse(YParameter.getProcessed().Replace(",", "."), NumberStyles.Float, CultureInfo.InvariantCulture);
                         }
                         else

@@ -87,7 +87,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
                         nParameter++;
 
-                        graphInfos[nGraphInfo].dataCore = new CSimpleDataCore();
+                        graphInfos[nGraphInfo].dataCore = new CLoggingDataCore();
 
                         int nPointCount = a_params[nParameter].intValue;
                         nParameter++;

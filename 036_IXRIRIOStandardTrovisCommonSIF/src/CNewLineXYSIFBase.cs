@@ -213,7 +213,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
       {
         // Only the text before ",auto" is parsed; if parsing fails, range stays at the preset 1.0.
         // For example "25,auto" gives a range of 25 with auto zoom on.
-        CMathHelper.tryParseDouble(strRange.Substring(0, strRange.IndexOf(",auto")), ref range);
+        if (!CMathHelper.tryParseDouble(strRange.Substring(0, strRange.IndexOf(",auto")), out range)) range = 1.0;
         m_bAutoZoomXAxe = true;
       }
       else

@@ -1,7 +1,6 @@
 namespace IXRIRIO.StandardTrovisCommonSIF
 {
     using IXRIRIO.TV4Interfaces;
-    using IXRIRIO.TV4Support;
 
     /// <summary>
     /// Data logger client GUI contract. Members only notify the view to refresh; the data comes

@@ -1,11 +1,7 @@
 namespace IXRIRIO.StandardTrovisCommonSIF
 {
-	using GUIBase;
-	using IXRIRIO.FrameworkControls;
 	using IXRIRIO.TV4Interfaces;
-	using IXRIRIO.TV4Support;
 	using IXRIRIO.IGfAllBase;
-	using visCommon;
 	using PureBaseTools;
 
 	/// ------------------------------------------------------------------------

@@ -1,3 +1,5 @@
+using IXRIRIO.IGfAllBase;
+
 namespace IXRIRIO.StandardTrovisCommonSIF
 {
 	/// ------------------------------------------------------------------------

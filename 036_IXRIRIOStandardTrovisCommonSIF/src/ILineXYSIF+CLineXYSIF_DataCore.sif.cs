@@ -1,12 +1,7 @@
 namespace IXRIRIO.StandardTrovisCommonSIF
 {
 	using IXRIRIO.TV4Interfaces;
-	using IXRIRIO.TV4Support;
-	using IXRIRIO.TroCtrlBlockCore;
 	using IXRIRIO.IGfAllBase;
-	using IXRIRIO.FrameworkControls;
-	using visCommon;
-	using IXRIRIO.VTIECommonFunctions;
 	using PureBaseTools;
 
 	/// <summary>

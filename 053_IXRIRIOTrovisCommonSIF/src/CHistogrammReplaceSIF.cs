@@ -422,12 +422,12 @@ namespace IXRIRIO.TrovisCommonSIF
             CTurboDataTable dt = new CTurboDataTable(m_strExportName);
             m_ctrlValueTableControl.exportToDatasetTable(dt, new CExportOptions()
             {
-                decimalSeparator = TExportDecimalSeparator.DECIMAL_SEPARATOR_POINT,
+                decimalSeparator = TExportDecimalSeparator.DOT,
                 hasInvisiblePoints = false,
                 hasMoreThanOneGraph = true,
                 hasTimeXAxe = false,
-                invisiblePoints = TExportInvisiblePoints.EXPORT_VISIBLE_POINTS,
-                XColumns = TExportXColumns.EXPORT_ONLY_COLUMN_X1
+                invisiblePoints = TExportInvisiblePoints.SKIP,
+                XColumns = TExportXColumns.ONE_X_COLUMN
             });
             a_dataSet.addTable(dt);
         }//End of function exportToDataSet.
@@ -512,9 +512,9 @@ namespace IXRIRIO.TrovisCommonSIF
             clientConnection.readGroupAsync(strGroupID, rwParameters);
 
             byte bPercentage = 0;
-            RWParameterErrorEnum parameterErrorEnum = RWParameterErrorEnum.RW_NO_ERROR;
+            RWParameterErrorEnum parameterErrorEnum = RWParameterErrorEnum.OK;
             //Wait for the asynchronous read
-            while (bPercentage < 100 && parameterErrorEnum == RWParameterErrorEnum.RW_NO_ERROR)
+            while (bPercentage < 100 && parameterErrorEnum == RWParameterErrorEnum.OK)
             {
                 if (isCommunicationAborted)
                 {

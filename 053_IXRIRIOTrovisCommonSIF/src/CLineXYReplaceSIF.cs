@@ -117,7 +117,7 @@ namespace IXRIRIO.TrovisCommonSIF
             exportOptions.hasInvisiblePoints = false;
             exportOptions.hasMoreThanOneGraph = true;
             exportOptions.hasTimeXAxe = false;
-            exportOptions.invisiblePoints = TExportInvisiblePoints.ALL;
+            exportOptions.invisiblePoints = TExportInvisiblePoints.UNCHANGED_VALUE;
             exportOptions.XColumns = TExportXColumns.SEQUENCE;
 
             m_ctrlValueTableControl.exportToDatasetTable(dataTable, exportOptions);
@@ -312,9 +312,9 @@ namespace IXRIRIO.TrovisCommonSIF
             clientConnection.readGroupAsync(strGroup, rwParameters);
 
             byte percent = 0;
-            RWParameterErrorEnum errorEnum = RWParameterErrorEnum.DATA_NO_ERROR;
+            RWParameterErrorEnum errorEnum = RWParameterErrorEnum.OK;
 
-            while (percent < 100 && errorEnum == RWParameterErrorEnum.DATA_NO_ERROR)
+            while (percent < 100 && errorEnum == RWParameterErrorEnum.OK)
             {
 
                 if (isCommunicationAborted == true)

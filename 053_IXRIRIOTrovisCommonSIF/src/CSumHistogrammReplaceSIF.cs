@@ -235,10 +235,10 @@ namespace IXRIRIO.TrovisCommonSIF
 
             Byte progress = 0;
 
-            RWParameterErrorEnum state = RWParameterErrorEnum.NO_ERROR;
+            RWParameterErrorEnum state = RWParameterErrorEnum.OK;
             // Polls once a second until the group reports completion or an error, and checks for
             // cancellation on each pass.
-            while (progress < 100 && state == RWParameterErrorEnum.NO_ERROR)
+            while (progress < 100 && state == RWParameterErrorEnum.OK)
             {
                 if (this.isCommunicationAborted)
                 {

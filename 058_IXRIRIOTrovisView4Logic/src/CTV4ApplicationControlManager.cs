@@ -189,6 +189,14 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public IInvokeObject invokeObject { get; set; }
 
+        /// <summary>
+        /// A setting of the loaded communication library; "" when it has none of that name.
+        /// </summary>
+        public string getCommunicationParamameter(string a_strName)
+        {
+            return communicationManager.communicationInterface?.getCommunicationParameter(a_strName) ?? "";
+        }
+
         public VersionConversionMode versionConversionMode { get; set; }
 
         #region add-ons

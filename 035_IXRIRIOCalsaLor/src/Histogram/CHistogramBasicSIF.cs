@@ -45,7 +45,7 @@ namespace IXRIRIO.CalsaLor.Histogram
             options.hasMoreThanOneGraph = false;
             options.hasTimeXAxe = false;
             options.invisiblePoints = TExportInvisiblePoints.REPLACE_IN_Y_IN_TABLE_RANGEVALUE_MIN;
-            options.XColumns = TExportXColumns.REAL;
+            options.XColumns = TExportXColumns.ONE_X_COLUMN;
             CExporter exporter = new CExporter();
             IList<IValueTableGraph> graphs = generateExportGraphs();
 

@@ -63,12 +63,12 @@ namespace IXRIRIO.CalsaLor.Histogram
             CTurboDataTable table = new CTurboDataTable(m_strExportName);
             CExportOptions exportOptions = new CExportOptions
             {
-                decimalSeparator = TExportDecimalSeparator.POINT,
+                decimalSeparator = TExportDecimalSeparator.DOT,
                 hasInvisiblePoints = false,
                 hasMoreThanOneGraph = false,
                 hasTimeXAxe = false,
-                invisiblePoints = TExportInvisiblePoints.EMPTY,
-                XColumns = TExportXColumns.ONE_BASIC_X_PER_ROW,
+                invisiblePoints = TExportInvisiblePoints.SKIP,
+                XColumns = TExportXColumns.ONE_X_COLUMN,
             };
             CExporter exporter = new CExporter();
             IList<IValueTableGraph> graphs = generateExportGraphs();

@@ -28,7 +28,22 @@ namespace IXRIRIO.BaseInterfacesAndTypes
         public long timeStamp
         {
             get { return m_nTimeStamp; }
-            set { m_nTimeStamp = value; }
+            set
+            {
+                m_nTimeStamp = value;
+                if (value != 0)
+                {
+                    onProcessed();
+                }
+            }
+        }
+
+        /// <summary>
+        /// Called when the communication library has processed the parameter (it stamps the
+        /// result time).
+        /// </summary>
+        protected virtual void onProcessed()
+        {
         }
 
         public RWParameterErrorEnum errorEnum

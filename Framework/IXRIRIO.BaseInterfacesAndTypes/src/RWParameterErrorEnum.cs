@@ -10,6 +10,7 @@ namespace IXRIRIO.BaseInterfacesAndTypes
         ERROR_COMMUNICATION,
         ERROR_EXCEPTION,
         ERROR_BUSY,
-        ERROR_UNKNOWN
+        ERROR_UNKNOWN,
+        CANCELED_BY_USER
     }
 }

@@ -10,7 +10,7 @@ namespace IXRIRIO.CommonAddOn.FileWatcher
     /// thread that created the watcher (the GUI thread), if it had one. The file need not exist
     /// yet; its directory must.
     /// </summary>
-    public class CFileWatcher
+    public class CFileWatcher : IDisposable
     {
         private const int QUIET_TIME = 300;
 
@@ -34,11 +34,22 @@ namespace IXRIRIO.CommonAddOn.FileWatcher
         public event EventHandler fileChanged;
 
         /// <summary>
+        /// Changes that follow each other within this time (ms) are reported once, after the last.
+        /// </summary>
+        public int suppressionTimeInMs { get; set; } = QUIET_TIME;
+
+        public void Dispose()
+        {
+            m_watcher.Dispose();
+            m_timer.Dispose();
+        }
+
+        /// <summary>
         /// Each event starts the quiet time again; fileChanged follows when it has passed.
         /// </summary>
         private void watcher_Changed(object a_sender, FileSystemEventArgs a_args)
         {
-            m_timer.Change(QUIET_TIME, Timeout.Infinite);
+            m_timer.Change(suppressionTimeInMs, Timeout.Infinite);
         }
 
         private void timer_Elapsed(object a_state)

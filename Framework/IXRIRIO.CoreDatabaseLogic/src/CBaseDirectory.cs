@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
 
@@ -63,6 +64,11 @@ namespace IXRIRIO.CoreDatabaseLogic
         public bool isNameEditable { get; set; }
 
         public bool individualFlag { get; set; }
+
+        public IBaseTreeNode currentTreeNode
+        {
+            get { return database.currentTreeTable?.nodeList.FirstOrDefault(n => n.treeItemDirectory == this); }
+        }
 
         public string shortName
         {

@@ -17,6 +17,9 @@ namespace IXRIRIO.CoreObjects
         /// <summary>The directory holds parameters the user chose (they may be copied into it).</summary>
         bool individualFlag { get; }
 
+        /// <summary>The node of the current tree that shows the directory; null when none does.</summary>
+        IBaseTreeNode currentTreeNode { get; }
+
         event TDirectoryFlagsChangedDelegate directoryFlagsChangedEvent;
     }
 }

@@ -39,6 +39,13 @@ namespace IXRIRIO.CoreObjects
         string Value { get; set; }
 
         double doubleValue { get; set; }
+        int intValue { get; set; }
+
+        /// <summary>True when the value was changed since it was loaded or read.</summary>
+        bool modifiedFlag { get; set; }
+
+        /// <summary>Sets the value to its default.</summary>
+        void loadDefault();
         string defaultValue { get; }
         string communicationItem { get; }
         string errorMessage { get; set; }

@@ -12,5 +12,9 @@ namespace IXRIRIO.CoreObjects
         string formatConversion { get; }
 
         int getDecimalPlaces();
+
+        /// <summary>The raw values a graph of the parameter shows at first; NaN when not given.</summary>
+        double defaultRangeMin { get; }
+        double defaultRangeMax { get; }
     }
 }

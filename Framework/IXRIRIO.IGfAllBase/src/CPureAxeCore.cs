@@ -16,6 +16,21 @@ namespace IXRIRIO.IGfAllBase
         public double defaultRange { get; set; } = 100.0;
         public double minimumRange { get; set; }
 
+        /// <summary>
+        /// When true the axis runs against the screen's direction (a y axis with its minimum at
+        /// the bottom).
+        /// </summary>
+        public bool inverseScreenDirection { get; set; }
+
+        /// <summary>
+        /// Shows the default range again.
+        /// </summary>
+        public void setToDefault()
+        {
+            currentMin = defaultMin;
+            currentRange = defaultRange;
+        }
+
         public double absoluteMax
         {
             get { return absoluteMin + absoluteRange; }

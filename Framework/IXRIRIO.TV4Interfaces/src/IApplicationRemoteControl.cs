@@ -9,7 +9,7 @@ namespace IXRIRIO.TV4Interfaces
     /// The program's control of files, communication and views, offered to add-ons through the
     /// additional value "ApplicationRemoteControl".
     /// </summary>
-    public interface IApplicationRemoteControl
+    public interface IApplicationRemoteControl : IApplicationControlManagerBase
     {
         string fileName { get; }
         CTV4VersionInfo getVersionInfo();
@@ -19,14 +19,7 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         List<IBaseTreeNode> currentSelectedTreeNodes { get; }
 
-        bool openDirectory(IBaseDirectoryTreeNode a_directory);
         void ensureVisibilityOfTreeNode(IBaseTreeNode a_treeNode);
-
-        /// <summary>
-        /// Registers a command by name that add-ons and the program call with executeCommand.
-        /// </summary>
-        void registerCommand(string a_strName, Delegate a_command);
-        object executeCommand(string a_strName, params object[] a_args);
 
         event EventHandler versionChangedEvent;
         event EventHandler currentDirectoryChangedEvent;
@@ -34,18 +27,10 @@ namespace IXRIRIO.TV4Interfaces
         event EventHandler<CRebuildAllEventArgs> allChangedEvent;
         event EventHandler isOnlineModeChangedEvent;
 
-        bool isOnlineMode { get; }
-
         /// <summary>
         /// The customer data of the loaded parameter file.
         /// </summary>
         IProjectData projectData { get; }
-
-        /// <summary>
-        /// Raises the collected changes; with a_bAll everything is rebuilt as after a change of the
-        /// database's tree (rebuildAllByDatabaseChange).
-        /// </summary>
-        void fireEvents(bool a_bAll);
 
         /// <summary>
         /// Highlights the nodes in the views; a call replaces the highlights given before under the

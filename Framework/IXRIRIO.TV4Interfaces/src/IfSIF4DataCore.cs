@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreObjects;
 
 namespace IXRIRIO.TV4Interfaces
@@ -12,5 +13,20 @@ namespace IXRIRIO.TV4Interfaces
         void updateToSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo);
         void updateFromSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo);
         void setLanguage(string a_language);
+
+        /// <summary>The connection to the device that read, write and online mode use.</summary>
+        void setCommunication(IClientConnection a_Sdc);
+
+        /// <summary>Reads the screen's data from the device (after its directory's parameters).</summary>
+        TParameterErrorInfo read(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo, progressDelegate a_ProgressDelegate);
+
+        /// <summary>The number of progress steps of read.</summary>
+        int getReadItemCount();
+
+        /// <summary>Online mode started or ended.</summary>
+        void setOperatingMode(bool a_isOnlineActive);
+
+        /// <summary>Set by the program: the data core asks for its GUI to be created.</summary>
+        createGUIRequestedDelegate createGUIRequestedEvent { get; set; }
     }
 }

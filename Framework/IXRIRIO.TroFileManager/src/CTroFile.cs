@@ -88,7 +88,22 @@ namespace IXRIRIO.TroFileManager
         {
             CTurboDataSet ds = new CTurboDataSet();
             ds.readXml(a_strFileName);
+            readFromDataSet(ds);
+        }
 
+        /// <summary>
+        /// Reads a file written with writeToStream (a screen module's data in the program's
+        /// parameter file).
+        /// </summary>
+        public void readTrovisView3Stream(Stream a_stream)
+        {
+            CTurboDataSet ds = new CTurboDataSet();
+            ds.readXml(a_stream);
+            readFromDataSet(ds);
+        }
+
+        private void readFromDataSet(CTurboDataSet ds)
+        {
             CTroHeaderData header = new CTroHeaderData();
             Dictionary<string, string> values = readValues(ds.getTable(TABLE_HEADER));
             header.database = valueOf(values, "Database");
@@ -128,6 +143,21 @@ namespace IXRIRIO.TroFileManager
         /// Writes the file; the time of last change becomes now.
         /// </summary>
         public void writeToFile(string a_strFileName)
+        {
+            fillDataSet();
+            dataSet.saveXml(a_strFileName);
+        }
+
+        /// <summary>
+        /// Writes the file into the stream; see readTrovisView3Stream.
+        /// </summary>
+        public void writeToStream(Stream a_stream)
+        {
+            fillDataSet();
+            dataSet.saveXml(a_stream);
+        }
+
+        private void fillDataSet()
         {
             projectData.lastModifiedTime = DateTime.Now;
             dataSet.addTable(valueTable(TABLE_HEADER, new Dictionary<string, string>
@@ -174,7 +204,6 @@ namespace IXRIRIO.TroFileManager
                 parameterTable.setItem("Type", nRow, parameter.type.ToString(CultureInfo.InvariantCulture));
             }
             dataSet.addTable(parameterTable);
-            dataSet.saveXml(a_strFileName);
         }
 
         private static CTurboDataTable valueTable(string a_strName, Dictionary<string, string> a_values)

@@ -1,0 +1,8 @@
+namespace IXRIRIO.IGfAllBase
+{
+    public enum TExportDecimalSeparator
+    {
+        DOT,
+        COMMA
+    }
+}
