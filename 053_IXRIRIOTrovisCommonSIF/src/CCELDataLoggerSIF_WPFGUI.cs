@@ -264,7 +264,7 @@ namespace IXRIRIO.TrovisCommonSIF
         /// </summary>
         public void updateDataLoggerState()
         {
-            if (dataLoggerDataCore.dataLoggerState == DataLoggerState.ready)
+            if (dataLoggerDataCore.dataLoggerState == DataLoggerState.Off)
             {
                 foreach (CPointLineGraph graph in m_graphDict.Values)
                 {
@@ -280,7 +280,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 }
                 m_ctrlDataLoggerNotReadyTextBlock.Visibility = Visibility.Visible;
 
-                if (dataLoggerDataCore.dataLoggerState == DataLoggerState.waitForTrigger)
+                if (dataLoggerDataCore.dataLoggerState == DataLoggerState.WaitTrigger)
                 {
                     m_ctrlDataLoggerNotReadyTextBlock.Text = CStaticLanguage.rm.getString("strWaitingForTrigger");
                 }

@@ -42,7 +42,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             IBaseParameter p = m_appInfo.getDatabase().currentParameterTable.parameters[samplingDataDesciptor.parameterStartID];
             p.intValue = a_nSampleRate;
             p.parameterSource = a_source;
-            if (a_source == TParameterDataSource.PARAMETER_SAM)
+            if (a_source == TParameterDataSource.device)
             {
                 p.modifiedFlag = false;
             }
@@ -70,7 +70,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             IBaseParameter p = m_appInfo.getDatabase().currentParameterTable.parameters[relatedReportDataDesciptor.parameterStartID];
             p.intValue = a_nRelatedReportID;
             p.parameterSource = a_source;
-            if (a_source == TParameterDataSource.PARAMETER_SAM)
+            if (a_source == TParameterDataSource.device)
             {
                 p.modifiedFlag = false;
             }

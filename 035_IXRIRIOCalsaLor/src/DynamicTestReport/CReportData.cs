@@ -66,7 +66,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             // parameter already has.
             m_validParameter.intValue = a_bIsValid ? 1 : 0;
             m_validParameter.parameterSource = a_source;
-            if (a_source == TParameterDataSource.PARAMETER_DATA_SOURCE_FIELD)
+            if (a_source == TParameterDataSource.device)
             {
                 m_validParameter.modifiedFlag = false;
             }
@@ -81,7 +81,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
         {
             m_writeProtectedParameter.intValue = a_bIsWriteProtected ? 1 : 0;
             m_writeProtectedParameter.parameterSource = a_source;
-            if (a_source == TParameterDataSource.PARAMETER_DATA_SOURCE_FIELD)
+            if (a_source == TParameterDataSource.device)
             {
                 m_writeProtectedParameter.modifiedFlag = false;
             }
@@ -96,7 +96,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
         {
             m_referenceParameter.intValue = a_bIsReference ? 1 : 0;
             m_referenceParameter.parameterSource = a_source;
-            if (a_source == TParameterDataSource.PARAMETER_DATA_SOURCE_FIELD)
+            if (a_source == TParameterDataSource.device)
             {
                 m_referenceParameter.modifiedFlag = false;
             }

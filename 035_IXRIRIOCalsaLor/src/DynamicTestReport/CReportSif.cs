@@ -1,10 +1,10 @@
 namespace IXRIRIO.CalsaLor.DynamicTestReport
 {
     using IXRIRIO.BaseInterfacesAndTypes;
-    using IXRIRIO.BaseLayoutEngine.DataInterface;
     using IXRIRIO.CoreObjects;
     using IXRIRIO.PureBaseTools;
     using IXRIRIO.StandardTrovisCommonSIF;
+    using IXRIRIO.SSGUIF;
     using IXRIRIO.StandardTrovisCommonTools3;
     using IXRIRIO.TurboDataSet;
     using IXRIRIO.TroFileManager;
@@ -424,7 +424,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                         // On success the local flag is flipped rather than re-read from the
                         // device, so it stays correct only if the device applied the toggle.
                         m_reports[index].setIsWriteProtected(!m_reports[index].getIsWriteProtected(),
-                            TParameterDataSource.USER);
+                            TParameterDataSource.userAction);
                     }
                     else
                     {
@@ -1183,7 +1183,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                     {
                         var descriptor = m_diagrams[nDiagram].courses[a_nCourse].referenceParameterDataDescriptor;
                         m_diagrams[nDiagram].courses[a_nCourse].setReferenceParameterID(
-                            descriptor.extractInteger(strTempData), TParameterDataSource.USER, false);
+                            descriptor.extractInteger(strTempData, m_CommunicationByteOrder == ByteOrder.Intel), TParameterDataSource.userAction, false);
                         CDiagramParameter diagramParameter;
                         // The raw-value factor is copied only when the reference ID belongs to a
                         // configured diagram parameter; otherwise the old factor stays.
@@ -1194,7 +1194,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                     }
                     else
                     {
-                        m_diagrams[nDiagram].courses[a_nCourse].setReferenceParameterID(0, TParameterDataSource.VALUE_INIT, false);
+                        m_diagrams[nDiagram].courses[a_nCourse].setReferenceParameterID(0, TParameterDataSource.constant, false);
                     }
                     ++nDiagram;
                 }
@@ -1234,7 +1234,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 for (int i = 0; i < nByteCount; i++)
                 {
                     string strTemp = a_strData.Substring(i * 2, 2);
-                    byte nData = CDataDescriptor.extractDataToBYTE(strTemp);
+                    byte nData = CDataDescriptor.extractDataToBYTE(strTemp, m_CommunicationByteOrder == ByteOrder.Intel);
 
                     for (int j = 0; j < 8; j++)
                     {
@@ -1244,7 +1244,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                         {
                             // The least significant bit belongs to the lowest report in each byte.
                             // Example: byte 0x05 sets reports 0 and 2 of that group.
-                            m_reports[nReport].setFlag(a_nFlag, (nData & 1) == 1, TParameterDataSource.USER);
+                            m_reports[nReport].setFlag(a_nFlag, (nData & 1) == 1, TParameterDataSource.userAction);
                         }
                         nData >>= 1;
                         nReport++;
@@ -1257,12 +1257,12 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
         private void setTestStatusData(string a_strData)
         {
             List<int> nTestStatusIDs = new List<int>();
-            nTestStatusIDs = TEST_STATUS_ID_DATA_DESCRIPTOR.extractByteArrayToListOfInteger(a_strData);
+            nTestStatusIDs = TEST_STATUS_ID_DATA_DESCRIPTOR.extractByteArrayToListOfInteger(a_strData, m_CommunicationByteOrder == ByteOrder.Intel);
 
             int idx = 0;
             foreach (int nData in nTestStatusIDs)
             {
-                m_reports[idx].setRawValue(m_reports[idx].testStatusID, nData.ToString(), TParameterDataSource.USER);
+                m_reports[idx].setRawValue(m_reports[idx].testStatusID, nData.ToString(), TParameterDataSource.userAction);
                 idx++;
             }
         }
@@ -1272,7 +1272,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             invokeObject.invoke(new Action(delegate
             {
                 List<int> nAbsoluteReportIndexes = new List<int>();
-                nAbsoluteReportIndexes = ABSOLUTE_REPORT_INDEX_ID_DATA_DESCRIPTOR.extractByteArrayToListOfInteger(a_strData);
+                nAbsoluteReportIndexes = ABSOLUTE_REPORT_INDEX_ID_DATA_DESCRIPTOR.extractByteArrayToListOfInteger(a_strData, m_CommunicationByteOrder == ByteOrder.Intel);
                 int nDiagram = 0;
                 foreach (int nData in nAbsoluteReportIndexes)
                 {
@@ -1282,11 +1282,11 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                     // beyond the diagram count would overrun m_diagrams.
                     if (isIndexInRange(nData))
                     {
-                        diagram.setRelativeRelatedReport(calculateRelativeReportIndex(nData), TParameterDataSource.USER);
+                        diagram.setRelativeRelatedReport(calculateRelativeReportIndex(nData), TParameterDataSource.userAction);
                     }
                     else
                     {
-                        diagram.setRelativeRelatedReport(-1, TParameterDataSource.VALUE_INIT);
+                        diagram.setRelativeRelatedReport(-1, TParameterDataSource.constant);
                     }
                 }
                 // This must run after the related indices are set, because each report's diagram
@@ -1311,7 +1311,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             invokeObject.invoke(new Action(delegate
             {
                 List<int> nSamplingRates = new List<int>();
-                nSamplingRates = SAMPLING_RATE_ID_DATA_DESCRIPTOR.extractByteArrayToListOfInteger(a_strData);
+                nSamplingRates = SAMPLING_RATE_ID_DATA_DESCRIPTOR.extractByteArrayToListOfInteger(a_strData, m_CommunicationByteOrder == ByteOrder.Intel);
                 int nDiagram = 0;
                 foreach (int nData in nSamplingRates)
                 {
@@ -1319,11 +1319,11 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                     // An unrelated diagram gets a fixed initial rate instead of the device value.
                     if (diagram.isRelativRelatedValid)
                     {
-                        diagram.setSamplingRate(nData, TParameterDataSource.USER);
+                        diagram.setSamplingRate(nData, TParameterDataSource.userAction);
                     }
                     else
                     {
-                        diagram.setSamplingRate(1220, TParameterDataSource.VALUE_INIT);
+                        diagram.setSamplingRate(1220, TParameterDataSource.constant);
                     }
                     ++nDiagram;
                 }
@@ -1497,7 +1497,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             {
                 for (int nColumn = 0; nColumn < configTable.columnCount; nColumn++)
                 {
-                    m_configData.setRawValue(nColumn, configTable.getItem(nColumn, 0), TParameterDataSource.FILE);
+                    m_configData.setRawValue(nColumn, configTable.getItem(nColumn, 0), TParameterDataSource.file);
                 }
 
                 CTurboDataTable reportTable = a_file.dataSet.getTable(m_strExportName);
@@ -1505,15 +1505,15 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 for (int nRow = 0; nRow < reportTable.rowCount; nRow++)
                 {
                     int nColumn = 0;
-                    m_reports[nRow].setIsValid(reportTable.getItem(nColumn, nRow) == "TRUE", TParameterDataSource.FILE);
+                    m_reports[nRow].setIsValid(reportTable.getItem(nColumn, nRow) == "TRUE", TParameterDataSource.file);
                     nColumn++;
-                    m_reports[nRow].setIsWriteProtected(reportTable.getItem(nColumn, nRow) == "TRUE", TParameterDataSource.FILE);
+                    m_reports[nRow].setIsWriteProtected(reportTable.getItem(nColumn, nRow) == "TRUE", TParameterDataSource.file);
                     nColumn++;
-                    m_reports[nRow].setIsReference(reportTable.getItem(nColumn, nRow) == "TRUE", TParameterDataSource.FILE);
+                    m_reports[nRow].setIsReference(reportTable.getItem(nColumn, nRow) == "TRUE", TParameterDataSource.file);
                     nColumn++;
                     for (int nData = 0; nData < m_reports[0].descriptorsCount; nData++)
                     {
-                        m_reports[nRow].setRawValue(nData, reportTable.getItem(nColumn, nRow), TParameterDataSource.FILE);
+                        m_reports[nRow].setRawValue(nData, reportTable.getItem(nColumn, nRow), TParameterDataSource.file);
                         nColumn++;
                     }
                     // File data carries no diagram link until
@@ -1532,23 +1532,23 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                     if (!isIndexInRange(nReportIndex))
                     {
                         diagramData.initAllAndInvoke();
-                        diagramData.setSamplingRate(0, TParameterDataSource.VALUE_INIT);
-                        diagramData.setRelativeRelatedReport(-1, TParameterDataSource.VALUE_INIT);
+                        diagramData.setSamplingRate(0, TParameterDataSource.constant);
+                        diagramData.setRelativeRelatedReport(-1, TParameterDataSource.constant);
                         nStartRow += m_nCourseCount;
                         continue;
                     }
 
-                    diagramData.setRelativeRelatedReport(calculateRelativeReportIndex(nReportIndex), TParameterDataSource.FILE);
-                    diagramData.setSamplingRate(int.Parse(diagramTable.getItem(TABLE_DIAGRAM_COL_SAMPLING_RATE_INDEX, nStartRow)), TParameterDataSource.FILE);
+                    diagramData.setRelativeRelatedReport(calculateRelativeReportIndex(nReportIndex), TParameterDataSource.file);
+                    diagramData.setSamplingRate(int.Parse(diagramTable.getItem(TABLE_DIAGRAM_COL_SAMPLING_RATE_INDEX, nStartRow)), TParameterDataSource.file);
 
                     foreach (CValueCourse course in diagramData.courses)
                     {
                         // All courses of one diagram take the parameter ID from their own row,
                         // because nStartRow advances per course.
-                        course.setReferenceParameterID(int.Parse(diagramTable.getItem(TABLE_DIAGRAM_COL_PARAMETER_ID_INDEX, nStartRow)), TParameterDataSource.FILE, true);
+                        course.setReferenceParameterID(int.Parse(diagramTable.getItem(TABLE_DIAGRAM_COL_PARAMETER_ID_INDEX, nStartRow)), TParameterDataSource.file, true);
                         for (int i = 0; i < m_nCourseSize; i++)
                         {
-                            course.setCourseData(i, int.Parse(diagramTable.getItem(i.ToString(), nStartRow)), TParameterDataSource.FILE);
+                            course.setCourseData(i, int.Parse(diagramTable.getItem(i.ToString(), nStartRow)), TParameterDataSource.file);
                         }
                         nStartRow++;
                     }

@@ -57,7 +57,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
 
             // A value set from the GUI is marked unmodified, so it counts as default rather than
             // as a pending change.
-            if (a_source == TParameterDataSource.GUI){
+            if (a_source == TParameterDataSource.userAction){
                 referenceParameter.modifiedFlag = false;
             }
 
@@ -149,7 +149,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                     // scaled by factorRawValue inside setCourseData.
                     setCourseData(a_nIndex++,
                         dataDescriptor.extractInteger(a_strData.Substring(i, dataDescriptor.size*2),a_bUseMorolaFormat),
-                        TParameterDataSource.GATEWAY);
+                        TParameterDataSource.device);
                 }
             };
 
@@ -182,7 +182,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             // source.
             parameter.parameterSource = a_source;
 
-            if (a_source == TParameterDataSource.GUI){
+            if (a_source == TParameterDataSource.userAction){
                 parameter.modifiedFlag = false;
             }
         }
@@ -195,7 +195,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 IBaseParameter parameter = getParameter(i);
                 
                 parameter.Value = parameter.defaultValue;
-                parameter.parameterSource = TParameterDataSource.GUI;
+                parameter.parameterSource = TParameterDataSource.userAction;
                 parameter.modifiedFlag = false;
             }
         }

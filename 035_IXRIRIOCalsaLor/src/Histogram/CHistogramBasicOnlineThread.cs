@@ -7,7 +7,7 @@ using IXRIRIO.CommunicationUtils;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.TV4Interfaces;
-using StandardTrovisCommonTools3;
+using IXRIRIO.StandardTrovisCommonTools3;
 
 namespace IXRIRIO.CalsaLor.Histogram
 {

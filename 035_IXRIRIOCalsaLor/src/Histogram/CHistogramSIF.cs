@@ -230,7 +230,7 @@ namespace IXRIRIO.CalsaLor.Histogram
                             // A cell that does not parse is stored as 0, because TryParse sets the
                             // out value to 0 on failure.
                             bool valid = int.TryParse(table.getItem(itemIndex, dataIndex), out int histogramItemValue);
-                            archive.setData(setIndex, itemIndex, histogramItemValue, TParameterDataSource.PARAMTER_FILE);
+                            archive.setData(setIndex, itemIndex, histogramItemValue, TParameterDataSource.file);
                         }
                         dataIndex++;
                     }
@@ -617,7 +617,7 @@ namespace IXRIRIO.CalsaLor.Histogram
 
                         for (int intervalIndex = 0; intervalIndex < histogramData.intervalCount; intervalIndex++)
                         {
-                            d.values[intervalIndex] = new KeyValuePair<string, IBaseValueParameter>(((CPureFixedAxeCore)axeBound.xAxeCore).items[intervalIndex], applicationInfo.getDatabase().currentParameterTable.parameters[hS.firstObjectParameterIndex + intervalIndex]);
+                            d.values[intervalIndex] = new KeyValuePair<string, IBaseValueParameter>(((CPureFixedAxeCore)axeBound.xAxeCore).items[intervalIndex], (IBaseValueParameter)applicationInfo.getDatabase().currentParameterTable.parameters[hS.firstObjectParameterIndex + intervalIndex]);
                         }
                         returnValue.Add(d);
                     }

@@ -2,7 +2,6 @@ using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TroFileManager;
 using System;
-using IXRIRIO.Language;
 namespace IXRIRIO.CalsaLor.Histogram
 {
     internal class CHistogramSet
@@ -46,7 +45,7 @@ namespace IXRIRIO.CalsaLor.Histogram
                 // it is hex data
                 int nCurrentData = a_descriptor.extractInteger(strData, true);
 
-                setData(nCurrentValue, nCurrentData, TParameterDataSource.PARAMETER_DATA_SOURCE_COMMUNICATION);
+                setData(nCurrentValue, nCurrentData, TParameterDataSource.device);
 
             }
         }
@@ -60,7 +59,7 @@ namespace IXRIRIO.CalsaLor.Histogram
             parameter.parameterSource = a_source;
             // File and clear values have their modified flag removed so they are not treated as
             // new data for the connected device.
-            if (a_source == TParameterDataSource.PARAMETER_DATA_SOURCE_FILE)
+            if (a_source == TParameterDataSource.file)
             {
                 parameter.modifiedFlag = false; // prevent that file data is taken as new data from connected device
             }
@@ -79,7 +78,7 @@ namespace IXRIRIO.CalsaLor.Histogram
         {
             for (int npos = 0; npos < m_nIntervalCount; npos++)
             {
-                setData(npos, 0, TParameterDataSource.PARAMETER_DATA_SOURCE_FILE);
+                setData(npos, 0, TParameterDataSource.file);
             }
         }
     }

@@ -176,7 +176,7 @@ namespace IXRIRIO.StandardCalsaLor.DataLogger_373x {
                         // wValue is declared outside the loop and passed by ref. A failed parse
                         // therefore leaves the previous value, but the point is still rejected
                         // through valid.
-                        valid &= IXRIRIO.CoreObjects.CMathHelper.tryParseDouble(a_file.parameterData.getByTroItem((m_nWGraphParameterID + i).ToString()).Value, ref wValue);
+                        valid &= IXRIRIO.CoreObjects.CMathHelper.tryParseDouble(a_file.parameterData.getByTroItem((m_nWGraphParameterID + i).ToString()).Value, out wValue);
                         valid &= double.TryParse(a_file.parameterData.getByTroItem((m_nEGraphParameterID + i).ToString()).Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out eValue);
                         valid &= double.TryParse(a_file.parameterData.getByTroItem((m_nYGraphParameterID + i).ToString()).Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out yValue);
                         uint key = (uint)System.Math.Round(time * 10d);
@@ -352,7 +352,7 @@ namespace IXRIRIO.StandardCalsaLor.DataLogger_373x {
             if (a_params.Count - 1 >= index) {
                 m_fSamplingTimeConversion = a_params[index].doubleValue;
             }
-            ((IXRIRIO.TV4Interfaces.IKernelControlManagerBase)base.applicationRemoteControl).registerCommand("Datalogger.SetAxeCurrentRange", new System.Action<bool, int, double, double>(setAxeCurrentRangeCommandHandler));
+            ((IXRIRIO.TV4Interfaces.IApplicationControlManagerBase)base.applicationRemoteControl).registerCommand("Datalogger.SetAxeCurrentRange", new System.Action<bool, int, double, double>(setAxeCurrentRangeCommandHandler));
         }
         /// <summary>
         /// Asks for the GUI to be created if it is missing, then forwards the command only if a GUI

@@ -86,7 +86,7 @@ namespace IXRIRIO.StandardCalsaLor.DataLogger_373x
                 // sampling time.
                 if (resultSampling == 0)
                 {
-                    CMathHelper.tryParseInt(resultSamplingReal, ref nData);
+                    CMathHelper.tryParseInt(resultSamplingReal, out nData);
                     // Raw device count times the conversion factor, e.g. 50 * 0.1 gives 5.0. If
                     // parsing fails nData keeps its previous value, here 0.
                     dSamplingTime = (double)nData * m_parentSif.samplingTimeConversion;
@@ -165,7 +165,7 @@ namespace IXRIRIO.StandardCalsaLor.DataLogger_373x
                             // evaluating sampling time
                             if (arayReceivedIds[i] == m_parentSif.samplingTimeSSPID)
                             {
-                                CMathHelper.tryParseInt(arayReceivedData[i], ref nData);
+                                CMathHelper.tryParseInt(arayReceivedData[i], out nData);
                                 dSamplingTime = (double)nData * m_parentSif.samplingTimeConversion;
                             }
                         }
