@@ -271,13 +271,13 @@ namespace IXRIRIO.Trovis3730_SIF {
       CXAxe alternateTimeAxe = new CXAxe();
       alternateTimeAxe.keepScalesSmall = false;
       alternateTimeAxe.axeCore = CTPlusAxeCore.createFromIAxeCore(m_ctrlIGfWPFControl.XAxes[0].axeCore);
-      alternateTimeAxe.axeScrollMode = TAxeScrollMode.none;
+      alternateTimeAxe.axeScrollMode = TAxeScrollMode.DISABLED;
       igfWPFAlternativeControl.XAxes.Add(alternateTimeAxe);
 
       foreach (CYAxe yAxe in m_ctrlIGfWPFControl.YAxes) {
         CYAxe alternateYAxe = new CYAxe();
         alternateYAxe.axeCore = CAxeCore.createFromIAxeCore(yAxe.axeCore);
-        alternateYAxe.axeScrollMode = TAxeScrollMode.none;
+        alternateYAxe.axeScrollMode = TAxeScrollMode.DISABLED;
         alternateYAxe.yAxePlacement = yAxe.yAxePlacement;
         alternateYAxe.keepScalesSmall = false;
 
@@ -767,7 +767,7 @@ namespace IXRIRIO.Trovis3730_SIF {
         axeCore = new CTPlusAxeCore(),
         axeName = "t",
         axeUnit = "s",
-        axeScrollMode = TAxeScrollMode.automatic
+        axeScrollMode = TAxeScrollMode.EXTENDABLE
       };
       m_ctrlIGfWPFControl.XAxes.Add(timeAxe);
       setXAxeToDefault();
@@ -795,7 +795,7 @@ namespace IXRIRIO.Trovis3730_SIF {
           minimumRange = 0.01,
           axeName = "p out",
           axeUnit = "bar",
-          yAxePlacement = TYAxePlacement.right
+          yAxePlacement = TYAxePlacement.Right
         },
         new CYAxe{
           absoluteMin = -120,

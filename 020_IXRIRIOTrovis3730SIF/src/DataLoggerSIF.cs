@@ -991,7 +991,7 @@ namespace IXRIRIO.Trovis3730_SIF
         {
             // A single time axis in seconds, shared by all curves. Code elsewhere always refers to
             // it as XAxes[0].
-            CXAxe xAxe = new CXAxe() { axeName = "t", axeUnit = "s", axeCore = new CTPlusAxeCore(), axeScrollMode = TAxeScrollMode.SCROLLABLE };
+            CXAxe xAxe = new CXAxe() { axeName = "t", axeUnit = "s", axeCore = new CTPlusAxeCore(), axeScrollMode = TAxeScrollMode.EXTENDABLE };
             m_ctrlIGfWPFControl.XAxes.Add( xAxe );
             // Defaultmäßig die x-Achse auf 20s von 0 bis 20 einstellen
             setXAxeToDefault();
@@ -1010,7 +1010,7 @@ namespace IXRIRIO.Trovis3730_SIF
             };
             // The y curve has its own axis on the right, because its range of up to 10000 does not
             // fit the percent axes.
-            yAxes[1] = new CYAxe() { axeName = "y", axeUnit = "1/s", yAxePlacement = TYAxePlacement.RIGHT,
+            yAxes[1] = new CYAxe() { axeName = "y", axeUnit = "1/s", yAxePlacement = TYAxePlacement.Right,
                 absoluteMin = 0.0,
                 absoluteRange = 10000.0,
                 currentMin = 0.0,

@@ -5,10 +5,8 @@ using System.Windows.Threading;
 using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.PureBaseTools;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.CommonWPFControls;
-using icscc = IXRIRIO.CoreDatabaseLogic.CSharpCommon;
 namespace IXRIRIO.TrovisCommonSIF
 {
     public abstract class CBaseSIF:CBaseSIFDataCore, IfSIF4GUI

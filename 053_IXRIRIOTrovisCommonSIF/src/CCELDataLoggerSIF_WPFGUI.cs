@@ -9,6 +9,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using IXRIRIO.StandardTrovisCommonSIF;
+using IXRIRIO.SSGUIF;
 
 namespace IXRIRIO.TrovisCommonSIF
 {
@@ -75,7 +76,7 @@ namespace IXRIRIO.TrovisCommonSIF
             tabControl.Items.Add(tabGraph);
             tabControl.Items.Add(tabValueTable);
 
-            CXAxe axe = new CXAxe() { axeCore = new CTPlusAxeCore(), axeName = "t", axeUnit = "s", axeScrollMode = TAxeScrollMode.MinMax };
+            CXAxe axe = new CXAxe() { axeCore = new CTPlusAxeCore(), axeName = "t", axeUnit = "s", axeScrollMode = TAxeScrollMode.EXTENDABLE };
             m_ctrlIGfWPFControl.XAxes.Add(axe);
 
             // The X axis must be added first, because the shade block and the grid read XAxes[0].
@@ -195,7 +196,7 @@ namespace IXRIRIO.TrovisCommonSIF
                     {
                         CAxeCore coreClone = CAxeCore.createFromIAxeCore(dataLoggerDataCore.groupYAxeList[nGroupIndex]);
                         coreClone.inverseScreenDirection = true;
-                        m_groupAxeList.Add(nGroupIndex, new CFixedYAxe(coreClone) { keepScalesSmall=false, isArrowVisible = true, yAxePlacement = TYAxePlacement.right_directed_scales_down});
+                        m_groupAxeList.Add(nGroupIndex, new CFixedYAxe(coreClone) { keepScalesSmall=false, isArrowVisible = true, yAxePlacement = TYAxePlacement.Right});
                     }
                 }
             }
@@ -212,7 +213,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 // instance, so only one axis is moved.
                 if (m_groupAxeList.IndexOfValue(kvp.Value) == 1)
                 {
-                    axe.yAxePlacement = TYAxePlacement.right_directed_scales_down;
+                    axe.yAxePlacement = TYAxePlacement.Right;
                 }
                 m_ctrlIGfWPFControl.YAxes.Add(axe);
             }
@@ -373,7 +374,7 @@ namespace IXRIRIO.TrovisCommonSIF
             ctrDataLoggerGraphControl.comment = dataLoggerDataCore.comment;
 
             // Scroll mode null_ keeps the printed axis static at the current view.
-            CXAxe axe = new CXAxe() { keepScalesSmall=false, axeCore = CTPlusAxeCore.createFromIAxeCore(m_ctrlIGfWPFControl.XAxes[0].axeCore), axeScrollMode = TAxeScrollMode.null_ };
+            CXAxe axe = new CXAxe() { keepScalesSmall=false, axeCore = CTPlusAxeCore.createFromIAxeCore(m_ctrlIGfWPFControl.XAxes[0].axeCore), axeScrollMode = TAxeScrollMode.DISABLED };
             ctrDataLoggerGraphControl.XAxes.Add(axe);
 
             foreach (CYAxe yAxe in m_ctrlIGfWPFControl.YAxes)
@@ -383,7 +384,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 {
                     CPureFixedAxeCore coreClone = (CPureFixedAxeCore)(yAxe.axeCore.pureAxeCore);
                     axeClone = new CFixedYAxe(coreClone.items,coreClone.stepWidth);
-                    axeClone.axeScrollMode = TAxeScrollMode.null_;
+                    axeClone.axeScrollMode = TAxeScrollMode.DISABLED;
 
                     axeClone.absoluteMin = coreClone.absoluteMin;
                     axeClone.absoluteRange = coreClone.absoluteRange;
@@ -395,7 +396,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 {
                     axeClone = new CYAxe();
                     axeClone.axeCore = CAxeCore.createFromIAxeCore(yAxe.axeCore);
-                    axeClone.axeScrollMode = TAxeScrollMode.null_;
+                    axeClone.axeScrollMode = TAxeScrollMode.DISABLED;
 
                     axeClone.yAxePlacement = yAxe.yAxePlacement;
                     axeClone.keepScalesSmall=true;

@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
-using IXRIRIO.BaseAlgorithms;
-using IXRIRIO.BaseData;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.PureBaseTools;
-using IXRIRIO.SBase;
-using IXRIRIO.StService.BaseTypes;
 using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.TrovisCommonSIF

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Globalization;
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.Common;
 using IXRIRIO.IGfWPF;
 using IXRIRIO.IGfAllBase;
@@ -13,7 +12,6 @@ using IXRIRIO.TroFileManager;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.StandardTrovisCommonSIF;
-using IXRIRIO.TrovisCommonTools3;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CoreObjects;
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 
 using IXRIRIO.IGfWPF;
-using IXRIRIO.TrovisCommonTools3;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.TurboDataSet;

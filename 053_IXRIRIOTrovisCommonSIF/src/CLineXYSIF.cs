@@ -5,9 +5,6 @@ using System.Windows.Media;
 using System.Windows.Controls;
 
 using IXRIRIO.CoreObjects;
-using IXRIRIO.TrovisCommonTools3;
-using IXRIRIO.GUIBaseFramework;
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.TroFileManager;
@@ -1215,7 +1212,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 // Only the second y axis is moved to the right side. A third or later axis keeps
                 // the default placement.
                 if (i == 1)
-                    yAxes[i].yAxePlacement = TYAxePlacement.right;
+                    yAxes[i].yAxePlacement = TYAxePlacement.Right;
 
                 a_nOffset += 8;
 

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Windows.Controls;
 using IXRIRIO.StandardTrovisCommonSIF;
-using IXRIRIO.BaseDeviceCommunication;
+using IXRIRIO.IGfAllBase;
 
 namespace IXRIRIO.TrovisCommonSIF
 {
@@ -27,7 +27,7 @@ namespace IXRIRIO.TrovisCommonSIF
         #region CIGfWPFSifBaseOverrides
         protected override void createXaxe()
         {
-            IGfWPF.CXAxe xAxe = new IGfWPF.CXAxe { axeCore = IGfWPF.CAxeCore.createFromIAxeCore(lineDataCore.xAxePureCore) };
+            IGfWPF.CXAxe xAxe = new IGfWPF.CXAxe { axeCore = CAxeCore.createFromIAxeCore(lineDataCore.xAxePureCore) };
             m_ctrlIGfWPFControl.XAxes.Add(xAxe);
         }
 
@@ -42,11 +42,11 @@ namespace IXRIRIO.TrovisCommonSIF
 
             for (int i = 0; i < nYaxesCount; ++i)
             {
-                yAxes[i] = new IGfWPF.CYAxe(IGfWPF.CAxeCore.createFromIAxeCore(lineDataCore.yAxesPureCores[i]));
+                yAxes[i] = new IGfWPF.CYAxe(CAxeCore.createFromIAxeCore(lineDataCore.yAxesPureCores[i]));
                 // Only the second Y axis moves to the right side. The first and any third or later
                 // axes keep the default placement.
                 if (i == 1)
-                    yAxes[i].yAxePlacement = IGfWPF.TYAxePlacement.Right;
+                    yAxes[i].yAxePlacement = TYAxePlacement.Right;
 
                 m_ctrlIGfWPFControl.YAxes.Add(yAxes[i]);
             }

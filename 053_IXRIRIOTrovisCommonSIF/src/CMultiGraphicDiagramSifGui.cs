@@ -5,15 +5,10 @@ using IXRIRIO.TrovisView4Logic;
 using System.Windows.Controls;
 using System.Windows.Media;
 using IXRIRIO.IGfWPF;
-using IXRIRIO.Graph;
-using IXRIRIO.TV4SIFMananager;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.TV4Interfaces;
-using Ixririo.OCF3;
 using IXRIRIO.TroFileManager;
-using IXRIRIO.SSGraphicF;
 using System.Resources;
-using System.Runtime.Remoting;
 using IXRIRIO.BaseLayoutEngine.DataModel;
 using IXRIRIO.TermResolver;
 
@@ -36,17 +31,17 @@ namespace IXRIRIO.TrovisCommonSIF
                 {
                     switch (e.dataChangedReason)
                     {
-                        case EMultiGraphicDiagramDataChangedReason.FullUpdate:
+                        case EMultiGraphicDiagramDataChangedReason.DataModelChanged:
                             // A full update reloads the whole layout from the data model; the
                             // module directory is passed to the loader.
                             String dpp = dataCore.applicationInfo.getAdditionalValue("ModuleDirectory").ToString();
                             m_ctrlLayoutManager.loadFromDataModel((CLayoutTable)dataCore.dataModel.mainTable,
                                 new CBaseValueResolver(((CBaseLayoutEngineDataModel)dataCore.dataModel).rm, dataCore.linkResolver), dataCore.linkResolver, dpp);
                             break;
-                        case EMultiGraphicDiagramDataChangedReason.DetailedUpdate:
+                        case EMultiGraphicDiagramDataChangedReason.LanguageChanged:
                             m_ctrlLayoutManager.rebuildContent();
                             break;
-                        case EMultiGraphicDiagramDataChangedReason.ValueUpdate:
+                        case EMultiGraphicDiagramDataChangedReason.LanguageNotChanged:
                             m_ctrlLayoutManager.updateContent();
                             break;
                     }

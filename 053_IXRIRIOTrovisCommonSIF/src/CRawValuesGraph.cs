@@ -1,4 +1,3 @@
-using IXRIRIO.BaseSignalProcessing;
 using IXRIRIO.IGfAllBase;
 using System;
 

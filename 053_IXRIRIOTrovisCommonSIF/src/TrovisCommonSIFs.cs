@@ -6,17 +6,13 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml.Serialization;
-using IXRIRIO.BaseDeviceCommunication;
 using IXRIRIO.Common;
-using IXRIRIO.Common.Resources;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.IGfWPF;
 using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TurboDataSet;
-using IXRIRIO.TurboDataSet.SupportClasses;
 using Path = System.Windows.Shapes.Path;
 
 
@@ -262,14 +258,14 @@ namespace IXRIRIO.TrovisCommonSIF
             }
             // The follow scroll mode and keepScalesSmall = false apply to every axis of the print
             // copy, whatever the screen axes use.
-            xAxe.axeScrollMode = TAxeScrollMode.follow;
+            xAxe.axeScrollMode = TAxeScrollMode.EXTENDABLE;
             xAxe.keepScalesSmall = false;
             newCIGfWPF.XAxes.Add(xAxe);
             foreach (CYAxe yAxe in m_ctrlIGfWPFControl.YAxes)
             {
                 var newYAxe = new CYAxe();
                     newYAxe.axeCore = CAxeCore.createFromIAxeCore(yAxe.axeCore);
-                newYAxe.axeScrollMode = TAxeScrollMode.follow;
+                newYAxe.axeScrollMode = TAxeScrollMode.EXTENDABLE;
                 newYAxe.yAxePlacement = yAxe.yAxePlacement;
                 newYAxe.keepScalesSmall = false;
                 newCIGfWPF.YAxes.Add(newYAxe);

@@ -117,13 +117,13 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 xAxe.Visibility = Visibility.Collapsed;
             }
 
-            xAxe.axeScrollMode = TAxeScrollMode.allwaysVisible;
+            xAxe.axeScrollMode = TAxeScrollMode.EXTENDABLE;
 
             m_ctrlIGfWPF.XAxes.Add(xAxe);
 
             // y axes
             //
-            TYAxePlacement yAxePlacement = TYAxePlacement.left;
+            TYAxePlacement yAxePlacement = TYAxePlacement.Left;
 
             foreach (CAxisParameterData paramData in m_dataCore.DiagramViewYAxisParameterDataList)
             {
@@ -156,7 +156,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
 
                 yAxe.yAxePlacement = yAxePlacement;
                 // Placement alternates, so axes 0, 2, 4 go on the left and axes 1, 3 on the right.
-                yAxePlacement = (yAxePlacement == TYAxePlacement.left) ? TYAxePlacement.right : TYAxePlacement.left;
+                yAxePlacement = (yAxePlacement == TYAxePlacement.Left) ? TYAxePlacement.Right : TYAxePlacement.Left;
 
                 m_ctrlIGfWPF.YAxes.Add(yAxe);
             }

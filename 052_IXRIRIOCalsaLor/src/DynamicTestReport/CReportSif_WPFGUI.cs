@@ -189,7 +189,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 // current scale without moving the live one.
                 xAxis.axeCore = CAxeCore.createFromIAxeCore(m_ReportDiagramView.DiagramViewCtrl.XAxes[0].axeCore);
                 // Scrolling is switched off because a printed page cannot scroll.
-                xAxis.axeScrollMode = TAxeScrollMode.SCROLL_MODE_SCROLL_NONE;
+                xAxis.axeScrollMode = TAxeScrollMode.DISABLED;
                 diagram2.XAxes.Add(xAxis);
 
                 // Y axes
@@ -197,7 +197,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 {
                     CYAxe newYaxis = new CYAxe();
                     newYaxis.axeCore = CAxeCore.createFromIAxeCore(yAxis.axeCore);
-                    newYaxis.axeScrollMode = TAxeScrollMode.SCROLL_MODE_SCROLL_NONE;
+                    newYaxis.axeScrollMode = TAxeScrollMode.DISABLED;
                     newYaxis.yAxePlacement = yAxis.yAxePlacement;
                     newYaxis.keepScalesSmall = true;
                     diagram2.YAxes.Add(newYaxis);

@@ -71,7 +71,7 @@ namespace IXRIRIO.TrovisCommonSIF.SvdSIF
 
       protected override System.Object onCreate(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
       {
-         m_svdSifGUI = new CSvdSIFGUI(a_applicationInfo, applicationRemoteControl);
+         m_svdSifGUI = new CSvdSIFGUI(a_applicationInfo, (IApplicationRemoteControl)applicationRemoteControl);
 
          return m_svdSifGUI;
       }

@@ -30,6 +30,18 @@ namespace IXRIRIO.IGfAllBase
             get { return graphMetaData.fixedYFormatString; }
         }
 
+        IAxeCore IAxeBound.xAxeCore
+        {
+            get { return axeBound.xAxeCore; }
+            set { axeBound.xAxeCore = (CPureAxeCore)value; }
+        }
+
+        IAxeCore IAxeBound.yAxeCore
+        {
+            get { return axeBound.yAxeCore; }
+            set { axeBound.yAxeCore = (CPureAxeCore)value; }
+        }
+
         public abstract int pointCount { get; }
 
         public abstract IValueTablePoint getPoint(int a_nIndex);

@@ -3,7 +3,7 @@ namespace IXRIRIO.IGfAllBase
     /// <summary>
     /// A graph whose points a value table lists, one column of y values for each graph.
     /// </summary>
-    public interface IValueTableGraph
+    public interface IValueTableGraph : IAxeBound
     {
         string graphName { get; }
         string fixedXFormatString { get; }

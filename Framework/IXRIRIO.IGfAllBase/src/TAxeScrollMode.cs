@@ -9,6 +9,8 @@ namespace IXRIRIO.IGfAllBase
         EXTENDABLE,
         /// <summary>The visible range keeps its size and is moved to the end of the absolute range
         /// (the newest values of a time axis).</summary>
-        RIGHT_MOST
+        RIGHT_MOST,
+        /// <summary>The visible range stays as it is (a copy of an axis for printing).</summary>
+        DISABLED
     }
 }

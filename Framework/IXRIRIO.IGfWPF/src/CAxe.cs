@@ -11,7 +11,7 @@ namespace IXRIRIO.IGfWPF
     /// name and unit. The range properties are those of the axis core. It draws again whenever the
     /// core changes.
     /// </summary>
-    public abstract class CAxe : FrameworkElement
+    public abstract partial class CAxe : FrameworkElement
     {
         protected const double MARK_LENGTH = 4.0;
 
@@ -117,6 +117,10 @@ namespace IXRIRIO.IGfWPF
         /// </summary>
         public void zoomAll()
         {
+            if (axeScrollMode == TAxeScrollMode.DISABLED)
+            {
+                return;
+            }
             if (axeScrollMode == TAxeScrollMode.RIGHT_MOST && currentRange < absoluteRange)
             {
                 currentMin = m_axeCore.absoluteMax - currentRange;

@@ -8,7 +8,7 @@ namespace IXRIRIO.IGfWPF
     /// Content of a graph panel drawn in the current ranges of an x and a y axis; it draws again
     /// whenever one of its axes changes.
     /// </summary>
-    public class CAxeBoundGraphPanelContent : FrameworkElement
+    public partial class CAxeBoundGraphPanelContent : FrameworkElement
     {
         private CAxeCore m_xAxeCore;
         private CAxeCore m_yAxeCore;

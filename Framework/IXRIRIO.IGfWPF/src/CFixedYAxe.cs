@@ -5,7 +5,7 @@ namespace IXRIRIO.IGfWPF
     /// <summary>
     /// A y scale of named steps (the texts of a combo parameter): the value i is labelled items[i].
     /// </summary>
-    public class CFixedYAxe : CYAxe
+    public partial class CFixedYAxe : CYAxe
     {
         public CFixedYAxe(string[] a_strItems, double a_fStepWidth)
         {

@@ -8,7 +8,7 @@ namespace IXRIRIO.IGfWPF
     /// A graph in a graph panel: its names (the legend shows them), its colour and the formats of
     /// its values.
     /// </summary>
-    public class CGraph : CAxeBoundGraphPanelContent
+    public partial class CGraph : CAxeBoundGraphPanelContent
     {
         public static readonly DependencyProperty graphNameProperty = DependencyProperty.Register(
             "graphName", typeof(string), typeof(CGraph), new FrameworkPropertyMetadata(""));

@@ -6,7 +6,7 @@ namespace IXRIRIO.IGfWPF
     /// <summary>
     /// Grid lines at the scale marks of its axes (the marks the axes of the same length show).
     /// </summary>
-    public class CGrid : CAxeBoundGraphPanelContent
+    public partial class CGrid : CAxeBoundGraphPanelContent
     {
         private Brush m_foreground = Brushes.LightGray;
         private bool m_bShowXGrid = true;

@@ -9,7 +9,7 @@ namespace IXRIRIO.IGfWPF
     /// The tool bar of a graph control: "show all" sets every axis to its absolute range (see
     /// CAxe.zoomAll), the x lock keeps the x axes as they are meanwhile.
     /// </summary>
-    public class CIGfToolBar : ToolBar
+    public partial class CIGfToolBar : ToolBar
     {
         private readonly Button m_zoomAllButton = new Button();
         private readonly ToggleButton m_xLockButton = new ToggleButton();

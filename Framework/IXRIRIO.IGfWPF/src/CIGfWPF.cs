@@ -17,7 +17,7 @@ namespace IXRIRIO.IGfWPF
     /// that class in the legend area. Its resources "LineGraphImage" and "ValueTableImage" are
     /// icons of a graph and of a value table.
     /// </summary>
-    public class CIGfWPF : UserControl
+    public partial class CIGfWPF : UserControl
     {
         private readonly Grid m_rootGrid = new Grid();
         private readonly ContentControl m_titleContent = new ContentControl();

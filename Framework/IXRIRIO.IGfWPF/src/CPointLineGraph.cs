@@ -14,7 +14,7 @@ namespace IXRIRIO.IGfWPF
     /// the styles "with draw points" mark each point with a cross in drawPointColor. The graph draws
     /// again when its data core reports new data (dataUpdated).
     /// </summary>
-    public class CPointLineGraph : CGraph, IValueTableGraph
+    public partial class CPointLineGraph : CGraph, IValueTableGraph
     {
         private const double POINT_MARK_SIZE = 3.0;
 

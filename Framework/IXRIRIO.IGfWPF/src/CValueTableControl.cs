@@ -12,7 +12,7 @@ namespace IXRIRIO.IGfWPF
     /// are made again by refreshRows and each time the table becomes visible; refreshRowsEvent is
     /// raised before, so that the owner can bring the graphs' formats up to date.
     /// </summary>
-    public class CValueTableControl : UserControl
+    public partial class CValueTableControl : UserControl
     {
         private readonly DataGrid m_dataGrid = new DataGrid()
         {

@@ -6,7 +6,7 @@ namespace IXRIRIO.IGfWPF
     /// <summary>
     /// A horizontal scale below the graph area, its name and unit at the right end.
     /// </summary>
-    public class CXAxe : CAxe
+    public partial class CXAxe : CAxe
     {
         protected override Size MeasureOverride(Size a_availableSize)
         {

@@ -3,7 +3,7 @@ namespace IXRIRIO.IGfWPF
     /// <summary>
     /// The foreground panel of a graph control, which holds its graphs.
     /// </summary>
-    public class CXMarkMainGraphPanel : CMainGraphPanel
+    public partial class CXMarkMainGraphPanel : CMainGraphPanel
     {
     }
 }

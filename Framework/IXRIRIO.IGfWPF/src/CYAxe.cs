@@ -9,7 +9,7 @@ namespace IXRIRIO.IGfWPF
     /// A vertical scale beside the graph area (left or right of it, see yAxePlacement), its name and
     /// unit at the top; as wide as its widest label.
     /// </summary>
-    public class CYAxe : CAxe
+    public partial class CYAxe : CAxe
     {
         private const double ARROW_SIZE = 4.0;
 

@@ -24,7 +24,7 @@ namespace IXRIRIO.BaseLayoutEngine
     /// builds everything anew, updateContent resolves again what can change (texts and
     /// properties with links, conditions, link buttons). Derived controls add their kinds.
     /// </summary>
-    public class CBaseLayoutManagerControl : UserControl
+    public partial class CBaseLayoutManagerControl : UserControl
     {
         protected IValueResolver m_valueResolver;
         protected ILinkResolver m_linkResolver;
