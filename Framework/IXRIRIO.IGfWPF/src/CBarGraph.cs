@@ -43,18 +43,6 @@ namespace IXRIRIO.IGfWPF
 
         public Pen borderPen { get; set; } = new Pen(Brushes.Black, 1.0);
 
-        IAxeCore IAxeBound.xAxeCore
-        {
-            get { return xAxeCore; }
-            set { xAxeCore = CAxeCore.getSharedAxeCore(value); }
-        }
-
-        IAxeCore IAxeBound.yAxeCore
-        {
-            get { return yAxeCore; }
-            set { yAxeCore = CAxeCore.getSharedAxeCore(value); }
-        }
-
         public int pointCount
         {
             get { return values.Count; }

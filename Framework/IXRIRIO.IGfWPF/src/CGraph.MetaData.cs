@@ -4,8 +4,20 @@ using IXRIRIO.IGfAllBase;
 
 namespace IXRIRIO.IGfWPF
 {
-    public partial class CGraph
+    public partial class CGraph : IAxeBound
     {
+        IAxeCore IAxeBound.xAxeCore
+        {
+            get { return xAxeCore; }
+            set { xAxeCore = CAxeCore.getSharedAxeCore(value); }
+        }
+
+        IAxeCore IAxeBound.yAxeCore
+        {
+            get { return yAxeCore; }
+            set { yAxeCore = CAxeCore.getSharedAxeCore(value); }
+        }
+
         private IGraphMetaData m_graphMetaData = new CGraphMetaData();
 
         /// <summary>

@@ -5,18 +5,6 @@ namespace IXRIRIO.IGfWPF
 {
     public partial class CPointLineGraph
     {
-        IAxeCore IAxeBound.xAxeCore
-        {
-            get { return xAxeCore; }
-            set { xAxeCore = CAxeCore.getSharedAxeCore(value); }
-        }
-
-        IAxeCore IAxeBound.yAxeCore
-        {
-            get { return yAxeCore; }
-            set { yAxeCore = CAxeCore.getSharedAxeCore(value); }
-        }
-
         /// <summary>How the points are drawn, as data; setting it takes it over.</summary>
         public CPointLineGraphMetaData pointLineGraphMetaData
         {
