@@ -3,9 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.CommunicationUtils;
 using System.Threading;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.CommunicationUtils;
 
 namespace IXRIRIO.Trovis3730_SIF
 {

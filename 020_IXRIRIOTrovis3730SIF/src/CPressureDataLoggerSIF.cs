@@ -8,11 +8,6 @@ using System.Windows.Media;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.Core.Language;
-using IXRIRIO.CoreObjects.Exceptions;
-using IXRIRIO.DateAndTime;
-using IXRIRIO.Events;
-using IXRIRIO.GFBaseFramework;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.IGfWPF;
 using IXRIRIO.PureBaseTools;
@@ -462,13 +457,13 @@ namespace IXRIRIO.Trovis3730_SIF {
           a_file.dataSet.addTable(tblPressureDatalogger);
         }
 
-        tblPressureDatalogger.addRow(
+        tblPressureDatalogger.addRow(new string[] {
           (m_graphInfos[0].lineGraph.dataCore.graphPoints[nRowIndex].x + m_fT).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
           m_graphInfos[0].lineGraph.dataCore.graphPoints[nRowIndex].y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
           m_graphInfos[1].lineGraph.dataCore.graphPoints[nRowIndex].y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
           m_graphInfos[2].lineGraph.dataCore.graphPoints[nRowIndex].y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
           m_graphInfos[3].lineGraph.dataCore.graphPoints[nRowIndex].y.ToString("0.000", System.Globalization.CultureInfo.InvariantCulture)
-        );
+        });
       }
       isModified = false;
     }
@@ -872,10 +867,10 @@ namespace IXRIRIO.Trovis3730_SIF {
         dataCore = new CLoggingDataCore()
       };
 
-      m_graphInfos[0] = new CWPFGraphInfo(pointLineGraphArray[0]);
-      m_graphInfos[1] = new CWPFGraphInfo(pointLineGraphArray[1]);
-      m_graphInfos[2] = new CWPFGraphInfo(pointLineGraphArray[2]);
-      m_graphInfos[3] = new CWPFGraphInfo(pointLineGraphArray[3]);
+      m_graphInfos[0] = new CWPFGraphInfo(pointLineGraphArray[0], null, null, 0, 0, null, null);
+      m_graphInfos[1] = new CWPFGraphInfo(pointLineGraphArray[1], null, null, 0, 0, null, null);
+      m_graphInfos[2] = new CWPFGraphInfo(pointLineGraphArray[2], null, null, 0, 0, null, null);
+      m_graphInfos[3] = new CWPFGraphInfo(pointLineGraphArray[3], null, null, 0, 0, null, null);
 
       foreach (CPointLineGraph graph in pointLineGraphArray) {
         m_ctrlIGfWPFControl.foregroundMainGraphPanel.Children.Add(graph);

@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.CommunicationUtils;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.CommunicationUtils;
 using IXRIRIO.PureBaseTools;
 
 namespace IXRIRIO.Trovis3730_SIF

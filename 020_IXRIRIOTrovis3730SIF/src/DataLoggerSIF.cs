@@ -7,7 +7,6 @@ using System.Globalization;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.IGfWPF;
-using IXRIRIO.CoreDatabaseObjects;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.BaseInterfacesAndTypes;
@@ -480,7 +479,7 @@ namespace IXRIRIO.Trovis3730_SIF
                 }
                 x -= m_fT;
                 bOk &= double.TryParse( a_file.parameterData.getByTroItem( ( m_nXGraphParameterID + i ).ToString() ).Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double w );
-                bOk &= CMathHelper.tryParseDouble( a_file.parameterData.getByTroItem( ( m_nWGraphParameterID + i ).ToString() ).Value, ref x_ );
+                bOk &= CMathHelper.tryParseDouble( a_file.parameterData.getByTroItem( ( m_nWGraphParameterID + i ).ToString() ).Value, out x_ );
                 bOk &= double.TryParse( a_file.parameterData.getByTroItem( ( m_nEGraphParameterID + i ).ToString() ).Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double e );
                 bOk &= double.TryParse( a_file.parameterData.getByTroItem( ( m_nYGraphParameterID + i ).ToString() ).Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double e2 );
 

@@ -43,12 +43,12 @@ namespace IXRIRIO.IGfAllBase
         {
             graphMetaData = a_graphMetaData;
             axeBound = a_axeBound;
-            XParameterIDs = a_nXParameterIDs.ToList();
-            YParameterIDs = a_nYParameterIDs.ToList();
+            XParameterIDs = a_nXParameterIDs?.ToList() ?? new List<int>();
+            YParameterIDs = a_nYParameterIDs?.ToList() ?? new List<int>();
             convertFactorX = a_fConvertFactorX;
             convertFactorY = a_fConvertFactorY;
-            XCommIDs = a_strXCommIDs.ToList();
-            YCommIDs = a_strYCommIDs.ToList();
+            XCommIDs = a_strXCommIDs?.ToList() ?? new List<string>();
+            YCommIDs = a_strYCommIDs?.ToList() ?? new List<string>();
             parameterCount = YParameterIDs.Count;
         }
 
