@@ -22,6 +22,10 @@ namespace IXRIRIO.StandardTrovisCommonTools3
         /// </summary>
         ShowGridY = 2,
         /// <summary>
+        /// Y grid lines only where a mask of the diagram allows them.
+        /// </summary>
+        ShowGridYMask = 4,
+        /// <summary>
         /// show x-axis
         /// </summary>
         ShowGridX = 8,

@@ -54,6 +54,12 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             return getParameter(a_nDescriptor).getProcessed();
         }
 
+        /// <summary>The value as the device holds it.</summary>
+        public int getRawIntValue(int a_nDescriptor)
+        {
+            return getParameter(a_nDescriptor).intValue;
+        }
+
         public void setRawValue(int a_nDescriptor, string a_strRawValue, TParameterDataSource a_source)
         {
             getParameter(a_nDescriptor).setValueAndParameterSource(a_strRawValue, a_source);

@@ -1,6 +1,6 @@
 using IXRIRIO.TrovisCommonSIF;
 
-namespace IXRIRIO.CalsaLor.DataLogger_373x
+namespace IXRIRIO.StandardCalsaLor.DataLogger_373x
 {
     // 
     // IXRIRIO SIF Composer specific XML tags for this code module -- DO NOT CHANGE

@@ -7,8 +7,8 @@ using IXRIRIO.CoreObjects;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.IGfWPF;
 using IXRIRIO.SSGUIF;
-using IXRIRIO.StandardZenvitecCommonSIF;
-using IXRIRIO.StandardZenvitecCommonTools3;
+using IXRIRIO.StandardTrovisCommonSIF;
+using IXRIRIO.StandardTrovisCommonTools3;
 
 namespace IXRIRIO.CalsaLor.DynamicTestReport
 {
@@ -67,25 +67,25 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             TGraphViewFlags flags = m_dataCore.DiagramViewGraphViewFlags;
 
             // isotrope x and y (default?)
-            if ((TGraphViewFlags.GraphViewFlags_IsoAxis & flags) == TGraphViewFlags.GraphViewFlags_IsoAxis)
+            if ((TGraphViewFlags.squareSize & flags) == TGraphViewFlags.squareSize)
             {
                 m_ctrlIGfWPF.graphAspectRatio = 1;
                 // An isometric axis setting also turns on isotropic scaling, which is read a few
                 // lines below.
-                flags |= TGraphViewFlags.GraphViewFlags_IsotropeXY;
+                flags |= TGraphViewFlags.Isotrope;
             }
             
             // legend area
-            if ((TGraphViewFlags.GraphViewFlags_LegendAreaVisible & flags) == TGraphViewFlags.GraphViewFlags_LegendAreaVisible)
+            if ((TGraphViewFlags.ShowLegend & flags) == TGraphViewFlags.ShowLegend)
             {
                 m_ctrlIGfWPF.legendAreaWidth = GridLength.Auto;
             }
             
             // isotropic horizontal and vertical axis (default?)
-            m_ctrlIGfWPF.isIsotrope = ((TGraphViewFlags.GraphViewFlags_IsotropeXY & flags) == TGraphViewFlags.GraphViewFlags_IsotropeXY);
+            m_ctrlIGfWPF.isIsotrope = ((TGraphViewFlags.Isotrope & flags) == TGraphViewFlags.Isotrope);
 
             // title
-            if ((TGraphViewFlags.GraphViewFlags_TitleVisible & flags) == TGraphViewFlags.GraphViewFlags_TitleVisible)
+            if ((TGraphViewFlags.ShowName & flags) == TGraphViewFlags.ShowName)
             {
                 m_ctrlIGfWPF.titleElement = new TextBlock() { Text = m_dataCore.DiagramViewTitle, FontSize = 14, Margin = new Thickness(5), TextAlignment = TextAlignment.Center };
             }
@@ -107,12 +107,12 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             xAxe.defaultRange = xAxe.absoluteRange;
             xAxe.currentMin = xAxe.absoluteMin;
             xAxe.currentRange = xAxe.absoluteRange;
-            xAxe.isArrowVisible = (TGraphViewFlags.GraphViewFlags_AxisArrowsVisible & flags) == TGraphViewFlags.GraphViewFlags_AxisArrowsVisible;
-            xAxe.axeCore.absoluteScaleValues = (TGraphViewFlags.GraphViewFlags_XAxisAbsoluteScaleValues & flags) == TGraphViewFlags.GraphViewFlags_XAxisAbsoluteScaleValues;
+            xAxe.isArrowVisible = (TGraphViewFlags.ShowArrows & flags) == TGraphViewFlags.ShowArrows;
+            xAxe.axeCore.absoluteScaleValues = (TGraphViewFlags.AbsoluteXValues & flags) == TGraphViewFlags.AbsoluteXValues;
  
             // set the mode for the axis
 
-            if ((TGraphPresentationFlags.GraphPresentationFlags_XAxis & presentationFlags) != TGraphPresentationFlags.GraphPresentationFlags_XAxis)
+            if ((TGraphPresentationFlags.ShowAxis & presentationFlags) != TGraphPresentationFlags.ShowAxis)
             {
                 xAxe.Visibility = Visibility.Collapsed;
             }
@@ -139,8 +139,8 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 yAxe.currentMin = yAxe.absoluteMin;
                 yAxe.currentRange = yAxe.absoluteRange;
                 yAxe.Foreground = new SolidColorBrush(Color.FromArgb(255, 0, 0, 0));
-                yAxe.isArrowVisible = (TGraphViewFlags.GraphViewFlags_AxisArrowsVisible & flags) == TGraphViewFlags.GraphViewFlags_AxisArrowsVisible;
-                yAxe.axeCore.absoluteScaleValues = (TGraphViewFlags.GraphViewFlags_YAxisAbsoluteScaleValues & flags) == TGraphViewFlags.GraphViewFlags_YAxisAbsoluteScaleValues;
+                yAxe.isArrowVisible = (TGraphViewFlags.ShowArrows & flags) == TGraphViewFlags.ShowArrows;
+                yAxe.axeCore.absoluteScaleValues = (TGraphViewFlags.AbsoluteYValues & flags) == TGraphViewFlags.AbsoluteYValues;
                     
 
                 // show the first y axis as default
@@ -169,10 +169,10 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 xAxeCore = xAxe.axeCore,
                 yAxeCore = ((CYAxe)m_ctrlIGfWPF.YAxes[0]).axeCore
             };
-            grid.showXGrid = (TGraphPresentationFlags.GraphPresentationFlags_XGrid & presentationFlags) == TGraphPresentationFlags.GraphPresentationFlags_XGrid;
-            grid.showYGrid = (TGraphPresentationFlags.GraphPresentationFlags_YGrid & presentationFlags) == TGraphPresentationFlags.GraphPresentationFlags_YGrid;
+            grid.showXGrid = (TGraphPresentationFlags.ShowGridX & presentationFlags) == TGraphPresentationFlags.ShowGridX;
+            grid.showYGrid = (TGraphPresentationFlags.ShowGridY & presentationFlags) == TGraphPresentationFlags.ShowGridY;
             // Not supported
-            if ((TGraphPresentationFlags.GraphPresentationFlags_YGridMask & presentationFlags) == TGraphPresentationFlags.GraphPresentationFlags_YGridMask)
+            if ((TGraphPresentationFlags.ShowGridYMask & presentationFlags) == TGraphPresentationFlags.ShowGridYMask)
             {
                 throw new System.NotSupportedException();
             }
@@ -200,14 +200,14 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                     {
                         
                         // we create all graphs for all diagrams
-                        if (diagramParameter.defaultAssignement == CDiagramParameter.ParameterDefaultAssignement.VISIBLE)
+                        if (diagramParameter.defaultAssignement == CDiagramParameter.ParameterDefaultAssignement.Assigned)
                         {
                             CPointLineGraph graph = new CPointLineGraph()
                             {
                                 xAxeCore = xAxe.axeCore,
                                 yAxeCore = ((CYAxe)m_ctrlIGfWPF.YAxes[axeIndex]).axeCore,
                                 legendItemType = typeof(CPointLineGraphLegendItem),
-                                drawPointStyle = TDrawPointStyles.none,
+                                drawPointStyle = TDrawPointStyles.DRAW_STANDARD,
                                 graphShortName = "---",
                                 dataCore = new COptimizingLoggingDataCore()
                             };

@@ -1,10 +1,8 @@
-using IXRIRIO.BaseAlgorithms;
 using IXRIRIO.CommonWPFControls;
-using IXRIRIO.GUIBaseFramework;
 using IXRIRIO.IGfWPF;
+using IXRIRIO.IGfAllBase;
 using IXRIRIO.TermResolver;
 using IXRIRIO.TrovisCommonSIF;
-using IXRIRIO.TrovisCommonTools;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;

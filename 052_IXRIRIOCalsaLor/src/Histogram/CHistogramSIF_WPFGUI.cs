@@ -1,6 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
-using IXRIRIO.ZenvitecCommonSIF;
+using IXRIRIO.TrovisCommonSIF;
 
 namespace IXRIRIO.CalsaLor.Histogram
 {

@@ -125,6 +125,15 @@ namespace IXRIRIO.IGfAllBase
             set { pureAxeCore.minimumRange = value; changed(); }
         }
 
+        /// <summary>The scale labels show the values without their sign (distances from 0).</summary>
+        public bool absoluteScaleValues
+        {
+            get { return m_bAbsoluteScaleValues; }
+            set { m_bAbsoluteScaleValues = value; changed(); }
+        }
+
+        private bool m_bAbsoluteScaleValues;
+
         /// <summary>The axis runs against the screen's direction (see CPureAxeCore).</summary>
         public bool inverseScreenDirection
         {
@@ -223,6 +232,10 @@ namespace IXRIRIO.IGfAllBase
                 double fIndex = Math.Round(a_fValue);
                 bool bIsItem = Math.Abs(a_fValue - fIndex) < 1e-9 && fIndex >= 0 && fIndex < fixedAxeCore.items.Length;
                 return bIsItem ? fixedAxeCore.items[(int)fIndex] : "";
+            }
+            if (absoluteScaleValues)
+            {
+                a_fValue = Math.Abs(a_fValue);
             }
             double fStep = getScaleStep(DEFAULT_MARK_COUNT);
             int nDecimals = fStep > 0.0 ? Math.Max(0, (int)-Math.Floor(Math.Log10(fStep) + 1e-9)) : 0;

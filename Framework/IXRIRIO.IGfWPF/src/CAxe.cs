@@ -153,7 +153,7 @@ namespace IXRIRIO.IGfWPF
         protected FormattedText createText(string a_strText)
         {
             return new FormattedText(a_strText ?? "", CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
-                new Typeface("Segoe UI"), m_bKeepScalesSmall ? 10.0 : 12.0, Brushes.Black, VisualTreeHelper.GetDpi(this).PixelsPerDip);
+                new Typeface("Segoe UI"), m_bKeepScalesSmall ? 10.0 : 12.0, Foreground, VisualTreeHelper.GetDpi(this).PixelsPerDip);
         }
 
         private void axeCore_axeChangedEvent(object sender, EventArgs e)

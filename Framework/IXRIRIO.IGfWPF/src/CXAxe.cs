@@ -15,9 +15,14 @@ namespace IXRIRIO.IGfWPF
 
         protected override void OnRender(DrawingContext a_drawingContext)
         {
-            Pen pen = new Pen(Brushes.Black, 1.0);
+            Pen pen = new Pen(Foreground, 1.0);
             double fWidth = ActualWidth;
             a_drawingContext.DrawLine(pen, new Point(0.0, 0.0), new Point(fWidth, 0.0));
+            if (isArrowVisible)
+            {
+                a_drawingContext.DrawLine(pen, new Point(fWidth, 0.0), new Point(fWidth - ARROW_SIZE * 2.0, -ARROW_SIZE));
+                a_drawingContext.DrawLine(pen, new Point(fWidth, 0.0), new Point(fWidth - ARROW_SIZE * 2.0, ARROW_SIZE));
+            }
             if (currentRange > 0.0)
             {
                 foreach (double fValue in axeCore.getScaleValues(getMarkCount(fWidth)))

@@ -43,7 +43,7 @@ namespace IXRIRIO.IGfWPF
 
         protected override void OnRender(DrawingContext a_drawingContext)
         {
-            Pen pen = new Pen(Brushes.Black, 1.0);
+            Pen pen = new Pen(Foreground, 1.0);
             bool bLeft = m_yAxePlacement == TYAxePlacement.Left;
             double fLineX = bLeft ? ActualWidth - 1.0 : 0.0;
             double fDirection = bLeft ? -1.0 : 1.0;
