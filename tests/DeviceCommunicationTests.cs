@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
+using IXRIRIO.Common;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
@@ -19,7 +20,7 @@ namespace IXRIRIO.Tests
     /// control manager's communication manager loads the module's protocol library, which gets the
     /// module's SSP device database, and talks to a device played over the emulator pipe.
     /// </summary>
-    public class DeviceCommunicationTests : IDisposable
+    public partial class DeviceCommunicationTests : IDisposable
     {
         private readonly string m_strSuffix = "_" + Guid.NewGuid().ToString("N");
         private readonly SSPTests.CFakeDevice m_device;
@@ -79,6 +80,10 @@ namespace IXRIRIO.Tests
             m_database.setAdditionalValue("ModuleDirectory", m_database.moduleDirectory);
             m_database.setAdditionalValue("OperatingMode", m_applicationControlManager.operatingMode);
             m_database.setAdditionalValue("EasyCommunicationAdapter", new CEasyCommunicationAdapterFactory(m_applicationControlManager.communicationManager));
+            m_database.setAdditionalValue("ApplicationRemoteControl", m_applicationControlManager);
+            m_database.setAdditionalValue("ClientServerContext", EClientServerContexts.Local);
+            // the main window hands its GUI thread; here the screen modules' work runs where it is asked for
+            m_applicationControlManager.invokeObject = new CDirectInvoke();
             m_applicationControlManager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + m_strSuffix } });
         }
 
@@ -105,7 +110,8 @@ namespace IXRIRIO.Tests
         }
 
         /// <summary>
-        /// A new device: each item of the SSP device database holds zeros (a string its length).
+        /// A new device: each item of the SSP device database holds zeros (a string or a byte array
+        /// its length).
         /// </summary>
         private void clearDevice()
         {
@@ -113,7 +119,7 @@ namespace IXRIRIO.Tests
             for (int i = 0; i < parameters.rowCount; i++)
             {
                 string strType = parameters.getItem("TYPE", i);
-                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("WORD") ? 2 : 4;
+                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.StartsWith("BYTE ARRAY") ? int.Parse(strType.Substring(11)) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("WORD") ? 2 : 4;
                 m_registers[registerOf(parameters.getItem("ID", i))] = new byte[nSize];
             }
         }

@@ -36,6 +36,10 @@ namespace IXRIRIO.TrovisView4Logic
                     m_sifGUI = (IfSIF4GUI)Activator.CreateInstance(m_guiType);
                     m_sifGUI.IfSIF4DataCore = m_IfSIFDataCore;
                 }
+                // a screen module of one class (no GUI class named) is its own GUI
+                if (m_sifGUI == null && m_guiType == null) {
+                    m_sifGUI = m_IfSIFDataCore as IfSIF4GUI;
+                }
                 return m_sifGUI;
             }
         }

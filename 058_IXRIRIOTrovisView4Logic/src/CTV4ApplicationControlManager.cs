@@ -1210,7 +1210,31 @@ namespace IXRIRIO.TrovisView4Logic
         public void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag)
         {
             List<CBaseParameter> parameters = announce(readParametersEvent, database.currentParameterTable.parameters.Values.OfType<CBaseParameter>().ToList());
-            beginDeviceCommand("ReadCompleteDevice", () => operatingMode.run(TTV4Action.All, () => withGlobalHooks("Read", () => communicationManager.readParameters(parameters))), a_callback, a_tag);
+            beginDeviceCommand("ReadCompleteDevice", () => operatingMode.run(TTV4Action.All, () => withGlobalHooks("Read", () => {
+                AsyncCommResult result = communicationManager.readParameters(parameters);
+                AsyncCommResult sifResult = readScreenModules();
+                return result == AsyncCommResult.OK ? sifResult : result;
+            })), a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Reads the data of the screen modules (SIFs) of the tree's directories from the device,
+        /// after the parameters; a module that reports an error makes it a read with errors.
+        /// </summary>
+        private AsyncCommResult readScreenModules()
+        {
+            AsyncCommResult result = AsyncCommResult.OK;
+            List<CTV4Directory> directories = database.currentTreeTable.nodeList.Select(n => n.treeItemDirectory).OfType<CTV4Directory>().Where(d => d.hasSIF).Distinct().ToList();
+            foreach (CTV4Directory directory in directories)
+            {
+                IfSIF4DataCore sif = directory.sif;
+                sif.setCommunication(communicationManager.openConnection());
+                if (sif.read(directory.sifItems, database, (n, e, s) => { }).hasError)
+                {
+                    result = AsyncCommResult.SuccessWithErrors;
+                }
+            }
+            return result;
         }
 
         /// <summary>

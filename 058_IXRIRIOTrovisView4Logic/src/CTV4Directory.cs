@@ -36,10 +36,20 @@ namespace IXRIRIO.TrovisView4Logic
                 if (m_sif == null && hasSIF) {
                     string strCoreTypeName = SIFClassName.Split(';')[0].Trim();
                     m_sif = CTV4ApplicationControlManager.logicProvider.createSIFDataCore(strCoreTypeName, SIFAssemblyName);
+                    m_sif.createGUIRequestedEvent = (a_args, a_sender) => createGUI();
                     m_sif.create(sifItems, database);
                 }
                 return m_sif;
             }
+        }
+
+        /// <summary>
+        /// Makes the GUI of the screen module before the user opens it (the data core asked for it).
+        /// </summary>
+        private void createGUI()
+        {
+            // the wrapper makes the GUI when it is first asked for it
+            IfSIF4GUI gui = (sifGUI as CGUI_SIFWrapper)?.sifGUI;
         }
 
         /// <summary>

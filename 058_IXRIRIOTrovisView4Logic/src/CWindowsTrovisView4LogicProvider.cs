@@ -268,8 +268,19 @@ namespace IXRIRIO.TrovisView4Logic
             if (assembly == null)
                 return null;
 
+            // The data core is looked for among the types that load: the GUI classes of a screen
+            // assembly need the GUI framework, which a data core does not.
+            Type[] types;
+            try
+            {
+                types = assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
             Type classType =
-                (from ty in assembly.GetTypes()
+                (from ty in types
                  where ty.IsClass && (ty.Name == a_strCoreTypeName)
                  select ty).FirstOrDefault();
 

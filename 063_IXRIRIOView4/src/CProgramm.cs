@@ -80,6 +80,7 @@ namespace IXRIRIO.View4
             database.setAdditionalValue("ApplicationTitle", database.applicationTitle);
             database.setAdditionalValue("DebugMode", CApplicationConfig.debug);
             database.setAdditionalValue("OperatingMode", applicationControlManager.operatingMode);
+            database.setAdditionalValue("ClientServerContext", IXRIRIO.Common.EClientServerContexts.Local);
             // each user of the adapter gets one of its own
             database.setAdditionalValue("EasyCommunicationAdapter", new CEasyCommunicationAdapterFactory(applicationControlManager.communicationManager));
 

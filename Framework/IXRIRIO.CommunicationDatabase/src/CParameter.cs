@@ -15,7 +15,7 @@ namespace IXRIRIO.CommunicationDatabase
         where R : class, IReadWriteCommand<R, W>, new()
         where W : class, IReadWriteCommand<R, W>, new()
     {
-        private enum TKind { VOID, UNSIGNED, SIGNED, FLOAT, STRING, DUMMY }
+        private enum TKind { VOID, UNSIGNED, SIGNED, FLOAT, STRING, DUMMY, BYTES }
 
         private string m_strID;
         private string m_strType;
@@ -48,7 +48,15 @@ namespace IXRIRIO.CommunicationDatabase
             switch (strKind)
             {
                 case "VOID": m_kind = TKind.VOID; m_nSize = 0; break;
-                case "BYTE": m_kind = TKind.UNSIGNED; m_nSize = 1; break;
+                case "BYTE":
+                    if (parts.Length > nIndex + 1 && parts[nIndex + 1] == "ARRAY")
+                    {
+                        // "BYTE ARRAY n": n bytes as they come, shown as hex text (without n: any number)
+                        m_kind = TKind.BYTES;
+                        m_nSize = parts.Length > nIndex + 2 ? int.Parse(parts[nIndex + 2], CultureInfo.InvariantCulture) : -1;
+                        break;
+                    }
+                    m_kind = TKind.UNSIGNED; m_nSize = 1; break;
                 case "CHAR": m_kind = TKind.SIGNED; m_nSize = 1; break;
                 case "WORD": m_kind = TKind.UNSIGNED; m_nSize = 2; break;
                 case "INT2": m_kind = TKind.SIGNED; m_nSize = 2; break;
@@ -132,6 +140,9 @@ namespace IXRIRIO.CommunicationDatabase
                 case TKind.STRING:
                     m_strParameterValue = Encoding.ASCII.GetString(a_nData, a_nOffset, a_nCount).TrimEnd('\0');
                     return true;
+                case TKind.BYTES:
+                    m_strParameterValue = Convert.ToHexString(a_nData, a_nOffset, a_nCount);
+                    return true;
             }
             byte[] nValue = new byte[m_nSize];
             Array.Copy(a_nData, a_nOffset, nValue, 0, m_nSize);
@@ -179,6 +190,10 @@ namespace IXRIRIO.CommunicationDatabase
             if (strValue == null)
             {
                 throw new InvalidOperationException("Parameter " + m_strID + " has no value to write.");
+            }
+            if (m_kind == TKind.BYTES)
+            {
+                return Convert.FromHexString(strValue);
             }
             byte[] nValue;
             if (m_kind == TKind.FLOAT)

@@ -1,0 +1,204 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using IXRIRIO.CalsaLor.DynamicTestReport;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.IGfAllBase;
+using IXRIRIO.PureBaseTools;
+using IXRIRIO.StandardTrovisCommonSIF;
+using IXRIRIO.StandardTrovisCommonSIF.EventLogging;
+using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TV4Interfaces;
+using Xunit;
+
+namespace IXRIRIO.Tests
+{
+    /// <summary>
+    /// The screen modules (SIFs) of the shipped 3730 module: made by 058 from the class keys of
+    /// its tree, read with the complete device read from a device played over the emulator pipe.
+    /// </summary>
+    public partial class DeviceCommunicationTests
+    {
+        private const int DATA_LOGGER_DIRECTORY = 200;
+        private const int HISTOGRAM_DIRECTORY = 300;
+        private const int EVENT_LOG_DIRECTORY = 400;
+
+        /// <summary>
+        /// Runs the delegates where they are asked for: the tests have no GUI thread.
+        /// </summary>
+        private class CDirectInvoke : IInvokeObject
+        {
+            public bool isInvokeRequired
+            {
+                get { return false; }
+            }
+
+            public object invoke(Delegate a_method, params object[] a_args)
+            {
+                return a_method.DynamicInvoke(a_args);
+            }
+
+            public void beginInvoke(Delegate a_method, params object[] a_args)
+            {
+                a_method.DynamicInvoke(a_args);
+            }
+        }
+
+        private IfSIF4DataCore screenModule(int a_nDirectory)
+        {
+            return ((CTV4Directory)m_database.currentTreeTable.nodeDictionary[a_nDirectory].treeItemDirectory).sif;
+        }
+
+        /// <summary>
+        /// A block of the 373x data logger: start time 1000.0 s (tenths, least significant byte
+        /// first), then records of packed x, w, e and a 16-bit y, each after the first led by its
+        /// offset in sampling steps (25 records, 179 bytes); the last byte is the block number.
+        /// </summary>
+        private static byte[] dataLoggerBlock(byte a_nBlockNr)
+        {
+            List<byte> block = new List<byte>() { 0x10, 0x27, 0x00, 0x00 };
+            for (int i = 0; i < 25; i++)
+            {
+                if (i > 0)
+                {
+                    block.Add((byte)i);
+                }
+                // x = (3 * 256 + 20) / 10 - 7.5 = 71.3, w = (2 * 256 + 63) / 10 - 7.5 = 50, e = (4 * 256 + 251) / 10 - 127.5 = 0
+                block.AddRange(new byte[] { 3 * 50 + 2 * 10 + 4, 251, 63, 20 });
+                block.AddRange(BitConverter.GetBytes((ushort)(1000 + i)));
+            }
+            block.Add(a_nBlockNr);
+            return block.ToArray();
+        }
+
+        [Fact]
+        public void aScreenModuleDataCoreIsCreatedFromTheClassKeyOfItsDirectory()
+        {
+            loadModule("Positioner", "Trovis3730");
+
+            CEventLoggingSif eventLog = Assert.IsType<CEventLoggingSif>(screenModule(EVENT_LOG_DIRECTORY));
+
+            Assert.Equal(new[] { "strEventTime", "strEventCode" }, eventLog.eventLoggingConfiguration.eventLoggingFields.Select(f => f.name));
+            Assert.Equal(3, eventLog.eventLoggingConfiguration.parameterCount);
+            Assert.Equal("StandardCalsaLor", screenModule(DATA_LOGGER_DIRECTORY).GetType().Assembly.GetName().Name);
+        }
+
+        [Fact]
+        public void aDataLoggerBlockReadFromTheDeviceIsDecodedIntoPoints()
+        {
+            loadModule("Positioner", "Trovis3730");
+            clearDevice();
+            m_registers[registerOf("DataLoggerSamplingTime")] = new byte[] { 0x00, 0x05 }; // 0.5 s
+            m_registers[registerOf("DataLoggerBlock")] = dataLoggerBlock(0);
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+
+            IDataLoggerSIF_DataCore dataLogger = (IDataLoggerSIF_DataCore)screenModule(DATA_LOGGER_DIRECTORY);
+            IList<TGraphPoint> x = dataLogger.dataCoreDict[113].graphPoints;
+            // block 0 ends after its 24th record
+            Assert.Equal(24, x.Count);
+            Assert.Equal(0.5, x[1].x, 6);
+            Assert.Equal(71.3, x[1].y, 6);
+            Assert.Equal(50.0, dataLogger.dataCoreDict[114].graphPoints[1].y, 6);
+            Assert.Equal(0.0, dataLogger.dataCoreDict[115].graphPoints[1].y, 6);
+            Assert.Equal(1001.0, dataLogger.dataCoreDict[116].graphPoints[1].y);
+            Assert.Equal(11500, dataLogger.maxTime);
+            Assert.Equal("t= 00:16:40 [d.h:min:sec]", dataLogger.comment);
+        }
+
+        [Fact]
+        public void aFailedReadOfAScreenModuleMakesTheCompleteReadOneWithErrors()
+        {
+            loadModule("Positioner", "Trovis3730");
+            clearDevice();
+            m_registers.Remove(registerOf("DataLoggerSamplingTime"));
+
+            Assert.Equal(AsyncCommResult.SuccessWithErrors, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+            Assert.Empty(((IDataLoggerSIF_DataCore)screenModule(DATA_LOGGER_DIRECTORY)).dataCoreDict[113].graphPoints);
+        }
+
+        [Fact]
+        public void theHistogramArchivesAreReadSetBySet()
+        {
+            loadModule("Positioner", "Trovis3730");
+            clearDevice();
+            byte nFirst = registerOf("HistogramFirst");
+            byte nData = registerOf("HistogramData");
+            // the device answers the values of the set whose first index was written before:
+            // first index + interval, 32 bit, least significant byte first
+            m_device.defaultAnswer = a_nRequest => {
+                if (a_nRequest[7] != 0x01 || a_nRequest[8] != nData)
+                {
+                    return answer(a_nRequest);
+                }
+                int nFirstIndex;
+                lock (m_registers)
+                {
+                    nFirstIndex = (m_registers[nFirst][0] << 8) | m_registers[nFirst][1];
+                }
+                byte[] nValues = Enumerable.Range(0, 4).SelectMany(k => BitConverter.GetBytes(nFirstIndex + k)).ToArray();
+                return SSPTests.answer(a_nRequest, 1, 0x01, nData, nValues);
+            };
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+
+            // object 1, lifetime archive (0x1000) and the third day (0x2000 | 2 << 8)
+            Assert.Equal(0x1000, m_database.getParameter(0x11000).intValue);
+            Assert.Equal(0x1003, m_database.getParameter(0x11003).intValue);
+            Assert.Equal(0x2202, m_database.getParameter(0x12202).intValue);
+            Assert.Equal(TParameterDataSource.device, m_database.getParameter(0x12202).parameterSource);
+        }
+
+        [Fact]
+        public void aDescriptorSwapsTheBytesOfIntelOrderOnly()
+        {
+            CDataDescriptor descriptor = new CDataDescriptor(1, CDataDescriptor.ReportDataType.INT32);
+
+            Assert.Equal(0x12345678, descriptor.extractInteger("78563412", true));
+            Assert.Equal(0x78563412, descriptor.extractInteger("78563412", false));
+            Assert.Equal(new List<int>() { 0x1234, 0x5678 }, new CDataDescriptor(1, CDataDescriptor.ReportDataType.WORD).extractByteArrayToListOfInteger("34127856", true));
+        }
+
+        [Fact]
+        public void theEventLogShowsTheEventsReadFromTheDevice()
+        {
+            loadModule("Positioner", "Trovis3730");
+            clearDevice();
+            m_registers[registerOf("Event2Time")] = new byte[] { 0x00, 0x00, 0x01, 0x00 };
+            m_registers[registerOf("Event2Code")] = new byte[] { 0x00, 0x07 };
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+
+            CEventLoggingSif eventLog = (CEventLoggingSif)screenModule(EVENT_LOG_DIRECTORY);
+            IBaseParameter[] secondEvent = eventLog.createEventLoggingItemsList()[1];
+            Assert.Equal(new[] { "256", "7" }, secondEvent.Select((p, i) => eventLog.translateEventLoggingItem(p, eventLog.eventLoggingConfiguration.eventLoggingFields[i].name)));
+        }
+
+        [Fact]
+        public void anSvdFileFindsTheRegisterOfAnAddressAndMask()
+        {
+            string strFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "svd_" + Guid.NewGuid().ToString("N") + ".svd");
+            System.IO.File.WriteAllText(strFile,
+                "<device><name>TEST</name><peripherals>" +
+                "<peripheral><name>GPIOA</name><baseAddress>0x40020000</baseAddress><registers>" +
+                "<register><name>MODER</name><addressOffset>0x00</addressOffset><size>32</size></register>" +
+                "<register><name>ODR</name><addressOffset>0x14</addressOffset><size>32</size></register>" +
+                "</registers></peripheral>" +
+                "<peripheral derivedFrom=\"GPIOA\"><name>GPIOB</name><baseAddress>0x40020400</baseAddress></peripheral>" +
+                "</peripherals></device>");
+            try
+            {
+                Type svdFileType = Assembly.Load("TrovisCommonSIF").GetType("IXRIRIO.TrovisCommonSIF.SvdSIF.CSvdFile");
+                object svdFile = Activator.CreateInstance(svdFileType, strFile);
+                object entry = svdFileType.GetMethod("findEntryByAddressAndMask", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(svdFile, new object[] { 0x40020414u, 0xFFFFFFFFu });
+
+                Assert.Equal("GPIOB.ODR", entry.GetType().GetProperty("fullName").GetValue(entry));
+            }
+            finally
+            {
+                System.IO.File.Delete(strFile);
+            }
+        }
+    }
+}
