@@ -200,5 +200,25 @@ namespace IXRIRIO.Tests
                 System.IO.File.Delete(strFile);
             }
         }
+
+        [Fact]
+        public void theTankScreenOfTheLevelMeterTakesTheTankOfItsTree()
+        {
+            CTV4BaseDatabase database = new CTV4BaseDatabase("Level\\Trovis5007");
+            database.loadDatabase(System.IO.Path.Combine(AppContext.BaseDirectory, "Modules", "Level", "Trovis5007", "Trovis5007.xml"));
+            CTV4ApplicationControlManager manager = new CTV4ApplicationControlManager(database, (ITrovisView4LogicProvider)System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(typeof(CWindowsTrovisView4LogicProvider)));
+            manager.invokeObject = new CDirectInvoke();
+            database.setAdditionalValue("ApplicationRemoteControl", manager);
+            database.setAdditionalValue("ClientServerContext", IXRIRIO.Common.EClientServerContexts.Local);
+            CTV4Directory directory = (CTV4Directory)database.currentTreeTable.nodeDictionary[200].treeItemDirectory;
+
+            CMultiSIF media = Assert.IsAssignableFrom<CMultiSIF>(directory.sif);
+            Assert.Equal(new[] { "CContainerDrawingSIF", "CUserDatabaseTanksSIF" }, media.sifComponentsInformation.Select(c => c.sifDataCore.GetType().Name));
+
+            database.getParameter(14).doubleValue = 2400; // diameter in mm
+            media.updateToSIF(directory.sifItems, database);
+            IXRIRIO.StandardTrovis5007_TV4.UserDatabase.CUserDatabaseTanksSIF tanks = (IXRIRIO.StandardTrovis5007_TV4.UserDatabase.CUserDatabaseTanksSIF)media.sifComponentsInformation.Last().sifDataCore;
+            Assert.Equal(database.getParameter(11).intValue, (int)tanks.GetCurrentTankInfo().containerType);
+        }
     }
 }

@@ -1,5 +1,6 @@
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.Common.Languages;
+using IXRIRIO.StandardTrovisCommonSIF;
 
 namespace IXRIRIO.StandardTrovis5007_TV4
 {

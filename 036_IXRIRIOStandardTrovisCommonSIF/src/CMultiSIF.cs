@@ -245,7 +245,8 @@ namespace IXRIRIO.StandardTrovisCommonSIF
         /// </summary>
         protected override void onUpdateFromSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
         {
-            int nParameter = 0;
+            // the count and the type strings of the sub-modules come first (see onCreateDataCore)
+            int nParameter = 1 + m_sifComponentsInformation.Count;
             foreach (CMultiSIFComponentsInfo multiSifInfo in m_sifComponentsInformation)
             {
                 multiSifInfo.sifShortName = a_params[nParameter].Value;
@@ -256,7 +257,8 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
         protected override void onUpdateToSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
         {
-            int nParameter = 0;
+            // the count and the type strings of the sub-modules come first (see onCreateDataCore)
+            int nParameter = 1 + m_sifComponentsInformation.Count;
             foreach (CMultiSIFComponentsInfo multiSifInfo in m_sifComponentsInformation)
             {
                 multiSifInfo.sifShortName = a_params[nParameter].Value;

@@ -16,6 +16,11 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Containers
     /// <summary>
     /// Storage container network volume up to gauge pipe calculator.
     /// </summary>
-    SCN_VOLUME_UP_TO_GAUGE_PIPE = 2
+    SCN_VOLUME_UP_TO_GAUGE_PIPE = 2,
+    /// <summary>
+    /// A volume calculation of the user database that the device's parameter cannot hold; it is
+    /// not written to the device.
+    /// </summary>
+    SPECIAL = 3
   }
 }

@@ -10,7 +10,6 @@ using IXRIRIO.TroFileManager;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
-using IXRIRIO.LanguageResourceManager;
 
 namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
 {
