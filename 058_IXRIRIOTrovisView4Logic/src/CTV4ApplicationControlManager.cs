@@ -10,6 +10,7 @@ using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
+using IXRIRIO.SSGUIF;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TrovisView4SettingsManager;
 using IXRIRIO.TurboDataSet;
@@ -28,6 +29,9 @@ namespace IXRIRIO.TrovisView4Logic
         private readonly Dictionary<string, Delegate> m_commands = new Dictionary<string, Delegate>();
         private readonly object m_pendingLock = new object();
         private ITV4DirectoryTreeNode m_currentDirectory;
+        private IBaseTreeNode m_currentHoverTreeNode;
+        // the selection at the last fireEvents
+        private IBaseTreeNode[] m_lastSelection = new IBaseTreeNode[0];
         private string m_strFileName = "";
         private bool m_bModified;
         private bool m_bOnlineMode;
@@ -104,6 +108,11 @@ namespace IXRIRIO.TrovisView4Logic
         public event EventHandler<CParameterCommunicationEventArgs> writeParametersEvent;
         public event EventHandler<CFileOperationEventArgs> startLoadingFileEvent;
         public event EventHandler<CFileOperationEventArgs> saveFileEvent;
+        public event EventHandler currentHoverTreeNodeChangedEvent;
+        public event EventHandler currentSelectedTreeNodesChangedEvent;
+        public event EventHandler rebuildNothingEvent;
+        public event EventHandler<CTroFileIDEventArgs> saveTroFileIDEvent;
+        public event EventHandler<CTroFileIDEventArgs> loadTroFileIDEvent;
 
         #endregion
 
@@ -346,6 +355,22 @@ namespace IXRIRIO.TrovisView4Logic
         public List<IBaseTreeNode> currentSelectedTreeNodes { get; private set; }
 
         /// <summary>
+        /// The tree node under the mouse, set by the views; null when none.
+        /// </summary>
+        public IBaseTreeNode currentHoverTreeNode
+        {
+            get { return m_currentHoverTreeNode; }
+            set
+            {
+                if (value == m_currentHoverTreeNode) {
+                    return;
+                }
+                m_currentHoverTreeNode = value;
+                currentHoverTreeNodeChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
         /// The tree nodes copied to the clipboard.
         /// </summary>
         public List<IBaseTreeNode> clipboardData { get; } = new List<IBaseTreeNode>();
@@ -413,6 +438,7 @@ namespace IXRIRIO.TrovisView4Logic
             }
             setModified();
             invalidateParameters();
+            defaultsLoadedEvent?.Invoke(this, EventArgs.Empty);
             fireEvents();
         }
 
@@ -587,11 +613,18 @@ namespace IXRIRIO.TrovisView4Logic
             if (onlineProblem.HasValue) {
                 onlineModeProblemEvent?.Invoke(this, new COnlineProblemEventArgs(onlineProblem.Value));
             }
+            if (!currentSelectedTreeNodes.SequenceEqual(m_lastSelection)) {
+                m_lastSelection = currentSelectedTreeNodes.ToArray();
+                currentSelectedTreeNodesChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
             if (bAllChanged) {
                 allChangedEvent?.Invoke(this, new CRebuildAllEventArgs(bRebuildByDatabaseChange));
             }
             else if (bParametersChanged) {
                 parametersRebuildAndTreeVisualsEvent?.Invoke(this, EventArgs.Empty);
+            }
+            else {
+                rebuildNothingEvent?.Invoke(this, EventArgs.Empty);
             }
         }
 
@@ -969,17 +1002,28 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public bool loadFile(string a_strFileName)
         {
+            CTroFile file = new CTroFile();
+            file.readFromFile(a_strFileName);
+            return loadFile(a_strFileName, file, TTV4Action.None);
+        }
+
+        /// <summary>
+        /// Loads a file that has been read already (see loadFile(string)), running as the action;
+        /// the ids of its parameters pass loadTroFileIDEvent.
+        /// </summary>
+        public bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action)
+        {
             if (!checkSaveRequired()) {
                 return false;
             }
-            CTroFile file = new CTroFile();
-            file.readFromFile(a_strFileName);
+            CTroFile file = (CTroFile)a_file;
             startLoadingFileEvent?.Invoke(this, new CFileOperationEventArgs(file));
             int nFileVersion = CBaseDatabase.parseInt(file.headerData.version, database.versionTable.currentVersionNr);
             if (nFileVersion != database.versionTable.currentVersionNr) {
                 changeVersion(nFileVersion);
             }
-            file.writeToDatabase(database);
+            CTroFile mapped = new CTroFile(file.projectData, file.headerData, mapIds(file.parameterData, loadTroFileIDEvent));
+            operatingMode.run(a_action, () => { mapped.writeToDatabase(database); return true; });
             projectData = file.projectData;
             clearModified();
             fileName = a_strFileName;
@@ -1011,12 +1055,32 @@ namespace IXRIRIO.TrovisView4Logic
         public void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode)
         {
             projectData.lastModifiedTime = DateTime.Now;
-            CTroFile file = new CTroFile(projectData, new CTroHeaderData(), new CTroParameterData());
-            file.readFromDatabase(database, a_directoryTreeNode);
+            CTroFile read = new CTroFile(projectData, new CTroHeaderData(), new CTroParameterData());
+            read.readFromDatabase(database, a_directoryTreeNode);
+            CTroFile file = new CTroFile(projectData, read.headerData, mapIds(read.parameterData, saveTroFileIDEvent));
             saveFileEvent?.Invoke(this, new CFileOperationEventArgs(file));
             file.writeToFile(a_strFileName);
             clearModified();
             fileName = a_strFileName;
+        }
+
+        /// <summary>
+        /// The parameters under the ids that the handlers of the event give them.
+        /// </summary>
+        private CTroParameterData mapIds(CTroParameterData a_parameters, EventHandler<CTroFileIDEventArgs> a_event)
+        {
+            CTroParameterData mapped = new CTroParameterData();
+            foreach (CTroParameter parameter in a_parameters) {
+                string strId = parameter.troItem;
+                int nId;
+                if (a_event != null && int.TryParse(strId, NumberStyles.Integer, CultureInfo.InvariantCulture, out nId)) {
+                    CTroFileIDEventArgs args = new CTroFileIDEventArgs(nId);
+                    a_event(this, args);
+                    strId = id(args.id);
+                }
+                mapped.add(new CTroParameter(strId, parameter.Value, parameter.processed, parameter.type));
+            }
+            return mapped;
         }
 
         /// <summary>
@@ -1253,12 +1317,13 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Reads the parameters of the nodes from the device (see parametersOf); the views show the
-        /// command as usual whatever the GUI mode.
+        /// command as usual whatever the GUI mode, with its progress unless a_bShowProgress is false
+        /// (the trend viewer's own online reads).
         /// </summary>
         public void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
         {
             List<CBaseParameter> parameters = announce(readParametersEvent, parametersOf(a_treeNodes, a_bIncludeChildren));
-            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag);
+            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag, a_bShowProgress);
         }
 
         /// <summary>
@@ -1298,6 +1363,21 @@ namespace IXRIRIO.TrovisView4Logic
                 }
                 return outOfRange.Count > 0 && result == AsyncCommResult.OK ? AsyncCommResult.SuccessWithErrors : result;
             }), a_callback, a_tag);
+        }
+
+        /// <summary>
+        /// Writes the parameters of the nodes as the overload with range check does, without read
+        /// back; with a_withBlockingError a parameter that could not be written fails the write
+        /// (Error instead of SuccessWithErrors). The communication libraries here write without a
+        /// device password, so a_useCurrentPassword changes nothing.
+        /// </summary>
+        public void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null)
+        {
+            asyncCommunicationDelegate callback = a_callback;
+            if (a_withBlockingError && a_callback != null) {
+                callback = (result, bVersionConverted, tag) => a_callback(result == AsyncCommResult.SuccessWithErrors ? AsyncCommResult.Error : result, bVersionConverted, tag);
+            }
+            beginWriteTreeNodes(a_treeNodes, a_bIncludeChildren, a_bShowProgress, a_bShowErrorMessages, a_bRefreshFirmwareCache, callback, a_bCheckRange, false, false, a_tag);
         }
 
         /// <summary>
@@ -1374,12 +1454,12 @@ namespace IXRIRIO.TrovisView4Logic
             communicationChangedEvent?.Invoke(this, EventArgs.Empty);
         }
 
-        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        private void beginDeviceCommand(string a_strName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
             lock (m_pendingLock) {
                 m_bDeviceConnectionChangedPending = true;
             }
-            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag);
+            communicationManager.beginCommand(a_strName, a_work, onCommandCompleted(a_callback), a_tag, a_bShowProgress);
         }
 
         /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -25,6 +26,12 @@ namespace IXRIRIO.TrovisView4Logic
         private const string GROUP_READ = "TV4Read";
         private const string GROUP_WRITE = "TV4Write";
         private const int GROUP_POLL_INTERVAL = 20;
+
+        /// <summary>
+        /// Marks the trace lines of a group of parameters sent to the device: the first line
+        /// names the group, each further one a parameter; a line without the mark ends it.
+        /// </summary>
+        public const string TRACE_GROUP_MARK = "$$@@";
 
         private readonly CTV4BaseDatabase m_database;
         private readonly ITrovisView4LogicProvider m_logicProvider;
@@ -198,9 +205,10 @@ namespace IXRIRIO.TrovisView4Logic
         /// <param name="a_work">The work; returns the result of the command.</param>
         /// <param name="a_callback">Called with the result; may be null.</param>
         /// <param name="a_tag">Handed to the callback.</param>
-        public void beginCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        /// <param name="a_bShowProgress">False: no start event (no progress is shown).</param>
+        public void beginCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
-            Thread thread = new Thread(() => runCommand(a_strCommandName, a_work, a_callback, a_tag));
+            Thread thread = new Thread(() => runCommand(a_strCommandName, a_work, a_callback, a_tag, a_bShowProgress));
             thread.IsBackground = true;
             thread.Name = "Communication: " + a_strCommandName;
             thread.Start();
@@ -230,7 +238,7 @@ namespace IXRIRIO.TrovisView4Logic
         /// <summary>
         /// Runs a command on the calling thread (see beginCommand) and returns its result.
         /// </summary>
-        public AsyncCommResult runCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag)
+        public AsyncCommResult runCommand(string a_strCommandName, Func<AsyncCommResult> a_work, asyncCommunicationDelegate a_callback, object a_tag, bool a_bShowProgress = true)
         {
             AsyncCommResult result = AsyncCommResult.Error;
             string strError = null;
@@ -239,7 +247,8 @@ namespace IXRIRIO.TrovisView4Logic
                 m_bCommandRunning = true;
                 try {
                     EventHandler<CCommunicationCommandStartEventArgs> startHandler = communicationCommandStartEvent;
-                    if (startHandler != null) {
+                    // without progress no start is announced, so the GUI shows no progress dialog
+                    if (startHandler != null && a_bShowProgress) {
                         CCommunicationCommandStartEventArgs startArgs = new CCommunicationCommandStartEventArgs(new AutoResetEvent(false));
                         startHandler(this, startArgs);
                         startArgs.signalReady.WaitOne();
@@ -269,13 +278,13 @@ namespace IXRIRIO.TrovisView4Logic
         {
             List<CBaseParameter> parameters = a_parameters.Where(p => p.isReadable).Distinct().ToList();
             List<IDelayedOperation> delayedOperations = new List<IDelayedOperation>();
-            parameters = parameters.Where(p => p.callCommunicationHook(p.preReadHook, delayedOperations)).ToList();
+            parameters = parameters.Where(p => p.preRead(delayedOperations).success).ToList();
             List<CReadWriteParameter> readWriteParameters = parameters.Select(p => new CReadWriteParameter() { id = p.communicationItem }).ToList();
             if (readWriteParameters.Count == 0) {
                 return AsyncCommResult.OK;
             }
 
-            runGroup(readWriteParameters, false);
+            runTracedGroup(parameters, readWriteParameters, false);
 
             bool bErrors = false;
             for (int i = 0; i < parameters.Count; i++) {
@@ -284,7 +293,7 @@ namespace IXRIRIO.TrovisView4Logic
                     parameters[i].errorMessage = "";
                     parameters[i].parameterSource = TParameterDataSource.device;
                     parameters[i].lastDeviceTime = DateTime.Now;
-                    parameters[i].callCommunicationHook(parameters[i].postReadHook, delayedOperations);
+                    parameters[i].postRead(delayedOperations);
                 }
                 else {
                     parameters[i].errorMessage = readWriteParameters[i].errorText ?? communicationInterface.getParameterErrorText(readWriteParameters[i]);
@@ -301,13 +310,13 @@ namespace IXRIRIO.TrovisView4Logic
         {
             List<CBaseParameter> parameters = a_parameters.Where(p => p.isWriteable).Distinct().ToList();
             List<IDelayedOperation> delayedOperations = new List<IDelayedOperation>();
-            parameters = parameters.Where(p => p.callCommunicationHook(p.preWriteHook, delayedOperations)).ToList();
+            parameters = parameters.Where(p => p.preWrite(delayedOperations).success).ToList();
             List<CReadWriteParameter> readWriteParameters = parameters.Select(p => new CReadWriteParameter() { id = p.communicationItem, data = p.Value }).ToList();
             if (readWriteParameters.Count == 0) {
                 return AsyncCommResult.OK;
             }
 
-            runGroup(readWriteParameters, true);
+            runTracedGroup(parameters, readWriteParameters, true);
 
             bool bErrors = false;
             for (int i = 0; i < parameters.Count; i++) {
@@ -315,7 +324,7 @@ namespace IXRIRIO.TrovisView4Logic
                     parameters[i].errorMessage = "";
                     parameters[i].parameterSource = TParameterDataSource.device;
                     parameters[i].lastDeviceTime = DateTime.Now;
-                    parameters[i].callCommunicationHook(parameters[i].postWriteHook, delayedOperations);
+                    parameters[i].postWrite(delayedOperations);
                 }
                 else {
                     parameters[i].errorMessage = readWriteParameters[i].errorText ?? communicationInterface.getParameterErrorText(readWriteParameters[i]);
@@ -340,6 +349,26 @@ namespace IXRIRIO.TrovisView4Logic
                 communicationConnectionChangedEvent?.Invoke(this, EventArgs.Empty);
             }
             return connection;
+        }
+
+        /// <summary>
+        /// Runs the group (see runGroup) and traces it: its name and each parameter (id,
+        /// communication item, the value written) as marked lines (TRACE_GROUP_MARK), then a plain
+        /// line when it ends.
+        /// </summary>
+        private void runTracedGroup(IList<CBaseParameter> a_parameters, IList<CReadWriteParameter> a_readWriteParameters, bool a_bWrite)
+        {
+            string strGroup = a_bWrite ? GROUP_WRITE : GROUP_READ;
+            Trace.WriteLine(TRACE_GROUP_MARK + strGroup + ": " + a_parameters.Count + " parameters");
+            foreach (CBaseParameter parameter in a_parameters) {
+                Trace.WriteLine(TRACE_GROUP_MARK + parameter.id + " " + parameter.communicationItem + (a_bWrite ? " = " + parameter.Value : ""));
+            }
+            try {
+                runGroup(a_readWriteParameters, a_bWrite);
+            }
+            finally {
+                Trace.WriteLine(strGroup + " end");
+            }
         }
 
         /// <summary>

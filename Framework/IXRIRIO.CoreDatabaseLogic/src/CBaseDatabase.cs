@@ -19,16 +19,18 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// GlobalPostRead, GlobalPreWrite, GlobalPostWrite, and ConvertVersion (the version conversion hook: item 0
     /// is the version number converted from, item 1 the one converted to, then its arguments).</item>
     /// <item>"_Versions" (Nr, Name, Released), "_Levels" (ID, Name, Visible), "_Menu" (Name,
-    /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden),
-    /// "_Icons" (Index, File).</item>
+    /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden,
+    /// and the protocol's communication settings as further columns), "_Icons" (Index, File),
+    /// "_Functions" (ID, Hook: numbered functions that hooks call, see CBaseFunctionTable).</item>
     /// <item>"_Parameters": ID, Type (VALUE, STRING, COMBO), Name, ShortName, Unit, Help, Comment,
     /// Default, CommunicationItem, ReadLevel, WriteLevel, Action, Execute, Info, the hooks
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,
     /// PostWrite, Edit (edits the value in place of the program's dialog), DefaultHook (computes the
     /// default from other parameters when defaults are loaded; at load the value is Default),
-    /// ObjectGroup (the object the parameter belongs to, see CObjectParameterLink),
+    /// Dimension and DimensionIDInc (an array: its elements and the step of their ids),
     /// DefaultColor (ARGB of its graphs, decimal or "0x..."), DefaultRangeMin and DefaultRangeMax
-    /// (the raw values its graphs show at first), and the columns of the parameter class.</item>
+    /// (the raw values its graphs show at first), ObjectGroup (the object the parameter belongs
+    /// to, see CObjectParameterLink), and the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
     /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, NameEditable, Individual (a directory
     /// of parameters the user chose, which may be copied into it). A parent row comes before its
@@ -68,6 +70,15 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public string databaseFilename { get; private set; } = "";
 
+        /// <summary>
+        /// The format of the module database that this class reads (the tables above): its items
+        /// are shown and hidden by the override events of the tree nodes, not by flags of the tree.
+        /// </summary>
+        public Version databaseVersion
+        {
+            get { return new Version(5, 0); }
+        }
+
         public string moduleDirectory { get; private set; } = "";
 
         public string moduleKey { get; private set; } = "";
@@ -100,6 +111,31 @@ namespace IXRIRIO.CoreDatabaseLogic
         public CBaseParameterTable currentParameterTable { get; private set; }
 
         public CBaseMenuTable currentMenuTable { get; private set; }
+
+        public CBaseDirectoryTable directoryTable { get; private set; } = new CBaseDirectoryTable();
+
+        public CBaseFunctionTable currentFunctionTable { get; private set; }
+
+        /// <summary>
+        /// The version table that the device hooks see while the module is loaded.
+        /// </summary>
+        public CBaseVersionTable versionTableInternal
+        {
+            get { return versionTable; }
+        }
+
+        /// <summary>
+        /// The user tables of the module by name (the tables combo parameters link to).
+        /// </summary>
+        public IReadOnlyDictionary<string, CBaseUserTable> userTables
+        {
+            get { return m_userTables; }
+        }
+
+        IBaseDirectoryTable IBaseDatabase.directoryTable
+        {
+            get { return directoryTable; }
+        }
 
         IBaseTreeTable IBaseDatabase.currentTreeTable
         {
@@ -207,6 +243,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                 m_userTables[table.name] = new CBaseUserTable(this, table);
             }
             loadParameters(ds.getTable("_Parameters"));
+            currentFunctionTable = new CBaseFunctionTable(this, ds.getTable("_Functions"));
             currentMainTable.linkParameters(ds.getTable("_Protocols"));
             loadTree(ds.getTable("_Tree"));
         }
@@ -242,6 +279,7 @@ namespace IXRIRIO.CoreDatabaseLogic
             List<IBaseTreeNode> nodes = new List<IBaseTreeNode>();
             Dictionary<int, CDirectoryTreeNode> directories = new Dictionary<int, CDirectoryTreeNode>();
             CDirectoryTreeNode root = null;
+            directoryTable = new CBaseDirectoryTable();
             string strVersion = versionTable.currentVersionNr.ToString(CultureInfo.InvariantCulture);
             for (int i = 0; a_table != null && i < a_table.rowCount; i++)
             {
@@ -270,6 +308,7 @@ namespace IXRIRIO.CoreDatabaseLogic
                         directory.individualFlag = parseBool(getItem(a_table, "Individual", i), false);
                         CDirectoryTreeNode directoryNode = createDirectoryTreeNode(nId, directory);
                         directories[nId] = directoryNode;
+                        directoryTable.directories[nId] = directory;
                         node = directoryNode;
                         break;
                     case "PAR":
@@ -423,10 +462,28 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// </summary>
         private object invokeHook(CHookCall a_hook, IList<ITreeItem> a_items, IList<IDelayedOperation> a_delayedOperations)
         {
+            return runWithDelayedOperations(d => a_hook.invoke(a_items, this, d, moduleDirectory), a_delayedOperations);
+        }
+
+        /// <summary>
+        /// Calls a method that may leave delayed operations (see invokeHook), in the list or in its
+        /// delayed result, until it leaves none that has not run.
+        /// </summary>
+        public T runWithDelayedOperations<T>(Func<IList<IDelayedOperation>, T> a_call, IList<IDelayedOperation> a_delayedOperations)
+        {
             IList<IDelayedOperation> delayedOperations = a_delayedOperations ?? new List<IDelayedOperation>();
             while (true)
             {
-                object result = a_hook.invoke(a_items, this, delayedOperations, moduleDirectory);
+                T result = a_call(delayedOperations);
+                // a result may ask for operations of its own (CDelayedActionResult.delayedPropertyStore)
+                CDelayedActionResult delayedResult = result as CDelayedActionResult;
+                if (delayedResult != null && delayedResult.result == TResult.delayed)
+                {
+                    foreach (IDelayedOperation operation in delayedResult.delayedPropertyStore.Where(o => !delayedOperations.Contains(o)).ToList())
+                    {
+                        delayedOperations.Add(operation);
+                    }
+                }
                 List<IDelayedOperation> pending = delayedOperations.Where(o => o.results == null).ToList();
                 if (pending.Count == 0)
                 {

@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Collections.Generic;
+using System.Linq;
 using IXRIRIO.CoreObjects;
 
 namespace IXRIRIO.CoreDatabaseLogic
@@ -24,6 +25,11 @@ namespace IXRIRIO.CoreDatabaseLogic
         public CBaseDatabase database { get; }
 
         IBaseDatabase IBaseDirectory.database
+        {
+            get { return database; }
+        }
+
+        IBaseDatabase ITreeItem.database
         {
             get { return database; }
         }
@@ -129,6 +135,18 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public TTreeItemFlags treeItemFlags { get; set; } = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
 
+        public TDirectoryFlags directoryFlags { get; set; } = TDirectoryFlags.FlagVisible;
+
+        public double minValue
+        {
+            get { return 0; }
+        }
+
+        public double maxValue
+        {
+            get { return 0; }
+        }
+
         public string SIFAssemblyName { get; set; } = "";
 
         public string SIFClassName { get; set; } = "";
@@ -137,5 +155,25 @@ namespace IXRIRIO.CoreDatabaseLogic
         {
             get { return SIFClassName.Length > 0; }
         }
+
+        public IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, TDependencyResolveFlags a_flags)
+        {
+            IBaseTreeNode node = database.currentTreeTable.nodeList.FirstOrDefault(n => n.treeItemDirectory == this);
+            return node == null ? Enumerable.Empty<IBaseParameter>() : database.currentTreeTable.getDependentParameters(a_strAction, node.id, a_flags);
+        }
+
+        // The hooks of a directory: a directory of the module database has none, so they succeed;
+        // the directory classes of a module override them.
+        public virtual CSimpleActionResult preRead(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult postRead(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult preWrite(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult postWrite(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult preEdit(IList<IDelayedOperation> a_delayedOperations) => true;
+
+        public virtual CSimpleActionResult postEdit(IList<IDelayedOperation> a_delayedOperations) => true;
     }
 }

@@ -31,9 +31,19 @@ namespace IXRIRIO.CoreDatabaseLogic
             id = a_nId;
         }
 
+        private TParameterFlags m_parameterFlags;
+        private TTreeItemFlags m_treeItemFlags = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
+
         public event TParameterValueChangedDelegate parameterValueChangedEvent;
 
+        public event TParameterValueChangedDelegate parameterFlagsChangedEvent;
+
         public CBaseDatabase database { get; }
+
+        IBaseDatabase ITreeItem.database
+        {
+            get { return database; }
+        }
 
         public int id { get; }
 
@@ -86,12 +96,12 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public TParameterDataSource parameterSource { get; set; }
 
-        private DateTime m_lastDeviceTime;
-
         /// <summary>
         /// The object (a medium, a tank, ...) the parameter belongs to: column ObjectGroup.
         /// </summary>
         public CObjectParameterLink objectParameterLink { get; private set; } = new CObjectParameterLink("");
+
+        private DateTime m_lastDeviceTime;
 
         /// <summary>
         /// When the value was last read from or written to the device; setting it raises
@@ -151,9 +161,27 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return database.currentTreeTable?.getParameterTreeNodes(this).FirstOrDefault(); }
         }
 
-        public TParameterFlags parameterFlags { get; set; }
+        public TParameterFlags parameterFlags
+        {
+            get { return m_parameterFlags; }
+            set
+            {
+                m_parameterFlags = value;
+                parameterFlagsChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
 
-        public TTreeItemFlags treeItemFlags { get; set; } = TTreeItemFlags.item_visible | TTreeItemFlags.item_writeable;
+        public TTreeItemFlags treeItemFlags
+        {
+            get { return m_treeItemFlags; }
+            set
+            {
+                m_treeItemFlags = value;
+                parameterFlagsChangedEvent?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public TDirectoryFlags directoryFlags { get; set; }
 
         /// <summary>
         /// Hidden by its flags: the tree does not show it.
@@ -315,6 +343,61 @@ namespace IXRIRIO.CoreDatabaseLogic
                     }
                 }
             }
+        }
+
+        public bool hasCommunicationEntries
+        {
+            get { return communicationItem.Length > 0; }
+        }
+
+        public bool isDefaultValueConst
+        {
+            get { return defaultHook == null; }
+        }
+
+        /// <summary>
+        /// Number of elements of an array parameter (column "Dimension"; 1: no array); element i is
+        /// the parameter with the id id + i * dimensionIDInc (column "DimensionIDInc").
+        /// </summary>
+        public int dimension
+        {
+            get { return CBaseDatabase.parseInt(getValue("Dimension"), 1); }
+        }
+
+        public int dimensionIDInc
+        {
+            get { return CBaseDatabase.parseInt(getValue("DimensionIDInc"), 1); }
+        }
+
+        public IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, TDependencyResolveFlags a_flags)
+        {
+            IBaseTreeNode node = currentTreeNode;
+            return node == null ? Enumerable.Empty<IBaseParameter>() : database.currentTreeTable.getDependentParameters(a_strAction, node.id, a_flags);
+        }
+
+        public virtual CSimpleActionResult preRead(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(preReadHook, a_delayedOperations);
+        }
+
+        public virtual CSimpleActionResult postRead(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(postReadHook, a_delayedOperations);
+        }
+
+        public virtual CSimpleActionResult preWrite(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(preWriteHook, a_delayedOperations);
+        }
+
+        public virtual CSimpleActionResult postWrite(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(postWriteHook, a_delayedOperations);
+        }
+
+        public virtual CSimpleActionResult preEdit(IList<IDelayedOperation> a_delayedOperations)
+        {
+            return callCommunicationHook(preEditHook, a_delayedOperations);
         }
 
         public bool isReadable

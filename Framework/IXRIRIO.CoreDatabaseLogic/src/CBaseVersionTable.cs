@@ -33,6 +33,14 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         public int currentVersionIndex { get; private set; }
 
+        /// <summary>
+        /// The parameters of the loaded version.
+        /// </summary>
+        public CBaseParameterTable currentParameterTable
+        {
+            get { return m_database.currentParameterTable; }
+        }
+
         public int currentVersionNr
         {
             get { return currentVersionIndex < 0 ? 0 : m_anNrs[currentVersionIndex]; }
@@ -61,6 +69,14 @@ namespace IXRIRIO.CoreDatabaseLogic
             }
             currentVersionIndex = nIndex;
             return true;
+        }
+
+        /// <summary>
+        /// True if the module has a version with that number.
+        /// </summary>
+        public bool containsVersion(int a_nVersionNr)
+        {
+            return Array.IndexOf(m_anNrs, a_nVersionNr) >= 0;
         }
 
         /// <summary>

@@ -12,12 +12,16 @@ namespace IXRIRIO.CoreObjects
         string language { get; set; }
         int userLevel { get; set; }
 
+        /// <summary>The version of the format of the module database.</summary>
+        Version databaseVersion { get; }
+
         IBaseTreeTable currentTreeTable { get; }
         IBaseMainTable currentMainTable { get; }
         IBaseLevelTable currentLevelTable { get; }
         IBaseVersionTable versionTable { get; }
         IBaseParameterTable currentParameterTable { get; }
         IBaseMenuTable currentMenuTable { get; }
+        IBaseDirectoryTable directoryTable { get; }
 
         object getAdditionalValue(string a_strKey);
         void setAdditionalValue(string a_strKey, object a_value);

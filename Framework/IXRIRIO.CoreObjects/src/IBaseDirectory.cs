@@ -1,9 +1,11 @@
+using System.Collections.Generic;
+
 namespace IXRIRIO.CoreObjects
 {
     /// <summary>
     /// A directory of the module database; it may name a screen module (SIF).
     /// </summary>
-    public interface IBaseDirectory
+    public interface IBaseDirectory : ITreeItem
     {
         string name { get; }
 
@@ -19,6 +21,12 @@ namespace IXRIRIO.CoreObjects
 
         /// <summary>The node of the current tree that shows the directory; null when none does.</summary>
         IBaseTreeNode currentTreeNode { get; }
+
+        /// <summary>
+        /// The parameters of the directory that take part in the action ("READ", "WRITE"; see
+        /// IBaseTreeTable.getDependentParameters).
+        /// </summary>
+        IEnumerable<IBaseParameter> getDependentParameters(string a_strAction, TDependencyResolveFlags a_flags);
 
         event TDirectoryFlagsChangedDelegate directoryFlagsChangedEvent;
     }

@@ -1,6 +1,7 @@
 using System;
 using System.Globalization;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Media;
 using IXRIRIO.IGfAllBase;
 
@@ -8,10 +9,10 @@ namespace IXRIRIO.IGfWPF
 {
     /// <summary>
     /// A scale of an axis core: marks with labels on the steps of the current range, and the axis'
-    /// name and unit. The range properties are those of the axis core. It draws again whenever the
-    /// core changes.
+    /// name and unit, in its Foreground. The range properties are those of the axis core. It draws
+    /// again whenever the core changes.
     /// </summary>
-    public abstract partial class CAxe : FrameworkElement
+    public abstract partial class CAxe : Control
     {
         protected const double MARK_LENGTH = 4.0;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.SSGUIF;
 using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.TV4Interfaces
@@ -26,6 +27,13 @@ namespace IXRIRIO.TV4Interfaces
         event EventHandler parametersRebuildAndTreeVisualsEvent;
         event EventHandler<CRebuildAllEventArgs> allChangedEvent;
         event EventHandler isOnlineModeChangedEvent;
+
+        /// <summary>
+        /// The parameter set was changed since it was loaded, read or saved.
+        /// </summary>
+        bool isModified();
+
+        void clearModified();
 
         /// <summary>
         /// The customer data of the loaded parameter file.
@@ -201,10 +209,33 @@ namespace IXRIRIO.TV4Interfaces
         event EventHandler<CFileOperationEventArgs> saveFileEvent;
 
         /// <summary>
-        /// True while the device connection is in use (online mode or a running command).
+        /// Edits the parameters of the selected tree nodes with the program's dialogs.
         /// </summary>
-        bool isDeviceConnectionOpen { get; }
+        void editCurrentSelectedTreeNodes();
 
+        /// <summary>
+        /// Gives a tree node the keyboard focus in the views.
+        /// </summary>
+        void focusTreeNode(IBaseTreeNode a_treeNode);
+
+        void goOnline();
+
+        /// <summary>
+        /// Raised when the user resets the layout of the main window.
+        /// </summary>
+        event EventHandler resetLayoutEvent;
+
+        /// <summary>
+        /// Highlights the named GUI elements of the main window (an empty list ends it).
+        /// </summary>
+        void flashGUIElements(IList<string> a_strGUIElementNames);
+
+        /// <summary>
+        /// The screen rectangle (a Rect) of a named GUI element or of a tree node in the views;
+        /// null when the GUI does not show it.
+        /// </summary>
+        object getGUIElementRect(string a_strGUIElementName);
+        object getTreeNodeRect(IBaseTreeNode a_treeNode);
         event EventHandler isDeviceConnectionOpenChangedEvent;
 
         /// <summary>
@@ -240,38 +271,73 @@ namespace IXRIRIO.TV4Interfaces
         /// </summary>
         void printFrameworkElement(object a_element);
 
-        /// <summary>
-        /// Edits the parameters of the selected tree nodes with the program's dialogs.
-        /// </summary>
-        void editCurrentSelectedTreeNodes();
-
-        /// <summary>
-        /// Gives a tree node the keyboard focus in the views.
-        /// </summary>
-        void focusTreeNode(IBaseTreeNode a_treeNode);
-
-        void goOnline();
-        void goOffline();
-
-        /// <summary>
-        /// Raised when the user resets the layout of the main window.
-        /// </summary>
-        event EventHandler resetLayoutEvent;
-
-        /// <summary>
-        /// Highlights the named GUI elements of the main window (an empty list ends it).
-        /// </summary>
-        void flashGUIElements(IList<string> a_strGUIElementNames);
-
-        /// <summary>
-        /// The screen rectangle (a Rect) of a named GUI element or of a tree node in the views;
-        /// null when the GUI does not show it.
-        /// </summary>
-        object getGUIElementRect(string a_strGUIElementName);
-        object getTreeNodeRect(IBaseTreeNode a_treeNode);
-
         bool saveFileAs(IBaseDirectoryTreeNode a_directory);
         void printDirectory(IBaseDirectoryTreeNode a_directory);
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);
+
+        /// <summary>
+        /// The tree node under the mouse in the views; null when none.
+        /// </summary>
+        IBaseTreeNode currentHoverTreeNode { get; }
+        event EventHandler currentHoverTreeNodeChangedEvent;
+
+        /// <summary>
+        /// Raised by fireEvents when the selected tree nodes changed since the last call.
+        /// </summary>
+        event EventHandler currentSelectedTreeNodesChangedEvent;
+
+        event EventHandler fileNameChangedEvent;
+
+        /// <summary>
+        /// Raised by fireEvents when nothing has changed that the views must rebuild.
+        /// </summary>
+        event EventHandler rebuildNothingEvent;
+
+        /// <summary>
+        /// Raised for each parameter written to a parameter file: a handler may change the id it
+        /// is stored under.
+        /// </summary>
+        event EventHandler<CTroFileIDEventArgs> saveTroFileIDEvent;
+
+        /// <summary>
+        /// Raised for each parameter read from a parameter file: a handler may change the id of
+        /// the parameter it is taken for.
+        /// </summary>
+        event EventHandler<CTroFileIDEventArgs> loadTroFileIDEvent;
+
+        /// <summary>
+        /// Marks everything as changed; the views rebuild at the next fireEvents.
+        /// </summary>
+        void invalidateAll();
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
+
+        void goOffline();
+
+        /// <summary>
+        /// Reads all readable parameters of the module from the device.
+        /// </summary>
+        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag);
+
+        /// <summary>
+        /// Writes the parameters of the nodes; with a_bCheckRange values out of range are left out,
+        /// with a_bWithBlockingError an error of one parameter makes the write fail.
+        /// </summary>
+        void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null);
+
+        /// <summary>
+        /// Starts another instance of the program with a new file of the module.
+        /// </summary>
+        void newFile(string a_strModuleKey, int a_nVersionNr, string[] a_strAddCommandLineArgs);
+
+        /// <summary>
+        /// Loads a parameter file that has been read already, running as the action; false when
+        /// the user kept unsaved changes by cancelling.
+        /// </summary>
+        bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action);
+        /// Writes the values below the directory tree node to the file, which becomes the current file.
+        /// </summary>
+        void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
     }
 }

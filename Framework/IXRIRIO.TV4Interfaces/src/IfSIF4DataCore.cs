@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.TurboDataSet;
 
 namespace IXRIRIO.TV4Interfaces
 {
@@ -28,5 +29,8 @@ namespace IXRIRIO.TV4Interfaces
 
         /// <summary>Set by the program: the data core asks for its GUI to be created.</summary>
         createGUIRequestedDelegate createGUIRequestedEvent { get; set; }
+
+        /// <summary>Adds the data of the screen module to a data set (export of the directory).</summary>
+        void exportToDataSet(CTurboDataSet a_dataSet);
     }
 }

@@ -141,21 +141,13 @@ namespace IXRIRIO.TurboDataSet
         /// <summary>
         /// Appends a row with these items in column order; items missing at the end stay empty.
         /// </summary>
-        public void addRow(string[] a_values)
+        public void addRow(params string[] a_values)
         {
             if (a_values.Length > m_columns.Count)
             {
                 throw new ArgumentException("The row has more items than the table '" + name + "' has columns.");
             }
             addRow((IList<string>)a_values.Select(v => v ?? string.Empty).ToList());
-        }
-
-        /// <summary>
-        /// Removes the row; the rows after it move up by one.
-        /// </summary>
-        public void deleteRow(int a_nRow)
-        {
-            m_rows.RemoveAt(a_nRow);
         }
 
         /// <summary>
