@@ -168,6 +168,14 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
+        /// Removes the row; the rows after it move up by one.
+        /// </summary>
+        public void deleteRow(int a_nRow)
+        {
+            m_rows.RemoveAt(a_nRow);
+        }
+
+        /// <summary>
         /// The items of a row in column order.
         /// </summary>
         public string[] getRow(int a_nRow)
