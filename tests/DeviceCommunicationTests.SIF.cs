@@ -16,7 +16,8 @@ namespace IXRIRIO.Tests
 {
     /// <summary>
     /// The screen modules (SIFs) of the shipped 3730 module: made by 058 from the class keys of
-    /// its tree, read with the complete device read from a device played over the emulator pipe.
+    /// its tree when opened, then read with the complete device read from a device played over the
+    /// emulator pipe.
     /// </summary>
     public partial class DeviceCommunicationTests
     {
@@ -88,6 +89,7 @@ namespace IXRIRIO.Tests
         public void aDataLoggerBlockReadFromTheDeviceIsDecodedIntoPoints()
         {
             loadModule("Positioner", "Trovis3730");
+            screenModule(DATA_LOGGER_DIRECTORY);
             clearDevice();
             m_registers[registerOf("DataLoggerSamplingTime")] = new byte[] { 0x00, 0x05 }; // 0.5 s
             m_registers[registerOf("DataLoggerBlock")] = dataLoggerBlock(0);
@@ -111,10 +113,13 @@ namespace IXRIRIO.Tests
         public void aFailedReadOfAScreenModuleMakesTheCompleteReadOneWithErrors()
         {
             loadModule("Positioner", "Trovis3730");
+            screenModule(DATA_LOGGER_DIRECTORY);
             clearDevice();
             m_registers.Remove(registerOf("DataLoggerSamplingTime"));
 
             Assert.Equal(AsyncCommResult.SuccessWithErrors, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+            // a screen module that was not opened is not read
+            Assert.False(((CTV4Directory)m_database.currentTreeTable.nodeDictionary[HISTOGRAM_DIRECTORY].treeItemDirectory).isSifCreated);
             Assert.Empty(((IDataLoggerSIF_DataCore)screenModule(DATA_LOGGER_DIRECTORY)).dataCoreDict[113].graphPoints);
         }
 
@@ -122,6 +127,7 @@ namespace IXRIRIO.Tests
         public void theHistogramArchivesAreReadSetBySet()
         {
             loadModule("Positioner", "Trovis3730");
+            screenModule(HISTOGRAM_DIRECTORY);
             clearDevice();
             byte nFirst = registerOf("HistogramFirst");
             byte nData = registerOf("HistogramData");
@@ -164,6 +170,7 @@ namespace IXRIRIO.Tests
         public void theEventLogShowsTheEventsReadFromTheDevice()
         {
             loadModule("Positioner", "Trovis3730");
+            screenModule(EVENT_LOG_DIRECTORY);
             clearDevice();
             m_registers[registerOf("Event2Time")] = new byte[] { 0x00, 0x00, 0x01, 0x00 };
             m_registers[registerOf("Event2Code")] = new byte[] { 0x00, 0x07 };

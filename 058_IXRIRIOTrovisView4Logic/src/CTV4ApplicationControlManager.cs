@@ -1282,13 +1282,13 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
-        /// Reads the data of the screen modules (SIFs) of the tree's directories from the device,
-        /// after the parameters; a module that reports an error makes it a read with errors.
+        /// Reads the data of the screen modules (SIFs) that were opened from the device, after the
+        /// parameters; a module that reports an error makes it a read with errors.
         /// </summary>
         private AsyncCommResult readScreenModules()
         {
             AsyncCommResult result = AsyncCommResult.OK;
-            List<CTV4Directory> directories = database.currentTreeTable.nodeList.Select(n => n.treeItemDirectory).OfType<CTV4Directory>().Where(d => d.hasSIF).Distinct().ToList();
+            List<CTV4Directory> directories = database.currentTreeTable.nodeList.Select(n => n.treeItemDirectory).OfType<CTV4Directory>().Where(d => d.isSifCreated).Distinct().ToList();
             foreach (CTV4Directory directory in directories)
             {
                 IfSIF4DataCore sif = directory.sif;

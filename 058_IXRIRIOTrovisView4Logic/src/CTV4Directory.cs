@@ -44,6 +44,14 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
+        /// True once the data core of the screen module was made (the screen was opened).
+        /// </summary>
+        public bool isSifCreated
+        {
+            get { return m_sif != null; }
+        }
+
+        /// <summary>
         /// Makes the GUI of the screen module before the user opens it (the data core asked for it).
         /// </summary>
         private void createGUI()
