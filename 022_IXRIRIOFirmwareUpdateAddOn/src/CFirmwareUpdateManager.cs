@@ -6,12 +6,10 @@ using System.Threading;
 
 using System.Windows.Threading;
 
-using IXRIRIO.BaseInterfacesAndTypes.HWControls;
 using IXRIRIO.FLoad2Logic;
 using IXRIRIO.FLoad2BaseLib;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4GUIBaseFramework;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CommonWPFControls;
 using IXRIRIO.PureBaseTools;

@@ -49,6 +49,8 @@ namespace IXRIRIO.TrovisView4Logic
         private int m_nLastVirtualId;
         // the runs of beginConnectToDevice that have not been closed yet
         private readonly HashSet<Guid> m_connectionSessions = new HashSet<Guid>();
+        // nested suspendEventSystem calls that have not been resumed yet
+        private int m_nEventSystemSuspended;
 
         public CTV4ApplicationControlManager(CTV4BaseDatabase a_database, ITrovisView4LogicProvider a_logicProvider)
         {
@@ -197,14 +199,6 @@ namespace IXRIRIO.TrovisView4Logic
         /// Runs work on the GUI thread; set by the main window.
         /// </summary>
         public IInvokeObject invokeObject { get; set; }
-
-        /// <summary>
-        /// A setting of the loaded communication library; "" when it has none of that name.
-        /// </summary>
-        public string getCommunicationParamameter(string a_strName)
-        {
-            return communicationManager.communicationInterface?.getCommunicationParameter(a_strName) ?? "";
-        }
 
         public VersionConversionMode versionConversionMode { get; set; }
 
@@ -537,7 +531,7 @@ namespace IXRIRIO.TrovisView4Logic
                 if (parameter == null || treeNode.isItemLocked) {
                     continue;
                 }
-                CSimpleEditActionResult result = operatingMode.run(TTV4Action.Edit, () => parameter.edit(treeNode, new List<IDelayedOperation>()));
+                CSimpleEditActionResult result = operatingMode.run(isOnlineMode ? TTV4Action.Edit | TTV4Action.eEditOnline : TTV4Action.Edit, () => parameter.edit(treeNode, new List<IDelayedOperation>()));
                 if (result.success) {
                     parameter.parameterSource = TParameterDataSource.userAction;
                     edited.Add(parameter);
@@ -595,6 +589,9 @@ namespace IXRIRIO.TrovisView4Logic
             bool bAllChanged, bRebuildByDatabaseChange, bParametersChanged, bOnlineModeChanged, bDeviceConnectionChanged;
             COnlineProblemEventArgs.OnlineModeProblemType? onlineProblem;
             lock (m_pendingLock) {
+                if (m_nEventSystemSuspended > 0) {
+                    return;
+                }
                 bAllChanged = m_bAllChangedPending;
                 bRebuildByDatabaseChange = m_bRebuildByDatabaseChange;
                 bParametersChanged = m_bParametersChangedPending;
@@ -626,6 +623,27 @@ namespace IXRIRIO.TrovisView4Logic
             else {
                 rebuildNothingEvent?.Invoke(this, EventArgs.Empty);
             }
+        }
+
+        /// <summary>
+        /// Holds the events back; the changes are still collected.
+        /// </summary>
+        public void suspendEventSystem()
+        {
+            lock (m_pendingLock) {
+                m_nEventSystemSuspended++;
+            }
+        }
+
+        /// <summary>
+        /// Ends a suspendEventSystem; after the last one the collected events are raised.
+        /// </summary>
+        public void resumeEventSystem()
+        {
+            lock (m_pendingLock) {
+                m_nEventSystemSuspended = Math.Max(0, m_nEventSystemSuspended - 1);
+            }
+            fireEvents();
         }
 
         /// <summary>
@@ -978,6 +996,12 @@ namespace IXRIRIO.TrovisView4Logic
         public void setModified()
         {
             m_bModified = true;
+        }
+
+        bool IApplicationRemoteControl.convertVersion(int a_nVersionNr, out bool a_bDataLossWarning, out bool a_bValuesChanged, out bool a_bHasVariableSettings)
+        {
+            convertVersion(a_nVersionNr, out a_bDataLossWarning, out a_bValuesChanged, out a_bHasVariableSettings);
+            return database.versionTable.currentVersionNr == a_nVersionNr;
         }
 
         public void clearModified()
@@ -1429,7 +1453,8 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Runs a complete device read or write between the module's global hooks (GlobalPreRead and
-        /// GlobalPostRead, GlobalPreWrite and GlobalPostWrite); a pre hook that fails cancels it.
+        /// GlobalPostRead, GlobalPreWrite and GlobalPostWrite); a pre hook that fails cancels it. The
+        /// post hook of a read or write the user cancelled runs with the action marked ePause.
         /// </summary>
         private AsyncCommResult withGlobalHooks(string a_strAction, Func<AsyncCommResult> a_work)
         {
@@ -1438,8 +1463,31 @@ namespace IXRIRIO.TrovisView4Logic
                 return AsyncCommResult.UserAbort;
             }
             AsyncCommResult result = a_work();
-            database.callGlobalHook("GlobalPost" + a_strAction, delayedOperations);
+            TTV4Action action = result == AsyncCommResult.UserAbort ? operatingMode.getAction() | TTV4Action.ePause : operatingMode.getAction();
+            operatingMode.run(action, () => database.callGlobalHook("GlobalPost" + a_strAction, delayedOperations));
             return result;
+        }
+
+        /// <summary>
+        /// A communication setting of the current protocol (a column of its row in the module's
+        /// table "_Protocols"); null when the protocol has none.
+        /// </summary>
+        public string getCommunicationParamameter(string a_strName)
+        {
+            return database.currentMainTable.currentSdcProtocolTable.getCommunicationParameterValue(a_strName);
+        }
+
+        public string[] getCommunicationParameterNames()
+        {
+            return ((CBaseSdcTable)database.currentMainTable.currentSdcProtocolTable).communicationParameters.Keys.ToArray();
+        }
+
+        /// <summary>
+        /// Hands changed communication parameters to the current protocol's library.
+        /// </summary>
+        public void setCommunicationParams(SortedList<string, string> a_parameters)
+        {
+            communicationManager.communicationInterface?.setCommunicationParameters(a_parameters);
         }
 
         public void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag)

@@ -11,6 +11,7 @@ namespace IXRIRIO.BaseInterfacesAndTypes
         ERROR_EXCEPTION,
         ERROR_BUSY,
         ERROR_UNKNOWN,
+        ERROR_WRITE_PROTECTED,
         CANCELED_BY_USER
     }
 }

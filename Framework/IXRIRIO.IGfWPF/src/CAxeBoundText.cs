@@ -1,26 +1,23 @@
+using System;
 using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
-using IXRIRIO.IGfAllBase;
 
 namespace IXRIRIO.IGfWPF
 {
     /// <summary>
-    /// A text at a point in axis values: above the point (anchorBottom) or below it, turned by
-    /// rotationAngle degrees; with avoidClipping it is moved inside the graph area.
+    /// A text placed at a point in axis values: above the point (anchorBottom) or below it, turned
+    /// by rotationAngle degrees about the point; with avoidClipping it is moved inside the graph
+    /// area. The tool tip shows where the text is.
     /// </summary>
-    public class CAxeBoundText : CAxeBoundGraphPanelContent
+    public partial class CAxeBoundText : CAxeBoundGraphPanelContent
     {
         private string m_strText = "";
         private Point m_point;
-
-        public Brush foreground { get; set; } = Brushes.Black;
-        public FontFamily fontFamily { get; set; } = new FontFamily("Segoe UI");
-        public double fontSize { get; set; } = 11.0;
-        public FontStyle fontStyle { get; set; } = FontStyles.Normal;
-        public bool anchorBottom { get; set; }
-        public double rotationAngle { get; set; }
-        public bool avoidClipping { get; set; }
+        private bool m_bAnchorBottom;
+        private double m_fRotationAngle;
+        private bool m_bAvoidClipping;
+        private Rect m_textBounds = Rect.Empty;
 
         public string text
         {
@@ -34,37 +31,54 @@ namespace IXRIRIO.IGfWPF
             set { m_point = value; InvalidateVisual(); }
         }
 
-        /// <summary>The text, its place and tool tip as data; setting it takes them over.</summary>
-        public CAxeBoundTextData axeBoundTextData
+        public bool anchorBottom
         {
-            set
-            {
-                m_strText = value.text ?? "";
-                m_point = new Point(value.point.x, value.point.y);
-                anchorBottom = value.anchorBottom;
-                rotationAngle = value.rotationAngle;
-                avoidClipping = value.avoidClipping;
-                ToolTip = string.IsNullOrEmpty(value.toolTip) ? null : value.toolTip;
-                InvalidateVisual();
-            }
+            get { return m_bAnchorBottom; }
+            set { m_bAnchorBottom = value; InvalidateVisual(); }
+        }
+
+        public double rotationAngle
+        {
+            get { return m_fRotationAngle; }
+            set { m_fRotationAngle = value; InvalidateVisual(); }
+        }
+
+        public bool avoidClipping
+        {
+            get { return m_bAvoidClipping; }
+            set { m_bAvoidClipping = value; InvalidateVisual(); }
+        }
+
+        protected override HitTestResult HitTestCore(PointHitTestParameters a_hitTestParameters)
+        {
+            return m_textBounds.Contains(a_hitTestParameters.HitPoint) ? new PointHitTestResult(this, a_hitTestParameters.HitPoint) : null;
         }
 
         protected override void OnRender(DrawingContext a_drawingContext)
         {
+            m_textBounds = Rect.Empty;
             if (!canDraw || m_strText.Length == 0)
             {
                 return;
             }
-            FormattedText formattedText = new FormattedText(m_strText, CultureInfo.CurrentCulture, FlowDirection.LeftToRight, new Typeface(fontFamily, fontStyle, FontWeights.Normal, FontStretches.Normal), fontSize, foreground, 1.0);
-            Point screenPoint = toScreen(m_point.X, m_point.Y);
-            double fTop = anchorBottom ? -formattedText.Height : 0.0;
-            if (avoidClipping)
+            FormattedText formattedText = new FormattedText(m_strText, CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
+                new Typeface(fontFamily, fontStyle, FontWeights.Normal, FontStretches.Normal), fontSize, foreground, VisualTreeHelper.GetDpi(this).PixelsPerDip);
+            Point anchor = toScreen(m_point.X, m_point.Y);
+            // the text's own box before it is turned: left end at the point, above or below it
+            Rect box = new Rect(anchor.X, m_bAnchorBottom ? anchor.Y - formattedText.Height : anchor.Y, formattedText.Width, formattedText.Height);
+            RotateTransform rotation = new RotateTransform(m_fRotationAngle, anchor.X, anchor.Y);
+            Rect turned = rotation.TransformBounds(box);
+            Vector shift = new Vector();
+            if (m_bAvoidClipping)
             {
-                screenPoint.X = System.Math.Min(System.Math.Max(screenPoint.X, 0.0), System.Math.Max(0.0, ActualWidth - formattedText.Width));
-                screenPoint.Y = System.Math.Min(System.Math.Max(screenPoint.Y, -fTop), System.Math.Max(-fTop, ActualHeight - formattedText.Height - fTop));
+                shift.X = turned.Left < 0.0 ? -turned.Left : Math.Min(0.0, ActualWidth - turned.Right);
+                shift.Y = turned.Top < 0.0 ? -turned.Top : Math.Min(0.0, ActualHeight - turned.Bottom);
             }
-            a_drawingContext.PushTransform(new RotateTransform(rotationAngle, screenPoint.X, screenPoint.Y));
-            a_drawingContext.DrawText(formattedText, new Point(screenPoint.X, screenPoint.Y + fTop));
+            m_textBounds = Rect.Offset(turned, shift);
+            a_drawingContext.PushTransform(new TranslateTransform(shift.X, shift.Y));
+            a_drawingContext.PushTransform(rotation);
+            a_drawingContext.DrawText(formattedText, box.TopLeft);
+            a_drawingContext.Pop();
             a_drawingContext.Pop();
         }
     }

@@ -9,9 +9,6 @@ namespace IXRIRIO.IGfWPF
     public partial class CIGfWPF
     {
         private TextBlock m_commentBlock;
-        private GridSplitter m_legendSplitter;
-        private int m_nGraphAspectRatio;
-        private bool m_bIsIsotrope;
 
         /// <summary>A text shown at the right of the title (a remark on the data).</summary>
         public string comment
@@ -26,60 +23,6 @@ namespace IXRIRIO.IGfWPF
                 }
                 m_commentBlock.Text = value;
             }
-        }
-
-        public bool isLegendAreaVisible
-        {
-            get { return legendAreaStackPanel.Visibility == Visibility.Visible; }
-            set { legendAreaStackPanel.Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
-        }
-
-        /// <summary>Lets the user drag the border of the legend area.</summary>
-        public bool isLegendAreaResizeable
-        {
-            get { return m_legendSplitter != null && m_legendSplitter.Visibility == Visibility.Visible; }
-            set
-            {
-                if (m_legendSplitter == null)
-                {
-                    m_legendSplitter = new GridSplitter() { Width = 4, HorizontalAlignment = HorizontalAlignment.Left, ResizeBehavior = GridResizeBehavior.PreviousAndCurrent };
-                    place(m_legendSplitter, 2, 3, 1);
-                }
-                m_legendSplitter.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
-            }
-        }
-
-        /// <summary>Width to height of the graph area when isIsotrope; 0 for none.</summary>
-        public int graphAspectRatio
-        {
-            get { return m_nGraphAspectRatio; }
-            set { m_nGraphAspectRatio = value; keepAspectRatio(); }
-        }
-
-        /// <summary>When true the graph area keeps graphAspectRatio (a unit has the same length on both axes).</summary>
-        public bool isIsotrope
-        {
-            get { return m_bIsIsotrope; }
-            set
-            {
-                m_bIsIsotrope = value;
-                m_graphArea.SizeChanged -= graphArea_SizeChanged;
-                if (value)
-                {
-                    m_graphArea.SizeChanged += graphArea_SizeChanged;
-                }
-                keepAspectRatio();
-            }
-        }
-
-        private void graphArea_SizeChanged(object sender, SizeChangedEventArgs e)
-        {
-            keepAspectRatio();
-        }
-
-        private void keepAspectRatio()
-        {
-            m_graphArea.Height = m_bIsIsotrope && m_nGraphAspectRatio > 0 && m_graphArea.ActualWidth > 0 ? m_graphArea.ActualWidth / m_nGraphAspectRatio : double.NaN;
         }
 
         /// <summary>

@@ -6,8 +6,21 @@ namespace IXRIRIO.IGfWPF
     /// <summary>
     /// A horizontal scale below the graph area, its name and unit at the right end.
     /// </summary>
-    public partial class CXAxe : CAxe
+    public class CXAxe : CAxe
     {
+        private const double ARROW_SIZE = 4.0;
+
+        private bool m_bIsArrowVisible;
+
+        /// <summary>
+        /// An arrow at the right end of the scale line.
+        /// </summary>
+        public bool isArrowVisible
+        {
+            get { return m_bIsArrowVisible; }
+            set { m_bIsArrowVisible = value; InvalidateVisual(); }
+        }
+
         protected override Size MeasureOverride(Size a_availableSize)
         {
             return new Size(0.0, MARK_LENGTH + 2.0 * createText("0").Height + 4.0);
@@ -18,9 +31,8 @@ namespace IXRIRIO.IGfWPF
             Pen pen = new Pen(Foreground, 1.0);
             double fWidth = ActualWidth;
             a_drawingContext.DrawLine(pen, new Point(0.0, 0.0), new Point(fWidth, 0.0));
-            if (isArrowVisible)
+            if (m_bIsArrowVisible)
             {
-                a_drawingContext.DrawLine(pen, new Point(fWidth, 0.0), new Point(fWidth - ARROW_SIZE * 2.0, -ARROW_SIZE));
                 a_drawingContext.DrawLine(pen, new Point(fWidth, 0.0), new Point(fWidth - ARROW_SIZE * 2.0, ARROW_SIZE));
             }
             if (currentRange > 0.0)

@@ -15,8 +15,8 @@ namespace IXRIRIO.TV4Interfaces
         IInvokeObject invokeObject { get; }
 
         /// <summary>
-        /// A setting of the loaded communication library (see ISdcBaseGUI.getCommunicationParameter);
-        /// "" when the library has none of that name or none is loaded.
+        /// A communication setting of the current protocol (a column of its row in the module's
+        /// table "_Protocols"); null when the protocol has none.
         /// </summary>
         string getCommunicationParamameter(string a_strName);
 

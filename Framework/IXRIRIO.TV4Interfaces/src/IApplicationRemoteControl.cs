@@ -12,7 +12,7 @@ namespace IXRIRIO.TV4Interfaces
     /// </summary>
     public interface IApplicationRemoteControl : IApplicationControlManagerBase
     {
-        string fileName { get; }
+        string fileName { get; set; }
         CTV4VersionInfo getVersionInfo();
 
         /// <summary>
@@ -187,8 +187,39 @@ namespace IXRIRIO.TV4Interfaces
         /// Opens the device connection for a run of reads and writes (one id for the run); it stays
         /// open until the last run is closed by beginDisconnectFromDevice.
         /// </summary>
-        void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, bool a_bShowErrorMessages, object a_tag);
-        void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, object a_tag);
+        void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, bool a_bShowErrorMessages = true, object a_tag = null);
+        void beginDisconnectFromDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress = true, object a_tag = null);
+
+        void beginWriteCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null, bool a_bOnlyVisible = true);
+        void beginShowConnectionDialog(asyncCommunicationDelegate a_callback, object a_tag = null);
+
+        /// <summary>
+        /// The communication settings of the current protocol: a value by name (null when the
+        /// protocol has none) and the names; setCommunicationParams hands changed values to the
+        /// protocol's communication library.
+        /// </summary>
+        string getCommunicationParamameter(string a_strName);
+        string[] getCommunicationParameterNames();
+        void setCommunicationParams(SortedList<string, string> a_parameters);
+
+        /// <summary>
+        /// Holds the program's events back until the matching resumeEventSystem; the changes
+        /// collected meanwhile are raised then.
+        /// </summary>
+        void suspendEventSystem();
+        void resumeEventSystem();
+
+        /// <summary>The user's answer whether to go on with unsaved changes (saving them first).</summary>
+        bool checkSaveRequired();
+
+        /// <summary>Sets all parameters to their defaults.</summary>
+        void loadDefaults();
+
+        /// <summary>
+        /// Converts the values to another version of the module; true when the module is at that
+        /// version afterwards.
+        /// </summary>
+        bool convertVersion(int a_nVersionNr, out bool a_bDataLossWarning, out bool a_bValuesChanged, out bool a_bHasVariableSettings);
 
         /// <summary>
         /// Raised before parameters are read from the device (online mode: readOnlineParametersEvent)
@@ -276,6 +307,24 @@ namespace IXRIRIO.TV4Interfaces
         void exportFileDialog(IBaseDirectoryTreeNode a_directory);
 
         /// <summary>
+        /// True while the device connection is in use (online mode or a running command).
+        /// </summary>
+        bool isDeviceConnectionOpen { get; }
+
+        void goOffline();
+
+        /// <summary>
+        /// Reads all readable parameters of the module from the device.
+        /// </summary>
+        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag = null);
+
+        /// <summary>
+        /// Writes the parameters of the nodes; with a_bCheckRange values out of range are left out,
+        /// with a_bWithBlockingError an error of one parameter makes the write fail.
+        /// </summary>
+        void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null);
+
+        /// <summary>
         /// The tree node under the mouse in the views; null when none.
         /// </summary>
         IBaseTreeNode currentHoverTreeNode { get; }
@@ -309,22 +358,6 @@ namespace IXRIRIO.TV4Interfaces
         /// Marks everything as changed; the views rebuild at the next fireEvents.
         /// </summary>
         void invalidateAll();
-        /// True while the device connection is in use (online mode or a running command).
-        /// </summary>
-        bool isDeviceConnectionOpen { get; }
-
-        void goOffline();
-
-        /// <summary>
-        /// Reads all readable parameters of the module from the device.
-        /// </summary>
-        void beginReadCompleteDevice(asyncCommunicationDelegate a_callback, object a_tag);
-
-        /// <summary>
-        /// Writes the parameters of the nodes; with a_bCheckRange values out of range are left out,
-        /// with a_bWithBlockingError an error of one parameter makes the write fail.
-        /// </summary>
-        void beginWriteTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback, bool a_bCheckRange, bool a_withBlockingError, bool a_useCurrentPassword, object a_tag = null);
 
         /// <summary>
         /// Starts another instance of the program with a new file of the module.
@@ -332,12 +365,14 @@ namespace IXRIRIO.TV4Interfaces
         void newFile(string a_strModuleKey, int a_nVersionNr, string[] a_strAddCommandLineArgs);
 
         /// <summary>
+        /// Writes the values below the directory tree node to the file, which becomes the current file.
+        /// </summary>
+        void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
+
+        /// <summary>
         /// Loads a parameter file that has been read already, running as the action; false when
         /// the user kept unsaved changes by cancelling.
         /// </summary>
         bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action);
-        /// Writes the values below the directory tree node to the file, which becomes the current file.
-        /// </summary>
-        void saveFileAs(string a_strFileName, IBaseTreeNode a_directoryTreeNode);
     }
 }

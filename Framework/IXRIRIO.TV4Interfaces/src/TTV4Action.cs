@@ -29,6 +29,12 @@ namespace IXRIRIO.TV4Interfaces
         LoadFile = 2048,
         ReadMemoryModule = 4096,
         ImportExport = 8192,
-        TTV4_ACTION_WRITE_AS_CONFIGURATION_SET = 16384
+        TTV4_ACTION_WRITE_AS_CONFIGURATION_SET = 16384,
+        /// <summary>Beside Edit: the program is in online mode, the edited value goes to the
+        /// device at once.</summary>
+        eEditOnline = 32768,
+        /// <summary>Beside the action: it was interrupted by the user (the global post hooks of
+        /// a cancelled device read or write).</summary>
+        ePause = 65536
     }
 }

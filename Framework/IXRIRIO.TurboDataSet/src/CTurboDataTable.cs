@@ -160,6 +160,15 @@ namespace IXRIRIO.TurboDataSet
         }
 
         /// <summary>
+        /// Indexes of all rows whose item in the column is the value, in row order.
+        /// </summary>
+        public IList<int> findRowIndexes(string a_strColumn, string a_strValue)
+        {
+            int nColumn = requireColumn(a_strColumn);
+            return Enumerable.Range(0, m_rows.Count).Where(i => m_rows[i][nColumn] == a_strValue).ToList();
+        }
+
+        /// <summary>
         /// Index of the first row whose item in the column (by index) is the value; -1 when none.
         /// </summary>
         public int findRowIndex(int a_nColumn, string a_strValue)
