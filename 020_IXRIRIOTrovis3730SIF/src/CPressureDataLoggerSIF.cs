@@ -8,11 +8,6 @@ using System.Windows.Media;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.Core.Language;
-using IXRIRIO.CoreObjects.Exceptions;
-using IXRIRIO.DateAndTime;
-using IXRIRIO.Events;
-using IXRIRIO.GFBaseFramework;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.IGfWPF;
 using IXRIRIO.PureBaseTools;
@@ -49,12 +44,12 @@ namespace IXRIRIO.Trovis3730_SIF {
     public override void exportToDataSet(CTurboDataSet a_dataSet) {
       CTurboDataTable dataTable = new CTurboDataTable("PRESSURE_DATALOGGER");
       m_ctrlValueTableControl.exportToDatasetTable(dataTable, new CExportOptions {
-        decimalSeparator = TExportDecimalSeparator.dot,
+        decimalSeparator = TExportDecimalSeparator.DOT,
         hasInvisiblePoints = false,
         hasMoreThanOneGraph = true,
         hasTimeXAxe = false,
-        invisiblePoints = TExportInvisiblePoints.notExported,
-        XColumns = TExportXColumns.oneSameForAll
+        invisiblePoints = TExportInvisiblePoints.SKIP,
+        XColumns = TExportXColumns.ONE_X_COLUMN
       });
       a_dataSet.addTable(dataTable);
     }
@@ -271,13 +266,13 @@ namespace IXRIRIO.Trovis3730_SIF {
       CXAxe alternateTimeAxe = new CXAxe();
       alternateTimeAxe.keepScalesSmall = false;
       alternateTimeAxe.axeCore = CTPlusAxeCore.createFromIAxeCore(m_ctrlIGfWPFControl.XAxes[0].axeCore);
-      alternateTimeAxe.axeScrollMode = TAxeScrollMode.none;
+      alternateTimeAxe.axeScrollMode = TAxeScrollMode.DISABLED;
       igfWPFAlternativeControl.XAxes.Add(alternateTimeAxe);
 
       foreach (CYAxe yAxe in m_ctrlIGfWPFControl.YAxes) {
         CYAxe alternateYAxe = new CYAxe();
         alternateYAxe.axeCore = CAxeCore.createFromIAxeCore(yAxe.axeCore);
-        alternateYAxe.axeScrollMode = TAxeScrollMode.none;
+        alternateYAxe.axeScrollMode = TAxeScrollMode.DISABLED;
         alternateYAxe.yAxePlacement = yAxe.yAxePlacement;
         alternateYAxe.keepScalesSmall = false;
 
@@ -462,13 +457,13 @@ namespace IXRIRIO.Trovis3730_SIF {
           a_file.dataSet.addTable(tblPressureDatalogger);
         }
 
-        tblPressureDatalogger.addRow(
+        tblPressureDatalogger.addRow(new string[] {
           (m_graphInfos[0].lineGraph.dataCore.graphPoints[nRowIndex].x + m_fT).ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
           m_graphInfos[0].lineGraph.dataCore.graphPoints[nRowIndex].y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
           m_graphInfos[1].lineGraph.dataCore.graphPoints[nRowIndex].y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
           m_graphInfos[2].lineGraph.dataCore.graphPoints[nRowIndex].y.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture),
           m_graphInfos[3].lineGraph.dataCore.graphPoints[nRowIndex].y.ToString("0.000", System.Globalization.CultureInfo.InvariantCulture)
-        );
+        });
       }
       isModified = false;
     }
@@ -767,7 +762,7 @@ namespace IXRIRIO.Trovis3730_SIF {
         axeCore = new CTPlusAxeCore(),
         axeName = "t",
         axeUnit = "s",
-        axeScrollMode = TAxeScrollMode.automatic
+        axeScrollMode = TAxeScrollMode.EXTENDABLE
       };
       m_ctrlIGfWPFControl.XAxes.Add(timeAxe);
       setXAxeToDefault();
@@ -795,7 +790,7 @@ namespace IXRIRIO.Trovis3730_SIF {
           minimumRange = 0.01,
           axeName = "p out",
           axeUnit = "bar",
-          yAxePlacement = TYAxePlacement.right
+          yAxePlacement = TYAxePlacement.Right
         },
         new CYAxe{
           absoluteMin = -120,
@@ -872,10 +867,10 @@ namespace IXRIRIO.Trovis3730_SIF {
         dataCore = new CLoggingDataCore()
       };
 
-      m_graphInfos[0] = new CWPFGraphInfo(pointLineGraphArray[0]);
-      m_graphInfos[1] = new CWPFGraphInfo(pointLineGraphArray[1]);
-      m_graphInfos[2] = new CWPFGraphInfo(pointLineGraphArray[2]);
-      m_graphInfos[3] = new CWPFGraphInfo(pointLineGraphArray[3]);
+      m_graphInfos[0] = new CWPFGraphInfo(pointLineGraphArray[0], null, null, 0, 0, null, null);
+      m_graphInfos[1] = new CWPFGraphInfo(pointLineGraphArray[1], null, null, 0, 0, null, null);
+      m_graphInfos[2] = new CWPFGraphInfo(pointLineGraphArray[2], null, null, 0, 0, null, null);
+      m_graphInfos[3] = new CWPFGraphInfo(pointLineGraphArray[3], null, null, 0, 0, null, null);
 
       foreach (CPointLineGraph graph in pointLineGraphArray) {
         m_ctrlIGfWPFControl.foregroundMainGraphPanel.Children.Add(graph);

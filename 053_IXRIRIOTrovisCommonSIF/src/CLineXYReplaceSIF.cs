@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 
 using IXRIRIO.IGfWPF;
-using IXRIRIO.TrovisCommonTools3;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.TurboDataSet;
@@ -117,7 +116,7 @@ namespace IXRIRIO.TrovisCommonSIF
             exportOptions.hasInvisiblePoints = false;
             exportOptions.hasMoreThanOneGraph = true;
             exportOptions.hasTimeXAxe = false;
-            exportOptions.invisiblePoints = TExportInvisiblePoints.ALL;
+            exportOptions.invisiblePoints = TExportInvisiblePoints.UNCHANGED_VALUE;
             exportOptions.XColumns = TExportXColumns.SEQUENCE;
 
             m_ctrlValueTableControl.exportToDatasetTable(dataTable, exportOptions);
@@ -312,9 +311,9 @@ namespace IXRIRIO.TrovisCommonSIF
             clientConnection.readGroupAsync(strGroup, rwParameters);
 
             byte percent = 0;
-            RWParameterErrorEnum errorEnum = RWParameterErrorEnum.DATA_NO_ERROR;
+            RWParameterErrorEnum errorEnum = RWParameterErrorEnum.OK;
 
-            while (percent < 100 && errorEnum == RWParameterErrorEnum.DATA_NO_ERROR)
+            while (percent < 100 && errorEnum == RWParameterErrorEnum.OK)
             {
 
                 if (isCommunicationAborted == true)

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using IXRIRIO.StandardTrovisCommonSIF;
-using IXRIRIO.TrovisGraphNumberFormatChanger;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.IGfWPF;
 using System.Resources;
 using IXRIRIO.BaseInterfacesAndTypes;
 using System.Threading;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.TV4Common;
 using System.Globalization;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TroFileManager;
@@ -235,10 +233,10 @@ namespace IXRIRIO.TrovisCommonSIF
 
             Byte progress = 0;
 
-            RWParameterErrorEnum state = RWParameterErrorEnum.NO_ERROR;
+            RWParameterErrorEnum state = RWParameterErrorEnum.OK;
             // Polls once a second until the group reports completion or an error, and checks for
             // cancellation on each pass.
-            while (progress < 100 && state == RWParameterErrorEnum.NO_ERROR)
+            while (progress < 100 && state == RWParameterErrorEnum.OK)
             {
                 if (this.isCommunicationAborted)
                 {

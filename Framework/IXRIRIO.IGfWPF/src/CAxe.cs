@@ -12,7 +12,7 @@ namespace IXRIRIO.IGfWPF
     /// name and unit, in its Foreground. The range properties are those of the axis core. It draws
     /// again whenever the core changes.
     /// </summary>
-    public abstract class CAxe : Control
+    public abstract partial class CAxe : Control
     {
         protected const double MARK_LENGTH = 4.0;
 
@@ -118,6 +118,10 @@ namespace IXRIRIO.IGfWPF
         /// </summary>
         public void zoomAll()
         {
+            if (axeScrollMode == TAxeScrollMode.DISABLED)
+            {
+                return;
+            }
             if (axeScrollMode == TAxeScrollMode.RIGHT_MOST && currentRange < absoluteRange)
             {
                 currentMin = m_axeCore.absoluteMax - currentRange;

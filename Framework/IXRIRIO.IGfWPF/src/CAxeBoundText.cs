@@ -10,7 +10,7 @@ namespace IXRIRIO.IGfWPF
     /// by rotationAngle degrees about the point; with avoidClipping it is moved inside the graph
     /// area. The tool tip shows where the text is.
     /// </summary>
-    public class CAxeBoundText : CAxeBoundGraphPanelContent
+    public partial class CAxeBoundText : CAxeBoundGraphPanelContent
     {
         private string m_strText = "";
         private Point m_point;
@@ -62,7 +62,7 @@ namespace IXRIRIO.IGfWPF
                 return;
             }
             FormattedText formattedText = new FormattedText(m_strText, CultureInfo.CurrentCulture, FlowDirection.LeftToRight,
-                new Typeface("Segoe UI"), 12.0, Brushes.Black, VisualTreeHelper.GetDpi(this).PixelsPerDip);
+                new Typeface(fontFamily, fontStyle, FontWeights.Normal, FontStretches.Normal), fontSize, foreground, VisualTreeHelper.GetDpi(this).PixelsPerDip);
             Point anchor = toScreen(m_point.X, m_point.Y);
             // the text's own box before it is turned: left end at the point, above or below it
             Rect box = new Rect(anchor.X, m_bAnchorBottom ? anchor.Y - formattedText.Height : anchor.Y, formattedText.Width, formattedText.Height);
