@@ -211,6 +211,8 @@ namespace IXRIRIO.View4 {
       CProgramm.applicationControlManager.doDragNDropCallback = doDragNDrop;
       CProgramm.applicationControlManager.flashGUIElementsEvent += applicationControlManager_flashGUIElementsEvent;
       CProgramm.applicationControlManager.getGUIElementRectCallback = getGUIElementRect;
+      CProgramm.applicationControlManager.getTreeNodeRectCallback = getTreeNodeRect;
+      CProgramm.applicationControlManager.focusTreeNodeCallback = focusTreeNode;
 
       initAddOns();
       updateDatabaseMenuAndToolbarEntries();
@@ -1077,7 +1079,7 @@ namespace IXRIRIO.View4 {
       // Only names with the window's prefix refer to elements of this window. Others are ignored.
       foreach (string guiElementName in m_strFlashedGUIElements) {
         if (guiElementName.StartsWith("IXRIRIO.View4.CMainWindow.", StringComparison.Ordinal)) {
-          string locGUIElementName = guiElementName.Substring(25);
+          string locGUIElementName = guiElementName.Substring(26);
           UIElement actElement = CVisualExtention.getVisualChildByName(this, locGUIElementName) as UIElement;
           if (actElement != null && m_flashAdornerDict.ContainsKey(actElement)) {
             AdornerLayer.GetAdornerLayer(actElement).Remove(m_flashAdornerDict[actElement]);
@@ -1092,7 +1094,7 @@ namespace IXRIRIO.View4 {
     private void flashGUIElements(IList<string> a_strGUIElementNames) {
       foreach (string guiElementName in a_strGUIElementNames) {
         if (guiElementName.StartsWith("IXRIRIO.View4.CMainWindow.", StringComparison.Ordinal)) {
-          string locGUIElementName = guiElementName.Substring(25);
+          string locGUIElementName = guiElementName.Substring(26);
           UIElement actElement = CVisualExtention.getVisualChildByName(this, locGUIElementName) as UIElement;
           if (actElement != null) {
             AdornerLayer myAdornerLayer = AdornerLayer.GetAdornerLayer(actElement);
@@ -1176,9 +1178,48 @@ namespace IXRIRIO.View4 {
       if (!a_strGUIElementName.StartsWith("IXRIRIO.View4.CMainWindow.", StringComparison.Ordinal)) {
         return null;
       }
-      string locGUIElementName = a_strGUIElementName.Substring(25);
+      string locGUIElementName = a_strGUIElementName.Substring(26);
       UIElement actElement = CVisualExtention.getVisualChildByName(this, locGUIElementName) as UIElement;
       return new Rect(actElement.PointToScreen(new Point(0, 0)), actElement.RenderSize);
+    }
+
+    // The element that shows a tree node in this window: its row in the parameter list, else its
+    // item in a docked tree view (whose Tag is the node); null when it is not shown.
+    private FrameworkElement getTreeNodeElement(IBaseTreeNode a_treeNode) {
+      foreach (CListViewEntry entry in m_ctrlParameterListView.Items) {
+        if (entry.treeNode == a_treeNode) {
+          return m_ctrlParameterListView.ItemContainerGenerator.ContainerFromItem(entry) as FrameworkElement;
+        }
+      }
+      return findTreeViewItem(this, a_treeNode);
+    }
+
+    private static TreeViewItem findTreeViewItem(DependencyObject a_parent, IBaseTreeNode a_treeNode) {
+      for (int i = 0; i < VisualTreeHelper.GetChildrenCount(a_parent); i++) {
+        DependencyObject child = VisualTreeHelper.GetChild(a_parent, i);
+        TreeViewItem found = child is TreeViewItem item && item.Tag == a_treeNode ? item : findTreeViewItem(child, a_treeNode);
+        if (found != null) {
+          return found;
+        }
+      }
+      return null;
+    }
+
+    private object getTreeNodeRect(IBaseTreeNode a_treeNode) {
+      FrameworkElement element = getTreeNodeElement(a_treeNode);
+      return element != null && element.IsVisible ? new Rect(element.PointToScreen(new Point(0, 0)), element.RenderSize) : (object)null;
+    }
+
+    // Opens the node's directory, selects its row in the parameter list and gives it the focus.
+    private void focusTreeNode(IBaseTreeNode a_treeNode) {
+      CProgramm.applicationControlManager.ensureVisibilityOfTreeNode(a_treeNode);
+      foreach (CListViewEntry entry in m_ctrlParameterListView.Items) {
+        if (entry.treeNode == a_treeNode) {
+          m_ctrlParameterListView.SelectedItem = entry;
+          m_ctrlParameterListView.ScrollIntoView(entry);
+        }
+      }
+      getTreeNodeElement(a_treeNode)?.Focus();
     }
 
     private void printFrameworkElement(object a_frameworkElement) {
