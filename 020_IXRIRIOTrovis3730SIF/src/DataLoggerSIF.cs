@@ -7,7 +7,6 @@ using System.Globalization;
 using IXRIRIO.IGfAllBase;
 using IXRIRIO.TurboDataSet;
 using IXRIRIO.IGfWPF;
-using IXRIRIO.CoreDatabaseObjects;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.BaseInterfacesAndTypes;
@@ -407,7 +406,7 @@ namespace IXRIRIO.Trovis3730_SIF
                 hasMoreThanOneGraph = true,
                 hasTimeXAxe = false,
                 invisiblePoints = TExportInvisiblePoints.SKIP,
-                XColumns = TExportXColumns.SINGLE
+                XColumns = TExportXColumns.ONE_X_COLUMN
             } );
             a_dataSet.addTable( exportTable );
         }
@@ -480,7 +479,7 @@ namespace IXRIRIO.Trovis3730_SIF
                 }
                 x -= m_fT;
                 bOk &= double.TryParse( a_file.parameterData.getByTroItem( ( m_nXGraphParameterID + i ).ToString() ).Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double w );
-                bOk &= CMathHelper.tryParseDouble( a_file.parameterData.getByTroItem( ( m_nWGraphParameterID + i ).ToString() ).Value, ref x_ );
+                bOk &= CMathHelper.tryParseDouble( a_file.parameterData.getByTroItem( ( m_nWGraphParameterID + i ).ToString() ).Value, out x_ );
                 bOk &= double.TryParse( a_file.parameterData.getByTroItem( ( m_nEGraphParameterID + i ).ToString() ).Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double e );
                 bOk &= double.TryParse( a_file.parameterData.getByTroItem( ( m_nYGraphParameterID + i ).ToString() ).Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double e2 );
 
@@ -991,7 +990,7 @@ namespace IXRIRIO.Trovis3730_SIF
         {
             // A single time axis in seconds, shared by all curves. Code elsewhere always refers to
             // it as XAxes[0].
-            CXAxe xAxe = new CXAxe() { axeName = "t", axeUnit = "s", axeCore = new CTPlusAxeCore(), axeScrollMode = TAxeScrollMode.SCROLLABLE };
+            CXAxe xAxe = new CXAxe() { axeName = "t", axeUnit = "s", axeCore = new CTPlusAxeCore(), axeScrollMode = TAxeScrollMode.EXTENDABLE };
             m_ctrlIGfWPFControl.XAxes.Add( xAxe );
             // Defaultmäßig die x-Achse auf 20s von 0 bis 20 einstellen
             setXAxeToDefault();
@@ -1010,7 +1009,7 @@ namespace IXRIRIO.Trovis3730_SIF
             };
             // The y curve has its own axis on the right, because its range of up to 10000 does not
             // fit the percent axes.
-            yAxes[1] = new CYAxe() { axeName = "y", axeUnit = "1/s", yAxePlacement = TYAxePlacement.RIGHT,
+            yAxes[1] = new CYAxe() { axeName = "y", axeUnit = "1/s", yAxePlacement = TYAxePlacement.Right,
                 absoluteMin = 0.0,
                 absoluteRange = 10000.0,
                 currentMin = 0.0,

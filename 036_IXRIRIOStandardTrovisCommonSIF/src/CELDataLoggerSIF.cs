@@ -26,79 +26,6 @@ namespace IXRIRIO.StandardTrovisCommonSIF
         RuntimeTriggered = 6
     }
 
-    public interface IDataLoggerSIF_DataCore
-    {
-        ///csmethods <summary>
-        ///csmethods The Title of the corresponding SIF-Instance
-        ///csmethods </summary>
-        string title { get; }
-
-        ///csmethods <summary>
-        ///csmethods Returns true if the sif is started up and contains data to display.
-        ///csmethods </summary>
-        bool isSifStartupComplete { get; }
-
-        ///csmethods <summary>
-        ///csmethods # returns current titleAddition of the sif
-        ///csmethods </summary>
-        string comment { get; }
-
-        ///csmethods <summary>
-        ///csmethods Returns the maximum number of samples for all parameters
-        ///csmethods </summary>
-        int capacity { get; }
-
-        ///csmethods <summary>
-        ///csmethods Returns the sampling rate in miliseconds
-        ///csmethods </summary>
-        int sampleRate { get; }
-
-        ///csmethods <summary>
-        ///csmethods Returns the pre-trigger time in miliseconds
-        ///csmethods </summary>
-        int preTriggerTime { get; }
-
-        ///csmethods <summary>
-        ///csmethods Returns the number of parameters, the sif currently tracks
-        ///csmethods </summary>
-        int parameterCount { get; }
-
-        ///csmethods <summary>
-        ///csmethods Return the maximum duration of the datalogger in seconds 
-        ///csmethods </summary>
-        int maxTime { get; }
-
-        ///csmethods <summary>
-        ///csmethods the parameters that are measured
-        ///csmethods </summary>
-        IList<IBaseParameter> parameters { get; }
-
-        ///csmethods <summary>
-        ///csmethods a dictionary containing all groupings from parameter id to group
-        ///csmethods </summary>
-        Dictionary<int, int> parameterGroupsDict { get; }
-
-        ///csmethods <summary>
-        ///csmethods a dictionary containing all data cores used by the sif
-        ///csmethods </summary>
-        Dictionary<int, IDataCore> dataCoreDict { get; }
-
-        ///csmethods <summary>
-        ///csmethods the y axes for each parameter group
-        ///csmethods </summary>
-        SortedList<int, CPureAxeCore> groupYAxeList { get; }
-
-        ///csmethods <summary>
-        ///csmethods combo value lists for current parameter configuration
-        ///csmethods </summary>
-        Dictionary<int, string[]> comboValues { get; }
-
-        ///csmethods <summary>
-        ///csmethods the current state of the datalogger
-        ///csmethods </summary>
-        DataLoggerState dataLoggerState { get; }
-    }
-
     public class CCELDataLoggerSIF : CBaseSIFDataCore, IParentSifForOnlineThread, IDataLoggerSIF_DataCore
     {
         #region IDataLoggerSIF_DataCore Member
@@ -196,7 +123,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                     hasMoreThanOneGraph = true,
                     hasTimeXAxe = false,
                     invisiblePoints = TExportInvisiblePoints.UNCHANGED_VALUE,
-                    XColumns = TExportXColumns.ONE_XCOLUMN_EACH_THREE_COLUMNS
+                    XColumns = TExportXColumns.ONE_X_COLUMN
                 };
 
             CExporter exporter = new CExporter();
@@ -313,12 +240,12 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         // processed units by way of text.
                         if (valueParam.minValue > -1e30)
                         {
-                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(valueParam.minValue.ToString("r")), ref fMin);
+                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(valueParam.minValue.ToString("r")).Value, out fMin);
                         }
                         double fMax = 100;
                         if (valueParam.maxValue < 1e30)
                         {
-                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(valueParam.maxValue.ToString("r")), ref fMax);
+                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(valueParam.maxValue.ToString("r")).Value, out fMax);
                         }
                         double fDefaultMin = valueParam.defaultRangeMin;
                         if (double.IsNaN(fDefaultMin))
@@ -327,7 +254,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         }
                         else
                         {
-                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(fDefaultMin.ToString("r")), ref fDefaultMin);
+                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(fDefaultMin.ToString("r")).Value, out fDefaultMin);
                         }
                         
                         double fDefaultMax = valueParam.defaultRangeMax;
@@ -337,7 +264,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         }
                         else
                         {
-                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(fDefaultMax.ToString("r")), ref fDefaultMax);
+                            CMathHelper.tryParseDouble(valueParam.getProcessedFromRaw(fDefaultMax.ToString("r")).Value, out fDefaultMax);
                         }
 
                         // Further value parameters in the same group can only widen the axis range
@@ -928,7 +855,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             foreach (var param in parameters)
             {
                 var groupId = parameterGroupsDict[param.id];
-                dataCoreDict.Add(param.id, new CSimpleDataCore());
+                dataCoreDict.Add(param.id, new CLoggingDataCore());
             }
         }
 
@@ -1047,7 +974,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         }
                         var param = parameterTable[m_nParameterArrayStartIndex + i];
                         param.intValue = value;
-                        param.parameterSource = TParameterDataSource.ONLINE;
+                        param.parameterSource = TParameterDataSource.device;
                     }
                 }
             };
@@ -1106,7 +1033,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
                     if (param is IBaseValueParameter)
                     {
-                        bIsShown = CMathHelper.tryParseDouble(strValue, ref yVal);
+                        bIsShown = CMathHelper.tryParseDouble(strValue, out yVal);
                     }
                     else if (param is IBaseComboParameter)
                     {

@@ -1,20 +1,8 @@
 namespace IXRIRIO.StandardTrovisCommonSIF
 {
-    using IXRIRIO.AlgorithmsWrappers;
     using IXRIRIO.CoreObjects;
 	using IXRIRIO.IGfAllBase;
 	using System.Collections.Generic;
-
-    /// <summary>
-    /// Backed by int, so the numeric order Off, WaitingForTrigger, Logging must be kept if values
-    /// are stored or compared.
-    /// </summary>
-    public enum DataLoggerState : int
-    {
-        Off,
-        WaitingForTrigger,
-        Logging
-    };
 
     public interface IDataLoggerSIF_DataCore
     {

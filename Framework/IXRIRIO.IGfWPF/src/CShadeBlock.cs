@@ -9,7 +9,7 @@ namespace IXRIRIO.IGfWPF
     /// startColor to endColor in the direction colorAngle (degrees: 0 left to right, 90 bottom to
     /// top); as a line (isLine) the straight line from startPoint to endPoint in startColor.
     /// </summary>
-    public class CShadeBlock : CAxeBoundGraphPanelContent
+    public partial class CShadeBlock : CAxeBoundGraphPanelContent
     {
         private Point m_startPoint;
         private Point m_endPoint;
