@@ -2,13 +2,11 @@ extern alias Trovis5573;
 
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using TrovisDllGemeinsameKlassen;
 using _55xx;
@@ -23,32 +21,11 @@ namespace IXRIRIO.Tests
     /// over the SPP table of the KT protocol (KTSPP5573.xml), the plant change through the
     /// firmware library stand-in, and the shadow plant its plant code shows.
     /// </summary>
-    public class Trovis5573Tests
+    public class Trovis5573Tests : C5573ModuleTests
     {
-        private static readonly string s_strModuleDirectory = Path.Combine(AppContext.BaseDirectory, "Modules", "Controller", "Trovis5573");
-
-        private readonly CTV4BaseDatabase m_database = new CTV4BaseDatabase("Controller\\Trovis5573");
-
-        private readonly COperatingMode m_operatingMode;
-
-        public Trovis5573Tests()
+        public Trovis5573Tests() : base("Trovis5573")
         {
-            m_database.language = "eng";
-            m_database.loadDatabase(Path.Combine(s_strModuleDirectory, "Trovis5573.xml"));
-            m_database.setAdditionalValue("ModuleDirectory", m_database.moduleDirectory);
-            m_operatingMode = new COperatingMode(m_database);
-            m_database.setAdditionalValue("OperatingMode", m_operatingMode);
-            CConfiguration_200.m_dbSPPTabelle = CommonFunctions.SPPDictionaryErzeugen(s_strModuleDirectory, "5573", "200");
-        }
-
-        private CBaseParameter p(int a_nId)
-        {
-            return m_database.getParameter(a_nId);
-        }
-
-        private List<ITreeItem> tree()
-        {
-            return m_database.currentParameterTable.parameters.Values.Cast<ITreeItem>().ToList();
+            CConfiguration_200.m_dbSPPTabelle = CommonFunctions.SPPDictionaryErzeugen(m_strModuleDirectory, "5573", "200");
         }
 
         private void setDeviceValues()

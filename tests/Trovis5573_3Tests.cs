@@ -2,12 +2,9 @@ extern alias Trovis5573_3;
 
 using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Linq;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using _55xx;
 using Xunit;
@@ -21,32 +18,11 @@ namespace IXRIRIO.Tests
     /// number of the 5578 family) and the plant change through the firmware library stand-in,
     /// over its SPP table (KTSPP5573_3.xml).
     /// </summary>
-    public class Trovis5573_3Tests
+    public class Trovis5573_3Tests : C5573ModuleTests
     {
-        private static readonly string s_strModuleDirectory = Path.Combine(AppContext.BaseDirectory, "Modules", "Controller", "Trovis5573_3");
-
-        private readonly CTV4BaseDatabase m_database = new CTV4BaseDatabase("Controller\\Trovis5573_3");
-
-        private readonly COperatingMode m_operatingMode;
-
-        public Trovis5573_3Tests()
+        public Trovis5573_3Tests() : base("Trovis5573_3")
         {
-            m_database.language = "eng";
-            m_database.loadDatabase(Path.Combine(s_strModuleDirectory, "Trovis5573_3.xml"));
-            m_database.setAdditionalValue("ModuleDirectory", m_database.moduleDirectory);
-            m_operatingMode = new COperatingMode(m_database);
-            m_database.setAdditionalValue("OperatingMode", m_operatingMode);
             m_database.loadDefaults();
-        }
-
-        private CBaseParameter p(int a_nId)
-        {
-            return m_database.getParameter(a_nId);
-        }
-
-        private List<ITreeItem> tree()
-        {
-            return m_database.currentParameterTable.parameters.Values.Cast<ITreeItem>().ToList();
         }
 
         [Fact]
