@@ -24,6 +24,7 @@ namespace IXRIRIO.Tests
         private const int DATA_LOGGER_DIRECTORY = 200;
         private const int HISTOGRAM_DIRECTORY = 300;
         private const int EVENT_LOG_DIRECTORY = 400;
+        private const int STEP_TEST_REPORT_DIRECTORY = 500;
 
         /// <summary>
         /// Runs the delegates where they are asked for: the tests have no GUI thread.
@@ -71,6 +72,28 @@ namespace IXRIRIO.Tests
             }
             block.Add(a_nBlockNr);
             return block.ToArray();
+        }
+
+        /// <summary>
+        /// The device answers a read of the data item with the values of the index that was written
+        /// to the index item before (a word, most significant byte first).
+        /// </summary>
+        private void answerByIndex(string a_strIndexItem, string a_strDataItem, Func<int, byte[]> a_values)
+        {
+            byte nIndexRegister = registerOf(a_strIndexItem);
+            byte nData = registerOf(a_strDataItem);
+            m_device.defaultAnswer = a_nRequest => {
+                if (a_nRequest[7] != 0x01 || a_nRequest[8] != nData)
+                {
+                    return answer(a_nRequest);
+                }
+                int nIndex;
+                lock (m_registers)
+                {
+                    nIndex = (m_registers[nIndexRegister][0] << 8) | m_registers[nIndexRegister][1];
+                }
+                return SSPTests.answer(a_nRequest, 1, 0x01, nData, a_values(nIndex));
+            };
         }
 
         [Fact]
@@ -129,23 +152,8 @@ namespace IXRIRIO.Tests
             loadModule("Positioner", "Trovis3730");
             screenModule(HISTOGRAM_DIRECTORY);
             clearDevice();
-            byte nFirst = registerOf("HistogramFirst");
-            byte nData = registerOf("HistogramData");
-            // the device answers the values of the set whose first index was written before:
-            // first index + interval, 32 bit, least significant byte first
-            m_device.defaultAnswer = a_nRequest => {
-                if (a_nRequest[7] != 0x01 || a_nRequest[8] != nData)
-                {
-                    return answer(a_nRequest);
-                }
-                int nFirstIndex;
-                lock (m_registers)
-                {
-                    nFirstIndex = (m_registers[nFirst][0] << 8) | m_registers[nFirst][1];
-                }
-                byte[] nValues = Enumerable.Range(0, 4).SelectMany(k => BitConverter.GetBytes(nFirstIndex + k)).ToArray();
-                return SSPTests.answer(a_nRequest, 1, 0x01, nData, nValues);
-            };
+            // the values of a set: first index + interval, 32 bit, least significant byte first
+            answerByIndex("HistogramFirst", "HistogramData", n => Enumerable.Range(0, 4).SelectMany(k => BitConverter.GetBytes(n + k)).ToArray());
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 
@@ -154,6 +162,36 @@ namespace IXRIRIO.Tests
             Assert.Equal(0x1003, m_database.getParameter(0x11003).intValue);
             Assert.Equal(0x2202, m_database.getParameter(0x12202).intValue);
             Assert.Equal(TParameterDataSource.device, m_database.getParameter(0x12202).parameterSource);
+        }
+
+        [Fact]
+        public void aStepTestReportReadFromTheDeviceFillsItsReportsAndDiagram()
+        {
+            loadModule("Positioner", "Trovis3730");
+            screenModule(STEP_TEST_REPORT_DIRECTORY);
+            clearDevice();
+            // Intel byte order: configuration (stroke time 12 s, ...), the flags of the two reports
+            // (the first valid, protected and a reference), a report (time stamp 3600 s, status 1,
+            // delta p 0, dead time falling 250 ms, ...)
+            m_registers[registerOf("StepTestConfig")] = new byte[] { 12, 0, 30, 0, 25, 0, 5, 0 };
+            m_registers[registerOf("StepTestFlags")] = new byte[] { 0x01 };
+            m_registers[registerOf("StepTestReport")] = new byte[] { 0x10, 0x0E, 0, 0, 1, 0, 0, 0, 250, 0, 0x2C, 0x01 }.Concat(new byte[12]).ToArray();
+            // the diagram's values by the first index written before: its report (0x100), the
+            // parameter its course shows (0x23F0), its sampling rate (0xF000), the course values
+            answerByIndex("StepTestFirst", "StepTestDiagram", n => n == 0x100 ? new byte[] { 0, 0 } : n == 0x23F0 ? BitConverter.GetBytes(113) : n == 0xF000 ? BitConverter.GetBytes(25) : new byte[] { 50, 0 });
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+
+            CReportSif report = Assert.IsAssignableFrom<CReportSif>(screenModule(STEP_TEST_REPORT_DIRECTORY));
+            Assert.Equal(new[] { true, false }, report.reports.Select(r => r.getIsValid()));
+            Assert.Equal(3600, report.getReportData(0).getRawIntValue(0));
+            Assert.Equal(250, report.getReportData(0).getRawIntValue(3));
+            Assert.Equal(300, report.getReportData(0).getRawIntValue(4));
+            CDiagramData diagram = report.getReportData(0).diagram;
+            Assert.Equal(25, diagram.getSamplingRate());
+            Assert.Equal(113, diagram.courses[0].getReferenceParameterID());
+            Assert.Null(report.getReportData(1).diagram);
+            Assert.True(m_applicationControlManager.isModified());
         }
 
         [Fact]

@@ -112,7 +112,7 @@ namespace IXRIRIO.Tests
 
         /// <summary>
         /// A new device: each item of the SSP device database holds zeros (a string or a byte array
-        /// its length).
+        /// its length, a byte array of no given length none).
         /// </summary>
         private void clearDevice()
         {
@@ -120,7 +120,7 @@ namespace IXRIRIO.Tests
             for (int i = 0; i < parameters.rowCount; i++)
             {
                 string strType = parameters.getItem("TYPE", i);
-                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.StartsWith("BYTE ARRAY") ? int.Parse(strType.Substring(11)) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("WORD") ? 2 : 4;
+                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.StartsWith("BYTE ARRAY") ? (strType.Length > 11 ? int.Parse(strType.Substring(11)) : 0) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("WORD") ? 2 : 4;
                 m_registers[registerOf(parameters.getItem("ID", i))] = new byte[nSize];
             }
         }

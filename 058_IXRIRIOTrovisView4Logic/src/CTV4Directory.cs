@@ -37,6 +37,7 @@ namespace IXRIRIO.TrovisView4Logic
                     string strCoreTypeName = SIFClassName.Split(';')[0].Trim();
                     m_sif = CTV4ApplicationControlManager.logicProvider.createSIFDataCore(strCoreTypeName, SIFAssemblyName);
                     m_sif.createGUIRequestedEvent = (a_args, a_sender) => createGUI();
+                    m_sif.WM_UpdateEvent = (a_args, a_sender) => dataChanged();
                     m_sif.create(sifItems, database);
                 }
                 return m_sif;
@@ -49,6 +50,17 @@ namespace IXRIRIO.TrovisView4Logic
         public bool isSifCreated
         {
             get { return m_sif != null; }
+        }
+
+        /// <summary>
+        /// The data core's data changed (WM_UpdateEvent): the program shows the values again at its
+        /// next events and marks the file modified.
+        /// </summary>
+        private void dataChanged()
+        {
+            CTV4ApplicationControlManager manager = database.getAdditionalValue("ApplicationRemoteControl") as CTV4ApplicationControlManager;
+            manager?.setModified();
+            manager?.invalidateAll();
         }
 
         /// <summary>

@@ -30,6 +30,9 @@ namespace IXRIRIO.TV4Interfaces
         /// <summary>Set by the program: the data core asks for its GUI to be created.</summary>
         createGUIRequestedDelegate createGUIRequestedEvent { get; set; }
 
+        /// <summary>Set by the program: the data core tells that its data changed.</summary>
+        WM_UpdateDelegate WM_UpdateEvent { get; set; }
+
         /// <summary>Adds the data of the screen module to a data set (export of the directory).</summary>
         void exportToDataSet(CTurboDataSet a_dataSet);
     }
