@@ -7,6 +7,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
 
+using IXRIRIO.CommonWPFControls;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 
@@ -68,6 +69,8 @@ namespace IXRIRIO.View4
 
             MouseDoubleClick += CTrovisViewListView_MouseDoubleClick;
             SelectionChanged += CTrovisViewListView_SelectionChanged;
+            MouseMove += (sender, e) => CProgramm.applicationControlManager.currentHoverTreeNode = ((e.OriginalSource as DependencyObject)?.getVisualParentByType(typeof(ListViewItem)) as ListViewItem)?.Content is CListViewEntry entry ? entry.treeNode : null;
+            MouseLeave += (sender, e) => CProgramm.applicationControlManager.currentHoverTreeNode = null;
 
             m_refreshTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(REFRESH_INTERVAL_MS), DispatcherPriority.Background, refreshTimer_Tick, Dispatcher);
         }
