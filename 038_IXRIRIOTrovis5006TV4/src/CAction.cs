@@ -34,15 +34,15 @@ public class CAction
     private const string STR_DB_TABLE_GAS = "Gas";
 
     /// <summary>
-    /// Builds MyDocuments\&lt;company&gt;\TROVIS-VIEW\5006\&lt;ModuleName&gt;_data.xml, falling
-    /// back to &lt;ModuleDirectory&gt;\&lt;ModuleName&gt;_data.xml. For a module named "X", the
+    /// Builds MyDocuments\&lt;company&gt;\TROVIS-VIEW\5006\&lt;ModuleKey&gt;_data.xml, falling
+    /// back to &lt;ModuleDirectory&gt;\&lt;ModuleKey&gt;_data.xml. For a module named "X", the
     /// file name is "X_data.xml".
     /// </summary>
     private static string getPathnameDB(IApplicationInfo a_applicationInfo)
     {
         // The same file name is used in both folders, so the module directory copy is found only
         // when nothing with that name exists under MyDocuments.
-        string fileName = a_applicationInfo.getAdditionalValue("ModuleName").ToString() + STR_DB_FILENAME_POSTFIX + STR_DB_FILENAME_EXTENSION;
+        string fileName = a_applicationInfo.getAdditionalValue("ModuleKey").ToString() + STR_DB_FILENAME_POSTFIX + STR_DB_FILENAME_EXTENSION;
         string path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), STR_PATH_APPDATA_COMPANY, STR_PATH_APPDATA_APPLICATION, STR_PATH_APPDATA_MODULE);
         string pathnameData = Path.Combine(path, fileName);
 
