@@ -137,6 +137,37 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void the5006Version300CountsTheHeightBelowTheTank()
+        {
+            CBaseDatabase db = new CBaseDatabase();
+            db.loadDatabase(Path.Combine(s_strModules, "Trovis5006", "Trovis5006.xml"), 300);
+            db.loadDefaults();
+            db.getParameter(1019).intValue = 2;
+            db.getParameter(1065).doubleValue = 0.5; // Hs
+
+            edit(db, 1012, 2);
+
+            Assert.Equal(20.925, d(db, 1015), 3);
+            Assert.Equal(7.5, d(db, 1014), 3); // the tank's height and Hs
+            Assert.Equal(0.5, d(db, 1065), 3);
+        }
+
+        [Fact]
+        public void the5006Version310LimitsATrucksMediaByItsPayload()
+        {
+            CBaseDatabase db = new CBaseDatabase();
+            db.loadDatabase(Path.Combine(s_strModules, "Trovis5006", "Trovis5006.xml"), 310);
+            db.loadDefaults();
+            db.getParameter(2001).intValue = 4; // filling level of a truck
+            db.getParameter(2003).doubleValue = 10000; // vehicle weight (kg)
+
+            edit(db, 2002, 20000); // permissible total weight: 10 t payload
+
+            // argon (1393.957 kg/m³) in the 20.925 m³ tank: 10 t fill 34 %
+            Assert.Equal(34, db.getParameter(2226).intValue);
+        }
+
+        [Fact]
         public void aUserDatabaseKeepsItsTanksAndMedia()
         {
             CUserDatabaseFile file = new CUserDatabaseFile();
