@@ -12,7 +12,7 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
     /// (local) server, the device is reached over the connection string ("COM1", "USB0",
     /// "EMULATOR"); parameters are read and written in named groups.
     /// </summary>
-    public class CSSPClientConnection : IRemoteClientConnection
+    public class CSSPClientConnection : CGroupConnection, IRemoteClientConnection
     {
         public const string PARAMETER_CONNECTION = "Connection";
         public const string PARAMETER_DEVICE_DATABASE = "DeviceDatabase";
@@ -20,7 +20,6 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
         public const string PARAMETER_LAST_ANSWER_SERIAL_NUMBER = "LastAnswerSerialNumber";
 
         private readonly CSSP m_ssp = new CSSP();
-        private readonly Dictionary<string, CSSPGroup> m_groups = new Dictionary<string, CSSPGroup>();
         private string m_strDeviceDatabase;
         private bool m_bDatabaseLoaded;
         private bool m_bServerConnected;
@@ -168,47 +167,6 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
         /// </summary>
         public event RequestPasswordDelegate requestPasswordEvent { add { } remove { } }
 
-        private static bool isName(string a_strName, string a_strParameter)
-        {
-            return String.Equals(a_strName, a_strParameter, StringComparison.OrdinalIgnoreCase);
-        }
-
-        public void clearGroup(string a_strGroupName)
-        {
-            CSSPGroup group;
-            lock (m_groups)
-            {
-                if (!m_groups.TryGetValue(a_strGroupName, out group))
-                {
-                    return;
-                }
-                m_groups.Remove(a_strGroupName);
-            }
-            group.abort();
-        }
-
-        public void clearAllGroups()
-        {
-            List<string> names;
-            lock (m_groups)
-            {
-                names = new List<string>(m_groups.Keys);
-            }
-            foreach (string strName in names)
-            {
-                clearGroup(strName);
-            }
-        }
-
-        public IList<CReadWriteParameter> getGroupMembers(string a_strGroupName)
-        {
-            lock (m_groups)
-            {
-                CSSPGroup group;
-                return m_groups.TryGetValue(a_strGroupName, out group) ? group.members : new List<CReadWriteParameter>();
-            }
-        }
-
         public void readGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_Parameters)
         {
             newGroup(a_strGroupName, a_Parameters).start((p, progress) => m_ssp.readParametersFromDevice(p, false, progress));
@@ -226,52 +184,6 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
         public void readGroupCyclicRegister(string a_strGroupName, IList<CReadWriteParameter> a_Parameters)
         {
             newGroup(a_strGroupName, a_Parameters).start((p, progress) => m_ssp.readParametersFromDevice(p, true, progress));
-        }
-
-        public void abortAsyncGroupAction(string a_strGroupName)
-        {
-            CSSPGroup group;
-            lock (m_groups)
-            {
-                if (!m_groups.TryGetValue(a_strGroupName, out group))
-                {
-                    return;
-                }
-            }
-            group.abort();
-        }
-
-        /// <summary>
-        /// The state of the group; an unknown group counts as done.
-        /// </summary>
-        public void getAsyncGroupState(string a_strGroupName, out RWParameterErrorEnum a_Error, out byte a_nProgress)
-        {
-            CSSPGroup group;
-            lock (m_groups)
-            {
-                m_groups.TryGetValue(a_strGroupName, out group);
-            }
-            if (group == null)
-            {
-                a_Error = RWParameterErrorEnum.OK;
-                a_nProgress = 100;
-                return;
-            }
-            group.getState(out a_Error, out a_nProgress);
-        }
-
-        /// <summary>
-        /// A new group under the name, replacing (and aborting) one of the same name.
-        /// </summary>
-        private CSSPGroup newGroup(string a_strGroupName, IList<CReadWriteParameter> a_Parameters)
-        {
-            clearGroup(a_strGroupName);
-            CSSPGroup group = new CSSPGroup(a_Parameters);
-            lock (m_groups)
-            {
-                m_groups[a_strGroupName] = group;
-            }
-            return group;
         }
     }
 }

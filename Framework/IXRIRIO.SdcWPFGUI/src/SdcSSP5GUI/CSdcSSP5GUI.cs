@@ -9,9 +9,9 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
     /// <summary>
     /// The SSP protocol library: parameters are read and written through the SSP driver. The
     /// connection starts as the one stored under the library's registry key (set by the device
-    /// detection), else COM1; it has no dialogs of its own.
+    /// detection), else COM1.
     /// </summary>
-    public class CSdcSSP5GUI : IXRIRIO.SdcBaseGUI.CSdcBaseGUI
+    public class CSdcSSP5GUI : CSdcLocalGUI
     {
         public const string REGISTRY_KEY = @"SOFTWARE\IXRIRIO AG\SdcSSP5GUI";
         public const string DEFAULT_CONNECTION = "COM1";
@@ -41,68 +41,6 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
             return DEFAULT_CONNECTION;
         }
 
-        public override bool hasConnectionDialog
-        {
-            get { return false; }
-        }
-
-        public override string connectionDialogName
-        {
-            get { return ""; }
-        }
-
-        public override string addressingDialogName
-        {
-            get { return ""; }
-        }
-
-        public override string[] otherDialogNames
-        {
-            get { return new string[] { }; }
-        }
-
-        /// <summary>
-        /// The driver runs in this process: the server connection is made at once.
-        /// </summary>
-        protected override void setupConnection()
-        {
-            if (!m_remoteClientConnection.isServerConnected)
-            {
-                m_remoteClientConnection.connectToServer(new object[] { });
-            }
-        }
-
-        public override void showConnectionDialog()
-        {
-        }
-
-        public override void showOtherDeviceDialog(Int32 a_nIndex)
-        {
-            throw new ArgumentOutOfRangeException("a_nIndex");
-        }
-
-        public override void setCommunicationParameters(SortedList<string, string> a_communicationParameters)
-        {
-            m_remoteClientConnection.setCommunicationParameters(a_communicationParameters);
-        }
-
-        public override string getCommunicationParameter(string a_strParameterName)
-        {
-            return m_remoteClientConnection.getCommunicationParameter(a_strParameterName);
-        }
-
-        /// <summary>
-        /// The text the driver gave the parameter, else the text of its error.
-        /// </summary>
-        public override string getParameterErrorText(CReadWriteParameter a_readWriteParameter)
-        {
-            if (!String.IsNullOrEmpty(a_readWriteParameter.errorText))
-            {
-                return a_readWriteParameter.errorText;
-            }
-            return getParameterErrorEnumText(a_readWriteParameter.errorEnum);
-        }
-
         public override string getParameterErrorEnumText(RWParameterErrorEnum a_error)
         {
             if (a_error == RWParameterErrorEnum.ERROR_NOT_CONNECTED)
@@ -110,14 +48,6 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
                 return m_rm.getString("strNotConnectedToDeviceException", m_remoteClientConnection.language);
             }
             return a_error.ToString();
-        }
-
-        public override void Dispose()
-        {
-            if (m_remoteClientConnection.isDeviceConnected)
-            {
-                m_remoteClientConnection.disconnectFromDevice();
-            }
         }
     }
 }
