@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
+using IXRIRIO.Common;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.FirmwareUpdateAddOn;
 using IXRIRIO.TrovisView4Logic;
@@ -81,6 +82,9 @@ namespace IXRIRIO.Tests
             m_database.setAdditionalValue("OperatingMode", m_applicationControlManager.operatingMode);
             m_database.setAdditionalValue("EasyCommunicationAdapter", new CEasyCommunicationAdapterFactory(m_applicationControlManager.communicationManager));
             m_database.setAdditionalValue("ApplicationRemoteControl", m_applicationControlManager);
+            m_database.setAdditionalValue("ClientServerContext", EClientServerContexts.Local);
+            // the main window hands its GUI thread; here the screen modules' work runs where it is asked for
+            m_applicationControlManager.invokeObject = new CDirectInvoke();
             m_applicationControlManager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + m_strSuffix } });
         }
 
@@ -107,7 +111,8 @@ namespace IXRIRIO.Tests
         }
 
         /// <summary>
-        /// A new device: each item of the SSP device database holds zeros (a string its length).
+        /// A new device: each item of the SSP device database holds zeros (a string or a byte array
+        /// its length).
         /// </summary>
         private void clearDevice()
         {
@@ -115,7 +120,7 @@ namespace IXRIRIO.Tests
             for (int i = 0; i < parameters.rowCount; i++)
             {
                 string strType = parameters.getItem("TYPE", i);
-                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("WORD") ? 2 : 4;
+                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.StartsWith("BYTE ARRAY") ? int.Parse(strType.Substring(11)) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("WORD") ? 2 : 4;
                 m_registers[registerOf(parameters.getItem("ID", i))] = new byte[nSize];
             }
         }

@@ -19,6 +19,9 @@ namespace IXRIRIO.CoreObjects
         /// <summary>The directory holds parameters the user chose (they may be copied into it).</summary>
         bool individualFlag { get; }
 
+        /// <summary>The node of the current tree that shows the directory; null when none does.</summary>
+        IBaseTreeNode currentTreeNode { get; }
+
         /// <summary>
         /// The parameters of the directory that take part in the action ("READ", "WRITE"; see
         /// IBaseTreeTable.getDependentParameters).
