@@ -221,7 +221,7 @@ namespace IXRIRIO.Tests
 
             Assert.True(thread.finished());
             Assert.Equal(RWParameterErrorEnum.ERROR_NOT_CONNECTED, parameter.errorEnum);
-            Assert.Equal("strCheckParameter", parameter.errorText);
+            Assert.Equal("Not connected: please check the connection parameters.", parameter.errorText);
             Assert.Equal(100, nProgress);
         }
 
