@@ -105,6 +105,9 @@ namespace IXRIRIO.CoreObjects
         /// </summary>
         bool postEdit(IList<IDelayedOperation> a_delayedOperations);
 
+        /// <summary>Runs the parameter's post-read hook, as after a read from the device.</summary>
+        CSimpleActionResult postRead(IList<IDelayedOperation> a_delayedOperations);
+
         event TParameterValueChangedDelegate parameterValueChangedEvent;
 
         /// <summary>Raised when the flags of the parameter change.</summary>
