@@ -61,6 +61,12 @@ namespace IXRIRIO.TrovisView4Logic
             addOnVersionFilterDict = new Dictionary<ITV4AddOn, int[]>();
             currentSelectedTreeNodes = new List<IBaseTreeNode>();
             communicationManager = new CTV4CommunicationManager(a_database, a_logicProvider);
+            // a command that broke off with an exception (not a device's error answer) lost the connection
+            communicationManager.communicationCommandDoneEvent += (s, a) => {
+                if (!a.success && !a.cancelled && a.errorText != null) {
+                    fatalCommunicationErrorEvent?.Invoke(this, EventArgs.Empty);
+                }
+            };
             operatingMode = new COperatingMode(a_database);
             filenameManager = new CTV4FilenameManager(this);
             projectData = new CTroProjectData();
@@ -115,6 +121,7 @@ namespace IXRIRIO.TrovisView4Logic
         public event EventHandler rebuildNothingEvent;
         public event EventHandler<CTroFileIDEventArgs> saveTroFileIDEvent;
         public event EventHandler<CTroFileIDEventArgs> loadTroFileIDEvent;
+        public event EventHandler fatalCommunicationErrorEvent;
 
         #endregion
 
@@ -633,6 +640,16 @@ namespace IXRIRIO.TrovisView4Logic
             lock (m_pendingLock) {
                 m_nEventSystemSuspended++;
             }
+        }
+
+        public void pauseDatabaseProcessing()
+        {
+            suspendEventSystem();
+        }
+
+        public void resumeDatabaseProcessing()
+        {
+            resumeEventSystem();
         }
 
         /// <summary>

@@ -1005,7 +1005,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                     // be uploaded, because the data set upload needs the saved folder.
                     if (saveLogs || (UploadDataToReportPortal && UploadFullDataSet))
                     {
-                        string path = testContainer.ExecutionLogSaveManager.FinishSavingSingleTests(m_Tests, logFile);
+                        string path = testContainer.ExecutionLogSaveManager.FinishSavingSingleTests(m_Tests, logFile, true);
                         bool saveResult = path != null;
                         if (saveResult && UploadDataToReportPortal && UploadLogFiles && ReportPortalUploader != null)
                         {

@@ -14,7 +14,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// the value as the device holds it; the processed value is what the user sees, made by the
     /// convert hooks of the parameter or by the formatting of the parameter class.
     /// </summary>
-    public abstract class CBaseParameter : IBaseParameter, ITreeItem, ITV4Parameter, IParameterLayout
+    public abstract partial class CBaseParameter : IBaseParameter, ITreeItem, ITV4Parameter, IParameterLayout
     {
         private string m_strValue = "";
         private string m_strNameId = "";

@@ -47,6 +47,11 @@ namespace IXRIRIO.CoreDatabaseLogic
             get { return null; }
         }
 
+        public virtual IEnumerable<IBaseParameter> treeItemParameters
+        {
+            get { return Enumerable.Empty<IBaseParameter>(); }
+        }
+
         public virtual IBaseDirectory treeItemDirectory
         {
             get { return null; }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using IXRIRIO.CoreObjects;
 
 namespace IXRIRIO.CoreDatabaseLogic
@@ -24,6 +25,11 @@ namespace IXRIRIO.CoreDatabaseLogic
         public override IBaseParameter treeItemParameter
         {
             get { return parameter; }
+        }
+
+        public override IEnumerable<IBaseParameter> treeItemParameters
+        {
+            get { return parameter.elements; }
         }
 
         public override string help

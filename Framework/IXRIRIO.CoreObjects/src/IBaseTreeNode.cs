@@ -14,6 +14,12 @@ namespace IXRIRIO.CoreObjects
         /// <summary>The parameter of a parameter node, else null.</summary>
         IBaseParameter treeItemParameter { get; }
 
+        /// <summary>
+        /// The parameters the node shows: the elements of an array parameter (the parameter alone
+        /// when it is no array); none for other nodes.
+        /// </summary>
+        IEnumerable<IBaseParameter> treeItemParameters { get; }
+
         /// <summary>The directory of a directory node, else null.</summary>
         IBaseDirectory treeItemDirectory { get; }
 

@@ -11,6 +11,8 @@ namespace IXRIRIO.TV4Interfaces
         NoChange,
         MODE_BAR,
         /// <summary>Shown as a step of a sequence that the add-on runs (the firmware update).</summary>
-        EXECUTE
+        EXECUTE,
+        /// <summary>Run by an automated sequence (the test runs of an add-on) with no user at hand.</summary>
+        AUTO
     }
 }

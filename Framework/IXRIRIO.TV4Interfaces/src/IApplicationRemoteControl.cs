@@ -374,5 +374,22 @@ namespace IXRIRIO.TV4Interfaces
         /// the user kept unsaved changes by cancelling.
         /// </summary>
         bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action);
+
+        /// <summary>
+        /// Saves under the current file name (see saveFile of the program); false when cancelled.
+        /// </summary>
+        bool saveFile(IBaseDirectoryTreeNode a_directoryTreeNode);
+
+        /// <summary>
+        /// Raised when a communication command broke off with an error of the connection.
+        /// </summary>
+        event EventHandler fatalCommunicationErrorEvent;
+
+        /// <summary>
+        /// Holds the program's processing of database changes (the events the views follow) back
+        /// until the matching resumeDatabaseProcessing, as suspendEventSystem does.
+        /// </summary>
+        void pauseDatabaseProcessing();
+        void resumeDatabaseProcessing();
     }
 }

@@ -8,5 +8,8 @@ namespace IXRIRIO.TV4Interfaces
     public interface IProjectData
     {
         DateTime lastModifiedTime { get; }
+
+        /// <summary>Whether the values of the file come from one consistent source.</summary>
+        bool consistentDataSet { get; set; }
     }
 }

@@ -29,5 +29,11 @@ namespace IXRIRIO.TV4Interfaces
         /// additional value "OperatingMode"): a read from the device, an edit by the user.
         /// </summary>
         void setParameterSourceAccordingToCurrentAction();
+
+        /// <summary>
+        /// Runs the pre-edit hook (post-edit hook) of the parameter; false if it reports a failure.
+        /// </summary>
+        bool preEdit();
+        bool postEdit();
     }
 }

@@ -42,7 +42,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
       var treeParam = CSingletonData.Instance.Database?.currentTreeTable.nodeDictionary.GetValueOrDefault(ParameterItem.treeId)?.treeItemParameter;
 
       // Without a tree node to convert the raw value, the expected value reads "TID NOT FOUND".
-      log.Replace("{expectedParameterValues}", treeParam?.getProcessedFromRaw(conparamItem.rawValue) ?? "TID NOT FOUND");
+      log.Replace("{expectedParameterValues}", treeParam?.getProcessedFromRaw(conparamItem.rawValue).Value ?? "TID NOT FOUND");
       log.Replace("{expectedParameterValuesRaw}", conparamItem.rawValue);
       // Placeholders are substituted here before the base class fills in the remaining ones.
       log.Replace("{actualParameterValues}", conparamExecParam.ReadValueResult.ProcessedValue);

@@ -163,7 +163,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
                     m_LogLevel = value;
                     // A level above Info expands the node so that problems are visible. Dropping
                     // back to Info or lower does not collapse it again.
-                    if (m_LogLevel > ELogLevel.Info)
+                    if (m_LogLevel > ELogLevel.INFO)
                     {
                         IsExpanded = true;
                     }

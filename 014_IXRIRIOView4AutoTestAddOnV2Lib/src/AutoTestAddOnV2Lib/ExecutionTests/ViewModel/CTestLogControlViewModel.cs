@@ -141,7 +141,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
                 if (m_LogLevel != value)
                 {
                     m_LogLevel = value;
-                    if (m_LogLevel > ELogLevel.Info)
+                    if (m_LogLevel > ELogLevel.INFO)
                     {
                         IsExpanded = true;
                     }

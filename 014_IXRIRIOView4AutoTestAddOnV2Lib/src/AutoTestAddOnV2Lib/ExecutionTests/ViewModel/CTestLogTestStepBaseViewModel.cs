@@ -150,7 +150,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
                     m_LogLevel = value;
                     // Any level above Info opens the node so warnings and errors are visible
                     // without clicking.
-                    if (m_LogLevel > ELogLevel.Info)
+                    if (m_LogLevel > ELogLevel.INFO)
                     {
                         IsExpanded = true;
                     }

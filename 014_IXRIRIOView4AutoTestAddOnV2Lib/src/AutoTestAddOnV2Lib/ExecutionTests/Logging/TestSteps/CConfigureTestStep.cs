@@ -132,8 +132,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                         return;
                     }
 
-                    var l_CrossReferenceParameterResult = new CCommunicationHelper(TestEnvironmentProvider).ReadParameters(new List<IBaseTreeNode>() { l_ParameterTreeNode },
-                        retryAttempts: null, resetRetryAttemptsIfCloudReadCommunicationIsSuccessful: true, throwExceptionOnError: false);
+                    var l_CrossReferenceParameterResult = new CCommunicationHelper(TestEnvironmentProvider).ReadParameters(new[] { l_ParameterTreeNode });
                     // SuccessWithErrors is accepted here, and the stored value is then whatever
                     // the node currently holds.
                     if (l_CrossReferenceParameterResult.Result != AsyncCommResult.OK && l_CrossReferenceParameterResult.Result != AsyncCommResult.SuccessWithErrors)
@@ -185,12 +184,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             if (!a_ExecutionConfigureParameter.ParameterItem.IsEmulatorIoParameter)
             {
                 (l_AsyncCommunicationResult, l_AsyncCommunicationTerminationTimeOutResult, l_AsyncCommunicationCustomCommReasonResult) =
-                    new CCommunicationHelper(TestEnvironmentProvider).WriteParameters(new List<IBaseTreeNode>() { l_ParameterTreeNode }, new List<string>() { a_ExecutionConfigureParameter.ConfigurationParameterItem.rawValue }, true, true, null);
+                    new CCommunicationHelper(TestEnvironmentProvider).WriteParameters(new[] { l_ParameterTreeNode }, new List<string>() { a_ExecutionConfigureParameter.ConfigurationParameterItem.rawValue }, true, true, null);
             }
             else
             {
                 (l_AsyncCommunicationResult, l_AsyncCommunicationTerminationTimeOutResult, l_AsyncCommunicationCustomCommReasonResult) =
-                    new CCommunicationHelper(TestEnvironmentProvider).WriteEmulatorParameters(new List<IBaseTreeNode>() { l_ParameterTreeNode }, new List<string>() { a_ExecutionConfigureParameter.ConfigurationParameterItem.rawValue }, true, true, null);
+                    new CCommunicationHelper(TestEnvironmentProvider).WriteEmulatorParameters(new[] { l_ParameterTreeNode }, new List<string>() { a_ExecutionConfigureParameter.ConfigurationParameterItem.rawValue }, true, true, null);
             }
 
             // The timeout and custom-reason results are null when not reported. Only an explicit
@@ -316,8 +315,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
 
                 if (CurrentConfigurationParameterItem.verifyRead)
                 {
-                    var l_AsyncCommunicationResult = new CCommunicationHelper(TestEnvironmentProvider).ReadParameters(new List<IBaseTreeNode>() { a_ParameterTreeNode }, 
-                        retryAttempts: null, resetRetryAttemptsIfCloudReadCommunicationIsSuccessful: true, throwExceptionOnError: false);
+                    var l_AsyncCommunicationResult = new CCommunicationHelper(TestEnvironmentProvider).ReadParameters(new[] { a_ParameterTreeNode });
                     l_Status = readConfigureValueCallback(a_ExecutionConfigureParameter, a_ParameterTreeNode, l_AsyncCommunicationResult);
                 }
                 else

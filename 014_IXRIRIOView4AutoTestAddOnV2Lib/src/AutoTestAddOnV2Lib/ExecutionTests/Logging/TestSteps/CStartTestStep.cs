@@ -68,7 +68,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 l_Parameter.ExecutionStatus = l_ExecutionStatus;
 
                 //Remove Testable for MessageBox-Provider
-                l_Parameter.StartParameterItem.RemoveThisAsMessageBoxProvider(removeAllTestables:false);
+                l_Parameter.StartParameterItem.RemoveThisAsMessageBoxProvider(false);
 
                 // A cancel stops the whole step. Parameters after this one are not executed, and
                 // the status of the cancelled parameter is left out of the returned total.
@@ -100,7 +100,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 //Remove Testable for MessageBox-Provider
                 if (l_Parameter.ParameterItem is CWritingParameter l_WritingParameterItem)
                 {
-                    l_WritingParameterItem.RemoveThisAsMessageBoxProvider(removeAllTestables: false);
+                    l_WritingParameterItem.RemoveThisAsMessageBoxProvider(false);
                 }
             }
         }
@@ -165,18 +165,14 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 (l_AsyncCommunicationResult, checkValue, checkFLT) = new CCommunicationHelper(TestEnvironmentProvider, false)
                                         .WriteParameters(new[] { l_ParameterTreeNode },
                                                          new List<string> { a_ExecutionStartParameter.StartParameterItem.rawValue },
-                                                         awaitDeviceBusy: true,
-                                                         withOtherUsersRight: true,
-                                                         a_OverwriteMessageBox: null);
+                                                         true, true, null);
             }
             else
             {
                 (l_AsyncCommunicationResult, checkValue, checkFLT) = new CCommunicationHelper(TestEnvironmentProvider, false)
                                         .WriteEmulatorParameters(new[] { l_ParameterTreeNode },
                                                          new List<string> { a_ExecutionStartParameter.StartParameterItem.rawValue },
-                                                         awaitDeviceBusy: true,
-                                                         withOtherUsersRight: true,
-                                                         a_OverwriteMessageBox: null);
+                                                         true, true, null);
             }
 
             //Here the WriteSuccessful will be set in the WriteStartValueCallback

@@ -95,7 +95,7 @@ public class CWatchTestStep : CTestStepBase
             }
             var value = new RParameterValueResult
             {
-                RawValue = treeNode.treeItemParameter.getRawValue(),
+                RawValue = treeNode.treeItemParameter.Value,
                 ProcessedValue = treeNode.treeItemParameter.Value
             };
             storeResult(a_Parameter, value);

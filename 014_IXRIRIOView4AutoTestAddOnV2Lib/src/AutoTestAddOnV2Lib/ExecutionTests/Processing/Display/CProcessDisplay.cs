@@ -131,7 +131,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Pro
         public bool NodesAreReadable()
         {
             // Returns true when the node list is empty.
-            return m_DisplayBufferTreeNodes.All(node => node.isTreeNodeVisible && node.isItemReadable);
+            return m_DisplayBufferTreeNodes.All(node => node.isItemVisible && node.isItemReadable);
         }
 
         private void makeDisplayBytes()
