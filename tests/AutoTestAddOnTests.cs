@@ -1,8 +1,18 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TurboDataSet;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ReportPortal;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser.Context;
 using Xunit;
@@ -13,8 +23,9 @@ namespace IXRIRIO.Tests
     /// The automated test add-on (014) over the shipped TROVIS 3730 module: watch conditions are
     /// bool expressions on the parameter values.
     /// </summary>
-    public class AutoTestAddOnTests
+    public class AutoTestAddOnTests : IDisposable
     {
+        private readonly string m_strFolder = Path.Combine(Path.GetTempPath(), "AutoTest_" + Guid.NewGuid().ToString("N"));
         private readonly CTV4BaseDatabase m_database = new CTV4BaseDatabase("Positioner\\Trovis3730");
 
         public AutoTestAddOnTests()
@@ -22,6 +33,33 @@ namespace IXRIRIO.Tests
             m_database.loadDatabase(Path.Combine(AppContext.BaseDirectory, "Modules", "Positioner", "Trovis3730", "Trovis3730.xml"));
             m_database.loadDefaults();
             m_database.setAdditionalValue("ApplicationRemoteControl", new CTV4ApplicationControlManager(m_database, null));
+            CSingletonData.Instance.Database = m_database;
+        }
+
+        public void Dispose()
+        {
+            if (Directory.Exists(m_strFolder))
+            {
+                Directory.Delete(m_strFolder, true);
+            }
+        }
+
+        /// <summary>
+        /// A test file of format 2.0.0 (its header names no version). The test holds no parameters:
+        /// their data model shows WPF dialogs.
+        /// </summary>
+        private string writeOldTestFile()
+        {
+            CTurboDataSet dataSet = new CTurboDataSet();
+            CTurboDataTable header = new CTurboDataTable(CTestBase.HEADER_TABLE);
+            header.addColumn("Type");
+            header.addColumn("Name");
+            header.addRow(CTestBase.TYPE_INSTRUCTION, "Rated travel");
+            dataSet.addTable(header);
+            Directory.CreateDirectory(m_strFolder);
+            string strFile = Path.Combine(m_strFolder, "RatedTravel.xml");
+            dataSet.saveXml(strFile);
+            return strFile;
         }
 
         private static bool evaluate(string a_strExpression, CVariableDict<object> a_variables, IRefResolver a_resolver)
@@ -48,6 +86,129 @@ namespace IXRIRIO.Tests
             // An unknown variable and an unbalanced bracket are parse errors.
             Assert.Throws<CBoolParser.BoolParseException>(() => evaluate("other > 1", variables, resolver));
             Assert.Throws<CBoolParser.BoolParseException>(() => evaluate("(&10 > 1", variables, resolver));
+        }
+
+        [Fact]
+        public void AnOlderTestFileIsLoadedAndSavedInTheCurrentFormat()
+        {
+            string strFile = writeOldTestFile();
+            CTestLoader loader = new CTestLoader();
+            loader.LoadTest(strFile);
+
+            Assert.Empty(loader.Errors);
+            CTestInstruction test = Assert.IsType<CTestInstruction>(loader.TestHierarchie.Test.RefOriginalBase);
+            Assert.Equal("Rated travel", test.Header.Name);
+            Assert.Equal("2.0.0", test.Header.SavedWithVersion);
+            Assert.True(test.Header.IsOutdated);
+
+            test.SaveDataInstance();
+
+            CTestBase saved = CTestBase.CreateFromFile(strFile).Item1;
+            Assert.Equal(CTestBase.SaveFormatVersion.ToString(), saved.Header.SavedWithVersion);
+            Assert.False(saved.Header.IsOutdated);
+            Assert.Equal(test.Header.IdentTest, saved.Header.IdentTest);
+        }
+
+        /// <summary>
+        /// The ReportPortal server played on this machine (port chosen by the system): it records
+        /// the requests and answers each with what the client reads from it.
+        /// </summary>
+        private sealed class CReportPortalServer : IDisposable
+        {
+            private readonly TcpListener m_listener = new TcpListener(IPAddress.Loopback, 0);
+            public readonly List<string> Requests = new List<string>();
+
+            public CReportPortalServer()
+            {
+                m_listener.Start();
+                new Thread(serve) { IsBackground = true }.Start();
+            }
+
+            public string Url => "http://127.0.0.1:" + ((IPEndPoint)m_listener.LocalEndpoint).Port + "/api";
+
+            private void serve()
+            {
+                try
+                {
+                    while (true)
+                    {
+                        using TcpClient client = m_listener.AcceptTcpClient();
+                        using NetworkStream stream = client.GetStream();
+                        using StreamReader reader = new StreamReader(stream, Encoding.UTF8);
+                        string[] strRequest = reader.ReadLine().Split(' ');
+                        int nLength = 0;
+                        bool bChunked = false;
+                        for (string strLine = reader.ReadLine(); strLine != ""; strLine = reader.ReadLine())
+                        {
+                            if (strLine.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase))
+                            {
+                                nLength = int.Parse(strLine.Substring(15).Trim());
+                            }
+                            bChunked |= strLine.StartsWith("Transfer-Encoding: chunked", StringComparison.OrdinalIgnoreCase);
+                        }
+                        StringBuilder body = new StringBuilder();
+                        // a chunked body: chunks of a hexadecimal length, the last one empty
+                        for (int nChunk = bChunked ? Convert.ToInt32(reader.ReadLine(), 16) : nLength; nChunk > 0; nChunk = bChunked ? Convert.ToInt32(reader.ReadLine(), 16) : 0)
+                        {
+                            char[] chunk = new char[nChunk];
+                            reader.ReadBlock(chunk, 0, nChunk);
+                            body.Append(chunk);
+                            if (bChunked)
+                            {
+                                reader.ReadLine();
+                            }
+                        }
+                        string strAnswer = strRequest[1].EndsWith("/v1/user") ? "{\"fullname\":\"Tester\",\"email\":\"tester@localhost\"}"
+                            : strRequest[1].Contains("/v1/project/") ? "{\"name\":\"view4\"}"
+                            : "{\"uuid\":\"uuid-" + Requests.Count + "\"}";
+                        lock (Requests)
+                        {
+                            Requests.Add(strRequest[0] + " " + strRequest[1] + " " + body);
+                        }
+                        byte[] answer = Encoding.UTF8.GetBytes(strAnswer);
+                        byte[] head = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: application/json\r\nContent-Length: " + answer.Length + "\r\nConnection: close\r\n\r\n");
+                        stream.Write(head);
+                        stream.Write(answer);
+                    }
+                }
+                catch (Exception)
+                {
+                    // the listener was stopped
+                }
+            }
+
+            public void Dispose()
+            {
+                m_listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void AResultIsUploadedToTheReportPortalServerOfTheOptions()
+        {
+            using CReportPortalServer server = new CReportPortalServer();
+            AppHelper.SETTINGS.DATA.Option.Url = server.Url;
+            AppHelper.SETTINGS.DATA.Option.ApiKey = "token";
+            AppHelper.SETTINGS.DATA.Option.DefaultProject = "view4";
+            CTestExecutionControlUnit unit = new CTestExecutionControlUnit((CTV4ApplicationControlManager)m_database.getAdditionalValue("ApplicationRemoteControl"), m_database);
+            Config option = AppHelper.SETTINGS.DATA.Option;
+            CReportPortalUploader uploader = new CReportPortalUploader(new CReportPortalService(option.Url, option.DefaultProject, option.ApiKey));
+            CExecutionContainerBase container = unit.createExecutionContainersFromTests(new List<CTestBase> { CTestBase.CreateFromFile(writeOldTestFile()).Item1 }).Single();
+
+            Assert.True(uploader.TestUserConnection().Result);
+            Assert.True(uploader.TestProjectConnection("view4").Result);
+            uploader.StartLaunch(container);
+            uploader.FinishLaunch(container);
+
+            for (int i = 0; i < 100 && server.Requests.Count < 4; i++)
+            {
+                Thread.Sleep(100);
+            }
+            Assert.Equal(4, server.Requests.Count);
+            Assert.StartsWith("POST /api/v1/view4/launch ", server.Requests[2]);
+            Assert.Contains("Rated travel", server.Requests[2]);
+            // the launch is finished under the id the server gave it
+            Assert.StartsWith("PUT /api/v1/view4/launch/uuid-2/finish ", server.Requests[3]);
         }
     }
 }
