@@ -843,7 +843,44 @@ namespace IXRIRIO.TrovisView4Logic
             int nDecimals = precision.Success ? int.Parse(precision.Groups[1].Value, CultureInfo.InvariantCulture) : 0;
             CTV4ValueParameter parameter = CTV4ValueParameter.createVirtual(database, nId, a_strName, a_strComment, a_strHelp, a_strUnit, nDecimals, a_dMin, a_dMax, a_dDefault, a_strCommunicationItem);
             parameter.treeItemFlags = a_flags;
-            CTV4ParameterTreeNode node = new CTV4ParameterTreeNode(database, nId, parameter);
+            return addVirtualParameter(a_directory, parameter);
+        }
+
+        /// <summary>
+        /// Adds to the virtual folder a string parameter that the module database does not hold,
+        /// served like the virtual value parameters (a string has no range: min and max are not used).
+        /// </summary>
+        public ITV4TreeNode createVirtualStringParameter(string a_strName, ITV4DirectoryTreeNode a_directory, TTreeItemFlags a_flags, string a_strComment, string a_strHelp, string a_strUnit, double a_dMin, double a_dMax, string a_strDefault, string a_strCommunicationItem, int a_nStartID)
+        {
+            int nId = freeId(a_nStartID);
+            CTV4StringParameter parameter = CTV4StringParameter.createVirtual(database, nId, a_strName, a_strComment, a_strHelp, a_strUnit, a_strDefault, a_strCommunicationItem);
+            parameter.treeItemFlags = a_flags;
+            return addVirtualParameter(a_directory, parameter);
+        }
+
+        /// <summary>
+        /// Adds to the virtual folder a combo parameter that the module database does not hold,
+        /// served like the virtual value parameters; its choices are the entries, kept as the
+        /// database's user table "VirtualCombo" + its id (columns Value, Name).
+        /// </summary>
+        public ITV4TreeNode createVirtualComboParameter(string a_strName, ITV4DirectoryTreeNode a_directory, TTreeItemFlags a_flags, string a_strComment, string a_strHelp, string a_strUnit, double a_dMin, double a_dMax, double a_dDefault, string a_strCommunicationItem, IList<CVirtualComboEntry> a_entries, int a_nStartID)
+        {
+            int nId = freeId(a_nStartID);
+            CTurboDataTable choices = new CTurboDataTable("VirtualCombo" + id(nId));
+            choices.addColumn("Value");
+            choices.addColumn("Name");
+            foreach (CVirtualComboEntry entry in a_entries.Where(e => e.value >= a_dMin && e.value <= a_dMax)) {
+                choices.addRow(new[] { entry.value.ToString("R", CultureInfo.InvariantCulture), entry.name });
+            }
+            database.addUserTable(choices);
+            CTV4ComboParameter parameter = CTV4ComboParameter.createVirtual(database, nId, a_strName, a_strComment, a_strHelp, a_strUnit, a_dDefault, a_strCommunicationItem, choices.name);
+            parameter.treeItemFlags = a_flags;
+            return addVirtualParameter(a_directory, parameter);
+        }
+
+        private ITV4TreeNode addVirtualParameter(ITV4DirectoryTreeNode a_directory, CBaseParameter a_parameter)
+        {
+            CTV4ParameterTreeNode node = new CTV4ParameterTreeNode(database, a_parameter.id, a_parameter);
             addVirtualNode((CDirectoryTreeNode)a_directory, node);
             return node;
         }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 
@@ -19,6 +20,18 @@ namespace IXRIRIO.TrovisView4Logic
         public CTV4ComboParameter(CBaseDatabase a_database, int a_nId)
             : base(a_database, a_nId)
         {
+        }
+
+        /// <summary>
+        /// A combo parameter that the module database does not hold (one that an add-on serves),
+        /// whose choices are the rows (Value, Name) of the user table of that name.
+        /// </summary>
+        public static CTV4ComboParameter createVirtual(CBaseDatabase a_database, int a_nId, string a_strName, string a_strComment, string a_strHelp, string a_strUnit, double a_dDefault, string a_strCommunicationItem, string a_strTable)
+        {
+            CTV4ComboParameter parameter = new CTV4ComboParameter(a_database, a_nId);
+            parameter.load(CVirtualParameterRow.create(("Name", a_strName), ("Comment", a_strComment), ("Help", a_strHelp), ("Unit", a_strUnit),
+                ("Default", a_dDefault.ToString("R", CultureInfo.InvariantCulture)), ("CommunicationItem", a_strCommunicationItem), ("Table", a_strTable)), 0);
+            return parameter;
         }
 
         protected override CSimpleEditActionResult editValue(IBaseTreeNode a_treeNode, IList<IDelayedOperation> a_delayedOperations)

@@ -21,6 +21,17 @@ namespace IXRIRIO.TrovisView4Logic
         {
         }
 
+        /// <summary>
+        /// A string parameter that the module database does not hold (one that an add-on serves).
+        /// </summary>
+        public static CTV4StringParameter createVirtual(CBaseDatabase a_database, int a_nId, string a_strName, string a_strComment, string a_strHelp, string a_strUnit, string a_strDefault, string a_strCommunicationItem)
+        {
+            CTV4StringParameter parameter = new CTV4StringParameter(a_database, a_nId);
+            parameter.load(CVirtualParameterRow.create(("Name", a_strName), ("Comment", a_strComment), ("Help", a_strHelp), ("Unit", a_strUnit),
+                ("Default", a_strDefault), ("CommunicationItem", a_strCommunicationItem)), 0);
+            return parameter;
+        }
+
         protected override CSimpleEditActionResult editValue(IBaseTreeNode a_treeNode, IList<IDelayedOperation> a_delayedOperations)
         {
             if (editDelegate == null) {

@@ -29,12 +29,9 @@ namespace IXRIRIO.TrovisView4Logic
         /// </summary>
         public static CTV4ValueParameter createVirtual(CBaseDatabase a_database, int a_nId, string a_strName, string a_strComment, string a_strHelp, string a_strUnit, int a_nDecimals, double a_dMin, double a_dMax, double a_dDefault, string a_strCommunicationItem)
         {
-            CTurboDataTable table = new CTurboDataTable("_Parameters");
-            foreach (string strColumn in new[] { "Name", "Comment", "Help", "Unit", "Decimals", "Min", "Max", "Default", "CommunicationItem" }) {
-                table.addColumn(strColumn);
-            }
-            table.addRow(new[] { a_strName, a_strComment, a_strHelp, a_strUnit, a_nDecimals.ToString(CultureInfo.InvariantCulture),
-                a_dMin.ToString("R", CultureInfo.InvariantCulture), a_dMax.ToString("R", CultureInfo.InvariantCulture), a_dDefault.ToString("R", CultureInfo.InvariantCulture), a_strCommunicationItem });
+            CTurboDataTable table = CVirtualParameterRow.create(("Name", a_strName), ("Comment", a_strComment), ("Help", a_strHelp), ("Unit", a_strUnit),
+                ("Decimals", a_nDecimals.ToString(CultureInfo.InvariantCulture)), ("Min", a_dMin.ToString("R", CultureInfo.InvariantCulture)),
+                ("Max", a_dMax.ToString("R", CultureInfo.InvariantCulture)), ("Default", a_dDefault.ToString("R", CultureInfo.InvariantCulture)), ("CommunicationItem", a_strCommunicationItem));
             CTV4ValueParameter parameter = new CTV4ValueParameter(a_database, a_nId);
             parameter.load(table, 0);
             return parameter;

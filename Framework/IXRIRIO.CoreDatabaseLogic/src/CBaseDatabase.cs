@@ -409,6 +409,14 @@ namespace IXRIRIO.CoreDatabaseLogic
         }
 
         /// <summary>
+        /// Adds (or replaces) a user table, e.g. the choices of a combo parameter an add-on serves.
+        /// </summary>
+        public void addUserTable(CTurboDataTable a_table)
+        {
+            m_userTables[a_table.name] = new CBaseUserTable(this, a_table);
+        }
+
+        /// <summary>
         /// The text of a text id in the current language; the id itself if the language file
         /// lacks it.
         /// </summary>

@@ -70,6 +70,17 @@ namespace IXRIRIO.TV4Interfaces
         ITV4TreeNode createVirtualValueParameter(string a_strName, ITV4DirectoryTreeNode a_directory, TTreeItemFlags a_flags, string a_strComment, string a_strHelp, string a_strFormat, string a_strUnit, double a_dMin, double a_dMax, double a_dDefault, string a_strCommunicationItem, int a_nStartID);
 
         /// <summary>
+        /// Adds to the virtual folder a string parameter that the module database does not hold.
+        /// </summary>
+        ITV4TreeNode createVirtualStringParameter(string a_strName, ITV4DirectoryTreeNode a_directory, TTreeItemFlags a_flags, string a_strComment, string a_strHelp, string a_strUnit, double a_dMin, double a_dMax, string a_strDefault, string a_strCommunicationItem, int a_nStartID);
+
+        /// <summary>
+        /// Adds to the virtual folder a combo parameter that the module database does not hold,
+        /// offering the entries.
+        /// </summary>
+        ITV4TreeNode createVirtualComboParameter(string a_strName, ITV4DirectoryTreeNode a_directory, TTreeItemFlags a_flags, string a_strComment, string a_strHelp, string a_strUnit, double a_dMin, double a_dMax, double a_dDefault, string a_strCommunicationItem, IList<CVirtualComboEntry> a_entries, int a_nStartID);
+
+        /// <summary>
         /// Adds the nodes to the virtual folder: a parameter node as a linked node, a directory
         /// node as a new folder of the type with its parameters and subdirectories alike.
         /// </summary>

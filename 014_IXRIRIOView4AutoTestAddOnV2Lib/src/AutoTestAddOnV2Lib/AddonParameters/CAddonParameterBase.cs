@@ -1,5 +1,6 @@
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
+using System;
 using System.Collections.Generic;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.AddonParameters
@@ -10,7 +11,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.AddonParameters
     /// </summary>
     internal abstract class CAddonParameterBase
     {
-        protected CAddonParameterBase(IBaseDatabase a_Database, IApplicationRemoteControl a_ApplicationRemoteControl, IBaseTreeNode a_ParentTreeNode)
+        protected CAddonParameterBase(IBaseDatabase a_Database, IApplicationRemoteControl a_ApplicationRemoteControl, ITV4DirectoryTreeNode a_ParentTreeNode)
         {
             Database = a_Database;
             ApplicationRemoteControl = a_ApplicationRemoteControl;
@@ -21,7 +22,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.AddonParameters
 
         protected IApplicationRemoteControl ApplicationRemoteControl { get; init; }
 
-        protected IBaseTreeNode ParentTreeNode { get; init; }
+        protected ITV4DirectoryTreeNode ParentTreeNode { get; init; }
 
         public ITV4TreeNode TV4TreeNode { get; protected set; }
 
@@ -52,6 +53,28 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.AddonParameters
         /// example, 5 becomes 0x9005.
         /// </summary>
         public static readonly int ADDON_PARAMETER_ID_OFFSET = 0x9000;
+
+        /// <summary>
+        /// The choices of a parameter that switches something off (0) or on (1).
+        /// </summary>
+        protected static readonly IList<CVirtualComboEntry> OFF_ON = new[] { new CVirtualComboEntry("Off", 0), new CVirtualComboEntry("On", 1) };
+
+        /// <summary>
+        /// Runs the action with the parameter's value each time it is set (by the user or a test
+        /// step); call it after the Setup method.
+        /// </summary>
+        protected void OnValueSet(Action<string> a_Action)
+        {
+            TV4TreeNode.treeItemParameter.parameterValueChangedEvent += (a_Parameter, a_Args) => a_Action(a_Parameter.Value);
+        }
+
+        /// <summary>
+        /// The value as a whole number (0 for a value that is none).
+        /// </summary>
+        protected static int ToInt(string a_strValue)
+        {
+            return double.TryParse(a_strValue, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out double dValue) ? (int)dValue : 0;
+        }
 
         protected void SetupValueParameter()
         {

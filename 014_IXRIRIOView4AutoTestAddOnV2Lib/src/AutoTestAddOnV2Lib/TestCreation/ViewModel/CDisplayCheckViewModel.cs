@@ -3,6 +3,7 @@ using IXRIRIO.CommonWPFControls;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Processing.Display;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.AddonConfig;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
@@ -289,10 +290,10 @@ public class CDisplayCheckViewModel : NotificationObject, IDisposable
         m_DisplayCheckReference = a_DisplayCheckReference;
         m_WatchParameterItem = a_WatchParameterItem;
 
-        CModuleHardware? displaySettings = Config.GetConfigForCurrentModule(m_TestEnvironmentProvider.Database);
+        CModuleHardware? displaySettings = CAddonConfig.Config.GetConfigForCurrentModule(m_TestEnvironmentProvider.Database);
         // Construction fails when the configuration has no display settings for the current
         // module.
-        if(displaySettings == null) throw new CConfigException($"Misconfigured Display Settings for Module" +
+        if(displaySettings == null) throw new CAddonConfig.CConfigException($"Misconfigured Display Settings for Module" +
             $" {m_TestEnvironmentProvider.Database.moduleName} in ConfigFile" +
             " AutoTestAddOnV2Config.xml");
 
@@ -346,17 +347,17 @@ public class CDisplayCheckViewModel : NotificationObject, IDisposable
 
         m_ProcessDisplay.OnDisplayRefresh += LiveDisplayRefreshed;
 
-        DeleteReferenceImageCommand = new CDelegateCommand(removeDisplayReference);
+        DeleteReferenceImageCommand = new RelayCommand(removeDisplayReference);
         // Snapshots are only offered while continuous recording is off.
-        DisplaySnapshotCommand = new CDelegateCommand(DisplaySnapshot, s => !RecordDisplay);
-        MakeLiveDisplayReferenceCommand = new CDelegateCommand(MakeLiveDisplayReference, CanMakeLiveDisplay);
-        MakeHistoryDisplayReferenceCommand = new CDelegateCommand(MakeHistoryDisplayReference);
+        DisplaySnapshotCommand = new RelayCommand(DisplaySnapshot, s => !RecordDisplay);
+        MakeLiveDisplayReferenceCommand = new RelayCommand(MakeLiveDisplayReference, CanMakeLiveDisplay);
+        MakeHistoryDisplayReferenceCommand = new RelayCommand(MakeHistoryDisplayReference);
         DisplayCheckAreaViewModels.CollectionChanged += DisplayCheckAreaViewModels_CollectionChanged;
         DisplayCheckAreaViewModels.ItemPropertyChanged += DisplayCheckAreaViewModels_ItemPropertyChanged;
-        AddNewAreaCheckCommand = new CDelegateCommand(AddNewAreaCheck);
-        MoveAreaCheckUpCommand = new CDelegateCommand(MoveAreaCheckUp, CanMoveAreaCheckUp);
-        MoveAreaCheckDownCommand = new CDelegateCommand(MoveAreaCheckDown, CanMoveAreaCheckDown);
-        RemoveAreaCheckCommand = new CDelegateCommand(RemoveAreaCheck);
+        AddNewAreaCheckCommand = new RelayCommand(AddNewAreaCheck);
+        MoveAreaCheckUpCommand = new RelayCommand(MoveAreaCheckUp, CanMoveAreaCheckUp);
+        MoveAreaCheckDownCommand = new RelayCommand(MoveAreaCheckDown, CanMoveAreaCheckDown);
+        RemoveAreaCheckCommand = new RelayCommand(RemoveAreaCheck);
         redrawReferenceDisplay();
         redrawLiveDisplay();
     }

@@ -7,6 +7,7 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.View.Te
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ViewModel.TestLogViewModels;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.AddonConfig;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using System.Windows;
 using System.Windows.Controls;
@@ -207,7 +208,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
             // The hardware config for the current module supplies display size, scale, stride and
             // DPI; without it nothing can be drawn.
             if (moduleHardware == null)
-                throw new CConfigException($"Misconfigured Display Settings for Module" +
+                throw new CAddonConfig.CConfigException($"Misconfigured Display Settings for Module" +
                                            $" {database.moduleName} in ConfigFile {"AutoTestAddOnV2Config.xml"}");
 
             this.m_DisplayPixelWidth = moduleHardware.DisplayWidth;
