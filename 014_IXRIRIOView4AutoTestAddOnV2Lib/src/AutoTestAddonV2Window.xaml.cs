@@ -2037,12 +2037,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
                         // count toward the single start parameter.
                         if (selectedTreeNodes.Count > 1)
                         {
-                            selectedTreeNodes = selectedTreeNodes.FindAll(treeNode => treeNode.parentTreeNode.treeItemType == TTreeItemTypes.directory);
+                            selectedTreeNodes = selectedTreeNodes.FindAll(treeNode => treeNode.parentTreeNode.treeItemType == TTreeItemTypes.cDirectory);
                         }
 
                         // Start parameter is offered only for exactly one remaining node, and the
                         // first selected node must be a writable parameter.
-                        if (!(selectedTreeNodes.Count == 1 && m_appRemoteControl.currentSelectedTreeNodes[0].treeItemType == TTreeItemTypes.parameter && m_appRemoteControl.currentSelectedTreeNodes[0].isItemWriteable == true))
+                        if (!(selectedTreeNodes.Count == 1 && m_appRemoteControl.currentSelectedTreeNodes[0].treeItemType == TTreeItemTypes.cParameter && m_appRemoteControl.currentSelectedTreeNodes[0].isItemWriteable == true))
                         {
                             objStartParameter.IsEnabled = false;
                         }
@@ -2055,7 +2055,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
                         // parameter.
                         foreach (var node in m_appRemoteControl.currentSelectedTreeNodes)
                         {
-                            if (!(node.treeItemType == TTreeItemTypes.parameter && node.isItemWriteable == true))
+                            if (!(node.treeItemType == TTreeItemTypes.cParameter && node.isItemWriteable == true))
                             {
                                 objAddonParameter.IsEnabled = false;
                                 break;
@@ -2070,7 +2070,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
                         // executeFlag is false.
                         foreach (var node in m_appRemoteControl.currentSelectedTreeNodes)
                         {
-                            if (!(node.treeItemType == TTreeItemTypes.parameter && node.treeItemParameter.executeFlag == false))
+                            if (!(node.treeItemType == TTreeItemTypes.cParameter && node.treeItemParameter.executeFlag == false))
                             {
                                 objMonitoringParameter.IsEnabled = false;
                                 break;
@@ -2113,7 +2113,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
                 {
                     foreach (var node in m_appRemoteControl.currentSelectedTreeNodes)
                     {
-                        if (node.treeItemType == TTreeItemTypes.parameter)
+                        if (node.treeItemType == TTreeItemTypes.cParameter)
                         {
                             a_objNodes.Add(node);
                         }
@@ -2124,7 +2124,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
                 {
                     foreach (var node in m_appRemoteControl.currentSelectedTreeNodes)
                     {
-                        if (node.treeItemType == TTreeItemTypes.parameter && node.isItemWriteable == true)
+                        if (node.treeItemType == TTreeItemTypes.cParameter && node.isItemWriteable == true)
                         {
                             a_objNodes.Add(node);
                         }
@@ -2143,12 +2143,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
                     // removed first. Exactly one writable parameter must then remain.
                     if (a_objNodes.Count > 1)
                     {
-                        a_objNodes.RemoveAll(treeNode => treeNode.parentTreeNode.treeItemType == TTreeItemTypes.parameter);
+                        a_objNodes.RemoveAll(treeNode => treeNode.parentTreeNode.treeItemType == TTreeItemTypes.cParameter);
                         a_objNodes.RemoveAll(treeNode => treeNode.isItemVisible == false);
                     }
                     if (a_objNodes.Count == 1)
                     {
-                        if (a_objNodes[0].treeItemType == TTreeItemTypes.parameter && a_objNodes[0].isItemWriteable == true)
+                        if (a_objNodes[0].treeItemType == TTreeItemTypes.cParameter && a_objNodes[0].isItemWriteable == true)
                         {
                             OnAddTreeNodes?.Invoke(parameterType.Value, a_objNodes);
                         }

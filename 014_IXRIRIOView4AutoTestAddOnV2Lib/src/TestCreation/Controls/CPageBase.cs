@@ -444,7 +444,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                     {
                         // Directory and module nodes only group parameters; they are skipped and
                         // never become list items.
-                        if (node.treeItemType != TTreeItemTypes.CTDirectory && node.treeItemType != TTreeItemTypes.CTModule)
+                        if (node.treeItemType != TTreeItemTypes.cDirectory && node.treeItemType != TTreeItemTypes.CTModule)
                         {
                             switch (a_parameterType)
                             {
@@ -884,7 +884,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                         // With several tree nodes dragged, only nodes directly below a directory
                         // are kept; each node must have a parent.
                         if (a_draggedList.Count > 1)
-                            a_draggedList = a_draggedList.FindAll(treeNode => treeNode.parentTreeNode.treeItemType == TTreeItemTypes.CTDirectory);
+                            a_draggedList = a_draggedList.FindAll(treeNode => treeNode.parentTreeNode.treeItemType == TTreeItemTypes.cDirectory);
 
                         if (this.DoCheckNodes(a_draggedList))
                         {
@@ -970,7 +970,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                         var a_draggedList = (List<IBaseTreeNode>)a_dragData;
 
                         if (a_draggedList.Count > 1)
-                            a_draggedList = a_draggedList.FindAll(treeNode => treeNode.parentTreeNode.treeItemType == TTreeItemTypes.CTDirectory);
+                            a_draggedList = a_draggedList.FindAll(treeNode => treeNode.parentTreeNode.treeItemType == TTreeItemTypes.cDirectory);
 
                         if (this.DoCheckNodes(a_draggedList))
                         {

@@ -201,7 +201,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
             List<IBaseTreeNode> l_listTreeNode = (a_listNodes as List<IBaseTreeNode>);
             // Only a drop of exactly one DIRECTORY node can carry a special parameter. Any other
             // payload returns null.
-            if ((l_listTreeNode != null) && (l_listTreeNode.Count == 1) && (l_listTreeNode[0].treeItemType == TTreeItemTypes.DIRECTORY))
+            if ((l_listTreeNode != null) && (l_listTreeNode.Count == 1) && (l_listTreeNode[0].treeItemType == TTreeItemTypes.cDirectory))
             {
                 CTV4DirectoryTreeNode l_directoryTreeNode = (CTV4DirectoryTreeNode)l_listTreeNode[0];
                 CDragDropFolderManager.CModule l_dragdropModule = GetDragDropFolderManager(true).GetReferenceOfCurrentModul(m_base_database.moduleName);

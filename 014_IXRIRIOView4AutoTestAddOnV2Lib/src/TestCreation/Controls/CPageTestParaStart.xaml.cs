@@ -69,7 +69,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                     // the list holds.
                     return true;
                 }
-                else if (tmpList.Count == 1 && ((tmpList[0].treeItemType == TTreeItemTypes.ParameterNode) && (tmpList[0].isItemWriteable)))
+                else if (tmpList.Count == 1 && ((tmpList[0].treeItemType == TTreeItemTypes.cParameter) && (tmpList[0].isItemWriteable)))
                 {
                     return true;
                 }
@@ -83,7 +83,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                 if (tmpList.Count == 1)
                 {
                     IBaseTreeNode node = m_base_database.currentTreeTable.nodeDictionary.GetValueOrDefault(tmpList[0].baseParameter.treeId);
-                    if ((node != null) &&  ((node.treeItemType == TTreeItemTypes.ParameterNode) && (node.isItemWriteable)))
+                    if ((node != null) &&  ((node.treeItemType == TTreeItemTypes.cParameter) && (node.isItemWriteable)))
                     {
                         return true;
                     }
@@ -103,7 +103,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
 
                 // Only a single directory node can map to a reference folder; all other inputs
                 // return null.
-                if ((lstItems != null) && (lstItems.Count == 1) && (lstItems[0].treeItemType == TTreeItemTypes.Directory))
+                if ((lstItems != null) && (lstItems.Count == 1) && (lstItems[0].treeItemType == TTreeItemTypes.cDirectory))
                 {
                     CTV4DirectoryTreeNode tmpNode = (CTV4DirectoryTreeNode)lstItems[0];
 

@@ -46,15 +46,15 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
             // The current Windows account name goes through the author setter, so a change is
             // notified. The command can always execute.
             InsertAccountNameCommand = new RelayCommand(o => author = WindowsIdentity.GetCurrent().Name, o => true);
-            IncrementRepetitionsCommand = new CDelegateCommand(IncrementRepetitions);
-            DecrementRepetitionsCommand = new CDelegateCommand(DecrementRepetitions);
+            IncrementRepetitionsCommand = new RelayCommand(IncrementRepetitions);
+            DecrementRepetitionsCommand = new RelayCommand(DecrementRepetitions);
 
             // The list is filled before the CollectionChanged handler is attached, so loading the
             // existing models does not add them again or report a change.
             m_testInstruction.ConfigHeader.ReadParameterIdModels.ForEach(m => ReadParameterViewModels.Add(new CReadParameterViewModel(m)));
             ReadParameterViewModels.CollectionChanged += ReadParameterViewModels_CollectionChanged;
 
-            DeleteReadParameters = new CDelegateCommand(DoDeleteReadParameters);
+            DeleteReadParameters = new RelayCommand(DoDeleteReadParameters);
         }
         //private list in which device types are saved; will be returned by deviceTypeCollection property
         private IList<KeyValuePair<String, MultiLangItem>> m_deviceTypeCollection = new ObservableCollection<KeyValuePair<String, MultiLangItem>>

@@ -531,7 +531,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
                 }
             }
 
-            AddJamaEntryCommand = new CommonWPFControls.CDelegateCommand(AddJamaEntry);
+            AddJamaEntryCommand = new CommonWPFControls.RelayCommand(AddJamaEntry);
             InsertAccountNameCommand = new RelayCommand(o =>
             {
                 // command logic
@@ -541,8 +541,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
                 // condition logic
                 return true;
             });
-            IncrementRepetitionsCommand = new CommonWPFControls.CDelegateCommand(IncrementRepetitions);
-            DecrementRepetitionsCommand = new CommonWPFControls.CDelegateCommand(DecrementRepetitions);
+            IncrementRepetitionsCommand = new CommonWPFControls.RelayCommand(IncrementRepetitions);
+            DecrementRepetitionsCommand = new CommonWPFControls.RelayCommand(DecrementRepetitions);
         }
 
         void Tags_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)

@@ -28,7 +28,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities.Controls
 
         public CustomSplitButtonCtrlV2()
         {
-            m_ctrlPopupToggleButton.Content = new Path { Data = Geometry.Parse("M 0 0 L 4 4 L 8 0 Z"), Fill = Brushes.Black, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
+            m_ctrlPopupToggleButton.Content = new System.Windows.Shapes.Path { Data = Geometry.Parse("M 0 0 L 4 4 L 8 0 Z"), Fill = Brushes.Black, HorizontalAlignment = HorizontalAlignment.Center, VerticalAlignment = VerticalAlignment.Center };
             m_ctrlPopup.PlacementTarget = m_ctrlButton;
             m_ctrlPopup.Child = new Border { Background = Brushes.White, Child = m_ctrlPopupListView };
             m_ctrlPopupToggleButton.Checked += (sender, e) => m_ctrlPopup.IsOpen = true;

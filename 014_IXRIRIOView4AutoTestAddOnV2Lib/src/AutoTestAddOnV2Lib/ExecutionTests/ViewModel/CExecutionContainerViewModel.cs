@@ -53,7 +53,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
             m_ExecutionContainer = tag;
             ParentViewModel = a_parentViewModel;
             m_ExecutionContainer.PropertyChanged += Model_PropertyChanged;
-            SetBreakpointCommand = new CDelegateCommand(ToggleSetPoint);
+            SetBreakpointCommand = new RelayCommand(ToggleSetPoint);
             ReloadTestCommand = new RelayCommand(ReloadTest, CanReloadTest);
 
             ExecutionContainer.TestData.OnDataChanged += TestData_OnDataChanged;

@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Controls
 {
@@ -117,7 +118,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
 
             this.InitializeComponent();
 
-            DeleteKeyValuesCommand = new CDelegateCommand(deleteKeyValues);
+            DeleteKeyValuesCommand = new RelayCommand(deleteKeyValues);
         }
 
         public void ApplyData()

@@ -136,7 +136,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestS
                             || Math.Abs(m_DragStartPoint.Value.Y - currentPosition.Y) > SystemParameters.MinimumVerticalDragDistance))
                 {
                     DependencyObject? hitObject = VisualTreeHelper.HitTest(senderAsListView1, currentPosition)?.VisualHit;
-                    ListViewItem? hitItem = hitObject.FindAnchestor<ListViewItem>("");
+                    ListViewItem? hitItem = CPageBase.FindAnchestor<ListViewItem>(hitObject, "");
                     // A press over empty list space, or with nothing selected, never starts a
                     // drag.
                     if (hitItem != null && senderAsListView1.SelectedItems.Count > 0)
@@ -193,7 +193,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestS
         private void ListViewItem_Drop(object a_Sender, DragEventArgs a_DragEventArgs)
         {
             ListViewItem item = (ListViewItem)a_Sender;
-            ListViewItem sourceItem = ((DependencyObject)a_DragEventArgs.OriginalSource).FindAnchestor<ListViewItem>();
+            ListViewItem sourceItem = CPageBase.FindAnchestor<ListViewItem>((DependencyObject)a_DragEventArgs.OriginalSource);
             if (sourceItem != null)
             {
                 // The offset must be read before RemoveAdorner, which sets m_InsertMarker to null.
@@ -242,7 +242,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestS
         /// <param name="a_DragEventArgs">The a_ drag event arguments.</param>
         private void ListViewItem_DragLeave(object a_Sender, DragEventArgs a_DragEventArgs)
         {
-            ListViewItem? sourceItem = ((DependencyObject)a_DragEventArgs.OriginalSource).FindAnchestor<ListViewItem>();
+            ListViewItem? sourceItem = CPageBase.FindAnchestor<ListViewItem>((DependencyObject)a_DragEventArgs.OriginalSource);
             if (sourceItem != null)
             {
                 // Leaving an item clears the marker, so the next DragEnter can create a new one on
@@ -259,7 +259,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestS
         /// <param name="a_DragEventArgs">The a_ drag event arguments.</param>
         private void ListViewItem_DragEnter(object sender, DragEventArgs a_DragEventArgs)
         {
-            ListViewItem? sourceItem = ((DependencyObject)a_DragEventArgs.OriginalSource).FindAnchestor<ListViewItem>();
+            ListViewItem? sourceItem = CPageBase.FindAnchestor<ListViewItem>((DependencyObject)a_DragEventArgs.OriginalSource);
             if (sourceItem != null)
             {
                 if (a_DragEventArgs.Data.GetData(a_DragEventArgs.Data.GetFormats()[0]) as CTestStepDragDropData != null)
