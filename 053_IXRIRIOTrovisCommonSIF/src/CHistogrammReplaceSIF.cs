@@ -13,6 +13,7 @@ using IXRIRIO.PureBaseTools;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.TV4Interfaces;
+using CView = IXRIRIO.TrovisCommonTools3.CView;
 using IXRIRIO.CoreObjects;
 
 using System.Windows.Media;
@@ -520,7 +521,7 @@ namespace IXRIRIO.TrovisCommonSIF
                     return TParameterErrorInfo.CANCELED;
                 }//End of if.
                 System.Threading.Thread.Sleep(1000);
-                clientConnection.getAsyncGroupState(strGroupID, ref parameterErrorEnum, ref bPercentage);
+                clientConnection.getAsyncGroupState(strGroupID, out parameterErrorEnum, out bPercentage);
                 // Progress is scaled from percent to item count. For example, 50 percent of 8
                 // items reports 4.
                 a_ProgressDelegate((int)((bPercentage * strItems.Count) / 100), getParametersErrorInfo(rwParameters), CStaticLanguage.rm.getString("strReadingSIF").Replace("$SIF_NAME$", m_strTitle));
@@ -626,11 +627,11 @@ namespace IXRIRIO.TrovisCommonSIF
             //build x axis.
             CFixedXAxe XAxe = (CFixedXAxe)m_ctrlIGfWPFControl.XAxes[0];
             CPureFixedAxeCore pureAxeCore = (CPureFixedAxeCore)XAxe.axeCore.pureAxeCore;
-            CXAxe XAxeCopy = new CFixedXAxe(pureAxeCore.items, pureAxeCore.stepWidth) { rangeStrings = true, keepScalesSmall = false, axeScrollMode = TAxeScrollMode.Normal };
+            CXAxe XAxeCopy = new CFixedXAxe(new CPureFixedAxeCore(pureAxeCore.items, pureAxeCore.stepWidth)) { rangeStrings = true, keepScalesSmall = false, axeScrollMode = TAxeScrollMode.EXTENDABLE };
             printCtrl.XAxes.Add(XAxeCopy);
 
             //buildyaxes.
-            CYAxe yAxe = new CYAxe() { axeCore = CAxeCore.createFromIAxeCore(m_ctrlIGfWPFControl.YAxes[0].axeCore), axeScrollMode = TAxeScrollMode.Normal, yAxePlacement = m_ctrlIGfWPFControl.YAxes[0].yAxePlacement, keepScalesSmall = false };
+            CYAxe yAxe = new CYAxe() { axeCore = CAxeCore.createFromIAxeCore(m_ctrlIGfWPFControl.YAxes[0].axeCore), axeScrollMode = TAxeScrollMode.EXTENDABLE, yAxePlacement = m_ctrlIGfWPFControl.YAxes[0].yAxePlacement, keepScalesSmall = false };
             printCtrl.YAxes.Add(yAxe);
 
             //add background tools
@@ -1060,7 +1061,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 strItems[i] = a_dataList[a_nOffset].Value;
                 ++a_nOffset;
             }//End of for.
-            CFixedXAxe XAxe = new CFixedXAxe(strItems, 1);
+            CFixedXAxe XAxe = new CFixedXAxe(new CPureFixedAxeCore(strItems, 1));
             XAxe.rangeStrings = true;
             m_ctrlIGfWPFControl.XAxes.Add(XAxe);
             XAxe.axeName = strXAxeName;

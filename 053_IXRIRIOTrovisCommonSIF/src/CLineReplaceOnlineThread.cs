@@ -120,7 +120,7 @@ namespace IXRIRIO.TrovisCommonSIF
                                     {
                                         int index = strItemsToIndexDict[info.XCommIDs[j]];
 
-                                        if ((nResults[index] & (byte)TParameterErrorEnum.ERROR_WAS_THROWN) == 0)
+                                        if ((nResults[index] & (byte)TSifParameterType.OUT) == 0)
                                         {
                                             double value = 0.0;
                                             bool successfulConverted =
@@ -164,7 +164,7 @@ namespace IXRIRIO.TrovisCommonSIF
                                     {
                                         int index = strItemsToIndexDict[info.YCommIDs[j]];
 
-                                        if ((nResults[index] & (byte)TParameterErrorEnum.ERROR_WAS_THROWN) == 0)
+                                        if ((nResults[index] & (byte)TSifParameterType.OUT) == 0)
                                         {
                                             double value = 0.0;
                                             bool successfulConverted =

@@ -17,6 +17,7 @@ using IXRIRIO.PureBaseTools;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.TV4Interfaces;
+using CView = IXRIRIO.TrovisCommonTools3.CView;
 using System.Globalization;
 
 namespace IXRIRIO.TrovisCommonSIF
@@ -326,7 +327,7 @@ namespace IXRIRIO.TrovisCommonSIF
 
                 Thread.Sleep(1000);
 
-                clientConnection.getAsyncGroupState(strGroup, ref errorEnum, ref percent);
+                clientConnection.getAsyncGroupState(strGroup, out errorEnum, out percent);
 
                 // Reports progress as a number of items, not a percentage; e.g. 40 percent of 25
                 // items reports 10.
@@ -588,11 +589,11 @@ namespace IXRIRIO.TrovisCommonSIF
                 {
                     // A hidden point is still written with its value, but flagged with the error
                     // code instead of the valid-data code.
-                    int nExport = (int)TParameterErrorEnum.ERROR_WAS_THROWN;
+                    int nExport = (int)TSifParameterType.OUT;
 
                     if (graphInfo.lineGraph.dataCore.graphPoints[i].isVisible == true)
                     {
-                        nExport = (int)TParameterErrorEnum.INFO_HAS_VALID_DATA;
+                        nExport = (int)TSifParameterType.INFO;
                     }
 
                     // Values are divided by the conversion factor to restore device units, in

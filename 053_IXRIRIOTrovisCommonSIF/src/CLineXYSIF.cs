@@ -14,6 +14,7 @@ using IXRIRIO.SSGUIF;
 using IXRIRIO.Common;
 using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.TV4Interfaces;
+using CView = IXRIRIO.TrovisCommonTools3.CView;
 
 namespace IXRIRIO.TrovisCommonSIF
 {
@@ -899,7 +900,7 @@ namespace IXRIRIO.TrovisCommonSIF
             {
                 keepScalesSmall = false,
                 axeCore = CAxeCore.createFromIAxeCore(m_ctrlIGfWPFControl.XAxes[0].axeCore),
-                axeScrollMode = TAxeScrollMode.drag
+                axeScrollMode = TAxeScrollMode.EXTENDABLE
             };
             newIGfWPF.XAxes.Add(tempXAxe);
 
@@ -908,7 +909,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 CYAxe tempYAxe = new CYAxe
                 {
                     axeCore = CAxeCore.createFromIAxeCore(yAxe.axeCore),
-                    axeScrollMode = TAxeScrollMode.drag,
+                    axeScrollMode = TAxeScrollMode.EXTENDABLE,
                     yAxePlacement = yAxe.yAxePlacement,
                     keepScalesSmall = false
                 };
@@ -1167,7 +1168,7 @@ namespace IXRIRIO.TrovisCommonSIF
             string strTemp = a_dataList[a_nOffset + 5].Value.ToLowerInvariant().Trim().Replace(" ", "");
             if (strTemp.EndsWith(",auto", StringComparison.Ordinal))
             {
-                CMathHelper.tryParseDouble(strTemp.Substring(0, strTemp.IndexOf(",auto", StringComparison.Ordinal)), ref nTemp);
+                nTemp = CMathHelper.tryParseDouble(strTemp.Substring(0, strTemp.IndexOf(",auto", StringComparison.Ordinal)), out double dParsed) ? dParsed : nTemp;
                 m_bAutoZoomXAxe = true;
             }
             else

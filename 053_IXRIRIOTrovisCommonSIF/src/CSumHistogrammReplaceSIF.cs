@@ -245,7 +245,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 }
 
                 Thread.Sleep(1000);
-                this.clientConnection.getAsyncGroupState(strGroupName, ref state, ref progress);
+                this.clientConnection.getAsyncGroupState(strGroupName, out state, out progress);
                 // Progress is reported as a parameter count. Example: 40 % of 20 IDs gives 8.
                 a_ProgressDelegate((progress * requestedCommIDs.Count / 100), this.getParametersErrorInfo(Parameters), this.m_strTitle);
             }

@@ -10,5 +10,6 @@ namespace IXRIRIO.BaseInterfacesAndTypes
         bool isDeviceConnected { get; }
         void connectToDevice();
         void disconnectFromDevice();
+        TServerProperties getServerProperties();
     }
 }

@@ -63,6 +63,11 @@ namespace IXRIRIO.SbcSCSClient
 
         public void disconnectFromDevice() => core.disconnectFromDevice();
 
+        /// <summary>
+        /// The core sends the module's commands without a pause between them.
+        /// </summary>
+        public TServerProperties getServerProperties() => new TServerProperties();
+
         public void readGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_Parameters) => core.readGroupAsync(a_strGroupName, a_Parameters);
 
         public void writeGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_Parameters) => core.writeGroupAsync(a_strGroupName, a_Parameters);

@@ -117,6 +117,14 @@ namespace IXRIRIO.SdcWPFGUI
         }
 
         /// <summary>
+        /// The library runs in this process and leaves no pause between its commands.
+        /// </summary>
+        public TServerProperties getServerProperties()
+        {
+            return new TServerProperties();
+        }
+
+        /// <summary>
         /// The serial ports of this machine.
         /// </summary>
         public IList<CConnectionInfo> getPossibleConnections()

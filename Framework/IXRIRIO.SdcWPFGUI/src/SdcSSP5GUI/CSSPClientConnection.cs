@@ -94,6 +94,14 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
             m_ssp.closeConnection();
         }
 
+        /// <summary>
+        /// The driver is the server: it leaves its command delay between two commands.
+        /// </summary>
+        public TServerProperties getServerProperties()
+        {
+            return new TServerProperties { nServerCommandDelay = m_ssp.manualCommandDelay };
+        }
+
         public IList<CConnectionInfo> getPossibleConnections()
         {
             using (CSSPSCM2 scm = new CSSPSCM2())
