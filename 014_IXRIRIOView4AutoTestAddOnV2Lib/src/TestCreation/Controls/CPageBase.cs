@@ -442,9 +442,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                     // drag the parameters themselves
                     foreach (var node in parameterList)
                     {
-                        // Directory and module nodes only group parameters; they are skipped and
+                        // Directory nodes only group parameters; they are skipped and
                         // never become list items.
-                        if (node.treeItemType != TTreeItemTypes.cDirectory && node.treeItemType != TTreeItemTypes.CTModule)
+                        if (node.treeItemType != TTreeItemTypes.cDirectory)
                         {
                             switch (a_parameterType)
                             {
