@@ -21,6 +21,19 @@ public class CSingletonData
     public CCommandLineOptions CommandLineOptions { get; set; } = new CCommandLineOptions();
 
     /// <summary>
+    /// The module database file, read by the add-on window when it is given the database.
+    /// </summary>
+    public IXRIRIO.TroDatabase.CTroDatabase TroDatabase { get; } = new IXRIRIO.TroDatabase.CTroDatabase();
+
+    /// <summary>
+    /// The parameter of the module database file with that id, or null.
+    /// </summary>
+    public IXRIRIO.TroDatabase.CTroObjectParameter GetAbsolutObjectParameter(int a_nId)
+    {
+        return TroDatabase.getParameter(a_nId);
+    }
+
+    /// <summary>
     /// The control unit of the tests run last.
     /// </summary>
     public IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest.CTestExecutionControlUnit TestExecutionControlUnit { get; set; }

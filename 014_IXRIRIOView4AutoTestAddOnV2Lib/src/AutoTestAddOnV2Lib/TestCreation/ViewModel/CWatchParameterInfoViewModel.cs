@@ -756,16 +756,16 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
             {
                 if (WatchParameterInfo.DataSource != null)
                 {
-                    // Each set flag checks its box. Checkbox state lives only in this view model;
-                    // the model keeps just the combined DataSource.
+                    // The box of the stored data source is checked. Checkbox state lives only in
+                    // this view model; the model keeps just the DataSource.
                     var source= WatchParameterInfo.DataSource.Value;
-                    if (source.HasFlag(TParameterDataSource.None)) ParameterDataSource_None = true;
-                    if (source.HasFlag(TParameterDataSource.OnlyDefaultValues)) ParameterDataSource_Default = true;
-                    if (source.HasFlag(TParameterDataSource.ConnectedDevice)) ParameterDataSource_Device = true;
-                    if (source.HasFlag(TParameterDataSource.MemoryOpen)) ParameterDataSource_Memopen = true;
-                    if (source.HasFlag(TParameterDataSource.UserEdited)) ParameterDataSource_Edit = true;
-                    if (source.HasFlag(TParameterDataSource.InputOutput)) ParameterDataSource_IO = true;
-                    if (source.HasFlag(TParameterDataSource.Parameter)) ParameterDataSource_File = true;
+                    if (source == TParameterDataSource.constant) ParameterDataSource_None = true;
+                    if (source == TParameterDataSource.constant) ParameterDataSource_Default = true;
+                    if (source == TParameterDataSource.device) ParameterDataSource_Device = true;
+                    if (source == TParameterDataSource.mempen) ParameterDataSource_Memopen = true;
+                    if (source == TParameterDataSource.userAction) ParameterDataSource_Edit = true;
+                    if (source == TParameterDataSource.io) ParameterDataSource_IO = true;
+                    if (source == TParameterDataSource.file) ParameterDataSource_File = true;
                 }
             }
             // Attached only after the preview and the checkboxes are set up, so the constructor's
@@ -801,19 +801,14 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
             // Null means no box is checked. The preview then leaves DataSource out, and
             // GetNumberOfChecks does not count it.
             TParameterDataSource? dataSource= null;
-            if ( ParameterDataSource_None || ParameterDataSource_Default || ParameterDataSource_Device || ParameterDataSource_Memopen || ParameterDataSource_Edit || ParameterDataSource_IO || ParameterDataSource_File)
-            {
-                // The seed is required. The | operator on a nullable enum yields null when either
-                // side is null, so ORing flags onto a null start would leave the result null.
-                dataSource = TParameterDataSource.None;
-            }
-            if (ParameterDataSource_None) dataSource = dataSource | TParameterDataSource.None;
-            if (ParameterDataSource_Default) dataSource = dataSource | TParameterDataSource.OnlyDefaultValues;
-            if (ParameterDataSource_Device) dataSource = dataSource | TParameterDataSource.ConnectedDevice;
-            if (ParameterDataSource_Memopen) dataSource = dataSource | TParameterDataSource.MemoryOpen;
-            if (ParameterDataSource_Edit) dataSource = dataSource | TParameterDataSource.UserEdited;
-            if (ParameterDataSource_IO) dataSource = dataSource | TParameterDataSource.InputOutput;
-            if (ParameterDataSource_File) dataSource = dataSource | TParameterDataSource.Parameter;
+            // The framework's data source is one value, not a set: the last checked box wins.
+            if (ParameterDataSource_None) dataSource = TParameterDataSource.constant;
+            if (ParameterDataSource_Default) dataSource = TParameterDataSource.constant;
+            if (ParameterDataSource_Device) dataSource = TParameterDataSource.device;
+            if (ParameterDataSource_Memopen) dataSource = TParameterDataSource.mempen;
+            if (ParameterDataSource_Edit) dataSource = TParameterDataSource.userAction;
+            if (ParameterDataSource_IO) dataSource = TParameterDataSource.io;
+            if (ParameterDataSource_File) dataSource = TParameterDataSource.file;
             // Written to the model directly, not through the DataSource property. No "DataSource"
             // change is raised, so the handler does not run a second time for it.
             WatchParameterInfo.DataSource = dataSource;
