@@ -109,6 +109,32 @@ namespace IXRIRIO.Tests
             Assert.Equal(test.Header.IdentTest, saved.Header.IdentTest);
         }
 
+        [Fact]
+        public void ATestAddedToAControlIsSavedInTheControlsTestListAndRemovedFromIt()
+        {
+            string strInstruction = writeOldTestFile();
+            string strControl = Path.Combine(m_strFolder, "Travel.xml");
+            CTestControl.CreateNew(strControl).SaveDataInstance();
+            CTestLoader loader = new CTestLoader();
+            loader.LoadTest(strControl);
+            CTestControl.CWrapperTestControl control = Assert.IsType<CTestControl.CWrapperTestControl>(loader.TestHierarchie.Test);
+
+            Assert.Equal(0, control.ListTests.Insert(-1, 0, "RatedTravel#1", "RatedTravel", strInstruction, m_strFolder, 2));
+            control.Ref.SaveDataInstance();
+
+            CTestLoader reloaded = new CTestLoader();
+            reloaded.LoadTest(strControl);
+            Assert.Empty(reloaded.Errors);
+            Assert.Equal("Rated travel", Assert.Single(reloaded.TestHierarchie.ListHierarchie).Name);
+            CTestControl saved = (CTestControl)reloaded.TestHierarchie.Test.RefOriginalBase;
+            Assert.Equal(2u, Assert.Single(saved.ListTests).TestRepetition);
+            Assert.Equal(Path.Combine(".", "RatedTravel.xml"), saved.DicTestFiles["RatedTravel"]);
+
+            control.ListTests.RemoveAt(0, false);
+            Assert.Empty(control.Ref.ListTests);
+            Assert.Empty(control.Ref.DicTestFiles);
+        }
+
         /// <summary>
         /// The ReportPortal server played on this machine (port chosen by the system): it records
         /// the requests and answers each with what the client reads from it.

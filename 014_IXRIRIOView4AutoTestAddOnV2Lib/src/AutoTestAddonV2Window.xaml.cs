@@ -1548,12 +1548,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
         /// <summary>
         /// see ITV4AddOnWindow.
         /// </summary>
-        public TDockSituations defaultDock => TDockSituations.Bottom;
+        public TDockSituations defaultDock => TDockSituations.dockBottom;
 
         /// <summary>
         /// see ITV4AddOnWindow.
         /// </summary>
-        public TDockSituations allowedDocking => TDockSituations.Floating | TDockSituations.Left | TDockSituations.Right | TDockSituations.Top | TDockSituations.Bottom;
+        public TDockSituations allowedDocking => TDockSituations.floating | TDockSituations.dockLeft | TDockSituations.dockRight | TDockSituations.dockTop | TDockSituations.dockBottom;
 
         /// <summary>
         /// see ITV4AddOnWindow.

@@ -53,6 +53,96 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 Value.Insert(a_nIndex < 0 || a_nIndex > Value.Count ? Value.Count : a_nIndex, wrapperItem);
                 return wrapperItem;
             }
+
+            public int Count => Value.Count;
+
+            /// <summary>
+            /// The sub-test at a_nIndex, or null outside the list.
+            /// </summary>
+            public CWrapperItemTest this[int a_nIndex] => a_nIndex >= 0 && a_nIndex < Value.Count ? Value[a_nIndex] : null;
+
+            /// <summary>
+            /// Adds the test file a_strFileName to the control under a_strKey (made unique when
+            /// another file holds it), stored relative to the control's folder a_strParentDir and
+            /// run a_nRepetition times. Returns the index of the new sub-test.
+            /// </summary>
+            public int Insert(int a_nIndex, int a_nId, string a_strIdentTestExt, string a_strKey, string a_strFileName, string a_strParentDir, uint a_nRepetition)
+            {
+                CTestControl control = m_Owner.Ref;
+                string strPath = CTestLoader.ConvertToRelativePathToParent(a_strParentDir, a_strFileName);
+                string strKey = a_strKey;
+                for (int i = 1; control.DicTestFiles.TryGetValue(strKey, out string strOther) && strOther != strPath; i++)
+                {
+                    strKey = a_strKey + "_" + i;
+                }
+                control.DicTestFiles[strKey] = strPath;
+                int nIndex = a_nIndex < 0 || a_nIndex > Value.Count ? Value.Count : a_nIndex;
+                var item = new CItemTest { ID = a_nId, KeyNameTestFile = strKey, IdentTestExt = a_strIdentTestExt, TestRepetition = a_nRepetition };
+                control.ListTests.Insert(Math.Min(nIndex, control.ListTests.Count), item);
+                Value.Insert(nIndex, new CWrapperItemTest(item, a_strIdentTestExt));
+                ReArrange(false);
+                return nIndex;
+            }
+
+            /// <summary>
+            /// Removes the sub-test at a_nIndex from this instance; from the control too unless
+            /// a_bOnlyWrapper (another instance of the control has changed the control already).
+            /// </summary>
+            public void RemoveAt(int a_nIndex, bool a_bOnlyWrapper)
+            {
+                CWrapperItemTest item = this[a_nIndex];
+                if (item == null)
+                {
+                    return;
+                }
+                Value.RemoveAt(a_nIndex);
+                CTestControl control = m_Owner.Ref;
+                if (!a_bOnlyWrapper && control.ListTests.Remove(item.Ref) && !control.ListTests.Any(t => t.KeyNameTestFile == item.Ref.KeyNameTestFile))
+                {
+                    control.DicTestFiles.Remove(item.Ref.KeyNameTestFile);
+                }
+            }
+
+            /// <summary>
+            /// Empties this instance's list; the control's too unless a_bOnlyWrapper.
+            /// </summary>
+            public void ClearList(bool a_bOnlyWrapper)
+            {
+                Value.Clear();
+                if (!a_bOnlyWrapper)
+                {
+                    m_Owner.Ref.ListTests.Clear();
+                    m_Owner.Ref.DicTestFiles.Clear();
+                }
+            }
+
+            /// <summary>
+            /// Brings this instance and the control into one order, the control's when
+            /// a_bFromControl (another instance changed it), else this instance's, and numbers
+            /// the sub-tests by position.
+            /// </summary>
+            public void ReArrange(bool a_bFromControl)
+            {
+                List<CItemTest> items = m_Owner.Ref.ListTests;
+                if (a_bFromControl)
+                {
+                    for (int i = 0; i < Value.Count && i < items.Count; i++)
+                    {
+                        Value[i] = Value[i].Ref == items[i] ? Value[i] : new CWrapperItemTest(items[i], Value[i].IdentTestExt);
+                    }
+                }
+                else
+                {
+                    List<CItemTest> ordered = Value.Select(v => v.Ref).ToList();
+                    ordered.AddRange(items.Where(t => !ordered.Contains(t)));
+                    items.Clear();
+                    items.AddRange(ordered);
+                }
+                for (int i = 0; i < items.Count; i++)
+                {
+                    items[i].ID = i;
+                }
+            }
         }
 
         /// <summary>

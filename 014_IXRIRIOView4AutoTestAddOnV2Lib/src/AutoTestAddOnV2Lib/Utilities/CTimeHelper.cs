@@ -9,13 +9,15 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 public static class CTimeHelper
 {
     /// <summary>
-    /// Time: from a timer started with SetTimer; Single: a span of its own, e.g. one call.
+    /// Time: from a timer started with SetTimer; Single: a span of its own, e.g. one call;
+    /// Average: spans of one step taken many times, reported as their mean by info.
     /// </summary>
     public enum TypeStatisticItem
     {
         Time,
         Single,
-        Init
+        Init,
+        Average
     }
 
     /// <summary>
@@ -55,11 +57,20 @@ public static class CTimeHelper
         }
 
         /// <summary>
-        /// The recorded spans of a kind, one "name: n ms" line each.
+        /// The recorded spans of a kind, one "name: n ms" line each (Average: one "info: n ms (count)"
+        /// line per info).
         /// </summary>
         public string GetAllSpanInMS(TypeStatisticItem a_Type)
         {
             var text = new StringBuilder(Name + ":" + Environment.NewLine);
+            if (a_Type == TypeStatisticItem.Average)
+            {
+                foreach (var group in m_Spans.Where(s => s.Type == a_Type).GroupBy(s => s.Info))
+                {
+                    text.AppendLine($"{group.Key}: {group.Average(s => s.Span.TotalMilliseconds):0} ms ({group.Count()})");
+                }
+                return text.ToString();
+            }
             foreach (var span in m_Spans.Where(s => s.Type == a_Type))
             {
                 text.AppendLine($"{span.Name}{(span.Info != "" ? " " + span.Info : "")}: {span.Span.TotalMilliseconds:0} ms");

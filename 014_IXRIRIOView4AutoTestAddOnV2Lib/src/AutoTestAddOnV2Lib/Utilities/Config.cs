@@ -24,6 +24,7 @@ public class Config
     public bool AllowMultipleTests { get; set; }
     public string TestDirectory { get; set; } = "";
     public int InsertPosition { get; set; }
+    public EOperationModeForTest Mode { get; set; }
     public string HelpWebSite { get; set; } = "";
 
     public Config Clone()

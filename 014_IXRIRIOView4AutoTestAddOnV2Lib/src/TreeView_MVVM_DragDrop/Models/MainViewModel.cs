@@ -193,8 +193,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                     switch (m_RS)
                     {
                         case EControlUnitRunningStatus.NotRunning:      { return true; }
-                        case EControlUnitRunningStatus.FinishedAll:     { return true; }
-                        case EControlUnitRunningStatus.Aborted:         { return true; }
+                        case EControlUnitRunningStatus.Finished:        { return true; }
+                        case EControlUnitRunningStatus.Cancelled:       { return true; }
                         default:                                        { return false; }
                     }
                 }
@@ -436,7 +436,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                                 if (parentTCDO.Data.ListTests.Value.Count == parentTCDO.Data.Ref.ListTests.Count)
                                 {
                                     //Consistency check: CTestControlDataObject.ListTests <==> CTestControl<\Testfiles_Child>
-                                    foreach (CTestControl.CWrapperTestControl.CWrapperItemTest childWIT in parentTCDO.Data.ListTests.Value)
+                                    foreach (CTestControl.CWrapperItemTest childWIT in parentTCDO.Data.ListTests.Value)
                                     {
                                         // Each child must have an entry in the parent's test file
                                         // dictionary under its key name. A missing key is reported
@@ -665,7 +665,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                         if (parentTCDO.Data.ListTests.Value.Count == parentTCDO.Data.Ref.ListTests.Count)
                         {
                             //Consistency check: CTestControlDataObject.ListTests <==> CTestControl<\Testfiles_Child>
-                            foreach (CTestControl.CWrapperTestControl.CWrapperItemTest childWIT in parentTCDO.Data.ListTests.Value)
+                            foreach (CTestControl.CWrapperItemTest childWIT in parentTCDO.Data.ListTests.Value)
                             {
                                 if (!parentTCDO.Data.Ref.DicTestFiles.ContainsKey(childWIT.Ref.KeyNameTestFile))
                                 {
@@ -1450,7 +1450,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                         TestControlDataObject tcdoParent = tiSearchObj.Parent.Data as TestControlDataObject;
                         if (tcdoParent != null && tcdoParent.Data != null)
                         {
-                            List<CTestControl.CWrapperTestControl.CWrapperItemTest> listFound = tcdoParent.Data.ListTests.Value.Where(x => x.IdentTestExt == strKey).ToList();
+                            List<CTestControl.CWrapperItemTest> listFound = tcdoParent.Data.ListTests.Value.Where(x => x.IdentTestExt == strKey).ToList();
                             if (listFound.Count != 1)
                             {
                                 throw new Exception("DataObjectBase - parent an invalid test list");
@@ -2538,7 +2538,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
             try
             {
                 (TreeItem, TestControlDataObject, int, TestControlDataObject, int) syncData = (a_draggedObject, null, a_iIdxRemove, null, a_iIdxInsert);
-                CTestControl.CWrapperTestControl.CWrapperItemTest wit = null;
+                CTestControl.CWrapperItemTest wit = null;
                 (bool IsValid, string Key, string FileName, uint Repetition) witData = (false, "", "", 0u);
                 if (a_parentSourceObject != null)
                 {
@@ -2916,7 +2916,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
             var rslt = dlgEdit.ShowDialog();
             if (rslt.HasValue && rslt.Value == true && otmp is Config)
             {
-                DoSendCommand(((Config)otmp).IsDevelopMode ? IProcessCommand.tagCommand.DevelopModeOn : IProcessCommand.tagCommand.DevelopModeOff);
+                DoSendCommand(((Config)otmp).IsDevelopMode ? IProcessCommand.tagCommand.DevelopMode : IProcessCommand.tagCommand.NormalMode);
                 AppHelper.SETTINGS.DATA.Option = (Config)otmp;
                 AppHelper.WriteOptionCfg(AppHelper.SETTINGS.DATA.Option);
             }
@@ -3079,7 +3079,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                         {
                             try
                             {
-                                CTestControl.CWrapperTestControl.CWrapperItemTest wit = kvTC.Value.Data.ListTests[i];
+                                CTestControl.CWrapperItemTest wit = kvTC.Value.Data.ListTests[i];
                                 CItemTest itemTest = kvTC.Value.Data.Ref.ListTests[i];
                                 DataObjectBase dob = kvTC.Key.Items[i].Data as DataObjectBase;
                                 listIdentsData.Add(wit.IdentTestExt);

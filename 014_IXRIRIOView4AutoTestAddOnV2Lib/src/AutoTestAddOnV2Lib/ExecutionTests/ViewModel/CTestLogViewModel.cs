@@ -389,7 +389,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 			// Saving is blocked while a run is in progress so that a log still being written is
 			// not saved.
 			return !SavingInProgress 
-				&& m_TestExecutionControlUnit.ControlUnitRunningStatus != EExecutionStatus.Running 
+				&& m_TestExecutionControlUnit.ControlUnitRunningStatus != EControlUnitRunningStatus.Running 
 				&& m_TestExecutionControlUnit.ExecutionContainers != null;
 		}
 		public bool CanUploadLogs(object o)
