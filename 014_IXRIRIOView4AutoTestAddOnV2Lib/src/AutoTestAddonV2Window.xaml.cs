@@ -1859,7 +1859,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
             List<object> _commandList = new List<object>();
             foreach (var file in AppHelper.SETTINGS.DATA.RecentFilesList.ListFileName)
             {
-                _commandList.Add(file.FileName);
+                _commandList.Add(file);
             }
 
             this.m_btnOpenTest.PopupListViewItems = _commandList;
@@ -1960,11 +1960,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
                 Trace.WriteLine($"EditTestBase ({a_testNode.Header.Name}) - EditTestBase BS - {DateTime.Now.ToString("HH.mm.ss.fff")}");
                 // A new conversion view model is created only when logs exist. Otherwise the
                 // previous one is kept, but the pane is hidden.
-                bool hasLogs = a_testNode.HasConversionLogs();
+                bool hasLogs = a_testNode.ConversionLog.Count > 0;
                 Trace.WriteLine($"EditTestBase ({a_testNode.Header.Name}) - EditTestBase 1 - {DateTime.Now.ToString("HH.mm.ss.fff")}");
                 if (hasLogs)
                 {
-                    this.TestConversionViewModel = new(a_testNode.ConversionLogs);
+                    this.TestConversionViewModel = new(a_testNode.ConversionLog);
                     Trace.WriteLine($"EditTestBase ({a_testNode.Header.Name}) - EditTestBase 2 - {DateTime.Now.ToString("HH.mm.ss.fff")}");
                 }
                 this.TestHasConversionLogs = hasLogs;

@@ -12,7 +12,14 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Resource
     { 
        // Icons are looked up in the module directory for the database's module name and current
        // version name.
-       return CIconManager.getImage(a_strFileName, CSettingsManager.getModuleDirectory(a_Database.moduleName + "\\" + a_Database.versionTable.currentVersionName, false), a_bThrowsException);
+       try
+       {
+         return CIconManager.getImage(a_strFileName, CSettingsManager.getModuleDirectory(a_Database.moduleName + "\\" + a_Database.versionTable.currentVersionName, false));
+       }
+       catch (Exception) when (!a_bThrowsException)
+       {
+         return null;
+       }
     }
   }
 }

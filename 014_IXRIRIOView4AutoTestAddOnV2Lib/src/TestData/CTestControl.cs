@@ -36,6 +36,17 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 Child = a_Test;
             }
 
+            /// <summary>
+            /// Makes a_Control, e.g. a copy of the control, the parent of the sub-test.
+            /// </summary>
+            public void SetNewRoot(CTestControl a_Control)
+            {
+                if (Child != null)
+                {
+                    Child.Parent = a_Control;
+                }
+            }
+
             public CItemTest Clone()
             {
                 return (CItemTest)MemberwiseClone();

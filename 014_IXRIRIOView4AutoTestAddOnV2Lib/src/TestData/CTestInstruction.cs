@@ -189,6 +189,18 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
         }
 
         /// <summary>
+        /// Counts each added, removed or edited parameter item of the lists as a change of the test.
+        /// </summary>
+        public void AddToChangeEvents()
+        {
+            foreach (var list in new[] { OListStartParam, OListConfigureParam, OListWatchParam })
+            {
+                list.CollectionChanged += (sender, e) => RaiseDataChanged("OListParam");
+                list.ItemPropertyChanged += (sender, e) => RaiseDataChanged("OListParam");
+            }
+        }
+
+        /// <summary>
         /// The rows are written from the editable items, so edits made there are saved.
         /// </summary>
         protected override void WriteData(CTurboDataSet a_Ds)

@@ -5,7 +5,7 @@ using System.Collections.Specialized;
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeUtilities_MVVM;
 
 /// <summary>
-/// An observable collection that adds several items with one change notification and, unless
+/// An observable collection that adds or removes several items with one change notification and, unless
 /// AllowDuplicates is set, takes no item twice.
 /// </summary>
 public class RangeObservableCollection<T> : ObservableCollection<T>
@@ -29,6 +29,16 @@ public class RangeObservableCollection<T> : ObservableCollection<T>
             {
                 Items.Add(item);
             }
+        }
+        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+    }
+
+    public void RemoveRange(IEnumerable<T> a_items)
+    {
+        CheckReentrancy();
+        foreach (T item in a_items)
+        {
+            Items.Remove(item);
         }
         OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
     }

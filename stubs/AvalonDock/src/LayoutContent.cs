@@ -51,6 +51,13 @@ namespace AvalonDock.Layout
             }
         }
 
+        /// <summary>The content with the focus: here the selected tab of its pane.</summary>
+        public bool IsActive
+        {
+            get { return IsSelected; }
+            set { IsSelected = value; }
+        }
+
         /// <summary>Takes the content out of its pane.</summary>
         public void Close()
         {
@@ -68,6 +75,22 @@ namespace AvalonDock.Layout
         private bool m_bIsHidden;
 
         public bool IsHidden => m_bIsHidden;
+
+        public bool IsVisible
+        {
+            get { return !m_bIsHidden; }
+            set
+            {
+                if (value)
+                {
+                    Show();
+                }
+                else
+                {
+                    Hide();
+                }
+            }
+        }
 
         public void Hide()
         {

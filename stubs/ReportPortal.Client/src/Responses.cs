@@ -5,6 +5,13 @@ namespace ReportPortal.Client.Abstractions.Responses
     {
         public string Fullname { get; set; }
         public string Email { get; set; }
+        /// <summary>The user's projects by name.</summary>
+        public System.Collections.Generic.Dictionary<string, AssignedProjectResponse> AssignedProjects { get; set; } = new System.Collections.Generic.Dictionary<string, AssignedProjectResponse>();
+    }
+
+    public class AssignedProjectResponse
+    {
+        public string ProjectRole { get; set; }
     }
 
     public class ProjectResponse

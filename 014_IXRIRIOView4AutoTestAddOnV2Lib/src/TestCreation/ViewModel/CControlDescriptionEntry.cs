@@ -531,7 +531,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
                 }
             }
 
-            AddJamaEntryCommand = new CommonWPFControls.RelayCommand(AddJamaEntry);
+            AddJamaEntryCommand = new RelayCommand(AddJamaEntry);
             InsertAccountNameCommand = new RelayCommand(o =>
             {
                 // command logic
@@ -541,8 +541,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
                 // condition logic
                 return true;
             });
-            IncrementRepetitionsCommand = new CommonWPFControls.RelayCommand(IncrementRepetitions);
-            DecrementRepetitionsCommand = new CommonWPFControls.RelayCommand(DecrementRepetitions);
+            IncrementRepetitionsCommand = new RelayCommand(IncrementRepetitions);
+            DecrementRepetitionsCommand = new RelayCommand(DecrementRepetitions);
         }
 
         void Tags_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -578,7 +578,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
                             Id = viewModel.TagId,
                             ParentTagId = viewModel.Parent != null ? ((CTreeTagItemViewModel)viewModel.Parent).TagId : -1,
                             Color = viewModel.Color,
-                            FullPath = viewModel.FullPath,
+                            FullPath = viewModel.SavedFullPath,
                             Name = viewModel.Title
                         });
                     }

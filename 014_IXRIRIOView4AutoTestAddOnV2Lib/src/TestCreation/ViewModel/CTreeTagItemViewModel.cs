@@ -15,6 +15,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
         private bool m_bIsEnabled = true;
         private int m_nCount = 1;
         private string m_strToolTipText = string.Empty;
+        private bool m_bEdit;
 
         public CTreeTagItemViewModel(CTestControl a_child)
         {
@@ -76,6 +77,15 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
         {
             get { return m_strToolTipText; }
             set { m_strToolTipText = value; OnPropertyChanged(); }
+        }
+
+        /// <summary>
+        /// The tag's text is being edited in the tags tree.
+        /// </summary>
+        public bool Edit
+        {
+            get { return m_bEdit; }
+            set { m_bEdit = value; OnPropertyChanged(); }
         }
 
         public override string ToString()

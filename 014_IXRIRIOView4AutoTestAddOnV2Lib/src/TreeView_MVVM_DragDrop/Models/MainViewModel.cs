@@ -96,7 +96,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                     Dictionary<int, int> dic2 = new Dictionary<int, int>();
                     foreach (var node in a_dataBase.currentTreeTable.nodeList)
                     {
-                        if (node.treeItemType == TTreeItemTypes.tiTest)
+                        if (node.treeItemType == TTreeItemTypes.cParameter)
                         {
                             if (!dic1.ContainsKey(node.treeItemParameter.id))
                             {
@@ -906,7 +906,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                 {
                     CWrapperTestInstruction ti = (CWrapperTestInstruction)a_Data;
                     ti.CreateWorkingCopyFromOriginal();
-                    (ti.RefBase as CTestInstruction).MakeAutoTestParameter(m_instDatabase);
+                    (ti.RefBase as CTestInstruction).BuildParameterItems();
                     ti.RefWorking.AddToChangeEvents();
                     return ti;
                 }
@@ -1446,7 +1446,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                         }
                         var b1 = dob.IsWorkingAndOriginalEqual();
                         var b2 = ((TestControlDataObject)tiSearchObj.Parent.Data).IsWorkingAndOriginalEqual();
-                        dob.DataBase.RefWorkingBase.RenameFile(a_OldFileName, a_NewFileName);
+                        dob.DataBase.RefWorkingBase.RenameFile(a_NewFileName);
                         TestControlDataObject tcdoParent = tiSearchObj.Parent.Data as TestControlDataObject;
                         if (tcdoParent != null && tcdoParent.Data != null)
                         {
@@ -1461,7 +1461,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                             if (listFound[0].Ref.KeyNameTestFile == strOldFileName)
                             {
                                 listFound[0].Ref.KeyNameTestFile = strNewFileName;
-                                listFound[0].Ref.Child.RenameFile(a_OldFileName, a_NewFileName);
+                                listFound[0].Ref.Child.RenameFile(a_NewFileName);
                             }
                             else if (listFound[0].Ref.KeyNameTestFile != strNewFileName)
                             {
@@ -1703,7 +1703,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                 {
                     foreach (IBaseTreeNode node in m_instDatabase.currentTreeTable.nodeList)
                     {
-                        if (node.treeItemType == TTreeItemTypes.tiTest)
+                        if (node.treeItemType == TTreeItemTypes.cParameter)
                         {
                             if (a_iItemId == node.treeItemParameter.id)
                             {
@@ -1891,7 +1891,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                 m_SearchInstance = searchInstance;
                 CanSearchCommand = m_SearchInstance != null;
             }
-            ((RelayCommand)DoSearchCommand).RaiseCanExecuteChanged();
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
         #endregion
 

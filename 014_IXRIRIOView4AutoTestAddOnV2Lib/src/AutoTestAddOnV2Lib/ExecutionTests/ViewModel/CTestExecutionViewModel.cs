@@ -528,7 +528,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
             // control unit, so later progress uses the new durations.
             CCalcExecutionTimeV2 l_CalcExecutionTime = CCalcExecutionTimeV2.Create(m_TestExecutionControlUnit.ExecutionContainers);
 
-            l_CalcExecutionTime.CalcExcecutionTimes(null);
+            l_CalcExecutionTime.CalcExcecutionTimes();
 
             m_TestExecutionControlUnit.InstCalcExecutionTime = l_CalcExecutionTime;
             Trace.WriteLine("ExecuteDoHotReloadCommand - End: " + (DateTime.Now - l_T1).TotalMilliseconds.ToString("F3") + " [ms]");

@@ -841,7 +841,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 						}
 					case CTestLogTestViewModel testViewModel:
 						{
-							if (testViewModel.ExecutionContainerTest.ExecutionConfigParameters.Count > 0)
+							if (testViewModel.ExecutionContainerTest.ExecutionConfigParameters.Count() > 0)
 							{
 								yield return createTreeNodeViewModel(tree, testViewModel.ExecutionContainerTest.ExecutionConfigParameters, (TreeNode)parent);
 							}
@@ -854,7 +854,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 								yield return createTreeNodeViewModel(tree, testViewModel.ExecutionContainerTest.PreValuesExecutionParameters, (TreeNode)parent);
 								m_nextViewModelClass = null;
 							}
-							if (testViewModel.ExecutionContainerTest.ExecutionStartParameters.Count > 0)
+							if (testViewModel.ExecutionContainerTest.ExecutionStartParameters.Count() > 0)
 							{
 								m_nextViewModelClass = typeof(CTestLogStartTestStepViewModel);
 								yield return createTreeNodeViewModel(tree, testViewModel.ExecutionContainerTest.ExecutionStartParameters, (TreeNode)parent);
@@ -876,7 +876,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 						}
 					case CTestLogConfigTestStepViewModel configViewModel:
 						{
-							if (configViewModel.ExecutionContainerTest.ExecutionConfigParameters.Count == 0)
+							if (configViewModel.ExecutionContainerTest.ExecutionConfigParameters.Count() == 0)
 							{
 								yield break;
 							}
@@ -900,7 +900,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 						}
 					case CTestLogStartTestStepViewModel startViewModel:
 						{
-							if (startViewModel.ExecutionContainerTest.ExecutionStartParameters.Count == 0)
+							if (startViewModel.ExecutionContainerTest.ExecutionStartParameters.Count() == 0)
 							{
 								yield break;
 							}
@@ -963,7 +963,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 								// Pre, active and expected values are assumed to come from
 								// ExecutionWatchParameters, so this test is meant to match the
 								// steps GetChildren yields.
-								if (testViewModel.ExecutionContainerTest.ExecutionConfigParameters.Count > 0 || testViewModel.ExecutionContainerTest.ExecutionStartParameters.Count > 0 || testViewModel.ExecutionContainerTest.ExecutionWatchParameters.Count > 0)
+								if (testViewModel.ExecutionContainerTest.ExecutionConfigParameters.Count() > 0 || testViewModel.ExecutionContainerTest.ExecutionStartParameters.Count() > 0 || testViewModel.ExecutionContainerTest.ExecutionWatchParameters.Count() > 0)
 								{
 									return true;
 								}

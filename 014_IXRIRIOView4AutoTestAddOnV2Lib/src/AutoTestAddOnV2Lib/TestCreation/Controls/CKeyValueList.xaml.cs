@@ -223,7 +223,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
             // Both fields must be non-blank after trimming, so "  " for either field adds nothing.
             if (KeyText != null && ValueText != null && KeyText.Trim() != string.Empty && ValueText.Trim() != string.Empty)
             {
-                CKeyValueViewModel l_tagValuePair = new CKeyValueViewModel(new TestData.CTestControl.CKeyValueData() { Key = KeyText.Trim(), Value = ValueText.Trim() });
+                CKeyValueViewModel l_tagValuePair = new CKeyValueViewModel(new IXRIRIO.View4.AutoTestAddOnV2Lib.TestData.CTestControl.CKeyValueData() { Key = KeyText.Trim(), Value = ValueText.Trim() });
 
                 // The new pair goes into both the node's list and the merged display list; the
                 // same instance in both lets the remove button delete it from each by reference.
@@ -256,7 +256,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
 
             if (m_KeyValueData.FirstOrDefault(item => item.Key == apiKeyValueDataItem.Key && item.Value == apiKeyValueDataItem.Value) == null)
             {
-                CKeyValueViewModel l_tagValuePair = new CKeyValueViewModel(new TestData.CTestControl.CKeyValueData() { Key = apiKeyValueDataItem.Key, Value = apiKeyValueDataItem.Value });
+                CKeyValueViewModel l_tagValuePair = new CKeyValueViewModel(new IXRIRIO.View4.AutoTestAddOnV2Lib.TestData.CTestControl.CKeyValueData() { Key = apiKeyValueDataItem.Key, Value = apiKeyValueDataItem.Value });
 
                 m_KeyValueData.Add(l_tagValuePair);
                 m_MergedKeyValueData.Add(l_tagValuePair);

@@ -621,9 +621,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
                 new Action(async () =>
                 {
                     await CApi.Instance.PatchTagParentAsync(
-                        tagId: l_dropData.TagId,
-                        parentId: parentTagId,
-                        position: newPos
+                        a_nTagId: l_dropData.TagId,
+                        a_nNewParentTagId: parentTagId,
+                        a_nNewTagPosition: newPos
                     );
                     await BuildTagsTree();
                     var srcTreeItem = findTreeItem(l_dropData.TagId, this.treeRootItems);
@@ -655,9 +655,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
                 new Action(async () =>
                 {
                     await CApi.Instance.PatchTagParentAsync(
-                        tagId: l_dropData.TagId,
-                        parentId: parentTagId,
-                        position: ((CTreeTagItemViewModel)dropTarget).Position + 1
+                        a_nTagId: l_dropData.TagId,
+                        a_nNewParentTagId: parentTagId,
+                        a_nNewTagPosition: ((CTreeTagItemViewModel)dropTarget).Position + 1
                     );
                     await BuildTagsTree();
                     var srcTreeItem = findTreeItem(l_dropData.TagId, this.treeRootItems);
@@ -684,9 +684,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
                 new Action(async () =>
                 {
                     await CApi.Instance.PatchTagParentAsync(
-                       tagId: l_dropData.TagId,
-                       parentId: ((CTreeTagItemViewModel)dropTarget).TagId,
-                       position: dropTarget.Items.Count - 1
+                       a_nTagId: l_dropData.TagId,
+                       a_nNewParentTagId: ((CTreeTagItemViewModel)dropTarget).TagId,
+                       a_nNewTagPosition: dropTarget.Items.Count - 1
                    );
                     await BuildTagsTree();
                     var srcTreeItem = findTreeItem(l_dropData.TagId, this.treeRootItems);
