@@ -170,7 +170,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.View
 
 
                 }
-                catch (CAddonConfig.CConfigException ex)
+                catch (AutoTestAddOnV2Lib.Utilities.AddonConfig.CAddonConfig.CConfigException ex)
                 {
                     MessageBox.Show(ex.Message, "Config Error");
                     return;
@@ -293,7 +293,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.View
 
             // An AND token anywhere in the tree disqualifies the expression; every other token
             // type is accepted.
-            if (node.TokenType == BoolParser.BoolTokenType.AND)
+            if (node.TokenType == AutoTestAddOnV2Lib.Utilities.BoolParser.BoolTokenType.AND)
                 return false;
 
             // Rekursive Aufrufe für linken und rechten Teilbaum
