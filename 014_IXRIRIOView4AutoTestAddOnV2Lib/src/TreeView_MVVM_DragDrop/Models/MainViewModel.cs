@@ -96,7 +96,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                     Dictionary<int, int> dic2 = new Dictionary<int, int>();
                     foreach (var node in a_dataBase.currentTreeTable.nodeList)
                     {
-                        if (node.treeItemType == TTreeItemTypes.tiTest)
+                        if (node.treeItemType == TTreeItemTypes.cParameter)
                         {
                             if (!dic1.ContainsKey(node.treeItemParameter.id))
                             {
@@ -193,8 +193,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                     switch (m_RS)
                     {
                         case EControlUnitRunningStatus.NotRunning:      { return true; }
-                        case EControlUnitRunningStatus.FinishedAll:     { return true; }
-                        case EControlUnitRunningStatus.Aborted:         { return true; }
+                        case EControlUnitRunningStatus.Finished:        { return true; }
+                        case EControlUnitRunningStatus.Cancelled:       { return true; }
                         default:                                        { return false; }
                     }
                 }
@@ -436,7 +436,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                                 if (parentTCDO.Data.ListTests.Value.Count == parentTCDO.Data.Ref.ListTests.Count)
                                 {
                                     //Consistency check: CTestControlDataObject.ListTests <==> CTestControl<\Testfiles_Child>
-                                    foreach (CTestControl.CWrapperTestControl.CWrapperItemTest childWIT in parentTCDO.Data.ListTests.Value)
+                                    foreach (CTestControl.CWrapperItemTest childWIT in parentTCDO.Data.ListTests.Value)
                                     {
                                         // Each child must have an entry in the parent's test file
                                         // dictionary under its key name. A missing key is reported
@@ -665,7 +665,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                         if (parentTCDO.Data.ListTests.Value.Count == parentTCDO.Data.Ref.ListTests.Count)
                         {
                             //Consistency check: CTestControlDataObject.ListTests <==> CTestControl<\Testfiles_Child>
-                            foreach (CTestControl.CWrapperTestControl.CWrapperItemTest childWIT in parentTCDO.Data.ListTests.Value)
+                            foreach (CTestControl.CWrapperItemTest childWIT in parentTCDO.Data.ListTests.Value)
                             {
                                 if (!parentTCDO.Data.Ref.DicTestFiles.ContainsKey(childWIT.Ref.KeyNameTestFile))
                                 {
@@ -906,7 +906,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                 {
                     CWrapperTestInstruction ti = (CWrapperTestInstruction)a_Data;
                     ti.CreateWorkingCopyFromOriginal();
-                    (ti.RefBase as CTestInstruction).MakeAutoTestParameter(m_instDatabase);
+                    (ti.RefBase as CTestInstruction).BuildParameterItems();
                     ti.RefWorking.AddToChangeEvents();
                     return ti;
                 }
@@ -1446,11 +1446,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                         }
                         var b1 = dob.IsWorkingAndOriginalEqual();
                         var b2 = ((TestControlDataObject)tiSearchObj.Parent.Data).IsWorkingAndOriginalEqual();
-                        dob.DataBase.RefWorkingBase.RenameFile(a_OldFileName, a_NewFileName);
+                        dob.DataBase.RefWorkingBase.RenameFile(a_NewFileName);
                         TestControlDataObject tcdoParent = tiSearchObj.Parent.Data as TestControlDataObject;
                         if (tcdoParent != null && tcdoParent.Data != null)
                         {
-                            List<CTestControl.CWrapperTestControl.CWrapperItemTest> listFound = tcdoParent.Data.ListTests.Value.Where(x => x.IdentTestExt == strKey).ToList();
+                            List<CTestControl.CWrapperItemTest> listFound = tcdoParent.Data.ListTests.Value.Where(x => x.IdentTestExt == strKey).ToList();
                             if (listFound.Count != 1)
                             {
                                 throw new Exception("DataObjectBase - parent an invalid test list");
@@ -1461,7 +1461,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                             if (listFound[0].Ref.KeyNameTestFile == strOldFileName)
                             {
                                 listFound[0].Ref.KeyNameTestFile = strNewFileName;
-                                listFound[0].Ref.Child.RenameFile(a_OldFileName, a_NewFileName);
+                                listFound[0].Ref.Child.RenameFile(a_NewFileName);
                             }
                             else if (listFound[0].Ref.KeyNameTestFile != strNewFileName)
                             {
@@ -1703,7 +1703,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                 {
                     foreach (IBaseTreeNode node in m_instDatabase.currentTreeTable.nodeList)
                     {
-                        if (node.treeItemType == TTreeItemTypes.tiTest)
+                        if (node.treeItemType == TTreeItemTypes.cParameter)
                         {
                             if (a_iItemId == node.treeItemParameter.id)
                             {
@@ -1891,7 +1891,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                 m_SearchInstance = searchInstance;
                 CanSearchCommand = m_SearchInstance != null;
             }
-            ((RelayCommand)DoSearchCommand).RaiseCanExecuteChanged();
+            System.Windows.Input.CommandManager.InvalidateRequerySuggested();
         }
         #endregion
 
@@ -2538,7 +2538,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
             try
             {
                 (TreeItem, TestControlDataObject, int, TestControlDataObject, int) syncData = (a_draggedObject, null, a_iIdxRemove, null, a_iIdxInsert);
-                CTestControl.CWrapperTestControl.CWrapperItemTest wit = null;
+                CTestControl.CWrapperItemTest wit = null;
                 (bool IsValid, string Key, string FileName, uint Repetition) witData = (false, "", "", 0u);
                 if (a_parentSourceObject != null)
                 {
@@ -2916,7 +2916,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
             var rslt = dlgEdit.ShowDialog();
             if (rslt.HasValue && rslt.Value == true && otmp is Config)
             {
-                DoSendCommand(((Config)otmp).IsDevelopMode ? IProcessCommand.tagCommand.DevelopModeOn : IProcessCommand.tagCommand.DevelopModeOff);
+                DoSendCommand(((Config)otmp).IsDevelopMode ? IProcessCommand.tagCommand.DevelopMode : IProcessCommand.tagCommand.NormalMode);
                 AppHelper.SETTINGS.DATA.Option = (Config)otmp;
                 AppHelper.WriteOptionCfg(AppHelper.SETTINGS.DATA.Option);
             }
@@ -3079,7 +3079,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                         {
                             try
                             {
-                                CTestControl.CWrapperTestControl.CWrapperItemTest wit = kvTC.Value.Data.ListTests[i];
+                                CTestControl.CWrapperItemTest wit = kvTC.Value.Data.ListTests[i];
                                 CItemTest itemTest = kvTC.Value.Data.Ref.ListTests[i];
                                 DataObjectBase dob = kvTC.Key.Items[i].Data as DataObjectBase;
                                 listIdentsData.Add(wit.IdentTestExt);
