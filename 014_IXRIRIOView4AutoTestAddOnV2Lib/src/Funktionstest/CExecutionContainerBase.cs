@@ -976,6 +976,19 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
 
 
         /// <summary>
+        /// Ends a run of this container: its end time, state and status, then FinishContainer.
+        /// </summary>
+        protected EExecutionStatus EndExecution(EExecutionStatus status)
+        {
+            TestEndDateTime = DateTime.Now;
+            IsRunning = false;
+            HasFinished = true;
+            ExecutionStatus = status;
+            FinishContainer();
+            return status;
+        }
+
+        /// <summary>
         /// Records the execution time statistics of this container and saves them if requested
         /// </summary>
         public virtual void FinishContainer()

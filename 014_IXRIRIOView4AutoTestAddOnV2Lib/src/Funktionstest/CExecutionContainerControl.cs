@@ -102,12 +102,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                     break;
                 }
             }
-            TestEndDateTime = DateTime.Now;
-            IsRunning = false;
-            HasFinished = true;
-            ExecutionStatus = status;
-            FinishContainer();
-            return status;
+            return EndExecution(status);
         }
 
         public override void ClearResults(bool a_ClearChildren = true, bool a_DoInitTest = true)
