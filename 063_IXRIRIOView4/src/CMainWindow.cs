@@ -1186,12 +1186,17 @@ namespace IXRIRIO.View4 {
     // The element that shows a tree node in this window: its row in the parameter list, else its
     // item in a docked tree view (whose Tag is the node); null when it is not shown.
     private FrameworkElement getTreeNodeElement(IBaseTreeNode a_treeNode) {
+      CListViewEntry entry = getListViewEntry(a_treeNode);
+      return entry != null ? m_ctrlParameterListView.ItemContainerGenerator.ContainerFromItem(entry) as FrameworkElement : findTreeViewItem(this, a_treeNode);
+    }
+
+    private CListViewEntry getListViewEntry(IBaseTreeNode a_treeNode) {
       foreach (CListViewEntry entry in m_ctrlParameterListView.Items) {
         if (entry.treeNode == a_treeNode) {
-          return m_ctrlParameterListView.ItemContainerGenerator.ContainerFromItem(entry) as FrameworkElement;
+          return entry;
         }
       }
-      return findTreeViewItem(this, a_treeNode);
+      return null;
     }
 
     private static TreeViewItem findTreeViewItem(DependencyObject a_parent, IBaseTreeNode a_treeNode) {
@@ -1213,11 +1218,10 @@ namespace IXRIRIO.View4 {
     // Opens the node's directory, selects its row in the parameter list and gives it the focus.
     private void focusTreeNode(IBaseTreeNode a_treeNode) {
       CProgramm.applicationControlManager.ensureVisibilityOfTreeNode(a_treeNode);
-      foreach (CListViewEntry entry in m_ctrlParameterListView.Items) {
-        if (entry.treeNode == a_treeNode) {
-          m_ctrlParameterListView.SelectedItem = entry;
-          m_ctrlParameterListView.ScrollIntoView(entry);
-        }
+      CListViewEntry entry = getListViewEntry(a_treeNode);
+      if (entry != null) {
+        m_ctrlParameterListView.SelectedItem = entry;
+        m_ctrlParameterListView.ScrollIntoView(entry);
       }
       getTreeNodeElement(a_treeNode)?.Focus();
     }
