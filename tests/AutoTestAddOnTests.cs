@@ -110,6 +110,27 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void ANewInstructionNamesTheLoadedModuleAndTellsWhatItsCopyChanged()
+        {
+            m_database.setAdditionalValue("ModuleFullKey", "Positioner\\Trovis3730");
+            m_database.setAdditionalValue("ModuleKey", m_database.moduleKey);
+            CTestInstruction test = CTestInstruction.CreateNew(Path.Combine(m_strFolder, "Travel.xml"));
+
+            Assert.Equal("Positioner", test.Header.ModulFamily);
+            Assert.True(test.MatchesCurrentDatabase());
+            CTestInstruction copy = (CTestInstruction)test.Clone();
+            Assert.True(test.IsEqual(copy));
+            Assert.Equal("", test.DifferenceDescription);
+
+            copy.ConfigHeader.Device = "3730-3";
+            Assert.False(test.IsEqual(copy));
+            Assert.Equal(CTestInstruction.CONFIGURATION_TABLE, test.DifferenceDescription);
+            // A test made for another version of the module is marked in the tree.
+            test.Header.ModulVersion += "0";
+            Assert.False(test.MatchesCurrentDatabase());
+        }
+
+        [Fact]
         public void ATestAddedToAControlIsSavedInTheControlsTestListAndRemovedFromIt()
         {
             string strInstruction = writeOldTestFile();

@@ -220,6 +220,21 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
         }
 
         /// <summary>
+        /// Names the module loaded in the program, family, key and version, as the one the test is made for.
+        /// </summary>
+        protected void TakeCurrentModule()
+        {
+            IXRIRIO.CoreObjects.IBaseDatabase database = CSingletonData.Instance.Database;
+            if (database != null)
+            {
+                string fullKey = database.getAdditionalValue("ModuleFullKey")?.ToString() ?? "";
+                Header.ModulFamily = fullKey.Contains('\\') ? fullKey.Substring(0, fullKey.IndexOf('\\')) : "";
+                Header.ModulKey = database.getAdditionalValue("ModuleKey")?.ToString() ?? "";
+                Header.ModulVersion = database.versionTable?.currentVersionName ?? "";
+            }
+        }
+
+        /// <summary>
         /// Loads a test file; a file of an older format is converted and its changes are listed in
         /// ConversionLog. A file that can't be read gives no test and an error.
         /// </summary>
@@ -382,7 +397,26 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
         /// </summary>
         public virtual bool IsEqual(CTestBase a_Other)
         {
-            return a_Other != null && a_Other.GetType() == GetType() && FileName == a_Other.FileName && Header.IsEqual(a_Other.Header);
+            DifferenceDescription = "";
+            return same(a_Other != null && a_Other.GetType() == GetType(), "Type") && same(FileName == a_Other.FileName, nameof(FileName))
+                && same(Header.IsEqual(a_Other.Header), HEADER_TABLE);
+        }
+
+        /// <summary>
+        /// The part of the test that differed at the last IsEqual, or "" when nothing did.
+        /// </summary>
+        public string DifferenceDescription { get; private set; } = "";
+
+        /// <summary>
+        /// Gives a_bSame; where it is false, a_strPart is the part that differs.
+        /// </summary>
+        protected bool same(bool a_bSame, string a_strPart)
+        {
+            if (!a_bSame)
+            {
+                DifferenceDescription = a_strPart;
+            }
+            return a_bSame;
         }
 
         public override string ToString()

@@ -65,6 +65,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             var test = new CTestControl(a_strFileName);
             test.Header.Name = Path.GetFileNameWithoutExtension(a_strFileName);
             test.Header.IdentTest = Guid.NewGuid();
+            test.TakeCurrentModule();
             test.Parent = a_Parent;
             return test;
         }
@@ -139,8 +140,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
         public override bool IsEqual(CTestBase a_Other)
         {
             return base.IsEqual(a_Other) && a_Other is CTestControl other
-                && ListTests.Select(t => (t.ID, t.KeyNameTestFile, t.TestRepetition)).SequenceEqual(other.ListTests.Select(t => (t.ID, t.KeyNameTestFile, t.TestRepetition)))
-                && DicTestFiles.Count == other.DicTestFiles.Count && !DicTestFiles.Except(other.DicTestFiles).Any();
+                && same(ListTests.Select(t => (t.ID, t.KeyNameTestFile, t.TestRepetition)).SequenceEqual(other.ListTests.Select(t => (t.ID, t.KeyNameTestFile, t.TestRepetition)))
+                && DicTestFiles.Count == other.DicTestFiles.Count && !DicTestFiles.Except(other.DicTestFiles).Any(), TESTFILES_TABLE);
         }
     }
 }

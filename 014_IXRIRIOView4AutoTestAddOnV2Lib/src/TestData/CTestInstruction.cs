@@ -118,7 +118,28 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             var test = new CTestInstruction(a_strFileName);
             test.Header.Name = Path.GetFileNameWithoutExtension(a_strFileName);
             test.Header.IdentTest = Guid.NewGuid();
+            test.TakeCurrentModule();
             return test;
+        }
+
+        /// <summary>
+        /// The tree node of each parameter the instruction writes or watches, by item id. Emulator
+        /// IO parameters have no tree node and are left out.
+        /// </summary>
+        public Dictionary<int, CParaID> ParaIDs => OListStartParam.Concat(OListConfigureParam).Concat(OListWatchParam)
+            .Where(p => !p.IsEmulatorIoParameter).GroupBy(p => p.itemId).ToDictionary(g => g.Key, g => new CParaID(g.First().treeId));
+
+        public record CParaID(int TreeID);
+
+        /// <summary>
+        /// Whether the module and version the instruction was made for are those loaded; a test
+        /// whose header names none, or no loaded module, matches.
+        /// </summary>
+        public bool MatchesCurrentDatabase()
+        {
+            IXRIRIO.CoreObjects.IBaseDatabase database = AutoTestAddOnV2Lib.Utilities.CSingletonData.Instance.Database;
+            return database == null || ((Header.ModulKey == "" || Header.ModulKey == database.getAdditionalValue("ModuleKey")?.ToString())
+                && (Header.ModulVersion == "" || Header.ModulVersion == database.versionTable?.currentVersionName));
         }
 
         public ConfigurationData ConfigHeader { get; private set; } = new ConfigurationData();
@@ -247,8 +268,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
 
         public override bool IsEqual(CTestBase a_Other)
         {
-            return base.IsEqual(a_Other) && a_Other is CTestInstruction other && ConfigHeader.IsEqual(other.ConfigHeader)
-                && dataText() == other.dataText();
+            return base.IsEqual(a_Other) && a_Other is CTestInstruction other && same(ConfigHeader.IsEqual(other.ConfigHeader), CONFIGURATION_TABLE)
+                && same(dataText() == other.dataText(), "Parameters");
         }
 
         /// <summary>
