@@ -980,7 +980,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
 
             NewTestCreationViewModel = new CTestCreationViewModel(this, database);
 
-            CTV4ParameterImageProvider.imgProvider.resDict = (ResourceDictionary)Application.LoadComponent(new Uri("/ImageProviderSourceDict.xaml", UriKind.Relative));
+            CTV4ParameterImageProvider.imgProvider.resDict = (ResourceDictionary)Application.LoadComponent(new Uri("/IXRIRIOView4;component/src/CImages.xaml", UriKind.Relative));
         }
 
         /// <summary>
