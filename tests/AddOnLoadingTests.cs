@@ -88,6 +88,17 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void automatedTestAddOnIsConfiguredFromItsAssemblyInTheProgramFolder()
+        {
+            CAddOnDesc desc = CSettingsManager.getInstalledAddOns(SettingsTests.CTestConfiguration.MODULE_FULL_KEY).Single(a => a.name == "AutoTestAddOnV2");
+
+            // its window is WPF, so the add-on is not created here
+            Assert.True(File.Exists(Path.Combine(AppContext.BaseDirectory, desc.assembly + ".dll")));
+            Assert.True(typeof(ITV4AddOn).IsAssignableFrom(System.Reflection.Assembly.Load(desc.assembly).GetType(desc.type, true)));
+            Assert.False(desc.isDisabled);
+        }
+
+        [Fact]
         public void classThatIsNoAddOnIsRefused()
         {
             CAddOnDesc desc = new CAddOnDesc("NoAddOn") { assembly = typeof(AddOnLoadingTests).Assembly.GetName().Name, type = typeof(AddOnLoadingTests).FullName };

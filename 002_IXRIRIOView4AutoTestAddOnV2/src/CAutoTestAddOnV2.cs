@@ -1,10 +1,7 @@
 using System.Windows.Controls;
 using System.Collections.Generic;
 using System.Windows;
-using IXRIRIO.TV4Engine;
-using IXRIRIO.TV4Logic;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.CoreDatabaseObjects;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.View4.AutoTestAddOnV2Lib;
 
