@@ -45,19 +45,21 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
             IsRunning = true;
             ExecutionStatus = EExecutionStatus.SomeSuccess;
             EExecutionStatus status = EExecutionStatus.Success;
-            var steps = new List<Func<CTestStepBase>>
+            // A step is made only for parameters it has: a test step needs at least one.
+            var steps = new List<(IEnumerable<CExecutionParameterBase> Parameters, Func<CTestStepBase> Create)>
             {
-                () => new CConfigureTestStep(this, m_ConfigParameters),
-                () => new CWatchTestStep(this, PreValuesExecutionParameters.Cast<CExecutionWatchParameter>(), CWatchTestStep.EWatchTestStep.PreValues),
-                () => new CStartTestStep(this, m_StartParameters),
-                () => new CWatchTestStep(this, ActiveValuesExecutionParameters.Cast<CExecutionWatchParameter>(), CWatchTestStep.EWatchTestStep.ActiveValues),
-                () => new CWatchTestStep(this, ExpectedValuesExecutionParameters.Cast<CExecutionWatchParameter>(), CWatchTestStep.EWatchTestStep.ExpectedValues)
+                (m_ConfigParameters, () => new CConfigureTestStep(this, m_ConfigParameters)),
+                (PreValuesExecutionParameters, () => new CWatchTestStep(this, PreValuesExecutionParameters.Cast<CExecutionWatchParameter>(), CWatchTestStep.EWatchTestStep.PreValues)),
+                (m_StartParameters, () => new CStartTestStep(this, m_StartParameters)),
+                (ActiveValuesExecutionParameters, () => new CWatchTestStep(this, ActiveValuesExecutionParameters.Cast<CExecutionWatchParameter>(), CWatchTestStep.EWatchTestStep.ActiveValues)),
+                (ExpectedValuesExecutionParameters, () => new CWatchTestStep(this, ExpectedValuesExecutionParameters.Cast<CExecutionWatchParameter>(), CWatchTestStep.EWatchTestStep.ExpectedValues))
             };
             if (Test.ConfigHeader.DisplayTestsActivated)
             {
-                steps.Add(() => new CCheckDisplayStep(this, AllExecutionParameters.Where(p => p.ParameterItem.isDisplayCheckEnabled)));
+                var displayParameters = AllExecutionParameters.Where(p => p.ParameterItem.isDisplayCheckEnabled);
+                steps.Add((displayParameters, () => new CCheckDisplayStep(this, displayParameters)));
             }
-            foreach (var step in steps)
+            foreach (var step in steps.Where(s => s.Parameters.Any()).Select(s => s.Create))
             {
                 if (TestIsCancelled)
                 {
