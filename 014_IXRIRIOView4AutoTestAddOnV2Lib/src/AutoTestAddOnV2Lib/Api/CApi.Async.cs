@@ -8,6 +8,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
 {
@@ -35,7 +36,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
         }
 
         private HttpClient client = new HttpClient();
-        private const string ApiEndpoint = "http://api-host.example:1111";
+        private static string ApiEndpoint => AppHelper.SETTINGS.DATA.Option.ApiEndpoint;
         public List<string> DefaultIncludeLinks { get; } = new List<string>()
         {
             "^data\\\\.fields\\\\.testausprägung\\\\.*",
@@ -445,7 +446,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.GetAsync(endpoint);
-                var result = await CreateObjectsFromResponse<CApiTag>(response);
+                var result = await CreateObjectsFromResponse<CApiTag>(response, convertTagRespChildren);
                 return result;
             }
             catch (Exception)
@@ -460,7 +461,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.GetAsync(endpoint);
-                var result = await CreateObjectFromResponse<CApiTag>(response);
+                var result = await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
                 return result;
             }
             catch (Exception)
@@ -480,7 +481,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
                 var response = await client.PostAsync(
                     endpoint,
                     new StringContent(newTagJson.ToString(), Encoding.UTF8, "application/json"));
-                var newTag = await CreateObjectFromResponse<CApiTag>(response);
+                var newTag = await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
                 return newTag;
             }
             catch (Exception)
@@ -501,7 +502,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
                 var response = await client.PutAsync(
                     endpoint,
                     new StringContent(updatedTagJson.ToString(), Encoding.UTF8, "application/json"));
-                var updatedTag = await CreateObjectFromResponse<CApiTag>(response);
+                var updatedTag = await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
                 return updatedTag;
             }
             catch (Exception)
@@ -516,7 +517,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.DeleteAsync(endpoint);
-                var deletedTag = await CreateObjectFromResponse<CApiTag>(response);
+                var deletedTag = await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
                 return deletedTag;
             }
             catch (Exception)

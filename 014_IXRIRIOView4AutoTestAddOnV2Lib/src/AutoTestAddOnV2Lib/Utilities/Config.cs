@@ -1,7 +1,8 @@
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 
 /// <summary>
-/// The options of the add-on: the ReportPortal server (address and key) and the test folder.
+/// The options of the add-on: the ReportPortal server (address and key), the web service of the
+/// REST client and the test folder.
 /// </summary>
 public class Config
 {
@@ -26,6 +27,10 @@ public class Config
     public int InsertPosition { get; set; }
     public EOperationModeForTest Mode { get; set; }
     public string HelpWebSite { get; set; } = "";
+    /// <summary>
+    /// Address of the web service the REST client (CApi) calls.
+    /// </summary>
+    public string ApiEndpoint { get; set; } = "http://api-host.example:1111";
 
     public Config Clone()
     {
