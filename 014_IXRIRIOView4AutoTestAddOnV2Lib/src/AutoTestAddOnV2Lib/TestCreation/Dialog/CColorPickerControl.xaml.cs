@@ -41,8 +41,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
 
         private void Slider_ValueChanged(object sender, RoutedPropertyChangedEventArgs<double> e)
         {
-            // The sliders are created one after the other, so a change may come before all exist.
-            if (m_bUpdatingSliders || m_ctrlRed == null || m_ctrlGreen == null || m_ctrlBlue == null)
+            // The controls are created one after the other, so a change may come before all exist.
+            if (m_bUpdatingSliders || m_ctrlRed == null || m_ctrlGreen == null || m_ctrlBlue == null || m_ctrlPreview == null)
             {
                 return;
             }
