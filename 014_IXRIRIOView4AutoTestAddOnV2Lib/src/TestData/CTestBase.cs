@@ -224,14 +224,28 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
         /// </summary>
         protected void TakeCurrentModule()
         {
-            IXRIRIO.CoreObjects.IBaseDatabase database = CSingletonData.Instance.Database;
-            if (database != null)
+            var module = LoadedModule();
+            if (module != null)
             {
-                string fullKey = database.getAdditionalValue("ModuleFullKey")?.ToString() ?? "";
+                string fullKey = module.Value.FullKey;
                 Header.ModulFamily = fullKey.Contains('\\') ? fullKey.Substring(0, fullKey.IndexOf('\\')) : "";
-                Header.ModulKey = database.getAdditionalValue("ModuleKey")?.ToString() ?? "";
-                Header.ModulVersion = database.versionTable?.currentVersionName ?? "";
+                Header.ModulKey = module.Value.Key;
+                Header.ModulVersion = module.Value.Version;
             }
+        }
+
+        /// <summary>
+        /// Full key, key and version of the module loaded in the program; null when none is loaded.
+        /// </summary>
+        protected static (string FullKey, string Key, string Version)? LoadedModule()
+        {
+            IXRIRIO.CoreObjects.IBaseDatabase database = CSingletonData.Instance.Database;
+            if (database == null)
+            {
+                return null;
+            }
+            return (database.getAdditionalValue("ModuleFullKey")?.ToString() ?? "", database.getAdditionalValue("ModuleKey")?.ToString() ?? "",
+                database.versionTable?.currentVersionName ?? "");
         }
 
         /// <summary>

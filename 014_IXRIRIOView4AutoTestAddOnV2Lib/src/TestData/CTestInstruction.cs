@@ -137,9 +137,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
         /// </summary>
         public bool MatchesCurrentDatabase()
         {
-            IXRIRIO.CoreObjects.IBaseDatabase database = AutoTestAddOnV2Lib.Utilities.CSingletonData.Instance.Database;
-            return database == null || ((Header.ModulKey == "" || Header.ModulKey == database.getAdditionalValue("ModuleKey")?.ToString())
-                && (Header.ModulVersion == "" || Header.ModulVersion == database.versionTable?.currentVersionName));
+            var module = LoadedModule();
+            return module == null || ((Header.ModulKey == "" || Header.ModulKey == module.Value.Key)
+                && (Header.ModulVersion == "" || Header.ModulVersion == module.Value.Version));
         }
 
         public ConfigurationData ConfigHeader { get; private set; } = new ConfigurationData();
