@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading;
 using IXRIRIO.DeviceDetection;
 using IXRIRIO.TrovisView4SettingsManager;
+using IXRIRIO.View4ModuleChooser;
 using Xunit;
 
 namespace IXRIRIO.Tests
@@ -19,7 +20,8 @@ namespace IXRIRIO.Tests
     public class DeviceDetectionTests
     {
         /// <summary>
-        /// Installation with a fixed list of installed modules.
+        /// Installation with a fixed list of installed modules, which lie where the program ships
+        /// them (Modules/&lt;family&gt;/&lt;module&gt;/&lt;module&gt;.xml in the program folder).
         /// </summary>
         private class CInstalledModules : ITV4SettingsProvider
         {
@@ -37,12 +39,12 @@ namespace IXRIRIO.Tests
 
             public string getModuleDirectory(string a_strModuleFullKey, bool a_bSearchCurrentUserAlso)
             {
-                return null;
+                return Path.Combine(AppContext.BaseDirectory, "Modules", a_strModuleFullKey.Replace('\\', '/'));
             }
 
             public string getModuleDatabaseName(string a_strModuleFullKey)
             {
-                return null;
+                return a_strModuleFullKey.Split('\\')[1] + ".xml";
             }
 
             public IList<CAddOnDesc> getInstalledAddOns(string a_strModuleFullKey)
@@ -122,6 +124,39 @@ namespace IXRIRIO.Tests
                 Assert.Equal("unknown", found.deviceVersionDesc);
                 // The firmware read asks any device (device type 0xFFFF) for $$DEVICE_FIRMWARE.
                 Assert.Equal(new byte[] { 0xFF, 0xFF, 0xD5 }, new byte[] { device.requests[0][0], device.requests[0][1], device.requests[0][7] });
+            }
+        }
+
+        /// <summary>
+        /// A device of a shipped SSP module, with the shipped SSP modules installed, is reported with
+        /// that module and the version of its firmware, which the module chooser lists for the
+        /// module (so choosing the device selects a version node and hands on its connection).
+        /// </summary>
+        [Theory]
+        [InlineData(3730, 110, "Positioner\\Trovis3730", 2)]
+        [InlineData(57248, 211, "Actuator\\Trovis5724", 211)]
+        public void shippedDeviceIsDetectedWithItsModuleAndAVersionTheChooserLists(int a_nDeviceType, int a_nFirmware, string a_strModuleFullKey, int a_nVersion)
+        {
+            CSettingsManager.settingsProvider = new CInstalledModules("Positioner\\Trovis3730", "Controller\\Trovis6493", "Controller\\Trovis6495", "Controller\\Trovis5610", "Actuator\\Trovis5724", "Actuator\\Trovis3374");
+            using (SSPTests.CFakeDevice device = new SSPTests.CFakeDevice("IXRIRIO.SSPEmulator"))
+            {
+                device.answers.Enqueue(r =>
+                {
+                    byte[] nAnswer = SSPTests.answer(r, 4711, r[7], r[8], (byte)(a_nFirmware >> 8), (byte)a_nFirmware);
+                    nAnswer[0] = (byte)(a_nDeviceType >> 8);
+                    nAnswer[1] = (byte)a_nDeviceType;
+                    IXRIRIO.CommunicationDatabase.SSP.CSSPCommand.setCRC(nAnswer);
+                    return nAnswer;
+                });
+
+                Exception error;
+                CDetectedDeviceInfo found = Assert.Single(detect(device, out error));
+
+                Assert.Null(error);
+                Assert.Equal(a_strModuleFullKey.Split('\\')[1], found.moduleKey);
+                Assert.Equal(a_nVersion, found.version);
+                CVersionInfo listed = Assert.Single(new CVersionXMLParser(a_strModuleFullKey, "eng").versionInfos, v => v.version == found.version);
+                Assert.Equal(listed.translatedVersionName, found.deviceVersionDesc);
             }
         }
 
