@@ -115,15 +115,16 @@ namespace IXRIRIO.Tests
         }
 
         /// <summary>
-        /// 028 on the KT memory module of the shipped 5575 (its write hooks show dialogs, so the
-        /// items go through the adapter): a value written into a new module's image block, and one
+        /// 028 on the KT memory module of the shipped 5575, switched to the protocol of the library
+        /// that 028's commands name (its write hooks show dialogs, so the items go through the
+        /// adapter): a value written into a new module's image block, and one
         /// written into the block as read (its checksum holds), are both read back; an item the
         /// module's table lacks is not.
         /// </summary>
         [Fact]
         public void theKTMemoryModuleGivesBackTheValuesWritten()
         {
-            loadPenModule("Trovis5575", "SdcMemoryModuleKTGUI");
+            loadPenModule("Trovis5575", IXRIRIO.MemoryModuleKTAddOn.CMemoPenBaseCommand.LIBRARY);
 
             setPenParameter("FillWithZero", "true");
             Assert.True(m_penAdapter.writeSyncWithMessageQueue("100", "55"));

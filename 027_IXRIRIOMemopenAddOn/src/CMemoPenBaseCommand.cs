@@ -403,12 +403,17 @@ public class CMemoPenBaseCommand {
       m_database.currentMainTable.autoTreeDep = m_bAutoTreeDep;
    }//restoreOriginalCommunication
 
+   /// <summary>
+   /// The protocol library the commands switch to; the KT memory module add-on names its own.
+   /// </summary>
+   internal string library { get; init; } = "SdcMemoryPenGUI";
+
    //------------------------------------------------------------------------
    protected void switchToMemopenCommunication() {
       int nLib = 0;
       bool bFound = false;
       foreach(IBaseSdcTable table in m_database.currentMainTable.sdcProtcolTables) {
-         if(table.library == "SdcMemoryPenGUI") {
+         if(table.library == library) {
             bFound = true;
             break;
          }
@@ -416,7 +421,7 @@ public class CMemoPenBaseCommand {
       }
 
       if(!bFound)
-         throw new Exception("Unable to find the _SDC Communication with the SdcMemoryPenGUI Communication");
+         throw new Exception("Unable to find the _SDC Communication with the " + library + " Communication");
 
       m_nLastCommunicationIndex = m_database.currentMainTable.sdcCurrentProtocolIndex;
       m_database.currentMainTable.sdcCurrentProtocolIndex = nLib;

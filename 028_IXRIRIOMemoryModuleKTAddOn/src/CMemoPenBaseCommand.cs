@@ -17,6 +17,11 @@ namespace IXRIRIO.MemoryModuleKTAddOn
     public class CMemoPenBaseCommand
     {
         #region public member variables
+        /// <summary>
+        /// The protocol library of the KT memory module, which the commands switch to.
+        /// </summary>
+        internal const string LIBRARY = "SdcMemoryModuleKTGUI";
+
         protected IApplicationRemoteControl m_applicationRemoteControl = null;
 
         protected readonly Guid m_connectionGUID;
@@ -241,7 +246,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
             bool bFound = false;
             foreach(IBaseSdcTable protocolTable in m_database.currentMainTable.sdcProtcolTables)
             {
-                if(protocolTable.library == "SdcMemoryModuleKTGUI")
+                if(protocolTable.library == LIBRARY)
                 {
                     bFound = true;
                     break;
@@ -249,7 +254,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
                 nIndex ++;
             }
             if(!bFound)
-                throw new Exception("Unable to find the _SDC Communication with the SdcMemoryModuleKTGUI Communication");
+                throw new Exception("Unable to find the _SDC Communication with the " + LIBRARY + " Communication");
 
             // Saves the active protocol index before switching, so restoreOriginalCommunication
             // can go back to it.

@@ -133,13 +133,13 @@ namespace IXRIRIO.MemoryModuleKTAddOn
 
         private void m_ctrlMemopenWriteMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            CWriteMemoPenCommand command = new CWriteMemoPenCommand(m_database, m_rm);
+            CWriteMemoPenCommand command = new CWriteMemoPenCommand(m_database, m_rm) { library = CMemoPenBaseCommand.LIBRARY };
             command.write();
         }
 
         private void m_ctrlMemopenChangeStatusMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            CReadWriteStatusMemoPenCommand command = new CReadWriteStatusMemoPenCommand(m_database, m_rm);
+            CReadWriteStatusMemoPenCommand command = new CReadWriteStatusMemoPenCommand(m_database, m_rm) { library = CMemoPenBaseCommand.LIBRARY };
             command.readWriteStatus();
         }
 
