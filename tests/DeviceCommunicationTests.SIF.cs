@@ -8,6 +8,7 @@ using IXRIRIO.IGfAllBase;
 using IXRIRIO.PureBaseTools;
 using IXRIRIO.StandardTrovisCommonSIF;
 using IXRIRIO.StandardTrovisCommonSIF.EventLogging;
+using IXRIRIO.TermResolver;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using Xunit;
@@ -164,11 +165,17 @@ namespace IXRIRIO.Tests
             Assert.Equal(TParameterDataSource.device, m_database.getParameter(0x12202).parameterSource);
         }
 
+        /// <summary>
+        /// The screen is opened as the program opens it: created, then updated with the items the
+        /// tree names for its update.
+        /// </summary>
         [Fact]
-        public void aStepTestReportReadFromTheDeviceFillsItsReportsAndDiagram()
+        public void aStepTestReportOpenedFromTheTreeReadsItsReportsAndTheCourseOfItsDiagram()
         {
             loadModule("Positioner", "Trovis3730");
-            screenModule(STEP_TEST_REPORT_DIRECTORY);
+            CTV4Directory directory = (CTV4Directory)m_database.currentTreeTable.nodeDictionary[STEP_TEST_REPORT_DIRECTORY].treeItemDirectory;
+            CReportSif report = Assert.IsAssignableFrom<CReportSif>(directory.sif);
+            report.updateToSIF(directory.getSIFItems("UpdateToSIF"), m_database);
             clearDevice();
             // Intel byte order: configuration (stroke time 12 s, ...), the flags of the two reports
             // (the first valid, protected and a reference), a report (time stamp 3600 s, status 1,
@@ -176,13 +183,15 @@ namespace IXRIRIO.Tests
             m_registers[registerOf("StepTestConfig")] = new byte[] { 12, 0, 30, 0, 25, 0, 5, 0 };
             m_registers[registerOf("StepTestFlags")] = new byte[] { 0x01 };
             m_registers[registerOf("StepTestReport")] = new byte[] { 0x10, 0x0E, 0, 0, 1, 0, 0, 0, 250, 0, 0x2C, 0x01 }.Concat(new byte[12]).ToArray();
-            // the diagram's values by the first index written before: its report (0x100), the
-            // parameter its course shows (0x23F0), its sampling rate (0xF000), the course values
-            answerByIndex("StepTestFirst", "StepTestDiagram", n => n == 0x100 ? new byte[] { 0, 0 } : n == 0x23F0 ? BitConverter.GetBytes(113) : n == 0xF000 ? BitConverter.GetBytes(25) : new byte[] { 50, 0 });
+            // the diagram's values from the first to the last index written before: its report
+            // (0x100), the parameter its course shows (0x23F0), its sampling rate (0xF000), the
+            // course values (index 0x2000 + n: 10 * n)
+            byte nLast = registerOf("StepTestLast");
+            answerByIndex("StepTestFirst", "StepTestDiagram", n => n == 0x100 ? new byte[] { 0, 0 } : n == 0x23F0 ? BitConverter.GetBytes(113) : n == 0xF000 ? BitConverter.GetBytes(25)
+                : Enumerable.Range(n, ((m_registers[nLast][0] << 8) | m_registers[nLast][1]) - n + 1).SelectMany(k => BitConverter.GetBytes((short)(10 * (k - 0x2000)))).ToArray());
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 
-            CReportSif report = Assert.IsAssignableFrom<CReportSif>(screenModule(STEP_TEST_REPORT_DIRECTORY));
             Assert.Equal(new[] { true, false }, report.reports.Select(r => r.getIsValid()));
             Assert.Equal(3600, report.getReportData(0).getRawIntValue(0));
             Assert.Equal(250, report.getReportData(0).getRawIntValue(3));
@@ -190,8 +199,11 @@ namespace IXRIRIO.Tests
             CDiagramData diagram = report.getReportData(0).diagram;
             Assert.Equal(25, diagram.getSamplingRate());
             Assert.Equal(113, diagram.courses[0].getReferenceParameterID());
+            Assert.Equal(new[] { 0, 10, 20, 30, 40, 50, 60, 70 }, Enumerable.Range(0, 8).Select(i => diagram.courses[0].getRawData(i)));
             Assert.Null(report.getReportData(1).diagram);
             Assert.True(m_applicationControlManager.isModified());
+            // the report view file of the module shows the values of the first shown report
+            Assert.StartsWith("Dead time falling / rising: 250", new CBaseValueResolver(report.ReportViewDataModel.rm, report.ReportViewLinkResolver).parseText("$$$strDeadTime"));
         }
 
         [Fact]
@@ -261,7 +273,7 @@ namespace IXRIRIO.Tests
             Assert.Equal(new[] { "CContainerDrawingSIF", "CUserDatabaseTanksSIF" }, media.sifComponentsInformation.Select(c => c.sifDataCore.GetType().Name));
 
             database.getParameter(14).doubleValue = 2400; // diameter in mm
-            media.updateToSIF(directory.sifItems, database);
+            media.updateToSIF(directory.getSIFItems("UpdateToSIF"), database);
             IXRIRIO.StandardTrovis5007_TV4.UserDatabase.CUserDatabaseTanksSIF tanks = (IXRIRIO.StandardTrovis5007_TV4.UserDatabase.CUserDatabaseTanksSIF)media.sifComponentsInformation.Last().sifDataCore;
             Assert.Equal(database.getParameter(11).intValue, (int)tanks.GetCurrentTankInfo().containerType);
         }

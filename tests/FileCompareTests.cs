@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TroFileManager;
 using IXRIRIO.TrovisView4Logic;
@@ -178,6 +179,29 @@ namespace IXRIRIO.Tests
             Assert.Equal("▲ 10.0", compareTravel("20", strFile));
             Assert.False(m_comparer.dict.ContainsKey(m_comparer.getFullName(node(4))));
             Assert.Equal("", m_column.getColumnExportValue(node(4)));
+        }
+
+        /// <summary>
+        /// The shipped 3730: every parameter of a folder has a name of its own, so a node is
+        /// compared with the values of its own parameter (here the serial number, parameter 1, and
+        /// a screen setting of the histogram).
+        /// </summary>
+        [Fact]
+        public void TwoFilesOfTheShippedPositionerDifferInTheValuesChangedBetweenThem()
+        {
+            CTV4BaseDatabase database = new CTV4BaseDatabase("Positioner\\Trovis3730");
+            database.loadDatabase(Path.Combine(AppContext.BaseDirectory, "Modules", "Positioner", "Trovis3730", "Trovis3730.xml"));
+            database.setAdditionalValue("ApplicationRemoteControl", new CTV4ApplicationControlManager(database, null));
+            string strFirst = saveFile(database, "first", "15");
+            database.getParameter(123).Value = "5";
+            string strSecond = saveFile(database, "second", "30");
+            CFileCompareListViewColumn column = new CFileCompareListViewColumn();
+            column.setDatabase(database);
+            CTroFileComparer comparer = new CTroFileComparer(database);
+            comparer.loadFiles(new[] { strFirst, strSecond });
+            column.setComparer(comparer);
+
+            Assert.Equal(new[] { 3, 304 }, database.currentTreeTable.nodeList.OfType<ITV4TreeNode>().Where(n => column.getColumnExportValue(n).Length > 1).Select(n => n.id));
         }
 
         [Fact]

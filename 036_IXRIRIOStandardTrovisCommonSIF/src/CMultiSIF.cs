@@ -245,8 +245,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
         /// </summary>
         protected override void onUpdateFromSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
         {
-            // the count and the type strings of the sub-modules come first (see onCreateDataCore)
-            int nParameter = 1 + m_sifComponentsInformation.Count;
+            int nParameter = 0;
             foreach (CMultiSIFComponentsInfo multiSifInfo in m_sifComponentsInformation)
             {
                 multiSifInfo.sifShortName = a_params[nParameter].Value;
@@ -257,8 +256,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
         protected override void onUpdateToSIF(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
         {
-            // the count and the type strings of the sub-modules come first (see onCreateDataCore)
-            int nParameter = 1 + m_sifComponentsInformation.Count;
+            int nParameter = 0;
             foreach (CMultiSIFComponentsInfo multiSifInfo in m_sifComponentsInformation)
             {
                 multiSifInfo.sifShortName = a_params[nParameter].Value;

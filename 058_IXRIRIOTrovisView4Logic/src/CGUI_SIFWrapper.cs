@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 
@@ -54,7 +55,7 @@ namespace IXRIRIO.TrovisView4Logic
             if (m_IfSIFDataCore == null) {
                 return;
             }
-            m_IfSIFDataCore.updateToSIF(getItems(), m_appInfo);
+            m_IfSIFDataCore.updateToSIF(getItems("UpdateToSIF"), m_appInfo);
         }
 
         public override void updateFromSIF()
@@ -62,13 +63,16 @@ namespace IXRIRIO.TrovisView4Logic
             if (m_IfSIFDataCore == null) {
                 return;
             }
-            m_IfSIFDataCore.updateFromSIF(getItems(), m_appInfo);
+            m_IfSIFDataCore.updateFromSIF(getItems("UpdateFromSIF"), m_appInfo);
         }
 
-        private IList<ITreeItem> getItems()
+        /// <summary>
+        /// The items of the directory for a call of the data core (see CBaseDirectory.getSIFItems).
+        /// </summary>
+        private IList<ITreeItem> getItems(string a_strCall)
         {
-            CTV4Directory tv4Directory = directory as CTV4Directory;
-            return tv4Directory != null ? tv4Directory.sifItems : new List<ITreeItem>();
+            CBaseDirectory baseDirectory = directory as CBaseDirectory;
+            return baseDirectory != null ? baseDirectory.getSIFItems(a_strCall) : new List<ITreeItem>();
         }
     }
 }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
@@ -38,7 +37,7 @@ namespace IXRIRIO.TrovisView4Logic
                     m_sif = CTV4ApplicationControlManager.logicProvider.createSIFDataCore(strCoreTypeName, SIFAssemblyName);
                     m_sif.createGUIRequestedEvent = (a_args, a_sender) => createGUI();
                     m_sif.WM_UpdateEvent = (a_args, a_sender) => dataChanged();
-                    m_sif.create(sifItems, database);
+                    m_sif.create(getSIFItems("Create"), database);
                 }
                 return m_sif;
             }
@@ -87,17 +86,11 @@ namespace IXRIRIO.TrovisView4Logic
         }
 
         /// <summary>
-        /// The tree items handed to the screen module: the parameters directly in this directory.
+        /// The tree items handed to the screen module's read (see getSIFItems).
         /// </summary>
         public IList<ITreeItem> sifItems
         {
-            get
-            {
-                if (treeNode == null) {
-                    return new List<ITreeItem>();
-                }
-                return treeNode.childNodes.Where(n => n.treeItemParameter is ITreeItem).Select(n => (ITreeItem)n.treeItemParameter).ToList();
-            }
+            get { return getSIFItems("Read"); }
         }
     }
 }

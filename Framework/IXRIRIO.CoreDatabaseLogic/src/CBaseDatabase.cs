@@ -32,7 +32,9 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// DefaultColor (ARGB of its graphs, decimal or "0x..."), DefaultRangeMin and DefaultRangeMax
     /// (the raw values its graphs show at first), and the columns of the parameter class.</item>
     /// <item>"_Tree": ID, Parent, Type (DIR, PAR, SEP), Parameter, Name, Help, VisibleLevel,
-    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, View (the view hook of a directory,
+    /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, SIFCreate, SIFUpdateToSIF,
+    /// SIFUpdateFromSIF, SIFRead (the items of each call of the screen module, named as a hook
+    /// names its arguments; none: the directory's parameters), View (the view hook of a directory,
     /// see CBaseDirectory.view), NameEditable, Individual (a directory
     /// of parameters the user chose, which may be copied into it). A parent row comes before its
     /// children; the row without parent is the root.</item>
@@ -305,6 +307,10 @@ namespace IXRIRIO.CoreDatabaseLogic
                         directory.helpId = getItem(a_table, "Help", i);
                         directory.SIFAssemblyName = getItem(a_table, "SIFAssembly", i);
                         directory.SIFClassName = getItem(a_table, "SIFClass", i);
+                        foreach (string strCall in CBaseDirectory.SIF_CALLS)
+                        {
+                            directory.setSIFItems(strCall, getItem(a_table, "SIF" + strCall, i));
+                        }
                         directory.viewHook = getItem(a_table, "View", i).Trim().Length == 0 ? null : new CHookCall(getItem(a_table, "View", i));
                         directory.isNameEditable = parseBool(getItem(a_table, "NameEditable", i), false);
                         directory.individualFlag = parseBool(getItem(a_table, "Individual", i), false);

@@ -13,6 +13,13 @@ namespace IXRIRIO.CoreDatabaseLogic
         private string m_strNameId = "";
         private string m_strHelpId = "";
         private readonly Dictionary<string, string> m_userNames = new Dictionary<string, string>();
+        private readonly Dictionary<string, string> m_sifItems = new Dictionary<string, string>();
+
+        /// <summary>
+        /// The calls of a screen module that read items of their own; the tree names them in the
+        /// columns "SIF" + call.
+        /// </summary>
+        public static readonly string[] SIF_CALLS = { "Create", "UpdateToSIF", "UpdateFromSIF", "Read" };
 
         public CBaseDirectory(CBaseDatabase a_database, int a_nId)
         {
@@ -154,6 +161,28 @@ namespace IXRIRIO.CoreDatabaseLogic
         public bool hasSIF
         {
             get { return SIFClassName.Length > 0; }
+        }
+
+        /// <summary>
+        /// Names the items of a call of the screen module as a hook names its arguments ("#id;...").
+        /// </summary>
+        public void setSIFItems(string a_strCall, string a_strItems)
+        {
+            m_sifItems[a_strCall] = a_strItems ?? "";
+        }
+
+        /// <summary>
+        /// The items the screen module gets for a call (see SIF_CALLS): those named for it, else
+        /// the parameters directly in this directory.
+        /// </summary>
+        public IList<ITreeItem> getSIFItems(string a_strCall)
+        {
+            if (m_sifItems.TryGetValue(a_strCall, out string strItems) && strItems.Trim().Length > 0)
+            {
+                return CHookCall.parseArguments(database, strItems, this);
+            }
+            IBaseTreeNode node = currentTreeNode;
+            return node == null ? new List<ITreeItem>() : node.childNodes.Select(n => n.treeItemParameter).OfType<ITreeItem>().ToList();
         }
 
         /// <summary>

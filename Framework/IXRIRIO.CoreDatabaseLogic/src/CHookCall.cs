@@ -67,7 +67,17 @@ namespace IXRIRIO.CoreDatabaseLogic
                 }
                 return list;
             }
-            foreach (string strArgument in m_strArguments.Split(';'))
+            list.AddRange(parseArguments(a_database, m_strArguments, a_owner));
+            return list;
+        }
+
+        /// <summary>
+        /// The items that an argument list ("arg;arg;...", as in a hook definition) names.
+        /// </summary>
+        public static List<ITreeItem> parseArguments(CBaseDatabase a_database, string a_strArguments, ITreeItem a_owner)
+        {
+            List<ITreeItem> list = new List<ITreeItem>();
+            foreach (string strArgument in a_strArguments.Split(';'))
             {
                 string strTrimmed = strArgument.Trim();
                 if (strTrimmed == "$")
