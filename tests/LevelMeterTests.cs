@@ -4,6 +4,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using IXRIRIO.BaseResourceManager;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.StandardTrovis5007_TV4.Containers;
@@ -165,6 +166,22 @@ namespace IXRIRIO.Tests
 
             // argon (1393.957 kg/m³) in the 20.925 m³ tank: 10 t fill 34 %
             Assert.Equal(34, db.getParameter(2226).intValue);
+        }
+
+        /// <summary>
+        /// 038's windows read their texts from the file its static language names, found beside
+        /// the program: the window titles, the texts their XAML leaves empty and the messages.
+        /// </summary>
+        [Fact]
+        public void the5006sWindowsFindTheirTexts()
+        {
+            CBaseLanguageResourceManager texts = new CBaseLanguageResourceManager("Trovis5006_TV4_Languages.xml");
+            texts.setLanguage("eng");
+
+            Assert.Equal("Transducer test", texts.getString("CTestWindow.Title"));
+            Assert.Equal("Label", texts.getString("m_ctrlTankDataLabelTextBlock.Text"));
+            Assert.Equal("Basket arch head", texts.getString("strBottom2"));
+            Assert.Equal("The entry 'T1' exists already. Overwrite it?", texts.getString("strDataOverwrite").Replace("$DBITEMNAME$", "T1"));
         }
 
         [Fact]

@@ -177,12 +177,40 @@ namespace IXRIRIO.SdcWPFGUI.SdcSSP5GUI
 
         public void readGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_Parameters)
         {
-            newGroup(a_strGroupName, a_Parameters).start((p, progress) => m_ssp.readParametersFromDevice(p, false, progress));
+            newGroup(a_strGroupName, messageItems(a_Parameters, true)).start((p, progress) => m_ssp.readParametersFromDevice(p, false, progress));
         }
 
         public void writeGroupAsync(string a_strGroupName, IList<CReadWriteParameter> a_Parameters)
         {
-            newGroup(a_strGroupName, a_Parameters).start((p, progress) => m_ssp.writeParametersToDevice(p, progress));
+            newGroup(a_strGroupName, messageItems(a_Parameters, false)).start((p, progress) => m_ssp.writeParametersToDevice(p, progress));
+        }
+
+        /// <summary>
+        /// An item named "ID=TEXT" (the messages of the GSM box's upload, "SSPMSG=RESULT") is the
+        /// item ID with the text: written, the text is its value; read, the text is written to it
+        /// before it is read back (the driver's write token).
+        /// </summary>
+        private static IList<CReadWriteParameter> messageItems(IList<CReadWriteParameter> a_parameters, bool a_bRead)
+        {
+            foreach (CReadWriteParameter parameter in a_parameters)
+            {
+                int nSeparator = parameter.id == null || parameter.id.Contains("$[") ? -1 : parameter.id.IndexOf('=');
+                if (nSeparator <= 0)
+                {
+                    continue;
+                }
+                string strItem = parameter.id.Substring(0, nSeparator);
+                if (a_bRead)
+                {
+                    parameter.id = "$[write:" + parameter.id + "]$" + strItem;
+                }
+                else
+                {
+                    parameter.data = parameter.id.Substring(nSeparator + 1);
+                    parameter.id = strItem;
+                }
+            }
+            return a_parameters;
         }
 
         /// <summary>

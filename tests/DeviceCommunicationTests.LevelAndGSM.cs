@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using IXRIRIO.CoreObjects;
+using IXRIRIO.TV4Interfaces;
+using Xunit;
+
+namespace IXRIRIO.Tests
+{
+    /// <summary>
+    /// The level meters and the GSM box through the SSP protocol library that their modules name:
+    /// the complete device read and write with the modules' hooks, a device menu entry and the
+    /// messages of the GSM box's symbol table upload, against a device played over the emulator pipe.
+    /// </summary>
+    public partial class DeviceCommunicationTests
+    {
+        private static byte[] motorolaFloat(float a_fValue)
+        {
+            return BitConverter.GetBytes(a_fValue).Reverse().ToArray();
+        }
+
+        private static float motorolaFloat(byte[] a_nValue)
+        {
+            return BitConverter.ToSingle(a_nValue.Reverse().ToArray(), 0);
+        }
+
+        /// <summary>
+        /// The texts the device got written to the item, in the order they came.
+        /// </summary>
+        private List<string> textsWrittenTo(string a_strItem)
+        {
+            byte nRegister = registerOf(a_strItem);
+            lock (m_device.requests)
+            {
+                return m_device.requests.Where(r => r[7] == 0x02 && r[8] == nRegister).Select(r => Encoding.ASCII.GetString(r, 9, r.Length - 11).TrimEnd('\0')).ToList();
+            }
+        }
+
+        [Fact]
+        public void the5006sPostReadHookWorksOutTheTankFromTheValuesRead()
+        {
+            loadModule("Level", "Trovis5006");
+            clearDevice();
+            m_registers[registerOf("Bottom")] = new byte[] { 0x00, 0x02 }; // basket arch ends
+            m_registers[registerOf("GivenValue")] = new byte[] { 0x00, 0x02 }; // the volume follows the size
+            m_registers[registerOf("GivenValueBefore")] = new byte[] { 0x00, 0x02 };
+            m_registers[registerOf("Diameter")] = motorolaFloat(2);
+            m_registers[registerOf("Length")] = motorolaFloat(7);
+            m_registers[registerOf("RadiusR")] = motorolaFloat(1.6f);
+            m_registers[registerOf("KnuckleRadius")] = motorolaFloat(0.308f);
+            m_registers[registerOf("FillingLimit")] = motorolaFloat(95);
+            for (int i = 1; i <= 4; i++)
+            {
+                m_registers[registerOf("Medium" + i + "Number")] = motorolaFloat(i);
+            }
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+
+            Assert.Equal(2, m_database.getParameter(12).doubleValue, 3);
+            Assert.Equal(20.925, m_database.getParameter(15).doubleValue, 3); // the device's volume was 0
+            Assert.Equal(m_database.getParameter(15).doubleValue, m_database.getParameter(61).doubleValue, 6); // the top of the characteristic
+        }
+
+        [Fact]
+        public void the5006WritesTheItemsOfItsVersion()
+        {
+            loadModule("Level", "Trovis5006");
+            m_database.getParameter(2012).doubleValue = 2.5; // the diameter of version 3.10
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginWriteCompleteDevice(c, null, false)));
+
+            Assert.Equal(2.5f, motorolaFloat(m_registers[registerOf("Diameter_310")]));
+        }
+
+        [Fact]
+        public void the5006sMediaResetEntryOfTheDeviceMenuWritesItsCommand()
+        {
+            loadModule("Level", "Trovis5006");
+
+            Assert.True(m_database.callGlobalHook("MediaReset", new List<IDelayedOperation>()));
+
+            Assert.Equal(new[] { registerOf("MediaReset") }, m_writtenRegisters);
+        }
+
+        [Fact]
+        public void the5007IsRead()
+        {
+            loadModule("Level", "Trovis5007");
+            clearDevice();
+            m_registers[registerOf("StaticColumn")] = motorolaFloat(6.5f);
+            m_registers[registerOf("Medium")] = Encoding.ASCII.GetBytes("O2\0\0\0\0\0\0");
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+
+            Assert.Equal(6.5, m_database.getParameter(18).doubleValue, 3);
+            Assert.Equal("O2", m_database.getParameter(70).Value);
+        }
+
+        [Fact]
+        public void the5007IsWrittenBetweenTheInitializationAndTheActivationOfItsCalibration()
+        {
+            loadModule("Level", "Trovis5007");
+            m_database.getParameter(18).doubleValue = 6.5; // static column
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginWriteCompleteDevice(c, null, false)));
+
+            Assert.Equal(new[] { "Initialize", "Activate" }, textsWrittenTo("MediaDevice"));
+            Assert.Equal(registerOf("MediaDevice"), m_writtenRegisters.First());
+            Assert.Equal(registerOf("MediaDevice"), m_writtenRegisters.Last());
+            Assert.Equal(6.5f, motorolaFloat(m_registers[registerOf("StaticColumn")]));
+        }
+
+        /// <summary>
+        /// The messages of the upload window (057) as it sends them through the program's adapter:
+        /// the load command, the table in 128 blocks of 64 bytes as hex text, then the result read.
+        /// </summary>
+        [Fact]
+        public void theGSMBoxGetsTheSymbolTableAsMessagesAndAnswersItsResult()
+        {
+            loadModule("GSM", "TrovisGSM");
+            byte[] nTable = Enumerable.Range(0, 8192).Select(i => (byte)(i * 7)).ToArray();
+            byte nMessage = registerOf("SSPMSG");
+            m_device.defaultAnswer = a_nRequest =>
+            {
+                // the box answers the query of the result with the size it loaded
+                if (a_nRequest[7] == 0x02 && Encoding.ASCII.GetString(a_nRequest, 9, a_nRequest.Length - 11).TrimEnd('\0') == "RESULT")
+                {
+                    lock (m_registers)
+                    {
+                        m_registers[nMessage] = Encoding.ASCII.GetBytes("OK,8192".PadRight(131, '\0'));
+                    }
+                    return SSPTests.answer(a_nRequest, 1, 0x02, nMessage);
+                }
+                return answer(a_nRequest);
+            };
+            IEasyCommunicationAdapter communication = (IEasyCommunicationAdapter)m_database.getAdditionalValue("EasyCommunicationAdapter");
+
+            Assert.True(communication.writeSyncWithMessageQueue("SSPMSG=LOAD_SYMTAB,8192,0", ""));
+            for (int nCommand = 0; nCommand < 128; nCommand++)
+            {
+                string strBlock = Convert.ToHexString(nTable, nCommand * 64, 64);
+                Assert.True(communication.writeSyncWithMessageQueue("SSPMSG=" + (nCommand % 100).ToString("00", CultureInfo.InvariantCulture) + "," + strBlock, ""));
+            }
+            string strResult = communication.readSyncWithMessageQueue("SSPMSG=RESULT");
+            communication.Dispose();
+
+            List<string> messages = textsWrittenTo("SSPMSG");
+            Assert.Equal("LOAD_SYMTAB,8192,0", messages[0]);
+            Assert.Equal("27," + Convert.ToHexString(nTable, 127 * 64, 64), messages[128]);
+            Assert.Equal(nTable, Convert.FromHexString(string.Concat(messages.Skip(1).Take(128).Select(m => m.Substring(3)))));
+            Assert.Equal("RESULT", messages.Last());
+            Assert.Equal("OK,8192", strResult);
+        }
+    }
+}
