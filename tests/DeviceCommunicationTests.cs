@@ -70,22 +70,33 @@ namespace IXRIRIO.Tests
         /// </summary>
         private void loadModule(string a_strFamily, string a_strModule)
         {
-            m_database = new CTV4BaseDatabase(a_strFamily + "\\" + a_strModule);
-            m_database.loadDatabase(Path.Combine(AppContext.BaseDirectory, "Modules", a_strFamily, a_strModule, a_strModule + ".xml"));
-            m_database.language = "eng";
-            m_database.userLevel = 2;
+            m_applicationControlManager = startModule(a_strFamily, a_strModule);
+            m_database = m_applicationControlManager.database;
+            m_applicationControlManager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + m_strSuffix } });
+        }
+
+        /// <summary>
+        /// The shipped module as the start loads it, with the additional values its hooks use, and
+        /// the control manager that runs its device jobs.
+        /// </summary>
+        internal static CTV4ApplicationControlManager startModule(string a_strFamily, string a_strModule)
+        {
+            CTV4BaseDatabase database = new CTV4BaseDatabase(a_strFamily + "\\" + a_strModule);
+            database.loadDatabase(Path.Combine(AppContext.BaseDirectory, "Modules", a_strFamily, a_strModule, a_strModule + ".xml"));
+            database.language = "eng";
+            database.userLevel = 2;
             // The provider's constructor reads the machine registry, which exists on Windows only;
             // loading a communication library does not use what it reads.
             ITrovisView4LogicProvider provider = (ITrovisView4LogicProvider)RuntimeHelpers.GetUninitializedObject(typeof(CWindowsTrovisView4LogicProvider));
-            m_applicationControlManager = new CTV4ApplicationControlManager(m_database, provider);
-            m_database.setAdditionalValue("ModuleDirectory", m_database.moduleDirectory);
-            m_database.setAdditionalValue("OperatingMode", m_applicationControlManager.operatingMode);
-            m_database.setAdditionalValue("EasyCommunicationAdapter", new CEasyCommunicationAdapterFactory(m_applicationControlManager.communicationManager));
-            m_database.setAdditionalValue("ApplicationRemoteControl", m_applicationControlManager);
-            m_database.setAdditionalValue("ClientServerContext", EClientServerContexts.Local);
+            CTV4ApplicationControlManager applicationControlManager = new CTV4ApplicationControlManager(database, provider);
+            database.setAdditionalValue("ModuleDirectory", database.moduleDirectory);
+            database.setAdditionalValue("OperatingMode", applicationControlManager.operatingMode);
+            database.setAdditionalValue("EasyCommunicationAdapter", new CEasyCommunicationAdapterFactory(applicationControlManager.communicationManager));
+            database.setAdditionalValue("ApplicationRemoteControl", applicationControlManager);
+            database.setAdditionalValue("ClientServerContext", EClientServerContexts.Local);
             // the main window hands its GUI thread; here the screen modules' work runs where it is asked for
-            m_applicationControlManager.invokeObject = new CDirectInvoke();
-            m_applicationControlManager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + m_strSuffix } });
+            applicationControlManager.invokeObject = new CDirectInvoke();
+            return applicationControlManager;
         }
 
         private CTurboDataTable deviceDatabaseTable(string a_strTable)
@@ -125,7 +136,7 @@ namespace IXRIRIO.Tests
             }
         }
 
-        private static AsyncCommResult run(Action<asyncCommunicationDelegate> a_command)
+        internal static AsyncCommResult run(Action<asyncCommunicationDelegate> a_command)
         {
             TaskCompletionSource<AsyncCommResult> done = new TaskCompletionSource<AsyncCommResult>();
             a_command((result, bVersionConverted, tag) => done.SetResult(result));

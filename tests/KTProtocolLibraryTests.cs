@@ -27,19 +27,42 @@ namespace IXRIRIO.Tests
             "<T5578_150><SPP_ID>14</SPP_ID><Position>7</Position><Typ_SPP>2:2</Typ_SPP></T5578_150>" +
             "</KTDatabase>";
 
-        private readonly string m_strStartKey = "SOFTWARE\\IXRIRIO AG\\Tests\\SCS2_" + Guid.NewGuid().ToString("N");
         private readonly string m_strDatabaseFile = Path.Combine(Path.GetTempPath(), "KTProtocolLibraryTests_" + Guid.NewGuid().ToString("N") + ".xml");
-        private readonly CSCS2Server m_server = new CSCS2Server(IPAddress.Loopback, 0);
+        private readonly CServer m_server = new CServer();
         private readonly ISdcBaseGUI m_library;
+
+        /// <summary>
+        /// The communication server (the SCS2 stand-in on 127.0.0.1) and the server's start settings
+        /// (startKey) that name its port.
+        /// </summary>
+        internal sealed class CServer : IDisposable
+        {
+            private readonly CSCS2Server m_server = new CSCS2Server(IPAddress.Loopback, 0);
+
+            public CServer()
+            {
+                using (CRegistrySettingsKey key = CRegistrySettingsKey.open(true, startKey, true))
+                {
+                    key.SetValue("SCS2Port", m_server.port);
+                    key.SetValue("SCS2Path", "SCS2");
+                }
+            }
+
+            public string startKey { get; } = "SOFTWARE\\IXRIRIO AG\\Tests\\SCS2_" + Guid.NewGuid().ToString("N");
+
+            public void Dispose()
+            {
+                m_server.Dispose();
+                if (!OperatingSystem.IsWindows())
+                {
+                    File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXRIRIO", "Registry", "LocalMachine", "SOFTWARE", "IXRIRIO AG", "Tests", startKey.Substring(startKey.LastIndexOf('\\') + 1) + ".xml"));
+                }
+            }
+        }
 
         public KTProtocolLibraryTests()
         {
             File.WriteAllText(m_strDatabaseFile, DATABASE);
-            using (CRegistrySettingsKey startKey = CRegistrySettingsKey.open(true, m_strStartKey, true))
-            {
-                startKey.SetValue("SCS2Port", m_server.port);
-                startKey.SetValue("SCS2Path", "SCS2");
-            }
             // The provider's constructor reads the machine registry, which exists on Windows only;
             // loading a communication library does not use what it reads.
             CWindowsTrovisView4LogicProvider provider = (CWindowsTrovisView4LogicProvider)RuntimeHelpers.GetUninitializedObject(typeof(CWindowsTrovisView4LogicProvider));
@@ -51,17 +74,13 @@ namespace IXRIRIO.Tests
             m_library.Dispose();
             m_server.Dispose();
             File.Delete(m_strDatabaseFile);
-            if (!OperatingSystem.IsWindows())
-            {
-                File.Delete(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "IXRIRIO", "Registry", "LocalMachine", "SOFTWARE", "IXRIRIO AG", "Tests", m_strStartKey.Substring(m_strStartKey.LastIndexOf('\\') + 1) + ".xml"));
-            }
         }
 
         [Fact]
         public void aRegisterBlockIsReadThroughTheCommunicationServer()
         {
             // the embedded server of the start settings is running (it holds its port's mutex)
-            m_library.showServerDialog(false, m_strStartKey);
+            m_library.showServerDialog(false, m_server.startKey);
             m_library.setCommunicationParameters(new SortedList<string, string>() { { "DatabaseFilename", m_strDatabaseFile }, { "Topic", "5578_1_150" } });
             IRemoteClientConnection connection = m_library.remoteClientConnection;
             Assert.True(connection.isServerConnected);

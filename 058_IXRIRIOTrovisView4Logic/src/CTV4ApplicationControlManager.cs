@@ -1464,7 +1464,9 @@ namespace IXRIRIO.TrovisView4Logic
         public void beginConnectToDevice(Guid a_sessionId, asyncCommunicationDelegate a_callback, bool a_bShowProgress, bool a_bShowErrorMessages, object a_tag)
         {
             beginDeviceCommand("ConnectToDevice", () => {
-                communicationManager.openConnection();
+                if (!communicationManager.openConnection().isDeviceConnected) {
+                    return AsyncCommResult.Error;
+                }
                 lock (m_connectionSessions) {
                     m_connectionSessions.Add(a_sessionId);
                 }

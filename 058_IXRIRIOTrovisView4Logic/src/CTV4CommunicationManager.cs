@@ -64,8 +64,8 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// The communication library of the current protocol, created on first use; null when the
-        /// module has no protocol library. The library gets the module's device database for it,
-        /// "&lt;ModuleKey&gt;_&lt;Library&gt;.xml" beside the module database, when the module ships one.
+        /// module has no protocol library. The library gets the protocol's communication settings
+        /// (see communicationParameters).
         /// </summary>
         public ISdcBaseGUI communicationInterface
         {
@@ -80,13 +80,39 @@ namespace IXRIRIO.TrovisView4Logic
                     m_communicationInterface = m_logicProvider.createCommunicationInterface(strLibrary, m_database);
                     m_communicationInterface.language = m_database.language;
                     m_strCommunicationLibrary = strLibrary;
-                    string strDeviceDatabase = Path.Combine(m_database.moduleDirectory, m_database.moduleKey + "_" + strLibrary + ".xml");
-                    if (File.Exists(strDeviceDatabase)) {
-                        m_communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "DeviceDatabase", strDeviceDatabase } });
-                    }
+                    m_communicationInterface.setCommunicationParameters(communicationParameters());
                 }
                 return m_communicationInterface;
             }
+        }
+
+        /// <summary>
+        /// The communication settings of the current protocol: the further columns of its row in
+        /// "_Protocols" that hold a value; its SPP table as "DatabaseFilename" (named by
+        /// "DatabaseFilename", else "DatabaseFile" + ".xml", in the folder above the module, where
+        /// the module's hooks read it); the module's device database
+        /// "&lt;ModuleKey&gt;_&lt;Library&gt;.xml" beside the module database as "DeviceDatabase", when the
+        /// module ships one.
+        /// </summary>
+        private SortedList<string, string> communicationParameters()
+        {
+            CBaseSdcTable protocol = (CBaseSdcTable)m_database.currentMainTable.currentSdcProtocolTable;
+            SortedList<string, string> parameters = new SortedList<string, string>();
+            foreach (string strName in protocol.communicationParameters.Keys) {
+                if (protocol.getCommunicationParameterValue(strName) != null) {
+                    parameters[strName] = protocol.getCommunicationParameterValue(strName);
+                }
+            }
+            string strDatabaseFile = protocol.getCommunicationParameterValue("DatabaseFile");
+            string strDatabaseFilename = protocol.getCommunicationParameterValue("DatabaseFilename") ?? (strDatabaseFile == null ? null : strDatabaseFile + ".xml");
+            if (strDatabaseFilename != null) {
+                parameters["DatabaseFilename"] = Path.GetFullPath(Path.Combine(m_database.moduleDirectory, "..", strDatabaseFilename));
+            }
+            string strDeviceDatabase = Path.Combine(m_database.moduleDirectory, m_database.moduleKey + "_" + protocol.library + ".xml");
+            if (File.Exists(strDeviceDatabase)) {
+                parameters["DeviceDatabase"] = strDeviceDatabase;
+            }
+            return parameters;
         }
 
         /// <summary>
@@ -345,6 +371,8 @@ namespace IXRIRIO.TrovisView4Logic
                 throw new InvalidOperationException("The module " + m_database.moduleKey + " has no connection to the communication server.");
             }
             if (!connection.isDeviceConnected) {
+                // the settings again, as the library takes them with those of its connection dialog as they are now
+                communicationInterface.setCommunicationParameters(communicationParameters());
                 connection.connectToDevice();
                 communicationConnectionChangedEvent?.Invoke(this, EventArgs.Empty);
             }

@@ -145,7 +145,7 @@ namespace IXRIRIO.FENTELOR
                 int nResult = 0;
                 // Reads a 4-word header used below: word 0 and word 3 pick the image layout, word
                 // 2 is used as the version.
-                CKTCommPInvoke.EvteRiaPIReadHRBlock(1, 3, buffer);
+                CKTCommPInvoke.EvteRiaPIReadHRBlock(1, 4, buffer);
           
 
                 // The memory image is read and saved only on the first call; afterwards the flag

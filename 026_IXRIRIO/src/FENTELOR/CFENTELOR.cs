@@ -114,8 +114,8 @@ namespace IXRIRIO.FENTELOR
 	        System.Diagnostics.Trace.WriteLine(" CFENTELOR::connectToDevice");
 	        m_Logger.Log("CFENTELOR.connectToDevice  entering");
 
-	        // The database path is fixed relative to the working directory; m_strDBFile comes from
-	        // the "DatabaseFilename" communication parameter.
+	        // m_strDBFile comes from the "DatabaseFilename" communication parameter; the program hands
+	        // it with its folder, a bare name is looked for in the folder above the working directory.
 	        m_xmlDBase.m_strPath = ".\\..";
 	        m_xmlDBase.m_strDataBase = String.Format("{0}",m_strDBFile);
 

@@ -72,7 +72,7 @@ namespace IXRIRIO.FENTELOR
             // Word 2 of the header is the controller version, word 3 its hardware version; the
             // item layout depends on both.
             ushort[] buffer = new ushort[4];
-            CKTCommPInvoke.EvteRiaPIReadHRBlock(1, 3, buffer);
+            CKTCommPInvoke.EvteRiaPIReadHRBlock(1, 4, buffer);
 
             int nDone = 0;
             foreach (CReadWriteParameter parameter in parameterList)
