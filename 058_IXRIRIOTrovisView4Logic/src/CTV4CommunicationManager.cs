@@ -371,7 +371,8 @@ namespace IXRIRIO.TrovisView4Logic
                 throw new InvalidOperationException("The module " + m_database.moduleKey + " has no connection to the communication server.");
             }
             if (!connection.isDeviceConnected) {
-                // the settings again, as the library takes them with those of its connection dialog as they are now
+                // the settings again: a server connected after the library was created gets them here,
+                // and the library adds the connection settings its dialog stored as they are now
                 communicationInterface.setCommunicationParameters(communicationParameters());
                 connection.connectToDevice();
                 communicationConnectionChangedEvent?.Invoke(this, EventArgs.Empty);
