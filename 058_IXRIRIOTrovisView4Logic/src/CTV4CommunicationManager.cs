@@ -190,7 +190,8 @@ namespace IXRIRIO.TrovisView4Logic
             if (communicationInterface == null) {
                 return;
             }
-            communicationInterface.showServerDialog(true);
+            // the embedded server is started from the program's SCS2 settings of the module's family
+            communicationInterface.showServerDialog(true, m_logicProvider.getScs2InfoPath(m_database));
             communicationConnectionChangedEvent?.Invoke(this, EventArgs.Empty);
         }
 
