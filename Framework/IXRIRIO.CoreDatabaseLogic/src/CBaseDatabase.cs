@@ -533,11 +533,17 @@ namespace IXRIRIO.CoreDatabaseLogic
 
         /// <summary>
         /// Calls a global hook of table "_Main" (GlobalPreRead, GlobalPostRead, GlobalPreWrite,
-        /// GlobalPostWrite); true if the module has none or it succeeds.
+        /// GlobalPostWrite); a column of "_Versions" of that name gives the loaded version a hook of
+        /// its own where its row names one. True if the module has none or it succeeds.
         /// </summary>
         public bool callGlobalHook(string a_strHookId, IList<IDelayedOperation> a_delayedOperations, params ITreeItem[] a_leadingItems)
         {
-            string strHook = currentMainTable.getValue(a_strHookId);
+            int nVersion = versionTable.currentVersionIndex;
+            string strHook = nVersion < 0 ? "" : versionTable.getCurrentUserValue(nVersion, a_strHookId);
+            if (strHook.Trim().Length == 0)
+            {
+                strHook = currentMainTable.getValue(a_strHookId);
+            }
             if (strHook.Trim().Length == 0)
             {
                 return true;
