@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.SdcMemoryModuleKT;
+using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TV4Interfaces;
 using Xunit;
 
 namespace IXRIRIO.Tests
@@ -17,6 +19,7 @@ namespace IXRIRIO.Tests
     {
         private readonly CBaseLanguageResourceManager m_rm = new CBaseLanguageResourceManager();
         private readonly CMemModCommunication m_pen;
+        private CTV4ApplicationControlManager m_applicationControlManager;
 
         public MemoryModuleKTTests()
         {
@@ -27,6 +30,7 @@ namespace IXRIRIO.Tests
 
         public void Dispose()
         {
+            m_applicationControlManager?.communicationManager.shutDownCommunication();
             m_pen.disconnectFromDevice();
         }
 
@@ -199,6 +203,42 @@ namespace IXRIRIO.Tests
             Assert.Equal(DataType.ErrMsgCodeFrom2Reg, type5.dataType);
             Assert.Equal(6, type5.byteLength);
             Assert.Equal(1 << 3, type5.mask);
+        }
+
+        /// <summary>
+        /// 028's write of the shipped 5575's memory module, where it runs without WPF (the command
+        /// creates a WPF invoke wrapper, the module's GlobalPreWrite shows a message box): switched
+        /// to the library the command names and connected, the module's tree written with
+        /// FillWithZero set. The module's block holds the values written, zeros where it held
+        /// others, under a checksum that holds; no pen header is needed.
+        /// </summary>
+        [Fact]
+        public void theWriteOfTheMemoryModuleFillsItsBlockWithTheModulesValues()
+        {
+            byte[] image = new byte[2048];
+            Array.Fill(image, (byte)0xA5, 1, 2041);
+            image[0] = byteSum(image, 1, 2042);
+            store(image, 2048, false);
+            m_applicationControlManager = DeviceCommunicationTests.startModule("Controller", "Trovis5575");
+            var database = m_applicationControlManager.database;
+            database.currentMainTable.sdcCurrentProtocolIndex = Array.FindIndex(database.currentMainTable.sdcProtcolTables, t => t.library == IXRIRIO.MemoryModuleKTAddOn.CMemoPenBaseCommand.LIBRARY);
+            database.getParameter(100).intValue = 55;
+            database.getParameter(103).Value = "STATION";
+            SortedList<string, string> fillWithZero = new SortedList<string, string>() { { "FillWithZero", "true" } };
+
+            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
+            m_applicationControlManager.setCommunicationParams(fillWithZero);
+            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginWriteTreeNodes(new[] { database.currentTreeTable.rootNode }, true, false, false, false, GUIModeHandling.Normal, c)));
+            fillWithZero["FillWithZero"] = "false";
+            m_applicationControlManager.setCommunicationParams(fillWithZero);
+
+            CEEpromBlock block = new CEEpromBlock("s0=1:2042", m_rm);
+            block.readBlock(m_pen, null);
+            Assert.True(block.m_bRead);
+            Assert.Equal(0, load(2048, false)[1000]);
+            IEasyCommunicationAdapter adapter = (IEasyCommunicationAdapter)database.getAdditionalValue("EasyCommunicationAdapter");
+            Assert.Equal("55", adapter.readSyncWithMessageQueue("100"));
+            Assert.Equal("STATION", adapter.readSyncWithMessageQueue("103"));
         }
     }
 }

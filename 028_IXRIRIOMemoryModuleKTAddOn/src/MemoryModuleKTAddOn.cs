@@ -133,7 +133,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
 
         private void m_ctrlMemopenWriteMenuItem_Click(object sender, RoutedEventArgs e)
         {
-            CWriteMemoPenCommand command = new CWriteMemoPenCommand(m_database, m_rm) { library = CMemoPenBaseCommand.LIBRARY };
+            CWriteMemoPenCommand command = new CWriteMemoPenCommand(m_database, m_rm);
             command.write();
         }
 
