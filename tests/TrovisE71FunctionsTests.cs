@@ -191,6 +191,17 @@ namespace IXRIRIO.Tests
             parameter(401).intValue = 0x0A05;
             Assert.Equal("10:05", parameter(401).getProcessed());
         }
+
+        [Fact]
+        public void TheTimeProgrammeTheSpecialUseTimeAndTheSwitchOverTimeRefuseATypedTextForTheirDialogs()
+        {
+            foreach (int id in new[] { 201, 301, 401 })
+            {
+                string strRaw = parameter(id).Value;
+                Assert.IsType<NotSupportedException>(Assert.Throws<CHookException>(() => parameter(id).setProcessed(parameter(id).getProcessed())).InnerException);
+                Assert.Equal(strRaw, parameter(id).Value);
+            }
+        }
         /// <summary>
         /// A shipped actuator module as the program loads it.
         /// </summary>
