@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TrovisCommonTools3;
@@ -80,6 +81,34 @@ namespace IXRIRIO.Tests
             Assert.True(m_applicationControlManager.operatingMode.run(TTV4Action.Edit, () => m_database.getParameter(12).edit(null, new List<IDelayedOperation>())).success);
 
             Assert.Empty(m_writtenRegisters);
+        }
+
+        /// <summary>
+        /// The read hooks of the common tools (012) as the module names them: the device name loses
+        /// the spaces it is filled up with, and another device type is reported.
+        /// </summary>
+        [Fact]
+        public void aCompleteReadStripsTheDeviceNameAndReportsAnotherDeviceType()
+        {
+            loadModule("Controller", "CommonTools3");
+            clearDevice();
+            // the double words that the cleared device holds in two bytes
+            foreach (string strItem in new[] { "WatchdogTime", "IPAddress", "SubnetMask", "OperatingHours" })
+            {
+                m_registers[registerOf(strItem)] = new byte[4];
+            }
+            Trovis6495Tests.CMessageBoxRecorder messages = (Trovis6495Tests.CMessageBoxRecorder)(object)DispatchProxy.Create<IMessageBoxProvider, Trovis6495Tests.CMessageBoxRecorder>();
+            m_database.setAdditionalValue("MessageBoxProvider", messages);
+            m_registers[registerOf("DeviceName")] = Encoding.ASCII.GetBytes("CT3".PadRight(16));
+            m_registers[registerOf("DeviceType")] = new byte[] { 0x00, 0x03 };
+
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+            Assert.Equal("CT3", m_database.getParameter(103).Value);
+            Assert.Empty(messages.texts);
+
+            m_registers[registerOf("DeviceType")] = new byte[] { 0x00, 0x05 };
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
+            Assert.Equal(new[] { "The device is no common tools 3 controller." }, messages.texts);
         }
     }
 

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
@@ -12,89 +14,34 @@ using static IXRIRIO.Tests.CTestTables;
 namespace IXRIRIO.Tests
 {
     /// <summary>
-    /// The common hook library of the device modules (assembly StandardTrovisCommonTools3): a module
-    /// database names its converters, range and edit hooks, and the framework's database calls them.
+    /// The common hook library of the device modules (assembly StandardTrovisCommonTools3) as the
+    /// shipped module CommonTools3 names it: the framework's database calls its converters, math,
+    /// edit and range hooks.
     /// </summary>
     public class CommonToolsTests : IDisposable
     {
-        private const string HOOKS = "StandardTrovisCommonTools3:IXRIRIO.StandardTrovisCommonTools3.";
-
-        private readonly string m_strDirectory = Path.Combine(Path.GetTempPath(), "CommonToolsTests_" + Guid.NewGuid().ToString("N"));
+        private readonly string m_strFile = Path.Combine(Path.GetTempPath(), "CommonToolsTests_" + Guid.NewGuid().ToString("N") + ".xml");
         private readonly CBaseDatabase m_database = new CBaseDatabase();
 
         public CommonToolsTests()
         {
-            Directory.CreateDirectory(m_strDirectory);
             m_database.language = "eng";
-            m_database.loadDatabase(writeModule());
+            m_database.loadDatabase(Path.Combine(AppContext.BaseDirectory, "Modules", "Controller", "CommonTools3", "CommonTools3.xml"));
+            // as the program hands it to the hooks that read the files of the module
+            m_database.setAdditionalValue("ModuleDirectory", m_database.moduleDirectory);
         }
 
         public void Dispose()
         {
-            Directory.Delete(m_strDirectory, true);
+            File.Delete(m_strFile);
         }
 
-        private static string[] parameter(string a_strId, string a_strDefault, string a_strToProcessed = "", string a_strToRaw = "", string a_strRange = "", string a_strPostEdit = "", string a_strPostRead = "")
+        private Trovis6495Tests.CMessageBoxRecorder answerBoxesWith(ProviderMessageBoxResultEx a_answer)
         {
-            return new[] { a_strId, "VALUE", "strValue" + a_strId, a_strDefault, "Item" + a_strId, a_strToProcessed, a_strToRaw, a_strRange, a_strPostEdit, a_strPostRead };
-        }
-
-        private string writeModule()
-        {
-            const string VALUE_EX = "(%.1f;0.1;1;0;Off)";
-            const string BA2 = "($;%.1f;0.5;0;2;0;;3;7)";
-            const string BA5 = "($;%.2f;1;0;1;2;4)";
-            CTurboDataSet ds = new CTurboDataSet();
-            ds.addTable(table("_Main", new[] { "ID", "Value" }, new[] { "ModuleKey", "Tools" }, new[] { "ModuleName", "strModule" }));
-            ds.addTable(table("_Versions", new[] { "Nr", "Name", "Released" }, new[] { "1", "V1", "1" }));
-            ds.addTable(table("_Levels", new[] { "ID", "Name", "Visible" }, new[] { "0", "strUser", "1" }));
-            ds.addTable(table("_Parameters",
-                new[] { "ID", "Type", "Name", "Default", "CommunicationItem", "ConvertToProcessed", "ConvertToRaw", "Range", "PostEdit", "PostRead" },
-                parameter("1", "250", HOOKS + "CConvert.ConvertValueExToProcessed" + VALUE_EX, HOOKS + "CConvert.ConvertValueExToRaw" + VALUE_EX),
-                parameter("2", "15", a_strRange: HOOKS + "CRange.RangeMultiple($;2;0;10;10;20)"),
-                parameter("3", "5", a_strPostEdit: HOOKS + "CEdit.PostEditAlarmSet($;#4)"),
-                parameter("4", "5"),
-                parameter("5", "0", a_strPostRead: HOOKS + "CCommunicationFunctions.PostReadSSPTypeA($;2)"),
-                parameter("6", "0A03", HOOKS + "CConvert.ConvertBA2ToValueIconToProcessed" + BA2, HOOKS + "CConvert.ConvertBA2ToValueIconToRaw" + BA2),
-                parameter("7", "3F80000002", HOOKS + "CConvert.ConvertBA5ToValueIconToProcessed" + BA5, HOOKS + "CConvert.ConvertBA5ToValueIconToRaw" + BA5),
-                parameter("8", "0", a_strPostEdit: HOOKS + "CMath.MathTruncateSetEx(0;10;2;#9;#10)"),
-                parameter("9", "-3"),
-                parameter("10", "12"),
-                parameter("11", "5", a_strPostEdit: HOOKS + "CEdit.PostEditBeforeWrite($;#4;Take the alarm value?)")));
-            ds.addTable(table("_Tree", new[] { "ID", "Parent", "Type", "Parameter", "Name" },
-                new[] { "1", "", "DIR", "", "strModule" },
-                new[] { "2", "1", "PAR", "1" }, new[] { "3", "1", "PAR", "2" }, new[] { "4", "1", "PAR", "3" }, new[] { "5", "1", "PAR", "4" },
-                new[] { "6", "1", "PAR", "5" }, new[] { "7", "1", "PAR", "6" }, new[] { "8", "1", "PAR", "7" }));
-            string strFile = Path.Combine(m_strDirectory, "Tools.xml");
-            ds.saveXml(strFile);
-
-            CTurboDataSet languages = new CTurboDataSet();
-            languages.addTable(table("Strings", new[] { "ID", "deu", "eng" }, new[] { "strModule", "Werkzeuge", "Tools" }));
-            languages.saveXml(Path.Combine(m_strDirectory, "Tools_Languages.xml"));
-            return strFile;
-        }
-
-        /// <summary>
-        /// Answers the message boxes of the hooks with a given result and records their texts.
-        /// </summary>
-        public class CMessageBoxAnswer : DispatchProxy
-        {
-            public ProviderMessageBoxResultEx answer;
-            public List<string> texts = new List<string>();
-
-            protected override object Invoke(MethodInfo a_method, object[] a_args)
-            {
-                texts.Add(a_args[0] as string);
-                return answer;
-            }
-        }
-
-        private CMessageBoxAnswer answerBoxesWith(ProviderMessageBoxResultEx a_answer)
-        {
-            IMessageBoxProvider provider = DispatchProxy.Create<IMessageBoxProvider, CMessageBoxAnswer>();
-            ((CMessageBoxAnswer)(object)provider).answer = a_answer;
-            m_database.setAdditionalValue("MessageBoxProvider", provider);
-            return (CMessageBoxAnswer)(object)provider;
+            Trovis6495Tests.CMessageBoxRecorder boxes = (Trovis6495Tests.CMessageBoxRecorder)(object)DispatchProxy.Create<IMessageBoxProvider, Trovis6495Tests.CMessageBoxRecorder>();
+            boxes.answer = a_answer;
+            m_database.setAdditionalValue("MessageBoxProvider", (IMessageBoxProvider)(object)boxes);
+            return boxes;
         }
 
         private CBaseParameter p(int a_nId)
@@ -102,97 +49,202 @@ namespace IXRIRIO.Tests
             return m_database.getParameter(a_nId);
         }
 
-        [Fact]
-        public void aConverterPairTurnsRawIntoProcessedAndBack()
+        private static List<IDelayedOperation> none()
         {
-            Assert.Equal("25.0", p(1).getProcessed());
-            p(1).setProcessed("12.5");
-            Assert.Equal("125", p(1).Value);
-
-            p(1).setProcessed("Off");
-            Assert.Equal("0", p(1).Value);
-            Assert.Equal("Off", p(1).getProcessed());
+            return new List<IDelayedOperation>();
         }
 
         [Fact]
-        public void theRangeHookGivesTheRangeThatHoldsTheValue()
+        public void theConvertersShowTheRawValueWithItsIconAndTakeTheirTextBack()
         {
-            Assert.Equal("10..20", p(2).rangeString);
-            p(2).Value = "5";
-            Assert.Equal("0..10", p(2).rangeString);
-            p(2).Value = "30";
-            Assert.Equal("0..10", p(2).rangeString);
+            p(6).Value = "1";
+            DateTime day = new DateTime(1970, 1, 2, 0, 0, 0, DateTimeKind.Utc);
+            // parameter, raw value, processed text, icon, raw value of the text (null: not checked,
+            // "!": the way back is refused)
+            object[][] cases =
+            {
+                new object[] { 100, "1400", "10.0", 0, "1400" },
+                new object[] { 100, "FF01", "---", 1, null },
+                new object[] { 101, "4248000000", "50.0", 0, "4248000000" },
+                new object[] { 101, "BF80000001", "Sensor break", 1, null },
+                new object[] { 102, "CT3     ", "CT3", -1, "CT3     " },
+                new object[] { 104, "deu", CultureInfo.GetCultureInfo("de").NativeName, -1, "!" },
+                new object[] { 105, "500", "10.0", -1, "500" },
+                new object[] { 106, "500", "10.0", -1, "500" },
+                new object[] { 107, "250", "25.0", -1, "250" },
+                new object[] { 108, "250", "25.0", -1, "250" },
+                new object[] { 109, "42", "000042", -1, "42" },
+                new object[] { 109, "-1", "", -1, "-1" },
+                new object[] { 110, "3", "E1;E2", -1, "E1;E2" },
+                new object[] { 110, "0", "OK", -1, "OK" },
+                new object[] { 111, "1", "Fault", -1, "" },
+                new object[] { 112, "170", "120", 1, "!" },
+                new object[] { 113, "210", "-260", -1, "210" },
+                new object[] { 113, "170", "120", -1, "170" },
+                // the way back misses the local offset from UTC
+                new object[] { 114, "86400", day.ToLocalTime().ToString(CultureInfo.InvariantCulture), -1, null },
+                new object[] { 115, "-32768", "Sensor break", 1, "-32768" },
+                new object[] { 115, "250", "25.0", 0, "250" },
+                new object[] { 116, "250", "25.0", 1, "!" },
+                new object[] { 117, "-32768", "Sensor break", 1, "-32768" },
+                new object[] { 117, "250", "25.0", -1, "250" },
+                new object[] { 118, "0", "Off", 1, "!" },
+                new object[] { 119, "5", "On", 0, "!" },
+                new object[] { 120, "0", "Off", -1, "0" },
+                new object[] { 120, "250", "25.0", -1, "250" },
+                new object[] { 121, "10203", "01.02.03", -1, "!" },
+            };
+            foreach (object[] c in cases)
+            {
+                CBaseParameter parameter = p((int)c[0]);
+                parameter.Value = (string)c[1];
+                TConvertInResult result = parameter.getProcessedFromRaw(parameter.Value);
+                Assert.Equal(c[2], result.Value);
+                Assert.Equal(c[3], result.iconIndex);
+                if ("!".Equals(c[4]))
+                {
+                    Assert.Throws<CHookException>(() => parameter.getRawFromProcessed(result.Value));
+                }
+                else if (c[4] != null)
+                {
+                    Assert.Equal(c[4], parameter.getRawFromProcessed(result.Value));
+                }
+            }
+
+            // without a pump the pump command shows the value in tenths and takes it back
+            p(44).Value = "0";
+            Assert.Equal("2.5", p(119).getProcessedFromRaw("25").Value);
+            Assert.Equal("25", p(119).getRawFromProcessed("2.5"));
         }
 
         [Fact]
-        public void thePostEditHookLocksTheValueWhileItEqualsTheAlarmValue()
+        public void theMathHooksComputeTheirParameterAsDefaultAndOnEdit()
         {
-            Assert.True(p(3).postEdit(new List<IDelayedOperation>()));
-            Assert.Equal(TParameterFlags.FlagReadOnly, p(3).parameterFlags & TParameterFlags.FlagReadOnly);
+            p(1).Value = "7";
+            p(5).Value = "12";
+            p(6).Value = "1";
+            p(40).Value = "120";
+            p(41).Value = "130";
+            p(42).Value = "30";
+            p(43).Value = "60";
+            for (int id = 143; id <= 154; id++)
+            {
+                p(id).loadDefault();
+            }
+            Assert.Equal(new[] { "250", "-10", "10", "130", "120", "1800", "0.5", "100", "CT3-12", "Error", "11", "1" }, Enumerable.Range(143, 12).Select(id => p(id).Value));
 
-            p(3).Value = "6";
-            Assert.True(p(3).postEdit(new List<IDelayedOperation>()));
-            Assert.Equal(TParameterFlags.None, p(3).parameterFlags & TParameterFlags.FlagReadOnly);
+            p(131).Value = "5";
+            p(140).Value = "50";
+            p(141).Value = "20";
+            p(142).Value = "80";
+            for (int id = 130; id <= 142; id++)
+            {
+                Assert.True(p(id).postEdit(none()));
+            }
+            Assert.Equal(new[] { "250", "-10", "10", "130", "120", "1800", "0.5", "3", "CT3-12", "0.4" }, Enumerable.Range(130, 10).Select(id => p(id).Value));
+            // the limit cuts the points, the outputs are set, and the fitted pump takes the speed
+            Assert.Equal(new[] { "0", "20", "25", "20", "50", "20", "50", "20", "50", "20" }, Enumerable.Range(22, 10).Select(id => p(id).Value));
+            Assert.Equal("80", p(43).Value);
         }
 
         [Fact]
-        public void theMathHookClampsTheListedParameters()
+        public void theEditHooksLoadCopyClearAndLockValuesAndHideWhatIsNotFitted()
         {
-            Assert.True(p(8).postEdit(new List<IDelayedOperation>()));
-            Assert.Equal("0", p(9).Value);
-            Assert.Equal("10", p(10).Value);
+            CTurboDataSet file = new CTurboDataSet();
+            file.addTable(table("Characteristic", new[] { "X", "Y" }, new[] { "0", "5" }, new[] { "20", "15" }, new[] { "40", "35" }, new[] { "60", "55" }, new[] { "80", "75" }));
+            file.addTable(table("Settings", new[] { "Value" }, new[] { "5" }, new[] { "900" }, new[] { "7" }));
+            file.saveXml(m_strFile);
+            p(20).Value = m_strFile;
+            p(160).Value = m_strFile;
+            Assert.True(p(20).postEdit(none()));
+            Assert.True(p(160).postEdit(none()));
+            Assert.Equal(new[] { "0", "5", "20", "15", "40", "35", "60", "55", "80", "75" }, Enumerable.Range(22, 10).Select(id => p(id).Value));
+            Assert.Equal(new[] { "5", "900", "7" }, new[] { 1, 2, 5 }.Select(id => p(id).Value));
+
+            p(166).Value = "9";
+            Assert.True(p(166).postEdit(none()));
+            Assert.True(p(170).postEdit(none()));
+            Assert.Equal(new[] { "9", "", "" }, new[] { 5, 20, 160 }.Select(id => p(id).Value));
+
+            p(162).Value = "100";
+            Assert.True(p(162).postEdit(none()));
+            Assert.Equal(TParameterFlags.FlagReadOnly, p(162).parameterFlags & TParameterFlags.FlagReadOnly);
+            p(162).Value = "99";
+            Assert.True(p(162).postEdit(none()));
+            Assert.Equal(TParameterFlags.None, p(162).parameterFlags & TParameterFlags.FlagReadOnly);
+
+            p(44).Value = "0";
+            Assert.True(p(44).postEdit(none()));
+            Assert.False(p(43).currentTreeNode.isItemVisible);
+            p(44).Value = "1";
+            Assert.True(p(44).postEdit(none()));
+            Assert.True(p(43).currentTreeNode.isItemVisible);
+
+            // the operating hours are counted by the device, never edited
+            Assert.False(p(10).preEdit(none()).success);
         }
 
         [Fact]
-        public void theWriteConfirmationAsksOnlyForTheAlarmValueAndNoRefusesIt()
+        public void theConfirmationsAskOnlyForTheirValuesAndNoRefusesTheEdit()
         {
-            CMessageBoxAnswer boxes = answerBoxesWith(ProviderMessageBoxResultEx.No);
-            Assert.False(p(11).postEdit(new List<IDelayedOperation>()));
-            Assert.Equal(new[] { "Take the alarm value?" }, boxes.texts);
+            Trovis6495Tests.CMessageBoxRecorder boxes = answerBoxesWith(ProviderMessageBoxResultEx.No);
+            foreach (int id in new[] { 163, 164, 165, 167 })
+            {
+                Assert.True(p(id).postEdit(none()));
+            }
+            Assert.Empty(boxes.texts);
+
+            p(163).Value = "0";
+            p(164).Value = "1";
+            p(165).Value = "0";
+            p(167).Value = "2";
+            p(169).Value = "3";
+            foreach (int id in new[] { 163, 164, 165, 167 })
+            {
+                Assert.False(p(id).postEdit(none()));
+            }
+            Assert.False(p(169).preEdit(none()).success);
+            // a differing address is only told
+            p(161).Value = "2";
+            Assert.True(p(161).postEdit(none()));
+            Assert.Equal(new[] { "Switch the control off?", "Switch to manual mode?", "Leave the automatic mode?", "The outputs are not controlled in manual mode.", "Anzahl der Argumente:2" + Environment.NewLine + "CValueParameter:3" + Environment.NewLine + "CValueParameter:1" + Environment.NewLine, "The address differs from the device address." }, boxes.texts);
 
             answerBoxesWith(ProviderMessageBoxResultEx.Yes);
-            Assert.True(p(11).postEdit(new List<IDelayedOperation>()));
+            Assert.True(p(163).postEdit(none()));
+            Assert.True(p(169).preEdit(none()).success);
+        }
 
-            boxes = answerBoxesWith(ProviderMessageBoxResultEx.No);
-            p(11).Value = "6";
-            Assert.True(p(11).postEdit(new List<IDelayedOperation>()));
-            Assert.Empty(boxes.texts);
+        [Fact]
+        public void theRangeHooksGiveTheRangeThatHoldsTheValue()
+        {
+            Assert.Equal(new[] { "4294967040..4294967040", "20..90", "-10..110", "0..100" }, new[] { 4, 180, 181, 182 }.Select(id => p(id).rangeString));
+
+            p(4).Value = "4278255360"; // 255.0.255.0
+            p(180).Value = "10";
+            p(182).Value = "120";
+            Assert.Equal(new[] { "-1..-1", "5..20", "0..120" }, new[] { 4, 180, 182 }.Select(id => p(id).rangeString));
+            p(180).Value = "0";
+            Assert.Equal("20..90", p(180).rangeString);
         }
 
         [Fact]
         public void theSSPPostReadDecodesTheTypedReplyOrRejectsIt()
         {
-            p(5).Value = "032A000000";
-            Assert.True(p(5).callCommunicationHook(p(5).postReadHook, new List<IDelayedOperation>()));
-            Assert.Equal(42, p(5).intValue);
+            CHookCall hook = new CHookCall("StandardTrovisCommonTools3:IXRIRIO.StandardTrovisCommonTools3.CCommunicationFunctions.PostReadSSPTypeA($;2)");
+            CBaseParameter parameter = p(10);
+            Func<bool> postRead = () => ((CDelayedActionResult)m_database.callHook(hook, parameter, none())).success;
 
-            p(5).Value = "0600FF";
-            Assert.True(p(5).callCommunicationHook(p(5).postReadHook, new List<IDelayedOperation>()));
-            Assert.Equal(255, p(5).intValue);
+            parameter.Value = "032A000000";
+            Assert.True(postRead());
+            Assert.Equal(42, parameter.intValue);
 
-            p(5).Value = "0300";
-            Assert.False(p(5).callCommunicationHook(p(5).postReadHook, new List<IDelayedOperation>()));
-            Assert.Equal("Illegal Answer from device.", p(5).errorMessage);
-        }
+            parameter.Value = "0600FF";
+            Assert.True(postRead());
+            Assert.Equal(255, parameter.intValue);
 
-        [Fact]
-        public void aByteValueWithIconKeepsItsTwoDigitBytesAndPassesTheDefaultIconEntryOnTheWayBack()
-        {
-            Assert.Equal("5.0", p(6).getProcessed());
-            Assert.Equal(7, p(6).iconIndex);
-
-            p(6).setProcessed("5.0");
-            Assert.Equal("0A03", p(6).Value);
-        }
-
-        [Fact]
-        public void aFloatValueWithIconKeepsItsEightDigitsOnTheWayBack()
-        {
-            Assert.Equal("1.00", p(7).getProcessed());
-            Assert.Equal(4, p(7).iconIndex);
-
-            p(7).setProcessed("1.00");
-            Assert.Equal("3F80000002", p(7).Value);
+            parameter.Value = "0300";
+            Assert.False(postRead());
+            Assert.Equal("Illegal Answer from device.", parameter.errorMessage);
         }
     }
 }
