@@ -131,7 +131,7 @@ namespace IXRIRIO.Tests
             for (int i = 0; i < parameters.rowCount; i++)
             {
                 string strType = parameters.getItem("TYPE", i);
-                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.StartsWith("BYTE ARRAY") ? (strType.Length > 11 ? int.Parse(strType.Substring(11)) : 0) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("WORD") ? 2 : 4;
+                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.StartsWith("BYTE ARRAY") ? (strType.Length > 11 ? int.Parse(strType.Substring(11)) : 0) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("DWORD") ? 4 : strType.EndsWith("WORD") ? 2 : 4;
                 m_registers[registerOf(parameters.getItem("ID", i))] = new byte[nSize];
             }
         }
