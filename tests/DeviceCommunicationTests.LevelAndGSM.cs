@@ -84,18 +84,29 @@ namespace IXRIRIO.Tests
             Assert.Equal(new[] { registerOf("MediaReset") }, m_writtenRegisters);
         }
 
+        /// <summary>
+        /// After a complete read the post-read hook works out the tank, its characteristic and the
+        /// medium from the values read.
+        /// </summary>
         [Fact]
-        public void the5007IsRead()
+        public void the5007IsReadAndItsTankWorkedOut()
         {
             loadModule("Level", "Trovis5007");
             clearDevice();
+            m_registers[registerOf("KnownValues")] = new byte[] { 0x00, 0x02 }; // diameter and height
+            m_registers[registerOf("Diameter")] = motorolaFloat(2000);
+            m_registers[registerOf("Height")] = motorolaFloat(5000);
+            m_registers[registerOf("MeasuringLineHeight")] = motorolaFloat(500);
+            m_registers[registerOf("GridPointCount")] = motorolaFloat(10);
             m_registers[registerOf("StaticColumn")] = motorolaFloat(6.5f);
             m_registers[registerOf("Medium")] = Encoding.ASCII.GetBytes("O2\0\0\0\0\0\0");
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 
-            Assert.Equal(6.5, m_database.getParameter(18).doubleValue, 3);
             Assert.Equal("O2", m_database.getParameter(70).Value);
+            Assert.Equal(Math.PI * 5, m_database.getParameter(17).doubleValue, 3); // the device's volume was 0
+            Assert.Equal(5.5, m_database.getParameter(18).doubleValue, 3); // the tank's height and the measuring line
+            Assert.Equal(Math.PI * 5 * 100000, m_database.getParameter(50).doubleValue, 0); // the top of the characteristic
         }
 
         [Fact]
