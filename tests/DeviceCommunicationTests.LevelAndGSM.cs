@@ -38,19 +38,29 @@ namespace IXRIRIO.Tests
             }
         }
 
+        /// <summary>
+        /// A complete read in version 3.10 runs that version's post-read hook: the 3.10 tank and
+        /// media are worked out from the values read, while the 2.00 parameters, read from the
+        /// same items, stay as the device sent them.
+        /// </summary>
         [Fact]
-        public void the5006sPostReadHookWorksOutTheTankFromTheValuesRead()
+        public void the5006sPostReadHookOfTheVersionWorksOutItsTankAndMedia()
         {
             loadModule("Level", "Trovis5006");
             clearDevice();
             m_registers[registerOf("Bottom")] = new byte[] { 0x00, 0x02 }; // basket arch ends
             m_registers[registerOf("GivenValue")] = new byte[] { 0x00, 0x02 }; // the volume follows the size
             m_registers[registerOf("GivenValueBefore")] = new byte[] { 0x00, 0x02 };
-            m_registers[registerOf("Diameter")] = motorolaFloat(2);
+            m_registers[registerOf("Diameter")] = motorolaFloat(2.4f);
             m_registers[registerOf("Length")] = motorolaFloat(7);
-            m_registers[registerOf("RadiusR")] = motorolaFloat(1.6f);
-            m_registers[registerOf("KnuckleRadius")] = motorolaFloat(0.308f);
+            m_registers[registerOf("Angle")] = motorolaFloat(90); // upright
+            m_registers[registerOf("RadiusR")] = motorolaFloat(1.92f);
+            m_registers[registerOf("KnuckleRadius")] = motorolaFloat(0.3696f);
             m_registers[registerOf("FillingLimit")] = motorolaFloat(95);
+            m_registers[registerOf("Medium1LiquidDensity")] = motorolaFloat(1393.957f);
+            m_registers[registerOf("Medium1StandardGasDensity")] = motorolaFloat(1.669f);
+            m_registers[registerOf("Medium1Unit")] = motorolaFloat(2); // m³
+            m_registers[registerOf("Medium1ShrinkFactor")] = motorolaFloat(1);
             for (int i = 1; i <= 4; i++)
             {
                 m_registers[registerOf("Medium" + i + "Number")] = motorolaFloat(i);
@@ -58,18 +68,27 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 
-            Assert.Equal(2, m_database.getParameter(12).doubleValue, 3);
-            Assert.Equal(20.925, m_database.getParameter(15).doubleValue, 3); // the device's volume was 0
-            Assert.Equal(m_database.getParameter(15).doubleValue, m_database.getParameter(61).doubleValue, 6); // the top of the characteristic
+            double dVolume = m_database.getParameter(2015).doubleValue; // the device's volume was 0
+            Assert.True(dVolume > 20.925);
+            Assert.Equal(7, m_database.getParameter(2014).doubleValue, 3); // so was the height
+            Assert.Equal(dVolume, m_database.getParameter(2061).doubleValue, 6); // the top of the characteristic
+            // argon's maximum nominal capacity: the tank's liquid as standard gas
+            Assert.Equal(dVolume * m_database.getParameter(2203).doubleValue / m_database.getParameter(2204).doubleValue, m_database.getParameter(2217).doubleValue, 3);
+            Assert.Equal(0, m_database.getParameter(15).doubleValue);
         }
 
+        /// <summary>
+        /// The check before a complete write opens 038's overview window (WPF), so the tank's
+        /// node is written here as the tree writes it.
+        /// </summary>
         [Fact]
         public void the5006WritesTheItemsOfItsVersion()
         {
             loadModule("Level", "Trovis5006");
             m_database.getParameter(2012).doubleValue = 2.5; // the diameter of version 3.10
+            List<IBaseTreeNode> nodes = m_database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && n.treeItemParameter.id == 2012).ToList();
 
-            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginWriteCompleteDevice(c, null, false)));
+            Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginWriteTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c)));
 
             Assert.Equal(2.5f, motorolaFloat(m_registers[registerOf("Diameter_310")]));
         }

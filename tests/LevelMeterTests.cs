@@ -168,6 +168,62 @@ namespace IXRIRIO.Tests
             Assert.Equal(34, db.getParameter(2226).intValue);
         }
 
+        private static CBaseDatabase load5006(int a_nVersion)
+        {
+            CBaseDatabase database = new CBaseDatabase();
+            database.loadDatabase(Path.Combine(s_strModules, "Trovis5006", "Trovis5006.xml"), a_nVersion);
+            database.loadDefaults();
+            return database;
+        }
+
+        [Fact]
+        public void the5006RecalculatesAMediumWhoseLiquidDensityIsEdited()
+        {
+            CBaseDatabase db = load5006(310);
+
+            edit(db, 2233, 1000); // oxygen, medium 2: 1000 kg/m³ liquid, 1.337 kg/m³ standard gas
+
+            Assert.Equal(20.925 * 1000 / 1.337, d(db, 2247), 3); // its maximum nominal capacity (m³)
+            Assert.Equal(1000.0 * 90 / 95, d(db, 2244), 3); // its mixed density at 90 % of the tank's 95 %
+            Assert.Equal(0, d(db, 2217)); // argon, medium 1, is left as it was
+        }
+
+        /// <summary>
+        /// The permissible height and volume default to the tank's filling limit, and the height
+        /// may reach up to the tank's 97 %.
+        /// </summary>
+        [Fact]
+        public void the5006sPermissibleHeightAndVolumeFollowTheTank()
+        {
+            CBaseDatabase db = load5006(310);
+            db.getParameter(2019).intValue = 2; // the volume follows the size
+            edit(db, 2012, 2.4);
+
+            db.getParameter(2017).loadDefault();
+            Assert.Equal(0.95 * d(db, 2015), d(db, 2017), 3);
+            CValueParameter height = (CValueParameter)db.getParameter(2016);
+            double dMax = height.maxValue;
+            Assert.Equal(0, height.minValue);
+            db.getParameter(2022).doubleValue = 97;
+            height.loadDefault();
+            Assert.Equal(dMax, d(db, 2016), 3); // the default hook answers to the mm
+            Assert.True(dMax < d(db, 2014));
+            Assert.Throws<ArgumentException>(() => height.setProcessed((dMax + 0.01).ToString(CultureInfo.InvariantCulture)));
+        }
+
+        [Fact]
+        public void the5006ShowsTheShrinkFactorAsAShrinkageOnRequest()
+        {
+            CBaseDatabase db = load5006(310);
+            CBaseParameter factor = db.getParameter(2216);
+            db.getParameter(320).intValue = 1; // the view of shrinkage in 1e-5
+
+            factor.setProcessed("75000");
+
+            Assert.Equal(0.25, factor.doubleValue, 6);
+            Assert.Equal("75000", factor.getProcessed());
+        }
+
         /// <summary>
         /// 038's windows read their texts from the file its static language names, found beside
         /// the program: the window titles, the texts their XAML leaves empty and the messages.

@@ -815,9 +815,7 @@ namespace IXRIRIO.Trovis5006_TV4
             String sSFactor = null;
             if (spHandling == 1)
             {
-                // The "0." format has no decimals, so a factor between 0 and 1 is rounded to a
-                // whole number in the returned text.
-                sSFactor = sfactor1.ToString("0.", CultureInfo.InvariantCulture);
+                sSFactor = sfactor1.ToString("0.00000", CultureInfo.InvariantCulture);
             }
             else
             {
