@@ -6,7 +6,9 @@ using System.Linq;
 using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.FENTELOR;
 using IXRIRIO.GalvaVio;
+using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using TrovisDllGemeinsameKlassen;
 using _55xx;
@@ -19,13 +21,78 @@ namespace IXRIRIO.Tests
     /// <summary>
     /// The shipped TROVIS 5573 module (5573S): its tree in the controller's 4096-byte memory image
     /// over the SPP table of the KT protocol (KTSPP5573.xml), the plant change through the
-    /// firmware library stand-in, and the shadow plant its plant code shows.
+    /// firmware library stand-in, and the shadow plant its plant code shows; the hooks of its
+    /// configuration, parameters, time programmes and holidays as the program runs them, those that
+    /// read the device with the KT controller stand-in behind the SCS2 stand-in.
     /// </summary>
-    public class Trovis5573Tests : C5573ModuleTests
+    public class Trovis5573Tests : C5573ModuleTests, IDisposable
     {
+        private CTV4ApplicationControlManager m_manager;
+        private KTProtocolLibraryTests.CServer m_server;
+
         public Trovis5573Tests() : base("Trovis5573")
         {
             CConfiguration_200.m_dbSPPTabelle = CommonFunctions.SPPDictionaryErzeugen(m_strModuleDirectory, "5573", "200");
+        }
+
+        public void Dispose()
+        {
+            m_manager?.goOffline();
+            m_manager?.communicationManager.shutDownCommunication();
+            m_server?.Dispose();
+        }
+
+        /// <summary>
+        /// The module as the start loads it, with the program's additional values that its hooks use.
+        /// </summary>
+        private void start()
+        {
+            m_manager = DeviceCommunicationTests.startModule("Controller", "Trovis5573");
+        }
+
+        /// <summary>
+        /// Started and connected to its controller (firmware 2.00) as KTModuleCommunicationTests
+        /// connects the KT modules.
+        /// </summary>
+        private void connect()
+        {
+            start();
+            m_server = new KTProtocolLibraryTests.CServer();
+            m_manager.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
+            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_manager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 1, new ushort[] { 200 });
+        }
+
+        private CBaseParameter q(int a_nId)
+        {
+            return m_manager.database.getParameter(a_nId);
+        }
+
+        private bool edit(int a_nId)
+        {
+            return m_manager.operatingMode.run(TTV4Action.Edit, () => q(a_nId).postEdit(new List<IDelayedOperation>()));
+        }
+
+        private bool read(int a_nId)
+        {
+            return m_manager.operatingMode.run(TTV4Action.Read, () => q(a_nId).postRead(new List<IDelayedOperation>()).success);
+        }
+
+        private AsyncCommResult transfer(bool a_bWrite, params int[] a_nIds)
+        {
+            List<IBaseTreeNode> nodes = m_manager.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
+            return a_bWrite ? DeviceCommunicationTests.run(c => m_manager.beginWriteTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c))
+                : DeviceCommunicationTests.run(c => m_manager.beginReadTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c));
+        }
+
+        /// <summary>
+        /// The controller's registers from a_nRegister on.
+        /// </summary>
+        private static ushort[] registers(uint a_nRegister, uint a_nCount)
+        {
+            ushort[] values = new ushort[a_nCount];
+            CKTCommPInvoke.EvteRiaPIReadHRBlock(a_nRegister, a_nCount, values);
+            return values;
         }
 
         private void setDeviceValues()
@@ -37,8 +104,7 @@ namespace IXRIRIO.Tests
             p(101).Value = "21.5";
             p(102).Value = "1";
             p(103).Value = "Haus 7";
-            p(104).Value = "0F00000000F0";
-            p(105).Value = "45";
+            p(1101).Value = "0F00000000F0000000000000";
             p(106).Value = "1";
         }
 
@@ -65,7 +131,7 @@ namespace IXRIRIO.Tests
             Assert.Equal(1 << 4, BitConverter.ToInt16(image, 840) & (1 << 4));
             Assert.Equal(1 << 4, BitConverter.ToInt16(image, 842) & (1 << 4));
             Assert.Equal("Haus 7", Encoding.ASCII.GetString(image, 810, 8).TrimEnd('\0'));
-            Assert.Equal(0x020E, BitConverter.ToInt16(image, 830));
+            Assert.Equal(new byte[] { 0x0F, 0, 0, 0, 0, 0xF0 }, image.Skip(850).Take(6));
             Assert.All(Enumerable.Range(4, 21).Concat(Enumerable.Range(323, 6)), i => Assert.Equal(0, image[i]));
             Assert.Equal(0xFF, image[3000]);
         }
@@ -89,7 +155,6 @@ namespace IXRIRIO.Tests
             Assert.Equal("2", p(106).Value);
             Assert.Equal("Werk", p(103).Value);
             Assert.Equal("18", p(6).Value);
-            Assert.Equal("45", p(105).Value);
         }
 
         [Fact]
@@ -143,6 +208,245 @@ namespace IXRIRIO.Tests
             p(5).Value = "32";
             Assert.True(m_operatingMode.run(TTV4Action.Edit, () => p(9).postRead(new List<IDelayedOperation>()).success));
             Assert.Equal(0x1013, p(9).intValue);
+        }
+
+        /// <summary>
+        /// A change of a level parameter goes through the controller image, so an entry that shares
+        /// its item follows it; online a read of that entry gives it its default. The constant value
+        /// limitations, which the cold start leaves without a value, take their fixed defaults.
+        /// </summary>
+        [Fact]
+        public void aParameterChangeGoesThroughTheControllerImage()
+        {
+            start();
+            q(100).Value = "55";
+            Assert.True(edit(100));
+            Assert.Equal("55", q(185).Value);
+
+            q(10018).loadDefault();
+            q(10026).loadDefault();
+            Assert.Equal(new[] { "10", "50" }, new[] { q(10018).Value, q(10026).Value });
+
+            Assert.True(read(185));
+            Assert.Equal("55", q(185).Value);
+            m_manager.goOnline();
+            Assert.True(read(185));
+            Assert.Equal("70", q(185).Value);
+        }
+
+        /// <summary>
+        /// The special functions keep their state in the flag words: the adaptation start and stop
+        /// (bit 5), the special mode 2 (bit 0 of the second word), the binary inputs' bits, the
+        /// creep flow limitation read back from bit 4; the legionella function locks its
+        /// temperature while it has a time span; the heat meter's tariff byte keeps only bit 7 once
+        /// written.
+        /// </summary>
+        [Fact]
+        public void theSpecialFunctionsKeepTheirStateInTheFlagWords()
+        {
+            start();
+            q(142).Value = "32";
+            Assert.True(edit(142));
+            Assert.Equal(32, q(140).intValue);
+            q(142).Value = "0";
+            Assert.True(edit(142));
+            Assert.Equal(0, q(140).intValue);
+            q(143).Value = "33";
+            Assert.True(edit(143));
+            Assert.Equal(new[] { 32, 33 }, new[] { q(140).intValue, q(143).intValue });
+
+            q(141).Value = "254";
+            Assert.True(edit(141));
+            Assert.Equal("0", q(144).Value);
+            q(145).Value = ((1 << 8) | (1 << 13)).ToString();
+            Assert.True(edit(145));
+            Assert.Equal(new[] { "1", "0", "0", "0", "1" }, new[] { 146, 147, 148, 149, 150 }.Select(i => q(i).Value));
+
+            q(140).Value = "16";
+            q(155).Value = "0";
+            Assert.True(read(155));
+            Assert.Equal("1", q(155).Value);
+
+            q(165).Value = "24";
+            q(166).Value = "32";
+            Assert.True(edit(165));
+            Assert.Equal(TParameterFlags.FlagReadOnly, q(167).parameterFlags & TParameterFlags.FlagReadOnly);
+            q(166).Value = "24";
+            Assert.True(edit(166));
+            Assert.Equal(TParameterFlags.None, q(167).parameterFlags & TParameterFlags.FlagReadOnly);
+
+            q(160).Value = "130";
+            Assert.True(m_manager.operatingMode.run(TTV4Action.Write, () => q(160).postWrite(new List<IDelayedOperation>()).success));
+            Assert.Equal("128", q(160).Value);
+        }
+
+        /// <summary>
+        /// The logger channels and the time programme's temperatures are sorted when one of them is
+        /// edited, and their arrays (the image bytes, low byte first) follow; an edited array gives
+        /// the values back.
+        /// </summary>
+        [Fact]
+        public void valuesAndTheirArraysFollowEachOther()
+        {
+            start();
+            int[] channels = { 5, 4, 3, 2, 1, 10, 9, 8, 7, 0x1234 };
+            for (int i = 0; i < 10; i++)
+            {
+                q(2351 + i).Value = channels[i].ToString();
+            }
+            Assert.True(edit(2355));
+            Assert.Equal(channels.OrderBy(c => c), Enumerable.Range(2351, 10).Select(i => q(i).intValue));
+            Assert.Equal("01000200030004000500070008000900" + "0A003412", q(2350).Value);
+
+            q(2350).Value = "3412" + new string('0', 36);
+            Assert.True(edit(2350));
+            Assert.Equal(new[] { 0x1234, 0 }, new[] { q(2351).intValue, q(2352).intValue });
+
+            int[] temperatures = { 30, 10, 20, 50, 40 };
+            for (int i = 0; i < 5; i++)
+            {
+                q(1281 + i).Value = temperatures[i].ToString();
+                q(1291 + i).Value = temperatures[i].ToString();
+            }
+            Assert.True(edit(1283));
+            Assert.True(edit(1291));
+            Assert.Equal(new[] { 10, 20, 30, 40, 50 }, Enumerable.Range(1281, 5).Select(i => q(i).intValue));
+            Assert.Equal("0A0014001E0028003200", q(1280).Value);
+            Assert.Equal("0a0014001e0028003200", q(1290).Value);
+
+            q(1280).Value = "01000200030004000500";
+            Assert.True(edit(1280));
+            Assert.Equal(new[] { 1, 2, 3, 4, 5 }, Enumerable.Range(1281, 5).Select(i => q(i).intValue));
+        }
+
+        /// <summary>
+        /// The editors' converters show the controller's codes by name and take the names back:
+        /// the creep flow limitation, the firmware version text and the long serial number; the
+        /// names of the circuits' priority, the operating mode and the plant (whose control circuit
+        /// goes into the selector) are taken back.
+        /// </summary>
+        [Fact]
+        public void theConvertersShowTheControllersCodesByName()
+        {
+            start();
+            Assert.Equal("12", q(120).getRawFromProcessed("RK3 + TWW"));
+            q(155).Value = "1";
+            Assert.Equal("Creep flow", q(155).getProcessed());
+            Assert.Equal("0", q(155).getRawFromProcessed("Limitation"));
+            Assert.Equal("4", q(180).getRawFromProcessed("Standby"));
+            q(6).setProcessed("Plant 12.1");
+            Assert.Equal(new[] { 18, 1 }, new[] { q(6).intValue, q(8).intValue });
+
+            Assert.Equal("02.00.00", q(7).getProcessed());
+            q(7).Value = "0003000500010001";
+            Assert.Equal("03.05.01 Beta", q(7).getProcessed());
+            q(14).Value = "3412ABCD";
+            Assert.Equal((0xABCD3412 % 0x100000).ToString(), q(14).getProcessed());
+        }
+
+        /// <summary>
+        /// A read of the controller checks what it reads: its firmware version
+        /// (which sets the version text and the plant selection of firmware 3.04), its hardware
+        /// version (which takes the firmware version where it equals the plant) and the flow limit
+        /// temperature, whose marker 216 gives the upper end of its range.
+        /// </summary>
+        [Fact]
+        public void aReadOfTheControllerChecksWhatItReads()
+        {
+            connect();
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4, 1, new ushort[] { 18 });
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4000 + 1578 / 2, 1, new ushort[] { 200 });
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4000 + 1412 / 2, 1, new ushort[] { 216 << 8 });
+            q(4).Value = "1";
+            q(6).Value = "18";
+
+            Assert.Equal(AsyncCommResult.OK, transfer(false, 2, 12, 172));
+
+            Assert.Equal(new[] { "200", "0", "200", "130" }, new[] { 7, 4, 12, 172 }.Select(i => q(i).Value));
+        }
+
+        /// <summary>
+        /// Setting the clock writes the computer's time, date and year into the controller.
+        /// </summary>
+        [Fact]
+        public void theClockIsSetInTheController()
+        {
+            connect();
+            DateTime before = DateTime.Now;
+            q(15).Value = "1";
+
+            Assert.True(edit(15));
+
+            ushort[] clock = registers(10, 5);
+            Assert.Equal(DateTime.Now.Year, clock[4]);
+            Assert.Equal(DateTime.Now.Day * 100 + DateTime.Now.Month, clock[2]);
+            Assert.Contains((int)clock[0], new[] { before.Hour * 100 + before.Minute, DateTime.Now.Hour * 100 + DateTime.Now.Minute });
+        }
+
+        /// <summary>
+        /// Online, the time programme of Monday to Sunday is written into each day of the
+        /// controller and then taken by the days, a single day is written when it is edited, and a
+        /// week is joined from its days before it is written.
+        /// </summary>
+        [Fact]
+        public void theTimeProgrammeIsWrittenDayByDay()
+        {
+            connect();
+            m_manager.goOnline();
+            q(1108).Value = "FF0000000000000000000000";
+
+            Assert.True(edit(1108));
+
+            Assert.All(Enumerable.Range(0, 7), d => Assert.Equal(0x00FF, registers((uint)(4425 + 6 * d), 1)[0]));
+            Assert.Equal("FF0000000000000000000000", q(1107).Value);
+            Assert.Equal(new string('0', 24), q(1108).Value);
+
+            q(1102).Value = "00F000000000000000000000";
+            Assert.True(edit(1102));
+            Assert.Equal(0xF000, registers(4431, 1)[0]);
+
+            for (int d = 0; d < 7; d++)
+            {
+                q(1141 + d).Value = (d + 1).ToString("X2") + new string('0', 22);
+            }
+            Assert.Equal(AsyncCommResult.OK, transfer(true, 1140));
+            Assert.Equal(84 * 2, q(1140).Value.Length);
+            Assert.Equal(new ushort[] { 1, 0, 0, 0, 0, 0, 7 }, registers(4593, 1).Concat(registers(4594, 5)).Concat(registers(4629, 1)).ToArray());
+        }
+
+        /// <summary>
+        /// The holiday periods are sorted, their circuits with them, and written into the
+        /// controller's table of days and months; the table gives the periods back; a new begin
+        /// day changes its period. The public holidays are sorted into their table and back.
+        /// </summary>
+        [Fact]
+        public void theHolidaysAreSortedIntoTheControllersTables()
+        {
+            p(1231).Value = "40:45";
+            p(1232).Value = "20:25";
+            p(1201).Value = "0102";
+
+            Assert.True(m_operatingMode.run(TTV4Action.Edit, () => p(1231).postEdit(new List<IDelayedOperation>())));
+
+            Assert.Equal(new[] { "20", "25", "20:25", "40:45", "0:0" }, new[] { 1211, 1221, 1231, 1232, 1233 }.Select(i => p(i).Value));
+            Assert.Equal("0201" + new string('0', 16), p(1201).Value);
+            Assert.Equal("1401190109020e02" + new string('0', 64), p(1200).Value);
+
+            p(1200).Value = "0101" + "0501" + new string('0', 72);
+            Assert.True(m_operatingMode.run(TTV4Action.Edit, () => p(1200).postEdit(new List<IDelayedOperation>())));
+            Assert.Equal(new[] { "1:5", "0:0" }, new[] { p(1231).Value, p(1232).Value });
+            p(1211).Value = "3";
+            Assert.True(m_operatingMode.run(TTV4Action.Edit, () => p(1211).postEdit(new List<IDelayedOperation>())));
+            Assert.Equal("3:5", p(1231).Value);
+
+            p(1251).Value = "50";
+            p(1252).Value = "10";
+            Assert.True(m_operatingMode.run(TTV4Action.Edit, () => p(1251).postEdit(new List<IDelayedOperation>())));
+            Assert.Equal(new[] { "10", "50", "0" }, new[] { 1251, 1252, 1253 }.Select(i => p(i).Value));
+            Assert.Equal("0a011302" + new string('0', 72), p(1250).Value);
+            p(1250).Value = "0102" + new string('0', 76);
+            Assert.True(m_operatingMode.run(TTV4Action.Edit, () => p(1250).postEdit(new List<IDelayedOperation>())));
+            Assert.Equal(new[] { "32", "0" }, new[] { p(1251).Value, p(1252).Value });
         }
     }
 }
