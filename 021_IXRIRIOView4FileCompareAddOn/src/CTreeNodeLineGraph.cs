@@ -57,9 +57,9 @@ namespace IXRIRIO.View4.FileCompareAddOn
             }
 
             // Numbers where every value has one, else the texts as steps.
-            bool bNumeric = points.All(p => p.Value != null && !double.IsNaN(p.Value.convertedValue));
-            List<string> texts = points.Select(p => p.Value?.Value ?? "").Distinct().ToList();
-            double[] ys = points.Select(p => bNumeric ? p.Value.convertedValue : texts.IndexOf(p.Value?.Value ?? "")).ToArray();
+            bool bNumeric = points.All(p => p.Value.Value != null && !double.IsNaN(p.Value.convertedValue));
+            List<string> texts = points.Select(p => p.Value.Value ?? "").Distinct().ToList();
+            double[] ys = points.Select(p => bNumeric ? p.Value.convertedValue : texts.IndexOf(p.Value.Value ?? "")).ToArray();
 
             double yMin = ys.Min();
             double yMax = ys.Max();

@@ -5,9 +5,9 @@ namespace IXRIRIO.CoreObjects
 {
     /// <summary>
     /// Answer of a convert hook: the converted value as text and the icon to show with it
-    /// (-1 for none).
+    /// (-1 for none). A value type: the hooks fill a default(TConvertInResult) member by member.
     /// </summary>
-    public class TConvertInResult
+    public struct TConvertInResult
     {
         public TConvertInResult()
             : this(string.Empty)
@@ -61,11 +61,11 @@ namespace IXRIRIO.CoreObjects
         public byte decimalPlaces { get; set; }
 
         /// <summary>
-        /// The text of the result (null stays null).
+        /// The text of the result.
         /// </summary>
         public static explicit operator string(TConvertInResult a_result)
         {
-            return a_result?.Value;
+            return a_result.Value;
         }
     }
 }

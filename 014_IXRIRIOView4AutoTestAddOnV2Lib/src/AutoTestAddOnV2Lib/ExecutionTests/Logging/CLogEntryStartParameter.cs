@@ -44,7 +44,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             TConvertInResult? lProcessedValue = laBaseParameter?.getProcessedFromRaw(lStartParameter.rawValue);
             // With no parameter found for the treeId, the expected value reads "TID NOT FOUND"
             // while the raw value below is still filled in.
-            lBuilder.Replace("{expectedParameterValues}", lProcessedValue != null ? lProcessedValue.Value : "TID NOT FOUND");
+            lBuilder.Replace("{expectedParameterValues}", lProcessedValue.HasValue ? (string)lProcessedValue.Value : "TID NOT FOUND");
             lBuilder.Replace("{expectedParameterValuesRaw}", lStartParameter.rawValue);
 
             lBuilder.Replace("{actualParameterValues}", lExecParameter.ReadValueResult.ProcessedValue);
