@@ -9,9 +9,10 @@ using Xunit;
 namespace IXRIRIO.Tests
 {
     /// <summary>
-    /// The shipped TROVIS 3730 module database calls the hooks of the 3730 module: key figures,
-    /// the Kv characteristic from the module's characteristic table, the edit and post-edit
-    /// routines and the global hook after a read.
+    /// The shipped TROVIS 3730 module database calls the hooks of the 3730 module and of the
+    /// positioner helpers: key figures, the Kv characteristic from the module's characteristic
+    /// table, the travel calibration and characteristic, the edit and post-edit routines, the
+    /// validation and the global hook after a read.
     /// </summary>
     public class Trovis3730Tests
     {
@@ -50,6 +51,14 @@ namespace IXRIRIO.Tests
         private CBaseParameter parameter(int a_nId)
         {
             return m_database.getParameter(a_nId);
+        }
+
+        private void set(params (int id, string value)[] a_values)
+        {
+            foreach ((int nId, string strValue) in a_values)
+            {
+                parameter(nId).Value = strValue;
+            }
         }
 
         private bool edit(int a_nId, string a_strValue)
@@ -174,6 +183,111 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(TParameterFlags.FlagInvisible, parameter(69).parameterFlags);
             Assert.Equal(TParameterFlags.FlagInvisible, parameter(70).parameterFlags);
+        }
+
+        [Fact]
+        public void uniqueIdIsShownInItsFields()
+        {
+            Assert.Equal("1|0|0|3|1, (536871681)", parameter(2).getProcessed());
+
+            parameter(2).setProcessed("1|2|3|4|5");
+            Assert.Equal("721421317", parameter(2).Value);
+        }
+
+        /// <summary>
+        /// The module's validation as the program runs it (the main table's global validation):
+        /// the Kvs value kept between the smallest Kvs value and the largest flow, the Kvs value
+        /// fixed while the Kv table is updated from an uncalculated linear characteristic, the
+        /// characteristic height shown read-only for three-way valves only.
+        /// </summary>
+        [Fact]
+        public void validationKeepsTheKvsValueInItsLimitsAndShowsTheThreeWayValveItems()
+        {
+            const TParameterFlags READ_ONLY = TParameterFlags.FlagReadOnly | TParameterFlags.FlagDisabled;
+            set((301, "10"), (302, "50"), (43, "60"), (303, "3")); // limits, Kvs value, three-way valve
+
+            m_database.currentMainTable.globalValidate();
+
+            Assert.Equal(50, parameter(43).doubleValue);
+            Assert.Equal(TParameterFlags.FlagReadOnly, parameter(304).parameterFlags & (TParameterFlags.FlagReadOnly | TParameterFlags.FlagInvisible));
+            Assert.Equal(TParameterFlags.None, parameter(43).parameterFlags & READ_ONLY);
+
+            set((43, "5"), (303, "1"), (300, "1")); // linear, the Kv table is updated
+
+            m_database.currentMainTable.globalValidate();
+
+            Assert.Equal(10, parameter(43).doubleValue);
+            Assert.Equal(READ_ONLY, parameter(43).parameterFlags & READ_ONLY);
+            Assert.Equal(TParameterFlags.FlagInvisible, parameter(304).parameterFlags & (TParameterFlags.FlagReadOnly | TParameterFlags.FlagInvisible));
+        }
+
+        [Fact]
+        public void airConsumptionFollowsTheMovingTimesAndThePressures()
+        {
+            // moving times of the middle and the last section, the pressures, air supply and area
+            set((326, "500"), (332, "1000"), (333, "6000"), (334, "8000"), (335, "120"), (336, "240"));
+
+            Assert.True(edit(337, "1"));
+
+            Assert.Equal(20.438556155, parameter(339).doubleValue, 6);
+            Assert.Equal(284.527463877, parameter(338).doubleValue, 6);
+
+            Assert.True(edit(334, "0"));
+            Assert.Equal(ERROR_TEXT, parameter(338).Value);
+        }
+
+        [Fact]
+        public void energySavingPotentialFollowsTheHighestValvePosition()
+        {
+            // shares of the lowest position and of 85 to 90 %, direction, pressure drops, velocity
+            set((360, "20"), (378, "5"), (337, "1"), (352, "2"), (353, "3"), (356, "1"));
+
+            Assert.True(edit(351, "1"));
+            Assert.Equal(33.479061148, parameter(355).doubleValue, 6);
+
+            Assert.True(edit(356, "0")); // no calculated velocity
+            Assert.Equal(ERROR_TEXT, parameter(355).Value);
+        }
+
+        [Fact]
+        public void throttleCapacityNeedsACalculatedCharacteristic()
+        {
+            parameter(391).Value = "3600";
+            parameter(65).Value = "1";
+
+            Assert.True(edit(392, "2"));
+            Assert.Equal(200, parameter(399).doubleValue, 6);
+
+            parameter(65).Value = "0";
+            Assert.True(edit(392, "2"));
+            Assert.Equal(ERROR_TEXT, parameter(399).Value);
+        }
+
+        [Fact]
+        public void thePinPositionGivesTheTravelUntilTheDeviceIsInitialised()
+        {
+            Assert.True(edit(401, "5"));
+            Assert.Equal(new[] { 40.0, 1002 }, new[] { parameter(10).doubleValue, parameter(408).doubleValue });
+
+            parameter(400).Value = "1";
+            parameter(10).Value = "55";
+            Assert.True(edit(401, "0"));
+            Assert.Equal(new[] { 55.0, 55 }, new[] { parameter(10).doubleValue, parameter(408).doubleValue });
+        }
+
+        [Fact]
+        public void onlyAUserDefinedTravelCharacteristicKeepsAnEditedPoint()
+        {
+            Assert.True(edit(420, "1")); // equal percentage
+            Assert.Equal(new[] { 35.0, 7.9 }, new[] { parameter(424).doubleValue, parameter(425).doubleValue });
+            Assert.True(edit(424, "50"));
+            Assert.Equal(35, parameter(424).doubleValue);
+
+            Assert.True(edit(420, "9")); // user-defined
+            Assert.True(edit(424, "20"));
+            Assert.True(edit(420, "0"));
+            Assert.True(edit(420, "9"));
+            Assert.Equal(20, parameter(424).doubleValue);
         }
     }
 }

@@ -192,5 +192,31 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(new[] { 0.0, 100, 5, 90 }, new[] { p(206).doubleValue, p(207).doubleValue, p(210).doubleValue, p(215).doubleValue });
         }
+
+        /// <summary>
+        /// A complete write as the program runs it, with the module's update before the write.
+        /// </summary>
+        [Fact]
+        public void aCompleteWriteRunsTheUpdateBeforeTheWrite()
+        {
+            using (Trovis6495Tests.CEmulatedDevice device = new Trovis6495Tests.CEmulatedDevice("Controller", "Trovis6493"))
+            {
+                device.manager.database.getParameter(211).Value = "80";
+
+                Assert.Equal(AsyncCommResult.OK, device.writeCompleteDevice());
+
+                Assert.Equal(new byte[] { 0x42, 0xA0, 0x00, 0x00 }, device.registers[device.registerOf("WIntMax")]);
+            }
+        }
+
+        [Fact]
+        public void theOutputLimitsAreKeptWithinTheOutputRange()
+        {
+            set((250, "10"), (251, "90"), (252, "5"), (253, "95"));
+
+            Assert.True(p(252).postEdit(null));
+
+            Assert.Equal(new[] { "10.0", "90.0" }, new[] { p(252).Value, p(253).Value });
+        }
     }
 }

@@ -1,18 +1,21 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TurboDataSet;
 using Xunit;
 
 namespace IXRIRIO.Tests
 {
     /// <summary>
     /// The shipped TROVIS 6495 module: its database names the hooks of the 6495 assembly, and the
-    /// framework's database calls them when it converts, ranges, edits and writes the device.
+    /// framework's database calls them when it converts, ranges, edits, validates, reads and writes
+    /// the device.
     /// </summary>
     public class Trovis6495Tests
     {
@@ -41,9 +44,76 @@ namespace IXRIRIO.Tests
             }
         }
 
+        /// <summary>
+        /// A device of a shipped module over the emulator pipe, reached through the program's
+        /// control manager: a write stores its payload in the register of its subcommand, a read
+        /// answers with it (an unknown one with the error "unknown command").
+        /// </summary>
+        internal sealed class CEmulatedDevice : IDisposable
+        {
+            private readonly string m_strSuffix = "_" + Guid.NewGuid().ToString("N");
+            private readonly SSPTests.CFakeDevice m_device;
+            private readonly CTurboDataTable m_commands;
+            public readonly Dictionary<byte, byte[]> registers = new Dictionary<byte, byte[]>();
+            public readonly List<byte> written = new List<byte>();
+            public readonly CTV4ApplicationControlManager manager;
+
+            public CEmulatedDevice(string a_strFamily, string a_strModule)
+            {
+                manager = DeviceCommunicationTests.startModule(a_strFamily, a_strModule);
+                manager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + m_strSuffix } });
+                CTurboDataSet deviceDatabase = new CTurboDataSet();
+                deviceDatabase.readXml(manager.communicationManager.communicationInterface.getCommunicationParameter("DeviceDatabase"));
+                m_commands = deviceDatabase.getTable("Commands");
+                m_device = new SSPTests.CFakeDevice("IXRIRIO.SSPEmulator" + m_strSuffix) { defaultAnswer = answer };
+            }
+
+            public byte registerOf(string a_strItem)
+            {
+                int nRow = m_commands.findRowIndex("STRUCT", a_strItem);
+                string strCommand = m_commands.getItem("READ_COMMAND", nRow) + m_commands.getItem("WRITE_COMMAND", nRow);
+                return Convert.ToByte(strCommand.Substring(3, 2), 16);
+            }
+
+            private byte[] answer(byte[] a_nRequest)
+            {
+                lock (registers)
+                {
+                    byte nRegister = a_nRequest[8];
+                    if (a_nRequest[7] == 0x02)
+                    {
+                        registers[nRegister] = a_nRequest[9..^2];
+                        written.Add(nRegister);
+                    }
+                    else if (!registers.ContainsKey(nRegister))
+                    {
+                        return SSPTests.answer(a_nRequest, 1, 0x00, 0x01);
+                    }
+                    return SSPTests.answer(a_nRequest, 1, a_nRequest[7], nRegister, a_nRequest[7] == 0x02 ? new byte[0] : registers[nRegister]);
+                }
+            }
+
+            public AsyncCommResult writeCompleteDevice()
+            {
+                return DeviceCommunicationTests.run(c => manager.beginWriteCompleteDevice(c, null, false));
+            }
+
+            public void Dispose()
+            {
+                manager.communicationManager.shutDownCommunication();
+                m_device.Dispose();
+            }
+        }
+
         private CBaseParameter p(int a_nId)
         {
             return m_database.getParameter(a_nId);
+        }
+
+        private bool edit(int a_nId, int a_nValue)
+        {
+            p(a_nId).intValue = a_nValue;
+            return p(a_nId).postEdit(new List<IDelayedOperation>());
         }
 
         [Fact]
@@ -89,6 +159,100 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(a_strRaw, p(31).Value);
             Assert.Equal(a_dProcessed.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture), p(31).getProcessed());
+        }
+
+        /// <summary>
+        /// A complete write as the program runs it: the module's validation marks an empty manual
+        /// input as unset (-1) before the write, and after the written parameters the device is
+        /// told to take them over.
+        /// </summary>
+        [Fact]
+        public void aValidatedCompleteWriteEndsWithTheTakeOverOfTheParameters()
+        {
+            using (CEmulatedDevice device = new CEmulatedDevice("Controller", "Trovis6495"))
+            {
+                device.registers[device.registerOf("SwitchPositions")] = new byte[] { 0x00 };
+                device.registers[device.registerOf("Watchdog")] = new byte[4];
+                CBaseDatabase database = device.manager.database;
+                database.getParameter(67).Value = "";
+
+                database.currentMainTable.globalValidate();
+                Assert.Equal(AsyncCommResult.OK, device.writeCompleteDevice());
+
+                Assert.Equal(new byte[] { 0xFF, 0xFF }, device.registers[device.registerOf("C1InputManual")]);
+                Assert.Equal(device.registerOf("ApplyInputSignals"), device.written.First());
+                Assert.Equal(device.registerOf("ApplyParameters"), device.written.Last());
+                Assert.Equal(new byte[] { 0x00, 0x01 }, device.registers[device.registerOf("ApplyParameters")]);
+            }
+        }
+
+        [Fact]
+        public void digitalOutputsFiveAndSixOfferWhatTheControlModeAndTheMonitoringProvide()
+        {
+            Assert.Equal("0..4;8;9", p(124).rangeString); // one loop, nothing monitored
+
+            p(50).intValue = 3; // cascade control
+            p(25).intValue = 1; // input 3 monitored
+            p(120).intValue = 1; // SO1 three-step
+
+            Assert.Equal("0..4;5;6;7;8;9;12;13;16", p(124).rangeString);
+            p(124).setProcessed("Cascade opened");
+            Assert.Equal(7, p(124).intValue);
+            Assert.Throws<ArgumentException>(() => p(124).setProcessed("C1 external setpoint active"));
+        }
+
+        [Fact]
+        public void theTestSignalsOfAnOutputAreOfferedAtTheServiceLevelOnly()
+        {
+            Assert.DoesNotContain("40..46", p(33).rangeString);
+
+            m_database.userLevel = 2;
+
+            Assert.EndsWith(";40..46", p(33).rangeString);
+        }
+
+        [Fact]
+        public void anOutputTakenFromAControllerDropsTheSettingsOfThatControllerOnIt()
+        {
+            p(67).intValue = 1; // controller 1: manual input on output 1
+            p(68).intValue = 6; // controller 1: restart condition on output 1
+            p(77).intValue = 1; // controller 2: manual input on output 1
+
+            Assert.True(edit(32, 2)); // output 1: controller 2 output Y
+
+            Assert.Equal(new[] { 0, 0, 1 }, new[] { p(67).intValue, p(68).intValue, p(77).intValue });
+        }
+
+        [Fact]
+        public void aMonitoredInputShowsItsSubstituteValueAndTheValueOfItsControlPoint()
+        {
+            p(18).intValue = 3; // control point C3
+
+            Assert.True(edit(16, 2)); // monitoring with substitute value
+
+            int[] anVisible = new[] { 17, 12, 18, 19, 20, 21, 22, 23 }.Where(n => (p(n).treeItemFlags & TTreeItemFlags.item_visible) != 0).ToArray();
+            Assert.Equal(new[] { 17, 18, 21 }, anVisible);
+        }
+
+        [Fact]
+        public void aThreeStepAssignmentOfDigitalOutputFiveTakesDigitalOutputSixAlong()
+        {
+            Assert.True(edit(124, 17)); // three-step SO2 with DO3
+            Assert.Equal(17, p(125).intValue);
+
+            Assert.True(edit(124, 0));
+            Assert.Equal(0, p(125).intValue);
+        }
+
+        [Fact]
+        public void theFirmwareIsShownWithItsBuildNumberAfterARead()
+        {
+            p(55).Value = "1.20";
+            p(56).Value = "7";
+
+            Assert.True(p(56).postRead(new List<IDelayedOperation>()).success);
+
+            Assert.Equal("1.20.007", p(54).Value);
         }
     }
 }

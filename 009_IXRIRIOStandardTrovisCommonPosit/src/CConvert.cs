@@ -15,8 +15,8 @@ namespace IXRIRIO.StandardTrovisCommonPositioner
             // The value arrives as a double and is truncated to a whole number before the bit
             // fields are taken out.
             long data = (long)a_data[0].doubleValue;
-            // Fields are 3, 3, 2, 16 and 8 bits wide, high to low. For example 537002241 gives
-            // "1|0|0|3|1, (537002241)".
+            // Fields are 3, 3, 2, 16 and 8 bits wide, high to low. For example 536871681 gives
+            // "1|0|0|3|1, (536871681)".
             string val = ((data >> 29) & 7).ToString() + "|" + ((data >> 26) & 7).ToString() + "|" + ((data >> 24) & 3).ToString() + "|" + ((data >> 8) & 65535).ToString() + "|" + (data & 255).ToString() + ", (" + data.ToString() + ")";
             return val;
         }
