@@ -8,7 +8,10 @@ using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
+using IXRIRIO.BaseInterfacesAndTypes;
+using IXRIRIO.FENTELOR;
 using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TV4Interfaces;
 using TrovisDllGemeinsameKlassen;
 using Trovis5575::IXRIRIO.Trovis5575_TV4;
 using _55xx;
@@ -50,7 +53,7 @@ namespace IXRIRIO.Tests
             p(101).Value = "21.5";
             p(102).Value = "1";
             p(103).Value = "Haus 7";
-            p(104).Value = "0F00000000F0";
+            p(111).Value = "0F00000000000000000000F0";
             p(105).Value = "45";
         }
 
@@ -82,7 +85,7 @@ namespace IXRIRIO.Tests
             Assert.Equal(43, image[801]); // half degrees
             Assert.Equal(1 << 3, BitConverter.ToInt16(image, 802) & (1 << 3));
             Assert.Equal("Haus 7", Encoding.ASCII.GetString(image, 810, 8).TrimEnd('\0'));
-            Assert.Equal(new byte[] { 0x0F, 0, 0, 0, 0, 0xF0 }, image.Skip(820).Take(6));
+            Assert.Equal(new byte[] { 0x0F, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0, 0xF0 }, image.Skip(910).Take(12));
             Assert.Equal(0x020E, BitConverter.ToInt16(image, 830)); // day 45: 14 February
             Assert.Equal(0xFF, image[3000]); // erased where no parameter lies
             // the tree holds what it held: the image was read back through the same table
@@ -111,7 +114,7 @@ namespace IXRIRIO.Tests
             Assert.Equal("0", p(102).Value);
             Assert.Equal("Werk", p(103).Value);
             Assert.Equal(DateTime.IsLeapYear(DateTime.Now.Year) ? "366" : "365", p(105).Value);
-            Assert.Equal("0F00000000F0", p(104).Value);
+            Assert.Equal("0F00000000000000000000F0", p(111).Value);
         }
 
         [Fact]
@@ -132,13 +135,13 @@ namespace IXRIRIO.Tests
         [Fact]
         public void timeProgramBitsAreShownAsSwitchesAndTakenBackAsBytes()
         {
-            p(104).Value = "050000000001";
+            p(111).Value = "050000000000000000000001";
 
-            string strSwitches = p(104).getProcessed();
-            Assert.Equal("|O|OOOOO" + new string('O', 32) + "|OOOOOOO", strSwitches);
+            string strSwitches = p(111).getProcessed();
+            Assert.Equal("|O|OOOOO" + new string('O', 80) + "|OOOOOOO", strSwitches);
 
-            p(104).setProcessed("OO|OOOOO" + new string('O', 40));
-            Assert.Equal("040000000000", p(104).Value);
+            p(111).setProcessed("OO|OOOOO" + new string('O', 88));
+            Assert.Equal("040000000000000000000000", p(111).Value);
 
             string strSwapped = "";
             string strSource = "01C3";
@@ -158,6 +161,245 @@ namespace IXRIRIO.Tests
             p(8).Value = "1";
             p(6).setProcessed("Plant 3.1");
             Assert.Equal("31", p(6).Value);
+        }
+
+        /// <summary>
+        /// The configuration levels (CO1 to CO9 as their function block switches give them) decide
+        /// where an edited flow rate limit goes: into the block of CO5's flow blocks F10 and F11
+        /// that are on, and the mixer parameters into the block of the hot water level CO4.
+        /// </summary>
+        [Fact]
+        public void theFunctionBlocksOfTheLevelsDecideWhereAnEditedLimitGoes()
+        {
+            for (int i = 0; i < 8; i++)
+            {
+                p(250 + i).Value = (11 + i).ToString();
+            }
+            p(5510).Value = "1"; // CO5 F10
+
+            p(250).postEdit(null);
+            Assert.Equal(new[] { "11", "12", "13", "14", "0", "0", "0", "0" }, Enumerable.Range(230, 8).Select(i => p(i).Value));
+
+            p(5511).Value = "1"; // CO5 F11
+            p(254).postEdit(null);
+            Assert.Equal(new[] { "15", "16", "17", "18" }, Enumerable.Range(234, 4).Select(i => p(i).Value));
+
+            p(260).Value = "7";
+            p(260).postEdit(null);
+            Assert.Equal(new[] { "7", "0" }, new[] { p(269).Value, p(278).Value });
+            p(5401).Value = "1"; // CO4: hot water with mixer
+            p(261).postEdit(null);
+            Assert.Equal(new[] { "7", "7" }, new[] { p(269).Value, p(278).Value });
+        }
+
+        /// <summary>
+        /// A parameter change runs through the controller image (the room temperature in half
+        /// degrees), and the defaults come from the cold start image of the firmware library,
+        /// whose stand-in leaves the memory erased (0xFF: -30 degrees).
+        /// </summary>
+        [Fact]
+        public void aParameterChangeRunsThroughTheControllerImageAndDefaultsComeFromTheColdStart()
+        {
+            tree();
+            p(101).Value = "21.7";
+
+            p(101).postEdit(null);
+            Assert.Equal("21.5", p(101).Value);
+
+            p(100).loadDefault();
+            Assert.Equal("-30", p(100).Value);
+        }
+
+        /// <summary>
+        /// The special flag words and the values they show: bit 5 is the input's analog or binary
+        /// use, the binary inputs word shows its inputs, the heat meter's tariff written keeps bit 7
+        /// only, and the legionella temperature is locked while start and stop differ.
+        /// </summary>
+        [Fact]
+        public void theSpecialFunctionPostEditsKeepTheFlagWordsAndTheirValuesInStep()
+        {
+            p(192).Value = "1";
+            p(193).Value = "32";
+            p(193).postEdit(null);
+            Assert.Equal("33", p(192).Value);
+            p(192).Value = "2";
+            p(192).postEdit(null);
+            Assert.Equal("0", p(193).Value);
+
+            p(213).intValue = (1 << 8) | (1 << 13); // BE10, BE16
+            p(213).postEdit(null);
+            Assert.Equal(new[] { "1", "0", "0", "0", "1" }, new[] { 214, 215, 216, 217, 218 }.Select(i => p(i).Value));
+
+            p(224).Value = "130";
+            p(224).postWrite(null);
+            Assert.Equal("128", p(224).Value);
+
+            p(210).Value = "3";
+            p(211).Value = "5";
+            p(210).postEdit(null);
+            Assert.True((p(212).parameterFlags & TParameterFlags.FlagReadOnly) != 0);
+            p(211).Value = "3";
+            p(211).postEdit(null);
+            Assert.True((p(212).parameterFlags & TParameterFlags.FlagReadOnly) == 0);
+        }
+
+        /// <summary>
+        /// The editors' values and their texts: operating modes from the module's table, the
+        /// priority's circuits, the input functions, the creep flow limitation's choices.
+        /// </summary>
+        [Fact]
+        public void theConvertersShowTheChoicesOfTheEditors()
+        {
+            p(178).Value = "3";
+            Assert.Equal("Burner automatic", p(178).getProcessed());
+            p(178).setProcessed("Automatic");
+            Assert.Equal("2", p(178).Value);
+
+            p(191).setProcessed("RK1 + RK3");
+            Assert.Equal("5", p(191).Value);
+            p(191).setProcessed("TWW");
+            Assert.Equal("8", p(191).Value);
+
+            p(190).Value = "2";
+            Assert.Equal("Function 2", p(190).getProcessed());
+            p(190).setProcessed("Not used");
+            Assert.Equal("0", p(190).Value);
+
+            p(196).Value = "0";
+            Assert.Equal("Sonderfunktion", p(196).getProcessed());
+            p(196).setProcessed("Ein");
+            Assert.Equal("1", p(196).Value);
+
+        }
+
+        /// <summary>
+        /// The ten logged registers are kept sorted and in the controller's array (Intel order);
+        /// an array read back gives the registers again.
+        /// </summary>
+        [Fact]
+        public void theLoggedRegistersAreKeptSortedInTheControllersArray()
+        {
+            p(2351).Value = "300";
+            p(2352).Value = "100";
+
+            p(2351).postEdit(null);
+            Assert.Equal(new[] { "100", "300" }, new[] { p(2359).Value, p(2360).Value });
+            Assert.Equal("0000000000000000000000000000000064002C01", p(2350).Value);
+
+            p(2350).Value = "3412" + new string('0', 36);
+            p(2350).postEdit(null);
+            Assert.Equal("4660", p(2351).Value);
+            Assert.Equal("0", p(2360).Value);
+        }
+
+        /// <summary>
+        /// The shipped module with its controller: the KT protocol library connected to the
+        /// communication server stand-in, the controller played by the KT stand-in (see
+        /// KTModuleCommunicationTests).
+        /// </summary>
+        public class Controller : IDisposable
+        {
+            private readonly KTProtocolLibraryTests.CServer m_server = new KTProtocolLibraryTests.CServer();
+            private readonly CTV4ApplicationControlManager m_manager;
+
+            public Controller()
+            {
+                m_manager = DeviceCommunicationTests.startModule("Controller", "Trovis5575");
+                m_manager.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
+                CConfiguration_260.m_dbSPPTabelle = CommonFunctions.SPPDictionaryErzeugen(s_strModuleDirectory, "5575", "260");
+                Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_manager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new ushort[] { 260, 0 });
+            }
+
+            public void Dispose()
+            {
+                m_manager.goOffline();
+                m_manager.communicationManager.shutDownCommunication();
+                m_server.Dispose();
+            }
+
+            private CBaseParameter p(int a_nId)
+            {
+                return m_manager.database.getParameter(a_nId);
+            }
+
+            private AsyncCommResult read(params int[] a_nIds)
+            {
+                return DeviceCommunicationTests.run(c => m_manager.beginReadTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
+            }
+
+            private AsyncCommResult write(params int[] a_nIds)
+            {
+                return DeviceCommunicationTests.run(c => m_manager.beginWriteTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
+            }
+
+            private List<IBaseTreeNode> nodesOf(int[] a_nIds)
+            {
+                return m_manager.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
+            }
+
+            private static ushort[] registers(uint a_nFirst, ushort a_nCount)
+            {
+                ushort[] values = new ushort[a_nCount];
+                CKTCommPInvoke.EvteRiaPIReadHRBlock(a_nFirst, a_nCount, values);
+                return values;
+            }
+
+            /// <summary>
+            /// The checks after a read: a firmware version the module does not hold falls back to
+            /// the module's (the version read is kept beside it), the hardware versions of the
+            /// 5575-8 (register 4) mark the hardware, an operating mode of 0 becomes automatic (2),
+            /// and the flow limit temperature's marker 216 becomes its upper limit.
+            /// </summary>
+            [Fact]
+            public void theChecksAfterAReadCorrectWhatTheControllerHolds()
+            {
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4, 1, new ushort[] { 5 });
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4789, 1, new ushort[] { 255 });
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4420, 1, new ushort[] { 0 }); // operating mode, input function
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4424, 1, new ushort[] { 216 }); // flow limit temperature
+
+                Assert.Equal(AsyncCommResult.OK, read(2, 8, 178, 220));
+
+                Assert.Equal(new[] { "260", "255", "1", "2", "120" }, new[] { 2, 21, 8, 178, 220 }.Select(i => p(i).Value));
+            }
+
+            /// <summary>
+            /// Setting the clock writes the computer's time (hhmm), date (ddmm) and year.
+            /// </summary>
+            [Fact]
+            public void theClockIsSetToTheComputersTime()
+            {
+                p(23).postEdit(null);
+
+                ushort[] clock = registers(10, 3);
+                Assert.Equal(DateTime.Now.Year, clock[2]);
+                Assert.Equal(DateTime.Now.Day * 100 + DateTime.Now.Month, clock[1]);
+                Assert.InRange(clock[0], 0, 2359);
+            }
+
+            /// <summary>
+            /// Online, the time programme of all days is written to the seven days of the
+            /// controller and taken into them, and a day edited alone is written alone.
+            /// </summary>
+            [Fact]
+            public void onlineTheTimeProgrammeOfAllDaysIsWrittenToEachDay()
+            {
+                m_manager.goOnline();
+                p(104).Value = "F00F00000000000000000000";
+
+                p(104).postEdit(null);
+
+                Assert.Equal(new string('0', 24), p(104).Value);
+                Assert.All(Enumerable.Range(111, 7), i => Assert.Equal("F00F00000000000000000000", p(i).Value));
+                Assert.Equal(new ushort[] { 0x0FF0, 0 }, registers(4455, 2));
+                Assert.Equal(new ushort[] { 0x0FF0, 0 }, registers(4491, 2));
+
+                p(113).Value = "000000000000000000000001";
+                p(113).postEdit(null);
+                Assert.Equal(0x0100, registers(4472, 1)[0]);
+                Assert.Equal(0x0FF0, registers(4461, 1)[0]);
+            }
         }
     }
 }
