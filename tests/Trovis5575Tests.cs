@@ -269,7 +269,6 @@ namespace IXRIRIO.Tests
             Assert.Equal("Sonderfunktion", p(196).getProcessed());
             p(196).setProcessed("Ein");
             Assert.Equal("1", p(196).Value);
-
         }
 
         /// <summary>
@@ -326,11 +325,6 @@ namespace IXRIRIO.Tests
             private AsyncCommResult read(params int[] a_nIds)
             {
                 return DeviceCommunicationTests.run(c => m_manager.beginReadTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
-            }
-
-            private AsyncCommResult write(params int[] a_nIds)
-            {
-                return DeviceCommunicationTests.run(c => m_manager.beginWriteTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
             }
 
             private List<IBaseTreeNode> nodesOf(int[] a_nIds)
