@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using IXRIRIO.BaseInterfacesAndTypes;
 using IXRIRIO.BaseResourceManager;
 using IXRIRIO.SdcMemoryModuleKT;
@@ -207,9 +208,9 @@ namespace IXRIRIO.Tests
 
         /// <summary>
         /// 028's write of the shipped 5575's memory module, where it runs without WPF (the command
-        /// creates a WPF invoke wrapper, the module's GlobalPreWrite shows a message box): switched
-        /// to the library the command names and connected, the module's tree written with
-        /// FillWithZero set. The module's block holds the values written, zeros where it held
+        /// creates a WPF invoke wrapper, the module's GlobalPreWrite and the pre-write check of its
+        /// function block rows name WPF types): switched to the library the command names and
+        /// connected, two of the module's nodes written with FillWithZero set. The module's block holds the values written, zeros where it held
         /// others, under a checksum that holds; no pen header is needed.
         /// </summary>
         [Fact]
@@ -228,7 +229,7 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
             m_applicationControlManager.setCommunicationParams(fillWithZero);
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginWriteTreeNodes(new[] { database.currentTreeTable.rootNode }, true, false, false, false, GUIModeHandling.Normal, c)));
+            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginWriteTreeNodes(database.currentTreeTable.nodeList.Where(n => n.treeItemParameter != null && (n.treeItemParameter.id == 100 || n.treeItemParameter.id == 103)).ToList(), false, false, false, false, GUIModeHandling.Normal, c)));
             fillWithZero["FillWithZero"] = "false";
             m_applicationControlManager.setCommunicationParams(fillWithZero);
 

@@ -176,7 +176,6 @@ namespace IXRIRIO.Tests
                 CBaseDatabase database = device.manager.database;
                 database.getParameter(67).Value = "";
 
-                database.currentMainTable.globalValidate();
                 Assert.Equal(AsyncCommResult.OK, device.writeCompleteDevice());
 
                 Assert.Equal(new byte[] { 0xFF, 0xFF }, device.registers[device.registerOf("C1InputManual")]);

@@ -1390,7 +1390,10 @@ namespace IXRIRIO.TrovisView4Logic
                 nodes = nodes.Where(n => n.isItemVisible);
             }
             List<CBaseParameter> parameters = announce(writeParametersEvent, nodes.Select(n => n.treeItemParameter).OfType<CBaseParameter>().Distinct().ToList());
-            beginDeviceCommand("WriteCompleteDevice", () => operatingMode.run(TTV4Action.All, () => withGlobalHooks("Write", () => communicationManager.writeParameters(parameters))), a_callback, a_tag);
+            beginDeviceCommand("WriteCompleteDevice", () => operatingMode.run(TTV4Action.All, () => {
+                database.currentMainTable.globalValidate();
+                return withGlobalHooks("Write", () => communicationManager.writeParameters(parameters));
+            }), a_callback, a_tag);
         }
 
         /// <summary>

@@ -89,9 +89,9 @@ namespace IXRIRIO.SCS2
                         writer.WriteLine(strAnswer);
                     }
                 }
-                catch (IOException)
+                catch (Exception ex) when (ex is IOException || ex is ObjectDisposedException)
                 {
-                    // the client went away
+                    // the client went away, or the server was closed while it asked
                 }
             }
             bool bLast;

@@ -215,7 +215,7 @@ namespace IXRIRIO.FENTELOR
                             Buffer.BlockCopy(buffer, 4, aAbbildTmp, 1579, 2);
                         }
 
-                        string strPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\Examplesoft\MibeTor\";
+                        string strPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + @"\LandeBex\MibeTor\";
                         if (!Directory.Exists(strPath))
                         {
                             Directory.CreateDirectory(strPath);

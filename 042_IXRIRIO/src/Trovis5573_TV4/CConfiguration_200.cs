@@ -2604,7 +2604,7 @@ namespace IXRIRIO.Trovis5573_TV4
         public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
             string sPath = Environment.GetFolderPath(
-            Environment.SpecialFolder.LocalApplicationData) + @"\KT-Elektronik\MibeTor\Abbild.bin";
+            Environment.SpecialFolder.LocalApplicationData) + "\\LandeBex\\MibeTor\\Abbild.bin";
 
             SpeicherabbildRegler spRegler;
             spRegler.nAbbildTyp = TypDatenabbild.Direktverbindung;

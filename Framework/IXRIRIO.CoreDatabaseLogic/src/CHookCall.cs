@@ -13,8 +13,9 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// written as <c>Assembly:Namespace.Class.method(arg;arg;...)</c>.
     /// The method takes <c>(IList&lt;ITreeItem&gt;, IApplicationInfo)</c> or
     /// <c>(IList&lt;ITreeItem&gt;, IApplicationInfo, IList&lt;IDelayedOperation&gt;)</c>.
-    /// An argument <c>#N</c> is the parameter with the id N, <c>$</c> is the parameter the hook
-    /// belongs to, anything else is a constant text. An empty argument list hands over the
+    /// An argument <c>#N</c> is the parameter with the id N, <c>@N</c> the directory with the id N
+    /// (see CDirectoryTableItem), <c>$</c> is the parameter the hook belongs to, anything else is
+    /// a constant text. An empty argument list hands over the
     /// parameter the hook belongs to.
     /// </summary>
     public class CHookCall
@@ -87,6 +88,11 @@ namespace IXRIRIO.CoreDatabaseLogic
                 else if (strTrimmed.Length > 1 && strTrimmed[0] == '#' && int.TryParse(strTrimmed.Substring(1), out int nId))
                 {
                     list.Add(a_database.getParameter(nId));
+                }
+                else if (strTrimmed.Length > 1 && strTrimmed[0] == '@' && int.TryParse(strTrimmed.Substring(1), out int nDirectoryId)
+                    && a_database.directoryTable.directories.TryGetValue(nDirectoryId, out IBaseDirectory directory))
+                {
+                    list.Add(new CDirectoryTableItem((CBaseDirectory)directory));
                 }
                 else
                 {
