@@ -2,9 +2,12 @@ extern alias Trovis5573_3;
 
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.FENTELOR;
 using IXRIRIO.GalvaVio;
+using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using _55xx;
 using Xunit;
@@ -67,6 +70,235 @@ namespace IXRIRIO.Tests
             Assert.Equal("21", p(6).Value);
             Assert.Equal("45", p(105).Value);
             Assert.Equal("-30", p(100).Value);
+        }
+    }
+
+    /// <summary>
+    /// The hooks of the 5573-3G's shipped version (CConfiguration_250, CMain, CTime and
+    /// CTimeFunctions) as the program calls them through the module: the function blocks, the
+    /// parameters, the editors' converters, the hooks after a read and before a write, the clock and
+    /// the time programmes; where the hooks reach the device, the controller is played by the KT
+    /// stand-in behind the SCS2 stand-in. Hooks whose bodies need WPF are not run here.
+    /// </summary>
+    public class Trovis5573_3HookTests : IDisposable
+    {
+        private KTProtocolLibraryTests.CServer m_server;
+        private readonly CTV4ApplicationControlManager m_applicationControlManager = DeviceCommunicationTests.startModule("Controller", "Trovis5573_3");
+
+        public Trovis5573_3HookTests()
+        {
+            m_applicationControlManager.database.loadDefaults();
+        }
+
+        public void Dispose()
+        {
+            m_applicationControlManager.communicationManager.shutDownCommunication();
+            m_server?.Dispose();
+        }
+
+        private CBaseParameter p(int a_nId)
+        {
+            return m_applicationControlManager.database.getParameter(a_nId);
+        }
+
+        /// <summary>
+        /// Connects to the KT stand-in, a controller of firmware 2.50 and hardware 0 (its memory from
+        /// register 4000 on).
+        /// </summary>
+        private void connect()
+        {
+            m_server = new KTProtocolLibraryTests.CServer();
+            m_applicationControlManager.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
+            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new ushort[] { 250, 0 });
+        }
+
+        private AsyncCommResult read(params int[] a_nIds)
+        {
+            return DeviceCommunicationTests.run(c => m_applicationControlManager.beginReadTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
+        }
+
+        private AsyncCommResult write(params int[] a_nIds)
+        {
+            return DeviceCommunicationTests.run(c => m_applicationControlManager.beginWriteTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
+        }
+
+        private List<IBaseTreeNode> nodesOf(int[] a_nIds)
+        {
+            return m_applicationControlManager.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
+        }
+
+        private static ushort register(uint a_nRegister)
+        {
+            ushort[] value = new ushort[1];
+            CKTCommPInvoke.EvteRiaPIReadHRBlock(a_nRegister, 1, value);
+            return value[0];
+        }
+
+        private static void setRegister(uint a_nRegister, ushort a_nValue)
+        {
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(a_nRegister, 1, new[] { a_nValue });
+        }
+
+        private void edit(int a_nId, string a_strValue)
+        {
+            p(a_nId).Value = a_strValue;
+            Assert.True(p(a_nId).postEdit(new List<IDelayedOperation>()));
+        }
+
+        /// <summary>
+        /// CO1 F03, CO5 F10 (the configuration bytes of CO1 to CO8 in the order CO1, CO2, CO4, CO5,
+        /// CO6, CO7, CO8, CO3) and CO9 F02 (its own three bytes).
+        /// </summary>
+        [Fact]
+        public void theConfigurationBytesSwitchTheFunctionBlocks()
+        {
+            edit(14, "080000" + "000000" + "000000" + "000400" + new string('0', 24));
+            Assert.Equal(new[] { "1", "0", "1" }, new[] { p(10103).Value, p(10104).Value, p(10510).Value });
+
+            edit(15, "040000");
+            Assert.Equal(new[] { "1", "1" }, new[] { p(10902).Value, p(10103).Value });
+        }
+
+        /// <summary>
+        /// The input selection and the heat meter selection set bits 5 and 1 of the special
+        /// functions; their post-edit gives bit 5 back and, for user levels 1 and 3, adds bit 0. The
+        /// M2 parameters are kept in the set of a hot water circuit without mixer, or with one once
+        /// CO4 is configured.
+        /// </summary>
+        [Fact]
+        public void specialFunctionsAreBitsOfOneWordAndTheM2ParametersKeepTheSetOfTheHotWaterCircuit()
+        {
+            edit(41, "32");
+            edit(42, "0");
+            Assert.Equal("34", p(40).Value);
+            p(41).Value = "0";
+            m_applicationControlManager.database.userLevel = 1;
+            edit(40, "34");
+            Assert.Equal(new[] { "35", "32" }, new[] { p(40).Value, p(41).Value });
+
+            edit(70, "7");
+            Assert.Equal(new[] { "7", "0" }, new[] { p(80).Value, p(90).Value });
+            p(10401).Value = "1";
+            edit(71, "9");
+            Assert.Equal(new[] { "0", "9" }, new[] { p(81).Value, p(91).Value });
+        }
+
+        /// <summary>
+        /// The operating mode by the module's table, the priority by its circuits, the creep flow
+        /// limitation by its choices, a time as hours and quarters of an hour.
+        /// </summary>
+        [Fact]
+        public void theConvertersShowTheCodesOfTheDeviceByTheirNames()
+        {
+            p(68).Value = "3";
+            p(44).Value = "0";
+            Assert.Equal(new[] { "Automatic", "Eingabe" }, new[] { p(68).getProcessed(), p(44).getProcessed() });
+
+            Assert.Equal(new[] { "2", "10", "1", "22" }, new[] { raw(68, "Night"), raw(67, "RK2 + TWW"), raw(44, "Begrenzung"), raw(64, "05:30") });
+        }
+
+        private string raw(int a_nId, string a_strProcessed)
+        {
+            p(a_nId).setProcessed(a_strProcessed);
+            return p(a_nId).Value;
+        }
+
+        /// <summary>
+        /// The data logger's values are sorted and packed into its table as words of the
+        /// controller's byte order, and read back from it.
+        /// </summary>
+        [Fact]
+        public void theDataLoggerValuesAreSortedIntoItsTableAndReadBack()
+        {
+            p(2302).Value = "300";
+            p(2303).Value = "5";
+            edit(2301, "40");
+
+            Assert.Equal(new[] { "0", "0", "5", "40", "300" }, Enumerable.Range(2306, 5).Select(i => p(i).Value));
+            Assert.Equal(string.Concat(Enumerable.Repeat("0000", 7)) + "0500" + "2800" + "2C01", p(2300).Value);
+
+            p(2310).Value = "1";
+            edit(2300, p(2300).Value);
+            Assert.Equal("300", p(2310).Value);
+        }
+
+        /// <summary>
+        /// After a read the firmware version read is kept in parameter 7, and one outside 2.50 to
+        /// 2.59 gives the module's; the plant read becomes the plant the configuration was last
+        /// set for.
+        /// </summary>
+        [Fact]
+        public void theVersionReadIsCheckedAndThePlantReadSetsTheConfiguration()
+        {
+            connect();
+            setRegister(4000 + 1578 / 2, 260);
+            setRegister(4000 + 600 / 2, 23);
+
+            Assert.Equal(AsyncCommResult.OK, read(2, 6));
+
+            Assert.Equal(new[] { "250", "260", "23", "23" }, new[] { p(2).Value, p(7).Value, p(6).Value, p(9).Value });
+        }
+
+        /// <summary>
+        /// Before the plant is written, the configuration takes it as the plant it was set for.
+        /// </summary>
+        [Fact]
+        public void thePlantWrittenSetsTheConfiguration()
+        {
+            connect();
+            p(6).Value = "21";
+
+            Assert.Equal(AsyncCommResult.OK, write(6));
+
+            Assert.Equal("21", p(9).Value);
+            Assert.Equal(21, register(4000 + 600 / 2) & 0xFF);
+        }
+
+        /// <summary>
+        /// The clock of the controller takes the time (hhmm), the date (ddmm) and the year of this
+        /// machine.
+        /// </summary>
+        [Fact]
+        public void theClockOfTheControllerIsSet()
+        {
+            connect();
+            DateTime before = DateTime.Now;
+
+            edit(13, "1");
+
+            DateTime after = DateTime.Now;
+            Assert.Contains((int)register(7195), new[] { before.Hour * 100 + before.Minute, after.Hour * 100 + after.Minute });
+            Assert.Contains((int)register(7196), new[] { before.Day * 100 + before.Month, after.Day * 100 + after.Month });
+            Assert.Equal(after.Year, register(7197));
+        }
+
+        /// <summary>
+        /// A programme for all days goes into each day and the weekly programme is joined from the
+        /// days before it is written; the holidays are sorted with the circuits they belong to and
+        /// packed as the controller's day and month table.
+        /// </summary>
+        [Fact]
+        public void theDaysTakeTheProgrammeOfAllDaysAndTheHolidaysAreSortedWithTheirCircuits()
+        {
+            string strProgramme = "FF" + new string('0', 22);
+            edit(240, strProgramme);
+            Assert.All(Enumerable.Range(241, 7), i => Assert.Equal(strProgramme, p(i).Value));
+            Assert.Equal(new string('0', 24), p(240).Value);
+            p(247).Value = "0F" + new string('0', 22);
+            Assert.True(p(248).callCommunicationHook(p(248).preWriteHook, null));
+            Assert.Equal(string.Concat(Enumerable.Repeat(strProgramme, 6)) + p(247).Value, p(248).Value);
+
+            p(2221).Value = "200:210";
+            p(2222).Value = "10:20";
+            p(2231).Value = "0102" + new string('0', 16);
+            edit(2221, p(2221).Value);
+
+            DateTime day200 = new DateTime(DateTime.Now.Year, 1, 1).AddDays(199), day210 = day200.AddDays(10);
+            Assert.Equal(new[] { "10", "20", "10:20", "200", "210", "200:210", "0", "0:0" },
+                new[] { 2201, 2211, 2221, 2202, 2212, 2222, 2203, 2223 }.Select(i => p(i).Value));
+            Assert.Equal("0201" + new string('0', 16), p(2231).Value);
+            Assert.Equal("0a011401" + $"{day200.Day:x2}{day200.Month:x2}{day210.Day:x2}{day210.Month:x2}" + new string('0', 64), p(2232).Value);
         }
     }
 }
