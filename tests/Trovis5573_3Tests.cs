@@ -241,17 +241,20 @@ namespace IXRIRIO.Tests
         }
 
         /// <summary>
-        /// Before the plant is written, the configuration takes it as the plant it was set for.
+        /// Before the plant is written, the configuration takes it as the plant it was set for;
+        /// after a heat meter's tariff switching is written, its value with bit 7 and a tariff is
+        /// sorted out to bit 7 alone.
         /// </summary>
         [Fact]
-        public void thePlantWrittenSetsTheConfiguration()
+        public void aWriteSetsTheConfigurationsPlantAndSortsOutTheTariffSwitching()
         {
             connect();
             p(6).Value = "21";
+            p(63).Value = "129";
 
-            Assert.Equal(AsyncCommResult.OK, write(6));
+            Assert.Equal(AsyncCommResult.OK, write(6, 63));
 
-            Assert.Equal("21", p(9).Value);
+            Assert.Equal(new[] { "21", "128" }, new[] { p(9).Value, p(63).Value });
             Assert.Equal(21, register(4000 + 600 / 2) & 0xFF);
         }
 
