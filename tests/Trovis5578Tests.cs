@@ -8,9 +8,11 @@ using System.Linq;
 using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
+using IXRIRIO.FENTELOR;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TrovisView4Logic;
+using IXRIRIO.TV4Interfaces;
 using TrovisDllGemeinsameKlassen;
 using _55xx;
 using Xunit;
@@ -24,13 +26,42 @@ namespace IXRIRIO.Tests
     /// The shipped TROVIS 5578-2G and 5578-3G modules: the 8192-byte controller image that their
     /// image versions (300 of 045, 310 of 046) make from the tree and read back over the SPP table
     /// of the KT protocol (KTSPP5578_2.xml, KTSPP5578_3.xml), the firmware library of the 5578
-    /// through the stand-in, and the time programme hooks the module databases name.
+    /// through the stand-in, and the time programme hooks the module databases name, also as the
+    /// program runs them with the KT controller stand-in (through the SCS2 stand-in).
     /// </summary>
-    public class Trovis5578Tests
+    public class Trovis5578Tests : IClassFixture<Trovis5578Tests.CServerFixture>, IDisposable
     {
+        /// <summary>
+        /// The SCS2 stand-in that the tests of the class connect to one after the other; it is
+        /// stopped once, after the last of them.
+        /// </summary>
+        public sealed class CServerFixture : IDisposable
+        {
+            internal KTProtocolLibraryTests.CServer server { get; } = new KTProtocolLibraryTests.CServer();
+
+            public void Dispose()
+            {
+                server.Dispose();
+            }
+        }
+
+        private readonly KTProtocolLibraryTests.CServer m_server;
+
         private CTV4BaseDatabase m_database;
 
+        private CTV4ApplicationControlManager m_program;
+
         private string m_strModuleDirectory;
+
+        public Trovis5578Tests(CServerFixture a_fixture)
+        {
+            m_server = a_fixture.server;
+        }
+
+        public void Dispose()
+        {
+            m_program?.communicationManager.shutDownCommunication();
+        }
 
         private void load(string a_strModule)
         {
@@ -40,6 +71,49 @@ namespace IXRIRIO.Tests
             // the values the control manager hands the hooks: the module's folder, the running action
             m_database.setAdditionalValue("ModuleDirectory", m_database.moduleDirectory);
             m_database.setAdditionalValue("OperatingMode", new COperatingMode(m_database));
+        }
+
+        /// <summary>
+        /// The module as the program starts it, connected through the SCS2 stand-in to the KT
+        /// controller stand-in, which plays the module's firmware on hardware 10: byte n of the
+        /// controller image lies in register 50000 + n / 2, the even byte low.
+        /// </summary>
+        private void connect(string a_strModule)
+        {
+            m_program = DeviceCommunicationTests.startModule("Controller", a_strModule);
+            m_program.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
+            m_database = m_program.database;
+            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_program.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new[] { (ushort)p(2).intValue, (ushort)10 });
+        }
+
+        private AsyncCommResult transfer(bool a_bWrite, params int[] a_nIds)
+        {
+            List<IBaseTreeNode> nodes = m_database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
+            if (a_bWrite)
+            {
+                return DeviceCommunicationTests.run(c => m_program.beginWriteTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c));
+            }
+            return DeviceCommunicationTests.run(c => m_program.beginReadTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c));
+        }
+
+        /// <summary>
+        /// The bytes of the controller image from a_nPosition (even) on, as hex: played into the
+        /// controller with a_strHex, read from it without.
+        /// </summary>
+        private static string controller(int a_nPosition, int a_nLength, string a_strHex = null)
+        {
+            ushort[] registers = new ushort[(a_nLength + 1) / 2];
+            if (a_strHex != null)
+            {
+                byte[] bytes = Convert.FromHexString(a_strHex);
+                Buffer.BlockCopy(bytes, 0, registers, 0, bytes.Length);
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock((uint)(50000 + a_nPosition / 2), (uint)registers.Length, registers);
+            }
+            CKTCommPInvoke.EvteRiaPIReadHRBlock((uint)(50000 + a_nPosition / 2), (uint)registers.Length, registers);
+            byte[] image = new byte[registers.Length * 2];
+            Buffer.BlockCopy(registers, 0, image, 0, image.Length);
+            return Convert.ToHexString(image, 0, a_nLength);
         }
 
         private CBaseParameter p(int a_nId)
@@ -195,33 +269,107 @@ namespace IXRIRIO.Tests
                 Enumerable.Range(200, 20).Select(i => p(i).Value));
         }
 
-        [Fact]
-        public void theWeeklyProgrammeIsJoinedFromItsDaysBeforeItIsWritten()
+        /// <summary>
+        /// The weekly programme, the programmes 1 to 4 and the programme TU are joined from their
+        /// days when the program writes them, and the controller holds them so.
+        /// </summary>
+        [Theory]
+        [InlineData("Trovis5578_2")]
+        [InlineData("Trovis5578_3")]
+        public void theWeeklyProgrammesAreJoinedFromTheirDaysWhenTheProgramWritesThem(string a_strModule)
         {
-            load("Trovis5578_2");
-            for (int i = 241; i <= 247; i++)
+            connect(a_strModule);
+            foreach (int nDay in Enumerable.Range(241, 7).Concat(Enumerable.Range(400, 28)).Concat(Enumerable.Range(430, 7)))
             {
-                p(i).Value = (i - 240).ToString("X2");
+                p(nDay).Value = (nDay % 256).ToString("X2");
             }
 
-            Assert.True(p(104).callCommunicationHook(p(104).preWriteHook, null));
+            Assert.Equal(AsyncCommResult.OK, transfer(true, 104, 107, 108));
 
-            Assert.Equal("01020304050607", p(104).Value);
+            Assert.Equal("F1F2F3F4F5F6F7", p(104).Value);
+            Assert.Equal(string.Concat(Enumerable.Range(400, 28).Select(i => (i % 256).ToString("X2"))), p(107).Value);
+            Assert.Equal("AEAFB0B1B2B3B4", p(108).Value);
+            Assert.Equal(p(104).Value, controller(5000, 7));
+            Assert.Equal(p(107).Value, controller(5010, 28));
+            Assert.Equal(p(108).Value, controller(5040, 7));
         }
 
         [Fact]
         public void aHolidayPeriodTakesItsNewStartAndEnd()
         {
             load("Trovis5578_2");
-            p(232).Value = "10:20";
+            p(305).Value = "10:20";
 
-            p(230).Value = "5";
-            Assert.True(p(230).postEdit(null));
-            Assert.Equal("5:20", p(232).Value);
+            p(303).Value = "5";
+            Assert.True(p(303).postEdit(null));
+            Assert.Equal("5:20", p(305).Value);
 
-            p(231).Value = "30";
-            Assert.True(p(231).postEdit(null));
-            Assert.Equal("5:30", p(232).Value);
+            p(304).Value = "30";
+            Assert.True(p(304).postEdit(null));
+            Assert.Equal("5:30", p(305).Value);
+        }
+
+        /// <summary>
+        /// The controller's holiday period table (begin day, begin month, end day, end month for
+        /// each of ten periods) read into the periods; a period typed in is sorted in with its
+        /// control circuits, and the table and circuits written back are the sorted ones.
+        /// </summary>
+        [Theory]
+        [InlineData("Trovis5578_2")]
+        [InlineData("Trovis5578_3")]
+        public void holidayPeriodsAreReadFromTheControllersTableAndWrittenBackSorted(string a_strModule)
+        {
+            connect(a_strModule);
+            controller(6040, 40, "0A021402" + "02010601" + new string('0', 64)); // 10.2.-20.2., 2.1.-6.1.
+
+            Assert.Equal(AsyncCommResult.OK, transfer(false, 234));
+            Assert.True(p(234).postEdit(null));
+
+            Assert.Equal(new[] { "41", "51", "41:51", "2", "6", "2:6", "0", "0", "0:0" }, Enumerable.Range(300, 9).Select(i => p(i).Value));
+            Assert.All(Enumerable.Range(309, 21).Where(i => i % 3 == 2), i => Assert.Equal("0:0", p(i).Value));
+
+            p(233).Value = "0102030000000000000A";
+            p(308).setProcessed("20:25");
+            Assert.True(p(308).postEdit(null));
+
+            Assert.Equal(new[] { "2", "6", "2:6", "20", "25", "20:25", "41", "51", "41:51", "0", "0", "0:0" }, Enumerable.Range(300, 12).Select(i => p(i).Value));
+            Assert.Equal("0203010000000000000a", p(233).Value);
+            Assert.Equal("02010601" + "14011901" + "0a021402" + new string('0', 56), p(234).Value);
+            Assert.Equal(AsyncCommResult.OK, transfer(true, 233, 234));
+            Assert.Equal(p(234).Value.ToUpperInvariant(), controller(6040, 40));
+            Assert.Equal(p(233).Value.ToUpperInvariant(), controller(6100, 10));
+        }
+
+        /// <summary>
+        /// The five values of a register table read from the controller (two bytes each, low byte
+        /// first); edited offline they are sorted, online they keep their order, and the table the
+        /// controller is given holds them (the temperature table in capitals, the decimal one not).
+        /// </summary>
+        [Theory]
+        [InlineData("Trovis5578_2", 110, 6120, false)]
+        [InlineData("Trovis5578_3", 120, 6140, true)]
+        public void aRegisterTableIsReadIntoItsValuesAndSortedOfflineWhenOneIsEdited(string a_strModule, int a_nTable, int a_nPosition, bool a_bLowerCase)
+        {
+            connect(a_strModule);
+            controller(a_nPosition, 10, "2C011400E8030500FFFF");
+            IEnumerable<string> values() => Enumerable.Range(a_nTable + 1, 5).Select(i => p(i).Value);
+
+            Assert.Equal(AsyncCommResult.OK, transfer(false, a_nTable));
+            Assert.True(p(a_nTable).postEdit(null));
+            Assert.Equal(new[] { "300", "20", "1000", "5", "65535" }, values());
+
+            Assert.True(p(a_nTable + 3).postEdit(null));
+            Assert.Equal(new[] { "5", "20", "300", "1000", "65535" }, values());
+            string strTable = "050014002C01E803FFFF";
+            Assert.Equal(a_bLowerCase ? strTable.ToLowerInvariant() : strTable, p(a_nTable).Value);
+
+            m_program.goOnline();
+            p(a_nTable + 1).Value = "2000";
+            Assert.True(p(a_nTable + 1).postEdit(null));
+            m_program.goOffline();
+            Assert.Equal(new[] { "2000", "20", "300", "1000", "65535" }, values());
+            Assert.Equal(AsyncCommResult.OK, transfer(true, a_nTable));
+            Assert.Equal("D00714002C01E803FFFF", controller(a_nPosition, 10));
         }
 
         [Fact]
