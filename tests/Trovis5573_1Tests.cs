@@ -111,9 +111,9 @@ namespace IXRIRIO.Tests
 
         /// <summary>
         /// The function blocks lie in the bit fields of the image (CO1 from byte 4, CO5 from 13,
-        /// CO9 from 323) that the function block arrays hold; switching a block of the flow-rate
-        /// limitation on fills its set from the controller's stored sets, and the operating mode
-        /// walks all blocks and sets bit 1 of the special flags for mode 0.
+        /// CO9 from 323) that the function block arrays hold; an edit of the controller's stored
+        /// limitation sets fills the sets of the flow-rate limitation blocks that are on, and the
+        /// operating mode walks all blocks and sets bit 1 of the special flags for mode 0.
         /// </summary>
         [Fact]
         public void theFunctionBlocksLieInTheImagesBitFieldsAndFillTheirLimitationSets()
@@ -134,7 +134,8 @@ namespace IXRIRIO.Tests
             {
                 p(1120 + i).intValue = 10 * (i + 1);
             }
-            edit(711, "1");
+            p(711).Value = "1";
+            edit(1120, "10");
             Assert.Equal(new[] { 10, 20, 30, 40, 50, 60, 70, 80, 0 }, new[] { 1100, 1101, 1102, 1103, 1104, 1105, 1106, 1107, 1108 }.Select(i => p(i).intValue));
 
             edit(110, "0");
@@ -142,6 +143,42 @@ namespace IXRIRIO.Tests
             edit(110, "4");
             Assert.Equal(0, p(140).intValue);
             Assert.Equal("1", p(302).Value);
+        }
+
+        /// <summary>
+        /// A function block switch is taken through the controller image with its level (the
+        /// level's directory and number lead its blocks in the hook's items): the firmware stand-in
+        /// keeps the image, so the block array shows the block, the room temperature comes back
+        /// in half degrees, and the block's limitation set, which no image item holds, is left.
+        /// </summary>
+        [Fact]
+        public void aFunctionBlockSwitchGoesThroughTheImageWithItsLevel()
+        {
+            p(101).Value = "21.7";
+            p(1100).Value = "7";
+            edit(710, "1");
+
+            Assert.Equal(new string('0', 20) + "04" + new string('0', 26), p(350).Value);
+            Assert.Equal(21.5, p(101).doubleValue);
+            Assert.Equal(7, p(1100).intValue);
+
+            List<ITreeItem> items = p(710).postEditHook.buildArguments(m_database, p(710)).ToList();
+            int nLevel = items.FindLastIndex(items.LastIndexOf(p(710)), i => i is CDirectoryTableItem);
+            Assert.Equal(new[] { "CO5", "5" }, new[] { items[nLevel].name, items[nLevel + 1].name });
+        }
+
+        /// <summary>
+        /// A block parameter is taken through the controller image with its block: the heat
+        /// quantity limit of CO6 F10 keeps its value in the image, the room temperature comes back
+        /// in half degrees.
+        /// </summary>
+        [Fact]
+        public void aBlockParameterGoesThroughTheImageWithItsBlock()
+        {
+            p(101).Value = "21.7";
+            edit(175, "1");
+            Assert.Equal(1, p(175).intValue);
+            Assert.Equal(21.5, p(101).doubleValue);
         }
 
         /// <summary>
