@@ -321,9 +321,11 @@ namespace IXRIRIO.Tests
 
         /// <summary>
         /// The editors' converters show the controller's codes by name and take the names back:
-        /// the creep flow limitation, the firmware version text and the long serial number; the
-        /// names of the circuits' priority, the operating mode and the plant (whose control circuit
-        /// goes into the selector) are taken back.
+        /// the creep flow limitation, the operating mode, the plant, the firmware version text and
+        /// the long serial number; the names of the circuits' priority and the plant (whose control
+        /// circuit goes into the selector) are taken back. A day of a time programme shows its
+        /// switching periods (a bit a quarter of an hour, the first in the lowest bit); a legionella
+        /// time is taken back in quarters of an hour.
         /// </summary>
         [Fact]
         public void theConvertersShowTheControllersCodesByName()
@@ -334,14 +336,40 @@ namespace IXRIRIO.Tests
             Assert.Equal("Creep flow", q(155).getProcessed());
             Assert.Equal("0", q(155).getRawFromProcessed("Limitation"));
             Assert.Equal("4", q(180).getRawFromProcessed("Standby"));
+            q(180).Value = "4";
+            Assert.Equal("Standby", q(180).getProcessed());
             q(6).setProcessed("Plant 12.1");
             Assert.Equal(new[] { 18, 1 }, new[] { q(6).intValue, q(8).intValue });
+            q(6).Value = "17";
+            Assert.Equal("Plant 11.0", q(6).getProcessed());
+            q(1101).Value = "00C0FF0000000000000000F0";
+            Assert.Equal("03:30 - 06:00; 23:00 - 24:00", q(1101).getProcessed());
+            Assert.Equal("26", q(165).getRawFromProcessed("6:30"));
 
             Assert.Equal("02.00.00", q(7).getProcessed());
             q(7).Value = "0003000500010001";
             Assert.Equal("03.05.01 Beta", q(7).getProcessed());
             q(14).Value = "3412ABCD";
             Assert.Equal((0xABCD3412 % 0x100000).ToString(), q(14).getProcessed());
+        }
+
+        /// <summary>
+        /// A function block switch changes its block through the firmware library: the hook finds
+        /// the switch's level (its directory and number) behind STARTREGLERABBILD and takes the whole
+        /// image list back from the image the library returns, which the stand-in leaves as it was
+        /// built from the tree.
+        /// </summary>
+        [Fact]
+        public void aFunctionBlockSwitchChangesItsBlockThroughTheFirmware()
+        {
+            start();
+            q(2420).Value = "1";
+            q(101).Value = "21.7";
+
+            Assert.True(edit(2420));
+
+            Assert.Equal("1", q(2420).Value);
+            Assert.Equal(21.5, q(101).doubleValue);
         }
 
         /// <summary>
