@@ -161,6 +161,41 @@ namespace IXRIRIO.Tests
         }
 
         /// <summary>
+        /// A function block switch is changed through the firmware library with the whole controller
+        /// image behind STARTREGLERABBILD: its level is the directory before it (CO1), its block
+        /// counted by the markers. The stand-in keeps the image, so the block's parameter keeps its
+        /// value, and the configuration bytes, which share the image with the switches, show the
+        /// switch read back from the image.
+        /// </summary>
+        [Fact]
+        public void aFunctionBlockSwitchIsChangedThroughTheFirmwareWithItsLevel()
+        {
+            p(20001).Value = "7";
+
+            edit(10103, "1");
+
+            Assert.Equal(new[] { "1", "7", "08" + new string('0', 46) }, new[] { p(10103).Value, p(20001).Value, p(14).Value });
+        }
+
+        /// <summary>
+        /// A block parameter (the second of CO2 F09) and a parameter of level PA1 are changed through
+        /// the firmware library: the block is found by its markers and the level directory before
+        /// it. The values typed are kept, and the whole tree is read back from the image, where the
+        /// switches set the configuration bytes.
+        /// </summary>
+        [Fact]
+        public void aBlockParameterAndALevelParameterAreChangedThroughTheFirmwareImage()
+        {
+            p(14).Value = "08" + new string('0', 46);
+            edit(20026, "9");
+            Assert.Equal(new[] { "9", new string('0', 48) }, new[] { p(20026).Value, p(14).Value });
+
+            p(14).Value = "08" + new string('0', 46);
+            edit(30101, "12");
+            Assert.Equal(new[] { "12", new string('0', 48) }, new[] { p(30101).Value, p(14).Value });
+        }
+
+        /// <summary>
         /// The input selection and the heat meter selection set bits 5 and 1 of the special
         /// functions; their post-edit gives bit 5 back and, for user levels 1 and 3, adds bit 0. The
         /// M2 parameters are kept in the set of a hot water circuit without mixer, or with one once
