@@ -211,6 +211,65 @@ namespace IXRIRIO.Tests
         }
 
         /// <summary>
+        /// A function block switched on (CO1's F03) goes to the firmware library with its level,
+        /// which the hook finds from the level's directory among its items and the level number
+        /// after it; the tree is then read back from the image the library leaves: the stand-in keeps
+        /// the block's parameter, the room setpoint comes back in the image's half degrees.
+        /// </summary>
+        [Fact]
+        public void aFunctionBlockSwitchedGoesThroughTheFirmwareLibraryWithItsLevel()
+        {
+            tree();
+            p(20001).Value = "7";
+            p(101).Value = "21.7";
+            p(5103).Value = "1";
+
+            Assert.True(p(5103).postEdit(null));
+
+            Assert.Equal(new[] { "1", "7", "21.5" }, new[] { p(5103).Value, p(20001).Value, p(101).Value });
+            List<ITreeItem> items = p(5103).postEditHook.buildArguments(m_database, p(5103)).ToList();
+            int nLevel = items.FindIndex(i => i is CDirectoryTableItem);
+            Assert.Equal(new[] { "CO1", "1" }, new[] { items[nLevel].name, items[nLevel + 1].name });
+        }
+
+        /// <summary>
+        /// A parameter of a function block (CO5's F10) changed: the hook finds its block between the
+        /// block's markers and the block's level, hands the image with the edited value to the
+        /// firmware library and reads the tree back from it (for a parameter it finds in no block it
+        /// leaves the tree as it is).
+        /// </summary>
+        [Fact]
+        public void aFunctionBlockParameterChangedGoesThroughTheFirmwareLibrary()
+        {
+            tree();
+            p(101).Value = "21.7";
+            p(20076).Value = "12";
+
+            Assert.True(p(20076).postEdit(null));
+
+            Assert.Equal(new[] { "12", "21.5" }, new[] { p(20076).Value, p(101).Value });
+        }
+
+        /// <summary>
+        /// The older configuration over the same block parameters: the function block rows edited
+        /// (CO1's F03 in the first byte) set the levels' switches and lock the parameters of the
+        /// blocks switched off; the plant read is taken as the previous plant.
+        /// </summary>
+        [Fact]
+        public void theFunctionBlockRowsSetTheSwitchesAndLockTheParametersOfBlocksSwitchedOff()
+        {
+            p(5000).Value = "08" + new string('0', 46);
+
+            Assert.True(p(5000).postEdit(null));
+
+            Assert.Equal(new[] { "0", "1", "0" }, new[] { 5102, 5103, 5109 }.Select(i => p(i).Value));
+            Assert.Equal(new[] { false, true }, new[] { 20001, 20002 }.Select(i => (p(i).parameterFlags & TParameterFlags.FlagReadOnly) != 0));
+            p(6).Value = "21";
+            Assert.True(p(6).callCommunicationHook(p(6).postReadHook, null));
+            Assert.Equal("21", p(7).Value);
+        }
+
+        /// <summary>
         /// The special flag words and the values they show: bit 5 is the input's analog or binary
         /// use, the binary inputs word shows its inputs, the heat meter's tariff written keeps bit 7
         /// only, and the legionella temperature is locked while start and stop differ.
