@@ -234,5 +234,36 @@ namespace IXRIRIO.Tests
             Assert.Equal(new[] { "10", "20", "10:20", "100", "110", "100:110" }, Enumerable.Range(700, 6).Select(n => p(n).Value));
             Assert.StartsWith("0a011401", p(731).Value);
         }
+
+        /// <summary>
+        /// A switched function block goes through the firmware library with its level (the level's
+        /// directory and number before its blocks): the image made from the tree comes back, so the
+        /// function block string follows the switch (CO1 F03, bit 3 of byte 200) and the block's
+        /// parameter, which the image does not hold, keeps its value.
+        /// </summary>
+        [Fact]
+        public void aSwitchedFunctionBlockComesBackThroughTheFirmwareLibrary()
+        {
+            p(20001).Value = "7";
+            p(10103).Value = "1";
+            Assert.True(p(10103).postEdit(null));
+            Assert.Equal("08" + new string('0', 46), p(225).Value);
+            Assert.Equal("7", p(20001).Value);
+        }
+
+        /// <summary>
+        /// A changed block parameter (CO9 F19, its second) goes through the firmware library with
+        /// its block and level: the image made from the tree comes back, with the switch of CO9 F01
+        /// in the CO9 string.
+        /// </summary>
+        [Fact]
+        public void aChangedBlockParameterComesBackThroughTheFirmwareLibrary()
+        {
+            p(10901).Value = "1";
+            p(20140).Value = "3";
+            Assert.True(p(20140).postEdit(null));
+            Assert.Equal("020000", p(226).Value);
+            Assert.Equal("3", p(20140).Value);
+        }
     }
 }
