@@ -483,16 +483,6 @@ namespace IXRIRIO.TrovisView4Logic
         /// The parameters of the nodes: a parameter node's own, a directory's in it (with
         /// a_bIncludeChildren those of its subdirectories too).
         /// </summary>
-        /// <summary>
-        /// Runs the pre-read hooks of the directories among the nodes; answers the directories
-        /// whose hook failed, whose parameters are not read.
-        /// </summary>
-        private static List<IBaseTreeNode> failedDirectoryPreReads(IList<IBaseTreeNode> a_treeNodes)
-        {
-            List<IDelayedOperation> delayedOperations = new List<IDelayedOperation>();
-            return a_treeNodes.Where(n => n.treeItemDirectory is CBaseDirectory directory && !directory.preRead(delayedOperations).success).ToList();
-        }
-
         private static List<CBaseParameter> parametersOf(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren)
         {
             return a_treeNodes.SelectMany(n => n is IBaseDirectoryTreeNode ? ((IBaseDirectoryTreeNode)n).getAllTreeNodesInDirectory(a_bIncludeChildren) : new List<IBaseTreeNode>() { n })
@@ -1414,7 +1404,7 @@ namespace IXRIRIO.TrovisView4Logic
         public void beginReadTreeNodes(IList<IBaseTreeNode> a_treeNodes, bool a_bIncludeChildren, bool a_bShowProgress, bool a_bShowErrorMessages, bool a_bRefreshFirmwareCache, GUIModeHandling a_guiModeHandling, asyncCommunicationDelegate a_callback = null, object a_tag = null)
         {
             List<CBaseParameter> parameters = announce(readParametersEvent, parametersOf(a_treeNodes, a_bIncludeChildren));
-            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters.Except(parametersOf(failedDirectoryPreReads(a_treeNodes), a_bIncludeChildren)))), a_callback, a_tag, a_bShowProgress);
+            beginDeviceCommand("ReadTreeNodes", () => operatingMode.run(TTV4Action.Read, () => communicationManager.readParameters(parameters)), a_callback, a_tag, a_bShowProgress);
         }
 
         /// <summary>

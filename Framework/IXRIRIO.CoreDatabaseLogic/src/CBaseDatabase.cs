@@ -35,8 +35,7 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// Versions ("nr;nr", empty: all), SIFAssembly, SIFClass, SIFCreate, SIFUpdateToSIF,
     /// SIFUpdateFromSIF, SIFRead (the items of each call of the screen module, named as a hook
     /// names its arguments; none: the directory's parameters), View (the view hook of a directory,
-    /// see CBaseDirectory.view), PreRead (the hook run before the directory's parameters are read
-    /// from the device), NameEditable, Individual (a directory
+    /// see CBaseDirectory.view), NameEditable, Individual (a directory
     /// of parameters the user chose, which may be copied into it). A parent row comes before its
     /// children; the row without parent is the root.</item>
     /// <item>Every other table is a user table that combo parameters link to.</item>
@@ -313,7 +312,6 @@ namespace IXRIRIO.CoreDatabaseLogic
                             directory.setSIFItems(strCall, getItem(a_table, "SIF" + strCall, i));
                         }
                         directory.viewHook = getItem(a_table, "View", i).Trim().Length == 0 ? null : new CHookCall(getItem(a_table, "View", i));
-                        directory.preReadHook = getItem(a_table, "PreRead", i).Trim().Length == 0 ? null : new CHookCall(getItem(a_table, "PreRead", i));
                         directory.isNameEditable = parseBool(getItem(a_table, "NameEditable", i), false);
                         directory.individualFlag = parseBool(getItem(a_table, "Individual", i), false);
                         CDirectoryTreeNode directoryNode = createDirectoryTreeNode(nId, directory);

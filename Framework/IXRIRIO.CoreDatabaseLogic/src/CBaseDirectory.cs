@@ -209,18 +209,9 @@ namespace IXRIRIO.CoreDatabaseLogic
             return node == null ? Enumerable.Empty<IBaseParameter>() : database.currentTreeTable.getDependentParameters(a_strAction, node.id, a_flags);
         }
 
-        /// <summary>
-        /// The hook of column PreRead, run before the directory's parameters are read; null: none.
-        /// </summary>
-        public CHookCall preReadHook { get; set; }
-
-        public virtual CSimpleActionResult preRead(IList<IDelayedOperation> a_delayedOperations)
-        {
-            return preReadHook == null || CBaseParameter.isSuccess(database.callHook(preReadHook, null, a_delayedOperations));
-        }
-
-        // The other hooks of a directory: a directory of the module database has none, so they
-        // succeed; the directory classes of a module override them.
+        // The hooks of a directory: a directory of the module database has none, so they succeed;
+        // the directory classes of a module override them.
+        public virtual CSimpleActionResult preRead(IList<IDelayedOperation> a_delayedOperations) => true;
 
         public virtual CSimpleActionResult postRead(IList<IDelayedOperation> a_delayedOperations) => true;
 
