@@ -27,20 +27,20 @@ namespace IXRIRIO.Tests
         private void loadCommonTools3WithCounters()
         {
             loadModule("Controller", "CommonTools3");
-            clearDevice();
-            m_registers[registerOf("OperatingHours")] = OPERATING_HOURS_1234;
-            byte nReset = registerOf("ResetCounters");
-            byte nHours = registerOf("OperatingHours");
-            m_device.defaultAnswer = a_nRequest =>
+            m_device.clear();
+            m_device["OperatingHours"] = OPERATING_HOURS_1234;
+            byte nReset = m_device.registerOf("ResetCounters");
+            byte nHours = m_device.registerOf("OperatingHours");
+            m_device.pipe.defaultAnswer = a_nRequest =>
             {
                 if (a_nRequest[7] == 0x02 && a_nRequest[8] == nReset)
                 {
-                    lock (m_registers)
+                    lock (m_device.registers)
                     {
-                        m_registers[nHours] = new byte[4];
+                        m_device.registers[nHours] = new byte[4];
                     }
                 }
-                return answer(a_nRequest);
+                return m_device.answer(a_nRequest);
             };
         }
 
@@ -52,7 +52,7 @@ namespace IXRIRIO.Tests
 
             Assert.True(m_database.getParameter(11).edit(null, new List<IDelayedOperation>()).success);
 
-            Assert.Equal(new byte[] { 0x00, 0x01 }, m_registers[registerOf("ResetCounters")]);
+            Assert.Equal(new byte[] { 0x00, 0x01 }, m_device["ResetCounters"]);
             Assert.Equal("0", m_database.getParameter(10).Value);
         }
 
@@ -62,15 +62,15 @@ namespace IXRIRIO.Tests
             loadCommonTools3WithCounters();
             Trovis6495Tests.CMessageBoxRecorder messages = (Trovis6495Tests.CMessageBoxRecorder)(object)DispatchProxy.Create<IMessageBoxProvider, Trovis6495Tests.CMessageBoxRecorder>();
             m_database.setAdditionalValue("MessageBoxProvider", messages);
-            byte nReset = registerOf("ResetCounters");
-            m_device.defaultAnswer = a_nRequest => a_nRequest[8] == nReset ? SSPTests.answer(a_nRequest, 1, 0x00, 0x01) : answer(a_nRequest);
+            byte nReset = m_device.registerOf("ResetCounters");
+            m_device.pipe.defaultAnswer = a_nRequest => a_nRequest[8] == nReset ? SSPTests.answer(a_nRequest, 1, 0x00, 0x01) : m_device.answer(a_nRequest);
             m_database.getParameter(10).Value = "1234";
 
             Assert.False(m_database.getParameter(11).edit(null, new List<IDelayedOperation>()).success);
 
             Assert.Single(messages.texts);
             Assert.Equal("1234", m_database.getParameter(10).Value);
-            Assert.Equal(OPERATING_HOURS_1234, m_registers[registerOf("OperatingHours")]);
+            Assert.Equal(OPERATING_HOURS_1234, m_device["OperatingHours"]);
         }
 
         [Fact]
@@ -80,7 +80,7 @@ namespace IXRIRIO.Tests
 
             Assert.True(m_applicationControlManager.operatingMode.run(TTV4Action.Edit, () => m_database.getParameter(12).edit(null, new List<IDelayedOperation>())).success);
 
-            Assert.Empty(m_writtenRegisters);
+            Assert.Empty(m_device.written);
         }
 
         /// <summary>
@@ -91,22 +91,22 @@ namespace IXRIRIO.Tests
         public void aCompleteReadStripsTheDeviceNameAndReportsAnotherDeviceType()
         {
             loadModule("Controller", "CommonTools3");
-            clearDevice();
+            m_device.clear();
             // the double words that the cleared device holds in two bytes
             foreach (string strItem in new[] { "WatchdogTime", "IPAddress", "SubnetMask", "OperatingHours" })
             {
-                m_registers[registerOf(strItem)] = new byte[4];
+                m_device[strItem] = new byte[4];
             }
             Trovis6495Tests.CMessageBoxRecorder messages = (Trovis6495Tests.CMessageBoxRecorder)(object)DispatchProxy.Create<IMessageBoxProvider, Trovis6495Tests.CMessageBoxRecorder>();
             m_database.setAdditionalValue("MessageBoxProvider", messages);
-            m_registers[registerOf("DeviceName")] = Encoding.ASCII.GetBytes("CT3".PadRight(16));
-            m_registers[registerOf("DeviceType")] = new byte[] { 0x00, 0x03 };
+            m_device["DeviceName"] = Encoding.ASCII.GetBytes("CT3".PadRight(16));
+            m_device["DeviceType"] = new byte[] { 0x00, 0x03 };
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
             Assert.Equal("CT3", m_database.getParameter(103).Value);
             Assert.Empty(messages.texts);
 
-            m_registers[registerOf("DeviceType")] = new byte[] { 0x00, 0x05 };
+            m_device["DeviceType"] = new byte[] { 0x00, 0x05 };
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
             Assert.Equal(new[] { "The device is no common tools 3 controller." }, messages.texts);
         }

@@ -31,10 +31,10 @@ namespace IXRIRIO.Tests
         /// </summary>
         private List<string> textsWrittenTo(string a_strItem)
         {
-            byte nRegister = registerOf(a_strItem);
-            lock (m_device.requests)
+            byte nRegister = m_device.registerOf(a_strItem);
+            lock (m_device.pipe.requests)
             {
-                return m_device.requests.Where(r => r[7] == 0x02 && r[8] == nRegister).Select(r => Encoding.ASCII.GetString(r, 9, r.Length - 11).TrimEnd('\0')).ToList();
+                return m_device.pipe.requests.Where(r => r[7] == 0x02 && r[8] == nRegister).Select(r => Encoding.ASCII.GetString(r, 9, r.Length - 11).TrimEnd('\0')).ToList();
             }
         }
 
@@ -47,23 +47,23 @@ namespace IXRIRIO.Tests
         public void the5006sPostReadHookOfTheVersionWorksOutItsTankAndMedia()
         {
             loadModule("Level", "Trovis5006");
-            clearDevice();
-            m_registers[registerOf("Bottom")] = new byte[] { 0x00, 0x02 }; // basket arch ends
-            m_registers[registerOf("GivenValue")] = new byte[] { 0x00, 0x02 }; // the volume follows the size
-            m_registers[registerOf("GivenValueBefore")] = new byte[] { 0x00, 0x02 };
-            m_registers[registerOf("Diameter")] = motorolaFloat(2.4f);
-            m_registers[registerOf("Length")] = motorolaFloat(7);
-            m_registers[registerOf("Angle")] = motorolaFloat(90); // upright
-            m_registers[registerOf("RadiusR")] = motorolaFloat(1.92f);
-            m_registers[registerOf("KnuckleRadius")] = motorolaFloat(0.3696f);
-            m_registers[registerOf("FillingLimit")] = motorolaFloat(95);
-            m_registers[registerOf("Medium1LiquidDensity")] = motorolaFloat(1393.957f);
-            m_registers[registerOf("Medium1StandardGasDensity")] = motorolaFloat(1.669f);
-            m_registers[registerOf("Medium1Unit")] = motorolaFloat(2); // m³
-            m_registers[registerOf("Medium1ShrinkFactor")] = motorolaFloat(1);
+            m_device.clear();
+            m_device["Bottom"] = new byte[] { 0x00, 0x02 }; // basket arch ends
+            m_device["GivenValue"] = new byte[] { 0x00, 0x02 }; // the volume follows the size
+            m_device["GivenValueBefore"] = new byte[] { 0x00, 0x02 };
+            m_device["Diameter"] = motorolaFloat(2.4f);
+            m_device["Length"] = motorolaFloat(7);
+            m_device["Angle"] = motorolaFloat(90); // upright
+            m_device["RadiusR"] = motorolaFloat(1.92f);
+            m_device["KnuckleRadius"] = motorolaFloat(0.3696f);
+            m_device["FillingLimit"] = motorolaFloat(95);
+            m_device["Medium1LiquidDensity"] = motorolaFloat(1393.957f);
+            m_device["Medium1StandardGasDensity"] = motorolaFloat(1.669f);
+            m_device["Medium1Unit"] = motorolaFloat(2); // m³
+            m_device["Medium1ShrinkFactor"] = motorolaFloat(1);
             for (int i = 1; i <= 4; i++)
             {
-                m_registers[registerOf("Medium" + i + "Number")] = motorolaFloat(i);
+                m_device["Medium" + i + "Number"] = motorolaFloat(i);
             }
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
@@ -90,7 +90,7 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginWriteTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c)));
 
-            Assert.Equal(2.5f, motorolaFloat(m_registers[registerOf("Diameter_310")]));
+            Assert.Equal(2.5f, motorolaFloat(m_device["Diameter_310"]));
         }
 
         [Fact]
@@ -100,7 +100,7 @@ namespace IXRIRIO.Tests
 
             Assert.True(m_database.callGlobalHook("MediaReset", new List<IDelayedOperation>()));
 
-            Assert.Equal(new[] { registerOf("MediaReset") }, m_writtenRegisters);
+            Assert.Equal(new[] { m_device.registerOf("MediaReset") }, m_device.written);
         }
 
         /// <summary>
@@ -111,14 +111,14 @@ namespace IXRIRIO.Tests
         public void the5007IsReadAndItsTankWorkedOut()
         {
             loadModule("Level", "Trovis5007");
-            clearDevice();
-            m_registers[registerOf("KnownValues")] = new byte[] { 0x00, 0x02 }; // diameter and height
-            m_registers[registerOf("Diameter")] = motorolaFloat(2000);
-            m_registers[registerOf("Height")] = motorolaFloat(5000);
-            m_registers[registerOf("MeasuringLineHeight")] = motorolaFloat(500);
-            m_registers[registerOf("GridPointCount")] = motorolaFloat(10);
-            m_registers[registerOf("StaticColumn")] = motorolaFloat(6.5f);
-            m_registers[registerOf("Medium")] = Encoding.ASCII.GetBytes("O2\0\0\0\0\0\0");
+            m_device.clear();
+            m_device["KnownValues"] = new byte[] { 0x00, 0x02 }; // diameter and height
+            m_device["Diameter"] = motorolaFloat(2000);
+            m_device["Height"] = motorolaFloat(5000);
+            m_device["MeasuringLineHeight"] = motorolaFloat(500);
+            m_device["GridPointCount"] = motorolaFloat(10);
+            m_device["StaticColumn"] = motorolaFloat(6.5f);
+            m_device["Medium"] = Encoding.ASCII.GetBytes("O2\0\0\0\0\0\0");
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 
@@ -137,9 +137,9 @@ namespace IXRIRIO.Tests
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginWriteCompleteDevice(c, null, false)));
 
             Assert.Equal(new[] { "Initialize", "Activate" }, textsWrittenTo("MediaDevice"));
-            Assert.Equal(registerOf("MediaDevice"), m_writtenRegisters.First());
-            Assert.Equal(registerOf("MediaDevice"), m_writtenRegisters.Last());
-            Assert.Equal(6.5f, motorolaFloat(m_registers[registerOf("StaticColumn")]));
+            Assert.Equal(m_device.registerOf("MediaDevice"), m_device.written.First());
+            Assert.Equal(m_device.registerOf("MediaDevice"), m_device.written.Last());
+            Assert.Equal(6.5f, motorolaFloat(m_device["StaticColumn"]));
         }
 
         /// <summary>
@@ -151,19 +151,19 @@ namespace IXRIRIO.Tests
         {
             loadModule("GSM", "TrovisGSM");
             byte[] nTable = Enumerable.Range(0, 8192).Select(i => (byte)(i * 7)).ToArray();
-            byte nMessage = registerOf("SSPMSG");
-            m_device.defaultAnswer = a_nRequest =>
+            byte nMessage = m_device.registerOf("SSPMSG");
+            m_device.pipe.defaultAnswer = a_nRequest =>
             {
                 // the box answers the query of the result with the size it loaded
                 if (a_nRequest[7] == 0x02 && Encoding.ASCII.GetString(a_nRequest, 9, a_nRequest.Length - 11).TrimEnd('\0') == "RESULT")
                 {
-                    lock (m_registers)
+                    lock (m_device.registers)
                     {
-                        m_registers[nMessage] = Encoding.ASCII.GetBytes("OK,8192".PadRight(131, '\0'));
+                        m_device.registers[nMessage] = Encoding.ASCII.GetBytes("OK,8192".PadRight(131, '\0'));
                     }
                     return SSPTests.answer(a_nRequest, 1, 0x02, nMessage);
                 }
-                return answer(a_nRequest);
+                return m_device.answer(a_nRequest);
             };
             IEasyCommunicationAdapter communication = (IEasyCommunicationAdapter)m_database.getAdditionalValue("EasyCommunicationAdapter");
 

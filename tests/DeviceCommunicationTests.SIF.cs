@@ -81,17 +81,17 @@ namespace IXRIRIO.Tests
         /// </summary>
         private void answerByIndex(string a_strIndexItem, string a_strDataItem, Func<int, byte[]> a_values)
         {
-            byte nIndexRegister = registerOf(a_strIndexItem);
-            byte nData = registerOf(a_strDataItem);
-            m_device.defaultAnswer = a_nRequest => {
+            byte nIndexRegister = m_device.registerOf(a_strIndexItem);
+            byte nData = m_device.registerOf(a_strDataItem);
+            m_device.pipe.defaultAnswer = a_nRequest => {
                 if (a_nRequest[7] != 0x01 || a_nRequest[8] != nData)
                 {
-                    return answer(a_nRequest);
+                    return m_device.answer(a_nRequest);
                 }
                 int nIndex;
-                lock (m_registers)
+                lock (m_device.registers)
                 {
-                    nIndex = (m_registers[nIndexRegister][0] << 8) | m_registers[nIndexRegister][1];
+                    nIndex = (m_device.registers[nIndexRegister][0] << 8) | m_device.registers[nIndexRegister][1];
                 }
                 return SSPTests.answer(a_nRequest, 1, 0x01, nData, a_values(nIndex));
             };
@@ -114,9 +114,9 @@ namespace IXRIRIO.Tests
         {
             loadModule("Positioner", "Trovis3730");
             screenModule(DATA_LOGGER_DIRECTORY);
-            clearDevice();
-            m_registers[registerOf("DataLoggerSamplingTime")] = new byte[] { 0x00, 0x05 }; // 0.5 s
-            m_registers[registerOf("DataLoggerBlock")] = dataLoggerBlock(0);
+            m_device.clear();
+            m_device["DataLoggerSamplingTime"] = new byte[] { 0x00, 0x05 }; // 0.5 s
+            m_device["DataLoggerBlock"] = dataLoggerBlock(0);
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 
@@ -138,8 +138,8 @@ namespace IXRIRIO.Tests
         {
             loadModule("Positioner", "Trovis3730");
             screenModule(DATA_LOGGER_DIRECTORY);
-            clearDevice();
-            m_registers.Remove(registerOf("DataLoggerSamplingTime"));
+            m_device.clear();
+            m_device.registers.Remove(m_device.registerOf("DataLoggerSamplingTime"));
 
             Assert.Equal(AsyncCommResult.SuccessWithErrors, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
             // a screen module that was not opened is not read
@@ -152,7 +152,7 @@ namespace IXRIRIO.Tests
         {
             loadModule("Positioner", "Trovis3730");
             screenModule(HISTOGRAM_DIRECTORY);
-            clearDevice();
+            m_device.clear();
             // the values of a set: first index + interval, 32 bit, least significant byte first
             answerByIndex("HistogramFirst", "HistogramData", n => Enumerable.Range(0, 4).SelectMany(k => BitConverter.GetBytes(n + k)).ToArray());
 
@@ -176,19 +176,19 @@ namespace IXRIRIO.Tests
             CTV4Directory directory = (CTV4Directory)m_database.currentTreeTable.nodeDictionary[STEP_TEST_REPORT_DIRECTORY].treeItemDirectory;
             CReportSif report = Assert.IsAssignableFrom<CReportSif>(directory.sif);
             report.updateToSIF(directory.getSIFItems("UpdateToSIF"), m_database);
-            clearDevice();
+            m_device.clear();
             // Intel byte order: configuration (stroke time 12 s, ...), the flags of the two reports
             // (the first valid, protected and a reference), a report (time stamp 3600 s, status 1,
             // delta p 0, dead time falling 250 ms, ...)
-            m_registers[registerOf("StepTestConfig")] = new byte[] { 12, 0, 30, 0, 25, 0, 5, 0 };
-            m_registers[registerOf("StepTestFlags")] = new byte[] { 0x01 };
-            m_registers[registerOf("StepTestReport")] = new byte[] { 0x10, 0x0E, 0, 0, 1, 0, 0, 0, 250, 0, 0x2C, 0x01 }.Concat(new byte[12]).ToArray();
+            m_device["StepTestConfig"] = new byte[] { 12, 0, 30, 0, 25, 0, 5, 0 };
+            m_device["StepTestFlags"] = new byte[] { 0x01 };
+            m_device["StepTestReport"] = new byte[] { 0x10, 0x0E, 0, 0, 1, 0, 0, 0, 250, 0, 0x2C, 0x01 }.Concat(new byte[12]).ToArray();
             // the diagram's values from the first to the last index written before: its report
             // (0x100), the parameter its course shows (0x23F0), its sampling rate (0xF000), the
             // course values (index 0x2000 + n: 10 * n)
-            byte nLast = registerOf("StepTestLast");
+            byte nLast = m_device.registerOf("StepTestLast");
             answerByIndex("StepTestFirst", "StepTestDiagram", n => n == 0x100 ? new byte[] { 0, 0 } : n == 0x23F0 ? BitConverter.GetBytes(113) : n == 0xF000 ? BitConverter.GetBytes(25)
-                : Enumerable.Range(n, ((m_registers[nLast][0] << 8) | m_registers[nLast][1]) - n + 1).SelectMany(k => BitConverter.GetBytes((short)(10 * (k - 0x2000)))).ToArray());
+                : Enumerable.Range(n, ((m_device.registers[nLast][0] << 8) | m_device.registers[nLast][1]) - n + 1).SelectMany(k => BitConverter.GetBytes((short)(10 * (k - 0x2000)))).ToArray());
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 
@@ -221,9 +221,9 @@ namespace IXRIRIO.Tests
         {
             loadModule("Positioner", "Trovis3730");
             screenModule(EVENT_LOG_DIRECTORY);
-            clearDevice();
-            m_registers[registerOf("Event2Time")] = new byte[] { 0x00, 0x00, 0x01, 0x00 };
-            m_registers[registerOf("Event2Code")] = new byte[] { 0x00, 0x07 };
+            m_device.clear();
+            m_device["Event2Time"] = new byte[] { 0x00, 0x00, 0x01, 0x00 };
+            m_device["Event2Code"] = new byte[] { 0x00, 0x07 };
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 

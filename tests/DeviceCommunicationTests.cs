@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Text;
@@ -10,7 +8,6 @@ using IXRIRIO.Common;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.FirmwareUpdateAddOn;
 using IXRIRIO.TrovisView4Logic;
-using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using Xunit;
 
@@ -23,56 +20,23 @@ namespace IXRIRIO.Tests
     /// </summary>
     public partial class DeviceCommunicationTests : IDisposable
     {
-        private readonly string m_strSuffix = "_" + Guid.NewGuid().ToString("N");
-        private readonly SSPTests.CFakeDevice m_device;
-        // the device's registers by the subcommand of their read and write commands
-        private readonly Dictionary<byte, byte[]> m_registers = new Dictionary<byte, byte[]>();
-        private readonly List<byte> m_writtenRegisters = new List<byte>();
+        private CEmulatedDevice m_device;
         private CTV4BaseDatabase m_database;
         private CTV4ApplicationControlManager m_applicationControlManager;
 
-        public DeviceCommunicationTests()
-        {
-            m_device = new SSPTests.CFakeDevice("IXRIRIO.SSPEmulator" + m_strSuffix);
-            m_device.defaultAnswer = answer;
-        }
-
         public void Dispose()
         {
-            m_applicationControlManager?.communicationManager.shutDownCommunication();
-            m_device.Dispose();
+            m_device?.Dispose();
         }
 
         /// <summary>
-        /// A write (command 2) stores its payload in the register of its subcommand; a read
-        /// (command 1) answers with the register, an unknown one with the error "unknown command".
-        /// </summary>
-        private byte[] answer(byte[] a_nRequest)
-        {
-            byte nRegister = a_nRequest[8];
-            lock (m_registers)
-            {
-                if (a_nRequest[7] == 0x02)
-                {
-                    m_registers[nRegister] = a_nRequest.Skip(9).Take(a_nRequest.Length - 11).ToArray();
-                    m_writtenRegisters.Add(nRegister);
-                    return SSPTests.answer(a_nRequest, 1, 0x02, nRegister);
-                }
-                byte[] nValue;
-                return m_registers.TryGetValue(nRegister, out nValue) ? SSPTests.answer(a_nRequest, 1, 0x01, nRegister, nValue) : SSPTests.answer(a_nRequest, 1, 0x00, 0x01);
-            }
-        }
-
-        /// <summary>
-        /// The shipped module as the start loads it, with the additional values its hooks use; the
-        /// connection the communication library starts with is the emulator's (on Windows the
-        /// device detection stores it).
+        /// The shipped module as the start loads it, with its device over the emulator pipe.
         /// </summary>
         private void loadModule(string a_strFamily, string a_strModule)
         {
-            m_applicationControlManager = startModule(a_strFamily, a_strModule);
+            m_device = new CEmulatedDevice(a_strFamily, a_strModule);
+            m_applicationControlManager = m_device.manager;
             m_database = m_applicationControlManager.database;
-            m_applicationControlManager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + m_strSuffix } });
         }
 
         /// <summary>
@@ -99,43 +63,6 @@ namespace IXRIRIO.Tests
             return applicationControlManager;
         }
 
-        private CTurboDataTable deviceDatabaseTable(string a_strTable)
-        {
-            CTurboDataSet dataSet = new CTurboDataSet();
-            dataSet.readXml(m_applicationControlManager.communicationManager.communicationInterface.getCommunicationParameter("DeviceDatabase"));
-            return dataSet.getTable(a_strTable);
-        }
-
-        /// <summary>
-        /// The subcommand of the register that holds the item, from the module's SSP device database.
-        /// </summary>
-        private byte registerOf(string a_strItem)
-        {
-            CTurboDataTable commands = deviceDatabaseTable("Commands");
-            int nRow = commands.findRowIndex("STRUCT", a_strItem);
-            string strCommand = commands.getItem("READ_COMMAND", nRow);
-            if (String.IsNullOrEmpty(strCommand))
-            {
-                strCommand = commands.getItem("WRITE_COMMAND", nRow);
-            }
-            return Convert.ToByte(strCommand.Split(' ')[1], 16);
-        }
-
-        /// <summary>
-        /// A new device: each item of the SSP device database holds zeros (a string or a byte array
-        /// its length, a byte array of no given length none).
-        /// </summary>
-        private void clearDevice()
-        {
-            CTurboDataTable parameters = deviceDatabaseTable("Parameters");
-            for (int i = 0; i < parameters.rowCount; i++)
-            {
-                string strType = parameters.getItem("TYPE", i);
-                int nSize = strType.StartsWith("ASCII STRING") ? int.Parse(strType.Substring(13)) : strType.StartsWith("BYTE ARRAY") ? (strType.Length > 11 ? int.Parse(strType.Substring(11)) : 0) : strType.EndsWith("BYTE") ? 1 : strType.EndsWith("DWORD") ? 4 : strType.EndsWith("WORD") ? 2 : 4;
-                m_registers[registerOf(parameters.getItem("ID", i))] = new byte[nSize];
-            }
-        }
-
         internal static AsyncCommResult run(Action<asyncCommunicationDelegate> a_command)
         {
             TaskCompletionSource<AsyncCommResult> done = new TaskCompletionSource<AsyncCommResult>();
@@ -152,16 +79,16 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginWriteCompleteDevice(c, null, false)));
 
-            Assert.Equal("FV-4711", Encoding.ASCII.GetString(m_registers[registerOf("TagNumber")]).TrimEnd('\0'));
+            Assert.Equal("FV-4711", Encoding.ASCII.GetString(m_device["TagNumber"]).TrimEnd('\0'));
         }
 
         [Fact]
         public void theCompleteDeviceIsReadIntoTheTree()
         {
             loadModule("Positioner", "Trovis3730");
-            clearDevice();
-            m_registers[registerOf("TagNumber")] = Encoding.ASCII.GetBytes("LV-0815".PadRight(16, '\0'));
-            m_registers[registerOf("RatedTravel")] = new byte[] { 0x41, 0xF0, 0x00, 0x00 }; // 30.0
+            m_device.clear();
+            m_device["TagNumber"] = Encoding.ASCII.GetBytes("LV-0815".PadRight(16, '\0'));
+            m_device["RatedTravel"] = new byte[] { 0x41, 0xF0, 0x00, 0x00 }; // 30.0
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadCompleteDevice(c, null)));
 
@@ -179,8 +106,8 @@ namespace IXRIRIO.Tests
         public void theFirmwareReadFromTheDeviceSelectsTheUpdateLinesOfTheModule()
         {
             loadModule("Positioner", "Trovis3730");
-            clearDevice();
-            m_registers[registerOf("Firmware")] = Encoding.ASCII.GetBytes("1.10".PadRight(8, '\0'));
+            m_device.clear();
+            m_device["Firmware"] = Encoding.ASCII.GetBytes("1.10".PadRight(8, '\0'));
             m_database.getParameter(3).Value = "";
             CFirmwareUpdatesConfigFile configFile = new CFirmwareUpdatesConfigFile(Path.Combine(m_database.moduleDirectory, "Trovis3730_FirmwareUpdates.xml"), m_database, "eng");
             CReadFirmwareInfosManager reader = new CReadFirmwareInfosManager(m_database, configFile, true);
@@ -204,20 +131,20 @@ namespace IXRIRIO.Tests
             loadModule("Controller", "Trovis6495");
             Trovis6495Tests.CMessageBoxRecorder messages = (Trovis6495Tests.CMessageBoxRecorder)(object)DispatchProxy.Create<IMessageBoxProvider, Trovis6495Tests.CMessageBoxRecorder>();
             m_database.setAdditionalValue("MessageBoxProvider", messages);
-            clearDevice();
-            m_registers[registerOf("SwitchPositions")] = new byte[] { 0xC0 }; // input 4 at position 3, inputs 1 to 3 at 0
+            m_device.clear();
+            m_device["SwitchPositions"] = new byte[] { 0xC0 }; // input 4 at position 3, inputs 1 to 3 at 0
             m_database.getParameter(14).intValue = 6; // input 3: Pt100 needs position 3
 
             Assert.Equal(AsyncCommResult.UserAbort, run(c => m_applicationControlManager.beginWriteCompleteDevice(c, null, false)));
             Assert.Equal(new[] { "The input signals do not match the switch positions of the device." }, messages.texts);
-            Assert.Empty(m_writtenRegisters);
+            Assert.Empty(m_device.written);
 
             m_database.getParameter(14).intValue = 1; // 4 - 20 mA
             m_database.getParameter(15).intValue = 7; // input 4: Pt1000 at position 3
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginWriteCompleteDevice(c, null, false)));
-            Assert.Equal(new byte[] { 0x00, 0x01 }, m_registers[registerOf("ApplyInputSignals")]);
-            Assert.Equal(new byte[] { 0x00, 0x07 }, m_registers[registerOf("In4Signal")]);
+            Assert.Equal(new byte[] { 0x00, 0x01 }, m_device["ApplyInputSignals"]);
+            Assert.Equal(new byte[] { 0x00, 0x07 }, m_device["In4Signal"]);
         }
     }
 }

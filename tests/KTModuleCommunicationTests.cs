@@ -1,11 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
-using IXRIRIO.CoreDatabaseLogic;
-using IXRIRIO.CoreObjects;
-using IXRIRIO.FENTELOR;
 using IXRIRIO.PureBaseTools;
-using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using Xunit;
 
@@ -20,36 +14,11 @@ namespace IXRIRIO.Tests
     /// </summary>
     public class KTModuleCommunicationTests : IDisposable
     {
-        private readonly KTProtocolLibraryTests.CServer m_server = new KTProtocolLibraryTests.CServer();
-        private CTV4ApplicationControlManager m_applicationControlManager;
+        private CKTController m_controller;
 
         public void Dispose()
         {
-            m_applicationControlManager?.communicationManager.shutDownCommunication();
-            m_server.Dispose();
-        }
-
-        private void loadModule(string a_strModule)
-        {
-            m_applicationControlManager = DeviceCommunicationTests.startModule("Controller", a_strModule);
-            m_applicationControlManager.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
-        }
-
-        private CBaseParameter p(int a_nId)
-        {
-            return m_applicationControlManager.database.getParameter(a_nId);
-        }
-
-        private List<IBaseTreeNode> nodesOf(params int[] a_nIds)
-        {
-            return m_applicationControlManager.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
-        }
-
-        private static ushort register(uint a_nRegister)
-        {
-            ushort[] value = new ushort[1];
-            CKTCommPInvoke.EvteRiaPIReadHRBlock(a_nRegister, 1, value);
-            return value[0];
+            m_controller?.Dispose();
         }
 
         /// <summary>
@@ -65,19 +34,18 @@ namespace IXRIRIO.Tests
         [InlineData("Trovis5578_2", 300, 10, 52100)]
         public void twoParametersAreWrittenIntoTheControllersRegistersAndReadBack(string a_strModule, ushort a_nVersion, ushort a_nHardwareVersion, uint a_nRegister)
         {
-            loadModule(a_strModule);
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new[] { a_nVersion, a_nHardwareVersion });
-            p(100).Value = "55";
-            p(101).Value = "21.5";
+            m_controller = new CKTController(a_strModule);
+            m_controller.connect(a_nVersion, a_nHardwareVersion);
+            m_controller.p(100).Value = "55";
+            m_controller.p(101).Value = "21.5";
 
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginWriteTreeNodes(nodesOf(100, 101), false, false, false, false, GUIModeHandling.Normal, c)));
-            Assert.Equal((43 << 8) | 85, register(a_nRegister));
+            Assert.Equal(AsyncCommResult.OK, m_controller.write(100, 101));
+            Assert.Equal((43 << 8) | 85, CKTController.registers(a_nRegister, 1)[0]);
 
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(a_nRegister, 1, new ushort[] { (37 << 8) | 70 });
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginReadTreeNodes(nodesOf(100, 101), false, false, false, false, GUIModeHandling.Normal, c)));
-            Assert.Equal("40", p(100).Value);
-            Assert.Equal(18.5, p(101).doubleValue);
+            CKTController.setRegisters(a_nRegister, (37 << 8) | 70);
+            Assert.Equal(AsyncCommResult.OK, m_controller.read(100, 101));
+            Assert.Equal("40", m_controller.p(100).Value);
+            Assert.Equal(18.5, m_controller.p(101).doubleValue);
         }
 
         /// <summary>
@@ -87,15 +55,15 @@ namespace IXRIRIO.Tests
         [Fact]
         public void aConnectWithoutAPortIsAnsweredAsNotConnected()
         {
-            loadModule("Trovis5576");
+            m_controller = new CKTController("Trovis5576");
             using (CRegistrySettingsKey settings = CRegistrySettingsKey.currentUser("SOFTWARE\\IXRIRIO AG\\MibeTor_CS\\KTSPPGUI"))
             {
                 object port = settings.GetValue("COM");
                 settings.SetValue("COM", "");
                 try
                 {
-                    Assert.Equal(AsyncCommResult.Error, DeviceCommunicationTests.run(c => m_applicationControlManager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
-                    Assert.False(m_applicationControlManager.communicationManager.communicationInterface.remoteClientConnection.isDeviceConnected);
+                    Assert.Equal(AsyncCommResult.Error, DeviceCommunicationTests.run(c => m_controller.manager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
+                    Assert.False(m_controller.manager.communicationManager.communicationInterface.remoteClientConnection.isDeviceConnected);
                 }
                 finally
                 {

@@ -20,8 +20,8 @@ namespace IXRIRIO.Tests
         public void aTrendParameterIsSampledOnlineFromTheDevice()
         {
             loadModule("Positioner", "Trovis3730");
-            clearDevice();
-            m_registers[registerOf("SetPoint")] = new byte[] { 0x42, 0x2A, 0x00, 0x00 }; // 42.5
+            m_device.clear();
+            m_device["SetPoint"] = new byte[] { 0x42, 0x2A, 0x00, 0x00 }; // 42.5
             ITV4DirectoryTreeNode folder = m_applicationControlManager.createVirtualDirectory(m_database.currentTreeTable.rootNode, CTrendViewerDirectoryType.singelton);
             IBaseTreeNode setPoint = m_database.currentTreeTable.nodeList.First(n => n.treeItemType == TTreeItemTypes.cParameter && n.treeItemParameter.id == 21);
             m_applicationControlManager.addVirtualTreeNode(folder, setPoint, CTrendViewerDirectoryType.singelton, true);
@@ -34,7 +34,7 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginConnectToDevice(Guid.NewGuid(), c, true, true, null)));
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadTreeNodes(folders, true, false, false, true, GUIModeHandling.Normal, c)));
-            m_registers[registerOf("SetPoint")] = new byte[] { 0x42, 0x64, 0x00, 0x00 }; // 57
+            m_device["SetPoint"] = new byte[] { 0x42, 0x64, 0x00, 0x00 }; // 57
             Assert.Equal(AsyncCommResult.OK, run(c => m_applicationControlManager.beginReadTreeNodes(folders, true, false, false, true, GUIModeHandling.Normal, c)));
 
             Assert.Equal(2, dataCore.graphPoints.Count);

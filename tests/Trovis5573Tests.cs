@@ -6,9 +6,7 @@ using System.Linq;
 using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.FENTELOR;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using TrovisDllGemeinsameKlassen;
 using _55xx;
@@ -27,8 +25,7 @@ namespace IXRIRIO.Tests
     /// </summary>
     public class Trovis5573Tests : C5573ModuleTests, IDisposable
     {
-        private CTV4ApplicationControlManager m_manager;
-        private KTProtocolLibraryTests.CServer m_server;
+        private CKTController m_controller;
 
         public Trovis5573Tests() : base("Trovis5573")
         {
@@ -37,9 +34,7 @@ namespace IXRIRIO.Tests
 
         public void Dispose()
         {
-            m_manager?.goOffline();
-            m_manager?.communicationManager.shutDownCommunication();
-            m_server?.Dispose();
+            m_controller?.Dispose();
         }
 
         /// <summary>
@@ -47,52 +42,31 @@ namespace IXRIRIO.Tests
         /// </summary>
         private void start()
         {
-            m_manager = DeviceCommunicationTests.startModule("Controller", "Trovis5573");
+            m_controller = new CKTController("Trovis5573");
         }
 
         /// <summary>
-        /// Started and connected to its controller (firmware 2.00) as KTModuleCommunicationTests
-        /// connects the KT modules.
+        /// Started and connected to its controller (firmware 2.00).
         /// </summary>
         private void connect()
         {
             start();
-            m_server = new KTProtocolLibraryTests.CServer();
-            m_manager.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_manager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 1, new ushort[] { 200 });
+            m_controller.connect(200);
         }
 
         private CBaseParameter q(int a_nId)
         {
-            return m_manager.database.getParameter(a_nId);
+            return m_controller.p(a_nId);
         }
 
         private bool edit(int a_nId)
         {
-            return m_manager.operatingMode.run(TTV4Action.Edit, () => q(a_nId).postEdit(new List<IDelayedOperation>()));
+            return m_controller.manager.operatingMode.run(TTV4Action.Edit, () => q(a_nId).postEdit(new List<IDelayedOperation>()));
         }
 
         private bool read(int a_nId)
         {
-            return m_manager.operatingMode.run(TTV4Action.Read, () => q(a_nId).postRead(new List<IDelayedOperation>()).success);
-        }
-
-        private AsyncCommResult transfer(bool a_bWrite, params int[] a_nIds)
-        {
-            List<IBaseTreeNode> nodes = m_manager.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
-            return a_bWrite ? DeviceCommunicationTests.run(c => m_manager.beginWriteTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c))
-                : DeviceCommunicationTests.run(c => m_manager.beginReadTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c));
-        }
-
-        /// <summary>
-        /// The controller's registers from a_nRegister on.
-        /// </summary>
-        private static ushort[] registers(uint a_nRegister, uint a_nCount)
-        {
-            ushort[] values = new ushort[a_nCount];
-            CKTCommPInvoke.EvteRiaPIReadHRBlock(a_nRegister, a_nCount, values);
-            return values;
+            return m_controller.manager.operatingMode.run(TTV4Action.Read, () => q(a_nId).postRead(new List<IDelayedOperation>()).success);
         }
 
         private void setDeviceValues()
@@ -229,7 +203,7 @@ namespace IXRIRIO.Tests
 
             Assert.True(read(185));
             Assert.Equal("55", q(185).Value);
-            m_manager.goOnline();
+            m_controller.manager.goOnline();
             Assert.True(read(185));
             Assert.Equal("70", q(185).Value);
         }
@@ -276,7 +250,7 @@ namespace IXRIRIO.Tests
             Assert.Equal(TParameterFlags.None, q(167).parameterFlags & TParameterFlags.FlagReadOnly);
 
             q(160).Value = "130";
-            Assert.True(m_manager.operatingMode.run(TTV4Action.Write, () => q(160).postWrite(new List<IDelayedOperation>()).success));
+            Assert.True(m_controller.manager.operatingMode.run(TTV4Action.Write, () => q(160).postWrite(new List<IDelayedOperation>()).success));
             Assert.Equal("128", q(160).Value);
         }
 
@@ -382,13 +356,13 @@ namespace IXRIRIO.Tests
         public void aReadOfTheControllerChecksWhatItReads()
         {
             connect();
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4, 1, new ushort[] { 18 });
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4000 + 1578 / 2, 1, new ushort[] { 200 });
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4000 + 1412 / 2, 1, new ushort[] { 216 << 8 });
+            CKTController.setRegisters(4, 18);
+            CKTController.setRegisters(4000 + 1578 / 2, 200);
+            CKTController.setRegisters(4000 + 1412 / 2, 216 << 8);
             q(4).Value = "1";
             q(6).Value = "18";
 
-            Assert.Equal(AsyncCommResult.OK, transfer(false, 2, 12, 172));
+            Assert.Equal(AsyncCommResult.OK, m_controller.read(2, 12, 172));
 
             Assert.Equal(new[] { "200", "0", "200", "130" }, new[] { 7, 4, 12, 172 }.Select(i => q(i).Value));
         }
@@ -405,7 +379,7 @@ namespace IXRIRIO.Tests
 
             Assert.True(edit(15));
 
-            ushort[] clock = registers(10, 5);
+            ushort[] clock = CKTController.registers(10, 5);
             Assert.Equal(DateTime.Now.Year, clock[4]);
             Assert.Equal(DateTime.Now.Day * 100 + DateTime.Now.Month, clock[2]);
             Assert.Contains((int)clock[0], new[] { before.Hour * 100 + before.Minute, DateTime.Now.Hour * 100 + DateTime.Now.Minute });
@@ -420,26 +394,26 @@ namespace IXRIRIO.Tests
         public void theTimeProgrammeIsWrittenDayByDay()
         {
             connect();
-            m_manager.goOnline();
+            m_controller.manager.goOnline();
             q(1108).Value = "FF0000000000000000000000";
 
             Assert.True(edit(1108));
 
-            Assert.All(Enumerable.Range(0, 7), d => Assert.Equal(0x00FF, registers((uint)(4425 + 6 * d), 1)[0]));
+            Assert.All(Enumerable.Range(0, 7), d => Assert.Equal(0x00FF, CKTController.registers((uint)(4425 + 6 * d), 1)[0]));
             Assert.Equal("FF0000000000000000000000", q(1107).Value);
             Assert.Equal(new string('0', 24), q(1108).Value);
 
             q(1102).Value = "00F000000000000000000000";
             Assert.True(edit(1102));
-            Assert.Equal(0xF000, registers(4431, 1)[0]);
+            Assert.Equal(0xF000, CKTController.registers(4431, 1)[0]);
 
             for (int d = 0; d < 7; d++)
             {
                 q(1141 + d).Value = (d + 1).ToString("X2") + new string('0', 22);
             }
-            Assert.Equal(AsyncCommResult.OK, transfer(true, 1140));
+            Assert.Equal(AsyncCommResult.OK, m_controller.write(1140));
             Assert.Equal(84 * 2, q(1140).Value.Length);
-            Assert.Equal(new ushort[] { 1, 0, 0, 0, 0, 0, 7 }, registers(4593, 1).Concat(registers(4594, 5)).Concat(registers(4629, 1)).ToArray());
+            Assert.Equal(new ushort[] { 1, 0, 0, 0, 0, 0, 7 }, CKTController.registers(4593, 1).Concat(CKTController.registers(4594, 5)).Concat(CKTController.registers(4629, 1)).ToArray());
         }
 
         /// <summary>

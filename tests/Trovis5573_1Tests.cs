@@ -7,9 +7,7 @@ using System.Reflection;
 using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.FENTELOR;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using _55xx;
 using Xunit;
@@ -322,44 +320,21 @@ namespace IXRIRIO.Tests
     /// </summary>
     public class Trovis5573_1DeviceTests : IDisposable
     {
-        private readonly KTProtocolLibraryTests.CServer m_server = new KTProtocolLibraryTests.CServer();
-        private readonly CTV4ApplicationControlManager m_manager;
+        private readonly CKTController m_controller = new CKTController("Trovis5573_1");
 
         public Trovis5573_1DeviceTests()
         {
-            m_manager = DeviceCommunicationTests.startModule("Controller", "Trovis5573_1");
-            m_manager.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_manager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new ushort[] { 310, 0 });
+            m_controller.connect(310, 0);
         }
 
         public void Dispose()
         {
-            m_manager.goOffline();
-            m_manager.communicationManager.shutDownCommunication();
-            m_server.Dispose();
+            m_controller.Dispose();
         }
 
         private CBaseParameter p(int a_nId)
         {
-            return m_manager.database.getParameter(a_nId);
-        }
-
-        private AsyncCommResult transfer(bool a_bWrite, params int[] a_nIds)
-        {
-            List<IBaseTreeNode> nodes = m_manager.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
-            if (a_bWrite)
-            {
-                return DeviceCommunicationTests.run(c => m_manager.beginWriteTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c));
-            }
-            return DeviceCommunicationTests.run(c => m_manager.beginReadTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c));
-        }
-
-        private static ushort[] registers(uint a_nFirst, uint a_nCount)
-        {
-            ushort[] values = new ushort[a_nCount];
-            CKTCommPInvoke.EvteRiaPIReadHRBlock(a_nFirst, a_nCount, values);
-            return values;
+            return m_controller.p(a_nId);
         }
 
         /// <summary>
@@ -371,14 +346,14 @@ namespace IXRIRIO.Tests
         [Fact]
         public void theChecksAfterAReadSetWhatTheControllerReports()
         {
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4789, 1, new ushort[] { 310 });
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4792, 4, new ushort[] { 0x0300, 0x0500, 0x0100, 0 });
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4441, 1, new ushort[] { 216 << 8 });
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4433, 1, new ushort[] { 0 });
+            CKTController.setRegisters(4789, 310);
+            CKTController.setRegisters(4792, 0x0300, 0x0500, 0x0100, 0);
+            CKTController.setRegisters(4441, 216 << 8);
+            CKTController.setRegisters(4433, 0);
             p(7).parameterFlags |= TParameterFlags.FlagUpperLimit;
             p(140).intValue = 1 << 3;
 
-            Assert.Equal(AsyncCommResult.OK, transfer(false, 2, 10, 7, 107, 150));
+            Assert.Equal(AsyncCommResult.OK, m_controller.read(2, 10, 7, 107, 150));
 
             Assert.Equal(1, p(4).intValue);
             Assert.Equal("03.05.01", p(10).getProcessed());
@@ -395,7 +370,7 @@ namespace IXRIRIO.Tests
         {
             Assert.True(p(250).postEdit(new List<IDelayedOperation>()));
 
-            ushort[] clock = registers(4797, 3);
+            ushort[] clock = CKTController.registers(4797, 3);
             Assert.Equal(DateTime.Now.Day * 100 + DateTime.Now.Month, clock[1]);
             Assert.Equal(DateTime.Now.Year, clock[2]);
             Assert.InRange(clock[0], 0, 2359);
@@ -408,20 +383,20 @@ namespace IXRIRIO.Tests
         [Fact]
         public void theTimeProgrammesAreWrittenToTheControllerOnline()
         {
-            m_manager.goOnline();
+            m_controller.manager.goOnline();
             p(104).Value = "FF0000000000000000000001";
             Assert.True(p(104).postEdit(new List<IDelayedOperation>()));
 
             for (uint i = 0; i < 7; i++)
             {
-                Assert.Equal(new ushort[] { 0x00FF, 0, 0, 0, 0, 0x0100 }, registers(4460 + 6 * i, 6));
+                Assert.Equal(new ushort[] { 0x00FF, 0, 0, 0, 0, 0x0100 }, CKTController.registers(4460 + 6 * i, 6));
             }
             Assert.Equal(new string('0', 24), p(104).Value);
             Assert.Equal("FF0000000000000000000001", p(257).Value);
 
             p(252).Value = "0F0000000000000000000000";
             Assert.True(p(252).postEdit(new List<IDelayedOperation>()));
-            Assert.Equal(new ushort[] { 0x00FF, 0x000F }, new[] { registers(4460, 1)[0], registers(4466, 1)[0] });
+            Assert.Equal(new ushort[] { 0x00FF, 0x000F }, new[] { CKTController.registers(4460, 1)[0], CKTController.registers(4466, 1)[0] });
             Assert.True(p(258).postEdit(new List<IDelayedOperation>()));
         }
     }

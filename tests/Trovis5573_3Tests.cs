@@ -5,9 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.FENTELOR;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using _55xx;
 using Xunit;
@@ -78,66 +76,26 @@ namespace IXRIRIO.Tests
     /// CTimeFunctions) as the program calls them through the module: the function blocks, the
     /// parameters, the editors' converters, the hooks after a read and before a write, the clock and
     /// the time programmes; where the hooks reach the device, the controller is played by the KT
-    /// stand-in behind the SCS2 stand-in. Hooks whose bodies need WPF are not run here.
+    /// stand-in behind the SCS2 stand-in (firmware 2.50, hardware 0: its memory from register 4000
+    /// on). Hooks whose bodies need WPF are not run here.
     /// </summary>
     public class Trovis5573_3HookTests : IDisposable
     {
-        private KTProtocolLibraryTests.CServer m_server;
-        private readonly CTV4ApplicationControlManager m_applicationControlManager = DeviceCommunicationTests.startModule("Controller", "Trovis5573_3");
+        private readonly CKTController m_controller = new CKTController("Trovis5573_3");
 
         public Trovis5573_3HookTests()
         {
-            m_applicationControlManager.database.loadDefaults();
+            m_controller.manager.database.loadDefaults();
         }
 
         public void Dispose()
         {
-            m_applicationControlManager.communicationManager.shutDownCommunication();
-            m_server?.Dispose();
+            m_controller.Dispose();
         }
 
         private CBaseParameter p(int a_nId)
         {
-            return m_applicationControlManager.database.getParameter(a_nId);
-        }
-
-        /// <summary>
-        /// Connects to the KT stand-in, a controller of firmware 2.50 and hardware 0 (its memory from
-        /// register 4000 on).
-        /// </summary>
-        private void connect()
-        {
-            m_server = new KTProtocolLibraryTests.CServer();
-            m_applicationControlManager.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_applicationControlManager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new ushort[] { 250, 0 });
-        }
-
-        private AsyncCommResult read(params int[] a_nIds)
-        {
-            return DeviceCommunicationTests.run(c => m_applicationControlManager.beginReadTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
-        }
-
-        private AsyncCommResult write(params int[] a_nIds)
-        {
-            return DeviceCommunicationTests.run(c => m_applicationControlManager.beginWriteTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
-        }
-
-        private List<IBaseTreeNode> nodesOf(int[] a_nIds)
-        {
-            return m_applicationControlManager.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
-        }
-
-        private static ushort register(uint a_nRegister)
-        {
-            ushort[] value = new ushort[1];
-            CKTCommPInvoke.EvteRiaPIReadHRBlock(a_nRegister, 1, value);
-            return value[0];
-        }
-
-        private static void setRegister(uint a_nRegister, ushort a_nValue)
-        {
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(a_nRegister, 1, new[] { a_nValue });
+            return m_controller.p(a_nId);
         }
 
         private void edit(int a_nId, string a_strValue)
@@ -208,7 +166,7 @@ namespace IXRIRIO.Tests
             edit(42, "0");
             Assert.Equal("34", p(40).Value);
             p(41).Value = "0";
-            m_applicationControlManager.database.userLevel = 1;
+            m_controller.manager.database.userLevel = 1;
             edit(40, "34");
             Assert.Equal(new[] { "35", "32" }, new[] { p(40).Value, p(41).Value });
 
@@ -266,11 +224,11 @@ namespace IXRIRIO.Tests
         [Fact]
         public void theVersionReadIsCheckedAndThePlantReadSetsTheConfiguration()
         {
-            connect();
-            setRegister(4000 + 1578 / 2, 260);
-            setRegister(4000 + 600 / 2, 23);
+            m_controller.connect(250, 0);
+            CKTController.setRegisters(4000 + 1578 / 2, 260);
+            CKTController.setRegisters(4000 + 600 / 2, 23);
 
-            Assert.Equal(AsyncCommResult.OK, read(2, 6));
+            Assert.Equal(AsyncCommResult.OK, m_controller.read(2, 6));
 
             Assert.Equal(new[] { "250", "260", "23", "23" }, new[] { p(2).Value, p(7).Value, p(6).Value, p(9).Value });
         }
@@ -283,14 +241,14 @@ namespace IXRIRIO.Tests
         [Fact]
         public void aWriteSetsTheConfigurationsPlantAndSortsOutTheTariffSwitching()
         {
-            connect();
+            m_controller.connect(250, 0);
             p(6).Value = "21";
             p(63).Value = "129";
 
-            Assert.Equal(AsyncCommResult.OK, write(6, 63));
+            Assert.Equal(AsyncCommResult.OK, m_controller.write(6, 63));
 
             Assert.Equal(new[] { "21", "128" }, new[] { p(9).Value, p(63).Value });
-            Assert.Equal(21, register(4000 + 600 / 2) & 0xFF);
+            Assert.Equal(21, CKTController.registers(4000 + 600 / 2, 1)[0] & 0xFF);
         }
 
         /// <summary>
@@ -300,15 +258,15 @@ namespace IXRIRIO.Tests
         [Fact]
         public void theClockOfTheControllerIsSet()
         {
-            connect();
+            m_controller.connect(250, 0);
             DateTime before = DateTime.Now;
 
             edit(13, "1");
 
             DateTime after = DateTime.Now;
-            Assert.Contains((int)register(7195), new[] { before.Hour * 100 + before.Minute, after.Hour * 100 + after.Minute });
-            Assert.Contains((int)register(7196), new[] { before.Day * 100 + before.Month, after.Day * 100 + after.Month });
-            Assert.Equal(after.Year, register(7197));
+            Assert.Contains((int)CKTController.registers(7195, 1)[0], new[] { before.Hour * 100 + before.Minute, after.Hour * 100 + after.Minute });
+            Assert.Contains((int)CKTController.registers(7196, 1)[0], new[] { before.Day * 100 + before.Month, after.Day * 100 + after.Month });
+            Assert.Equal(after.Year, CKTController.registers(7197, 1)[0]);
         }
 
         /// <summary>

@@ -8,8 +8,6 @@ using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.BaseInterfacesAndTypes;
-using IXRIRIO.FENTELOR;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using TrovisDllGemeinsameKlassen;
@@ -357,45 +355,22 @@ namespace IXRIRIO.Tests
         /// </summary>
         public class Controller : IDisposable
         {
-            private readonly KTProtocolLibraryTests.CServer m_server = new KTProtocolLibraryTests.CServer();
-            private readonly CTV4ApplicationControlManager m_manager;
+            private readonly CKTController m_controller = new CKTController("Trovis5575");
 
             public Controller()
             {
-                m_manager = DeviceCommunicationTests.startModule("Controller", "Trovis5575");
-                m_manager.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
                 CConfiguration_260.m_dbSPPTabelle = CommonFunctions.SPPDictionaryErzeugen(s_strModuleDirectory, "5575", "260");
-                Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_manager.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
-                CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new ushort[] { 260, 0 });
+                m_controller.connect(260, 0);
             }
 
             public void Dispose()
             {
-                m_manager.goOffline();
-                m_manager.communicationManager.shutDownCommunication();
-                m_server.Dispose();
+                m_controller.Dispose();
             }
 
             private CBaseParameter p(int a_nId)
             {
-                return m_manager.database.getParameter(a_nId);
-            }
-
-            private AsyncCommResult read(params int[] a_nIds)
-            {
-                return DeviceCommunicationTests.run(c => m_manager.beginReadTreeNodes(nodesOf(a_nIds), false, false, false, false, GUIModeHandling.Normal, c));
-            }
-
-            private List<IBaseTreeNode> nodesOf(int[] a_nIds)
-            {
-                return m_manager.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
-            }
-
-            private static ushort[] registers(uint a_nFirst, ushort a_nCount)
-            {
-                ushort[] values = new ushort[a_nCount];
-                CKTCommPInvoke.EvteRiaPIReadHRBlock(a_nFirst, a_nCount, values);
-                return values;
+                return m_controller.p(a_nId);
             }
 
             /// <summary>
@@ -407,12 +382,12 @@ namespace IXRIRIO.Tests
             [Fact]
             public void theChecksAfterAReadCorrectWhatTheControllerHolds()
             {
-                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4, 1, new ushort[] { 5 });
-                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4789, 1, new ushort[] { 255 });
-                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4420, 1, new ushort[] { 0 }); // operating mode, input function
-                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4424, 1, new ushort[] { 216 }); // flow limit temperature
+                CKTController.setRegisters(4, 5);
+                CKTController.setRegisters(4789, 255);
+                CKTController.setRegisters(4420, 0); // operating mode, input function
+                CKTController.setRegisters(4424, 216); // flow limit temperature
 
-                Assert.Equal(AsyncCommResult.OK, read(2, 8, 178, 220));
+                Assert.Equal(AsyncCommResult.OK, m_controller.read(2, 8, 178, 220));
 
                 Assert.Equal(new[] { "260", "255", "1", "2", "120" }, new[] { 2, 21, 8, 178, 220 }.Select(i => p(i).Value));
             }
@@ -425,7 +400,7 @@ namespace IXRIRIO.Tests
             {
                 p(23).postEdit(null);
 
-                ushort[] clock = registers(10, 3);
+                ushort[] clock = CKTController.registers(10, 3);
                 Assert.Equal(DateTime.Now.Year, clock[2]);
                 Assert.Equal(DateTime.Now.Day * 100 + DateTime.Now.Month, clock[1]);
                 Assert.InRange(clock[0], 0, 2359);
@@ -438,20 +413,20 @@ namespace IXRIRIO.Tests
             [Fact]
             public void onlineTheTimeProgrammeOfAllDaysIsWrittenToEachDay()
             {
-                m_manager.goOnline();
+                m_controller.manager.goOnline();
                 p(104).Value = "F00F00000000000000000000";
 
                 p(104).postEdit(null);
 
                 Assert.Equal(new string('0', 24), p(104).Value);
                 Assert.All(Enumerable.Range(111, 7), i => Assert.Equal("F00F00000000000000000000", p(i).Value));
-                Assert.Equal(new ushort[] { 0x0FF0, 0 }, registers(4455, 2));
-                Assert.Equal(new ushort[] { 0x0FF0, 0 }, registers(4491, 2));
+                Assert.Equal(new ushort[] { 0x0FF0, 0 }, CKTController.registers(4455, 2));
+                Assert.Equal(new ushort[] { 0x0FF0, 0 }, CKTController.registers(4491, 2));
 
                 p(113).Value = "000000000000000000000001";
                 p(113).postEdit(null);
-                Assert.Equal(0x0100, registers(4472, 1)[0]);
-                Assert.Equal(0x0FF0, registers(4461, 1)[0]);
+                Assert.Equal(0x0100, CKTController.registers(4472, 1)[0]);
+                Assert.Equal(0x0FF0, CKTController.registers(4461, 1)[0]);
             }
         }
     }

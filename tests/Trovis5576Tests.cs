@@ -1,14 +1,11 @@
 extern alias Trovis5576;
 
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.FENTELOR;
 using IXRIRIO.GalvaVio;
-using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TV4Interfaces;
 using TrovisDllGemeinsameKlassen;
 using _55xx;
@@ -26,8 +23,7 @@ namespace IXRIRIO.Tests
     public class Trovis5576Tests : IDisposable
     {
         private static readonly string s_strModuleDirectory = Path.Combine(AppContext.BaseDirectory, "Modules", "Controller", "Trovis5576");
-        private readonly CTV4ApplicationControlManager m_program = DeviceCommunicationTests.startModule("Controller", "Trovis5576");
-        private KTProtocolLibraryTests.CServer m_server;
+        private readonly CKTController m_controller = new CKTController("Trovis5576");
 
         public Trovis5576Tests()
         {
@@ -36,25 +32,12 @@ namespace IXRIRIO.Tests
 
         public void Dispose()
         {
-            m_program.communicationManager.shutDownCommunication();
-            m_server?.Dispose();
+            m_controller.Dispose();
         }
 
         private CBaseParameter p(int a_nId)
         {
-            return m_program.database.getParameter(a_nId);
-        }
-
-        /// <summary>
-        /// Connects the KT protocol library through the embedded communication server to the
-        /// controller, which reports the module's version 2.60.
-        /// </summary>
-        private void connectController()
-        {
-            m_server = new KTProtocolLibraryTests.CServer();
-            m_program.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_program.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new ushort[] { 260, 0 });
+            return m_controller.p(a_nId);
         }
 
         /// <summary>
@@ -64,29 +47,11 @@ namespace IXRIRIO.Tests
         private static ushort imageWord(int a_nPosition, ushort? a_nNewValue = null)
         {
             uint nRegister = (uint)(4000 + a_nPosition / 2);
-            ushort[] value = { a_nNewValue ?? 0 };
             if (a_nNewValue.HasValue)
             {
-                CKTCommPInvoke.EvteRiaPIWriteHRBlock(nRegister, 1, value);
+                CKTController.setRegisters(nRegister, a_nNewValue.Value);
             }
-            CKTCommPInvoke.EvteRiaPIReadHRBlock(nRegister, 1, value);
-            return value[0];
-        }
-
-        private AsyncCommResult transfer(bool a_bWrite, params int[] a_nIds)
-        {
-            List<IBaseTreeNode> nodes = m_program.database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
-            return DeviceCommunicationTests.run(c =>
-            {
-                if (a_bWrite)
-                {
-                    m_program.beginWriteTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c);
-                }
-                else
-                {
-                    m_program.beginReadTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c);
-                }
-            });
+            return CKTController.registers(nRegister, 1)[0];
         }
 
         [Fact]
@@ -138,7 +103,7 @@ namespace IXRIRIO.Tests
             Assert.True(p(101).postEdit(null));
             Assert.Equal(21.0, p(101).doubleValue);
 
-            m_program.database.loadDefaults();
+            m_controller.manager.database.loadDefaults();
             Assert.Equal("-30", p(100).Value);
         }
 
@@ -172,11 +137,11 @@ namespace IXRIRIO.Tests
         [Fact]
         public void theChecksAfterAReadTakeTheControllersVersionAndErrorCode()
         {
-            connectController();
+            m_controller.connect(260, 0);
             imageWord(1578, 150);
             imageWord(1156, 0xFFFF);
 
-            Assert.Equal(AsyncCommResult.OK, transfer(false, 2, 470));
+            Assert.Equal(AsyncCommResult.OK, m_controller.read(2, 470));
             Assert.Equal("260", p(2).Value);
             Assert.Equal("150", p(5).Value);
             Assert.Equal("0", p(470).Value);
@@ -188,11 +153,11 @@ namespace IXRIRIO.Tests
         [Fact]
         public void aWeekArrayIsJoinedFromItsDaysBeforeItIsWritten()
         {
-            connectController();
+            m_controller.connect(260, 0);
             p(140).Value = "0F0000000000";
             p(146).Value = "0000000000F0";
 
-            Assert.Equal(AsyncCommResult.OK, transfer(true, 171));
+            Assert.Equal(AsyncCommResult.OK, m_controller.write(171));
             Assert.Equal("0F0000000000" + new string('0', 60) + "0000000000F0", p(171).Value);
             Assert.Equal(0x000F, imageWord(946));
             Assert.Equal(0xF000, imageWord(986));
@@ -201,10 +166,10 @@ namespace IXRIRIO.Tests
         [Fact]
         public void theClockOfTheControllerIsSetToThePcsTime()
         {
-            connectController();
-            m_program.currentSelectedTreeNodes.Add(m_program.database.currentTreeTable.nodeList.First(n => n.treeItemParameter?.id == 480));
+            m_controller.connect(260, 0);
+            m_controller.manager.currentSelectedTreeNodes.Add(m_controller.nodesOf(480)[0]);
 
-            m_program.editCurrentSelectedTreeNodes();
+            m_controller.manager.editCurrentSelectedTreeNodes();
 
             Assert.Equal(DateTime.Now.Year, imageWord(1162));
             Assert.Equal(DateTime.Now.Day * 100 + DateTime.Now.Month, imageWord(1160));

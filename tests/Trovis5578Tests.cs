@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
-using IXRIRIO.FENTELOR;
 using IXRIRIO.GalvaVio;
 using IXRIRIO.SdcMemoryModuleKT;
 using IXRIRIO.TrovisView4Logic;
@@ -29,38 +28,17 @@ namespace IXRIRIO.Tests
     /// through the stand-in, and the time programme hooks the module databases name, also as the
     /// program runs them with the KT controller stand-in (through the SCS2 stand-in).
     /// </summary>
-    public class Trovis5578Tests : IClassFixture<Trovis5578Tests.CServerFixture>, IDisposable
+    public class Trovis5578Tests : IDisposable
     {
-        /// <summary>
-        /// The SCS2 stand-in that the tests of the class connect to one after the other; it is
-        /// stopped once, after the last of them.
-        /// </summary>
-        public sealed class CServerFixture : IDisposable
-        {
-            internal KTProtocolLibraryTests.CServer server { get; } = new KTProtocolLibraryTests.CServer();
-
-            public void Dispose()
-            {
-                server.Dispose();
-            }
-        }
-
-        private readonly KTProtocolLibraryTests.CServer m_server;
-
         private CTV4BaseDatabase m_database;
 
-        private CTV4ApplicationControlManager m_program;
+        private CKTController m_controller;
 
         private string m_strModuleDirectory;
 
-        public Trovis5578Tests(CServerFixture a_fixture)
-        {
-            m_server = a_fixture.server;
-        }
-
         public void Dispose()
         {
-            m_program?.communicationManager.shutDownCommunication();
+            m_controller?.Dispose();
         }
 
         private void load(string a_strModule)
@@ -80,21 +58,9 @@ namespace IXRIRIO.Tests
         /// </summary>
         private void connect(string a_strModule)
         {
-            m_program = DeviceCommunicationTests.startModule("Controller", a_strModule);
-            m_program.communicationManager.communicationInterface.showServerDialog(false, m_server.startKey);
-            m_database = m_program.database;
-            Assert.Equal(AsyncCommResult.OK, DeviceCommunicationTests.run(c => m_program.beginConnectToDevice(Guid.NewGuid(), c, false, false, null)));
-            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 2, new[] { (ushort)p(2).intValue, (ushort)10 });
-        }
-
-        private AsyncCommResult transfer(bool a_bWrite, params int[] a_nIds)
-        {
-            List<IBaseTreeNode> nodes = m_database.currentTreeTable.nodeList.Where(n => n.treeItemType == TTreeItemTypes.cParameter && a_nIds.Contains(n.treeItemParameter.id)).ToList();
-            if (a_bWrite)
-            {
-                return DeviceCommunicationTests.run(c => m_program.beginWriteTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c));
-            }
-            return DeviceCommunicationTests.run(c => m_program.beginReadTreeNodes(nodes, false, false, false, false, GUIModeHandling.Normal, c));
+            m_controller = new CKTController(a_strModule);
+            m_database = m_controller.manager.database;
+            m_controller.connect((ushort)p(2).intValue, 10);
         }
 
         /// <summary>
@@ -103,16 +69,16 @@ namespace IXRIRIO.Tests
         /// </summary>
         private static string controller(int a_nPosition, int a_nLength, string a_strHex = null)
         {
+            uint nRegister = (uint)(50000 + a_nPosition / 2);
             ushort[] registers = new ushort[(a_nLength + 1) / 2];
             if (a_strHex != null)
             {
                 byte[] bytes = Convert.FromHexString(a_strHex);
                 Buffer.BlockCopy(bytes, 0, registers, 0, bytes.Length);
-                CKTCommPInvoke.EvteRiaPIWriteHRBlock((uint)(50000 + a_nPosition / 2), (uint)registers.Length, registers);
+                CKTController.setRegisters(nRegister, registers);
             }
-            CKTCommPInvoke.EvteRiaPIReadHRBlock((uint)(50000 + a_nPosition / 2), (uint)registers.Length, registers);
             byte[] image = new byte[registers.Length * 2];
-            Buffer.BlockCopy(registers, 0, image, 0, image.Length);
+            Buffer.BlockCopy(CKTController.registers(nRegister, (uint)registers.Length), 0, image, 0, image.Length);
             return Convert.ToHexString(image, 0, a_nLength);
         }
 
@@ -284,7 +250,7 @@ namespace IXRIRIO.Tests
                 p(nDay).Value = (nDay % 256).ToString("X2");
             }
 
-            Assert.Equal(AsyncCommResult.OK, transfer(true, 104, 107, 108));
+            Assert.Equal(AsyncCommResult.OK, m_controller.write(104, 107, 108));
 
             Assert.Equal("F1F2F3F4F5F6F7", p(104).Value);
             Assert.Equal(string.Concat(Enumerable.Range(400, 28).Select(i => (i % 256).ToString("X2"))), p(107).Value);
@@ -322,7 +288,7 @@ namespace IXRIRIO.Tests
             connect(a_strModule);
             controller(6040, 40, "0A021402" + "02010601" + new string('0', 64)); // 10.2.-20.2., 2.1.-6.1.
 
-            Assert.Equal(AsyncCommResult.OK, transfer(false, 234));
+            Assert.Equal(AsyncCommResult.OK, m_controller.read(234));
             Assert.True(p(234).postEdit(null));
 
             Assert.Equal(new[] { "41", "51", "41:51", "2", "6", "2:6", "0", "0", "0:0" }, Enumerable.Range(300, 9).Select(i => p(i).Value));
@@ -335,7 +301,7 @@ namespace IXRIRIO.Tests
             Assert.Equal(new[] { "2", "6", "2:6", "20", "25", "20:25", "41", "51", "41:51", "0", "0", "0:0" }, Enumerable.Range(300, 12).Select(i => p(i).Value));
             Assert.Equal("0203010000000000000a", p(233).Value);
             Assert.Equal("02010601" + "14011901" + "0a021402" + new string('0', 56), p(234).Value);
-            Assert.Equal(AsyncCommResult.OK, transfer(true, 233, 234));
+            Assert.Equal(AsyncCommResult.OK, m_controller.write(233, 234));
             Assert.Equal(p(234).Value.ToUpperInvariant(), controller(6040, 40));
             Assert.Equal(p(233).Value.ToUpperInvariant(), controller(6100, 10));
         }
@@ -354,7 +320,7 @@ namespace IXRIRIO.Tests
             controller(a_nPosition, 10, "2C011400E8030500FFFF");
             IEnumerable<string> values() => Enumerable.Range(a_nTable + 1, 5).Select(i => p(i).Value);
 
-            Assert.Equal(AsyncCommResult.OK, transfer(false, a_nTable));
+            Assert.Equal(AsyncCommResult.OK, m_controller.read(a_nTable));
             Assert.True(p(a_nTable).postEdit(null));
             Assert.Equal(new[] { "300", "20", "1000", "5", "65535" }, values());
 
@@ -363,12 +329,12 @@ namespace IXRIRIO.Tests
             string strTable = "050014002C01E803FFFF";
             Assert.Equal(a_bLowerCase ? strTable.ToLowerInvariant() : strTable, p(a_nTable).Value);
 
-            m_program.goOnline();
+            m_controller.manager.goOnline();
             p(a_nTable + 1).Value = "2000";
             Assert.True(p(a_nTable + 1).postEdit(null));
-            m_program.goOffline();
+            m_controller.manager.goOffline();
             Assert.Equal(new[] { "2000", "20", "300", "1000", "65535" }, values());
-            Assert.Equal(AsyncCommResult.OK, transfer(true, a_nTable));
+            Assert.Equal(AsyncCommResult.OK, m_controller.write(a_nTable));
             Assert.Equal("D00714002C01E803FFFF", controller(a_nPosition, 10));
         }
 

@@ -199,13 +199,13 @@ namespace IXRIRIO.Tests
         [Fact]
         public void aCompleteWriteRunsTheUpdateBeforeTheWrite()
         {
-            using (Trovis6495Tests.CEmulatedDevice device = new Trovis6495Tests.CEmulatedDevice("Controller", "Trovis6493"))
+            using (CEmulatedDevice device = new CEmulatedDevice("Controller", "Trovis6493"))
             {
                 device.manager.database.getParameter(211).Value = "80";
 
                 Assert.Equal(AsyncCommResult.OK, device.writeCompleteDevice());
 
-                Assert.Equal(new byte[] { 0x42, 0xA0, 0x00, 0x00 }, device.registers[device.registerOf("WIntMax")]);
+                Assert.Equal(new byte[] { 0x42, 0xA0, 0x00, 0x00 }, device["WIntMax"]);
             }
         }
 

@@ -6,8 +6,6 @@ using System.Reflection;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.CoreObjects;
 using IXRIRIO.TV4Interfaces;
-using IXRIRIO.TrovisView4Logic;
-using IXRIRIO.TurboDataSet;
 using Xunit;
 
 namespace IXRIRIO.Tests
@@ -41,67 +39,6 @@ namespace IXRIRIO.Tests
             {
                 texts.Add(a_args[0] as string);
                 return a_method.ReturnType == typeof(ProviderMessageBoxResultEx) ? answer : null;
-            }
-        }
-
-        /// <summary>
-        /// A device of a shipped module over the emulator pipe, reached through the program's
-        /// control manager: a write stores its payload in the register of its subcommand, a read
-        /// answers with it (an unknown one with the error "unknown command").
-        /// </summary>
-        internal sealed class CEmulatedDevice : IDisposable
-        {
-            private readonly string m_strSuffix = "_" + Guid.NewGuid().ToString("N");
-            private readonly SSPTests.CFakeDevice m_device;
-            private readonly CTurboDataTable m_commands;
-            public readonly Dictionary<byte, byte[]> registers = new Dictionary<byte, byte[]>();
-            public readonly List<byte> written = new List<byte>();
-            public readonly CTV4ApplicationControlManager manager;
-
-            public CEmulatedDevice(string a_strFamily, string a_strModule)
-            {
-                manager = DeviceCommunicationTests.startModule(a_strFamily, a_strModule);
-                manager.communicationManager.communicationInterface.setCommunicationParameters(new SortedList<string, string>() { { "Connection", "EMULATOR" + m_strSuffix } });
-                CTurboDataSet deviceDatabase = new CTurboDataSet();
-                deviceDatabase.readXml(manager.communicationManager.communicationInterface.getCommunicationParameter("DeviceDatabase"));
-                m_commands = deviceDatabase.getTable("Commands");
-                m_device = new SSPTests.CFakeDevice("IXRIRIO.SSPEmulator" + m_strSuffix) { defaultAnswer = answer };
-            }
-
-            public byte registerOf(string a_strItem)
-            {
-                int nRow = m_commands.findRowIndex("STRUCT", a_strItem);
-                string strCommand = m_commands.getItem("READ_COMMAND", nRow) + m_commands.getItem("WRITE_COMMAND", nRow);
-                return Convert.ToByte(strCommand.Substring(3, 2), 16);
-            }
-
-            private byte[] answer(byte[] a_nRequest)
-            {
-                lock (registers)
-                {
-                    byte nRegister = a_nRequest[8];
-                    if (a_nRequest[7] == 0x02)
-                    {
-                        registers[nRegister] = a_nRequest[9..^2];
-                        written.Add(nRegister);
-                    }
-                    else if (!registers.ContainsKey(nRegister))
-                    {
-                        return SSPTests.answer(a_nRequest, 1, 0x00, 0x01);
-                    }
-                    return SSPTests.answer(a_nRequest, 1, a_nRequest[7], nRegister, a_nRequest[7] == 0x02 ? new byte[0] : registers[nRegister]);
-                }
-            }
-
-            public AsyncCommResult writeCompleteDevice()
-            {
-                return DeviceCommunicationTests.run(c => manager.beginWriteCompleteDevice(c, null, false));
-            }
-
-            public void Dispose()
-            {
-                manager.communicationManager.shutDownCommunication();
-                m_device.Dispose();
             }
         }
 
@@ -171,17 +108,17 @@ namespace IXRIRIO.Tests
         {
             using (CEmulatedDevice device = new CEmulatedDevice("Controller", "Trovis6495"))
             {
-                device.registers[device.registerOf("SwitchPositions")] = new byte[] { 0x00 };
-                device.registers[device.registerOf("Watchdog")] = new byte[4];
+                device["SwitchPositions"] = new byte[] { 0x00 };
+                device["Watchdog"] = new byte[4];
                 CBaseDatabase database = device.manager.database;
                 database.getParameter(67).Value = "";
 
                 Assert.Equal(AsyncCommResult.OK, device.writeCompleteDevice());
 
-                Assert.Equal(new byte[] { 0xFF, 0xFF }, device.registers[device.registerOf("C1InputManual")]);
+                Assert.Equal(new byte[] { 0xFF, 0xFF }, device["C1InputManual"]);
                 Assert.Equal(device.registerOf("ApplyInputSignals"), device.written.First());
                 Assert.Equal(device.registerOf("ApplyParameters"), device.written.Last());
-                Assert.Equal(new byte[] { 0x00, 0x01 }, device.registers[device.registerOf("ApplyParameters")]);
+                Assert.Equal(new byte[] { 0x00, 0x01 }, device["ApplyParameters"]);
             }
         }
 
