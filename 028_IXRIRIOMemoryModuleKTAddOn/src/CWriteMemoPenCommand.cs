@@ -96,10 +96,6 @@ namespace IXRIRIO.MemoryModuleKTAddOn
                     break;
                 case TWriteOperationStep.write:
                     setFillWithZero(false);
-
-                    // The protocol of the KT memory module names no additional device data: it stays 0.
-                    byte.TryParse(m_applicationRemoteControl.getCommunicationParamameter("AdditionalDeviceData"), out m_nAdditionalDeviceData);
-
                     writeHeader(THeaderType.Device);
                     finalDisconnect();
                     break;
