@@ -59,6 +59,7 @@ namespace IXRIRIO.Tests
         {
             CTurboDataSet ds = new CTurboDataSet();
             ds.addTable(table("_Main", new[] { "ID", "Value" }, new[] { "ModuleKey", a_strModuleKey }, new[] { "ModuleName", "strModule" }));
+            ds.addTable(table("_ArgumentLists", new[] { "Name", "Arguments" }, new[] { "Items", "$;#6;bar;;@2" }));
             ds.addTable(table("_Versions", new[] { "Nr", "Name", "Released" }, new[] { "1", "V1", "1" }, new[] { "2", "V2", "0" }));
             ds.addTable(table("_Levels", new[] { "ID", "Name", "Visible" }, new[] { "0", "strUser", "1" }, new[] { "1", "strService", "0" }));
             ds.addTable(table("_Parameters",
@@ -187,6 +188,22 @@ namespace IXRIRIO.Tests
             Assert.Equal(new[] { 1, 2, 3 }, database.currentTreeTable.getDependentParameters("READ", 2, TDependencyResolveFlags.NONE).Select(p => p.id).ToArray());
             Assert.Equal(new[] { 1, 3 }, database.currentTreeTable.getDependentParameters("WRITE", 2, TDependencyResolveFlags.NONE).Select(p => p.id).ToArray());
             Assert.Equal(new[] { 1, 2, 3, 4 }, database.currentTreeTable.getDependentParameters("READ", 2, TDependencyResolveFlags.FULL).Select(p => p.id).ToArray());
+        }
+
+        [Fact]
+        public void AnArgumentNamingAnArgumentListHandsTheListsItemsInItsPlace()
+        {
+            CBaseDatabase database = loadModule();
+            CHookCall hook = new CHookCall(m_strHookClass + ".copyValue(#1;Items;#2)");
+
+            IList<ITreeItem> items = hook.buildArguments(database, database.getParameter(4));
+
+            Assert.Equal(7, items.Count);
+            Assert.Equal(new ITreeItem[] { database.getParameter(1), database.getParameter(4), database.getParameter(6) }, items.Take(3));
+            Assert.Equal(new[] { "bar", "" }, items.Skip(3).Take(2).Select(i => i.Value));
+            Assert.Equal("Settings", Assert.IsType<CDirectoryTableItem>(items[5]).name);
+            Assert.Same(database.getParameter(2), items[6]);
+            Assert.Equal(new[] { 1, 6, 2 }, hook.getParameterArguments(database).Select(p => p.id));
         }
 
         [Fact]

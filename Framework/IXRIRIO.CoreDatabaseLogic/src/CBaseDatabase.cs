@@ -21,7 +21,8 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// <item>"_Versions" (Nr, Name, Released), "_Levels" (ID, Name, Visible), "_Menu" (Name,
     /// Visible, Separator, Button), "_Protocols" (Name, Library, Address, AddressInfobar, Hidden,
     /// and the protocol's communication settings as further columns), "_Icons" (Index, File),
-    /// "_Functions" (ID, Hook: numbered functions that hooks call, see CBaseFunctionTable).</item>
+    /// "_Functions" (ID, Hook: numbered functions that hooks call, see CBaseFunctionTable),
+    /// "_ArgumentLists" (Name, Arguments: lists of hook arguments that hooks name, see CHookCall).</item>
     /// <item>"_Parameters": ID, Type (VALUE, STRING, COMBO), Name, ShortName, Unit, Help, Comment,
     /// Default, CommunicationItem, ReadLevel, WriteLevel, Action, Execute, Info, the hooks
     /// ConvertToProcessed, ConvertToRaw, Range, PreEdit, PostEdit, PreRead, PostRead, PreWrite,

@@ -9,13 +9,15 @@ namespace IXRIRIO.CoreDatabaseLogic
 {
     /// <summary>
     /// Module-wide settings: the values of table "_Main" (ID, Value), the protocols of table
-    /// "_Protocols" and the icons of table "_Icons" (Index, File).
+    /// "_Protocols", the icons of table "_Icons" (Index, File) and the argument lists of table
+    /// "_ArgumentLists" (Name, Arguments), which hook arguments name (see CHookCall).
     /// </summary>
     public class CBaseMainTable : IBaseMainTable
     {
         private readonly CBaseDatabase m_database;
         private readonly Dictionary<string, string> m_values = new Dictionary<string, string>();
         private readonly Dictionary<int, string> m_iconFiles = new Dictionary<int, string>();
+        private readonly Dictionary<string, string> m_argumentLists = new Dictionary<string, string>();
 
         public CBaseMainTable(CBaseDatabase a_database, CTurboDataSet a_dataSet)
         {
@@ -29,6 +31,11 @@ namespace IXRIRIO.CoreDatabaseLogic
             for (int i = 0; iconTable != null && i < iconTable.rowCount; i++)
             {
                 m_iconFiles[CBaseDatabase.parseInt(CBaseDatabase.getItem(iconTable, "Index", i), i)] = CBaseDatabase.getItem(iconTable, "File", i);
+            }
+            CTurboDataTable argumentListTable = a_dataSet.getTable("_ArgumentLists");
+            for (int i = 0; argumentListTable != null && i < argumentListTable.rowCount; i++)
+            {
+                m_argumentLists[CBaseDatabase.getItem(argumentListTable, "Name", i)] = CBaseDatabase.getItem(argumentListTable, "Arguments", i);
             }
             onlineModus = CBaseDatabase.parseBool(getValue("OnlineModus"), false);
             alarmSystem = CBaseDatabase.parseBool(getValue("AlarmSystem"), false);
@@ -92,6 +99,14 @@ namespace IXRIRIO.CoreDatabaseLogic
         public string getValue(string a_strId)
         {
             return m_values.TryGetValue(a_strId, out string strValue) ? strValue : "";
+        }
+
+        /// <summary>
+        /// The arguments ("arg;arg;...") of the argument list of that name, or null if the module has none.
+        /// </summary>
+        public string getArgumentList(string a_strName)
+        {
+            return m_argumentLists.TryGetValue(a_strName, out string strArguments) ? strArguments : null;
         }
 
         public bool onlineModus { get; }

@@ -14,8 +14,9 @@ namespace IXRIRIO.CoreDatabaseLogic
     /// The method takes <c>(IList&lt;ITreeItem&gt;, IApplicationInfo)</c> or
     /// <c>(IList&lt;ITreeItem&gt;, IApplicationInfo, IList&lt;IDelayedOperation&gt;)</c>.
     /// An argument <c>#N</c> is the parameter with the id N, <c>@N</c> the directory with the id N
-    /// (see CDirectoryTableItem), <c>$</c> is the parameter the hook belongs to, anything else is
-    /// a constant text. An empty argument list hands over the
+    /// (see CDirectoryTableItem), <c>$</c> is the parameter the hook belongs to, the name of an
+    /// argument list of the module (table "_ArgumentLists") stands for that list's arguments in its
+    /// place, anything else is a constant text. An empty argument list hands over the
     /// parameter the hook belongs to.
     /// </summary>
     public class CHookCall
@@ -78,7 +79,7 @@ namespace IXRIRIO.CoreDatabaseLogic
         public static List<ITreeItem> parseArguments(CBaseDatabase a_database, string a_strArguments, ITreeItem a_owner)
         {
             List<ITreeItem> list = new List<ITreeItem>();
-            foreach (string strArgument in a_strArguments.Split(';'))
+            foreach (string strArgument in expandArguments(a_database, a_strArguments))
             {
                 string strTrimmed = strArgument.Trim();
                 if (strTrimmed == "$")
@@ -107,12 +108,27 @@ namespace IXRIRIO.CoreDatabaseLogic
         /// </summary>
         public IEnumerable<CBaseParameter> getParameterArguments(CBaseDatabase a_database)
         {
-            foreach (string strArgument in m_strArguments.Split(';'))
+            foreach (string strArgument in expandArguments(a_database, m_strArguments))
             {
                 string strTrimmed = strArgument.Trim();
                 if (strTrimmed.Length > 1 && strTrimmed[0] == '#' && int.TryParse(strTrimmed.Substring(1), out int nId) && a_database.getParameter(nId) != null)
                 {
                     yield return a_database.getParameter(nId);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The arguments of an argument list, with the arguments of each argument list that one names in its place.
+        /// </summary>
+        private static IEnumerable<string> expandArguments(CBaseDatabase a_database, string a_strArguments)
+        {
+            foreach (string strArgument in a_strArguments.Split(';'))
+            {
+                string strList = a_database.currentMainTable?.getArgumentList(strArgument.Trim());
+                foreach (string strItem in strList == null ? new[] { strArgument } : strList.Split(';'))
+                {
+                    yield return strItem;
                 }
             }
         }
