@@ -1087,7 +1087,8 @@ namespace IXRIRIO.TrovisView4Logic
 
         /// <summary>
         /// Loads a file that has been read already (see loadFile(string)), running as the action;
-        /// the ids of its parameters pass loadTroFileIDEvent.
+        /// the ids of its parameters pass loadTroFileIDEvent. The module's GlobalPostRead runs as
+        /// LoadFile before the file's values are applied and again after.
         /// </summary>
         public bool loadFile(string a_strFileName, ITroFile a_file, TTV4Action a_action)
         {
@@ -1101,7 +1102,9 @@ namespace IXRIRIO.TrovisView4Logic
                 changeVersion(nFileVersion);
             }
             CTroFile mapped = new CTroFile(file.projectData, file.headerData, mapIds(file.parameterData, loadTroFileIDEvent));
+            globalPostRead(TTV4Action.LoadFile);
             operatingMode.run(a_action, () => { mapped.writeToDatabase(database); return true; });
+            globalPostRead(TTV4Action.LoadFile);
             projectData = file.projectData;
             clearModified();
             fileName = a_strFileName;
@@ -1525,6 +1528,16 @@ namespace IXRIRIO.TrovisView4Logic
             TTV4Action action = result == AsyncCommResult.UserAbort ? operatingMode.getAction() | TTV4Action.ePause : operatingMode.getAction();
             operatingMode.run(action, () => database.callGlobalHook("GlobalPost" + a_strAction, delayedOperations));
             return result;
+        }
+
+        /// <summary>
+        /// Runs the module's GlobalPostRead as the action outside a device read: at the start
+        /// (Start) and around a file load (LoadFile). As after a read its answer changes nothing;
+        /// a hook that throws ends the caller's work with its exception.
+        /// </summary>
+        public void globalPostRead(TTV4Action a_action)
+        {
+            operatingMode.run(a_action, () => database.callGlobalHook("GlobalPostRead", new List<IDelayedOperation>()));
         }
 
         /// <summary>

@@ -83,6 +83,16 @@ namespace IXRIRIO.View4
             database.setAdditionalValue("ClientServerContext", IXRIRIO.Common.EClientServerContexts.Local);
             // each user of the adapter gets one of its own
             database.setAdditionalValue("EasyCommunicationAdapter", new CEasyCommunicationAdapterFactory(applicationControlManager.communicationManager));
+            // the module's post-read hook sees the start once, before a start file is loaded; a
+            // hook that throws is shown and the program goes on, as after a read
+            try
+            {
+                applicationControlManager.globalPostRead(TTV4Action.Start);
+            }
+            catch (Exception x)
+            {
+                CHandledExceptionDlg.show(x);
+            }
 
             // the add-ons get the database with all additional values set
             applicationControlManager.loadAddOns(CSettingsManager.getInstalledAddOns(moduleFullKey));
