@@ -931,8 +931,11 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
             m_monitoredTreeNodes.Add(information);
 
             information.treeFlagsChangedEvent += m_lastTreeNode_treeFlagsChangedEvent;
-            information.treeItemParameter.parameterValueChangedEvent += treeItemParameter_parameterValueChangedEvent;
-            information.treeItemParameter.parameterFlagsChangedEvent += treeItemParameter_parameterFlagsChangedEvent;
+            if (information.treeItemParameter != null)
+            {
+                information.treeItemParameter.parameterValueChangedEvent += treeItemParameter_parameterValueChangedEvent;
+                information.treeItemParameter.parameterFlagsChangedEvent += treeItemParameter_parameterFlagsChangedEvent;
+            }
         }
 
         private void m_ctrlMonitorParameterChangesCheckBox_Unchecked(object sender, RoutedEventArgs e)
@@ -947,8 +950,11 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
             m_monitoredTreeNodes.Remove(information);
 
             information.treeFlagsChangedEvent -= m_lastTreeNode_treeFlagsChangedEvent;
-            information.treeItemParameter.parameterValueChangedEvent -= treeItemParameter_parameterValueChangedEvent;
-            information.treeItemParameter.parameterFlagsChangedEvent -= treeItemParameter_parameterFlagsChangedEvent;
+            if (information.treeItemParameter != null)
+            {
+                information.treeItemParameter.parameterValueChangedEvent -= treeItemParameter_parameterValueChangedEvent;
+                information.treeItemParameter.parameterFlagsChangedEvent -= treeItemParameter_parameterFlagsChangedEvent;
+            }
         }
 
         private void m_ctrlDepSourceCombobox_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -980,7 +986,16 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
             IBaseTreeNode treeItem = getNode();
             // The item ID is written as eight hex digits with a 0x prefix, for example 0x000003e8
             // for 1000.
-            dt.addRow(new string[] { "0x" + treeItem.treeItemParameter.id.ToString("x8"), ((ITV4TreeNode)treeItem).fullName });
+            string itemID = "";
+            if (treeItem.treeItemParameter != null)
+            {
+                itemID = "0x" + treeItem.treeItemParameter.id.ToString("x8");
+            }
+            else if (treeItem is IBaseDirectoryTreeNode)
+            {
+                itemID = "0x" + ((IBaseDirectoryTreeNode)treeItem).directoryID.ToString("x8");
+            }
+            dt.addRow(new string[] { itemID, ((ITV4TreeNode)treeItem).fullName });
             ds.addTable(dt);
             MemoryStream stream = new MemoryStream();
             ds.saveXml(stream);
