@@ -439,12 +439,12 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
             foreach (var node in a_TV4DirectoryTreeNode.childNodes)
             {
                 // All children of one directory map to the same connection, so it is disposed once
-                // after the loop. An empty directory disposes nothing.
+                // after the loop, unless other parameters still use it. An empty directory disposes nothing.
                 devComm = m_parametersCommDict[node.treeItemParameter];
                 m_parametersCommDict.Remove(node.treeItemParameter);
             }
 
-            if (devComm != null)
+            if (devComm != null && m_parametersCommDict.ContainsValue(devComm) == false)
             {
                 devComm.Dispose();
             }
