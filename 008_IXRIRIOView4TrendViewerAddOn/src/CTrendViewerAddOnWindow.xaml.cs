@@ -487,6 +487,8 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
                 samplingTime = TTrendViewerSamplingTimes.INVALID;
             }
 
+            checkOnlineModeType();
+
             if (internalOnlineModeType == TTrendViewOnlineModeType.ONLINE_WITH_MAINAPP) {
                 if (applicationRemoteControl.isOnlineMode) {
                     isTrendViewerOnline = true;
@@ -542,7 +544,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
             if (internalOnlineModeType == TTrendViewOnlineModeType.INDIVIDUAL_ONLINE_MODE) {
                 m_currentOnlineMode = internalOnlineModeType;
                 m_connectionGuid = Guid.NewGuid();
-                applicationRemoteControl.beginConnectToDevice(m_connectionGuid, connectCallback, true, true, null);
+                applicationRemoteControl.beginConnectToDevice(m_connectionGuid, connectCallback, true, true, m_connectionGuid);
             }
             else {
                 m_currentOnlineMode = internalOnlineModeType;
@@ -647,6 +649,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
         /// </summary>
         private void connectCallback(AsyncCommResult a_result, bool a_bVersionConverted, object a_tag) { 
             MethodInvoker methodInvoker = delegate {
+				if (!(a_tag is Guid) || ((Guid)a_tag != m_connectionGuid)) return;
 				if (a_bVersionConverted) return;
 
                 if (a_result != TV4Interfaces.AsyncCommResult.OK) {
