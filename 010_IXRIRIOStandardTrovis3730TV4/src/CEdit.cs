@@ -305,7 +305,7 @@ namespace IXRIRIO.StandardTrovis3730_TV4
       a_data[ i ].doubleValue = nAI; i++;
       a_data[ i ].doubleValue = nRegelParamNennbereich5; i++;
 
-      i += 2;// Schalter Paramdispskalar 435/436
+      i += 4;// Schalter Paramdispskalar 435/436
       // The flag pair is optional. A shorter list just leaves the flags untouched, although this
       // check does not cover a list that holds only the first item of the pair.
       if ( a_data.Count > i )
