@@ -27,8 +27,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
         private bool m_acceptAllMessageBoxes;
         private CAsyncCommunicationResult m_asyncCommResult;
         /// <summary>
-        /// Created unset and never reset in the code shown. After the first callback or cancel sets
-        /// it, later waits return at once and hand back the previous result.
+        /// Created unset and reset before each operation starts, so every wait blocks until its own
+        /// callback or a cancel sets it, or the timeout elapses.
         /// </summary>
         private ManualResetEventSlim m_ManualResetEvent;
         private ITestEnvironmentProvider m_TestEnvironmentProvider;
@@ -175,6 +175,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
 
             // default: include children, if at least one treeNode contains a directory or at least one child has parameters
             bool lbIncludeChildren = a_includeChildren ?? a_treeNodes.Any(treeNode => treeNode is CTV4DirectoryTreeNode || (treeNode is CTV4ParameterTreeNode && treeNode.treeItemParameters.Count() > 0));
+            m_ManualResetEvent.Reset();
 
             m_TestEnvironmentProvider.AppRemoteControl.beginReadTreeNodes(a_treeNodes, //treeNodeList  
                                                                           lbIncludeChildren, //includeChildren  
@@ -306,16 +307,16 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
                         // start global edit validation                                
                         m_TestEnvironmentProvider.Database.currentMainTable.globalValidate();
 
-                        // preEditSuccess and postEditSuccess are overwritten for each node, so
-                        // only the last node's results reach the check below. A failed pre-edit
-                        // skips the value set for that node.
+                        // preEditSuccess and postEditSuccess keep a failure of any node, so it
+                        // reaches the check below. A failed pre-edit skips the value set for that
+                        // node and the following ones.
                         for (int i = 0; i < a_treeNodes.Length; i++)
                         {
                             // if pre-edit check is necessary
                             if (checkPreEdit)
                             {
                                 // start pre-edit validation
-                                preEditSuccess = ((ITV4Parameter)a_treeNodes[i].treeItemParameter).preEdit();
+                                preEditSuccess = ((ITV4Parameter)a_treeNodes[i].treeItemParameter).preEdit() && preEditSuccess != false;
                             }
 
                             // if pre-edit is not necessary or successful
@@ -327,21 +328,22 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
                                 if (checkPostEdit)
                                 {
                                     // start post-edit validation
-                                    postEditSuccess = ((ITV4Parameter)a_treeNodes[i].treeItemParameter).postEdit();
+                                    postEditSuccess = ((ITV4Parameter)a_treeNodes[i].treeItemParameter).postEdit() && postEditSuccess != false;
                                 }
                             }
                         }
 
                     });
 
-                    // if pre-edit and post-edit are successful
-                    if ((checkPreEdit && preEditSuccess != null && (bool)preEditSuccess) &&
-                        (checkPostEdit && postEditSuccess != null && (bool)postEditSuccess))
+                    // if pre-edit and post-edit are not necessary or successful
+                    if ((!checkPreEdit || preEditSuccess == true) &&
+                        (!checkPostEdit || postEditSuccess == true))
                     {
                         // Dialogs are auto-confirmed only around the write itself and are restored
                         // right after the wait.
                         if (m_acceptAllMessageBoxes)
                             disableMessageBox();
+                        m_ManualResetEvent.Reset();
                         // start write operation
                         m_TestEnvironmentProvider.AppRemoteControl.beginWriteTreeNodes(a_treeNodes, //treeNodeList  
                                                                                         false, //includeChildren  
@@ -364,6 +366,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
             }
             catch (Exception)
             {
+                m_asyncCommResult.Result = AsyncCommResult.Error;
             }
             finally
             {                
@@ -396,6 +399,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
             m_Tag = a_tag;
             m_ShowStatus = a_ShowStatus;
             m_indexNumberOfRetries = 0;
+            m_ManualResetEvent.Reset();
 
             m_TestEnvironmentProvider.AppRemoteControl.beginConnectToDevice(a_ConnectionGuid,
                                                                             readWriteFunctionalCallback,
@@ -423,7 +427,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
             m_Tag = a_tag;
             m_ShowStatus = a_ShowStatus;
 
-
+            m_ManualResetEvent.Reset();
             m_TestEnvironmentProvider.AppRemoteControl.beginConnectToDevice(a_ConnectionGuid,
                                                                             readWriteFunctionalCallback,
                                                                             true,
@@ -445,6 +449,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
             {
                 a_tag = new object();
             }
+            m_ManualResetEvent.Reset();
             m_TestEnvironmentProvider.AppRemoteControl.beginConnectToDevice(a_ConnectionGuid,
                                                                             readWriteFunctionalCallback,
                                                                             true,
@@ -469,6 +474,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
                 a_tag = new object();
             }
 
+            m_ManualResetEvent.Reset();
             m_TestEnvironmentProvider.AppRemoteControl.beginDisconnectFromDevice(a_ConnectionGuid,
                                                                                  readWriteFunctionalCallback,
                                                                                  a_ShowProgress,
@@ -492,6 +498,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests
                 a_tag = new object();
             }
 
+            m_ManualResetEvent.Reset();
             m_TestEnvironmentProvider.AppRemoteControl.beginReadCompleteDevice(readWriteFunctionalCallback, a_tag);
 
             m_ManualResetEvent.Wait(CONNECTION_TIMEOUT_MS);
