@@ -137,7 +137,7 @@ public class CExecutionLogSaveManager
             if (headerTable != null && headerTable.rowCount > 0)
             {
                 var header = new CMainLogTableHeader();
-                if (!CTurboDataSetHelper.ReadLineFromTurboDataTable(0, header, headerTable))
+                if (CTurboDataSetHelper.ReadLineFromTurboDataTable(0, header, headerTable))
                 {
                     mainLog.Header = header;
                 }
@@ -373,11 +373,11 @@ public class CExecutionLogSaveManager
     {
         a_FilePath = ReplaceEnvironmentVariables(a_FilePath);
         
-        // The path is used as the folder only if it exists and its attributes are exactly
+        // The path is used as the folder only if it exists and its attributes include
         // Directory. Otherwise its parent is used, so a file path that does not exist yet, such as
         // ...\run.tlc, saves into ...\.
         var folder = (Path.Exists(a_FilePath) 
-                      && File.GetAttributes(a_FilePath) == FileAttributes.Directory) 
+                      && (File.GetAttributes(a_FilePath) & FileAttributes.Directory) == FileAttributes.Directory) 
             ? a_FilePath 
             : Path.GetDirectoryName(a_FilePath);
         if (folder == null)
