@@ -120,9 +120,9 @@ public class CExecutionParameterBase : NotificationObject, ICloneable, IDisposab
    public virtual IEnumerable<string> GetUsedVariables() => [];
 
    public object Clone() {
-      // The copy shares the container and parameter item but starts with no log entries, status or
-      // times.
-      return new CExecutionParameterBase(m_ExecutionContainerBase, ParameterItem);
+      // The copy keeps the runtime type and shares the container and parameter item but starts with
+      // no log entries, status or times.
+      return Activator.CreateInstance(GetType(), m_ExecutionContainerBase, ParameterItem);
    }
 
    public virtual TurboDataSet.CTurboDataTable CreateDataSetTable() {
