@@ -213,10 +213,14 @@ public class CExecutionWatchParameter : CExecutionParameterBase
         }
 
         // An empty string is how a null FirstTimeProofed was written, so the property stays null.
-        // Otherwise this parses the default DateTime text that WriteToDataSet produced.
+        // Otherwise this parses the default DateTime text that WriteToDataSet produced; text that does not parse in
+        // the current culture leaves the property null instead of ending the load.
         if (data.FirstTimeProofed != null && data.FirstTimeProofed != "")
         {
-            FirstTimeProofed = DateTime.Parse(data.FirstTimeProofed);
+            if (DateTime.TryParse(data.FirstTimeProofed, out var firstTimeProofed))
+            {
+                FirstTimeProofed = firstTimeProofed;
+            }
         }
 
         TimeoutReached = data.TimeoutReached ?? false;
