@@ -39,6 +39,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
       // Both are copied so later changes to the caller's buffers do not alter the logged evidence.
       DisplayPixelsAndBytes = new(a_DisplayPixelsAndBytes);
       Differences = (byte[])differences.Clone();
+      ActualSimilarity = a_ActualSimilarity;
     }
   }
 }
