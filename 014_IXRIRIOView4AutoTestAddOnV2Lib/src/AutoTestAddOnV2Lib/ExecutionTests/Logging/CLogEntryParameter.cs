@@ -316,7 +316,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
             // Tree node lookup may yield null when no database, tree table or matching tree id
             // exists; every use of nodeItem below then falls back to "-" or the translated
             // parameter name.
-            var nodeItem = CSingletonData.Instance?.Database?.currentTreeTable.nodeDictionary.GetValueOrDefault(ParameterItem.treeId)?.treeItemParameter;
+            var nodeItem = CSingletonData.Instance?.Database?.currentTreeTable?.nodeDictionary.GetValueOrDefault(ParameterItem.treeId)?.treeItemParameter;
             var parameterName_s = nodeItem?.name ?? ParameterItem.translatedParameterName;
             var treeId_s = ParameterItem.treeId.ToString();
             // Hex placeholders are zero padded to eight digits, so a tree id of 255 renders as
