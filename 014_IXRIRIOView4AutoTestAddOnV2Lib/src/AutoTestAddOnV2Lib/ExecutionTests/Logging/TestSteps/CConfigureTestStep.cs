@@ -358,9 +358,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
 
             // Both sides are parsed with invariant culture and NumberStyles.Any, so a value that
             // only differs in formatting counts as equal. A read-back value or a configured raw
-            // value that is not numeric makes double.Parse throw instead of logging an error.
-            if (double.Parse(a_ParameterTreeNode.treeItemParameter.Value, NumberStyles.Any, CultureInfo.InvariantCulture) !=
-                double.Parse(CurrentConfigurationParameterItem.rawValue, NumberStyles.Any, CultureInfo.InvariantCulture))
+            // value that is not numeric is compared as text instead.
+            if (!(double.TryParse(a_ParameterTreeNode.treeItemParameter.Value, NumberStyles.Any, CultureInfo.InvariantCulture, out var l_ReadValue) &&
+                  double.TryParse(CurrentConfigurationParameterItem.rawValue, NumberStyles.Any, CultureInfo.InvariantCulture, out var l_ConfiguredValue)
+                    ? l_ReadValue == l_ConfiguredValue
+                    : a_ParameterTreeNode.treeItemParameter.Value == CurrentConfigurationParameterItem.rawValue))
             {
                 addLog_Error_WriteOverwrittenByDevice(a_ExecutionConfigureParameter);
                 a_ExecutionConfigureParameter.ExecutionStatus = EExecutionStatus.Error;
