@@ -103,13 +103,14 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
                 // Pausing is signalled through the same cancellation token, so a cancelled delay
                 // that is not a test cancel is treated as a pause request and blocks here until
                 // resumed.
+                DateTime pauseStart = System.DateTime.Now;
                 WaitIfPaused();
+                startTime += System.DateTime.Now - pauseStart;
                 //the token has to be reset after pausing, because otherwise
                 //Task.Delay would still refer to the old, already cancelled CancellationToken
                 m_ExecutionContainerBase.TestExecutionControlUnit.ResetToken();
-                // Remaining time is measured from the original start, so the paused interval also
-                // counts against it; e.g. a 5000 ms delay paused at 2000 ms for 10000 ms resumes
-                // with 5000 - 12000 = -7000, and the loop ends at once.
+                // Remaining time is measured from the start, shifted by the paused interval, so the
+                // pause does not count against it and the delay continues where it was paused.
                 remainingTime = a_DelayMilliseconds - (int)(System.DateTime.Now - startTime).TotalMilliseconds;
             }
 
@@ -176,9 +177,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
         
         protected IBaseTreeNode? GetParameter(int a_ParameterId)
         {
-            // First() throws when no parameter node carries the id, so the null check below is
-            // only reached when a matching node exists.
-            var treeNode = TestEnvironmentProvider.Database.currentTreeTable.nodeList.First(
+            // FirstOrDefault() yields null when no parameter node carries the id, which the null
+            // check below logs.
+            var treeNode = TestEnvironmentProvider.Database.currentTreeTable.nodeList.FirstOrDefault(
                 node => node.treeItemType == TTreeItemTypes.cParameter &&
                         node.treeItemParameters.Any(p => p.id == a_ParameterId)
             );
