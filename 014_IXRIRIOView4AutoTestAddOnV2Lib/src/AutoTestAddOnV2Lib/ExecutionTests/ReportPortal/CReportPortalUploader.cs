@@ -87,7 +87,7 @@ public class CReportPortalUploader
             UserConnected = false;
             Logs.Add(new RReportPortalLogEntry(ELogLevel.INFO,
                 $"User authentication or URI is invalid. URI: {m_Service.Uri}, " +
-                $"Token: {m_Service.UserUuid}, Exception: {e.Message}",
+                $"Exception: {e.Message}",
                 this, m_Service.MyProfileUrl()));
         }
         return false;
@@ -134,8 +134,9 @@ public class CReportPortalUploader
         m_ExecutionQueue.Run(async () =>
         {
             m_Service = new CReportPortalService(m_Service.Uri, projectName, m_Service.UserUuid);
-            // While ProjectConnceted is still true, TestProjectConnection returns early, so the
-            // new project is not checked against the server.
+            // The project flag is cleared first so that the new project is checked against the
+            // server.
+            ProjectConnceted = false;
             await TestProjectConnection(projectName);
         });
     }
@@ -1136,8 +1137,8 @@ public class CReportPortalUploader
         IEnumerable<CExecutionParameterBase> executionParameterList = 
             getExecutionParametersForStep(a_ExecutionContainer, a_TestStep);
         if (executionParameterList.Count() == 0) return;
-        // The step UUID is read at call time, so the step group must already have been created by
-        // the time FinishTestStep is called.
+        // The step UUID is read again inside the queued work, so it reflects the step group
+        // created by earlier queued work.
         string uuidStepProperty = getUuidPropertyForStep(a_ExecutionContainer, a_TestStep);
 
         // The group's end time is taken from the last parameter of the step.
@@ -1145,6 +1146,7 @@ public class CReportPortalUploader
 
         m_ExecutionQueue.Run(async () =>
         {
+            uuidStepProperty = getUuidPropertyForStep(a_ExecutionContainer, a_TestStep);
             try
             {
                 await m_Service.ClientService.TestItem.FinishAsync(uuidStepProperty, stepItemRequest);
