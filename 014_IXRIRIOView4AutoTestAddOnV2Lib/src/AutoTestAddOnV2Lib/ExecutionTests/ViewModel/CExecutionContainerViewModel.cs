@@ -26,6 +26,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
         public TreeNode ViewTreeNode;
         private bool m_IsExpanded;
         public CExecutionContainerBase m_ExecutionContainer;
+        private CTestBase m_SubscribedTestData;
 
         public virtual string ExecuteTestText => m_TestTreeViewModel.ExecuteTestText;
         public virtual string OpenTestsText => m_TestTreeViewModel.OpenTestsText;
@@ -56,7 +57,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
             SetBreakpointCommand = new RelayCommand(ToggleSetPoint);
             ReloadTestCommand = new RelayCommand(ReloadTest, CanReloadTest);
 
-            ExecutionContainer.TestData.OnDataChanged += TestData_OnDataChanged;
+            m_SubscribedTestData = ExecutionContainer.TestData;
+            m_SubscribedTestData.OnDataChanged += TestData_OnDataChanged;
 
             m_TestTreeViewModel.DurationUpdateTimer.Tick += DurationUpdateTimer_Tick;
             // Restores the changed flag that the tree list model recorded for this test's
@@ -219,6 +221,15 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 
             if (e.PropertyName == nameof(CExecutionContainerBase.TestData))
             {
+                if (m_SubscribedTestData != null)
+                {
+                    m_SubscribedTestData.OnDataChanged -= TestData_OnDataChanged;
+                }
+                m_SubscribedTestData = ExecutionContainer.TestData;
+                if (m_SubscribedTestData != null)
+                {
+                    m_SubscribedTestData.OnDataChanged += TestData_OnDataChanged;
+                }
                 TestDataChanged = false;
                 // Invoke blocks until the refresh has run on the UI thread, because the container
                 // may raise this from another thread.
@@ -447,7 +458,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
         {
             m_ExecutionContainer.PropertyChanged -= Model_PropertyChanged;
             m_TestTreeViewModel.DurationUpdateTimer.Tick -= DurationUpdateTimer_Tick;
-            ExecutionContainer.TestData.OnDataChanged -= TestData_OnDataChanged;
+            if (m_SubscribedTestData != null)
+            {
+                m_SubscribedTestData.OnDataChanged -= TestData_OnDataChanged;
+            }
             ViewTreeNode = null;
         }
     }
