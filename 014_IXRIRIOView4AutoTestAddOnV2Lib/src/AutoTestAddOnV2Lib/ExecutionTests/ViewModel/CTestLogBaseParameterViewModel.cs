@@ -200,7 +200,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
             // logged before this view model existed.
             recomputeFields();
 
-            m_ExecutionParameterBase.LogEntries.CollectionChanged += LogEntries_CollectionChanged;
+            LogEntries.CollectionChanged += LogEntries_CollectionChanged;
         }
 
         #endregion
@@ -268,7 +268,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
         /// </summary>
         public virtual void Dispose()
         {
-            m_ExecutionParameterBase.LogEntries.CollectionChanged -= LogEntries_CollectionChanged;
+            LogEntries.CollectionChanged -= LogEntries_CollectionChanged;
 
             TreeNode = null;
             ParentNode = null;
