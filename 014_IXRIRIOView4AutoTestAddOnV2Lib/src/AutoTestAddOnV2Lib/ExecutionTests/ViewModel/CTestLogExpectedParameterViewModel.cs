@@ -40,6 +40,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 
         protected void ExpectedLogEntries_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            // Not built yet: the first read of LogEntries will filter the current source list.
+            if (m_LogEntriesFiltered == null)
+            {
+                return;
+            }
             // Removals are handled before additions so a replace event (old and new items
             // together) leaves one copy.
             if (e.OldItems is { Count: > 0 })
