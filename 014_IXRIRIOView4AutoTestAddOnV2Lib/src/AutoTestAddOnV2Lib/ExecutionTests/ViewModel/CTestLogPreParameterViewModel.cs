@@ -56,7 +56,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
                     // filtered view.
                     if (item is CLogEntryParameter LogEntry && LogEntry.ParameterSource == CLogEntryParameter.EParameterSource.Pre)
                     {
-                        LogEntries.Add(LogEntry);
+                        m_LogEntriesFiltered?.Add(LogEntry);
                     }
                 }
             }
