@@ -487,6 +487,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 					}
 					catch (Exception e)
 					{
+						MessageBox.Show("Saving the log files failed: " + e.Message, "Save Logs", MessageBoxButtons.OK, MessageBoxIcon.Error);
 					}
 					finally
 					{
@@ -661,7 +662,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 				}
 				return m_FilterLevels.Count == 0
 					|| m_FilterLevels.Contains(viewModel.LogLevel)
-					|| HasChildren(viewModel) && viewModel.ChildrenViewModels.Any((c) =>
+					|| HasChildren(viewModel.TreeNode) && viewModel.ChildrenViewModels.Any((c) =>
 					{
 						return Filter(c);
 					});
