@@ -61,11 +61,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
                 if (m_CachedDetailView == null)
                 {
                     UserControl view = createDetailView();
-                    if (m_CachedDetailView != view)
+                    m_CachedDetailView = view;
+                    if (view != null)
                     {
                         OnPropertyChanged("DetailView");
                     }
-                    m_CachedDetailView = view;
                 }
                 return m_CachedDetailView;
             }
