@@ -150,12 +150,27 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
         public CDisplayCheckEditCtrl()
         {
             InitializeComponent();
+            Loaded += CDisplayCheckEditCtrl_Loaded;
+        }
+
+        private void CDisplayCheckEditCtrl_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Reattach the collection handler removed on unload and refresh the summary.
+            if (m_DisplayCheckViewModel != null)
+            {
+                m_DisplayCheckViewModel.DisplayCheckAreaViewModels.CollectionChanged -= DisplayCheckAreaViewModels_CollectionChanged;
+                m_DisplayCheckViewModel.DisplayCheckAreaViewModels.CollectionChanged += DisplayCheckAreaViewModels_CollectionChanged;
+            }
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(StringRepresentation)));
         }
 
         private void UserControl_Unloaded(object sender, RoutedEventArgs e)
         {
-            // Clearing the view model on unload removes the collection handler.
-            DisplayCheckViewModel = null;
+            // Unload removes the collection handler but keeps the view model for a later reload.
+            if (m_DisplayCheckViewModel != null)
+            {
+                m_DisplayCheckViewModel.DisplayCheckAreaViewModels.CollectionChanged -= DisplayCheckAreaViewModels_CollectionChanged;
+            }
         }
 
         private void CheckBox_CheckedChanged(object a_sender, RoutedEventArgs a_routedEventArgs)
