@@ -46,7 +46,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
         private void m_ctrlJamaItemIdTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
         {
             Regex regex = new Regex("^[0-9]+");
-            e.Handled = regex.IsMatch((e.Text));
+            e.Handled = !regex.IsMatch((e.Text));
         }
 
         private void CJamaEntryCard_RemoveJamaItem(object sender, RoutedEventArgs e)
