@@ -105,6 +105,14 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
                 viewModel.MessageBoxSettingsViewModels.CollectionChanged -= this.MessageBoxSettingsViewModels_CollectionChanged;
             }
 
+            // Drops the settings tabs so Loaded can build them again. Removing from the back while
+            // the first tab is selected means "+" is only selected once it is the sole tab left.
+            m_ctrlTabs.SelectedIndex = 0;
+            while (m_ctrlTabs.Items.Count > 1)
+            {
+                m_ctrlTabs.Items.RemoveAt(m_ctrlTabs.Items.Count - 2);
+            }
+
             isLoaded = false;
         }
 
