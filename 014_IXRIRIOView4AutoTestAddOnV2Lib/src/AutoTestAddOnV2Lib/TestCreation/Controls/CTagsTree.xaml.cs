@@ -824,7 +824,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
                 }
                 m_ctrlTagTextBox.Focus();
                 m_ctrlTagsTreePopup.IsOpen = true;
-
+            }
+            if (deletedTag != null)
+            {
                 var tag = this.TagsList.FirstOrDefault(t => t.TagId == deletedTag.Id);
                 if (tag != null)
                 {
@@ -1331,6 +1333,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
             // is selected.
             var tvi = ((FrameworkElement)sender)?.Tag as TreeItem;
             var item = (CTreeTagItemViewModel)tvi;
+            if (item == null)
+            {
+                return;
+            }
             Color Col = (Color)ColorConverter.ConvertFromString(item.Color);
 
             var colorDlg = new CColorPickerDialog(Col);
