@@ -43,7 +43,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
             List<string> items = new List<string>();
             Department currentDepartment = Department.UserEventProtocolPage1;
 
-            using (var reader = XmlReader.Create(@"\..\..\Projekte\AutoTestAddonV2\src\AutoTestAddOnV2Lib\TestCreation\Controls\UserEvents.xml"))
+            using (var reader = XmlReader.Create(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, @"TestCreation\Controls\UserEvents.xml")))
             {
                 var currentElement = string.Empty;
 
