@@ -139,9 +139,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataM
             if (CSingletonData.Instance.Database == null)
                 return;
 
-            // Recorded dialog data is taken over only on automatic calls, while the temporary
-            // provider is still current and reports changed data. Manual calls skip this block.
-            if (!a_wasManuallyTriggered && CSingletonData.Instance.Database.getAdditionalValue("MessageBoxProvider") == m_TempMessageBoxProvider
+            // Recorded dialog data is taken over only on manual calls, while the temporary
+            // provider is still current and reports changed data. Automatic calls skip this block.
+            if (a_wasManuallyTriggered && CSingletonData.Instance.Database.getAdditionalValue("MessageBoxProvider") == m_TempMessageBoxProvider
                 && m_TempMessageBoxProvider.MessageBoxDataChanged)
             {
                 var messageBoxData = m_TempMessageBoxProvider.MessageBoxModelData;
@@ -165,8 +165,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataM
         /// </summary>
         public CMessageBoxModelData TryGetMessageBoxDataForCurrentLanguage()
         {
-            // Lookup order: an entry for "all" languages always wins over one for the current
-            // language.
+            // Lookup order: an entry for the current language wins over one for "all"
+            // languages.
             var langManager = CSingletonData.Instance.LanguageManager;
             if (this.MessageBoxLanguageData.Count == 0)
             {
@@ -185,14 +185,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.DataM
                 return null;
             }
 
-            if (allLanguagesMatch != null)
-                return allLanguagesMatch;
-
             // The cast throws if the language manager is not a CBaseLanguageResourceManager.
             var foundModelData = MessageBoxLanguageData.FirstOrDefault((d) => d.LanguageCode == ((CBaseLanguageResourceManager)langManager).currentLanguage);
             if (foundModelData == null)
             {
-                return null;
+                return allLanguagesMatch;
             }
 
             return foundModelData;
