@@ -143,7 +143,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
             protected ItemTestParameter[] GetFrom(List<ItemTestParameter> a_list, object a_value)
             {
                 var l_list = new List<ItemTestParameter>();
-                if (a_value != null)
+                if (a_value != null && a_list != null)
                 {
                     foreach (var i in a_list)
                     {
@@ -426,8 +426,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
             private double[] getStatisticRawValues(StatisticDataParameter a_StatisticParameter)
             {
                 // A node is only looked up here after isDiagramRunDone found one for this list.
-                // Other IDs in the same list may still be missing from the tree, in which case
-                // node is null and the next line throws.
+                // Other IDs in the same list may still be missing from the tree; doStatistics
+                // skips those, since a null node would throw on the next line.
                 var node = FindTreeNodeFromParameter(a_StatisticParameter.ID); //gib den richtigen Tree node zur parameter id 
                 var nodeParameter = node.treeItemParameters.ToArray();//ItemP prameter die ich dort finde
                 double[] l_Values = new double[a_StatisticParameter.Size];
@@ -484,6 +484,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
                 foreach (var item in a_StatisticDataParameters)
                 {
 
+                    if (FindTreeNodeFromParameter(item.ID) == null)
+                        continue;
                     double[] l_rawValues = getStatisticRawValues(item);
 
                     // Size is passed along with the array; both come from the same item, so the
@@ -646,7 +648,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
             {
 
                 // With a_OnlyValid false this returns the full list. It can be null, in which case
-                // GetFrom throws on the foreach.
+                // GetFrom finds no match.
                 var l_listParams = CreateListParameterFrom(a_OnlyValid);
 
                 CDragDropFolderManager.DragAndDropFolder l_identSource = (CDragDropFolderManager.DragAndDropFolder)(m_currentModul.GetFromIdent(m_strIdentSource));
@@ -897,8 +899,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
                             });
                     }
                 }
-            // With no items the list stays unbound, and OK then iterates a null ItemsSource and
-            // throws.
+            // With no items the list stays unbound, and OK then returns an empty result.
             if (l_items.Count > 0)
             {
                 m_ctrlLvTest.ItemsSource = l_items;
@@ -914,6 +915,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Dialo
         {
             ObservableCollection<ItemTestParameterView> items = m_ctrlLvTest.ItemsSource as ObservableCollection<ItemTestParameterView>;
             List<ScanParameterFromNodes.ItemTestParameter> result = new List<ScanParameterFromNodes.ItemTestParameter>();
+            if (items != null)
             foreach (var i in items)
             {
                 if (i.Selected)
