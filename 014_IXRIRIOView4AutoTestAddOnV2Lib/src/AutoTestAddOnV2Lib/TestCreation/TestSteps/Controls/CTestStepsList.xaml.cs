@@ -214,6 +214,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestS
                         foreach (CTestStepBaseMainViewModel draggedItem in objDragData.DraggedItems)
                         {
                             int sourceIndex = TestStepViewModels.IndexOf(draggedItem);
+                            // A step dropped onto its own row stays where it is.
+                            if (sourceIndex == insertPosition)
+                                continue;
                             // Example: with A,B,C,D, dropping D on B gives position 1+1=2, and
                             // Move(3,2) yields A,B,D,C. With the TOP marker, Move(3,1) yields
                             // A,D,B,C instead.
