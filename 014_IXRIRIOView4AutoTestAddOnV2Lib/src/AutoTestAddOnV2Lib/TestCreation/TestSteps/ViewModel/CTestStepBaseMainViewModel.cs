@@ -97,10 +97,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestS
         /// <param name="propertyName">Name of the property.</param>
         protected void OnPropertyValueChanged(Object? value, [CallerMemberName] string? propertyName = null)
         {
-            // Listeners receive the value as sender instead of this view model, so handlers that
-            // cast the sender to the view model will not get one here.
+            // Listeners receive this view model as sender, so bindings keyed on it are refreshed.
             if (PropertyChanged != null)
-                PropertyChanged(value, new PropertyChangedEventArgs(propertyName));
+                PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion INotifyPropertyChanged
     }
