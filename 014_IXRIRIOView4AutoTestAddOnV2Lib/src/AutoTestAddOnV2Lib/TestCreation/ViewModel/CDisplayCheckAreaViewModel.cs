@@ -53,8 +53,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
             {
                 // X is set before Y; each setter raises its own notification before the combined
                 // Position one.
-                PositionX = value.X;
-                PositionY = value.Y;
+                PositionX = value.X + 1;
+                PositionY = value.Y + 1;
                 OnPropertyChanged("Position");
             }
         }
@@ -161,6 +161,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
                 // The Size struct is replaced as a whole because the model exposes it by value.
                 m_DisplayCheckArea.Size = new Size(value, m_DisplayCheckArea.Size.Height);
                 OnPropertyChanged("SizeWidth");
+                OnPropertyChanged("PixelToCheck");
+                OnPropertyChanged("PixelMatching");
             }
         }
         public int SizeHeight
@@ -190,6 +192,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
                 }
                 m_DisplayCheckArea.Size = new Size(m_DisplayCheckArea.Size.Width, value);
                 OnPropertyChanged("SizeHeight");
+                OnPropertyChanged("PixelToCheck");
+                OnPropertyChanged("PixelMatching");
             }
         }
         public double Tolerance
@@ -235,6 +239,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
                     return;
                 m_DisplayCheckArea.MatchSimilarity = value;
                 OnPropertyChanged("MatchSimilarity");
+                OnPropertyChanged("PixelMatching");
             }
         }
 
