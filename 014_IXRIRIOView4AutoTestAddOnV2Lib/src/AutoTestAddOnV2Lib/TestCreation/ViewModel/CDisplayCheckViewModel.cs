@@ -616,9 +616,9 @@ public class CDisplayCheckViewModel : NotificationObject, IDisposable
             using(var outStream = new MemoryStream())
             {
                 var encoder = new BmpBitmapEncoder();
-                // Encodes m_LiveDisplay as redrawLiveDisplay has just drawn it, so the stored
+                // Encodes LiveDisplay as redrawLiveDisplay has just drawn it, so the stored
                 // image includes difference highlighting when that is on.
-                encoder.Frames.Add(BitmapFrame.Create(m_LiveDisplay));
+                encoder.Frames.Add(BitmapFrame.Create(LiveDisplay));
                 encoder.Save(outStream);
 
                 newBmp = new System.Drawing.Bitmap(outStream);
