@@ -55,6 +55,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
             {
                 m_Count = value;
                 OnPropertyChanged("Count");
+                OnPropertyChanged("CountText");
             }
         }
 
