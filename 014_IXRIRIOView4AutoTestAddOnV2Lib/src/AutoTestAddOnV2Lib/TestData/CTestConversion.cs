@@ -73,9 +73,9 @@ public class CTestConversion
 
             foreach (CInstructionWatchParam watchParameter in instruction.WatchParam)
             {
-                // With no database loaded the check is skipped, parameter stays null below and the
-                // switch reaches the default branch, where parameter.GetType() is called on null.
-                if (database is not null && !database.currentParameterTable.parameters.ContainsKey(watchParameter.ItemID))
+                // With no database loaded the watch parameter is skipped, as its type cannot be
+                // resolved.
+                if (database is null || !database.currentParameterTable.parameters.ContainsKey(watchParameter.ItemID))
                 {
                     _Logger.Warn($"Watch Parameter with parameter id {watchParameter.ItemID} not found in database");
                     continue;
@@ -189,19 +189,23 @@ public class CTestConversion
                                 }
 
                                 // Only the text after the last "<" is converted and the rest is
-                                // dropped, so "<=5" or "x<5" both become "< " plus the converted
-                                // 5. Ranges are tested first so their limits never reach this
-                                // branch.
+                                // dropped, so "x<5" becomes "< " plus the converted 5 and "<=5"
+                                // becomes "<= " plus the converted 5. Ranges are tested first so
+                                // their limits never reach this branch.
                                 if (value.Contains("<"))
                                 {
                                     string[] parts = value.Split(new string[] { "<" }, StringSplitOptions.None);
-                                    return "< " + Convert(parameterValue.getProcessedFromRaw(parts[parts.Length - 1]));
+                                    string last = parts[parts.Length - 1];
+                                    bool inclusive = last.StartsWith("=");
+                                    return (inclusive ? "<= " : "< ") + Convert(parameterValue.getProcessedFromRaw(inclusive ? last.Substring(1) : last));
                                 }
 
                                 if (value.Contains(">"))
                                 {
                                     string[] parts = value.Split(new string[] { ">" }, StringSplitOptions.None);
-                                    return "> " + Convert(parameterValue.getProcessedFromRaw(parts[parts.Length - 1]));
+                                    string last = parts[parts.Length - 1];
+                                    bool inclusive = last.StartsWith("=");
+                                    return (inclusive ? ">= " : "> ") + Convert(parameterValue.getProcessedFromRaw(inclusive ? last.Substring(1) : last));
                                 }
 
                                 return Convert(parameterValue.getProcessedFromRaw(value));
