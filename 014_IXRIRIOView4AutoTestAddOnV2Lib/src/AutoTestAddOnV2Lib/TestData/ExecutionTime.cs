@@ -143,7 +143,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData
 
         public TimeSpan? LastExectionTime
         {
-            get { return ExecutionsTimes.FirstOrDefault()?.ExecutionTime; }
+            get { return ExecutionsTimes.LastOrDefault()?.ExecutionTime; }
         }
 
         public TimeSpan? AverageExectionTime
@@ -282,9 +282,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData
         {
             var count = ExecutionsTimes.Count();
 
-            // Index = floor(n/2)+1, clamped to n-1. For example, n=16 gives 9, n=4 gives 3, and
+            // Index = floor(n/2), clamped to n-1. For example, n=16 gives 8, n=4 gives 2, and
             // n=1 gives 0.
-            int index = (int)Math.Floor(count * 0.5) + 1;
+            int index = (int)Math.Floor(count * 0.5);
             if (index >= count)
                 index = count - 1;
             MedianExectionTime = ExecutionsTimesAscending.ElementAt(index).ExecutionTime;
@@ -294,8 +294,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData
         {
             var count = ExecutionsTimes.Count();
 
-            // Index = floor(n/4)+1, clamped to n-1. For example, n=16 gives 5 and n=4 gives 2.
-            int index = (int)Math.Floor(count * 0.25) + 1;
+            // Index = floor(n/4), clamped to n-1. For example, n=16 gives 4 and n=4 gives 1.
+            int index = (int)Math.Floor(count * 0.25);
             if (index >= count)
                 index = count - 1;
             Q1ExectionTime = ExecutionsTimesAscending.ElementAt(index).ExecutionTime;
@@ -305,9 +305,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData
         {
             var count = ExecutionsTimes.Count();
 
-            // Index = floor(3n/4)+1, clamped to n-1. For example, n=16 gives 13, and n=4 gives 4,
-            // clamped to 3.
-            int index = (int)Math.Floor(count * 0.75) + 1;
+            // Index = floor(3n/4), clamped to n-1. For example, n=16 gives 12, and n=4 gives 3.
+            int index = (int)Math.Floor(count * 0.75);
             if (index >= count)
                 index = count - 1;
             Q3ExectionTime = ExecutionsTimesAscending.ElementAt(index).ExecutionTime;
