@@ -182,7 +182,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
             // A quote followed by any characters up to the same unescaped quote. Either quote kind
             // is accepted.
             string rxString = @"(?<q>[""'])((?:\\\k<q>|(?:(?!\k<q>)).)*)(\k<q>)  # string";
-            string rxNoneValType = "None | null  # none types";
+            string rxNoneValType = @"\bNone\b | \bnull\b  # none types";
 
             // Alternatives are tried in order at each position. Numbers, times, None/null, code
             // and strings come before identifiers, so for example "null" is not read as a variable
@@ -339,7 +339,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
                 {
                     tokens.Add(new CBoolToken(BoolTokenType.REF, match.Value, match.Index));
                 }
-                else if (match.Value.StartsWith("\"") && match.Value.EndsWith("\""))
+                else if ((match.Value.StartsWith("\"") && match.Value.EndsWith("\""))
+                  || (match.Value.StartsWith("'") && match.Value.EndsWith("'")))
                 {
                     tokens.Add(new CBoolToken(BoolTokenType.STR, match.Value, match.Index));
                 }
@@ -380,6 +381,15 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
                 {
                     throw new FormatException($"Did not recognize the token '{match.Value}' " +
                         $"at index {match.Index} (input: {expression})");
+                }
+            }
+
+            if (lastIndex < expression.Length)
+            {
+                string trailingString = expression.Substring(lastIndex);
+                if (codeBracketCount == 0 && trailingString.Trim() != "")
+                {
+                    throw new TokenizerException($"Unknown token '{trailingString}' at index {lastIndex} (input: {expression})");
                 }
             }
 
