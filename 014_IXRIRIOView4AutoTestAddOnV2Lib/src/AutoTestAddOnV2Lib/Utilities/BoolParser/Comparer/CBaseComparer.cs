@@ -49,7 +49,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         public bool ArrayEqual<X, Y>(IEnumerable<X> x, IEnumerable<Y> y)
         {
             // An empty sequence equals only another empty one.
-            if (x.Count() == 0 || y.Count() == 0)
+            if (x.Count() == 0 || y.Count() == 0 || x.Count() != y.Count())
             {
                 return x.Count() == y.Count();
             }
@@ -61,7 +61,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
                 // The comparer is chosen by the runtime type of x's element and called through
                 // dynamic, so its Equal binds at run time. A null element passes a null type.
                 if (!((dynamic)CComparerFactory.GetComparer(elX?.GetType()))
-                    .Equal(elX, elY))
+                    .Equal<object, object>((dynamic)elX, (dynamic)elY))
                 {
                     return false;
                 }
@@ -80,7 +80,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
             foreach (var el in x)
             {
                 Y elY = y.ElementAt(i);
-                if (!Greater(el, elY))
+                if (!((dynamic)CComparerFactory.GetComparer(el?.GetType())).Greater<object, object>(el, elY))
                 {
                     return false;
                 }
@@ -100,7 +100,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
             foreach (var el in x)
             {
                 Y elY = y.ElementAt(i);
-                if (!Lesser(el, elY))
+                if (!((dynamic)CComparerFactory.GetComparer(el?.GetType())).Lesser<object, object>(el, elY))
                 {
                     return false;
                 }
