@@ -110,7 +110,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
 
         public bool Greater<X, U>(List<bool> x, List<double> y)
         {
-            return ArrayGreater(x, y);
+            return x.Select(a => BoolToDouble(a)).Zip(y).All(xy => xy.Item1 > xy.Item2);
         }
 
         /// <summary>
@@ -166,7 +166,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
 
         public bool Lesser<X, U>(List<bool> x, List<double> y)
         {
-            return ArrayLesser(x, y);
+            return x.Select(a => BoolToDouble(a)).Zip(y).All(xy => xy.Item1 < xy.Item2);
         }
 
         public bool Lesser<X, U>(List<bool> x, CRange y)
