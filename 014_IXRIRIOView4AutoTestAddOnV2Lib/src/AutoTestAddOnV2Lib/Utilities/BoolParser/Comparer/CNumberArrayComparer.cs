@@ -112,11 +112,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         { return ArrayLesser(x, y); }
 
         /// <summary>
-        /// Lesser also tests against the upper bound, not the lower, so [3] &lt; 1..5 is true even
-        /// though 3 is inside the range.
+        /// Lesser compares every element against the lower bound only, e.g. [0] &lt; 1..5 is
+        /// true.
         /// </summary>
         public bool Lesser<X, Y>(List<double> x, CRange y)
-        { return x.All(a => (a < y.MaxRangeEvaluated)); }
+        { return x.All(a => (a < y.MinRangeEvaluated)); }
 
         public bool Lesser<X, Y>(List<double> x, bool y)
         { throw new TypeException(CBaseComparer<List<double>>.NotSupportedOperationError("<", "NumberArray", "Boolean")); }
