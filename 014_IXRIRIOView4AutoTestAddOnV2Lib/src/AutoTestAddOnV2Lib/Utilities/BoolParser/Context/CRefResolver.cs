@@ -70,7 +70,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
 
         public IEnumerable<object?> Resolve(IEnumerable<string> name)
         {
-            yield return name.Select(x => Resolve(x));
+            foreach (string x in name)
+            {
+                yield return Resolve(x);
+            }
         }
     }
 }
