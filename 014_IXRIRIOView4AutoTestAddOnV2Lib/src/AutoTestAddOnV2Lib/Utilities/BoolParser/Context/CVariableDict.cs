@@ -151,7 +151,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
 
         private void validateVariableName(string key)
         {
-            string pattern = @"[a-zA-Z_][a-zA-Z_\d+]*";
+            string pattern = @"^[a-zA-Z_][a-zA-Z_\d+]*\z";
 
             if (!Regex.IsMatch(key, pattern))
             {
@@ -226,8 +226,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         {
             if (m_Dict.ContainsKey(key))
             {
-                m_Dict.TryGetValue(key, out T oldVal);
-                if (oldVal == null)
+                bool found = m_Dict.TryGetValue(key, out T oldVal);
+                if (!found)
                 {
                     return false;
                 }
