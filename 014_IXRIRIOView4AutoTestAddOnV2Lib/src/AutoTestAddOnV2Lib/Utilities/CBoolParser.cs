@@ -207,7 +207,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities
                     tokenizer.Next();
                     // The negation is stored on the subtree root instead of in an extra node, so
                     // "not (a and b)" flips the result of the AND node itself.
-                    node.Negated = isNegated;
+                    node.Negated ^= isNegated;
                     return node;
                 }
 
@@ -559,9 +559,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities
                                 // [int] && [object.GetType() = Int32]
                                 if (parameters.Length == 1 && parameters[0].ParameterType == typeof(int))
                                 {
-                                    // The index value is passed as is; if it is a double it will
-                                    // not match an int parameter at invoke time.
-                                    a_TreeNode.ValueEvaluated = prop.GetValue(a_TreeNode.ValueEvaluated, new object[] { index });
+                                    // The index value is converted to int so that it matches the
+                                    // int parameter at invoke time.
+                                    a_TreeNode.ValueEvaluated = prop.GetValue(a_TreeNode.ValueEvaluated, new object[] { Convert.ToInt32(index) });
                                     foundIndexer = true;
                                 }
                             }
@@ -703,8 +703,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities
                 }
                 else if (token.TokenType == BoolTokenType.STR)
                 {
-                    // Trim "" from string
-                    evaluatedTokens.Add(token.TokenString.Trim('\"'));
+                    // Trim "" or '' from string
+                    evaluatedTokens.Add(token.TokenString.StartsWith("'") ? token.TokenString.Trim('\'') : token.TokenString.Trim('\"'));
                 }
                 else if (token.TokenType == BoolTokenType.REG)
                 {
