@@ -34,7 +34,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities
         /// <returns></returns>
         public static List<T> LoadAsList<T>(CTurboDataSet ds, string tableName = null) where T : new()
         {
-            if (tableName == null) tableName = nameof(T);
+            if (tableName == null) tableName = typeof(T).Name;
 
             CTurboDataTable tblValues = ds.getTable(tableName);
             // A missing table or a table without rows gives an empty list, never null.
@@ -243,7 +243,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities
                                 prop.SetValue(oData, strValue, null);
                                 break;
                             case "char":
-                                prop.SetValue(oData, strValue, null);
+                                prop.SetValue(oData, Convert.ToChar(strValue), null);
                                 break;
                             // Signed integers are parsed as decimal only; only byte and the
                             // unsigned types accept the 0x/0b prefixes.
@@ -272,6 +272,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities
                                 var biValueU64 = PrepareConversion(strValue);
                                 prop.SetValue(oData, Convert.ToUInt64(biValueU64.Item1, biValueU64.Item2), null);
                                 break;
+                            case "single":
                             case "float":
                                 prop.SetValue(oData, Convert.ToSingle(strValue), null);
                                 break;
