@@ -102,7 +102,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                         // further down.
                         if (tempString == null && tdsAttribute.Required && tdsAttribute.Default is TurboDataSetColumn.DefaultNotSet) {
                             throw new ArgumentException(tempString + " was not found in table " + a_table.name);
-                        } else if (tempString == tdsAttribute.Empty && tdsAttribute.Default is not TurboDataSetColumn.DefaultNotSet) {
+                        } else if ((tempString == null || tempString == tdsAttribute.Empty) && tdsAttribute.Default is not TurboDataSetColumn.DefaultNotSet) {
                             Type t;
                             // A null Default keeps the full property type. A non-null Default is
                             // converted to the underlying type so that Convert.ChangeType can
@@ -127,7 +127,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                                 continue;
                             }
                         } else if (tempString == null) {
-                            throw new ArgumentException("Column String is null in table " + a_table.name);
+                            continue;
                         } else if (tdsAttribute.SetterFunction != null) {
                             prop.SetValue(tableInstance, tdsAttribute.SetterFunction(tempString));
                         } else {
@@ -166,7 +166,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                                             }
                                         }
                                     } else {
-                                        splitList.ForEach(v => list?.Add(ConvertAndSetProperty(v, prop, tableInstance, genericType)));
+                                        splitList.ForEach(v => list?.Add(ConvertListElement(v, genericType)));
                                     }
                                 } else {
                                     Type t = Nullable.GetUnderlyingType(prop.PropertyType) ?? prop.PropertyType;
@@ -182,6 +182,17 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                 }
             }
             return tableInstance;
+        }
+
+        private class ListElementHolder<TElement> {
+            public TElement Value { get; set; }
+        }
+
+        private static object ConvertListElement(string strValue, Type elementType) {
+            object holder = Activator.CreateInstance(typeof(ListElementHolder<>).MakeGenericType(elementType));
+            PropertyInfo valueProp = holder.GetType().GetProperty("Value");
+            ConvertAndSetProperty(strValue, valueProp, holder, Nullable.GetUnderlyingType(elementType) ?? elementType);
+            return valueProp.GetValue(holder);
         }
 
         /// <summary>
@@ -244,6 +255,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                 prop.SetValue(oData, recvData);
                 return true;
             }
+            if (isNullable && strValue == "") {
+                prop.SetValue(oData, null);
+                return true;
+            }
             switch (typeName) {
                 case "boolean":
                 case "bool":
@@ -254,7 +269,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                     prop.SetValue(oData, strValue);
                     return true;
                 case "char":
-                    prop.SetValue(oData, strValue);
+                    char? charValue = ConvertStringOrGetDefault(strValue, '\0', isNullable, Convert.ToChar);
+                    prop.SetValue(oData, charValue);
                     return true;
                 case "int16":
                 case "short":
@@ -294,8 +310,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                     ulong? uint64Value = ConvertStringOrGetDefault(strUint64Value, 0ul, isNullable, Convert.ToUInt64, strUint64NumberBase);
                     prop.SetValue(oData, uint64Value);
                     return true;
+                case "single":
                 case "float":
-                    double? floatValue = ConvertStringOrGetDefault(strValue, 0d, isNullable, Convert.ToDouble);
+                    float? floatValue = ConvertStringOrGetDefault(strValue, 0f, isNullable, Convert.ToSingle);
                     prop.SetValue(oData, floatValue);
                     return true;
                 case "double":
@@ -383,7 +400,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                                                     return false;
                                                 }
                                             }
-                                        } else if (!thisValue.Equals(otherValue)) {
+                                        } else if (!ValuesEqual(thisValue, otherValue)) {
                                             return false;
                                         }
                                     }
@@ -435,7 +452,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                                                     index += 1;
                                                 }
                                             }
-                                        } else if (!thisValue.Equals(otherValue)) {
+                                        } else if (!ValuesEqual(thisValue, otherValue)) {
                                             differences.Add(new(namePrefix + prop.Name, otherValue, thisValue));
                                         }
                                     }
@@ -445,6 +462,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities {
                     }
                 }
                 return differences;
+            }
+
+            private static bool ValuesEqual(object thisValue, object otherValue) {
+                if (thisValue is IEnumerable thisList && thisValue is not string && otherValue is IEnumerable otherList) {
+                    return thisList.Cast<object>().SequenceEqual(otherList.Cast<object>());
+                }
+                return thisValue.Equals(otherValue);
             }
 
             public static List<T> LoadList<T>(CTurboDataSet ds) where T : CManagedTurboDataTable, new() {
