@@ -124,7 +124,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities
                             prop.SetValue(oData, strValue, null);
                             break;
                         case "char":
-                            prop.SetValue(oData, strValue, null);
+                            prop.SetValue(oData, Convert.ToChar(strValue), null);
                             break;
                         case "int16":
                             prop.SetValue(oData, Convert.ToInt16(strValue), null);
@@ -151,6 +151,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities
                             var biValueU64 = PrepareConversion(strValue);
                             prop.SetValue(oData, Convert.ToUInt64(biValueU64.Item1, biValueU64.Item2), null);
                             break;
+                        case "single":
                         case "float":
                             prop.SetValue(oData, Convert.ToSingle(strValue), null);
                             break;
