@@ -14,11 +14,11 @@ public class CDateTimeColumn : CTurboDataSetColumn
         if (data is "" or "0") return GetDefault;
         
         // ISO 8601 format ("o" = RoundTrip format)
-        if(DateTime.TryParseExact(data, "o", default, style, out convertedToDateTime)) return convertedToDateTime;
+        if(DateTime.TryParseExact(data, "o", default, style | DateTimeStyles.RoundtripKind, out convertedToDateTime)) return convertedToDateTime;
         
         // European format (this is the legacy format)
         if (DateTime.TryParseExact(data, "dd.MM.yyyy HH:mm:ss", default, style, out convertedToDateTime)
-           || DateTime.TryParseExact(data, "dd/MM/yyyy HH:mm:ss", default, style, out convertedToDateTime)
+           || DateTime.TryParseExact(data, "dd'/'MM'/'yyyy HH:mm:ss", default, style, out convertedToDateTime)
            || DateTime.TryParseExact(data, "dd-MM-yyyy HH:mm:ss", default, style, out convertedToDateTime))
            return convertedToDateTime;
 
