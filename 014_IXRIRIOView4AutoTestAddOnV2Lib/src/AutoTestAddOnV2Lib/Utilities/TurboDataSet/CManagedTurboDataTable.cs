@@ -555,7 +555,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.TurboDat
 						{
 							throw new ArgumentException(columnString + " was not found in table " + a_Table.name);
 						}
-						else if (columnString == attribute.Empty && !(attribute.Default is CTurboDataSetColumn.DefaultNotSet))
+						else if ((columnString == attribute.Empty || (columnString == null && !attribute.Required)) && !(attribute.Default is CTurboDataSetColumn.DefaultNotSet))
 						{
 							// set target type
 							Type? targetType;
@@ -935,6 +935,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.TurboDat
 			// keyword aliases are listed too but the runtime name is what arrives.
 			string type = a_Type.Name.ToLower();
 
+			if (nullable && a_strValue == "")
+			{
+				return null;
+			}
+
 			if (a_Type.IsEnum)
 			{
 				// A text that does not name an enum member leaves the result null rather than
@@ -949,6 +954,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.TurboDat
 				case "bool":
 					return ConvertOrDefault<bool>(a_strValue, false, nullable, Convert.ToBoolean);
 				case "char":
+					return ConvertOrDefault<char>(a_strValue, '\0', nullable, Convert.ToChar);
 				case "string":
 					return a_strValue;
 				case "int16":
@@ -975,8 +981,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.TurboDat
 				case "ulong":
 					(string fan_Location4, int RefNoBase4) = SplitNumberBase(a_strValue);
 					return ConvertWithBaseOrDefault<UInt64>(fan_Location4, 0, nullable, Convert.ToUInt64, RefNoBase4);
+				case "single":
 				case "float":
-					return ConvertOrDefault<double>(a_strValue, 0, nullable, Convert.ToDouble);
+					return ConvertOrDefault<float>(a_strValue, 0, nullable, Convert.ToSingle);
 				case "double":
 					return ConvertOrDefault<double>(a_strValue, 0, nullable, Convert.ToDouble);
 				case "decimal":
