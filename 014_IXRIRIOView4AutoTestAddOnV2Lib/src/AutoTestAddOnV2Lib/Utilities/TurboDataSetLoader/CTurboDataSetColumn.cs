@@ -159,7 +159,7 @@ public partial class CTurboDataSetColumn(string columnName) : Attribute
         var columnString = GetColumnString(a_line, a_Ds, a_TableInstance, a_Table, a_Prop);
 
         // handle empty cells first
-        if (columnString == Empty && Default is not DefaultNotSet)
+        if ((columnString == null || columnString == Empty) && Default is not DefaultNotSet)
         {
             setDefaultValue(a_TableInstance, a_Prop);
             return;
@@ -215,6 +215,7 @@ public partial class CTurboDataSetColumn(string columnName) : Attribute
         // than the zero value.
         bool isNullable = Nullable.GetUnderlyingType(a_Prop.PropertyType) is not null;
         var typeName = a_Type.Name.ToLower();
+        if (isNullable && a_strValue == "") return null;
 
         // handle enums
         if (a_Type.IsEnum)
@@ -232,7 +233,8 @@ public partial class CTurboDataSetColumn(string columnName) : Attribute
             case "bool":
                 return ConvertOrDefault(a_strValue, false, isNullable, Convert.ToBoolean);
             case "char":
-            // A char target gets the string itself, not a char.
+                // A char target gets the single character of the string.
+                return ConvertOrDefault(a_strValue, '\0', isNullable, Convert.ToChar);
             case "string":
                 return a_strValue;
             case "int16":
@@ -260,8 +262,9 @@ public partial class CTurboDataSetColumn(string columnName) : Attribute
                 (string newValueulong, int numberBaseulong) = SplitNumberBase(a_strValue);
                 return ConvertWithBaseOrDefault(newValueulong, (ulong)0, isNullable, Convert.ToUInt64, numberBaseulong);
             case "float":
-                // Single properties get a double back, so setting it on a float property fails.
-                return ConvertOrDefault(a_strValue, 0d, isNullable, Convert.ToDouble);
+            case "single":
+                // Single properties get a float back.
+                return ConvertOrDefault(a_strValue, 0f, isNullable, Convert.ToSingle);
             case "double":
                 return ConvertOrDefault(a_strValue, 0d, isNullable, Convert.ToDouble);
             case "decimal":
