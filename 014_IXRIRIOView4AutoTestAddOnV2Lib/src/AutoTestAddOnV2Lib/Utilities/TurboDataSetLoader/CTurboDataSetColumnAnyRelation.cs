@@ -51,10 +51,10 @@ public class CTurboDataSetColumnAnyRelation<T> : CTurboDataSetColumnRelation<T> 
             return cachedSubtypes[key];
         
         var dict = new Dictionary<string, Func<T>>();
-        // Only subclasses in T's own assembly are found. Each one needs a public parameterless
-        // constructor or Expression.New throws.
+        // Only subclasses in T's own assembly are found, and only concrete ones with a public
+        // parameterless constructor, which Expression.New needs.
         foreach (var type in typeof(T).Assembly.GetTypes()
-                     .Where(type => type.IsSubclassOf(typeof(T))).ToList()) {
+                     .Where(type => type.IsSubclassOf(typeof(T)) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null).ToList()) {
             var newExpr = Expression.New(type);
             // Create a lambda expression for the constructor
             var lambdaExpr = Expression.Lambda<Func<T>>(newExpr);
@@ -122,10 +122,11 @@ public class CTurboDataSetColumnAnyRelation<T> : CTurboDataSetColumnRelation<T> 
             
             foreach (var index in indices) {
                 // The RelatedType cell is matched against the constructor map keys, which are
-                // TableName values. The write path stores GetType().Name here, so a round trip
-                // only resolves when a subtype's TableName equals its class name.
+                // TableName values. The write path stores GetType().Name here, so when no key
+                // matches, the subtype whose class name matches is used.
                 var relationType = junctionTable.getItem(RELATION_TYPE_COLUMN_NAME, index);
-                var tableType = constructors.GetValueOrDefault(relationType);
+                var tableType = constructors.GetValueOrDefault(relationType)
+                    ?? constructors.Values.FirstOrDefault(c => c().GetType().Name == relationType);
                 if (!(tableType is { } tableConstructor)) {
                     throw new NullReferenceException($"Error retrieving the constructor for related type {relationType} at row index {index}");
                 }
