@@ -141,9 +141,9 @@ public static class ITurboDataSetFileProvider
         }
         else
         {
-            // Entries are added while they are yielded, so a run stopped early leaves a partial
-            // cache that later calls reuse.
-            file.CachedTableInstanceInfo = new List<ITurboDataSetFile.TableInstanceInfo>();
+            // The cache is filled completely before any entry is yielded, so a run stopped early
+            // still leaves a full cache for later calls.
+            List<ITurboDataSetFile.TableInstanceInfo> tableInstanceInfos = new List<ITurboDataSetFile.TableInstanceInfo>();
 
             // This first run yields properties in reflection order, unsorted, even when a_bSorted
             // is true.
@@ -157,9 +157,14 @@ public static class ITurboDataSetFileProvider
                     // treated as a single row.
                     bool bIsList = attribute.GetType() == typeof(CTurboDataSetTableRowsAttribute);
                     ITurboDataSetFile.TableInstanceInfo tableInstanceInfo = new ITurboDataSetFile.TableInstanceInfo(prop, attribute, bIsList);
-                    file.CachedTableInstanceInfo.Add(tableInstanceInfo);
-                    yield return tableInstanceInfo;
+                    tableInstanceInfos.Add(tableInstanceInfo);
                 }
+            }
+
+            file.CachedTableInstanceInfo = tableInstanceInfos;
+            foreach (var tableInstanceInfo in tableInstanceInfos)
+            {
+                yield return tableInstanceInfo;
             }
         }
     }
@@ -397,10 +402,9 @@ public static class ITurboDataSetFileProvider
                         allDifferences = allDifferences.Concat(differences);
                     }
                 }
-                else
+                else if (leftList != null || rightList != null)
                 {
-                    // Reached when only one side has a list or the property is no list at all, and
-                    // reported as unsupported.
+                    // Reached when only one side has a list, and reported as unsupported.
                     List<TestData.SaveDataDiff> differences = new List<TestData.SaveDataDiff>();
 
                     differences.Add(new TestData.SaveDataDiff(tableInstanceInfo.PropertyInfo.Name + " not supported typ", "", ""));
