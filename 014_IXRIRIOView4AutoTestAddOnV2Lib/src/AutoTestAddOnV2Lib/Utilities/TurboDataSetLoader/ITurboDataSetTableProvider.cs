@@ -230,10 +230,9 @@ public static class ITurboDataSetTableProvider
                 return false;
             }
 
-            // Each pass of this loop does the same full count and element check, so the result
-            // depends only on the two lists. When table has no errors the block is skipped, and
-            // the other table's errors are not looked at.
-            foreach (RLoadingError error in table.LoadingErrors)
+            // The full count and element check runs once when either table has errors, so the
+            // result depends only on the two lists.
+            if (table.LoadingErrors.Count > 0 || a_OtherTurboDataSetTable.LoadingErrors.Count > 0)
             {
                 var loadingErrorsSelf = table.LoadingErrors;
                 var loadingErrorsOther = a_OtherTurboDataSetTable.LoadingErrors;
@@ -371,7 +370,7 @@ public static class ITurboDataSetTableProvider
                     table.LoadingError ?? "null"));
             }
 
-            foreach (RLoadingError error in table.LoadingErrors)
+            if (table.LoadingErrors.Count > 0 || a_OtherTable.LoadingErrors.Count > 0)
             {
                 var loadingErrorsSelf = table.LoadingErrors;
                 var loadingErrorsOther = a_OtherTable.LoadingErrors;
@@ -851,6 +850,7 @@ public static class ITurboDataSetTableProvider
                         // written in after all columns are serialized.
                         tRowIndexColumn = tRow.Count;
                         tRow.Add(tTable.rowCount.ToString());
+                        continue;
                     }
 
                     // SerializeColumn may write related records into this same data set, adding
