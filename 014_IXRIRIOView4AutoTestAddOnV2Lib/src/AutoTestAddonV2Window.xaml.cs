@@ -929,8 +929,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
         }
 
         /// <summary>
-        /// Return values: -1 only when the user answers No to saving changes; +1 after answering
-        /// Yes and saving; 0 in every other case, including Cancel, no changes, and multi-test
+        /// Return values: -1 only when the user answers Cancel to saving changes; +1 after answering
+        /// Yes and saving; 0 in every other case, including No, no changes, and multi-test
         /// mode. Callers abort only on a negative result.
         /// </summary>
         protected async Task<int> HandleSituationIfTestProjectLoaded()
@@ -954,7 +954,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
 
                         return +1;
                     }
-                    else if (_Result == MessageBoxResultEx.No)
+                    else if (_Result == MessageBoxResultEx.Cancel)
                     {
                         return -1;
                     }
