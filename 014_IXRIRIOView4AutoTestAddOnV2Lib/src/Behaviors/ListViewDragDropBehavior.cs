@@ -51,8 +51,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Behaviors
 
         /// <summary>
         /// The handlers are removed first so that setting the command again does not subscribe them
-        /// twice. DragOver is only removed here; it is added back only by the DragOverCommand
-        /// property.
+        /// twice. DragOver is removed here and added back when a DragOverCommand is set.
         /// </summary>
         static void OnDragCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -72,6 +71,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Behaviors
                     listView.DragEnter += DoDragEnterItem;
                     listView.MouseLeftButtonDown += OnPreviewMouseLeftButtonDown;
                     listView.MouseMove += OnPreviewMouseMove;
+                }
+
+                if (GetDragOverCommand(listView) != null)
+                {
+                    listView.DragOver += OnDragOver;
                 }
             }
         }
@@ -225,9 +229,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Behaviors
                     // drag.
                     if (sender is ListView listView && listView.SelectedItems.Count > 0)
                     {
-                        // mousePos is relative to the window but is used here as a ListView
-                        // coordinate; the two agree only when the list sits at the window origin.
-                        var hit = VisualTreeHelper.HitTest(listView, mousePos);
+                        // The hit test uses the pointer position relative to the ListView itself.
+                        var hit = VisualTreeHelper.HitTest(listView, e.GetPosition(listView));
 
                         if (hit == null)
                         {
@@ -306,6 +309,16 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Behaviors
         {
             if (sender is ListView listView)
             {
+                if (m_InsertMarker != null)
+                {
+                    AdornerLayer markerLayer = AdornerLayer.GetAdornerLayer(m_InsertMarker.AdornedElement);
+                    if (markerLayer != null)
+                    {
+                        markerLayer.Remove(m_InsertMarker);
+                    }
+                    m_InsertMarker = null;
+                }
+
                 if (!e.Data.GetDataPresent(e.Data.GetFormats()[0]))
                     return;
 
