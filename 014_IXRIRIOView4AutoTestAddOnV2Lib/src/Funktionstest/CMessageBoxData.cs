@@ -35,8 +35,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
             var parts = a_MessageBoxData.Split(new[] { "|" }, StringSplitOptions.None);
             if (parts.Length == 5)
             {
-                return new CMessageBoxData((ProviderMessageBoxButtons)Enum.Parse(typeof(ProviderMessageBoxButtons), parts[0]),
-                                           (ProviderMessageBoxResultEx)Enum.Parse(typeof(ProviderMessageBoxResultEx), parts[1]),
+                return new CMessageBoxData(parts[0].Length == 0 ? (ProviderMessageBoxButtons?)null : (ProviderMessageBoxButtons)Enum.Parse(typeof(ProviderMessageBoxButtons), parts[0]),
+                                           parts[1].Length == 0 ? (ProviderMessageBoxResultEx?)null : (ProviderMessageBoxResultEx)Enum.Parse(typeof(ProviderMessageBoxResultEx), parts[1]),
                                            parts[2], parts[3], parts[4]);
             }
             return new CMessageBoxData(ProviderMessageBoxButtons.OK,
