@@ -699,7 +699,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
             ControlUnitRunningTestChanged = null;
             // Empties the previous list object itself, not just the reference. Anyone still
             // holding that list sees it empty.
-            m_Tests?.Clear();
+            if (m_Tests != a_Tests) m_Tests?.Clear();
             m_Tests = a_Tests;
             m_DefaultRootFolder = null;
             //Add Retry Counter to each execution container
