@@ -245,7 +245,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                     // Fail recurses up to the root, and each ancestor's FailedChildrenCounter is
                     // raised by its failing child.
                     parent.setNewStatus(MyTestStatus.Fail);
-                    parent.FailedChildrenCounter++;
+                    if (status != MyTestStatus.Fail)
+                    {
+                        parent.FailedChildrenCounter++;
+                    }
                 }
                 else if (a_newStatus == MyTestStatus.Success && parent.status == MyTestStatus.NoState)
                 {
