@@ -370,12 +370,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
 
 
             double l_selectedValue = double.NaN;
+            int l_tableIndex = GetTableIndex(l_nameRanges, l_comboBox.SelectedIndex);
             // An index at or past the number of table names, such as the trailing raw-value item,
             // leaves the value NaN and takes the raw-value path.
-            if ((l_nameRanges.Length > l_comboBox.SelectedIndex) && (l_nameRanges[l_comboBox.SelectedIndex] != null))
+            if ((l_nameRanges.Length > l_tableIndex) && (l_nameRanges[l_tableIndex] != null))
             {
                 l_selectedValue = l_comboParameter.getLinkedTable().getValueForIndex(l_comboParameter.id,
-                            l_comboParameter.getValueColumn(), l_comboBox.SelectedIndex);
+                            l_comboParameter.getValueColumn(), l_tableIndex);
             }
             if (double.IsNaN(l_selectedValue))
             {// nicht in Index vorhanden
@@ -404,7 +405,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                 // For table entries, rawValue is the table value at the selected position,
                 // formatted with ToString.
                 l_entry.rawValue = l_comboParameter.getLinkedTable().getValueForIndex(l_comboParameter.id,
-                            l_comboParameter.getValueColumn(), l_comboBox.SelectedIndex).ToString();
+                            l_comboParameter.getValueColumn(), l_tableIndex).ToString();
             }
             l_comboBoxItem.name = "RawValue: " + l_entry.rawValue;
             // Refresh is needed because CComboBoxItem name changes are not otherwise shown in the
@@ -431,8 +432,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
             CComboParameter l_comboParameter = l_entry.treeNode.treeItemParameter as CComboParameter;
             // For the raw-value item, the selected index lies past the table values, and the
             // lookup is expected to yield NaN.
+            string[] l_nameRanges = l_comboParameter.getLinkedTable().getCurrentNameColumn(l_comboParameter.id,
+                                                             l_comboParameter.getValueColumn(),
+                                                             l_comboParameter.getNameColumn(),
+                                                             l_comboParameter.rangeString);
             double l_selectedValue = l_comboParameter.getLinkedTable().getValueForIndex(l_comboParameter.id,
-                                l_comboParameter.getValueColumn(), l_comboBox.SelectedIndex);
+                                l_comboParameter.getValueColumn(), GetTableIndex(l_nameRanges, l_comboBox.SelectedIndex));
             // The dialog opens only when the clicked item is the selected one and has no table
             // value, which means the raw-value item.
             if ((l_currentItem == l_comboBox.SelectedItem) && double.IsNaN(l_selectedValue))
@@ -454,6 +459,22 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                     l_comboBox.Items.Refresh();
                 }
             }
+        }
+
+        /// <summary>
+        /// Ermittelt die Tabellenposition zu einer Combobox-Position (leere Namen haben kein Item).
+        /// </summary>
+        private static int GetTableIndex(string[] a_nameRanges, int a_selectedIndex)
+        {
+            int l_itemIndex = -1;
+            for (int l_iCounter = 0; l_iCounter < a_nameRanges.Length; ++l_iCounter)
+            {
+                if (!string.IsNullOrEmpty(a_nameRanges[l_iCounter]) && (++l_itemIndex == a_selectedIndex))
+                {
+                    return l_iCounter;
+                }
+            }
+            return a_nameRanges.Length;
         }
 
         #region ConfigurationParameter (Auflösung der Editier und Removeregeln für dieses spezielle Control)
