@@ -355,9 +355,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
             string[] linkedParameter = parameter.getLinkedTable().getCurrentNameColumn(parameter.id, parameter.getValueColumn(), parameter.getNameColumn(), parameter.rangeString);
             double parsedValue = Double.NaN;
             
-            if ((linkedParameter.Length > cmbBox.SelectedIndex) && (linkedParameter[cmbBox.SelectedIndex] != null))
+            int tableIndex = GetLinkedTableIndex(linkedParameter, cmbBox.SelectedIndex);
+            if (tableIndex >= 0)
             {
-                parsedValue = parameter.getLinkedTable().getValueForIndex(parameter.id, parameter.getValueColumn(), cmbBox.SelectedIndex);
+                parsedValue = parameter.getLinkedTable().getValueForIndex(parameter.id, parameter.getValueColumn(), tableIndex);
             }
 
             //If the value could not be parsed to a double
@@ -390,7 +391,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
             }
             else
             {
-                itemEntry.rawValue = parameter.getLinkedTable().getValueForIndex(parameter.id, parameter.getValueColumn(), cmbBox.SelectedIndex).ToString();
+                itemEntry.rawValue = parameter.getLinkedTable().getValueForIndex(parameter.id, parameter.getValueColumn(), tableIndex).ToString();
             }
 
             //Refreshes the entry in the combobox
@@ -401,6 +402,24 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
 
             //Set that event/selection happend
             a_selectionChangedEventArgs.Handled = true;
+        }
+
+        /// <summary>
+        /// Maps a combobox position to the linked-table index, skipping empty names; -1 if none
+        /// </summary>
+        private static int GetLinkedTableIndex(string[] a_names, int a_comboIndex)
+        {
+            int position = 0;
+            for (int counter = 0; counter < a_names.Length; counter++)
+            {
+                if (!String.IsNullOrEmpty(a_names[counter]))
+                {
+                    if (position == a_comboIndex)
+                        return counter;
+                    position++;
+                }
+            }
+            return -1;
         }
 
         /// <summary>
@@ -418,7 +437,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
             CComboParameter parameter = itemEntry.treeNode.treeItemParameter as CComboParameter;
 
             //Only open the dialog, if the it's the RawValue item (Last item)
-            double parsedValue = parameter.getLinkedTable().getValueForIndex(parameter.id, parameter.getValueColumn(), cmbBox.SelectedIndex);
+            string[] linkedNames = parameter.getLinkedTable().getCurrentNameColumn(parameter.id, parameter.getValueColumn(), parameter.getNameColumn(), parameter.rangeString);
+            int tableIndex = GetLinkedTableIndex(linkedNames, cmbBox.SelectedIndex);
+            double parsedValue = (tableIndex >= 0) ? parameter.getLinkedTable().getValueForIndex(parameter.id, parameter.getValueColumn(), tableIndex) : Double.NaN;
 
             // The dialog opens only when the clicked item is already the selected one and it has
             // no numeric value, so clicking the selected raw entry again lets it be re-edited;
