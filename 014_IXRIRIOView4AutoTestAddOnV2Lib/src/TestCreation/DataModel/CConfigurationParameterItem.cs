@@ -41,6 +41,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel
             this.rawValue = a_ConfigParam.Value;
             this.verifyRead = a_ConfigParam.VerifyRead;
             this.checkWriteSuccess = a_ConfigParam.WriteShouldBeSuccessfull;
+            this.crossReferenceParameterID = a_ConfigParam.CrossReferenceParameter.HasValue ? a_ConfigParam.CrossReferenceParameter.Value.ToString() : string.Empty;
         }
 
         /// <summary>
