@@ -319,7 +319,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                                     ((CTestControl)testRef.Test.RefOriginalBase).ListTests[i].SetChildTest(l_Child.m_listHierarchie![i].Test.RefBase);
                             }
 
-                            testRef.Test.RefOriginalBase.Parent = l_Child.Test.RefOriginalBase;
+                            testRef.Test.RefOriginalBase.Parent = Test.RefOriginalBase;
                             item.IdentTestExt = l_Child.Test.IdentTestExt;
                             m_listHierarchie!.Add(l_Child);
 
@@ -585,7 +585,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                         {
                             // References inside controls are rewritten before the files are
                             // renamed, so they point at the new names.
-                            l_listInfos = this.ConvertTestControlFilesTo(".xml", ".tc", listCtrInst, l_ControlFiles);
+                            l_listInfos = this.ConvertTestControlFilesTo(".xml", ".tc", l_ControlFiles.Values.ToList(), l_ControlFiles);
                             foreach (var l_testctr in listCtrInst)
                             {
                                 var l_strOldFile = l_testctr.FileName;
