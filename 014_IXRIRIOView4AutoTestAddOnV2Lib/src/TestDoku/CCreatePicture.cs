@@ -6,11 +6,15 @@ using DW = DocumentFormat.OpenXml.Drawing.Wordprocessing;
 using PIC = DocumentFormat.OpenXml.Drawing.Pictures;
 using DocumentFormat.OpenXml.Wordprocessing;
 using System.IO;
+using System.Threading;
 
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestDoku
 {
     public class CCreatePicture
     {
+        // Gives every drawing its own document property id.
+        private static int s_nextDocPropertyId;
+
         // Creates an Image paragraph either from the passed on filename
         // and added to the passed on main document part
         public static Paragraph InsertAPictureFromFile(MainDocumentPart mainPart, string fileName)
@@ -46,7 +50,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestDoku
                          new DW.Extent() { Cx = 5250000L, Cy = 4260000L },
                          new DW.DocProperties()
                          {
-                             Id = (UInt32Value)1U,
+                             Id = (UInt32Value)(uint)Interlocked.Increment(ref s_nextDocPropertyId),
                              Name = "Picture 1"
                          },
                          new DW.NonVisualGraphicFrameDrawingProperties(
