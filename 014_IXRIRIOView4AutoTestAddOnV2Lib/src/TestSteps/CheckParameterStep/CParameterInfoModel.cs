@@ -143,8 +143,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.CheckParameterStep
         public string LoadingError { get; set; }
 
         /// <summary>
-        /// Defaults to "ParameterInfo"; being init-only, it can only be changed in an object
-        /// initializer.
+        /// Defaults to "ParameterInfo"; being init-only, it can only be changed in a constructor
+        /// or an object initializer.
         /// </summary>
         public string TableName { get; init; } = "ParameterInfo";
 
@@ -157,6 +157,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.CheckParameterStep
 
         public CParameterInfoModel(string a_TableName)
         {
+            TableName = a_TableName;
             Utilities.TurboDataSetLoader.ITurboDataSetTableProvider.Initialize(this);
         }
 
