@@ -365,6 +365,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.CheckParameterStep
                 if (IsDirect.HasValue) { numberOfChecks++; }
                 if (HasStatus.HasValue) { numberOfChecks++; }
                 if (HasCommunicationEntries.HasValue) { numberOfChecks++; }
+                if (IsDefaultValueConst.HasValue) { numberOfChecks++; }
                 if (DataSource.HasValue) { numberOfChecks++; }
                 if (ErrorMessage != "") { numberOfChecks++; }
                 if (CommunicationItem != "") { numberOfChecks++; }
