@@ -126,8 +126,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Common.ParameterStep
         }
         /// <summary>
         /// Only the tree node of the first selected item is opened in the device tree, while all
-        /// selected nodes with a tree node are flashed. Selected items that all lack a tree node
-        /// make First() throw.
+        /// selected nodes with a tree node are flashed. Nothing is done when no selected item has
+        /// a tree node.
         /// </summary>
         protected void ShowParameter(object a_ViewModel)
         {
@@ -148,6 +148,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Common.ParameterStep
             IApplicationRemoteControl appRemoteControl = CServiceBootstrapper.ServiceProvider.GetRequiredService<CAppRemoteControlService>().AppRemoteControl;
             CDatabaseService databaseService = CServiceBootstrapper.ServiceProvider.GetRequiredService<CDatabaseService>();
 
+            if (!test.Any())
+            {
+                return;
+            }
             int treeNodeId = test.First().node.id;
             bool foundTreeNode = false;
             // The node is matched by id against the current tree table, because the stored node
