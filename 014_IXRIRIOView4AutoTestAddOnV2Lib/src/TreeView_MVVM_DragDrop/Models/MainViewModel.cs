@@ -635,7 +635,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                 // The delays around closing the splash window give the last status text time to
                 // render before it goes away.
                 m_dlg.Terminate();
-                m_dlg = null;
+                if (mre.WaitOne(0))
+                {
+                    m_dlg = null;
+                }
                 await Task.Delay(300);
                 Trace.WriteLine(timeStat.GetAllSpanInMS(IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.CTimeHelper.TypeStatisticItem.Single));
                 Trace.WriteLine(timeStat.GetAllSpanInMS(IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.CTimeHelper.TypeStatisticItem.Average));
@@ -740,8 +743,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    listSaveError.Add(ex.Message);
                 }
             }
             // Fixed pause of 250 ms before returning.
