@@ -246,14 +246,15 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Characteristics
       {
         // Grid points via percentage table
         double[] values = { 0d, .023d, .057d, .099d, .149d, .207d, .275d, .360d, .640d, .725d, .793d, .851d, .901d, .943d, .970d, 1d };
+        double dTableHeight = a_container.angle == (int)EContainerAngle.VERTICAL ? a_container.height : a_container.staticColumn;
 
 
         foreach (double value in values)
         {
           gridPoints.Add(new CGridPoint()
           {
-            level = a_container.height * value,
-            volume = a_container.getVolumeForLevel(a_container.height * value)
+            level = dTableHeight * value,
+            volume = a_container.getVolumeForLevel(dTableHeight * value)
           });
         }
       }
@@ -290,6 +291,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Characteristics
       }
       else if (gridPointCountCorrection < 0)
       {
+        gridPoints.Clear();
+
         // Grid points via percentage table
         double[] values = { 0d, .023d, .057d, .099d, .149d, .207d, .275d, .360d, .640d, .725d, .793d, .851d, .901d, .943d, .970d, 1d };
 
@@ -297,8 +300,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Characteristics
         {
           gridPoints.Add(new CGridPoint()
           {
-            level = a_container.height * value,
-            volume = a_container.getVolumeForLevel(a_container.height * value)
+            level = a_container.staticColumn * value,
+            volume = a_container.getVolumeForLevel(a_container.staticColumn * value)
           });
         }
       }
