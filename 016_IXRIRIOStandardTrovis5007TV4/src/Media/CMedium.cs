@@ -186,9 +186,9 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media
                 case EMediumUnit.POUND:
                     return a_fValue / (m_fRhoStandardGas * KILOGRAMM_PER_POUND);
                 case EMediumUnit.PERCENT:
-                    // Unlike the other cases this returns a_fRelativeVolume itself and ignores
-                    // a_fValue, so PERCENT does not invert convertFromCubicMetersToUnit.
-                    return a_fRelativeVolume;
+                    // a_fValue is a percentage of a_fRelativeVolume, so this inverts
+                    // convertFromCubicMetersToUnit.
+                    return (a_fValue * a_fRelativeVolume) / 100.0;
                 case EMediumUnit.LITER:
                     return (a_fValue * m_fRhoFluid) / (m_fRhoStandardGas * THOUSAND);
                 default:
@@ -247,7 +247,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media
                     demandedMaxDifferentialPressure = (fl * (rhoFluid - rhoContainer) +
                                                       a_container.measuringLineHeight * (rhoFluid - rhoMeasuringLine) +
                                                       a_container.staticColumn * (rhoContainer - rhoMeasuringLine))
-                                                      * 9.80665 * shrinkFactor / 100.0;
+                                                      * 9.80665 / 100.0;
                 }
 
                 // These three lines invert the pressure model: the densities come from the
