@@ -18,6 +18,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
         readonly int m_hardwareTemperature;
         readonly int m_faktorX;
         private readonly int m_liquidDensityFactor;
+        private readonly int m_tankDensityFactor;
+        private readonly int m_pipeDensityFactor;
 
         public int LiquidDensity { get; private set; }
 
@@ -64,7 +66,9 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
             this.LiquidDensity = a_liquidDensity;
             this.m_liquidDensityFactor = a_liquidDensityFactor;
             this.TankDensity = a_tankDensity;
+            this.m_tankDensityFactor = a_tankDensityFactor;
             this.MeasuringPipeDensity = a_measuringPipeDensity;
+            this.m_pipeDensityFactor = a_pipeDensityFactor;
             this.m_isDensityCalculationManual = a_isDensityCalculationManual;
             this.m_densityMedium = a_densityMedium;
             this.m_operatingPressureAbsolute = a_operatingPressure;
@@ -100,13 +104,12 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
                     LiquidDensity = CLiquidDensityCharacteristic.Instance.CalculatePressuredDependendValue
                         (manualOperatingPressureRelative, m_liquidDensityFactor, m_densityMedium);
 
-                    // The tank density also uses m_liquidDensityFactor; the tank and pipe factors
-                    // passed to the constructor are never stored.
+                    // The tank density uses the tank density factor passed to the constructor.
                     TankDensity = CGasDensityCharacteristic.Instance.CalculatePressuredDependendValue(
-                        manualOperatingPressureRelative, m_liquidDensityFactor, m_densityMedium);
+                        manualOperatingPressureRelative, m_tankDensityFactor, m_densityMedium);
                     
                     MeasuringPipeDensity = calculateMeasuringPipeDensity(m_manualGasColumnCorrection,
-                                                                         m_operatingPressureAbsolute,
+                                                                         manualOperatingPressureRelative,
                                                                          m_ambientTemperature,
                                                                          xFactor,
                                                                          () =>
@@ -137,13 +140,12 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
                         (m_pressureSensorRelativValue, m_liquidDensityFactor, m_densityMedium);
 
                     TankDensity = CGasDensityCharacteristic.Instance.CalculatePressuredDependendValue(
-                        m_pressureSensorRelativValue, m_liquidDensityFactor, m_densityMedium);
+                        m_pressureSensorRelativValue, m_tankDensityFactor, m_densityMedium);
 
-                    // The automatic branch still passes the manual correction mode and the
-                    // absolute operating pressure, so only the last branch uses
-                    // m_automaticGasColumnCorretion.
-                    MeasuringPipeDensity = calculateMeasuringPipeDensity(m_manualGasColumnCorrection,
-                                                                         m_operatingPressureAbsolute,
+                    // The automatic branch passes the automatic correction mode and the
+                    // relative sensor pressure.
+                    MeasuringPipeDensity = calculateMeasuringPipeDensity(m_automaticGasColumnCorretion,
+                                                                         m_pressureSensorRelativValue,
                                                                          m_ambientTemperature,
                                                                          xFactor,
                                                                          () =>
@@ -183,7 +185,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
                     if (m_densityMedium != EDensityMedium.Unknown)
                     {
                         return CPipeDensity.Instance.CalculateDensity(a_pressure,
-                            m_liquidDensityFactor,
+                            m_pipeDensityFactor,
                             m_densityMedium, a_temperature * 10, 
                             a_xFactor);
                     }
