@@ -94,9 +94,8 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media.DensityCalculation
         /// <returns>gastemperature</returns>
         public float GetGasTemperature(int a_temperatureFactor)
         {
-            // Integer arithmetic before the float conversion, so the fraction is truncated before
-            // the result is returned.
-            return (m_gasTemperature - ABSOLUTE_KELVIN) * a_temperatureFactor / 1000;
+            // The scaled product is divided as a float, so the fraction is kept in the result.
+            return (m_gasTemperature - ABSOLUTE_KELVIN) * a_temperatureFactor / 1000f;
         }
 
         #region private fields
