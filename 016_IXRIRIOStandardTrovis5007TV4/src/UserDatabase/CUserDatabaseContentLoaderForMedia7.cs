@@ -183,37 +183,37 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
                 // value leaves the MANUAL default, so rows without this column's content still
                 // load.
                 EDensityCalculation densityCalculation = EDensityCalculation.MANUAL;
-                if (System.Enum.TryParse(oneRow[densityCalculationColumnIndex], out EDensityCalculation densityCalcEnum))
+                if (System.Enum.TryParse(getOptionalCell(oneRow, densityCalculationColumnIndex), out EDensityCalculation densityCalcEnum))
                 {
                     densityCalculation = densityCalcEnum;
                 }
                 // Rows that have no readable correction medium fall back to Unknown.
                 EDensityMedium mediumForDensityCorrection = EDensityMedium.Unknown;
-                if (System.Enum.TryParse(oneRow[mediumForDensityCorrectionColumnIndex], out EDensityMedium mediumForDensityCorrectionEnum))
+                if (System.Enum.TryParse(getOptionalCell(oneRow, mediumForDensityCorrectionColumnIndex), out EDensityMedium mediumForDensityCorrectionEnum))
                 {
                     mediumForDensityCorrection = mediumForDensityCorrectionEnum;
                 }
                 // An empty cell means "not set" and stays null. saveMediumInfo writes null as an
                 // empty string, so null survives a save and reload.
                 double? operatingFillingLimit = null;
-                if (!string.IsNullOrEmpty(oneRow[operatingFillingLimitColumnIndex]))
+                if (!string.IsNullOrEmpty(getOptionalCell(oneRow, operatingFillingLimitColumnIndex)))
                 {
                     operatingFillingLimit = CUserDatabaseFile.convertStringToDouble(oneRow[operatingFillingLimitColumnIndex]);
                 }
                 double? shrinkFactor = null;
-                if (!string.IsNullOrEmpty(oneRow[shrinkFactorColumnIndex]))
+                if (!string.IsNullOrEmpty(getOptionalCell(oneRow, shrinkFactorColumnIndex)))
                 {
                     shrinkFactor = CUserDatabaseFile.convertStringToDouble(oneRow[shrinkFactorColumnIndex]);
                 }
                 // An unreadable or empty value falls back to Manual, the same way as the density
                 // calculation.
                 EGasColumnCorrection gasColumnCorrection = EGasColumnCorrection.Manual;
-                if (System.Enum.TryParse(oneRow[gasColumnCorrectionColumnIndex], out EGasColumnCorrection gasColumnCorrectionEnum))
+                if (System.Enum.TryParse(getOptionalCell(oneRow, gasColumnCorrectionColumnIndex), out EGasColumnCorrection gasColumnCorrectionEnum))
                 {
                     gasColumnCorrection = gasColumnCorrectionEnum;
                 }
                 double? ambientTemperature = null;
-                if (!string.IsNullOrEmpty(oneRow[ambientTemperatureColumnIndex]))
+                if (!string.IsNullOrEmpty(getOptionalCell(oneRow, ambientTemperatureColumnIndex)))
                 {
                     ambientTemperature = CUserDatabaseFile.convertStringToDouble(oneRow[ambientTemperatureColumnIndex]);
                 }
@@ -299,19 +299,19 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
                 string label = oneRow[tankIdColumnIndex];
                 // An empty cell stays null and is written back as an empty string by saveTankInfo.
                 double? lengthOfMeasuringLine = null;
-                if(!string.IsNullOrEmpty(oneRow[lengthOfMeasuringLineColumnIndex]))
+                if(!string.IsNullOrEmpty(getOptionalCell(oneRow, lengthOfMeasuringLineColumnIndex)))
                 {
                     lengthOfMeasuringLine = CUserDatabaseFile.convertStringToDouble(oneRow[lengthOfMeasuringLineColumnIndex]);
                 } 
                 // saveTankInfo writes this enum as its integer. Enum.TryParse reads the number
                 // back as well, so the value round-trips. An empty cell falls back to INSIDE.
                 ELowerPressurePipePosition lowerPressurePipePosition = ELowerPressurePipePosition.INSIDE;
-                if (System.Enum.TryParse(oneRow[lowerPressurePipePositionColumnIndex], out ELowerPressurePipePosition lowerPressurePipePositionEnum))
+                if (System.Enum.TryParse(getOptionalCell(oneRow, lowerPressurePipePositionColumnIndex), out ELowerPressurePipePosition lowerPressurePipePositionEnum))
                 {
                     lowerPressurePipePosition = lowerPressurePipePositionEnum;
                 }
                 double? lowerPressurePipePositionFactorX = null;
-                if (!string.IsNullOrEmpty(oneRow[lowerPressurePipePositionFactorXColumnIndex]))
+                if (!string.IsNullOrEmpty(getOptionalCell(oneRow, lowerPressurePipePositionFactorXColumnIndex)))
                 {
                     lowerPressurePipePositionFactorX = CUserDatabaseFile.convertStringToDouble(oneRow[lowerPressurePipePositionFactorXColumnIndex]);
                 }
@@ -319,31 +319,31 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
                 // gives null rather than OWN_WEIGHT_DEFAULT_VALUE. A decimal such as "15000.5"
                 // also gives null.
                 int? ownWeight = null;
-                if (int.TryParse(oneRow[ownWeightColumnIndex], out int ownWeightResult))
+                if (int.TryParse(getOptionalCell(oneRow, ownWeightColumnIndex), out int ownWeightResult))
                 {
                     ownWeight = ownWeightResult;
                 }
                 int? permissibleTotalWeight = null;
-                if (int.TryParse(oneRow[permissibleTotalWeightColumnIndex], out int permissibleTotalWightResult))
+                if (int.TryParse(getOptionalCell(oneRow, permissibleTotalWeightColumnIndex), out int permissibleTotalWightResult))
                 {
                     permissibleTotalWeight = permissibleTotalWightResult;
                 }
                 double? totalVolume = null;
-                if (!string.IsNullOrEmpty(oneRow[totalVolumeColumnIndex]))
+                if (!string.IsNullOrEmpty(getOptionalCell(oneRow, totalVolumeColumnIndex)))
                 {
                     totalVolume = CUserDatabaseFile.convertStringToDouble(oneRow[totalVolumeColumnIndex]);
                 }
                 // Reads back what bool?.ToString() writes, i.e. "True" or "False". An empty cell
                 // gives null.
                 bool? isTransportVehicle = null;
-                if (bool.TryParse(oneRow[transportVehicleColumnIndex], out bool transportVehicleResult))
+                if (bool.TryParse(getOptionalCell(oneRow, transportVehicleColumnIndex), out bool transportVehicleResult))
                 {
                     isTransportVehicle = transportVehicleResult;
                 }
                 // Like the pipe position, this is saved as an integer and parsed back through
                 // Enum.TryParse. An empty cell falls back to NONE.
                 EVolumeAt20MA volumeAt20MA = EVolumeAt20MA.NONE;
-                if (System.Enum.TryParse(oneRow[volumeAt20MAColumnIndex], out EVolumeAt20MA volumeAt20MAEnum))
+                if (System.Enum.TryParse(getOptionalCell(oneRow, volumeAt20MAColumnIndex), out EVolumeAt20MA volumeAt20MAEnum))
                 {
                     volumeAt20MA = volumeAt20MAEnum;
                 }
@@ -505,6 +505,14 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
             mainTable.addRow(new string[] { MAIN_TABLE__SUPPORTED_DEVICES_NAME, SUPPORTED_DEVICE_MEDIA_NAME });
 
             a_newTurboDataSet.addTable(mainTable);
+        }
+
+        /// <summary>
+        /// Returns the cell of an optional column, or null if the column is not in the table.
+        /// </summary>
+        private static string getOptionalCell (string[] a_row, int a_columnIndex)
+        {
+            return a_columnIndex < 0 ? null : a_row[a_columnIndex];
         }
 
         #endregion
