@@ -35,6 +35,7 @@ namespace IXRIRIO.DeviceDetection
 			{
 				try
 				{
+					s_searchOwner = this;
 					IEnumerable<IDeviceConnection> allDeviceConnections = new IDeviceConnection[0];
 					CSSPDeviceDetectionBase.init();
 
@@ -85,7 +86,18 @@ namespace IXRIRIO.DeviceDetection
 											continue;
 										foundedDevices.Add(deviceInfo);
 
-										deviceDetectedEvent?.Invoke(this, new CDetectedDeviceInfoEventArgs(deviceInfo));
+										// The probe may run inlined on the search thread, so the
+										// owner it had is put back afterwards.
+										CDeviceDetection previousOwner = s_searchOwner;
+										s_searchOwner = this;
+										try
+										{
+											deviceDetectedEvent?.Invoke(this, new CDetectedDeviceInfoEventArgs(deviceInfo));
+										}
+										finally
+										{
+											s_searchOwner = previousOwner;
+										}
 									}
 								}
 							}));
@@ -107,6 +119,7 @@ namespace IXRIRIO.DeviceDetection
 				finally
 				{
 					m_bRunning = false;
+					s_searchOwner = null;
 					detectionCompletedEvent?.Invoke(this, new CDetectionCompletedEventArgs(null));
 				}
 			});
@@ -114,9 +127,11 @@ namespace IXRIRIO.DeviceDetection
 
 		internal bool isDisposed { get; private set; }
 		private volatile bool m_bRunning = false;
+		[ThreadStatic]
+		private static CDeviceDetection s_searchOwner;
 
 		/// <summary>
-		/// Blocks until the running search finishes; detaching the events first keeps any further
+		/// Blocks until the running search finishes, unless called from the search itself; detaching the events first keeps any further
 		/// reports from reaching callers.
 		/// </summary>
 		public void Dispose()
@@ -124,7 +139,7 @@ namespace IXRIRIO.DeviceDetection
 			deviceDetectedEvent = null;
 			detectionCompletedEvent = null;
 			isDisposed = true;
-			while (m_bRunning)
+			while (m_bRunning && s_searchOwner != this)
 				System.Threading.Thread.Sleep(10);
 		}
 	}
