@@ -61,7 +61,7 @@ namespace IXRIRIO.FLoad2BaseLib.HexDataComponents
 
 				// The padded length must be a multiple of the guaranteed size; leftover whole
 				// blocks are added after the last block, filled with the fill byte.
-				int y = (m_nDataBytesArray.Length + x) % a_nGuaranteedPackageSize;
+				int y = (a_nGuaranteedPackageSize - (m_nDataBytesArray.Length + x) % a_nGuaranteedPackageSize) % a_nGuaranteedPackageSize;
 				if (y > 0)
 				{
 					// The leftover must be a whole number of block sizes, otherwise the padding
