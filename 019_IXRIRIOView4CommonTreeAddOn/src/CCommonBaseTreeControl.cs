@@ -227,10 +227,10 @@ namespace IXRIRIO.View4.CommonTreeAddOn
       // Move items in new tree to tree controll
       while (tree.Count > 0)
       {
-        TreeViewItem item = tree.GetItemAt(tree.Count - 1) as TreeViewItem;
+        TreeViewItem item = tree.GetItemAt(0) as TreeViewItem;
         // Each item is removed from the temporary collection before being added, because a
         // TreeViewItem can belong to only one items collection at a time.
-        tree.RemoveAt(tree.Count - 1);
+        tree.RemoveAt(0);
         m_ctrlTree.Items.Add(item);
       }
       // Sync internal tree node dictionary
