@@ -50,15 +50,19 @@ namespace IXRIRIO.Trovis3730_SIF
 
                 m_protocolAdapter.readGroupAsync(tempGUID, new CReadWriteParameter[] { tempReadSamplingTime });
 
-                // Waits until the adapter stamps the parameter; a timeStamp of 0 means no reply
-                // yet, whether the reply succeeded or failed.
-                while (tempReadSamplingTime.timeStamp == 0)
+                // Waits until the adapter stamps the parameter or termination is requested; a
+                // timeStamp of 0 means no reply yet, whether the reply succeeded or failed.
+                while (tempReadSamplingTime.timeStamp == 0 && !m_bTerminate)
                 {
                     Thread.Sleep(20);
                 }
                 // The one-shot group is cleared before the same GUID is reused for the cyclic
                 // registration.
                 m_protocolAdapter.clearGroup(tempGUID);
+                if (m_bTerminate)
+                {
+                    return 0;
+                }
 
                 //bei Fehler im Request
                 if (tempReadSamplingTime.error.hasError)
@@ -151,7 +155,12 @@ namespace IXRIRIO.Trovis3730_SIF
                 {
                 }
             }
-            catch (Exception) { }
+            catch (Exception)
+            {
+                // An unhandled exception would end the whole program, so the failure is the
+                // thread's result instead.
+                return 1;
+            }
             return 0;
         }
 
