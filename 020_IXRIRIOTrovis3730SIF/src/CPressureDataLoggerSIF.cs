@@ -381,6 +381,7 @@ namespace IXRIRIO.Trovis3730_SIF {
         graphInfo.lineGraph.dataCore.graphPoints.Clear();
         graphInfo.applyDefaults();
       }
+      m_XCoordinateDictionary.Clear();
       ((CXMarkMainGraphPanel)m_ctrlIGfWPFControl.foregroundMainGraphPanel).clearXMarkers();
 
       update();
@@ -604,6 +605,7 @@ namespace IXRIRIO.Trovis3730_SIF {
           // origin.
           if (graphPoints.Count > MAX_POINTS) {
             removePoints(ref fXValue);
+            nMapKey = (uint)Math.Round(fXValue * 10);
           }
 
           if (graphPoints.Count > 0) {
