@@ -37,9 +37,9 @@ namespace IXRIRIO.Trovis3730_SIF
                 CReadWriteParameter readParam = new CReadWriteParameter { id = m_parentSif.samplingTimeSSPID };
                 m_protocolAdapter.readGroupAsync(requestId, new[] { readParam });
 
-                // Waits in 20 ms steps; the loop ends only once the adapter has stamped the
-                // parameter with a nonzero timestamp.
-                while (readParam.timeStamp == 0)
+                // Waits in 20 ms steps; the loop ends once the adapter has stamped the
+                // parameter with a nonzero timestamp or termination is requested.
+                while (readParam.timeStamp == 0 && !m_bTerminate)
                 {
                     System.Threading.Thread.Sleep(20);
                 }
@@ -47,6 +47,11 @@ namespace IXRIRIO.Trovis3730_SIF
                 // The one-shot group is cleared before the same request id is registered for
                 // cyclic reading.
                 m_protocolAdapter.clearGroup(requestId);
+
+                if (m_bTerminate)
+                {
+                    return 0;
+                }
 
                 // Check error and/or result
                 if (readParam.error.hasError)
