@@ -473,7 +473,7 @@ namespace IXRIRIO.Trovis3730_SIF
             {
                 bool bOk = true;
                 bOk &= double.TryParse( a_file.parameterData.getByTroItem( ( m_nXAxeParameterID + i ).ToString() ).Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double x );
-                if( double.IsNaN( m_fT ) )
+                if( bOk && double.IsNaN( m_fT ) )
                 {
                     m_fT = x;
                 }
@@ -496,6 +496,11 @@ namespace IXRIRIO.Trovis3730_SIF
                     m_graphInfos[2].lineGraph.dataCore.graphPoints.Add( new TGraphPoint() { x = x, y = e, isVisible = true } );
                     m_graphInfos[3].lineGraph.dataCore.graphPoints.Add( new TGraphPoint() { x = x, y = e2, isVisible = true } );
                 }
+            }
+
+            if( double.IsNaN( m_fT ) )
+            {
+                m_fT = 0.0;
             }
 
             initComment();
@@ -540,6 +545,7 @@ namespace IXRIRIO.Trovis3730_SIF
                 graphInfo.lineGraph.dataCore.graphPoints.Clear();
                 graphInfo.applyDefaults();
             }
+            m_XCoordinateDictionary.Clear();
             ( (CXMarkMainGraphPanel)m_ctrlIGfWPFControl.foregroundMainGraphPanel ).clearXMarkers();
             update();
 
@@ -816,6 +822,7 @@ namespace IXRIRIO.Trovis3730_SIF
                         {
                             // Hier nun die ersten MAX_POINTS_REMOVE in einer Aktion löschen und die Zeitachse entsprechend verschieben
                             removePoints( ref fInc );
+                            nXIndex = (uint)Math.Round( fInc * 10 );
                         }
                         // A time earlier than the last point means the data runs back. Every point
                         // from the first one later than this time onwards is cut from all four
