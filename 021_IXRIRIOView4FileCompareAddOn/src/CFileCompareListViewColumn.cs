@@ -249,10 +249,10 @@ namespace IXRIRIO.View4.FileCompareAddOn
 
         private void hideEqualTreeNodes()
         {
-            if (m_comparer.dict == null)
+            if (m_comparer.dict == null || !m_comparer.hideEqualNodes)
             {
-                // Clearing the dict unsubscribes the override from every node, which shows all
-                // nodes again.
+                // Clearing the dict or switching hiding off unsubscribes the override from every
+                // node, which shows all nodes again.
                 foreach (IBaseTreeNode node in m_database.currentTreeTable.nodeList)
                 {
                     ((ITV4TreeNode)node).isItemVisibleOverrideEvent -= Node_isItemVisibleOverrideEvent;
@@ -275,8 +275,8 @@ namespace IXRIRIO.View4.FileCompareAddOn
                     !differentDirectoryTreeNodes.Contains(node) &&
                     node.treeItemType != TTreeItemTypes.Separator)
                 {
-                    // Subscribing twice on repeated updates makes the handler run twice; since it
-                    // only sets false, the result is the same.
+                    // Removing first keeps a single subscription per node on repeated updates.
+                    node.isItemVisibleOverrideEvent -= Node_isItemVisibleOverrideEvent;
                     node.isItemVisibleOverrideEvent += Node_isItemVisibleOverrideEvent;
                 }
             }
