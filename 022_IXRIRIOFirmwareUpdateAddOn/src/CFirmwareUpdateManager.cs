@@ -862,7 +862,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                     }
                     else
                     {
-                        return;
+                        // keep polling the FLoad2 status below while waiting
                     }
                 }
                 else
@@ -1074,7 +1074,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn
 
         private void startPreBootloaderRestart2()
         {
-            if ((restartParameter != null) &&
+            if ((restartParameter2 != null) &&
                 (restartConditions.HasFlag(RestartConditions.PRE_BOOTLOADER2)))
             {
                 startRestartDevice();
@@ -1628,8 +1628,8 @@ namespace IXRIRIO.FirmwareUpdateAddOn
             writeLogLine("restarting device.");
             m_firmwareUpdateGUI.updateSubFunctionText(m_rm.getString("strStartRestartDevice"));
             // The step that is running picks the restart parameter. PreBootloaderRestart2 requires
-            // restartParameter2, even though the gate in startPreBootloaderRestart2 only checks
-            // restartParameter. PostBackupRestart falls back to restartParameter when no specific
+            // restartParameter2, which the gate in startPreBootloaderRestart2 checks.
+            // PostBackupRestart falls back to restartParameter when no specific
             // one is set.
             if (m_currentAction == CurrentAction.PreBootloaderRestart2)
             {
@@ -1681,8 +1681,19 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                 };
             writeLogLine("writeParameterToDevice():connectToDevice() " + m_currentAction.ToString());
             // connectToDevice runs synchronously here. If it throws, bConnected stays false and
-            // neither result event fires.
-            communication.getClientConnection().connectToDevice();
+            // neither result event fires, so the adapter is released and the error reported here.
+            try
+            {
+                communication.getClientConnection().connectToDevice();
+            }
+            catch (Exception ex)
+            {
+                writeLogLine("writeParameterToDevice():connectToDevice() failed " + m_currentAction.ToString());
+                communication.invokeObject = null;
+                communication.Dispose();
+                processError(ex.Message);
+                return;
+            }
             bConnected = true;
             writeLogLine("writeParameterToDevice():writeAsync(" + a_strCommItem + "," + a_strCommValue + ") " + m_currentAction.ToString());
             communication.writeAsync(a_strCommItem, a_strCommValue);
