@@ -66,7 +66,7 @@ namespace IXRIRIO.InfoWindowAddOn
 
             // The command is registered as "InfoWindow." plus the _MAIN command name, e.g. "Help"
             // gives "InfoWindow.Help". Without a command name, no command is registered.
-            if (!String.IsNullOrEmpty(m_dataModel.mainTable.commandName))
+            if (m_dataModel != null && !String.IsNullOrEmpty(m_dataModel.mainTable.commandName))
                 applicationRemoteControl.registerCommand("InfoWindow." + m_dataModel.mainTable.commandName, new MethodInvoker(showWindow));
         }
 
