@@ -51,9 +51,8 @@ namespace IXRIRIO.FENTELOR
                 m_StopEvent.Set();
                 // warten bis Thread stoppt
                 m_ktsppscm.m_Logger.Log("CCommThread::stop 1");
-                // Polls instead of Join; the loop ends as soon as the thread leaves the Running
-                // state, including when it sleeps or waits.
-                while (m_Ithread.ThreadState == ThreadState.Running)
+                // Polls instead of Join; the loop ends once the thread has terminated.
+                while (m_Ithread.IsAlive)
                 {
                     Thread.Sleep(10);
                 }
