@@ -535,9 +535,9 @@ namespace IXRIRIO.FENTELOR
 	    {
 	        bool databyteCheck = false;
 	        bool bIsAllNull = true;
-	        // Checks every other even index in the first half of the image (0, 2, 4, and so on). A
+	        // Checks every even index of the image (0, 2, 4, and so on). A
 	        // nonzero odd byte stops the scan at once.
-	        for (int i = 0; i < m_aDatentraegerabbild.Length / 2; i += 2)
+	        for (int i = 0; i < m_aDatentraegerabbild.Length; i += 2)
 	        {
 	            if (bIsAllNull && m_aDatentraegerabbild[i] != 0)
 	                bIsAllNull = false;
