@@ -28,15 +28,16 @@ namespace IXRIRIO.GalvaVio
                     Directory.CreateDirectory(strPath);
                 }
 
-                // FileMode.Create truncates an existing file, so the previous image is gone before
-                // the new one is written.
-                FileStream fs = new FileStream(strFilePath, FileMode.Create);
+                // The image is serialized into memory first, so the previous file is only replaced
+                // once serialization has succeeded.
+                MemoryStream fs = new MemoryStream();
                 try
                 {
                     // construct a BinaryFormatter and use it to serialize the data 
                     // to the stream.
                     BinaryFormatter formatter = new BinaryFormatter();
                     formatter.Serialize(fs, Abbild);
+                    File.WriteAllBytes(strFilePath, fs.ToArray());
                 }
                 catch (SerializationException e)
                 {
@@ -96,20 +97,21 @@ namespace IXRIRIO.GalvaVio
     public class BinaryFormatter
     {
         /// <summary>
-        /// Writes obj as binary XML and swallows every exception, so a partial or empty file is
-        /// possible without any error reaching the caller.
+        /// Writes obj as binary XML and reports every failure as a SerializationException.
         /// </summary>
         public void Serialize(Stream serializationStream, object obj)
         {
             try
             {
-                // The contract is taken from the runtime type of obj, so a null obj throws here
-                // and is swallowed, leaving an empty file.
+                // The contract is taken from the runtime type of obj, so a null obj throws here.
                 DataContractSerializer dcs = new DataContractSerializer(obj.GetType());
                 using (var writer = XmlDictionaryWriter.CreateBinaryWriter(serializationStream))
                     dcs.WriteObject(writer, obj);
             }
-            catch (Exception) { }
+            catch (Exception e)
+            {
+                throw new SerializationException(e.Message, e);
+            }
         }
         /// <summary>
         /// Reads the stream as a binary XML document of type t and returns null on any exception
