@@ -41,6 +41,9 @@ namespace IXRIRIO.MemopenAddOn {
 
         protected override void processStateMachine(bool a_bActionSuccessfull) {
             if( !a_bActionSuccessfull ) {
+                if( m_readWriteStatusOperationStep == TReadWriteStatusOperationStep.disconnect2 ) {
+                    m_bConnected = false;
+                }
                 finalDisconnect();
                 return;
             }
@@ -102,11 +105,19 @@ namespace IXRIRIO.MemopenAddOn {
                     m_nLoggingData = 0;
                     bool bIsLargeMempen = false;
                     if( isLoggingSupported ) {
-                        // Unlike checkForLoggingPen, a null reply is not handled here;
-                        // bool.Parse(null) throws.
-                        bIsLargeMempen = bool.Parse( m_easyCommAdapter.readSyncWithMessageQueue("isLargeMempen") );
+                        // As in checkForLoggingPen, a null reply ends the operation.
+                        string strIsLargeMempen = m_easyCommAdapter.readSyncWithMessageQueue("isLargeMempen");
+                        if( strIsLargeMempen==null ) {
+                            finalDisconnect();
+                            return;
+                        }
+                        bIsLargeMempen = bool.Parse( strIsLargeMempen );
                         if( bIsLargeMempen ) {
                             string strLoggingData = m_easyCommAdapter.readSyncWithMessageQueue("s8;11");
+                            if( strLoggingData==null ) {
+                                finalDisconnect();
+                                return;
+                            }
                             m_nLoggingData = uint.Parse( strLoggingData );
                         }
                     }
