@@ -47,6 +47,9 @@ namespace IXRIRIO.MemopenAddOn {
 
         protected override void processStateMachine(bool a_bActionSuccessfull) {
             if( !a_bActionSuccessfull ) {
+                if( m_writeOperationStep == TWriteOperationStep.disconnect ) {
+                    m_bConnected = false;
+                }
                 finalDisconnect();
                 return;
             }
