@@ -79,6 +79,10 @@ namespace IXRIRIO.MemoryModuleKTAddOn
             if (!a_bActionSuccessfull)
             {
                 Trace.WriteLine("CReadMemoryPenCommand::ProcessStateMachine last action  (" + m_readOperationStep + ") FAILED");
+                if (m_readOperationStep == TReadOperationStep.disconnect2)
+                {
+                    m_bConnected = false;
+                }
                 finalDisconnect();
                 return;
             }
@@ -142,6 +146,7 @@ namespace IXRIRIO.MemoryModuleKTAddOn
                     catch (Exception e)
                     {
                         MessageBox.Show(e.StackTrace);
+                        finalDisconnect();
                     }
                     break;
                 case TReadOperationStep.read:
