@@ -32,6 +32,10 @@ namespace IXRIRIO.View4.LorraVia.Converters
             }
 
             bool z_useValue = (bool)a_value;
+            if (!z_useValue)
+            {
+                return Binding.DoNothing;
+            }
             string z_targetValue = a_parameter.ToString();
 
             // Parses the parameter into the target enum type. A name that is not in the enum
