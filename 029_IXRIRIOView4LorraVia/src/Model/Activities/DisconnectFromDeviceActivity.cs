@@ -30,12 +30,6 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
             m_deviceCommunicationService = a_deviceCommunicationService ??
                 throw new ArgumentNullException("The IDeviceCommunicationService argument may not be null!");
 
-            // The disconnect is also started on Executing, so it may be issued from this handler
-            // as well as from the framework's doWork call.
-            this.Executing += (s, e) =>
-            {
-                doWork();
-            };
         }
 
         /// <summary>
