@@ -156,8 +156,8 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
         }
 
         /// <summary>
-        /// Loops until a read succeeds, waiting 5 s after each failure, and returns the value of
-        /// that successful read.
+        /// Loops until a read succeeds or the third read fails, waiting 5 s after each failure, and
+        /// returns the value of the successful read, or an empty string if reading failed.
         /// </summary>
         private string ReadParameterValue(string a_parameterId)
         {
@@ -172,10 +172,11 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
                     if (!a_successFlag)
                     {
                         // z_retries counts failures. The first two failures set no error; the
-                        // third (z_retries 2) and every later one does.
+                        // third (z_retries 2) sets one and ends the retries.
                         if (z_retries >= 2)
                         {
                             setError(LorraViaResources.LanguageManager.getString("ResetStateReadingFailure") + " " + a_errorMessage);
+                            z_retryReading = false;
                         }
 
                         z_retries++;
