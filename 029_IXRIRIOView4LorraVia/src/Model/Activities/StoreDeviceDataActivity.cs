@@ -36,7 +36,7 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
                 var z_sourceItemWithTagNo = z_dataRecord.SourceItems.FirstOrDefault(a_item => a_item.OracleParameterId == TagEvaluationActivity.TAG_COLUMN_NAME);
                 // A TAGNO item with no mapped tool parameter yields an empty tag number for the
                 // file name.
-                var z_tagNumber = string.IsNullOrWhiteSpace(z_sourceItemWithTagNo.TrovisViewParameterId)
+                var z_tagNumber = string.IsNullOrWhiteSpace(z_sourceItemWithTagNo?.TrovisViewParameterId)
                     ? string.Empty
                     : TrovisViewModuleService.Database.currentParameterTable.parameters[Convert.ToInt32(z_sourceItemWithTagNo.TrovisViewParameterId)].Value;
 
@@ -55,6 +55,7 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
                 else
                 {
                     setError(LorraViaResources.LanguageManager.getString("SavingTroDatasetFailed"));
+                    return;
                 }
 
                 // Path.ChangeExtension replaces the last extension, so "C:\d\dev.ext" becomes
