@@ -93,13 +93,14 @@ namespace IXRIRIO.View4.LorraVia.Services
             {
                 // Every pending read for this parameter is failed, with a null value and the
                 // reported error text.
-                foreach (var communcationItem in m_readCommunicationItems.Where(a_communicationItem => a_communicationItem.ParameterId == a_EventArgs.item))
+                var answeredItems = m_readCommunicationItems.Where(a_communicationItem => a_communicationItem.ParameterId == a_EventArgs.item).ToList();
+                // Removed before the callbacks so each pending item is answered exactly once and a
+                // read started by a callback stays pending; callbacks run while the lock is held.
+                m_readCommunicationItems.RemoveAll(a_communicationItem => a_communicationItem.ParameterId == a_EventArgs.item);
+                foreach (var communcationItem in answeredItems)
                 {
                     communcationItem.Callback(false, null, a_EventArgs.error);
                 }
-                // Removed after the callbacks so each pending item is answered exactly once;
-                // callbacks run while the lock is held.
-                m_readCommunicationItems.RemoveAll(a_communicationItem => a_communicationItem.ParameterId == a_EventArgs.item);
             }
         }
 
@@ -112,13 +113,14 @@ namespace IXRIRIO.View4.LorraVia.Services
         {
             lock (m_myLock)
             {
-                foreach (var communcationItem in m_readCommunicationItems.Where(a_communicationItem => a_communicationItem.ParameterId == a_ReadEventArgs.item))
+                var answeredItems = m_readCommunicationItems.Where(a_communicationItem => a_communicationItem.ParameterId == a_ReadEventArgs.item).ToList();
+                m_readCommunicationItems.RemoveAll(a_communicationItem => a_communicationItem.ParameterId == a_ReadEventArgs.item);
+                foreach (var communcationItem in answeredItems)
                 {
                     // Callbacks run under the lock, so one that calls BeginRead again re-enters
                     // the same lock on the same thread, which Monitor allows.
                     communcationItem.Callback(true, a_ReadEventArgs.Value, null);
                 }
-                m_readCommunicationItems.RemoveAll(a_communicationItem => a_communicationItem.ParameterId == a_ReadEventArgs.item);
             }
         }
 
