@@ -31,7 +31,7 @@ namespace IXRIRIO.View4.LorraVia.Services
             {
                 AddExtension = true,
                 FileName = Path.HasExtension(a_lastFullFileNamePath) ? Path.GetFileName(a_lastFullFileNamePath) : string.Empty,
-                Filter = TROVIS_VIEW_FILE_EXTENSION_FILTER.Replace(".tro", Path.GetExtension(a_lastFullFileNamePath)),
+                Filter = Path.HasExtension(a_lastFullFileNamePath) ? TROVIS_VIEW_FILE_EXTENSION_FILTER.Replace(".tro", Path.GetExtension(a_lastFullFileNamePath)) : TROVIS_VIEW_FILE_EXTENSION_FILTER,
                 InitialDirectory = Path.GetDirectoryName(a_lastFullFileNamePath),
                 RestoreDirectory = true
             };
