@@ -298,7 +298,7 @@ namespace IXRIRIO.SdcMemoryModuleKT
             // If the CRC is within the range of block => we shouldn't overwrite at it => it can happen when we
             // read CRC stuff from device . Data is then invalid once again and cannot be compared...
             // we write the crc in the range then it is overriden here 
-            bool bControllerCRC = (m_nStartAddress <= m_nCRCAddress) && (m_nEndAddress >= m_nCRCAddress);
+            bool bControllerCRC = m_bHasCRC && (m_nStartAddress <= m_nCRCAddress) && (m_nEndAddress >= m_nCRCAddress);
             if (bControllerCRC && crc != null)
             {
                 int index;
