@@ -148,7 +148,9 @@ namespace IXRIRIO.SearchAddOn
                 }
                 else
                 {
-                    throw new Exception("Nothing found!");
+                    validateText(false);
+                    m_MessageBoxProvider.Show(m_rm.getString("strNothingMoreFound"), m_strAppTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Information);
+                    return;
                 }
             }
 
