@@ -1345,6 +1345,10 @@ namespace IXRIRIO.SSP
             // on the same thread.
             lock (this)
             {
+                if (!m_bOpen)
+                {
+                    return false;
+                }
                 #region read command from command bytes
                 // Every frame has at least a 2-byte header, a 4-byte address, a length byte, a
                 // command byte, a subcommand byte and trailing bytes. Bytes 7 and 8 are read
