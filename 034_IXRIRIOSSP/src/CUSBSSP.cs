@@ -31,7 +31,7 @@ namespace IXRIRIO.SSP
 			//--- Connection has the form "USBn", where n is the nth occurance of this device in the system
 	
 			int nDeviceNr = Int32.Parse(m_SSP.connection.Substring(3));  // cut off USB
-			int nIndex = 0;
+			int nIndex = -1;
 			uint nDeviceCount = 0;
 
 			//--- Check the number of devices connected and if the court device is found
@@ -68,6 +68,9 @@ namespace IXRIRIO.SSP
 
 			//--- Connect to the device with the calculated index
 	
+			if (nIndex < 0)
+				throw new Exception(m_SSP.rm.getString("strUnableToOpenUSBPortException"));
+
 			status = CFT232RPInvoke.FT_Open(nIndex, out m_hDevice);
 
 			if (CFT232RPInvoke.FT_OK != status)
