@@ -67,12 +67,16 @@ namespace IXRIRIO.StandardCalsaLor.DataLogger_373x
                 m_protocolAdapter.readGroupAsync(samplingTimeGroup, new CReadWriteParameter[] { sampleParam });
                 int nData = 0;
                 // No timeout: if the device never answers this read, the thread waits here
-                // indefinitely and never sees m_bTerminate.
-                while (sampleParam.timeStamp == 0)
+                // until m_bTerminate is set.
+                while (sampleParam.timeStamp == 0 && !m_bTerminate)
                 {
                     System.Threading.Thread.Sleep(20);
                 }
                 m_protocolAdapter.clearGroup(samplingTimeGroup);
+                if (m_bTerminate)
+                {
+                    return (0);
+                }
 
                 if (sampleParam.error.hasError)
                 {
