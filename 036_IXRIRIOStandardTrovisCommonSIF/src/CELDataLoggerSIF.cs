@@ -273,6 +273,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                         {
                             if (fMin < axeCore.absoluteMin)
                             {
+                                axeCore.absoluteRange += axeCore.absoluteMin - fMin;
                                 axeCore.absoluteMin = fMin;
                             }
                             if (fMax > axeCore.absoluteMin + axeCore.absoluteRange)
@@ -281,6 +282,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                             }
                             if (fDefaultMin < axeCore.defaultMin)
                             {
+                                axeCore.defaultRange += axeCore.defaultMin - fDefaultMin;
                                 axeCore.defaultMin = fDefaultMin;
                             }
                             if (fDefaultMax > axeCore.defaultMin + axeCore.defaultRange)
@@ -653,6 +655,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                 foreach (var param in parameters)
                 {
                     var dataCore = dataCoreDict[param.id];
+                    dataCore.graphPoints.Clear();
                     for (int j = 0; j < rowCount; j++)
                     {
                         var item = dataTable.getItem(param.id.ToString(), j);
