@@ -454,12 +454,12 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                     // language is checked.
                     if(m_fileNameFromArguments != a_params[0].Value)
                     {
-                        m_fileNameFromArguments = a_params[0].Value;
                         // The file name is taken relative to the module directory.
                         string strModuleDir = applicationInfo.getAdditionalValue("ModuleDirectory").ToString();
-                        string strFullFileName = Path.Combine(strModuleDir, m_fileNameFromArguments);
+                        string strFullFileName = Path.Combine(strModuleDir, a_params[0].Value);
 
                         loadDataModel(strFullFileName);
+                        m_fileNameFromArguments = a_params[0].Value;
 
                         // The file is watched only when it exists and the platform is not UWP; the
                         // old watcher is disposed first so one file change never triggers two
@@ -531,8 +531,9 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             CTurboDataSet dataSet = new CTurboDataSet();
             dataSet.readXml(a_fileName);
 
-            dataModel = new CMultiGraphicDiagramDataModel();
-            dataModel.loadFromDataset(dataSet);
+            CMultiGraphicDiagramDataModel newDataModel = new CMultiGraphicDiagramDataModel();
+            newDataModel.loadFromDataset(dataSet);
+            dataModel = newDataModel;
             // The language must be set on the new model, since a fresh resource manager does not
             // know the current one.
             dataModel.rm.setLanguage(applicationInfo.language);
