@@ -282,8 +282,10 @@ namespace IXRIRIO.TestDeviceAddOn
                         switchToNextParameter();
                         break;
                     }
-                    // The node is not reset before this write, so the error message from the
-                    // rejected min write is still set when the max write starts.
+                    // The node is reset before this write, so the error message from the
+                    // rejected min write is cleared when the max write starts.
+                    resetTreeNode(node);
+
                     try
                     {
                         node.treeItemParameter.Value = getInvalidMaxValue(node);
