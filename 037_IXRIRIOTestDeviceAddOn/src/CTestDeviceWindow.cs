@@ -514,6 +514,12 @@ namespace IXRIRIO.TestDeviceAddOn
       }
      
       // Clearing happens only after all column checks have passed.
+      foreach (CTreeNodeTestEntry entry in m_treeNodeList)
+      {
+        if (entry.isError)
+          this.errorCount--;
+        entry.PropertyChanged -= entry_PropertyChanged;
+      }
       this.treeNodeList.Clear();
       for (int rowindex=0; rowindex<idtable.rowCount; rowindex++)
       {
