@@ -90,7 +90,7 @@ public class CAction
             // Fill window content with loaded data
             tankDataWindow.dataTable = turboDataSet.getTable(STR_DB_TABLE_TANK);
             // Display window
-            if ((tankDataWindow.dataTable.getRowCount() > 0) == true)  // of database is empty, show a message and don't display the window
+            if ((tankDataWindow.dataTable != null && tankDataWindow.dataTable.getRowCount() > 0) == true)  // of database is empty, show a message and don't display the window
             {
                 // ShowDialog returns a nullable bool. Its value becomes the action result, so
                 // cancelling returns false and leaves the parameters untouched.
@@ -179,7 +179,7 @@ public class CAction
             // Fill window content with loaded data
             mediumDataWindow.dataTable = turboDataSet.getTable(STR_DB_TABLE_GAS);
             // Display window
-            if ((mediumDataWindow.dataTable.getRowCount() > 0) == true)  // of database is empty, show a message and don't display the window
+            if ((mediumDataWindow.dataTable != null && mediumDataWindow.dataTable.getRowCount() > 0) == true)  // of database is empty, show a message and don't display the window
             {
                 // A cancelled selection returns false, and the module parameters stay unchanged.
                 result = mediumDataWindow.ShowDialog().Value;
@@ -267,7 +267,7 @@ public class CAction
             // Fill window content with loaded data
             mediumDataWindow.dataTable = turboDataSet.getTable(STR_DB_TABLE_GAS);
             // Display window
-            if ((mediumDataWindow.dataTable.getRowCount() > 0) == true)  // of database is empty, show a message and don't display the window
+            if ((mediumDataWindow.dataTable != null && mediumDataWindow.dataTable.getRowCount() > 0) == true)  // of database is empty, show a message and don't display the window
             {
                 result = mediumDataWindow.ShowDialog().Value;
                 // If return value is True, the selected values are copied to the module
@@ -585,12 +585,12 @@ public class CAction
             // Read database
             CTurboDataSet turboDataSet = new CTurboDataSet();
             // A missing "Gas" table returns whatever getTable yields for an absent name, and the
-            // row count is then checked on it.
+            // row count is checked only when a table is returned.
             turboDataSet.readXml(pathnameData);
             // Fill window content with loaded data
             mediumDataWindow.dataTable = turboDataSet.getTable(STR_DB_TABLE_GAS);
             // Display window
-            if ((mediumDataWindow.dataTable.getRowCount() > 0) == true)  // of database is empty, show a message and don't display the window
+            if ((mediumDataWindow.dataTable != null && mediumDataWindow.dataTable.getRowCount() > 0) == true)  // of database is empty, show a message and don't display the window
             {
                 result = mediumDataWindow.ShowDialog().Value;
                 // If return value is True, the selected values are copied to the module
