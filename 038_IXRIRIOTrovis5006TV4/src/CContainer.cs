@@ -774,7 +774,7 @@ namespace IXRIRIO.Trovis5006_TV4
     {
       // A sphere is defined by volume and diameter, so L_LOCKED is forced and the previous lock is
       // saved so it can be restored when switching back.
-      if(isTypeKugel())//If_1
+      if(m_nType == TContainerType.TYPE_KUGEL)//If_1
       {
         m_oldConstant = m_constant;
         m_constant = TContainerConstant.L_LOCKED;
