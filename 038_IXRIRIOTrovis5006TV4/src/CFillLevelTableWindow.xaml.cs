@@ -75,7 +75,7 @@ namespace IXRIRIO.Trovis5006_TV4 {
             // gravity times the scale factor, divided by 100; zero thickness leaves only GetDP.
             row.dp100 = m_medium.GetDP(a_fHeight, m_container.GetH()) + containerHs * (m_medium.RRho_FL - m_medium.RRho_GL) * 9.80665 * m_medium.getSFactor() / 100; // + container bottom shell thickness
             
-            double filling = m_container.GetFilling(referenceHeight) * m_medium.getSFactor() * m_medium.getSFactor() * m_medium.getSFactor();
+            double filling = m_container.GetFilling(referenceHeight);
             // With MCN the span is the volume of the last line; otherwise it is the volume at the
             // reference height, so rows above it exceed 20 mA.
             double fTotalCapacity = m_container.IsMCN() ? m_container.Line[15, 1] : filling;
@@ -213,7 +213,7 @@ namespace IXRIRIO.Trovis5006_TV4 {
                 
                 // check if ref height appears between static pressure indicator #i and #i+1 and add row in table
                 if (!m_container.IsMCN() && i > 0 && m_container.Line[i - 1, 0] < referenceHeight && referenceHeight < m_container.Line[i, 0])
-                    addItem("SCN", referenceHeight, filling, fMF);
+                    addItem("SCN", referenceHeight, m_container.GetFilling(referenceHeight), fMF);
                 
                 // add row in table
                 addItem(strItemID, m_container.Line[i, 0], m_container.Line[i, 1], fMF);
