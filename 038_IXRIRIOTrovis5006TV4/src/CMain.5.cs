@@ -83,10 +83,10 @@ namespace IXRIRIO.Trovis5006_TV4
             gasRangeValue = gasRangeValue * CMedium300.getDimensionFactor(selectedunit);
             gasRangeValue = gasRangeValue / CMedium300.getDimensionFactor(currentunit);
 
-            // Only the value and unit slots are written back. The 300 variant stores the unit in
-            // slot 1, while the 310 variant stores it in slot 2.
+            // Only the value and unit slots are written back. The current unit goes back into
+            // slot 2, the slot read as the selected unit.
             a_params[0].doubleValue = gasRangeValue;
-            a_params[1].intValue = currentunit;
+            a_params[2].intValue = currentunit;
 
             return true;
         }
@@ -106,7 +106,7 @@ namespace IXRIRIO.Trovis5006_TV4
             gasRangeValue = gasRangeValue / CMedium300.getDimensionFactor(currentunit);
 
             a_params[0].doubleValue = gasRangeValue;
-            // Unlike the 300 variant, the current unit goes back into slot 2, the slot read as the
+            // As in the 300 variant, the current unit goes back into slot 2, the slot read as the
             // selected unit; slot 1 is left unchanged.
             a_params[2].intValue = currentunit;
 
