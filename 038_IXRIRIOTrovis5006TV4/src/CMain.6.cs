@@ -243,6 +243,7 @@ namespace IXRIRIO.Trovis5006_TV4
                             for (int i = 2; i <= 4; ++i)
                             {
                                 int tmpMediumNumber = a_params[index].intValue;
+                                index++;
                                 obj.setMedium(tmpMediumNumber, currentMedium);
                             }
                         }
@@ -467,6 +468,7 @@ namespace IXRIRIO.Trovis5006_TV4
                             for (int i = 2; i <= 4; ++i)
                             {
                                 int tmpMediumNumber = a_params[index].intValue;
+                                index++;
                                 obj.setMedium(tmpMediumNumber, currentMedium);
                             }
                         }
