@@ -525,8 +525,8 @@ namespace IXRIRIO.Trovis5006_TV4
         }
 
         /// <summary>
-        /// The medium data, with rPressure set to 1, is written straight back. No density setter is
-        /// called on this path.
+        /// The medium data, with rPressure set to 1, has its densities recomputed before it is
+        /// written back.
         /// </summary>
         public static CSimpleActionResult Set_AddPression_300(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperations)
         {
@@ -542,6 +542,8 @@ namespace IXRIRIO.Trovis5006_TV4
             m.ExtractData(a_params, ref i);
 
             m.rPressure = 1;
+
+            co.SetDensity(nMedIndex);
 
             i = 0;
 
@@ -568,6 +570,8 @@ namespace IXRIRIO.Trovis5006_TV4
             m.ExtractData(a_params, ref i);
 
             m.rPressure = 1;
+
+            co.SetDensity(nMedIndex);
 
             i = 0;
 
