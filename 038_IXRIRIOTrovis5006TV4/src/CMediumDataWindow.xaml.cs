@@ -278,13 +278,18 @@ namespace IXRIRIO.Trovis5006_TV4
                 if(bReturn)
                 {
                     // Sorting by ID puts the row meant to hold the highest ID last. The new ID is
-                    // that value plus one, e.g. a last ID of "41" gives "42". The table must
-                    // already hold at least one row whose ID parses as an integer. A
+                    // that value plus one, e.g. a last ID of "41" gives "42". An empty table
+                    // starts from zero, so its first row gets "1"; otherwise the last row's ID
+                    // must parse as an integer. A
                     // FormatException from int.Parse is not caught by the IOException handler
                     // below.
                     a_table.sort(STR_DB_COL_ID);
-                    string[] lastRow = a_table.getRow(a_table.getRowCount()-1);
-                    int nLastIndex = int.Parse(lastRow[a_table.indexOfColumn(STR_DB_COL_ID)], NumberStyles.Integer, CultureInfo.InvariantCulture);
+                    int nLastIndex = 0;
+                    if (a_table.getRowCount() > 0)
+                    {
+                        string[] lastRow = a_table.getRow(a_table.getRowCount()-1);
+                        nLastIndex = int.Parse(lastRow[a_table.indexOfColumn(STR_DB_COL_ID)], NumberStyles.Integer, CultureInfo.InvariantCulture);
+                    }
                     string sNewIndex = (++nLastIndex).ToString();
 
                     // The row count is re-read after addRow, so every setItem call below targets
