@@ -473,6 +473,7 @@ namespace IXRIRIO.Trovis5006_TV4
                 //
                 // Request of cell range is done asynchronously.
                 //
+                m_bReadCommandInQueue = true;
                 m_communication.readAsync(cellRangeSspID);
             }
             else
