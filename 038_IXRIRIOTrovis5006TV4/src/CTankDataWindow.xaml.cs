@@ -173,9 +173,10 @@ namespace IXRIRIO.Trovis5006_TV4
                 diameter = dataRow[this.dataTable.indexOfColumn(STR_DB_COL_DURCHMESSER)];
                 length = dataRow[this.dataTable.indexOfColumn(STR_DB_COL_LAENGE)];
                 angle = dataRow[this.dataTable.indexOfColumn(STR_DB_COL_WINKEL)];
-                // The bottom form is the only field parsed to a number. Only IOException is caught
-                // here, so a failed parse is not handled in this method.
-                bottom = int.Parse(dataRow[this.dataTable.indexOfColumn(STR_DB_COL_BODENFORM)]);
+                // The bottom form is the only field parsed to a number. An empty or non-integer
+                // value falls back to 0.
+                int nBottom;
+                bottom = int.TryParse(dataRow[this.dataTable.indexOfColumn(STR_DB_COL_BODENFORM)], out nBottom) ? nBottom : 0;
                 bottomRadius = dataRow[this.dataTable.indexOfColumn(STR_DB_COL_RADIUS_R)];
                 cornerRadius = dataRow[this.dataTable.indexOfColumn(STR_DB_COL_RADIUS_RHO)];
                 fillingLevel = dataRow[this.dataTable.indexOfColumn(STR_DB_COL_ZUL_FUELLGRAD)];
@@ -281,7 +282,7 @@ namespace IXRIRIO.Trovis5006_TV4
                 a_table.setItem(STR_DB_COL_DURCHMESSER, a_table.getRowCount() - 1, this.diameter);
                 a_table.setItem(STR_DB_COL_LAENGE, a_table.getRowCount() - 1, this.length);
                 a_table.setItem(STR_DB_COL_WINKEL, a_table.getRowCount() - 1, this.angle);
-                // Stored as text like the other columns, and read back with int.Parse in
+                // Stored as text like the other columns, and read back with int.TryParse in
                 // loadDataRow.
                 a_table.setItem(STR_DB_COL_BODENFORM, a_table.getRowCount() - 1, this.bottom.ToString());
                 a_table.setItem(STR_DB_COL_RADIUS_R, a_table.getRowCount() - 1, this.bottomRadius);
