@@ -223,14 +223,15 @@ namespace IXRIRIO.Trovis5006_TV4 {
 
         private double getMaxSize() {
             // Scale reference: the largest dimension, so the tank fits the drawing height. L
-            // counts only for a lying tank; D is checked last and wins whenever it exceeds H.
+            // counts only for a lying tank; D is checked last and wins whenever it exceeds the
+            // larger of the others.
             double maxSize = H;
 
             if (type == TContainerType.TYPE_LIEGEND && L > H) {
                 maxSize = L;
             }
 
-            if (D > H) {
+            if (D > maxSize) {
                 maxSize = D;
             }
 
