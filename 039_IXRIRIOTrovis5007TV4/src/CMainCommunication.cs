@@ -126,6 +126,7 @@ namespace IXRIRIO.Trovis5007_TV4
                     m_commEvent.WaitOne();
                     easyCommunicationAdapter.errorResultEvent -= new ErrorEventHandler(communication_errorResultEvent);
                     easyCommunicationAdapter.writeAsyncResultEvent -= new WriteResultEventHandler(communication_writeAsyncResultEvent);
+                    return m_bCommResult;
                 }
             }
             finally
@@ -135,7 +136,7 @@ namespace IXRIRIO.Trovis5007_TV4
                     easyCommunicationAdapter.Dispose();
                 }
             }
-            // A failed write is not reported; post-write always returns success.
+            // With too few items nothing is written, and post-write returns success.
             return true;
         }
 
