@@ -38,7 +38,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
 
       // Angle where the corner arc meets the dish arc; the point computed below lies on the dish
       // circle centered at halfContainerlength - bottomRadius on the axis.
-      double angle = Math.Asin((width / 2 - bottomFlangingRadius) / (bottomRadius - bottomFlangingRadius));
+      double angle = bottomRadius == bottomFlangingRadius ? 0 : Math.Asin((width / 2 - bottomFlangingRadius) / (bottomRadius - bottomFlangingRadius));
       double invariableHeight = halfContainerlength - bottomRadius;
       double invariableHeightToIntersectionPoint = invariableHeight + (bottomRadius - bottomFlangingRadius) * Math.Cos(angle);
       double radiiIntersectionPointX = invariableHeightToIntersectionPoint + bottomFlangingRadius * Math.Cos(angle);
