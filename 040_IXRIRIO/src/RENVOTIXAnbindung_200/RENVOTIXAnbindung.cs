@@ -1083,6 +1083,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                 // The value comes from the current parameter table, looked up by the old entry's
                 // Id.
                 string strEingabe = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[Int32.Parse(Olda_data[i].Id)]).Value;
+                string strRoh = strEingabe;
                 // Decimal text is reduced to an integer. Text with ".999" is rounded up, e.g.
                 // "4.999" gives "5"; otherwise it is cut, e.g. "4.5" gives "4". Any text after the
                 // point is dropped.
@@ -1128,6 +1129,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         int Offset = nOldSDCnummer - 500;
                         int pos = 25 + Offset / 8;
                         int shift = Offset % 8;
+                        Regler.aDatentraegerabbild[pos] &= (byte)~(1 << shift);
                         Regler.aDatentraegerabbild[pos] |= (byte)(Int32.Parse(strEingabe) << shift);
                     }
                     else if (nOldSDCnummer > 600 && nOldSDCnummer < 624)    //WOffsetFlagVar
@@ -1198,7 +1200,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                 var communicationItem = Olda_data[i].communicationItem;
                                 var currentDb_entry = dbSPPTabelle[communicationItem];
 
-                                InsertItemToOldAbbild((DataType)Int32.Parse(currentDb_entry.strType), strEingabe, currentDb_entry, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild((DataType)Int32.Parse(currentDb_entry.strType), WertFuerTyp((DataType)Int32.Parse(currentDb_entry.strType), strRoh, strEingabe), currentDb_entry, Regler, Olda_data[i]);
 
                             }
                         }
@@ -1228,6 +1230,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             if (!(lEditedFlags.Contains(lNotEditedData[i].communicationItem)))
             {
                string strValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[Int32.Parse(lNotEditedData[i].Id)]).Value;
+               string strRoh = strValue;
                if (strValue.Contains("."))
                {
                   if (strValue.Contains(".999"))
@@ -1250,7 +1253,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                          var communicationItem = lNotEditedData[i].communicationItem;
                          var currentDb_entry = dbSPPTabelle[communicationItem];
 
-                         InsertItemToOldAbbild((DataType)Int32.Parse(currentDb_entry.strType), strValue, currentDb_entry, Regler, lNotEditedData[i]);
+                         InsertItemToOldAbbild((DataType)Int32.Parse(currentDb_entry.strType), WertFuerTyp((DataType)Int32.Parse(currentDb_entry.strType), strRoh, strValue), currentDb_entry, Regler, lNotEditedData[i]);
 
                      }
                }
@@ -1269,7 +1272,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         if (!dbSPPTabelle.ContainsKey(communicationItem)) break;
                         DB_ENTRY db_entry = dbSPPTabelle[communicationItem];
                         if (!db_entry.bOfflineWrite) break;
-                        InsertItemToOldAbbild((DataType)Int32.Parse(db_entry.strType), strValue, db_entry, Regler, lNotEditedData[i]);
+                        InsertItemToOldAbbild((DataType)Int32.Parse(db_entry.strType), WertFuerTyp((DataType)Int32.Parse(db_entry.strType), strRoh, strValue), db_entry, Regler, lNotEditedData[i]);
                         break;
                      }
                   }
@@ -1277,6 +1280,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             }
          }
 
+      }
+
+      /// <summary>
+      /// Half-step room reference values keep their full text; all other types use the integer text.
+      /// </summary>
+      private static string WertFuerTyp(DataType nDatentyp, string strRoh, string strGanzzahl)
+      {
+         return (nDatentyp == DataType.ByteRoomRef) ? strRoh : strGanzzahl;
       }
 
       /// <summary>
