@@ -867,11 +867,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     string sValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[iOldParameter].Id)]).Value;
                     // Values are read from the current parameter table by the old id. An id
                     // missing there or non-numeric throws, and only this entry is dropped.
+                    string sValueOriginal = sValue;
                     if (sValue.Contains(".") == true)
                     {
                         // Values from the old model can arrive as float text. Anything containing
                         // ".999" is rounded up (4.999 → 5); any other fraction is cut off (4.5 →
-                        // 4). Only the integer part goes into the image.
+                        // 4). Only the integer part goes into the image, except that a half-step room
+                        // value (ByteRoomRef) keeps its half.
                         if (sValue.Contains(".999") == true)  //round up float-values, casting error
                         { sValue = (int.Parse(sValue.Substring(0, sValue.IndexOf("."))) + 1).ToString(); }  //Parameter Rundungsfehler: 0.999 wird zu 1
                         else { sValue = sValue.Substring(0, sValue.IndexOf(".")); }  //Parameter Rundungsfehler: Wert wird abgeschnitten 1.999 wird zu 1
@@ -916,6 +918,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             int peBitPos = Convert.ToInt32(Olda_data[iOldParameter].Id) - peSt;
                             int iBit = peBitPos % 8;
                             int iByte = 25 + (peBitPos / 8);
+                            Regler.aDatentraegerabbild[iByte] &= (byte)~(1 << iBit);
                             Regler.aDatentraegerabbild[iByte] |= (byte)((Convert.ToInt32(sValue) << iBit) & 0xFF);
                         }
                         //"Grenzwert 1 SET" St.600
@@ -1003,7 +1006,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     //Bus1-Datentyp = strType auf Speicher mappen
                                     string strID = Olda_data[iOldParameter].communicationItem;
                                     DB_ENTRY dbEntryNew = dbSPPTabelle[strID];
-                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), sValue, dbEntryNew, Regler, Olda_data[iOldParameter]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), (DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryNew, Regler, Olda_data[iOldParameter]);
                                 }
                             }
                             else
@@ -1035,6 +1038,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     //Parameter.Value suchen
                     int id = int.Parse(liOld2New[i].Id);
                     string sValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[id]).Value;
+                    string sValueOriginal = sValue;
                     if (sValue.Contains(".") == true)
                     {
                         if (sValue.Contains(".999") == true)
@@ -1051,7 +1055,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             string strID = liOld2New[i].communicationItem;
                             DB_ENTRY dbEntryNew = dbSPPTabelle[strID];
 
-                            InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), sValue, dbEntryNew, Regler, liOld2New[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), (DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryNew, Regler, liOld2New[i]);
                         }
                     }
                     else
@@ -1073,7 +1077,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 if (!dbEntryFlag.bOfflineWrite) break;
 
                                 //Bus1-Datentyp = strType auf Speicher mappen
-                                InsertItemToOldAbbild((DataType)int.Parse(dbEntryFlag.strType), sValue, dbEntryFlag, Regler, liOld2New[i]);
+                                InsertItemToOldAbbild((DataType)int.Parse(dbEntryFlag.strType), (DataType)int.Parse(dbEntryFlag.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryFlag, Regler, liOld2New[i]);
 
                                 break;
                             }
