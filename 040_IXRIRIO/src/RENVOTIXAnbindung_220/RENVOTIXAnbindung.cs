@@ -883,6 +883,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     string a_dataTemp = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
                     // Decimal values are reduced to integers. ".999" counts as rounding up, so
                     // "4.999" gives "5", while other fractions are cut, so "4.5" gives "4".
+                    string a_dataTempOriginal = a_dataTemp;
                     if (a_dataTemp.Contains("."))
                     {
                         if (a_dataTemp.Contains(".999"))
@@ -922,7 +923,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             int nRestartVar = nPosInTAG - 500;
                             int nValuePosInBytearray = 0x19 + nRestartVar/8;
                             int nOffSetP = nRestartVar % 8; 
-                            Regler.aDatentraegerabbild[nValuePosInBytearray] = (byte)(Regler.aDatentraegerabbild[nValuePosInBytearray] | (Int32.Parse(a_dataTemp) << nOffSetP));
+                            Regler.aDatentraegerabbild[nValuePosInBytearray] = (byte)((Regler.aDatentraegerabbild[nValuePosInBytearray] & ~(1 << nOffSetP)) | (Int32.Parse(a_dataTemp) << nOffSetP));
                         }
                         //WmzZpBetriebe1
                         else if (nPosInTAG > 600 && nPosInTAG < 624)
@@ -990,7 +991,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 {
                                     string sComIt = Olda_data[i].communicationItem;
                                     DB_ENTRY dbEntry = dbSPPTabelle[sComIt];
-                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), a_dataTemp, dbEntry, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1019,6 +1020,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     continue;
                 }
                 string a_dataTemp = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(olda_data_Edit[i].Id)]).Value;
+                string a_dataTempOriginal = a_dataTemp;
                 if (a_dataTemp.Contains("."))
                 {
                     if (a_dataTemp.Contains(".999"))
@@ -1037,7 +1039,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     {
                         string sComIt = olda_data_Edit[i].communicationItem;
                         DB_ENTRY dbEntry = dbSPPTabelle[sComIt];
-                        InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
+                        InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
                     }
                 }
                 else
@@ -1061,7 +1063,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             {
                                 break;
                             }
-                            InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
                             break;
                         }
                     }
