@@ -927,6 +927,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     // The value comes from the current parameter table under the old entry's Id,
                     // not from the old entry itself.
                     String sWert = a_data[0].database.currentParameterTable.parameters[Int32.Parse(Olda_data[i].Id)].Value;
+                    String sWertOriginal = sWert;
                     if (sWert.Contains("."))
                     {
                         // Decimal values are cut to whole numbers, and ".999" rounds up. For
@@ -995,8 +996,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
                     if (nStartByte != -1)
                     {
-                        // Bits are only ever set, never cleared. This works because the bytes
-                        // start at 0. A value other than 0 or 1 would also set neighbouring bits.
+                        // The bit is cleared first, since the bytes of ids 2301..2323 keep the
+                        // 0xFF fill. A value other than 0 or 1 would also set neighbouring bits.
+                        Regler.aDatentraegerabbild[nStartByte + nBitIndex / 8] &= (Byte)~(1 << (nBitIndex % 8));
                         Regler.aDatentraegerabbild[nStartByte + nBitIndex / 8] |= (Byte)(Int32.Parse(sWert) << (nBitIndex % 8));
                     }
                     else
@@ -1014,7 +1016,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                             // pass.
                             if (dbEntry.bOfflineWrite || dbEntry.bOfflineRead)
                             {
-                                InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), sWert, dbEntry, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), (DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbEntry, Regler, Olda_data[i]);
                             }
                         }
                     }
@@ -1039,6 +1041,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     continue;
 
                 String sWert = a_data[0].database.currentParameterTable.parameters[Int32.Parse(editierterParameter.Id)].Value;
+                String sWertOriginal = sWert;
                 if (sWert.Contains("."))
                 {
                     if (sWert.Contains(".999"))
@@ -1053,7 +1056,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     // The second pass writes only entries that allow offline writes.
                     if (dbEntry.bOfflineWrite)
                     {
-                        InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), sWert, dbEntry, Regler, editierterParameter);
+                        InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), (DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbEntry, Regler, editierterParameter);
                     }
                 }
                 else
@@ -1072,7 +1075,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                 DB_ENTRY dbVerweis = dbSPPTabelle[alterParameter.communicationItem];
                                 if (dbVerweis.bOfflineWrite)
                                 {
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(dbVerweis.strType), sWert, dbVerweis, Regler, editierterParameter);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(dbVerweis.strType), (DataType)Int32.Parse(dbVerweis.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbVerweis, Regler, editierterParameter);
                                 }
                             }
                             break;
