@@ -935,6 +935,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     // For example, "4.999" gives "5" and "4.5" gives "4". A missing id throws and
                     // skips the entry.
                     string strAfterRange = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
+                    string strAfterRangeOriginal = strAfterRange;
                     if (strAfterRange.Contains("."))
                     {
                         if (strAfterRange.Contains(".999"))
@@ -973,12 +974,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         else if ((id > 2300 && id < 2324))//Heizkreis3 - Monat 1
                         {
                             // Ids 2301..2323 subtract 500, not 2300, so pos is 1801..1823 and the
-                            // byte index is far beyond 25 + 2. This branch keeps the OR rule of
-                            // the others, and it is tested before the 600 range.
+                            // byte index is far beyond 25 + 2. These bytes keep the 0xFF fill, so
+                            // the bit is cleared before the OR; the branch is tested before the
+                            // 600 range.
                             int pos = id - 500;
                             int zaehler = 25 + (pos) / 8;
                             int bit = (pos) % 8;
-                            Regler.aDatentraegerabbild[zaehler] = (byte)(Regler.aDatentraegerabbild[zaehler] | (int.Parse(strAfterRange) << bit));
+                            Regler.aDatentraegerabbild[zaehler] = (byte)((Regler.aDatentraegerabbild[zaehler] & ~(1 << bit)) | (int.Parse(strAfterRange) << bit));
                         }
 
                         else if ((id > 600 && id < 624))//Heizkreis2 - Monat 1
@@ -1042,7 +1044,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 {
                                     string communicationItem = Olda_data[i].communicationItem;
                                     SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[communicationItem];
-                                    InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), strAfterRange, dbEntryTemp, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1069,6 +1071,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                 if (!logik.Contains(neuEditiert[i].communicationItem))
                 {
                     string strAfterRange = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(neuEditiert[i].Id)]).Value;
+                    string strAfterRangeOriginal = strAfterRange;
                     if (strAfterRange.Contains("."))
                     {
                         if (strAfterRange.Contains(".999"))
@@ -1089,7 +1092,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         {
                             string communicationItem = neuEditiert[i].communicationItem;
                             SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[communicationItem];
-                            InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
+                            InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
                         }
                     }
                     else
@@ -1105,7 +1108,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[kommunikationsitem];
                                     if (dbEntryTemp.bOfflineWrite)
                                     {
-                                        InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
+                                        InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
 
                                     }
                                 }
