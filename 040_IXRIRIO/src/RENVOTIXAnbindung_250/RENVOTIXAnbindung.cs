@@ -901,6 +901,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                 string sValue = (a_data[0].database).currentParameterTable.parameters[int.Parse(Olda_data[i].Id)].Value;
                 //Inhalt auf gueltige Zahl umwandeln
+                string sValueOriginal = sValue;
                 if (sValue.Contains("."))
                 {
                     // A fraction ending in ".999" is rounded up, and any other fraction is cut
@@ -942,6 +943,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         nIndex = id - 500;
                         nIndex = 25 + nIndex / 8;
                         int nBit = (id - 500) % 8;
+                        Regler.aDatentraegerabbild[nIndex] &= (byte)~(1 << nBit);
                         Regler.aDatentraegerabbild[nIndex] |= (byte)(Int32.Parse(sValue) << nBit);
 
                     }
@@ -1001,7 +1003,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 string communicationItem = Olda_data[i].communicationItem;
                                 DB_ENTRY nEntry = dbSPPTabelle[communicationItem];
-                                InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), sValue, nEntry, Regler, Olda_data[i]);// bei OfflineRead ist es ein Wert mit Range
+                                InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), (DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nEntry, Regler, Olda_data[i]);// bei OfflineRead ist es ein Wert mit Range
                             }
                         }
                         else
@@ -1035,6 +1037,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 {
                     string sValue = (a_data[0].database).currentParameterTable.parameters[int.Parse(liEditierteWerte[i].Id)].Value;
                     //Inhalt auf gueltige Zahl umwandeln
+                    string sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -1051,7 +1054,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             string communicationItem = liEditierteWerte[i].communicationItem;
                             DB_ENTRY nEntry = dbSPPTabelle[communicationItem];
 
-                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), sValue, nEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), (DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
                         }
                     }
                     else
@@ -1068,7 +1071,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 DB_ENTRY nOrgEntry = dbSPPTabelle[strOrgSdc];
                                 if (!nOrgEntry.bOfflineWrite)
                                     break;
-                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), sValue, nOrgEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), (DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
                                 break;
                             }
                         }
