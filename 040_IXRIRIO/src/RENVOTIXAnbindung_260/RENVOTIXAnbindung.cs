@@ -1065,6 +1065,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     // Old ids must exist in the current parameter table, otherwise the item is
                     // skipped by the catch.
                     string strBereinigterParamWert = ((a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)])).Value;
+                    string strParamWertUngekuerzt = strBereinigterParamWert;
                     // Decimal values are reduced to integers: "12.999" rounds up to "13", any
                     // other fraction is cut, e.g. "12.5" -> "12".
                     if (strBereinigterParamWert.Contains("."))
@@ -1165,7 +1166,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 DB_ENTRY stEntry = dbSPPTabelle[nTemp];
 
                                 if (stEntry.bOfflineWrite || stEntry.bOfflineRead)
-                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), strBereinigterParamWert, stEntry, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, Olda_data[i]);
                             }
                             else lisOhneSimatic_communicationItem.Add(Olda_data[i]);
                         }
@@ -1188,6 +1189,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 if(!flaginkonsistenteVariablengeaendert.Contains(lisEditierteAltSDC[i].communicationItem))
                 {    
                     string strBereinigterParamWert = ((a_data[0].database.currentParameterTable.parameters[int.Parse(lisEditierteAltSDC[i].Id)])).Value;
+                    string strParamWertUngekuerzt = strBereinigterParamWert;
                     if (strBereinigterParamWert.Contains("."))
                     {
                         if (strBereinigterParamWert.Contains(".999"))
@@ -1205,7 +1207,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         {
                             string nTemp = lisEditierteAltSDC[i].communicationItem;
                             DB_ENTRY stEntry = dbSPPTabelle[nTemp];
-                            InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
                         }
                     }
                     else
@@ -1220,7 +1222,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 if (dbSPPTabelle.ContainsKey(strVerweisCommunicationItem) && dbSPPTabelle[strVerweisCommunicationItem].bOfflineWrite)
                                 {
                                     DB_ENTRY stEntry = dbSPPTabelle[strVerweisCommunicationItem];
-                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
                                 }
                                 break;
                             }
@@ -1735,9 +1737,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 anz++;
             }
 
-            // Zeros 0x04..0x18 and 0x143..0x148, the same bytes that ReglerAbbildGenerieren clears
-            // individually.
-            for (anz = 0x04; anz <= 0x18; anz++)
+            // Zeros 0x04..0x1B and 0x143..0x148: the bytes that ReglerAbbildGenerieren clears
+            // individually, plus 0x19..0x1B, which hold the packed bits of ids 2301..2323.
+            for (anz = 0x04; anz <= 0x1B; anz++)
             {
                 Regler.aDatentraegerabbild[anz] = (byte)0x00;
             }
