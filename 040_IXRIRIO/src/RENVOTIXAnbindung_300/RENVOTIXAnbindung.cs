@@ -732,6 +732,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     try
                     {
                         string sWert = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
+                        string sWertOriginal = sWert;
                         // Decimal values are cut to their integer part. A fraction beginning with
                         // .999 rounds up, so "4.999" becomes "5" and "4.5" becomes "4". Negative
                         // values with .999 move toward zero, so "-4.999" becomes "-3".
@@ -781,6 +782,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 int nDiff = nIL - 500;
                                 int nPosOffsetByte = 25 + (nDiff / 8);
                                 int nPosOffsetBit = nDiff % 8;
+                                Regler.aDatentraegerabbild[nPosOffsetByte] &= (byte)~(1 << nPosOffsetBit);
                                 Regler.aDatentraegerabbild[nPosOffsetByte] |= (byte)(int.Parse(sWert) << nPosOffsetBit);
                                 continue;
                             }
@@ -851,7 +853,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         string schl = Olda_data[i].communicationItem;
                                         DB_ENTRY stLocalData2 = dbSPPTabelle[schl];
 
-                                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), sWert, stLocalData2, Regler, Olda_data[i]);
+                                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), (DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData2, Regler, Olda_data[i]);
                                     }
                                 }
                                 else //nicht in der Liste enthalten
@@ -877,6 +879,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 if (ConsitentList.Contains(liEintraegeZuSchreiben[i].communicationItem))
                     continue;
                 string sWert = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(liEintraegeZuSchreiben[i].Id)]).Value;
+                string sWertOriginal = sWert;
                 if (sWert.Contains("."))
                 {
                     if (sWert.Contains(".999"))
@@ -896,7 +899,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         string schl = liEintraegeZuSchreiben[i].communicationItem;
                         DB_ENTRY stLocalData2 = dbSPPTabelle[schl];
-                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), sWert, stLocalData2, Regler, liEintraegeZuSchreiben[i]);
+                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), (DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData2, Regler, liEintraegeZuSchreiben[i]);
                     }
                 }
                 else //nicht in der Liste enthalten
@@ -917,7 +920,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 DB_ENTRY stLocalData3 = dbSPPTabelle[schl3];
                                 if (!(stLocalData3.bOfflineWrite))
                                     break;
-                                InsertItemToOldAbbild((DataType)(int.Parse(stLocalData3.strType)), sWert, stLocalData3, Regler, liEintraegeZuSchreiben[i]);
+                                InsertItemToOldAbbild((DataType)(int.Parse(stLocalData3.strType)), (DataType)(int.Parse(stLocalData3.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData3, Regler, liEintraegeZuSchreiben[i]);
                                 break;
                             }
                             
