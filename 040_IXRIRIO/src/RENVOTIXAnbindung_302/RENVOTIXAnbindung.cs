@@ -901,6 +901,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     string strAltesDatenbildValue = para.Value;
                     // The old image takes integers. Text ending in ".999" rounds up, so "12.999"
                     // becomes 13. Any other fraction is cut off, so "12.5" becomes 12.
+                    string strAltesDatenbildValueOriginal = strAltesDatenbildValue;
                     if (strAltesDatenbildValue.Contains("."))
                     {
                         if (strAltesDatenbildValue.Contains(".999"))
@@ -943,6 +944,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             int nIndex = (nParaNr - 500);
                             int nPos = 25 + (nIndex / 8);
                             int nShifting = nIndex % 8;
+                            Regler.aDatentraegerabbild[nPos] &= (byte)~(1 << nShifting);
                             Regler.aDatentraegerabbild[nPos] |= (byte)(Int32.Parse(strAltesDatenbildValue) << nShifting);
                         }
                         else if (nParaNr > 600 && nParaNr < 624)
@@ -1011,7 +1013,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 {
                                     string strComItemSensor = Olda_data[i].communicationItem;
                                     DB_ENTRY stTreeItem = dbSPPTabelle[strComItemSensor];
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), strAltesDatenbildValue, stTreeItem, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1046,6 +1048,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                 // value.
                 ITreeItem para = a_data[0].database.currentParameterTable.parameters[Int32.Parse(aNichtAenderbareParameterEntries[i].Id)] as ITreeItem;
                 string strAltesDatenbildValue = para.Value;
+                string strAltesDatenbildValueOriginal = strAltesDatenbildValue;
                 if (strAltesDatenbildValue.Contains("."))
                 {
                     if (strAltesDatenbildValue.Contains(".999"))
@@ -1064,7 +1067,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     {
                         string strComItemSensor = aNichtAenderbareParameterEntries[i].communicationItem;
                         DB_ENTRY stTreeItem = dbSPPTabelle[strComItemSensor];
-                        InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
+                        InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
                     }
                 }
                 else
@@ -1081,7 +1084,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 if (dbSPPTabelle[strSensorDaten].bOfflineWrite)
                                 {
                                     DB_ENTRY stTreeItem = dbSPPTabelle[strSensorDaten];
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
                                 }
                             }
                             break;
