@@ -872,6 +872,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     string sValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
 
                     // it's a variant 25.2->25 und ->26
+                    string sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -930,6 +931,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                             int k2 = nIndex % 8;
 
+                            Regler.aDatentraegerabbild[j2] &= (byte)~(1 << k2);
                             Regler.aDatentraegerabbild[j2] |= (byte)(int.Parse(sValue) << k2);
 
                             continue;
@@ -1034,7 +1036,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 string strPosition = Olda_data[i].communicationItem;
                                 IXRIRIO.SdcMemoryModuleKT.DB_ENTRY dbEntry;
                                 dbEntry = dbSPPTabelle[strPosition];
-                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), sValue, dbEntry, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -1063,6 +1065,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 if (lisKonsintenzealt.Contains(liVarManuellGeaendert[i].communicationItem) == false)
                 {
                     string sValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(liVarManuellGeaendert[i].Id)]).Value;
+                    string sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -1083,7 +1086,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             string strPosition = liVarManuellGeaendert[i].communicationItem;
                             IXRIRIO.SdcMemoryModuleKT.DB_ENTRY dbEntry;
                             dbEntry = dbSPPTabelle[strPosition];
-                            InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
+                            InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
                         }
 
                     }
@@ -1103,7 +1106,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 if (dbEntry.bOfflineWrite == false)
                                     break;
                                 // Werte in SDC Abbild (Little Endian) ausgeben (liegt in Datei dbSPP.xml)
-                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
+                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
                                 break;
                             }
                         }
