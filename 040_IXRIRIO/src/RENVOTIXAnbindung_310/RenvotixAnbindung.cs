@@ -978,6 +978,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     // Decimal values are truncated to their integer part. A fraction of ".999" is
                     // rounded up instead, so "4.999" becomes "5".
                     string strValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[anzahl].Id)]).Value;
+                    string strValueOriginal = strValue;
                     if (strValue.Contains("."))
                     {
                         if (strValue.Contains(".999"))
@@ -1014,11 +1015,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         {
                             // The offset subtracted here is 500, not the 2300 of the range check.
                             // Ids 2301–2323 therefore compute byte 25 + 1801..1823 / 8, which is
-                            // 250–252.
+                            // 250–252. These bytes are not zeroed beforehand, so the target bit is
+                            // cleared before the OR.
                             int index = Parameternummer - 500;
                             int Abbildstelle = 25 + (index) / 8;
                             int second_Bit = (index) % 8;
-                            Regler.aDatentraegerabbild[Abbildstelle] = (byte)((int)Regler.aDatentraegerabbild[Abbildstelle] | (int.Parse(strValue) << second_Bit));
+                            Regler.aDatentraegerabbild[Abbildstelle] = (byte)(((int)Regler.aDatentraegerabbild[Abbildstelle] & ~(1 << second_Bit)) | (int.Parse(strValue) << second_Bit));
                         }
                         else if (Parameternummer > 600 && Parameternummer < 624)
                         {
@@ -1082,7 +1084,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 {
                                     string ItemKey = (string)Olda_data[anzahl].communicationItem;
                                     DB_ENTRY dbEntry2 = dbSPPTabelle[ItemKey];
-                                    InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), strValue, dbEntry2, Regler, Olda_data[anzahl]);
+                                    InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, Olda_data[anzahl]);
                                 }
                             }
                             else
@@ -1109,6 +1111,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                 if (!sKonsistentVarNames.Contains(relevanteEintraegenochNichtErledigt[i].communicationItem))
                 {
                     string strValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(relevanteEintraegenochNichtErledigt[i].Id)]).Value;
+                    string strValueOriginal = strValue;
                     if (strValue.Contains("."))
                     {
                         if (strValue.Contains(".999"))
@@ -1126,7 +1129,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         {
                             string ItemKey = (string)relevanteEintraegenochNichtErledigt[i].communicationItem;
                             DB_ENTRY dbEntry2 = dbSPPTabelle[ItemKey];
-                            InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
+                            InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
                         }
                     }
                     else
@@ -1149,7 +1152,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 {
                                     break;
                                 }
-                                InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
+                                InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
                                 break;
                             }
                         }
