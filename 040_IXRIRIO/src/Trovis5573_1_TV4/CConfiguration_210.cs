@@ -444,7 +444,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     SpeicherabbildRegler RegelX = DatenabbildVonDateiAuslesen();
 
-                    if (a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                    if (RegelX.anSpeicherabbild != null && a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                         RegelX.anSpeicherabbild[1578] = 131;
 
                     aktReglerabbild.aDatentraegerabbild = RegelX.anSpeicherabbild;
@@ -504,10 +504,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             strAccept = lr.getString("strVersionConvertButton");
                             strDecline = lr.getString("strCancelButton");
 
-                            string strDeviceVersion = CMain.GetVersionString((System.BitConverter.ToInt16(aktReglerabbild.aDatentraegerabbild, 1578)));
+                            string strDeviceVersion = CMain.GetVersionString((System.BitConverter.ToUInt16(aktReglerabbild.aDatentraegerabbild, 1578)));
 
                             bool bKonvertieren = false;
-                            if (!CMain.SameDecade(System.BitConverter.ToInt16(aktReglerabbild.aDatentraegerabbild, 1578), int.Parse(titem.defaultValue)))
+                            if (!CMain.SameDecade(System.BitConverter.ToUInt16(aktReglerabbild.aDatentraegerabbild, 1578), int.Parse(titem.defaultValue)))
                             {
                                 bKonvertieren = true;
                                 if (CMessageBox.Show(strMainText, strText.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strModulVersion), a_applicationInfo.applicationTitle, new string[] { strAccept, strDecline }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
@@ -2719,9 +2719,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         strAccept = lr.getString("strVersionConvertButton");
                         strDecline = lr.getString("strCancelButton");
 
-                        string strDeviceVersion = CMain.GetVersionString((System.BitConverter.ToInt16(aktReglerabbild.aDatentraegerabbild, 1578)));
+                        string strDeviceVersion = CMain.GetVersionString((System.BitConverter.ToUInt16(aktReglerabbild.aDatentraegerabbild, 1578)));
 
-                        if (!CMain.SameDecade(System.BitConverter.ToInt16(aktReglerabbild.aDatentraegerabbild, 1578), int.Parse(titem.defaultValue)))
+                        if (!CMain.SameDecade(System.BitConverter.ToUInt16(aktReglerabbild.aDatentraegerabbild, 1578), int.Parse(titem.defaultValue)))
                         {
                             if (CMessageBox.Show(strMainText, strText.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strMessageTitle), a_applicationInfo.applicationTitle, new string[] { strAccept, strDecline }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                             {
@@ -3152,6 +3152,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 {
                     RC.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                RC.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return RC;
         }
