@@ -428,9 +428,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             strVersConvButton = languageResourceManager.getString("strVersionConvertButton");
                             strCancelButton = languageResourceManager.getString("strCancelButton");
 
-                            string strVersionsnummerDevice = CMain.GetVersionString(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578));
+                            string strVersionsnummerDevice = CMain.GetVersionString(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578));
                             bool bConvert = false;
-                            if (!CMain.SameDecade(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578), int.Parse(version.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578), int.Parse(version.defaultValue)))
                             {
                                 bConvert = true;
                                 if (CMessageBox.Show(strVersConvCompatible, strVersConvCompatibleDesc.Replace("$DEVICEVERSION$", strVersionsnummerDevice).Replace("$MODULVERSION$", strVersionsnummerModul), a_applicationInfo.applicationTitle, new string[] { strVersConvButton, strCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
@@ -2225,9 +2225,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         strVersConvButton = languageResourceManager.getString("strVersionConvertButton");
                         strCancelButton = languageResourceManager.getString("strCancelButton");
 
-                        string strVersionsnummerDevice = CMain.GetVersionString(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578));
+                        string strVersionsnummerDevice = CMain.GetVersionString(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578));
                         if (
-                            CMain.SameDecade(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578),int.Parse(version.defaultValue)) == false)
+                            CMain.SameDecade(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578),int.Parse(version.defaultValue)) == false)
                         {
                             if (CMessageBox.Show(strVersConvCompatible,
                                     strVersConvCompatibleDesc.Replace("$DEVICEVERSION$", strVersionsnummerDevice).Replace("$MODULVERSION$", strVersionsnummerModul),
@@ -2576,7 +2576,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             SpeicherabbildRegler speicherAbbild;
             speicherAbbild.nAbbildTyp = TypDatenabbild.Direktverbindung;
             speicherAbbild.enStatus = StatusAbbildAuslesen.AllesOK;
-            speicherAbbild.anSpeicherabbild = null;
+            speicherAbbild.anSpeicherabbild = new byte[4096];
             if (File.Exists(sPath))
             {
                 FileInfo file = new FileInfo(sPath);
@@ -2622,6 +2622,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 {
                     speicherAbbild.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                speicherAbbild.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return speicherAbbild;
         }
