@@ -418,11 +418,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     SpeicherabbildRegler stSpeicher = DatenabbildVonDateiAuslesen();
 
                     // Version 1.3.1 hat keine FB47/48 Programmierung, dann den Editor immer auslesen
-                    if (a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                    if (stSpeicher.anSpeicherabbild != null && a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                     {
-                        // The image must be non-null here; a stale or missing file leaves
-                        // anSpeicherabbild null, and this index would throw before the status is
-                        // checked.
+                        // A stale or missing file leaves anSpeicherabbild null; the version is
+                        // then not set here and the status check below handles it.
                         stSpeicher.anSpeicherabbild[1578] = 131;
                     }
 
@@ -488,12 +487,12 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             strMessageName = oTranslate.getString("strVersionConvertButton");
                             strDeviceVersion = oTranslate.getString("strCancelButton");
 
-                            String strDeviceVersionMessage = CMain.GetVersionString(BitConverter.ToInt16(tempAbbild.aDatentraegerabbild, 1578));
+                            String strDeviceVersionMessage = CMain.GetVersionString(BitConverter.ToUInt16(tempAbbild.aDatentraegerabbild, 1578));
                             bool bConvert = false;
 
                             // Same decade means no prompt and no conversion; the converted image
                             // is then discarded.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(tempAbbild.aDatentraegerabbild, 1578), Int32.Parse(tiFirmwareVersion.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(tempAbbild.aDatentraegerabbild, 1578), Int32.Parse(tiFirmwareVersion.defaultValue)))
                             {
                                 bConvert = true;
                                 if (CMessageBox.Show(strCaption, strMessageRevision.Replace("$DEVICEVERSION$", strDeviceVersionMessage).Replace("$MODULVERSION$", strModulversion), a_applicationInfo.applicationTitle, new string[] { strMessageName, strDeviceVersion }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
@@ -2582,10 +2581,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         strDeviceVersion = oTranslate.getString("strCancelButton");
 
 
-                        String strDeviceVersionMessage = CMain.GetVersionString(BitConverter.ToInt16(tempAbbild.aDatentraegerabbild, 1578));
+                        String strDeviceVersionMessage = CMain.GetVersionString(BitConverter.ToUInt16(tempAbbild.aDatentraegerabbild, 1578));
                         // If the versions are in the same decade, no question is asked and
                         // m_bConversionOnline keeps its previous value.
-                        if (!CMain.SameDecade(BitConverter.ToInt16(tempAbbild.aDatentraegerabbild, 1578), Int32.Parse(tiFirmwareVersion.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(tempAbbild.aDatentraegerabbild, 1578), Int32.Parse(tiFirmwareVersion.defaultValue)))
                         {
                             if (CMessageBox.Show(strCaption, strMessageRevision.Replace("$DEVICEVERSION$", strDeviceVersionMessage).Replace("$MODULVERSION$", strModulversion), a_applicationInfo.applicationTitle, new string[] { strMessageName, strDeviceVersion }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                                 m_bConversionOnline = false;
@@ -2975,7 +2974,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         public enum TypDatenabbild { SpeichermodulKlein, SpeichermodulGross, Direktverbindung };
         /// <summary>
         /// Reads the memory image last written by the communication layer. If no file exists, the
-        /// status is AllesOK but anSpeicherabbild stays null.
+        /// status is SonstigerFehler and anSpeicherabbild stays null.
         /// </summary>
         static public SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
@@ -3048,6 +3047,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 else
                     stSpeicher.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
             }
+            else
+                stSpeicher.enStatus = StatusAbbildAuslesen.SonstigerFehler;
 
             return stSpeicher;
         }
