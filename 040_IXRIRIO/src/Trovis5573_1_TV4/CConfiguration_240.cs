@@ -415,7 +415,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     
                     // Versionsnummer unter 132 auf 131 setzen
                     const int TRO_VERSION_ADRESSE = 1578;
-                    if (a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                    if (SpeichermodulAbbild.enStatus == StatusAbbildAuslesen.AllesOK &&
+                        a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                         SpeichermodulAbbild.anSpeicherabbild[TRO_VERSION_ADRESSE] = (byte)131;
                     
                     tlildirektVerbindung.aDatentraegerabbild = SpeichermodulAbbild.anSpeicherabbild;
@@ -2697,8 +2698,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         strAkzeptieren = lm.getString("strVersionConvertButton");
                         strVerwerfen = lm.getString("strCancelButton");
 
-                        String sGeraeteVersion = CMain.GetVersionString(BitConverter.ToInt16(pReglerabbild.aDatentraegerabbild, 1578));
-                        if (!CMain.SameDecade(BitConverter.ToInt16(pReglerabbild.aDatentraegerabbild, 1578), int.Parse(loFBParameter.defaultValue)))
+                        String sGeraeteVersion = CMain.GetVersionString(BitConverter.ToUInt16(pReglerabbild.aDatentraegerabbild, 1578));
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(pReglerabbild.aDatentraegerabbild, 1578), int.Parse(loFBParameter.defaultValue)))
                         { 
                             if (CMessageBox.Show(   strTitel, strMeldung.Replace("$DEVICEVERSION$", sGeraeteVersion).Replace("$MODULVERSION$", sModulVersion),
                                     a_applicationInfo.applicationTitle, new string[] { strAkzeptieren, strVerwerfen },
@@ -3143,6 +3144,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				{
 					SpeichermodulAbbild.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
 				}
+			}
+			else
+			{
+				SpeichermodulAbbild.enStatus = StatusAbbildAuslesen.SonstigerFehler;
 			}
 			return SpeichermodulAbbild;
         }
