@@ -552,7 +552,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         CMain.m_readWholeDeviceCommand = false;
                         IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild objRegler = new IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild(1);
                         SpeicherabbildRegler stSpeicherabbild = DatenabbildVonDateiAuslesen();
-                        if ((int)a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                        if (stSpeicherabbild.anSpeicherabbild != null && (int)a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                         {
                             stSpeicherabbild.anSpeicherabbild[1578] = 131;
                         }
@@ -616,10 +616,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 FW_Convert_text3 = objLangResourceManager.getString("strVersionConvertButton");
                                 FW_Convert_text4 = objLangResourceManager.getString("strCancelButton");
                                 
-                                string strModulversion_Datei = CMain.GetVersionString(BitConverter.ToInt16(objRegler.aDatentraegerabbild, 1578));
+                                string strModulversion_Datei = CMain.GetVersionString(BitConverter.ToUInt16(objRegler.aDatentraegerabbild, 1578));
                                 bool bVerriegelungenBerechnen = false;
 
-                                if (!CMain.SameDecade(BitConverter.ToInt16(objRegler.aDatentraegerabbild, 1578), int.Parse(FwVersionReal.defaultValue)))
+                                if (!CMain.SameDecade(BitConverter.ToUInt16(objRegler.aDatentraegerabbild, 1578), int.Parse(FwVersionReal.defaultValue)))
                                 {
                                     bVerriegelungenBerechnen = true;
                                     if (CommonWPFControls.CMessageBox.Show(FW_Convert_text1, FW_Convert_text2.Replace("$DEVICEVERSION$", strModulversion_Datei).Replace("$MODULVERSION$", strModulversion_Real), a_applicationInfo.applicationTitle, 
@@ -2941,8 +2941,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         FW_Convert_text3 = objLangResourceManager.getString("strVersionConvertButton");
                         FW_Convert_text4 = objLangResourceManager.getString("strCancelButton");
 
-                        string strModulversion_Datei = CMain.GetVersionString(BitConverter.ToInt16(objRegler.aDatentraegerabbild, 1578));
-                        if (!CMain.SameDecade(BitConverter.ToInt16(objRegler.aDatentraegerabbild, 1578), int.Parse(FwVersionReal.defaultValue)))
+                        string strModulversion_Datei = CMain.GetVersionString(BitConverter.ToUInt16(objRegler.aDatentraegerabbild, 1578));
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(objRegler.aDatentraegerabbild, 1578), int.Parse(FwVersionReal.defaultValue)))
                         {
                             if (CommonWPFControls.CMessageBox.Show(FW_Convert_text1, FW_Convert_text2.Replace("$DEVICEVERSION$", strModulversion_Datei).Replace("$MODULVERSION$", strModulversion_Real), a_applicationInfo.applicationTitle,
                                 new string[] { FW_Convert_text3, FW_Convert_text4 }, IXRIRIO.CommonWPFControls.MessageBoxIcon.Question, IXRIRIO.CommonWPFControls.MessageBoxDefaultButton.Button1, (string)null) != IXRIRIO.CommonWPFControls.MessageBoxResultEx.Button1)
@@ -3388,6 +3388,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     // Zeitstempel nicht vorhanden
                     stSpeicherabbild.enStatus = CConfiguration_260.StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                stSpeicherabbild.enStatus = CConfiguration_260.StatusAbbildAuslesen.SonstigerFehler;
             }
 
             return stSpeicherabbild;
