@@ -592,14 +592,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 sTextMeldung = gm.getString("strVersionConversionCompatibleDesc");
                                 sTextButton1 = gm.getString("strVersionConvertButton");
                                 sTextButton2 = gm.getString("strCancelButton");
-                                string sGeraeteVersion = CMain.GetVersionString(BitConverter.ToInt16(aktuellesAbbild.aDatentraegerabbild, 1578));
+                                string sGeraeteVersion = CMain.GetVersionString(BitConverter.ToUInt16(aktuellesAbbild.aDatentraegerabbild, 1578));
 
                                 // Conversion happens only if the versions are in different decades
                                 // and the user confirms. Same-decade differences are never
                                 // converted here.
                                 bool konvertiere = false;
                                 if (!CMain.SameDecade(
-                                    BitConverter.ToInt16(aktuellesAbbild.aDatentraegerabbild, 1578)
+                                    BitConverter.ToUInt16(aktuellesAbbild.aDatentraegerabbild, 1578)
                                     , Int32.Parse(versionTreeItem.defaultValue)))
                                 {
                                     konvertiere = true;
@@ -2847,9 +2847,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
 								sDefaultVal = m_dFixDefaults[nCurParameterId];	
 							}
 							
-							if(sDefaultVal != null &&	!m_dDefaults.ContainsKey(nCurParameterId))
+							if(sDefaultVal != null)
 							{
-								m_dDefaults.Add(nCurParameterId, sDefaultVal);
+								m_dDefaults[nCurParameterId] = sDefaultVal;
 							}
 							
 						}
@@ -3028,12 +3028,12 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						sTextMeldung = gm.getString("strVersionConversionCompatibleDesc");
 						sTextButton1 = gm.getString("strVersionConvertButton");
 						sTextButton2 = gm.getString("strCancelButton");
-						string sGeraeteVersion = CMain.GetVersionString(BitConverter.ToInt16(datenabbildOnline.aDatentraegerabbild, 1578));
+						string sGeraeteVersion = CMain.GetVersionString(BitConverter.ToUInt16(datenabbildOnline.aDatentraegerabbild, 1578));
 
 						// Asks only when device and module versions fall in different decades.
 						// Otherwise m_bConversionOnline keeps its previous value, which starts as
 						// true.
-						if (!CMain.SameDecade(BitConverter.ToInt16(datenabbildOnline.aDatentraegerabbild, 1578), Int32.Parse(versionTreeItem.defaultValue)))
+						if (!CMain.SameDecade(BitConverter.ToUInt16(datenabbildOnline.aDatentraegerabbild, 1578), Int32.Parse(versionTreeItem.defaultValue)))
 						{
 							if (CMessageBox.Show(sTitel, sTextMeldung.Replace("$DEVICEVERSION$", sGeraeteVersion).Replace("$MODULVERSION$", sModulVersion),
 												a_applicationInfo.applicationTitle,
@@ -3513,7 +3513,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			stSpeicherabbild.nAbbildTyp = TypDatenabbild.Direktverbindung;
 			stSpeicherabbild.enStatus = StatusAbbildAuslesen.AllesOK;
 			byte[] anDaten = null;
-			stSpeicherabbild.anSpeicherabbild = anDaten;
+			stSpeicherabbild.anSpeicherabbild = new byte[4096];
 
 			// Datei öffnen und auf Fehler überprüfen
 			//
@@ -3580,6 +3580,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
 					// Zeitstempel der Datei zu alt
 					stSpeicherabbild.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
 				}
+			}
+			else
+			{
+				stSpeicherabbild.enStatus = StatusAbbildAuslesen.SonstigerFehler;
 			}
 
 			return stSpeicherabbild;
