@@ -432,7 +432,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     IXRIRIO.Trovis5573_1_TV4.CConfiguration_305.SpeicherabbildRegler lStructAbbild = DatenabbildVonDateiAuslesen();
 
-                    if (a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                    if (lStructAbbild.anSpeicherabbild != null && a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                     {
                         lStructAbbild.anSpeicherabbild[1578] = 131;
                     }
@@ -500,10 +500,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             strVersionConvertButton = cLang.getString("strVersionConvertButton");
                             strCancelButton = cLang.getString("strCancelButton");
 
-                            string strDeviceSPPVersion = CMain.GetVersionString(BitConverter.ToInt16(functionBuffer.aDatentraegerabbild, 1578));
+                            string strDeviceSPPVersion = CMain.GetVersionString(BitConverter.ToUInt16(functionBuffer.aDatentraegerabbild, 1578));
                             bool convert = false;
 
-                            if (!CMain.SameDecade(BitConverter.ToInt16(functionBuffer.aDatentraegerabbild, 1578), int.Parse(lCompatibleVersionItem.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(functionBuffer.aDatentraegerabbild, 1578), int.Parse(lCompatibleVersionItem.defaultValue)))
                             {
                                 convert = true;
 
@@ -2605,10 +2605,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         strVersionConversionCompatibleDesc = cLang.getString("strVersionConversionCompatibleDesc");
                         strVersionConvertButton = cLang.getString("strVersionConvertButton");
                         strCancelButton = cLang.getString("strCancelButton");
-                        string strDeviceSPPVersion = CMain.GetVersionString(BitConverter.ToInt16(lStructAbbild5573.aDatentraegerabbild, 1578));
+                        string strDeviceSPPVersion = CMain.GetVersionString(BitConverter.ToUInt16(lStructAbbild5573.aDatentraegerabbild, 1578));
 
 
-                        if (!CMain.SameDecade(BitConverter.ToInt16(lStructAbbild5573.aDatentraegerabbild, 1578), int.Parse(lCompatibleVersionItem.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(lStructAbbild5573.aDatentraegerabbild, 1578), int.Parse(lCompatibleVersionItem.defaultValue)))
                         {
                             if (CMessageBox.Show(strVersionConversionCompatibleTitle, strVersionConversionCompatibleDesc.Replace("$DEVICEVERSION$", strDeviceSPPVersion).Replace("$MODULVERSION$", lSPPVersionString), a_applicationInfo.applicationTitle, new string[] { strVersionConvertButton, strCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                             {
@@ -3027,6 +3027,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 {
                     lStructRegler.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                lStructRegler.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
 
             return lStructRegler;
