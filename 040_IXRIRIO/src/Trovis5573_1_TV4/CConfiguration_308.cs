@@ -465,7 +465,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SpeicherabbildRegler localabbild = DatenabbildVonDateiAuslesen();
                         // WorkAround für nicht korrektes Programmieren der Software. Nur geschehen
                         // in den Software-Versionen 132 und 130
-                        if (((ITreeItem)a_data[0].database.currentParameterTable.parameters[2]).intValue < 132)
+                        if (localabbild.anSpeicherabbild != null && ((ITreeItem)a_data[0].database.currentParameterTable.parameters[2]).intValue < 132)
                         {
                             localabbild.anSpeicherabbild[1578] = 131;
                         }
@@ -557,10 +557,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 strMeldung = pLang.getString("strVersionConversionCompatibleDesc");
                                 strButton1 = pLang.getString("strVersionConvertButton");
                                 strButton2 = pLang.getString("strCancelButton");
-                                string strDeviceVersion = CMain.GetVersionString(BitConverter.ToInt16(tabbild.aDatentraegerabbild, 1578));
+                                string strDeviceVersion = CMain.GetVersionString(BitConverter.ToUInt16(tabbild.aDatentraegerabbild, 1578));
                                 bool bDeviceIsCompatible = false;
                                 // wenn Versionen nicht gleich sind
-                                if (CMain.SameDecade(BitConverter.ToInt16(tabbild.aDatentraegerabbild, 1578), Int32.Parse(aVersion.defaultValue)) == false)
+                                if (CMain.SameDecade(BitConverter.ToUInt16(tabbild.aDatentraegerabbild, 1578), Int32.Parse(aVersion.defaultValue)) == false)
                                 {
                                     bDeviceIsCompatible = true;
                                     if (CommonWPFControls.CMessageBox.Show(strTitelFehlermeldung, strMeldung.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strModulVersion),
@@ -2828,8 +2828,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         strMeldung = pLang.getString("strVersionConversionCompatibleDesc");
                         strButton1 = pLang.getString("strVersionConvertButton");
                         strButton2 = pLang.getString("strCancelButton");
-                        string strDeviceVersion = CMain.GetVersionString(BitConverter.ToInt16(stAbbild.aDatentraegerabbild, 1578));
-                        if (CMain.SameDecade(BitConverter.ToInt16(stAbbild.aDatentraegerabbild, 1578), Int32.Parse(aVersion.defaultValue)) == false)
+                        string strDeviceVersion = CMain.GetVersionString(BitConverter.ToUInt16(stAbbild.aDatentraegerabbild, 1578));
+                        if (CMain.SameDecade(BitConverter.ToUInt16(stAbbild.aDatentraegerabbild, 1578), Int32.Parse(aVersion.defaultValue)) == false)
                         {
                             if (CommonWPFControls.CMessageBox.Show(strTitelFehlermeldung, strMeldung.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strModulVersion),
                                                     a_applicationInfo.applicationTitle, new string[] { strButton1, strButton2 },
@@ -3250,7 +3250,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             SpeicherabbildRegler endergebnis;    // von dieser Variable wird nur der Rückgabewert genutzt
             string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.LocalApplicationData) + @"\KT-Elektronik\MibeTor\Abbild.bin";
             endergebnis.nAbbildTyp = TypDatenabbild.Direktverbindung;
-            endergebnis.enStatus = StatusAbbildAuslesen.AllesOK;
+            endergebnis.enStatus = File.Exists(path) ? StatusAbbildAuslesen.AllesOK : StatusAbbildAuslesen.SonstigerFehler;
             byte[] speicherabbild = null;   
             endergebnis.anSpeicherabbild = speicherabbild;
             if (File.Exists(path))
