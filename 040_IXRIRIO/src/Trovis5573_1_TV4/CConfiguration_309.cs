@@ -368,7 +368,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 					// Prüfung Speicherabbilddaten
 					SpeicherabbildRegler rSpeicherabbild = DatenabbildVonDateiAuslesen();
-					if ((a_data[0].database.currentParameterTable.parameters[2] as ITreeItem).intValue < 132)
+					if (rSpeicherabbild.anSpeicherabbild != null && (a_data[0].database.currentParameterTable.parameters[2] as ITreeItem).intValue < 132)
 					{
 						rSpeicherabbild.anSpeicherabbild[1578] = 131;
 					}
@@ -430,9 +430,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
 							tstrVersionConvertButton = rm_language.getString("strVersionConvertButton");
 							tstrCancelButton = rm_language.getString("strCancelButton");
 
-							string m_strVersionStringLoaded = CMain.GetVersionString(BitConverter.ToInt16(oRegler.aDatentraegerabbild, 1578));
+							string m_strVersionStringLoaded = CMain.GetVersionString(BitConverter.ToUInt16(oRegler.aDatentraegerabbild, 1578));
 							bool bStatus = false;
-							if (!CMain.SameDecade(BitConverter.ToInt16(oRegler.aDatentraegerabbild, 1578), Int32.Parse(pFw.defaultValue)))
+							if (!CMain.SameDecade(BitConverter.ToUInt16(oRegler.aDatentraegerabbild, 1578), Int32.Parse(pFw.defaultValue)))
 							{
 								bStatus = true;
 								if (CMessageBox.Show(sTitle, sInstructions.Replace("$DEVICEVERSION$", m_strVersionStringLoaded).Replace("$MODULVERSION$", m_strVersionStringModul), a_applicationInfo.applicationTitle, new string[] { tstrVersionConvertButton, tstrCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
@@ -2411,9 +2411,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						tstrVersionConvertButton = rm_language.getString("strVersionConvertButton");
 						tstrCancelButton = rm_language.getString("strCancelButton");
 
-						string m_strVersionStringLoaded = CMain.GetVersionString(BitConverter.ToInt16(oRegler.aDatentraegerabbild, 1578));
+						string m_strVersionStringLoaded = CMain.GetVersionString(BitConverter.ToUInt16(oRegler.aDatentraegerabbild, 1578));
 
-						if (!CMain.SameDecade(BitConverter.ToInt16(oRegler.aDatentraegerabbild, 1578), Int32.Parse(pFw.defaultValue)))
+						if (!CMain.SameDecade(BitConverter.ToUInt16(oRegler.aDatentraegerabbild, 1578), Int32.Parse(pFw.defaultValue)))
 						{
 							if (CMessageBox.Show(sTitle, sInstructions.Replace("$DEVICEVERSION$", m_strVersionStringLoaded).Replace("$MODULVERSION$", m_strVersionStringModul), a_applicationInfo.applicationTitle, new string[] { tstrVersionConvertButton, tstrCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
 							{
@@ -2818,6 +2818,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				{
 					rAbbild.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
 				}
+			}
+			else
+			{
+				rAbbild.enStatus = StatusAbbildAuslesen.SonstigerFehler;
 			}
 			return rAbbild;
 		}
