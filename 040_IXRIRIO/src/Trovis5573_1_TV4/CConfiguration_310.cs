@@ -2612,6 +2612,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 }
 
             }
+            else
+            {
+                sPWert.enStatus = StatusAbbildAuslesen.SonstigerFehler;
+            }
             return sPWert;
         }
 
@@ -2853,10 +2857,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         strConv = mResources.getString("strVersionConvertButton");
                         strSonst = mResources.getString("strCancelButton");
 
-                        string DeviceVersion = CMain.GetVersionString(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578));
+                        string DeviceVersion = CMain.GetVersionString(BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578));
                         // The prompt appears only when the device and module versions are in
                         // different decades; otherwise conversion goes ahead silently.
-                        if (!CMain.SameDecade(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), int.Parse(versionTreeItem.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578), int.Parse(versionTreeItem.defaultValue)))
                         {
                             if (CMessageBox.Show(strCaption, strText.Replace("$DEVICEVERSION$", DeviceVersion).Replace("$MODULVERSION$", MsgVersion),
                                 a_applicationInfo.applicationTitle, new string[] { strConv, strSonst }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
