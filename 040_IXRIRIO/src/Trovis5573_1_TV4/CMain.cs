@@ -115,7 +115,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     if (nXRange > 1)
                     {
                         int id = strHex.IndexOf(':');
-                        nMinute1 = System.Convert.ToInt32(strHex.Substring(id + 1, nTemp - id));
+                        nMinute1 = System.Convert.ToInt32(strHex.Substring(id + 1));
                         nHour1 = System.Convert.ToInt32(strHex.Substring(0, id));
                     }
                     else
@@ -126,7 +126,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     int nX0 = (int)((nHour0 / factor) * nXRange + (nMinute0 / factor));
                     int nX1 = (int)((nHour1 / factor) * nXRange + (nMinute1 / factor));
                     int i = nX0;
-                    for (; i < nX1; i++) strMemory.Insert(i, "|");
+                    for (; i < nX1; i++) strMemory = strMemory.Remove(i, 1).Insert(i, "|");
                 }
                 // Packs the mask the same way as the 'b' branch: 8 characters per byte, lowest bit
                 // first.
