@@ -10,14 +10,14 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
     public class RENVOTIX_210 {
         private static bool? bIsWin64;
         /// <summary>
-        /// Chooses by the bitness of the operating system, not of the running process. A 32-bit
-        /// process on a 64-bit Windows therefore still takes the 64-bit branch.
+        /// Chooses by the bitness of the running process, not of the operating system. A 32-bit
+        /// process on a 64-bit Windows therefore takes the 32-bit branch.
         /// </summary>
         private static bool IsWin64() {
     		// The result is cached in a static nullable field, so the environment is queried only
     		// on the first call. Each RENVOTIX class keeps its own cache. Two threads racing here both
     		// write the same value, so the race does no harm.
-    		bIsWin64 = bIsWin64 ?? Environment.Is64BitOperatingSystem;
+    		bIsWin64 = bIsWin64 ?? Environment.Is64BitProcess;
             // After the assignment above the field always holds a value, so the conversion never
             // sees null and simply unwraps the cached flag.
             return Convert.ToBoolean(bIsWin64);
@@ -102,7 +102,7 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
         }
     }
     /// <summary>
-    /// Version 200 counterpart of RENVOTIX_210, with the same OS-bitness dispatch. The image type comes
+    /// Version 200 counterpart of RENVOTIX_210, with the same process-bitness dispatch. The image type comes
     /// from the RENVOTIXAnbindung_200 namespace. The struct types of different versions are distinct, so
     /// an image cannot be sent to the library of another version.
     /// </summary>
@@ -113,7 +113,7 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
         /// this class.
         /// </summary>
         private static bool IsWin64() {
-    		bIsWin64 = bIsWin64 ?? Environment.Is64BitOperatingSystem;
+    		bIsWin64 = bIsWin64 ?? Environment.Is64BitProcess;
             return Convert.ToBoolean(bIsWin64);
         }
         /// <summary>
@@ -205,10 +205,10 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
 		private static bool? bIsWin64;
 		/// <summary>
 		/// This is a per-class cache, evaluated at most once meaningfully per process. The bitness
-		/// is taken from the operating system.
+		/// is taken from the running process.
 		/// </summary>
 		private static bool IsWin64() {
-			bIsWin64 = bIsWin64 ?? Environment.Is64BitOperatingSystem;
+			bIsWin64 = bIsWin64 ?? Environment.Is64BitProcess;
 			return Convert.ToBoolean(bIsWin64);
 		}
 		/// <summary>
@@ -295,10 +295,10 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
     internal class RENVOTIX_240 {
 		private static bool? bIsWin64;
 		/// <summary>
-		/// This is a separate cached OS-bitness flag, independent of the other versions.
+		/// This is a separate cached process-bitness flag, independent of the other versions.
 		/// </summary>
 		private static bool IsWin64() {
-			bIsWin64 = bIsWin64 ?? Environment.Is64BitOperatingSystem;
+			bIsWin64 = bIsWin64 ?? Environment.Is64BitProcess;
 			return Convert.ToBoolean(bIsWin64);
 		}
 		/// <summary>
@@ -391,10 +391,10 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
 	internal class RENVOTIX_250 {
 		private static bool? bIsWin64;
 		/// <summary>
-		/// This is a per-class cache of the OS bitness, filled on first use.
+		/// This is a per-class cache of the process bitness, filled on first use.
 		/// </summary>
 		private static bool IsWin64() {
-			bIsWin64 = bIsWin64 ?? Environment.Is64BitOperatingSystem;
+			bIsWin64 = bIsWin64 ?? Environment.Is64BitProcess;
 			return Convert.ToBoolean(bIsWin64);
 		}
 		/// <summary>
@@ -471,7 +471,7 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
 			NativeMethods.RENVOTIX_250_32.RangeFerienKreisBestimmen(ref pstRegler, ref nFerienkreis);
 		}
 		/// <summary>
-		/// Exactly one of the two branches runs, chosen by the cached OS bitness.
+		/// Exactly one of the two branches runs, chosen by the cached process bitness.
 		/// </summary>
 		public static void RENVOTIXVersionskonvertierung(ref IXRIRIO.RENVOTIXAnbindung_250.RENVOTIXAnbindung.Reglerabbild pstRegler) {
 			if (RENVOTIX_250.IsWin64() == true) {
@@ -487,11 +487,11 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
     internal class RENVOTIX_260 {
 		private static bool? bIsWin64;
 		/// <summary>
-		/// The cache is filled on the first call into this class. It depends on the operating
-		/// system, not on the process.
+		/// The cache is filled on the first call into this class. It depends on the running
+		/// process, not on the operating system.
 		/// </summary>
 		private static bool IsWin64() {
-			bIsWin64 = bIsWin64 ?? Environment.Is64BitOperatingSystem;
+			bIsWin64 = bIsWin64 ?? Environment.Is64BitProcess;
 			return Convert.ToBoolean(bIsWin64);
 		}
 		/// <summary>
@@ -584,10 +584,10 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
 	internal class RENVOTIX_300 {
 		private static bool? bIsWin64;
 		/// <summary>
-		/// This is a per-class cache of the OS bitness.
+		/// This is a per-class cache of the process bitness.
 		/// </summary>
 		private static bool IsWin64() {
-			bIsWin64 = bIsWin64 ?? Environment.Is64BitOperatingSystem;
+			bIsWin64 = bIsWin64 ?? Environment.Is64BitProcess;
 			return Convert.ToBoolean(bIsWin64);
 		}
 		/// <summary>
@@ -680,10 +680,10 @@ namespace IXRIRIO.Trovis5573_1_TV4 {
 	internal class RENVOTIX_302 {
 		private static bool? bIsWin64;
 		/// <summary>
-		/// This is a per-class cache of the OS bitness.
+		/// This is a per-class cache of the process bitness.
 		/// </summary>
 		private static bool IsWin64() {
-			bIsWin64 = bIsWin64 ?? Environment.Is64BitOperatingSystem;
+			bIsWin64 = bIsWin64 ?? Environment.Is64BitProcess;
 			return Convert.ToBoolean(bIsWin64);
 		}
 		/// <summary>
