@@ -11,7 +11,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         private static bool? bIsWin64;
 
         /// <summary>
-        /// Reports whether the operating system is 64-bit, not whether the running process is. This
+        /// Reports whether the running process is 64-bit, not whether the operating system is. This
         /// answer alone decides which native build every method calls.
         /// </summary>
         private static bool IsWin64()
@@ -20,7 +20,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             // queried only while the field has no value.
             if (RENVOTIX_310.bIsWin64.HasValue)
                 return Convert.ToBoolean((object)RENVOTIX_310.bIsWin64);
-            RENVOTIX_310.bIsWin64 = new bool?(Environment.Is64BitOperatingSystem);
+            RENVOTIX_310.bIsWin64 = new bool?(Environment.Is64BitProcess);
             return Convert.ToBoolean((object)RENVOTIX_310.bIsWin64);
         }
 
