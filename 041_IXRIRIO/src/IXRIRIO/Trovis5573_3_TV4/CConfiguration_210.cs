@@ -502,7 +502,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     // For a version below 132, or 255, the byte at 1578 of the file image is
                     // forced to 131. Only the low byte of the 16-bit version word at that offset
                     // is written.
-                    if (nVersion < 132 || nVersion == 255)
+                    if (datenabbild.enStatus == StatusAbbildAuslesen.AllesOK && (nVersion < 132 || nVersion == 255))
                     {
                         datenabbild.anSpeicherabbild[1578] = 131;
                     }
@@ -574,11 +574,11 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             strCancel = lngRes.getString("strCancelButton");
                             // The device version is the little-endian Int16 at offset 1578, shown
                             // divided by 100. For example, 131 is shown as "1.31".
-                            string sRFCNew = string.Format(CultureInfo.CreateSpecificCulture("en-US"), "{0:F2}", (BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578) / 100.0d));
+                            string sRFCNew = string.Format(CultureInfo.CreateSpecificCulture("en-US"), "{0:F2}", (BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578) / 100.0d));
 
                             bool convert = false;
                             // Erkennung ob gewünschte Konvertierung bevorsteht:
-                            if (!CMain.SameDecade(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), Int32.Parse(rfc.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578), Int32.Parse(rfc.defaultValue)))
                             {
                                 // andere Protokolldekade
                                 convert = true;
@@ -596,7 +596,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             else
                             {
                                 // selbe Protokolldekade
-                                convert = BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578) != Int32.Parse(rfc.defaultValue);
+                                convert = BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578) != Int32.Parse(rfc.defaultValue);
                             }
 
                             if (convert)
@@ -2986,10 +2986,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         strCaption = lngRes.getString("strVersionConversionCompatibleDesc");
                         strConversion = lngRes.getString("strVersionConvertButton");
                         strCancel = lngRes.getString("strCancelButton");
-                        string sRFCNew = string.Format(CultureInfo.CreateSpecificCulture("en-US"), "{0:F2}", (BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578) / 100.0d));
+                        string sRFCNew = string.Format(CultureInfo.CreateSpecificCulture("en-US"), "{0:F2}", (BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578) / 100.0d));
 
                         // Erkennung ob gewünschte Konvertierung bevorsteht:
-                        if (!CMain.SameDecade(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), Int32.Parse(rfc.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578), Int32.Parse(rfc.defaultValue)))
                         {
                             // andere Protokolldekade
                             if (CommonWPFControls.CMessageBox.Show(strMessage,
@@ -3006,7 +3006,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         else
                         {
                             // selbe Protokolldekade
-                            m_bConversionOnline = BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578) != Int32.Parse(rfc.defaultValue);
+                            m_bConversionOnline = BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578) != Int32.Parse(rfc.defaultValue);
                         }
                         m_bConversionOnlineEntscheidung = true;
                     }
@@ -3448,7 +3448,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             // Rückgabestruktur vorbereiten
             SpeicherabbildRegler abbild = new SpeicherabbildRegler();                           // speichert Speicherabbildtyp, Reglerabbild und Status des Auslesevorgangs
-            // A missing file returns AllesOK with a null array.
+            // A missing file returns SonstigerFehler with a null array.
             abbild.nAbbildTyp = TypDatenabbild.Direktverbindung;
             abbild.enStatus = StatusAbbildAuslesen.AllesOK;
 
@@ -3497,6 +3497,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 {
                     abbild.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                abbild.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return abbild;
         }
