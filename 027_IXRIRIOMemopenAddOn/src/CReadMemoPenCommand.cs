@@ -49,6 +49,9 @@ namespace IXRIRIO.MemopenAddOn {
 
         protected override void processStateMachine(bool a_bActionSuccessfull) {
             if( !a_bActionSuccessfull ) {
+                if( m_readOperationStep == TReadOperationStep.disconnect2 ) {
+                    m_bConnected = false;
+                }
                 finalDisconnect();
                 return;
             }
