@@ -54,6 +54,9 @@ namespace IXRIRIO.MemopenAddOn {
             // Any failed action, including the connect itself, goes straight to the disconnect
             // path; m_bConnected decides whether a real disconnect is needed.
             if( !a_bActionSuccessfull ) {
+                if( m_readLoggingOperationStep == TReadLoggingOperationStep.disconnect ) {
+                    m_bConnected = false;
+                }
                 finalDisconnect();
                 return;
             }
