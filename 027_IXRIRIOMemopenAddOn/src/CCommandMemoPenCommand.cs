@@ -100,6 +100,10 @@ namespace IXRIRIO.MemopenAddOn
     {
       if (!a_bActionSuccessfull)
       {
+        if (m_commandPenOperationStep == TCommandPenOperationStep.disconnect)
+        {
+          m_bConnected = false;
+        }
         finalDisconnect();
       }
       else
