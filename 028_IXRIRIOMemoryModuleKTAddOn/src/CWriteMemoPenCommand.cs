@@ -64,6 +64,10 @@ namespace IXRIRIO.MemoryModuleKTAddOn
             if (!a_bActionSuccessfull)
             {
                 Trace.WriteLine("CWriteMemoPenCommand::ProcessStateMachine last action  (" + m_writeOperationStep + ") FAILED");
+                if (m_writeOperationStep == TWriteOperationStep.disconnect)
+                {
+                    m_bConnected = false;
+                }
                 finalDisconnect();
                 return;
             }
