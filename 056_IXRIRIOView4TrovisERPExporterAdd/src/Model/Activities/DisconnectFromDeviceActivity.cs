@@ -17,10 +17,6 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model.Activities
                                             IDeviceCommunicationService a_deviceCommunicationService) : base(a_dataManagerService, a_trovisViewModuleService, TrovisERPExporterAddOnResources.LanguageManager.getString("DisconnectFromDeviceActivityName"))
         {
             m_deviceCommunicationService = a_deviceCommunicationService ?? throw new ArgumentNullException("The IDeviceCommunicationService argument may not be null!");
-
-            // doWork is also hooked to Executing, so it may run twice per execution depending on
-            // how the base class calls it.
-            Executing += (s, e) => doWork();
         }
 
 
