@@ -38,10 +38,9 @@ public class StoreDeviceDataActivity : ExportActivity
         // the parameter table.
         TrovisViewModuleService.InvokeInDispatcherThread(() =>
         {
-            // The null-forgiving operator assumes a "tagNumber" item exists; without one, the next
-            // line throws.
+            // Without a "tagNumber" item, as with one that names no parameter, the tag is empty.
             TrovisERPExporterDataRecordItem tagItem = dataRecord.SourceItems.FirstOrDefault(predicate: item => item.ERPPropertyName == "tagNumber")!;
-            var tag = string.IsNullOrWhiteSpace(value: tagItem.TrovisViewParameterId)
+            var tag = string.IsNullOrWhiteSpace(value: tagItem?.TrovisViewParameterId)
                 ? string.Empty
                 : ((ITreeItem)TrovisViewModuleService.Database.currentParameterTable.parameters[Convert.ToInt32(value: tagItem.TrovisViewParameterId)]).Value;
 
@@ -56,19 +55,21 @@ public class StoreDeviceDataActivity : ExportActivity
                        extension);
 
             var selectedFilePath = m_dialogService.GetFilePathViaSaveFileDialog(filePath);
-            // A cancelled or empty dialog result sets an error instead of saving, but the log is
-            // still written afterward.
+            // A cancelled or empty dialog result sets an error instead of saving, and no log is
+            // written.
             if (!string.IsNullOrWhiteSpace(value: selectedFilePath))
                 TrovisViewModuleService.SaveDataSet(selectedFilePath);
             else
+            {
                 setError(error: TrovisERPExporterAddOnResources.LanguageManager.getString("SavingTroDatasetFailed"));
+                return;
+            }
 
             dataRecord?.Protocol.LogSectionBegin(sectionName: "Version Info");
             dataRecord?.Protocol.logLine(text: $"Config version: {TrovisERPExporterConfigurationManager.ConfigVersion}");
             dataRecord?.Protocol.logLine(text: $"TV4 version: {TrovisViewModuleService.GetTV4Version()}");
             dataRecord?.Protocol.LogSectionEnd();
 
-            // With an empty selected path, ChangeExtension yields the bare log extension.
             var logfilePath = Path.ChangeExtension(path: selectedFilePath,
                 extension: ".TROVIS-Export.log");
             dataRecord?.Protocol.WriteToFile(a_filePath: logfilePath);
