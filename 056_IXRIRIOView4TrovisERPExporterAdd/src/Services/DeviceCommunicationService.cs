@@ -59,15 +59,16 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Services
       {
         // Every pending request for the same parameter id gets the failure, because duplicate
         // reads are tracked as separate items.
-        foreach (var communicationItem in m_readCommunicationItems.Where(a_communicationItem => a_communicationItem.ParameterId == a_EventArgs.item))
+        var answeredItems = m_readCommunicationItems.Where(a_communicationItem => a_communicationItem.ParameterId == a_EventArgs.item).ToList();
+        // Remove the items whose read operation has failed before their callbacks, so a read
+        // that a callback starts again stays pending.
+        m_readCommunicationItems.RemoveAll(a_communicationItem => a_communicationItem.ParameterId == a_EventArgs.item);
+        foreach (var communicationItem in answeredItems)
         {
           // The callbacks run while the lock is held, so a callback that calls BeginRead on
           // another thread will block until this handler returns.
           communicationItem.Callback.Invoke(false, null, a_EventArgs.error);
         } // foreach
-
-        // Remove the items whose read operation has failed.
-        m_readCommunicationItems.RemoveAll(a_communicationItem => a_communicationItem.ParameterId == a_EventArgs.item);
       } // lock
     } // EasyCommunicationAdapter_errorResultEvent
 
@@ -76,15 +77,15 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Services
     {
       lock (m_myLock)
       {
-        foreach (var communicationItem in m_readCommunicationItems.Where(a_communicationItem => a_communicationItem.ParameterId == a_ReadEventArgs.item))
+        var answeredItems = m_readCommunicationItems.Where(a_communicationItem => a_communicationItem.ParameterId == a_ReadEventArgs.item).ToList();
+        // Remove the items whose value has been read before their callbacks.
+        m_readCommunicationItems.RemoveAll(a_communicationItem => a_communicationItem.ParameterId == a_ReadEventArgs.item);
+        foreach (var communicationItem in answeredItems)
         {
           // A successful result answers every pending request for this id with the same value and
           // no error text.
           communicationItem.Callback.Invoke(true, a_ReadEventArgs.Value, null);
         } // foreach
-
-        // Remove the items whose value has been read.
-        m_readCommunicationItems.RemoveAll(a_communicationItem => a_communicationItem.ParameterId == a_ReadEventArgs.item);
       } // lock
     } // EasyCommunicationAdapter_readAsyncResultEvent
     #endregion Event Handlers
