@@ -192,7 +192,7 @@ namespace IXRIRIO.Tests
 
             scm.TestAndPackAbbild(ref packed);
 
-            Assert.Equal(new byte[] { 0, 1, 2, 0, 0, 0, 0xFF, 0xFF, 0xFF }, packed);
+            Assert.Equal(new byte[] { 0, 1, 2, 3, 4, 0, 0xFF, 0xFF, 0xFF }, packed);
         }
 
         [Fact]
@@ -239,6 +239,25 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(RWParameterErrorEnum.ERROR_UNKNOWN, unknown.errorEnum);
             Assert.Null(unknown.data);
+        }
+
+        [Fact]
+        public void stopWaitsForTheWorkerToEnd()
+        {
+            CFENTELOR scm = new CFENTELOR();
+            CReadThread thread = new CReadThread(scm);
+            bool bJobEnded = false;
+            using (ManualResetEventSlim inJob = new ManualResetEventSlim())
+            {
+                thread.readParametersFromDevice("read", new List<CReadWriteParameter> { new CReadWriteParameter { id = "12" } },
+                    (sender, args) => { inJob.Set(); Thread.Sleep(500); bJobEnded = true; });
+                thread.start();
+                Assert.True(inJob.Wait(20000));
+
+                thread.stop();
+
+                Assert.True(bJobEnded);
+            }
         }
 
         [Fact]

@@ -137,6 +137,21 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void writeBlock_withoutChecksum_keepsTheFirstByte()
+        {
+            store(smallImage(), 64, false);
+            CEEpromBlock block = new CEEpromBlock("s0:20", m_rm);
+            block.readBlock(m_pen, null);
+
+            block.setData(command(12, "1", "7"));
+            block.writeBlock(m_pen, null);
+
+            byte[] image = load(64, false);
+            Assert.Equal(7, image[14]);
+            Assert.Equal(smallImage()[0], image[0]);
+        }
+
+        [Fact]
         public void readBlock_againWithinASecond_keepsTheDataRead()
         {
             store(smallImage(), 64, false);
