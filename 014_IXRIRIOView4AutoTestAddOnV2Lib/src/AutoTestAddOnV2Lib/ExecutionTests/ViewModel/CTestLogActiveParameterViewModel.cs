@@ -9,8 +9,8 @@ using IXRIRIO.View4.AutoTestAddOnV2Lib.Utilities;
 namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ViewModel
 {
     /// <summary>
-    /// Parameter node that lists only log entries whose source is Active. The base class still
-    /// watches the full LogEntries collection of the parameter.
+    /// Parameter node that lists only log entries whose source is Active. The base class watches
+    /// this filtered LogEntries collection, so the row shows the most severe Active entry.
     /// </summary>
     public class CTestLogActiveParameterViewModel : CTestLogBaseParameterViewModel
     {
