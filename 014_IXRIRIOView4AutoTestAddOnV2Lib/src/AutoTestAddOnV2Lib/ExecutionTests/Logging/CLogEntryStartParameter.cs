@@ -39,7 +39,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
 
             // Each link in this lookup is null-guarded, so a missing database or an unknown treeId
             // ends up as a null parameter instead of an exception.
-            IBaseParameter laBaseParameter = CSingletonData.Instance.Database?.currentTreeTable.nodeDictionary.GetValueOrDefault(ParameterItem.treeId)?.treeItemParameter;
+            IBaseParameter laBaseParameter = CSingletonData.Instance.Database?.currentTreeTable?.nodeDictionary.GetValueOrDefault(ParameterItem.treeId)?.treeItemParameter;
 
             TConvertInResult? lProcessedValue = laBaseParameter?.getProcessedFromRaw(lStartParameter.rawValue);
             // With no parameter found for the treeId, the expected value reads "TID NOT FOUND"
