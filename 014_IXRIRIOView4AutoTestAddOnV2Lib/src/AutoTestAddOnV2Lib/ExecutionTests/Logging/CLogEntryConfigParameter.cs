@@ -39,7 +39,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Log
       CExecutionConfigureParameter conparamExecParam = (CExecutionConfigureParameter)ExecutionParameter;
 
       // Any null along the database, tree-node or parameter chain leaves treeParam null.
-      var treeParam = CSingletonData.Instance.Database?.currentTreeTable.nodeDictionary.GetValueOrDefault(ParameterItem.treeId)?.treeItemParameter;
+      var treeParam = CSingletonData.Instance.Database?.currentTreeTable?.nodeDictionary.GetValueOrDefault(ParameterItem.treeId)?.treeItemParameter;
 
       // Without a tree node to convert the raw value, the expected value reads "TID NOT FOUND".
       log.Replace("{expectedParameterValues}", treeParam?.getProcessedFromRaw(conparamItem.rawValue).Value ?? "TID NOT FOUND");
