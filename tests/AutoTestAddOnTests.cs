@@ -9,6 +9,8 @@ using System.Threading;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ReportPortal;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
@@ -86,6 +88,31 @@ namespace IXRIRIO.Tests
             // An unknown variable and an unbalanced bracket are parse errors.
             Assert.Throws<CBoolParser.BoolParseException>(() => evaluate("other > 1", variables, resolver));
             Assert.Throws<CBoolParser.BoolParseException>(() => evaluate("(&10 > 1", variables, resolver));
+        }
+
+        [Fact]
+        public void EachDeviceJobOfACommunicationHelperWaitsForItsOwnAnswer()
+        {
+            using CEmulatedDevice device = new CEmulatedDevice("Positioner", "Trovis3730");
+            CTV4BaseDatabase database = device.manager.database;
+            device.clear();
+            device["RatedTravel"] = new byte[] { 0x41, 0xF0, 0x00, 0x00 }; // 30.0
+            CCommunicationHelper helper = new CCommunicationHelper(new CTestExecutionControlUnit(device.manager, database));
+
+            Assert.Equal(AsyncCommResult.OK, helper.ConnectToDevice(Guid.NewGuid()).Result);
+            // the read after the connect returns with the value read, not at once with the connect's answer
+            Assert.Equal(AsyncCommResult.OK, helper.ReadParameters(new[] { database.getParameter(10).currentTreeNode }).Result);
+            Assert.Equal("30", database.getParameter(10).Value);
+        }
+
+        [Fact]
+        public void AnExpectedMessageBoxWithoutButtonsOrAnswerIsReadBack()
+        {
+            CMessageBoxData data = CMessageBoxData.parse(new CMessageBoxData(null, null, "Travel", "Save?", "View4").ToString());
+
+            Assert.Null(data.buttons);
+            Assert.Null(data.dialogResult);
+            Assert.Equal("Save?", data.MainQuestionText);
         }
 
         [Fact]
@@ -228,6 +255,16 @@ namespace IXRIRIO.Tests
             {
                 m_listener.Stop();
             }
+        }
+
+        [Fact]
+        public void AFailedReportPortalSignInDoesNotShowTheToken()
+        {
+            // no server listens on port 1
+            CReportPortalUploader uploader = new CReportPortalUploader(new CReportPortalService("http://127.0.0.1:1/api", "view4", "secret-token"));
+
+            Assert.False(uploader.TestUserConnection().Result);
+            Assert.DoesNotContain(uploader.Logs, entry => entry.Message.Contains("secret-token"));
         }
 
         [Fact]
