@@ -198,5 +198,15 @@ namespace IXRIRIO.Tests
             Assert.Equal(5, file.getTotalBytesCount());
             Assert.Equal(new byte[] { 0x01, 0x02, 0xEE, 0xEE, 0x05 }, file.getBytes(0xEE));
         }
+
+        [Fact]
+        public void SplitBlocksAreFilledUpToTheNextMultipleOfTheGuaranteedSize()
+        {
+            CHexDataBlock[] blocks = new CHexDataBlock(0x1000, new byte[600]).split(256, 1024, 0xFF);
+
+            Assert.Equal(new uint[] { 0x1000, 0x1100, 0x1200, 0x1300 }, blocks.Select(b => b.startAddress));
+            Assert.All(blocks, b => Assert.Equal(256, b.data.Length));
+            Assert.All(blocks[3].data, b => Assert.Equal(0xFF, b));
+        }
     }
 }

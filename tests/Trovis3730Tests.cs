@@ -276,6 +276,14 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void theStateOfUnitSetsTheFlagsOfClosingDirectionAndBlockingPosition()
+        {
+            Assert.True(edit(409, "1"));
+            Assert.Equal(TParameterFlags.FlagReadOnly, parameter(410).parameterFlags);
+            Assert.Equal(TParameterFlags.FlagReadOnly, parameter(411).parameterFlags);
+        }
+
+        [Fact]
         public void onlyAUserDefinedTravelCharacteristicKeepsAnEditedPoint()
         {
             Assert.True(edit(420, "1")); // equal percentage
