@@ -140,7 +140,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         SpeicherabbildRegler abbildOld = DatenabbildVonDateiAuslesen();
 
                         // Images below version 132 are marked as 131 before conversion.
-                        if (a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                        if (abbildOld.anSpeicherabbild != null && a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                             abbildOld.anSpeicherabbild[1578] = 131;
 
                         abbild.aDatentraegerabbild = abbildOld.anSpeicherabbild;
@@ -196,9 +196,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 strConv = mResources.getString("strVersionConvertButton");
                                 strSonst = mResources.getString("strCancelButton");
 
-                                string DeviceVersion = CMain.GetVersionString(System.BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578));
+                                string DeviceVersion = CMain.GetVersionString(System.BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578));
                                 bool conv = false;
-                                if (!CMain.SameDecade(System.BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), int.Parse(versionTreeItem.defaultValue)))
+                                if (!CMain.SameDecade(System.BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578), int.Parse(versionTreeItem.defaultValue)))
                                 {
                                     conv = true;
                                     if (CMessageBox.Show(strCaption, strText.Replace("$DEVICEVERSION$", DeviceVersion).Replace("$MODULVERSION$", MsgVersion),
