@@ -4,13 +4,13 @@ using Reglerabbild = IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbil
 namespace IXRIRIO.Trovis5573_3_TV4
 {
     /// <summary>
-    /// The firmware library of version 220: each call goes to its x64 build on a 64-bit operating
-    /// system, else to its x86 build. The NativeMethods of the part that builds this file (040, 041)
+    /// The firmware library of version 220: each call goes to its x64 build in a 64-bit
+    /// process, else to its x86 build. The NativeMethods of the part that builds this file (040, 041)
     /// are named in its project file.
     /// </summary>
     internal class RENVOTIX_220
     {
-        private static readonly bool s_bIsWin64 = Environment.Is64BitOperatingSystem;
+        private static readonly bool s_bIsWin64 = Environment.Is64BitProcess;
 
         public static void RENVOTIXReglerKaltstart(ref Reglerabbild pstRegler)
         {
