@@ -133,7 +133,7 @@ namespace IXRIRIO.Trovis5575_TV4
 					if (nFactor > 1)
 					{
 						int nPos2 = strDest.IndexOf(':');
-						nStep = Convert.ToInt32(strDest.Substring(nPos2 + 1, nPos - nPos2));
+						nStep = Convert.ToInt32(strDest.Substring(nPos2 + 1));
 						nEnd = Convert.ToInt32(strDest.Substring(0, nPos2));
 					}
 					else
@@ -144,7 +144,7 @@ namespace IXRIRIO.Trovis5575_TV4
 					int n1 = (int)(nStart / dStepWidth * nFactor + nStep2 / dStepWidth);
 					int n2 = (int)(nEnd / dStepWidth * nFactor + nStep / dStepWidth);
 					for (int i = n1; i < n2; i++)
-						strTemp.Insert(i, "|");
+						strTemp = strTemp.Remove(i, 1).Insert(i, "|");
 				}
 				for (int i = 0; i < strTemp.Length; i += 8)//8Bit
 				{
