@@ -14,6 +14,9 @@ using Xunit;
 using CConfiguration_310 = Trovis5573_1::IXRIRIO.Trovis5573_1_TV4.CConfiguration_310;
 using CGlobals = Trovis5573_1::IXRIRIO.Trovis5575_TV4.CGlobals;
 using RENVOTIXAnbindung = Trovis5573_1::IXRIRIO.RENVOTIXAnbindung_310.RENVOTIXAnbindung;
+using RENVOTIXAnbindung_300 = Trovis5573_1::IXRIRIO.RENVOTIXAnbindung_300.RENVOTIXAnbindung;
+using DB_ENTRY = IXRIRIO.SdcMemoryModuleKT.DB_ENTRY;
+using ParameterEntry = TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry;
 
 namespace IXRIRIO.Tests
 {
@@ -95,6 +98,19 @@ namespace IXRIRIO.Tests
             Assert.Equal(21.5, p(101).doubleValue);
             Assert.Equal("Werk", p(103).Value);
             Assert.Equal("2", p(106).Value);
+        }
+
+        [Fact]
+        public void aHalfStepRoomValueOfAnOldFileKeepsItsHalfInTheOldImage()
+        {
+            p(101).Value = "21.5";
+            List<ParameterEntry> oldFile = new List<ParameterEntry> { new ParameterEntry { Id = "101", communicationItem = "101" } };
+            Dictionary<string, DB_ENTRY> oldTable = new Dictionary<string, DB_ENTRY> { { "101", new DB_ENTRY { nPos = 801, strType = "4", bOfflineWrite = true } } };
+            RENVOTIXAnbindung_300.Reglerabbild image = new RENVOTIXAnbindung_300.Reglerabbild(1);
+
+            RENVOTIXAnbindung_300.AltesReglerAbbildGenerieren(tree(), oldFile, new List<string>(), image, oldTable);
+
+            Assert.Equal(43, image.aDatentraegerabbild[801]);
         }
 
         [Fact]
