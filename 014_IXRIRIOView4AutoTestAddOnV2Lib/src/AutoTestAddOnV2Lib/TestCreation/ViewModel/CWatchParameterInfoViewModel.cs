@@ -903,6 +903,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
             if (IsDirect != null) checks++;
             if (HasStatus != null) checks++;
             if (HasCommunicationEntries != null) checks++;
+            if (IsDefaultValueConst != null) checks++;
             if (DataSource != null) checks++;
             if (ErrorMessage != "") checks++;
             if (CommunicationItem != "") checks++;
