@@ -137,6 +137,37 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void AnInclusiveWatchLimitKeepsItsEqualsSignWhenAnOlderTestIsConverted()
+        {
+            CTestInstruction test = CTestInstruction.CreateNew(Path.Combine(m_strFolder, "Travel.xml"));
+            CInstructionWatchParam watch = new CInstructionWatchParam { ItemID = 10, PreValues = "", ActiveValues = ">=20", ExpectedValues = "<=50" };
+            test.WatchParam.Add(watch);
+
+            CTestConversion.Convert_2_0_0_up_to_2_1_0_to_2_1_0(test);
+
+            Assert.Equal(">= 20", watch.ActiveValues);
+            Assert.Equal("<= 50", watch.ExpectedValues);
+        }
+
+        [Fact]
+        public void TheExecutionTimesGiveTheLastRunTheMedianAndTheQuartiles()
+        {
+            DateTime start = new DateTime(2024, 1, 1);
+            CExecutionTime run(int a_nHour, int a_nSeconds) => new CExecutionTime { StartedAt = start.AddHours(a_nHour), FinishedAt = start.AddHours(a_nHour).AddSeconds(a_nSeconds) };
+            CExecutionTimeStatistics statistics = new CExecutionTimeStatistics(new[] { run(0, 4), run(1, 1), run(2, 3) });
+
+            Assert.Equal(TimeSpan.FromSeconds(3), statistics.LastExectionTime);
+            Assert.Equal(TimeSpan.FromSeconds(3), statistics.MedianExectionTime);
+
+            statistics.AddExecutionTime(run(3, 2));
+            statistics.AddExecutionTime(run(4, 5));
+            Assert.Equal(TimeSpan.FromSeconds(5), statistics.LastExectionTime);
+            Assert.Equal(TimeSpan.FromSeconds(2), statistics.Q1ExectionTime);
+            Assert.Equal(TimeSpan.FromSeconds(3), statistics.MedianExectionTime);
+            Assert.Equal(TimeSpan.FromSeconds(4), statistics.Q3ExectionTime);
+        }
+
+        [Fact]
         public void ANewInstructionNamesTheLoadedModuleAndTellsWhatItsCopyChanged()
         {
             m_database.setAdditionalValue("ModuleFullKey", "Positioner\\Trovis3730");
