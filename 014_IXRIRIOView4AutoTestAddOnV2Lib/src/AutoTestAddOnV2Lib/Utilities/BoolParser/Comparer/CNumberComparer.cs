@@ -70,8 +70,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         { throw new TypeException(CBaseComparer<double>.NotSupportedOperationError(">", "Number", "NumberArray")); }
 
         /// <summary>
-        /// Ordering against a range uses only its upper bound, e.g. 6 &gt; 1..5 is true, and 3 &lt;
-        /// 1..5 is also true.
+        /// Ordering against a range uses only the bound on its side, e.g. 6 &gt; 1..5 and 0 &lt; 1..5
+        /// are true, but 3 &lt; 1..5 is not.
         /// </summary>
         public bool Greater<X, Y>(double x, CRange y)
         { return x > y.MaxRangeEvaluated; }
@@ -101,7 +101,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         { throw new TypeException(CBaseComparer<double>.NotSupportedOperationError("<", "Number", "NumberArray")); }
 
         public bool Lesser<X, Y>(double x, CRange y)
-        { return x < y.MaxRangeEvaluated; }
+        { return x < y.MinRangeEvaluated; }
 
         public bool Lesser<X, Y>(double x, bool y)
         { return x < BoolToDouble(y); }
