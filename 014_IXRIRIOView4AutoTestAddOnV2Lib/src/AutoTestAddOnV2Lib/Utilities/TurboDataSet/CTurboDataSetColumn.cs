@@ -103,7 +103,7 @@ public class CTurboDataSetColumnAnyRelation<T>(string columnName, string? tableN
 
         // Only direct or indirect subclasses of T in T's own assembly are found; T itself is never
         // included.
-        var types = typeof(T).Assembly.GetTypes().Where(type => type.IsSubclassOf(typeof(T))).ToList();
+        var types = typeof(T).Assembly.GetTypes().Where(type => type.IsSubclassOf(typeof(T)) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null).ToList();
 
         // evaluate anonymous constructors once and store them
         foreach (var t in types)
