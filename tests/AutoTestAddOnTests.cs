@@ -91,6 +91,45 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void AWatchConditionKeepsItsNegationsRangesAndTexts()
+        {
+            m_database.getParameter(10).Value = "15";
+            m_database.getParameter(11).Value = "3";
+            CRefResolver resolver = new CRefResolver(m_database, null, false);
+            CVariableDict<object> variables = new CVariableDict<object>(null);
+            variables.Add("unit", "mm");
+            variables.Add("nullPoint", 2.0);
+            variables.Add("travels", new List<double> { 1, 3 });
+
+            // A negation inside the brackets holds; a second one outside cancels it.
+            Assert.False(evaluate("(not &10 == 15)", variables, resolver));
+            Assert.True(evaluate("not (not &10 == 15)", variables, resolver));
+            // A value inside a range lies not below it.
+            Assert.False(evaluate("&11 < 1..5", variables, resolver));
+            Assert.False(evaluate("travels < 1..5", variables, resolver));
+            Assert.True(evaluate("travels[1] == 3", variables, resolver));
+            Assert.True(evaluate("unit == 'mm'", variables, resolver));
+            Assert.True(evaluate("nullPoint > 1", variables, resolver));
+            // Text after the last token is an error too.
+            Assert.Throws<CBoolParser.BoolParseException>(() => evaluate("&10 > 1 §", variables, resolver));
+        }
+
+        [Fact]
+        public void AWatchConditionComparesListsElementByElement()
+        {
+            CVariableDict<object> variables = new CVariableDict<object>(null);
+            variables.Add("travels", new List<double> { 1, 3 });
+            variables.Add("offsets", new List<double> { 0, -1 });
+            variables.Add("flags", new List<bool> { true, false });
+
+            Assert.True(evaluate("travels == [1, 3]", variables, null));
+            Assert.False(evaluate("travels == [1, 3, 5]", variables, null));
+            Assert.True(evaluate("flags > offsets", variables, null));
+            Assert.True(evaluate("offsets < flags", variables, null));
+            Assert.False(evaluate("offsets > travels", variables, null));
+        }
+
+        [Fact]
         public void EachDeviceJobOfACommunicationHelperWaitsForItsOwnAnswer()
         {
             using CEmulatedDevice device = new CEmulatedDevice("Positioner", "Trovis3730");
@@ -134,6 +173,28 @@ namespace IXRIRIO.Tests
             Assert.Equal(CTestBase.SaveFormatVersion.ToString(), saved.Header.SavedWithVersion);
             Assert.False(saved.Header.IsOutdated);
             Assert.Equal(test.Header.IdentTest, saved.Header.IdentTest);
+        }
+
+        [Fact]
+        public void TheRunsOfAnOlderTestFileKeepTheirTimesAndDefaults()
+        {
+            string strFile = writeOldTestFile();
+            CTurboDataSet dataSet = CTurboDataSet.createFromFile(strFile);
+            // A run saved in UTC before the column AllTestsExecuted existed.
+            CTurboDataTable runs = new CTurboDataTable(new CExecutionTime().TableName);
+            foreach (string strColumn in new[] { "StartedAt", "FinishedAt", "TestRevision", "Result", "ExecutionTime", "StartedBy" })
+            {
+                runs.addColumn(strColumn);
+            }
+            runs.addRow("2024-05-13T10:00:00.0000000Z", "2024-05-13T10:05:00.0000000Z", "1", "Success", "", "Tester");
+            dataSet.addTable(runs);
+            dataSet.saveXml(strFile);
+
+            CExecutionTime run = Assert.Single(CTestBase.CreateFromFile(strFile).Item1.ExecutionTimeStatistics.ExecutionsTimes);
+
+            Assert.Equal(new DateTime(2024, 5, 13, 10, 0, 0, DateTimeKind.Utc), run.StartedAt);
+            Assert.Equal(DateTimeKind.Utc, run.StartedAt.Kind);
+            Assert.True(run.AllTestsExecuted);
         }
 
         [Fact]
