@@ -93,6 +93,22 @@ namespace IXRIRIO.Tests
             Assert.Equal(1.0, d(db, 19), 3); // half full at half the diameter
         }
 
+        /// <summary>
+        /// A lying tank whose ends do not fit its length gets its characteristic from the
+        /// percentage table, which runs up its diameter.
+        /// </summary>
+        [Fact]
+        public void anInvalidHorizontalTanksCharacteristicRunsUpItsDiameter()
+        {
+            CBaseDatabase db = load("Trovis5007");
+            db.getParameter(11).intValue = 1; // horizontal cylinder
+            db.getParameter(12).intValue = 1; // dished ends
+
+            edit(db, 16, 500); // shorter than its two ends
+
+            Assert.Equal(2 * 100000, d(db, 49), 0); // the tenth point: the diameter of 2 m
+        }
+
         [Fact]
         public void theMediumsCapacityIsItsLiquidVolumeAsStandardGas()
         {
@@ -122,6 +138,21 @@ namespace IXRIRIO.Tests
             edit(db, 109, 6013);
             Assert.True(d(db, 101) > 0);
             Assert.True(d(db, 101) > d(db, 103)); // the liquid is denser than its gas
+        }
+
+        [Fact]
+        public void theTankDensityFollowsItsOwnFactor()
+        {
+            CBaseDatabase db = load("Trovis5007");
+            db.setAdditionalValue("ApplicationRemoteControl", DispatchProxy.Create<IApplicationRemoteControl, CRemoteControl>());
+            edit(db, 109, 6013);
+            double dTankDensity = d(db, 103);
+
+            db.getParameter(104).intValue = 50; // the tank density factor, the liquid's stays 100
+            edit(db, 109, 6013);
+
+            Assert.Equal(dTankDensity / 2, d(db, 103), 0);
+            Assert.Equal(70764, d(db, 101)); // the liquid density keeps its factor
         }
 
         [Fact]
@@ -288,6 +319,33 @@ namespace IXRIRIO.Tests
             CUserDatabaseTankInfo tankInfo = Assert.Single(loaded.tanksInfo);
             Assert.Equal(EContainerType.BALL, tankInfo.containerType);
             Assert.Equal(EContainerBottomShape.BASKET_ARCH, tankInfo.bottomShape);
+        }
+
+        /// <summary>
+        /// A file of the 5007 written before a column of the gas table was added loads, and the
+        /// missing value stays unset.
+        /// </summary>
+        [Fact]
+        public void aUserDatabaseWithoutAnOptionalColumnLoads()
+        {
+            CUserDatabaseFile file = new CUserDatabaseFile();
+            file.addMediumInfo(new CUserDatabaseMediumInfo { gas = "N2", mediaId = "N2", manufacturer = "M", fluidDensity = 808, standardGasDensity = 1.25, ambientTemperature = 20 });
+            string strFile = Path.Combine(Path.GetTempPath(), "LevelMeterTests" + Guid.NewGuid().ToString("N") + ".xml");
+            m_files.Add(strFile);
+            file.Save(strFile);
+            CTurboDataSet data = CTurboDataSet.createFromFile(strFile);
+            CTurboDataTable gas = data.getTable("Gas");
+            CTurboDataTable older = new CTurboDataTable("Gas");
+            List<int> kept = Enumerable.Range(0, gas.columnCount).Where(c => gas.getColumnName(c) != "Umgebungstemperatur").ToList();
+            kept.ForEach(c => older.addColumn(gas.getColumnName(c)));
+            older.addRow(kept.Select(c => gas.getItem(c, 0)).ToArray());
+            data.addTable(older);
+            data.saveXml(strFile);
+
+            CUserDatabaseMediumInfo medium = Assert.Single(CUserDatabaseFile.LoadFromXml(strFile).mediaInfo);
+
+            Assert.Equal(808, medium.fluidDensity);
+            Assert.Null(medium.ambientTemperature);
         }
     }
 }
