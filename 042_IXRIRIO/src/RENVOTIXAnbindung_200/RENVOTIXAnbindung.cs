@@ -734,6 +734,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				try
 				{
 					string strValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
+					string strValueOriginal = strValue;
 					if (strValue.Contains("."))
 					{
 						// The value is turned into an integer without rounding: "12.999" gives 13,
@@ -832,7 +833,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								var item_ = dbSPPTabelle[sValue];
 								
 								DataType nDatentyp	= (DataType)int.Parse(item_.strType);
-								InsertItemToOldAbbild(nDatentyp, strValue, item_, Regler, Olda_data[i]);
+								InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item_, Regler, Olda_data[i]);
 							}
 							
 						}
@@ -865,6 +866,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				if (!communicationItems.Contains(lisChangedEntries[i].communicationItem))
 				{
 					string strValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(lisChangedEntries[i].Id)]).Value;
+					string strValueOriginal = strValue;
 					if (strValue.Contains("."))
 					{
 						if (strValue.Contains(".999"))
@@ -890,7 +892,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							var item_ = dbSPPTabelle[sValue];
 								
 							DataType nDatentyp	= (DataType)int.Parse(item_.strType);
-							InsertItemToOldAbbild(nDatentyp, strValue, item_, Regler, lisChangedEntries[i]);
+							InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item_, Regler, lisChangedEntries[i]);
 						}
 				
 					}
@@ -911,7 +913,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									if (bIsOff)
 									{
 										DataType nDatentyp	= (DataType)int.Parse(item.strType);
-										InsertItemToOldAbbild(nDatentyp, strValue, item, Regler, lisChangedEntries[i]);
+										InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item, Regler, lisChangedEntries[i]);
 									}
 								}
 								break;
