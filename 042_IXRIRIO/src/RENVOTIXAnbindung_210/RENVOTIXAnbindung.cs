@@ -1034,6 +1034,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     // The current value is taken from the parameter table by ID, not from
                     // Olda_data. A missing ID or a null value throws, and the entry is skipped.
                     string strWert = (a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)] as IBaseParameter).Value;
+                    string strWertOriginal = strWert;
                     if (strWert.Contains("."))
                     {
                         // Cuts decimals. A fraction containing ".999" rounds up, so "4.999"
@@ -1139,7 +1140,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 String nSDCItem = Olda_data[i].communicationItem;
                                 DB_ENTRY stXmlData2 = dbSPPTabelle[nSDCItem];
                                 DataType nDatentyp = (DataType)int.Parse(stXmlData2.strType);
-                                InsertItemToOldAbbild(nDatentyp, strWert, stXmlData2, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData2, Regler, Olda_data[i]);
                             }//if Offline
                         }//contains parameterid
                         else
@@ -1170,6 +1171,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 if (!lisKonsistenteFlagVarVerweise.Contains(alleVerfuegbarenUndEditiertenParameter[i].communicationItem))
                 {
                     string strWert = (a_data[0].database.currentParameterTable.parameters[int.Parse(alleVerfuegbarenUndEditiertenParameter[i].Id)] as IBaseParameter).Value;
+                    string strWertOriginal = strWert;
                     if (strWert.Contains("."))
                     {
                         if (strWert.Contains(".999"))
@@ -1191,7 +1193,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             String nSDCItem = alleVerfuegbarenUndEditiertenParameter[i].communicationItem;
                             DB_ENTRY stXmlData2 = dbSPPTabelle[nSDCItem];
                             DataType nDatentyp = (DataType)int.Parse(stXmlData2.strType);
-                            InsertItemToOldAbbild(nDatentyp, strWert, stXmlData2, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData2, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
                         }//if Offline
                     }//contains parameterid
                     else
@@ -1211,7 +1213,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     if (stXmlData.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(stXmlData.strType);
-                                        InsertItemToOldAbbild(nDatentyp, strWert, stXmlData, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
                                     }
                                 }
                                 break;
