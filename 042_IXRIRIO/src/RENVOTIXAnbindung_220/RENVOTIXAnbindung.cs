@@ -1008,6 +1008,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     // Only the integer part is kept, except that a ".999" fraction rounds up.
                     // "4.999" becomes "5" and "4.5" becomes "4". This also applies to strings that
                     // are not numbers.
+                    string sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -1076,7 +1077,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             if (stEntry.bOfflineWrite || stEntry.bOfflineRead)
                             {
                                 DataType nDatentyp = (DataType)int.Parse(stEntry.strType);
-                                InsertItemToOldAbbild(nDatentyp, sValue, stEntry, Regler, Olda_data[nIndex]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, stEntry, Regler, Olda_data[nIndex]);
                             }
                         }
                         else
@@ -1103,6 +1104,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                 if (!incFlagVar.Contains(olddataFound[i].communicationItem))
                 {
                     string sValue = ((ITreeItem)(a_data[0].database.currentParameterTable.parameters[Int32.Parse(olddataFound[i].Id)])).Value;
+                    string sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -1119,7 +1121,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             string LookUpItem = olddataFound[i].communicationItem;
                             DB_ENTRY stEntryFound = dbSPPTabelle[LookUpItem];
                             DataType nDatentypFound = (DataType)int.Parse(stEntryFound.strType);
-                            InsertItemToOldAbbild(nDatentypFound, sValue, stEntryFound, Regler, olddataFound[i]);
+                            InsertItemToOldAbbild(nDatentypFound, nDatentypFound == DataType.ByteRoomRef ? sValueOriginal : sValue, stEntryFound, Regler, olddataFound[i]);
                         }
                     }
                     else
@@ -1139,7 +1141,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     if (stEntryFound.bOfflineWrite)
                                     {
                                         DataType nDatentypFound = (DataType)int.Parse(stEntryFound.strType);
-                                        InsertItemToOldAbbild(nDatentypFound, sValue, stEntryFound, Regler, olddataFound[i]);
+                                        InsertItemToOldAbbild(nDatentypFound, nDatentypFound == DataType.ByteRoomRef ? sValueOriginal : sValue, stEntryFound, Regler, olddataFound[i]);
                                     }
                                 }
                                 // Stops at the first legacy entry with that id, whether or not it
