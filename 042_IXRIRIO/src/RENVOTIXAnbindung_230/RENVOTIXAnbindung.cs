@@ -1064,6 +1064,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 					// Tree values may be decimal text. ".999" rounds up to the next integer and
 					// any other fraction is cut off. Example: "4.999" becomes "5" and "4.5"
 					// becomes "4".
+					string parValueOriginal = parValue;
 					if(parValue.Contains("."))
 				    {
 						if (parValue.Contains(".999"))
@@ -1160,7 +1161,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 								string sKey = Olda_data[i].communicationItem;
 								DB_ENTRY dbNewD = dbSPPTabelle[sKey];
 								DataType nDatentyp = (DataType)(Int32.Parse(dbNewD.strType));
-								InsertItemToOldAbbild(nDatentyp, parValue, dbNewD, Regler, Olda_data[i]);
+								InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbNewD, Regler, Olda_data[i]);
 							}
 						}
 						else
@@ -1189,6 +1190,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 				if (!l.Contains(lPEListFlagVarIMB[i].communicationItem))
 				{
 					string parValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[Int32.Parse(lPEListFlagVarIMB[i].Id)]).Value;//alle Parameterwerte aus Baum heraus holen
+					string parValueOriginal = parValue;
 					if (parValue.Contains("."))
 					{
 						if (parValue.Contains(".999"))
@@ -1210,7 +1212,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							string sKey = lPEListFlagVarIMB[i].communicationItem;
 							DB_ENTRY dbNewD = dbSPPTabelle[sKey];
 							DataType nDatentyp = (DataType)(Int32.Parse(dbNewD.strType));
-							InsertItemToOldAbbild(nDatentyp, parValue, dbNewD, Regler, lPEListFlagVarIMB[i]);
+							InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbNewD, Regler, lPEListFlagVarIMB[i]);
 						}
 					}
 					else
@@ -1229,7 +1231,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									if (dbEntry.bOfflineWrite)
 									{
 										DataType nDatentyp = (DataType)(Int32.Parse(dbEntry.strType));
-										InsertItemToOldAbbild(nDatentyp, parValue, dbEntry, Regler, lPEListFlagVarIMB[i]);
+										InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbEntry, Regler, lPEListFlagVarIMB[i]);
 									}
 								}
 
