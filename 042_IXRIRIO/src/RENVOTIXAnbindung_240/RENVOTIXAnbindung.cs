@@ -743,6 +743,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     string strValue = pParameter.Value;
                     // Fractional text is cut to an integer. A fraction of ".999" rounds up, so
                     // "4.999" becomes "5", while "4.5" becomes "4".
+                    string strValueOriginal = strValue;
                     if (strValue.Contains("."))
                         if (strValue.Contains(".999")) {
                             strValue = (int.Parse(strValue.Substring(0, strValue.IndexOf("."))) + 1).ToString();
@@ -828,7 +829,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     string strOffset = Olda_data[i].communicationItem;
                                     DB_ENTRY dbe = dbSPPTabelle[strOffset];
                                     DataType nDatentyp1 = (DataType)int.Parse(dbe.strType);
-                                    InsertItemToOldAbbild(nDatentyp1, strValue, dbe, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbe, Regler, Olda_data[i]);
                                 }
 
                             }
@@ -856,6 +857,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
 
                 if (!liMitInlisKonsistenteFlagVarAnmeldungAdresse.Contains(lisEditierteWerteLautDateiEntry[i].communicationItem)) {
                     string strValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(lisEditierteWerteLautDateiEntry[i].Id)]).Value;
+                    string strValueOriginal = strValue;
                     if (strValue.Contains("."))
                         if (strValue.Contains(".999")) {
                             strValue = (int.Parse(strValue.Substring(0, strValue.IndexOf("."))) + 1).ToString();
@@ -872,7 +874,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                             string strOffset = lisEditierteWerteLautDateiEntry[i].communicationItem;
                             DB_ENTRY dbe = dbSPPTabelle[strOffset];
                             DataType nDatentyp1 = (DataType)int.Parse(dbe.strType);
-                            InsertItemToOldAbbild(nDatentyp1, strValue, dbe, Regler, lisEditierteWerteLautDateiEntry[i]);
+                            InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbe, Regler, lisEditierteWerteLautDateiEntry[i]);
                         }
                     }
                     else {
@@ -885,7 +887,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     DB_ENTRY dbEntry = dbSPPTabelle[strOffset];
                                     if (dbEntry.bOfflineWrite) {
                                         DataType nDatentyp1 = (DataType)int.Parse(dbEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp1, strValue, dbEntry, Regler, lisEditierteWerteLautDateiEntry[i]);
+                                        InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry, Regler, lisEditierteWerteLautDateiEntry[i]);
                                     }
                                 }
                                 break;
