@@ -1136,6 +1136,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // The value edited in the current tree is written, not the value stored in the
                     // old file. Only the id comes from the old file.
                     string strEditValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
+                    string strEditValueOriginal = strEditValue;
                     if (strEditValue.Contains("."))
                     {
                         // Keeps only the integer part. Values ending in .999 are rounded up, so
@@ -1247,7 +1248,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 string sdcProtokollNr = Olda_data[i].communicationItem;
                                 DB_ENTRY dbEntry_SDCEintrag = dbSPPTabelle[sdcProtokollNr];
                                 DataType nDatentyp = (DataType)int.Parse(dbEntry_SDCEintrag.strType);
-                                InsertItemToOldAbbild(nDatentyp, strEditValue, dbEntry_SDCEintrag, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strEditValueOriginal : strEditValue, dbEntry_SDCEintrag, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -1276,6 +1277,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 if (!liAblaufvariablen_flagvariable_Konsistent.Contains(liKonstanteMitEditWert[j].communicationItem))//wir lassen Ablaufvariablen-Einträge und flagvariablenEinträge links liegen
                 {
                     string strEditValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(liKonstanteMitEditWert[j].Id)]).Value;
+                    string strEditValueOriginal = strEditValue;
                     if (strEditValue.Contains("."))
                     {
                         if (strEditValue.Contains(".999"))
@@ -1297,7 +1299,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             string sdcProtokollNr = liKonstanteMitEditWert[j].communicationItem;
                             DB_ENTRY dbEntry_SDCEintrag = dbSPPTabelle[sdcProtokollNr];
                             DataType nDatentyp = (DataType)int.Parse(dbEntry_SDCEintrag.strType);
-                            InsertItemToOldAbbild(nDatentyp, updateValue, dbEntry_SDCEintrag, Regler, liKonstanteMitEditWert[j]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strEditValueOriginal : updateValue, dbEntry_SDCEintrag, Regler, liKonstanteMitEditWert[j]);
                         }
                     }
                     else//update value from data table with with communicationItem which is the id of the sibling with communication item
@@ -1319,7 +1321,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     if (dbEntry.bOfflineWrite == true)
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(dbEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, updateValue, dbEntry, Regler, liKonstanteMitEditWert[j]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strEditValueOriginal : updateValue, dbEntry, Regler, liKonstanteMitEditWert[j]);
 
                                     }
                                 }
