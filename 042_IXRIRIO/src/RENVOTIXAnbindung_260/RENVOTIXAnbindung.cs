@@ -793,6 +793,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     string strTempValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[Int32.Parse(Olda_data[k].Id)]).Value;
                     // Decimal text is reduced to an integer. "4.999" becomes "5" and "4.5" becomes
                     // "4".
+                    string strTempValueOriginal = strTempValue;
                     if (strTempValue.Contains("."))
                     {
                         //Falls .9  dann in die nächste Zahl umwandeln
@@ -887,7 +888,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 String sIndex = Olda_data[k].communicationItem;
                                 DB_ENTRY dbn = dbSPPTabelle[sIndex];
                                 DataType nDatentyp = (DataType)Int32.Parse(dbn.strType);
-                                InsertItemToOldAbbild(nDatentyp, strTempValue, dbn, Regler, Olda_data[k]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, dbn, Regler, Olda_data[k]);
                             }
                         }
                         else
@@ -912,6 +913,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 if (!lisFlag.Contains(liEditierteWerteImOfflineFile[i].communicationItem))
                 {
                     string strTempValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[Int32.Parse(liEditierteWerteImOfflineFile[i].Id)]).Value;
+                    string strTempValueOriginal = strTempValue;
                     if (strTempValue.Contains("."))
                     {
                         //Falls .9  dann in die nächste Zahl umwandeln
@@ -933,7 +935,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             string sIndex = liEditierteWerteImOfflineFile[i].communicationItem;
                             DB_ENTRY dbn = dbSPPTabelle[sIndex];
                             DataType nDatentyp = (DataType)Int32.Parse(dbn.strType);
-                            InsertItemToOldAbbild(nDatentyp, strTempValue, dbn, Regler, liEditierteWerteImOfflineFile[i]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, dbn, Regler, liEditierteWerteImOfflineFile[i]);
                         }
                     }
                     else    // Parameters ohne SDC
@@ -954,7 +956,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     if (DBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(DBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, strTempValue, DBEntry, Regler, liEditierteWerteImOfflineFile[i]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, DBEntry, Regler, liEditierteWerteImOfflineFile[i]);
                                     }
                                 }
                                 break;
