@@ -1092,6 +1092,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     // Values with a fractional part are truncated to their integer part, except
                     // those containing ".999", which are rounded up. For example, "4.999" gives
                     // "5" and "4.5" gives "4".
+                    string strValueOriginal = strValue;
                     if (strValue.Contains("."))
                     {
                         if (strValue.Contains(".999"))
@@ -1198,7 +1199,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 DB_ENTRY val = (dbSPPTabelle)[key];
                                 DataType nDatentyp = (DataType)int.Parse(val.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, strValue, val, Regler, Olda_data[n]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, Olda_data[n]);
                             }
                         }
                         else //SPP
@@ -1226,6 +1227,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 if (!lisWerteUndEditVar.Contains(lisEditVar[i].communicationItem))
                 {
                     string strValue = ((a_data[0].database.currentParameterTable.parameters as IDictionary<int, IBaseParameter>)[Int32.Parse(lisEditVar[i].Id)]).Value;
+                    string strValueOriginal = strValue;
                     if (strValue.Contains("."))
                     {
                         if (strValue.Contains(".999"))
@@ -1245,7 +1247,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             string key = lisEditVar[i].communicationItem;
                             DB_ENTRY val = (dbSPPTabelle)[key];
                             DataType nDatentyp = (DataType)int.Parse(val.strType);
-                            InsertItemToOldAbbild(nDatentyp, strValue, val, Regler, lisEditVar[i]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
                         }
                     }
                     else
@@ -1266,7 +1268,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     if (val.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(val.strType);
-                                        InsertItemToOldAbbild(nDatentyp, strValue, val, Regler, lisEditVar[i]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
                                     }
                                 }
                                 // Only the first entry with a matching id is used.
