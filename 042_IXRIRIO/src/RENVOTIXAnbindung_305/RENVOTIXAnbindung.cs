@@ -773,6 +773,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     {
                         // Damit Parameter aus der Paralist auch im Abbild ankommen, müssen sie mit Komma angeben werden
                         string ceta = (a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
+                        string cetaOriginal = ceta;
                         if (ceta.Contains("."))
                         { 
                             if (ceta.Contains(".999"))
@@ -874,7 +875,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     DB_ENTRY sdcOldEntry = dbSPPTabelle[strHilfsvariable];
                                     DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                                    InsertItemToOldAbbild(nDatentyp, ceta, sdcOldEntry , Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry , Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -907,6 +908,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                     if (_liEditierteWerteLautDateiKopieren.Contains(liEditierteWerteLautDateiKopieren[i].communicationItem)) continue;
                     //Nichtmehrvorhandene Editierte Werte in das Reglerabbild schreiben
                     string ceta = (a_data[0].database.currentParameterTable.parameters[int.Parse(liEditierteWerteLautDateiKopieren[i].Id)]).Value;
+                    string cetaOriginal = ceta;
                     if (ceta.Contains("."))
                     {
                         if (ceta.Contains(".999"))
@@ -928,7 +930,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             DB_ENTRY sdcOldEntry = dbSPPTabelle[strHilfsvariable];
                             DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                            InsertItemToOldAbbild(nDatentyp, ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
                         }
                     }
                     else
@@ -949,7 +951,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                                        InsertItemToOldAbbild(nDatentyp, ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
                                     }
                                 }
 
