@@ -826,6 +826,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     // The value comes from the current parameter table with the old entry's id,
                     // not from Olda_data itself.
                     string strOldValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[ni].Id)]).Value;
+                    string strOldValueOriginal = strOldValue;
                     if (strOldValue.Contains("."))
                     {
                         // A decimal text is cut to an integer, with ".999" rounding up. For
@@ -932,7 +933,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 string strPos = Olda_data[ni].communicationItem;
                                 DB_ENTRY dbEntry2 = dbSPPTabelle[strPos];
                                 DataType DatenTyp = (DataType)Int32.Parse(dbEntry2.strType);
-                                InsertItemToOldAbbild(DatenTyp, strOldValue, dbEntry2, Regler, Olda_data[ni]);
+                                InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry2, Regler, Olda_data[ni]);
                             }
                         }
                         else //Bewertete Flagvariable
@@ -964,6 +965,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                 if (!temp.Contains(lisVerwendeteEditierteKofigParam[i].communicationItem))
                 {
                     string strOldValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(lisVerwendeteEditierteKofigParam[i].Id)]).Value;
+                    string strOldValueOriginal = strOldValue;
                     if (strOldValue.Contains("."))
                     {
                         if (strOldValue.Contains(".999"))
@@ -985,7 +987,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             string strPos = lisVerwendeteEditierteKofigParam[i].communicationItem;
                             DB_ENTRY dbEntry2 = dbSPPTabelle[strPos];
                             DataType DatenTyp = (DataType)Int32.Parse(dbEntry2.strType);
-                            InsertItemToOldAbbild(DatenTyp, strOldValue, dbEntry2, Regler, lisVerwendeteEditierteKofigParam[i]);
+                            InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry2, Regler, lisVerwendeteEditierteKofigParam[i]);
                         }
                     }
                     else
@@ -1002,7 +1004,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     if (dbEntry.bOfflineWrite)
                                     {
                                         DataType DatenTyp = (DataType)Int32.Parse(dbEntry.strType);
-                                        InsertItemToOldAbbild(DatenTyp, strOldValue, dbEntry, Regler, lisVerwendeteEditierteKofigParam[i]);
+                                        InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry, Regler, lisVerwendeteEditierteKofigParam[i]);
                                     }
                                 }
                                 // Only the first old entry with the matching id is used.
