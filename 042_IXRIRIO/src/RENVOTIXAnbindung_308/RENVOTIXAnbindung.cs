@@ -922,6 +922,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           // Values are truncated to whole numbers, but ".999" rounds up. For example, "12.999"
           // becomes "13" and "12.5" becomes "12". A value in the inconsistent list is then ignored
           // entirely.
+          string myValueOriginal = myValue;
           if (myValue.Contains("."))
           {
             if (myValue.Contains(".999"))
@@ -1018,7 +1019,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 string SDCbits = Olda_data[i].communicationItem;
                 DB_ENTRY stDbBits = dbSPPTabelle[SDCbits];
                 DataType nDatentypBits = (DataType)(int.Parse(stDbBits.strType)); //Datentyp holen
-                InsertItemToOldAbbild(nDatentypBits, myValue, stDbBits, Regler, Olda_data[i]);
+                InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDbBits, Regler, Olda_data[i]);
               }
             }
             else
@@ -1047,6 +1048,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
         if (!FlagsKonsistenetVarStrings.Contains(myListType2[i].communicationItem))
         {
           string myValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(myListType2[i].Id)]).Value;
+          string myValueOriginal = myValue;
           if (myValue.Contains("."))
           {
             if (myValue.Contains(".999"))
@@ -1066,7 +1068,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               string SDCbits = myListType2[i].communicationItem;
               DB_ENTRY stDbBits = dbSPPTabelle[SDCbits];
               DataType nDatentypBits = (DataType)(int.Parse(stDbBits.strType)); //Datentyp holen
-              InsertItemToOldAbbild(nDatentypBits, myValue, stDbBits, Regler, myListType2[i]);
+              InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDbBits, Regler, myListType2[i]);
             }
           }
           else
@@ -1086,7 +1088,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                   if (stDb.bOfflineWrite)
                   {
                     DataType nDatentypBits = (DataType)(int.Parse(stDb.strType)); //Datentyp holen
-                    InsertItemToOldAbbild(nDatentypBits, myValue, stDb, Regler, myListType2[i]);
+                    InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDb, Regler, myListType2[i]);
                   }
                 }
                 break;
