@@ -1021,6 +1021,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     // Decimal values are truncated to an integer, except that a ".999" fraction
                     // rounds up: "4.999" becomes "5" and "4.5" becomes "4". A value with no dot
                     // passes through unchanged.
+                    string sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -1119,7 +1120,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                 string DBKey = Olda_data[j].communicationItem;
                                 DB_ENTRY currentDBEntry = dbSPPTabelle[DBKey];
                                 DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                                InsertItemToOldAbbild(nDatentyp, sValue, currentDBEntry, Regler, Olda_data[j]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, Olda_data[j]);
                             }
                         }
                         else
@@ -1148,6 +1149,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                 if (!liKonsistentFlagsInGeladenenSDC.Contains(liEditierteWerteLautDateiInKopiert[j].communicationItem))
                 {
                     string sValue = ((a_data[0].database.currentParameterTable.parameters[Int32.Parse(liEditierteWerteLautDateiInKopiert[j].Id)]) as ITreeItem).Value;
+                    string sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -1168,7 +1170,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             string DBKey = liEditierteWerteLautDateiInKopiert[j].communicationItem;
                             DB_ENTRY currentDBEntry = dbSPPTabelle[DBKey];
                             DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                            InsertItemToOldAbbild(nDatentyp, sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
                         }
                     }
                     else
@@ -1185,7 +1187,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     if (currentDBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
                                     }
                                 }
                                 break;
