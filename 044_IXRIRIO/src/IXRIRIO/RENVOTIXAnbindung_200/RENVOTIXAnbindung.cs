@@ -804,6 +804,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     // Extended displays can show more decimals than the controller stores. Values
                     // are cut at the decimal point, and a ".999" fraction is rounded up, so
                     // "20.999" becomes "21" and "20.5" becomes "20".
+                    string strWertParameterKOriginal = strWertParameterK;
                     if ((strWertParameterK.Contains(".")))
                     {
                         if ((strWertParameterK.Contains(".999")))
@@ -909,7 +910,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                 string strParameterid = Olda_data[i].communicationItem;
                                 DB_ENTRY dbEntryID = dbSPPTabelle[strParameterid];
                                 int nDatentyp = int.Parse(dbEntryID.strType);
-                                InsertItemToOldAbbild(nDatentyp, strWertParameterK, dbEntryID, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -942,6 +943,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                     // Für Parameter mit erweiterter Anzeige muss der Anzeigewert auf die Genauigkeit des Regler-Parameterwerts gekürzt werden
                     string strWertParameterK = a_data[0].database.currentParameterTable.parameters[int.Parse(BeschriebeneParameter[i].Id)].Value;
 
+                    string strWertParameterKOriginal = strWertParameterK;
                     if ((strWertParameterK.Contains(".")))
                     {
                         if ((strWertParameterK.Contains(".999")))
@@ -964,7 +966,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             string strParameterid = BeschriebeneParameter[i].communicationItem;
                             DB_ENTRY dbEntryID = dbSPPTabelle[strParameterid];
                             int nDatentyp = int.Parse(dbEntryID.strType);
-                            InsertItemToOldAbbild(nDatentyp, strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
                         }
                     }
                     // wenn es nicht vorkommt, suche nach der Adresse zum gesetzten Parameter
@@ -985,7 +987,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     if (dbEntryID.bOfflineWrite)
                                     {
                                         int nDatentyp = int.Parse(dbEntryID.strType);
-                                        InsertItemToOldAbbild(nDatentyp, strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
                                     }
                                 }
                                 break;
