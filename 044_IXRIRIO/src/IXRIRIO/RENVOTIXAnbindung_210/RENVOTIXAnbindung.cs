@@ -836,6 +836,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     // The value is read from the current parameter tree by the saved ID, not from
                     // the saved entry itself.
                     string valueString = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[nRow].Id)]).Value;
+                    string valueStringOriginal = valueString;
                     if (valueString.Contains("."))
                     {
                         // Fractional text is turned into an integer. ".999" rounds up, for example
@@ -939,7 +940,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 DB_ENTRY keyval = dbSPPTabelle[SDCItemToGet];
                                 DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, valueString, keyval, Regler, Olda_data[nRow]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, Olda_data[nRow]);
                             }
                         }
                         else
@@ -968,6 +969,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 if(!listVarToTest.Contains(GefundeneEditierbareItems[i].communicationItem))
                 {
                     string valueString = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(GefundeneEditierbareItems[i].Id)]).Value;
+                    string valueStringOriginal = valueString;
                     if (valueString.Contains("."))
                     {
                         if (valueString.Contains(".999"))
@@ -990,7 +992,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             DB_ENTRY keyval = dbSPPTabelle[SDCItemToGet];
                             DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                            InsertItemToOldAbbild(nDatentyp, valueString, keyval, Regler, GefundeneEditierbareItems[i]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
                         }
                     }
                     else
@@ -1012,7 +1014,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                                        InsertItemToOldAbbild(nDatentyp, valueString, keyval, Regler, GefundeneEditierbareItems[i]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
                                     }
                                 }
 
