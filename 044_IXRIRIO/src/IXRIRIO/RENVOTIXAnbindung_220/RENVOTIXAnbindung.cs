@@ -806,6 +806,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     // The value always comes from the current parameter table by the legacy Id,
                     // not from the legacy entry itself.
                     string sVal = a_data[0].database.currentParameterTable.parameters[Int32.Parse(Olda_data[i].Id)].Value;
+                    string sValOriginal = sVal;
                     if (sVal.Contains("."))
                     {
                         // Fractions are dropped. A ".999" tail rounds up instead. For example,
@@ -923,7 +924,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                                                 string str = Olda_data[i].communicationItem;
                                                                 DB_ENTRY stDBEntry2 = dbSPPTabelle[str];
                                                                 DataType nDatentyp = (DataType)Int32.Parse(stDBEntry2.strType);
-                                                                InsertItemToOldAbbild(nDatentyp, sVal, stDBEntry2, Regler, Olda_data[i]);
+                                                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry2, Regler, Olda_data[i]);
                                                             }
                                                         }
                                                         else
@@ -953,6 +954,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                 if (!li.Contains(liEditiereWerteTemp[i1].communicationItem))
                 {
                     string sVal = a_data[0].database.currentParameterTable.parameters[Int32.Parse(liEditiereWerteTemp[i1].Id)].Value;
+                    string sValOriginal = sVal;
                     if (sVal.Contains("."))
                     {
                         if (sVal.Contains(".999"))
@@ -974,7 +976,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             string str = liEditiereWerteTemp[i1].communicationItem;
                             DB_ENTRY stDBEntry2 = dbSPPTabelle[str];
                             DataType nDatentyp = (DataType)Int32.Parse(stDBEntry2.strType);
-                            InsertItemToOldAbbild(nDatentyp, sVal, stDBEntry2, Regler, liEditiereWerteTemp[i1]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry2, Regler, liEditiereWerteTemp[i1]);
                         }
                     }
                     else
@@ -994,7 +996,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     if (stDBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(stDBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, sVal, stDBEntry, Regler, liEditiereWerteTemp[i1]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry, Regler, liEditiereWerteTemp[i1]);
                                     }
                                 }
                                 break;
