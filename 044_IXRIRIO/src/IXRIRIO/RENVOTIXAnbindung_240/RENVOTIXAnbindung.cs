@@ -938,6 +938,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                     // "12.999" becomes "13", and "12.5" or "12.99" becomes "12". The fraction is
                     // always dropped, so the byte and word writers get an integer string.
+                    string ValueOriginal = Value;
                     if (Value.Contains("."))  //ausschneiden des letzten Zeichens, wegen einem Bug im IXRIRIO Projekt, wo der Wert .999 oder .99 annehmen kann
                     {
                         if (Value.Contains(".999")) Value = (int.Parse(Value.Substring(0, Value.IndexOf("."))) + 1).ToString();          //Erhöhe Wert vor dem Punkt um 1
@@ -1041,7 +1042,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                     DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry1.strType));
 
-                                    InsertItemToOldAbbild(nDatentyp, Value, stXMLDBEntry1, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry1, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1078,6 +1079,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                 {
                     string Value = a_data[0].database.currentParameterTable.parameters[int.Parse(liEditierteFlagVarNoalerVersion[k].Id)].Value;
 
+                    string ValueOriginal = Value;
                     if (Value.Contains("."))  //ausschneiden des letzten Zeichens, wegen einem Bug im IXRIRIO Projekt, wo der Wert .999 oder .99 annehmen kann
                     {
                         if (Value.Contains(".999")) Value = (int.Parse(Value.Substring(0, Value.IndexOf("."))) + 1).ToString();          //Erhöhe Wert vor dem Punkt um 1
@@ -1097,7 +1099,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                             DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry1.strType));
 
-                            InsertItemToOldAbbild(nDatentyp, Value, stXMLDBEntry1, Regler, liEditierteFlagVarNoalerVersion[k]);
+                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry1, Regler, liEditierteFlagVarNoalerVersion[k]);
                         }
 
                     }
@@ -1120,7 +1122,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry.strType));
 
-                                        InsertItemToOldAbbild(nDatentyp, Value, stXMLDBEntry, Regler, liEditierteFlagVarNoalerVersion[k]);
+                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry, Regler, liEditierteFlagVarNoalerVersion[k]);
 
 
                                     }
