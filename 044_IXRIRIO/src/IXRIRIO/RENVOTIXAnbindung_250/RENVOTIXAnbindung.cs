@@ -861,6 +861,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 {
                     string tempValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[index].Id)]).Value; //Wert im Trovis in der Datei
 
+                    string tempValueOriginal = tempValue;
                     if (tempValue.Contains("."))
                     {
                         if (tempValue.Contains(".999"))
@@ -970,7 +971,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 DB_ENTRY stDBEntry = dbSPPTabelle[communicationsItem];
                                 DataType nDatentyp = (DataType)int.Parse(stDBEntry.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, tempValue, stDBEntry, Regler, Olda_data[index]);
+                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, stDBEntry, Regler, Olda_data[index]);
                             }
                         }
                         else
@@ -1000,6 +1001,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 }
                 string tempValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(liZukunftsplaner[i].Id)]).Value; //Wert im Trovis in der Datei
 
+                string tempValueOriginal = tempValue;
                 if (tempValue.Contains("."))
                 {
                     if (tempValue.Contains(".999"))
@@ -1024,7 +1026,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         DB_ENTRY stDBEntry = dbSPPTabelle[communicationsItem];
                         DataType nDatentyp = (DataType)int.Parse(stDBEntry.strType);
 
-                        InsertItemToOldAbbild(nDatentyp, tempValue, stDBEntry, Regler, liZukunftsplaner[i]);
+                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, stDBEntry, Regler, liZukunftsplaner[i]);
                     }
                 }
                 else
@@ -1044,7 +1046,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 {
                                     DataType nDatentyp = (DataType)int.Parse(dbEntry.strType);
 
-                                    InsertItemToOldAbbild(nDatentyp, tempValue, dbEntry, Regler, liZukunftsplaner[i]);
+                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, dbEntry, Regler, liZukunftsplaner[i]);
                                 }
                             }
                             break;
