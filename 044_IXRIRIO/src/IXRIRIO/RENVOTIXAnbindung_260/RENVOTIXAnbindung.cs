@@ -874,6 +874,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     String sValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
 
                     // decimale stellen weg, da im alten abbild nur ints gehen
+                    String sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -975,7 +976,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 String strCommItem = Olda_data[i].communicationItem;
                                 DB_ENTRY db_data = dbSPPTabelle[strCommItem];
                                 DataType datentyp = (DataType)Int32.Parse(db_data.strType);
-                                InsertItemToOldAbbild(datentyp, sValue, db_data, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, db_data, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -1008,6 +1009,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     String sValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(liOldElemsToChange[i].Id)]).Value;
 
                     // decimale stellen weg, da im alten abbild nur ints gehen
+                    String sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
                         if (sValue.Contains(".999"))
@@ -1027,7 +1029,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             DB_ENTRY db_data = dbSPPTabelle[strCommItem];
                             DataType datentyp = (DataType)Int32.Parse(db_data.strType);
 
-                            InsertItemToOldAbbild(datentyp, sValue, db_data, Regler, liOldElemsToChange[i]);
+                            InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, db_data, Regler, liOldElemsToChange[i]);
                         }
                     }
                     else
@@ -1050,7 +1052,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     {
                                         DataType datentyp = (DataType)Int32.Parse(rgrdata.strType);
 
-                                        InsertItemToOldAbbild(datentyp, sValue, rgrdata, Regler, liOldElemsToChange[i]);
+                                        InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, rgrdata, Regler, liOldElemsToChange[i]);
                                     }
                                 }
                                 break;
@@ -1132,7 +1134,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     break;
                 case (DataType.ByteRoomRef):
                     // Parsed with the current culture, so the decimal separator depends on system
-                    // settings. The caller already strips decimals from strings containing ".".
+                    // settings. The caller passes this type uncut, so "21.5" gives 43.
                     double d = System.Convert.ToDouble(sValue);
                     sWert1 = (int)(d * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(sWert1);
