@@ -441,7 +441,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     // For firmware below 132, or the value 255, byte 1578 of the read image is
                     // forced to 0x83. The low byte of the Int16 version read at 1578 then becomes
                     // 131, so version checks see at least that value.
-                    if (iSlaveFBNumber < 132 || 255 == iSlaveFBNumber)
+                    if (speicherabbild.enStatus == CConfiguration_220.StatusAbbildAuslesen.AllesOK && (iSlaveFBNumber < 132 || 255 == iSlaveFBNumber))
                     {
                         speicherabbild.anSpeicherabbild[1578] = 0x83;
                     }
@@ -509,12 +509,12 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             strOkButton = strings.getString("strVersionConvertButton");
                             strCancelButton = strings.getString("strCancelButton");
 
-                            String textLastTrovisVersion = string.Format(new CultureInfo("en-US"), "{0:F2}",BitConverter.ToInt16(regler.aDatentraegerabbild, 1578) /100.0);
+                            String textLastTrovisVersion = string.Format(new CultureInfo("en-US"), "{0:F2}",BitConverter.ToUInt16(regler.aDatentraegerabbild, 1578) /100.0);
                             bool bConvert = false;
                             // Only a change across decades needs the user's consent. Within the
                             // same decade, conversion happens whenever the version numbers differ
                             // at all.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(regler.aDatentraegerabbild, 1578), Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(regler.aDatentraegerabbild, 1578), Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue)))
                             {
                                 // different decades                            
                                 bConvert = true;
@@ -529,7 +529,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             else
                             {
                                 // same decade                            
-                                bConvert = BitConverter.ToInt16(regler.aDatentraegerabbild, 1578) != Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue);
+                                bConvert = BitConverter.ToUInt16(regler.aDatentraegerabbild, 1578) != Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue);
                             }
 
                             if (bConvert)
@@ -2611,10 +2611,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         strOkButton = strings.getString("strVersionConvertButton");
                         strCancelButton = strings.getString("strCancelButton");
 
-                        String trTmp = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(regler_klein.aDatentraegerabbild, 1578) / 100.0);
+                        String trTmp = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(regler_klein.aDatentraegerabbild, 1578) / 100.0);
                         String strLastTrovisVersion = trTmp;
                         // wenn die Versionen in derselben Dekade liegen, muss nicht nachgefragt werden
-                        if (!CMain.SameDecade(BitConverter.ToInt16(regler_klein.aDatentraegerabbild, 1578), Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(regler_klein.aDatentraegerabbild, 1578), Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue)))
                         {
                             if (CMessageBox.Show(strCaption, strMessage.Replace("$DEVICEVERSION$", strLastTrovisVersion).Replace("$MODULVERSION$", strKtVersion), a_applicationInfo.applicationTitle, new String[] { strOkButton, strCancelButton }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                             {
@@ -2628,7 +2628,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         else
                         {
                             // gleiche Dekade: konvertieren, wenn sich die Versionen unterscheiden
-                            m_bConversionOnline = BitConverter.ToInt16(regler_klein.aDatentraegerabbild, 1578) != Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue);
+                            m_bConversionOnline = BitConverter.ToUInt16(regler_klein.aDatentraegerabbild, 1578) != Int32.Parse(a_data[0].database.currentParameterTable.parameters[2].defaultValue);
                         }                        
                         m_bConversionOnlineEntscheidung = true;
                     }
@@ -3061,8 +3061,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         /// <summary>
         /// Reads the controller memory image that the communication layer left in Abbild.bin. A
         /// file older than 70 seconds counts as stale and yields ZeitstempelFehlerhaft. A missing
-        /// file yields AllesOK with a null image and type Direktverbindung, so callers must not
-        /// assume anSpeicherabbild is non-null when the status is AllesOK.
+        /// file yields SonstigerFehler with a null image and type Direktverbindung.
         /// </summary>
         public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
@@ -3134,6 +3133,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 {
                     rueckgabe.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                rueckgabe.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return rueckgabe;
         }
