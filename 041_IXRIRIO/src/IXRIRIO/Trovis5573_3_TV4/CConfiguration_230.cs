@@ -543,7 +543,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 					int idDevice = (a_data[0].database.currentParameterTable.parameters[2] as ITreeItem).intValue;
 
 					//Sonderbehandlung gegen „kalten Kaffee“ der empfehlen würde, die Lade-Datei einzuladen
-					if (idDevice < 132 || idDevice == 255)
+					if (r.enStatus == StatusAbbildAuslesen.AllesOK && (idDevice < 132 || idDevice == 255))
 					{
 						r.anSpeicherabbild[1578] = 131;
 					}
@@ -620,11 +620,11 @@ namespace IXRIRIO.Trovis5573_3_TV4
 							noButtonText = languageResMan.getString("strCancelButton");
 
 							// Convert version
-							string strVersionString = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(reglerabbild.aDatentraegerabbild, 0x62A) / 100.0);
+							string strVersionString = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(reglerabbild.aDatentraegerabbild, 0x62A) / 100.0);
 							bool bConvert = false;
 							// Different decades ask the user before converting; within the same
 							// decade any difference converts without asking.
-							if (CMain.SameDecade(BitConverter.ToInt16(reglerabbild.aDatentraegerabbild, 0x62A), int.Parse(parameter.defaultValue)) == false)
+							if (CMain.SameDecade(BitConverter.ToUInt16(reglerabbild.aDatentraegerabbild, 0x62A), int.Parse(parameter.defaultValue)) == false)
 							{
 								bConvert = true;
 								if (CMessageBox.Show(title, msg1.Replace("$DEVICEVERSION$", strVersionString).Replace("$MODULVERSION$", strParamValue), a_applicationInfo.applicationTitle, new string[] { yesButtonText, noButtonText }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
@@ -633,7 +633,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 								}
 							}
 							else
-								bConvert = BitConverter.ToInt16(reglerabbild.aDatentraegerabbild, 0x62A) != int.Parse(parameter.defaultValue);
+								bConvert = BitConverter.ToUInt16(reglerabbild.aDatentraegerabbild, 0x62A) != int.Parse(parameter.defaultValue);
 
 							if (bConvert == true)
 							{
@@ -2890,10 +2890,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 
 						#region Version aus Abbild in richtige Form parsen
-						string strVersionString = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(reglerabbild.aDatentraegerabbild, 0x62A) / 100.0);
+						string strVersionString = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(reglerabbild.aDatentraegerabbild, 0x62A) / 100.0);
 						#endregion
 
-						if (CMain.SameDecade(BitConverter.ToInt16(reglerabbild.aDatentraegerabbild, 0x62A), int.Parse(version.defaultValue)) == false)
+						if (CMain.SameDecade(BitConverter.ToUInt16(reglerabbild.aDatentraegerabbild, 0x62A), int.Parse(version.defaultValue)) == false)
 						{
 							if (CMessageBox.Show(title, msg1.Replace("$DEVICEVERSION$", strVersionString).Replace("$MODULVERSION$", strParamValue), a_applicationInfo.applicationTitle, new string[] { yesButtonText, noButtonText }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) == MessageBoxResultEx.Button1)
 							{
@@ -2908,7 +2908,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 						else
 						{
 							//Falls letzte 2 Stellen anderst sind, dann eben....
-							m_bConversionOnline = (BitConverter.ToInt16(reglerabbild.aDatentraegerabbild, 0x62A) != int.Parse(version.defaultValue));
+							m_bConversionOnline = (BitConverter.ToUInt16(reglerabbild.aDatentraegerabbild, 0x62A) != int.Parse(version.defaultValue));
 						}
 						m_bConversionOnlineEntscheidung = true;
 					}
@@ -3354,7 +3354,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 		/// <summary>
 		/// Loads the image file only if it is less than 70 seconds old. Byte 0 selects the type,
 		/// and the next 4096 bytes become the image; no file means a direct connection with a null
-		/// image but status AllesOK.
+		/// image and status SonstigerFehler.
 		/// </summary>
 		public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
 		{
@@ -3409,6 +3409,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				{
 					resultAbbildFromFile.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
 				}
+			}
+			else
+			{
+				resultAbbildFromFile.enStatus = StatusAbbildAuslesen.SonstigerFehler;
 			}
 
 			return resultAbbildFromFile;
