@@ -90,7 +90,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         }
 
         /// <summary>
-        /// Result of DatenabbildVonDateiAuslesen. anSpeicherabbild may be null when no file exists.
+        /// Result of DatenabbildVonDateiAuslesen. anSpeicherabbild is null unless the status is AllesOK.
         /// </summary>
         public struct SpeicherabbildRegler
         {
@@ -2273,9 +2273,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     tOkButtonString = lrm.getString("strVersionConvertButton");
                     tCancelButonString = lrm.getString("strCancelButton");
 
-                    string tDeviceVersionVal = String.Format(new CultureInfo("en-US"), "{0:F2}", (BitConverter.ToInt16(rab.aDatentraegerabbild, 1578) / 100.0));
+                    string tDeviceVersionVal = String.Format(new CultureInfo("en-US"), "{0:F2}", (BitConverter.ToUInt16(rab.aDatentraegerabbild, 1578) / 100.0));
 
-		            if (!CMain.SameDecade(BitConverter.ToInt16(rab.aDatentraegerabbild, 1578), Int32.Parse(tDeviceVersion.defaultValue)))
+		            if (!CMain.SameDecade(BitConverter.ToUInt16(rab.aDatentraegerabbild, 1578), Int32.Parse(tDeviceVersion.defaultValue)))
                     {
 			              if (IXRIRIO.CommonWPFControls.CMessageBox.Show(tHeaderString, tMasseageString.Replace("$DEVICEVERSION$", tDeviceVersionVal).Replace("$MODULVERSION$", tModulVersionString),
 			                  a_applicationInfo.applicationTitle, new [] { tOkButtonString, tCancelButonString }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
@@ -2291,7 +2291,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     {
                         // Within the same decade, conversion happens silently whenever the image
                         // version differs from the module version.
-                        m_bConversionOnline = !(BitConverter.ToInt16(rab.aDatentraegerabbild, 1578)==Int32.Parse(tDeviceVersion.defaultValue));
+                        m_bConversionOnline = !(BitConverter.ToUInt16(rab.aDatentraegerabbild, 1578)==Int32.Parse(tDeviceVersion.defaultValue));
                     }
 
                     m_bConversionOnlineEntscheidung = true;
@@ -2975,8 +2975,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 					int idex_5579 = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[2]).intValue;
 					// When parameter 2 is 255 or below 132, image byte 1578 is overwritten with
-					// 0x83 before the conversion check. This write assumes the image is not null.
-					if (idex_5579 == 255 || (idex_5579  < 132))
+					// 0x83 before the conversion check, when the image was read.
+					if (d.enStatus == StatusAbbildAuslesen.AllesOK && (idex_5579 == 255 || (idex_5579  < 132)))
 						    d.anSpeicherabbild[1578] = 0x83;
 
                     ReglerKaltstart.aDatentraegerabbild = d.anSpeicherabbild;
@@ -3053,12 +3053,12 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             tOkButtonString = lrm.getString("strVersionConvertButton");
                             tCancelButonString = lrm.getString("strCancelButton");
 
-                            string tDeviceVersionString = String.Format(new CultureInfo("en-US"), "{0:F2}", (BitConverter.ToInt16(ReglerKaltstart.aDatentraegerabbild, 1578) / 100.0));
+                            string tDeviceVersionString = String.Format(new CultureInfo("en-US"), "{0:F2}", (BitConverter.ToUInt16(ReglerKaltstart.aDatentraegerabbild, 1578) / 100.0));
                             bool bKonvertieren = false;
 			                // Across different decades, conversion happens only if the user
 			                // confirms with the first button. Within the same decade, it happens
 			                // silently whenever image version and module version differ.
-			                if (!CMain.SameDecade(BitConverter.ToInt16(ReglerKaltstart.aDatentraegerabbild, 1578), Int32.Parse(tDebugItem.defaultValue)))
+			                if (!CMain.SameDecade(BitConverter.ToUInt16(ReglerKaltstart.aDatentraegerabbild, 1578), Int32.Parse(tDebugItem.defaultValue)))
 			                {
                                 bKonvertieren = true;
 				                if (IXRIRIO.CommonWPFControls.CMessageBox.Show(tHeaderString,tMasseageString.Replace("$DEVICEVERSION$",tDeviceVersionString).Replace("$MODULVERSION$",tDebugString),
@@ -3072,7 +3072,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			                }
 			                else
                             {
-				                bKonvertieren = BitConverter.ToInt16(ReglerKaltstart.aDatentraegerabbild, 1578) != Int32.Parse(tDebugItem.defaultValue);
+				                bKonvertieren = BitConverter.ToUInt16(ReglerKaltstart.aDatentraegerabbild, 1578) != Int32.Parse(tDebugItem.defaultValue);
                             }
 			                if (bKonvertieren)
 			                {
@@ -3264,8 +3264,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
         #region Datenabbild und Konvertierungen
         /// <summary>
         /// Returns a memory image read from the exchange file. If the file does not exist, the
-        /// result keeps type Direktverbindung and status AllesOK, and anSpeicherabbild stays null.
-        /// Callers that test only enStatus therefore receive a null image in that case.
+        /// result keeps type Direktverbindung, the status is SonstigerFehler, and anSpeicherabbild
+        /// stays null.
         /// </summary>
         public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
@@ -3318,6 +3318,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 {
                     sab.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                sab.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return sab;
         }
