@@ -566,11 +566,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     // For device versions below 132 or equal to 255, byte 1578 of the loaded image
                     // is forced to 131 before any comparison. AbbilderVergleichen also skips this
                     // offset.
-                    if (nDeviceVersion < 132 || nDeviceVersion == 255 )
+                    if (data.enStatus == StatusAbbildAuslesen.AllesOK && (nDeviceVersion < 132 || nDeviceVersion == 255 ))
                     {
-                        // Assumes the read produced an image; on a stale or missing file
-                        // anSpeicherabbild is null and this write throws NullReferenceException,
-                        // which is rethrown below.
                         data.anSpeicherabbild[1578] = 131;
                     }
 
@@ -649,13 +646,13 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             nein = lm.getString("strCancelButton");
                             // The module version is a little-endian Int16 at 0x62A in hundredths,
                             // so 250 is shown as "2.50".
-                            string _s = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(tReglerabbild.aDatentraegerabbild, 0x62A) / 100.0);
+                            string _s = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(tReglerabbild.aDatentraegerabbild, 0x62A) / 100.0);
                             bool result = false;
 
                             // Outside the same decade the user must confirm the conversion. Inside
                             // it, the converted image is adopted only when the version differs
                             // from the default.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(tReglerabbild.aDatentraegerabbild, 0x62A), int.Parse(DeviceVersion.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(tReglerabbild.aDatentraegerabbild, 0x62A), int.Parse(DeviceVersion.defaultValue)))
                             {
                                 result = true;
 
@@ -666,7 +663,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             }
                             else
                             {
-                                result = BitConverter.ToInt16(tReglerabbild.aDatentraegerabbild, 0x62A) != int.Parse(DeviceVersion.defaultValue);
+                                result = BitConverter.ToUInt16(tReglerabbild.aDatentraegerabbild, 0x62A) != int.Parse(DeviceVersion.defaultValue);
                             }
 
                             if (result)
@@ -2991,9 +2988,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         unten = lm.getString("strVersionConversionCompatibleDesc");
                         ja = lm.getString("strVersionConvertButton");
                         nein = lm.getString("strCancelButton");
-                        string _s = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(tReglerabbild.aDatentraegerabbild, 0x62A) / 100.0);
+                        string _s = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(tReglerabbild.aDatentraegerabbild, 0x62A) / 100.0);
 
-                        if (!CMain.SameDecade(BitConverter.ToInt16(tReglerabbild.aDatentraegerabbild, 0x62A), int.Parse(DeviceVersion.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(tReglerabbild.aDatentraegerabbild, 0x62A), int.Parse(DeviceVersion.defaultValue)))
                         {
                             if (CMessageBox.Show(sml, unten.Replace("$DEVICEVERSION$", _s).Replace("$MODULVERSION$", s), a_applicationInfo.applicationTitle, new string[] { ja, nein }, MessageBoxIcon.Information, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.Button1)
                             {
@@ -3007,7 +3004,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         }
                         else
                         {
-                            m_bConversionOnline = BitConverter.ToInt16(tReglerabbild.aDatentraegerabbild, 0x62A) != int.Parse(DeviceVersion.defaultValue);
+                            m_bConversionOnline = BitConverter.ToUInt16(tReglerabbild.aDatentraegerabbild, 0x62A) != int.Parse(DeviceVersion.defaultValue);
                         }
                         m_bConversionOnlineEntscheidung = true;
                     }
@@ -3509,8 +3506,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
             path += FileName;
 
             SpeicherabbildRegler data;
-            // Defaults when no file exists: Direktverbindung, AllesOK and a null image. Callers
-            // that test only enStatus then get a null anSpeicherabbild.
+            // Defaults: Direktverbindung, AllesOK and a null image. A missing file gives
+            // SonstigerFehler.
             data.nAbbildTyp = TypDatenabbild.Direktverbindung;  // Wenn die Datei nicht vorhanden ist, wird Direktverbindung angenommen 
             data.enStatus = StatusAbbildAuslesen.AllesOK;
             byte[] AbbildOrDummy = null;
@@ -3566,6 +3563,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 {
                     data.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                data.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
 
 
