@@ -325,7 +325,7 @@ namespace IXRIRIO.Trovis5573_TV4
                     // Byte 1578 is the low byte of the version word read with ToInt16 further
                     // down. For firmware below 132 or equal to 255, only that low byte is forced
                     // to 131.
-                    if (nFWVersion < 132 || nFWVersion == 255)
+                    if (saSpeicherabbild.enStatus == StatusAbbildAuslesen.AllesOK && (nFWVersion < 132 || nFWVersion == 255))
                         saSpeicherabbild.anSpeicherabbild[1578] = 131;
 
                     reglerAbbild.aDatentraegerabbild = saSpeicherabbild.anSpeicherabbild;
@@ -407,11 +407,11 @@ namespace IXRIRIO.Trovis5573_TV4
                             messageVersionConversionCompatibleDesc = languageMgr.getString("strVersionConversionCompatibleDesc");
                             messageVersionConvertButton = languageMgr.getString("strVersionConvertButton");
                             messageCancelButton = languageMgr.getString("strCancelButton");
-                            string deviceVersion = CMain.GetVersionString(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild,1578));
+                            string deviceVersion = CMain.GetVersionString(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild,1578));
                             bool doConversion = false;
 
                             // Versionsdekade sind unterschiedlich, dann fragen
-                            if(!CMain.SameDecade(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578), int.Parse(directoryVersion.defaultValue)))
+                            if(!CMain.SameDecade(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578), int.Parse(directoryVersion.defaultValue)))
                             {
                                 doConversion = true;
                                 if (CMessageBox.Show(
@@ -2163,10 +2163,10 @@ namespace IXRIRIO.Trovis5573_TV4
                         messageVersionConversionCompatibleDesc = languageMgr.getString("strVersionConversionCompatibleDesc");
                         messageVersionConvertButton = languageMgr.getString("strVersionConvertButton");
                         messageCancelButton = languageMgr.getString("strCancelButton");
-                        string deviceVersion = CMain.GetVersionString(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578));
+                        string deviceVersion = CMain.GetVersionString(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578));
 
                         // Versionsdekade sind unterschiedlich, dann fragen
-                        if (!CMain.SameDecade(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578), int.Parse(directoryVersion.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578), int.Parse(directoryVersion.defaultValue)))
                         {
                             if (CMessageBox.Show(
                                 messageVersionConversionCompatible,
@@ -2616,8 +2616,8 @@ namespace IXRIRIO.Trovis5573_TV4
             {
                 System.IO.FileInfo oFI = new FileInfo(sPath);
                 // Only an image written within the last 70 seconds is used. An older file yields
-                // ZeitstempelFehlerhaft and a null image, and a missing file yields AllesOK with a
-                // null image, so callers must not index into it without checking.
+                // ZeitstempelFehlerhaft and a null image, and a missing file yields SonstigerFehler
+                // with a null image.
                 if ((DateTime.Now - oFI.LastWriteTime).TotalSeconds < 70)
                 {
                     tmpSA = new Byte[4097];
@@ -2674,6 +2674,10 @@ namespace IXRIRIO.Trovis5573_TV4
                 {
                     spRegler.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                spRegler.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
 
             return spRegler;
