@@ -610,7 +610,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     // For firmware below 132, byte 1578 of the image is forced to 131. Byte 1578
                     // is the low byte of the 16-bit file version read later, so the version check
                     // sees 131.
-                    if (fversion < 132)
+                    if (speicherabbild.enStatus == StatusAbbildAuslesen.AllesOK && fversion < 132)
                     {
                         speicherabbild.anSpeicherabbild[1578] = 131;
                     }
@@ -681,12 +681,12 @@ namespace IXRIRIO.Trovis5575_TV4
                             button1 = manager.getString("strVersionConvertButton");
                             button2 = manager.getString("strCancelButton");
 
-                            var fileversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", System.BitConverter.ToInt16(reg.aDatentraegerabbild, 1578) / 100.0);
+                            var fileversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578) / 100.0);
 
                             bool convert = false;
                             // Across a version decade the user must confirm the conversion. Within
                             // a decade it converts silently whenever the versions differ.
-                            if (!CMain.SameDecade((System.BitConverter.ToInt16(reg.aDatentraegerabbild, 1578)), int.Parse(version.defaultValue)))
+                            if (!CMain.SameDecade((System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578)), int.Parse(version.defaultValue)))
                             {
                                 // RENVOTIX-Konvertierung ist nötig
                                 convert = true;
@@ -698,7 +698,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             else
                             {
                                 // RENVOTIX-Konvertierung ist nicht nötig
-                                convert = !(System.BitConverter.ToInt16(reg.aDatentraegerabbild, 1578) == int.Parse(version.defaultValue));
+                                convert = !(System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578) == int.Parse(version.defaultValue));
                             }
                             if (convert)
                             {
@@ -2876,9 +2876,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         button1 = manager.getString("strVersionConvertButton");
                         button2 = manager.getString("strCancelButton");
 
-                        var fileversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", System.BitConverter.ToInt16(reg.aDatentraegerabbild, 1578) / 100.0);
+                        var fileversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578) / 100.0);
 
-                        if (!CMain.SameDecade((System.BitConverter.ToInt16(reg.aDatentraegerabbild, 1578)), int.Parse(version.defaultValue)))
+                        if (!CMain.SameDecade((System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578)), int.Parse(version.defaultValue)))
                         {
                             // RENVOTIX-Konvertierung ist nötig
                             if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { button1, button2 }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
@@ -2892,7 +2892,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         }
                         else
                         {
-                            m_bConversionOnline = !(System.BitConverter.ToInt16(reg.aDatentraegerabbild, 1578) == int.Parse(version.defaultValue));
+                            m_bConversionOnline = !(System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578) == int.Parse(version.defaultValue));
                         }
                         m_bConversionOnlineEntscheidung = true;
                     }
@@ -3285,7 +3285,7 @@ namespace IXRIRIO.Trovis5575_TV4
         /// <summary>
         /// Reads the exchanged image file. The first byte gives the image type and the rest is the
         /// image. A file older than 70 seconds is reported as a timestamp error. A missing file
-        /// returns AllesOK with a null image.
+        /// returns SonstigerFehler with a null image.
         /// </summary>
         public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
@@ -3346,6 +3346,10 @@ namespace IXRIRIO.Trovis5575_TV4
                 { // Zeitstempel der Datei falsch
                     ret.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                ret.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return ret;
         }
