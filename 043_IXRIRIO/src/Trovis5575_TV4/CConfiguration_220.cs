@@ -658,12 +658,12 @@ namespace IXRIRIO.Trovis5575_TV4
                             strVersionConversionCompatibleCancel = wpfres.getString("strCancelButton");
 
                             // decimal format of device version
-                            string versionAbbild = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(aktuellesAbbild.aDatentraegerabbild, 1578) / 100.0);
+                            string versionAbbild = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(aktuellesAbbild.aDatentraegerabbild, 1578) / 100.0);
 
                             bool bKonvertieren = false;
                             // Across different decades the user decides by dialog. Within the same
                             // decade, conversion runs whenever the two versions differ at all.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(aktuellesAbbild.aDatentraegerabbild, 1578), int.Parse(firmwareParameter.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(aktuellesAbbild.aDatentraegerabbild, 1578), int.Parse(firmwareParameter.defaultValue)))
                             {
                                 bKonvertieren = true;
                                 if (IXRIRIO.CommonWPFControls.CMessageBox.Show(
@@ -681,7 +681,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             }
                             else
                             {
-                                bKonvertieren = !(BitConverter.ToInt16(aktuellesAbbild.aDatentraegerabbild, 1578) == int.Parse(firmwareParameter.defaultValue));
+                                bKonvertieren = !(BitConverter.ToUInt16(aktuellesAbbild.aDatentraegerabbild, 1578) == int.Parse(firmwareParameter.defaultValue));
                             }
 
                             if (bKonvertieren)
@@ -3092,10 +3092,10 @@ namespace IXRIRIO.Trovis5575_TV4
                         strVersionConversionCompatibleCancel = wpfres.getString("strCancelButton");
 
                         // decimal format of device version
-                        string versionAbbild = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(rAbbild.aDatentraegerabbild, 1578) / 100.0);
+                        string versionAbbild = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(rAbbild.aDatentraegerabbild, 1578) / 100.0);
 
                         // Compare versions on main software firmware byte, ignore last byte
-                        if (!CMain.SameDecade(BitConverter.ToInt16(rAbbild.aDatentraegerabbild, 1578), int.Parse(firmwareParameter.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(rAbbild.aDatentraegerabbild, 1578), int.Parse(firmwareParameter.defaultValue)))
                         {
                             if (IXRIRIO.CommonWPFControls.CMessageBox.Show(
                                 strVersionConversionCompatible, strVersionConversionCompatibleDesc.Replace("$DEVICEVERSION$", versionAbbild).Replace("$MODULVERSION$", modulVersion), 
@@ -3116,7 +3116,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         }
                         else 
                         {
-                            m_bConversionOnline = !(BitConverter.ToInt16(rAbbild.aDatentraegerabbild, 1578) == int.Parse(firmwareParameter.defaultValue));
+                            m_bConversionOnline = !(BitConverter.ToUInt16(rAbbild.aDatentraegerabbild, 1578) == int.Parse(firmwareParameter.defaultValue));
                         }
                         m_bConversionOnlineEntscheidung = true;
                         #endregion
@@ -3603,8 +3603,8 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 FileInfo datumdestages = new FileInfo(FilePath);
                 // Only a file written within the last 70 seconds is accepted. An older file gives
-                // ZeitstempelFehlerhaft with no image. A missing file leaves the status AllesOK
-                // and the image null, so callers must check anSpeicherabbild as well as enStatus.
+                // ZeitstempelFehlerhaft with no image. A missing file gives SonstigerFehler
+                // and a null image.
                 if ((DateTime.Now - (datumdestages.LastWriteTime)).TotalSeconds < 70)
                 {
                     readFactory = new byte[4097];
@@ -3656,6 +3656,10 @@ namespace IXRIRIO.Trovis5575_TV4
                 {
                     Rueckgabe.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                Rueckgabe.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
 
             return Rueckgabe;
