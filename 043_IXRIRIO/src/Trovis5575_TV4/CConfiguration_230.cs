@@ -610,13 +610,13 @@ namespace IXRIRIO.Trovis5575_TV4
                 {
                     IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung.Reglerabbild lokalesAbbild = new IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung.Reglerabbild(1);
 
-                    // The image from the file is used as the base, so anSpeicherabbild must not be
-                    // null. See DatenabbildVonDateiAuslesen for the case of a missing file.
+                    // The image from the file is used as the base when the status is AllesOK.
+                    // See DatenabbildVonDateiAuslesen for the case of a missing file.
                     SpeicherabbildRegler DatenabbildDatei = DatenabbildVonDateiAuslesen();
                     int iSWVersion = a_data[0].database.currentParameterTable.parameters[2].intValue;
                     // For firmware below 132 the version byte at 1578 is forced to 131 before the
                     // comparison.
-                    if (iSWVersion < 132)
+                    if (DatenabbildDatei.enStatus == CConfiguration_230.StatusAbbildAuslesen.AllesOK && iSWVersion < 132)
                     {
                         DatenabbildDatei.anSpeicherabbild[1578] = 131;
                     }
@@ -695,10 +695,10 @@ namespace IXRIRIO.Trovis5575_TV4
                             strOkay = languageResourceManager.getString("strVersionConvertButton");
                             strAbbruch = languageResourceManager.getString("strCancelButton");
 
-                            string sReadValue = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(lokalesAbbild.aDatentraegerabbild, 1578) / 100.0);
+                            string sReadValue = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(lokalesAbbild.aDatentraegerabbild, 1578) / 100.0);
 
                             bool bUserChoice = false;
-                            if (!CMain.SameDecade(BitConverter.ToInt16(lokalesAbbild.aDatentraegerabbild, 1578), int.Parse(SW_Version5579.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(lokalesAbbild.aDatentraegerabbild, 1578), int.Parse(SW_Version5579.defaultValue)))
                             {
                                 bUserChoice = true;
                                 if (IXRIRIO.CommonWPFControls.CMessageBox.Show(strTitel, strBody.Replace("$DEVICEVERSION$", sReadValue).Replace("$MODULVERSION$", sDefaultValue),
@@ -709,7 +709,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             }
                             else
                             {
-                                bUserChoice = (BitConverter.ToInt16(lokalesAbbild.aDatentraegerabbild, 1578)) != int.Parse(SW_Version5579.defaultValue);
+                                bUserChoice = (BitConverter.ToUInt16(lokalesAbbild.aDatentraegerabbild, 1578)) != int.Parse(SW_Version5579.defaultValue);
                             }
 
                             if (bUserChoice)
@@ -2892,12 +2892,12 @@ namespace IXRIRIO.Trovis5575_TV4
                         strOkay = languageResourceManager.getString("strVersionConvertButton");
                         strAbbruch = languageResourceManager.getString("strCancelButton");
 
-                        string sReadValue = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(lokalesAbbild.aDatentraegerabbild, 1578) / 100.0);
+                        string sReadValue = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(lokalesAbbild.aDatentraegerabbild, 1578) / 100.0);
 
                         // Versions are stored times 100, so 231 is shown as "2.31". Within the
                         // same decade no dialog is shown, and conversion happens exactly when the
                         // version numbers differ.
-                        if (!CMain.SameDecade(BitConverter.ToInt16(lokalesAbbild.aDatentraegerabbild, 1578), int.Parse(SW_Version5579.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(lokalesAbbild.aDatentraegerabbild, 1578), int.Parse(SW_Version5579.defaultValue)))
                         {
                             if (IXRIRIO.CommonWPFControls.CMessageBox.Show(strTitel, strBody.Replace("$DEVICEVERSION$", sReadValue).Replace("$MODULVERSION$", sDefaultValue),
                                 a_applicationInfo.applicationTitle, new string[] { strOkay, strAbbruch }, IXRIRIO.CommonWPFControls.MessageBoxIcon.Warning, IXRIRIO.CommonWPFControls.MessageBoxDefaultButton.Button1) != IXRIRIO.CommonWPFControls.MessageBoxResultEx.Button1)
@@ -2911,7 +2911,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         }
                         else
                         {
-                            m_bConversionOnline = (BitConverter.ToInt16(lokalesAbbild.aDatentraegerabbild, 1578)) != int.Parse(SW_Version5579.defaultValue);
+                            m_bConversionOnline = (BitConverter.ToUInt16(lokalesAbbild.aDatentraegerabbild, 1578)) != int.Parse(SW_Version5579.defaultValue);
                         }
                         m_bConversionOnlineEntscheidung = true;
                     }
@@ -3342,8 +3342,8 @@ namespace IXRIRIO.Trovis5575_TV4
         }
 
         /// <summary>
-        /// When the file does not exist, the returned struct still has enStatus AllesOK with a null
-        /// anSpeicherabbild, so callers that check only the status will go on to use a null array.
+        /// When the file does not exist, the returned struct has enStatus SonstigerFehler with a null
+        /// anSpeicherabbild.
         /// </summary>
         public static CConfiguration_230.SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
@@ -3414,6 +3414,10 @@ namespace IXRIRIO.Trovis5575_TV4
                 {
                     AbbildEinlesen.enStatus = CConfiguration_230.StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                AbbildEinlesen.enStatus = CConfiguration_230.StatusAbbildAuslesen.SonstigerFehler;
             }
             return AbbildEinlesen;
         }
