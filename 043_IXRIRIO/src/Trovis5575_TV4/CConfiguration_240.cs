@@ -540,7 +540,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                     int nFWVersionen = a_data[0].database.currentParameterTable.parameters[2].intValue;
                     // für regehlhaft Version-Werte passend zurück setzen damit die Konvertierung durchgeführt wird
-                    if (nFWVersionen < 132)
+                    if (strSpeicherabbild.enStatus == StatusAbbildAuslesen.AllesOK && nFWVersionen < 132)
                     {
                         // Offset 1578 is read elsewhere as a little-endian Int16 version. Writing
                         // 131 into its low byte makes the image claim an old version when the
@@ -619,12 +619,12 @@ namespace IXRIRIO.Trovis5575_TV4
                             strYesButton = lrm.getString("strVersionConvertButton");
                             strNoButton = lrm.getString("strCancelButton");
 
-                            string strGeraeteversion = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", (Convert.ToDouble(BitConverter.ToInt16(Abbild.aDatentraegerabbild, 1578) / 100.0)));
+                            string strGeraeteversion = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", (Convert.ToDouble(BitConverter.ToUInt16(Abbild.aDatentraegerabbild, 1578) / 100.0)));
                             bool bAskUserForConversion = false;
                             // If the device and module versions are in different decades, the user
                             // must confirm the conversion. Within the same decade the conversion
                             // is applied silently whenever the two versions differ at all.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(Abbild.aDatentraegerabbild, 1578), int.Parse(iti.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(Abbild.aDatentraegerabbild, 1578), int.Parse(iti.defaultValue)))
                             {
                                 //Fehlerbox in Onlinemodus zeigen, Option: online konvertieren (ab 1.5.4)
                                 bAskUserForConversion = true;
@@ -640,7 +640,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             }
                             else
                             {
-                                bAskUserForConversion = BitConverter.ToInt16(Abbild.aDatentraegerabbild, 1578) != int.Parse(iti.defaultValue);
+                                bAskUserForConversion = BitConverter.ToUInt16(Abbild.aDatentraegerabbild, 1578) != int.Parse(iti.defaultValue);
                             }
                             if (bAskUserForConversion)
                             {//automatisch konvertieren
@@ -2598,8 +2598,8 @@ namespace IXRIRIO.Trovis5575_TV4
                         strNoButton = lrm.getString("strCancelButton");
 
                         //Geräteversion ermitteln
-                        string strGeraeteversion = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", (Convert.ToDouble(BitConverter.ToInt16(ist.aDatentraegerabbild, 1578) / 100.0)));
-                        if (!CMain.SameDecade(BitConverter.ToInt16(ist.aDatentraegerabbild, 1578), int.Parse(iti.defaultValue)))
+                        string strGeraeteversion = string.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", (Convert.ToDouble(BitConverter.ToUInt16(ist.aDatentraegerabbild, 1578) / 100.0)));
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(ist.aDatentraegerabbild, 1578), int.Parse(iti.defaultValue)))
                         {
                             //Fehlerbox in Onlinemodus zeigen, Option: online konvertieren (ab 1.5.4)
                             if (CMessageBox.Show(strCompIssueHead,
@@ -2620,7 +2620,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         {
                             // Within the same decade the conversion is applied automatically
                             // whenever the versions differ.
-                            m_bConversionOnline = BitConverter.ToInt16(ist.aDatentraegerabbild, 1578) != int.Parse(iti.defaultValue);
+                            m_bConversionOnline = BitConverter.ToUInt16(ist.aDatentraegerabbild, 1578) != int.Parse(iti.defaultValue);
                         }
                         m_bConversionOnlineEntscheidung = true;
                     }
@@ -3043,8 +3043,8 @@ namespace IXRIRIO.Trovis5575_TV4
             tmpSpeicherabbild.nAbbildTyp = TypDatenabbild.Direktverbindung;
             tmpSpeicherabbild.enStatus = StatusAbbildAuslesen.AllesOK;
             byte[] aRealterAbbildPuffer = null;
-            // If the file does not exist, the result keeps status AllesOK with a null image and
-            // type Direktverbindung.
+            // If the file does not exist, the result gets status SonstigerFehler with a null image
+            // and type Direktverbindung.
             tmpSpeicherabbild.anSpeicherabbild = aRealterAbbildPuffer;
             if (File.Exists(sPath))
             {
@@ -3091,6 +3091,10 @@ namespace IXRIRIO.Trovis5575_TV4
                 {
                     tmpSpeicherabbild.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                tmpSpeicherabbild.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return tmpSpeicherabbild;
         }
