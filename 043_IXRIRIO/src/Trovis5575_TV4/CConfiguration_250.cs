@@ -1084,7 +1084,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     // With the device version below 132, offset 1578 is forced to 131 before
                     // conversion. Only the low byte at 1578 is written, so the 16-bit version read
                     // later is 131 plus the byte left at 1579 times 256.
-                    if(EEversion < 132) //Ist das Gerät kleiner 132, dann ergibt die Konvertierung sonst ein falsches Ergebnis
+                    if(stSpeicherabbild.enStatus == StatusAbbildAuslesen.AllesOK && EEversion < 132) //Ist das Gerät kleiner 132, dann ergibt die Konvertierung sonst ein falsches Ergebnis
                     {
                         stSpeicherabbild.anSpeicherabbild[1578] = 131; //Die Versionsnummer.
                     }
@@ -1167,14 +1167,14 @@ namespace IXRIRIO.Trovis5575_TV4
 
                             // Reads offsets 1578 and 1579 as a little-endian short. For 1578 = 28
                             // and 1579 = 2, that is 2 * 256 + 28 = 540, shown as "5.40".
-                            string sDeviceVersion = (BitConverter.ToInt16(stReglerAbbild.aDatentraegerabbild, 1578) / 100.0).ToString("F2", new System.Globalization.CultureInfo("en-US"));
+                            string sDeviceVersion = (BitConverter.ToUInt16(stReglerAbbild.aDatentraegerabbild, 1578) / 100.0).ToString("F2", new System.Globalization.CultureInfo("en-US"));
 
                             bool bDoConversion = false;
 
                             // When the image version and the module version are in different
                             // decades, the user is asked. Within the same decade, conversion runs
                             // without asking, unless both versions are equal.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(stReglerAbbild.aDatentraegerabbild, 1578), Int32.Parse(i16Geraeteversion.defaultValue))) //1x konvertieren reicht
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(stReglerAbbild.aDatentraegerabbild, 1578), Int32.Parse(i16Geraeteversion.defaultValue))) //1x konvertieren reicht
                             {
                                 bDoConversion = true;
 
@@ -1189,7 +1189,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                             else
                                 {
-                                    bDoConversion = (BitConverter.ToInt16(stReglerAbbild.aDatentraegerabbild, 1578) == Int32.Parse(i16Geraeteversion.defaultValue)) ? false : true; //Überschneidung
+                                    bDoConversion = (BitConverter.ToUInt16(stReglerAbbild.aDatentraegerabbild, 1578) == Int32.Parse(i16Geraeteversion.defaultValue)) ? false : true; //Überschneidung
                                 }
 
                             if (bDoConversion)
@@ -3876,9 +3876,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         sBoxYesButton = LangResMan.getString("strVersionConvertButton");
                         sBoxNoButton = LangResMan.getString("strCancelButton");
 
-                        string sDeviceVersion = (BitConverter.ToInt16(stReglerAbbild.aDatentraegerabbild, 1578)/ 100.0).ToString("F2", new System.Globalization.CultureInfo("en-US"));
+                        string sDeviceVersion = (BitConverter.ToUInt16(stReglerAbbild.aDatentraegerabbild, 1578)/ 100.0).ToString("F2", new System.Globalization.CultureInfo("en-US"));
 
-                        if (!CMain.SameDecade(BitConverter.ToInt16(stReglerAbbild.aDatentraegerabbild, 1578), Int32.Parse(i16Geraeteversion.defaultValue)))//Regler ist anders, Fehlerfall
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(stReglerAbbild.aDatentraegerabbild, 1578), Int32.Parse(i16Geraeteversion.defaultValue)))//Regler ist anders, Fehlerfall
                         {
                             if (IXRIRIO.CommonWPFControls.CMessageBox.Show(sBoxTitel, sBoxMessage.Replace("$DEVICEVERSION$", sDeviceVersion).Replace("$MODULVERSION$",sModulGeraeteversionInt), a_applicationInfo.applicationTitle,
                                 new string[] { sBoxYesButton, sBoxNoButton }, CommonWPFControls.MessageBoxIcon.Question, CommonWPFControls.MessageBoxDefaultButton.Button1, null) != CommonWPFControls.MessageBoxResultEx.OK)
@@ -3892,7 +3892,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         }
                         else //1x konvertieren reicht
                         {
-                            m_bConversionOnline = (BitConverter.ToInt16(stReglerAbbild.aDatentraegerabbild, 1578) != Int32.Parse(i16Geraeteversion.defaultValue)) ? true : false; //Überschneidung
+                            m_bConversionOnline = (BitConverter.ToUInt16(stReglerAbbild.aDatentraegerabbild, 1578) != Int32.Parse(i16Geraeteversion.defaultValue)) ? true : false; //Überschneidung
                         }
 
                         m_bConversionOnlineEntscheidung = true;
@@ -4447,6 +4447,10 @@ namespace IXRIRIO.Trovis5575_TV4
                 {
                     brain.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                brain.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
 
             return brain;
