@@ -623,19 +623,19 @@ namespace IXRIRIO.Trovis5575_TV4
             string description = ((CBaseLanguageResourceManager) languageResourceManager).getString("strVersionConversionCompatibleDesc");
             string convertButton = ((CBaseLanguageResourceManager) languageResourceManager).getString("strVersionConvertButton");
             string cancelButton = ((CBaseLanguageResourceManager) languageResourceManager).getString("strCancelButton");
-            string deviceVersion = string.Format((IFormatProvider) new CultureInfo("en-US"), "{0:F2}", (object) ((double) BitConverter.ToInt16(geraeteAbbild.aDatentraegerabbild, 1578) / 100.0));
+            string deviceVersion = string.Format((IFormatProvider) new CultureInfo("en-US"), "{0:F2}", (object) ((double) BitConverter.ToUInt16(geraeteAbbild.aDatentraegerabbild, 1578) / 100.0));
             bool convert;
             // When device and module versions lie in different decades the user chooses whether to
             // convert. Within the same decade the conversion is applied silently whenever the two
             // numbers differ.
-            if (!CMain.SameDecade(BitConverter.ToInt16(geraeteAbbild.aDatentraegerabbild, 1578), int.Parse(versionItem.defaultValue)))
+            if (!CMain.SameDecade(BitConverter.ToUInt16(geraeteAbbild.aDatentraegerabbild, 1578), int.Parse(versionItem.defaultValue)))
               convert = CMessageBox.Show(caption, description.Replace("$DEVICEVERSION$", deviceVersion).Replace("$MODULVERSION$", moduleVersion), a_applicationInfo.applicationTitle, new string[2]
               {
                 convertButton,
                 cancelButton
               }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, (string) null) == MessageBoxResultEx.OK;
             else
-              convert = (int) BitConverter.ToInt16(geraeteAbbild.aDatentraegerabbild, 1578) != int.Parse(versionItem.defaultValue);
+              convert = (int) BitConverter.ToUInt16(geraeteAbbild.aDatentraegerabbild, 1578) != int.Parse(versionItem.defaultValue);
             if (convert)
             {
               geraeteAbbild.aDatentraegerabbild = konvertiertesAbbild.aDatentraegerabbild;
@@ -2396,15 +2396,15 @@ namespace IXRIRIO.Trovis5575_TV4
             string description = ((CBaseLanguageResourceManager) languageResourceManager).getString("strVersionConversionCompatibleDesc");
             string convertButton = ((CBaseLanguageResourceManager) languageResourceManager).getString("strVersionConvertButton");
             string cancelButton = ((CBaseLanguageResourceManager) languageResourceManager).getString("strCancelButton");
-            string deviceVersion = string.Format((IFormatProvider) new CultureInfo("en-US"), "{0:F2}", (object) ((double) BitConverter.ToInt16(geraeteAbbild.aDatentraegerabbild, 1578) / 100.0));
-            if (!CMain.SameDecade(BitConverter.ToInt16(geraeteAbbild.aDatentraegerabbild, 1578), int.Parse(versionItem.defaultValue)))
+            string deviceVersion = string.Format((IFormatProvider) new CultureInfo("en-US"), "{0:F2}", (object) ((double) BitConverter.ToUInt16(geraeteAbbild.aDatentraegerabbild, 1578) / 100.0));
+            if (!CMain.SameDecade(BitConverter.ToUInt16(geraeteAbbild.aDatentraegerabbild, 1578), int.Parse(versionItem.defaultValue)))
               CConfiguration_260.m_bConversionOnline = CMessageBox.Show(caption, description.Replace("$DEVICEVERSION$", deviceVersion).Replace("$MODULVERSION$", moduleVersion), a_applicationInfo.applicationTitle, new string[2]
               {
                 convertButton,
                 cancelButton
               }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, (string) null) == MessageBoxResultEx.OK;
             else
-              CConfiguration_260.m_bConversionOnline = (int) BitConverter.ToInt16(geraeteAbbild.aDatentraegerabbild, 1578) != int.Parse(versionItem.defaultValue);
+              CConfiguration_260.m_bConversionOnline = (int) BitConverter.ToUInt16(geraeteAbbild.aDatentraegerabbild, 1578) != int.Parse(versionItem.defaultValue);
             CConfiguration_260.m_bConversionOnlineEntscheidung = true;
           }
           if (CConfiguration_260.m_bConversionOnline)
@@ -2725,8 +2725,7 @@ namespace IXRIRIO.Trovis5575_TV4
       speicherabbildRegler.nAbbildTyp = CConfiguration_260.TypDatenabbild.Direktverbindung;
       speicherabbildRegler.enStatus = CConfiguration_260.StatusAbbildAuslesen.AllesOK;
       speicherabbildRegler.anSpeicherabbild = (byte[]) null;
-      // A missing file returns AllesOK with a null image. Callers that test the status must expect
-      // the null.
+      // A missing file returns SonstigerFehler with a null image.
       if (File.Exists(path))
       {
         FileInfo fileInfo = new FileInfo(path);
@@ -2776,6 +2775,10 @@ namespace IXRIRIO.Trovis5575_TV4
         }
         else
           speicherabbildRegler.enStatus = CConfiguration_260.StatusAbbildAuslesen.ZeitstempelFehlerhaft;
+      }
+      else
+      {
+        speicherabbildRegler.enStatus = CConfiguration_260.StatusAbbildAuslesen.SonstigerFehler;
       }
       return speicherabbildRegler;
     }
