@@ -504,9 +504,9 @@ namespace IXRIRIO.Trovis5576_TV4
                     CConfiguration_210.SpeicherabbildRegler Speicherabbild = DatenabbildVonDateiAuslesen();
                     int versionswert = a_data[0].database.currentParameterTable.parameters[2].intValue;
                     // Firmware values below 132, and 255 (read as unset), force the version word
-                    // at offset 1578 to 131 before the conversion runs. A null image here, from a
-                    // missing or stale file, throws.
-                    if (versionswert < 132 || versionswert == 255)
+                    // at offset 1578 to 131 before the conversion runs, when the image was
+                    // read.
+                    if (Speicherabbild.enStatus == CConfiguration_210.StatusAbbildAuslesen.AllesOK && (versionswert < 132 || versionswert == 255))
                     {
                         Speicherabbild.anSpeicherabbild[1578] = 131;
                     }
@@ -568,15 +568,15 @@ namespace IXRIRIO.Trovis5576_TV4
                             check3 = mgr2.getString("strVersionConvertButton");
                             check4 = mgr2.getString("strCancelButton");
 
-                            string deviceFWversion = String.Format(new CultureInfo("en-US"), "{0:F2}", (BitConverter.ToInt16(pReglerabbild.aDatentraegerabbild, 1578) / 100.0));
+                            string deviceFWversion = String.Format(new CultureInfo("en-US"), "{0:F2}", (BitConverter.ToUInt16(pReglerabbild.aDatentraegerabbild, 1578) / 100.0));
                             bool q;
 
                             // Within the same version decade the conversion is applied silently
                             // whenever the versions differ. Across decades the user is asked, and
                             // Cancel keeps the unconverted image.
-                            if (CMain.SameDecade(BitConverter.ToInt16(pReglerabbild.aDatentraegerabbild, 1578), int.Parse(FWsollt.defaultValue)))
+                            if (CMain.SameDecade(BitConverter.ToUInt16(pReglerabbild.aDatentraegerabbild, 1578), int.Parse(FWsollt.defaultValue)))
                             {
-                                q = !(BitConverter.ToInt16(pReglerabbild.aDatentraegerabbild, 1578) == int.Parse(FWsollt.defaultValue));
+                                q = !(BitConverter.ToUInt16(pReglerabbild.aDatentraegerabbild, 1578) == int.Parse(FWsollt.defaultValue));
                             }
                             else
                             {
@@ -2692,10 +2692,10 @@ namespace IXRIRIO.Trovis5576_TV4
                         check3 = mgr2.getString("strVersionConvertButton");
                         check4 = mgr2.getString("strCancelButton");
 
-                        string deviceFWversion = String.Format(new CultureInfo("en-US"), "{0:F2}", (BitConverter.ToInt16(pReglerabbild.aDatentraegerabbild, 1578) / 100.0));
-                        if (CMain.SameDecade(BitConverter.ToInt16(pReglerabbild.aDatentraegerabbild, 1578), int.Parse(FWsollt.defaultValue)))
+                        string deviceFWversion = String.Format(new CultureInfo("en-US"), "{0:F2}", (BitConverter.ToUInt16(pReglerabbild.aDatentraegerabbild, 1578) / 100.0));
+                        if (CMain.SameDecade(BitConverter.ToUInt16(pReglerabbild.aDatentraegerabbild, 1578), int.Parse(FWsollt.defaultValue)))
                         {
-                            m_bConversionOnline = !(BitConverter.ToInt16(pReglerabbild.aDatentraegerabbild, 1578) == int.Parse(FWsollt.defaultValue));
+                            m_bConversionOnline = !(BitConverter.ToUInt16(pReglerabbild.aDatentraegerabbild, 1578) == int.Parse(FWsollt.defaultValue));
                         }
                         else if (CMessageBox.Show(check1, check2.Replace("$DEVICEVERSION$", deviceFWversion).Replace("$MODULVERSION$", modulFWVersion), a_applicationInfo.applicationTitle,
                             new string[] { check3, check4 }, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1) == MessageBoxResultEx.Button1)
@@ -3123,9 +3123,8 @@ namespace IXRIRIO.Trovis5576_TV4
         public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
             // The image file is read only if it was written less than 70 seconds ago. An older
-            // file gives ZeitstempelFehlerhaft and a null image. A missing file returns AllesOK
-            // with type Direktverbindung and a null image, so callers that check only the status
-            // still get a null array.
+            // file gives ZeitstempelFehlerhaft and a null image. A missing file returns
+            // SonstigerFehler with type Direktverbindung and a null image.
             String sPath = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\LandeBex\\MibeTor\\Abbild.bin";
 
             SpeicherabbildRegler Regler;
@@ -3173,6 +3172,10 @@ namespace IXRIRIO.Trovis5576_TV4
                 {
                     Regler.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                Regler.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return Regler;
         }
