@@ -561,13 +561,11 @@ namespace IXRIRIO.Trovis5576_TV4
                     // A device version below 132, or 255, is written into the image as 131 so the
                     // version conversion has a known start. Only the low byte at 1578 is set; the
                     // high byte keeps its read value.
-                    if (versionOffset < 132 || versionOffset == 255)
+                    if (stAbbildRegler.enStatus == StatusAbbildAuslesen.AllesOK && (versionOffset < 132 || versionOffset == 255))
                     {
                         stAbbildRegler.anSpeicherabbild[1578] = 131;
                     }
                     stReglerAbbildTemp.aDatentraegerabbild = stAbbildRegler.anSpeicherabbild;
-                    // When the image file is missing, this check still passes with a null image
-                    // and the next steps throw.
                     if (stAbbildRegler.enStatus == StatusAbbildAuslesen.AllesOK)
                     {
                         IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild stReglerAbbildVersionskonvertierungCheck = new IXRIRIO.RENVOTIXAnbindung_220.RENVOTIXAnbindung.Reglerabbild(1);
@@ -644,12 +642,12 @@ namespace IXRIRIO.Trovis5576_TV4
                             prevVersionsCompatibleCancelButton = _LMV4Standard.getString("strCancelButton");
                             // The image stores the version as Int16 at 1578 in hundredths, e.g.
                             // 131 is shown as "1.31".
-                            string deviceVersion = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578) / 100.0);
+                            string deviceVersion = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578) / 100.0);
 
                             bool bConversionOnline = false;
                             // Within the same decade the image is converted without a prompt only
                             // when the versions differ; across decades the user must confirm.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578), int.Parse(versionItem.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578), int.Parse(versionItem.defaultValue)))
                             {
                                 bConversionOnline = true;
                                 if (CMessageBox.Show(prevVersionsCompatible, prevVersionsCompatibleDescription.Replace("$DEVICEVERSION$", deviceVersion).Replace("$MODULVERSION$", fwTrovisVersion), a_applicationInfo.applicationTitle, new string[] { prevVersionsCompatibleConvertButton, prevVersionsCompatibleCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
@@ -659,7 +657,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             }
                             else
                             {
-                                bConversionOnline = !(BitConverter.ToInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578) == int.Parse(versionItem.defaultValue));
+                                bConversionOnline = !(BitConverter.ToUInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578) == int.Parse(versionItem.defaultValue));
                             }
 
                             if (bConversionOnline)
@@ -2826,9 +2824,9 @@ namespace IXRIRIO.Trovis5576_TV4
                         prevVersionsCompatibleDescription = _LMV4Standard.getString("strVersionConversionCompatibleDesc");
                         prevVersionsCompatibleConvertButton = _LMV4Standard.getString("strVersionConvertButton");
                         prevVersionsCompatibleCancelButton = _LMV4Standard.getString("strCancelButton");
-                        string deviceVersion = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578) / 100.0);
+                        string deviceVersion = string.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578) / 100.0);
 
-                        if (!CMain.SameDecade(BitConverter.ToInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578), int.Parse(versionItem.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578), int.Parse(versionItem.defaultValue)))
                         {
                             if (CMessageBox.Show(prevVersionsCompatible, prevVersionsCompatibleDescription.Replace("$DEVICEVERSION$", deviceVersion).Replace("$MODULVERSION$", fwTrovisVersion), a_applicationInfo.applicationTitle, new string[] { prevVersionsCompatibleConvertButton, prevVersionsCompatibleCancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1, null) != MessageBoxResultEx.Button1)
                             {
@@ -2842,7 +2840,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         }
                         else
                         {
-                            m_bConversionOnline = !(BitConverter.ToInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578) == int.Parse(versionItem.defaultValue));
+                            m_bConversionOnline = !(BitConverter.ToUInt16(stReglerAbbildTemp.aDatentraegerabbild, 1578) == int.Parse(versionItem.defaultValue));
                         }
                         m_bConversionOnlineEntscheidung = true;
                     }
@@ -3236,9 +3234,8 @@ namespace IXRIRIO.Trovis5576_TV4
         /// </summary>
         public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
-            // The image file is written by a separate communication program; a missing file leaves
-            // the status AllesOK with a null image, so callers that copy anSpeicherabbild must
-            // cope with null.
+            // The image file is written by a separate communication program; a missing file gives
+            // SonstigerFehler with a null image.
             string sPfad = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData) + "\\LandeBex\\MibeTor\\Abbild.bin";
             SpeicherabbildRegler stAbbildRegler = new SpeicherabbildRegler();
             stAbbildRegler.nAbbildTyp = TypDatenabbild.Direktverbindung;
@@ -3291,6 +3288,10 @@ namespace IXRIRIO.Trovis5576_TV4
                 {
                     stAbbildRegler.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                stAbbildRegler.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return stAbbildRegler;
         }
