@@ -683,7 +683,7 @@ namespace IXRIRIO.Trovis5576_TV4
 					int nVersion = a_data[0].database.currentParameterTable.parameters[2].intValue;
 					// Firmware versions below 132, and 255 (which this code treats as unset), are
 					// pinned to 131 in byte 1578, so the conversion starts from a known version.
-					if (nVersion < 132 || nVersion == 255)
+					if (struktReglerData.enStatus == StatusAbbildAuslesen.AllesOK && (nVersion < 132 || nVersion == 255))
 					{
 						struktReglerData.anSpeicherabbild[1578] = 131;
 					}
@@ -765,14 +765,14 @@ namespace IXRIRIO.Trovis5576_TV4
                             buttonLeftText = lrmSDCGui.getString("strVersionConvertButton");                                            // convert button caption
                             buttonRightText = lrmSDCGui.getString("strCancelButton");                                                   // cancel button
 
-                            string strInd = String.Format(new CultureInfo("en-US"), "{0:F2}", ((BitConverter.ToInt16(rdReglerabbild.aDatentraegerabbild, 1578) / 100d)));
+                            string strInd = String.Format(new CultureInfo("en-US"), "{0:F2}", ((BitConverter.ToUInt16(rdReglerabbild.aDatentraegerabbild, 1578) / 100d)));
 
                             bool transvers = false;
 
                             // Across different version decades the user must confirm the
                             // conversion. Within the same decade it is applied without asking
                             // whenever the versions differ.
-                            if (!CMain.SameDecade((BitConverter.ToInt16(rdReglerabbild.aDatentraegerabbild, 1578)) ,(Int32.Parse(st.defaultValue))) == true)
+                            if (!CMain.SameDecade((BitConverter.ToUInt16(rdReglerabbild.aDatentraegerabbild, 1578)) ,(Int32.Parse(st.defaultValue))) == true)
                             {
                                 transvers = true;
                                 if (CMessageBox.Show(messageBoxCaption,
@@ -786,7 +786,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             }
                             else
                             {
-                                transvers = !(BitConverter.ToInt16(rdReglerabbild.aDatentraegerabbild, 1578) == Int32.Parse(st.defaultValue));
+                                transvers = !(BitConverter.ToUInt16(rdReglerabbild.aDatentraegerabbild, 1578) == Int32.Parse(st.defaultValue));
                             }
 
                             if (transvers == true)
@@ -3100,9 +3100,9 @@ namespace IXRIRIO.Trovis5576_TV4
                     buttonLeftText      =  lrmSDCGui.getString("strVersionConvertButton");         // Caption Convert Button
                     buttonRightText     =  lrmSDCGui.getString("strCancelButton");                // Caption Cancel Button
 
-                    string strInd = String.Format(new CultureInfo("en-US"), "{0:F2}", ((BitConverter.ToInt16(rdReglerabbildVonDatei.aDatentraegerabbild, 1578) / 100d)));
+                    string strInd = String.Format(new CultureInfo("en-US"), "{0:F2}", ((BitConverter.ToUInt16(rdReglerabbildVonDatei.aDatentraegerabbild, 1578) / 100d)));
 
-                    if (!CMain.SameDecade(BitConverter.ToInt16(rdReglerabbildVonDatei.aDatentraegerabbild, 1578), Int32.Parse(st.defaultValue)) == true)
+                    if (!CMain.SameDecade(BitConverter.ToUInt16(rdReglerabbildVonDatei.aDatentraegerabbild, 1578), Int32.Parse(st.defaultValue)) == true)
                         {
                             if (CMessageBox.Show(	messageBoxCaption,
                                                     messageBoxContent.Replace("$DEVICEVERSION$", strInd).Replace("$MODULVERSION$", ind),
@@ -3120,7 +3120,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         }
                         else
                     {
-		                    m_bConversionOnline = !(BitConverter.ToInt16(rdReglerabbildVonDatei.aDatentraegerabbild, 1578) == Int32.Parse(st.defaultValue));
+		                    m_bConversionOnline = !(BitConverter.ToUInt16(rdReglerabbildVonDatei.aDatentraegerabbild, 1578) == Int32.Parse(st.defaultValue));
 	                    }
 
                         m_bConversionOnlineEntscheidung = true;
@@ -3631,6 +3631,10 @@ namespace IXRIRIO.Trovis5576_TV4
                     // Time is too old!
                     struktSpeicherabbild.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                struktSpeicherabbild.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return struktSpeicherabbild;
         }
