@@ -688,9 +688,8 @@ namespace IXRIRIO.Trovis5576_TV4
                     int nEeAdrAnlagenversion = (int)a_data[0].database.currentParameterTable.parameters[2].intValue;
                     // Versions below 132, and 255 (which looks like unwritten memory), are forced
                     // to 131 in the low byte of the version field at 1578 before conversion, so
-                    // conversion starts from a known baseline. A null image from a failed read
-                    // throws here.
-                    if ((nEeAdrAnlagenversion < 132) || (nEeAdrAnlagenversion == 255))
+                    // conversion starts from a known baseline. A failed read skips this.
+                    if (aSpeicherabbild.enStatus == StatusAbbildAuslesen.AllesOK && ((nEeAdrAnlagenversion < 132) || (nEeAdrAnlagenversion == 255)))
                     {
                         aSpeicherabbild.anSpeicherabbild[1578] = 131;
                     }
@@ -788,14 +787,14 @@ namespace IXRIRIO.Trovis5576_TV4
                             strBtnl = oLang.getString("strVersionConvertButton");
                             strBtnr = oLang.getString("strCancelButton");
 
-                            string strDeviceVersion = String.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578) / (double)100);
+                            string strDeviceVersion = String.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578) / (double)100);
 
                             bool bConvert = false;
 
                             // Across decades the user decides, and any button except Cancel means
                             // no conversion. Within the same decade the conversion runs silently
                             // whenever the device version differs from the module default.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578), Int32.Parse(eeAdrAnlagenversion.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578), Int32.Parse(eeAdrAnlagenversion.defaultValue)))
                             {
                                 bConvert = true;
                                 if (CMessageBox.Show(strTitle, strMsg.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strAnlagenVersion),
@@ -806,7 +805,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             }
                             else
                             {
-                                bConvert = (BitConverter.ToInt16(reglerAbbild.aDatentraegerabbild, 1578) == Int32.Parse(eeAdrAnlagenversion.defaultValue)) ? false : true;
+                                bConvert = (BitConverter.ToUInt16(reglerAbbild.aDatentraegerabbild, 1578) == Int32.Parse(eeAdrAnlagenversion.defaultValue)) ? false : true;
                             }
 
                             if (bConvert == true)
@@ -3350,9 +3349,9 @@ namespace IXRIRIO.Trovis5576_TV4
                         strBtnl = oLang.getString("strVersionConvertButton");
                         strBtnr = oLang.getString("strCancelButton");
 
-                        string strDeviceVersion = String.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToInt16(aktuellerReglerBuffer.aDatentraegerabbild, 1578) / (double)100);
+                        string strDeviceVersion = String.Format(new CultureInfo("en-US"), "{0:F2}", BitConverter.ToUInt16(aktuellerReglerBuffer.aDatentraegerabbild, 1578) / (double)100);
 
-                        if (!CMain.SameDecade(BitConverter.ToInt16(aktuellerReglerBuffer.aDatentraegerabbild, 1578), Int32.Parse(eeAdrAnlagenversion.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(aktuellerReglerBuffer.aDatentraegerabbild, 1578), Int32.Parse(eeAdrAnlagenversion.defaultValue)))
                         {
                             if (CMessageBox.Show(strTitle, strMsg.Replace("$DEVICEVERSION$", strDeviceVersion).Replace("$MODULVERSION$", strAnlagenVersion),
                                 a_applicationInfo.applicationTitle, new string[] { strBtnl, strBtnr }, MessageBoxIcon.Question) != MessageBoxResultEx.Cancel)
@@ -3366,7 +3365,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         }
                         else
                         {
-                            if (BitConverter.ToInt16(aktuellerReglerBuffer.aDatentraegerabbild, 1578) == Int32.Parse(eeAdrAnlagenversion.defaultValue))
+                            if (BitConverter.ToUInt16(aktuellerReglerBuffer.aDatentraegerabbild, 1578) == Int32.Parse(eeAdrAnlagenversion.defaultValue))
                             {
                                 m_bConversionOnline = false;
                             }
@@ -3848,8 +3847,8 @@ namespace IXRIRIO.Trovis5576_TV4
         /// <summary>
         /// Reads the memory image left by the communication component. The file only counts if it
         /// was written less than 70 seconds ago; an older file gives ZeitstempelFehlerhaft with a
-        /// null image, and a missing file gives AllesOK with a null image and type
-        /// Direktverbindung.
+        /// null image, and a missing file gives SonstigerFehler with a null image
+        /// and type Direktverbindung.
         /// </summary>
         public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
@@ -3912,6 +3911,10 @@ namespace IXRIRIO.Trovis5576_TV4
                 {
                     Ergebnis.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                Ergebnis.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
 
             
