@@ -528,7 +528,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
                     // eine Sicherheitsabfrage, wenn unverhofft doch vorher das zweite EEProm mit gelesen wurde.
                     int iFWVersion = a_data[0].database.currentParameterTable.parameters[2].intValue;
-                    if (iFWVersion < 132)
+                    if (DatenRegler.enStatus == StatusAbbildAuslesen.AllesOK && iFWVersion < 132)
                     {
                         DatenRegler.anSpeicherabbild[1578] = 131;
                     }
@@ -3498,8 +3498,8 @@ namespace IXRIRIO.Trovis5576_TV4
             SpeicherabbildRegler ReglerAbbild;
             ReglerAbbild.nAbbildTyp = TypDatenabbild.Direktverbindung;
             ReglerAbbild.enStatus = StatusAbbildAuslesen.AllesOK;
-            // If the file does not exist, the result keeps status AllesOK with a null image, so
-            // callers must not assume a non-null image from AllesOK alone.
+            // If the file does not exist, the result gets status SonstigerFehler with a null
+            // image.
             byte[] anSpeicherAbbild = null;
             ReglerAbbild.anSpeicherabbild = anSpeicherAbbild;
 
@@ -3552,6 +3552,10 @@ namespace IXRIRIO.Trovis5576_TV4
                     // der Stempel war nicht gut
                     ReglerAbbild.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                ReglerAbbild.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return ReglerAbbild;
         }
