@@ -586,7 +586,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     // For firmware below 132, offset 1578 of the stored image is forced to 131.
                     // This value is then used below for the version comparison and the decade
                     // check.
-                    if (fwVersion < 132)
+                    if (stAbbild.enStatus == StatusAbbildAuslesen.AllesOK && fwVersion < 132)
                     {
                         stAbbild.anSpeicherabbild[1578] = 131;
                     }
@@ -665,14 +665,14 @@ namespace IXRIRIO.Trovis5576_TV4
                             strMessage = _TV4LanguageRM.getString("strVersionConvertButton");
                             strButton2 = _TV4LanguageRM.getString("strCancelButton");
 
-                            string DevFW = String.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", (BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578) / 100.0));
+                            string DevFW = String.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", (BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578) / 100.0));
 
                             bool conversionLock = false;
                             // When device and module firmware are in different decades, the user
                             // must confirm the conversion; Cancel keeps the unconverted data. In
                             // the same decade, the conversion is applied whenever the two version
                             // numbers differ at all.
-                            if (!CMain.SameDecade(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), int.Parse(tiFW.defaultValue)))
+                            if (!CMain.SameDecade(BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578), int.Parse(tiFW.defaultValue)))
                             {
                                 conversionLock = true;
                                 if (CommonWPFControls.CMessageBox.Show(strTitle, strMessageNote.Replace("$DEVICEVERSION$", DevFW).Replace("$MODULVERSION$", FWversion), a_applicationInfo.applicationTitle, new string[] { strMessage, strButton2 }, MessageBoxIcon.Question) != MessageBoxResultEx.Button1)
@@ -682,7 +682,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             }
                             else
                             {
-                                conversionLock = !(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578) == int.Parse(tiFW.defaultValue));
+                                conversionLock = !(BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578) == int.Parse(tiFW.defaultValue));
                             }
                             
                             if (conversionLock)
@@ -2827,12 +2827,12 @@ namespace IXRIRIO.Trovis5576_TV4
                         strMessage = _TV4LanguageRM.getString("strVersionConvertButton");
                         strButton2 = _TV4LanguageRM.getString("strCancelButton");
 
-                        string DevFW = String.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", (BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578) / 100.0));
+                        string DevFW = String.Format(new System.Globalization.CultureInfo("en-US"), "{0:F2}", (BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578) / 100.0));
 
                         // Same decade rule as the upload hook. Across decades the user's answer is
                         // stored; within a decade, conversion happens whenever the versions
                         // differ.
-                        if (!CMain.SameDecade(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578), int.Parse(tiFW.defaultValue)))
+                        if (!CMain.SameDecade(BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578), int.Parse(tiFW.defaultValue)))
                         {
                             if (CommonWPFControls.CMessageBox.Show(strTitle, strMessageNote.Replace("$DEVICEVERSION$", DevFW).Replace("$MODULVERSION$", FWversion), a_applicationInfo.applicationTitle, new string[] { strMessage, strButton2 }, MessageBoxIcon.Question) != MessageBoxResultEx.Button1)
                             {
@@ -2845,7 +2845,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         }
                         else
                         {
-                            m_bConversionOnline = !(BitConverter.ToInt16(abbild.aDatentraegerabbild, 1578) == int.Parse(tiFW.defaultValue));
+                            m_bConversionOnline = !(BitConverter.ToUInt16(abbild.aDatentraegerabbild, 1578) == int.Parse(tiFW.defaultValue));
                         }
 
                         m_bConversionOnlineEntscheidung = true;
@@ -3281,8 +3281,8 @@ namespace IXRIRIO.Trovis5576_TV4
         /// <summary>
         /// Reads the controller image that another component leaves in the local application data
         /// folder. The file is used only if it was written less than 70 seconds ago; an older file
-        /// gives ZeitstempelFehlerhaft and a null image. A missing file still reports AllesOK with
-        /// a null image, so callers that check only the status must also be ready for a null array.
+        /// gives ZeitstempelFehlerhaft and a null image. A missing file reports SonstigerFehler
+        /// with a null image.
         /// </summary>
         public static SpeicherabbildRegler DatenabbildVonDateiAuslesen()
         {
@@ -3345,6 +3345,10 @@ namespace IXRIRIO.Trovis5576_TV4
                 {
                     stSpeicherabbildRegler.enStatus = StatusAbbildAuslesen.ZeitstempelFehlerhaft;
                 }
+            }
+            else
+            {
+                stSpeicherabbildRegler.enStatus = StatusAbbildAuslesen.SonstigerFehler;
             }
             return stSpeicherabbildRegler;
         }
