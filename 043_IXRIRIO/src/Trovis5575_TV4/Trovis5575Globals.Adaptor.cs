@@ -17,12 +17,12 @@ public class RENVOTIX_220
 	private static System.Nullable<bool> bIsWin64 = null;
 	/// <summary>
 	/// Decides which native library is called: true selects the _64 entry points, false the _32
-	/// ones. The answer follows the operating system's bitness as reported by
-	/// Environment.Is64BitOperatingSystem, not the bitness of the running process.
+	/// ones. The answer follows the running process's bitness as reported by
+	/// Environment.Is64BitProcess, not the bitness of the operating system.
 	/// </summary>
 	private static bool IsWin64()
 	{
-		// Once filled, the cached value is returned for the rest of the process. The OS bitness
+		// Once filled, the cached value is returned for the rest of the process. The process bitness
 		// cannot change while the process runs, so the cache never needs resetting.
 		if (bIsWin64 != null)
 		{
@@ -30,7 +30,7 @@ public class RENVOTIX_220
 		}
 		// Two threads arriving here together may both write the field, but they write the same
 		// value, so the result does not depend on which one wins.
-		bIsWin64 = Environment.Is64BitOperatingSystem;
+		bIsWin64 = Environment.Is64BitProcess;
 		return Convert.ToBoolean(bIsWin64);
 	}
 
@@ -170,7 +170,7 @@ public class RENVOTIX_220
 	private static System.Nullable<bool> bIsWin64 = null;
 	/// <summary>
 	/// Separate cache from RENVOTIX_220's, filled on the first call into this class. The choice is still
-	/// based on the operating system alone.
+	/// based on the process bitness alone.
 	/// </summary>
 	private static bool IsWin64()
 	{
@@ -178,7 +178,7 @@ public class RENVOTIX_220
 		{
 			return Convert.ToBoolean(bIsWin64);
 		}
-		bIsWin64 = Environment.Is64BitOperatingSystem;
+		bIsWin64 = Environment.Is64BitProcess;
 		return Convert.ToBoolean(bIsWin64);
 	}
 
@@ -298,7 +298,7 @@ public class RENVOTIX_220
 		{
 			return Convert.ToBoolean(bIsWin64);
 		}
-		bIsWin64 = Environment.Is64BitOperatingSystem;
+		bIsWin64 = Environment.Is64BitProcess;
 		return Convert.ToBoolean(bIsWin64);
 	}
 
@@ -408,7 +408,7 @@ public class RENVOTIX_220
 	{
 	  private static System.Nullable<bool> bIsWin64 = null;
 	  /// <summary>
-	  /// Own cache, independent of the other version classes. The same OS-based choice applies.
+	  /// Own cache, independent of the other version classes. The same process-based choice applies.
 	  /// </summary>
 	  private static bool IsWin64()
 	  {
@@ -416,7 +416,7 @@ public class RENVOTIX_220
 		  {
 			  return Convert.ToBoolean(bIsWin64);
 		  }
-		  bIsWin64 = Environment.Is64BitOperatingSystem;
+		  bIsWin64 = Environment.Is64BitProcess;
 		  return Convert.ToBoolean(bIsWin64);
 	  }
 
@@ -533,7 +533,7 @@ public class RENVOTIX_220
 		  {
 			  return Convert.ToBoolean(bIsWin64);
 		  }
-		  bIsWin64 = Environment.Is64BitOperatingSystem;
+		  bIsWin64 = Environment.Is64BitProcess;
 		  return Convert.ToBoolean(bIsWin64);
 	  }
 
@@ -650,7 +650,7 @@ public class RENVOTIX_220
 		  {
 			  return Convert.ToBoolean(bIsWin64);
 		  }
-		  bIsWin64 = Environment.Is64BitOperatingSystem;
+		  bIsWin64 = Environment.Is64BitProcess;
 		  return Convert.ToBoolean(bIsWin64);
 	  }
 
@@ -767,7 +767,7 @@ public class RENVOTIX_220
 		  {
 			  return Convert.ToBoolean(bIsWin64);
 		  }
-		  bIsWin64 = Environment.Is64BitOperatingSystem;
+		  bIsWin64 = Environment.Is64BitProcess;
 		  return Convert.ToBoolean(bIsWin64);
 	  }
 
