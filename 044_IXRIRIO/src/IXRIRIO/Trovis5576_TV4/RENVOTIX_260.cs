@@ -5,12 +5,12 @@ using Reglerabbild = IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbil
 namespace IXRIRIO.Trovis5576_TV4
 {
     /// <summary>
-    /// The firmware library of version 260: each call goes to its x64 build on a 64-bit operating
-    /// system, else to its x86 build.
+    /// The firmware library of version 260: each call goes to its x64 build in a 64-bit
+    /// process, else to its x86 build.
     /// </summary>
     internal class RENVOTIX_260
     {
-        private static readonly bool s_bIsWin64 = Environment.Is64BitOperatingSystem;
+        private static readonly bool s_bIsWin64 = Environment.Is64BitProcess;
 
         public static void RENVOTIXReglerKaltstart(ref Reglerabbild pstRegler)
         {
