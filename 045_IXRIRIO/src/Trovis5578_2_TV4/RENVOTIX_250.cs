@@ -7,7 +7,7 @@ namespace IXRIRIO.Trovis5578_2_TV4
 {
     /// <summary>
     /// Forwards each call to the 32- or 64-bit build of the native model library, chosen by the
-    /// operating system's bitness.
+    /// running process's bitness.
     /// </summary>
     class RENVOTIX_250
     {
@@ -23,9 +23,9 @@ namespace IXRIRIO.Trovis5578_2_TV4
             }
             else
             {
-                // Tests the operating system, not the process, so a 32-bit process on 64-bit
-                // Windows still selects the 64-bit library.
-                bIsWin64 = Environment.Is64BitOperatingSystem;
+                // Tests the process, not the operating system, so a 32-bit process on 64-bit
+                // Windows selects the 32-bit library.
+                bIsWin64 = Environment.Is64BitProcess;
                 return Convert.ToBoolean(bIsWin64);
             }
         }
