@@ -18,7 +18,7 @@ namespace IXRIRIO.Trovis5578_2_TV4
             }
             else
             {
-                bIsWin64 = Environment.Is64BitOperatingSystem;
+                bIsWin64 = Environment.Is64BitProcess;
                 return Convert.ToBoolean(bIsWin64);
             }
         }
