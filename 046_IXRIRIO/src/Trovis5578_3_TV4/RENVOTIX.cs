@@ -11,7 +11,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
     class RENVOTIX_260
     {
         /// <summary>
-        /// Null means the operating system has not been asked yet. Each version class holds its own
+        /// Null means the process bitness has not been read yet. Each version class holds its own
         /// copy, so the query runs at least once per class. Concurrent first calls may both write
         /// the flag, but they always store the same value.
         /// </summary>
@@ -32,10 +32,10 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 return Convert.ToBoolean(bIsWin64);
             }
 
-            // Bitness comes from the operating system, not from the running process, so a 32-bit
-            // process on 64-bit Windows still takes the _64 branch. Once stored, the flag never
+            // Bitness comes from the running process, not from the operating system, so a 32-bit
+            // process on 64-bit Windows takes the _32 branch. Once stored, the flag never
             // changes, so a run always calls the same one of the two libraries.
-            bIsWin64 = Environment.Is64BitOperatingSystem;
+            bIsWin64 = Environment.Is64BitProcess;
             // bIsWin64 was assigned on the line above, so it cannot be null at this point.
             return Convert.ToBoolean(bIsWin64);
         }
@@ -181,7 +181,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
     class RENVOTIX_300
     {
         /// <summary>
-        /// Separate cache from the other version classes; the same operating-system rule as in
+        /// Separate cache from the other version classes; the same process-bitness rule as in
         /// RENVOTIX_260 applies.
         /// </summary>
         private static bool? bIsWin64 = null;
@@ -192,7 +192,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 return Convert.ToBoolean(bIsWin64);
             }
 
-            bIsWin64 = Environment.Is64BitOperatingSystem;
+            bIsWin64 = Environment.Is64BitProcess;
             return Convert.ToBoolean(bIsWin64);
         }
 
@@ -311,7 +311,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 return Convert.ToBoolean(bIsWin64);
             }
 
-            bIsWin64 = Environment.Is64BitOperatingSystem;
+            bIsWin64 = Environment.Is64BitProcess;
             return Convert.ToBoolean(bIsWin64);
         }
 
@@ -429,7 +429,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 return Convert.ToBoolean(bIsWin64);
             }
 
-            bIsWin64 = Environment.Is64BitOperatingSystem;
+            bIsWin64 = Environment.Is64BitProcess;
             return Convert.ToBoolean(bIsWin64);
         }
 
@@ -547,7 +547,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 return Convert.ToBoolean(bIsWin64);
             }
 
-            bIsWin64 = Environment.Is64BitOperatingSystem;
+            bIsWin64 = Environment.Is64BitProcess;
             return Convert.ToBoolean(bIsWin64);
         }
 
@@ -665,7 +665,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 return Convert.ToBoolean(bIsWin64);
             }
 
-            bIsWin64 = Environment.Is64BitOperatingSystem;
+            bIsWin64 = Environment.Is64BitProcess;
             return Convert.ToBoolean(bIsWin64);
         }
 
@@ -783,7 +783,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 return Convert.ToBoolean(bIsWin64);
             }
 
-            bIsWin64 = Environment.Is64BitOperatingSystem;
+            bIsWin64 = Environment.Is64BitProcess;
             return Convert.ToBoolean(bIsWin64);
         }
 
@@ -901,7 +901,7 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 return Convert.ToBoolean(bIsWin64);
             }
 
-            bIsWin64 = Environment.Is64BitOperatingSystem;
+            bIsWin64 = Environment.Is64BitProcess;
             return Convert.ToBoolean(bIsWin64);
         }
 
