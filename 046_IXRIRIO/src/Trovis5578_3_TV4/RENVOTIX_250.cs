@@ -22,8 +22,8 @@ internal class RENVOTIX_250
     {
         if (bIsWin64 != null) { return Convert.ToBoolean(bIsWin64); }
 
-        // This checks the bitness of the operating system, not of the running process.
-        bIsWin64 = Environment.Is64BitOperatingSystem;
+        // This checks the bitness of the running process, not of the operating system.
+        bIsWin64 = Environment.Is64BitProcess;
         return Convert.ToBoolean(bIsWin64);
     }
 
