@@ -5,8 +5,8 @@ using IXRIRIO.TrovisView4Logic;
 namespace IXRIRIO.Trovis5579_TV4
 {
   /// <summary>
-  /// Version 200 dispatcher. Each method forwards its arguments unchanged to RENVOTIX_200_64 on a 64-bit
-  /// operating system, otherwise to RENVOTIX_200_32.
+  /// Version 200 dispatcher. Each method forwards its arguments unchanged to RENVOTIX_200_64 in a 64-bit
+  /// process, otherwise to RENVOTIX_200_32.
   /// </summary>
   internal class RENVOTIX_200
   {
@@ -27,7 +27,7 @@ namespace IXRIRIO.Trovis5579_TV4
       else
       {
         // Storing before converting lets later calls skip the Environment query.
-        bool? local = RENVOTIX_200.bIsWin64 = new bool?(Environment.Is64BitOperatingSystem);
+        bool? local = RENVOTIX_200.bIsWin64 = new bool?(Environment.Is64BitProcess);
         value = Convert.ToBoolean((object) local);
       }
       return value;
