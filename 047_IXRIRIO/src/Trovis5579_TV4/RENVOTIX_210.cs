@@ -5,15 +5,15 @@ using IXRIRIO.TrovisView4Logic;
 namespace IXRIRIO.Trovis5579_TV4
 {
   /// <summary>
-  /// Version 210 dispatcher. The choice between the 64-bit and 32-bit library follows the operating
-  /// system's bitness, cached once per class in bIsWin64.
+  /// Version 210 dispatcher. The choice between the 64-bit and 32-bit library follows the running
+  /// process's bitness, cached once per class in bIsWin64.
   /// </summary>
   internal class RENVOTIX_210
   {
     private static bool? bIsWin64;
 
     /// <summary>
-    /// The first call reads Environment.Is64BitOperatingSystem. Later calls reuse the stored value,
+    /// The first call reads Environment.Is64BitProcess. Later calls reuse the stored value,
     /// which cannot change while running.
     /// </summary>
     private static bool IsWin64()
@@ -27,7 +27,7 @@ namespace IXRIRIO.Trovis5579_TV4
       }
       else
       {
-        bool? local = RENVOTIX_210.bIsWin64 = new bool?(Environment.Is64BitOperatingSystem);
+        bool? local = RENVOTIX_210.bIsWin64 = new bool?(Environment.Is64BitProcess);
         value = Convert.ToBoolean((object) local);
       }
       return value;
