@@ -7,14 +7,14 @@ namespace IXRIRIO.Trovis5579_TV4
   public class RENVOTIX_220
   {
     /// <summary>
-    /// Null until the first IsWin64 call. After that it holds the operating system's bitness,
+    /// Null until the first IsWin64 call. After that it holds the running process's bitness,
     /// cached for this class only.
     /// </summary>
     private static bool? bIsWin64;
 
     /// <summary>
-    /// The library is chosen by the operating system's bitness, read once through
-    /// Environment.Is64BitOperatingSystem.
+    /// The library is chosen by the running process's bitness, read once through
+    /// Environment.Is64BitProcess.
     /// </summary>
     private static bool IsWin64()
     {
@@ -27,7 +27,7 @@ namespace IXRIRIO.Trovis5579_TV4
       {
         // Concurrent first calls can both reach this line. They store the same value, because the
         // bitness cannot change while running.
-        bool? local = RENVOTIX_220.bIsWin64 = new bool?(Environment.Is64BitOperatingSystem);
+        bool? local = RENVOTIX_220.bIsWin64 = new bool?(Environment.Is64BitProcess);
         value = Convert.ToBoolean((object) local);
       }
       return value;
