@@ -5,7 +5,7 @@ using IXRIRIO.TrovisView4Logic;
 namespace IXRIRIO.Trovis5579_TV4
 {
   /// <summary>
-  /// Version 230 dispatcher. Every operation goes to RENVOTIX_230_64 when the operating system is 64-bit
+  /// Version 230 dispatcher. Every operation goes to RENVOTIX_230_64 when the running process is 64-bit
   /// and to RENVOTIX_230_32 otherwise.
   /// </summary>
   internal class RENVOTIX_230
@@ -13,7 +13,7 @@ namespace IXRIRIO.Trovis5579_TV4
     private static bool? bIsWin64;
 
     /// <summary>
-    /// Reads Environment.Is64BitOperatingSystem once and caches it in bIsWin64. No lock is taken,
+    /// Reads Environment.Is64BitProcess once and caches it in bIsWin64. No lock is taken,
     /// so a concurrent first call just repeats the same read.
     /// </summary>
     private static bool IsWin64()
@@ -26,7 +26,7 @@ namespace IXRIRIO.Trovis5579_TV4
       }
       else
       {
-        bool? local = RENVOTIX_230.bIsWin64 = new bool?(Environment.Is64BitOperatingSystem);
+        bool? local = RENVOTIX_230.bIsWin64 = new bool?(Environment.Is64BitProcess);
         value = Convert.ToBoolean((object) local);
       }
       return value;
