@@ -6,7 +6,7 @@ namespace IXRIRIO.Trovis5579_TV4
 {
   /// <summary>
   /// Version 240 dispatcher. Both libraries take the same arguments, and only the bitness of the
-  /// operating system picks between them.
+  /// running process picks between them.
   /// </summary>
   internal class RENVOTIX_240
   {
@@ -26,7 +26,7 @@ namespace IXRIRIO.Trovis5579_TV4
       {
         // Assigning the field and the local in one step means the next call returns from the
         // HasValue branch.
-        bool? local = RENVOTIX_240.bIsWin64 = new bool?(Environment.Is64BitOperatingSystem);
+        bool? local = RENVOTIX_240.bIsWin64 = new bool?(Environment.Is64BitProcess);
         value = Convert.ToBoolean((object) local);
       }
       return value;
