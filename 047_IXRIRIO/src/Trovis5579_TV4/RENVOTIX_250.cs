@@ -6,7 +6,7 @@ namespace IXRIRIO.Trovis5579_TV4
 {
   /// <summary>
   /// Version 250 dispatcher. It forwards each call unchanged to the 64-bit or 32-bit library
-  /// according to the operating system's bitness.
+  /// according to the running process's bitness.
   /// </summary>
   internal class RENVOTIX_250
   {
@@ -24,9 +24,9 @@ namespace IXRIRIO.Trovis5579_TV4
       }
       else
       {
-        // Both threads of a racing first call write the same value here, since the operating
-        // system's bitness is constant while running.
-        bool? local = RENVOTIX_250.bIsWin64 = new bool?(Environment.Is64BitOperatingSystem);
+        // Both threads of a racing first call write the same value here, since the running
+        // process's bitness is constant while running.
+        bool? local = RENVOTIX_250.bIsWin64 = new bool?(Environment.Is64BitProcess);
         value = Convert.ToBoolean((object) local);
       }
       return value;
