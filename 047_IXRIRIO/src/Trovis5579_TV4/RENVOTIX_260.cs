@@ -5,7 +5,7 @@ using IXRIRIO.TrovisView4Logic;
 namespace IXRIRIO.Trovis5579_TV4
 {
   /// <summary>
-  /// Version 260 dispatcher. The operating system's bitness decides whether RENVOTIX_260_64 or
+  /// Version 260 dispatcher. The running process's bitness decides whether RENVOTIX_260_64 or
   /// RENVOTIX_260_32 receives each call.
   /// </summary>
   internal class RENVOTIX_260
@@ -24,9 +24,9 @@ namespace IXRIRIO.Trovis5579_TV4
       }
       else
       {
-        // The first call queries the operating system and stores the result. Later calls read only
+        // The first call queries the process bitness and stores the result. Later calls read only
         // the field.
-        bool? local = RENVOTIX_260.bIsWin64 = new bool?(Environment.Is64BitOperatingSystem);
+        bool? local = RENVOTIX_260.bIsWin64 = new bool?(Environment.Is64BitProcess);
         value = Convert.ToBoolean((object) local);
       }
       return value;
