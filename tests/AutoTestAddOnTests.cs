@@ -9,6 +9,8 @@ using System.Threading;
 using IXRIRIO.CoreDatabaseLogic;
 using IXRIRIO.TrovisView4Logic;
 using IXRIRIO.TurboDataSet;
+using IXRIRIO.TV4Interfaces;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ReportPortal;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
@@ -89,6 +91,70 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void AWatchConditionKeepsItsNegationsRangesAndTexts()
+        {
+            m_database.getParameter(10).Value = "15";
+            m_database.getParameter(11).Value = "3";
+            CRefResolver resolver = new CRefResolver(m_database, null, false);
+            CVariableDict<object> variables = new CVariableDict<object>(null);
+            variables.Add("unit", "mm");
+            variables.Add("nullPoint", 2.0);
+            variables.Add("travels", new List<double> { 1, 3 });
+
+            // A negation inside the brackets holds; a second one outside cancels it.
+            Assert.False(evaluate("(not &10 == 15)", variables, resolver));
+            Assert.True(evaluate("not (not &10 == 15)", variables, resolver));
+            // A value inside a range lies not below it.
+            Assert.False(evaluate("&11 < 1..5", variables, resolver));
+            Assert.False(evaluate("travels < 1..5", variables, resolver));
+            Assert.True(evaluate("travels[1] == 3", variables, resolver));
+            Assert.True(evaluate("unit == 'mm'", variables, resolver));
+            Assert.True(evaluate("nullPoint > 1", variables, resolver));
+            // Text after the last token is an error too.
+            Assert.Throws<CBoolParser.BoolParseException>(() => evaluate("&10 > 1 §", variables, resolver));
+        }
+
+        [Fact]
+        public void AWatchConditionComparesListsElementByElement()
+        {
+            CVariableDict<object> variables = new CVariableDict<object>(null);
+            variables.Add("travels", new List<double> { 1, 3 });
+            variables.Add("offsets", new List<double> { 0, -1 });
+            variables.Add("flags", new List<bool> { true, false });
+
+            Assert.True(evaluate("travels == [1, 3]", variables, null));
+            Assert.False(evaluate("travels == [1, 3, 5]", variables, null));
+            Assert.True(evaluate("flags > offsets", variables, null));
+            Assert.True(evaluate("offsets < flags", variables, null));
+            Assert.False(evaluate("offsets > travels", variables, null));
+        }
+
+        [Fact]
+        public void EachDeviceJobOfACommunicationHelperWaitsForItsOwnAnswer()
+        {
+            using CEmulatedDevice device = new CEmulatedDevice("Positioner", "Trovis3730");
+            CTV4BaseDatabase database = device.manager.database;
+            device.clear();
+            device["RatedTravel"] = new byte[] { 0x41, 0xF0, 0x00, 0x00 }; // 30.0
+            CCommunicationHelper helper = new CCommunicationHelper(new CTestExecutionControlUnit(device.manager, database));
+
+            Assert.Equal(AsyncCommResult.OK, helper.ConnectToDevice(Guid.NewGuid()).Result);
+            // the read after the connect returns with the value read, not at once with the connect's answer
+            Assert.Equal(AsyncCommResult.OK, helper.ReadParameters(new[] { database.getParameter(10).currentTreeNode }).Result);
+            Assert.Equal("30", database.getParameter(10).Value);
+        }
+
+        [Fact]
+        public void AnExpectedMessageBoxWithoutButtonsOrAnswerIsReadBack()
+        {
+            CMessageBoxData data = CMessageBoxData.parse(new CMessageBoxData(null, null, "Travel", "Save?", "View4").ToString());
+
+            Assert.Null(data.buttons);
+            Assert.Null(data.dialogResult);
+            Assert.Equal("Save?", data.MainQuestionText);
+        }
+
+        [Fact]
         public void AnOlderTestFileIsLoadedAndSavedInTheCurrentFormat()
         {
             string strFile = writeOldTestFile();
@@ -107,6 +173,59 @@ namespace IXRIRIO.Tests
             Assert.Equal(CTestBase.SaveFormatVersion.ToString(), saved.Header.SavedWithVersion);
             Assert.False(saved.Header.IsOutdated);
             Assert.Equal(test.Header.IdentTest, saved.Header.IdentTest);
+        }
+
+        [Fact]
+        public void TheRunsOfAnOlderTestFileKeepTheirTimesAndDefaults()
+        {
+            string strFile = writeOldTestFile();
+            CTurboDataSet dataSet = CTurboDataSet.createFromFile(strFile);
+            // A run saved in UTC before the column AllTestsExecuted existed.
+            CTurboDataTable runs = new CTurboDataTable(new CExecutionTime().TableName);
+            foreach (string strColumn in new[] { "StartedAt", "FinishedAt", "TestRevision", "Result", "ExecutionTime", "StartedBy" })
+            {
+                runs.addColumn(strColumn);
+            }
+            runs.addRow("2024-05-13T10:00:00.0000000Z", "2024-05-13T10:05:00.0000000Z", "1", "Success", "", "Tester");
+            dataSet.addTable(runs);
+            dataSet.saveXml(strFile);
+
+            CExecutionTime run = Assert.Single(CTestBase.CreateFromFile(strFile).Item1.ExecutionTimeStatistics.ExecutionsTimes);
+
+            Assert.Equal(new DateTime(2024, 5, 13, 10, 0, 0, DateTimeKind.Utc), run.StartedAt);
+            Assert.Equal(DateTimeKind.Utc, run.StartedAt.Kind);
+            Assert.True(run.AllTestsExecuted);
+        }
+
+        [Fact]
+        public void AnInclusiveWatchLimitKeepsItsEqualsSignWhenAnOlderTestIsConverted()
+        {
+            CTestInstruction test = CTestInstruction.CreateNew(Path.Combine(m_strFolder, "Travel.xml"));
+            CInstructionWatchParam watch = new CInstructionWatchParam { ItemID = 10, PreValues = "", ActiveValues = ">=20", ExpectedValues = "<=50" };
+            test.WatchParam.Add(watch);
+
+            CTestConversion.Convert_2_0_0_up_to_2_1_0_to_2_1_0(test);
+
+            Assert.Equal(">= 20", watch.ActiveValues);
+            Assert.Equal("<= 50", watch.ExpectedValues);
+        }
+
+        [Fact]
+        public void TheExecutionTimesGiveTheLastRunTheMedianAndTheQuartiles()
+        {
+            DateTime start = new DateTime(2024, 1, 1);
+            CExecutionTime run(int a_nHour, int a_nSeconds) => new CExecutionTime { StartedAt = start.AddHours(a_nHour), FinishedAt = start.AddHours(a_nHour).AddSeconds(a_nSeconds) };
+            CExecutionTimeStatistics statistics = new CExecutionTimeStatistics(new[] { run(0, 4), run(1, 1), run(2, 3) });
+
+            Assert.Equal(TimeSpan.FromSeconds(3), statistics.LastExectionTime);
+            Assert.Equal(TimeSpan.FromSeconds(3), statistics.MedianExectionTime);
+
+            statistics.AddExecutionTime(run(3, 2));
+            statistics.AddExecutionTime(run(4, 5));
+            Assert.Equal(TimeSpan.FromSeconds(5), statistics.LastExectionTime);
+            Assert.Equal(TimeSpan.FromSeconds(2), statistics.Q1ExectionTime);
+            Assert.Equal(TimeSpan.FromSeconds(3), statistics.MedianExectionTime);
+            Assert.Equal(TimeSpan.FromSeconds(4), statistics.Q3ExectionTime);
         }
 
         [Fact]
@@ -228,6 +347,16 @@ namespace IXRIRIO.Tests
             {
                 m_listener.Stop();
             }
+        }
+
+        [Fact]
+        public void AFailedReportPortalSignInDoesNotShowTheToken()
+        {
+            // no server listens on port 1
+            CReportPortalUploader uploader = new CReportPortalUploader(new CReportPortalService("http://127.0.0.1:1/api", "view4", "secret-token"));
+
+            Assert.False(uploader.TestUserConnection().Result);
+            Assert.DoesNotContain(uploader.Logs, entry => entry.Message.Contains("secret-token"));
         }
 
         [Fact]
