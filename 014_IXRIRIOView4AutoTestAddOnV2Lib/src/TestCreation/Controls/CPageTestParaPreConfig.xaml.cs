@@ -370,10 +370,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
 
 
             double l_selectedValue = double.NaN;
-            int l_tableIndex = GetTableIndex(l_nameRanges, l_comboBox.SelectedIndex);
-            // An index at or past the number of table names, such as the trailing raw-value item,
-            // leaves the value NaN and takes the raw-value path.
-            if ((l_nameRanges.Length > l_tableIndex) && (l_nameRanges[l_tableIndex] != null))
+            int l_tableIndex = CPageTestParaStart.GetLinkedTableIndex(l_nameRanges, l_comboBox.SelectedIndex);
+            // An item past the table names, such as the trailing raw-value item, leaves the value
+            // NaN and takes the raw-value path.
+            if (l_tableIndex >= 0)
             {
                 l_selectedValue = l_comboParameter.getLinkedTable().getValueForIndex(l_comboParameter.id,
                             l_comboParameter.getValueColumn(), l_tableIndex);
@@ -436,8 +436,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                                                              l_comboParameter.getValueColumn(),
                                                              l_comboParameter.getNameColumn(),
                                                              l_comboParameter.rangeString);
-            double l_selectedValue = l_comboParameter.getLinkedTable().getValueForIndex(l_comboParameter.id,
-                                l_comboParameter.getValueColumn(), GetTableIndex(l_nameRanges, l_comboBox.SelectedIndex));
+            int l_tableIndex = CPageTestParaStart.GetLinkedTableIndex(l_nameRanges, l_comboBox.SelectedIndex);
+            double l_selectedValue = (l_tableIndex >= 0) ? l_comboParameter.getLinkedTable().getValueForIndex(l_comboParameter.id,
+                                l_comboParameter.getValueColumn(), l_tableIndex) : double.NaN;
             // The dialog opens only when the clicked item is the selected one and has no table
             // value, which means the raw-value item.
             if ((l_currentItem == l_comboBox.SelectedItem) && double.IsNaN(l_selectedValue))
@@ -459,22 +460,6 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
                     l_comboBox.Items.Refresh();
                 }
             }
-        }
-
-        /// <summary>
-        /// Ermittelt die Tabellenposition zu einer Combobox-Position (leere Namen haben kein Item).
-        /// </summary>
-        private static int GetTableIndex(string[] a_nameRanges, int a_selectedIndex)
-        {
-            int l_itemIndex = -1;
-            for (int l_iCounter = 0; l_iCounter < a_nameRanges.Length; ++l_iCounter)
-            {
-                if (!string.IsNullOrEmpty(a_nameRanges[l_iCounter]) && (++l_itemIndex == a_selectedIndex))
-                {
-                    return l_iCounter;
-                }
-            }
-            return a_nameRanges.Length;
         }
 
         #region ConfigurationParameter (Auflösung der Editier und Removeregeln für dieses spezielle Control)

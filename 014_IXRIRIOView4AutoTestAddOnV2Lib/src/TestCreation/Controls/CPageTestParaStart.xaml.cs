@@ -407,7 +407,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
         /// <summary>
         /// Maps a combobox position to the linked-table index, skipping empty names; -1 if none
         /// </summary>
-        private static int GetLinkedTableIndex(string[] a_names, int a_comboIndex)
+        internal static int GetLinkedTableIndex(string[] a_names, int a_comboIndex)
         {
             int position = 0;
             for (int counter = 0; counter < a_names.Length; counter++)
