@@ -1379,9 +1379,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
 						}
 
 						if (moderm)
-							if (modemParam.intValue != baudrate)
+							if (modemParam.intValue != (nVersion != -1 ? nVersion : baudrate))
 							{
-								modemParam.Value = baudrate.ToString();
+								modemParam.Value = (nVersion != -1 ? nVersion : baudrate).ToString();
 								(modemParam as IBaseParameter).postEdit(a_delayedOperation);
 							}
 						//baud rate 5578 need 19200
