@@ -537,7 +537,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 												if (paramToBeCopied.intValue >= 4096)
 												{
 													// LB-Code ab 4096
-													nDummy = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+													nDummy = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
 													newDgMode12bitVal = (paramToBeCopied.intValue & ~0xFFF) >> 12;
 												}
 												else
