@@ -810,13 +810,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 																// Offline copy of id 6: a value above 255 is split
 																// into a low part for this byte and a segment number
 																// for parameter id 8. Example: 0x1234 gives the low
-																// part 0x234 (which overflows the byte) and segment
+																// part 0x234 (the byte keeps 0x34) and segment
 																// 1. 0x0345 gives 0x45 and segment 3.
 																Int32 nSegmentNummer = 0;
 
 																if (paramToBeCopied.intValue >= 4096)
 																{
-																	bValue = Convert.ToByte(paramToBeCopied.intValue & 0x0FFF);
+																	bValue = (byte)(paramToBeCopied.intValue & 0x0FFF);
 																	nSegmentNummer = (paramToBeCopied.intValue & ~0x0FFF) >> 12;
 																}
 																else
