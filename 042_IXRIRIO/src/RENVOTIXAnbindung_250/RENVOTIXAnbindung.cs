@@ -869,7 +869,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                                         int highOrderBits = 0;
                                                         if (paramToBeCopied.intValue >= 4096)
                                                         {
-                                                            nValue = Convert.ToByte(paramToBeCopied.intValue & 0x0FFF);
+                                                            nValue = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                                             highOrderBits = (paramToBeCopied.intValue & -0x1000) >> 12;
                                                         }
                                                         else
