@@ -1224,6 +1224,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             }
             for (int i = 0; i < lisEditVar.Count; i++)
             {
+                try
+                {
                 if (!lisWerteUndEditVar.Contains(lisEditVar[i].communicationItem))
                 {
                     string strValue = ((a_data[0].database.currentParameterTable.parameters as IDictionary<int, IBaseParameter>)[Int32.Parse(lisEditVar[i].Id)]).Value;
@@ -1276,6 +1278,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             }
                         }
                     }
+                }
+                }
+                catch (Exception er)
+                {
                 }
             }
         }
