@@ -905,6 +905,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 // written.
                 for (int i = 0; i < liEditierteWerteLautDateiKopieren.Count; i++)
                 {
+                    try
+                    {
                     if (_liEditierteWerteLautDateiKopieren.Contains(liEditierteWerteLautDateiKopieren[i].communicationItem)) continue;
                     //Nichtmehrvorhandene Editierte Werte in das Reglerabbild schreiben
                     string ceta = (a_data[0].database.currentParameterTable.parameters[int.Parse(liEditierteWerteLautDateiKopieren[i].Id)]).Value;
@@ -958,6 +960,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 break;
                             }
                         }
+                    }
+                    }
+                    catch (Exception)
+                    {
                     }
                 }
             }
