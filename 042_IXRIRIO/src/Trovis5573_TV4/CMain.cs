@@ -1404,12 +1404,12 @@ public class CMain
                 }
 
                 if (bParamPhoneExists &&
-                    ((bLocalTCP && ParamBaudrate.intValue != iBaudrateDeviceMem) ||
-                     (!bLocalTCP && ParamBaudrate.intValue != iLocalBaudrate)))
+                    (((bLocalTCP || bLocalUSB) && iBaudrateDeviceMem != -1 && ParamBaudrate.intValue != iBaudrateDeviceMem) ||
+                     (!(bLocalTCP || bLocalUSB) && ParamBaudrate.intValue != iLocalBaudrate)))
                 {
-                    // Over TCP the baud rate comes from the value the device reported; on other
+                    // Over TCP or USB the baud rate comes from the value the device reported; on other
                     // links it comes from the local setting.
-                    ParamBaudrate.Value = (bLocalTCP)? iBaudrateDeviceMem.ToString() : iLocalBaudrate.ToString();
+                    ParamBaudrate.Value = (bLocalTCP || bLocalUSB)? iBaudrateDeviceMem.ToString() : iLocalBaudrate.ToString();
                     ((IBaseParameter)ParamBaudrate).postEdit(a_delayedOperation);
 
                 }
