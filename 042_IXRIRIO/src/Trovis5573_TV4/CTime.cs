@@ -401,9 +401,9 @@ namespace IXRIRIO.Trovis5573_TV4
                 }
                 catch (Exception MsgErr)
                 {
-                    // If SetDayAndMonth throws, s1 may still hold the old begin text, and s2 below
-                    // is taken from whatever date the helper holds.
+                    // If SetDayAndMonth throws, the error is shown and nothing is written back.
                     System.Windows.MessageBox.Show(MsgErr.Message + "\r\n" + dlgFerien.m_day1.ToString()+ "\r\n" + dlgFerien.m_month1.ToString() + "\r\n" + dlgFerien.m_day2.ToString() + "\r\n" +dlgFerien.m_month2.ToString());
+                    return false;
                 }
                 s2 = string.Format("{0}", timeObject.GetDayOfCurrentYear());
                 str = s1 + ":" + s2;
