@@ -466,6 +466,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                 SetFerienDlg.m_month1 + "\r\n" + 
                                 SetFerienDlg.m_day2 + "\r\n" + 
                                 SetFerienDlg.m_month2);
+                    return false;
                 }
 
                 strEnddate = String.Format("{0}", timeObject.GetDayOfCurrentYear());
