@@ -46,6 +46,10 @@ namespace IXRIRIO.Trovis5576_TV4
             // Adds whole months until the running total reaches the target; idx is then the month
             // holding the day. Example: day 45 gives 31+28 or 29, so idx is 2 and d is 45 + 29 -
             // 60 = 14 in a leap year.
+            if (nDayOfYear == 366 && DateTime.IsLeapYear(DateTime.Now.Year) == false)
+            {
+                nDayOfYear--;
+            }
             while (days < nDayOfYear)
                 days += DateTime.DaysInMonth(DateTime.Now.Year, ++idx);
             int y = DateTime.Now.Year;
