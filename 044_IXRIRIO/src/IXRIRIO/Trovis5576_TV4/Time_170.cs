@@ -651,8 +651,8 @@ namespace IXRIRIO.Trovis5576_TV4
             // Reading the second item keeps the unit from being merged into the value.
             string unit = dataMngr.ExtractString(); // to suppress string merging for unit
 
-            // The result comes from a new helper, not from the extracted value.
-            str = string.Format("{0}", timeObject.GetDayOfCurrentYear());
+            // The result is the extracted value.
+            str = string.Format("{0}", str);
 
             return str;
         }
