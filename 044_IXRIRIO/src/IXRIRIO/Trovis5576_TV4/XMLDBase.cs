@@ -193,6 +193,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                     // When several Tabelle children or several matching entries
                                     // exist, the last one read wins.
                                     strTable = string.Format("{0}", childIter.Current.Value.ToString());
+                                    m_strTable = strTable;
                                 }
                             }
                             break;
