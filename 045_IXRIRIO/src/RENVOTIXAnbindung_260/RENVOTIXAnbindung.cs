@@ -863,6 +863,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             IBaseParameter baseParameter;
             // Write all data into the memory area by the data model
             int i = 0;
+            // The first failure is kept and reported to the caller once all items are written.
+            Exception ersterFehler = null;
             // Items are handled one at a time; a failure skips only the current item.
             for (i = 0; i < a_data.Count; i++)
             {
@@ -875,7 +877,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     {
                         // Items without a communication entry have no place in the image and are
                         // skipped.
-                        if (a_data[i].communicationItem != null)
+                        if (!string.IsNullOrEmpty(a_data[i].communicationItem))
                         {
                             // The database entry with all the values of the current parameter is fetched.
                             DB_ENTRY stDbZeile = new DB_ENTRY();
@@ -1248,10 +1250,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
 
         /// <summary>     
