@@ -705,7 +705,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             int tempValueHgih = 0;
                                             if ((paramToBeCopied as ITreeItem).intValue >= 0x1000)
                                             {
-                                                nWert = System.Convert.ToByte((paramToBeCopied as ITreeItem).intValue & 0x0fff);
+                                                nWert = System.Convert.ToByte((paramToBeCopied as ITreeItem).intValue & 0x00ff);
                                                 tempValueHgih = ((paramToBeCopied as ITreeItem).intValue & ~0x0fff) >> 12;
                                             }
                                             else
