@@ -51,7 +51,7 @@ public class CRange_170
             return new CRange_170(m_begin, m_end);
         }
         // Partial overlap where this range starts first, for example 1:10 with 5:20 gives 5:10.
-        if (m_end >= r.m_begin) {
+        if (m_begin <= r.m_begin) {
             return new CRange_170(r.m_begin, m_end);
         }
         if (r.m_end >= m_begin) {
