@@ -43,6 +43,11 @@ namespace IXRIRIO.Trovis5578_3_TV4
         {
             int nTotCnt = 0;
             int nMonthCnt = 0;
+            // Day 366 in a non-leap year is mapped to 365, as in FormatDateTime.
+            if (nDayOfYear == 366 && !DateTime.IsLeapYear(DateTime.Now.Year))
+            {
+                nDayOfYear--;
+            }
             // Stops at the first month whose running total reaches the day; day 32 totals 31 then
             // 60, so the month is 2.
             while (nTotCnt < nDayOfYear)
