@@ -22,7 +22,7 @@ namespace IXRIRIO.GalvaVio
 
             // Disposing the writer flushes the binary XML into the stream; without it the output
             // could be incomplete.
-            using (var writer = XmlDictionaryWriter.CreateBinaryWriter(serializationStream))
+            using (var writer = XmlDictionaryWriter.CreateBinaryWriter(serializationStream, null, null, false))
             {
                 dSerializer.WriteObject(writer, obj);
             }
