@@ -36,8 +36,8 @@ namespace IXRIRIO.Trovis55xxCtls {
     byte[] m_pTableData = new byte[12];
 
     public int Position {
-      get { return position; }
-      set { position = value; }
+      get { return (int)GetValue(PositionProperty); }
+      set { SetValue(PositionProperty, value); }
     }
 
     class RectData {
@@ -381,7 +381,7 @@ namespace IXRIRIO.Trovis55xxCtls {
       string ss = string.Format("mainGrid_MouseEntere source  ={0} ", e.OriginalSource);
       System.Diagnostics.Trace.WriteLine(ss);
       // Capture sends mouse input to the strip even while the pointer is over the marker rows.
-      Mouse.Capture(myGrid);
+      Mouse.Capture(myGrid, CaptureMode.SubTree);
     }
 
     private void mainGrid_MouseLeave(object sender, MouseEventArgs e) {
