@@ -86,8 +86,9 @@ namespace IXRIRIO.Trovis55xxCtls {
       InitializeComponent();
     }
     private void UserControl_Loaded(object sender, RoutedEventArgs e) {
-      // The boxes' bindings resolve against DataContext, so it is set to this control.
-      DataContext = this;
+      // The boxes' bindings resolve against DataContext, so the content's DataContext is set to this control.
+      FrameworkElement root = Content as FrameworkElement;
+      if(root != null) root.DataContext = this;
       string s = this.GetValue(IPAddressProperty).ToString();
       string[] parts = s.Split('.');
       if(parts.Length==4) {
