@@ -86,8 +86,9 @@ namespace IXRIRIO.Trovis55xxGUIs
 
         private void cOKButton1_Click(object sender, RoutedEventArgs e)
         {
-            // SelectedValue is null when nothing is selected, and ToString then throws.
-            m_strValue = comboBox1.SelectedValue.ToString();
+            // SelectedValue is null when nothing is selected; the current value is then kept.
+            if (comboBox1.SelectedValue != null)
+            { m_strValue = comboBox1.SelectedValue.ToString(); }
             this.DialogResult = true;
         }
 
