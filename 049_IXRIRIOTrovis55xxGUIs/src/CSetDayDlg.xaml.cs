@@ -151,7 +151,7 @@ namespace IXRIRIO.Trovis55xxGUIs
 
         private void cCancelButton1_Click(object sender, RoutedEventArgs e)
         {
-            if (DialogResult.HasValue)
+            if (!DialogResult.HasValue)
                 DialogResult = false;
         }
 
@@ -187,6 +187,8 @@ namespace IXRIRIO.Trovis55xxGUIs
         /// </summary>
         private void textBox_day_GotFocus(object sender, RoutedEventArgs e)
         {
+            if (m_month < 0)
+                return;
             //  remove rule
             BindingOperations.GetBinding(textBox_day, TextBox.TextProperty).ValidationRules.Clear();
             //  set new range
