@@ -423,11 +423,11 @@ public class CEdit
 
 		for (int iCnt = 1; iCnt <= 4; iCnt++)
 		{
-			// Each of four groups of three items takes SPMin and SPMax as its new limits, so the
-			// following swap check can never fire; the first item of the group is clamped into
+			// Each of four groups of three items has its limits clamped into SPMin..SPMax, and
+			// reset to them if they end up crossed; the first item of the group is clamped into
 			// that range.
-			a_data[index + 1].doubleValue = SPMin;
-			a_data[index + 2].doubleValue = SPMax;
+			a_data[index + 1].doubleValue = Math.Max(a_data[index + 1].doubleValue, SPMin);
+			a_data[index + 2].doubleValue = Math.Min(a_data[index + 2].doubleValue, SPMax);
 
 			if (a_data[index + 1].doubleValue > a_data[index + 2].doubleValue)
 			{
