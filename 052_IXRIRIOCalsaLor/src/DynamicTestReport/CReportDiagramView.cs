@@ -298,8 +298,9 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 if (activeDiagramParameter == null)
                 {
                     graph.graphName += "---";
-                    // Here nCourseIndex is not increased, so the next graph is matched with the
-                    // same course again.
+                    // Here nCourseIndex is increased, so the next graph is matched with the
+                    // next course.
+                    nCourseIndex++;
                     continue;
                 }
 
