@@ -94,9 +94,10 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             // creates it.
             ctrlReportDiagram.DiagramViewCtrl.toolbar.Visibility = Visibility.Collapsed;
 
-            // The panel is never measured, so only its own MinWidth and MinHeight are read here;
-            // both stay unset, so the size reflects none of the child borders built above.
-            Size size = new Size(panel.MinWidth, panel.MinHeight);
+            // The panel is measured without limits, so its desired size reflects the child
+            // borders built above.
+            panel.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            Size size = panel.DesiredSize;
             return size;
         }
 
@@ -263,11 +264,11 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             myBrush.Stretch = Stretch.None;
             myBrush.AlignmentX = AlignmentX.Left;
             myBrush.AlignmentY = AlignmentY.Top;
-            // With absolute units the brush Viewbox is the print rectangle in device units, so the
-            // content is not stretched again and stays anchored top left.
+            // With absolute units the brush Viewbox is the print rectangle's size at the content
+            // origin, so the content is not stretched again and stays anchored top left.
             myBrush.ViewboxUnits = BrushMappingMode.Absolute;
 
-            myBrush.Viewbox = rect;
+            myBrush.Viewbox = new Rect(rect.Size);
             drawingContext.DrawRectangle(myBrush, null, rect);
         }
 
