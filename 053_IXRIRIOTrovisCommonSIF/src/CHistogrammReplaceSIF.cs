@@ -743,7 +743,7 @@ namespace IXRIRIO.TrovisCommonSIF
             printCtrl.UpdateLayout();
 
             // Viewbox in absolute units with no stretch maps the control one-to-one onto a_Rect.
-            VisualBrush visBrush = new VisualBrush(printCtrl) { Stretch = Stretch.None, AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Top, ViewboxUnits = BrushMappingMode.Absolute, Viewbox = (Rect)a_Rect };
+            VisualBrush visBrush = new VisualBrush(printCtrl) { Stretch = Stretch.None, AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Top, ViewboxUnits = BrushMappingMode.Absolute, Viewbox = new Rect(((Rect)a_Rect).Size) };
             graphics.DrawRectangle(visBrush, null, (Rect)a_Rect);
         }//End of function print.
 
