@@ -152,9 +152,9 @@ namespace IXRIRIO.TrovisCommonSIF
 
                                 double xZero = 0.0;
                                 // The first X item is looked up through dictItems, the full-list
-                                // index, but is used to index this cycle's strData, whose order
-                                // and length differ whenever only some items changed.
-                                string strXZero = strData[dictItems[info.XCommIDs[0]]];
+                                // index, and read from rwItems, which follows the same full-list
+                                // order and keeps the latest value even if it did not change now.
+                                string strXZero = rwItems[dictItems[info.XCommIDs[0]]].data;
                                 // If the text does not parse, xZero stays 0 and every point built
                                 // from it gets x = 0.
                                 double.TryParse(strXZero, NumberStyles.Float, CultureInfo.InvariantCulture, out xZero);
