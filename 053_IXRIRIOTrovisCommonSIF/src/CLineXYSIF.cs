@@ -571,15 +571,15 @@ namespace IXRIRIO.TrovisCommonSIF
             ctrlIGfWPFControl.InvalidateVisual();
             ctrlIGfWPFControl.UpdateLayout();
 
-            // Viewbox is in absolute units matching a_Rect, and there is no stretching, so the
-            // copy is drawn one to one into the target area.
+            // Viewbox is in absolute units covering the copy laid out at the origin with a_Rect's
+            // size, and there is no stretching, so the copy is drawn one to one into the target area.
             VisualBrush vb = new VisualBrush(ctrlIGfWPFControl)
             {
                 Stretch = Stretch.None,
                 AlignmentX = AlignmentX.Left,
                 AlignmentY = AlignmentY.Top,
                 ViewboxUnits = BrushMappingMode.Absolute,
-                Viewbox = ((Rect)a_Rect)
+                Viewbox = new Rect(((Rect)a_Rect).Size)
             };
 
             dc.DrawRectangle(vb, null, (Rect)a_Rect);
