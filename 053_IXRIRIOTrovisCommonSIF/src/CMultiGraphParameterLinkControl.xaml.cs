@@ -106,13 +106,13 @@ namespace IXRIRIO.TrovisCommonSIF
         /// <summary>
         /// Only links starting with "&amp;" can become editable or visible. Any other text leaves
         /// both false. The link setter can call this before the resolver is set, and then an
-        /// "&amp;" link throws.
+        /// "&amp;" link stays false until the resolver is assigned.
         /// </summary>
         public void checkLink()
         {
             bool bLinkVisible = false;
             bool bLinkEditable = false;
-            if (link.StartsWith("&", StringComparison.Ordinal))
+            if (linkResolver != null && link.StartsWith("&", StringComparison.Ordinal))
             {
                 IBaseTreeNode node = linkResolver.getTreeNodeByName(link.Substring(1));
                 bLinkEditable = !node.isItemLocked;
