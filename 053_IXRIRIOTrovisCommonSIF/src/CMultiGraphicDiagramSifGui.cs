@@ -129,7 +129,7 @@ namespace IXRIRIO.TrovisCommonSIF
             visual.AlignmentY = AlignmentY.Top;
             // Absolute viewbox units make the brush map exactly onto a_Rect.
             visual.ViewboxUnits = BrushMappingMode.Absolute;
-            visual.Viewbox = (Rect)a_Rect;
+            visual.Viewbox = new Rect(((Rect)a_Rect).Size);
 
             DrawingContext graphics = (DrawingContext)a_graphics;
             graphics.DrawRectangle(visual, null, (Rect)a_Rect);
