@@ -780,7 +780,7 @@ namespace IXRIRIO.TrovisCommonSIF.EventLogging
             foreach (CEventLoggingField eventLoggingField in m_eventLoggingSIF.eventLoggingConfiguration.eventLoggingFields)
             {
                 string translate = CEventLoggingSif.controlLanguageManager.getString(eventLoggingField.name);
-                drawText(drawingContext, translate, new Point(width, height), PRINT_SIZE, FlowDirection.RightToLeft, calculatedFieldColumnsTextWidth[eventLoggingField.name]);
+                drawText(drawingContext, translate, new Point(width + calculatedFieldColumnsTextWidth[eventLoggingField.name], height), PRINT_SIZE, FlowDirection.RightToLeft, calculatedFieldColumnsTextWidth[eventLoggingField.name]);
                 // The x advance is truncated to whole units, so on a wide table the columns can
                 // drift left of the ruled total by up to one unit each.
                 width += (int)calculatedFieldColumnsTextWidth[eventLoggingField.name] + TEXT_BOX_MARGIN;
@@ -815,7 +815,7 @@ namespace IXRIRIO.TrovisCommonSIF.EventLogging
                 {
                     string itemString = eventLoggingItems[lineCount - 1][eventLoggingField.name];
 
-                    drawText(drawingContext, itemString, new Point(width, height), PRINT_SIZE, FlowDirection.RightToLeft, calculatedFieldColumnsTextWidth[eventLoggingField.name]);
+                    drawText(drawingContext, itemString, new Point(width + calculatedFieldColumnsTextWidth[eventLoggingField.name], height), PRINT_SIZE, FlowDirection.RightToLeft, calculatedFieldColumnsTextWidth[eventLoggingField.name]);
                     width += (int)calculatedFieldColumnsTextWidth[eventLoggingField.name] + TEXT_BOX_MARGIN;
                 }
                 lineCount++;
