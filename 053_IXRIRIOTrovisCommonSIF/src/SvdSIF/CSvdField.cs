@@ -30,7 +30,7 @@ namespace IXRIRIO.TrovisCommonSIF.SvdSIF
                 // Enumerated values are appended to the description, one " * value name" line
                 // each, after a blank line.
                 description += Environment.NewLine;
-                foreach (var xEnumValue in xEnumValues.Elements())
+                foreach (var xEnumValue in xEnumValues.Elements().Where(n => n.Name == "enumeratedValue"))
                 {
                     description += Environment.NewLine;
                     description += " * " + xEnumValue.Elements().First(n => n.Name == "value").Value + " " + xEnumValue.Elements().First(n => n.Name == "name").Value;
