@@ -28,6 +28,8 @@ namespace IXRIRIO.TrovisCommonSIF.SvdSIF
         List<ITreeItem> m_MaskParameters = new List<ITreeItem>();
         List<ITreeItem> m_ShiftParameters = new List<ITreeItem>();
 
+        CSvdFile m_svdFile;
+
         #endregion
 
         #region public interface
@@ -69,6 +71,8 @@ namespace IXRIRIO.TrovisCommonSIF.SvdSIF
                 m_ShiftParameters.Add(a_params[i + 3 * nQuantParams]);
 
                 CSvdControl ctrlSvdControl = new CSvdControl();
+                if (m_svdFile != null)
+                    ctrlSvdControl.DataContext = m_svdFile;
                 m_ctrlSvdControls.Add(ctrlSvdControl);
                 // The tab index is kept in Tag so the selection handler can find this control's
                 // four parameters.
@@ -92,7 +96,11 @@ namespace IXRIRIO.TrovisCommonSIF.SvdSIF
             {
                 // Every edit to the path reloads the file and hands it to all tabs; a failed load
                 // leaves the previous file bound.
+                if (!File.Exists(m_ctrlSvdFileNameTextBox.Text))
+                    return;
+
                 CSvdFile svdFile = new CSvdFile(m_ctrlSvdFileNameTextBox.Text);
+                m_svdFile = svdFile;
 
                 foreach (CSvdControl ctrlSvdControl in m_ctrlSvdControls)
                     ctrlSvdControl.DataContext = svdFile;
