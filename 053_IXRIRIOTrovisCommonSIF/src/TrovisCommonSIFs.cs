@@ -302,8 +302,8 @@ namespace IXRIRIO.TrovisCommonSIF
                     newCIGfWPF.backgroundMainGraphPanel.Children.Add(newShadeBlock);
                 }
             }
-            // Text and line graphs from the foreground panel are moved to the background panel of
-            // the copy; only bar graphs stay in the foreground.
+            // Text, shade blocks and line graphs from the foreground panel are moved to the
+            // background panel of the copy; only bar graphs stay in the foreground.
             foreach (UIElement graphElement in m_ctrlIGfWPFControl.foregroundMainGraphPanel.Children)
             {
                 if (graphElement is CAxeBoundText)
@@ -322,6 +322,20 @@ namespace IXRIRIO.TrovisCommonSIF
                     newAxeBoundText.xAxeCore = xAxe.axeCore;
                     newAxeBoundText.yAxeCore = newCIGfWPF.YAxes[getYAxeIndex(axeBoundText)].axeCore;
                     newCIGfWPF.backgroundMainGraphPanel.Children.Add(newAxeBoundText);
+                }
+                if (graphElement is CShadeBlock)
+                {
+                    var shadeBlock = (CShadeBlock) graphElement;
+                    var newShadeBlock = new CShadeBlock();
+                    newShadeBlock.startColor = shadeBlock.startColor;
+                    newShadeBlock.endColor = shadeBlock.endColor;
+                    newShadeBlock.startPoint = shadeBlock.startPoint;
+                    newShadeBlock.endPoint = shadeBlock.endPoint;
+                    newShadeBlock.colorAngle = shadeBlock.colorAngle;
+                    newShadeBlock.isLine = shadeBlock.isLine;
+                    newShadeBlock.xAxeCore = xAxe.axeCore;
+                    newShadeBlock.yAxeCore = newCIGfWPF.YAxes[getYAxeIndex(shadeBlock)].axeCore;
+                    newCIGfWPF.backgroundMainGraphPanel.Children.Add(newShadeBlock);
                 }
                 // These checks are separate ifs rather than else-ifs, so an element matching
                 // several types would be copied once for each match.
