@@ -370,6 +370,7 @@ namespace IXRIRIO.TrovisCommonTools3
                     {
                         fMinOverflow = min - fMin;
                         fMin = min;
+                        fMax = Math.Max(fMax, min);
                     }
 
                     double fMaxOverflow = 0;
@@ -378,6 +379,7 @@ namespace IXRIRIO.TrovisCommonTools3
                     {
                         fMaxOverflow = fMax - max;
                         fMax = max;
+                        fMin = Math.Min(fMin, max);
                     }
 
                     // Pixel positions are truncated to whole pixels. For example, 30.7 units × 2
