@@ -17,11 +17,12 @@ namespace IXRIRIO.TrovisCommonTools3
 {
 	/// <summary>
 	/// Static editor entry points over a flat list of tree items whose meaning is fixed by index.
-	/// The only instance state is the embedded curve editor, which is reused for every inline call.
+	/// The only instance state is the embedded curve editor, which is reused while its data list is edited.
 	/// </summary>
 	public class CEdit
 	{
 		private IXRIRIO.TrovisCommonTools3.EditLineDialog.CEditLineEmbeddedDialog m_editLineEmbeddedDialog;
+		private IList<ITreeItem> m_editLineData;
 
 		private static void applyEditLineUserControlData(CEditLineUserControl a_editLineUserControl, IList<ITreeItem> a_data)
 		{
@@ -192,17 +193,18 @@ namespace IXRIRIO.TrovisCommonTools3
 		{
 			if (a_info.isInlineEditRequired)
 			{
-				// The embedded dialog is built once and kept. Its handlers capture the a_data of
-				// the first call, so later calls with different data still edit the first list.
-				if (m_editLineEmbeddedDialog == null)
+				// The embedded dialog is built once per data list and kept while that list is
+				// edited. Its handlers capture that a_data, so a different list gets a new dialog.
+				if (m_editLineEmbeddedDialog == null || !ReferenceEquals(m_editLineData, a_data))
 				{
+					m_editLineData					= a_data;
 					m_editLineEmbeddedDialog		= new CEditLineEmbeddedDialog(a_info, a_data[4].Value, a_data[7].Value, a_data);
 					m_editLineEmbeddedDialog.title	= a_data[2].Value;
 					// Cancel reloads from a_data, throwing away unconfirmed edits. OK writes the
 					// edits back into a_data.
-					m_editLineEmbeddedDialog.CancelButtonClicked+=	(a_sender, e) => { initEditLineUserControl(m_editLineEmbeddedDialog.editLineUserControl, a_data); };
-					m_editLineEmbeddedDialog.OkButtonClicked	+=	(a_sender, e) => { applyEditLineUserControlData(m_editLineEmbeddedDialog.editLineUserControl, a_data); };
-					m_editLineEmbeddedDialog.Shown				+=	(a_sender, e) => { initEditLineUserControl(m_editLineEmbeddedDialog.editLineUserControl, a_data); };
+					m_editLineEmbeddedDialog.CancelButtonClicked+=	(a_sender, e) => { initEditLineUserControl(((CEditLineEmbeddedDialog)a_sender).editLineUserControl, a_data); };
+					m_editLineEmbeddedDialog.OkButtonClicked	+=	(a_sender, e) => { applyEditLineUserControlData(((CEditLineEmbeddedDialog)a_sender).editLineUserControl, a_data); };
+					m_editLineEmbeddedDialog.Shown				+=	(a_sender, e) => { initEditLineUserControl(((CEditLineEmbeddedDialog)a_sender).editLineUserControl, a_data); };
 				}
 				
 				return new CSimpleEditActionResult() { editObject = m_editLineEmbeddedDialog };
