@@ -135,7 +135,7 @@ namespace IXRIRIO.TrovisCommonTools3
                 {
                     ctrlGrid.RowDefinitions.Add(new RowDefinition() { MinHeight = 65 });
                     ctrlGrid.Children.Add(bg);
-                    bg.SetValue(Grid.RowProperty, k);
+                    bg.SetValue(Grid.RowProperty, ctrlGrid.RowDefinitions.Count - 1);
                     bg.MinWidth = 600;
                     bg.MinHeight = 65;
                     bg.MaxHeight = 150;
@@ -509,7 +509,7 @@ namespace IXRIRIO.TrovisCommonTools3
                 l += 2;
                 if (l >= a_params[k].Value.Length)
                 {
-                    if (k >= a_params.Count)
+                    if (k + 1 >= a_params.Count && i + 1 < pixels.Length)
                     {
                         a_applicationInfo.setAdditionalValue("guiElement", null);
                         return;
