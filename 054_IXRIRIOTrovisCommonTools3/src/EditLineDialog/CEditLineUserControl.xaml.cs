@@ -246,8 +246,7 @@ namespace IXRIRIO.TrovisCommonTools3.EditLineDialog {
                 // calculate new range
                 double fNewRange = fValue - yAxe.axeCore.absoluteMin;
 
-                if ( checkNewRange(yAxe.axeCore, fNewRange) &&
-                     fNewRange < 10 * (graphData[graphData.Count - 1].y - graphData[0].y) ) {
+                if ( checkNewRange(yAxe.axeCore, fNewRange) ) {
                     // set new range
                     yAxe.axeCore.absoluteRange = fNewRange;
                     checkCurrentMinAndRange(yAxe.axeCore);
