@@ -109,6 +109,12 @@ namespace IXRIRIO.TrovisE71Functions {
 		#region event handler
 
 		private void m_easyCommunicationAdapter_errorResultEvent(object a_Sender, IErrorEventArg a_EventArgs) {
+			// A failed read still has to continue the polling chain with the next item.
+			if (m_cyclicReadingItemsList.Count == 0) {
+				return;
+			}
+			m_nCyclicReadingItemIndex = m_nCyclicReadingItemIndex == m_cyclicReadingItemsList.Count - 1 ? 0 : m_nCyclicReadingItemIndex + 1;
+			m_easyCommunicationAdapter.readAsync(m_cyclicReadingItemsList[m_nCyclicReadingItemIndex]);
 		}
 
 		private void m_easyCommunicationAdapter_writeAsyncResultEvent(object a_Sender, IWriteItemEventArg a_EventArgs) {
