@@ -57,10 +57,13 @@ namespace IXRIRIO.TrovisE71Functions {
 				}
 
 				int nPos = 5 + nNumber * 2;
+				// Without the source count there are no source icons; the icon stays unchanged.
+				if (a_data.Count <= nPos) {
+					return new TConvertInResult(strValueHex) { iconIndex = nIcon };
+				}
 				int nSourceNumber = a_data[nPos].intValue;
 				nPos++;
 
-				// Indexing a_data[nPos] above needs one more item than the first check guaranteed.
 				if (a_data.Count < 5 + 2 * nNumber + 1 + 2 * nSourceNumber) {
 					throw new ArgumentException("Nicht genug Parameter!");
 				}
