@@ -929,7 +929,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandParameterNormierterHandStellwertInProzent)
             {
                 double fPositionValue = 0;
-                if (Double.TryParse(a_ReadEventArgs.Value, out fPositionValue))
+                if (Double.TryParse(a_ReadEventArgs.Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out fPositionValue))
                 {
                     // The guard is raised around the programmatic update so
                     // communicateNominalPositionValueChange does not send a device value straight
