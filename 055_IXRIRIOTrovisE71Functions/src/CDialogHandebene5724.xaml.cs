@@ -941,6 +941,17 @@ namespace IXRIRIO.TrovisE71Functions
                     m_ctrlCheckBoxStangenverstellungAktiv.Unchecked += new RoutedEventHandler(m_CheckBox_Unchecked);
 
                     stangenbewegungControlAktivierung = false;
+                    m_bHandebeneStangenverstellungAktiviert = false;
+                    m_nMillisekundenNachHandebeneStangenverstellungAktivierung = -1;
+                    m_StatusBetriebsebene = TStatusBetriebsebene.deaktiviert;
+                    m_ctrlButtonStangeEinfahren.IsChecked = false;
+                    setButtonText(m_ctrlButtonStangeEinfahren);
+                    m_ctrlButtonStangeAusfahren.IsChecked = false;
+                    setButtonText(m_ctrlButtonStangeAusfahren);
+                    m_ctrlButtonNormierterStellwert.IsChecked = false;
+                    setButtonText(m_ctrlButtonNormierterStellwert);
+                    if (!istEineHandebeneAktiv())
+                        m_Timer.Stop();
                 }
 
             }
@@ -1061,10 +1072,11 @@ namespace IXRIRIO.TrovisE71Functions
 
             // Enabling either manual level aborts every request still in flight and resets the
             // pending-read list and counter, so results of older reads are ignored until they are
-            // asked for again. The pending-write list is not cleared, so a write that is still
-            // listed stays blocked in writeAsync.
+            // asked for again. The pending-write list is cleared as well, so aborted writes can be
+            // sent again.
             m_CommunicationAdapter.abortAll();
             m_ListAusstehendeLeseKommandos.Clear();
+            m_ListAusstehendeSchreibKommandos.Clear();
             m_nAusstehendeKommunikation = 0;
             // Sende Kommando, um den Testmodus im Python-Skript zu aktivieren.
             m_nAusstehendeKommunikation++;
