@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
@@ -641,13 +642,14 @@ namespace IXRIRIO.TrovisE71Functions
             {
                 iconEnableManualLevelImageSource = iconInactiv;
 
-                // The dependent outputs are switched off first, while the manual level button is
-                // still checked. Each handler returns early when the manual level button is
-                // unchecked, so the OFF writes are sent only because of this order.
+                // The dependent outputs are switched off first. Each handler returns early when the
+                // manual level button is unchecked, so the button is checked again around them.
+                m_ctrlButtonEnableManualLevel.IsChecked = true;
                 simulateButtonClick(m_ctrlButtonActuatorStemRetracts, false);
                 simulateButtonClick(m_ctrlButtonActuatorStemExtends, false);
                 simulateButtonClick(m_ctrlButtonNormalizedPositioningValue, false);
                 simulateButtonClick(m_ctrlButtonSchaltausgang, false);
+                m_ctrlButtonEnableManualLevel.IsChecked = false;
 
                 // The flag is cleared after the simulated clicks, so the keep-alive check already
                 // stops on the next tick even though the timer is stopped just below.
@@ -1003,7 +1005,7 @@ namespace IXRIRIO.TrovisE71Functions
                 double fValue = 0.0;
 
                 // An unparseable reply leaves the slider unchanged.
-                if (Double.TryParse(a_ReadEventArgs.Value, out fValue))
+                if (Double.TryParse(a_ReadEventArgs.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fValue))
                 {
                     // The guard is raised around the assignment, so any change notification from
                     // the slider during this write is ignored.
