@@ -693,7 +693,7 @@ namespace IXRIRIO.TrovisE71Functions
                             m_ListAusstehendeSchreibKommandos.Add(commandParameterNorminalHandNotificationInPercent);
                             m_CommunicationAdapter.writeAsync(commandParameterNorminalHandNotificationInPercent, (Double)m_ctrlTextBoxNormalizedPositionFeedback.Value);
                             m_fLastNormalizedPositionFeedbackValue = m_ctrlTextBoxNormalizedPositionFeedback.Value;
-                            m_bNominalPositionValueEventValueChanged = false;
+                            m_bNormalizedPositionFeedbackValueChanged = false;
                         }
                     }
                 }
@@ -713,7 +713,7 @@ namespace IXRIRIO.TrovisE71Functions
                         {
                             m_nAusstehendeKommunikation++;
                             m_ListAusstehendeSchreibKommandos.Add(commandAbsoluteHandMeasuredValueInVolt);
-                            m_CommunicationAdapter.writeAsync(commandAbsoluteHandMeasuredValueInVolt, m_ctrlTextBoxAbsolutePositionFeedback.Value);
+                            m_CommunicationAdapter.writeAsync(commandAbsoluteHandMeasuredValueInVolt, (Double)m_ctrlTextBoxAbsolutePositionFeedback.Value * m_nStellungsmeldungsTeiler);
                             m_fLastAbsolutePositionFeedbackValue = m_ctrlTextBoxAbsolutePositionFeedback.Value;
                             m_bAbsolutePositionFeebackValueChanged = false;
                         }
@@ -1336,7 +1336,7 @@ namespace IXRIRIO.TrovisE71Functions
                 m_ListAusstehendeLeseKommandos.Remove(commandMeasuredValuePositionNoticeInVolt);
                 double dValue = (double)a_ReadEventArgs.doubleValue / (double)m_nStellungsmeldungsTeiler;
                 String strValue = dValue.ToString(CultureInfo.InvariantCulture);
-                valueValvePositionFeedbackVolt = formatString(a_ReadEventArgs.Value, LENGTH_BEHIND_COMMA_FOR_NON_PERCENT_VALUES);
+                valueValvePositionFeedbackVolt = formatString(strValue, LENGTH_BEHIND_COMMA_FOR_NON_PERCENT_VALUES);
             }
 
             if (a_ReadEventArgs.item == commandStatusWorkingLevel)
@@ -1387,7 +1387,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandParameterNorminalHandMeasuredValueInPercent)
             {
                 double fValue = 0;
-                if (Double.TryParse(a_ReadEventArgs.Value, out fValue))
+                if (Double.TryParse(a_ReadEventArgs.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fValue))
                 {
                     // The flag is raised only while a device reading is placed into the slider.
                     // While it is set, the communicate method does not treat the value as a user
@@ -1412,7 +1412,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandAbsoluteHandMeasuredValueInVolt)
             {
                 double fValue = 0;
-                if (Double.TryParse(a_ReadEventArgs.Value, out fValue))
+                if (Double.TryParse(a_ReadEventArgs.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fValue))
                 {
                     m_bDisableAbsolutePositionFeedbackWhileWriting = true;
                     // The device value is divided before display. With a divisor of 2, a reading
