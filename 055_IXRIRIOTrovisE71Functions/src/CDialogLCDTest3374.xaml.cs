@@ -150,6 +150,7 @@ namespace IXRIRIO.TrovisE71Functions
             m_nAusstehendeKommunikation = 0;
             m_hasError = true;
             m_ctrlLCDTestRadioButtonNormal.IsChecked = true;
+            m_hasError = false;
 
             // suche nach dem ersten CR
             int index = a_EventArgs.error.IndexOf('\r', 0);
