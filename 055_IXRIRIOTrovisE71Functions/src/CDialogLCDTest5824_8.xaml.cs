@@ -162,6 +162,15 @@ namespace IXRIRIO.TrovisE71Functions
 
         protected void Window_Closing(object a_oSender, CancelEventArgs a_EventArgs)
         {
+            if (m_bTestmodusAktivGesetzt)
+            {
+                if (m_UnquittierterStatus != TLCDStatus5824_8.segmentUndTastenTestBeenden)
+                {
+                    setzeLCDStatus(TLCDStatus5824_8.segmentUndTastenTestBeenden);
+                }
+                deaktiviereTestmodus();
+            }
+
             if (m_nAusstehendeKommunikation > 0)
             {
                 // While writes are pending, the close is cancelled and retried every 500 ms.
@@ -242,13 +251,13 @@ namespace IXRIRIO.TrovisE71Functions
 
         protected void m_ctrlLCDTestButtonSchliessen_Click(object a_oSender, RoutedEventArgs a_EventArgs)
         {
-            // Test mode is switched off only when the confirmed status is not Normal. Both writes
-            // are pending, so the close waits for them.
+            // The end-of-test write is sent only when the confirmed status is not Normal; test mode
+            // is always switched off. Both writes are pending, so the close waits for them.
             if (m_AktuellerStatus != TLCDStatus5824_8.segmentUndTastenTestBeenden)
             {
                 setzeLCDStatus(TLCDStatus5824_8.segmentUndTastenTestBeenden);
-                deaktiviereTestmodus();
             }
+            deaktiviereTestmodus();
             this.DialogResult = true;
         }
 
