@@ -189,10 +189,13 @@ namespace IXRIRIO.TrovisE71Functions
 			if (m_ctrlStartMonthComboBox.SelectedIndex < m_ctrlEndMonthComboBox.SelectedIndex) {
 				return;
 			}
-			else if (m_ctrlStartDayComboBox.SelectedIndex < m_ctrlEndDayComboBox.SelectedIndex) {
+			else if (m_ctrlStartMonthComboBox.SelectedIndex == m_ctrlEndMonthComboBox.SelectedIndex
+				&& m_ctrlStartDayComboBox.SelectedIndex < m_ctrlEndDayComboBox.SelectedIndex) {
 				return;
 			}
-			else if (startQuarterCount < endQuarterCount) {
+			else if (m_ctrlStartMonthComboBox.SelectedIndex == m_ctrlEndMonthComboBox.SelectedIndex
+				&& m_ctrlStartDayComboBox.SelectedIndex == m_ctrlEndDayComboBox.SelectedIndex
+				&& startQuarterCount < endQuarterCount) {
 				return;
 			}
 			else if (currentOperationMode == OperationMode.InactiveMode) {
@@ -243,7 +246,10 @@ namespace IXRIRIO.TrovisE71Functions
 				a_ctrlTimeMinuteComboBox.SelectedIndex = 0;
 			}
 			else {
-				a_ctrlTimeMinuteComboBox.ItemsSource = new List<string>(4) { "00", "15", "30", "45" };
+				if (a_ctrlTimeMinuteComboBox.Items.Count != 4) {
+					a_ctrlTimeMinuteComboBox.ItemsSource = new List<string>(4) { "00", "15", "30", "45" };
+					a_ctrlTimeMinuteComboBox.SelectedIndex = 0;
+				}
 
 				if (m_ctrlEndDayComboBox.SelectedIndex == -1) {
 					m_ctrlEndDayComboBox.SelectedIndex = m_ctrlEndDayComboBox.Items.Count - 1;
