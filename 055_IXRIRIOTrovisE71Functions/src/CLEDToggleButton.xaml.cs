@@ -114,10 +114,11 @@ namespace IXRIRIO.TrovisE71Functions
             set
             {
                 this.m_EllipseFillColorActive = value;
-                // The lamp is repainted with the active colour whatever the current state, so
-                // after setting this on an unchecked button the lamp no longer matches until the
-                // next toggle.
-                this.m_ctrlEllipse.Fill = new SolidColorBrush(this.m_EllipseFillColorActive);
+                // The lamp is repainted with the active colour only while the button is checked.
+                if (this.m_ctrlToggleButton.IsChecked.GetValueOrDefault())
+                {
+                    this.m_ctrlEllipse.Fill = new SolidColorBrush(this.m_EllipseFillColorActive);
+                }
             }
         }
 
@@ -131,9 +132,12 @@ namespace IXRIRIO.TrovisE71Functions
             set
             {
                 this.m_EllipseFillColorInactive = value;
-                // Likewise the lamp always takes the inactive colour here, even while the button
-                // is checked.
-                this.m_ctrlEllipse.Fill = new SolidColorBrush(this.m_EllipseFillColorInactive);
+                // Likewise the lamp takes the inactive colour here only while the button is
+                // unchecked.
+                if (!this.m_ctrlToggleButton.IsChecked.GetValueOrDefault())
+                {
+                    this.m_ctrlEllipse.Fill = new SolidColorBrush(this.m_EllipseFillColorInactive);
+                }
             }
         }
     }
