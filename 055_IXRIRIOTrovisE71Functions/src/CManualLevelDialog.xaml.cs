@@ -1597,6 +1597,13 @@ namespace IXRIRIO.TrovisE71Functions
                     m_ctrlCheckBoxStangenverstellungAktiv.IsChecked = false;
                     m_ctrlCheckBoxStangenverstellungAktiv.Unchecked += m_CheckBox_Unchecked;     // erneut subscriben
 					stangenbewegungControlAktivierung = false;
+					m_bHandebeneStangenverstellungAktiviert = false;
+					m_nMillisekundenNachHandebeneStangenverstellungAktivierung = -1;
+					m_StatusBetriebsebene = TStatusBetriebsebene.deaktiviert;
+					if (!istEineHandebeneAktiv())
+					{
+						m_Timer.Stop();
+					}
 				}
 			}
 
@@ -1797,13 +1804,14 @@ namespace IXRIRIO.TrovisE71Functions
 			}
 			// Unlocking needs the link to be working. Pending traffic is aborted first so that the
 			// trigger and unlock writes go out right away, and the status and unlock value are
-			// then read back to confirm. The write list is not cleared here, so a write that was
-			// aborted stays listed and blocks further writes of the same command.
+			// then read back to confirm. Both lists are cleared here, so an aborted write does not
+			// block further writes of the same command.
 			if (!m_bKommunikationsfehler)			// Nur wenn kein Kommunikationsfehler vorhanden ist, wird die Freigabe angeschrieben.
 			{
 				// Alle Lese und Schreibkommandos abbrechen und Listen leeren.
 				m_CommunicationAdapter.abortAll();
 				m_ListAusstehendeLeseKommandos.Clear();
+				m_ListAusstehendeSchreibKommandos.Clear();
 				m_nAusstehendeKommunikation = 0;
 
 				// Freigabe anschreiben
