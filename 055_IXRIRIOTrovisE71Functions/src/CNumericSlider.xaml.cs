@@ -201,12 +201,12 @@ namespace IXRIRIO.TrovisE71Functions
                 throw new ArgumentOutOfRangeException("Ranges are not allowed to be infinite. Use double.MinValue/MaxValue instead.");
             }
 
-            // Either limit at a double extreme hides the whole control. LargeChange is then left
+            // Either limit at a double extreme hides the slider. LargeChange is then left
             // as it was, since Maximum minus Minimum would overflow to infinity.
             if(numericSlider.Maximum == Double.MaxValue || numericSlider.Minimum == Double.MinValue) { 
-                numericSlider.Visibility = Visibility.Hidden;
+                numericSlider.sliderVisibility = Visibility.Hidden;
             } else {
-                numericSlider.Visibility = Visibility.Visible;
+                numericSlider.sliderVisibility = Visibility.Visible;
                 numericSlider.updateLargeStep();
             }
             
