@@ -298,6 +298,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (m_bFensterSchliessen)
             {
                 this.Close();
+                return;
             }
 
             // An error text containing a carriage return is split: the first line becomes the
@@ -397,6 +398,7 @@ namespace IXRIRIO.TrovisE71Functions
                 if (m_nAusstehendeKommunikation <= 0)
                 {
                     this.Close();
+                    return;
                 }
             }
 
