@@ -4809,8 +4809,15 @@
 				// across repeated calls.
 				if (writeMemoryIndicator == true)											// Parameter sind nicht Schreibbar?
 				{
-					// Clearing first means only nodes unlocked by this call are remembered. Ids
-					// from an earlier unlock that were never restored are dropped.
+					// Nodes still unlocked by an earlier call are locked again before the list is
+					// cleared, so the loop below records them anew.
+					foreach (IBaseTreeNode treeItem in a_ApplicationInfo.getDatabase().currentTreeTable.nodeList)
+					{
+						if (m_ListeDerTreeParameterOhneWriteFlag.Contains(treeItem.id))
+						{
+							treeItem.writeFlag = false;
+						}
+					}
 					m_ListeDerTreeParameterOhneWriteFlag.Clear();							// Liste initialisieren
 					m_ListeDerTreeParameterOhneVisibleFlag.Clear();
 					
