@@ -35,8 +35,9 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model.Activities
         protected override void doWork()
         {
             // Subscribed before connecting so a conversion raised during the connect is not
-            // missed. The flag is never reset, so a value left from an earlier run carries into
-            // the next.
+            // missed. The flag is reset first, so a value left from an earlier run does not carry
+            // into the next.
+            m_isVersionConversionDetected = false;
             TrovisViewModuleService.VersionConverted += TrovisViewModuleService_VersionConverted;
 
             var beginConnectToDeviceAutoResetEvent = new AutoResetEvent(false);
@@ -76,14 +77,17 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn.Model.Activities
                     }
                     else
                     {
-                        // After a successful read the error is always set, so this step ends in
-                        // error whenever a conversion was detected. The message shows the read
+                        // After a successful read the error is set when the read firmware differs
+                        // from the expected value. The message shows the read
                         // firmware next to the expected value.
                         String readFirmwareName = firmwareTreeNode.treeItemParameter.getProcessed();
 
-                        String errorMessage = String.Format(TrovisERPExporterAddOnResources.LanguageManager.getString("FirmwareVerificationFailed"), readFirmwareName, firmwareDataRecordItem.ERPPropertyValue);
+                        if (!String.Equals(readFirmwareName, Convert.ToString(firmwareDataRecordItem.ERPPropertyValue), StringComparison.Ordinal))
+                        {
+                            String errorMessage = String.Format(TrovisERPExporterAddOnResources.LanguageManager.getString("FirmwareVerificationFailed"), readFirmwareName, firmwareDataRecordItem.ERPPropertyValue);
 
-                        this.setError(errorMessage);
+                            this.setError(errorMessage);
+                        }
                     }
 
                     beginReadTreeNodesAutoResetEvent.Set();
