@@ -19,8 +19,12 @@ internal class ChangeUserLevelActivityMappingData : ActivitySpecificMappingData
 	{
 		TV4UserLevelValue = 0;
 
-		// Unlike the other activities, a missing table is not caught here.
+		// A missing table leaves the value at its default.
 		CTurboDataTable parameterFlagsTable = a_turboDataSet.getTable(CHANGE_USER_ACTIVITY_TABLE_NAME);
+		if (parameterFlagsTable == null)
+		{
+			return;
+		}
 		int tv4UserLevelValueColumnIndex = parameterFlagsTable.indexOfColumn(TV4_USER_LEVEL_VALUE_COLUMN_NAME);
 
 		// Every row overwrites the value, so the last row wins; it is parsed as Int16 before being
