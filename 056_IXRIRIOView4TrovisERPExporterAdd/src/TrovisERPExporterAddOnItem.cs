@@ -45,7 +45,7 @@ namespace IXRIRIO.View4.TrovisERPExporterAddOn
         public TrovisERPExporterView CreateExportView(TrovisERPExporterAddOnCommandLineArguments? a_commandLineArguments = null)
         {
             // Blocks until the services exist, because the view model below needs all of them.
-            CreateServicesAsync(a_commandLineArguments).Wait();
+            Task.Run(() => CreateServicesAsync(a_commandLineArguments)).Wait();
 
             m_exportWindowViewModel = new TrovisERPExporterViewModel(m_dataManagerService, m_exportService, m_trovisViewModuleService, m_authenticationService, m_MicrosoftGraphAPIService)
             {
