@@ -153,7 +153,7 @@ namespace IXRIRIO.TrovisView4SettingsManager
                 ).ToDictionary(row => name + @"\" + row["ModuleKey"], row => new CModuleConfig(name + @"\" + row["ModuleKey"]));
 
             // create modulekeys from existing configurations
-            moduleKeys = modules.Select(m => m.Key.Split('\\')[0]);
+            moduleKeys = modules.Select(m => m.Key.Substring(name.Length + 1));
         }
 
         /// <summary>
