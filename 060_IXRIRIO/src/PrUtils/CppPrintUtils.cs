@@ -344,6 +344,8 @@ public class CPrItem
 						else
 							bRuecksprung = true;
 					}
+					else
+						bRuecksprung = true;
 					break;
 
 				case PrItemTypes.NEW_LINE:  
@@ -397,10 +399,10 @@ public class CPrItem
 				 }
 			}
 
-			// No break is inserted before the very last item. A NEW_PAGE already at the end would
+			// No break is inserted once all items fit. A NEW_PAGE already at the end would
 			// mean the same item failed again, so pagination stops with a warning rather than
 			// inserting breaks without end.
-			if (index_to < (Count-1))
+			if (index_to < Count)
 			{
 				if ((index_to>0) && (this[index_to-1].Type == PrItemTypes.NEW_PAGE))
 				{	// kein EinFuegen, kein increment, defekt aber geschuetzt gegen Endlosschleife
