@@ -60,8 +60,7 @@ namespace IXRIRIO.TV4DatabasePrinter
         }
         /// <summary>
         /// Fills the cover list. m_strGeraeteName must not be null, because its Length is read
-        /// before any check. m_projectData is read for the dates before its null check further
-        /// down.
+        /// before any check. The dates are written only when m_projectData is set.
         /// </summary>
         public void FillCoverPages()
         {
@@ -84,8 +83,8 @@ namespace IXRIRIO.TV4DatabasePrinter
             l_currPage.Trennzeile();
 
             String l_Dateiname = Path.GetFileName(m_PrintDaten.fullFileName);
-            DateTime l_ErstellungsDatum = m_projectData.creationTime;
-            DateTime l_AenderungsDatum = m_projectData.lastModifiedTime;
+            DateTime l_ErstellungsDatum = (m_projectData != null) ? m_projectData.creationTime : DateTime.MinValue;
+            DateTime l_AenderungsDatum = (m_projectData != null) ? m_projectData.lastModifiedTime : DateTime.MinValue;
 
             l_currPage.newLine(24);
             String l_strText = m_PrintDaten.Translate("TV4Print.Cover_Datei");
@@ -97,13 +96,15 @@ namespace IXRIRIO.TV4DatabasePrinter
             // Values start at a fixed x of 150, so they line up in a column whatever the width of
             // the translated label.
             l_currPage.currPosX = INFO_LEFT_MARGIN;
-            l_currPage.WriteText(l_ErstellungsDatum.ToString("g", System.Globalization.CultureInfo.CurrentCulture));
+            if (m_projectData != null)
+                l_currPage.WriteText(l_ErstellungsDatum.ToString("g", System.Globalization.CultureInfo.CurrentCulture));
 
             l_currPage.newLine();
             l_strText = m_PrintDaten.Translate("TV4Print.Cover_Aenderung");
             l_currPage.WriteText(l_strText);
             l_currPage.currPosX = INFO_LEFT_MARGIN;
-            l_currPage.WriteText(l_AenderungsDatum.ToString("g", System.Globalization.CultureInfo.CurrentCulture));
+            if (m_projectData != null)
+                l_currPage.WriteText(l_AenderungsDatum.ToString("g", System.Globalization.CultureInfo.CurrentCulture));
 
             l_currPage.newLine(24);
             l_currPage.Trennzeile();
