@@ -288,9 +288,10 @@ namespace IXRIRIO.TV4DatabasePrinter
                 }
             }
 
-            // PrintToPage is set before PrintFromPage. The From setter checks against m_iToPage,
-            // and the To setter checks against maxSeiten, so this order makes both checks pass for
-            // the new range.
+            // The start page is reset to 1 first, then PrintToPage is set before PrintFromPage. The
+            // From setter checks against m_iToPage, and the To setter checks against m_iFromPage and
+            // maxSeiten, so this order makes both checks pass for the new range.
+            iPrintFromPage = 1;
             PrintToPage = maxSeiten.ToString();
             PrintFromPage = "1";
 
