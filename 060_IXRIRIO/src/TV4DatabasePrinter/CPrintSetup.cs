@@ -92,6 +92,7 @@ public partial class CPrintSetup : Window
       iSelected = 0;
       comboBox1.SelectedIndex = iSelected;
       string PrinterName = (string)comboBox1.SelectedValue;
+      m_pageSet.PrinterSettings.PrinterName = PrinterName;
     }
     else
     {
@@ -429,6 +430,11 @@ public partial class CPrintSetup : Window
     catch (SystemException se)
     {
       string sMessage = se.Message;
+      m_bPrintActive = false;
+      EnableDialog(true);
+      m_ctrlProgressBar.Value = 0;
+      m_ctrlProgressBar.Visibility = Visibility.Hidden;
+      MessageBox.Show(sMessage, PrintData.Translate("TV4Print.Setup_DlgTitle"), MessageBoxButton.OK, MessageBoxImage.Error);
     }
   }
   #endregion
