@@ -81,7 +81,7 @@ namespace IXRIRIO.TWizard
             if (a_entry.layoutEntryType == CTWizardLayoutEntryType.MediaPlayer)
             {
                 string strPath = m_valueResolver.parseText(((CLString)a_entry.Value.entryValue).rawValue, true, null);
-                if (!strPath.ToLower().StartsWith("http://", StringComparison.Ordinal))
+                if (!strPath.ToLower().StartsWith("http://", StringComparison.Ordinal) && !strPath.ToLower().StartsWith("https://", StringComparison.Ordinal))
                 {
                     strPath = System.IO.Path.Combine(m_strImageDirectory, strPath);                    
                 }
