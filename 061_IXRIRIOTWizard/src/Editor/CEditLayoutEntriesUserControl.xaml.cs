@@ -179,9 +179,10 @@ namespace IXRIRIO.TWizard.Editor
             // New entries take the first possible type of the table; this assumes the list is not
             // empty.
             CLayoutEntryType type = currentLayoutTable.getPossibleLayoutEntryTypes()[0];
-            currentLayoutTable.layoutEntries.Insert(index, new CLayoutTableEntry(type, currentLayoutTable));
+            CLayoutTableEntry newEntry = new CLayoutTableEntry(type, currentLayoutTable);
+            currentLayoutTable.layoutEntries.Insert(index, newEntry);
             // Inserted entries are renumbered so the ids stay in order.
-            checkIDs();
+            checkIDs(newEntry);
         }
 
         /// <summary>
@@ -194,18 +195,21 @@ namespace IXRIRIO.TWizard.Editor
             CLayoutTableEntry dataModel = ((FrameworkElement)sender).DataContext as CLayoutTableEntry;
             int index = currentLayoutTable.layoutEntries.IndexOf(dataModel);
             CLayoutEntryType type = currentLayoutTable.getPossibleLayoutEntryTypes()[0];
-            currentLayoutTable.layoutEntries.Insert(index + 1, new CLayoutTableEntry(type, currentLayoutTable));
-            checkIDs();
+            CLayoutTableEntry newEntry = new CLayoutTableEntry(type, currentLayoutTable);
+            currentLayoutTable.layoutEntries.Insert(index + 1, newEntry);
+            checkIDs(newEntry);
         }
 
         /// <summary>
         /// check that IDs of the different enteries are in order and ascending
         /// </summary>
-        private void checkIDs()
+        private void checkIDs(CLayoutTableEntry a_newEntry = null)
         {
             // Starting at -1 makes the first entry in choice mode get id 0, and in non-choice mode
             // any id of 0 or more is kept for the first entry.
             int lastId = -1;
+            CChoiceTable choiceTable = currentLayoutTable as CChoiceTable;
+            CLayoutTableEntry defaultEntry = (choiceMode && choiceTable != null) ? currentLayoutTable.layoutEntries.Cast<CLayoutTableEntry>().FirstOrDefault(entry => entry != a_newEntry && entry.id == choiceTable.defaultValue) : null;
             foreach (CLayoutTableEntry tableEntry in currentLayoutTable.layoutEntries)
             {
                 // make sure IDs are in order
@@ -220,6 +224,9 @@ namespace IXRIRIO.TWizard.Editor
                 }
                 lastId = tableEntry.id;
             }
+            // the default follows its entry when the ids are renumbered
+            if (defaultEntry != null)
+                choiceTable.defaultValue = defaultEntry.id;
         }
         /// <summary>
         /// delete the layout table entry of the pressed button
@@ -401,7 +408,7 @@ namespace IXRIRIO.TWizard.Editor
                         m_ctrlLayoutEntriesListView.SelectedItem = null;
 
                         //And now initialize our DragDrop.
-                        DataObject dragData = new DataObject(mouseDownData);
+                        DataObject dragData = new DataObject(typeof(CLayoutTableEntry), mouseDownData);
                         // DoDragDrop blocks until the drop or cancel, so the hover marks are
                         // cleared afterwards in both cases.
                         DragDropEffects de = DragDrop.DoDragDrop(m_ctrlLayoutEntriesListView, dragData, DragDropEffects.Move);
@@ -558,7 +565,7 @@ namespace IXRIRIO.TWizard.Editor
                 return;
 
             // retrieve dragged item
-            CLayoutTableEntry newLayoutTableEntry = e.Data.GetData(typeof(CTWizardLayoutTableEntry)) as CLayoutTableEntry;
+            CLayoutTableEntry newLayoutTableEntry = e.Data.GetData(typeof(CLayoutTableEntry)) as CLayoutTableEntry;
             int currIndex = currentLayoutTable.layoutEntries.IndexOf(newLayoutTableEntry);
             // When moving downward, removing the entry first shifts later indexes down by one, so
             // the gap index is reduced. Example: moving entry 1 to the gap before entry 4 gives
