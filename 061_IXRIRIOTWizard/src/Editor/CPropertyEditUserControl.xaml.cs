@@ -29,6 +29,11 @@ namespace IXRIRIO.TWizard.Editor
 
         private static void layoutTableEntryPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
+            if (e.NewValue == null)
+            {
+                ((CPropertyEditUserControl)d).availableProperties.Clear();
+                return;
+            }
             ((CPropertyEditUserControl)d).updateAvailableProperties();
         }
 
