@@ -29,6 +29,10 @@ namespace IXRIRIO.TWizard
 
         public void openFile(string a_strFilename)
         {
+            m_ctrlErrorText.Visibility = Visibility.Collapsed;
+            m_ctrlMediaElement.Visibility = Visibility.Visible;
+            m_ctrlSlider.IsEnabled = true;
+            m_ctrlPlayButton.Opacity = 1;
             m_ctrlMediaElement.Source = new Uri(a_strFilename, UriKind.Absolute);
             m_ctrlMediaElement.Play();
 
@@ -58,8 +62,10 @@ namespace IXRIRIO.TWizard
         private void m_ctrlMediaElement_MediaOpened(object sender, RoutedEventArgs e)
         {
             // Slider units are seconds, e.g. a 90.5 s clip gives a range of 0 to 90.5.
+            m_bInTimerTick = true;
             m_ctrlSlider.Maximum = m_ctrlMediaElement.NaturalDuration.TimeSpan.TotalSeconds;
             m_ctrlSlider.Value = 0;
+            m_bInTimerTick = false;
         }
 
         /// <summary>
