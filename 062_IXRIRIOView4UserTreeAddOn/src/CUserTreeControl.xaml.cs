@@ -163,8 +163,8 @@ namespace IXRIRIO.View4.UserTreeAddOn
                     // rebuilt.
                     CHandledExceptionDlg.show(exception);
                 }
-                rebuildCombinedRecentTreeList();
             }
+            rebuildCombinedRecentTreeList();
         }
         //---------------------------------------------------------------------------------------
 
@@ -467,8 +467,12 @@ namespace IXRIRIO.View4.UserTreeAddOn
         private bool dropTargetIsInSource(ITV4DirectoryTreeNode a_dropTargetNode, ITV4DirectoryTreeNode a_dropSourceNode)
         {
             // Walks up from the drop target to the root. Returns true when the dragged folder is
-            // an ancestor of the target, because a folder cannot be dropped into its own subtree.
+            // the target or an ancestor of it, because a folder cannot be dropped into its own subtree.
             // The loop ends at the root, whose parent is null.
+            if (a_dropTargetNode == a_dropSourceNode)
+            {
+                return true;
+            }
             while (a_dropTargetNode.parentTreeNode != null)
             {
                 a_dropTargetNode = a_dropTargetNode.parentDirectoryTreeNode as ITV4DirectoryTreeNode;
