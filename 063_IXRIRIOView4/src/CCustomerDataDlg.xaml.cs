@@ -68,9 +68,16 @@ namespace IXRIRIO.View4
             byte[] l_fileData = ((byte[])((ListViewItem)sender).Tag);
             string l_filename = ((ListViewItem)sender).Content.ToString();
             string l_fullPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.IO.Path.GetFileName(l_filename));
-            System.IO.File.WriteAllBytes(l_fullPath, l_fileData);
+            try
+            {
+                System.IO.File.WriteAllBytes(l_fullPath, l_fileData);
 
-            Process.Start(new ProcessStartInfo(l_fullPath) { UseShellExecute = true });
+                Process.Start(new ProcessStartInfo(l_fullPath) { UseShellExecute = true });
+            }
+            catch (Exception l_exception)
+            {
+                MessageBox.Show(this, l_exception.Message, l_filename, MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         /// <summary>
