@@ -216,12 +216,14 @@ namespace IXRIRIO.View4
 
       String strCommunicationDisplayString = CProgramm.applicationControlManager.communicationManager.communicationConnectionDisplayString;
 
-      // Both connection views are reset here; the read-only text stays hidden until the online
-      // mode event shows it.
+      // Both connection views are reset here; with a connection, online mode decides which one
+      // is shown.
       this.m_ctrlReadOnlyInfoBarConnectionTextBlock.Visibility = Visibility.Collapsed;
       if( !String.IsNullOrEmpty( strCommunicationDisplayString ) )
       {
-        this.m_ctrlInfoBarConnectionTextBlock.Visibility = Visibility.Visible;
+        bool bOnlineMode = CProgramm.applicationControlManager.isOnlineMode;
+        this.m_ctrlInfoBarConnectionTextBlock.Visibility = bOnlineMode ? Visibility.Collapsed : Visibility.Visible;
+        this.m_ctrlReadOnlyInfoBarConnectionTextBlock.Visibility = bOnlineMode ? Visibility.Visible : Visibility.Collapsed;
         this.m_ctrlInfoBarConnectionHyperlink.Inlines.Clear();
         this.m_ctrlInfoBarConnectionHyperlink.Inlines.Add( new Run( "@ " + strCommunicationDisplayString ) );
 
