@@ -158,6 +158,7 @@ namespace IXRIRIO.Trovis5575_TV4
                                 Trace.WriteLine("<" + iter2.Current.Name + ">" + iter2.Current.Value);
                                 
                                 strTable = String.Format("{0}",iter2.Current.Value.ToString());
+                                m_strTable = strTable;
                             }
                     
                         }
