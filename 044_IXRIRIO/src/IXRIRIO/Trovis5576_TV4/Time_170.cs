@@ -556,8 +556,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             try
             {
-                // If the second SetDayAndMonth throws, strTo is built from whatever date the
-                // helper holds at that point.
+                // If SetDayAndMonth throws, the error is shown and nothing is written back.
                 timeObject.SetDayAndMonth(urlDlg.m_day1, urlDlg.m_month1 + 1);
                 strFrom = string.Format("{0}", timeObject.GetDayOfCurrentYear());
                 timeObject.SetDayAndMonth(urlDlg.m_day2, urlDlg.m_month2 + 1);
@@ -565,6 +564,7 @@ namespace IXRIRIO.Trovis5576_TV4
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + "\r\n" + urlDlg.m_day1 + "\r\n" + urlDlg.m_month1 + "\r\n" + urlDlg.m_day2 + "\r\n" + urlDlg.m_month2);
+                return false;
             }
             strTo = string.Format("{0}", timeObject.GetDayOfCurrentYear());
 
