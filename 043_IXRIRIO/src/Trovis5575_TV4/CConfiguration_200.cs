@@ -270,6 +270,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         case 100:
                             pObject.anlagen_vorgabe_100();
                             break;
+                        case 101:
+                            pObject.anlagen_vorgabe_101();
+                            break;
                         case 110:
                             pObject.anlagen_vorgabe_110();
                             break;
