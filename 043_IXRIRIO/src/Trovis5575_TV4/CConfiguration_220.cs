@@ -272,6 +272,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         case 41: cObject5579.anlagen_vorgabe_41(); break;
                         case 45: cObject5579.anlagen_vorgabe_45(); break;
                         case 100: cObject5579.anlagen_vorgabe_100(); break;
+                        case 101: cObject5579.anlagen_vorgabe_101(); break;
                         case 110: cObject5579.anlagen_vorgabe_110(); break;
                         case 111: cObject5579.anlagen_vorgabe_111(); break;
                         case 112: cObject5579.anlagen_vorgabe_112(); break;
