@@ -296,6 +296,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         case 100:   // --> Anlage 10.0
                             ObjectNode.anlagen_vorgabe_100();
                             break;
+                        case 101:   // --> Anlage 10.1
+                            ObjectNode.anlagen_vorgabe_101();
+                            break;
                         case 110:   // --> Anlage 11.0
                             ObjectNode.anlagen_vorgabe_110();
                             break;
