@@ -294,6 +294,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         case 41: co.anlagen_vorgabe_41(); break;
                         case 45: co.anlagen_vorgabe_45(); break;
                         case 100: co.anlagen_vorgabe_100(); break;
+                        case 101: co.anlagen_vorgabe_101(); break;
                         case 110: co.anlagen_vorgabe_110(); break;
                         case 111: co.anlagen_vorgabe_111(); break;
                         case 112: co.anlagen_vorgabe_112(); break;
