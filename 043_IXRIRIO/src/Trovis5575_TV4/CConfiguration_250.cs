@@ -611,7 +611,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                 // Presets run only when the plant number differs from the previous one.
                 // Re-selecting the same plant keeps any values the user edited. This switch has a
-                // case 116 but no case 101; PostReadAnlage_200 is the other way round.
+                // case 116, which PostReadAnlage_200 lacks.
                 if (o5579_210.conf.anlagen_nummer_intern != o5579_210.conf.anlagen_nummer_vorherige)
                 {
                     switch (o5579_210.conf.anlagen_nummer_intern)
@@ -675,6 +675,9 @@ namespace IXRIRIO.Trovis5575_TV4
                             break;
                         case 100:
                             o5579_210.anlagen_vorgabe_100();
+                            break;
+                        case 101:
+                            o5579_210.anlagen_vorgabe_101();
                             break;
                         case 110:
                             o5579_210.anlagen_vorgabe_110();
