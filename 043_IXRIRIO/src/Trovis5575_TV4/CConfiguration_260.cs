@@ -310,6 +310,9 @@ namespace IXRIRIO.Trovis5575_TV4
             case 100:
               configuration.anlagen_vorgabe_100();
               break;
+            case 101:
+              configuration.anlagen_vorgabe_101();
+              break;
             case 110:
               configuration.anlagen_vorgabe_110();
               break;
