@@ -271,6 +271,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         case 41: mOBJ.anlagen_vorgabe_41(); break;
                         case 45: mOBJ.anlagen_vorgabe_45(); break;
                         case 100: mOBJ.anlagen_vorgabe_100(); break;
+                        case 101: mOBJ.anlagen_vorgabe_101(); break;
                         case 110: mOBJ.anlagen_vorgabe_110(); break;
                         case 111: mOBJ.anlagen_vorgabe_111(); break;
                         case 112: mOBJ.anlagen_vorgabe_112(); break;
