@@ -198,8 +198,8 @@ namespace IXRIRIO.Trovis5576_TV4
                 //nur wenn sich die Anlagennummer geändert hat, werden Vorgabewerte geändert
                 if (cObject_5579_210.conf.anlagen_nummer_intern != cObject_5579_210.conf.anlagen_nummer_vorherige)
                 {
-                    // Plant numbers without a case keep their current values; this list has 116
-                    // but not 101, the list in PostReadAnlage_200 the other way round.
+                    // Plant numbers without a case keep their current values; this list has 116,
+                    // which the list in PostReadAnlage_200 lacks.
                     switch (cObject_5579_210.conf.anlagen_nummer_intern)
                     {
                         case 10:
@@ -261,6 +261,9 @@ namespace IXRIRIO.Trovis5576_TV4
                             break;
                         case 100:
                             cObject_5579_210.anlagen_vorgabe_100();
+                            break;
+                        case 101:
+                            cObject_5579_210.anlagen_vorgabe_101();
                             break;
                         case 110:
                             cObject_5579_210.anlagen_vorgabe_110();
