@@ -331,6 +331,11 @@ namespace IXRIRIO.Trovis5576_TV4
 								obj.anlagen_vorgabe_100();
 							}
 							break;
+						case 101:
+							{
+								obj.anlagen_vorgabe_101();
+							}
+							break;
 						case 110:
 							{
 								obj.anlagen_vorgabe_110();
@@ -399,7 +404,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
         /// <summary>
         /// The read-side version of Set_Anlage_200, without the mirroring loops. Its plant list
-        /// also differs: it contains 101 and lacks 116.
+        /// also differs: it lacks 116.
         /// </summary>
         public static CSimpleActionResult PostReadAnlage_200(	IList<ITreeItem> a_data,
 														 		IApplicationInfo a_applicationInfo,
