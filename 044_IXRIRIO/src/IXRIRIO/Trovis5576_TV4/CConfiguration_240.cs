@@ -346,6 +346,9 @@ namespace IXRIRIO.Trovis5576_TV4
                         case 100:
                             oTemp.anlagen_vorgabe_100();
                             break;
+                        case 101:
+                            oTemp.anlagen_vorgabe_101();
+                            break;
                         case 110:
                             oTemp.anlagen_vorgabe_110();
                             break;
@@ -427,8 +430,8 @@ namespace IXRIRIO.Trovis5576_TV4
         #region PreReadPart
         /// <summary>
         /// Same sequence as Set_Anlage_200 but without exception handling and without
-        /// SetzeAnlagenFunktionsweise or the mirror copies. The case lists differ: 101 exists only
-        /// here and 116 only in the set path.
+        /// SetzeAnlagenFunktionsweise or the mirror copies. The case lists differ: 116 exists only
+        /// in the set path.
         /// </summary>
         public static CSimpleActionResult PostReadAnlage_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
