@@ -301,6 +301,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         case 41: AnlagenObj.anlagen_vorgabe_41(); break;
                         case 45: AnlagenObj.anlagen_vorgabe_45(); break;
                         case 100: AnlagenObj.anlagen_vorgabe_100(); break;
+                        case 101: AnlagenObj.anlagen_vorgabe_101(); break;
                         case 110: AnlagenObj.anlagen_vorgabe_110(); break;
                         case 111: AnlagenObj.anlagen_vorgabe_111(); break;
                         case 112: AnlagenObj.anlagen_vorgabe_112(); break;
