@@ -233,7 +233,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 if (object_5579.conf.anlagen_nummer_intern != object_5579.conf.anlagen_nummer_vorherige)
                 {
                     // Plant numbers without a case keep the presets from ExtractCommonData. This
-                    // list differs from the one in PostReadAnlage_200 (116 here, 101 there).
+                    // list differs from the one in PostReadAnlage_200 (116 only here).
                     switch (object_5579.conf.anlagen_nummer_intern)
                     {
                         case 10:
@@ -295,6 +295,9 @@ namespace IXRIRIO.Trovis5576_TV4
                             break;
                         case 100:
                             object_5579.anlagen_vorgabe_100();
+                            break;
+                        case 101:
+                            object_5579.anlagen_vorgabe_101();
                             break;
                         case 110:
                             object_5579.anlagen_vorgabe_110();
