@@ -93,7 +93,7 @@ namespace IXRIRIO.Trovis5575_TV4
             /// </summary>
             ZeitstempelFehlerhaft = 1,
             /// <summary>
-            /// Deserialization failed, for example on an unexpected type.
+            /// The file is missing, or deserialization failed, for example on an unexpected type.
             /// </summary>
             SonstigerFehler = 2
         }
