@@ -1113,7 +1113,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                 case (int)DataType.ByteRoomRef:
                     {
-                        double dTmp = System.Convert.ToDouble(sValue);
+                        double dTmp = System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                         UInt16 usTmp = (UInt16)(dTmp * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(usTmp);
                     }
