@@ -1119,7 +1119,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Convert.ToByte(nValue));
                     break;
                 case DataType.ByteRoomRef: // nur im Projekt ueberprueft
-                    dblVal = Convert.ToDouble(sValue);
+                    dblVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 
                     nValue = (int)(dblVal * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
