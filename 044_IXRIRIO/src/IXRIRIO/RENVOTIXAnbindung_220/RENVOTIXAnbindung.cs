@@ -1100,7 +1100,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     break;
                 case DataType.ByteRoomRef:
                     // Parsed with the current culture, then stored in half steps with truncation.
-                    double dWert = System.Convert.ToDouble(sValue);
+                    double dWert = System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     Int32 nZeroOneWert = (Int32)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(nZeroOneWert);
                     break;
