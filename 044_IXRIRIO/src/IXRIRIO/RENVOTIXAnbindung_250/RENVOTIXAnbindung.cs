@@ -1328,7 +1328,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temint);
                     break;
                 case DataType.ByteRoomRef:
-                    double doubleValue = Convert.ToDouble(sValue);
+                    double doubleValue = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     temint = (int)(doubleValue * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temint);
                     break;
