@@ -910,7 +910,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                 string strParameterid = Olda_data[i].communicationItem;
                                 DB_ENTRY dbEntryID = dbSPPTabelle[strParameterid];
                                 int nDatentyp = int.Parse(dbEntryID.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == (int)DataType.ByteRoomRef || nDatentyp == (int)DataType.Text) ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -966,7 +966,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             string strParameterid = BeschriebeneParameter[i].communicationItem;
                             DB_ENTRY dbEntryID = dbSPPTabelle[strParameterid];
                             int nDatentyp = int.Parse(dbEntryID.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == (int)DataType.ByteRoomRef || nDatentyp == (int)DataType.Text) ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
                         }
                     }
                     // wenn es nicht vorkommt, suche nach der Adresse zum gesetzten Parameter
@@ -987,7 +987,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     if (dbEntryID.bOfflineWrite)
                                     {
                                         int nDatentyp = int.Parse(dbEntryID.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == (int)DataType.ByteRoomRef || nDatentyp == (int)DataType.Text) ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
                                     }
                                 }
                                 break;
