@@ -940,7 +940,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 DB_ENTRY keyval = dbSPPTabelle[SDCItemToGet];
                                 DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, Olda_data[nRow]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? valueStringOriginal : valueString, keyval, Regler, Olda_data[nRow]);
                             }
                         }
                         else
@@ -992,7 +992,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             DB_ENTRY keyval = dbSPPTabelle[SDCItemToGet];
                             DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
                         }
                     }
                     else
@@ -1014,7 +1014,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
                                     }
                                 }
 
