@@ -924,7 +924,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                                                 string str = Olda_data[i].communicationItem;
                                                                 DB_ENTRY stDBEntry2 = dbSPPTabelle[str];
                                                                 DataType nDatentyp = (DataType)Int32.Parse(stDBEntry2.strType);
-                                                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry2, Regler, Olda_data[i]);
+                                                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValOriginal : sVal, stDBEntry2, Regler, Olda_data[i]);
                                                             }
                                                         }
                                                         else
@@ -976,7 +976,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             string str = liEditiereWerteTemp[i1].communicationItem;
                             DB_ENTRY stDBEntry2 = dbSPPTabelle[str];
                             DataType nDatentyp = (DataType)Int32.Parse(stDBEntry2.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry2, Regler, liEditiereWerteTemp[i1]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValOriginal : sVal, stDBEntry2, Regler, liEditiereWerteTemp[i1]);
                         }
                     }
                     else
@@ -996,7 +996,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     if (stDBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(stDBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry, Regler, liEditiereWerteTemp[i1]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValOriginal : sVal, stDBEntry, Regler, liEditiereWerteTemp[i1]);
                                     }
                                 }
                                 break;
