@@ -1042,7 +1042,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                     DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry1.strType));
 
-                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry1, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? ValueOriginal : Value, stXMLDBEntry1, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1099,7 +1099,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                             DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry1.strType));
 
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry1, Regler, liEditierteFlagVarNoalerVersion[k]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? ValueOriginal : Value, stXMLDBEntry1, Regler, liEditierteFlagVarNoalerVersion[k]);
                         }
 
                     }
@@ -1122,7 +1122,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry.strType));
 
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry, Regler, liEditierteFlagVarNoalerVersion[k]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? ValueOriginal : Value, stXMLDBEntry, Regler, liEditierteFlagVarNoalerVersion[k]);
 
 
                                     }
