@@ -971,7 +971,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 DB_ENTRY stDBEntry = dbSPPTabelle[communicationsItem];
                                 DataType nDatentyp = (DataType)int.Parse(stDBEntry.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, stDBEntry, Regler, Olda_data[index]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? tempValueOriginal : tempValue, stDBEntry, Regler, Olda_data[index]);
                             }
                         }
                         else
@@ -1026,7 +1026,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         DB_ENTRY stDBEntry = dbSPPTabelle[communicationsItem];
                         DataType nDatentyp = (DataType)int.Parse(stDBEntry.strType);
 
-                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, stDBEntry, Regler, liZukunftsplaner[i]);
+                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? tempValueOriginal : tempValue, stDBEntry, Regler, liZukunftsplaner[i]);
                     }
                 }
                 else
@@ -1046,7 +1046,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 {
                                     DataType nDatentyp = (DataType)int.Parse(dbEntry.strType);
 
-                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, dbEntry, Regler, liZukunftsplaner[i]);
+                                    InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? tempValueOriginal : tempValue, dbEntry, Regler, liZukunftsplaner[i]);
                                 }
                             }
                             break;
