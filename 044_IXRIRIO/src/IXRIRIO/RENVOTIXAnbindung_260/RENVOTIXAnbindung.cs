@@ -976,7 +976,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 String strCommItem = Olda_data[i].communicationItem;
                                 DB_ENTRY db_data = dbSPPTabelle[strCommItem];
                                 DataType datentyp = (DataType)Int32.Parse(db_data.strType);
-                                InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, db_data, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(datentyp, (datentyp == DataType.ByteRoomRef || datentyp == DataType.Text) ? sValueOriginal : sValue, db_data, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -1029,7 +1029,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             DB_ENTRY db_data = dbSPPTabelle[strCommItem];
                             DataType datentyp = (DataType)Int32.Parse(db_data.strType);
 
-                            InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, db_data, Regler, liOldElemsToChange[i]);
+                            InsertItemToOldAbbild(datentyp, (datentyp == DataType.ByteRoomRef || datentyp == DataType.Text) ? sValueOriginal : sValue, db_data, Regler, liOldElemsToChange[i]);
                         }
                     }
                     else
@@ -1052,7 +1052,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     {
                                         DataType datentyp = (DataType)Int32.Parse(rgrdata.strType);
 
-                                        InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, rgrdata, Regler, liOldElemsToChange[i]);
+                                        InsertItemToOldAbbild(datentyp, (datentyp == DataType.ByteRoomRef || datentyp == DataType.Text) ? sValueOriginal : sValue, rgrdata, Regler, liOldElemsToChange[i]);
                                     }
                                 }
                                 break;
