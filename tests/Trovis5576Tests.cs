@@ -175,6 +175,13 @@ namespace IXRIRIO.Tests
             Assert.Equal(DateTime.Now.Day * 100 + DateTime.Now.Month, imageWord(1160));
         }
 
+        [Fact]
+        public void aHolidayDayTypedAsItsNumberIsKept()
+        {
+            p(700).setProcessed("45");
+            Assert.Equal("45", p(700).Value);
+        }
+
         /// <summary>
         /// The week of a time programme goes to its seven days; public holidays and holiday periods
         /// are sorted and packed as day and month bytes.
