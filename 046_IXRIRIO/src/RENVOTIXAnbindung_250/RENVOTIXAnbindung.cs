@@ -586,15 +586,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									{
 										// In replace mode parameter id 6 may hold more than one
 										// byte. The low part goes into this byte and the high part
-										// goes to parameter id 9: 0x1234 gives byte 0x234 (which
-										// still throws) and id 9 = 1; 0x0345 gives 0x45 and 3.
+										// goes to parameter id 9: 0x1234 gives byte 0x34 and id 9 =
+										// 1; 0x0345 gives 0x45 and 3.
 										if ( ( action == TTV4Action.LoadFile ) && ( paramToBeCopied.id == 6 ) && ( ( (ITreeItem)paramToBeCopied ).intValue > 0xFF ) )
 										{
 											int tempWert = 0;
 
 											if ( ( (ITreeItem)paramToBeCopied ).intValue >= 0x1000 )
 											{
-												byteWert = Convert.ToByte( ( (ITreeItem)paramToBeCopied ).intValue & 0xFFF );
+												byteWert = Convert.ToByte( ( (ITreeItem)paramToBeCopied ).intValue & 0xFF );
 												tempWert = ( ( (ITreeItem)paramToBeCopied ).intValue & ~0xFFF ) >> 12;
 											}
 											else
