@@ -675,9 +675,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     // parameter id 6 with a value above one byte. The value is
                                     // split into a low part written here and a high part handed to
                                     // parameter id 9. For example, 0x0305 writes 0x05 and sets
-                                    // parameter 9 to 3. From 4096 on, the split is at 12 bits, and
-                                    // the low 12 bits must fit a byte or the second ToByte throws
-                                    // and the parameter is skipped.
+                                    // parameter 9 to 3. From 4096 on, the high part is taken from
+                                    // bit 12 on and the low byte is written.
                                     if ((currentAction == TTV4Action.LoadFile) && ((paramToBeCopied as IBaseParameter).id == 0x0006) && paramToBeCopied.intValue > 0xff)
                                     {
                                         //Sonderbehandlung WM1_TW1_FROSTSTARTTEMP
@@ -690,7 +689,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         int first = 0;
                                         if (paramToBeCopied.intValue >= 4096)
                                         {
-                                            b = Convert.ToByte(paramToBeCopied.intValue & 0xfff);
+                                            b = Convert.ToByte(paramToBeCopied.intValue & 0xff);
                                             first = (paramToBeCopied.intValue & ~0xfff) >> 12;
                                         }
                                         else
