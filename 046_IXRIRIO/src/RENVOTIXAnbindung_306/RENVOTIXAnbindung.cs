@@ -743,7 +743,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                             int nMinutes = 0;
                                             if (((ITreeItem)paramToBeCopied).intValue >= 0x1000)
                                             {
-                                                nByteEntry = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0x0FFF);
+                                                nByteEntry = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0x00FF);
                                                 nMinutes = (((ITreeItem)paramToBeCopied).intValue & ~0x0FFF) >> 12;
                                             }
                                             else
