@@ -637,16 +637,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         // Only in origin mode may parameter 6 exceed a byte. The
                                         // part above bit 8 (or above bit 12 from 4096 on) goes to
                                         // parameter 9, and the low bits stay here. Example: 0x345
-                                        // gives 0x45 here and 3 for parameter 9. For values of
-                                        // 4096 and above the masked low 12 bits can still exceed
-                                        // 255, so Convert.ToByte throws again and nothing is
-                                        // written.
+                                        // gives 0x45 here and 3 for parameter 9.
                                         if (iAction == TTV4Action.LoadFile && (paramToBeCopied as IBaseParameter).id == 6 && (paramToBeCopied as IBaseParameter).intValue > 0xff)
                                         {
                                             int iHelpValue = 0;
                                             if ((paramToBeCopied as IBaseParameter).intValue >= 4096)
                                             {
-                                                btmpwert = Convert.ToByte((paramToBeCopied as IBaseParameter).intValue & 0xfff);
+                                                btmpwert = Convert.ToByte((paramToBeCopied as IBaseParameter).intValue & 0xff);
                                                 iHelpValue = ((paramToBeCopied as IBaseParameter).intValue & ~0xfff) >> 12;
                                             }
                                             else
