@@ -721,16 +721,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                             // id 6 while reading from the station. There the value
                                             // carries extra bits that are split off into parameter
                                             // id 9. For example 0x1234 stores 0x34 and sets id 9
-                                            // to 1. Convert.ToByte(0x234) would still throw, so
-                                            // only the upper path really keeps values above 255
-                                            // under 4096 safe from an exception, and in all other
-                                            // cases nValue stays 0.
+                                            // to 1. In all other cases nValue stays 0.
                                             if (action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int validValueFlow = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    nValue = Convert.ToByte(paramToBeCopied.intValue & 0x0FFF);
+                                                    nValue = Convert.ToByte(paramToBeCopied.intValue & 0x00FF);
                                                     validValueFlow = (paramToBeCopied.intValue & ~0x0FFF) >> 12;
                                                 }
                                                 else
