@@ -524,17 +524,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         catch (OverflowException)
                                         {
                                             // Only for downloadAll, parameter 6 above 255 is
-                                            // split. At 4096 or more, the low 12 bits would not
-                                            // fit a byte, so Convert.ToByte throws and nothing is
-                                            // written; between 256 and 4095 the low byte goes here
-                                            // and the high part goes to parameter 9. For example,
+                                            // split: the low byte goes here and the high part
+                                            // (from bit 12 on at 4096 or more) goes to parameter
+                                            // 9. For example,
                                             // 300 gives byte 44 and 1 for parameter 9.
                                             if (action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int nTmp = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    by = Convert.ToByte(paramToBeCopied.intValue & 4095);
+                                                    by = Convert.ToByte(paramToBeCopied.intValue & 255);
                                                     nTmp = (paramToBeCopied.intValue & ~4095) >> 12;
                                                 }
                                                 else
