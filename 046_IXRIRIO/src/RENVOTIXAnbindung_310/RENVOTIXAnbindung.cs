@@ -540,7 +540,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 										{ int decompChannel6Value = 0;
 											if(paramToBeCopied.intValue >= 0x1000)
 											{
-												invProtAlarm00 = Convert.ToByte(paramToBeCopied.intValue & 0x0fff);
+												invProtAlarm00 = Convert.ToByte(paramToBeCopied.intValue & 0x00ff);
 												decompChannel6Value = (paramToBeCopied.intValue & ~0x0fff) >> 12;
 											}
 											else
