@@ -14,7 +14,7 @@ namespace IXRIRIO.GalvaVio
         {
             var serializer = new DataContractSerializer(obj.GetType());
             using (var writer
-                   = XmlDictionaryWriter.CreateBinaryWriter(serializationStream))
+                   = XmlDictionaryWriter.CreateBinaryWriter(serializationStream, null, null, false))
             {
                 serializer.WriteObject(writer, obj);
             }
