@@ -9,7 +9,7 @@ namespace IXRIRIO.Trovis5578_2_TV4
 
         private static bool? bIsWin64 = null;
 
-        // Hilfsfunktion, die feststellt, ob dieses Programm auf einem 64-Bit-System läuft
+        // Hilfsfunktion, die feststellt, ob dieses Programm als 64-Bit-Prozess läuft
         private static bool IsWin64()
         {
             if (bIsWin64 != null)
