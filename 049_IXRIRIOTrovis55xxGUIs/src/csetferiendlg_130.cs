@@ -304,9 +304,7 @@ public partial class CSetFerienDlg_130 : Window
 	}
 	private void cCancelButton1_Click(object sender, RoutedEventArgs e)
 	{
-		// DialogResult is null while the dialog is open, so this assignment only runs if a result
-		// was already set.
-		if (base.DialogResult.HasValue)
+		if (!base.DialogResult.HasValue)
 		{
 			base.DialogResult = false;
 		}
