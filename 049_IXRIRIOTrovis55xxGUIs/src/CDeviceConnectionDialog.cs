@@ -314,7 +314,7 @@ namespace IXRIRIO.Trovis55xxGUIs
 
 		private void cCancelButton1_Click(object sender, RoutedEventArgs e)
 		{
-			if (DialogResult.HasValue)
+			if (!DialogResult.HasValue)
 			{
 				DialogResult = false;
 			}
