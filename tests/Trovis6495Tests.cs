@@ -181,6 +181,16 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void aNewSetpointRangeClampsTheLimitsOfEachSetpoint()
+        {
+            p(105).intValue = 80; // setpoint 1 max
+
+            Assert.True(edit(101, 10)); // setpoint min
+
+            Assert.Equal(new[] { 10, 80, 10, 100 }, new[] { p(104).intValue, p(105).intValue, p(107).intValue, p(108).intValue });
+        }
+
+        [Fact]
         public void theFirmwareIsShownWithItsBuildNumberAfterARead()
         {
             p(55).Value = "1.20";
