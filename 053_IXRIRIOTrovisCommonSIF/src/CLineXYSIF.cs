@@ -935,8 +935,8 @@ namespace IXRIRIO.TrovisCommonSIF
                     newIGfWPF.backgroundMainGraphPanel.Children.Add(newGrid);
                 }
 
-                // Shade marks are built with startColor and endColor both set to borderColor; they
-                // live in the foreground panel and are not copied here.
+                // Shade mark fills live in the background panel; their border lines are copied
+                // with the foreground objects below.
                 if (uiElem is CShadeBlock)
                 {
                     CShadeBlock block = (CShadeBlock)uiElem;
@@ -977,6 +977,21 @@ namespace IXRIRIO.TrovisCommonSIF
                     // Texts and graphs from the foreground are added to the copy's background
                     // panel.
                     newIGfWPF.backgroundMainGraphPanel.Children.Add(newText);
+                }
+
+                if (uiElem is CShadeBlock)
+                {
+                    CShadeBlock line = (CShadeBlock)uiElem;
+                    newIGfWPF.backgroundMainGraphPanel.Children.Add(new CShadeBlock
+                    {
+                        isLine = line.isLine,
+                        startColor = line.startColor,
+                        endColor = line.endColor,
+                        startPoint = line.startPoint,
+                        endPoint = line.endPoint,
+                        xAxeCore = tempXAxe.axeCore,
+                        yAxeCore = newIGfWPF.YAxes[getYAxeIndex(line)].axeCore
+                    });
                 }
 
                 if (uiElem is CPointLineGraph)
