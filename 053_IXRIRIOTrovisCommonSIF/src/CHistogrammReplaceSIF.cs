@@ -691,6 +691,22 @@ namespace IXRIRIO.TrovisCommonSIF
                     printCtrl.backgroundMainGraphPanel.Children.Add(newAbT);
                 }//End of if (CAxeBoundText).
 
+                //add the border lines of the shade marks
+                if (el is CShadeBlock)
+                {
+                    CShadeBlock border = (CShadeBlock)el;
+                    printCtrl.backgroundMainGraphPanel.Children.Add(new CShadeBlock()
+                    {
+                        isLine = border.isLine,
+                        startColor = border.startColor,
+                        endColor = border.endColor,
+                        startPoint = border.startPoint,
+                        endPoint = border.endPoint,
+                        xAxeCore = XAxeCopy.axeCore,
+                        yAxeCore = printCtrl.YAxes[getYAxeIndex(border)].axeCore
+                    });
+                }//End of if (CShadeBlock).
+
                 //add CPointLineGraph
                 if (el is CPointLineGraph)
                 {
