@@ -440,14 +440,14 @@ namespace IXRIRIO.TrovisCommonSIF
             ctrDataLoggerGraphControl.UpdateLayout();
 
                     // The brush draws the laid-out control unscaled from the top left, with the
-                    // viewbox set to the target rectangle.
+                    // viewbox set to the target rectangle's size at the control's origin.
                     VisualBrush viewBrush = new VisualBrush(ctrDataLoggerGraphControl);
                     // Placement
                     viewBrush.Stretch = Stretch.None;
                     viewBrush.AlignmentX = AlignmentX.Left;
                     viewBrush.AlignmentY = AlignmentY.Top;
                     viewBrush.ViewboxUnits = BrushMappingMode.Absolute;
-                    viewBrush.Viewbox = (Rect)a_Rect;
+                    viewBrush.Viewbox = new Rect(((Rect)a_Rect).Size);
                     dc.DrawRectangle(viewBrush, null, (Rect)a_Rect);
         }
         #endregion
