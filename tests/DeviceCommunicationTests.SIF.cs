@@ -259,6 +259,30 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void anSvdFieldWithANamedBlockOfEnumeratedValuesIsLoaded()
+        {
+            string strFile = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "svd_" + Guid.NewGuid().ToString("N") + ".svd");
+            System.IO.File.WriteAllText(strFile,
+                "<device><name>TEST</name><peripherals><peripheral><name>GPIOA</name><baseAddress>0x40020000</baseAddress><registers>" +
+                "<register><name>MODER</name><addressOffset>0x00</addressOffset><fields><field><name>MODE0</name><bitOffset>0</bitOffset><bitWidth>2</bitWidth>" +
+                "<enumeratedValues><name>MODE</name><usage>read-write</usage><enumeratedValue><name>OUTPUT</name><value>1</value></enumeratedValue></enumeratedValues>" +
+                "</field></fields></register></registers></peripheral></peripherals></device>");
+            try
+            {
+                Type svdFileType = Assembly.Load("TrovisCommonSIF").GetType("IXRIRIO.TrovisCommonSIF.SvdSIF.CSvdFile");
+                object svdFile = Activator.CreateInstance(svdFileType, strFile);
+                object entry = svdFileType.GetMethod("findEntryByAddressAndMask", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(svdFile, new object[] { 0x40020000u, 0x3u });
+
+                Assert.Equal("GPIOA.MODER.MODE0", entry.GetType().GetProperty("fullName").GetValue(entry));
+                Assert.EndsWith(" * 1 OUTPUT", (string)entry.GetType().GetProperty("description").GetValue(entry));
+            }
+            finally
+            {
+                System.IO.File.Delete(strFile);
+            }
+        }
+
+        [Fact]
         public void theTankScreenOfTheLevelMeterTakesTheTankOfItsTree()
         {
             CTV4BaseDatabase database = new CTV4BaseDatabase("Level\\Trovis5007");
