@@ -1401,7 +1401,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandParameterNorminalHandNotificationInPercent)
             {
                 double fValue = 0;
-                if (Double.TryParse(a_ReadEventArgs.Value, out fValue))
+                if (Double.TryParse(a_ReadEventArgs.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out fValue))
                 {
                     m_bDisableNormalizedPositionFeedbackValueWhileWriting = true;
                     m_ctrlTextBoxNormalizedPositionFeedback.Value = fValue;
