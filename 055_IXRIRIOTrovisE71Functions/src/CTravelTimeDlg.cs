@@ -365,6 +365,7 @@ namespace IXRIRIO.TrovisE71Functions
                 if (m_nAusstehendeKommunikation <= 0)
                 {
                     this.Close();
+                    return;
                 }
             }
 
