@@ -122,6 +122,11 @@ namespace IXRIRIO.TrovisE71Functions
 
         protected void Window_Closing(object a_oSender, CancelEventArgs a_EventArgs)
         {
+            if (m_UnquittierterStatus != TLCDStatus.segmentTestBeenden)
+            {
+                setzeLCDStatus(TLCDStatus.segmentTestBeenden);
+            }
+
             // While writes are pending, closing is cancelled and retried every 500 ms by the
             // timer. This keeps the adapter from being disposed under a write.
             if (m_nAusstehendeKommunikation > 0)
