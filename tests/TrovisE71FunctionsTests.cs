@@ -252,6 +252,20 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void TwoConfigurationSetWritesToTheMemoryPenLeaveNoParameterWritableAfterwards()
+        {
+            COperatingMode mode = (COperatingMode)m_database.getAdditionalValue("OperatingMode");
+            IBaseTreeNode locked = m_database.currentTreeTable.nodeList.First(n => n.treeItemParameter != null && n.isItemWriteable);
+            locked.writeFlag = false;
+            foreach (int nProtocol in new[] { 1, 1, 0 })
+            {
+                m_database.currentMainTable.sdcCurrentProtocolIndex = nProtocol;
+                Assert.True(mode.run(TTV4Action.TTV4_ACTION_WRITE_AS_CONFIGURATION_SET, () => m_database.callGlobalHook("GlobalPreWrite", none())));
+            }
+            Assert.False(locked.writeFlag);
+        }
+
+        [Fact]
         public void ThePositionFeedbackShowsItsValueATextForAKnownValueAndTheIconOfItsSource()
         {
             CBaseParameter feedback = actuator("Trovis5724").getParameter(4);
