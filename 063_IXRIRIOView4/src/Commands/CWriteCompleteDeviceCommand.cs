@@ -25,7 +25,8 @@ namespace IXRIRIO.View4.Commands
             CProgramm.applicationControlManager.versionChangingEvent += new EventHandler(applicationControlManager_versionChangingEvent);
 
             CProgramm.applicationControlManager.isOnlineModeChangedEvent += new EventHandler(applicationControlManager_isOnlineModeChangedEvent);
-            CProgramm.database.userLevelChangedEvent += new EventHandler(database_userLevelChangedEvent);
+            if (CProgramm.database != null)
+                CProgramm.database.userLevelChangedEvent += new EventHandler(database_userLevelChangedEvent);
         }
 
         private void applicationControlManager_versionNotChangedEvent(object sender, EventArgs e)
