@@ -169,6 +169,21 @@ namespace IXRIRIO.Tests
             Assert.True(erpRecord.HasError);
         }
 
+        [Fact]
+        public void theUserLevelStepOfAnERPExportRunsWithAMappingFileWithoutItsTable()
+        {
+            writeERPMappingFile();
+            CTV4BaseDatabase database = new CTV4BaseDatabase("Positioner\\Trovis3730");
+            database.loadDatabase(Path.Combine(AppContext.BaseDirectory, "Modules", "Positioner", "Trovis3730", "Trovis3730.xml"));
+            database.setAdditionalValue("ApplicationRemoteControl", new CTV4ApplicationControlManager(database, null));
+            View4.TrovisERPExporterAddOn.Services.DataManagerService dataManagerService = new View4.TrovisERPExporterAddOn.Services.DataManagerService { DataManager = new View4.TrovisERPExporterAddOn.Model.MockDataManager() };
+            dataManagerService.GetDataRecordAsync("123456").Wait();
+            View4.TrovisERPExporterAddOn.Model.Activities.ChangeUserLevelActivity activity = new View4.TrovisERPExporterAddOn.Model.Activities.ChangeUserLevelActivity(dataManagerService,
+                new View4.TrovisERPExporterAddOn.Services.TrovisViewModuleService(database, false));
+            activity.execute();
+            Assert.False(activity.isFailed, activity.errorMessage);
+        }
+
         /// <summary>
         /// The device: its registers by the subcommand of their read and write commands in the
         /// module's SSP device database; a read of an unknown one answers "unknown command".
