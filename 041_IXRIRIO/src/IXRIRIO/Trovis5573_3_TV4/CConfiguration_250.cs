@@ -272,6 +272,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         case 100:
                             anlage.anlagen_vorgabe_100();
                             break;
+                        case 101:
+                            anlage.anlagen_vorgabe_101();
+                            break;
                         case 110:
                             anlage.anlagen_vorgabe_110();
                             break;
@@ -412,6 +415,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         break;
                     case 112:
                         anlage.anlagen_vorgabe_112();
+                        break;
+                    case 116:
+                        anlage.anlagen_vorgabe_116();
                         break;
                     case 119:
                         anlage.anlagen_vorgabe_119();
