@@ -147,6 +147,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         case 41:  co.anlagen_vorgabe_41(); break;
                         case 45:  co.anlagen_vorgabe_45(); break;
                         case 100: co.anlagen_vorgabe_100(); break;
+                        case 101: co.anlagen_vorgabe_101(); break;
                         case 110: co.anlagen_vorgabe_110(); break;
                         case 111: co.anlagen_vorgabe_111(); break;
                         case 112: co.anlagen_vorgabe_112(); break;
@@ -244,6 +245,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     case 110: co.anlagen_vorgabe_110(); break;
                     case 111: co.anlagen_vorgabe_111(); break;
                     case 112: co.anlagen_vorgabe_112(); break;
+                    case 116: co.anlagen_vorgabe_116(); break;
                     case 119: co.anlagen_vorgabe_119(); break;
                 }
             }
