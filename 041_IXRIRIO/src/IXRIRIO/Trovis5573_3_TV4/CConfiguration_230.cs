@@ -195,6 +195,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
 						case 100:
 							regler.anlagen_vorgabe_100();
 							break;
+						case 101:
+							regler.anlagen_vorgabe_101();
+							break;
 						case 110:
 							regler.anlagen_vorgabe_110();
 							break;
@@ -279,8 +282,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
 		//*********************************************************************************************
 		public static CSimpleActionResult PostReadAnlage_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
 		{
-			// Read-side counterpart of Set_Anlage_200; the preset table also contains 101 and
-			// lacks 116, and no word mirroring is done after the common and config updates.
+			// Read-side counterpart of Set_Anlage_200; no word mirroring is done after the common
+			// and config updates.
 			string iUserLevel = string.Format("{0}", CGlobals.g_iUserLevel);
 			IXRIRIO.GalvaVio.CDataManager doc = new IXRIRIO.GalvaVio.CDataManager(a_data);
 			CObject5573_3_210 regler = new CObject5573_3_210();
@@ -365,6 +368,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
 						break;
 					case 112:
 						regler.anlagen_vorgabe_112();
+						break;
+					case 116:
+						regler.anlagen_vorgabe_116();
 						break;
 					case 119:
 						regler.anlagen_vorgabe_119();
