@@ -220,6 +220,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         case 41: conf.anlagen_vorgabe_41(); break;
                         case 45: conf.anlagen_vorgabe_45(); break;
                         case 100: conf.anlagen_vorgabe_100(); break;
+                        case 101: conf.anlagen_vorgabe_101(); break;
                         case 110: conf.anlagen_vorgabe_110(); break;
                         case 111: conf.anlagen_vorgabe_111(); break;
                         case 112: conf.anlagen_vorgabe_112(); break;
@@ -271,8 +272,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
         /// <summary>
         /// Same sequence as Set_Anlage_200 without the rotations and without
-        /// SetzeAnlagenFunktionsweise. Its switch includes 101 but not 116, while Set_Anlage_200
-        /// includes 116 but not 101.
+        /// SetzeAnlagenFunktionsweise.
         /// </summary>
         public static CSimpleActionResult PostReadAnlage_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
@@ -311,6 +311,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     case 110: conf.anlagen_vorgabe_110(); break;
                     case 111: conf.anlagen_vorgabe_111(); break;
                     case 112: conf.anlagen_vorgabe_112(); break;
+                    case 116: conf.anlagen_vorgabe_116(); break;
                     case 119: conf.anlagen_vorgabe_119(); break;
                 }
             }
