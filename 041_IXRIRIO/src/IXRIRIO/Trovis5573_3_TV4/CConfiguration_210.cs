@@ -202,6 +202,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         case 41: plugInObject.anlagen_vorgabe_41(); break;
                         case 45: plugInObject.anlagen_vorgabe_45(); break;
                         case 100: plugInObject.anlagen_vorgabe_100(); break;
+                        case 101: plugInObject.anlagen_vorgabe_101(); break;
                         case 110: plugInObject.anlagen_vorgabe_110(); break;
                         case 111: plugInObject.anlagen_vorgabe_111(); break;
                         case 112: plugInObject.anlagen_vorgabe_112(); break;
@@ -326,6 +327,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     case 110: plugInObject.anlagen_vorgabe_110(); break;
                     case 111: plugInObject.anlagen_vorgabe_111(); break;
                     case 112: plugInObject.anlagen_vorgabe_112(); break;
+                    case 116: plugInObject.anlagen_vorgabe_116(); break;
                     case 119: plugInObject.anlagen_vorgabe_119(); break;
 
                 }
