@@ -508,6 +508,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 catch (Exception exc)
                 {
                     MessageBox.Show(exc.Message + "\r\n" + _dlgTime.m_day1 + "\r\n" + _dlgTime.m_month1 + "\r\n" + _dlgTime.m_day2 + "\r\n" + _dlgTime.m_month2);
+                    return false;
                 }
                 _strEnd = string.Format("{0}", _hlpTime.GetDayOfCurrentYear());
                 _strTemp = _strBeg + ":" + _strEnd;
