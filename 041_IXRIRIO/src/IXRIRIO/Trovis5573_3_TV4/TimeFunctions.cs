@@ -681,8 +681,8 @@ return true;
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message + "\r\n" + dlgFerEd.m_day1.ToString() + "\r\n" + dlgFerEd.m_month1.ToString() + "\r\n" + dlgFerEd.m_day2.ToString() + "\r\n" + dlgFerEd.m_month2.ToString());
+                return false;
             }
-            // If SetDayAndMonth threw above, this yields the date that was last set successfully.
             strEnd = string.Format("{0}", timeObject.GetDayOfCurrentYear());
             range = strBegin + ":" + strEnd;
 
