@@ -825,10 +825,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                                     int nResultValue = 0;
                                                     if (!(paramToBeCopied.intValue < 4096))
                                                     {
-                                                        // Masking with 4095 can still exceed 255, and then
-                                                        // ToByte throws again. The outer catch then skips
-                                                        // the write.
-                                                        ucTmp = Convert.ToByte(paramToBeCopied.intValue & 4095);
+                                                        ucTmp = (byte)(paramToBeCopied.intValue & 4095);
                                                         nResultValue = (paramToBeCopied.intValue & ~4095) >> 12;
                                                     }
                                                     else
