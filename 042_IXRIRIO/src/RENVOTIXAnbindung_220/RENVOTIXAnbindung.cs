@@ -762,12 +762,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                                     int nMinVers = 0;
                                                     // From 4096 up, the low 12 bits stay here. Example:
                                                     // 0x2050 (8272) gives byte 0x50 (80) and 2 for
-                                                    // parameter 8. If the low 12 bits exceed 255, this
-                                                    // Convert.ToByte throws, and the outer catch skips
-                                                    // the item.
+                                                    // parameter 8.
                                                     if ((((ITreeItem)paramToBeCopied).intValue) >= 4096) // Bis Version 5.0
                                                     {
-                                                        usZahl = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0x0FFF);
+                                                        usZahl = (byte)(((ITreeItem)paramToBeCopied).intValue & 0x0FFF);
                                                         nMinVers = ((((ITreeItem)paramToBeCopied).intValue) & ~0x0FFF) >> 12;
                                                     }
                                                     else  // Ab Version 4.0
