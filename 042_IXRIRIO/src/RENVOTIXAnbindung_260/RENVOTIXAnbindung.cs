@@ -576,11 +576,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                 int byResponseTime = 0;
                                                 if (itemToBeCopied.intValue >= 4096)
                                                 {
-                                                    // For values of 4096 and more, & 0x0FFF can still
-                                                    // exceed 255. Convert.ToByte then throws out of the
-                                                    // catch block, and the outer catch skips the
-                                                    // parameter.
-                                                    bVal = System.Convert.ToByte(itemToBeCopied.intValue & 0x0FFF);
+                                                    bVal = (byte)(itemToBeCopied.intValue & 0x0FFF);
                                                     byResponseTime = (itemToBeCopied.intValue & ~(int)0x0FFF) >> 12;
                                                 }
                                                 else
