@@ -665,14 +665,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             // split. The low 12 bits are used if the value is at
                                             // least 0x1000, otherwise the low 8 bits. The rest
                                             // goes into parameter id 8. For example, 0x0345 writes
-                                            // byte 0x45 and sets id 8 to 3. Convert.ToByte can
-                                            // still throw on the 12-bit part.
+                                            // byte 0x45 and sets id 8 to 3.
                                             if (curAct == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int highval = 0;
                                                 if (paramToBeCopied.intValue >= 0x1000)
                                                 {
-                                                    nVal = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                                    nVal = (byte)(paramToBeCopied.intValue & 0xFFF);
                                                     highval = (paramToBeCopied.intValue & ~0xFFF) >> 12;
                                                 }
                                                 else
