@@ -560,10 +560,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                     {
                                                         Int32 b;
                                                         if (paramToBeCopied.intValue >= 4096) { 
-                                                          // Masking with 0xFFF can leave a value above 255,
-                                                          // and Convert.ToByte then throws. Example: 4396
-                                                          // gives 300.
-                                                          tmpVal = Convert.ToByte(paramToBeCopied.intValue & 0xfff);
+                                                          tmpVal = (byte)(paramToBeCopied.intValue & 0xfff);
                                                           b = (paramToBeCopied.intValue & ~0xfff) >> 12;
                                                         }
                                                         else
