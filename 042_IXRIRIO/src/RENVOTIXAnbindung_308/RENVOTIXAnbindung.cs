@@ -702,8 +702,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                         if (intValue >= 4096)
                         {
                           // For 4096 and above, the low 12 bits are taken and the rest shifted by
-                          // 12. For example, 5000 gives 904 and a high part of 1.
-                          newByte = Convert.ToByte(intValue & 0xFFF);
+                          // 12. For example, 5000 gives 904, of which the byte keeps 136, and a high part of 1.
+                          newByte = (byte)(intValue & 0xFFF);
                           highPart = (intValue & ~0xFFF) >> 12;
                         }
                         else
