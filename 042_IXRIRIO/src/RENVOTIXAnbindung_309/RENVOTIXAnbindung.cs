@@ -822,7 +822,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                                 int MWert = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    bWert = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                                    bWert = (byte)(paramToBeCopied.intValue & 0xFFF);
                                                     MWert = (paramToBeCopied.intValue & ~0xFFF) >> 12;
                                                 }
                                                 else
