@@ -862,6 +862,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 			// earlier write. This only applies when the table marks them offline write.
 			for (int i = 0; i < lisChangedEntries.Count; i++)
 			{
+				try
+				{
 				// wenn die bearbeitet wurden, wurden sie schon abgearbeitet...
 				if (!communicationItems.Contains(lisChangedEntries[i].communicationItem))
 				{
@@ -920,6 +922,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							}
 						}
 					}
+				}
+				}
+				catch (Exception)
+				{
 				}
 			}
 		}
