@@ -1165,6 +1165,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             // the others, so it replaces anything written to the same position in the first pass.
             for (int i = 0; i < alleVerfuegbarenUndEditiertenParameter.Count; i++)
             {
+                try
+                {
                 if (!lisKonsistenteFlagVarVerweise.Contains(alleVerfuegbarenUndEditiertenParameter[i].communicationItem))
                 {
                     string strWert = (a_data[0].database.currentParameterTable.parameters[int.Parse(alleVerfuegbarenUndEditiertenParameter[i].Id)] as IBaseParameter).Value;
@@ -1218,6 +1220,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         }
                     }
                 }// if !lisKonsistenteFlagVar.Contains
+                }
+                catch (Exception)
+                {
+                }
             }// for i<alleVerfuegbarenUndEditiertenParameter
         }
         // ************************************************************************************************************  
