@@ -1098,6 +1098,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             // editierte Werte schreiben
             for (Int32 i = 0; i < olddataFound.Count; i++)
             {
+                try
+                {
                 // nur wenn nicht als konsistente Flag-Variable referenziert
                 if (!incFlagVar.Contains(olddataFound[i].communicationItem))
                 {
@@ -1148,6 +1150,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
