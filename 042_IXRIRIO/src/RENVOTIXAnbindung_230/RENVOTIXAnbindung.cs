@@ -1187,6 +1187,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 			
 			for (int i = 0; i < lPEListFlagVarIMB.Count; i++)
 			{
+				try
+				{
 				if (!l.Contains(lPEListFlagVarIMB[i].communicationItem))
 				{
 					string parValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[Int32.Parse(lPEListFlagVarIMB[i].Id)]).Value;//alle Parameterwerte aus Baum heraus holen
@@ -1239,6 +1241,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							}
 						}
 					}
+				}
+				}
+				catch (Exception)
+				{
 				}
 			}
 		}
