@@ -853,6 +853,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             }
 
             for (int i = 0; i < lisEditierteWerteLautDateiEntry.Count; i++) {
+                try {
                 // Syncro-Flags nicht überschreiben
 
                 if (!liMitInlisKonsistenteFlagVarAnmeldungAdresse.Contains(lisEditierteWerteLautDateiEntry[i].communicationItem)) {
@@ -897,6 +898,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
 
                 }
 
+                }
+                catch (Exception) {
+                }
             }
         }
         /// <summary>
