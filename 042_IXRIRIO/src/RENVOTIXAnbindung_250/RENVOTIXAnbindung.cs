@@ -1273,6 +1273,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             }
             for (int j = 0; j < liKonstanteMitEditWert.Count; j++)
             {//alle Parametereinträge mit Editwert
+                try
+                {
                 // In the second pass only offline-writable entries are written.
                 if (!liAblaufvariablen_flagvariable_Konsistent.Contains(liKonstanteMitEditWert[j].communicationItem))//wir lassen Ablaufvariablen-Einträge und flagvariablenEinträge links liegen
                 {
@@ -1330,6 +1332,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         }
 
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
