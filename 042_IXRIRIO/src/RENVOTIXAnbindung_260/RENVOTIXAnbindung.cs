@@ -904,6 +904,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
             for (int i = 0; i < liEditierteWerteImOfflineFile.Count; i++)
             {
+                try
+                {
                 // Entries whose communication item is "&" plus a consistent flag Id are skipped.
                 // Their flags are not written from the file edits.
                 if (!lisFlag.Contains(liEditierteWerteImOfflineFile[i].communicationItem))
@@ -959,6 +961,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
