@@ -960,6 +960,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             #region Werte der editierten Parameter in das Reglerabbild schreiben
             for (int i = 0; i < lisVerwendeteEditierteKofigParam.Count; i++)
             {
+                try
+                {
                 // An edited entry without a direct table address is resolved through "&id". The
                 // "&" is removed, the old entry with that id is found, and its address is used.
                 if (!temp.Contains(lisVerwendeteEditierteKofigParam[i].communicationItem))
@@ -1012,6 +1014,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
             #endregion 
