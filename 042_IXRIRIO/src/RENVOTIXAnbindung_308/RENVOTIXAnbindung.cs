@@ -1045,6 +1045,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       // offline-writable.
       for (int i = 0; i < myListType2.Count; i++)
       {
+        try
+        {
         if (!FlagsKonsistenetVarStrings.Contains(myListType2[i].communicationItem))
         {
           string myValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(myListType2[i].Id)]).Value;
@@ -1095,6 +1097,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               }
             }
           }
+        }
+        }
+        catch (Exception)
+        {
         }
       }
     }
