@@ -1146,6 +1146,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             }
             for (int j = 0; j < liEditierteWerteLautDateiInKopiert.Count; j++)
             {
+                try
+                {
                 if (!liKonsistentFlagsInGeladenenSDC.Contains(liEditierteWerteLautDateiInKopiert[j].communicationItem))
                 {
                     string sValue = ((a_data[0].database.currentParameterTable.parameters[Int32.Parse(liEditierteWerteLautDateiInKopiert[j].Id)]) as ITreeItem).Value;
@@ -1194,6 +1196,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
