@@ -131,6 +131,24 @@ namespace IXRIRIO.Tests
             Assert.Equal("18", p(6).Value);
         }
 
+        /// <summary>
+        /// A plant code of 4096 or more loaded from a file keeps its low byte in the image and
+        /// gives its upper bits to parameter 8.
+        /// </summary>
+        [Fact]
+        public void aLoadedPlantCodeOf4096OrMoreIsSplitIntoItsByteAndParameter8()
+        {
+            setDeviceValues();
+            p(6).Value = "4660"; // 0x1234
+            p(8).Value = "0";
+            RENVOTIXAnbindung.Reglerabbild controller = new RENVOTIXAnbindung.Reglerabbild(1);
+
+            m_operatingMode.run(TTV4Action.LoadFile, () => { RENVOTIXAnbindung.ReglerAbbildGenerieren(tree(), controller, CConfiguration_200.m_dbSPPTabelle); return true; });
+
+            Assert.Equal(0x34, controller.aDatentraegerabbild[600]);
+            Assert.Equal("1", p(8).Value);
+        }
+
         [Fact]
         public void aPlantChangeGoesThroughTheFirmwareAndItsInterlocksLockABlocksParameter()
         {
