@@ -382,10 +382,10 @@ namespace IXRIRIO.Trovis3730_SIF
 
             VisualBrush brush = new VisualBrush( new_IGfWPFControl ) {Stretch= Stretch.None, AlignmentX= AlignmentX.Left, AlignmentY= AlignmentY.Top };
 
-            // An absolute viewbox equal to the target rectangle maps the copy one-to-one onto the
-            // page, with no scaling.
+            // An absolute viewbox of the target rectangle's size at the copy's origin maps the copy
+            // one-to-one onto the page, with no scaling.
             brush.ViewboxUnits = BrushMappingMode.Absolute;
-            brush.Viewbox = (Rect)a_Rect;
+            brush.Viewbox = new Rect( ( (Rect)a_Rect ).Size );
 
             dc.DrawRectangle( brush, null, (Rect)a_Rect );
 
