@@ -312,7 +312,7 @@ namespace IXRIRIO.Trovis3730_SIF {
       };
 
       physicalPageVisualBrush.ViewboxUnits = BrushMappingMode.Absolute;
-      physicalPageVisualBrush.Viewbox = outputRect;
+      physicalPageVisualBrush.Viewbox = new Rect(outputRect.Size);
 
       graphics.DrawRectangle((Brush)physicalPageVisualBrush, (Pen)null, outputRect);
     }
