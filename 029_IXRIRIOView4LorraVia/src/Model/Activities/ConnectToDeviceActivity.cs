@@ -60,7 +60,9 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
         protected override void doWork()
         {
             // Subscribed before connecting so a conversion raised during the connect is not
-            // missed.
+            // missed. The flag is reset first, so a value left from an earlier run does not carry
+            // into the next.
+            m_isVersionConversionDetected = false;
             TrovisViewModuleService.VersionConverted += TrovisViewModuleService_VersionConverted;
 
             AutoResetEvent beginConnectToDeviceAutoResetEvent = new AutoResetEvent(false);
@@ -80,8 +82,8 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
             // Blocks until the connection attempt has finished and any conversion event has fired.
             beginConnectToDeviceAutoResetEvent.WaitOne();
 
-            // When a conversion was detected the step fails in every outcome: either the read
-            // fails or the read firmware is reported against the record value.
+            // When a conversion was detected the step fails when the read fails or the read
+            // firmware differs from the record value.
             if (m_isVersionConversionDetected)
             {
                 // Single requires exactly one item with id "FIRMWARE"; its TrovisView parameter id
@@ -107,11 +109,14 @@ namespace IXRIRIO.View4.LorraVia.Model.Activities
                         // text the user sees.
                         String firmwareTreeNodeValue = firmwareTreeNode.treeItemParameter.getProcessed();
 
-                        string errorMessage = String.Format(
-                            LorraViaResources.LanguageManager.getString("FirmwareVerificationFailed"),
-                            firmwareTreeNodeValue, firmwareDataRecordItem.OracleParameterValue);
+                        if (!String.Equals(firmwareTreeNodeValue, Convert.ToString(firmwareDataRecordItem.OracleParameterValue), StringComparison.Ordinal))
+                        {
+                            string errorMessage = String.Format(
+                                LorraViaResources.LanguageManager.getString("FirmwareVerificationFailed"),
+                                firmwareTreeNodeValue, firmwareDataRecordItem.OracleParameterValue);
                      
-                        this.setError(errorMessage);
+                            this.setError(errorMessage);
+                        }
                     }
 
                     // Set on every path so the WaitOne below returns.
