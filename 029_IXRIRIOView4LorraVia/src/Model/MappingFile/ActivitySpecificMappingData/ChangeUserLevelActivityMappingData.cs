@@ -37,9 +37,12 @@ namespace IXRIRIO.View4.LorraVia.Model.MappingFile.ActivitySpecificMappingData
             // from an earlier load.
             this.TV4UserLevelValue = 0;
 
-            // Unlike the other activity tables, this one is used without a null check, so the
-            // mapping file must contain it.
+            // A missing table leaves the value at its default.
             CTurboDataTable changeUserLevelActivityTable = a_turboDataSet.getTable(CHANGE_USER_ACTIVITY_TABLE_NAME);
+            if (changeUserLevelActivityTable == null)
+            {
+                return;
+            }
             int tv4UserLevelValueColumnIndex = changeUserLevelActivityTable.indexOfColumn(TV4_USER_LEVEL_VALUE_COLUMN_NAME);
 
             // Every row overwrites the value, so with several rows the last one wins.
