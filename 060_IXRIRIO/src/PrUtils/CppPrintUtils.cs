@@ -357,6 +357,8 @@ public class CPrItem
 						else
 							bRuecksprung = true;
 					}
+					else
+						bRuecksprung = true;
 					break;
 
 				default:
