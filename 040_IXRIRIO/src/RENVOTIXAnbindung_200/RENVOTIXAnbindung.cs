@@ -848,9 +848,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                        Int32 l_nValue = 0;
                                        if (paramToBeCopied.intValue >= 4096)
                                        {
-                                          // For values of 4096 and above the split is at bit 12
-                                          // instead of bit 8.
-                                          nBitValue = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                          // For values of 4096 and above the high part starts at
+                                          // bit 12 instead of bit 8.
+                                          nBitValue = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                           l_nValue = (paramToBeCopied.intValue & ~0xFFF) >> 12;
                                        } else
                                        {
