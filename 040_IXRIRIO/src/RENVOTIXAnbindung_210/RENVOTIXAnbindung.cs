@@ -659,16 +659,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     catch (OverflowException)  // 135, 255 out of range
                                     {
                                         // Only in the device-configuration action does parameter
-                                        // id 6 accept values above 255. The low 12 bits (values ≥
-                                        // 4096) or the low 8 bits go into the byte, and the high
-                                        // part is written to parameter id 8. For example, 0x0305 →
+                                        // id 6 accept values above 255. The low 8 bits go into the
+                                        // byte, and the part above bit 12 (values ≥ 4096) or bit 8
+                                        // is written to parameter id 8. For example, 0x0305 →
                                         // byte 0x05, status 3.
                                         if ((action == TV4Interfaces.TTV4Action.LoadFile) && ((paramToBeCopied.id == 6) && (itemToBeCopied.intValue > 0xFF)))  // SensorConfig
                                         {
                                             int ChannelStatus = 0;
                                             if (itemToBeCopied.intValue >= 0x1000) // > 4095
                                             {
-                                                byValue = Convert.ToByte(itemToBeCopied.intValue & 0xFFF);
+                                                byValue = Convert.ToByte(itemToBeCopied.intValue & 0xFF);
                                                 ChannelStatus = (itemToBeCopied.intValue & ~0xFFF) >> 12;
                                             }
                                             else // 256 - 4095        
