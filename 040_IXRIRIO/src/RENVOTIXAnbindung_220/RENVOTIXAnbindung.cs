@@ -664,16 +664,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         {
                                             int nHmin = 0;
 
-                                            // Values of 4096 and above split at 4096. For example,
+                                            // Values of 4096 and above keep their low byte here and
+                                            // give the part above 4096 to id 8. For example,
                                             // 8200 gives 8 here and 2 for id 8. Smaller values
                                             // split at 256. For example, 2620 (0x0A3C) gives 60
                                             // here and 10 for id 8.
                                             if (((IBaseParameter)paramToBeCopied).intValue >= 1 << 12)
                                             {
-                                                // The remainder modulo 4096 can still exceed 255. In
-                                                // that case Convert.ToByte throws inside the catch
-                                                // and this item is abandoned.
-                                                nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue % (1 << 12));
+                                                nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue % (1 << 8));
                                                 nHmin = ((IBaseParameter)paramToBeCopied).intValue / (1 << 12);
                                             }
                                             else
