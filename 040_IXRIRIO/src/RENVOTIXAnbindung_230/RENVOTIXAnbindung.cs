@@ -732,13 +732,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											&&  (paramToBeCopied.intValue > 255) )
 										{
 											Int32 uploadValue = 0;
-											// Values of 4096 and above keep the low 12 bits here
+											// Values of 4096 and above keep the low 8 bits here
 											// and the bits above 12 as the high part. Smaller
 											// values split at bit 8. For example, 300 gives 44
 											// stored here and 1 for the high part.
 											if (paramToBeCopied.intValue >= 4096)
 											{
-												nParameterWert = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+												nParameterWert = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
 												uploadValue = (paramToBeCopied.intValue & ~0xFFF) >> 12;
 											}
 											else
