@@ -705,7 +705,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         {
                                             // With database defaults, a value above 255 for
                                             // parameter id 6 is split. If it is 4096 or more, the
-                                            // low 12 bits stay here and the upper bits go to
+                                            // low byte stays here and the bits above 12 go to
                                             // parameter 8. Otherwise the low byte stays and the
                                             // upper bits go to 8. For example, 0x0305 stores 5 and
                                             // sets id 8 to 3. In every other case the byte keeps
@@ -716,11 +716,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                                 int minuten = 0;
                                                 if ((paramToBeCopied).intValue >= 4096)
                                                 {
-                                                    // Masking with 4095 can leave a value above 255, and
-                                                    // Convert.ToByte then throws again from inside the
-                                                    // catch. That throw reaches the outer catch, and
-                                                    // nothing is written for this entry.
-                                                    wert = Convert.ToByte((paramToBeCopied).intValue & 4095);
+                                                    wert = Convert.ToByte((paramToBeCopied).intValue & (int)byte.MaxValue);
                                                     minuten = ((paramToBeCopied).intValue & -4096) >> 12;
                                                 }
                                                 else
