@@ -714,9 +714,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     // when downloading. The low part is written to this byte and
                                     // the high part to the parameter with id 8. Example: 300 gives
                                     // a low byte of 44 and a high part of 1. From 4096 upward the
-                                    // split is at 12 bits, so the low part can itself exceed 255
-                                    // and throw again; that exception is not caught here and skips
-                                    // the parameter through the outer catch. In every other
+                                    // high part starts at bit 12. In every other
                                     // overflow case bytVal is still 0, so 0 is written.
                                     if(currAction == TTV4Action.LoadFile && paramToBeCopied.id == 6 && (paramToBeCopied.intValue) > 0xFF)
                                     {
@@ -724,7 +722,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         if (paramToBeCopied.intValue >= 4096)
                                         {
  
-                                            bytVal = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                            bytVal = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                             high = ((paramToBeCopied.intValue & ~0xFFF) >> 12);
                                         }
                                         else
