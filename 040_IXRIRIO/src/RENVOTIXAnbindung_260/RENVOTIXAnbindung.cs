@@ -860,7 +860,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                 int nVierteByte = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    nTempWert = System.Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                                    nTempWert = System.Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                                     nVierteByte = ((paramToBeCopied.intValue & ~0xFFF) >> 12);
                                                 }
                                                 else
