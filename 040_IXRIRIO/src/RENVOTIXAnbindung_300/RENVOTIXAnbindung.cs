@@ -520,13 +520,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             if (paramToBeCopied.intValue > 255)
                                             {
                                                 int nHigher = 0;
-                                                // From 4096 upward the split is 12 bits instead of
-                                                // 8. The low part can still exceed 255, so
-                                                // Convert.ToByte throws out of this handler and the
-                                                // parameter is skipped by the outer catch.
+                                                // From 4096 upward the high part starts at bit 12
+                                                // instead of 8.
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    nTmpByte = Convert.ToByte(paramToBeCopied.intValue & (4095));
+                                                    nTmpByte = Convert.ToByte(paramToBeCopied.intValue & (255));
                                                     nHigher = (paramToBeCopied.intValue & ~4095) >> 12;
                                                 }
                                                 else
