@@ -618,10 +618,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                                 if (((ITreeItem)paramToBeCopied).intValue >= 0x1000)
                                                 {
-                                                    // From 0x1000 upward the split point is 12 bits, and
-                                                    // the part above is shifted by 12 into parameter id
-                                                    // 8.
-                                                    byByteToBeCopied |= Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xFFf);
+                                                    // From 0x1000 upward the part above bit 12 is
+                                                    // shifted by 12 into parameter id 8.
+                                                    byByteToBeCopied |= Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xFF);
                                                     nVal = (((ITreeItem)paramToBeCopied).intValue & (~0xFFf)) >> 12;
                                                 }
                                                 else
