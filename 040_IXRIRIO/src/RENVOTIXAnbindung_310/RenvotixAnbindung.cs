@@ -769,10 +769,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                             int iZfBitMasked = 0;
                                             if (((ITreeItem)paramToBeCopied).intValue >= 4096)
                                             {
-                                                // From 4096 upward the split is at bit 12 instead of
-                                                // 8. The masked value must still fit in a byte, or
-                                                // ToByte throws again and nothing is written.
-                                                Conversionbyte = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0x0FFF);
+                                                // From 4096 upward the high part starts at bit 12
+                                                // instead of 8.
+                                                Conversionbyte = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xFF);
                                                 iZfBitMasked = (((ITreeItem)paramToBeCopied).intValue & (-4096)) >> 12;
                                             }
                                             else
