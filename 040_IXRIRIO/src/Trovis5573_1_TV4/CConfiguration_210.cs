@@ -266,6 +266,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         case (100):
                             sys.anlagen_vorgabe_100();
                             break;
+                        case (101):
+                            sys.anlagen_vorgabe_101();
+                            break;
                         case (110):
                             sys.anlagen_vorgabe_110();
                             break;
