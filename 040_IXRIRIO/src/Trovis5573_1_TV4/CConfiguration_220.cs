@@ -210,6 +210,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             
                              obj.anlagen_vorgabe_100();
                              break;
+                        case 101 :
+                             obj.anlagen_vorgabe_101();
+                             break;
                         case 110 :
                             
                               obj.anlagen_vorgabe_110();
