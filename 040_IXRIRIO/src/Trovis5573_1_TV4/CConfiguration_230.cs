@@ -240,6 +240,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         case 41: pConfData.anlagen_vorgabe_41(); break;
                         case 45: pConfData.anlagen_vorgabe_45(); break;
                         case 100: pConfData.anlagen_vorgabe_100(); break;
+                        case 101: pConfData.anlagen_vorgabe_101(); break;
                         case 110: pConfData.anlagen_vorgabe_110(); break;
                         case 111: pConfData.anlagen_vorgabe_111(); break;
                         case 112: pConfData.anlagen_vorgabe_112(); break;
