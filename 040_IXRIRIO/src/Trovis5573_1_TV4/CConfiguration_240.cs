@@ -240,6 +240,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         case 100:
                             loObject.anlagen_vorgabe_100();
                             break;
+                        case 101:
+                            loObject.anlagen_vorgabe_101();
+                            break;
                         case 110:
                             loObject.anlagen_vorgabe_110();
                             break;
