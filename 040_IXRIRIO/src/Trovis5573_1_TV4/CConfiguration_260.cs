@@ -358,6 +358,11 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 pointerCommon.anlagen_vorgabe_100();
                             }; break;
 
+                        case 101:
+                            {
+                                pointerCommon.anlagen_vorgabe_101();
+                            }; break;
+
                         case 110:
                             {
                                 pointerCommon.anlagen_vorgabe_110();
