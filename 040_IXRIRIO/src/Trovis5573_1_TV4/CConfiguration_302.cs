@@ -326,6 +326,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						case 100:
 							objectList.anlagen_vorgabe_100();
 							break;
+						case 101:
+							objectList.anlagen_vorgabe_101();
+							break;
 						
 						case 110:
 							objectList.anlagen_vorgabe_110();
