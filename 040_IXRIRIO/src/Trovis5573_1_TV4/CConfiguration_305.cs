@@ -268,6 +268,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         case 100:
                             newObject.anlagen_vorgabe_100();
                             break;
+                        case 101:
+                            newObject.anlagen_vorgabe_101();
+                            break;
                         case 110:
                             newObject.anlagen_vorgabe_110();
                             break;
