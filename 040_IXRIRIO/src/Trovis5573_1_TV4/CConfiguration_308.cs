@@ -292,6 +292,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         case 100:
                             m_pUnit5573_1.anlagen_vorgabe_100();
                             break;
+                        case 101:
+                            m_pUnit5573_1.anlagen_vorgabe_101();
+                            break;
 						case 110:
 							m_pUnit5573_1.anlagen_vorgabe_110();
 							break;
