@@ -222,6 +222,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						case 41: oConfig.anlagen_vorgabe_41(); break;
 						case 45: oConfig.anlagen_vorgabe_45(); break;
 						case 100: oConfig.anlagen_vorgabe_100(); break;
+						case 101: oConfig.anlagen_vorgabe_101(); break;
 						case 110: oConfig.anlagen_vorgabe_110(); break;
 						case 111: oConfig.anlagen_vorgabe_111(); break;
 						case 112: oConfig.anlagen_vorgabe_112(); break;
