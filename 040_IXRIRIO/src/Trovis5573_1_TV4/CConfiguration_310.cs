@@ -320,6 +320,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         case 45: clObj.anlagen_vorgabe_45(); break;
 
                         case 100: clObj.anlagen_vorgabe_100(); break;
+                        case 101: clObj.anlagen_vorgabe_101(); break;
                         case 110: clObj.anlagen_vorgabe_110(); break;
                         case 111: clObj.anlagen_vorgabe_111(); break;
                         case 112: clObj.anlagen_vorgabe_112(); break;
