@@ -1381,8 +1381,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                break;
          case DataType.ByteRoomRef:
-               // Parses with the current culture. 22.5 gives 45.
-               nWert = (int)(Convert.ToDouble(sValue) * 2);
+               // Parses with the invariant culture. 22.5 gives 45.
+               nWert = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                break;
             case DataType.DayOfYear:
