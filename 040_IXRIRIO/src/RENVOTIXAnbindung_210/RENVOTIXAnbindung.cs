@@ -1163,7 +1163,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     break;
 
                 case DataType.ByteRoomRef:
-                    nValue = (int)(Convert.ToDouble(sValue) * 2);
+                    nValue = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                     break;
 
