@@ -1151,7 +1151,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                      // The input is doubled and truncated the same way: "22.7" is stored as 45.
                      case DataType.ByteRoomRef:
-                    int nValue3 = (int)((Convert.ToDouble(sValue)) * 2.0);
+                    int nValue3 = (int)((Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture)) * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue3);
                     break;
 
