@@ -1160,7 +1160,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     break;
                 case DataType.ByteRoomRef:
                     // The same half-unit encoding: "21.5" gives 43.
-                    nDatenByte = (int)(Convert.ToDouble(sValue) * 2);
+                    nDatenByte = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nDatenByte);
                     break;
                 case DataType.DayOfYear:
