@@ -1203,7 +1203,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     break;
                 case SdcMemoryModuleKT.DataType.ByteRoomRef:
                     int nZahl3;
-                    nZahl3 = (int)(Convert.ToDouble(sValue) * 2);
+                    nZahl3 = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nZahl3);
                     break;
                 case SdcMemoryModuleKT.DataType.DayOfYear:
