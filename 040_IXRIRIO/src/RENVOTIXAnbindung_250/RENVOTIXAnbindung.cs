@@ -1144,7 +1144,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nHelp);
                     break;
                 case DataType.ByteRoomRef:
-                    nHelp = (int)(Convert.ToDouble(sValue) * 2);
+                    nHelp = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nHelp);
                     break;
                 case DataType.DayOfYear:
