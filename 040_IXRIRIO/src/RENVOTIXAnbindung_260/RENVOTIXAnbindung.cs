@@ -1316,7 +1316,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 case DataType.ByteRoomRef:
                     {
                         int uitempWert = 0;
-                        uitempWert = (int)(Convert.ToDouble(strBereinigterParamWert) * 2);
+                        uitempWert = (int)(Convert.ToDouble(strBereinigterParamWert, System.Globalization.CultureInfo.InvariantCulture) * 2);
                         Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(uitempWert);
                     }
                     break;
