@@ -1000,7 +1000,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal);
                     break;
                 case DataType.ByteRoomRef: 
-                    int dLogic_WKlaer_I = (int)(Convert.ToDouble(sValue) * 2.0);
+                    int dLogic_WKlaer_I = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(dLogic_WKlaer_I);
                     break;
                 case DataType.DayOfYear: 
