@@ -1196,7 +1196,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     }
                 case (DataType.ByteRoomRef):
                     {
-                        int nWert = (int)((Convert.ToDouble(sValue)) * 2.0);
+                        int nWert = (int)((Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture)) * 2.0);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                         break;
                     }
