@@ -1215,9 +1215,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                 case DataType.ByteRoomRef:
                     {
-                        // Text such as "12.5" becomes the byte 25. Parsing follows the current
+                        // Text such as "12.5" becomes the byte 25. Parsing follows the invariant
                         // culture.
-                        int nVal = (int)(Convert.ToDouble(sValue) * 2);
+                        int nVal = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
 
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal);
                         break;
