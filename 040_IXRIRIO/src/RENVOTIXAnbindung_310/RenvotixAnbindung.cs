@@ -1232,7 +1232,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(ret);
                     break;
                 case DataType.ByteRoomRef:
-                    ret = (int)(Convert.ToDouble(sValue) * 2);
+                    ret = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(ret);
                     break;
                 case DataType.DayOfYear:
