@@ -1283,11 +1283,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
       }
 
       /// <summary>
-      /// Half-step room reference values keep their full text; all other types use the integer text.
+      /// Half-step room reference values and texts keep their full text; all other types use the integer text.
       /// </summary>
       private static string WertFuerTyp(DataType nDatentyp, string strRoh, string strGanzzahl)
       {
-         return (nDatentyp == DataType.ByteRoomRef) ? strRoh : strGanzzahl;
+         return (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strRoh : strGanzzahl;
       }
 
       /// <summary>
