@@ -873,7 +873,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         // Values from the old model can arrive as float text. Anything containing
                         // ".999" is rounded up (4.999 → 5); any other fraction is cut off (4.5 →
                         // 4). Only the integer part goes into the image, except that a half-step room
-                        // value (ByteRoomRef) keeps its half.
+                        // value (ByteRoomRef) keeps its half and a text (Text) all of it.
                         if (sValue.Contains(".999") == true)  //round up float-values, casting error
                         { sValue = (int.Parse(sValue.Substring(0, sValue.IndexOf("."))) + 1).ToString(); }  //Parameter Rundungsfehler: 0.999 wird zu 1
                         else { sValue = sValue.Substring(0, sValue.IndexOf(".")); }  //Parameter Rundungsfehler: Wert wird abgeschnitten 1.999 wird zu 1
@@ -1006,7 +1006,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     //Bus1-Datentyp = strType auf Speicher mappen
                                     string strID = Olda_data[iOldParameter].communicationItem;
                                     DB_ENTRY dbEntryNew = dbSPPTabelle[strID];
-                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), (DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryNew, Regler, Olda_data[iOldParameter]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), ((DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntryNew.strType) == DataType.Text) ? sValueOriginal : sValue, dbEntryNew, Regler, Olda_data[iOldParameter]);
                                 }
                             }
                             else
@@ -1055,7 +1055,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             string strID = liOld2New[i].communicationItem;
                             DB_ENTRY dbEntryNew = dbSPPTabelle[strID];
 
-                            InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), (DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryNew, Regler, liOld2New[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), ((DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntryNew.strType) == DataType.Text) ? sValueOriginal : sValue, dbEntryNew, Regler, liOld2New[i]);
                         }
                     }
                     else
@@ -1077,7 +1077,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 if (!dbEntryFlag.bOfflineWrite) break;
 
                                 //Bus1-Datentyp = strType auf Speicher mappen
-                                InsertItemToOldAbbild((DataType)int.Parse(dbEntryFlag.strType), (DataType)int.Parse(dbEntryFlag.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryFlag, Regler, liOld2New[i]);
+                                InsertItemToOldAbbild((DataType)int.Parse(dbEntryFlag.strType), ((DataType)int.Parse(dbEntryFlag.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntryFlag.strType) == DataType.Text) ? sValueOriginal : sValue, dbEntryFlag, Regler, liOld2New[i]);
 
                                 break;
                             }
