@@ -989,7 +989,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 {
                                     string sComIt = Olda_data[i].communicationItem;
                                     DB_ENTRY dbEntry = dbSPPTabelle[sComIt];
-                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), ((DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntry.strType) == DataType.Text) ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1037,7 +1037,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     {
                         string sComIt = olda_data_Edit[i].communicationItem;
                         DB_ENTRY dbEntry = dbSPPTabelle[sComIt];
-                        InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
+                        InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), ((DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntry.strType) == DataType.Text) ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
                     }
                 }
                 else
@@ -1061,7 +1061,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             {
                                 break;
                             }
-                            InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), ((DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntry.strType) == DataType.Text) ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
                             break;
                         }
                     }
