@@ -1016,7 +1016,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                             // pass.
                             if (dbEntry.bOfflineWrite || dbEntry.bOfflineRead)
                             {
-                                InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), (DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbEntry, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), ((DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(dbEntry.strType) == DataType.Text) ? sWertOriginal : sWert, dbEntry, Regler, Olda_data[i]);
                             }
                         }
                     }
@@ -1056,7 +1056,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     // The second pass writes only entries that allow offline writes.
                     if (dbEntry.bOfflineWrite)
                     {
-                        InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), (DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbEntry, Regler, editierterParameter);
+                        InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), ((DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(dbEntry.strType) == DataType.Text) ? sWertOriginal : sWert, dbEntry, Regler, editierterParameter);
                     }
                 }
                 else
@@ -1075,7 +1075,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                 DB_ENTRY dbVerweis = dbSPPTabelle[alterParameter.communicationItem];
                                 if (dbVerweis.bOfflineWrite)
                                 {
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(dbVerweis.strType), (DataType)Int32.Parse(dbVerweis.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbVerweis, Regler, editierterParameter);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(dbVerweis.strType), ((DataType)Int32.Parse(dbVerweis.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(dbVerweis.strType) == DataType.Text) ? sWertOriginal : sWert, dbVerweis, Regler, editierterParameter);
                                 }
                             }
                             break;
