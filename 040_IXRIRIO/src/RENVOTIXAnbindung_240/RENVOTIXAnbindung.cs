@@ -1040,7 +1040,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 {
                                     string communicationItem = Olda_data[i].communicationItem;
                                     SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[communicationItem];
-                                    InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), ((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef || (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.Text) ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1088,7 +1088,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         {
                             string communicationItem = neuEditiert[i].communicationItem;
                             SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[communicationItem];
-                            InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
+                            InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), ((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef || (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.Text) ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
                         }
                     }
                     else
@@ -1104,7 +1104,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[kommunikationsitem];
                                     if (dbEntryTemp.bOfflineWrite)
                                     {
-                                        InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
+                                        InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), ((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef || (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.Text) ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
 
                                     }
                                 }
