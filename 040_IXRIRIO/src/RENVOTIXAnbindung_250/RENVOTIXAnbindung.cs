@@ -1001,7 +1001,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 string communicationItem = Olda_data[i].communicationItem;
                                 DB_ENTRY nEntry = dbSPPTabelle[communicationItem];
-                                InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), (DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nEntry, Regler, Olda_data[i]);// bei OfflineRead ist es ein Wert mit Range
+                                InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), ((DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nEntry, Regler, Olda_data[i]);// bei OfflineRead ist es ein Wert mit Range
                             }
                         }
                         else
@@ -1052,7 +1052,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             string communicationItem = liEditierteWerte[i].communicationItem;
                             DB_ENTRY nEntry = dbSPPTabelle[communicationItem];
 
-                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), (DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), ((DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
                         }
                     }
                     else
@@ -1069,7 +1069,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 DB_ENTRY nOrgEntry = dbSPPTabelle[strOrgSdc];
                                 if (!nOrgEntry.bOfflineWrite)
                                     break;
-                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), (DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), ((DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nOrgEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
                                 break;
                             }
                         }
