@@ -1166,7 +1166,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 DB_ENTRY stEntry = dbSPPTabelle[nTemp];
 
                                 if (stEntry.bOfflineWrite || stEntry.bOfflineRead)
-                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), ((DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(stEntry.strType) == DataType.Text) ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, Olda_data[i]);
                             }
                             else lisOhneSimatic_communicationItem.Add(Olda_data[i]);
                         }
@@ -1207,7 +1207,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         {
                             string nTemp = lisEditierteAltSDC[i].communicationItem;
                             DB_ENTRY stEntry = dbSPPTabelle[nTemp];
-                            InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), ((DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(stEntry.strType) == DataType.Text) ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
                         }
                     }
                     else
@@ -1222,7 +1222,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 if (dbSPPTabelle.ContainsKey(strVerweisCommunicationItem) && dbSPPTabelle[strVerweisCommunicationItem].bOfflineWrite)
                                 {
                                     DB_ENTRY stEntry = dbSPPTabelle[strVerweisCommunicationItem];
-                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), ((DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(stEntry.strType) == DataType.Text) ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
                                 }
                                 break;
                             }
