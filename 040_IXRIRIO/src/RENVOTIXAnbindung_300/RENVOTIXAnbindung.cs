@@ -851,7 +851,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         string schl = Olda_data[i].communicationItem;
                                         DB_ENTRY stLocalData2 = dbSPPTabelle[schl];
 
-                                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), (DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData2, Regler, Olda_data[i]);
+                                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), ((DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(stLocalData2.strType)) == DataType.Text) ? sWertOriginal : sWert, stLocalData2, Regler, Olda_data[i]);
                                     }
                                 }
                                 else //nicht in der Liste enthalten
@@ -897,7 +897,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         string schl = liEintraegeZuSchreiben[i].communicationItem;
                         DB_ENTRY stLocalData2 = dbSPPTabelle[schl];
-                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), (DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData2, Regler, liEintraegeZuSchreiben[i]);
+                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), ((DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(stLocalData2.strType)) == DataType.Text) ? sWertOriginal : sWert, stLocalData2, Regler, liEintraegeZuSchreiben[i]);
                     }
                 }
                 else //nicht in der Liste enthalten
@@ -918,7 +918,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 DB_ENTRY stLocalData3 = dbSPPTabelle[schl3];
                                 if (!(stLocalData3.bOfflineWrite))
                                     break;
-                                InsertItemToOldAbbild((DataType)(int.Parse(stLocalData3.strType)), (DataType)(int.Parse(stLocalData3.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData3, Regler, liEintraegeZuSchreiben[i]);
+                                InsertItemToOldAbbild((DataType)(int.Parse(stLocalData3.strType)), ((DataType)(int.Parse(stLocalData3.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(stLocalData3.strType)) == DataType.Text) ? sWertOriginal : sWert, stLocalData3, Regler, liEintraegeZuSchreiben[i]);
                                 break;
                             }
                             
