@@ -1013,7 +1013,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 {
                                     string strComItemSensor = Olda_data[i].communicationItem;
                                     DB_ENTRY stTreeItem = dbSPPTabelle[strComItemSensor];
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), ((DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(stTreeItem.strType) == DataType.Text) ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1067,7 +1067,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     {
                         string strComItemSensor = aNichtAenderbareParameterEntries[i].communicationItem;
                         DB_ENTRY stTreeItem = dbSPPTabelle[strComItemSensor];
-                        InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
+                        InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), ((DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(stTreeItem.strType) == DataType.Text) ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
                     }
                 }
                 else
@@ -1084,7 +1084,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 if (dbSPPTabelle[strSensorDaten].bOfflineWrite)
                                 {
                                     DB_ENTRY stTreeItem = dbSPPTabelle[strSensorDaten];
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), ((DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(stTreeItem.strType) == DataType.Text) ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
                                 }
                             }
                             break;
