@@ -1035,7 +1035,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 string strPosition = Olda_data[i].communicationItem;
                                 IXRIRIO.SdcMemoryModuleKT.DB_ENTRY dbEntry;
                                 dbEntry = dbSPPTabelle[strPosition];
-                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), ((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef || (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.Text) ? sValueOriginal : sValue, dbEntry, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -1085,7 +1085,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             string strPosition = liVarManuellGeaendert[i].communicationItem;
                             IXRIRIO.SdcMemoryModuleKT.DB_ENTRY dbEntry;
                             dbEntry = dbSPPTabelle[strPosition];
-                            InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
+                            InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), ((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef || (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.Text) ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
                         }
 
                     }
@@ -1105,7 +1105,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 if (dbEntry.bOfflineWrite == false)
                                     break;
                                 // Werte in SDC Abbild (Little Endian) ausgeben (liegt in Datei dbSPP.xml)
-                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
+                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), ((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef || (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.Text) ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
                                 break;
                             }
                         }
