@@ -1083,7 +1083,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 {
                                     string ItemKey = (string)Olda_data[anzahl].communicationItem;
                                     DB_ENTRY dbEntry2 = dbSPPTabelle[ItemKey];
-                                    InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, Olda_data[anzahl]);
+                                    InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), ((DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(dbEntry2.strType)) == DataType.Text) ? strValueOriginal : strValue, dbEntry2, Regler, Olda_data[anzahl]);
                                 }
                             }
                             else
@@ -1128,7 +1128,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         {
                             string ItemKey = (string)relevanteEintraegenochNichtErledigt[i].communicationItem;
                             DB_ENTRY dbEntry2 = dbSPPTabelle[ItemKey];
-                            InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
+                            InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), ((DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(dbEntry2.strType)) == DataType.Text) ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
                         }
                     }
                     else
@@ -1151,7 +1151,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 {
                                     break;
                                 }
-                                InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
+                                InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), ((DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(dbEntry2.strType)) == DataType.Text) ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
                                 break;
                             }
                         }
