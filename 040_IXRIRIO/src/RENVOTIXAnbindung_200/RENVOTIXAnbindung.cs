@@ -1226,6 +1226,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
          for (int i = 0; i < lNotEditedData.Count; i++)
          {
+            try
+            {
             // Consistent flag variables are skipped in the second pass.
             if (!(lEditedFlags.Contains(lNotEditedData[i].communicationItem)))
             {
@@ -1277,6 +1279,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                      }
                   }
                }
+            }
+            }
+            catch (Exception)
+            {
             }
          }
 
