@@ -1033,6 +1033,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             //Nachbearbeitung
             for (int i = 0; i < liOld2New.Count; i++)
             {
+                try
+                {
                 if (!liOld2NoID.Contains(liOld2New[i].communicationItem))
                 {
                     //Parameter.Value suchen
@@ -1083,6 +1085,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
 
