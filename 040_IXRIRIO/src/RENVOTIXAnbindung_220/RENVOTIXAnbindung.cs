@@ -1013,6 +1013,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             }
             for (int i = 0; i < olda_data_Edit.Count; i++)
             {
+                try
+                {
                 if (ConsistentFlagList.Contains(olda_data_Edit[i].communicationItem))
                 {
                     continue;
@@ -1065,6 +1067,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             break;
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
