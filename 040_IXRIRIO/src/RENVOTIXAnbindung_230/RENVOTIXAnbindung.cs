@@ -1037,6 +1037,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
             foreach (TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry editierterParameter in liEditierteParameter)
             {
+                try
+                {
                 if (liKonsistenteVerweise.Contains(editierterParameter.communicationItem))
                     continue;
 
@@ -1081,6 +1083,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                             break;
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
