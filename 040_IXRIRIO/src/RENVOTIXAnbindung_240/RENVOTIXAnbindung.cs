@@ -1064,6 +1064,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             }
             for (int i = 0; i < neuEditiert.Count; i++)
             {
+                try
+                {
                 if (!logik.Contains(neuEditiert[i].communicationItem))
                 {
                     string strAfterRange = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(neuEditiert[i].Id)]).Value;
@@ -1117,6 +1119,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     }
 
 
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
