@@ -1027,6 +1027,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             }
             for (int i = 0; i < liEditierteWerte.Count; i++)
             {
+                try
+                {
                 bool boExistiertKFlag = false;
                 if (kFlagEditierteWerte.Contains(liEditierteWerte[i].communicationItem))
                     boExistiertKFlag = true;
@@ -1074,6 +1076,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
