@@ -1186,6 +1186,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             // pass stored at the same position.
             for (int i = 0; i < lisEditierteAltSDC.Count; i++)
             {
+                try
+                {
                 if(!flaginkonsistenteVariablengeaendert.Contains(lisEditierteAltSDC[i].communicationItem))
                 {    
                     string strBereinigterParamWert = ((a_data[0].database.currentParameterTable.parameters[int.Parse(lisEditierteAltSDC[i].Id)])).Value;
@@ -1228,6 +1230,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
 
