@@ -874,6 +874,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             for (int i = 0; i < liEintraegeZuSchreiben.Count; i++)
             {
+                try
+                {
                 if (ConsitentList.Contains(liEintraegeZuSchreiben[i].communicationItem))
                     continue;
                 string sWert = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(liEintraegeZuSchreiben[i].Id)]).Value;
@@ -924,6 +926,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
