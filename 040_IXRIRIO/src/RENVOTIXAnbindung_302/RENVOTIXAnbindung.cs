@@ -1039,6 +1039,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
             for (int i = 0; i < aNichtAenderbareParameterEntries.Count; i++)
             {
+                try
+                {
                 if (lisAktuelleKonsistenteSDCEintraege.Contains(aNichtAenderbareParameterEntries[i].communicationItem))
                 {
                     continue;
@@ -1091,6 +1093,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         }
                     }
                 }        
+                }
+                catch (Exception)
+                {
+                }
             }
         }//Ende ParameterWerteInAltesReglerabbildKopieren
 
