@@ -1060,6 +1060,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
            
             for (int i = 0; i < liVarManuellGeaendert.Count; i++)
             {
+                try
+                {
                 // Manually edited flag variables in that form are not written again.
                 if (lisKonsintenzealt.Contains(liVarManuellGeaendert[i].communicationItem) == false)
                 {
@@ -1111,6 +1113,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         }
                     }
 
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
