@@ -1106,6 +1106,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             }
             for (int i = 0; i < relevanteEintraegenochNichtErledigt.Count; i++)
             {
+                try
+                {
                 // Items named after a consistent flag variable are not rewritten in this pass.
                 if (!sKonsistentVarNames.Contains(relevanteEintraegenochNichtErledigt[i].communicationItem))
                 {
@@ -1156,6 +1158,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
 
