@@ -114,6 +114,19 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void aLoadedPlantCodeOf4096OrMoreIsSplitIntoItsByteAndParameter8()
+        {
+            p(6).Value = "4660"; // 0x1234
+            p(8).Value = "0";
+            RENVOTIXAnbindung.Reglerabbild controller = new RENVOTIXAnbindung.Reglerabbild(1);
+
+            m_operatingMode.run(TTV4Action.LoadFile, () => { RENVOTIXAnbindung.ReglerAbbildGenerieren(tree(), controller, CConfiguration_310.m_dbSPPTabelle); return true; });
+
+            Assert.Equal(0x34, controller.aDatentraegerabbild[600]);
+            Assert.Equal("1", p(8).Value);
+        }
+
+        [Fact]
         public void theOldPlantCodeIsLeftOutOfAWriteToAControllerFrom304On()
         {
             p(2).Value = "310";
