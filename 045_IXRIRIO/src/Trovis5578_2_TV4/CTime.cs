@@ -527,6 +527,7 @@ namespace IXRIRIO.Trovis5578_2_TV4
                 catch (Exception ex)
                 {
                     MessageBox.Show(ex.Message + "\r\n" + setFerienDlg1.m_day1.ToString() + "\r\n" + setFerienDlg1.m_month1.ToString() + "\r\n" + setFerienDlg1.m_day2.ToString() + "\r\n" + setFerienDlg1.m_month2.ToString());
+                    return false;
                 }
                 strDay2 = String.Format("{0}", timeHelper.GetDayOfCurrentYear());
                 strMemData = strDay1 + ":" + strDay2;
