@@ -474,9 +474,8 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 }
                 catch (Exception e)
                 {
-                    // If the date setup throws, strBisTag still takes the helper's current day of
-                    // the year below.
                     System.Windows.MessageBox.Show(e.Message + "\r\n" + dlg.m_day1.ToString() + "\r\n" + dlg.m_month1.ToString() + "\r\n" + dlg.m_day2.ToString() + "\r\n" + dlg.m_month2.ToString());
+                    return false;
                 }
                 strBisTag = string.Format("{0}", timeObject.GetDayOfCurrentYear());
 
