@@ -539,8 +539,6 @@ namespace IXRIRIO.Trovis5578_2_TV4
                     strParsed = string.Format("{0:x2}", nCurMember[j]);
                     strMember += strParsed;
                 }
-                // If setting the date throws, the end is taken from whatever the helper holds at
-                // that point, which can be the begin date.
                 try
                 {
                     timeObject.SetDayAndMonth(dlg.m_day1, dlg.m_month1 + 1);
@@ -550,7 +548,7 @@ namespace IXRIRIO.Trovis5578_2_TV4
                 catch(Exception e)
                 {
                     MessageBox.Show(e.Message + "\r\n" + dlg.m_day1.ToString() + "\r\n" + dlg.m_month1.ToString() + "\r\n" + dlg.m_day2.ToString() + "\r\n" + dlg.m_month2.ToString());
-
+                    return false;
                 }
                 strEnd = string.Format("{0}", timeObject.GetDayOfCurrentYear());
                 strData = strBegin + ":" + strEnd;
