@@ -348,8 +348,8 @@ public static class CTimeFunctions
 
         try
         {
-            // If setting either date throws, a message box shows the dialog values. The end day is
-            // then read from whatever date the helper still holds.
+            // If setting either date throws, a message box shows the dialog values and nothing
+            // is written back.
             timeHelper.SetDayAndMonth(ferienDlg.m_day1, ferienDlg.m_month1 + 1);
             strBegin = $"{timeHelper.GetDayOfCurrentYear()}";
             timeHelper.SetDayAndMonth(ferienDlg.m_day2, ferienDlg.m_month2 + 1);
@@ -357,6 +357,7 @@ public static class CTimeFunctions
         catch (Exception ex)
         {
             System.Windows.MessageBox.Show(ex.Message + "\r\n" + ferienDlg.m_day1.ToString() + "\r\n" + ferienDlg.m_month1.ToString() + "\r\n" + ferienDlg.m_day2.ToString() + "\r\n" + ferienDlg.m_month2.ToString());
+            return false;
         }
 
         strEnd = $"{timeHelper.GetDayOfCurrentYear()}";
