@@ -616,7 +616,7 @@ namespace IXRIRIO.Trovis5578_2_TV4
         }
 
         /// <summary>
-        /// Always returns the helper's current day of year; both inputs are read but not used.
+        /// Returns the first input, the day number; the second is read but not used.
         /// </summary>
         public static string ConvertDayToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
         {
@@ -625,7 +625,7 @@ namespace IXRIRIO.Trovis5578_2_TV4
             dataMngr.InitIterator();
             string strData = dataMngr.ExtractString();
             string strDefault = dataMngr.ExtractString();
-            strData = string.Format("{0}", timeObject.GetDayOfCurrentYear());
+            strData = string.Format("{0}", strData);
             return strData;
         }
 
