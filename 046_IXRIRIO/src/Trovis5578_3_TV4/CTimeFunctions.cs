@@ -424,10 +424,10 @@ public static class CTimeFunctions
         CDataManager cDataManager = new CDataManager(a_data);
         CTimeHelper_170 timeHelper = new CTimeHelper_170();
         cDataManager.InitIterator();
+        string value = cDataManager.ExtractString();
         cDataManager.ExtractString();
-        cDataManager.ExtractString();
-        // Returns the day held by a freshly created helper, not any value read from the data.
-        return $"{timeHelper.GetDayOfCurrentYear()}";
+        // The result is the extracted value.
+        return value;
     }
 
     public static string ConvertDayToProcessed(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo) {
