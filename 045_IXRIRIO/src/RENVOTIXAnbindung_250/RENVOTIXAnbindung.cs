@@ -455,6 +455,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             int[,] nPositionDoppelteSPPs = new int[aDoppelteSDCEintraegeMitAndererRange.Length, 2];
             IBaseParameter prm;
             int ni = 0;//Listenstelle zur Parameterstruktur
+            Exception ersterFehler = null;
 
             while (ni < a_data.Count)
             {
@@ -462,7 +463,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 {
                     if ((a_data[ni] is IBaseParameter))
                     {
-                        if (a_data[ni].communicationItem != null)
+                        if (!string.IsNullOrEmpty(a_data[ni].communicationItem))
                         {
                             DB_ENTRY stXmlEntry = new DB_ENTRY();
                             stXmlEntry = GetXMLData(a_data[ni], dbSPPTabelle); //Nimm den XML/TUB Eintrag aus dem SPPTabellenKombi aus de_ss_00.xml
@@ -707,7 +708,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         // Values -30..204 are stored as value+30 (e.g. 20 -> 50).
                                         // Other values are stored as value+285, so -50 -> 235.
                                         // Anything outside -50..204 gives a byte overflow in
-                                        // Convert.ToByte, which the surrounding catch swallows,
+                                        // Convert.ToByte, which the surrounding catch keeps,
                                         // and the parameter is then skipped.
                                         nRet = (nSubPos >= -30 && nSubPos <= 204) ? (nSubPos + 30) : (nSubPos + 286 - 1);
                                         Regler.aDatentraegerabbild[stXmlEntry.nPos] = Convert.ToByte(nRet);
@@ -773,12 +774,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
                 ni++;//nächster Parameter
             }//end while
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
 
 
