@@ -577,13 +577,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
         {
             int[,] bDoppelteEintraegeMitAndererRange = new int[aDoppelteSDCEintraegeMitAndererRange.Length, 2];
             IBaseParameter par;
+            Exception ersterFehler = null;
             for (int index = 0; index < a_data.Count; index++)
             {
                 try
                 {
                     if (a_data[index] as IBaseParameter != null)
                     {
-                        if (a_data[index].communicationItem != null)
+                        if (!string.IsNullOrEmpty(a_data[index].communicationItem))
                         {
                             var dbEntry = new DB_ENTRY();
                             dbEntry = GetXMLData(a_data[index], dbSPPTabelle);
@@ -817,8 +818,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             // 0..234, and values below -30 add 285. Example: -40
                                             // gives 245, which reads back as 245 - 285 = -40. A
                                             // value outside -50..204 leaves Convert.ToByte out of
-                                            // range, so it throws and the parameter is skipped
-                                            // silently.
+                                            // range, so it throws and the parameter is skipped.
                                             nDecimal = (-30 <= nDecimal && nDecimal <= 204) ? (nDecimal + 30) : (nDecimal + 285);
                                             Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nDecimal);
                                             break;
@@ -878,10 +878,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
 
         /// <summary>
