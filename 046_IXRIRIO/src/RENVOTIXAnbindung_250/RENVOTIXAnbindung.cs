@@ -391,11 +391,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 			TTV4Action action = om.getAction();
 
 			List<int> processedCommunicationItems = new List<int>();
+			Exception ersterFehler = null;
 			for ( int i = 0; i < a_data.Count; i++ )
 			{
 				try
 				{
-					if ( ( a_data[i] is IBaseParameter ) && ( a_data[i].communicationItem != null ) )
+					if ( ( a_data[i] is IBaseParameter ) && !string.IsNullOrEmpty( a_data[i].communicationItem ) )
 					{
 						DB_ENTRY stDatenstruktur = new DB_ENTRY();
 						stDatenstruktur = GetXMLData( a_data[i], dbSPPTabelle );
@@ -797,10 +798,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						}
 					}
 				}
-				catch ( System.Exception )
+				catch ( System.Exception ex )
 				{
+					if ( ersterFehler == null )
+						ersterFehler = ex;
 				}
 			}
+			if ( ersterFehler != null )
+				throw new InvalidOperationException( "At least one parameter value could not be written to the device image.", ersterFehler );
 		}
 
 		/// <summary>
