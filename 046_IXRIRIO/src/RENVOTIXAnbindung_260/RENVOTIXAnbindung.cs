@@ -544,11 +544,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             operatingMode.getUserLevel();
 			TTV4Action operatingModeAction = operatingMode.getAction();
 			List<int> processedSDCIds = new List<int>();
+            Exception ersterFehler = null;
             for (int i = 0; i < a_data.Count; i++)
             {
                 try
                 {
-                    if (a_data[i] as IBaseParameter != null && a_data[i].communicationItem != null)
+                    if (a_data[i] as IBaseParameter != null && !string.IsNullOrEmpty(a_data[i].communicationItem))
                     {
                         DB_ENTRY stParameter = new DB_ENTRY();
                         stParameter = GetXMLData(a_data[i], dbSPPTabelle);
@@ -884,10 +885,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         }
                     }
                 }
-                catch (System.Exception)
+                catch (System.Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
 				}
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
         /// <summary>
         /// Writes one parameter using the same encodings as the bulk copy, but without resolving
