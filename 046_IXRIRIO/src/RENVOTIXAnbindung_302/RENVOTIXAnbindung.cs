@@ -498,12 +498,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             TV4Interfaces.TTV4Action currentAction = operatingMode.getAction();
 
             List<int> alreadyProcessedSDCEntries = new List<int>();
+            Exception ersterFehler = null;
 
             for (int it = 0; it < a_data.Count; it++)
             {
                 try
                 {
-                    if (a_data[it] is IXRIRIO.CoreObjects.IBaseParameter && (a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).communicationItem != null)
+                    if (a_data[it] is IXRIRIO.CoreObjects.IBaseParameter && !string.IsNullOrEmpty((a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).communicationItem))
                     {
                         DB_ENTRY db = new DB_ENTRY();
                         db = GetXMLData(a_data[it], dbSPPTabelle);
@@ -891,12 +892,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                     continue;
                 }
 
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
 
             #endregion
         }
