@@ -583,13 +583,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             TParameterFlags errorFlags = TParameterFlags.FlagRangeError | TParameterFlags.FlagUpperLimit | TParameterFlags.FlagLowerLimit;
             // für doppelte Parameter um "Dopplung zu verhindern"
             List<int> gefundenen = new List<int>();
+            Exception ersterFehler = null;
             // Überläuft Paramtereinträge im Baum und kopiert Parameter in Reglerabbild
             for (int i = 0; i < a_data.Count; i++)
             {
                 try
                 {
                     // Es werden nur relevanten Parameter kopiert
-                    if (a_data[i] is IBaseParameter && a_data[i].communicationItem != null)
+                    if (a_data[i] is IBaseParameter && !string.IsNullOrEmpty(a_data[i].communicationItem))
                     {
                         DB_ENTRY stParameterData = new DB_ENTRY();
                         stParameterData = GetXMLData(a_data[i], dbSPPTabelle);
@@ -941,8 +942,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                         }
                     }
                 }// end try
-                catch (Exception) { }
+                catch (Exception ex) { if (ersterFehler == null) ersterFehler = ex; }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
         /// <summary>
         /// Kopiert Werte eines ASIP Items in das Reglerabbild.
