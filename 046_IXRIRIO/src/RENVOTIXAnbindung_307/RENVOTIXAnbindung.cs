@@ -467,12 +467,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             // The first occurrence decides which entry's value goes into the image, and later
             // occurrences are skipped.
             List<int> parametersProcessed = new List<int>();
+            Exception ersterFehler = null;
 
             for (i = 0; i < a_data.Count; i++)
             {
                 try
                 {
-                    if (a_data[i] as IBaseParameter != null && a_data[i].communicationItem != null)
+                    if (a_data[i] as IBaseParameter != null && !string.IsNullOrEmpty(a_data[i].communicationItem))
                     {
                         DB_ENTRY stTreeItem = new DB_ENTRY();
 
@@ -871,10 +872,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
 
         /// <summary>
