@@ -561,6 +561,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
             //liste mit doppelten kirs und kds-nr, um diese nur einmal zu bearbeiten
             List<int> doppelteKIRSNRListe = new List<int>();
+            Exception ersterFehler = null;
 
             // für jeden vorkommenden Parameter in der aktuellen Datenbank
             for (int ni = 0; ni < a_data.Count; ni++)
@@ -568,7 +569,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 try
                 {
                     // wenn es ein Parameter ist
-                    if (a_data[ni] is IBaseParameter && a_data[ni].communicationItem != null)
+                    if (a_data[ni] is IBaseParameter && !string.IsNullOrEmpty(a_data[ni].communicationItem))
                     {
                         //finde die dbtable komm_item nPos
                         var dbEntry = new DB_ENTRY();
@@ -928,10 +929,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
         // kopiere einzelnen Parameterwert in das Reglerabbild
         public static void EinzelnenParameterWertInReglerabbildKopieren(ITreeItem a_data, Reglerabbild Regler, Dictionary<int, DB_ENTRY> dbSPPTabelle)
