@@ -366,6 +366,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             // Collects communication items already written so that the second occurrence of a
             // doubly mapped item is skipped.
             List<int> m_IDsHandled = new List<int>();
+            Exception ersterFehler = null;
 
             for (int i = 0; i < a_data.Count; i++)
             {
@@ -376,7 +377,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     // dies sind die Parameter, die ein communicationitem haben
                     if (a_data[i] is IBaseParameter)
                     {
-                        if (a_data[i].communicationItem != null)
+                        if (!string.IsNullOrEmpty(a_data[i].communicationItem))
                         {
                             DB_ENTRY db_entry = new DB_ENTRY();
                             db_entry = GetXMLData(a_data[i], dbSPPTabelle);
@@ -699,10 +700,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
 
         /// <summary>
