@@ -401,12 +401,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			// Collects the communication items already handled, so that duplicate tree entries for
 			// the same controller position are skipped.
 			List<int> verarbeiteteParameter = new List<int>();
+			Exception ersterFehler = null;
 			for(int i = 0; i < a_data.Count;  i++) 
 			{
 				try
 				{
 					// Kompletten Parameter in Regler-Abbild kopieren
-					if( a_data[i] is IBaseParameter && ((IBaseParameter)a_data[i]).communicationItem != null)
+					if( a_data[i] is IBaseParameter && !string.IsNullOrEmpty(((IBaseParameter)a_data[i]).communicationItem))
 					{
 						DB_ENTRY stDbEintrag = new DB_ENTRY();
 						stDbEintrag = GetXMLData(a_data[i], dbSPPTabelle);
@@ -705,8 +706,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 						}
 					}
 				} 
-				catch (Exception ex) {string strException = ex.Message;}
+				catch (Exception ex) {if (ersterFehler == null) ersterFehler = ex;}
 			}
+			if (ersterFehler != null)
+				throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
 		}
 		/// <summary>
 		/// Writes a single parameter into the image using the same coding as the bulk copy. There
