@@ -833,7 +833,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								var item_ = dbSPPTabelle[sValue];
 								
 								DataType nDatentyp	= (DataType)int.Parse(item_.strType);
-								InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item_, Regler, Olda_data[i]);
+								InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, item_, Regler, Olda_data[i]);
 							}
 							
 						}
@@ -894,7 +894,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							var item_ = dbSPPTabelle[sValue];
 								
 							DataType nDatentyp	= (DataType)int.Parse(item_.strType);
-							InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item_, Regler, lisChangedEntries[i]);
+							InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, item_, Regler, lisChangedEntries[i]);
 						}
 				
 					}
@@ -915,7 +915,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									if (bIsOff)
 									{
 										DataType nDatentyp	= (DataType)int.Parse(item.strType);
-										InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item, Regler, lisChangedEntries[i]);
+										InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, item, Regler, lisChangedEntries[i]);
 									}
 								}
 								break;
@@ -1009,7 +1009,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				}
 				break;
 				case DataType.ByteRoomRef:
-					fValue = Convert.ToDouble(sValue);
+					fValue = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 					nValue = (int)(fValue * 2);
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 					break;
