@@ -1137,7 +1137,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 String nSDCItem = Olda_data[i].communicationItem;
                                 DB_ENTRY stXmlData2 = dbSPPTabelle[nSDCItem];
                                 DataType nDatentyp = (DataType)int.Parse(stXmlData2.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData2, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strWertOriginal : strWert, stXmlData2, Regler, Olda_data[i]);
                             }//if Offline
                         }//contains parameterid
                         else
@@ -1192,7 +1192,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             String nSDCItem = alleVerfuegbarenUndEditiertenParameter[i].communicationItem;
                             DB_ENTRY stXmlData2 = dbSPPTabelle[nSDCItem];
                             DataType nDatentyp = (DataType)int.Parse(stXmlData2.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData2, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strWertOriginal : strWert, stXmlData2, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
                         }//if Offline
                     }//contains parameterid
                     else
@@ -1212,7 +1212,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     if (stXmlData.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(stXmlData.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strWertOriginal : strWert, stXmlData, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
                                     }
                                 }
                                 break;
@@ -1324,7 +1324,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert2);
                     break;
                 case DataType.ByteRoomRef:
-                    dWert = Convert.ToDouble(sValue);
+                    dWert = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     nAnzahl = (int)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nAnzahl);
                     break;
