@@ -1004,8 +1004,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     // throws and the entry is skipped.
                     string sValue = ((ITreeItem)(a_data[0].database.currentParameterTable.parameters[Int32.Parse(Olda_data[nIndex].Id)])).Value;
                     // Only the integer part is kept, except that a ".999" fraction rounds up.
-                    // "4.999" becomes "5" and "4.5" becomes "4". This also applies to strings that
-                    // are not numbers.
+                    // "4.999" becomes "5" and "4.5" becomes "4". A half-step room value and a
+                    // text keep the value uncut.
                     string sValueOriginal = sValue;
                     if (sValue.Contains("."))
                     {
@@ -1075,7 +1075,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             if (stEntry.bOfflineWrite || stEntry.bOfflineRead)
                             {
                                 DataType nDatentyp = (DataType)int.Parse(stEntry.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, stEntry, Regler, Olda_data[nIndex]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValueOriginal : sValue, stEntry, Regler, Olda_data[nIndex]);
                             }
                         }
                         else
@@ -1121,7 +1121,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             string LookUpItem = olddataFound[i].communicationItem;
                             DB_ENTRY stEntryFound = dbSPPTabelle[LookUpItem];
                             DataType nDatentypFound = (DataType)int.Parse(stEntryFound.strType);
-                            InsertItemToOldAbbild(nDatentypFound, nDatentypFound == DataType.ByteRoomRef ? sValueOriginal : sValue, stEntryFound, Regler, olddataFound[i]);
+                            InsertItemToOldAbbild(nDatentypFound, (nDatentypFound == DataType.ByteRoomRef || nDatentypFound == DataType.Text) ? sValueOriginal : sValue, stEntryFound, Regler, olddataFound[i]);
                         }
                     }
                     else
@@ -1141,7 +1141,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     if (stEntryFound.bOfflineWrite)
                                     {
                                         DataType nDatentypFound = (DataType)int.Parse(stEntryFound.strType);
-                                        InsertItemToOldAbbild(nDatentypFound, nDatentypFound == DataType.ByteRoomRef ? sValueOriginal : sValue, stEntryFound, Regler, olddataFound[i]);
+                                        InsertItemToOldAbbild(nDatentypFound, (nDatentypFound == DataType.ByteRoomRef || nDatentypFound == DataType.Text) ? sValueOriginal : sValue, stEntryFound, Regler, olddataFound[i]);
                                     }
                                 }
                                 // Stops at the first legacy entry with that id, whether or not it
@@ -1245,10 +1245,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     break;
                 case DataType.ByteRoomRef:
                     {
-                        // Parsed with the current culture, so "22.5" depends on the decimal
-                        // separator. Values are doubled and truncated, as in
+                        // Parsed with the invariant culture, so "22.5" gives 45 on every
+                        // PC. Values are doubled and truncated, as in
                         // ParameterWerteInReglerabbildKopieren.
-                        double dBuf = Convert.ToDouble(sValue); // uraltes Format
+                        double dBuf = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture); // uraltes Format
                         int nZahl = (int)(dBuf * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nZahl);
                     }
