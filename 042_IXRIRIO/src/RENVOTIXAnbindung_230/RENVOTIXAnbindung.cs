@@ -1161,7 +1161,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 								string sKey = Olda_data[i].communicationItem;
 								DB_ENTRY dbNewD = dbSPPTabelle[sKey];
 								DataType nDatentyp = (DataType)(Int32.Parse(dbNewD.strType));
-								InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbNewD, Regler, Olda_data[i]);
+								InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? parValueOriginal : parValue, dbNewD, Regler, Olda_data[i]);
 							}
 						}
 						else
@@ -1214,7 +1214,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							string sKey = lPEListFlagVarIMB[i].communicationItem;
 							DB_ENTRY dbNewD = dbSPPTabelle[sKey];
 							DataType nDatentyp = (DataType)(Int32.Parse(dbNewD.strType));
-							InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbNewD, Regler, lPEListFlagVarIMB[i]);
+							InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? parValueOriginal : parValue, dbNewD, Regler, lPEListFlagVarIMB[i]);
 						}
 					}
 					else
@@ -1233,7 +1233,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									if (dbEntry.bOfflineWrite)
 									{
 										DataType nDatentyp = (DataType)(Int32.Parse(dbEntry.strType));
-										InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbEntry, Regler, lPEListFlagVarIMB[i]);
+										InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? parValueOriginal : parValue, dbEntry, Regler, lPEListFlagVarIMB[i]);
 									}
 								}
 
@@ -1343,7 +1343,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 					break;
 				case DataType.ByteRoomRef:
 					{
-						Double dSDCVal = Convert.ToDouble(sValue);
+						Double dSDCVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 						int nValue = (int)(dSDCVal * 2.0);
 						Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 					}
