@@ -829,7 +829,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     string strOffset = Olda_data[i].communicationItem;
                                     DB_ENTRY dbe = dbSPPTabelle[strOffset];
                                     DataType nDatentyp1 = (DataType)int.Parse(dbe.strType);
-                                    InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbe, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp1, (nDatentyp1 == DataType.ByteRoomRef || nDatentyp1 == DataType.Text) ? strValueOriginal : strValue, dbe, Regler, Olda_data[i]);
                                 }
 
                             }
@@ -875,7 +875,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                             string strOffset = lisEditierteWerteLautDateiEntry[i].communicationItem;
                             DB_ENTRY dbe = dbSPPTabelle[strOffset];
                             DataType nDatentyp1 = (DataType)int.Parse(dbe.strType);
-                            InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbe, Regler, lisEditierteWerteLautDateiEntry[i]);
+                            InsertItemToOldAbbild(nDatentyp1, (nDatentyp1 == DataType.ByteRoomRef || nDatentyp1 == DataType.Text) ? strValueOriginal : strValue, dbe, Regler, lisEditierteWerteLautDateiEntry[i]);
                         }
                     }
                     else {
@@ -888,7 +888,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     DB_ENTRY dbEntry = dbSPPTabelle[strOffset];
                                     if (dbEntry.bOfflineWrite) {
                                         DataType nDatentyp1 = (DataType)int.Parse(dbEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry, Regler, lisEditierteWerteLautDateiEntry[i]);
+                                        InsertItemToOldAbbild(nDatentyp1, (nDatentyp1 == DataType.ByteRoomRef || nDatentyp1 == DataType.Text) ? strValueOriginal : strValue, dbEntry, Regler, lisEditierteWerteLautDateiEntry[i]);
                                     }
                                 }
                                 break;
@@ -976,7 +976,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         break;
                     }
                 case DataType.ByteRoomRef: {
-                        double dValue = Convert.ToDouble(sValue);
+                        double dValue = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                         iTemp = (int)(dValue * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(iTemp);
                         // Ablageung des Wertes in die Bitfolge
