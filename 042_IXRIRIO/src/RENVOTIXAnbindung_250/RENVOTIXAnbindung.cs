@@ -1248,7 +1248,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 string sdcProtokollNr = Olda_data[i].communicationItem;
                                 DB_ENTRY dbEntry_SDCEintrag = dbSPPTabelle[sdcProtokollNr];
                                 DataType nDatentyp = (DataType)int.Parse(dbEntry_SDCEintrag.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strEditValueOriginal : strEditValue, dbEntry_SDCEintrag, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strEditValueOriginal : strEditValue, dbEntry_SDCEintrag, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -1301,7 +1301,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             string sdcProtokollNr = liKonstanteMitEditWert[j].communicationItem;
                             DB_ENTRY dbEntry_SDCEintrag = dbSPPTabelle[sdcProtokollNr];
                             DataType nDatentyp = (DataType)int.Parse(dbEntry_SDCEintrag.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strEditValueOriginal : updateValue, dbEntry_SDCEintrag, Regler, liKonstanteMitEditWert[j]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strEditValueOriginal : updateValue, dbEntry_SDCEintrag, Regler, liKonstanteMitEditWert[j]);
                         }
                     }
                     else//update value from data table with with communicationItem which is the id of the sibling with communication item
@@ -1323,7 +1323,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     if (dbEntry.bOfflineWrite == true)
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(dbEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strEditValueOriginal : updateValue, dbEntry, Regler, liKonstanteMitEditWert[j]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strEditValueOriginal : updateValue, dbEntry, Regler, liKonstanteMitEditWert[j]);
 
                                     }
                                 }
@@ -1457,7 +1457,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 #region DT_BYTE2COMMA
                 case DataType.ByteRoomRef:
                     {
-                        ndefdoub = System.Convert.ToDouble(sValue);
+                        ndefdoub = System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                         nValue1 = (int)(ndefdoub * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(nValue1);
                         break;
