@@ -884,7 +884,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 String sIndex = Olda_data[k].communicationItem;
                                 DB_ENTRY dbn = dbSPPTabelle[sIndex];
                                 DataType nDatentyp = (DataType)Int32.Parse(dbn.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, dbn, Regler, Olda_data[k]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strTempValueOriginal : strTempValue, dbn, Regler, Olda_data[k]);
                             }
                         }
                         else
@@ -933,7 +933,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             string sIndex = liEditierteWerteImOfflineFile[i].communicationItem;
                             DB_ENTRY dbn = dbSPPTabelle[sIndex];
                             DataType nDatentyp = (DataType)Int32.Parse(dbn.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, dbn, Regler, liEditierteWerteImOfflineFile[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strTempValueOriginal : strTempValue, dbn, Regler, liEditierteWerteImOfflineFile[i]);
                         }
                     }
                     else    // Parameters ohne SDC
@@ -954,7 +954,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     if (DBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(DBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, DBEntry, Regler, liEditierteWerteImOfflineFile[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strTempValueOriginal : strTempValue, DBEntry, Regler, liEditierteWerteImOfflineFile[i]);
                                     }
                                 }
                                 break;
@@ -1057,7 +1057,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert1);
 					break;
 				case DataType.ByteRoomRef:
-					fVal = Convert.ToDouble(sValue);
+					fVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 					nWert1 = (int)(fVal * 2);
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert1);
 					break;
