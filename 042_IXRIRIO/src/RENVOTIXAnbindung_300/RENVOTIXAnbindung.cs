@@ -1198,7 +1198,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 DB_ENTRY val = (dbSPPTabelle)[key];
                                 DataType nDatentyp = (DataType)int.Parse(val.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, Olda_data[n]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, val, Regler, Olda_data[n]);
                             }
                         }
                         else //SPP
@@ -1248,7 +1248,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             string key = lisEditVar[i].communicationItem;
                             DB_ENTRY val = (dbSPPTabelle)[key];
                             DataType nDatentyp = (DataType)int.Parse(val.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
                         }
                     }
                     else
@@ -1269,7 +1269,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     if (val.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(val.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
                                     }
                                 }
                                 // Only the first entry with a matching id is used.
@@ -1363,7 +1363,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal1);
                     break;
                 case DataType.ByteRoomRef:
-                    double nFloat = Convert.ToDouble(sValue);
+                    double nFloat = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     int nVal2 = (int)(nFloat * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal2);
                     break;
