@@ -872,7 +872,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     DB_ENTRY sdcOldEntry = dbSPPTabelle[strHilfsvariable];
                                     DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry , Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? cetaOriginal : ceta, sdcOldEntry , Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -929,7 +929,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             DB_ENTRY sdcOldEntry = dbSPPTabelle[strHilfsvariable];
                             DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
                         }
                     }
                     else
@@ -950,7 +950,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
                                     }
                                 }
 
@@ -1052,7 +1052,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         Regler.aDatentraegerabbild[dbEntry.nPos] = tmpVal;
                         break;
                     case DataType.ByteRoomRef:
-                        dtmpVal = Convert.ToDouble(sValue);
+                        dtmpVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 
                         u16tmpVal = (Int32)(dtmpVal * 2); // * konvertieren
                         tmpVal = Convert.ToByte(u16tmpVal);
