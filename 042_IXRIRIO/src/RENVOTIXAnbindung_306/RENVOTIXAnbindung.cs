@@ -933,7 +933,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 string strPos = Olda_data[ni].communicationItem;
                                 DB_ENTRY dbEntry2 = dbSPPTabelle[strPos];
                                 DataType DatenTyp = (DataType)Int32.Parse(dbEntry2.strType);
-                                InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry2, Regler, Olda_data[ni]);
+                                InsertItemToOldAbbild(DatenTyp, (DatenTyp == DataType.ByteRoomRef || DatenTyp == DataType.Text) ? strOldValueOriginal : strOldValue, dbEntry2, Regler, Olda_data[ni]);
                             }
                         }
                         else //Bewertete Flagvariable
@@ -989,7 +989,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             string strPos = lisVerwendeteEditierteKofigParam[i].communicationItem;
                             DB_ENTRY dbEntry2 = dbSPPTabelle[strPos];
                             DataType DatenTyp = (DataType)Int32.Parse(dbEntry2.strType);
-                            InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry2, Regler, lisVerwendeteEditierteKofigParam[i]);
+                            InsertItemToOldAbbild(DatenTyp, (DatenTyp == DataType.ByteRoomRef || DatenTyp == DataType.Text) ? strOldValueOriginal : strOldValue, dbEntry2, Regler, lisVerwendeteEditierteKofigParam[i]);
                         }
                     }
                     else
@@ -1006,7 +1006,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     if (dbEntry.bOfflineWrite)
                                     {
                                         DataType DatenTyp = (DataType)Int32.Parse(dbEntry.strType);
-                                        InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry, Regler, lisVerwendeteEditierteKofigParam[i]);
+                                        InsertItemToOldAbbild(DatenTyp, (DatenTyp == DataType.ByteRoomRef || DatenTyp == DataType.Text) ? strOldValueOriginal : strOldValue, dbEntry, Regler, lisVerwendeteEditierteKofigParam[i]);
                                     }
                                 }
                                 // Only the first old entry with the matching id is used.
@@ -1104,7 +1104,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                     break;
                 case DataType.ByteRoomRef:
-                    double dInhaltWert = Convert.ToDouble(sValue);
+                    double dInhaltWert = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     InhaltWert = (UInt16)(dInhaltWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                     break;
