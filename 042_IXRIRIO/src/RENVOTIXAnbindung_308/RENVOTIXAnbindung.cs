@@ -1019,7 +1019,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 string SDCbits = Olda_data[i].communicationItem;
                 DB_ENTRY stDbBits = dbSPPTabelle[SDCbits];
                 DataType nDatentypBits = (DataType)(int.Parse(stDbBits.strType)); //Datentyp holen
-                InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDbBits, Regler, Olda_data[i]);
+                InsertItemToOldAbbild(nDatentypBits, (nDatentypBits == DataType.ByteRoomRef || nDatentypBits == DataType.Text) ? myValueOriginal : myValue, stDbBits, Regler, Olda_data[i]);
               }
             }
             else
@@ -1070,7 +1070,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               string SDCbits = myListType2[i].communicationItem;
               DB_ENTRY stDbBits = dbSPPTabelle[SDCbits];
               DataType nDatentypBits = (DataType)(int.Parse(stDbBits.strType)); //Datentyp holen
-              InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDbBits, Regler, myListType2[i]);
+              InsertItemToOldAbbild(nDatentypBits, (nDatentypBits == DataType.ByteRoomRef || nDatentypBits == DataType.Text) ? myValueOriginal : myValue, stDbBits, Regler, myListType2[i]);
             }
           }
           else
@@ -1090,7 +1090,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                   if (stDb.bOfflineWrite)
                   {
                     DataType nDatentypBits = (DataType)(int.Parse(stDb.strType)); //Datentyp holen
-                    InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDb, Regler, myListType2[i]);
+                    InsertItemToOldAbbild(nDatentypBits, (nDatentypBits == DataType.ByteRoomRef || nDatentypBits == DataType.Text) ? myValueOriginal : myValue, stDb, Regler, myListType2[i]);
                   }
                 }
                 break;
@@ -1183,7 +1183,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           break;
 
         case DataType.ByteRoomRef: //same as UNI16/2
-          double fVal = Convert.ToDouble(sValue);
+          double fVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
           // Stored in half steps and truncated. For example, "22.5" gives 45 and "22.7" also gives
           // 45.
           int myValue1 = (int)(fVal * 2);
