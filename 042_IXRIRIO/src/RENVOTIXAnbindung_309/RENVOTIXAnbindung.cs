@@ -250,7 +250,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nBytePositions);
                     break;
                 case DataType.ByteRoomRef:
-                    dWert = Convert.ToDouble(sValue);
+                    dWert = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     nBytePositions = (int)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nBytePositions);
                     break;
@@ -1120,7 +1120,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                 string DBKey = Olda_data[j].communicationItem;
                                 DB_ENTRY currentDBEntry = dbSPPTabelle[DBKey];
                                 DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, Olda_data[j]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValueOriginal : sValue, currentDBEntry, Regler, Olda_data[j]);
                             }
                         }
                         else
@@ -1172,7 +1172,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             string DBKey = liEditierteWerteLautDateiInKopiert[j].communicationItem;
                             DB_ENTRY currentDBEntry = dbSPPTabelle[DBKey];
                             DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
                         }
                     }
                     else
@@ -1189,7 +1189,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     if (currentDBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
                                     }
                                 }
                                 break;
