@@ -89,7 +89,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             // Partial overlap where r starts inside this range, so the result runs from r's begin
             // to this range's end.
-            if (!(m_end < r.m_begin)) return new CRange_170(r.m_begin, m_end);
+            if (m_begin <= r.m_begin) return new CRange_170(r.m_begin, m_end);
             if (!(r.m_end < m_begin)) return new CRange_170(m_begin, r.m_end);
 
             return new CRange_170(CGlobals.VALUE_EMPTY, CGlobals.VALUE_EMPTY);
