@@ -768,8 +768,8 @@ return true;
             var value = dataMngr.ExtractString();
             var strName = dataMngr.ExtractString();
 
-            // Returns the helper's current day, so the extracted value does not affect the result.
-            value = string.Format("{0}", timeObject.GetDayOfCurrentYear());
+            // The result is the extracted value.
+            value = string.Format("{0}", value);
             return value;
         }
         public static string ConvertDayToProcessed(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
