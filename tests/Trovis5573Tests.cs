@@ -149,6 +149,22 @@ namespace IXRIRIO.Tests
             Assert.Equal("1", p(8).Value);
         }
 
+        /// <summary>
+        /// A station name with a dot goes whole into the old image of an old file.
+        /// </summary>
+        [Fact]
+        public void aStationNameWithADotGoesWholeIntoTheOldImage()
+        {
+            p(103).Value = "Haus 7.1";
+            List<CommonFunctions.ParameterEntry> oldFile = new List<CommonFunctions.ParameterEntry> { new CommonFunctions.ParameterEntry { Id = "103", communicationItem = "103" } };
+            Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> oldTable = new Dictionary<string, SdcMemoryModuleKT.DB_ENTRY> { { "103", new SdcMemoryModuleKT.DB_ENTRY { nPos = 810, strType = "15", strSubType = "8", bOfflineWrite = true } } };
+            RENVOTIXAnbindung.Reglerabbild image = new RENVOTIXAnbindung.Reglerabbild(1);
+
+            RENVOTIXAnbindung.AltesReglerAbbildGenerieren(tree(), oldFile, new List<string>(), image, oldTable);
+
+            Assert.Equal("Haus 7.1", Encoding.ASCII.GetString(image.aDatentraegerabbild, 810, 8));
+        }
+
         [Fact]
         public void aPlantChangeGoesThroughTheFirmwareAndItsInterlocksLockABlocksParameter()
         {
