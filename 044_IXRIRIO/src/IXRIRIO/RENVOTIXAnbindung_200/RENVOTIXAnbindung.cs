@@ -936,6 +936,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             // Parameter im Reglerabbild setzen, die laut Datei editiert wurden
             for (int i = 0; i < BeschriebeneParameter.Count; i++)
             {
+                try
+                {
                 // nur Parameter die nicht konsistenz Parameter sind, werden berücksichtigt
                 if (!KonsistenzInItemsUmwandeln.Contains(BeschriebeneParameter[i].communicationItem))
                 {
@@ -994,6 +996,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
