@@ -964,6 +964,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             }
             for (int i = 0; i < GefundeneEditierbareItems.Count; i++)
             {
+                try
+                {
                 // Editable entries that reference one of the listed flag variables are skipped in
                 // the second pass.
                 if(!listVarToTest.Contains(GefundeneEditierbareItems[i].communicationItem))
@@ -1023,6 +1025,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
