@@ -951,6 +951,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
             for (int i1 = 0; i1 < liEditiereWerteTemp.Count; i1++)
             {
+                try
+                {
                 if (!li.Contains(liEditiereWerteTemp[i1].communicationItem))
                 {
                     string sVal = a_data[0].database.currentParameterTable.parameters[Int32.Parse(liEditiereWerteTemp[i1].Id)].Value;
@@ -1004,6 +1006,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         }
 
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
