@@ -1071,10 +1071,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                 lisSearchElementInOld.Add(String.Format("&{0}", lisKonsistenteFlagVar[j]));
             }
 
-            // Unlike the first loop this one has no catch, so a bad ID or value here ends the
-            // whole import with an exception.
+            // As in the first loop, a bad ID or value here skips only that entry.
             for (Int32 k = 0; k < liEditierteFlagVarNoalerVersion.Count; k++)
             {
+                try
+                {
                 if (!lisSearchElementInOld.Contains(liEditierteFlagVarNoalerVersion[k].communicationItem))
                 {
                     string Value = a_data[0].database.currentParameterTable.parameters[int.Parse(liEditierteFlagVarNoalerVersion[k].Id)].Value;
@@ -1139,6 +1140,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
 
                 }
+                }
+                catch (Exception) { }
             }
 
 
