@@ -993,6 +993,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             }
             for (int i = 0; i < liZukunftsplaner.Count; i++)
             {
+                try
+                {
                 // References of the form "&<id>" to the consistent flag parameters are skipped
                 // here.
                 if (liOffsetCommunicationItems.Contains(liZukunftsplaner[i].communicationItem))
@@ -1052,6 +1054,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             break;
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
