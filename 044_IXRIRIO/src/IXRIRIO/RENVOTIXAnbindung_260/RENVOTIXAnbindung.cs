@@ -1002,6 +1002,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
             for (int i = 0; i < liOldElemsToChange.Count; i++)
             {
+                try
+                {
 
                 if (!liKonsistentRepl.Contains(liOldElemsToChange[i].communicationItem))
                 {
@@ -1058,6 +1060,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 break;
                             }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
