@@ -344,8 +344,7 @@ namespace IXRIRIO.Trovis5575_TV4
         }
 
         /// <summary>
-        /// Same preset handling as Set_Anlage_200, but without the two copy loops. This preset list
-        /// includes 101 and not 16 or 116.
+        /// Same preset handling as Set_Anlage_200, but without the two copy loops.
         /// </summary>
         public static CSimpleActionResult PostReadAnlage_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
@@ -432,6 +431,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         break;
                     case 112:
                         pObject.anlagen_vorgabe_112();
+                        break;
+                    case 116:
+                        pObject.anlagen_vorgabe_116();
                         break;
                     case 119:
                         pObject.anlagen_vorgabe_119();
