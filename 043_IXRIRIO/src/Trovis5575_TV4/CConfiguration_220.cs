@@ -366,6 +366,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     case 110: cObject5579.anlagen_vorgabe_110(); break;
                     case 111: cObject5579.anlagen_vorgabe_111(); break;
                     case 112: cObject5579.anlagen_vorgabe_112(); break;
+                    case 116: cObject5579.anlagen_vorgabe_116(); break;
                     case 119: cObject5579.anlagen_vorgabe_119(); break;
                     default: System.Diagnostics.Trace.WriteLine(string.Format("unbekannte Anlage({0:F})", cObject5579.conf.anlagen_nummer_intern / 10.0)); break;
                 }
