@@ -448,6 +448,9 @@ namespace IXRIRIO.Trovis5575_TV4
                     case 112:   // --> Anlage 11.2
                         ObjectNode.anlagen_vorgabe_112();
                         break;
+                    case 116:   // --> Anlage 11.6
+                        ObjectNode.anlagen_vorgabe_116();
+                        break;
                     case 119:   // --> Anlage 11.9
 						ObjectNode.anlagen_vorgabe_119();
                         break;
