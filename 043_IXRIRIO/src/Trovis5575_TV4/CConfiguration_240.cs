@@ -385,6 +385,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     case 110: co.anlagen_vorgabe_110(); break;
                     case 111: co.anlagen_vorgabe_111(); break;
                     case 112: co.anlagen_vorgabe_112(); break;
+                    case 116: co.anlagen_vorgabe_116(); break;
                     case 119: co.anlagen_vorgabe_119(); break;
                     default: Trace.WriteLine(String.Format("unbekannte Anlage({0:F})", co.conf.anlagen_nummer_intern / 10.0));
                         break;
