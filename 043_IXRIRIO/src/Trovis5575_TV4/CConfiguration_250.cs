@@ -610,8 +610,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
 
                 // Presets run only when the plant number differs from the previous one.
-                // Re-selecting the same plant keeps any values the user edited. This switch has a
-                // case 116, which PostReadAnlage_200 lacks.
+                // Re-selecting the same plant keeps any values the user edited.
                 if (o5579_210.conf.anlagen_nummer_intern != o5579_210.conf.anlagen_nummer_vorherige)
                 {
                     switch (o5579_210.conf.anlagen_nummer_intern)
@@ -789,8 +788,6 @@ namespace IXRIRIO.Trovis5575_TV4
             o5579_210.ExtractCommonData( ref DataManager);
 
 
-            // The plant list differs from Set_Anlage_200: this switch has case 101 and no case
-            // 116.
             if (o5579_210.conf.anlagen_nummer_intern != o5579_210.conf.anlagen_nummer_vorherige)
             {
                 switch (o5579_210.conf.anlagen_nummer_intern)
@@ -866,6 +863,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         break;
                     case 112:
                         o5579_210.anlagen_vorgabe_112();
+                        break;
+                    case 116:
+                        o5579_210.anlagen_vorgabe_116();
                         break;
                     case 119:
                         o5579_210.anlagen_vorgabe_119();
