@@ -458,6 +458,9 @@ namespace IXRIRIO.Trovis5575_TV4
           case 112:
             configuration.anlagen_vorgabe_112();
             break;
+          case 116:
+            configuration.anlagen_vorgabe_116();
+            break;
           case 119:
             configuration.anlagen_vorgabe_119();
             break;
