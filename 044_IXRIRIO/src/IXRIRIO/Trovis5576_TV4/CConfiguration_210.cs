@@ -368,6 +368,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     case 110: mOBJ.anlagen_vorgabe_110(); break;
                     case 111: mOBJ.anlagen_vorgabe_111(); break;
                     case 112: mOBJ.anlagen_vorgabe_112(); break;
+                    case 116: mOBJ.anlagen_vorgabe_116(); break;
                     case 119: mOBJ.anlagen_vorgabe_119(); break;
                 }
             }
