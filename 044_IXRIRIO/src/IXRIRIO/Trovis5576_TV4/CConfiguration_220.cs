@@ -198,8 +198,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 //nur wenn sich die Anlagennummer geändert hat, werden Vorgabewerte geändert
                 if (cObject_5579_210.conf.anlagen_nummer_intern != cObject_5579_210.conf.anlagen_nummer_vorherige)
                 {
-                    // Plant numbers without a case keep their current values; this list has 116,
-                    // which the list in PostReadAnlage_200 lacks.
+                    // Plant numbers without a case keep their current values.
                     switch (cObject_5579_210.conf.anlagen_nummer_intern)
                     {
                         case 10:
@@ -418,6 +417,9 @@ namespace IXRIRIO.Trovis5576_TV4
                         break;
                     case 112:
                         cObject_5579_210.anlagen_vorgabe_112();
+                        break;
+                    case 116:
+                        cObject_5579_210.anlagen_vorgabe_116();
                         break;
                     case 119:
                         cObject_5579_210.anlagen_vorgabe_119();
