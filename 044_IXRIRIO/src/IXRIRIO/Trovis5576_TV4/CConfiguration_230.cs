@@ -403,8 +403,7 @@ namespace IXRIRIO.Trovis5576_TV4
         }
 
         /// <summary>
-        /// The read-side version of Set_Anlage_200, without the mirroring loops. Its plant list
-        /// also differs: it lacks 116.
+        /// The read-side version of Set_Anlage_200, without the mirroring loops.
         /// </summary>
         public static CSimpleActionResult PostReadAnlage_200(	IList<ITreeItem> a_data,
 														 		IApplicationInfo a_applicationInfo,
@@ -537,6 +536,11 @@ namespace IXRIRIO.Trovis5576_TV4
 					case 112:
 						{
 							obj.anlagen_vorgabe_112();
+						}
+						break;
+					case 116:
+						{
+							obj.anlagen_vorgabe_116();
 						}
 						break;
 					case 119:
