@@ -430,8 +430,7 @@ namespace IXRIRIO.Trovis5576_TV4
         #region PreReadPart
         /// <summary>
         /// Same sequence as Set_Anlage_200 but without exception handling and without
-        /// SetzeAnlagenFunktionsweise or the mirror copies. The case lists differ: 116 exists only
-        /// in the set path.
+        /// SetzeAnlagenFunktionsweise or the mirror copies.
         /// </summary>
         public static CSimpleActionResult PostReadAnlage_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
@@ -517,6 +516,9 @@ namespace IXRIRIO.Trovis5576_TV4
                         break;
                     case 112:
                         oTemp.anlagen_vorgabe_112();
+                        break;
+                    case 116:
+                        oTemp.anlagen_vorgabe_116();
                         break;
                     case 119:
                         oTemp.anlagen_vorgabe_119();
