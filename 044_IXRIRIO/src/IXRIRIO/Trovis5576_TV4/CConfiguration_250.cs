@@ -397,6 +397,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     case 110: AnlagenObj.anlagen_vorgabe_110(); break;
                     case 111: AnlagenObj.anlagen_vorgabe_111(); break;
                     case 112: AnlagenObj.anlagen_vorgabe_112(); break;
+                    case 116: AnlagenObj.anlagen_vorgabe_116(); break;
                     case 119: AnlagenObj.anlagen_vorgabe_119(); break;
                 }
             }
