@@ -232,8 +232,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 object_5579.ExtractCommonData(ref dataLink);
                 if (object_5579.conf.anlagen_nummer_intern != object_5579.conf.anlagen_nummer_vorherige)
                 {
-                    // Plant numbers without a case keep the presets from ExtractCommonData. This
-                    // list differs from the one in PostReadAnlage_200 (116 only here).
+                    // Plant numbers without a case keep the presets from ExtractCommonData.
                     switch (object_5579.conf.anlagen_nummer_intern)
                     {
                         case 10:
@@ -452,6 +451,9 @@ namespace IXRIRIO.Trovis5576_TV4
                         break;
                     case 112:
                         object_5579.anlagen_vorgabe_112();
+                        break;
+                    case 116:
+                        object_5579.anlagen_vorgabe_116();
                         break;
                     case 119:
                         object_5579.anlagen_vorgabe_119();
