@@ -48,7 +48,7 @@ namespace IXRIRIO.Trovis5576_TV4
             if (r.m_end < m_begin) return new CRange_170(CGlobals.VALUE_EMPTY, CGlobals.VALUE_EMPTY);
             if ((m_begin < r.m_begin || m_begin == r.m_begin) && m_end >= r.m_end) return new CRange_170(r.m_begin, r.m_end);
             if ((r.m_begin < m_begin || r.m_begin == m_begin) && r.m_end >= m_end) return new CRange_170(m_begin, m_end);
-            if (m_end >= r.m_begin) return new CRange_170(r.m_begin, m_end);
+            if (m_begin <= r.m_begin) return new CRange_170(r.m_begin, m_end);
             if (r.m_end >= m_begin) return new CRange_170(m_begin, r.m_end);
             return new CRange_170(CGlobals.VALUE_EMPTY, CGlobals.VALUE_EMPTY);
         }
