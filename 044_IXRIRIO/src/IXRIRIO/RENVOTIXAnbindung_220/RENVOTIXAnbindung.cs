@@ -1105,7 +1105,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     Regler.aDatentraegerabbild[dbEntry.nPos] = nWert;
                     break;
                 case DataType.ByteRoomRef:
-                    // Parsed with the current culture, then stored in half steps with truncation.
+                    // Parsed with a dot as decimal separator, then stored in half steps with truncation.
                     double dWert = System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     Int32 nZeroOneWert = (Int32)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(nZeroOneWert);
