@@ -1255,8 +1255,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                 case DataType.ByteRoomRef:
                     {
                         double dValue = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
-                        // Half steps, as in the tree path. "50.5" becomes 101. The parse uses the
-                        // current culture's decimal separator.
+                        // Half steps, as in the tree path. "50.5" becomes 101 on every PC.
                         UInt16 nValueInt = (UInt16)(dValue * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValueInt);
 
