@@ -1139,8 +1139,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(sWert1);
                     break;
                 case (DataType.ByteRoomRef):
-                    // Parsed with the current culture, so the decimal separator depends on system
-                    // settings. The caller passes this type uncut, so "21.5" gives 43.
+                    // Parsed with a dot as decimal separator on every PC. The caller passes this
+                    // type uncut, so "21.5" gives 43.
                     double d = System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     sWert1 = (int)(d * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(sWert1);
