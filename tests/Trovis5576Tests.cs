@@ -182,6 +182,20 @@ namespace IXRIRIO.Tests
             Assert.Equal("45", p(700).Value);
         }
 
+        [Fact]
+        public void anEditedOldFileEntryThatDoesNotFitItsOldByteLeavesTheRestOfTheOldImage()
+        {
+            p(100).Value = "300";
+            p(101).Value = "21.5";
+            var oldFile = new System.Collections.Generic.List<CommonFunctions.ParameterEntry> { new CommonFunctions.ParameterEntry { Id = "100", communicationItem = "100" }, new CommonFunctions.ParameterEntry { Id = "101", communicationItem = "101" } };
+            var oldTable = new System.Collections.Generic.Dictionary<string, IXRIRIO.SdcMemoryModuleKT.DB_ENTRY> { { "100", new IXRIRIO.SdcMemoryModuleKT.DB_ENTRY { nPos = 800, strType = "1", bOfflineWrite = true } }, { "101", new IXRIRIO.SdcMemoryModuleKT.DB_ENTRY { nPos = 801, strType = "4", bOfflineWrite = true } } };
+            var image = new Trovis5576::IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild(1);
+
+            Trovis5576::IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.AltesReglerAbbildGenerieren(new ITreeItem[] { p(100) }, oldFile, new System.Collections.Generic.List<string> { "100" }, image, oldTable);
+
+            Assert.Equal(43, image.aDatentraegerabbild[801]);
+        }
+
         /// <summary>
         /// The week of a time programme goes to its seven days; public holidays and holiday periods
         /// are sorted and packed as day and month bytes.
