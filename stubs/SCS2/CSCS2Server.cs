@@ -64,6 +64,10 @@ namespace IXRIRIO.SCS2
             catch (ObjectDisposedException)
             {
             }
+            catch (InvalidOperationException)
+            {
+                // the listener was stopped before the first accept
+            }
         }
 
         private void serve(TcpClient a_client)
