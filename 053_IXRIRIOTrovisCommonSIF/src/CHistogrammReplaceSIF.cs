@@ -691,6 +691,22 @@ namespace IXRIRIO.TrovisCommonSIF
                     printCtrl.backgroundMainGraphPanel.Children.Add(newAbT);
                 }//End of if (CAxeBoundText).
 
+                //add the border lines of the shade marks
+                if (el is CShadeBlock)
+                {
+                    CShadeBlock border = (CShadeBlock)el;
+                    printCtrl.backgroundMainGraphPanel.Children.Add(new CShadeBlock()
+                    {
+                        isLine = border.isLine,
+                        startColor = border.startColor,
+                        endColor = border.endColor,
+                        startPoint = border.startPoint,
+                        endPoint = border.endPoint,
+                        xAxeCore = XAxeCopy.axeCore,
+                        yAxeCore = printCtrl.YAxes[getYAxeIndex(border)].axeCore
+                    });
+                }//End of if (CShadeBlock).
+
                 //add CPointLineGraph
                 if (el is CPointLineGraph)
                 {
@@ -743,7 +759,7 @@ namespace IXRIRIO.TrovisCommonSIF
             printCtrl.UpdateLayout();
 
             // Viewbox in absolute units with no stretch maps the control one-to-one onto a_Rect.
-            VisualBrush visBrush = new VisualBrush(printCtrl) { Stretch = Stretch.None, AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Top, ViewboxUnits = BrushMappingMode.Absolute, Viewbox = (Rect)a_Rect };
+            VisualBrush visBrush = new VisualBrush(printCtrl) { Stretch = Stretch.None, AlignmentX = AlignmentX.Left, AlignmentY = AlignmentY.Top, ViewboxUnits = BrushMappingMode.Absolute, Viewbox = new Rect(((Rect)a_Rect).Size) };
             graphics.DrawRectangle(visBrush, null, (Rect)a_Rect);
         }//End of function print.
 

@@ -122,6 +122,11 @@ namespace IXRIRIO.TrovisE71Functions
 
         protected void Window_Closing(object a_oSender, CancelEventArgs a_EventArgs)
         {
+            if (m_UnquittierterStatus != TLCDStatus.segmentTestBeenden)
+            {
+                setzeLCDStatus(TLCDStatus.segmentTestBeenden);
+            }
+
             // While writes are pending, closing is cancelled and retried every 500 ms by the
             // timer. This keeps the adapter from being disposed under a write.
             if (m_nAusstehendeKommunikation > 0)
@@ -150,6 +155,7 @@ namespace IXRIRIO.TrovisE71Functions
             m_nAusstehendeKommunikation = 0;
             m_hasError = true;
             m_ctrlLCDTestRadioButtonNormal.IsChecked = true;
+            m_hasError = false;
 
             // suche nach dem ersten CR
             int index = a_EventArgs.error.IndexOf('\r', 0);

@@ -848,9 +848,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                        Int32 l_nValue = 0;
                                        if (paramToBeCopied.intValue >= 4096)
                                        {
-                                          // For values of 4096 and above the split is at bit 12
-                                          // instead of bit 8.
-                                          nBitValue = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                          // For values of 4096 and above the high part starts at
+                                          // bit 12 instead of bit 8.
+                                          nBitValue = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                           l_nValue = (paramToBeCopied.intValue & ~0xFFF) >> 12;
                                        } else
                                        {
@@ -1226,6 +1226,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
          for (int i = 0; i < lNotEditedData.Count; i++)
          {
+            try
+            {
             // Consistent flag variables are skipped in the second pass.
             if (!(lEditedFlags.Contains(lNotEditedData[i].communicationItem)))
             {
@@ -1278,16 +1280,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                   }
                }
             }
+            }
+            catch (Exception)
+            {
+            }
          }
 
       }
 
       /// <summary>
-      /// Half-step room reference values keep their full text; all other types use the integer text.
+      /// Half-step room reference values and texts keep their full text; all other types use the integer text.
       /// </summary>
       private static string WertFuerTyp(DataType nDatentyp, string strRoh, string strGanzzahl)
       {
-         return (nDatentyp == DataType.ByteRoomRef) ? strRoh : strGanzzahl;
+         return (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strRoh : strGanzzahl;
       }
 
       /// <summary>
@@ -1381,8 +1387,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                break;
          case DataType.ByteRoomRef:
-               // Parses with the current culture. 22.5 gives 45.
-               nWert = (int)(Convert.ToDouble(sValue) * 2);
+               // Parses with the invariant culture. 22.5 gives 45.
+               nWert = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                break;
             case DataType.DayOfYear:

@@ -659,16 +659,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     catch (OverflowException)  // 135, 255 out of range
                                     {
                                         // Only in the device-configuration action does parameter
-                                        // id 6 accept values above 255. The low 12 bits (values ≥
-                                        // 4096) or the low 8 bits go into the byte, and the high
-                                        // part is written to parameter id 8. For example, 0x0305 →
+                                        // id 6 accept values above 255. The low 8 bits go into the
+                                        // byte, and the part above bit 12 (values ≥ 4096) or bit 8
+                                        // is written to parameter id 8. For example, 0x0305 →
                                         // byte 0x05, status 3.
                                         if ((action == TV4Interfaces.TTV4Action.LoadFile) && ((paramToBeCopied.id == 6) && (itemToBeCopied.intValue > 0xFF)))  // SensorConfig
                                         {
                                             int ChannelStatus = 0;
                                             if (itemToBeCopied.intValue >= 0x1000) // > 4095
                                             {
-                                                byValue = Convert.ToByte(itemToBeCopied.intValue & 0xFFF);
+                                                byValue = Convert.ToByte(itemToBeCopied.intValue & 0xFF);
                                                 ChannelStatus = (itemToBeCopied.intValue & ~0xFFF) >> 12;
                                             }
                                             else // 256 - 4095        
@@ -873,7 +873,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         // Values from the old model can arrive as float text. Anything containing
                         // ".999" is rounded up (4.999 → 5); any other fraction is cut off (4.5 →
                         // 4). Only the integer part goes into the image, except that a half-step room
-                        // value (ByteRoomRef) keeps its half.
+                        // value (ByteRoomRef) keeps its half and a text (Text) all of it.
                         if (sValue.Contains(".999") == true)  //round up float-values, casting error
                         { sValue = (int.Parse(sValue.Substring(0, sValue.IndexOf("."))) + 1).ToString(); }  //Parameter Rundungsfehler: 0.999 wird zu 1
                         else { sValue = sValue.Substring(0, sValue.IndexOf(".")); }  //Parameter Rundungsfehler: Wert wird abgeschnitten 1.999 wird zu 1
@@ -1006,7 +1006,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     //Bus1-Datentyp = strType auf Speicher mappen
                                     string strID = Olda_data[iOldParameter].communicationItem;
                                     DB_ENTRY dbEntryNew = dbSPPTabelle[strID];
-                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), (DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryNew, Regler, Olda_data[iOldParameter]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), ((DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntryNew.strType) == DataType.Text) ? sValueOriginal : sValue, dbEntryNew, Regler, Olda_data[iOldParameter]);
                                 }
                             }
                             else
@@ -1033,6 +1033,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             //Nachbearbeitung
             for (int i = 0; i < liOld2New.Count; i++)
             {
+                try
+                {
                 if (!liOld2NoID.Contains(liOld2New[i].communicationItem))
                 {
                     //Parameter.Value suchen
@@ -1055,7 +1057,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             string strID = liOld2New[i].communicationItem;
                             DB_ENTRY dbEntryNew = dbSPPTabelle[strID];
 
-                            InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), (DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryNew, Regler, liOld2New[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(dbEntryNew.strType), ((DataType)int.Parse(dbEntryNew.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntryNew.strType) == DataType.Text) ? sValueOriginal : sValue, dbEntryNew, Regler, liOld2New[i]);
                         }
                     }
                     else
@@ -1077,12 +1079,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 if (!dbEntryFlag.bOfflineWrite) break;
 
                                 //Bus1-Datentyp = strType auf Speicher mappen
-                                InsertItemToOldAbbild((DataType)int.Parse(dbEntryFlag.strType), (DataType)int.Parse(dbEntryFlag.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntryFlag, Regler, liOld2New[i]);
+                                InsertItemToOldAbbild((DataType)int.Parse(dbEntryFlag.strType), ((DataType)int.Parse(dbEntryFlag.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntryFlag.strType) == DataType.Text) ? sValueOriginal : sValue, dbEntryFlag, Regler, liOld2New[i]);
 
                                 break;
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
 
@@ -1163,7 +1169,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     break;
 
                 case DataType.ByteRoomRef:
-                    nValue = (int)(Convert.ToDouble(sValue) * 2);
+                    nValue = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                     break;
 

@@ -664,16 +664,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         {
                                             int nHmin = 0;
 
-                                            // Values of 4096 and above split at 4096. For example,
+                                            // Values of 4096 and above keep their low byte here and
+                                            // give the part above 4096 to id 8. For example,
                                             // 8200 gives 8 here and 2 for id 8. Smaller values
                                             // split at 256. For example, 2620 (0x0A3C) gives 60
                                             // here and 10 for id 8.
                                             if (((IBaseParameter)paramToBeCopied).intValue >= 1 << 12)
                                             {
-                                                // The remainder modulo 4096 can still exceed 255. In
-                                                // that case Convert.ToByte throws inside the catch
-                                                // and this item is abandoned.
-                                                nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue % (1 << 12));
+                                                nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue % (1 << 8));
                                                 nHmin = ((IBaseParameter)paramToBeCopied).intValue / (1 << 12);
                                             }
                                             else
@@ -991,7 +989,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 {
                                     string sComIt = Olda_data[i].communicationItem;
                                     DB_ENTRY dbEntry = dbSPPTabelle[sComIt];
-                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), ((DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntry.strType) == DataType.Text) ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1015,6 +1013,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             }
             for (int i = 0; i < olda_data_Edit.Count; i++)
             {
+                try
+                {
                 if (ConsistentFlagList.Contains(olda_data_Edit[i].communicationItem))
                 {
                     continue;
@@ -1039,7 +1039,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     {
                         string sComIt = olda_data_Edit[i].communicationItem;
                         DB_ENTRY dbEntry = dbSPPTabelle[sComIt];
-                        InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
+                        InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), ((DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntry.strType) == DataType.Text) ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
                     }
                 }
                 else
@@ -1063,10 +1063,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             {
                                 break;
                             }
-                            InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), (DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(dbEntry.strType), ((DataType)int.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(dbEntry.strType) == DataType.Text) ? a_dataTempOriginal : a_dataTemp, dbEntry, Regler, olda_data_Edit[i]);
                             break;
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1153,7 +1157,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
                      // The input is doubled and truncated the same way: "22.7" is stored as 45.
                      case DataType.ByteRoomRef:
-                    int nValue3 = (int)((Convert.ToDouble(sValue)) * 2.0);
+                    int nValue3 = (int)((Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture)) * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue3);
                     break;
 

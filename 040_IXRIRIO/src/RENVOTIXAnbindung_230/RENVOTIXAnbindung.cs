@@ -732,13 +732,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 											&&  (paramToBeCopied.intValue > 255) )
 										{
 											Int32 uploadValue = 0;
-											// Values of 4096 and above keep the low 12 bits here
+											// Values of 4096 and above keep the low 8 bits here
 											// and the bits above 12 as the high part. Smaller
 											// values split at bit 8. For example, 300 gives 44
 											// stored here and 1 for the high part.
 											if (paramToBeCopied.intValue >= 4096)
 											{
-												nParameterWert = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+												nParameterWert = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
 												uploadValue = (paramToBeCopied.intValue & ~0xFFF) >> 12;
 											}
 											else
@@ -1016,7 +1016,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                             // pass.
                             if (dbEntry.bOfflineWrite || dbEntry.bOfflineRead)
                             {
-                                InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), (DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbEntry, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), ((DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(dbEntry.strType) == DataType.Text) ? sWertOriginal : sWert, dbEntry, Regler, Olda_data[i]);
                             }
                         }
                     }
@@ -1037,6 +1037,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
             foreach (TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry editierterParameter in liEditierteParameter)
             {
+                try
+                {
                 if (liKonsistenteVerweise.Contains(editierterParameter.communicationItem))
                     continue;
 
@@ -1056,7 +1058,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     // The second pass writes only entries that allow offline writes.
                     if (dbEntry.bOfflineWrite)
                     {
-                        InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), (DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbEntry, Regler, editierterParameter);
+                        InsertItemToOldAbbild((DataType)Int32.Parse(dbEntry.strType), ((DataType)Int32.Parse(dbEntry.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(dbEntry.strType) == DataType.Text) ? sWertOriginal : sWert, dbEntry, Regler, editierterParameter);
                     }
                 }
                 else
@@ -1075,12 +1077,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                 DB_ENTRY dbVerweis = dbSPPTabelle[alterParameter.communicationItem];
                                 if (dbVerweis.bOfflineWrite)
                                 {
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(dbVerweis.strType), (DataType)Int32.Parse(dbVerweis.strType) == DataType.ByteRoomRef ? sWertOriginal : sWert, dbVerweis, Regler, editierterParameter);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(dbVerweis.strType), ((DataType)Int32.Parse(dbVerweis.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(dbVerweis.strType) == DataType.Text) ? sWertOriginal : sWert, dbVerweis, Regler, editierterParameter);
                                 }
                             }
                             break;
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1160,7 +1166,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     break;
                 case DataType.ByteRoomRef:
                     // The same half-unit encoding: "21.5" gives 43.
-                    nDatenByte = (int)(Convert.ToDouble(sValue) * 2);
+                    nDatenByte = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nDatenByte);
                     break;
                 case DataType.DayOfYear:

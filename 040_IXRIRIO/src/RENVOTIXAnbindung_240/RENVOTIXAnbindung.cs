@@ -705,7 +705,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                         {
                                             // With database defaults, a value above 255 for
                                             // parameter id 6 is split. If it is 4096 or more, the
-                                            // low 12 bits stay here and the upper bits go to
+                                            // low byte stays here and the bits above 12 go to
                                             // parameter 8. Otherwise the low byte stays and the
                                             // upper bits go to 8. For example, 0x0305 stores 5 and
                                             // sets id 8 to 3. In every other case the byte keeps
@@ -716,11 +716,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                                 int minuten = 0;
                                                 if ((paramToBeCopied).intValue >= 4096)
                                                 {
-                                                    // Masking with 4095 can leave a value above 255, and
-                                                    // Convert.ToByte then throws again from inside the
-                                                    // catch. That throw reaches the outer catch, and
-                                                    // nothing is written for this entry.
-                                                    wert = Convert.ToByte((paramToBeCopied).intValue & 4095);
+                                                    wert = Convert.ToByte((paramToBeCopied).intValue & (int)byte.MaxValue);
                                                     minuten = ((paramToBeCopied).intValue & -4096) >> 12;
                                                 }
                                                 else
@@ -1044,7 +1040,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 {
                                     string communicationItem = Olda_data[i].communicationItem;
                                     SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[communicationItem];
-                                    InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), ((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef || (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.Text) ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1068,6 +1064,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             }
             for (int i = 0; i < neuEditiert.Count; i++)
             {
+                try
+                {
                 if (!logik.Contains(neuEditiert[i].communicationItem))
                 {
                     string strAfterRange = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(neuEditiert[i].Id)]).Value;
@@ -1092,7 +1090,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                         {
                             string communicationItem = neuEditiert[i].communicationItem;
                             SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[communicationItem];
-                            InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
+                            InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), ((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef || (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.Text) ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
                         }
                     }
                     else
@@ -1108,7 +1106,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                     SdcMemoryModuleKT.DB_ENTRY dbEntryTemp = dbSPPTabelle[kommunikationsitem];
                                     if (dbEntryTemp.bOfflineWrite)
                                     {
-                                        InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
+                                        InsertItemToOldAbbild((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType), ((SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.ByteRoomRef || (SdcMemoryModuleKT.DataType)int.Parse(dbEntryTemp.strType) == SdcMemoryModuleKT.DataType.Text) ? strAfterRangeOriginal : strAfterRange, dbEntryTemp, Regler, neuEditiert[i]);
 
                                     }
                                 }
@@ -1121,6 +1119,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     }
 
 
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1207,7 +1209,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     break;
                 case SdcMemoryModuleKT.DataType.ByteRoomRef:
                     int nZahl3;
-                    nZahl3 = (int)(Convert.ToDouble(sValue) * 2);
+                    nZahl3 = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nZahl3);
                     break;
                 case SdcMemoryModuleKT.DataType.DayOfYear:

@@ -714,9 +714,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     // when downloading. The low part is written to this byte and
                                     // the high part to the parameter with id 8. Example: 300 gives
                                     // a low byte of 44 and a high part of 1. From 4096 upward the
-                                    // split is at 12 bits, so the low part can itself exceed 255
-                                    // and throw again; that exception is not caught here and skips
-                                    // the parameter through the outer catch. In every other
+                                    // high part starts at bit 12. In every other
                                     // overflow case bytVal is still 0, so 0 is written.
                                     if(currAction == TTV4Action.LoadFile && paramToBeCopied.id == 6 && (paramToBeCopied.intValue) > 0xFF)
                                     {
@@ -724,7 +722,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         if (paramToBeCopied.intValue >= 4096)
                                         {
  
-                                            bytVal = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                            bytVal = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                             high = ((paramToBeCopied.intValue & ~0xFFF) >> 12);
                                         }
                                         else
@@ -1003,7 +1001,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 string communicationItem = Olda_data[i].communicationItem;
                                 DB_ENTRY nEntry = dbSPPTabelle[communicationItem];
-                                InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), (DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nEntry, Regler, Olda_data[i]);// bei OfflineRead ist es ein Wert mit Range
+                                InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), ((DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nEntry, Regler, Olda_data[i]);// bei OfflineRead ist es ein Wert mit Range
                             }
                         }
                         else
@@ -1029,6 +1027,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             }
             for (int i = 0; i < liEditierteWerte.Count; i++)
             {
+                try
+                {
                 bool boExistiertKFlag = false;
                 if (kFlagEditierteWerte.Contains(liEditierteWerte[i].communicationItem))
                     boExistiertKFlag = true;
@@ -1054,7 +1054,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             string communicationItem = liEditierteWerte[i].communicationItem;
                             DB_ENTRY nEntry = dbSPPTabelle[communicationItem];
 
-                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), (DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), ((DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
                         }
                     }
                     else
@@ -1071,11 +1071,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 DB_ENTRY nOrgEntry = dbSPPTabelle[strOrgSdc];
                                 if (!nOrgEntry.bOfflineWrite)
                                     break;
-                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), (DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), ((DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nOrgEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
                                 break;
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1146,7 +1150,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nHelp);
                     break;
                 case DataType.ByteRoomRef:
-                    nHelp = (int)(Convert.ToDouble(sValue) * 2);
+                    nHelp = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nHelp);
                     break;
                 case DataType.DayOfYear:

@@ -860,7 +860,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                 int nVierteByte = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    nTempWert = System.Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                                    nTempWert = System.Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                                     nVierteByte = ((paramToBeCopied.intValue & ~0xFFF) >> 12);
                                                 }
                                                 else
@@ -1166,7 +1166,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 DB_ENTRY stEntry = dbSPPTabelle[nTemp];
 
                                 if (stEntry.bOfflineWrite || stEntry.bOfflineRead)
-                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), ((DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(stEntry.strType) == DataType.Text) ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, Olda_data[i]);
                             }
                             else lisOhneSimatic_communicationItem.Add(Olda_data[i]);
                         }
@@ -1186,6 +1186,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             // pass stored at the same position.
             for (int i = 0; i < lisEditierteAltSDC.Count; i++)
             {
+                try
+                {
                 if(!flaginkonsistenteVariablengeaendert.Contains(lisEditierteAltSDC[i].communicationItem))
                 {    
                     string strBereinigterParamWert = ((a_data[0].database.currentParameterTable.parameters[int.Parse(lisEditierteAltSDC[i].Id)])).Value;
@@ -1207,7 +1209,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         {
                             string nTemp = lisEditierteAltSDC[i].communicationItem;
                             DB_ENTRY stEntry = dbSPPTabelle[nTemp];
-                            InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
+                            InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), ((DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(stEntry.strType) == DataType.Text) ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
                         }
                     }
                     else
@@ -1222,12 +1224,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 if (dbSPPTabelle.ContainsKey(strVerweisCommunicationItem) && dbSPPTabelle[strVerweisCommunicationItem].bOfflineWrite)
                                 {
                                     DB_ENTRY stEntry = dbSPPTabelle[strVerweisCommunicationItem];
-                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), (DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
+                                    InsertItemToOldAbbild((DataType)int.Parse(stEntry.strType), ((DataType)int.Parse(stEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(stEntry.strType) == DataType.Text) ? strParamWertUngekuerzt : strBereinigterParamWert, stEntry, Regler, lisEditierteAltSDC[i]);
                                 }
                                 break;
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
 
@@ -1316,7 +1322,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 case DataType.ByteRoomRef:
                     {
                         int uitempWert = 0;
-                        uitempWert = (int)(Convert.ToDouble(strBereinigterParamWert) * 2);
+                        uitempWert = (int)(Convert.ToDouble(strBereinigterParamWert, System.Globalization.CultureInfo.InvariantCulture) * 2);
                         Regler.aDatentraegerabbild[stEntry.nPos] = Convert.ToByte(uitempWert);
                     }
                     break;

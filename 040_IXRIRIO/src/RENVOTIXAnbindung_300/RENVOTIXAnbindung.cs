@@ -520,13 +520,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             if (paramToBeCopied.intValue > 255)
                                             {
                                                 int nHigher = 0;
-                                                // From 4096 upward the split is 12 bits instead of
-                                                // 8. The low part can still exceed 255, so
-                                                // Convert.ToByte throws out of this handler and the
-                                                // parameter is skipped by the outer catch.
+                                                // From 4096 upward the high part starts at bit 12
+                                                // instead of 8.
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    nTmpByte = Convert.ToByte(paramToBeCopied.intValue & (4095));
+                                                    nTmpByte = Convert.ToByte(paramToBeCopied.intValue & (255));
                                                     nHigher = (paramToBeCopied.intValue & ~4095) >> 12;
                                                 }
                                                 else
@@ -853,7 +851,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         string schl = Olda_data[i].communicationItem;
                                         DB_ENTRY stLocalData2 = dbSPPTabelle[schl];
 
-                                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), (DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData2, Regler, Olda_data[i]);
+                                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), ((DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(stLocalData2.strType)) == DataType.Text) ? sWertOriginal : sWert, stLocalData2, Regler, Olda_data[i]);
                                     }
                                 }
                                 else //nicht in der Liste enthalten
@@ -876,6 +874,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             for (int i = 0; i < liEintraegeZuSchreiben.Count; i++)
             {
+                try
+                {
                 if (ConsitentList.Contains(liEintraegeZuSchreiben[i].communicationItem))
                     continue;
                 string sWert = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(liEintraegeZuSchreiben[i].Id)]).Value;
@@ -899,7 +899,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     {
                         string schl = liEintraegeZuSchreiben[i].communicationItem;
                         DB_ENTRY stLocalData2 = dbSPPTabelle[schl];
-                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), (DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData2, Regler, liEintraegeZuSchreiben[i]);
+                        InsertItemToOldAbbild((DataType)(int.Parse(stLocalData2.strType)), ((DataType)(int.Parse(stLocalData2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(stLocalData2.strType)) == DataType.Text) ? sWertOriginal : sWert, stLocalData2, Regler, liEintraegeZuSchreiben[i]);
                     }
                 }
                 else //nicht in der Liste enthalten
@@ -920,12 +920,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 DB_ENTRY stLocalData3 = dbSPPTabelle[schl3];
                                 if (!(stLocalData3.bOfflineWrite))
                                     break;
-                                InsertItemToOldAbbild((DataType)(int.Parse(stLocalData3.strType)), (DataType)(int.Parse(stLocalData3.strType)) == DataType.ByteRoomRef ? sWertOriginal : sWert, stLocalData3, Regler, liEintraegeZuSchreiben[i]);
+                                InsertItemToOldAbbild((DataType)(int.Parse(stLocalData3.strType)), ((DataType)(int.Parse(stLocalData3.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(stLocalData3.strType)) == DataType.Text) ? sWertOriginal : sWert, stLocalData3, Regler, liEintraegeZuSchreiben[i]);
                                 break;
                             }
                             
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1002,7 +1006,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal);
                     break;
                 case DataType.ByteRoomRef: 
-                    int dLogic_WKlaer_I = (int)(Convert.ToDouble(sValue) * 2.0);
+                    int dLogic_WKlaer_I = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(dLogic_WKlaer_I);
                     break;
                 case DataType.DayOfYear: 

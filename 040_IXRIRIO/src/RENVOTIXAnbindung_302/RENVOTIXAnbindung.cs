@@ -1013,7 +1013,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 {
                                     string strComItemSensor = Olda_data[i].communicationItem;
                                     DB_ENTRY stTreeItem = dbSPPTabelle[strComItemSensor];
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), ((DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(stTreeItem.strType) == DataType.Text) ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1039,6 +1039,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
 
             for (int i = 0; i < aNichtAenderbareParameterEntries.Count; i++)
             {
+                try
+                {
                 if (lisAktuelleKonsistenteSDCEintraege.Contains(aNichtAenderbareParameterEntries[i].communicationItem))
                 {
                     continue;
@@ -1067,7 +1069,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     {
                         string strComItemSensor = aNichtAenderbareParameterEntries[i].communicationItem;
                         DB_ENTRY stTreeItem = dbSPPTabelle[strComItemSensor];
-                        InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
+                        InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), ((DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(stTreeItem.strType) == DataType.Text) ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
                     }
                 }
                 else
@@ -1084,13 +1086,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                 if (dbSPPTabelle[strSensorDaten].bOfflineWrite)
                                 {
                                     DB_ENTRY stTreeItem = dbSPPTabelle[strSensorDaten];
-                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), (DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
+                                    InsertItemToOldAbbild((DataType)Int32.Parse(stTreeItem.strType), ((DataType)Int32.Parse(stTreeItem.strType) == DataType.ByteRoomRef || (DataType)Int32.Parse(stTreeItem.strType) == DataType.Text) ? strAltesDatenbildValueOriginal : strAltesDatenbildValue, stTreeItem, Regler, aNichtAenderbareParameterEntries[i]);
                                 }
                             }
                             break;
                         }
                     }
                 }        
+                }
+                catch (Exception)
+                {
+                }
             }
         }//Ende ParameterWerteInAltesReglerabbildKopieren
 
@@ -1196,7 +1202,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                     }
                 case (DataType.ByteRoomRef):
                     {
-                        int nWert = (int)((Convert.ToDouble(sValue)) * 2.0);
+                        int nWert = (int)((Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture)) * 2.0);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert);
                         break;
                     }

@@ -618,10 +618,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                                 if (((ITreeItem)paramToBeCopied).intValue >= 0x1000)
                                                 {
-                                                    // From 0x1000 upward the split point is 12 bits, and
-                                                    // the part above is shifted by 12 into parameter id
-                                                    // 8.
-                                                    byByteToBeCopied |= Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xFFf);
+                                                    // From 0x1000 upward the part above bit 12 is
+                                                    // shifted by 12 into parameter id 8.
+                                                    byByteToBeCopied |= Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xFF);
                                                     nVal = (((ITreeItem)paramToBeCopied).intValue & (~0xFFf)) >> 12;
                                                 }
                                                 else
@@ -1036,7 +1035,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 string strPosition = Olda_data[i].communicationItem;
                                 IXRIRIO.SdcMemoryModuleKT.DB_ENTRY dbEntry;
                                 dbEntry = dbSPPTabelle[strPosition];
-                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), ((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef || (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.Text) ? sValueOriginal : sValue, dbEntry, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -1061,6 +1060,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
            
             for (int i = 0; i < liVarManuellGeaendert.Count; i++)
             {
+                try
+                {
                 // Manually edited flag variables in that form are not written again.
                 if (lisKonsintenzealt.Contains(liVarManuellGeaendert[i].communicationItem) == false)
                 {
@@ -1086,7 +1087,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             string strPosition = liVarManuellGeaendert[i].communicationItem;
                             IXRIRIO.SdcMemoryModuleKT.DB_ENTRY dbEntry;
                             dbEntry = dbSPPTabelle[strPosition];
-                            InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
+                            InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), ((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef || (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.Text) ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
                         }
 
                     }
@@ -1106,12 +1107,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 if (dbEntry.bOfflineWrite == false)
                                     break;
                                 // Werte in SDC Abbild (Little Endian) ausgeben (liegt in Datei dbSPP.xml)
-                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
+                                InsertItemToOldAbbild((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType), ((IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.ByteRoomRef || (IXRIRIO.SdcMemoryModuleKT.DataType)int.Parse(dbEntry.strType) == IXRIRIO.SdcMemoryModuleKT.DataType.Text) ? sValueOriginal : sValue, dbEntry, Regler, liVarManuellGeaendert[i]);
                                 break;
                             }
                         }
                     }
 
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1216,9 +1221,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                 case DataType.ByteRoomRef:
                     {
-                        // Text such as "12.5" becomes the byte 25. Parsing follows the current
+                        // Text such as "12.5" becomes the byte 25. Parsing follows the invariant
                         // culture.
-                        int nVal = (int)(Convert.ToDouble(sValue) * 2);
+                        int nVal = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
 
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal);
                         break;

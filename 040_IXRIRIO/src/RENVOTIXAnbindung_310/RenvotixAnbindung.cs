@@ -769,10 +769,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                             int iZfBitMasked = 0;
                                             if (((ITreeItem)paramToBeCopied).intValue >= 4096)
                                             {
-                                                // From 4096 upward the split is at bit 12 instead of
-                                                // 8. The masked value must still fit in a byte, or
-                                                // ToByte throws again and nothing is written.
-                                                Conversionbyte = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0x0FFF);
+                                                // From 4096 upward the high part starts at bit 12
+                                                // instead of 8.
+                                                Conversionbyte = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xFF);
                                                 iZfBitMasked = (((ITreeItem)paramToBeCopied).intValue & (-4096)) >> 12;
                                             }
                                             else
@@ -1084,7 +1083,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 {
                                     string ItemKey = (string)Olda_data[anzahl].communicationItem;
                                     DB_ENTRY dbEntry2 = dbSPPTabelle[ItemKey];
-                                    InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, Olda_data[anzahl]);
+                                    InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), ((DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(dbEntry2.strType)) == DataType.Text) ? strValueOriginal : strValue, dbEntry2, Regler, Olda_data[anzahl]);
                                 }
                             }
                             else
@@ -1107,6 +1106,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             }
             for (int i = 0; i < relevanteEintraegenochNichtErledigt.Count; i++)
             {
+                try
+                {
                 // Items named after a consistent flag variable are not rewritten in this pass.
                 if (!sKonsistentVarNames.Contains(relevanteEintraegenochNichtErledigt[i].communicationItem))
                 {
@@ -1129,7 +1130,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         {
                             string ItemKey = (string)relevanteEintraegenochNichtErledigt[i].communicationItem;
                             DB_ENTRY dbEntry2 = dbSPPTabelle[ItemKey];
-                            InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
+                            InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), ((DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(dbEntry2.strType)) == DataType.Text) ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
                         }
                     }
                     else
@@ -1152,11 +1153,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 {
                                     break;
                                 }
-                                InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), (DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
+                                InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), ((DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(dbEntry2.strType)) == DataType.Text) ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
                                 break;
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
 
@@ -1233,7 +1238,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(ret);
                     break;
                 case DataType.ByteRoomRef:
-                    ret = (int)(Convert.ToDouble(sValue) * 2);
+                    ret = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(ret);
                     break;
                 case DataType.DayOfYear:

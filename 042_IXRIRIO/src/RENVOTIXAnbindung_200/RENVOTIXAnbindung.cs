@@ -537,7 +537,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 												if (paramToBeCopied.intValue >= 4096)
 												{
 													// LB-Code ab 4096
-													nDummy = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+													nDummy = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
 													newDgMode12bitVal = (paramToBeCopied.intValue & ~0xFFF) >> 12;
 												}
 												else
@@ -833,7 +833,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								var item_ = dbSPPTabelle[sValue];
 								
 								DataType nDatentyp	= (DataType)int.Parse(item_.strType);
-								InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item_, Regler, Olda_data[i]);
+								InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, item_, Regler, Olda_data[i]);
 							}
 							
 						}
@@ -862,6 +862,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 			// earlier write. This only applies when the table marks them offline write.
 			for (int i = 0; i < lisChangedEntries.Count; i++)
 			{
+				try
+				{
 				// wenn die bearbeitet wurden, wurden sie schon abgearbeitet...
 				if (!communicationItems.Contains(lisChangedEntries[i].communicationItem))
 				{
@@ -892,7 +894,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							var item_ = dbSPPTabelle[sValue];
 								
 							DataType nDatentyp	= (DataType)int.Parse(item_.strType);
-							InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item_, Regler, lisChangedEntries[i]);
+							InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, item_, Regler, lisChangedEntries[i]);
 						}
 				
 					}
@@ -913,13 +915,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									if (bIsOff)
 									{
 										DataType nDatentyp	= (DataType)int.Parse(item.strType);
-										InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, item, Regler, lisChangedEntries[i]);
+										InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, item, Regler, lisChangedEntries[i]);
 									}
 								}
 								break;
 							}
 						}
 					}
+				}
+				}
+				catch (Exception)
+				{
 				}
 			}
 		}
@@ -1003,7 +1009,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				}
 				break;
 				case DataType.ByteRoomRef:
-					fValue = Convert.ToDouble(sValue);
+					fValue = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 					nValue = (int)(fValue * 2);
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 					break;

@@ -825,10 +825,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                                     int nResultValue = 0;
                                                     if (!(paramToBeCopied.intValue < 4096))
                                                     {
-                                                        // Masking with 4095 can still exceed 255, and then
-                                                        // ToByte throws again. The outer catch then skips
-                                                        // the write.
-                                                        ucTmp = Convert.ToByte(paramToBeCopied.intValue & 4095);
+                                                        ucTmp = (byte)(paramToBeCopied.intValue & 4095);
                                                         nResultValue = (paramToBeCopied.intValue & ~4095) >> 12;
                                                     }
                                                     else
@@ -1140,7 +1137,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 String nSDCItem = Olda_data[i].communicationItem;
                                 DB_ENTRY stXmlData2 = dbSPPTabelle[nSDCItem];
                                 DataType nDatentyp = (DataType)int.Parse(stXmlData2.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData2, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strWertOriginal : strWert, stXmlData2, Regler, Olda_data[i]);
                             }//if Offline
                         }//contains parameterid
                         else
@@ -1168,6 +1165,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             // the others, so it replaces anything written to the same position in the first pass.
             for (int i = 0; i < alleVerfuegbarenUndEditiertenParameter.Count; i++)
             {
+                try
+                {
                 if (!lisKonsistenteFlagVarVerweise.Contains(alleVerfuegbarenUndEditiertenParameter[i].communicationItem))
                 {
                     string strWert = (a_data[0].database.currentParameterTable.parameters[int.Parse(alleVerfuegbarenUndEditiertenParameter[i].Id)] as IBaseParameter).Value;
@@ -1193,7 +1192,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             String nSDCItem = alleVerfuegbarenUndEditiertenParameter[i].communicationItem;
                             DB_ENTRY stXmlData2 = dbSPPTabelle[nSDCItem];
                             DataType nDatentyp = (DataType)int.Parse(stXmlData2.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData2, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strWertOriginal : strWert, stXmlData2, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
                         }//if Offline
                     }//contains parameterid
                     else
@@ -1213,7 +1212,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     if (stXmlData.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(stXmlData.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strWertOriginal : strWert, stXmlData, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strWertOriginal : strWert, stXmlData, Regler, alleVerfuegbarenUndEditiertenParameter[i]);
                                     }
                                 }
                                 break;
@@ -1221,6 +1220,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         }
                     }
                 }// if !lisKonsistenteFlagVar.Contains
+                }
+                catch (Exception)
+                {
+                }
             }// for i<alleVerfuegbarenUndEditiertenParameter
         }
         // ************************************************************************************************************  
@@ -1321,7 +1324,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert2);
                     break;
                 case DataType.ByteRoomRef:
-                    dWert = Convert.ToDouble(sValue);
+                    dWert = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     nAnzahl = (int)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nAnzahl);
                     break;

@@ -810,13 +810,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 																// Offline copy of id 6: a value above 255 is split
 																// into a low part for this byte and a segment number
 																// for parameter id 8. Example: 0x1234 gives the low
-																// part 0x234 (which overflows the byte) and segment
+																// part 0x234 (the byte keeps 0x34) and segment
 																// 1. 0x0345 gives 0x45 and segment 3.
 																Int32 nSegmentNummer = 0;
 
 																if (paramToBeCopied.intValue >= 4096)
 																{
-																	bValue = Convert.ToByte(paramToBeCopied.intValue & 0x0FFF);
+																	bValue = (byte)(paramToBeCopied.intValue & 0x0FFF);
 																	nSegmentNummer = (paramToBeCopied.intValue & ~0x0FFF) >> 12;
 																}
 																else
@@ -1161,7 +1161,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 								string sKey = Olda_data[i].communicationItem;
 								DB_ENTRY dbNewD = dbSPPTabelle[sKey];
 								DataType nDatentyp = (DataType)(Int32.Parse(dbNewD.strType));
-								InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbNewD, Regler, Olda_data[i]);
+								InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? parValueOriginal : parValue, dbNewD, Regler, Olda_data[i]);
 							}
 						}
 						else
@@ -1187,6 +1187,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 			
 			for (int i = 0; i < lPEListFlagVarIMB.Count; i++)
 			{
+				try
+				{
 				if (!l.Contains(lPEListFlagVarIMB[i].communicationItem))
 				{
 					string parValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[Int32.Parse(lPEListFlagVarIMB[i].Id)]).Value;//alle Parameterwerte aus Baum heraus holen
@@ -1212,7 +1214,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							string sKey = lPEListFlagVarIMB[i].communicationItem;
 							DB_ENTRY dbNewD = dbSPPTabelle[sKey];
 							DataType nDatentyp = (DataType)(Int32.Parse(dbNewD.strType));
-							InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbNewD, Regler, lPEListFlagVarIMB[i]);
+							InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? parValueOriginal : parValue, dbNewD, Regler, lPEListFlagVarIMB[i]);
 						}
 					}
 					else
@@ -1231,7 +1233,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 									if (dbEntry.bOfflineWrite)
 									{
 										DataType nDatentyp = (DataType)(Int32.Parse(dbEntry.strType));
-										InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? parValueOriginal : parValue, dbEntry, Regler, lPEListFlagVarIMB[i]);
+										InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? parValueOriginal : parValue, dbEntry, Regler, lPEListFlagVarIMB[i]);
 									}
 								}
 
@@ -1239,6 +1241,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 							}
 						}
 					}
+				}
+				}
+				catch (Exception)
+				{
 				}
 			}
 		}
@@ -1337,7 +1343,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 					break;
 				case DataType.ByteRoomRef:
 					{
-						Double dSDCVal = Convert.ToDouble(sValue);
+						Double dSDCVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 						int nValue = (int)(dSDCVal * 2.0);
 						Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
 					}

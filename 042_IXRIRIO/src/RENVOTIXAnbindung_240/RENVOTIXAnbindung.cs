@@ -558,7 +558,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                         if (Action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255) {
                                             int nCurrentSetpoint = 0;
                                             if ((paramToBeCopied).intValue >= 4096) {
-                                                btMask = Convert.ToByte((paramToBeCopied).intValue & 0x0FFF);
+                                                btMask = (byte)((paramToBeCopied).intValue & 0x0FFF);
                                                 nCurrentSetpoint = ((paramToBeCopied).intValue & ~0x0FFF) >> 12;
                                             } else {
                                                 btMask = Convert.ToByte((paramToBeCopied).intValue & 0xFF);
@@ -829,7 +829,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     string strOffset = Olda_data[i].communicationItem;
                                     DB_ENTRY dbe = dbSPPTabelle[strOffset];
                                     DataType nDatentyp1 = (DataType)int.Parse(dbe.strType);
-                                    InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbe, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp1, (nDatentyp1 == DataType.ByteRoomRef || nDatentyp1 == DataType.Text) ? strValueOriginal : strValue, dbe, Regler, Olda_data[i]);
                                 }
 
                             }
@@ -853,6 +853,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             }
 
             for (int i = 0; i < lisEditierteWerteLautDateiEntry.Count; i++) {
+                try {
                 // Syncro-Flags nicht überschreiben
 
                 if (!liMitInlisKonsistenteFlagVarAnmeldungAdresse.Contains(lisEditierteWerteLautDateiEntry[i].communicationItem)) {
@@ -874,7 +875,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                             string strOffset = lisEditierteWerteLautDateiEntry[i].communicationItem;
                             DB_ENTRY dbe = dbSPPTabelle[strOffset];
                             DataType nDatentyp1 = (DataType)int.Parse(dbe.strType);
-                            InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbe, Regler, lisEditierteWerteLautDateiEntry[i]);
+                            InsertItemToOldAbbild(nDatentyp1, (nDatentyp1 == DataType.ByteRoomRef || nDatentyp1 == DataType.Text) ? strValueOriginal : strValue, dbe, Regler, lisEditierteWerteLautDateiEntry[i]);
                         }
                     }
                     else {
@@ -887,7 +888,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     DB_ENTRY dbEntry = dbSPPTabelle[strOffset];
                                     if (dbEntry.bOfflineWrite) {
                                         DataType nDatentyp1 = (DataType)int.Parse(dbEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp1, nDatentyp1 == DataType.ByteRoomRef ? strValueOriginal : strValue, dbEntry, Regler, lisEditierteWerteLautDateiEntry[i]);
+                                        InsertItemToOldAbbild(nDatentyp1, (nDatentyp1 == DataType.ByteRoomRef || nDatentyp1 == DataType.Text) ? strValueOriginal : strValue, dbEntry, Regler, lisEditierteWerteLautDateiEntry[i]);
                                     }
                                 }
                                 break;
@@ -897,6 +898,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
 
                 }
 
+                }
+                catch (Exception) {
+                }
             }
         }
         /// <summary>
@@ -972,7 +976,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                         break;
                     }
                 case DataType.ByteRoomRef: {
-                        double dValue = Convert.ToDouble(sValue);
+                        double dValue = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                         iTemp = (int)(dValue * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(iTemp);
                         // Ablageung des Wertes in die Bitfolge

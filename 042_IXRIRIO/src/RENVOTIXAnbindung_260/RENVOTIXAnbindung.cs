@@ -576,11 +576,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                 int byResponseTime = 0;
                                                 if (itemToBeCopied.intValue >= 4096)
                                                 {
-                                                    // For values of 4096 and more, & 0x0FFF can still
-                                                    // exceed 255. Convert.ToByte then throws out of the
-                                                    // catch block, and the outer catch skips the
-                                                    // parameter.
-                                                    bVal = System.Convert.ToByte(itemToBeCopied.intValue & 0x0FFF);
+                                                    bVal = (byte)(itemToBeCopied.intValue & 0x0FFF);
                                                     byResponseTime = (itemToBeCopied.intValue & ~(int)0x0FFF) >> 12;
                                                 }
                                                 else
@@ -888,7 +884,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 String sIndex = Olda_data[k].communicationItem;
                                 DB_ENTRY dbn = dbSPPTabelle[sIndex];
                                 DataType nDatentyp = (DataType)Int32.Parse(dbn.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, dbn, Regler, Olda_data[k]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strTempValueOriginal : strTempValue, dbn, Regler, Olda_data[k]);
                             }
                         }
                         else
@@ -908,6 +904,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
             for (int i = 0; i < liEditierteWerteImOfflineFile.Count; i++)
             {
+                try
+                {
                 // Entries whose communication item is "&" plus a consistent flag Id are skipped.
                 // Their flags are not written from the file edits.
                 if (!lisFlag.Contains(liEditierteWerteImOfflineFile[i].communicationItem))
@@ -935,7 +933,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             string sIndex = liEditierteWerteImOfflineFile[i].communicationItem;
                             DB_ENTRY dbn = dbSPPTabelle[sIndex];
                             DataType nDatentyp = (DataType)Int32.Parse(dbn.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, dbn, Regler, liEditierteWerteImOfflineFile[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strTempValueOriginal : strTempValue, dbn, Regler, liEditierteWerteImOfflineFile[i]);
                         }
                     }
                     else    // Parameters ohne SDC
@@ -956,13 +954,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     if (DBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(DBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strTempValueOriginal : strTempValue, DBEntry, Regler, liEditierteWerteImOfflineFile[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strTempValueOriginal : strTempValue, DBEntry, Regler, liEditierteWerteImOfflineFile[i]);
                                     }
                                 }
                                 break;
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1055,7 +1057,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert1);
 					break;
 				case DataType.ByteRoomRef:
-					fVal = Convert.ToDouble(sValue);
+					fVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 					nWert1 = (int)(fVal * 2);
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert1);
 					break;

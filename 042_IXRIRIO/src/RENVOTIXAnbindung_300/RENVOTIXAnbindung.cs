@@ -665,14 +665,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             // split. The low 12 bits are used if the value is at
                                             // least 0x1000, otherwise the low 8 bits. The rest
                                             // goes into parameter id 8. For example, 0x0345 writes
-                                            // byte 0x45 and sets id 8 to 3. Convert.ToByte can
-                                            // still throw on the 12-bit part.
+                                            // byte 0x45 and sets id 8 to 3.
                                             if (curAct == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int highval = 0;
                                                 if (paramToBeCopied.intValue >= 0x1000)
                                                 {
-                                                    nVal = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                                    nVal = (byte)(paramToBeCopied.intValue & 0xFFF);
                                                     highval = (paramToBeCopied.intValue & ~0xFFF) >> 12;
                                                 }
                                                 else
@@ -1199,7 +1198,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 DB_ENTRY val = (dbSPPTabelle)[key];
                                 DataType nDatentyp = (DataType)int.Parse(val.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, Olda_data[n]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, val, Regler, Olda_data[n]);
                             }
                         }
                         else //SPP
@@ -1224,6 +1223,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             }
             for (int i = 0; i < lisEditVar.Count; i++)
             {
+                try
+                {
                 if (!lisWerteUndEditVar.Contains(lisEditVar[i].communicationItem))
                 {
                     string strValue = ((a_data[0].database.currentParameterTable.parameters as IDictionary<int, IBaseParameter>)[Int32.Parse(lisEditVar[i].Id)]).Value;
@@ -1247,7 +1248,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             string key = lisEditVar[i].communicationItem;
                             DB_ENTRY val = (dbSPPTabelle)[key];
                             DataType nDatentyp = (DataType)int.Parse(val.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
                         }
                     }
                     else
@@ -1268,7 +1269,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     if (val.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(val.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? strValueOriginal : strValue, val, Regler, lisEditVar[i]);
                                     }
                                 }
                                 // Only the first entry with a matching id is used.
@@ -1276,6 +1277,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             }
                         }
                     }
+                }
+                }
+                catch (Exception er)
+                {
                 }
             }
         }
@@ -1358,7 +1363,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal1);
                     break;
                 case DataType.ByteRoomRef:
-                    double nFloat = Convert.ToDouble(sValue);
+                    double nFloat = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     int nVal2 = (int)(nFloat * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal2);
                     break;

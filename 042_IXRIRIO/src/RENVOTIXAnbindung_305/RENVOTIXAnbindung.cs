@@ -560,10 +560,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                     {
                                                         Int32 b;
                                                         if (paramToBeCopied.intValue >= 4096) { 
-                                                          // Masking with 0xFFF can leave a value above 255,
-                                                          // and Convert.ToByte then throws. Example: 4396
-                                                          // gives 300.
-                                                          tmpVal = Convert.ToByte(paramToBeCopied.intValue & 0xfff);
+                                                          tmpVal = (byte)(paramToBeCopied.intValue & 0xfff);
                                                           b = (paramToBeCopied.intValue & ~0xfff) >> 12;
                                                         }
                                                         else
@@ -875,7 +872,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     DB_ENTRY sdcOldEntry = dbSPPTabelle[strHilfsvariable];
                                     DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry , Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? cetaOriginal : ceta, sdcOldEntry , Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -905,6 +902,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                 // written.
                 for (int i = 0; i < liEditierteWerteLautDateiKopieren.Count; i++)
                 {
+                    try
+                    {
                     if (_liEditierteWerteLautDateiKopieren.Contains(liEditierteWerteLautDateiKopieren[i].communicationItem)) continue;
                     //Nichtmehrvorhandene Editierte Werte in das Reglerabbild schreiben
                     string ceta = (a_data[0].database.currentParameterTable.parameters[int.Parse(liEditierteWerteLautDateiKopieren[i].Id)]).Value;
@@ -930,7 +929,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                             DB_ENTRY sdcOldEntry = dbSPPTabelle[strHilfsvariable];
                             DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
                         }
                     }
                     else
@@ -951,13 +950,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(sdcOldEntry.strType);
 
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? cetaOriginal : ceta, sdcOldEntry, Regler, liEditierteWerteLautDateiKopieren[i]);
                                     }
                                 }
 
                                 break;
                             }
                         }
+                    }
+                    }
+                    catch (Exception)
+                    {
                     }
                 }
             }
@@ -1049,7 +1052,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         Regler.aDatentraegerabbild[dbEntry.nPos] = tmpVal;
                         break;
                     case DataType.ByteRoomRef:
-                        dtmpVal = Convert.ToDouble(sValue);
+                        dtmpVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 
                         u16tmpVal = (Int32)(dtmpVal * 2); // * konvertieren
                         tmpVal = Convert.ToByte(u16tmpVal);

@@ -593,7 +593,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                                     {
                                                         // From 4096 upward the split is at bit 12 instead of
                                                         // bit 8, and parameter 8 receives value >> 12.
-                                                        bToWriteVariable = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xfff);
+                                                        bToWriteVariable = (byte)(((ITreeItem)paramToBeCopied).intValue & 0xfff);
                                                         SchlepperzehntelVariable = ((((ITreeItem)paramToBeCopied).intValue & ~0xfff) >> 12);
                                                     }
                                                     else
@@ -933,7 +933,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 string strPos = Olda_data[ni].communicationItem;
                                 DB_ENTRY dbEntry2 = dbSPPTabelle[strPos];
                                 DataType DatenTyp = (DataType)Int32.Parse(dbEntry2.strType);
-                                InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry2, Regler, Olda_data[ni]);
+                                InsertItemToOldAbbild(DatenTyp, (DatenTyp == DataType.ByteRoomRef || DatenTyp == DataType.Text) ? strOldValueOriginal : strOldValue, dbEntry2, Regler, Olda_data[ni]);
                             }
                         }
                         else //Bewertete Flagvariable
@@ -960,6 +960,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             #region Werte der editierten Parameter in das Reglerabbild schreiben
             for (int i = 0; i < lisVerwendeteEditierteKofigParam.Count; i++)
             {
+                try
+                {
                 // An edited entry without a direct table address is resolved through "&id". The
                 // "&" is removed, the old entry with that id is found, and its address is used.
                 if (!temp.Contains(lisVerwendeteEditierteKofigParam[i].communicationItem))
@@ -987,7 +989,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             string strPos = lisVerwendeteEditierteKofigParam[i].communicationItem;
                             DB_ENTRY dbEntry2 = dbSPPTabelle[strPos];
                             DataType DatenTyp = (DataType)Int32.Parse(dbEntry2.strType);
-                            InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry2, Regler, lisVerwendeteEditierteKofigParam[i]);
+                            InsertItemToOldAbbild(DatenTyp, (DatenTyp == DataType.ByteRoomRef || DatenTyp == DataType.Text) ? strOldValueOriginal : strOldValue, dbEntry2, Regler, lisVerwendeteEditierteKofigParam[i]);
                         }
                     }
                     else
@@ -1004,7 +1006,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     if (dbEntry.bOfflineWrite)
                                     {
                                         DataType DatenTyp = (DataType)Int32.Parse(dbEntry.strType);
-                                        InsertItemToOldAbbild(DatenTyp, DatenTyp == DataType.ByteRoomRef ? strOldValueOriginal : strOldValue, dbEntry, Regler, lisVerwendeteEditierteKofigParam[i]);
+                                        InsertItemToOldAbbild(DatenTyp, (DatenTyp == DataType.ByteRoomRef || DatenTyp == DataType.Text) ? strOldValueOriginal : strOldValue, dbEntry, Regler, lisVerwendeteEditierteKofigParam[i]);
                                     }
                                 }
                                 // Only the first old entry with the matching id is used.
@@ -1012,6 +1014,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
             #endregion 
@@ -1098,7 +1104,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                     break;
                 case DataType.ByteRoomRef:
-                    double dInhaltWert = Convert.ToDouble(sValue);
+                    double dInhaltWert = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     InhaltWert = (UInt16)(dInhaltWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(InhaltWert);
                     break;

@@ -702,8 +702,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                         if (intValue >= 4096)
                         {
                           // For 4096 and above, the low 12 bits are taken and the rest shifted by
-                          // 12. For example, 5000 gives 904 and a high part of 1.
-                          newByte = Convert.ToByte(intValue & 0xFFF);
+                          // 12. For example, 5000 gives 904, of which the byte keeps 136, and a high part of 1.
+                          newByte = (byte)(intValue & 0xFFF);
                           highPart = (intValue & ~0xFFF) >> 12;
                         }
                         else
@@ -1019,7 +1019,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 string SDCbits = Olda_data[i].communicationItem;
                 DB_ENTRY stDbBits = dbSPPTabelle[SDCbits];
                 DataType nDatentypBits = (DataType)(int.Parse(stDbBits.strType)); //Datentyp holen
-                InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDbBits, Regler, Olda_data[i]);
+                InsertItemToOldAbbild(nDatentypBits, (nDatentypBits == DataType.ByteRoomRef || nDatentypBits == DataType.Text) ? myValueOriginal : myValue, stDbBits, Regler, Olda_data[i]);
               }
             }
             else
@@ -1045,6 +1045,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       // offline-writable.
       for (int i = 0; i < myListType2.Count; i++)
       {
+        try
+        {
         if (!FlagsKonsistenetVarStrings.Contains(myListType2[i].communicationItem))
         {
           string myValue = ((ITreeItem)a_data[0].database.currentParameterTable.parameters[int.Parse(myListType2[i].Id)]).Value;
@@ -1068,7 +1070,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               string SDCbits = myListType2[i].communicationItem;
               DB_ENTRY stDbBits = dbSPPTabelle[SDCbits];
               DataType nDatentypBits = (DataType)(int.Parse(stDbBits.strType)); //Datentyp holen
-              InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDbBits, Regler, myListType2[i]);
+              InsertItemToOldAbbild(nDatentypBits, (nDatentypBits == DataType.ByteRoomRef || nDatentypBits == DataType.Text) ? myValueOriginal : myValue, stDbBits, Regler, myListType2[i]);
             }
           }
           else
@@ -1088,13 +1090,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                   if (stDb.bOfflineWrite)
                   {
                     DataType nDatentypBits = (DataType)(int.Parse(stDb.strType)); //Datentyp holen
-                    InsertItemToOldAbbild(nDatentypBits, nDatentypBits == DataType.ByteRoomRef ? myValueOriginal : myValue, stDb, Regler, myListType2[i]);
+                    InsertItemToOldAbbild(nDatentypBits, (nDatentypBits == DataType.ByteRoomRef || nDatentypBits == DataType.Text) ? myValueOriginal : myValue, stDb, Regler, myListType2[i]);
                   }
                 }
                 break;
               }
             }
           }
+        }
+        }
+        catch (Exception)
+        {
         }
       }
     }
@@ -1177,7 +1183,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
           break;
 
         case DataType.ByteRoomRef: //same as UNI16/2
-          double fVal = Convert.ToDouble(sValue);
+          double fVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
           // Stored in half steps and truncated. For example, "22.5" gives 45 and "22.7" also gives
           // 45.
           int myValue1 = (int)(fVal * 2);

@@ -250,7 +250,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nBytePositions);
                     break;
                 case DataType.ByteRoomRef:
-                    dWert = Convert.ToDouble(sValue);
+                    dWert = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     nBytePositions = (int)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nBytePositions);
                     break;
@@ -822,7 +822,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                                 int MWert = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    bWert = Convert.ToByte(paramToBeCopied.intValue & 0xFFF);
+                                                    bWert = (byte)(paramToBeCopied.intValue & 0xFFF);
                                                     MWert = (paramToBeCopied.intValue & ~0xFFF) >> 12;
                                                 }
                                                 else
@@ -1120,7 +1120,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                 string DBKey = Olda_data[j].communicationItem;
                                 DB_ENTRY currentDBEntry = dbSPPTabelle[DBKey];
                                 DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, Olda_data[j]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValueOriginal : sValue, currentDBEntry, Regler, Olda_data[j]);
                             }
                         }
                         else
@@ -1146,6 +1146,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             }
             for (int j = 0; j < liEditierteWerteLautDateiInKopiert.Count; j++)
             {
+                try
+                {
                 if (!liKonsistentFlagsInGeladenenSDC.Contains(liEditierteWerteLautDateiInKopiert[j].communicationItem))
                 {
                     string sValue = ((a_data[0].database.currentParameterTable.parameters[Int32.Parse(liEditierteWerteLautDateiInKopiert[j].Id)]) as ITreeItem).Value;
@@ -1170,7 +1172,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             string DBKey = liEditierteWerteLautDateiInKopiert[j].communicationItem;
                             DB_ENTRY currentDBEntry = dbSPPTabelle[DBKey];
                             DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
                         }
                     }
                     else
@@ -1187,13 +1189,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     if (currentDBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(currentDBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValueOriginal : sValue, currentDBEntry, Regler, liEditierteWerteLautDateiInKopiert[j]);
                                     }
                                 }
                                 break;
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }

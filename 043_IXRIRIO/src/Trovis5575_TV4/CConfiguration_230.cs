@@ -296,6 +296,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         case 100:   // --> Anlage 10.0
                             ObjectNode.anlagen_vorgabe_100();
                             break;
+                        case 101:   // --> Anlage 10.1
+                            ObjectNode.anlagen_vorgabe_101();
+                            break;
                         case 110:   // --> Anlage 11.0
                             ObjectNode.anlagen_vorgabe_110();
                             break;
@@ -444,6 +447,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         break;
                     case 112:   // --> Anlage 11.2
                         ObjectNode.anlagen_vorgabe_112();
+                        break;
+                    case 116:   // --> Anlage 11.6
+                        ObjectNode.anlagen_vorgabe_116();
                         break;
                     case 119:   // --> Anlage 11.9
 						ObjectNode.anlagen_vorgabe_119();

@@ -310,6 +310,9 @@ namespace IXRIRIO.Trovis5575_TV4
             case 100:
               configuration.anlagen_vorgabe_100();
               break;
+            case 101:
+              configuration.anlagen_vorgabe_101();
+              break;
             case 110:
               configuration.anlagen_vorgabe_110();
               break;
@@ -454,6 +457,9 @@ namespace IXRIRIO.Trovis5575_TV4
             break;
           case 112:
             configuration.anlagen_vorgabe_112();
+            break;
+          case 116:
+            configuration.anlagen_vorgabe_116();
             break;
           case 119:
             configuration.anlagen_vorgabe_119();

@@ -391,11 +391,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 			TTV4Action action = om.getAction();
 
 			List<int> processedCommunicationItems = new List<int>();
+			Exception ersterFehler = null;
 			for ( int i = 0; i < a_data.Count; i++ )
 			{
 				try
 				{
-					if ( ( a_data[i] is IBaseParameter ) && ( a_data[i].communicationItem != null ) )
+					if ( ( a_data[i] is IBaseParameter ) && !string.IsNullOrEmpty( a_data[i].communicationItem ) )
 					{
 						DB_ENTRY stDatenstruktur = new DB_ENTRY();
 						stDatenstruktur = GetXMLData( a_data[i], dbSPPTabelle );
@@ -586,15 +587,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									{
 										// In replace mode parameter id 6 may hold more than one
 										// byte. The low part goes into this byte and the high part
-										// goes to parameter id 9: 0x1234 gives byte 0x234 (which
-										// still throws) and id 9 = 1; 0x0345 gives 0x45 and 3.
+										// goes to parameter id 9: 0x1234 gives byte 0x34 and id 9 =
+										// 1; 0x0345 gives 0x45 and 3.
 										if ( ( action == TTV4Action.LoadFile ) && ( paramToBeCopied.id == 6 ) && ( ( (ITreeItem)paramToBeCopied ).intValue > 0xFF ) )
 										{
 											int tempWert = 0;
 
 											if ( ( (ITreeItem)paramToBeCopied ).intValue >= 0x1000 )
 											{
-												byteWert = Convert.ToByte( ( (ITreeItem)paramToBeCopied ).intValue & 0xFFF );
+												byteWert = Convert.ToByte( ( (ITreeItem)paramToBeCopied ).intValue & 0xFF );
 												tempWert = ( ( (ITreeItem)paramToBeCopied ).intValue & ~0xFFF ) >> 12;
 											}
 											else
@@ -797,10 +798,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						}
 					}
 				}
-				catch ( System.Exception )
+				catch ( System.Exception ex )
 				{
+					if ( ersterFehler == null )
+						ersterFehler = ex;
 				}
 			}
+			if ( ersterFehler != null )
+				throw new InvalidOperationException( "At least one parameter value could not be written to the device image.", ersterFehler );
 		}
 
 		/// <summary>

@@ -498,12 +498,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             TV4Interfaces.TTV4Action currentAction = operatingMode.getAction();
 
             List<int> alreadyProcessedSDCEntries = new List<int>();
+            Exception ersterFehler = null;
 
             for (int it = 0; it < a_data.Count; it++)
             {
                 try
                 {
-                    if (a_data[it] is IXRIRIO.CoreObjects.IBaseParameter && (a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).communicationItem != null)
+                    if (a_data[it] is IXRIRIO.CoreObjects.IBaseParameter && !string.IsNullOrEmpty((a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).communicationItem))
                     {
                         DB_ENTRY db = new DB_ENTRY();
                         db = GetXMLData(a_data[it], dbSPPTabelle);
@@ -675,9 +676,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     // parameter id 6 with a value above one byte. The value is
                                     // split into a low part written here and a high part handed to
                                     // parameter id 9. For example, 0x0305 writes 0x05 and sets
-                                    // parameter 9 to 3. From 4096 on, the split is at 12 bits, and
-                                    // the low 12 bits must fit a byte or the second ToByte throws
-                                    // and the parameter is skipped.
+                                    // parameter 9 to 3. From 4096 on, the high part is taken from
+                                    // bit 12 on and the low byte is written.
                                     if ((currentAction == TTV4Action.LoadFile) && ((paramToBeCopied as IBaseParameter).id == 0x0006) && paramToBeCopied.intValue > 0xff)
                                     {
                                         //Sonderbehandlung WM1_TW1_FROSTSTARTTEMP
@@ -690,7 +690,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                         int first = 0;
                                         if (paramToBeCopied.intValue >= 4096)
                                         {
-                                            b = Convert.ToByte(paramToBeCopied.intValue & 0xfff);
+                                            b = Convert.ToByte(paramToBeCopied.intValue & 0xff);
                                             first = (paramToBeCopied.intValue & ~0xfff) >> 12;
                                         }
                                         else
@@ -892,12 +892,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                     continue;
                 }
 
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
 
             #endregion
         }

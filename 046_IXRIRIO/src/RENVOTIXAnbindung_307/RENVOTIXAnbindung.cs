@@ -467,12 +467,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             // The first occurrence decides which entry's value goes into the image, and later
             // occurrences are skipped.
             List<int> parametersProcessed = new List<int>();
+            Exception ersterFehler = null;
 
             for (i = 0; i < a_data.Count; i++)
             {
                 try
                 {
-                    if (a_data[i] as IBaseParameter != null && a_data[i].communicationItem != null)
+                    if (a_data[i] as IBaseParameter != null && !string.IsNullOrEmpty(a_data[i].communicationItem))
                     {
                         DB_ENTRY stTreeItem = new DB_ENTRY();
 
@@ -637,16 +638,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                         // Only in origin mode may parameter 6 exceed a byte. The
                                         // part above bit 8 (or above bit 12 from 4096 on) goes to
                                         // parameter 9, and the low bits stay here. Example: 0x345
-                                        // gives 0x45 here and 3 for parameter 9. For values of
-                                        // 4096 and above the masked low 12 bits can still exceed
-                                        // 255, so Convert.ToByte throws again and nothing is
-                                        // written.
+                                        // gives 0x45 here and 3 for parameter 9.
                                         if (iAction == TTV4Action.LoadFile && (paramToBeCopied as IBaseParameter).id == 6 && (paramToBeCopied as IBaseParameter).intValue > 0xff)
                                         {
                                             int iHelpValue = 0;
                                             if ((paramToBeCopied as IBaseParameter).intValue >= 4096)
                                             {
-                                                btmpwert = Convert.ToByte((paramToBeCopied as IBaseParameter).intValue & 0xfff);
+                                                btmpwert = Convert.ToByte((paramToBeCopied as IBaseParameter).intValue & 0xff);
                                                 iHelpValue = ((paramToBeCopied as IBaseParameter).intValue & ~0xfff) >> 12;
                                             }
                                             else
@@ -874,10 +872,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
 
         /// <summary>

@@ -561,6 +561,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
             //liste mit doppelten kirs und kds-nr, um diese nur einmal zu bearbeiten
             List<int> doppelteKIRSNRListe = new List<int>();
+            Exception ersterFehler = null;
 
             // für jeden vorkommenden Parameter in der aktuellen Datenbank
             for (int ni = 0; ni < a_data.Count; ni++)
@@ -568,7 +569,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 try
                 {
                     // wenn es ein Parameter ist
-                    if (a_data[ni] is IBaseParameter && a_data[ni].communicationItem != null)
+                    if (a_data[ni] is IBaseParameter && !string.IsNullOrEmpty(a_data[ni].communicationItem))
                     {
                         //finde die dbtable komm_item nPos
                         var dbEntry = new DB_ENTRY();
@@ -721,16 +722,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                             // id 6 while reading from the station. There the value
                                             // carries extra bits that are split off into parameter
                                             // id 9. For example 0x1234 stores 0x34 and sets id 9
-                                            // to 1. Convert.ToByte(0x234) would still throw, so
-                                            // only the upper path really keeps values above 255
-                                            // under 4096 safe from an exception, and in all other
-                                            // cases nValue stays 0.
+                                            // to 1. In all other cases nValue stays 0.
                                             if (action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int validValueFlow = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    nValue = Convert.ToByte(paramToBeCopied.intValue & 0x0FFF);
+                                                    nValue = Convert.ToByte(paramToBeCopied.intValue & 0x00FF);
                                                     validValueFlow = (paramToBeCopied.intValue & ~0x0FFF) >> 12;
                                                 }
                                                 else
@@ -931,10 +929,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
         // kopiere einzelnen Parameterwert in das Reglerabbild
         public static void EinzelnenParameterWertInReglerabbildKopieren(ITreeItem a_data, Reglerabbild Regler, Dictionary<int, DB_ENTRY> dbSPPTabelle)

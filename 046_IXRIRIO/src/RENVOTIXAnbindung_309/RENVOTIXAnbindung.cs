@@ -366,6 +366,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             // Collects communication items already written so that the second occurrence of a
             // doubly mapped item is skipped.
             List<int> m_IDsHandled = new List<int>();
+            Exception ersterFehler = null;
 
             for (int i = 0; i < a_data.Count; i++)
             {
@@ -376,7 +377,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                     // dies sind die Parameter, die ein communicationitem haben
                     if (a_data[i] is IBaseParameter)
                     {
-                        if (a_data[i].communicationItem != null)
+                        if (!string.IsNullOrEmpty(a_data[i].communicationItem))
                         {
                             DB_ENTRY db_entry = new DB_ENTRY();
                             db_entry = GetXMLData(a_data[i], dbSPPTabelle);
@@ -524,17 +525,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         catch (OverflowException)
                                         {
                                             // Only for downloadAll, parameter 6 above 255 is
-                                            // split. At 4096 or more, the low 12 bits would not
-                                            // fit a byte, so Convert.ToByte throws and nothing is
-                                            // written; between 256 and 4095 the low byte goes here
-                                            // and the high part goes to parameter 9. For example,
+                                            // split: the low byte goes here and the high part
+                                            // (from bit 12 on at 4096 or more) goes to parameter
+                                            // 9. For example,
                                             // 300 gives byte 44 and 1 for parameter 9.
                                             if (action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int nTmp = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    by = Convert.ToByte(paramToBeCopied.intValue & 4095);
+                                                    by = Convert.ToByte(paramToBeCopied.intValue & 255);
                                                     nTmp = (paramToBeCopied.intValue & ~4095) >> 12;
                                                 }
                                                 else
@@ -700,10 +700,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    if (ersterFehler == null)
+                        ersterFehler = ex;
                 }
             }
+            if (ersterFehler != null)
+                throw new InvalidOperationException("At least one parameter value could not be written to the device image.", ersterFehler);
         }
 
         /// <summary>

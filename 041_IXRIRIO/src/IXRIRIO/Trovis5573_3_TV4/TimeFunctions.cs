@@ -89,7 +89,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             // Partial overlap where r starts inside this range, so the result runs from r's begin
             // to this range's end.
-            if (!(m_end < r.m_begin)) return new CRange_170(r.m_begin, m_end);
+            if (m_begin <= r.m_begin) return new CRange_170(r.m_begin, m_end);
             if (!(r.m_end < m_begin)) return new CRange_170(m_begin, r.m_end);
 
             return new CRange_170(CGlobals.VALUE_EMPTY, CGlobals.VALUE_EMPTY);
@@ -681,8 +681,8 @@ return true;
             catch (Exception exc)
             {
                 MessageBox.Show(exc.Message + "\r\n" + dlgFerEd.m_day1.ToString() + "\r\n" + dlgFerEd.m_month1.ToString() + "\r\n" + dlgFerEd.m_day2.ToString() + "\r\n" + dlgFerEd.m_month2.ToString());
+                return false;
             }
-            // If SetDayAndMonth threw above, this yields the date that was last set successfully.
             strEnd = string.Format("{0}", timeObject.GetDayOfCurrentYear());
             range = strBegin + ":" + strEnd;
 
@@ -768,8 +768,8 @@ return true;
             var value = dataMngr.ExtractString();
             var strName = dataMngr.ExtractString();
 
-            // Returns the helper's current day, so the extracted value does not affect the result.
-            value = string.Format("{0}", timeObject.GetDayOfCurrentYear());
+            // The result is the extracted value.
+            value = string.Format("{0}", value);
             return value;
         }
         public static string ConvertDayToProcessed(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)

@@ -910,7 +910,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                 string strParameterid = Olda_data[i].communicationItem;
                                 DB_ENTRY dbEntryID = dbSPPTabelle[strParameterid];
                                 int nDatentyp = int.Parse(dbEntryID.strType);
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == (int)DataType.ByteRoomRef || nDatentyp == (int)DataType.Text) ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -936,6 +936,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             // Parameter im Reglerabbild setzen, die laut Datei editiert wurden
             for (int i = 0; i < BeschriebeneParameter.Count; i++)
             {
+                try
+                {
                 // nur Parameter die nicht konsistenz Parameter sind, werden berücksichtigt
                 if (!KonsistenzInItemsUmwandeln.Contains(BeschriebeneParameter[i].communicationItem))
                 {
@@ -966,7 +968,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             string strParameterid = BeschriebeneParameter[i].communicationItem;
                             DB_ENTRY dbEntryID = dbSPPTabelle[strParameterid];
                             int nDatentyp = int.Parse(dbEntryID.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == (int)DataType.ByteRoomRef || nDatentyp == (int)DataType.Text) ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
                         }
                     }
                     // wenn es nicht vorkommt, suche nach der Adresse zum gesetzten Parameter
@@ -987,13 +989,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     if (dbEntryID.bOfflineWrite)
                                     {
                                         int nDatentyp = int.Parse(dbEntryID.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == (int)DataType.ByteRoomRef ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == (int)DataType.ByteRoomRef || nDatentyp == (int)DataType.Text) ? strWertParameterKOriginal : strWertParameterK, dbEntryID, Regler, BeschriebeneParameter[i]);
                                     }
                                 }
                                 break;
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1113,7 +1119,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                 case (int)DataType.ByteRoomRef:
                     {
-                        double dTmp = System.Convert.ToDouble(sValue);
+                        double dTmp = System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                         UInt16 usTmp = (UInt16)(dTmp * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(usTmp);
                     }

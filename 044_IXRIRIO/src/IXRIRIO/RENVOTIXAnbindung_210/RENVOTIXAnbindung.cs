@@ -940,7 +940,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 DB_ENTRY keyval = dbSPPTabelle[SDCItemToGet];
                                 DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, Olda_data[nRow]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? valueStringOriginal : valueString, keyval, Regler, Olda_data[nRow]);
                             }
                         }
                         else
@@ -964,6 +964,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             }
             for (int i = 0; i < GefundeneEditierbareItems.Count; i++)
             {
+                try
+                {
                 // Editable entries that reference one of the listed flag variables are skipped in
                 // the second pass.
                 if(!listVarToTest.Contains(GefundeneEditierbareItems[i].communicationItem))
@@ -992,7 +994,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             DB_ENTRY keyval = dbSPPTabelle[SDCItemToGet];
                             DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
                         }
                     }
                     else
@@ -1014,7 +1016,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     {
                                         DataType nDatentyp = (DataType)int.Parse(keyval.strType);
 
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? valueStringOriginal : valueString, keyval, Regler, GefundeneEditierbareItems[i]);
                                     }
                                 }
 
@@ -1023,6 +1025,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                             }
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1119,7 +1125,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Convert.ToByte(nValue));
                     break;
                 case DataType.ByteRoomRef: // nur im Projekt ueberprueft
-                    dblVal = Convert.ToDouble(sValue);
+                    dblVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
 
                     nValue = (int)(dblVal * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);

@@ -924,7 +924,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                                                 string str = Olda_data[i].communicationItem;
                                                                 DB_ENTRY stDBEntry2 = dbSPPTabelle[str];
                                                                 DataType nDatentyp = (DataType)Int32.Parse(stDBEntry2.strType);
-                                                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry2, Regler, Olda_data[i]);
+                                                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValOriginal : sVal, stDBEntry2, Regler, Olda_data[i]);
                                                             }
                                                         }
                                                         else
@@ -951,6 +951,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
 
             for (int i1 = 0; i1 < liEditiereWerteTemp.Count; i1++)
             {
+                try
+                {
                 if (!li.Contains(liEditiereWerteTemp[i1].communicationItem))
                 {
                     string sVal = a_data[0].database.currentParameterTable.parameters[Int32.Parse(liEditiereWerteTemp[i1].Id)].Value;
@@ -976,7 +978,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             string str = liEditiereWerteTemp[i1].communicationItem;
                             DB_ENTRY stDBEntry2 = dbSPPTabelle[str];
                             DataType nDatentyp = (DataType)Int32.Parse(stDBEntry2.strType);
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry2, Regler, liEditiereWerteTemp[i1]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValOriginal : sVal, stDBEntry2, Regler, liEditiereWerteTemp[i1]);
                         }
                     }
                     else
@@ -996,7 +998,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     if (stDBEntry.bOfflineWrite)
                                     {
                                         DataType nDatentyp = (DataType)Int32.Parse(stDBEntry.strType);
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? sValOriginal : sVal, stDBEntry, Regler, liEditiereWerteTemp[i1]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? sValOriginal : sVal, stDBEntry, Regler, liEditiereWerteTemp[i1]);
                                     }
                                 }
                                 break;
@@ -1004,6 +1006,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                         }
 
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1099,8 +1105,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                     Regler.aDatentraegerabbild[dbEntry.nPos] = nWert;
                     break;
                 case DataType.ByteRoomRef:
-                    // Parsed with the current culture, then stored in half steps with truncation.
-                    double dWert = System.Convert.ToDouble(sValue);
+                    // Parsed with a dot as decimal separator, then stored in half steps with truncation.
+                    double dWert = System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     Int32 nZeroOneWert = (Int32)(dWert * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(nZeroOneWert);
                     break;

@@ -1042,7 +1042,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                     DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry1.strType));
 
-                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry1, Regler, Olda_data[i]);
+                                    InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? ValueOriginal : Value, stXMLDBEntry1, Regler, Olda_data[i]);
                                 }
                             }
                             else
@@ -1071,10 +1071,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                 lisSearchElementInOld.Add(String.Format("&{0}", lisKonsistenteFlagVar[j]));
             }
 
-            // Unlike the first loop this one has no catch, so a bad ID or value here ends the
-            // whole import with an exception.
+            // As in the first loop, a bad ID or value here skips only that entry.
             for (Int32 k = 0; k < liEditierteFlagVarNoalerVersion.Count; k++)
             {
+                try
+                {
                 if (!lisSearchElementInOld.Contains(liEditierteFlagVarNoalerVersion[k].communicationItem))
                 {
                     string Value = a_data[0].database.currentParameterTable.parameters[int.Parse(liEditierteFlagVarNoalerVersion[k].Id)].Value;
@@ -1099,7 +1100,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                             DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry1.strType));
 
-                            InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry1, Regler, liEditierteFlagVarNoalerVersion[k]);
+                            InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? ValueOriginal : Value, stXMLDBEntry1, Regler, liEditierteFlagVarNoalerVersion[k]);
                         }
 
                     }
@@ -1122,7 +1123,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
                                         DataType nDatentyp = (DataType)(Int32.Parse(stXMLDBEntry.strType));
 
-                                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? ValueOriginal : Value, stXMLDBEntry, Regler, liEditierteFlagVarNoalerVersion[k]);
+                                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? ValueOriginal : Value, stXMLDBEntry, Regler, liEditierteFlagVarNoalerVersion[k]);
 
 
                                     }
@@ -1139,6 +1140,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
 
 
                 }
+                }
+                catch (Exception) { }
             }
 
 
@@ -1251,9 +1254,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                     }
                 case DataType.ByteRoomRef:
                     {
-                        double dValue = Convert.ToDouble(sValue);
-                        // Half steps, as in the tree path. "50.5" becomes 101. The parse uses the
-                        // current culture's decimal separator.
+                        double dValue = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
+                        // Half steps, as in the tree path. "50.5" becomes 101 on every PC.
                         UInt16 nValueInt = (UInt16)(dValue * 2);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValueInt);
 

@@ -971,7 +971,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 DB_ENTRY stDBEntry = dbSPPTabelle[communicationsItem];
                                 DataType nDatentyp = (DataType)int.Parse(stDBEntry.strType);
 
-                                InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, stDBEntry, Regler, Olda_data[index]);
+                                InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? tempValueOriginal : tempValue, stDBEntry, Regler, Olda_data[index]);
                             }
                         }
                         else
@@ -993,6 +993,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             }
             for (int i = 0; i < liZukunftsplaner.Count; i++)
             {
+                try
+                {
                 // References of the form "&<id>" to the consistent flag parameters are skipped
                 // here.
                 if (liOffsetCommunicationItems.Contains(liZukunftsplaner[i].communicationItem))
@@ -1026,7 +1028,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         DB_ENTRY stDBEntry = dbSPPTabelle[communicationsItem];
                         DataType nDatentyp = (DataType)int.Parse(stDBEntry.strType);
 
-                        InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, stDBEntry, Regler, liZukunftsplaner[i]);
+                        InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? tempValueOriginal : tempValue, stDBEntry, Regler, liZukunftsplaner[i]);
                     }
                 }
                 else
@@ -1046,12 +1048,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 {
                                     DataType nDatentyp = (DataType)int.Parse(dbEntry.strType);
 
-                                    InsertItemToOldAbbild(nDatentyp, nDatentyp == DataType.ByteRoomRef ? tempValueOriginal : tempValue, dbEntry, Regler, liZukunftsplaner[i]);
+                                    InsertItemToOldAbbild(nDatentyp, (nDatentyp == DataType.ByteRoomRef || nDatentyp == DataType.Text) ? tempValueOriginal : tempValue, dbEntry, Regler, liZukunftsplaner[i]);
                                 }
                             }
                             break;
                         }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1328,7 +1334,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temint);
                     break;
                 case DataType.ByteRoomRef:
-                    double doubleValue = Convert.ToDouble(sValue);
+                    double doubleValue = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     temint = (int)(doubleValue * 2.0);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(temint);
                     break;

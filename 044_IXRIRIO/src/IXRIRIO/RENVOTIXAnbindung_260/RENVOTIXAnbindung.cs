@@ -976,7 +976,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 String strCommItem = Olda_data[i].communicationItem;
                                 DB_ENTRY db_data = dbSPPTabelle[strCommItem];
                                 DataType datentyp = (DataType)Int32.Parse(db_data.strType);
-                                InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, db_data, Regler, Olda_data[i]);
+                                InsertItemToOldAbbild(datentyp, (datentyp == DataType.ByteRoomRef || datentyp == DataType.Text) ? sValueOriginal : sValue, db_data, Regler, Olda_data[i]);
                             }
                         }
                         else
@@ -1002,6 +1002,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
             for (int i = 0; i < liOldElemsToChange.Count; i++)
             {
+                try
+                {
 
                 if (!liKonsistentRepl.Contains(liOldElemsToChange[i].communicationItem))
                 {
@@ -1029,7 +1031,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             DB_ENTRY db_data = dbSPPTabelle[strCommItem];
                             DataType datentyp = (DataType)Int32.Parse(db_data.strType);
 
-                            InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, db_data, Regler, liOldElemsToChange[i]);
+                            InsertItemToOldAbbild(datentyp, (datentyp == DataType.ByteRoomRef || datentyp == DataType.Text) ? sValueOriginal : sValue, db_data, Regler, liOldElemsToChange[i]);
                         }
                     }
                     else
@@ -1052,12 +1054,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     {
                                         DataType datentyp = (DataType)Int32.Parse(rgrdata.strType);
 
-                                        InsertItemToOldAbbild(datentyp, datentyp == DataType.ByteRoomRef ? sValueOriginal : sValue, rgrdata, Regler, liOldElemsToChange[i]);
+                                        InsertItemToOldAbbild(datentyp, (datentyp == DataType.ByteRoomRef || datentyp == DataType.Text) ? sValueOriginal : sValue, rgrdata, Regler, liOldElemsToChange[i]);
                                     }
                                 }
                                 break;
                             }
                     }
+                }
+                }
+                catch (Exception)
+                {
                 }
             }
         }
@@ -1133,9 +1139,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(sWert1);
                     break;
                 case (DataType.ByteRoomRef):
-                    // Parsed with the current culture, so the decimal separator depends on system
-                    // settings. The caller passes this type uncut, so "21.5" gives 43.
-                    double d = System.Convert.ToDouble(sValue);
+                    // Parsed with a dot as decimal separator on every PC. The caller passes this
+                    // type uncut, so "21.5" gives 43.
+                    double d = System.Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
                     sWert1 = (int)(d * 2);
                     Regler.aDatentraegerabbild[dbEntry.nPos] = System.Convert.ToByte(sWert1);
                     break;

@@ -48,7 +48,7 @@ namespace IXRIRIO.Trovis5576_TV4
             if (r.m_end < m_begin) return new CRange_170(CGlobals.VALUE_EMPTY, CGlobals.VALUE_EMPTY);
             if ((m_begin < r.m_begin || m_begin == r.m_begin) && m_end >= r.m_end) return new CRange_170(r.m_begin, r.m_end);
             if ((r.m_begin < m_begin || r.m_begin == m_begin) && r.m_end >= m_end) return new CRange_170(m_begin, m_end);
-            if (m_end >= r.m_begin) return new CRange_170(r.m_begin, m_end);
+            if (m_begin <= r.m_begin) return new CRange_170(r.m_begin, m_end);
             if (r.m_end >= m_begin) return new CRange_170(m_begin, r.m_end);
             return new CRange_170(CGlobals.VALUE_EMPTY, CGlobals.VALUE_EMPTY);
         }
@@ -556,8 +556,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             try
             {
-                // If the second SetDayAndMonth throws, strTo is built from whatever date the
-                // helper holds at that point.
+                // If SetDayAndMonth throws, the error is shown and nothing is written back.
                 timeObject.SetDayAndMonth(urlDlg.m_day1, urlDlg.m_month1 + 1);
                 strFrom = string.Format("{0}", timeObject.GetDayOfCurrentYear());
                 timeObject.SetDayAndMonth(urlDlg.m_day2, urlDlg.m_month2 + 1);
@@ -565,6 +564,7 @@ namespace IXRIRIO.Trovis5576_TV4
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + "\r\n" + urlDlg.m_day1 + "\r\n" + urlDlg.m_month1 + "\r\n" + urlDlg.m_day2 + "\r\n" + urlDlg.m_month2);
+                return false;
             }
             strTo = string.Format("{0}", timeObject.GetDayOfCurrentYear());
 
@@ -651,8 +651,8 @@ namespace IXRIRIO.Trovis5576_TV4
             // Reading the second item keeps the unit from being merged into the value.
             string unit = dataMngr.ExtractString(); // to suppress string merging for unit
 
-            // The result comes from a new helper, not from the extracted value.
-            str = string.Format("{0}", timeObject.GetDayOfCurrentYear());
+            // The result is the extracted value.
+            str = string.Format("{0}", str);
 
             return str;
         }
