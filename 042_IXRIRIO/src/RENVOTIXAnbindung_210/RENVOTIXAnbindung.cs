@@ -825,7 +825,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                                     int nResultValue = 0;
                                                     if (!(paramToBeCopied.intValue < 4096))
                                                     {
-                                                        ucTmp = (byte)(paramToBeCopied.intValue & 4095);
+                                                        ucTmp = Convert.ToByte(paramToBeCopied.intValue & 255);
                                                         nResultValue = (paramToBeCopied.intValue & ~4095) >> 12;
                                                     }
                                                     else

@@ -760,12 +760,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                                     ((ITreeItem)paramToBeCopied).intValue > 255)
                                                 {
                                                     int nMinVers = 0;
-                                                    // From 4096 up, the low 12 bits stay here. Example:
+                                                    // From 4096 up, the low byte stays here. Example:
                                                     // 0x2050 (8272) gives byte 0x50 (80) and 2 for
                                                     // parameter 8.
                                                     if ((((ITreeItem)paramToBeCopied).intValue) >= 4096) // Bis Version 5.0
                                                     {
-                                                        usZahl = (byte)(((ITreeItem)paramToBeCopied).intValue & 0x0FFF);
+                                                        usZahl = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xFF);
                                                         nMinVers = ((((ITreeItem)paramToBeCopied).intValue) & ~0x0FFF) >> 12;
                                                     }
                                                     else  // Ab Version 4.0

@@ -816,7 +816,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 
 																if (paramToBeCopied.intValue >= 4096)
 																{
-																	bValue = (byte)(paramToBeCopied.intValue & 0x0FFF);
+																	bValue = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
 																	nSegmentNummer = (paramToBeCopied.intValue & ~0x0FFF) >> 12;
 																}
 																else

@@ -558,7 +558,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                         if (Action == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255) {
                                             int nCurrentSetpoint = 0;
                                             if ((paramToBeCopied).intValue >= 4096) {
-                                                btMask = (byte)((paramToBeCopied).intValue & 0x0FFF);
+                                                btMask = Convert.ToByte((paramToBeCopied).intValue & 0xFF);
                                                 nCurrentSetpoint = ((paramToBeCopied).intValue & ~0x0FFF) >> 12;
                                             } else {
                                                 btMask = Convert.ToByte((paramToBeCopied).intValue & 0xFF);

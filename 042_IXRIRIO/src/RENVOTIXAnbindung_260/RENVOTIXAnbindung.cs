@@ -576,7 +576,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                 int byResponseTime = 0;
                                                 if (itemToBeCopied.intValue >= 4096)
                                                 {
-                                                    bVal = (byte)(itemToBeCopied.intValue & 0x0FFF);
+                                                    bVal = Convert.ToByte(itemToBeCopied.intValue & 0xFF);
                                                     byResponseTime = (itemToBeCopied.intValue & ~(int)0x0FFF) >> 12;
                                                 }
                                                 else

@@ -662,16 +662,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         {
                                             // The one exception to the byte range: during offline
                                             // import, parameter id 6 with a value above 255 is
-                                            // split. The low 12 bits are used if the value is at
-                                            // least 0x1000, otherwise the low 8 bits. The rest
-                                            // goes into parameter id 8. For example, 0x0345 writes
+                                            // split. The low 8 bits go into the byte; the bits from
+                                            // 12 up (value of at least 0x1000), otherwise from 8
+                                            // up, go into parameter id 8. For example, 0x0345 writes
                                             // byte 0x45 and sets id 8 to 3.
                                             if (curAct == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                             {
                                                 int highval = 0;
                                                 if (paramToBeCopied.intValue >= 0x1000)
                                                 {
-                                                    nVal = (byte)(paramToBeCopied.intValue & 0xFFF);
+                                                    nVal = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                                     highval = (paramToBeCopied.intValue & ~0xFFF) >> 12;
                                                 }
                                                 else

@@ -560,7 +560,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                                     {
                                                         Int32 b;
                                                         if (paramToBeCopied.intValue >= 4096) { 
-                                                          tmpVal = (byte)(paramToBeCopied.intValue & 0xfff);
+                                                          tmpVal = Convert.ToByte(paramToBeCopied.intValue & 0xff);
                                                           b = (paramToBeCopied.intValue & ~0xfff) >> 12;
                                                         }
                                                         else

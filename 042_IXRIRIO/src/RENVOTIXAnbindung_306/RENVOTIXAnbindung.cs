@@ -593,7 +593,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                                     {
                                                         // From 4096 upward the split is at bit 12 instead of
                                                         // bit 8, and parameter 8 receives value >> 12.
-                                                        bToWriteVariable = (byte)(((ITreeItem)paramToBeCopied).intValue & 0xfff);
+                                                        bToWriteVariable = Convert.ToByte(((ITreeItem)paramToBeCopied).intValue & 0xff);
                                                         SchlepperzehntelVariable = ((((ITreeItem)paramToBeCopied).intValue & ~0xfff) >> 12);
                                                     }
                                                     else

@@ -701,9 +701,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                         int highPart = 0;
                         if (intValue >= 4096)
                         {
-                          // For 4096 and above, the low 12 bits are taken and the rest shifted by
-                          // 12. For example, 5000 gives 904, of which the byte keeps 136, and a high part of 1.
-                          newByte = (byte)(intValue & 0xFFF);
+                          // For 4096 and above, the low byte is taken and the bits from 12 up shifted by
+                          // 12. For example, 5000 gives 136 and a high part of 1.
+                          newByte = Convert.ToByte(intValue & 0xFF);
                           highPart = (intValue & ~0xFFF) >> 12;
                         }
                         else

@@ -822,7 +822,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                                 int MWert = 0;
                                                 if (paramToBeCopied.intValue >= 4096)
                                                 {
-                                                    bWert = (byte)(paramToBeCopied.intValue & 0xFFF);
+                                                    bWert = Convert.ToByte(paramToBeCopied.intValue & 0xFF);
                                                     MWert = (paramToBeCopied.intValue & ~0xFFF) >> 12;
                                                 }
                                                 else
