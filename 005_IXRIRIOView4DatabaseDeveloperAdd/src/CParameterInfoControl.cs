@@ -347,7 +347,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
             m_ctrlHasCommEntriesTextBlock.Text = "hasComm.Entries: " + parameter.hasCommunicationEntries.ToString();
             m_ctrlIsDefaultConstTextBlock.Text = "isDefaultConst: " + parameter.isDefaultValueConst.ToString();
 
-            m_ctrlDatasourceTextBlock.Text = "Datasource: " + ((IBaseParameter)parameter).parameterSource.ToString();
+            m_ctrlDatasourceTextBlock.Text = "Datasource: " + parameter.parameterSource.ToString();
 
             if (string.IsNullOrEmpty(parameter.errorMessage))
             {
@@ -418,7 +418,7 @@ namespace IXRIRIO.View4.DatabaseDeveloperAddOn
                 // Array elements are found by stepping through the IDs. For example, id 1000 with
                 // dimension 3 and dimensionIDInc 2 reads IDs 1000, 1002 and 1004.
                 IBaseParameter otherParameter = m_database.currentParameterTable.parameters[parameter.id + i * parameter.dimensionIDInc];
-                entries.Add(new CArrayInfoEntry() { ID = otherParameter.id.ToString() + "(0x" + otherParameter.id.ToString("x8") + ")", Value = otherParameter.Value, ParameterSource = ((IBaseParameter)otherParameter).parameterSource.ToString() });
+                entries.Add(new CArrayInfoEntry() { ID = otherParameter.id.ToString() + "(0x" + otherParameter.id.ToString("x8") + ")", Value = otherParameter.Value, ParameterSource = otherParameter.parameterSource.ToString() });
             }
             m_ctrlArrayContentListView.ItemsSource = entries;
         }
