@@ -172,7 +172,7 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
         {
             // Errors are cleared first, so only parameters whose device fails in this pass keep a
             // message. Values are then copied only where errorMessage is still null.
-            foreach (var bbp in a_myParameters) { ((ITV4Parameter)bbp).errorMessage = null; }
+            foreach (var parameter in a_myParameters) { ((ITV4Parameter)parameter).errorMessage = null; }
 
             DateTime dateTimeNow = DateTime.Now;
 
@@ -351,24 +351,24 @@ namespace IXRIRIO.View4.EmulatorIOCommunicationAddOn
 
                 // The first IO of the group supplies the name, unit, range and decimal places,
                 // whether it is an input or an output.
-                IIOInfo inputIoInfo = groupedIo.First();
+                IIOInfo firstIoInfo = groupedIo.First();
                 IIOInfo outputIoInfo = groupedIo.FirstOrDefault(x => x.isInput == false);
 
                 // With 3 decimal places this gives "%0.3lf".
-                string formatText = "%0." + (inputIoInfo.decimalPlaces) + "lf";
+                string formatText = "%0." + (firstIoInfo.decimalPlaces) + "lf";
 
                 // The server address is stored as the parameter's communication item. Reloading a
                 // tree rebuilds the connection from this text alone.
-                ITV4TreeNode parameter = m_applicationRemoteControl.createVirtualValueParameter(inputIoInfo.name,
+                ITV4TreeNode parameter = m_applicationRemoteControl.createVirtualValueParameter(firstIoInfo.name,
                                                                                                 treeNode,
                                                                                                 (parameterFlags),
                                                                                                 "",
                                                                                                 "",
                                                                                                 formatText,
-                                                                                                inputIoInfo.unit,
-                                                                                                inputIoInfo.min,
-                                                                                                inputIoInfo.max,
-                                                                                                inputIoInfo.min,
+                                                                                                firstIoInfo.unit,
+                                                                                                firstIoInfo.min,
+                                                                                                firstIoInfo.max,
+                                                                                                firstIoInfo.min,
                                                                                                 a_strServerAddress,
                                                                                                 m_nParameterStartID);
 
