@@ -86,8 +86,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             // Puts an underscore before every upper-case letter except the first, then
             // lower-cases, so "ParentId" becomes "parent_id"; runs of capitals split per letter,
             // "ABC" becomes "a_b_c".
-            var result = String.Concat(a_sPascalCase.Select((x, i) => i > 0 && Char.IsUpper(x) ? "_" + x : x.ToString())).ToLower();
-            return result;
+            return String.Concat(a_sPascalCase.Select((x, i) => i > 0 && Char.IsUpper(x) ? "_" + x : x.ToString())).ToLower();
         }
 
         /// <summary>
@@ -186,8 +185,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
 
             JArray modifiedArray = ConvertKeysToPascalCase(jArray);
 
-            List<T> result = modifiedArray.ToObject<List<T>>();
-            return result;
+            return modifiedArray.ToObject<List<T>>();
         }
 
         /// <summary>
@@ -215,8 +213,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
 
             var modifiedJObject = ConvertKeysToPascalCase(jObject);
 
-            var result = modifiedJObject.ToObject<T>();
-            return result;
+            return modifiedJObject.ToObject<T>();
         }
 
         /// <summary>
@@ -298,8 +295,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.PostAsync(endpoint, queryString);
-                var result = await CreateObjectsFromResponse<CApiJamaEntry>(response, CApiJamaEntry.loadModifier);
-                return result;
+                return await CreateObjectsFromResponse<CApiJamaEntry>(response, CApiJamaEntry.loadModifier);
             }
             catch(Exception)
             {
@@ -337,8 +333,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.PostAsync(uriBuilder.Uri, jsonContent);
-                var result = await CreateObjectsFromResponse<CApiJamaEntry>(response, CApiJamaEntry.loadModifier, "data");
-                return result;
+                return await CreateObjectsFromResponse<CApiJamaEntry>(response, CApiJamaEntry.loadModifier, "data");
             }
             catch (Exception)
             {
@@ -352,8 +347,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.GetAsync(endpoint);
-                var result = await CreateObjectsFromResponse<CApiKeyValue>(response);
-                return result;
+                return await CreateObjectsFromResponse<CApiKeyValue>(response);
             }
             catch (Exception)
             {
@@ -374,8 +368,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.GetAsync(uriBuilder.Uri);
-                var result = await CreateObjectsFromResponse<CApiKeyValue>(response);
-                return result;
+                return await CreateObjectsFromResponse<CApiKeyValue>(response);
             }
             catch(Exception)
             {
@@ -396,8 +389,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
                 var response = await client.PostAsync(
                     endpoint,
                     new StringContent(newKeyValueJson.ToString(), Encoding.UTF8, "application/json"));
-                var newKeyValue = await CreateObjectFromResponse<CApiKeyValue>(response);
-                return newKeyValue;
+                return await CreateObjectFromResponse<CApiKeyValue>(response);
             }
             catch (Exception)
             {
@@ -411,8 +403,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.DeleteAsync(endpoint);
-                var deletedKeyValue = await CreateObjectFromResponse<CApiKeyValue>(response);
-                return deletedKeyValue;
+                return await CreateObjectFromResponse<CApiKeyValue>(response);
             }
             catch (Exception)
             {
@@ -431,8 +422,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.PostAsync(endpoint, queryString);
-                var result = await CreateObjectsFromResponse<CApiMantisEntry>(response, CApiMantisEntry.loadModifier);
-                return result;
+                return await CreateObjectsFromResponse<CApiMantisEntry>(response, CApiMantisEntry.loadModifier);
             }
             catch (Exception)
             {
@@ -446,8 +436,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.GetAsync(endpoint);
-                var result = await CreateObjectsFromResponse<CApiTag>(response, convertTagRespChildren);
-                return result;
+                return await CreateObjectsFromResponse<CApiTag>(response, convertTagRespChildren);
             }
             catch (Exception)
             {
@@ -461,8 +450,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.GetAsync(endpoint);
-                var result = await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
-                return result;
+                return await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
             }
             catch (Exception)
             {
@@ -481,8 +469,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
                 var response = await client.PostAsync(
                     endpoint,
                     new StringContent(newTagJson.ToString(), Encoding.UTF8, "application/json"));
-                var newTag = await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
-                return newTag;
+                return await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
             }
             catch (Exception)
             {
@@ -502,8 +489,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
                 var response = await client.PutAsync(
                     endpoint,
                     new StringContent(updatedTagJson.ToString(), Encoding.UTF8, "application/json"));
-                var updatedTag = await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
-                return updatedTag;
+                return await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
             }
             catch (Exception)
             {
@@ -517,8 +503,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             try
             {
                 var response = await client.DeleteAsync(endpoint);
-                var deletedTag = await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
-                return deletedTag;
+                return await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
             }
             catch (Exception)
             {
