@@ -81,8 +81,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
         }
         public virtual DataObjectBase Clone()
         {
-            DataObjectBase inst = null;
-            return inst;
+            return null;
         }
 
         //entry point to check if WorkingData or OriginalData have changed
@@ -97,8 +96,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
 
         public virtual ContextMenu CreateContextMenu()
         {
-            ContextMenu cm = null;
-            return cm;
+            return null;
         }
         /// <summary>
         /// Appends a separator and the open-in-folder item to the given menu and returns how many
