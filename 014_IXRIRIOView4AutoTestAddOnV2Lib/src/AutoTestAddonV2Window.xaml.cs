@@ -405,17 +405,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
         {
             // The search covers the whole layout, and the first match by ContentId is returned. It
             // returns null when no match is found, and callers use ?. for that case.
-            CLayoutTestDocument ret = dockManager.Layout.Descendents().OfType<CLayoutTestDocument>()
+            return dockManager.Layout.Descendents().OfType<CLayoutTestDocument>()
                 .FirstOrDefault(x => x.ContentId == strContentId);
-
-            return ret;
         }
 
         private List<CLayoutTestDocument> FindAllDocument()
         {
-            List<CLayoutTestDocument> ret = dockManager.Layout.Descendents().OfType<CLayoutTestDocument>().ToList(); ;
-
-            return ret;
+            return dockManager.Layout.Descendents().OfType<CLayoutTestDocument>().ToList();
         }
 
         /// <summary>
