@@ -633,8 +633,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             var l_origindir = Path.GetDirectoryName(a_strFileName)!;
             var l_filename = Path.GetFileName(a_strFileName)!;
             var l_relpath = Path.GetRelativePath(l_parentdir, l_origindir)!;
-            var l_relativePath = Path.Combine(l_relpath, l_filename)!;
-            return l_relativePath;
+            return Path.Combine(l_relpath, l_filename)!;
         }
         public static string ConvertToAbsolutePathToParent(string a_strParentDir, string a_strFileName)
         {
@@ -643,8 +642,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             var l_filename = Path.GetFileName(a_strFileName)!;
             // A relative directory is resolved against the parent directory; an absolute one is
             // kept as is.
-            var l_fullCtrFilePath = Path.Combine(Path.GetFullPath(l_origindir, l_parentdir), l_filename);
-            return l_fullCtrFilePath;
+            return Path.Combine(Path.GetFullPath(l_origindir, l_parentdir), l_filename);
         }
         public static bool IsAbsolutePathsEqual( string a_strFullPathDir1, string a_strFullPathDir2 )
         {
