@@ -538,8 +538,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.ViewModel
 
                         if (values.Length == 2)
                         {
-                            var leftBound = (string)values[0].Trim();
-                            var rightBound = (string)values[1].Trim();
+                            var leftBound = values[0].Trim();
+                            var rightBound = values[1].Trim();
                             // bounds should not be null-String
                             if (!string.IsNullOrEmpty(leftBound) && !string.IsNullOrEmpty(rightBound))
                             {
