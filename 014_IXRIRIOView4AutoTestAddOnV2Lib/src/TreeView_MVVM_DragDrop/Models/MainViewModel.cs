@@ -557,14 +557,14 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                                         // A child is also rewritten when the root's header is
                                         // outdated, so an outdated root forces its whole subtree
                                         // to be saved.
-                                        bool b1 = childDOB.DataBase.SaveDataInstance(dicFileIds, childDOB.IdentTestExt, parentWTC, childDOB.IsChanged || childDOB.DataRoot.Header.IsOutdated || root.DataRoot.Header.IsOutdated, false);
+                                        bool bWritten = childDOB.DataBase.SaveDataInstance(dicFileIds, childDOB.IdentTestExt, parentWTC, childDOB.IsChanged || childDOB.DataRoot.Header.IsOutdated || root.DataRoot.Header.IsOutdated, false);
                                         timeStat.BuildTimeSpan(IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.CTimeHelper.TypeStatisticItem.Average, childDOB.IdentTestExt, "Save", DateTime.Now - dt);
                                         dt = DateTime.Now;
                                         // A failure to confirm one item is reported and skipped,
                                         // so the remaining items are still saved.
                                         try
                                         {
-                                            if (b1)
+                                            if (bWritten)
                                             {
                                                 childDOB.ConfirmData();
                                             }
@@ -729,10 +729,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TreeView_MVVM_DragDrop.Models
                                     parentWTC = tcdo.Data;
                                 }
                             }
-                            bool b1 = childDOB.DataBase.SaveDataInstance(dicFileIds, childDOB.IdentTestExt, parentWTC, childDOB.IsChanged || childDOB.DataRoot.Header.IsOutdated || root.DataRoot.Header.IsOutdated, false);
+                            bool bWritten = childDOB.DataBase.SaveDataInstance(dicFileIds, childDOB.IdentTestExt, parentWTC, childDOB.IsChanged || childDOB.DataRoot.Header.IsOutdated || root.DataRoot.Header.IsOutdated, false);
                             try
                             {
-                                if (b1)
+                                if (bWritten)
                                 {
                                     childDOB.ConfirmData();
                                 }
