@@ -562,33 +562,33 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.Controls
         /// </summary>
         private void ValueTextBox_TextChanged(object a_sender, TextChangedEventArgs a_textChangedEventArgs)
         {
-            TextBox tmp = (TextBox)a_sender;
+            TextBox textBox = (TextBox)a_sender;
 
-            IAutoTestAddOnListViewEntry item = (IAutoTestAddOnListViewEntry)tmp.Tag;
+            IAutoTestAddOnListViewEntry item = (IAutoTestAddOnListViewEntry)textBox.Tag;
 
             try
             {
                 // The setter may throw on text it cannot accept; the red background marks the
                 // invalid input while the user is still typing.
-                item.processedValue = tmp.Text;
-                tmp.Background = Brushes.White;
+                item.processedValue = textBox.Text;
+                textBox.Background = Brushes.White;
             }
             catch
             {
-                tmp.Background = Brushes.Red;
+                textBox.Background = Brushes.Red;
             }
         }
 
         private void ValueTextBox_LostFocus(object a_sender, RoutedEventArgs a_routedEventArgse)
         {
-            TextBox tmp = (TextBox)a_sender;
+            TextBox textBox = (TextBox)a_sender;
 
-            IAutoTestAddOnListViewEntry item = (IAutoTestAddOnListViewEntry)tmp.Tag;
+            IAutoTestAddOnListViewEntry item = (IAutoTestAddOnListViewEntry)textBox.Tag;
             try
             {
                 // The value is written again when focus leaves, and only then is the user told
                 // about an invalid value, so no message box interrupts typing.
-                item.processedValue = tmp.Text;
+                item.processedValue = textBox.Text;
             }
             catch
             {
