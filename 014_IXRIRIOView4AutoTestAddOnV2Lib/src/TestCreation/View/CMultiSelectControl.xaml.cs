@@ -166,19 +166,19 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.View
             if (entries == null) { return ""; }
             // Cleared first so unticked entries drop out of the indices.
             selectedIndices.Clear();
-            string tmp = string.Empty;
+            string checkedItemString = string.Empty;
 
             for (int i = 0; i < entries.Count; i++)
             {
                 if (entries[i].isSelected)
                 {
-                    tmp += entries[i].text + ", ";
+                    checkedItemString += entries[i].text + ", ";
                     if (!(selectedIndices.Contains(i))) { selectedIndices.Add(i); }
                 }
             }
             // Drops the trailing separator: ticking True and False gives "True, False, " and then
             // "True, False". Trailing commas or spaces of the last text are trimmed too.
-            return tmp.TrimEnd(new char[] { ',', ' ' });
+            return checkedItemString.TrimEnd(new char[] { ',', ' ' });
         }
     }
 }
