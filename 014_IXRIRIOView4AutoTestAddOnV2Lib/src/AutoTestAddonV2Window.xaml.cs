@@ -362,28 +362,28 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
             {
                 if (objLayout is LayoutDocumentPaneGroup _LayoutDocumentPaneGroup)
                 {
-                    var temp = new List<ILayoutDocumentPane>();
+                    var panes = new List<ILayoutDocumentPane>();
                     // The ToList snapshots let children be removed while the loop is running.
                     foreach (var _LayoutDocumentPane in _LayoutDocumentPaneGroup.Children.OfType<ILayoutDocumentPane>().ToList())
                     {
                         DeleteLayout(_LayoutDocumentPane);
-                        temp.Add(_LayoutDocumentPane);
+                        panes.Add(_LayoutDocumentPane);
                     }
                 }
 
                 if (objLayout is LayoutDocumentPane objLayoutArgs)
                 {
-                    var temp = objLayoutArgs.Children.OfType<LayoutDocument>().ToList();
+                    var documents = objLayoutArgs.Children.OfType<LayoutDocument>().ToList();
 
-                    foreach (var objLayout1 in temp)
+                    foreach (var document in documents)
                     {
-                        DeleteLayout(objLayout1);
+                        DeleteLayout(document);
                     }
 
                     // The recursive call already detaches each CLayoutTestDocument through its
                     // parent. This pass removes the remaining documents from the pane, except one
                     // whose ContentId is "testConversionLogWindow".
-                    foreach (var _LayoutDocument in temp)
+                    foreach (var _LayoutDocument in documents)
                     {
                         if (_LayoutDocument.ContentId != "testConversionLogWindow")
                         {
