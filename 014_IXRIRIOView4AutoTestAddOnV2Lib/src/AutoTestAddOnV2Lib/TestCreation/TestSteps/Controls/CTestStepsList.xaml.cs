@@ -123,11 +123,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestS
         /// <param name="a_mouseEventArgs">The a_mouse event arguments.</param>
         private void ListView_MouseMove(object a_sender, MouseEventArgs a_mouseEventArgs)
         {
-            ListView senderAsListView1 = (ListView)a_sender;
+            ListView senderAsListView = (ListView)a_sender;
 
             if (a_mouseEventArgs.LeftButton == MouseButtonState.Pressed)
             {
-                Point currentPosition = a_mouseEventArgs.GetPosition(senderAsListView1);
+                Point currentPosition = a_mouseEventArgs.GetPosition(senderAsListView);
 
                 // A drag starts only after the pointer has moved beyond the system drag distance
                 // on either axis, so plain clicks still select items.
@@ -135,18 +135,18 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.TestS
                         || (Math.Abs(m_DragStartPoint.Value.X - currentPosition.X) > SystemParameters.MinimumHorizontalDragDistance
                             || Math.Abs(m_DragStartPoint.Value.Y - currentPosition.Y) > SystemParameters.MinimumVerticalDragDistance))
                 {
-                    DependencyObject? hitObject = VisualTreeHelper.HitTest(senderAsListView1, currentPosition)?.VisualHit;
+                    DependencyObject? hitObject = VisualTreeHelper.HitTest(senderAsListView, currentPosition)?.VisualHit;
                     ListViewItem? hitItem = CPageBase.FindAnchestor<ListViewItem>(hitObject, "");
                     // A press over empty list space, or with nothing selected, never starts a
                     // drag.
-                    if (hitItem != null && senderAsListView1.SelectedItems.Count > 0)
+                    if (hitItem != null && senderAsListView.SelectedItems.Count > 0)
                     {
                         // The selection is copied into a list, so the payload stays fixed while
                         // the drop moves items. The dropped items are moved in this order.
-                        List<CTestStepBaseMainViewModel> draggedItems = senderAsListView1.SelectedItems.OfType<CTestStepBaseMainViewModel>().ToList();
+                        List<CTestStepBaseMainViewModel> draggedItems = senderAsListView.SelectedItems.OfType<CTestStepBaseMainViewModel>().ToList();
                         // DoDragDrop blocks until the drag ends, so Handled is set only after the
                         // drop has been processed.
-                        DragDrop.DoDragDrop(senderAsListView1, new CTestStepDragDropData(TestStepViewModels, draggedItems), DragDropEffects.Move);
+                        DragDrop.DoDragDrop(senderAsListView, new CTestStepDragDropData(TestStepViewModels, draggedItems), DragDropEffects.Move);
                         a_mouseEventArgs.Handled = true;
                     }
                 }
