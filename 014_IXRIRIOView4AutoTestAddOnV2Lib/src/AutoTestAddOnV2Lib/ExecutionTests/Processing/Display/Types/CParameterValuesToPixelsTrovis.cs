@@ -46,74 +46,74 @@ public class CParameterValuesToPixelsTrovis : IParameterValuesToPixels
             // offset 7 * 512, so for i = 130 it lands at 4104 + 3584 = 7688.
             if (onePixelX8 >= 128)
             {
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 7)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 7)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 7)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 7)] = 0x00; 
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 7)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 7)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 7)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 7)] = 0x00; 
 
                 onePixelX8 -= 128;
             }
             if (onePixelX8 >= 64)
             {
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 6)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 6)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 6)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 6)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 6)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 6)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 6)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 6)] = 0x00;
 
                 onePixelX8 -= 64;
             }
             if (onePixelX8 >= 32)
             {
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 5)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 5)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 5)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 5)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 5)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 5)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 5)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 5)] = 0x00;
 
                 onePixelX8 -= 32;
             }
             if (onePixelX8 >= 16)
             {
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 4)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 4)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 4)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 4)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 4)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 4)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 4)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 4)] = 0x00;
 
                 onePixelX8 -= 16;
             }
             if (onePixelX8 >= 8)
             {
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 3)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 3)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 3)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 3)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 3)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 3)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 3)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 3)] = 0x00;
 
                 onePixelX8 -= 8;
             }
             if (onePixelX8 >= 4)
             {
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 2)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 2)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 2)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 2)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + (WIDTH * 4 * 2)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4 * 2)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4 * 2)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4 * 2)] = 0x00;
 
                 onePixelX8 -= 4;
             }
             if (onePixelX8 >= 2)
             {
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + (WIDTH * 4)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4)] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + (WIDTH * 4)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 1 + (WIDTH * 4)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 2 + (WIDTH * 4)] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 3 + (WIDTH * 4)] = 0x00;
 
                 onePixelX8 -= 2;
             }
             // Bit 0 is the band's top row and has no row offset.
             if (onePixelX8 >= 1)
             {
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 0] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 1] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 2] = 0x00;
-                PIXELS[line * 128 * 4 * 8 + curPosInLine * 4 + 3] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 0] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 1] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 2] = 0x00;
+                PIXELS[line * WIDTH * 4 * 8 + curPosInLine * 4 + 3] = 0x00;
 
                 onePixelX8 -= 1;
             }
