@@ -296,10 +296,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
         {
             get
             {
-                var x = CSingletonData.Instance.CommandLineOptions.StartAutoTests;
+                var startAutoTests = CSingletonData.Instance.CommandLineOptions.StartAutoTests;
                 // A null or empty StartAutoTests list means the tests were not started by the
                 // command line.
-                return (x == null) ? false : x.Count() > 0;
+                return (startAutoTests == null) ? false : startAutoTests.Count() > 0;
             }
         }
 
@@ -785,12 +785,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                 // Also asks the trend viewer add-on. Any of its windows whose online property is
                 // exactly true counts as online.
                 if (IsOnline) return true;
-                var x = AddOnHelper.GetInstanceAddOn(Database as CTV4BaseDatabase,
+                var trendViewerAddOn = AddOnHelper.GetInstanceAddOn(Database as CTV4BaseDatabase,
                     "IXRIRIO.View4.TrendViewerAddOn.CTrendViewerAddOn",
                     "applicationControlManager");
-                if (x != null)
+                if (trendViewerAddOn != null)
                 {
-                    foreach (var window in x.addOnWindows)
+                    foreach (var window in trendViewerAddOn.addOnWindows)
                     {
                         if ((AddOnHelper.GetValueProperty(window, "isTrendViewerOnline") as bool?) == true) return true;
                     }
