@@ -296,7 +296,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.Common.ParameterStep
         {
             if (a_nTargetIndex > ParameterViewModels.Count())
             {
-                a_nTargetIndex = (int)ParameterViewModels.Count();
+                a_nTargetIndex = ParameterViewModels.Count();
             }
             if (a_nTargetIndex < 0)
             {
