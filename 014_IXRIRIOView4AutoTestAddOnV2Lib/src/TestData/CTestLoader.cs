@@ -496,12 +496,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 //create test files
                 var l_strNameTest = System.IO.Path.GetFileNameWithoutExtension(a_RootTestfile);
                 this.m_rootFilePath = System.IO.Path.GetDirectoryName(a_RootTestfile)!;
-                DateTime l_timeLf0 = System.DateTime.Now; 
+                DateTime l_timeLoadStart = System.DateTime.Now; 
                 var l_TestRef = CItemTestHierarchie.CreateFromFile(a_RootTestfile, this);
                 SetInfo(new ItemTestFileInfo
                 {
                     FullFileName = a_RootTestfile,
-                    TimeToLoad = (System.DateTime.Now - l_timeLf0).TotalMilliseconds,
+                    TimeToLoad = (System.DateTime.Now - l_timeLoadStart).TotalMilliseconds,
                     Info = l_TestRef != null ? l_TestRef.ToString() : "ERROR"
 
                 });
