@@ -510,9 +510,9 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 
         private void ExecuteDoHotReloadCommand(object parameter)
         {
-            DateTime l_T1 = DateTime.Now;
+            DateTime l_timeStart = DateTime.Now;
 
-            Trace.WriteLine("ExecuteDoHotReloadCommand - Start: " + l_T1.ToString("HH.mm.ss.fff"));
+            Trace.WriteLine("ExecuteDoHotReloadCommand - Start: " + l_timeStart.ToString("HH.mm.ss.fff"));
 
             if (m_TestExecutionControlUnit.ExecutionContainers == null)
                 return;
@@ -531,7 +531,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
             l_CalcExecutionTime.CalcExcecutionTimes();
 
             m_TestExecutionControlUnit.InstCalcExecutionTime = l_CalcExecutionTime;
-            Trace.WriteLine("ExecuteDoHotReloadCommand - End: " + (DateTime.Now - l_T1).TotalMilliseconds.ToString("F3") + " [ms]");
+            Trace.WriteLine("ExecuteDoHotReloadCommand - End: " + (DateTime.Now - l_timeStart).TotalMilliseconds.ToString("F3") + " [ms]");
 
         }
 
