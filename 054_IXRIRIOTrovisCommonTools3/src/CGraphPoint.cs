@@ -16,10 +16,8 @@ namespace IXRIRIO.TrovisCommonTools3
 
         public override string ToString()
         {
-            string strResult;
             // The output is culture-dependent, e.g. 1,5/2 under a German culture.
-            strResult = X.ToString() + "/" + Y.ToString();
-            return strResult;
+            return X.ToString() + "/" + Y.ToString();
         }
 
         /// <summary>
