@@ -62,7 +62,7 @@ namespace IXRIRIO.TrovisCommonTools3
             nVal = (UInt32)((1 << count) - 1);
             // For example, count 24 gives 0xFFFFFF << 8 = 0xFFFFFF00. Any hole or low-order bit
             // makes the comparison fail.
-            nVal = (UInt32)(nVal << (32 - count));
+            nVal = nVal << (32 - count);
             if (a_nValue != nVal)
             {
                 return false;
