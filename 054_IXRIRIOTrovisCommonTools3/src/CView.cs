@@ -34,10 +34,10 @@ namespace IXRIRIO.TrovisCommonTools3
         public static void DrawBarGraph(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
         {
             Grid ctrlGrid = new Grid();
-            int nIndex = a_params[0].intValue;
+            int nBarCount = a_params[0].intValue;
             int p = 1;
 
-            for (int i = 0; i < nIndex; ++i)
+            for (int i = 0; i < nBarCount; ++i)
             {
                 ctrlGrid.RowDefinitions.Add(new RowDefinition() { MinHeight = 65 });
                 CBarGraph bg = new CBarGraph();
@@ -91,10 +91,10 @@ namespace IXRIRIO.TrovisCommonTools3
         public static void DrawBarGraphEx(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
         {
         	Grid ctrlGrid = new Grid();
-            int nIndex = a_params[0].intValue;
+            int nBarCount = a_params[0].intValue;
             int p = 1;
 
-            for (int k = 0; k < nIndex; ++k)
+            for (int k = 0; k < nBarCount; ++k)
             {
                 CBarGraph bg = new CBarGraph();
 
@@ -656,10 +656,10 @@ namespace IXRIRIO.TrovisCommonTools3
             int n = a_params[nOffset].intValue; nOffset++;
             for (int i = 0; i < n; ++i)
             {
-                string s1 = a_params[nOffset].Value; nOffset++;
+                string strFirstField = a_params[nOffset].Value; nOffset++;
                 // When the second header field differs from the first, the entry is still parsed
                 // so the offset advances, but its tile is not added.
-                bool b = a_params[nOffset].Value != s1;
+                bool bSkipTile = a_params[nOffset].Value != strFirstField;
                 nOffset++;
                 IconExtendedInfoMode newMode = IconExtendedInfoMode.False;
                 // "ext" in the third header field forces reading the extended icon info; anything
@@ -669,7 +669,7 @@ namespace IXRIRIO.TrovisCommonTools3
 
                 System.Windows.UIElement e = createGUIParameterElement(a_params, a_applicationInfo, ref nOffset, newMode);
 
-                if (!b) p.Children.Add(e);
+                if (!bSkipTile) p.Children.Add(e);
             }
             if (BetaVersionAttribute.isNightlyBuildAppDomain())
             {
@@ -746,38 +746,38 @@ namespace IXRIRIO.TrovisCommonTools3
 
             StackPanel stackPanel1 = new StackPanel() { Orientation = System.Windows.Controls.Orientation.Vertical, VerticalAlignment = System.Windows.VerticalAlignment.Center };
 
-            System.Windows.Controls.TextBlock textBlock1 = new System.Windows.Controls.TextBlock();
-            textBlock1.Text = a_params[a_nParameterOffset].Value;
-            textBlock1.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
-            textBlock1.Foreground = System.Windows.SystemColors.HighlightTextBrush;
+            System.Windows.Controls.TextBlock captionBlock = new System.Windows.Controls.TextBlock();
+            captionBlock.Text = a_params[a_nParameterOffset].Value;
+            captionBlock.HorizontalAlignment = System.Windows.HorizontalAlignment.Center;
+            captionBlock.Foreground = System.Windows.SystemColors.HighlightTextBrush;
 
-            System.Windows.Controls.TextBlock textBlock2 = new System.Windows.Controls.TextBlock();
-            textBlock2.Text = a_params[a_nParameterOffset + 1].Value;
-            textBlock2.Foreground = System.Windows.SystemColors.HighlightTextBrush;
+            System.Windows.Controls.TextBlock valueBlock = new System.Windows.Controls.TextBlock();
+            valueBlock.Text = a_params[a_nParameterOffset + 1].Value;
+            valueBlock.Foreground = System.Windows.SystemColors.HighlightTextBrush;
 
             if (a_params[a_nParameterOffset+2].unit != "")
             {
-                textBlock2.Text = a_params[a_nParameterOffset + 1].Value+" "+a_params[a_nParameterOffset + 2].unit;
+                valueBlock.Text = a_params[a_nParameterOffset + 1].Value+" "+a_params[a_nParameterOffset + 2].unit;
             }
 
-            TypeConverter fontSizeConverter = TypeDescriptor.GetProperties(textBlock1)["FontSize"].Converter;
+            TypeConverter fontSizeConverter = TypeDescriptor.GetProperties(captionBlock)["FontSize"].Converter;
             // "11pt" goes through the FontSize converter, which yields device-independent units:
             // 11 * 96 / 72 ≈ 14.67.
-            textBlock1.FontSize = (double)fontSizeConverter.ConvertFromString("11pt");
-            textBlock2.FontSize = textBlock1.FontSize;
-            textBlock1.FontFamily = new System.Windows.Media.FontFamily("Arial");
-            textBlock2.FontFamily = textBlock1.FontFamily;
+            captionBlock.FontSize = (double)fontSizeConverter.ConvertFromString("11pt");
+            valueBlock.FontSize = captionBlock.FontSize;
+            captionBlock.FontFamily = new System.Windows.Media.FontFamily("Arial");
+            valueBlock.FontFamily = captionBlock.FontFamily;
 
             System.Windows.Controls.Border tvBorder = new System.Windows.Controls.Border();
             tvBorder.BorderThickness = new System.Windows.Thickness(1);
             tvBorder.BorderBrush = System.Windows.Media.Brushes.Black;
-            tvBorder.Child = textBlock2;
+            tvBorder.Child = valueBlock;
             tvBorder.SnapsToDevicePixels = true;
             tvBorder.Padding = new System.Windows.Thickness(2, 1, 2, 1);
             tvBorder.Margin = new System.Windows.Thickness(0,2,0,1);
             tvBorder.HorizontalAlignment =  System.Windows.HorizontalAlignment.Center;
 
-            stackPanel1.Children.Add(textBlock1);            
+            stackPanel1.Children.Add(captionBlock);            
             stackPanel1.Children.Add(tvBorder);
 
             // Only icons with a class affect the taskbar overlay. An ERROR icon clears the
