@@ -318,7 +318,7 @@ namespace IXRIRIO.TrovisCommonTools3
                 double fDistance = m_graphRect.Width / diffValues;
                 // Average pixel width per tick, used only to keep the name text clear of the
                 // graph.
-                double fDistance2 = m_graphRect.Width / fMarkerValues.Length;
+                double fTickWidth = m_graphRect.Width / fMarkerValues.Length;
 
                 Typeface typeface = new Typeface("Arial");
                 for (int i = 0; i < fMarkerValues.Length; ++i)
@@ -433,33 +433,33 @@ namespace IXRIRIO.TrovisCommonTools3
                 }
                 //Text
                 Point textPos = new Point(ActualWidth / 100.0, ActualHeight / 8);
-                FormattedText formattedText2 = new FormattedText(name, System.Globalization.CultureInfo.InvariantCulture,
+                FormattedText nameText = new FormattedText(name, System.Globalization.CultureInfo.InvariantCulture,
                                                                   FlowDirection.LeftToRight, typeface, 8.0 + ActualHeight / 12.0, SystemColors.ControlTextBrush,
                                                                   null, TextOptions.GetTextFormattingMode(this), VisualTreeHelper.GetDpi(this).PixelsPerDip);
                 // Keeps the name from running into the graph: it must end a quarter tick width
                 // plus a small gap before the graph's left edge.
-                formattedText2.MaxTextWidth = m_graphRect.X - fDistance2 / 4 - ActualWidth / 60;
-                a_drawingContext.DrawText(formattedText2, textPos);
+                nameText.MaxTextWidth = m_graphRect.X - fTickWidth / 4 - ActualWidth / 60;
+                a_drawingContext.DrawText(nameText, textPos);
 
-                Point textPos2 = new Point(ActualWidth / 100.0, m_graphRect.Top);
-                FormattedText formattedText3 = new FormattedText(shortName, System.Globalization.CultureInfo.InvariantCulture,
+                Point shortNamePos = new Point(ActualWidth / 100.0, m_graphRect.Top);
+                FormattedText shortNameText = new FormattedText(shortName, System.Globalization.CultureInfo.InvariantCulture,
                                                                   FlowDirection.LeftToRight, typeface, 8.0 + ActualHeight / 12.0, SystemColors.ControlTextBrush,
                                                                   null, TextOptions.GetTextFormattingMode(this), VisualTreeHelper.GetDpi(this).PixelsPerDip);
                 // The short name sits level with the graph and must end a small gap before its
                 // left edge.
-                formattedText3.MaxTextWidth = m_graphRect.X - ActualWidth / 150 - ActualWidth / 100;
-                a_drawingContext.DrawText(formattedText3, textPos2);
+                shortNameText.MaxTextWidth = m_graphRect.X - ActualWidth / 150 - ActualWidth / 100;
+                a_drawingContext.DrawText(shortNameText, shortNamePos);
 
 
                 //Unit
-                Point textPos3 = new Point(m_graphRect.Right + ActualWidth / 150, m_graphRect.Top);
-                FormattedText formattedText4 = new FormattedText(unit, System.Globalization.CultureInfo.InvariantCulture,
+                Point unitPos = new Point(m_graphRect.Right + ActualWidth / 150, m_graphRect.Top);
+                FormattedText unitText = new FormattedText(unit, System.Globalization.CultureInfo.InvariantCulture,
                                                                   FlowDirection.LeftToRight, typeface, 8.0 + ActualHeight / 12.0, SystemColors.ControlTextBrush,
                                                                   null, TextOptions.GetTextFormattingMode(this), VisualTreeHelper.GetDpi(this).PixelsPerDip);
                 // The unit text gets the space right of the graph, minus small margins on both
                 // sides.
-                formattedText4.MaxTextWidth = ActualWidth - ActualWidth / 150 - ActualWidth / 75 - m_graphRect.Right;
-                a_drawingContext.DrawText(formattedText4, textPos3);
+                unitText.MaxTextWidth = ActualWidth - ActualWidth / 150 - ActualWidth / 75 - m_graphRect.Right;
+                a_drawingContext.DrawText(unitText, unitPos);
 
                 // Marker triangles scale with the control. Each is 1% of the width wide and as
                 // tall, and it points down onto the graph's top edge.
