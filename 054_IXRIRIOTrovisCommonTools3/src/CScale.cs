@@ -55,7 +55,7 @@ namespace IXRIRIO.TrovisCommonTools3
             Int32 nScalaIndex = 0;
             double fMultiplicator = System.Math.Pow(10, System.Math.Floor(System.Math.Log10(fMainScale)));
 
-            double beepY = 0;
+            double fStepInMagnifyUnits = 0;
             Int32 nCount = Int32.MaxValue;
             Double fRealMin = a_fMin;
 
@@ -65,7 +65,7 @@ namespace IXRIRIO.TrovisCommonTools3
             // around ×10, until the tick count fits a_nMaxValues.
             while (nCount > a_nMaxValues)
             {
-                beepY = a_fScales[nScalaIndex] * fMultiplicator;
+                fStepInMagnifyUnits = a_fScales[nScalaIndex] * fMultiplicator;
                 nScalaIndex++;
 
                 // we can go ahead in magnification
@@ -77,7 +77,7 @@ namespace IXRIRIO.TrovisCommonTools3
                     // increase the magnification
                     fMultiplicator = fMultiplicator * 10;
                 }
-                fStepWithUnits = beepY * fMagnify;
+                fStepWithUnits = fStepInMagnifyUnits * fMagnify;
 
 
 
