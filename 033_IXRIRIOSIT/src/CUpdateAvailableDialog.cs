@@ -170,7 +170,7 @@ namespace IXRIRIO.SIT
 			if(m_ctrlNeverCheckAgainCheckBox.Checked)
 			{
 				RegistryKey regKey = Registry.CurrentUser.CreateSubKey(@"Software\IXRIRIO AG\SIT\" + m_strProjectName);
-				regKey.SetValue("NeverCheckAgainUpdate", ((Int32) 1) );
+				regKey.SetValue("NeverCheckAgainUpdate", 1);
 				regKey.Close();
 			}
 		}
