@@ -64,7 +64,7 @@ namespace IXRIRIO.CoreObjects
                         long nValue = toLong(a_arg);
                         if (a_chConversion == 'u' && nValue < 0)
                         {
-                            nValue = nValue >= int.MinValue ? (long)unchecked((uint)nValue) : nValue;
+                            nValue = nValue >= int.MinValue ? unchecked((uint)nValue) : nValue;
                         }
                         strSign = nValue < 0 ? "-" : "";
                         strBody = Math.Abs((decimal)nValue).ToString(CultureInfo.InvariantCulture);
