@@ -157,9 +157,9 @@ namespace IXRIRIO.TrovisCommonTools3.EditLineDialog {
                                                                        ,graph));
                         }
 
-                        string strString = sr.ReadLine();
-                        if ( strString != null && strString.StartsWith("[Name]") ) {
-                            graph.graphName = strString.Substring(strString.IndexOf('=') + 1).Trim();
+                        string strNameLine = sr.ReadLine();
+                        if ( strNameLine != null && strNameLine.StartsWith("[Name]") ) {
+                            graph.graphName = strNameLine.Substring(strNameLine.IndexOf('=') + 1).Trim();
                         }
                        
                         // fit
