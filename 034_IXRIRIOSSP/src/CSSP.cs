@@ -811,7 +811,7 @@ namespace IXRIRIO.SSP
                         {
                             processErrorResponse(parameterDict, command, nCommandBytes);
                         }
-						else if (!command.Struct.setParameterValuesFromByteArray(nCommandBytes, 9, nCommandBytes.Length-11))
+						else if (!command.Struct.setParameterValuesFromByteArray(nCommandBytes, 9, nCommandBytes.Length-CSSPCommand.FRAME_OVERHEAD))
 						{
 							addLogLine("CSSP::readParametersFromDevice() not fitting response from device for Command :" + command.id, 0);
 							setCommandParamtersError(parameterDict, command, RWParameterErrorEnum.ERROR_EXCEPTION, m_rm.getString("strIllegalAnswerFromDevice"));
