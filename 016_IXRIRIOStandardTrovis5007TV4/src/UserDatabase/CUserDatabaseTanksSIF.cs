@@ -104,7 +104,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.UserDatabase
         {
           trovisTreeItemsQueue.skipParams(3);
         }
-        // Issue 7698. If VolumeAt20MA is SPECIAL, don't write to SYS, otherwise TV4 goes in error (rsqmi.IXRIRIOControlLogic.ResourceException: lo_Exception=System.ArgumentException: 'Der Wert "0" ist im Aufz‰hlungsbereich des Wertes f¸r "SYS_VOLUME_AT_20MA" nicht vorhanden.')
+        // If VolumeAt20MA is SPECIAL, don't write to SYS, otherwise TV4 goes in error (rsqmi.IXRIRIOControlLogic.ResourceException: lo_Exception=System.ArgumentException: 'Der Wert "0" ist im Aufz‰hlungsbereich des Wertes f¸r "SYS_VOLUME_AT_20MA" nicht vorhanden.')
         if (m_nextTV4TankInfo.volumeAt20MA != EVolumeAt20MA.SPECIAL) 
         { 
           // The device value is one lower than the enum value; reading adds the 1 back.
