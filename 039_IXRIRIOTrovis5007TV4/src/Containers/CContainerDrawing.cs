@@ -436,7 +436,7 @@ namespace IXRIRIO.Trovis5007_TV4.Containers
             if ( this.type == EContainerType.HORIZONTAL_CYLINDER )
             {
               // A lying tank's axis spans its length L, not the level range H.
-              offsetY = this.L * this.height / maxSize / 2; // circumvent bug 174227
+              offsetY = this.L * this.height / maxSize / 2; // circumvent bug
             }
 
             if ( this.bottom == EContainerBottomShape.FLAT )
