@@ -66,8 +66,7 @@ namespace IXRIRIO.Trovis5006_TV4
 			CMedium medium = getMedium(a_nMediumID);
 			// Capacity scales with the S factor cubed; with S 2 and V 1.5 the volume factor is 12
 			// before GetMF.
-			double result = container.V * medium.getSFactor() * medium.getSFactor() * medium.getSFactor() * GetMF(a_nMediumID);
-			return result;
+			return container.V * medium.getSFactor() * medium.getSFactor() * medium.getSFactor() * GetMF(a_nMediumID);
 		}
 
 		protected virtual double GetSCN(int a_nMediumID)
@@ -84,15 +83,13 @@ namespace IXRIRIO.Trovis5006_TV4
 			double a_vRef = container.get_vRef(medium.getSFactor());
 			// UCW applies the medium's own operating limit to the reference volume, not the
 			// container limit.
-			double result = a_vRef * GetMF(a_nMediumID) * (double)medium.limitOperatingInPercent / 100.0;
-			return result;
+			return a_vRef * GetMF(a_nMediumID) * (double)medium.limitOperatingInPercent / 100.0;
 		}
 
 		protected virtual double GetDP(int a_nMediumID, double a_h)
 		{
 			CMedium medium = getMedium(a_nMediumID);
-			double result = medium.GetDP(a_h, container.GetH());
-			return result;
+			return medium.GetDP(a_h, container.GetH());
 		}
 
 		internal void ExtractMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
@@ -174,8 +171,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		public virtual double getReferenceHeight(int a_nMedium)
 		{
 			// With MCN the full height is the reference; otherwise Hmark is used.
-			double result = container.IsMCN() ? container.GetH() : container.Hmark;
-			return result;
+			return container.IsMCN() ? container.GetH() : container.Hmark;
 		}
 
 		internal virtual void updateMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
@@ -427,8 +423,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		protected override double GetDP(int a_nMediumID, double a_h)
 		{
 			CMedium300 medium = getMedium300(a_nMediumID);
-			double result = medium.GetDP(a_h, m_container.GetH(), m_container.Hs);
-			return result;
+			return medium.GetDP(a_h, m_container.GetH(), m_container.Hs);
 		}
 
 		internal override void updateMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
@@ -617,8 +612,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		protected override double GetDP(int a_nMediumID, double a_h)
 		{
 			CMedium310 medium = getMedium310(a_nMediumID);
-			double result = medium.GetDP(a_h, container.GetH(), container300.Hs);
-			return result;
+			return medium.GetDP(a_h, container.GetH(), container300.Hs);
 		}
 
 		public override double getReferenceHeight(int a_nMedium)
