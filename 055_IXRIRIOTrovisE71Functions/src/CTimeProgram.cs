@@ -33,7 +33,7 @@ namespace IXRIRIO.TrovisE71Functions
         public static IList<bool?> convertHexStringToBoolList(string a_strHexString)
         {
             if (string.IsNullOrEmpty(a_strHexString))
-                return (IList<bool?>)null;
+                return null;
             byte[] numArray = new byte[a_strHexString.Length / 2];
             for (int index = 0; index < numArray.Length; ++index)
                 numArray[index] = byte.Parse(a_strHexString.Substring(index * 2, 2), NumberStyles.HexNumber);
@@ -49,18 +49,18 @@ namespace IXRIRIO.TrovisE71Functions
                 }
             }
 
-            return (IList<bool?>)boolList;
+            return boolList;
         }
 
         public static IList<string> convertBoolListToDisplayStringList(IList<bool?> a_boolList)
         {
             if (a_boolList == null || a_boolList.Count == 0)
-                return (IList<string>)null;
+                return null;
             SortedList<int, int> switchPointsList = CTimeProgram.convertBoolListToOnOffSwitchPoints(a_boolList);
             List<string> displayStringList = new List<string>();
             foreach (KeyValuePair<int, int> keyValuePair in switchPointsList)
                 displayStringList.Add(CTimeProgram.createTimePeriodString(keyValuePair.Key, keyValuePair.Value));
-            return (IList<string>)displayStringList;
+            return displayStringList;
         }
 
         /// <summary>
@@ -70,7 +70,7 @@ namespace IXRIRIO.TrovisE71Functions
         public static string convertBoolListToHexString(IList<bool?> a_boolList)
         {
             if (a_boolList == null || a_boolList.Count == 0)
-                return (string)null;
+                return null;
             byte[] numArray = new byte[a_boolList.Count / 8];
             int num = 0;
             for (int index1 = 0; index1 < numArray.Length; ++index1)
@@ -135,7 +135,7 @@ namespace IXRIRIO.TrovisE71Functions
                 }
             }
 
-            return (IList<bool?>)boolList;
+            return boolList;
         }
 
         /// <summary>
