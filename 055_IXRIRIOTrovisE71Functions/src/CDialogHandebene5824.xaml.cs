@@ -1334,7 +1334,7 @@ namespace IXRIRIO.TrovisE71Functions
             if (a_ReadEventArgs.item == commandMeasuredValuePositionNoticeInVolt)
             {
                 m_ListAusstehendeLeseKommandos.Remove(commandMeasuredValuePositionNoticeInVolt);
-                double dValue = (double)a_ReadEventArgs.doubleValue / (double)m_nStellungsmeldungsTeiler;
+                double dValue = a_ReadEventArgs.doubleValue / (double)m_nStellungsmeldungsTeiler;
                 String strValue = dValue.ToString(CultureInfo.InvariantCulture);
                 valueValvePositionFeedbackVolt = formatString(strValue, LENGTH_BEHIND_COMMA_FOR_NON_PERCENT_VALUES);
             }
@@ -1417,7 +1417,7 @@ namespace IXRIRIO.TrovisE71Functions
                     m_bDisableAbsolutePositionFeedbackWhileWriting = true;
                     // The device value is divided before display. With a divisor of 2, a reading
                     // of 8 shows as 4.
-                    m_ctrlTextBoxAbsolutePositionFeedback.Value = ((double)fValue / (double)m_nStellungsmeldungsTeiler);
+                    m_ctrlTextBoxAbsolutePositionFeedback.Value = (fValue / (double)m_nStellungsmeldungsTeiler);
                     m_bDisableAbsolutePositionFeedbackWhileWriting = false;
                 }
             }
