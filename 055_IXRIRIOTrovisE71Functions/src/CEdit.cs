@@ -1138,8 +1138,7 @@ namespace IXRIRIO.TrovisE71Functions
             string aFull_imageFileName;
             aFull_imageFileName = Path.Combine(a_strApplicationPath, a_strImageName);
 
-            ImageSource imageSource = CIconManager.getImage(Path.GetFileName(aFull_imageFileName), Path.GetDirectoryName(aFull_imageFileName));
-            return imageSource;
+            return CIconManager.getImage(Path.GetFileName(aFull_imageFileName), Path.GetDirectoryName(aFull_imageFileName));
         }
 
     }
