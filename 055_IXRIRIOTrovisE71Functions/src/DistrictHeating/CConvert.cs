@@ -112,8 +112,7 @@ namespace IXRIRIO.TrovisE71Functions.DistrictHeating
             // The fields are strings, so the {0:00} format has no effect and the values are
             // inserted as given. The date is written with field 1 before field 0, and field 4
             // before field 3.
-            string resultValue = string.Format(format, dates[1], dates[0], dates[4], dates[3]);
-            return resultValue;
+            return string.Format(format, dates[1], dates[0], dates[4], dates[3]);
         }
 
         public static string convertSpecialUseTimeStringToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
