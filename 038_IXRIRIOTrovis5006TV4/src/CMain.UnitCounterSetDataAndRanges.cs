@@ -612,26 +612,26 @@ public partial class CMain
     {
         double value = a_params[0].doubleValue;
         bool flag = (a_params[1].intValue != 0);
-        double num = a_params[2].doubleValue;
+        double upperLimit = a_params[2].doubleValue;
         // When the flag is set the upper bound is 100; otherwise it is the third parameter. The
         // lower bound is always one above the first value, e.g. 20 gives "21..".
-        double num2 = flag ? 100.0 : num;
-        return (value + 1.0).ToString(CultureInfo.InvariantCulture) + ".." + num2.ToString(CultureInfo.InvariantCulture);
+        double upperBound = flag ? 100.0 : upperLimit;
+        return (value + 1.0).ToString(CultureInfo.InvariantCulture) + ".." + upperBound.ToString(CultureInfo.InvariantCulture);
     }
     // ------------------------------------------------------------------------
     public static string GetRange_FillingLimit_310(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
     {
         double value = a_params[0].doubleValue;
         bool flag = (a_params[1].intValue != 0);
-        double num = a_params[2].doubleValue;
-        double num2 = a_params[3].doubleValue;
-        double num3 = flag ? 100.0 : num;
+        double firstUpperLimit = a_params[2].doubleValue;
+        double secondUpperLimit = a_params[3].doubleValue;
+        double upperBound = flag ? 100.0 : firstUpperLimit;
         // Without the flag the smaller of the two upper limits applies, e.g. 90 and 85 give 85.
-        if (flag == false && num2 < num)
+        if (flag == false && secondUpperLimit < firstUpperLimit)
         {
-            num3 = num2;
+            upperBound = secondUpperLimit;
         }
-        return (value + 1.0).ToString(CultureInfo.InvariantCulture) + ".." + num3.ToString(CultureInfo.InvariantCulture);
+        return (value + 1.0).ToString(CultureInfo.InvariantCulture) + ".." + upperBound.ToString(CultureInfo.InvariantCulture);
     }
     // ------------------------------------------------------------------------
     public static string GetDefault_Hmax(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
@@ -687,23 +687,23 @@ public partial class CMain
         int GasVolumeLimit = a_params[1].intValue;
         int pos = 2;
         pThis.container.extractData(a_params, ref pos);
-        double num = 0.0;
+        double lowerBound = 0.0;
         // A filling limit of 0 or less leaves the lower bound at 0.
         if (FillingLimit > 0)
         {
             pThis.container.limitVolumeInPercent = FillingLimit;
             pThis.container.rateChanged();
-            num = pThis.container.Hmark;
+            lowerBound = pThis.container.Hmark;
         }
-        double num2 = pThis.container.GetH();
+        double upperBound = pThis.container.GetH();
         // A gas volume limit of 100 or more keeps the full container height as the upper bound.
         if (GasVolumeLimit < 100)
         {
             pThis.container.limitVolumeInPercent = GasVolumeLimit;
             pThis.container.rateChanged();
-            num2 = pThis.container.Hmark;
+            upperBound = pThis.container.Hmark;
         }
-        return num.ToString(CultureInfo.InvariantCulture) + ".." + num2.ToString(CultureInfo.InvariantCulture);
+        return lowerBound.ToString(CultureInfo.InvariantCulture) + ".." + upperBound.ToString(CultureInfo.InvariantCulture);
     }
     // ------------------------------------------------------------------------
     public static string GetRange_Hmax_300(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
@@ -713,21 +713,21 @@ public partial class CMain
         int GasVolumeLimit = a_params[1].intValue;
         int pos = 2;
         pThis.container.extractData(a_params, ref pos);
-        double num = 0.0;
+        double lowerBound = 0.0;
         if (FillingLimit > 0)
         {
             pThis.container.limitVolumeInPercent = FillingLimit;
             pThis.container.rateChanged();
-            num = pThis.container.Hmark;
+            lowerBound = pThis.container.Hmark;
         }
-        double num2 = pThis.container.GetH();
+        double upperBound = pThis.container.GetH();
         if (GasVolumeLimit < 100)
         {
             pThis.container.limitVolumeInPercent = GasVolumeLimit;
             pThis.container.rateChanged();
-            num2 = pThis.container.Hmark;
+            upperBound = pThis.container.Hmark;
         }
-        return num.ToString(CultureInfo.InvariantCulture) + ".." + num2.ToString(CultureInfo.InvariantCulture);
+        return lowerBound.ToString(CultureInfo.InvariantCulture) + ".." + upperBound.ToString(CultureInfo.InvariantCulture);
     }
     // ------------------------------------------------------------------------
     public static string GetRange_Vmax(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
@@ -737,22 +737,22 @@ public partial class CMain
         int GasVolumeLimit = a_params[1].intValue;
         int pos = 2;
         pThis.container.extractData(a_params, ref pos);
-        double num = 0.0;
+        double lowerBound = 0.0;
         if (FillingLimit > 0)
         {
             pThis.container.limitVolumeInPercent = FillingLimit;
             pThis.container.rateChanged();
-            num = pThis.container.Vmark;
+            lowerBound = pThis.container.Vmark;
         }
         // With no gas limit below 100 the upper bound is the full container volume.
-        double num2 = pThis.container.V;
+        double upperBound = pThis.container.V;
         if (GasVolumeLimit < 100)
         {
             pThis.container.limitVolumeInPercent = GasVolumeLimit;
             pThis.container.rateChanged();
-            num2 = pThis.container.Vmark;
+            upperBound = pThis.container.Vmark;
         }
-        return num.ToString(CultureInfo.InvariantCulture) + ".." + num2.ToString(CultureInfo.InvariantCulture);
+        return lowerBound.ToString(CultureInfo.InvariantCulture) + ".." + upperBound.ToString(CultureInfo.InvariantCulture);
     }
     // ------------------------------------------------------------------------
     public static string GetRange_Vmax_300(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
@@ -762,21 +762,21 @@ public partial class CMain
         int GasVolumeLimit = a_params[1].intValue;
         int pos = 2;
         pThis.container.extractData(a_params, ref pos);
-        double num = 0.0;
+        double lowerBound = 0.0;
         if (FillingLimit > 0)
         {
             pThis.container.limitVolumeInPercent = FillingLimit;
             pThis.container.rateChanged();
-            num = pThis.container.Vmark;
+            lowerBound = pThis.container.Vmark;
         }
-        double num2 = pThis.container.V;
+        double upperBound = pThis.container.V;
         if (GasVolumeLimit < 100)
         {
             pThis.container.limitVolumeInPercent = GasVolumeLimit;
             pThis.container.rateChanged();
-            num2 = pThis.container.Vmark;
+            upperBound = pThis.container.Vmark;
         }
-        return num.ToString(CultureInfo.InvariantCulture) + ".." + num2.ToString(CultureInfo.InvariantCulture);
+        return lowerBound.ToString(CultureInfo.InvariantCulture) + ".." + upperBound.ToString(CultureInfo.InvariantCulture);
     }
     // ------------------------------------------------------------------------
     public static string GetRange_Counter(IList<ITreeItem> a_params, IApplicationInfo a_applicationInfo)
