@@ -463,20 +463,20 @@ namespace IXRIRIO.Trovis5006_TV4
 				double mCN = GetMCN(1);
 				// A zero counter value makes this division yield infinity or NaN; infinity then
 				// fails the limit check below.
-				double num = mCN / doubleValue;
+				double rate = mCN / doubleValue;
 				// Units ordered before UNIT_NLMIN are treated as per-hour and converted to seconds
 				// by 3600; the rest are per-minute and use 60.
 				if (getMedium(1).NUnit < TMediumUnit.MEDIUMUNIT_LITRE_MINUTE)
 				{
-					num /= 3600.0;
+					rate /= 3600.0;
 				}
 				else
 				{
-					num /= 60.0;
+					rate /= 60.0;
 				}
 				// The check passes only when the result is at most 2.0 per second; NaN also fails
 				// it.
-				result = (num <= 2.0);
+				result = (rate <= 2.0);
 				// Bits 0x60 are set whenever this mode is active; bit 1 alone carries the pass or
 				// fail result.
 				a_params[a_nOffset].parameterFlags |= (TParameterFlags)0x60;
@@ -573,38 +573,38 @@ namespace IXRIRIO.Trovis5006_TV4
 		{
 			CMedium310 medium = getMedium310(a_nMediumID);
 			double result = 0.0;
-			double num = container.limitVolumeInPercent;
+			double limitInPercent = container.limitVolumeInPercent;
 			if (medium.limitInPercent < (double)container.limitVolumeInPercent)
 			{
 				// The cast truncates the medium limit to whole percent before it is used as the
 				// cap.
-				num = (int)medium.limitInPercent;
+				limitInPercent = (int)medium.limitInPercent;
 			}
 			if (container.IsMCN())
 			{
 				// Same rounding as in updateMediumData: +0.01 guards truncation against
 				// floating-point error.
-				int num2 = (int)((double)container.limitVolumeInPercent * medium.RRho_FL_mix / medium.RRho_FL + 0.01);
-				double num3 = num;
-				if ((double)num2 < num)
+				int limitOperatingInPercent = (int)((double)container.limitVolumeInPercent * medium.RRho_FL_mix / medium.RRho_FL + 0.01);
+				double cappedLimitInPercent = limitInPercent;
+				if ((double)limitOperatingInPercent < limitInPercent)
 				{
-					num3 = num2;
+					cappedLimitInPercent = limitOperatingInPercent;
 				}
-				result = GetMCN(a_nMediumID) * num3 / 100.0;
+				result = GetMCN(a_nMediumID) * cappedLimitInPercent / 100.0;
 			}
 			else
 			{
-				// num divides here; it is a medium limit or limitVolumeInPercent, so a zero value
+				// limitInPercent divides here; it is a medium limit or limitVolumeInPercent, so a zero value
 				// gives infinity, which the cap at 100 then replaces.
-				int num4 = (int)(100.0 * (double)container.limitVolumeInPercent * medium.RRho_FL_mix / num / medium.RRho_FL + 0.01);
-				double num5 = 100.0;
-				if ((double)num4 < 100.0)
+				int limitOperatingInPercent = (int)(100.0 * (double)container.limitVolumeInPercent * medium.RRho_FL_mix / limitInPercent / medium.RRho_FL + 0.01);
+				double cappedLimitInPercent = 100.0;
+				if ((double)limitOperatingInPercent < 100.0)
 				{
-					num5 = num4;
+					cappedLimitInPercent = limitOperatingInPercent;
 				}
-				// The result scales SCN by the capped percentage; e.g. SCN 800 and num5 50 gives
+				// The result scales SCN by the capped percentage; e.g. SCN 800 and cappedLimitInPercent 50 gives
 				// 400.
-				result = GetSCN(a_nMediumID) * num5 / 100.0;
+				result = GetSCN(a_nMediumID) * cappedLimitInPercent / 100.0;
 			}
 			return result;
 		}
@@ -624,8 +624,8 @@ namespace IXRIRIO.Trovis5006_TV4
 			if (!container300.IsMCN() && (double)medium.limitInPercent < (double)container300.limitVolumeInPercent)
 			{
 				// The volume scales with the cube of the S factor, as in GetMCN.
-				double num = container.V * medium.getSFactor() * medium.getSFactor() * medium.getSFactor();
-				result = container.GetFillingHeight((double)medium.limitInPercent * num / 100.0);
+				double volume = container.V * medium.getSFactor() * medium.getSFactor() * medium.getSFactor();
+				result = container.GetFillingHeight((double)medium.limitInPercent * volume / 100.0);
 			}
 			return result;
 		}
@@ -633,13 +633,13 @@ namespace IXRIRIO.Trovis5006_TV4
 		protected override double GetSCN(int a_nMediumID)
 		{
 			double result = 0.0;
-			double num = container.limitVolumeInPercent;
+			double limitInPercent = container.limitVolumeInPercent;
 			CMedium310 medium = getMedium310(a_nMediumID);
-			if (num > medium.limitInPercent)
+			if (limitInPercent > medium.limitInPercent)
 			{
-				num = (int)medium.limitInPercent;
+				limitInPercent = (int)medium.limitInPercent;
 			}
-			result = GetMCN(a_nMediumID) * num / 100.0;
+			result = GetMCN(a_nMediumID) * limitInPercent / 100.0;
 			return result;
 		}
 
@@ -681,14 +681,14 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		internal double getRate(int a_nMedium)
 		{
-			double num = container300.limitVolumeInPercent;
+			double limitVolumeInPercent = container300.limitVolumeInPercent;
 			if (container300.IsMCN())
 			{
-				return num;
+				return limitVolumeInPercent;
 			}
 			CMedium310 medium = getMedium310(a_nMedium);
 			// A zero medium limit makes this return infinity.
-			return 100.0 * num / medium.limitInPercent;
+			return 100.0 * limitVolumeInPercent / medium.limitInPercent;
 		}
 	}
 }
