@@ -55,7 +55,7 @@ namespace IXRIRIO.TrovisE71Functions {
             // The reverse step is skipped when bit 2 or bit 16 of the requested action is set. In
             // every other case it restores [4] and [5] from [7] and [8], and forces [2] and [3] to
             // 1.
-            if ((val1 == 210) && (val2 == 200) && ((int)requestedAction & 2) != 2 && ((int)requestedAction & 16) != 16) {
+            if ((val1 == 210) && (val2 == 200) && ((int)requestedAction & (int)TTV4Action.Read) != (int)TTV4Action.Read && ((int)requestedAction & (int)TTV4Action.Convert) != (int)TTV4Action.Convert) {
                 if (a_List[6].intValue == 1 || a_List[6].intValue == 0) {
                     CMessageBox.addDelayedMessageBox(CTrovisE71LanguageManager.ressourceManager.getString("strConversion"),
                     CTrovisE71LanguageManager.ressourceManager.getString("strConversionKommunikation"), CTrovisE71LanguageManager.ressourceManager.getString("strWarning"),
