@@ -72,18 +72,18 @@ public partial class CScaleControl : UserControl
         double y = ActualHeight / 2.0;
         a_drawingContext.DrawLine(pen, new Point(0.0, y), new Point(m_ctrlScaleControl.ActualWidth, y));
         double x = 0.0;
-        double num = 0.0;
+        double tickOffset = 0.0;
         foreach (CScaleItem scaleValues in (IEnumerable<CScaleItem>)scaleValuesList)
         {
             // Growing Height here only takes effect on a later layout pass, so ticks in this
             // render still use the old ActualHeight.
             if (scaleValues.lineHeight > ActualHeight)
                 Height = scaleValues.lineHeight;
-            // Centres the tick vertically: with ActualHeight 10 and lineHeight 4, num is 3 and the
+            // Centres the tick vertically: with ActualHeight 10 and lineHeight 4, tickOffset is 3 and the
             // tick runs from y 3 to y 7. A lineHeight of 0 gives no visible tick.
-            num = (ActualHeight - scaleValues.lineHeight) / 2.0;
-            a_drawingContext.DrawLine(new Pen(scaleLineBrush, scaleValues.lineThickness), new Point(x, 0.0 + num),
-                new Point(x, ActualHeight - num));
+            tickOffset = (ActualHeight - scaleValues.lineHeight) / 2.0;
+            a_drawingContext.DrawLine(new Pen(scaleLineBrush, scaleValues.lineThickness), new Point(x, 0.0 + tickOffset),
+                new Point(x, ActualHeight - tickOffset));
             if (!string.IsNullOrEmpty(scaleValues.value))
             {
                 // Fixed en-us culture, Verdana at 10 and the current DPI keep label size the same
