@@ -82,12 +82,12 @@ public partial class CSummerOperationDialog : Window
         int selectedIndex = m_ctrlDayComboBox.SelectedIndex;
         m_ctrlDayComboBox.Items.Clear();
         // February is always 28 days, so the 29th can never be picked.
-        int num = m_monthList[a_nMonth];
-        for (int index = 1; index <= num; ++index)
+        int daysInMonth = m_monthList[a_nMonth];
+        for (int index = 1; index <= daysInMonth; ++index)
             m_ctrlDayComboBox.Items.Add((object)index);
         // Keeps the previous day when the new month has it, otherwise falls back to the month's
         // last day. For example, day 31 (index 30) becomes 30 on switching to April.
-        m_ctrlDayComboBox.SelectedIndex = num > selectedIndex ? selectedIndex : num - 1;
+        m_ctrlDayComboBox.SelectedIndex = daysInMonth > selectedIndex ? selectedIndex : daysInMonth - 1;
     }
 
     private void COKButton_Clicking(object a_sender, CancelEventArgs a_cancelEventArgs)
