@@ -96,7 +96,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		{
 			// The first entry selects the medium, 1 to 4; other values make getMedium throw
 			// ArgumentOutOfRangeException.
-			int intValue = (int)a_params[a_nOffset].intValue;
+			int intValue = a_params[a_nOffset].intValue;
 			a_nOffset++;
 			CMedium medium = getMedium(intValue);
 			medium.ExtractData(a_params, ref a_nOffset);
@@ -176,7 +176,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		internal virtual void updateMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
 		{
-			int intValue = (int)a_params[a_nOffset].intValue;
+			int intValue = a_params[a_nOffset].intValue;
 			a_nOffset++;
 			CMedium medium = getMedium(intValue);
 			if (container.IsMCN())
@@ -645,7 +645,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		internal override void updateMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
 		{
-			int intValue = (int)a_params[a_nOffset].intValue;
+			int intValue = a_params[a_nOffset].intValue;
 			a_nOffset++;
 			CMedium310 medium = getMedium310(intValue);
 			double limitInPercent = medium.limitInPercent;
