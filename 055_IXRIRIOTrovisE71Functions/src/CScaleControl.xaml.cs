@@ -73,7 +73,7 @@ public partial class CScaleControl : UserControl
         a_drawingContext.DrawLine(pen, new Point(0.0, y), new Point(m_ctrlScaleControl.ActualWidth, y));
         double x = 0.0;
         double tickOffset = 0.0;
-        foreach (CScaleItem scaleValues in (IEnumerable<CScaleItem>)scaleValuesList)
+        foreach (CScaleItem scaleValues in scaleValuesList)
         {
             // Growing Height here only takes effect on a later layout pass, so ticks in this
             // render still use the old ActualHeight.
@@ -90,7 +90,7 @@ public partial class CScaleControl : UserControl
                 // on every machine.
                 FormattedText formattedText = new FormattedText(scaleValues.value,
                     CultureInfo.GetCultureInfo("en-us"), FlowDirection.LeftToRight, new Typeface("Verdana"), 10.0,
-                    textBrush, VisualTreeHelper.GetDpi((Visual)this).PixelsPerDip);
+                    textBrush, VisualTreeHelper.GetDpi(this).PixelsPerDip);
                 // Text starts at ActualHeight, so it is drawn below the control's own bounds and
                 // needs room from the parent layout.
                 a_drawingContext.DrawText(formattedText,
