@@ -24,21 +24,21 @@ namespace IXRIRIO.TrovisE71Functions {
             // user's language.
             CTrovisE71LanguageManager.ressourceManager.setLanguage(a_Info.language);
 
-            int val1 = a_List[0].intValue;
-            int val2 = a_List[1].intValue;
+            int fromVersion = a_List[0].intValue;
+            int toVersion = a_List[1].intValue;
 
             IOperatingMode operatingMode = (IOperatingMode)a_Info.getAdditionalValue("OperatingMode");
             TTV4Action requestedAction = operatingMode.getAction();
 
             CDelayedActionResult actionResult = CDelayedActionResult.ok(0);
 
-            if (val1 == 110 && val2 == 200) {
+            if (fromVersion == 110 && toVersion == 200) {
                 CMessageBox.addDelayedMessageBox(CTrovisE71LanguageManager.ressourceManager.getString("strConversion"),
                     CTrovisE71LanguageManager.ressourceManager.getString("strConversionKommunikation"), CTrovisE71LanguageManager.ressourceManager.getString("strWarning"),
                     ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning, ProviderMessageBoxDefaultButton.Button1, actionResult);
             }
 
-            if (val1 == 200 && val2 == 210) {
+            if (fromVersion == 200 && toVersion == 210) {
                 // Only a setup that differs from the default of 9600/0 while [2] and [3] are both
                 // 1 is kept as mode 2, with [4] and [5] saved into [7] and [8]; anything else
                 // becomes mode 1.
@@ -55,7 +55,7 @@ namespace IXRIRIO.TrovisE71Functions {
             // The reverse step is skipped when bit 2 or bit 16 of the requested action is set. In
             // every other case it restores [4] and [5] from [7] and [8], and forces [2] and [3] to
             // 1.
-            if ((val1 == 210) && (val2 == 200) && ((int)requestedAction & (int)TTV4Action.Read) != (int)TTV4Action.Read && ((int)requestedAction & (int)TTV4Action.Convert) != (int)TTV4Action.Convert) {
+            if ((fromVersion == 210) && (toVersion == 200) && ((int)requestedAction & (int)TTV4Action.Read) != (int)TTV4Action.Read && ((int)requestedAction & (int)TTV4Action.Convert) != (int)TTV4Action.Convert) {
                 if (a_List[6].intValue == 1 || a_List[6].intValue == 0) {
                     CMessageBox.addDelayedMessageBox(CTrovisE71LanguageManager.ressourceManager.getString("strConversion"),
                     CTrovisE71LanguageManager.ressourceManager.getString("strConversionKommunikation"), CTrovisE71LanguageManager.ressourceManager.getString("strWarning"),
@@ -69,7 +69,7 @@ namespace IXRIRIO.TrovisE71Functions {
             }
 
             // A value of 9 or above in [9] is reset to 0, and the user is warned.
-            if ((val1 == 211) && (val2 == 210) && (a_List[9].intValue >= 9)) {
+            if ((fromVersion == 211) && (toVersion == 210) && (a_List[9].intValue >= 9)) {
                 a_List[9].intValue = 0;
                 CMessageBox.addDelayedMessageBox(CTrovisE71LanguageManager.ressourceManager.getString("strConversion"),
                                    CTrovisE71LanguageManager.ressourceManager.getString("strConversionA1.5"), CTrovisE71LanguageManager.ressourceManager.getString("strWarning"),
@@ -78,11 +78,11 @@ namespace IXRIRIO.TrovisE71Functions {
 
             // The copy goes one way for each direction: upward it copies [10] into [11], and
             // downward it copies [11] into [10].
-            if (val1 == 110 && val2 == 200) {
+            if (fromVersion == 110 && toVersion == 200) {
                 a_List[11].Value = a_List[10].Value;
             }
 
-            if (val1 == 200 && val2 == 110) {
+            if (fromVersion == 200 && toVersion == 110) {
                 a_List[10].Value = a_List[11].Value;
             }
 
@@ -96,12 +96,12 @@ namespace IXRIRIO.TrovisE71Functions {
 
             CTrovisE71LanguageManager.ressourceManager.setLanguage(a_Info.language);
 
-            int val1 = a_List[0].intValue;
-            int val2 = a_List[1].intValue;
+            int fromVersion = a_List[0].intValue;
+            int toVersion = a_List[1].intValue;
 
             CDelayedActionResult actionResult = CDelayedActionResult.ok(0);
 
-            if ((val1 == 100) && (val2 == 200)) {   // from 2.5.xx -> 3.0.xx (MESSG -> STA3)
+            if ((fromVersion == 100) && (toVersion == 200)) {   // from 2.5.xx -> 3.0.xx (MESSG -> STA3)
                 a_List[6].intValue = 1;
                 a_List[4].intValue = a_List[2].intValue;
                 a_List[5].intValue = a_List[3].intValue;
@@ -109,7 +109,7 @@ namespace IXRIRIO.TrovisE71Functions {
 
             // Packs [4], [5] and [6] into one code: 64, 80 or 96 when [6] is 1, and 0 otherwise.
             // Downward, the switch below reverses this.
-            if ((val1 == 200) && (val2 == 210)) {
+            if ((fromVersion == 200) && (toVersion == 210)) {
                 int Val = 0;
                 if (a_List[6].intValue == 1) {
                     if (a_List[4].intValue == 0) {
@@ -127,7 +127,7 @@ namespace IXRIRIO.TrovisE71Functions {
                 a_List[7].intValue = Val;
             } // if
 
-            if ((val1 == 210) && (val2 == 200)) {
+            if ((fromVersion == 210) && (toVersion == 200)) {
                 // Codes that are not listed leave [4] to [6] untouched. Code 16 has no
                 // counterpart, so it is dropped with a warning.
                 switch (a_List[7].intValue) {
@@ -145,7 +145,7 @@ namespace IXRIRIO.TrovisE71Functions {
                 }
             } // if
 
-            if ((val1 == 200) && (val2 == 100)) {                  // from 3.0.xx -> 2.5.xx ( STA3 -> MESSG)
+            if ((fromVersion == 200) && (toVersion == 100)) {                  // from 3.0.xx -> 2.5.xx ( STA3 -> MESSG)
                 a_List[2].intValue = a_List[4].intValue;
                 a_List[3].intValue = a_List[5].intValue;
                 // A negative limit in [10] or [11] is replaced by both limits from [12] and [13].
@@ -159,7 +159,7 @@ namespace IXRIRIO.TrovisE71Functions {
                 } // if
             } // if
 
-            if ((val1 == 210) && (val2 == 220)) {                       // from (2.5.xx, 2.6) -> 3.0.xx (Verweildauer)
+            if ((fromVersion == 210) && (toVersion == 220)) {                       // from (2.5.xx, 2.6) -> 3.0.xx (Verweildauer)
                 int Time = a_List[8].intValue;
                 // Upward, the value is scaled by 10 and capped at 255: 30 becomes 255 with a
                 // warning, and 20 becomes 200.
@@ -173,7 +173,7 @@ namespace IXRIRIO.TrovisE71Functions {
                 a_List[9].intValue = Time;
             } // if
 
-            if ((val1 == 220) && (val2 == 210)) {                       // from 3.0.xx -> (2.5.xx, 2.6) (Verweildauer)
+            if ((fromVersion == 220) && (toVersion == 210)) {                       // from 3.0.xx -> (2.5.xx, 2.6) (Verweildauer)
                 int Time = a_List[9].intValue;
                 // Downward, the value is divided by 10 and rounded up; the user is warned when the
                 // result is not exact. For example, 25 gives 3 with a warning, and 30 gives 3 with
@@ -214,12 +214,12 @@ namespace IXRIRIO.TrovisE71Functions {
 
             CDelayedActionResult actionResult = CDelayedActionResult.ok(0);
 
-            int val1 = a_List[0].intValue;
-            int val2 = a_List[1].intValue;
+            int fromVersion = a_List[0].intValue;
+            int toVersion = a_List[1].intValue;
 
             // This applies only when going from 313 to 310, with [3] equal to 4 and [2] equal to
             // 3; [2] then falls back to 1.
-            if ((val1 == 313) && (val2 == 310) && (a_List[3].intValue == 4) && (a_List[2].intValue == 3)) {
+            if ((fromVersion == 313) && (toVersion == 310) && (a_List[3].intValue == 4) && (a_List[2].intValue == 3)) {
                 a_List[2].intValue = 1;
                 CMessageBox.addDelayedMessageBox(CTrovisE71LanguageManager.ressourceManager.getString("strConversion"),
                     CTrovisE71LanguageManager.ressourceManager.getString("strConversionC01Quelle"), CTrovisE71LanguageManager.ressourceManager.getString("strWarning"),
