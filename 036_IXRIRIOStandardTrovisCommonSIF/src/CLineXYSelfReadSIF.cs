@@ -290,7 +290,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             List<int> xIDs = new List<int>();
             // The id list is built from an inclusive range: start, end, step. Example: 10..20 step
             // 5 gives 10, 15, 20. A step of 0 would loop forever.
-            for (int j = (int)a_params[a_nPos].intValue; j <= a_params[a_nPos + 1].intValue; j += (int)a_params[a_nPos + 2].intValue)
+            for (int j = a_params[a_nPos].intValue; j <= a_params[a_nPos + 1].intValue; j += a_params[a_nPos + 2].intValue)
             {
                 xIDs.Add(j);
             }
@@ -306,7 +306,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             }
 
             var commIDs = new List<string>();
-            for (int j = (int)a_params[a_nPos].intValue; j <= a_params[a_nPos + 1].intValue; j += (int)a_params[a_nPos + 2].intValue)
+            for (int j = a_params[a_nPos].intValue; j <= a_params[a_nPos + 1].intValue; j += a_params[a_nPos + 2].intValue)
             {
                 commIDs.Add(j.ToString());
             }
@@ -319,7 +319,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
                 throw new ArgumentException();
 
             List<int> yIDs = new List<int>();
-            for (int j = (int)a_params[a_nPos].intValue; j <= a_params[a_nPos + 1].intValue; j += (int)a_params[a_nPos + 2].intValue)
+            for (int j = a_params[a_nPos].intValue; j <= a_params[a_nPos + 1].intValue; j += a_params[a_nPos + 2].intValue)
             {
                 yIDs.Add(j);
             }
@@ -338,7 +338,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             }
 
             commIDs = new List<string>();
-            for (int j = (int)a_params[a_nPos].intValue; j <= a_params[a_nPos + 1].intValue; j += (int)a_params[a_nPos + 2].intValue)
+            for (int j = a_params[a_nPos].intValue; j <= a_params[a_nPos + 1].intValue; j += a_params[a_nPos + 2].intValue)
             {
                 commIDs.Add(j.ToString());
             }
