@@ -997,8 +997,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
 
         private bool areAllArrayParameters()
         {
-            var result = graphInfos.All(g => (g.xValuesType == CValueTableGraphInfo.XValuesType.CONST || g.arrayParameterX != -1) && g.arrayParameterY != -1);
-            return result;
+            return graphInfos.All(g => (g.xValuesType == CValueTableGraphInfo.XValuesType.CONST || g.arrayParameterX != -1) && g.arrayParameterY != -1);
         }
 
         private static void getMaxParametersAndByteOrder(IList<ITreeItem> a_dataList, IApplicationInfo a_appInfo, ref int a_nOffset, out int a_nMaxRead, out CValueTableGraphInfo.ByteOrder a_byteOrder)
