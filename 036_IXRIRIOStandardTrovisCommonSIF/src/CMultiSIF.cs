@@ -105,8 +105,7 @@ namespace IXRIRIO.StandardTrovisCommonSIF
         {
             get
             {
-                bool bIsModified = m_sifComponentsInformation.Any(a_sifComponentInfo => a_sifComponentInfo.sifDataCore.checkModified());
-                return bIsModified;
+                return m_sifComponentsInformation.Any(a_sifComponentInfo => a_sifComponentInfo.sifDataCore.checkModified());
             }
             // Only a reset to false is forwarded; setting true does nothing, because the getter
             // derives the state from the sub-modules.
