@@ -96,7 +96,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 content = (FrameworkElement)((ScrollViewer)tempCtrl.Child).Content;
             }
 
-            return new Size((double)content.MinWidth, (double)content.MinHeight);
+            return new Size(content.MinWidth, content.MinHeight);
         }
 
         public override void print(Object a_graphics, Object a_Rect)
