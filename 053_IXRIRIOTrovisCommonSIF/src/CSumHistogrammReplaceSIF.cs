@@ -68,7 +68,7 @@ namespace IXRIRIO.TrovisCommonSIF
                 {
                     // Example: counts 1, 3 and 0 give a sum of 4, so the bars are 25, 75 and 0
                     // percent, each multiplied by convertFactorY.
-                    this.graphInfo.barGraph.values.Add(new TBarGraphValue() { x = i, y = ((double)this.m_nRawValues[i] / (double)sum * 100.0) * this.graphInfo.convertFactorY });
+                    this.graphInfo.barGraph.values.Add(new TBarGraphValue() { x = i, y = ((double)this.m_nRawValues[i] / sum * 100.0) * this.graphInfo.convertFactorY });
                 }
             }
 
