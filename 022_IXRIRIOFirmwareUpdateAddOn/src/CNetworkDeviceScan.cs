@@ -166,8 +166,7 @@ namespace IXRIRIO.FirmwareUpdateAddOn
                     currentRawVersion = m_firmwareUpdatesConfigFile.getFirmwareParameter().Value,
                     currentBootloaderRawVersion = bootloaderValue,
                     batchUpdateColumnsValues = m_firmwareUpdatesConfigFile.getBatchUpdateParameterColumns().Select(t => {
-                        var a = getObjectFromValue(t.parameter.getProcessed());
-                        return a;
+                        return getObjectFromValue(t.parameter.getProcessed());
                         }).ToArray(),
                     isSquawkingEnabled = !String.IsNullOrEmpty(m_firmwareUpdatesConfigFile.getSquawkCommItem())
                 });
