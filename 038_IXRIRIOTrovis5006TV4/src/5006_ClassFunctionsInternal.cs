@@ -104,8 +104,8 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		internal virtual void UpdateTreeItems(int a_nUserLevel, TOperatingMode a_nOperatingMode, IList<ITreeItem> a_params, ref int a_nOffset)
 		{
-			bool flag = a_nUserLevel != 2;
-			if (flag)
+			bool isUnrestrictedUser = a_nUserLevel != 2;
+			if (isUnrestrictedUser)
 			{
 				int num = a_nOffset;
 				// Mask 0x48 sets two flag bits at once; the matching clear uses 0xFFFFFFB7, which
@@ -120,7 +120,7 @@ namespace IXRIRIO.Trovis5006_TV4
 			// Each step consumes exactly one tree entry, so the number and order of blocks must
 			// match the parameter layout the caller passes in.
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 8u);
@@ -133,7 +133,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFF7u);
 			}
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 8u);
@@ -144,7 +144,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFF7u);
 			}
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -155,7 +155,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFB7u);
 			}
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -347,8 +347,8 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		internal override void UpdateTreeItems(int a_nUserLevel, TOperatingMode a_nOperatingMode, IList<ITreeItem> a_params, ref int a_nOffset)
 		{
-			bool flag = a_nUserLevel != 2;
-			if (flag)
+			bool isUnrestrictedUser = a_nUserLevel != 2;
+			if (isUnrestrictedUser)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -359,7 +359,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFB7u);
 			}
 			a_nOffset++;
-			if (flag && CMain.isOperatingModeFillingLevel(a_nOperatingMode))
+			if (isUnrestrictedUser && CMain.isOperatingModeFillingLevel(a_nOperatingMode))
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 8u);
@@ -370,8 +370,8 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFF7u);
 			}
 			a_nOffset++;
-			bool flag2 = CMain.isOperatingModeFillingLevel(a_nOperatingMode);
-			if (flag & flag2)
+			bool isFillingLevelMode = CMain.isOperatingModeFillingLevel(a_nOperatingMode);
+			if (isUnrestrictedUser & isFillingLevelMode)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 8u);
@@ -382,7 +382,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFF7u);
 			}
 			a_nOffset++;
-			if (flag & flag2)
+			if (isUnrestrictedUser & isFillingLevelMode)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -395,8 +395,8 @@ namespace IXRIRIO.Trovis5006_TV4
 			a_nOffset++;
 			// Both flow modes enable this entry, unlike the base class where only MODE_FLOW_RATE
 			// does.
-			bool flag3 = a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE || a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE_COUNTER;
-			if (flag & flag3)
+			bool isFlowMode = a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE || a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE_COUNTER;
+			if (isUnrestrictedUser & isFlowMode)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -407,7 +407,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFB7u);
 			}
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_PRESSURE_DIFF)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_PRESSURE_DIFF)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
