@@ -103,7 +103,7 @@ namespace IXRIRIO.Trovis5006_TV4
           // Seeds the container volume from the flow inputs before the curve is computed. For
           // example, rFlowRate 50 and RRhoFL 0.98 give 50 × 9.80665 / 98 ≈ 5.0035. The zero check
           // on RRhoFL above is what keeps this division finite.
-          CData.container.V = rFlowRate * 9.80665 / (100.0 * RRhoFL);
+          CData.container.V = rFlowRate * CFactor.g / (100.0 * RRhoFL);
           TContainerConstant constant = CData.container.Constant;
           // V_Changed runs with Constant temporarily forced to D_LOCKED, and the caller's Constant
           // is restored immediately afterwards. Keep that pairing so the user's setting survives.
@@ -122,7 +122,7 @@ namespace IXRIRIO.Trovis5006_TV4
         {
           // Inverse of the ×9.80665/100 scaling used above. For example, RRhoFL 0.98 gives 0.98 ×
           // 100 / 9.80665 ≈ 9.993. The result becomes the fluid density of the single H2O medium.
-          double RRhoFLMix = RRhoFL * 100 / 9.80665;
+          double RRhoFLMix = RRhoFL * 100 / CFactor.g;
           CData.getMedium(1).setDefault("H2O", 100, RRhoGN, RRhoFLMix);
           CData.getMedium(1).RSFactor = 1.0;
           CData.getMedium(1).RRho_FL_mix = RRhoFLMix;
@@ -250,7 +250,7 @@ namespace IXRIRIO.Trovis5006_TV4
           if ((Action & TTV4Action.TV4_ACTION_NEW) == TTV4Action.TV4_ACTION_NEW || (Action & TTV4Action.TV4_ACTION_AUTO_DEFAULT) == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
           {
             CData.container.NChooseVolumeRate = TContainerReferenceVolumeRate.VOLUME_RATE_MCN;
-            CData.container.V = rFlowRate * 9.80665 / (100.0 * RRhoFL);
+            CData.container.V = rFlowRate * CFactor.g / (100.0 * RRhoFL);
             TContainerConstant constant = CData.container.Constant;
             CData.container.Constant = TContainerConstant.D_LOCKED;
             CData.container.V_Changed();
@@ -262,7 +262,7 @@ namespace IXRIRIO.Trovis5006_TV4
           }
           if ((Action & TTV4Action.TV4_ACTION_NEW) == TTV4Action.TV4_ACTION_NEW || (Action & TTV4Action.TV4_ACTION_AUTO_DEFAULT) == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
           {
-            double RRhoFLMix = RRhoFL * 100 / 9.80665;
+            double RRhoFLMix = RRhoFL * 100 / CFactor.g;
             CData.getMedium(1).setDefault("H2O", 100, RRhoGN, RRhoFLMix);
             CData.getMedium(1).RSFactor = 1.0;
             CData.getMedium(1).RRho_FL_mix = RRhoFLMix;
@@ -455,7 +455,7 @@ namespace IXRIRIO.Trovis5006_TV4
           if ((Action & TTV4Action.TV4_ACTION_NEW) == TTV4Action.TV4_ACTION_NEW || (Action & TTV4Action.TV4_ACTION_AUTO_DEFAULT) == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
           {
             CData.container.NChooseVolumeRate = TContainerReferenceVolumeRate.VOLUME_RATE_MCN;
-            CData.container.V = rFlowRate * 9.80665 / (100.0 * RRhoFL);
+            CData.container.V = rFlowRate * CFactor.g / (100.0 * RRhoFL);
             TContainerConstant constant = CData.container.Constant;
             CData.container.Constant = TContainerConstant.D_LOCKED;
             CData.container.V_Changed();
@@ -467,7 +467,7 @@ namespace IXRIRIO.Trovis5006_TV4
           }
           if ((Action & TTV4Action.TV4_ACTION_NEW) == TTV4Action.TV4_ACTION_NEW || (Action & TTV4Action.TV4_ACTION_AUTO_DEFAULT) == TTV4Action.TV4_ACTION_AUTO_DEFAULT)
           {
-            double RRhoFLMix = RRhoFL * 100 / 9.80665;
+            double RRhoFLMix = RRhoFL * 100 / CFactor.g;
             CData.getMedium(1).setDefault("H2O", 100, RRhoGN, RRhoFLMix);
             CData.getMedium(1).RSFactor = 1.0;
             CData.getMedium(1).RRho_FL_mix = RRhoFLMix;
@@ -599,7 +599,7 @@ namespace IXRIRIO.Trovis5006_TV4
             break;
         }
         // This is not guarded against RRhoFL being 0, unlike PostEditMode.
-        CData.container.V = RRhoFLMix * 9.80665 / (100.0 * RRhoFL);
+        CData.container.V = RRhoFLMix * CFactor.g / (100.0 * RRhoFL);
         TContainerConstant constant = CData.container.Constant;
         CData.container.Constant = TContainerConstant.D_LOCKED;
         CData.container.V_Changed();
@@ -608,7 +608,7 @@ namespace IXRIRIO.Trovis5006_TV4
         CData.container.ComputeCharacteristicFlow(RRhoFLMix, RRhoFL, rFlowRate);
         // The stored liquid density is 100 × RRhoFL / 9.80665, for example 0.98 gives ≈ 9.993. The
         // mix copies this value rather than RRhoFLMix.
-        CData.getMedium(1).RRho_FL = 100.0 * RRhoFL / 9.80665;
+        CData.getMedium(1).RRho_FL = 100.0 * RRhoFL / CFactor.g;
         CData.getMedium(1).RRho_GN = RRhoGN;
         CData.getMedium(1).RRho_FL_mix = CData.getMedium(1).RRho_FL;
         CData.setMedium(2, CData.getMedium(1));
@@ -675,14 +675,14 @@ namespace IXRIRIO.Trovis5006_TV4
               }
               break;
           }
-          CData.container.V = RRhoFLMix * 9.80665 / (100.0 * RRhoFL);
+          CData.container.V = RRhoFLMix * CFactor.g / (100.0 * RRhoFL);
           TContainerConstant constant = CData.container.Constant;
           CData.container.Constant = TContainerConstant.D_LOCKED;
           CData.container.V_Changed();
           CData.container.Constant = constant;
           CData.container.rateChanged();
           CData.container.ComputeCharacteristicFlow(RRhoFLMix, RRhoFL, rFlowRate);
-          CData.getMedium(1).RRho_FL = 100.0 * RRhoFL / 9.80665;
+          CData.getMedium(1).RRho_FL = 100.0 * RRhoFL / CFactor.g;
           CData.getMedium(1).RRho_GN = RRhoGN;
           CData.getMedium(1).RRho_FL_mix = CData.getMedium(1).RRho_FL;
           CData.setMedium(2, CData.getMedium300(1));
@@ -759,14 +759,14 @@ namespace IXRIRIO.Trovis5006_TV4
               }
               break;
           }
-          CData.container.V = RRhoFLMix * 9.80665 / (100.0 * RRhoFL);
+          CData.container.V = RRhoFLMix * CFactor.g / (100.0 * RRhoFL);
           TContainerConstant constant = CData.container.Constant;
           CData.container.Constant = TContainerConstant.D_LOCKED;
           CData.container.V_Changed();
           CData.container.Constant = constant;
           CData.container.rateChanged();
           CData.container.ComputeCharacteristicFlow(RRhoFLMix, RRhoFL, rFlowRate);
-          CData.getMedium(1).RRho_FL = 100.0 * RRhoFL / 9.80665;
+          CData.getMedium(1).RRho_FL = 100.0 * RRhoFL / CFactor.g;
           CData.getMedium(1).RRho_GN = RRhoGN;
           CData.getMedium(1).RRho_FL_mix = CData.getMedium(1).RRho_FL;
           ((CObject5006_300)CData).setMedium(2, CData.getMedium300(1));

@@ -311,7 +311,7 @@ namespace IXRIRIO.Trovis5006_TV4
                     massFlow = localContainer.getMedium(1).RRho_FL * localContainer.container.Line[15, 1];
                     // Converts RRho_FL to density using standard gravity 9.80665 divided by 100.
                     // Example: an RRho_FL of 1000 gives about 98.07.
-                    Density = localContainer.getMedium(1).RRho_FL * 9.80665 / 100.0;
+                    Density = localContainer.getMedium(1).RRho_FL * CFactor.g / 100.0;
                     // The filling level is recomputed only for a nonzero flow; with zero flow the
                     // uploaded value is kept.
                     if (flowValue != 0)
@@ -320,7 +320,7 @@ namespace IXRIRIO.Trovis5006_TV4
 
                     // If massFlow is 0, the division gives infinity or NaN and no check follows;
                     // the result is only passed to the characteristic calculation.
-                    OutputPressure = 10000 * localContainer.container.Line[2, 1] * Density / massFlow / 9.80665;
+                    OutputPressure = 10000 * localContainer.container.Line[2, 1] * Density / massFlow / CFactor.g;
                     // The flow characteristic is rebuilt only when the configuration was modified
                     // or created, so a plain upload keeps the device's curve.
                     if (((int)action & (int)TTV4Action.TTV4ActionConfigModified) == (int)TTV4Action.TTV4ActionConfigModified ||
@@ -397,11 +397,11 @@ namespace IXRIRIO.Trovis5006_TV4
                 case TOperatingMode.MODE_FLOW_RATE:
                 case TOperatingMode.MODE_FLOW_RATE_COUNTER:
                     massFlow = localContainer.getMedium(1).RRho_FL * localContainer.container.Line[15, 1];
-                    Density = localContainer.getMedium(1).RRho_FL * 9.80665 / 100.0;
+                    Density = localContainer.getMedium(1).RRho_FL * CFactor.g / 100.0;
                     if (flowValue != 0)
                         fillingLevel = massFlow / flowValue;
                     localContainer.getMedium(1).RRho_GN = flowValue;
-                    OutputPressure = 10000 * localContainer.container.Line[2, 1] * Density / massFlow / 9.80665;
+                    OutputPressure = 10000 * localContainer.container.Line[2, 1] * Density / massFlow / CFactor.g;
                     // This variant rebuilds the flow characteristic only when the configuration
                     // was created, not when it was only modified.
                     if (((int)action & (int)TTV4Action.TTV4ActionConfigCreated) == (int)TTV4Action.TTV4ActionConfigCreated)
@@ -514,11 +514,11 @@ namespace IXRIRIO.Trovis5006_TV4
                 case TOperatingMode.MODE_FLOW_RATE:
                 case TOperatingMode.MODE_FLOW_RATE_COUNTER:
                     massFlow = localContainer.getMedium(1).RRho_FL * localContainer.container.Line[15, 1];
-                    Density = localContainer.getMedium(1).RRho_FL * 9.80665 / 100.0;
+                    Density = localContainer.getMedium(1).RRho_FL * CFactor.g / 100.0;
                     if (flowValue != 0)
                         fillingLevel = massFlow / flowValue;
                     localContainer.getMedium(1).RRho_GN = flowValue;
-                    OutputPressure = 10000 * localContainer.container.Line[2, 1] * Density / massFlow / 9.80665;
+                    OutputPressure = 10000 * localContainer.container.Line[2, 1] * Density / massFlow / CFactor.g;
                     if (((int)action & (int)TTV4Action.TTV4ActionConfigCreated) == (int)TTV4Action.TTV4ActionConfigCreated)
                     {
                         localContainer.container.ComputeCharacteristicFlow(massFlow, Density, OutputPressure);
