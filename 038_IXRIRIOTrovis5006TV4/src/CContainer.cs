@@ -442,7 +442,7 @@ namespace IXRIRIO.Trovis5006_TV4
       double[] flowQuotients = new double[16] { 0.0, 0.008, 0.0148751, 0.02543629, 0.04080955, 0.0622721, 0.0912506, 0.1293206, 0.1782097,
                                                 0.239795, 0.3161053, 0.4093183, 0.5217635, 0.6559155, 0.814402, 1.0 };
 		  // 9.80665 is standard gravity.
-		  double flowFactor = a_rQ * 9.80665 / (100.0 * a_rDP);
+		  double flowFactor = a_rQ * CFactor.g / (100.0 * a_rDP);
 		  double sneak;
 
       m_line[0, 0] = 0.0;
@@ -584,7 +584,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		  for (int n = 0; n < NUM_LINE_DATA; ++n)
 		  {
         m_line[n, 1] = n / 15.0;
-        m_line[n, 0] = m_line[n, 1] * 100.0 / 9.80665;
+        m_line[n, 0] = m_line[n, 1] * 100.0 / CFactor.g;
 		  }
 	  }
 
