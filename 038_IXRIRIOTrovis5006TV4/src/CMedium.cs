@@ -398,7 +398,7 @@ namespace IXRIRIO.Trovis5006_TV4
                     {
                         if (a_hRef != 0)
                         {
-                            m_rRho_GB = m_rRho_FL - (((m_rDPe - m_rDPa) * 100) / (a_hRef * 9.80665));
+                            m_rRho_GB = m_rRho_FL - (((m_rDPe - m_rDPa) * 100) / (a_hRef * CFactor.g));
 
                         }
                     }
@@ -431,7 +431,7 @@ namespace IXRIRIO.Trovis5006_TV4
                     {
                         if (a_h != 0)
                         {
-                            m_rRho_GL = m_rRho_GB - ((m_rDPa * 100) / (a_h * 9.80665));
+                            m_rRho_GL = m_rRho_GB - ((m_rDPa * 100) / (a_h * CFactor.g));
 
                         }
                     }
@@ -582,7 +582,7 @@ namespace IXRIRIO.Trovis5006_TV4
         internal double GetDP(double a_h, double a_hContainer)
         {
             double dp = ((a_h * (m_rRho_FL - m_rRho_GB)) + (a_hContainer * (m_rRho_GB - m_rRho_GL)))
-                * 9.80665 * m_rSFactor / 100.0d;
+                * CFactor.g * m_rSFactor / 100.0d;
 
             return dp;
         }
