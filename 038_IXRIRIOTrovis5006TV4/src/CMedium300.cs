@@ -106,7 +106,7 @@ namespace IXRIRIO.Trovis5006_TV4
         internal double GetDP(double a_h, double a_hContainer, double a_hs)
         {
             double dp = ((a_h * (m_rRho_FL - m_rRho_GB)) + (a_hs * (m_rRho_FL - m_rRho_GL)) + (a_hContainer * (m_rRho_GB - m_rRho_GL)))
-                * 9.80665 * m_rSFactor / 100.0d;
+                * CFactor.g * m_rSFactor / 100.0d;
 
             return dp;
         }
@@ -163,7 +163,7 @@ namespace IXRIRIO.Trovis5006_TV4
                     {
                         if ((a_rH + a_rHs) != 0)
                         {
-                            m_rRho_GL = ((a_rH * m_rRho_GB) + (a_rHs * m_rRho_FL) - ((m_rDPa * 100) / 9.80665)) / (a_rH + a_rHs);
+                            m_rRho_GL = ((a_rH * m_rRho_GB) + (a_rHs * m_rRho_FL) - ((m_rDPa * 100) / CFactor.g)) / (a_rH + a_rHs);
                         }
                     }
                     break;
