@@ -34,18 +34,18 @@ namespace IXRIRIO.TrovisE71Functions
         {
             if (string.IsNullOrEmpty(a_strHexString))
                 return null;
-            byte[] numArray = new byte[a_strHexString.Length / 2];
-            for (int index = 0; index < numArray.Length; ++index)
-                numArray[index] = byte.Parse(a_strHexString.Substring(index * 2, 2), NumberStyles.HexNumber);
-            List<bool?> boolList = new List<bool?>(numArray.Length * 8);
-            int num = 0;
-            for (int index1 = 0; index1 < numArray.Length; ++index1)
+            byte[] bytes = new byte[a_strHexString.Length / 2];
+            for (int index = 0; index < bytes.Length; ++index)
+                bytes[index] = byte.Parse(a_strHexString.Substring(index * 2, 2), NumberStyles.HexNumber);
+            List<bool?> boolList = new List<bool?>(bytes.Length * 8);
+            int bitMask = 0;
+            for (int index1 = 0; index1 < bytes.Length; ++index1)
             {
                 for (int index2 = 0; index2 < 8; ++index2)
                 {
                     // Masks 128, 64, ..., 1 in turn, so bit order matches convertBoolListToHexString.
-                    num = 128 >> index2;
-                    boolList.Add(new bool?(((int)numArray[index1] & num) > 0));
+                    bitMask = 128 >> index2;
+                    boolList.Add(new bool?(((int)bytes[index1] & bitMask) > 0));
                 }
             }
 
@@ -71,21 +71,21 @@ namespace IXRIRIO.TrovisE71Functions
         {
             if (a_boolList == null || a_boolList.Count == 0)
                 return null;
-            byte[] numArray = new byte[a_boolList.Count / 8];
-            int num = 0;
-            for (int index1 = 0; index1 < numArray.Length; ++index1)
+            byte[] bytes = new byte[a_boolList.Count / 8];
+            int bitMask = 0;
+            for (int index1 = 0; index1 < bytes.Length; ++index1)
             {
                 for (int index2 = 0; index2 < 8; ++index2)
                 {
-                    num = 128 >> index2;
+                    bitMask = 128 >> index2;
                     if (a_boolList[index2 + index1 * 8].GetValueOrDefault())
-                        numArray[index1] |= (byte)num;
+                        bytes[index1] |= (byte)bitMask;
                 }
             }
 
             string hexString = string.Empty;
-            foreach (byte num1 in numArray)
-                hexString += string.Format("{0:x2}", (object)num1);
+            foreach (byte byteValue in bytes)
+                hexString += string.Format("{0:x2}", (object)byteValue);
             return hexString.ToUpper();
         }
 
@@ -105,11 +105,11 @@ namespace IXRIRIO.TrovisE71Functions
             else
             {
                 int key = a_onOffSwitchPointsList.Keys[0];
-                int num1 = a_onOffSwitchPointsList[key];
-                int num2 = 1;
+                int switchOffIndex = a_onOffSwitchPointsList[key];
+                int nextPairIndex = 1;
                 for (int index = 0; index < 96 /*0x60*/; ++index)
                 {
-                    if (index >= key && index < num1)
+                    if (index >= key && index < switchOffIndex)
                     {
                         boolList.Add(new bool?(true));
                     }
@@ -118,12 +118,12 @@ namespace IXRIRIO.TrovisE71Functions
                         // Moves to the next pair only once the current end is passed. Pairs are
                         // expected to be ascending and not overlapping, because only one pair is
                         // consumed per index.
-                        if (index >= num1 && num2 < a_onOffSwitchPointsList.Count)
+                        if (index >= switchOffIndex && nextPairIndex < a_onOffSwitchPointsList.Count)
                         {
-                            key = a_onOffSwitchPointsList.Keys[num2];
-                            num1 = a_onOffSwitchPointsList[key];
-                            ++num2;
-                            if (index >= key && index < num1)
+                            key = a_onOffSwitchPointsList.Keys[nextPairIndex];
+                            switchOffIndex = a_onOffSwitchPointsList[key];
+                            ++nextPairIndex;
+                            if (index >= key && index < switchOffIndex)
                             {
                                 boolList.Add(new bool?(true));
                                 continue;
@@ -146,22 +146,22 @@ namespace IXRIRIO.TrovisE71Functions
         public static SortedList<int, int> convertBoolListToOnOffSwitchPoints(IList<bool?> a_boolList)
         {
             SortedList<int, int> onOffSwitchPoints = new SortedList<int, int>();
-            int num = 0;
+            int runLength = 0;
             for (int index = 0; index < a_boolList.Count; ++index)
             {
                 if (a_boolList[index].GetValueOrDefault())
                 {
-                    ++num;
+                    ++runLength;
                 }
-                else if (num != 0)
+                else if (runLength != 0)
                 {
-                    onOffSwitchPoints.Add(index - num, index);
-                    num = 0;
+                    onOffSwitchPoints.Add(index - runLength, index);
+                    runLength = 0;
                 }
             }
 
-            if (num != 0)
-                onOffSwitchPoints.Add(a_boolList.Count - num, a_boolList.Count);
+            if (runLength != 0)
+                onOffSwitchPoints.Add(a_boolList.Count - runLength, a_boolList.Count);
             return onOffSwitchPoints;
         }
     }
