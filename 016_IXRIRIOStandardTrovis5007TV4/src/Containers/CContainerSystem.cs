@@ -34,7 +34,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Containers
       double h2 = a_container.measuringLineHeight * (a_medium.rhoFluid - a_medium.rhoMeasuringLine);
       double h3 = a_container.staticColumn * (a_medium.rhoContainer - a_medium.rhoMeasuringLine);
 
-      return (h1 + h2 + h3) * 9.80665 * a_medium.shrinkFactor / 100;
+      return (h1 + h2 + h3) * CTrovis5007Constants.GRAVITY * a_medium.shrinkFactor / 100;
     }
   }
 }
