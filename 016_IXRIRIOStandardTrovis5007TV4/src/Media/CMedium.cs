@@ -247,7 +247,7 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media
                     demandedMaxDifferentialPressure = (fl * (rhoFluid - rhoContainer) +
                                                       a_container.measuringLineHeight * (rhoFluid - rhoMeasuringLine) +
                                                       a_container.staticColumn * (rhoContainer - rhoMeasuringLine))
-                                                      * 9.80665 / 100.0;
+                                                      * CTrovis5007Constants.GRAVITY / 100.0;
                 }
 
                 // These three lines invert the pressure model: the densities come from the
@@ -256,10 +256,10 @@ namespace IXRIRIO.StandardTrovis5007_TV4.Media
                 // non-zero here, or the result is infinite or NaN.
                 rhoFluid = (referenceEndValue * rhoStandardGas) / relativeVolume;
                 rhoContainer = rhoFluid - ((demandedMaxDifferentialPressure - demandedMinDifferentialPressure) * 100.0)
-                                          / (fl * 9.80665);
+                                          / (fl * CTrovis5007Constants.GRAVITY);
                 rhoMeasuringLine = (a_container.staticColumn * rhoContainer +
                                     a_container.measuringLineHeight * rhoFluid -
-                                    demandedMinDifferentialPressure * 100.0 / 9.80665)
+                                    demandedMinDifferentialPressure * 100.0 / CTrovis5007Constants.GRAVITY)
                                     / (a_container.staticColumn + a_container.measuringLineHeight);
             }
             else
