@@ -668,7 +668,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		  a_params[a_nOffset].parameterFlags &= ~eResetFlags;
 		  ++a_nOffset;
 
-		  a_params[a_nOffset].doubleValue = (double)Angle;         //Original C Code not changed
+		  a_params[a_nOffset].doubleValue = Angle;         //Original C Code not changed
 		  a_params[a_nOffset].parameterFlags &= ~TParameterFlags.MODIFIABLE;
 		  ++a_nOffset;
 
