@@ -15,7 +15,7 @@ namespace IXRIRIO.Trovis5006_TV4
     {
         #region CONSTANTS
 
-        private const int NUm_nUnitS = 6;
+        private const int NUM_UNITS = 6;
 
         public const int MEDIUM_GASCORRECTION_OFFSET = 14;
         public const int MEDIUM_GASCORRECTION_INACTIVE = 0;
