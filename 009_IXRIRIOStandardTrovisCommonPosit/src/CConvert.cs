@@ -17,8 +17,7 @@ namespace IXRIRIO.StandardTrovisCommonPositioner
             long data = (long)a_data[0].doubleValue;
             // Fields are 3, 3, 2, 16 and 8 bits wide, high to low. For example 536871681 gives
             // "1|0|0|3|1, (536871681)".
-            string val = ((data >> 29) & 7).ToString() + "|" + ((data >> 26) & 7).ToString() + "|" + ((data >> 24) & 3).ToString() + "|" + ((data >> 8) & 65535).ToString() + "|" + (data & 255).ToString() + ", (" + data.ToString() + ")";
-            return val;
+            return ((data >> 29) & 7).ToString() + "|" + ((data >> 26) & 7).ToString() + "|" + ((data >> 24) & 3).ToString() + "|" + ((data >> 8) & 65535).ToString() + "|" + (data & 255).ToString() + ", (" + data.ToString() + ")";
         }
         public static string convertUniqueIDHighToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
         {
