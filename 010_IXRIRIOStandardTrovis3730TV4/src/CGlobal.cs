@@ -14,9 +14,9 @@ namespace IXRIRIO.StandardTrovis3730_TV4
         /// Raw bit values of TParameterFlags. They are combined with |= and cleared with &amp;= ~,
         /// so other flags on an item are kept.
         /// </summary>
-        private const TParameterFlags FlagDisabled = (TParameterFlags)8;
-        private const TParameterFlags FlagInvisible = (TParameterFlags)16;
-        private const TParameterFlags FlagReadOnly = (TParameterFlags)64;
+        private const TParameterFlags FlagDisabled = TParameterFlags.FlagDisabled;
+        private const TParameterFlags FlagInvisible = TParameterFlags.FlagInvisible;
+        private const TParameterFlags FlagReadOnly = TParameterFlags.FlagReadOnly;
 
         #region  Routine um Parameterflags nach dem Hochladen der Datenbank zu setzen.
         [Obsolete("Diese Funktion wird mit aktuellen Datenbanken nicht mehr benötigt. Bool-Ausdrücke im Baum und bedingtes Setzen von Werten (MathSetCondInRange) ersetzten diese Funktion.")]
