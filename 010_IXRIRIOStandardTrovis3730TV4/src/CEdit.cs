@@ -153,7 +153,6 @@ namespace IXRIRIO.StandardTrovis3730_TV4
     /// </summary>
     private static double HEBELRECHNER( double Input )
     {
-      double dx;
       double[] MYARRAY = { 1000, 17.7, 25, 35.4, 50, 70.7, 100, 141, 200, 44, 300 };
       byte B = ( byte ) Input;
       switch ( B )
@@ -168,8 +167,7 @@ namespace IXRIRIO.StandardTrovis3730_TV4
           {
             // Code 9 is handled in its own case above, and callers send code 9 to the angle path,
             // so this table entry only matters if that routing changes.
-            dx = B < MYARRAY.Length ? MYARRAY[ B ] : 1000;
-            return ( dx );
+            return B < MYARRAY.Length ? MYARRAY[ B ] : 1000;
           }
       }
     }
