@@ -153,7 +153,7 @@ namespace IXRIRIO.StandardTrovis3730_TV4
     /// </summary>
     private static double HEBELRECHNER( double Input )
     {
-      double[] MYARRAY = { 1000, 17.7, 25, 35.4, 50, 70.7, 100, 141, 200, 44, 300 };
+      double[] leverLengths = { 1000, 17.7, 25, 35.4, 50, 70.7, 100, 141, 200, 44, 300 };
       byte B = ( byte ) Input;
       switch ( B )
       {
@@ -167,7 +167,7 @@ namespace IXRIRIO.StandardTrovis3730_TV4
           {
             // Code 9 is handled in its own case above, and callers send code 9 to the angle path,
             // so this table entry only matters if that routing changes.
-            return B < MYARRAY.Length ? MYARRAY[ B ] : 1000;
+            return B < leverLengths.Length ? leverLengths[ B ] : 1000;
           }
       }
     }
