@@ -1269,9 +1269,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager iter = new CDataManager(a_data);
             iter.InitIterator();
 
-            int val__ = (int)iter.ExtractInt();
+            int val__ = iter.ExtractInt();
 
-            int sonderfn = (int)iter.ExtractInt();
+            int sonderfn = iter.ExtractInt();
             if (val__ == 0)
             {
                 sonderfn = ((sonderfn & 0x20) == 0) ? (sonderfn | val__) : (sonderfn & ~0x20);
@@ -1300,7 +1300,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager iter = new CDataManager(a_data);
             iter.InitIterator();
 
-            int val__ = (int)iter.ExtractInt();
+            int val__ = iter.ExtractInt();
 
             string strLog = string.Format("{0:X2}", val__);
 
@@ -1308,7 +1308,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             iter.AddString(((val__ & (0x01 << userTable[16])) > 0) ? 1 : 0, 2, 0);// Mischer 1
             iter.AddString(((val__ & (0x01 << userTable[10])) > 0) ? 1 : 0, 2, 0);// Mischer 2 kombiniert
 
-            iter.MoveIterator((int)1);
+            iter.MoveIterator(1);
             iter.AddString(((val__ & (0x01 << userTable[9])) > 0) ? 1 : 0, 2, 0);// Mischerbetrieb
             iter.AddString(((val__ & (0x01 << 12)) > 0) ? 1 : 0, 2, 0);// STB 1
             iter.AddString(((val__ & (0x01 << 13)) > 0) ? 1 : 0, 2, 0);// STB 2
@@ -1504,7 +1504,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             }
             else
             {
-                i = (int)4;
+                i = 4;
             }
 
             string idx = "", choice = "";
@@ -1559,7 +1559,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             }
             else
             {
-                i = (int)4;
+                i = 4;
             }
 
             string idx = "", choice = "";
@@ -1596,8 +1596,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
             sys.m_iUserLevel = a_applicationInfo.getDatabase().userLevel;
             sys.ExtractCommonData(ref iter);
 
-            int val__ = (int)iter.ExtractInt();
-            int flags_sond = (int)iter.ExtractInt();
+            int val__ = iter.ExtractInt();
+            int flags_sond = iter.ExtractInt();
 
 
             if (val__ != 0)// disable
@@ -1631,16 +1631,16 @@ namespace IXRIRIO.Trovis5573_1_TV4
             float data_ver = (float)iter.ExtractFloat();
             data_ver = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
 
-            int val = (int)iter.ExtractInt();
+            int val = iter.ExtractInt();
 
             if (val == 0 && data_ver >= 200F) return true;
 
             iter.MoveIterator(1);
-            int sonderfn1 = (int)iter.ExtractInt();
-            int sonder_st_abs1 = (int)iter.ExtractInt();
+            int sonderfn1 = iter.ExtractInt();
+            int sonder_st_abs1 = iter.ExtractInt();
             iter.ExtractInt();
 
-            int cnt = (int)iter.ExtractInt();
+            int cnt = iter.ExtractInt();
 
             if (data_ver >= 200F)
             {
@@ -1684,9 +1684,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager iter = new CDataManager(a_data);
             iter.InitIterator();
 
-            int val = (int)iter.ExtractInt();
+            int val = iter.ExtractInt();
 
-            int sonderfn = (int)iter.ExtractInt();
+            int sonderfn = iter.ExtractInt();
 
             int td = (int)a_applicationInfo.getDatabase().userLevel;
 
@@ -1732,7 +1732,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager iter = new CDataManager(a_data);
             iter.InitIterator();
 
-            CGlobals.g_intTarifUmSchaltung_200 = (int)iter.ExtractInt();
+            CGlobals.g_intTarifUmSchaltung_200 = iter.ExtractInt();
 
 
             if (CGlobals.g_intTarifUmSchaltung_200 == 0x81 ||
@@ -1839,14 +1839,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             float data_ver = (float)iter.ExtractFloat();
 
-            int val__ = (int)iter.ExtractInt();
+            int val__ = iter.ExtractInt();
             if (val__ != 0 && data_ver >= 200F) return true;
 
             iter.MoveIterator(1);
-            int sonderfn1 = (int)iter.ExtractInt();
-            int sonder_st_abs1 = (int)iter.ExtractInt();
-            int sonder_st_abs2 = (int)iter.ExtractInt();
-            int anzahl = (int)iter.ExtractInt();
+            int sonderfn1 = iter.ExtractInt();
+            int sonder_st_abs1 = iter.ExtractInt();
+            int sonder_st_abs2 = iter.ExtractInt();
+            int anzahl = iter.ExtractInt();
 
             if (data_ver >= 200F)
             {
@@ -1895,8 +1895,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 sys.setup_co_daten();
                 sys.UpdateCommonData(ref iter);
 
-                int isWMZEnabled = (int)iter.ExtractInt();
-                int readingMode = (int)iter.ExtractInt();
+                int isWMZEnabled = iter.ExtractInt();
+                int readingMode = iter.ExtractInt();
 
                 readingMode &= 0xF;
 
@@ -2057,8 +2057,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 sys.setup_co_daten();
                 sys.UpdateCommonData(ref iter);
 
-                int isWMZEnabled = (int)iter.ExtractInt();
-                int readingMode = (int)iter.ExtractInt();
+                int isWMZEnabled = iter.ExtractInt();
+                int readingMode = iter.ExtractInt();
 
                 if ((isWMZEnabled < 2) || (isWMZEnabled > 5))
                 {
@@ -2072,7 +2072,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 iter.MoveIterator(143);// moves to the 2nd 
                 iter.MoveIterator(2);// moves to the Ausgang K7
 
-                int readingMode_ = (int)iter.ExtractInt();
+                int readingMode_ = iter.ExtractInt();
 
                 iter.EnableLock((isWMZEnabled != 2) || (readingMode_ != 1) || !sys.GetInfo(CGlobals.CO6, CGlobals.F10));
             }
@@ -2132,7 +2132,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     vpa_w[iIndx] = (float)iter.ExtractFloat();
                 }
                 if (bCo4Active) iter.MoveIterator(9);
-                else iter.MoveIterator((int)0);
+                else iter.MoveIterator(0);
 
                 for (iIndx = 0; iIndx < 9; iIndx++)
                 {
@@ -2205,7 +2205,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             }
 
             // Hier sehen wir, den wichtigen Punkt, an dem die Aenderung in die Zieldaten geschrieben werden soll
-            iter.MoveIterator((int)-1);
+            iter.MoveIterator(-1);
             iter.AddString(oldDBValue, 2, 0);
 
             return true;
@@ -2298,7 +2298,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager iter = new CDataManager(a_data);
             iter.InitIterator();
             
-            int nEEAdrValue = (int)iter.ExtractInt();
+            int nEEAdrValue = iter.ExtractInt();
 
             iter.AddString(nEEAdrValue, 2, 0);
 
@@ -3016,7 +3016,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager iter = new CDataManager(a_data);
             iter.InitIterator();
 
-            int val__ = (int)iter.ExtractInt();
+            int val__ = iter.ExtractInt();
             string val_ = iter.ExtractString();
 
 
