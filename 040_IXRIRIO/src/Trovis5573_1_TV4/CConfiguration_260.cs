@@ -2018,7 +2018,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager clDataManager = new CDataManager(a_data);
             clDataManager.InitIterator();
             int iLimitChoice = clDataManager.ExtractInt();
-            double dValue = (double)clDataManager.ExtractFloat();  //float   
+            double dValue = clDataManager.ExtractFloat();  //float   
             if (iLimitChoice != 0)
             {
                 CGlobals.g_intDurchflussGrenzWertHk_200 = (int)dValue;
@@ -2214,7 +2214,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             bExtC6Flag11 = pointerCommon.GetInfo(CGlobals.CO6, 11);
             bExtC6Flag12 = pointerCommon.GetInfo(CGlobals.CO6, 12);
 
-            int x_out = (int)clDataManager.ExtractInt();   //DO NOT DELETE ME THERE IS A MOVE ITERATOR!!!
+            int x_out = clDataManager.ExtractInt();   //DO NOT DELETE ME THERE IS A MOVE ITERATOR!!!
 
 
             // damit ist choice abgezogen.
