@@ -1543,14 +1543,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			dataManager.InitIterator ();
 			int nValue = dataManager.ExtractInt ();
 			string string1 = String.Format("{0:X2}", nValue);
-			dataManager.AddString ((nValue & (1 << BE_MAP_200[9])) != 0 ? (int) 1 : (int) 0, 2, 0);  
-			dataManager.AddString ((nValue & (1 << BE_MAP_200[16])) != 0 ? (int) 1 : (int) 0, 2, 0);    
-			dataManager.AddString ((nValue & (1 << BE_MAP_200[10])) != 0 ? (int) 1 : (int) 0, 2, 0);
+			dataManager.AddString ((nValue & (1 << BE_MAP_200[9])) != 0 ? 1 : 0, 2, 0);  
+			dataManager.AddString ((nValue & (1 << BE_MAP_200[16])) != 0 ? 1 : 0, 2, 0);    
+			dataManager.AddString ((nValue & (1 << BE_MAP_200[10])) != 0 ? 1 : 0, 2, 0);
 			dataManager.MoveIterator (1);
-			dataManager.AddString ((nValue & (1 << BE_MAP_200[9])) != 0 ? (int) 1 : (int) 0, 2, 0);    
+			dataManager.AddString ((nValue & (1 << BE_MAP_200[9])) != 0 ? 1 : 0, 2, 0);    
 			// Bits 12 and 13 are tested directly and do not go through the map.
-			dataManager.AddString ((nValue & (1 << 12)) != 0 ? (int) 1 : (int) 0, 2, 0);   
-			dataManager.AddString ((nValue & (1 << 13)) != 0 ? (int) 1 : (int) 0, 2, 0);   
+			dataManager.AddString ((nValue & (1 << 12)) != 0 ? 1 : 0, 2, 0);   
+			dataManager.AddString ((nValue & (1 << 13)) != 0 ? 1 : 0, 2, 0);   
 			return true;
 		}
 		
@@ -1904,7 +1904,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			int nLoop = dataManager.ExtractInt ();
 			if (fVersionFloat >= 200)
 			{
-				nValue = (nFlagMask & (1 << nBitNum)) != 0 ? (int)1 : (int)0;
+				nValue = (nFlagMask & (1 << nBitNum)) != 0 ? 1 : 0;
 			}
 
 			//--- Ausnahme die eingestellte zahl "nLoop" in den Actions schreiben
@@ -1932,7 +1932,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			dataManager.InitIterator ();
 
 			dataManager.MoveIterator (2);
-			dataManager.AddString ((nFlagMask & (1 << nBitNum)) != 0 ? (int)1 : (int)0, 2, 0);
+			dataManager.AddString ((nFlagMask & (1 << nBitNum)) != 0 ? 1 : 0, 2, 0);
 			dataManager.MoveIterator (1);
 			dataManager.AddString (nFlagMask, 2, 0);
 			dataManager.MoveIterator (2);
@@ -2099,7 +2099,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			nOffset = dataManager.ExtractInt ();
 			if (fVersionFloat >= 200)
 			{
-				nValue = (nFlagMask & (1 << nBitNum)) != 0 ? (int)1 : (int)0;
+				nValue = (nFlagMask & (1 << nBitNum)) != 0 ? 1 : 0;
 			}
 
 			if (nOffset != 0)
@@ -2126,7 +2126,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			dataManager.InitIterator ();
 
 			dataManager.MoveIterator (2);
-			dataManager.AddString ((nFlagMask & (1 << nBitNum)) != 0 ? (int)1 : (int)0, 2, 0);
+			dataManager.AddString ((nFlagMask & (1 << nBitNum)) != 0 ? 1 : 0, 2, 0);
 			dataManager.MoveIterator (1);
 			dataManager.AddString (nFlagMask, 2, 0);
 			dataManager.AddString (nShadowMask, 2, 0);
