@@ -36,7 +36,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         {
             "9",   // pa_09_Folgeregler_Art_IOMZ
             "13",  // pa_13_GetouchtsicherheitBinaereutputs
-            "15",  // pa_15_Modus_aktiv,  es muss von offline nach online gewechselt werden (Siehe Bug 41)
+            "15",  // pa_15_Modus_aktiv,  es muss von offline nach online gewechselt werden
             "16",  // pa_16_Gesperrte_Handbedienung
             "17"   // pa_17_Zwangsstellung
         };
@@ -1054,7 +1054,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             string communicationItem = liEditierteWerte[i].communicationItem;
                             DB_ENTRY nEntry = dbSPPTabelle[communicationItem];
 
-                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), ((DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), ((DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // wg Invisible Problem
                         }
                     }
                     else
@@ -1071,7 +1071,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 DB_ENTRY nOrgEntry = dbSPPTabelle[strOrgSdc];
                                 if (!nOrgEntry.bOfflineWrite)
                                     break;
-                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), ((DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nOrgEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), ((DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nOrgEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // wg Invisible Problem
                                 break;
                             }
                         }
