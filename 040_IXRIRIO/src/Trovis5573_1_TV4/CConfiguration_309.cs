@@ -1098,10 +1098,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				string bitb = bitarray.Substring(i * 2, 2);
 				an_TempInfoArray[i / 3][i % 3] = Convert.ToByte(bitb, 16);
 			}
-			int[] coseqvilage = {CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3};
+			int[] an_CO_sequenz = {CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3};
 			for (i = 0; i < 8; ++i)
 			{
-				Array.Copy(an_TempInfoArray[i], cfg.conf.info[coseqvilage[i]], 3);
+				Array.Copy(an_TempInfoArray[i], cfg.conf.info[an_CO_sequenz[i]], 3);
 			}
 			cfg.setup_co_daten();
 			dm.InitIterator();
@@ -1158,46 +1158,46 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 			dm.InitIterator();
 			int wahl = dm.ExtractInt();
-			int mionly = dm.ExtractInt();
+			int nFlags = dm.ExtractInt();
 
 			if (wahl == 0)
 			{
-				if ((mionly & 0x20) == 0)
+				if ((nFlags & 0x20) == 0)
 				{
-					mionly |= wahl;
+					nFlags |= wahl;
 				}
 				else
 				{
-					mionly &= ~0x20;
+					nFlags &= ~0x20;
 				}
 			}
 			else
 			{
-				mionly |= wahl;
+				nFlags |= wahl;
 			}
-			string tstr = string.Format("Wahl={0:X2}-SonderFlags={1:X2}x", wahl, mionly);
+			string tstr = string.Format("Wahl={0:X2}-SonderFlags={1:X2}x", wahl, nFlags);
 			dm.MoveIterator(-1);
-			dm.AddString(mionly, 2, 0);
-			CGlobals.g_intSonderFlags_200 = mionly;
+			dm.AddString(nFlags, 2, 0);
+			CGlobals.g_intSonderFlags_200 = nFlags;
 			return true;
 		}
 
 		static public CSimpleActionResult PostEditBEArray_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
 		{
-			int[] vilage_der_bits = {0, 1, 2, 3, 4, 5, 15, 6, 7, 8, 9, 10, 11, -1, 12, 13, 14};
+			int[] nBitPos = {0, 1, 2, 3, 4, 5, 15, 6, 7, 8, 9, 10, 11, -1, 12, 13, 14};
 			CDataManager dm = new CDataManager(a_data);
 			dm.InitIterator();
-			int mionly = dm.ExtractInt();
+			int nFlags = dm.ExtractInt();
 
-			string tstr = string.Format("{0:X2}", mionly);
+			string tstr = string.Format("{0:X2}", nFlags);
 
-			dm.AddString((mionly & (1 << vilage_der_bits[9])) != 0 ? 1 : 0); // B1
-			dm.AddString((mionly & (1 << vilage_der_bits[16])) != 0 ? 1 : 0); // B2
-			dm.AddString((mionly & (1 << vilage_der_bits[10])) != 0 ? 1 : 0); // B3
+			dm.AddString((nFlags & (1 << nBitPos[9])) != 0 ? 1 : 0); // B1
+			dm.AddString((nFlags & (1 << nBitPos[16])) != 0 ? 1 : 0); // B2
+			dm.AddString((nFlags & (1 << nBitPos[10])) != 0 ? 1 : 0); // B3
 			dm.MoveIterator(1);
-			dm.AddString((mionly & (1 << vilage_der_bits[9])) != 0 ? 1 : 0); // B5
-			dm.AddString((mionly & 0x1000) != 0 ? 1 : 0); // FB20
-			dm.AddString((mionly & 0x2000) != 0 ? 1 : 0); // FB21
+			dm.AddString((nFlags & (1 << nBitPos[9])) != 0 ? 1 : 0); // B5
+			dm.AddString((nFlags & 0x1000) != 0 ? 1 : 0); // FB20
+			dm.AddString((nFlags & 0x2000) != 0 ? 1 : 0); // FB21
 			return true;
 		}
 
@@ -1211,8 +1211,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			dm.ExtractString();
 			string _temp = a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
 			string sTitle = dm.ExtractString();
-			int vil = dm.ExtractInt();
-			int mionly = dm.ExtractInt();
+			int nBitNum = dm.ExtractInt();
+			int nFlags = dm.ExtractInt();
 			dm.ExtractInt();
 			temp_str = string.Format("{0:X2}", CGlobals.g_intSonderFlags2_200);
 			CGlobals.g_intSonderFlags2_200 = dm.ExtractInt();
@@ -1292,8 +1292,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
 					else
 					{
 						CGlobals.g_intSonderFlags2_200 = CGlobals.g_intSonderFlags2_200 | 0x01;
-						string ComboItem2 = string.Format("{0}", (mionly & (1 << vil)) != 0 ? 1 : 0);
-						temp_str = string.Format("{0}  {1:X4}", ComboItem2, mionly);
+						string ComboItem2 = string.Format("{0}", (nFlags & (1 << nBitNum)) != 0 ? 1 : 0);
+						temp_str = string.Format("{0}  {1:X4}", ComboItem2, nFlags);
 						i = 4;
                         boInList = false;
 						dlg = new IXRIRIO.Trovis55xxGUIs.CComboEditDlg();
@@ -1325,15 +1325,15 @@ namespace IXRIRIO.Trovis5573_1_TV4
 							temp_str = string.Format("user choice={0}", ComboItem2);
 							if (Int32.Parse(ComboItem2) == 0)
 							{
-								mionly = mionly & ~(1 << vil);
+								nFlags = nFlags & ~(1 << nBitNum);
 							}
 							else
 							{
-								mionly = mionly | (1 << vil);
+								nFlags = nFlags | (1 << nBitNum);
 							}
 							dm.InitIterator();
 							dm.MoveIterator(4);
-							dm.AddString(mionly);
+							dm.AddString(nFlags);
 						}
 					}
 				}
@@ -1439,27 +1439,27 @@ namespace IXRIRIO.Trovis5573_1_TV4
 			cfg.m_iUserLevel = a_applicationInfo.getDatabase().userLevel;
 			cfg.ExtractCommonData(ref (dm));
 			int nChoice = dm.ExtractInt();
-			int mionly = dm.ExtractInt();
+			int nFlags = dm.ExtractInt();
 			if (nChoice != 0)
 			{
-				if ((mionly & 2) == 0)
+				if ((nFlags & 2) == 0)
 				{
-					mionly |= 0;
+					nFlags |= 0;
 				}
 				else
 				{
-					mionly &= ~2;
+					nFlags &= ~2;
 				}
 			}
 			else
 			{
-				mionly |= 2;
+				nFlags |= 2;
 			}
-			CGlobals.g_intSonderFlags_200 = mionly;
+			CGlobals.g_intSonderFlags_200 = nFlags;
 			cfg.setup_co_daten();
 			cfg.UpdateCommonData(ref (dm));
 		    dm.MoveIterator(1);
-		    dm.AddString(mionly);
+		    dm.AddString(nFlags);
 
 			return true;
 		}
@@ -1468,46 +1468,46 @@ namespace IXRIRIO.Trovis5573_1_TV4
 		{
 			CDataManager dm = new CDataManager(a_data);
 			dm.InitIterator();
-			float _vername = (float)dm.ExtractFloat();
-			_vername = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
+			float fVersion = (float)dm.ExtractFloat();
+			fVersion = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
 			int nChoice = dm.ExtractInt();
-			if (nChoice == 0 && _vername >= 200)
+			if (nChoice == 0 && fVersion >= 200)
 			{
 				return true;
 			}
 		    dm.MoveIterator(1);
 
-		    int vilage = dm.ExtractInt();
-			int mionly = dm.ExtractInt();
-			int ldapos = dm.ExtractInt();
-			int ldatimes = dm.ExtractInt();
-			if (_vername >= 200)
+		    int nBitNum = dm.ExtractInt();
+			int nFlags = dm.ExtractInt();
+			int nBegrenzung = dm.ExtractInt();
+			int nItemCount = dm.ExtractInt();
+			if (fVersion >= 200)
 			{
-				nChoice = ((mionly & (1 << vilage)) != 0) ? 1 : 0;
+				nChoice = ((nFlags & (1 << nBitNum)) != 0) ? 1 : 0;
 			}
-			if (ldatimes != 0)
+			if (nItemCount != 0)
 			{
 				string result = string.Format("PostEditSchleichMengBegr {0} value {1}", a_data.Count, nChoice);
 			}
-			for (int i = 0; i < ldatimes; i++)
+			for (int i = 0; i < nItemCount; i++)
 			{
 				dm.AddString(nChoice);
 			}
 			if (nChoice == 0)
 			{
-				mionly = mionly & ~(1 << vilage);
+				nFlags = nFlags & ~(1 << nBitNum);
 			}
 			else
 			{
-				mionly = mionly | (1 << vilage);
+				nFlags = nFlags | (1 << nBitNum);
 			}
 			dm.InitIterator();
 			dm.MoveIterator(2);
-			dm.AddString((mionly & (1 << vilage)) != 0 ? 1 : 0);
+			dm.AddString((nFlags & (1 << nBitNum)) != 0 ? 1 : 0);
 			dm.MoveIterator(1);
-			dm.AddString(mionly);
+			dm.AddString(nFlags);
 			dm.MoveIterator(2);
-			string msg = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", mionly, nChoice);
+			string msg = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", nFlags, nChoice);
 			return true;
 		}
 
@@ -1610,46 +1610,46 @@ namespace IXRIRIO.Trovis5573_1_TV4
 		{
 			CDataManager dm = new CDataManager(a_data);
 			dm.InitIterator();
-			float _vername = (float)dm.ExtractFloat();
+			float fVersion = (float)dm.ExtractFloat();
 			int nChoice = dm.ExtractInt();
-			if (nChoice != 0 && _vername >= 200)
+			if (nChoice != 0 && fVersion >= 200)
 			{
 				return true;
 			}
 		    dm.MoveIterator(1);
 
-		    int vilage = dm.ExtractInt();
-			int mionly = dm.ExtractInt();
-			int ldapos = dm.ExtractInt();
-			int ldatimes = dm.ExtractInt();
-			if (_vername >= 200)
+		    int nBitNum = dm.ExtractInt();
+			int nFlags = dm.ExtractInt();
+			int nBegrenzung = dm.ExtractInt();
+			int nItemCount = dm.ExtractInt();
+			if (fVersion >= 200)
 			{
-				nChoice = ((mionly & (1 << vilage)) != 0) ? 1 : 0;
+				nChoice = ((nFlags & (1 << nBitNum)) != 0) ? 1 : 0;
 			}
-			if (ldatimes != 0)
+			if (nItemCount != 0)
 			{
 				string result = string.Format("PostEditSchleichMengBegr {0} value {1}", a_data.Count, nChoice);
 			}
-			for (int i = 0; i < ldatimes; i++)
+			for (int i = 0; i < nItemCount; i++)
 			{
 				dm.AddString(nChoice);
 			}
 			if (nChoice == 0)
 			{
-				mionly = mionly & ~(1 << vilage);
+				nFlags = nFlags & ~(1 << nBitNum);
 			}
 			else
 			{
-				mionly = mionly | (1 << vilage);
+				nFlags = nFlags | (1 << nBitNum);
 			}
 			dm.InitIterator();
 			dm.MoveIterator(2);
-			dm.AddString((mionly & (1 << vilage)) != 0 ? 1 : 0);
+			dm.AddString((nFlags & (1 << nBitNum)) != 0 ? 1 : 0);
 		    dm.MoveIterator(1);
 
-			dm.AddString(mionly);
-			dm.AddString(ldapos);
-			string msg = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", mionly, nChoice);
+			dm.AddString(nFlags);
+			dm.AddString(nBegrenzung);
+			string msg = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", nFlags, nChoice);
 			return true;
 		}
 		// Functions for WMZ1
@@ -1691,14 +1691,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				dm.InitIterator();
 				bool isImport = dm.ExtractInt() != 0;
 				int tUTC_Diff = dm.ExtractInt();
-				int tmionly = dm.ExtractInt();
+				int nTarifUmschaltung = dm.ExtractInt();
 
-				CGlobals.g_intTarifUmSchaltung_200 = tmionly;
+				CGlobals.g_intTarifUmSchaltung_200 = nTarifUmschaltung;
 				if (isImport)
 				{
-					tmionly = ((byte)tUTC_Diff) | (byte)CGlobals.g_intTarifUmSchaltung_200;
+					nTarifUmschaltung = ((byte)tUTC_Diff) | (byte)CGlobals.g_intTarifUmSchaltung_200;
 					dm.MoveIterator(-1);
-					dm.AddString(tmionly, 2, 0);
+					dm.AddString(nTarifUmschaltung, 2, 0);
 				}
 				else
 					if (CGlobals.g_intTarifUmSchaltung_200 == 129 || CGlobals.g_intTarifUmSchaltung_200 == 130)
@@ -2306,15 +2306,15 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 					var _li_readWriteParameters = new List<CReadWriteParameter>();
 					var _li_equalItems = new List<ITreeItem>();
-					var _di_socialItems = new Dictionary<string, ITreeItem>();
+					var _di_commItems = new Dictionary<string, ITreeItem>();
 					foreach (var item in a_data)
 					{
 						if (item is IBaseParameter && item.communicationItem != null)
 						{
 							ITreeItem _dumitem = null;
-							if (!_di_socialItems.TryGetValue(item.communicationItem, out _dumitem))
+							if (!_di_commItems.TryGetValue(item.communicationItem, out _dumitem))
 							{
-								_di_socialItems.Add(item.communicationItem, item);
+								_di_commItems.Add(item.communicationItem, item);
 							}
 							else
 							{
@@ -2359,7 +2359,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 							foreach (var ReadWriteItem in _li_readWriteParameters)
 							{
 								ITreeItem pGelesenesItem;
-								if (_di_socialItems.TryGetValue(ReadWriteItem.id, out pGelesenesItem))
+								if (_di_commItems.TryGetValue(ReadWriteItem.id, out pGelesenesItem))
 								{
 									pGelesenesItem.Value = ReadWriteItem.data;
 									foreach (var li_item in _li_equalItems.Where(item => item.communicationItem == pGelesenesItem.communicationItem))
