@@ -19,9 +19,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
             // After the first call the answer comes from the static field, so the environment is
             // queried only while the field has no value.
             if (RENVOTIX_305.bIsWin64.HasValue)
-                return Convert.ToBoolean((object)RENVOTIX_305.bIsWin64);
+                return Convert.ToBoolean(RENVOTIX_305.bIsWin64);
             RENVOTIX_305.bIsWin64 = new bool?(Environment.Is64BitProcess);
-            return Convert.ToBoolean((object)RENVOTIX_305.bIsWin64);
+            return Convert.ToBoolean(RENVOTIX_305.bIsWin64);
         }
 
         public static void RENVOTIXReglerKaltstart(ref RENVOTIXAnbindung_305.RENVOTIXAnbindung.Reglerabbild pstRegler)
