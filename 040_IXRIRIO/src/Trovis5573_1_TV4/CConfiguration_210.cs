@@ -1688,7 +1688,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             int sonderfn = iter.ExtractInt();
 
-            int td = (int)a_applicationInfo.getDatabase().userLevel;
+            int td = a_applicationInfo.getDatabase().userLevel;
 
             int sonder_extkurzadr = (val & 0x20) != 0 ? 0x20 : 0;
 
