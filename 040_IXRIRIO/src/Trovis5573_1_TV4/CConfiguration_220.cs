@@ -2505,13 +2505,13 @@ namespace IXRIRIO.Trovis5573_1_TV4
             IOperatingMode om = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
             TTV4Action nAction = om.getAction();
             System.Diagnostics.Trace.WriteLine(string.Format("PostReadID action {0}", nAction));
-            int sonderractSecDev = ((int)TTV4Action.ImportExport) & (int)nAction;
+            int nImportExport = ((int)TTV4Action.ImportExport) & (int)nAction;
             bool bIsOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
-            int mainsec = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
-            bool bCoDTSecond = !(a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[mainsec].protocolName == "Speichermodul");
+            int nProtocolIndex = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
+            bool bCoDTSecond = !(a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[nProtocolIndex].protocolName == "Speichermodul");
             if(nID == 5573)
                 return true;
-            if (((sonderractSecDev != 0 && bCoDTSecond && bIsOnlineMode == false) || (bCoDTSecond == false)))	// Abweichungen zu den unterstüzten Protocolltypen der Mutterklasse		      
+            if (((nImportExport != 0 && bCoDTSecond && bIsOnlineMode == false) || (bCoDTSecond == false)))	// Abweichungen zu den unterstüzten Protocolltypen der Mutterklasse		      
                 {
                 CWPFLanguageResourceManager languageManager;
                    try{
