@@ -353,7 +353,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 Trace.WriteLine(string.Format(">>>>>> UpdateAfterUpload_200 <<<<<<\n"));
 
                 IOperatingMode temp2 = (a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode);
-                int ccc = temp2.getUserLevel();
+                int nUserLevel = temp2.getUserLevel();
                 TTV4Action action = temp2.getAction();
                 Trace.WriteLine(string.Format("ccccc {0}", action.ToString()));
 
@@ -893,10 +893,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
             pConfData.setup_co_daten();
 
             byte[][] ziCoInfo = Utility.CreateJaggedArray<byte[][]>(8, 3);
-            int[] many = new int[] { CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3 };
+            int[] coIndizes = new int[] { CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3 };
             for (i = 0; i < 8; i++)
             {
-                Array.Copy(pConfData.conf.info[many[i]], ziCoInfo[i], 3);
+                Array.Copy(pConfData.conf.info[coIndizes[i]], ziCoInfo[i], 3);
             }
 
             caption = string.Empty;
