@@ -862,10 +862,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 String strInfo;
 
                 byte[][] tmpInfo = Utility.CreateJaggedArray<byte[][]>(8, 3);
-                int[] lsc = { CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3 };
+                int[] coIndizes = { CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3 };
                 for (i = 0; i < 8; ++i)
                 {
-                    Array.Copy(loObject.conf.info[lsc[i]], tmpInfo[i], 3);
+                    Array.Copy(loObject.conf.info[coIndizes[i]], tmpInfo[i], 3);
                 }
                 sTemp = String.Empty;
                 for (i = 0; i < 24; ++i)
@@ -1210,10 +1210,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 String str = sBitArry.Substring(i * 2, 2);
                 bits[i / 3][i % 3] = Convert.ToByte(str, 16);
             }
-            int[] lund = { CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3 };
+            int[] coIndizes = { CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3 };
             for (i = 0; i < 8; ++i)
             {
-                Array.Copy(bits[i], loObject.conf.info[lund[i]], 3);
+                Array.Copy(bits[i], loObject.conf.info[coIndizes[i]], 3);
             }
             loObject.setup_co_daten();
 
