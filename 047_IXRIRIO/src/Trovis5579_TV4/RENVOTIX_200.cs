@@ -22,13 +22,13 @@ namespace IXRIRIO.Trovis5579_TV4
       // store the same value.
       if (RENVOTIX_200.bIsWin64.HasValue)
       {
-        value = Convert.ToBoolean((object) RENVOTIX_200.bIsWin64);
+        value = Convert.ToBoolean(RENVOTIX_200.bIsWin64);
       }
       else
       {
         // Storing before converting lets later calls skip the Environment query.
         bool? local = RENVOTIX_200.bIsWin64 = new bool?(Environment.Is64BitProcess);
-        value = Convert.ToBoolean((object) local);
+        value = Convert.ToBoolean(local);
       }
       return value;
     }

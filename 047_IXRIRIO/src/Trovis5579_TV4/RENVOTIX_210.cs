@@ -23,12 +23,12 @@ namespace IXRIRIO.Trovis5579_TV4
       {
         // HasValue was checked just before, so the boxed value is a real bool and the conversion
         // never sees null.
-        value = Convert.ToBoolean((object) RENVOTIX_210.bIsWin64);
+        value = Convert.ToBoolean(RENVOTIX_210.bIsWin64);
       }
       else
       {
         bool? local = RENVOTIX_210.bIsWin64 = new bool?(Environment.Is64BitProcess);
-        value = Convert.ToBoolean((object) local);
+        value = Convert.ToBoolean(local);
       }
       return value;
     }

@@ -21,14 +21,14 @@ namespace IXRIRIO.Trovis5579_TV4
       bool value;
       if (RENVOTIX_220.bIsWin64.HasValue)
       {
-        value = Convert.ToBoolean((object) RENVOTIX_220.bIsWin64);
+        value = Convert.ToBoolean(RENVOTIX_220.bIsWin64);
       }
       else
       {
         // Concurrent first calls can both reach this line. They store the same value, because the
         // bitness cannot change while running.
         bool? local = RENVOTIX_220.bIsWin64 = new bool?(Environment.Is64BitProcess);
-        value = Convert.ToBoolean((object) local);
+        value = Convert.ToBoolean(local);
       }
       return value;
     }

@@ -22,12 +22,12 @@ namespace IXRIRIO.Trovis5579_TV4
       if (RENVOTIX_230.bIsWin64.HasValue)
       {
         // The field has a value here, so converting the boxed bool cannot yield the null default.
-        value = Convert.ToBoolean((object) RENVOTIX_230.bIsWin64);
+        value = Convert.ToBoolean(RENVOTIX_230.bIsWin64);
       }
       else
       {
         bool? local = RENVOTIX_230.bIsWin64 = new bool?(Environment.Is64BitProcess);
-        value = Convert.ToBoolean((object) local);
+        value = Convert.ToBoolean(local);
       }
       return value;
     }

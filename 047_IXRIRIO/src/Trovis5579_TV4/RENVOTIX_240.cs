@@ -20,14 +20,14 @@ namespace IXRIRIO.Trovis5579_TV4
       bool value;
       if (RENVOTIX_240.bIsWin64.HasValue)
       {
-        value = Convert.ToBoolean((object) RENVOTIX_240.bIsWin64);
+        value = Convert.ToBoolean(RENVOTIX_240.bIsWin64);
       }
       else
       {
         // Assigning the field and the local in one step means the next call returns from the
         // HasValue branch.
         bool? local = RENVOTIX_240.bIsWin64 = new bool?(Environment.Is64BitProcess);
-        value = Convert.ToBoolean((object) local);
+        value = Convert.ToBoolean(local);
       }
       return value;
     }

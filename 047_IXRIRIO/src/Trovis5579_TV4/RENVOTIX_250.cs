@@ -20,14 +20,14 @@ namespace IXRIRIO.Trovis5579_TV4
       bool value;
       if (RENVOTIX_250.bIsWin64.HasValue)
       {
-        value = Convert.ToBoolean((object) RENVOTIX_250.bIsWin64);
+        value = Convert.ToBoolean(RENVOTIX_250.bIsWin64);
       }
       else
       {
         // Both threads of a racing first call write the same value here, since the running
         // process's bitness is constant while running.
         bool? local = RENVOTIX_250.bIsWin64 = new bool?(Environment.Is64BitProcess);
-        value = Convert.ToBoolean((object) local);
+        value = Convert.ToBoolean(local);
       }
       return value;
     }

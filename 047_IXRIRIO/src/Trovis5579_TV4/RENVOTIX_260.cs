@@ -20,14 +20,14 @@ namespace IXRIRIO.Trovis5579_TV4
       bool value;
       if (RENVOTIX_260.bIsWin64.HasValue)
       {
-        value = Convert.ToBoolean((object) RENVOTIX_260.bIsWin64);
+        value = Convert.ToBoolean(RENVOTIX_260.bIsWin64);
       }
       else
       {
         // The first call queries the process bitness and stores the result. Later calls read only
         // the field.
         bool? local = RENVOTIX_260.bIsWin64 = new bool?(Environment.Is64BitProcess);
-        value = Convert.ToBoolean((object) local);
+        value = Convert.ToBoolean(local);
       }
       return value;
     }
