@@ -394,7 +394,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 #region TV4-Handling
                 IOperatingMode om = a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode;
 
-                int uservel = om.getUserLevel();
+                int nUserLevel = om.getUserLevel();
                 TTV4Action action = om.getAction();
                 Trace.WriteLine(string.Format("ccccc {0}", action));
                 bool b_onlineMode = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isOnlineMode;
@@ -414,10 +414,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
                     (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).writeParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnWriteParams);
-                    string asd = "";
+                    string strCommItem = "";
                     try
                     {
-                      asd = a_data[0].communicationItem;
+                      strCommItem = a_data[0].communicationItem;
                     }
                     catch (System.Exception ex3)
                     {
@@ -1688,12 +1688,12 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             int sonderfn = iter.ExtractInt();
 
-            int td = a_applicationInfo.getDatabase().userLevel;
+            int nUserLevel = a_applicationInfo.getDatabase().userLevel;
 
             int sonder_extkurzadr = (val & 0x20) != 0 ? 0x20 : 0;
 
 
-            switch (td)
+            switch (nUserLevel)
             {
                 case 1:
                 case 3:
