@@ -1323,7 +1323,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             string lVersion = (a_applicationInfo.getDatabase() as CBaseDatabase).versionTable.currentVersionNr.ToString();
             string szText = a_CDataList.ExtractString();
 
-            int lMin = a_CDataList.ExtractInt();
+            int lBitNum = a_CDataList.ExtractInt();
 
             int lEnableMask = a_CDataList.ExtractInt();
 
@@ -1410,7 +1410,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     {
                         CGlobals.g_intSonderFlags2_200 = CGlobals.g_intSonderFlags2_200 | (1 << 0);  // Heizung - Flag muss gesetzt werden
 
-                        string sEnable = string.Format("{0}", ((lEnableMask & (1 << lMin)) != 0) ? 1 : 0);
+                        string sEnable = string.Format("{0}", ((lEnableMask & (1 << lBitNum)) != 0) ? 1 : 0);
 
                         string sLogging;
                         sLogging = string.Format("{0}  {1:X4}", sEnable, lEnableMask);
@@ -1452,11 +1452,11 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                             if (int.Parse(sEnable) != 0)
                             {
-                                lEnableMask = lEnableMask | (1 << lMin);
+                                lEnableMask = lEnableMask | (1 << lBitNum);
                             }
                             else
                             {
-                                lEnableMask = lEnableMask & ~(1 << lMin);
+                                lEnableMask = lEnableMask & ~(1 << lBitNum);
                             }
 
                             a_CDataList.InitIterator();
@@ -1580,10 +1580,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
             lObj5573_1.m_iUserLevel = a_applicationInfo.getDatabase().userLevel;
             lObj5573_1.ExtractCommonData(ref  a_CDataList);
 
-            int lin = a_CDataList.ExtractInt();
+            int lChoice = a_CDataList.ExtractInt();
             int lSpecFlags = a_CDataList.ExtractInt();
 
-            if (lin != 0)
+            if (lChoice != 0)
             {
                 if ((lSpecFlags & 2) == 0)
                 {
@@ -1616,52 +1616,52 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager a_CDataList = new CDataManager(a_data);
             a_CDataList.InitIterator();
 
-            float lschdVersion2 = (float)a_CDataList.ExtractFloat();
-            lschdVersion2 = (a_applicationInfo.getDatabase() as CBaseDatabase).versionTable.currentVersionNr;
+            float lVersionNr = (float)a_CDataList.ExtractFloat();
+            lVersionNr = (a_applicationInfo.getDatabase() as CBaseDatabase).versionTable.currentVersionNr;
 
-            int lin = a_CDataList.ExtractInt();
-            if (lin == 0 && lschdVersion2 >= 200)
+            int lChoice = a_CDataList.ExtractInt();
+            if (lChoice == 0 && lVersionNr >= 200)
             {
                 return true;
             }
 
             a_CDataList.MoveIterator(1);
-            int lMin = a_CDataList.ExtractInt();
+            int lBitNum = a_CDataList.ExtractInt();
             int lEnableMask = a_CDataList.ExtractInt();
-            int lAn03 = a_CDataList.ExtractInt();
-            int lVar = a_CDataList.ExtractInt();
+            int lBegrenzung = a_CDataList.ExtractInt();
+            int lItemCount = a_CDataList.ExtractInt();
 
-            if (lschdVersion2 >= 200)
+            if (lVersionNr >= 200)
             {
-                lin = (lEnableMask & (1 << lMin)) != 0 ? 1 : 0;
+                lChoice = (lEnableMask & (1 << lBitNum)) != 0 ? 1 : 0;
             }
 
-            if (lVar != 0)
+            if (lItemCount != 0)
             {
-                string formatter2 = string.Format("PostEditSchleichMengBegr {0} value {1}", a_data.Count, lin);
+                string formatter2 = string.Format("PostEditSchleichMengBegr {0} value {1}", a_data.Count, lChoice);
             }
 
-            for (int x = 0; x < lVar; x++)
+            for (int x = 0; x < lItemCount; x++)
             {
-                a_CDataList.AddString(lin, 2);
+                a_CDataList.AddString(lChoice, 2);
             }
 
-            if (lin == 0)
+            if (lChoice == 0)
             {
-                lEnableMask = lEnableMask & ~(1 << lMin); // das Bit rücksetzen
+                lEnableMask = lEnableMask & ~(1 << lBitNum); // das Bit rücksetzen
             }
             else
             {
-                lEnableMask = lEnableMask | (1 << lMin);
+                lEnableMask = lEnableMask | (1 << lBitNum);
             }
 
             a_CDataList.InitIterator();
             a_CDataList.MoveIterator(2);
-            a_CDataList.AddString(((lEnableMask & (1 << lMin)) != 0) ? 1 : 0, 2);
+            a_CDataList.AddString(((lEnableMask & (1 << lBitNum)) != 0) ? 1 : 0, 2);
             a_CDataList.MoveIterator(1);
             a_CDataList.AddString(lEnableMask, 2);
             a_CDataList.MoveIterator(2);
-            string formatter3 = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", lEnableMask, lin);
+            string formatter3 = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", lEnableMask, lChoice);
 
             return true;
         }
@@ -1672,11 +1672,11 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager a_CDataList = new CDataManager(a_data);
             a_CDataList.InitIterator();
             int lSFKT = a_CDataList.ExtractInt();
-            int ex02 = a_CDataList.ExtractInt();
-            ex02 = a_applicationInfo.getDatabase().userLevel;
+            int lUserLevel = a_CDataList.ExtractInt();
+            lUserLevel = a_applicationInfo.getDatabase().userLevel;
             int nLast = (lSFKT & 32) != 0 ? 32 : 0;
 
-            switch (ex02)
+            switch (lUserLevel)
             {
                 case 1:
                 case 3:
@@ -1784,43 +1784,43 @@ namespace IXRIRIO.Trovis5573_1_TV4
             }
             a_CDataList.MoveIterator(1);
 
-            int lMin = a_CDataList.ExtractInt();
+            int lBitNum = a_CDataList.ExtractInt();
             int lEnableMask = a_CDataList.ExtractInt();
-            int lAn03 = a_CDataList.ExtractInt();
-            int lVar = a_CDataList.ExtractInt();
+            int lBegrenzung = a_CDataList.ExtractInt();
+            int lItemCount = a_CDataList.ExtractInt();
             if (lDisplay >= 200)
             {
-                nReadOnly = ((lEnableMask & (1 << lMin)) != 0) ? 1 : 0;
+                nReadOnly = ((lEnableMask & (1 << lBitNum)) != 0) ? 1 : 0;
             }
 
-            if (lVar != 0)
+            if (lItemCount != 0)
             {
                 string formatter2 = string.Format("PostEditSchleichMengBegr {0} value {1}", 
                     Enumerable.Count<ITreeItem>(a_data), nReadOnly);
             }
 
-            for (int x = 0; x < lVar; x++)
+            for (int x = 0; x < lItemCount; x++)
             {
                 a_CDataList.AddString(nReadOnly, 2);
             }
 
             if (nReadOnly == 0)
             {
-                lEnableMask = lEnableMask & ~(1 << lMin); //das Bit rücksetzen
+                lEnableMask = lEnableMask & ~(1 << lBitNum); //das Bit rücksetzen
             }
             else
             {
-                lEnableMask = lEnableMask | (1 << lMin);
+                lEnableMask = lEnableMask | (1 << lBitNum);
             }
 
             a_CDataList.InitIterator();
 
             a_CDataList.MoveIterator(2);
 
-            a_CDataList.AddString(((lEnableMask & (1 << lMin)) != 0) ? 1 : 0, 2);
+            a_CDataList.AddString(((lEnableMask & (1 << lBitNum)) != 0) ? 1 : 0, 2);
             a_CDataList.MoveIterator(1);
             a_CDataList.AddString(lEnableMask, 2);
-            a_CDataList.AddString(lAn03, 2);
+            a_CDataList.AddString(lBegrenzung, 2);
 
 
             string formatter3 = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", lEnableMask, nReadOnly);
@@ -1865,12 +1865,12 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 CDataManager a_CDataList = new CDataManager(a_data);
                 a_CDataList.InitIterator();
 
-                bool ex00 = a_CDataList.ExtractInt() != 0;
+                bool isImport = a_CDataList.ExtractInt() != 0;
                 int nTarif = a_CDataList.ExtractInt();
                 int nTarXChange = a_CDataList.ExtractInt();
                 CGlobals.g_intTarifUmSchaltung_200 = nTarXChange;
 
-                if (ex00)
+                if (isImport)
                 {
                     nTarXChange = (byte)nTarif | (byte)CGlobals.g_intTarifUmSchaltung_200;
 
