@@ -459,9 +459,9 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 {
                                     // Without id 8 in the file, the plant numbers are split from
                                     // item 6: low byte to parameter 6, high byte to parameter 8.
-                                    ushort appagnw = Convert.ToUInt16((AppDomain.CurrentDomain.GetData("TroFile") as CTroFile).parameterData.getByTroItem("6").Value);
-                                    ushort value1 = (ushort)(appagnw & 0xFF);
-                                    ushort value4 = (ushort)((appagnw & 0xFF00) >> 8);
+                                    ushort nAnlagennummern = Convert.ToUInt16((AppDomain.CurrentDomain.GetData("TroFile") as CTroFile).parameterData.getByTroItem("6").Value);
+                                    ushort value1 = (ushort)(nAnlagennummern & 0xFF);
+                                    ushort value4 = (ushort)((nAnlagennummern & 0xFF00) >> 8);
                                     (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[6].intValue = value1;//Neue Anlagennummer
                                     (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[8].intValue = value4;//Neue Anlagennummer
                                     (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[9].postRead(a_delayedOperation);
