@@ -1474,11 +1474,11 @@ namespace IXRIRIO.Trovis5573_1_TV4
             {
                 if (!string.IsNullOrEmpty(arrAValues[i]))
                 {
-                    string arrata = arrAValues[i];
+                    string strAValue = arrAValues[i];
                     double value1 = tableFunction.getValueForIndex(0, "Value", i);
                     if (arrAParams.Contains(((int)value1).ToString()))
                     {
-                        logDlg.m_dataMap.Add(arrata, ((int)value1).ToString());
+                        logDlg.m_dataMap.Add(strAValue, ((int)value1).ToString());
                     }
                 }
 
