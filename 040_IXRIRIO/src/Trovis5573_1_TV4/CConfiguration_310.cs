@@ -1516,30 +1516,30 @@ namespace IXRIRIO.Trovis5573_1_TV4
             clObj.ExtractCommonData(ref dm);
 
             int nValue = dm.ExtractInt();
-            int stbit = dm.ExtractInt();
+            int nSonderFlags = dm.ExtractInt();
 
             if (nValue != 0)
             {
-                if ((stbit & 2) == 0)
+                if ((nSonderFlags & 2) == 0)
                 {
-                    stbit = (stbit | 0);
+                    nSonderFlags = (nSonderFlags | 0);
                 }
                 else
                 {
-                    stbit = (stbit & ~2);
+                    nSonderFlags = (nSonderFlags & ~2);
                 }
             }
             else
             {
-                stbit = (stbit | 2);
+                nSonderFlags = (nSonderFlags | 2);
             }
 
-            CGlobals.g_intSonderFlags_200 = stbit;
+            CGlobals.g_intSonderFlags_200 = nSonderFlags;
             clObj.setup_co_daten();
             clObj.UpdateCommonData(ref dm);
 
             dm.MoveIterator(1);
-            dm.AddString(stbit, 2, 0);
+            dm.AddString(nSonderFlags, 2, 0);
             return true;
         }
 
@@ -1557,16 +1557,16 @@ namespace IXRIRIO.Trovis5573_1_TV4
             int nBit;
             int nSpeicher2Bits;
             int count;
-            float tdbl;
+            float fVersion;
 
             dm.InitIterator();
-            tdbl = (float)dm.ExtractFloat();
+            fVersion = (float)dm.ExtractFloat();
 
-            tdbl = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
+            fVersion = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
             nVal = dm.ExtractInt();
 
             // From version 200 a zero value leaves the stored bit unchanged.
-            if (nVal == 0 && tdbl >= 200)
+            if (nVal == 0 && fVersion >= 200)
                 return true;
 
             dm.MoveIterator(1);
@@ -1575,7 +1575,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             nSpeicher2Bits = dm.ExtractInt();
             count = dm.ExtractInt();
 
-            if (tdbl >= 200)    // Versions-Konvertierung 2.00
+            if (fVersion >= 200)    // Versions-Konvertierung 2.00
             {
                 // From version 200 the checkbox value comes from the flag bit, not from the item.
                 nVal = (nSonderFlag & (1 << nBit)) != 0 ? 1 : 0;
@@ -1752,16 +1752,16 @@ namespace IXRIRIO.Trovis5573_1_TV4
             int nBit;
             int nSpeicher2Bits;
             int count;
-            float tdbl;
+            float fVersion;
 
             dm.InitIterator();
-            tdbl = (float)dm.ExtractFloat();
+            fVersion = (float)dm.ExtractFloat();
 
             nVal = dm.ExtractInt();
 
             // Mirrors PostEditSchleichMengBegr with the condition inverted: on read, from version
             // 200 a nonzero value ends here.
-            if (nVal != 0 && tdbl >= 200)
+            if (nVal != 0 && fVersion >= 200)
                 return true;
 
             dm.MoveIterator(1);
@@ -1770,7 +1770,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             nSpeicher2Bits = dm.ExtractInt();
             count = dm.ExtractInt();
 
-            if (tdbl >= 200)    // Versions-Konvertierung 2.00
+            if (fVersion >= 200)    // Versions-Konvertierung 2.00
             {
                 nVal = (nSonderFlag & (1 << nBit)) != 0 ? 1 : 0;
             }
