@@ -205,7 +205,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         int nBitPos = 0;
                         int nTagWert = 0;
                         int nABZ = 0;
-                        double dLogic_WKlaer_I=0;
+                        double dWert=0;
                         // 99999 lies outside the 4096-byte image. Any read through nATZ without a
                         // parsed subtype therefore throws and the parameter is skipped, instead of
                         // reading a wrong byte.
@@ -301,8 +301,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             // The byte holds the value in half steps. Example: 45 reads as 22.5.
                             case DataType.ByteRoomRef: //4:
                                 {
-                                    dLogic_WKlaer_I = (Regler.aDatentraegerabbild[stLocalData.nPos] / 2.0);
-                                    a_data[i].Value = dLogic_WKlaer_I.ToString();
+                                    dWert = (Regler.aDatentraegerabbild[stLocalData.nPos] / 2.0);
+                                    a_data[i].Value = dWert.ToString();
                                 }
                                 break;
                             // The date word holds the month in the high byte and the day in the
@@ -658,8 +658,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     // The cast truncates toward zero, so 22.7 becomes 45 and is
                                     // read back as 22.5. Anything above 127.5 or below 0 overflows
                                     // Convert.ToByte and the parameter is skipped.
-                                    int dLogic_WKlaer_I = (int)(paramToBeCopied.doubleValue * 2);
-                                    Regler.aDatentraegerabbild[stLocalData.nPos] = Convert.ToByte(dLogic_WKlaer_I);
+                                    int nRohwert = (int)(paramToBeCopied.doubleValue * 2);
+                                    Regler.aDatentraegerabbild[stLocalData.nPos] = Convert.ToByte(nRohwert);
                                     break;
                                 case DataType.DayOfYear:
                                     {
@@ -1006,8 +1006,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nVal);
                     break;
                 case DataType.ByteRoomRef: 
-                    int dLogic_WKlaer_I = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2.0);
-                    Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(dLogic_WKlaer_I);
+                    int nRohwert = (int)(Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture) * 2.0);
+                    Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nRohwert);
                     break;
                 case DataType.DayOfYear: 
                     {
@@ -1196,8 +1196,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 break;
 
                             case DataType.ByteRoomRef:
-                                int dLogic_WKlaer_I = (int)(a_data.doubleValue * 2);
-                                Regler.aDatentraegerabbild[stLocalData.nPos] = Convert.ToByte(dLogic_WKlaer_I);
+                                int nRohwert = (int)(a_data.doubleValue * 2);
+                                Regler.aDatentraegerabbild[stLocalData.nPos] = Convert.ToByte(nRohwert);
                                 break;
                             case DataType.DayOfYear:
                                 {
@@ -1360,7 +1360,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         int nBitPos = 0;
                         int nTagWert = 0;
                         int nABZ = 0;
-                        double dLogic_WKlaer_I = 0;
+                        double dWert = 0;
                         int nATZ = 99999;
                         if (stLocalData.strSubType != "")
                             if ((nDatentyp == DataType.ByteArray) || (nDatentyp == DataType.Text))
@@ -1433,8 +1433,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 break;
                             case DataType.ByteRoomRef:
                                 {
-                                    dLogic_WKlaer_I = (Regler.aDatentraegerabbild[stLocalData.nPos] / 2.0);
-                                    dcDefaults[ID] = dLogic_WKlaer_I.ToString();
+                                    dWert = (Regler.aDatentraegerabbild[stLocalData.nPos] / 2.0);
+                                    dcDefaults[ID] = dWert.ToString();
                                 }
                                 break;
                             case DataType.DayOfYear:
