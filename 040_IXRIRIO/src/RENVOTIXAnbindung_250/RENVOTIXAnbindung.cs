@@ -390,7 +390,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 nEntry = GetXMLData(a_data[i], dbSPPTabelle);
                             }
                             DataType nDatentyp = (DataType)int.Parse(nEntry.strType);
-                            int nBobbleLen = 0;
+                            int nStrLen = 0;
                             int nBit = 0;
                             int nMask = 0;
                             int n2BitAdress = 0;
@@ -407,7 +407,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
-                                    nBobbleLen = int.Parse(nEntry.strSubType);
+                                    nStrLen = int.Parse(nEntry.strSubType);
                                 }
                                 else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
@@ -503,12 +503,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     a_data[i].Value = strDatex;
                                     break;
                                 case DataType.Text:
-                                    string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nBobbleLen).Trim('\0');
+                                    string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nStrLen).Trim('\0');
                                     a_data[i].Value = strPar;
                                     break;
                                 case DataType.ByteArray:  //VISIBLE_MEMORY
-                                    char[] aString = new char[nBobbleLen * 2];
-                                    for (int j = 0; j < nBobbleLen; j++)
+                                    char[] aString = new char[nStrLen * 2];
+                                    for (int j = 0; j < nStrLen; j++)
                                     {
                                         byte bytVal = Regler.aDatentraegerabbild[j + nEntry.nPos];
                                         aString[2 * j] = HEX_TABLE[bytVal >> 4];
@@ -560,7 +560,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                         int nCommunicationItem = int.Parse(a_data[i].communicationItem);
                         DataType nDatentyp = (DataType)int.Parse(nEntry.strType);
-                        int nBobbleLen = 0;
+                        int nStrLen = 0;
                         int nBit = 0;
                         int nMask = 0;
                         int n2BitAdress = 0;
@@ -574,7 +574,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         {
                             if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                             {
-                                nBobbleLen = int.Parse(nEntry.strSubType);
+                                nStrLen = int.Parse(nEntry.strSubType);
                             }
                             else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
@@ -852,7 +852,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 byte[] aString = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                 // Stored ASCII is padded with zero bytes to the fixed length;
                                 // longer text is cut off. The reader removes the zero bytes again.
-                                for (int j = 0; j < nBobbleLen; j++)
+                                for (int j = 0; j < nStrLen; j++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + j] = (j < aString.Length) ? aString[j] : (byte)0;
                                 }
@@ -863,11 +863,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 // Hex strings that are too short are padded on the right with '0'
                                 // up to two digits per byte. Example: length 2 and "AB" gives
                                 // "AB00", stored as 0xAB, 0x00. Longer input is cut off.
-                                for (int j = nCurrValueLen; j < nBobbleLen * 2; j++)
+                                for (int j = nCurrValueLen; j < nStrLen * 2; j++)
                                 {
                                     strValue += "0";
                                 }
-                                for (int j = 0; j < nBobbleLen; j++)
+                                for (int j = 0; j < nStrLen; j++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + j] = Convert.ToByte(strValue.Substring(j * 2, 2), 16);
                                 }
@@ -1166,14 +1166,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     }
                     break;
                 case DataType.ByteArray:
-                    int nBobbleLen = int.Parse(dbEntry.strSubType);
+                    int nStrLen = int.Parse(dbEntry.strSubType);
                     int nCurrValueLen = sValue.Length;
                     string strValue = sValue;
-                    for (int i = nCurrValueLen; i < nBobbleLen * 2; i++)
+                    for (int i = nCurrValueLen; i < nStrLen * 2; i++)
                     {
                         strValue += "0";
                     }
-                    for (int i = 0; i < nBobbleLen; i++)
+                    for (int i = 0; i < nStrLen; i++)
                     {
                         Regler.aDatentraegerabbild[dbEntry.nPos + i] = Convert.ToByte(strValue.Substring(i * 2, 2), 16);
                     }
@@ -1196,7 +1196,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // communication item.
                     int nEditable = 1;
                     DataType nDatentyp = (DataType)int.Parse(nEntry.strType);
-                    int nBobbleLen = 0;
+                    int nStrLen = 0;
                     int nBit = 0;
                     int nMask = 0;
                     int n2BitAdress = 0;
@@ -1211,7 +1211,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     {
                         if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                         {
-                            nBobbleLen = int.Parse(nEntry.strSubType);
+                            nStrLen = int.Parse(nEntry.strSubType);
                         }
                         else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
@@ -1336,7 +1336,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 break;
                             case DataType.Text:
                                 byte[] aString = System.Text.Encoding.ASCII.GetBytes(((ITreeItem)a_data).Value);
-                                for (int i = 0; i < nBobbleLen; i++)
+                                for (int i = 0; i < nStrLen; i++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + i] = (i < aString.Length) ? aString[i] : (byte)0;
                                 }
@@ -1344,11 +1344,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             case DataType.ByteArray:
                                 int nCurrValueLen = ((ITreeItem)a_data).Value.Length;
                                 string strValue = ((ITreeItem)a_data).Value;
-                                for (int i = nCurrValueLen; i < nBobbleLen * 2; i++)
+                                for (int i = nCurrValueLen; i < nStrLen * 2; i++)
                                 {
                                     strValue += "0";
                                 }
-                                for (int i = 0; i < nBobbleLen; i++)
+                                for (int i = 0; i < nStrLen; i++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + i] = Convert.ToByte(strValue.Substring(i * 2, 2), 16);
                                 }
@@ -1396,16 +1396,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         {
             int i = 1;
             int nTage = 0;
-            int surroundAbove = 0;
+            int nTageSumme = 0;
             int nDay = Convert.ToInt32(strDatum);
             for (; ; i++)
             {
-                surroundAbove += DateTime.DaysInMonth(DateTime.Now.Year, i);
-                if (surroundAbove >= nDay)
+                nTageSumme += DateTime.DaysInMonth(DateTime.Now.Year, i);
+                if (nTageSumme >= nDay)
                     break;
             }
-            surroundAbove -= DateTime.DaysInMonth(DateTime.Now.Year, i);
-            nTage = nDay - surroundAbove;
+            nTageSumme -= DateTime.DaysInMonth(DateTime.Now.Year, i);
+            nTage = nDay - nTageSumme;
             // Encodes a day-of-year as month in the high byte and day in the low byte, using the
             // current year's month lengths. Example: 45 gives February 14, stored as (2 << 8) + 14
             // = 526. A value of zero or below stops in January with a day of zero or less; a value
@@ -1848,7 +1848,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 nEntry = GetXMLData(a_data[i], dbSPPTabelle);
                             }
                             DataType nDatentyp = (DataType)int.Parse(nEntry.strType);
-                            int nBobbleLen = 0;
+                            int nStrLen = 0;
                             int nBit = 0;
                             int nMask = 0;
                             int n2BitAdress = 0;
@@ -1863,7 +1863,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
-                                    nBobbleLen = int.Parse(nEntry.strSubType);
+                                    nStrLen = int.Parse(nEntry.strSubType);
                                 }
                                 else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
@@ -1943,12 +1943,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = strDatex;
                                     break;
                                 case DataType.Text:
-                                    string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nBobbleLen).Trim('\0');
+                                    string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nStrLen).Trim('\0');
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = strPar;
                                     break;
                                 case DataType.ByteArray:  //VISIBLE_MEMORY
-                                    char[] aString = new char[nBobbleLen * 2];
-                                    for (int j = 0; j < nBobbleLen; j++)
+                                    char[] aString = new char[nStrLen * 2];
+                                    for (int j = 0; j < nStrLen; j++)
                                     {
                                         byte bytVal = Regler.aDatentraegerabbild[j + nEntry.nPos];
                                         aString[2 * j] = HEX_TABLE[bytVal >> 4];
