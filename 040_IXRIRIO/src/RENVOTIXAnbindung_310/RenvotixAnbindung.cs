@@ -1757,7 +1757,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                 throw ex;
             }
 
-            byte[] vizStd = Regler.stSichtbarkeit.stZPs.aSichtbar;
+            byte[] aSichtbarZP = Regler.stSichtbarkeit.stZPs.aSichtbar;
             for (m = 0; m < Regler.stSichtbarkeit.stZPs.nAnzahlZeitprogramme; m++)
             {
 
@@ -1768,7 +1768,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     i++;
                 }
 
-                if (vizStd[m] == 0x01)
+                if (aSichtbarZP[m] == 0x01)
                 {
                     a_data[i].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
@@ -1781,7 +1781,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                 i++;
             }
 
-            byte[] vizSt = Regler.stSichtbarkeit.stHandbetrieb.aSichtbar;
+            byte[] aSichtbarHand = Regler.stSichtbarkeit.stHandbetrieb.aSichtbar;
 
 
             while (!(a_data[i].name == "HANDBETRIEBANFANG"))
@@ -1795,7 +1795,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             for (m = 0; m < Regler.stSichtbarkeit.stHandbetrieb.nAnzahlItems - 1; m++)
             {
 
-                if (vizSt[m] == 0x01)
+                if (aSichtbarHand[m] == 0x01)
                 {
                     a_data[i].parameterFlags |= TParameterFlags.FlagVisible;
                 }
