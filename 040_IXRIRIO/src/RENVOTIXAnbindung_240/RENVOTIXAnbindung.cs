@@ -287,7 +287,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             // Parameter 130 is written as a little-endian 16-bit word at the position the XML
             // gives for ID 130. A value outside 0..65535 throws here, before any parameter has
             // been copied.
-            Array.Copy(BitConverter.GetBytes((ushort)Convert.ToUInt16(((ITreeItem)a_data[0].database.currentParameterTable.parameters[130]).intValue)), 0, Regler.aDatentraegerabbild, adrInt, 2);
+            Array.Copy(BitConverter.GetBytes(Convert.ToUInt16(((ITreeItem)a_data[0].database.currentParameterTable.parameters[130]).intValue)), 0, Regler.aDatentraegerabbild, adrInt, 2);
             #endregion //Adresse vorbelegen
 
             // Must run after the 0xFF/0 initialisation, because the bit fields are
