@@ -1513,9 +1513,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             // non-leap year gives month 2, day 14, so (2 << 8) + 14 = 526. Month lengths come from
             // the current calendar year, so the same day number can pack differently in leap and
             // non-leap years.
-            int nDaten = (nMonth << 8) + nDay;
-
-            return nDaten;
+            return (nMonth << 8) + nDay;
         }
         #endregion
 
