@@ -1634,7 +1634,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
             for (i = 0; i < Regler.stSichtbarkeit.stZPs.nAnzahlZeitprogramme; i++)
             {
-                while (!(((ITreeItem)a_data[nIndex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))) nIndex++;
+                while (!(a_data[nIndex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))) nIndex++;
 
                 if (visible[i] == 1)
                     a_data[nIndex].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
@@ -1679,30 +1679,30 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 nIndex++;
             }
 
-            int nUnitID = ((ITreeItem)a_data[nIndex + 1]).intValue;
+            int nUnitID = a_data[nIndex + 1].intValue;
             bool boUnitID = true;
             if (nUnitID == 0)
                 boUnitID = false;
 
-            int nMFU = ((ITreeItem)a_data[nIndex + 2]).intValue;
+            int nMFU = a_data[nIndex + 2].intValue;
             bool boMFU = true;
             if (nMFU == 0)
                 boMFU = false;
 
-            int nCSU = ((ITreeItem)a_data[nIndex + 3]).intValue;
+            int nCSU = a_data[nIndex + 3].intValue;
             bool boCSU = true;
             if (nCSU == 0)
                 boCSU = false;
 
-            int nTDU = ((ITreeItem)a_data[nIndex + 4]).intValue;
+            int nTDU = a_data[nIndex + 4].intValue;
             bool boTDU = true;
             if (nTDU == 0)
                 boTDU = false;
 
             // Parameter fuer die Freigabe der verschiedene Paramatergruppen
-            int nTateNr_PA14 = ((ITreeItem)a_data[nIndex + 5]).intValue; // Temp.anw.  S.119
-            int nComboToken = ((ITreeItem)a_data[nIndex + 6]).intValue;
-            int nComboToken2 = ((ITreeItem)a_data[nIndex + 7]).intValue;
+            int nTateNr_PA14 = a_data[nIndex + 5].intValue; // Temp.anw.  S.119
+            int nComboToken = a_data[nIndex + 6].intValue;
+            int nComboToken2 = a_data[nIndex + 7].intValue;
 
             // All items in both blocks are first marked as not shown; each condition below then
             // copies the flags of block +8 into one of them.
