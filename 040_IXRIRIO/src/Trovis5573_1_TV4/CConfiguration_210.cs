@@ -764,7 +764,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             {
                                 // Min/ Max Werte für die Anlage wurden nicht geladen
                                 // Werte werden anhand des geladenen Parameters 6 berechnet
-                                ushort min_max_value = (ushort)Convert.ToUInt16((System.AppDomain.CurrentDomain.GetData("TroFile") as CTroFile)
+                                ushort min_max_value = Convert.ToUInt16((System.AppDomain.CurrentDomain.GetData("TroFile") as CTroFile)
                                     .parameterData.getByTroItem("6").Value);
                                 ushort temp2 = (ushort)(min_max_value & 0xFF);
                                 ushort temp = (ushort)((min_max_value & 0xFF00) >> 8);
