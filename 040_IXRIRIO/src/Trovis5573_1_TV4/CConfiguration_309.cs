@@ -1951,7 +1951,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 		{
 			CDataManager dm = new CDataManager(a_data);
 			TConvertInResult result = new TConvertInResult();
-			result.iconIndex = (a_data[1] as ITreeItem).iconIndex;
+			result.iconIndex = a_data[1].iconIndex;
 
 			try
 			{
