@@ -1615,7 +1615,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     ushort[] versionDescr = new ushort[4];
                     for (int i = 0; i < 4; i++)
                     {
-                        versionDescr[i] = (ushort)System.Convert.ToUInt16(strDateToRead.Substring(i * 4, 4));
+                        versionDescr[i] = System.Convert.ToUInt16(strDateToRead.Substring(i * 4, 4));
                     }
                     strDateToRead = string.Format("{0:d2}.{1:d2}.{2:d2}", versionDescr[0], versionDescr[1], versionDescr[2]);
                     // The fourth group adds nothing for 0, " Beta" for 1, and " Messe" for any
@@ -1661,7 +1661,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 ushort[] versionDescr = new ushort[2];
                 for (int i = 0; i < 2; i++)
                 {
-                    versionDescr[i] = (ushort)System.Convert.ToUInt16(strDateToRead.Substring(i * 4, 4), 16);
+                    versionDescr[i] = System.Convert.ToUInt16(strDateToRead.Substring(i * 4, 4), 16);
                 }
                 if (versionDescr[1] != 0xffff)
                     strDateToRead = (((UInt32)(versionDescr[0] + (versionDescr[1] << 16))) % 1048576).ToString();
