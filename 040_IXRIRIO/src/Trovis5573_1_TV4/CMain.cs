@@ -1600,40 +1600,40 @@ namespace IXRIRIO.Trovis5573_1_TV4
         /// </summary>
         public static string ConvertNewVersionToProcessed(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
         {
-            string strDateToRead = "";
+            string strVersion = "";
             try
             {
-                strDateToRead = a_data[0].Value;
+                strVersion = a_data[0].Value;
                 _ = a_data[2].Value;
                 if (a_data[1].Value == a_data[1].defaultValue)
                 {
-                    strDateToRead = string.Format("{0:d2}.{1:d2}.{2:d2}", a_data[2].intValue / 100, 0, 0);
-                    return strDateToRead;
+                    strVersion = string.Format("{0:d2}.{1:d2}.{2:d2}", a_data[2].intValue / 100, 0, 0);
+                    return strVersion;
                 }
-                if (strDateToRead.Length >= 16)
+                if (strVersion.Length >= 16)
                 {
                     ushort[] versionDescr = new ushort[4];
                     for (int i = 0; i < 4; i++)
                     {
-                        versionDescr[i] = System.Convert.ToUInt16(strDateToRead.Substring(i * 4, 4));
+                        versionDescr[i] = System.Convert.ToUInt16(strVersion.Substring(i * 4, 4));
                     }
-                    strDateToRead = string.Format("{0:d2}.{1:d2}.{2:d2}", versionDescr[0], versionDescr[1], versionDescr[2]);
+                    strVersion = string.Format("{0:d2}.{1:d2}.{2:d2}", versionDescr[0], versionDescr[1], versionDescr[2]);
                     // The fourth group adds nothing for 0, " Beta" for 1, and " Messe" for any
                     // other value.
-                    strDateToRead = strDateToRead + string.Format("{0}", versionDescr[3] == 0 ? "" : (versionDescr[3] == 1 ? " Beta" : " Messe"));
+                    strVersion = strVersion + string.Format("{0}", versionDescr[3] == 0 ? "" : (versionDescr[3] == 1 ? " Beta" : " Messe"));
                 }
                 else
                 {
-                    strDateToRead = string.Format("{0:d1}.{1:d2}", a_data[0].intValue / 100, a_data[0].intValue % 100);
-                    return strDateToRead;
+                    strVersion = string.Format("{0:d1}.{1:d2}", a_data[0].intValue / 100, a_data[0].intValue % 100);
+                    return strVersion;
                 }
 
-                return strDateToRead;
+                return strVersion;
             }
             catch (Exception)
             {
             }
-            return strDateToRead;
+            return strVersion;
         }
 
         public static string ConvertSerienNummerToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
@@ -1648,7 +1648,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         /// </summary>
         public static string ConvertSerienNummerToProcessed(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
         {
-            string strDateToRead = "";
+            string strSerienNummer = "";
             try
             {
                 if (a_data[0].Value.Length < 8)
@@ -1656,25 +1656,25 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     return a_data[0].Value;
                 }
 
-                strDateToRead = a_data[0].Value;
+                strSerienNummer = a_data[0].Value;
 
                 ushort[] versionDescr = new ushort[2];
                 for (int i = 0; i < 2; i++)
                 {
-                    versionDescr[i] = System.Convert.ToUInt16(strDateToRead.Substring(i * 4, 4), 16);
+                    versionDescr[i] = System.Convert.ToUInt16(strSerienNummer.Substring(i * 4, 4), 16);
                 }
                 if (versionDescr[1] != 0xffff)
-                    strDateToRead = (((UInt32)(versionDescr[0] + (versionDescr[1] << 16))) % 1048576).ToString();
+                    strSerienNummer = (((UInt32)(versionDescr[0] + (versionDescr[1] << 16))) % 1048576).ToString();
                 else
-                    strDateToRead = (versionDescr[0]).ToString();
+                    strSerienNummer = (versionDescr[0]).ToString();
 
-                return strDateToRead;
+                return strSerienNummer;
 
             }
             catch (Exception)
             {
             }
-            return strDateToRead;
+            return strSerienNummer;
         }
 
         /// <summary>
