@@ -1767,12 +1767,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                 throw ex;
             }
 
-            byte[] Zizprogrammsichtbar = Regler.stSichtbarkeit.stZPs.aSichtbar;
+            byte[] Zeitprogrammsichtbar = Regler.stSichtbarkeit.stZPs.aSichtbar;
             for (i = 0; i < (Regler.stSichtbarkeit.stZPs.nAnzahlZeitprogramme); ++i)
             {
                 while (!a_data[action].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE")) ++action;
 
-                if (Zizprogrammsichtbar[i] == (byte)1)
+                if (Zeitprogrammsichtbar[i] == (byte)1)
                 {
                     a_data[action].directoryFlags |= TDirectoryFlags.FlagVisible;
                 }
