@@ -363,7 +363,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool origCommSnap = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
+            bool origCommSnap = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (!Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -384,7 +384,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 TTV4Action lApplicationAction = lOp.getAction();
 
                 Trace.WriteLine(string.Format("ccccc {0}", lApplicationAction));
-                bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+                bool isOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
                 // Create open values factory setting after deletion of database
                 if (lApplicationAction == IXRIRIO.TV4Interfaces.TTV4Action.TV4_ACTION_NEW)
@@ -827,7 +827,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             {
                 throw ex5;
             }
-            if ((!origCommSnap && ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified()))
+            if ((!origCommSnap && ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified()))
             {
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
             }
@@ -1070,7 +1070,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             bool downLoad;
             string sFlag = a_CDataList.ExtractString();
             downLoad = a_CDataList.ExtractInt() != 0;
-            downLoad = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            downLoad = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
             Trace.WriteLine(string.Format(">>>> PostEditFBArray BitArry={0} >>", sFlag));
             int dim1 = dwBuffer.Length;
@@ -1930,7 +1930,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             a_CDataList.ExtractInt();
 
-            bool lOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool lOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             lDownload = a_CDataList.ExtractInt() != 0;
             // Prüfen ob Datei geladen oder online ausgelesen wird
 
@@ -2051,7 +2051,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             lObj5573_1.GetInfo(CGlobals.CO9, CGlobals.F08);  // Mischer-Heizung CO9 in Anlage 40
             co4_aktiv = lObj5573_1.WWmitMischer();
 
-            bool lOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool lOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             bool lDownload = a_CDataList.ExtractInt() != 0;
 
             Trace.WriteLine("PostEditM2Param_190 Called with bCo4Active ={0} -(Onlin)", co4_aktiv.ToString());
@@ -2496,7 +2496,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         //Called for PreReadOnline
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            if (((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode)
+            if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode)
             {
                 if ((DateTime.Now - m_dtLetztesAuslesen).TotalSeconds > 60)
                 {
@@ -2654,7 +2654,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         //Stope doing something at online auslesen
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool isOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             if (isOnlineMode && (a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
             {
                 a_data[0].Value = a_data[0].defaultValue;
@@ -2676,7 +2676,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             a_CDataList.ExtractString();
             a_CDataList.ExtractInt();
-            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool isOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
 
             a_CDataList.ExtractInt();
@@ -2906,7 +2906,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             Trace.WriteLine(string.Format("PostReadID action {0}", 
                 lApplicationAction));
             bool bSingleRWMode = (((int)lApplicationAction & (int)TTV4Action.ImportExport) != 0);
-            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool isOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             bool a_lft = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex].protocolName != "Speichermodul";
 
             if(nSPP_Count == 5573)
