@@ -385,7 +385,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool bVerriegelungenSind = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
+            bool bVerriegelungenSind = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (!Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -404,7 +404,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 TTV4Action nAction = operatingMode.getAction();
                 System.Diagnostics.Trace.WriteLine(string.Format("ccccc {0}", nAction));
 
-                bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+                bool bOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
                 
                 // A reset (a new configuration, which the image copy wrote as action 512): the
                 // stored conversions are dropped and a fresh cold-start image is saved. This check
@@ -940,7 +940,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             // Compares the modified state before and after this method. If the device was
             // unmodified on entry and only the recalculation here marked it modified, that mark is
             // cleared.
-            if (!bVerriegelungenSind && ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified())
+            if (!bVerriegelungenSind && ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
             {
                 // consitency items from database should not count for modifying the device configuration
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
@@ -1223,7 +1223,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             string strBitArray = m_pDataManager.ExtractString();
             bool bPumtype = (0 != m_pDataManager.ExtractInt());
 
-            bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
             System.Diagnostics.Trace.WriteLine(string.Format(">>>> PostEditFBArray BitArry={0} >>", strBitArray));
 
@@ -2079,7 +2079,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             bPa5 = m_pUnit5573_1.GetInfo(CGlobals.CO6, 12);
             m_pDataManager.ExtractInt();
 
-            bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
             bDownload = m_pDataManager.ExtractInt() != 0;          // PreReadDevice existiert nicht und dessen Value kann auch nicht in AboveBelowItem geschrieben werden
             if (bOnlineMode || !bDownload)
@@ -2198,7 +2198,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             m_pUnit5573_1.GetInfo(CGlobals.CO9, CGlobals.F08);
             bCo4Active = m_pUnit5573_1.WWmitMischer();
 
-            bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
             bool bDownload = m_pDataManager.ExtractInt() != 0;     // PreReadDevice existiert nicht und dessen Value kann auch nicht in AboveBelowItem geschrieben werden
 
@@ -2706,7 +2706,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
             // Im Onlinefall die Aktuellen Werte auslesen
-            if (((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode)
+            if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode)
             {
                 // Reads online at most once every 60 seconds. Duplicate communication IDs are read
                 // only once, and at most 3 parameters are read per call.
@@ -2888,7 +2888,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
 
-            if (((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode &&
+            if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode &&
                  ((a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0))
             {
                 a_data[0].Value = a_data[0].defaultValue;
@@ -2913,7 +2913,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             int CommMT;
             CommMT = m_pDataManager.ExtractInt();
 
-            bool bOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool bOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
             m_pDataManager.ExtractInt();
             string strText = m_pDataManager.ExtractString();
@@ -3167,7 +3167,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             TTV4Action nAction = ((IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode")).getAction();
             System.Diagnostics.Trace.WriteLine(String.Format("PostReadID action {0}", nAction));
             bool bDownloadFlg = (((int)nAction & (int)TTV4Action.ImportExport) != 0);      // True Rangehandling beim Runterladen-> Parameter versteckt und Werte von unten setzen
-            bool OnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool OnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             // prüfen ob Gerät hinter jetzigem 550 USB ist.
             int nProtocol = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
 
