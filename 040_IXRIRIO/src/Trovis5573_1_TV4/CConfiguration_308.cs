@@ -1456,7 +1456,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CComboEditDlg pDlg = new CComboEditDlg();
             string val = m_pDataManager.ExtractString();
             m_pDataManager.ExtractString();
-            string sDbVersion = (string)a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
+            string sDbVersion = a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
 
             string strText = m_pDataManager.ExtractString();
             int EEP1 = m_pDataManager.ExtractInt();
@@ -1613,7 +1613,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             string val = m_pDataManager.ExtractString();
             m_pDataManager.ExtractString();
 
-            string sDbVersion = (string)a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
+            string sDbVersion = a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
 
             String.Format("Value To Convert({0}", val); // EEP-Wert
 
@@ -1667,7 +1667,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             String val = m_pDataManager.ExtractString();
             m_pDataManager.ExtractString();
 
-            string sDbVersion = (string)a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
+            string sDbVersion = a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
 
 
             String.Format("Value To Convert({0}", val); // EEP-Wert
