@@ -374,7 +374,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         /// 
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool a_bModified = ((a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl) as IApplicationRemoteControl).isModified();
+            bool a_bModified = (a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl).isModified();
 
             // SPD Datei muss erzeugt werden auch bei Offline
             // allerdings muss der Idirectory nicht geladen werden
