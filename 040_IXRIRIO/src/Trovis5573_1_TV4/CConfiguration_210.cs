@@ -1711,7 +1711,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             if (CGlobals.g_intExtKurzAdap_200 != 0)
             {
-                val = (val) | (int)(CGlobals.g_intExtKurzAdap_200);// immer wieder negativ wenn man bit arithmetisch addiert
+                val = (val) | CGlobals.g_intExtKurzAdap_200;// immer wieder negativ wenn man bit arithmetisch addiert
             }
 
             iter.AddString(sonder_extkurzadr, 2, 0);
