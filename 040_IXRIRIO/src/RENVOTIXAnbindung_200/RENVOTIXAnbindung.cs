@@ -990,7 +990,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                // Two bytes in host byte order. GetBytes(int) yields four bytes,
                                // and only the low two are copied.
                                Array.Copy(BitConverter.GetBytes(nWert),
-                                           0, Regler.aDatentraegerabbild, (int)db_entry.nPos, 2);
+                                           0, Regler.aDatentraegerabbild, db_entry.nPos, 2);
 
                                break;
                            case DataType.ByteTemp:
@@ -1015,7 +1015,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                 nWert = GetDate(paramToBeCopied.Value);
 
                                 Array.Copy(BitConverter.GetBytes(nWert),
-                                           0, Regler.aDatentraegerabbild, (int)db_entry.nPos, 2);
+                                           0, Regler.aDatentraegerabbild, db_entry.nPos, 2);
                             break;
                             case DataType.Text:
                                // ASCII only: characters outside ASCII become '?'. The text is cut
@@ -1377,7 +1377,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                // Values outside 0..65535 throw and the item is skipped.
                nWert = Convert.ToUInt16(sValue);
                System.Array.Copy(BitConverter.GetBytes(nWert),
-                           0, Regler.aDatentraegerabbild, (int)dbEntry.nPos, 2);
+                           0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 
                break;
             case DataType.ByteTemp:
@@ -1394,7 +1394,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             case DataType.DayOfYear:
             nWert = GetDate(sValue);
                System.Array.Copy(BitConverter.GetBytes(nWert),
-                  0, Regler.aDatentraegerabbild, (int)dbEntry.nPos, 2);
+                  0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 
             break;
             case DataType.Text:
@@ -1600,7 +1600,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
                         int nWert = Convert.ToUInt16(a_data.intValue);
                         System.Array.Copy(BitConverter.GetBytes(nWert),
-                                    0, Regler.aDatentraegerabbild, (int)db_entry.nPos, 2);
+                                    0, Regler.aDatentraegerabbild, db_entry.nPos, 2);
 
                         break;
                      case DataType.ByteTemp:
@@ -1618,7 +1618,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                      case DataType.DayOfYear:
                         nWert = GetDate(a_data.Value);
                         System.Array.Copy(BitConverter.GetBytes(nWert),
-                           0, Regler.aDatentraegerabbild, (int)db_entry.nPos, 2);
+                           0, Regler.aDatentraegerabbild, db_entry.nPos, 2);
 
                      break;
                      case DataType.Text:
