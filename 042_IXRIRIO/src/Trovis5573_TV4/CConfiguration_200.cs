@@ -443,9 +443,9 @@ namespace IXRIRIO.Trovis5573_TV4
                         reglerAbbild = new RENVOTIXAnbindung_200.RENVOTIXAnbindung.Reglerabbild(1);
                         CWPFLanguageResourceManager languageMgr = new CWPFLanguageResourceManager("TrovisView4Language.xml");
                         string version = "";
-                        string label2 = languageMgr.getString("strVersionConvertButton");
+                        string caption = languageMgr.getString("strVersionConvertButton");
                         Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref version);
-                        CMessageBox.Show(version, label2, MessageBoxButtons.OK);
+                        CMessageBox.Show(version, caption, MessageBoxButtons.OK);
                         m_bConversionOnline = false;
                     }
 
@@ -2198,9 +2198,9 @@ namespace IXRIRIO.Trovis5573_TV4
                 reglerAbbild = new Reglerabbild(1);
                 CWPFLanguageResourceManager languageMgr = new CWPFLanguageResourceManager("TrovisView4Language.xml");
                 string version = "";
-                string label2 = languageMgr.getString("strVersionConvertButton");
+                string caption = languageMgr.getString("strVersionConvertButton");
                 Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref version);
-                CMessageBox.Show(version, label2, MessageBoxButtons.OK);
+                CMessageBox.Show(version, caption, MessageBoxButtons.OK);
                 m_bConversionOnline = false;
             }
 
