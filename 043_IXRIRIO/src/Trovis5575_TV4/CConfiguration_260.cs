@@ -113,22 +113,22 @@ namespace IXRIRIO.Trovis5575_TV4
     /// </summary>
     public static byte[] m_anAAInputList = new byte[16]
     {
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue,
-      (byte) byte.MaxValue
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue,
+      byte.MaxValue
     };
 
     private static void SPPDictionaryErzeugen(string sPath)
