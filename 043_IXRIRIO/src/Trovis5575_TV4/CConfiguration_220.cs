@@ -1758,7 +1758,7 @@ namespace IXRIRIO.Trovis5575_TV4
             string value = dm.ExtractString();
             string name = dm.ExtractString();
             name = a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
-            string cTo5E420 = string.Format("Value To Convert({0}", value);
+            string traceText = string.Format("Value To Convert({0}", value);
 
             int count = dm.GetCount();
             dm.MoveIterator(1);
@@ -1794,7 +1794,7 @@ namespace IXRIRIO.Trovis5575_TV4
             // Without a match the raw value is returned unchanged.
             if (bFound)
             {
-                cTo5E420 = string.Format("Value({0})   {1} --> {2}", value, val, key);
+                traceText = string.Format("Value({0})   {1} --> {2}", value, val, key);
                 value = val;
             }
             return new TConvertInResult()
@@ -1817,7 +1817,7 @@ namespace IXRIRIO.Trovis5575_TV4
             string value = dm.ExtractString();
             string name = dm.ExtractString();
             name = a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
-            string cFrom5E420 = string.Format("Value To Convert({0}", value);
+            string traceText = string.Format("Value To Convert({0}", value);
 
             int count = dm.GetCount();
             dm.MoveIterator(1);
@@ -1849,7 +1849,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 count -= 2;
             }
 
-            cFrom5E420 = string.Format(" Reverse Value({0})  {1} --> {2}", value, key, val);
+            traceText = string.Format(" Reverse Value({0})  {1} --> {2}", value, key, val);
 
             if (bFound)
             {
@@ -1899,12 +1899,12 @@ namespace IXRIRIO.Trovis5575_TV4
             CDataManager dm = new CDataManager(a_data);
             dm.InitIterator();
 
-            float cFrom5E420 = (float)dm.ExtractFloat();
-            cFrom5E420 = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
+            float fVersion = (float)dm.ExtractFloat();
+            fVersion = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
 
             int nSelection = dm.ExtractInt();
             // From version 200 on, a zero selection ends the handler here.
-            if (nSelection == 0 && cFrom5E420 >= 200)
+            if (nSelection == 0 && fVersion >= 200)
             {
                 return true;                        // Die folgenden Flags nur bis V1.8d verwenden.
             }
@@ -1915,7 +1915,7 @@ namespace IXRIRIO.Trovis5575_TV4
             int preFlag = dm.ExtractInt();
             int listSize = dm.ExtractInt();
 
-            if (cFrom5E420 >= 200)
+            if (fVersion >= 200)
             {
                 // From version 200 the selection comes from bit nActive of flag, not from the
                 // tree.
@@ -2069,10 +2069,10 @@ namespace IXRIRIO.Trovis5575_TV4
             CDataManager dm = new CDataManager(a_data);
             dm.InitIterator();
 
-            float cFrom5E420 = (float)dm.ExtractFloat();
+            float fVersion = (float)dm.ExtractFloat();
             int nSelection = dm.ExtractInt();
             
-            if (nSelection != 0 && cFrom5E420 >= 200)
+            if (nSelection != 0 && fVersion >= 200)
             {
                 return true;                        // Die folgenden Flags nur bis V1.8d verwenden.
             }
@@ -2083,7 +2083,7 @@ namespace IXRIRIO.Trovis5575_TV4
             int preFlag = dm.ExtractInt();
             int listSize = dm.ExtractInt();
 
-            if (cFrom5E420 >= 200)
+            if (fVersion >= 200)
             {
                 nSelection = (flag & (1 << nActive)) == 0 ? 0 : 1;
             }
@@ -3438,17 +3438,17 @@ namespace IXRIRIO.Trovis5575_TV4
             CDataManager dm = new CDataManager(a_data);
 
             dm.InitIterator();
-            string cFrom5E420 = dm.ExtractString();
+            string strHex = dm.ExtractString();
 
             int iLength = pValue.Length;
             // Unused bytes stay 255, so only nLength bytes come from the string.
             Utility.FillArray1<byte>(pValue, 255);
 
-            int nLength = cFrom5E420.Length / 2;
+            int nLength = strHex.Length / 2;
             iIndex = 0;
             for (; iIndex < nLength; ++iIndex)
             {
-                string str = cFrom5E420.Substring(iIndex * 2, 2);
+                string str = strHex.Substring(iIndex * 2, 2);
                 pValue[iIndex] = Convert.ToByte(str, 16);
             }
 
@@ -3460,7 +3460,7 @@ namespace IXRIRIO.Trovis5575_TV4
             }
 
             dm.InitIterator();
-            dm.AddString(cFrom5E420, 0, 1);
+            dm.AddString(strHex, 0, 1);
 
             return true;
         }
@@ -3481,8 +3481,8 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 // An ID below 200 is read as its hex digits in decimal, for example 0x75 becomes
                 // "75", which gives 5575.
-                string cFrom5E420 = iId.ToString("X");
-                iId = (int)(int.Parse(cFrom5E420) + 5500);
+                string strHexDigits = iId.ToString("X");
+                iId = (int)(int.Parse(strHexDigits) + 5500);
             }
 
             IOperatingMode operatingMode = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
