@@ -1523,7 +1523,7 @@ namespace IXRIRIO.Trovis5575_TV4
             string sMonitor = string.Format("Wahl={0:X2}-SonderFlags={1:X2}x", nSelected, nSpecialFlags);
             dm.MoveIterator(-1);
 
-            dm.AddString((int)nSpecialFlags, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(nSpecialFlags, CGlobals.PRIVATE, CGlobals.READONLY);
             CGlobals.g_intSonderFlags_200 = nSpecialFlags;
 
             return true;
@@ -1745,7 +1745,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             dm.MoveIterator(5);
 
-            dm.AddString((int)CGlobals.g_intSonderFlags2_200, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(CGlobals.g_intSonderFlags2_200, CGlobals.PRIVATE, CGlobals.READONLY);
             monitor = string.Format("{0:X2}", CGlobals.g_intSonderFlags2_200);
             return true;
         }
@@ -1890,7 +1890,7 @@ namespace IXRIRIO.Trovis5575_TV4
             cObject5579.UpdateCommonData(ref dm);
 
             dm.MoveIterator(1);
-            dm.AddString((int)nSpecialFlags, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(nSpecialFlags, CGlobals.PRIVATE, CGlobals.READONLY);
             return true;
         }
 
@@ -1943,7 +1943,7 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.AddString(((flag & (1 << nActive)) == 0) ? 0 : 1, CGlobals.PRIVATE, CGlobals.READONLY);
 
             dm.MoveIterator(1);
-            dm.AddString((int)flag, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(flag, CGlobals.PRIVATE, CGlobals.READONLY);
 
             dm.MoveIterator(2);
             monitor = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", flag, nSelection);
@@ -1962,7 +1962,7 @@ namespace IXRIRIO.Trovis5575_TV4
             int iUserLevel = a_applicationInfo.getDatabase().userLevel;
 
             // iCalc keeps only BIT5 of the selection, as 0 or the BIT5 value.
-            int iCalc = (nSelected & CGlobals.SPECIALFLAGS_BIT5) == 0 ? 0 : (int)CGlobals.SPECIALFLAGS_BIT5;
+            int iCalc = (nSelected & CGlobals.SPECIALFLAGS_BIT5) == 0 ? 0 : CGlobals.SPECIALFLAGS_BIT5;
             // User levels 1 and 3 force bit 0 into the selection.
             switch (iUserLevel)
             {
@@ -1982,7 +1982,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             dm.AddString(iCalc, CGlobals.PRIVATE, CGlobals.READONLY);
             dm.InitIterator();
-            dm.AddString((int)nSelected, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(nSelected, CGlobals.PRIVATE, CGlobals.READONLY);
 
             return true;
         }
@@ -2002,13 +2002,13 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 CGlobals.g_intTarifUmSchaltung_200 = 128;
                 dm.MoveIterator(-1);
-                dm.AddString((int)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+                dm.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
             }
             else if (CGlobals.g_intTarifUmSchaltung_200 == 1 || CGlobals.g_intTarifUmSchaltung_200 == 2)
             {
                 CGlobals.g_intTarifUmSchaltung_200 = 0;
                 dm.MoveIterator(-1);
-                dm.AddString((int)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+                dm.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
             }
             return true;
         }
@@ -2104,8 +2104,8 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.MoveIterator(2);
             dm.AddString(((flag & (1 << nActive)) == 0) ? 0 : 1, CGlobals.PRIVATE, CGlobals.READONLY);
             dm.MoveIterator(1);
-            dm.AddString((int)flag, CGlobals.PRIVATE, CGlobals.READONLY);
-            dm.AddString((int)preFlag, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(flag, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(preFlag, CGlobals.PRIVATE, CGlobals.READONLY);
             monitor = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", flag, nSelection);
 
             return true;
@@ -2175,14 +2175,14 @@ namespace IXRIRIO.Trovis5575_TV4
                     {
                         CGlobals.g_intTarifUmSchaltung_200 = 128;
                         dm.MoveIterator(-1);
-                        dm.AddString((int)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+                        dm.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
                     }
 
                     else if (CGlobals.g_intTarifUmSchaltung_200 == 1 || CGlobals.g_intTarifUmSchaltung_200 == 2)
                     {
                         CGlobals.g_intTarifUmSchaltung_200 = 0;
                         dm.MoveIterator(-1);
-                        dm.AddString((int)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+                        dm.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
                     }
                 }
 
@@ -2251,7 +2251,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 {
                     iIndex = 0;
                     for (; iIndex < 4; ++iIndex)
-                        dm.AddString((double)fltCO[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
+                        dm.AddString(fltCO[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
 
                     dm.MoveIterator(-4);
                 }
@@ -2261,7 +2261,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     dm.MoveIterator(4);
                     iIndex = 0;
                     for (; iIndex < 4; ++iIndex)
-                        dm.AddString((double)fltCO[iIndex + 4], CGlobals.PRIVATE, CGlobals.READONLY);
+                        dm.AddString(fltCO[iIndex + 4], CGlobals.PRIVATE, CGlobals.READONLY);
 
                     dm.MoveIterator(-8);
 
@@ -2271,7 +2271,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         dm.MoveIterator(8);
                         iIndex = 0;
                         for (; iIndex < 4; ++iIndex)
-                            dm.AddString((double)fltCO[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
+                            dm.AddString(fltCO[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
 
                         dm.MoveIterator(-12);
                     }
@@ -2281,7 +2281,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     dm.MoveIterator(12);
                     iIndex = 0;
                     for (; iIndex < 4; ++iIndex)
-                        dm.AddString((double)fltCO[iIndex + 4], CGlobals.PRIVATE, CGlobals.READONLY);
+                        dm.AddString(fltCO[iIndex + 4], CGlobals.PRIVATE, CGlobals.READONLY);
 
                     dm.MoveIterator(-16);
                 }
@@ -2599,7 +2599,7 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.InitIterator();
             int value = dm.ExtractInt();
 
-            dm.AddString((int)value, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(value, CGlobals.PRIVATE, CGlobals.READONLY);
 
             return true;
         }
@@ -3482,7 +3482,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 // An ID below 200 is read as its hex digits in decimal, for example 0x75 becomes
                 // "75", which gives 5575.
                 string strHexDigits = iId.ToString("X");
-                iId = (int)(int.Parse(strHexDigits) + 5500);
+                iId = int.Parse(strHexDigits) + 5500;
             }
 
             IOperatingMode operatingMode = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
