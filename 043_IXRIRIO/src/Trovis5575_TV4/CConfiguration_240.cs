@@ -1469,7 +1469,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             int nTmp = Int32.Parse(strChoice);
                             // This sets or clears only bit nWWPos. Example: nWWPos = 2 with 0x0001
                             // and choice 1 gives 0x0005.
-                            nWWFlags = (nTmp == 0 ? ((Int32)nWWFlags & ~(1 << nWWPos)) : ((Int32)nWWFlags | (1 << nWWPos)));
+                            nWWFlags = (nTmp == 0 ? (nWWFlags & ~(1 << nWWPos)) : (nWWFlags | (1 << nWWPos)));
                             cdm.InitIterator();//vor Couple-Position
                             cdm.MoveIterator(4);//vor Couple-Position
                             cdm.AddString(nWWFlags, 2, 0);
