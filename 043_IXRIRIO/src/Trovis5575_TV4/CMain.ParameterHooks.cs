@@ -304,14 +304,14 @@ namespace IXRIRIO.Trovis5575_TV4
 			if (nDowGraphicsValue / 100 != 0)
 			{
 				//n=421
-				int i1 = (int)nDowGraphicsValue / 10;
+				int i1 = nDowGraphicsValue / 10;
 				int i2 = nDowGraphicsValue % 10;
 				scrFileName = string.Format("Anl_{0}_{1}", i1, i2);
 			}
 			else if (nDowGraphicsValue / 10 != 0)
 			{
 				//n=11
-				int i1 = (int)nDowGraphicsValue / 10;
+				int i1 = nDowGraphicsValue / 10;
 				int i2 = nDowGraphicsValue % 10;
 				scrFileName = string.Format("Anl_{0}_{1}", i1, i2);
 			}
