@@ -678,8 +678,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & (~stelleMasked));
                                             Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] & (~stelleMasked));
 
-                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | ((int)nHelp1 << nStelle));
-                                            Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] | ((int)nHelp2 << nStelle));
+                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (nHelp1 << nStelle));
+                                            Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] | (nHelp2 << nStelle));
                                         }
 
                                         break;
@@ -1228,8 +1228,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & (~stelleMasked));
                                     Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] & (~stelleMasked));
 
-                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | ((int)nHelp1 << nStelle));
-                                    Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] | ((int)nHelp2 << nStelle));
+                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (nHelp1 << nStelle));
+                                    Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] | (nHelp2 << nStelle));
                                 }
 
                                 break;
