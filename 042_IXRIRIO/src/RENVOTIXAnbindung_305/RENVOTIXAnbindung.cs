@@ -272,17 +272,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 {
                                     case DataType.ByteNoOffset:
                                     case DataType.Byte:
-                                        (a_data[i] as ITreeItem).Value = Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos].ToString();
+                                        (a_data[i] as ITreeItem).Value = Regler.aDatentraegerabbild[sdcEntry.nPos].ToString();
                                         break;
                                     case DataType.BitsInByte:                        // 1 Bit von 2 relevanten Bits
                                         // Always reads 16 bits, so bit numbers 8..15 reach the
                                         // next byte. An entry at the last byte of the image
                                         // throws.
-                                        boolWert = (Int16)((BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos) & adrMask) >> subTypInt);
+                                        boolWert = (Int16)((BitConverter.ToInt16(Regler.aDatentraegerabbild, sdcEntry.nPos) & adrMask) >> subTypInt);
                                         a_data[i].Value = boolWert.ToString();
                                         break;
                                     case DataType.ErrMsgCodeFrom2Reg:                        // 2 Bit von 2 relevanten Bits
-                                        Int32 bitWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos) & adrMask) >> subTypInt;
+                                        Int32 bitWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, sdcEntry.nPos) & adrMask) >> subTypInt;
                                         Int32 bitWertPartner = (BitConverter.ToInt16(Regler.aDatentraegerabbild, subTypPosPartner) & adrMask) >> subTypInt;
                                         // BOOL3 uses two bits at the same bit number in two words.
                                         // If the partner bit is 0, the value is 2; otherwise it is
@@ -297,20 +297,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         // or 1.
                                         if (subTypInt == 1)
                                         {
-                                            a_data[i].Value = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] & 0x7F).ToString();
+                                            a_data[i].Value = (Regler.aDatentraegerabbild[sdcEntry.nPos] & 0x7F).ToString();
                                         }
                                         else
                                         {
-                                            a_data[i].Value = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] & 0x80).ToString();
+                                            a_data[i].Value = (Regler.aDatentraegerabbild[sdcEntry.nPos] & 0x80).ToString();
                                         }
                                         break;
                                     case DataType.Int16Intel:
                                     case DataType.Int16IntelMDBReg:
-                                        u16tmpVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos);
+                                        u16tmpVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, sdcEntry.nPos);
                                         a_data[i].Value = u16tmpVal.ToString();
                                         break;
                                     case DataType.ByteTemp:
-                                        Int32 unscaledtmpVal = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos]);
+                                        Int32 unscaledtmpVal = (Regler.aDatentraegerabbild[sdcEntry.nPos]);
                                         // Stored bytes 0..234 map to byte - 30, so 0 gives -30 and
                                         // 130 gives 100. Bytes 235..255 map to byte - 286, so 255
                                         // gives -31.
@@ -321,13 +321,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         break;
                                     case DataType.ByteRoomRef:
                                         // Half-degree steps: the stored 43 gives 21.5.
-                                        dtmpVal = Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] / 2.0;
+                                        dtmpVal = Regler.aDatentraegerabbild[sdcEntry.nPos] / 2.0;
                                         a_data[i].Value = dtmpVal.ToString();
                                         break;
                                     case DataType.DayOfYear:
                                         // Month in the high byte and day in the low byte. Shown in
                                         // the tree as a day of the year.
-                                        u16tmpVal = BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos);
+                                        u16tmpVal = BitConverter.ToInt16(Regler.aDatentraegerabbild, sdcEntry.nPos);
                                         string strDatum2 = "";
 
                                         RENVOTIXAnbindung.SetDayOfYear((u16tmpVal >> 8) & 0x00FF, u16tmpVal & 0x00FF, ref strDatum2);
@@ -337,7 +337,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     {
                                         // Fixed-length ASCII field, subTypInt bytes long. Trailing
                                         // and leading NUL characters are cut off.
-                                        string tmpStr = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos, subTypInt).Trim('\0');
+                                        string tmpStr = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, sdcEntry.nPos, subTypInt).Trim('\0');
                                         a_data[i].Value = tmpStr;
                                         break;
                                     }
@@ -348,7 +348,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         var builder = new StringBuilder(subTypInt * 2);
                                         for (int k = 0; k < subTypInt; k++)
                                         {
-                                            byte b = Regler.aDatentraegerabbild[k + (Int32)sdcEntry.nPos];
+                                            byte b = Regler.aDatentraegerabbild[k + sdcEntry.nPos];
                                             builder.Append(HEX_TABLE[(b & 0xF0) >> 4]);
                                             builder.Append(HEX_TABLE[b & 0x0F]);
                                         }
@@ -1822,14 +1822,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                 {
                                     case DataType.ByteNoOffset:
                                     case DataType.Byte:
-                                        dcDefaults[(a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos].ToString();
+                                        dcDefaults[(a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[sdcEntry.nPos].ToString();
                                         break;
                                     case DataType.BitsInByte:                        // 1 Bit von 2 relevanten Bits
-                                        boolWert = (Int16)((BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos) & adrMask) >> subTypInt);
+                                        boolWert = (Int16)((BitConverter.ToInt16(Regler.aDatentraegerabbild, sdcEntry.nPos) & adrMask) >> subTypInt);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = boolWert.ToString();
                                         break;
                                     case DataType.ErrMsgCodeFrom2Reg:                        // 2 Bit von 2 relevanten Bits
-                                        Int32 bitWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos) & adrMask) >> subTypInt;
+                                        Int32 bitWert = (BitConverter.ToInt16(Regler.aDatentraegerabbild, sdcEntry.nPos) & adrMask) >> subTypInt;
                                         Int32 bitWertPartner = (BitConverter.ToInt16(Regler.aDatentraegerabbild, subTypPosPartner) & adrMask) >> subTypInt;
                                         boolWert = (Int16)((bitWertPartner == 0) ? 2 : bitWert);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = boolWert.ToString();
@@ -1837,31 +1837,31 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     case DataType.ByteWMZ1ModeOrTariff:
                                         if (subTypInt == 1)
                                         {
-                                            dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] & 0x7F).ToString();
+                                            dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[sdcEntry.nPos] & 0x7F).ToString();
                                         }
                                         else
                                         {
-                                            dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] & 0x80).ToString();
+                                            dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[sdcEntry.nPos] & 0x80).ToString();
                                         }
                                         break;
                                     case DataType.Int16Intel:
                                     case DataType.Int16IntelMDBReg:
-                                        u16tmpVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos);
+                                        u16tmpVal = BitConverter.ToUInt16(Regler.aDatentraegerabbild, sdcEntry.nPos);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = u16tmpVal.ToString();
                                         break;
                                     case DataType.ByteTemp:
-                                        Int32 unscaledtmpVal = (Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos]);
+                                        Int32 unscaledtmpVal = (Regler.aDatentraegerabbild[sdcEntry.nPos]);
                                         Int32 scaleUp = ((unscaledtmpVal >= 0) && (unscaledtmpVal <= 234)) ? 30 : 285;
                                         Int32 scaleLo = ((unscaledtmpVal >= 0) && (unscaledtmpVal <= 234)) ? 30 : 286;
                                         u16tmpVal = ((unscaledtmpVal >= 0) && (unscaledtmpVal <= 234)) ? (unscaledtmpVal - scaleLo) : (unscaledtmpVal - scaleUp);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = u16tmpVal.ToString();
                                         break;
                                     case DataType.ByteRoomRef:
-                                        dtmpVal = Regler.aDatentraegerabbild[(Int32)sdcEntry.nPos] / 2.0;
+                                        dtmpVal = Regler.aDatentraegerabbild[sdcEntry.nPos] / 2.0;
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = dtmpVal.ToString();
                                         break;
                                     case DataType.DayOfYear:
-                                        u16tmpVal = BitConverter.ToInt16(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos);
+                                        u16tmpVal = BitConverter.ToInt16(Regler.aDatentraegerabbild, sdcEntry.nPos);
                                         string strDatum2 = "";
 
                                         RENVOTIXAnbindung.SetDayOfYear((u16tmpVal >> 8) & 0x00FF, u16tmpVal & 0x00FF, ref strDatum2);
@@ -1869,7 +1869,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         break;
                                     case DataType.Text:
                                         {
-                                            String tmpStr = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (Int32)sdcEntry.nPos, subTypInt);
+                                            String tmpStr = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, sdcEntry.nPos, subTypInt);
                                             tmpStr = tmpStr.Trim('\0');
                                             dcDefaults[(a_data[i] as IBaseParameter).id] = tmpStr;
                                             break;
@@ -1879,7 +1879,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                             var builder = new StringBuilder(subTypInt * 2);
                                             for (int k = 0; k < subTypInt; k++)
                                             {
-                                                var b = Regler.aDatentraegerabbild[k + (Int32)sdcEntry.nPos];
+                                                var b = Regler.aDatentraegerabbild[k + sdcEntry.nPos];
                                                 builder.Append(HEX_TABLE[(b & 0xF0) >> 4]);
                                                 builder.Append(HEX_TABLE[b & 0x0F]);
                                             }
