@@ -1958,8 +1958,7 @@ namespace IXRIRIO.Trovis5573_TV4
                 }
             }
 
-            CSimpleActionResult cSAI = true;
-            return cSAI;
+            return true;
         }
 
         /// <summary>
@@ -2212,8 +2211,7 @@ namespace IXRIRIO.Trovis5573_TV4
 
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult cSAI = true;
-            return cSAI;
+            return true;
         }
 
         /// <summary>
@@ -2234,8 +2232,7 @@ namespace IXRIRIO.Trovis5573_TV4
                 }
             }
 
-            CSimpleActionResult cSAI = true;
-            return cSAI;
+            return true;
         }
 
 
