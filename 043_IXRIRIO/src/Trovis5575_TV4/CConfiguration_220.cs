@@ -2879,8 +2879,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
             }
 
-            CSimpleActionResult csar = true;
-            return csar;
+            return true;
         }
 
         static public string GetDefaultValue(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
@@ -3160,8 +3159,7 @@ namespace IXRIRIO.Trovis5575_TV4
             // Sanitycheck ausgelesene Geraete-Parameter herstellen
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult csar = true;
-            return csar;
+            return true;
         }
 
 
@@ -3188,8 +3186,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
             }
 
-            CSimpleActionResult csar = true;
-            return csar;
+            return true;
         }
 
         #region LogTable
