@@ -3661,8 +3661,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
             }
 
-            CSimpleActionResult retval = true;
-            return retval;
+            return true;
 
         }
 
