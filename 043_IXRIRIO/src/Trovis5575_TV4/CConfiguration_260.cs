@@ -2262,8 +2262,7 @@ namespace IXRIRIO.Trovis5575_TV4
         if (limited)
           System.Diagnostics.Trace.WriteLine("Parameter " + treeItem.name + " : wurde begrenzt ###############################################");
       }
-      CSimpleActionResult simpleActionResult = (CSimpleActionResult) true;
-      return simpleActionResult;
+      return true;
     }
 
     public static string GetDefaultValue(
