@@ -441,7 +441,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                     }
                                 }
 
-                                bool bCopyThisParameter_aus_fd79133c_2025_11_18 = true;
+                                bool bCopyThisParameter = true;
                                 paramToBeCopied = (IBaseParameter)a_data[i];
 
                                 // Hier wird geprüft ob die Parameter am selben Offset stehen, falls einer ausgeblendet wurde, wird der Wert des anderen übernommen.
@@ -455,7 +455,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         // the value at that slot comes from the last one.
                                         if (commItem == aDoppelteSDCEintraegeMitAndererRange[k])
                                         {
-                                            bCopyThisParameter_aus_fd79133c_2025_11_18 = false;
+                                            bCopyThisParameter = false;
                                             //Den ersten Wert in das Array schreiben
                                             if (aDoppelteSDCEintraegeMitAndererRangeErsetztAufPosDerEinmalsicht[k, 0] == 0)
                                             {
@@ -466,7 +466,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                             else                    // Hier wird entschieden ob die Parameter mit anderem Range kopiert werden sollen
                                             {
 
-                                                bCopyThisParameter_aus_fd79133c_2025_11_18 = true;
+                                                bCopyThisParameter = true;
 
                                                 if (a_data[i].intValue == a_data[aDoppelteSDCEintraegeMitAndererRangeErsetztAufPosDerEinmalsicht[k, 1]].intValue)
                                                 {
@@ -498,7 +498,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                 byte tmpVal = 0;
 
-                                if (bCopyThisParameter_aus_fd79133c_2025_11_18)
+                                if (bCopyThisParameter)
                                 {
                                     // If several tree items share this communication item and
                                     // their values differ, the first of the differing items with
@@ -1120,7 +1120,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         sdcEntry = RENVOTIXAnbindung.GetXMLData(a_data, dbSPPTabelle);
 
                         int commItem = int.Parse(a_data.communicationItem);
-                        bool bCopyThisParameter_aus_fd79133c_2025_11_18 = true;
+                        bool bCopyThisParameter = true;
 
                         DataType nDatentyp = (DataType)Int32.Parse(sdcEntry.strType);
 
@@ -1156,7 +1156,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                         }
 
                         byte tmpVal = 0;
-                        if (bCopyThisParameter_aus_fd79133c_2025_11_18)
+                        if (bCopyThisParameter)
                         {
                             switch (nDatentyp)
                             {
