@@ -1135,11 +1135,11 @@ public class CMain
 
             clientDeviceCommunication.clearGroup("readStatusGroup");
 
-            int i1961;
-            // If the read fails to parse, i1961 stays 0, which is below 185, so the extra warning
+            int nVersion6;
+            // If the read fails to parse, nVersion6 stays 0, which is below 185, so the extra warning
             // is shown.
-            Int32.TryParse(rwParam.data, out i1961);
-            ltF1Lt185 = (i1961 < 185);
+            Int32.TryParse(rwParam.data, out nVersion6);
+            ltF1Lt185 = (nVersion6 < 185);
             // iBaudrateDeviceMem stays -1 when the read reports an error. The baud checks below
             // treat -1 as "unknown".
             if(rwParam2.errorEnum == 0)
