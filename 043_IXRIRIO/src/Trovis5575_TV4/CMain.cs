@@ -207,7 +207,7 @@ namespace IXRIRIO.Trovis5575_TV4
 			int nCurentDevice = currentDevice.intValue;
 			// Devices 5573 and 5578 must always use baud code 1, which is treated as 19200 in the
 			// messages below.
-			bool b55735785 = nCurentDevice == 5578 || nCurentDevice == 5573;
+			bool bIs5573Or5578 = nCurentDevice == 5578 || nCurentDevice == 5573;
 			// Varianten Emergency
 			string strWarningEmergency = rm.getString("strWriteGeraetebusDataNichtGeschrieben1") + "\r\n" +
 										rm.getString("strWriteGeraetebusDataNichtGeschrieben2") + "\r\n\r\n" +
@@ -281,13 +281,13 @@ namespace IXRIRIO.Trovis5575_TV4
 			// A baud mismatch is either a 5573/5578 not set to 1, or a value that differs from the
 			// one read from the device; with nVersion -1 only the first test counts.
 			bool bBaudrateMismatch = bMismatch2 &&
-									((b55735785 && tiBaudrate.intValue != 1) || (nVersion != -1 && tiBaudrate.intValue != nVersion));
+									((bIs5573Or5578 && tiBaudrate.intValue != 1) || (nVersion != -1 && tiBaudrate.intValue != nVersion));
 
 			// Only the first matching link type is checked, in the order USB, TCP, RS232. USB has
 			// no station check because the station is never rewritten for USB.
 			if (bUSBonPC)
 			{
-				strAddWarning = b55735785 ? "" : strBaudrateWarnMBTCP;
+				strAddWarning = bIs5573Or5578 ? "" : strBaudrateWarnMBTCP;
 				if (bBaudrateMismatch)
 				{
 					bMismatch = true;
@@ -302,7 +302,7 @@ namespace IXRIRIO.Trovis5575_TV4
 			}
 			else if (bTCPonPC)
 			{
-				strAddWarning = b55735785 ? "" : strBaudrateWarnMBTCP;
+				strAddWarning = bIs5573Or5578 ? "" : strBaudrateWarnMBTCP;
 				if (tiStation.intValue != nTcpPcStation)
 				{
 					bMismatch = true;
@@ -331,7 +331,7 @@ namespace IXRIRIO.Trovis5575_TV4
 					strDeviceOld += string.Format("{0}={1}", strStation, strTcpPcStation);
 				}
 
-				strAddWarning = b55735785 ? "" : strBaudrateWarnMBTCP;
+				strAddWarning = bIs5573Or5578 ? "" : strBaudrateWarnMBTCP;
 
 				if (bBaudrateMismatch)
 				{
@@ -388,7 +388,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
 					// Runs after the lines above so that 5573/5578 always end with baud code 1,
 					// whatever was set just before.
-					if (b55735785)
+					if (bIs5573Or5578)
 					{
 						tiBaudrate.Value = "1";
 						((IBaseParameter)tiBaudrate).postEdit(a_delayedOperation);
@@ -429,7 +429,7 @@ namespace IXRIRIO.Trovis5575_TV4
 						((IBaseParameter)tiBaudrate).postEdit(a_delayedOperation);
 					}
 
-					if (b55735785)
+					if (bIs5573Or5578)
 					{
 						tiBaudrate.Value = "1";
 						((IBaseParameter)tiBaudrate).postEdit(a_delayedOperation);
