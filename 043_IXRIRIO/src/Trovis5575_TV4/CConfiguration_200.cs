@@ -676,15 +676,15 @@ namespace IXRIRIO.Trovis5575_TV4
                             modulversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", int.Parse(modulversionstring) / 100.0);
 
                             var title = "";
-                            var button1 = "";
-                            var button2 = "";
+                            var convertButton = "";
+                            var cancelButton = "";
                             var text = "";
 
                             CWPFLanguageResourceManager manager = new CWPFLanguageResourceManager("TrovisView4Language.xml");
                             title = manager.getString("strVersionConversionCompatible");
                             text = manager.getString("strVersionConversionCompatibleDesc");
-                            button1 = manager.getString("strVersionConvertButton");
-                            button2 = manager.getString("strCancelButton");
+                            convertButton = manager.getString("strVersionConvertButton");
+                            cancelButton = manager.getString("strCancelButton");
 
                             var fileversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578) / 100.0);
 
@@ -695,7 +695,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             {
                                 // RENVOTIX-Konvertierung ist nötig
                                 convert = true;
-                                if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { button1, button2 }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
+                                if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { convertButton, cancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
                                 {
                                     convert = false;
                                 }
@@ -2871,22 +2871,22 @@ namespace IXRIRIO.Trovis5575_TV4
                         modulversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", int.Parse(modulversionstring) / 100.0);
 
                         var title = "";
-                        var button1 = "";
-                        var button2 = "";
+                        var convertButton = "";
+                        var cancelButton = "";
                         var text = "";
 
                         CWPFLanguageResourceManager manager = new CWPFLanguageResourceManager("TrovisView4Language.xml");
                         title = manager.getString("strVersionConversionCompatible");
                         text = manager.getString("strVersionConversionCompatibleDesc");
-                        button1 = manager.getString("strVersionConvertButton");
-                        button2 = manager.getString("strCancelButton");
+                        convertButton = manager.getString("strVersionConvertButton");
+                        cancelButton = manager.getString("strCancelButton");
 
                         var fileversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578) / 100.0);
 
                         if (!CMain.SameDecade((System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578)), int.Parse(version.defaultValue)))
                         {
                             // RENVOTIX-Konvertierung ist nötig
-                            if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { button1, button2 }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
+                            if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { convertButton, cancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
                             {
                                 m_bConversionOnline = false;
                             }
