@@ -399,7 +399,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								DB_ENTRY item		= new DB_ENTRY();
 								item = GetXMLData(a_data[i], dbSPPTabelle);
 
-								int nCommunicadasdition = int.Parse(a_data[i].communicationItem);
+								int nCommunicationItem = int.Parse(a_data[i].communicationItem);
 
 								bool bkopiereInDatentraegerabbild = true;
 
@@ -450,7 +450,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 									for (int j = 0; j < aDoppelteSDCEintraegeMitAndererRange.Length; j++)
 									{
-										if (nCommunicadasdition == aDoppelteSDCEintraegeMitAndererRange[j])
+										if (nCommunicationItem == aDoppelteSDCEintraegeMitAndererRange[j])
 										{
 											bkopiereInDatentraegerabbild = false;
 
@@ -489,8 +489,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									// this one. The flag filter keeps entries with any flag other
 									// than PF_READ_ONLY. If no entry qualifies, First() throws and
 									// the current entry is kept.
-									if (aDoppelteSDCEintraegeMitAndererRange.AsEnumerable().Contains(nCommunicadasdition) ||
-										aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nCommunicadasdition))
+									if (aDoppelteSDCEintraegeMitAndererRange.AsEnumerable().Contains(nCommunicationItem) ||
+										aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nCommunicationItem))
 									{
 										var params5573 = a_data.Where(c => (c is IBaseParameter) &&
 																((IBaseParameter)(c)).communicationItem ==
@@ -694,16 +694,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									{
 										int nLength			= paramToBeCopied.Value.Length;
 										
-										var tmpXXX		= paramToBeCopied.Value;
+										var strHex		= paramToBeCopied.Value;
 										// Hex text that is too short is padded on the right with
 										// '0' up to two characters per byte, so "AB" in a 2-byte
 										// field gives AB 00. Text that is too long is cut;
 										// characters that are not hex make Convert.ToByte throw.
 										for (int j = nLength; j < nStringlaenge * 2; j++)
-											tmpXXX += "0";
+											strHex += "0";
 										
 										for (int j = 0; j < nStringlaenge; j++)
-											Regler.aDatentraegerabbild[item.nPos + j] = Convert.ToByte(tmpXXX.Substring(j * 2, 2), 16);
+											Regler.aDatentraegerabbild[item.nPos + j] = Convert.ToByte(strHex.Substring(j * 2, 2), 16);
 										break;
 									}
 									default:
@@ -1030,12 +1030,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 
 					int nLength = sValue.Length;
 
-					var tmpXXX = sValue;
+					var strHex = sValue;
 					for (int j = nLength; j < nStringlaenge * 2; j++)
-						tmpXXX += "0";
+						strHex += "0";
 					
 					for (int j = 0; j < nStringlaenge; j++)
-						Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(tmpXXX.Substring(j * 2, 2), 16);
+						Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(strHex.Substring(j * 2, 2), 16);
 				}
 					break;
 				// These types are not written to the old image; their bytes stay at 0xFF.
@@ -1072,7 +1072,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 					item = GetXMLData(a_data, dbSPPTabelle);
 
 
-					int nCommunicadasdition = int.Parse(a_data.communicationItem);
+					int nCommunicationItem = int.Parse(a_data.communicationItem);
 
 					bool bkopiereInDatentraegerabbild = true;
 
@@ -1242,12 +1242,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 						case DataType.ByteArray:
 						{
 							int nLength			= a_data.Value.Length;
-							var tmpXXX		= a_data.Value;
+							var strHex		= a_data.Value;
 							for (int j = nLength; j < nStringlaenge * 2; j++)
-								tmpXXX += "0";
+								strHex += "0";
 							
 							for (int j = 0; j < nStringlaenge; j++)
-								Regler.aDatentraegerabbild[item.nPos + j] = Convert.ToByte(tmpXXX.Substring(j * 2, 2), 16);
+								Regler.aDatentraegerabbild[item.nPos + j] = Convert.ToByte(strHex.Substring(j * 2, 2), 16);
 							break;
 						}
 						default:
@@ -1489,7 +1489,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								a_data[dataIn].parameterFlags |= TParameterFlags.FlagHide;
 								a_data[dataIn].parameterFlags &= ~TParameterFlags.FlagVisible;
 
-								TParameterFlags tmpXXX = TParameterFlags.FlagLowerLimit |
+								TParameterFlags limitFlags = TParameterFlags.FlagLowerLimit |
 														 TParameterFlags.FlagUpperLimit;
 								// Items named PAPARAMETERDUMMY carry no communication item, so
 								// they are skipped before int.Parse would throw on them.
@@ -1509,7 +1509,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 												 TParameterFlags.FlagRangeError) ==
 												 TParameterFlags.FlagRangeError))
 											{
-												a_data[dataIn].parameterFlags &= ~(tmpXXX);
+												a_data[dataIn].parameterFlags &= ~(limitFlags);
 												a_data[dataIn].parameterFlags &= ~(TParameterFlags.FlagRangeError);
 												a_data[dataIn].Value = a_data[dataIn].defaultValue;
 												
@@ -1676,7 +1676,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 			try
 			{
 				int tmpComu = System.Convert.ToInt32(a_data[ni].communicationItem);
-				TParameterFlags tmpXXX		= TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
+				TParameterFlags limitFlags		= TParameterFlags.FlagLowerLimit | TParameterFlags.FlagUpperLimit;
 
 				for (int i = 0; i < aSDCEintraegeFBParameterOhneRangeError.Length; i++)
 				{
@@ -1684,7 +1684,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 					{
 						if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
 						{
-							a_data[ni].parameterFlags &= ~(tmpXXX);
+							a_data[ni].parameterFlags &= ~(limitFlags);
 							a_data[ni].parameterFlags &= ~(TParameterFlags.FlagRangeError);
 						}
 					}
@@ -1880,16 +1880,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									break;
 								case DataType.ByteArray:
 									// Byte-Länge in Zeichen-Länge umgewandelt
-									var xxx16_h0 = new StringBuilder(nStringlaenge * 2);
+									var hexBuilder = new StringBuilder(nStringlaenge * 2);
 									{
 										for (int n = 0; n < nStringlaenge; n++)
 										{
 											var cByte = Regler.aDatentraegerabbild[n + item.nPos];
 
-											xxx16_h0.Append(HEX_TABLE[cByte >> 4]);
-											xxx16_h0.Append(HEX_TABLE[cByte & 0x0F]);
+											hexBuilder.Append(HEX_TABLE[cByte >> 4]);
+											hexBuilder.Append(HEX_TABLE[cByte & 0x0F]);
 										}
-										dcDefaults[((IBaseParameter)(a_data[i])).id] = xxx16_h0.ToString();
+										dcDefaults[((IBaseParameter)(a_data[i])).id] = hexBuilder.ToString();
 									}
 									break;
 							}
