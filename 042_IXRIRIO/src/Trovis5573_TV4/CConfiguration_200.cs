@@ -1043,7 +1043,7 @@ namespace IXRIRIO.Trovis5573_TV4
                         string strV = "{0}";
                         string choice = string.Format(strV, ((flagAddress & (1 << OperationsLiteralId)) == 0x0000) ? 0 : 1);
 
-                        string nnn = string.Format("{0}  {1:X4}", choice, flagAddress);
+                        string traceText = string.Format("{0}  {1:X4}", choice, flagAddress);
 
 
                         i = 4;
@@ -1077,7 +1077,7 @@ namespace IXRIRIO.Trovis5573_TV4
                         if (ceDlg.DialogResult == true)
                         {
                             choice = string.Format("{0}", ceDlg.m_strChoice);
-                            nnn = string.Format("user choice={0}", choice);
+                            traceText = string.Format("user choice={0}", choice);
 
                             int nVal = System.Int32.Parse(choice);
 
