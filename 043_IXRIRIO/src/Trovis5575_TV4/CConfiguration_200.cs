@@ -578,7 +578,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).writeParametersEvent += CMain.OnWriteParams;
 
                     //Uebertragung aus der Datei
-                    bool bbb = false;
+                    bool bTransferFromTreeView = false;
                     // Reading communicationItem throwing is taken as a transfer from the tree
                     // view, which ends the hook at once.
                     try
@@ -586,13 +586,13 @@ namespace IXRIRIO.Trovis5575_TV4
                         if (a_data[0].communicationItem != null)
                         {
                             // Uebertragung aus Datei
-                            bbb = false;
+                            bTransferFromTreeView = false;
                         }
                     }
                     catch (Exception)
                     {
                         // Uebertragung aus TreeView
-                        bbb = true;
+                        bTransferFromTreeView = true;
                         return new CSimpleActionResult(true);
                     }
 
