@@ -3792,7 +3792,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
 					try
 					{
-						bool aput = false;
+						bool bPolled = false;
 						myCDC.readGroupAsync("PreReadOnlineGroup", rParList);
 
 						byte cPer = 0;
@@ -3804,10 +3804,10 @@ namespace IXRIRIO.Trovis5575_TV4
 							myCDC.getAsyncGroupState("PreReadOnlineGroup", out rVplo, out cPer);
 							System.Threading.Thread.Sleep(100);
 							Trace.WriteLine("PreReadOnlineGroup " + cPer);
-							aput = true;
+							bPolled = true;
 						}
 
-						if (aput)
+						if (bPolled)
 						{
 							// The group is cleared only after the loop has run at least once,
 							// which is always the case here, because the progress starts at 0.
