@@ -67,8 +67,7 @@ namespace IXRIRIO.CalsaLor.Histogram
 
         public int getData(int a_nInterval)
         {
-            int a = (m_database.currentParameterTable.parameters[this.firstObjectParameterIndex + a_nInterval]).intValue;
-            return a;
+            return (m_database.currentParameterTable.parameters[this.firstObjectParameterIndex + a_nInterval]).intValue;
         }
 
         /// <summary>
