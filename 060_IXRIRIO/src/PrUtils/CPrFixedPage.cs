@@ -474,8 +474,7 @@ namespace IXRIRIO.PrUtils
 
             FixedPage.SetLeft(tb, this.currPosX + this.minPosX + diff + xOffs);
             FixedPage.SetTop(tb, this.currPosY + this.minPosY + yOffs);
-            int ret = m_FixedPage.Children.Add(tb);
-            return ret;
+            return m_FixedPage.Children.Add(tb);
         }
         /// <summary>
         /// Ausgabe eines textBlocks im Standard-Format des FixedPage mit fixed width.
@@ -577,8 +576,7 @@ namespace IXRIRIO.PrUtils
         {
             FixedPage.SetLeft(tb, posx + this.minPosX);
             FixedPage.SetTop(tb, posy + this.minPosY);
-            int ret = m_FixedPage.Children.Add(tb);
-            return ret;
+            return m_FixedPage.Children.Add(tb);
         }
 
         public void Trennzeile()
@@ -770,9 +768,7 @@ namespace IXRIRIO.PrUtils
                 return null;
             }
             // Status icons are fixed at 12 by 12.
-            Image img = new Image() { Width = 12, Height = 12, Source = drwSource };
-
-            return img;
+            return new Image() { Width = 12, Height = 12, Source = drwSource };
         }
 
         public int AddImage(Image Img)
