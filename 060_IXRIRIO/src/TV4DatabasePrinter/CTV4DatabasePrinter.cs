@@ -479,8 +479,7 @@ namespace IXRIRIO.TV4DatabasePrinter
             if (rootNode == null)
                 return "";
 
-            string fullFileName = rootNode.treeItemDirectory.name;
-            return fullFileName;
+            return rootNode.treeItemDirectory.name;
         }
 
         private void CountTreeItems(IBaseTreeNode a_treeNode)
