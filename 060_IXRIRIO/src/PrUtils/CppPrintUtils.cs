@@ -232,7 +232,7 @@ public class CPrItem
 		int nPageCounter	= 0;
 		int index_from		= 0;
 		
-		int maxItems = (int)2*a_PrintData.ItemListe.Count;
+		int maxItems = 2*a_PrintData.ItemListe.Count;
 		int nResult=0;
 
 		//--------------
