@@ -495,27 +495,27 @@ namespace IXRIRIO.SdcMemoryModuleKT
                     // strSubType, plus 2 in the small memory. If the masked second register reads
                     // 0, the displayed value is 2. Otherwise it is the masked value of the first
                     // register.
-                    int jj = maskAndShiftIntForRead(a_command, result2);
+                    int firstRegisterValue = maskAndShiftIntForRead(a_command, result2);
 
                     int sepIndex = a_command.m_dbEntry.strSubType.IndexOf(',');
                     string strAddr = a_command.m_dbEntry.strSubType.Substring(sepIndex + 1);
                     int nAddr = int.Parse(strAddr) + ((m_bInLargeEEProm) ? 0 : 2);
                     int result3 = (int)BitConverter.ToInt16(m_data, nAddr);
-                    int jj2 = maskAndShiftIntForRead(a_command, result3);
+                    int secondRegisterValue = maskAndShiftIntForRead(a_command, result3);
 
-                    int jj3 = 0;
-                    if (jj2 == 0)
-                        jj3 = 2;
+                    int displayedValue = 0;
+                    if (secondRegisterValue == 0)
+                        displayedValue = 2;
                     else 
-                        jj3 = jj;
-                    a_command.rwParameter.data = jj3.ToString();
+                        displayedValue = firstRegisterValue;
+                    a_command.rwParameter.data = displayedValue.ToString();
                     break; 
                 case DataType.ByteWMZ1ModeOrTariff:
-                    int i1 = m_data[nIndex];
+                    int byteValue = m_data[nIndex];
                     // Only the mask is applied here; the shift is not. This differs from the other
                     // masked types.
-                    int i2 = i1 & a_command.mask;
-                    a_command.rwParameter.data = i2.ToString();
+                    int maskedValue = byteValue & a_command.mask;
+                    a_command.rwParameter.data = maskedValue.ToString();
                     break; 
                default:
                     Trace.WriteLine("CEEpromBlock::getData : Unknown DataType");
@@ -735,23 +735,23 @@ namespace IXRIRIO.SdcMemoryModuleKT
               
                 case DataType.ErrMsgCodeFrom2Reg:
                     //read current data bytes because of the other value in this integer
-                    int i1 = (int)BitConverter.ToInt16(m_data, nIndex);
+                    int registerValue = (int)BitConverter.ToInt16(m_data, nIndex);
 
-                    int i3 = int.Parse(a_command.rwParameter.data);
-                    int i4 = 0;
-                    int i5 = 0;
-                    if (i3 == 0x0)
+                    int newValue = int.Parse(a_command.rwParameter.data);
+                    int firstRegisterNewValue = 0;
+                    int secondRegisterNewValue = 0;
+                    if (newValue == 0x0)
                     {
-                        i4 = 0x0;
-                        i5 = 0x1; // value error is in the second register
+                        firstRegisterNewValue = 0x0;
+                        secondRegisterNewValue = 0x1; // value error is in the second register
                     }
-                    else if (i3 == 0x1)
+                    else if (newValue == 0x1)
                     {
-                        i4 = 0x1;
-                        i5 = 0x1; // value error is in the second register
+                        firstRegisterNewValue = 0x1;
+                        secondRegisterNewValue = 0x1; // value error is in the second register
                     }
 
-                    BitConverter.GetBytes((short)maskAndShiftIntForWrite(a_command, i1, i4)).CopyTo(m_data, nIndex);
+                    BitConverter.GetBytes((short)maskAndShiftIntForWrite(a_command, registerValue, firstRegisterNewValue)).CopyTo(m_data, nIndex);
 
                     int sepIndex = a_command.m_dbEntry.strSubType.IndexOf(',');
                     string strAddr = a_command.m_dbEntry.strSubType.Substring(sepIndex + 1);
@@ -759,45 +759,45 @@ namespace IXRIRIO.SdcMemoryModuleKT
                     // sides address the same bytes.
                     int nAddr = int.Parse(strAddr) + ((m_bInLargeEEProm) ? 0 : 2);
 
-                    i1 = (int)BitConverter.ToInt16(m_data, nAddr);
+                    registerValue = (int)BitConverter.ToInt16(m_data, nAddr);
 
-                    BitConverter.GetBytes((short)maskAndShiftIntForWrite(a_command, i1, i5)).CopyTo(m_data, nAddr);
+                    BitConverter.GetBytes((short)maskAndShiftIntForWrite(a_command, registerValue, secondRegisterNewValue)).CopyTo(m_data, nAddr);
                     break;
                 
                 case DataType.Int16Intel:
                 case DataType.Int16IntelMDBReg:
                 case DataType.Int16IntelMDBSollIst:
                 case DataType.Int16IntelElement:
-                    int i6 = (int)BitConverter.ToInt16(m_data, nIndex);
+                    int currentInt16Value = (int)BitConverter.ToInt16(m_data, nIndex);
                     // data is signed and converted as signed
-                    int i6New = int.Parse(a_command.rwParameter.data);
+                    int newInt16Value = int.Parse(a_command.rwParameter.data);
 
                     // Values outside the 16-bit signed range are truncated by the cast to short.
-                    BitConverter.GetBytes((short)maskAndShiftIntForWrite(a_command, i6, i6New)).CopyTo(m_data, nIndex);
+                    BitConverter.GetBytes((short)maskAndShiftIntForWrite(a_command, currentInt16Value, newInt16Value)).CopyTo(m_data, nIndex);
                     break;
 
                 case DataType.ByteTemp:
-                    int i7 = m_data[nIndex];
-                    int i7New = int.Parse(a_command.rwParameter.data);
+                    int currentTempByte = m_data[nIndex];
+                    int newTemp = int.Parse(a_command.rwParameter.data);
                     // This is the inverse of the temperature mapping in getData. For example, -5
                     // becomes 25, and -40 becomes 245 after the cast to byte.
-                    i7New = (-30 <= i7New && i7New <= 204) ? (i7New + 30) : (i7New + 285);
-                    int a10 = maskAndShiftIntForWrite(a_command, i7, i7New);
-                    m_data[nIndex] = (byte)a10;
+                    newTemp = (-30 <= newTemp && newTemp <= 204) ? (newTemp + 30) : (newTemp + 285);
+                    int changedTempByte = maskAndShiftIntForWrite(a_command, currentTempByte, newTemp);
+                    m_data[nIndex] = (byte)changedTempByte;
                     break;
 
                 case DataType.ByteRoomRef:
-                    int i8 = m_data[nIndex];
+                    int currentRoomRefByte = m_data[nIndex];
 
                     System.Globalization.NumberStyles ns = System.Globalization.NumberStyles.Number;
                     string separator = System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-                    string temp = a_command.rwParameter.data;
+                    string roomRefText = a_command.rwParameter.data;
                     // Accepts '.' as the decimal point in any culture. For example, "21.5" is
                     // stored as 43. Fractions below one half are truncated.
-                    temp = temp.Replace(".", separator);
-                    int a11 = (int)(2.0 * double.Parse(temp, ns));
-                    int a12 = maskAndShiftIntForWrite(a_command, i8, a11);
-                    m_data[nIndex] = (byte)a12;
+                    roomRefText = roomRefText.Replace(".", separator);
+                    int newRoomRef = (int)(2.0 * double.Parse(roomRefText, ns));
+                    int changedRoomRefByte = maskAndShiftIntForWrite(a_command, currentRoomRefByte, newRoomRef);
+                    m_data[nIndex] = (byte)changedRoomRefByte;
                     break;
 
                 case DataType.DayOfYear:
