@@ -123,8 +123,7 @@ namespace IXRIRIO.View4
         return null;
 
       // Returns null from "as" when the resource is not an ImageSource.
-      var img = m_frameworkElement.FindResource("dataSource" + dataSourceName + "Image") as ImageSource;
-      return img;
+      return m_frameworkElement.FindResource("dataSource" + dataSourceName + "Image") as ImageSource;
     }
 
     public Object getDataSourceOverlayImage(IBaseTreeNode a_parameterTreeNode)
