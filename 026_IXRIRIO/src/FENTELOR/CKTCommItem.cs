@@ -915,7 +915,7 @@ namespace IXRIRIO.FENTELOR
                     // Old firmware gets a block sized exactly to the item's registers. Example:
                     // registers 4003..4005 give block 4003..4005.
                     aBlock.nStart = (int)m_registers[0];
-                    aBlock.nEnd = aBlock.nStart + (int)m_registers.Count - 1;
+                    aBlock.nEnd = aBlock.nStart + m_registers.Count - 1;
                 }
                 else if (m_MDBtype == MDBTYPE.COIL)
                 {
@@ -2557,7 +2557,7 @@ namespace IXRIRIO.FENTELOR
                     for (int jIndex = 0; jIndex < nBitlValue; ++jIndex)
                     {
                         UInt16 t2 = BitConverter.ToUInt16(resultArray, (jIndex * 2));
-                        m_DataMap.Add(m_registers[jIndex], (UInt16)t2);
+                        m_DataMap.Add(m_registers[jIndex], t2);
                     }
                     Trace.WriteLine("SetValue_Internal : item : " + m_strID + " nSub=" + nSub + "   byteArray length=" + resultArray.Length + " registers count=" + nBitlValue + "  " + m_bLowByte.ToString());
                     Trace.WriteLine("SetValue_Internal : item : " + m_strID + " Value=" + m_strValue);
@@ -2589,7 +2589,7 @@ namespace IXRIRIO.FENTELOR
                     for (int jIndex = 0; jIndex < nBitlValue; ++jIndex)
                     {
                         UInt16 t2 = BitConverter.ToUInt16(resultArray, (jIndex * 2));
-                        m_DataMap.Add(m_registers[jIndex], (UInt16)t2);
+                        m_DataMap.Add(m_registers[jIndex], t2);
                     }
                     Trace.WriteLine("SetValue_Internal : item : " + m_strID + " nSub=" + nSub + "   byteArray length=" + resultArray.Length + " registers count=" + nBitlValue + "  " + m_bLowByte.ToString());
                     Trace.WriteLine("SetValue_Internal : item : " + m_strID + " Value=" + m_strValue);
@@ -2867,7 +2867,7 @@ namespace IXRIRIO.FENTELOR
                     for (int jIndex = 0; jIndex < nBitlValue; ++jIndex)
                     {
                         UInt16 t2 = resultArray[jIndex];
-                        m_DataMap.Add(m_registers[jIndex], (UInt16)t2);
+                        m_DataMap.Add(m_registers[jIndex], t2);
                     }
                     Trace.WriteLine("SetValue_Internal_Old : item : " + m_strID + " nSub=" + nSub + "   byteArray length=" + resultArray.Length + " registers count=" + nBitlValue + "  " + m_bLowByte.ToString());
                     Trace.WriteLine("SetValue_Internal_Old : item : " + m_strID + " Value=" + m_strValue);
