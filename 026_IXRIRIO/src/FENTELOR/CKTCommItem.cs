@@ -2556,8 +2556,8 @@ namespace IXRIRIO.FENTELOR
                     nBitlValue = m_registers.Count;
                     for (int jIndex = 0; jIndex < nBitlValue; ++jIndex)
                     {
-                        UInt16 t2 = BitConverter.ToUInt16(resultArray, (jIndex * 2));
-                        m_DataMap.Add(m_registers[jIndex], t2);
+                        UInt16 registerValue = BitConverter.ToUInt16(resultArray, (jIndex * 2));
+                        m_DataMap.Add(m_registers[jIndex], registerValue);
                     }
                     Trace.WriteLine("SetValue_Internal : item : " + m_strID + " nSub=" + nSub + "   byteArray length=" + resultArray.Length + " registers count=" + nBitlValue + "  " + m_bLowByte.ToString());
                     Trace.WriteLine("SetValue_Internal : item : " + m_strID + " Value=" + m_strValue);
@@ -2588,8 +2588,8 @@ namespace IXRIRIO.FENTELOR
                     nBitlValue = m_registers.Count;
                     for (int jIndex = 0; jIndex < nBitlValue; ++jIndex)
                     {
-                        UInt16 t2 = BitConverter.ToUInt16(resultArray, (jIndex * 2));
-                        m_DataMap.Add(m_registers[jIndex], t2);
+                        UInt16 registerValue = BitConverter.ToUInt16(resultArray, (jIndex * 2));
+                        m_DataMap.Add(m_registers[jIndex], registerValue);
                     }
                     Trace.WriteLine("SetValue_Internal : item : " + m_strID + " nSub=" + nSub + "   byteArray length=" + resultArray.Length + " registers count=" + nBitlValue + "  " + m_bLowByte.ToString());
                     Trace.WriteLine("SetValue_Internal : item : " + m_strID + " Value=" + m_strValue);
@@ -2866,8 +2866,8 @@ namespace IXRIRIO.FENTELOR
                     nBitlValue = m_registers.Count;
                     for (int jIndex = 0; jIndex < nBitlValue; ++jIndex)
                     {
-                        UInt16 t2 = resultArray[jIndex];
-                        m_DataMap.Add(m_registers[jIndex], t2);
+                        UInt16 registerValue = resultArray[jIndex];
+                        m_DataMap.Add(m_registers[jIndex], registerValue);
                     }
                     Trace.WriteLine("SetValue_Internal_Old : item : " + m_strID + " nSub=" + nSub + "   byteArray length=" + resultArray.Length + " registers count=" + nBitlValue + "  " + m_bLowByte.ToString());
                     Trace.WriteLine("SetValue_Internal_Old : item : " + m_strID + " Value=" + m_strValue);
