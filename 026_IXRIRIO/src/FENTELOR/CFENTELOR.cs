@@ -273,15 +273,15 @@ namespace IXRIRIO.FENTELOR
 	                {
 	                    foreach (string strValue in key.GetValueNames())
 	                    {
-	                        string str1 = key.GetValue(strValue).ToString();
+	                        string strPortName = key.GetValue(strValue).ToString();
 
-	                        if (str1.StartsWith("COM"))
+	                        if (strPortName.StartsWith("COM"))
 	                        {
 	                            try
 	                            {
 	                                // Values such as "COM3" give 3. A value that does not parse
 	                                // after "COM" is traced and skipped without aborting the scan.
-	                                nPortList.Add(Int32.Parse(str1.Substring(3)));
+	                                nPortList.Add(Int32.Parse(strPortName.Substring(3)));
 	                            }
 	                            catch (Exception exception1)
 	                            {
