@@ -67,26 +67,21 @@ namespace BRANEREL.MibeTor_CS
             MessageBox.Show("getPossibleConnections");
             // Returns null rather than an empty list, so callers must check for null before
             // enumerating the connections.
-            IList<string> retVal = null;
-            return retVal;
+            return null;
         }
 
         public bool isCommunicationParameterSetCompatible(SortedList<string, string> a_ParameterSet)
         {
             MessageBox.Show("isCommunicationParameterSetCompatible");
             // Always false, so every parameter set is reported as incompatible.
-            bool retVal = false;
-
-            return retVal;
+            return false;
         }
 
         public bool isDeviceConnected()
         {
             MessageBox.Show("isDeviceConnected");
             // Always false, even after connectToDevice is called.
-            bool retVal = false;
-
-            return retVal;
+            return false;
         }
 
         /// <summary>
