@@ -233,8 +233,7 @@ namespace IXRIRIO.SdcMemoryModuleKT
         bool isExpandedMemopen()
         {
             Trace.WriteLine($"{nameof(CMemModCommunication)}::{nameof(CMemModCommunication.isExpandedMemopen)}");
-            bool is8K = CSerialPInvoke.SCIIs8KModule();
-            return is8K;
+            return CSerialPInvoke.SCIIs8KModule();
         }
 
 
