@@ -114,7 +114,7 @@ namespace IXRIRIO.View4.LorraVia.Model
             // A value that does not parse is still accepted when it equals the default value;
             // parsedValue then stays 0 for the range test below.
             if (!CMathHelper.tryParseDouble(a_valueParameter.Value, out parsedValue) &&
-                ((CValueParameter)a_valueParameter).defaultValue != ((CValueParameter)a_valueParameter).Value)
+                a_valueParameter.defaultValue != a_valueParameter.Value)
             {
                 return LorraViaResources.LanguageManager.getString("InvalidCharacters");
             }
