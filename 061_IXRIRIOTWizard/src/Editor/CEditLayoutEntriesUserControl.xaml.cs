@@ -482,9 +482,9 @@ namespace IXRIRIO.TWizard.Editor
             {
                 // The brush comes from the item container style and is shared, so it is cloned
                 // before a stop is recolored; otherwise every row would change color.
-                LinearGradientBrush brush = (((ListViewItem)itemAbove).Background as LinearGradientBrush).Clone();
+                LinearGradientBrush brush = (itemAbove.Background as LinearGradientBrush).Clone();
                 brush.GradientStops[0].Color = Colors.DarkGray;
-                ((ListViewItem)itemAbove).Background = brush;
+                itemAbove.Background = brush;
                 m_dragHoverItemTop = itemAbove;
             }
 
@@ -493,13 +493,13 @@ namespace IXRIRIO.TWizard.Editor
             if (index >= 0)
             {
                 ListViewItem itemBelow = m_ctrlLayoutEntriesListView.ItemContainerGenerator.ContainerFromIndex(index) as ListViewItem;
-                LinearGradientBrush brush = (((ListViewItem)itemBelow).Background as LinearGradientBrush).Clone();
+                LinearGradientBrush brush = (itemBelow.Background as LinearGradientBrush).Clone();
                 brush.GradientStops[2].Color = Colors.DarkGray;
-                ((ListViewItem)itemBelow).Background = brush;
+                itemBelow.Background = brush;
                 m_dragHoverItemBottom = itemBelow;
 
                 // see if we have to scroll
-                Point pos = itemBelow.TransformToVisual(m_ctrlLayoutEntriesListView).Transform(new Point(0, ((FrameworkElement)itemBelow).ActualHeight));
+                Point pos = itemBelow.TransformToVisual(m_ctrlLayoutEntriesListView).Transform(new Point(0, itemBelow.ActualHeight));
                 // Within 30 units of the bottom or 40 of the top, the list scrolls by one unit per
                 // drag-over event. The Sleep blocks the UI thread to slow this repeated scrolling.
                 if (pos.Y > m_ctrlLayoutEntriesListView.ActualHeight - 30)
