@@ -1040,7 +1040,7 @@ namespace IXRIRIO.FENTELOR
             foreach (var reg in m_registers)
             {
                 C55xxBlock aBlock;
-                if (m_BlockMap.TryGetValue((UInt32)reg, out aBlock))
+                if (m_BlockMap.TryGetValue(reg, out aBlock))
                 {
                     UInt16 nValue = 0;
                     m_DataMap.TryGetValue(reg, out nValue);
@@ -1507,7 +1507,7 @@ namespace IXRIRIO.FENTELOR
 										value[0] = aBlock.data[index];
 										// Only the result of the last register call is kept in
 										// nError.
-										nError = CKTCommPInvoke.EvteRiaPIWriteHRBlock((UInt32)m_registers[i], 1, value);
+										nError = CKTCommPInvoke.EvteRiaPIWriteHRBlock(m_registers[i], 1, value);
 									}
 								}
 								else
@@ -1536,7 +1536,7 @@ namespace IXRIRIO.FENTELOR
 									ushort[] value = new ushort[] { 0 };
 									Int32 index = (Int32)(m_registers[i] - aBlock.nStart);
 									value[0] = aBlock.data[index];
-									nError = CKTCommPInvoke.EvteRiaPIWriteHRBlock((UInt32)m_registers[i], 1, value);
+									nError = CKTCommPInvoke.EvteRiaPIWriteHRBlock(m_registers[i], 1, value);
 
 									if (nError == -1 || nError == -2 || nError == -3)
 									{
@@ -1566,7 +1566,7 @@ namespace IXRIRIO.FENTELOR
 							// A coil item writes only its first coil.
 							Int32 index = (Int32)(m_registers[0] - aBlock.nStart);
 							value[0] = aBlock.data[index];
-							nError = CKTCommPInvoke.EvteRiaPIWriteCoilBlock((UInt32)m_registers[0], 1, value);
+							nError = CKTCommPInvoke.EvteRiaPIWriteCoilBlock(m_registers[0], 1, value);
 							Trace.WriteLine("CKTCommItem : WriteData Coil 1");
 							if (nError == -1 || nError == -2 || nError == -3)
 							{
@@ -2931,7 +2931,7 @@ namespace IXRIRIO.FENTELOR
             {
                 int nDayOfYear = 0;
                 for (int i = 1; i < nMonth; ++i)
-                    nDayOfYear += System.DateTime.DaysInMonth(System.DateTime.Now.Year, (Int32)i);
+                    nDayOfYear += System.DateTime.DaysInMonth(System.DateTime.Now.Year, i);
 
                 nDayOfYear += nDay;
                 strDatex = nDayOfYear.ToString();
@@ -2958,7 +2958,7 @@ namespace IXRIRIO.FENTELOR
 
             do
             {
-                int nDays = System.DateTime.DaysInMonth(nYear, (Int32)nMonth);
+                int nDays = System.DateTime.DaysInMonth(nYear, nMonth);
                 if (nDays >= nDayOfYear)
                 {
                     bRun = true;
