@@ -464,7 +464,7 @@ namespace IXRIRIO.SdcMemoryModuleKT
                 case DataType.Text:
                     // A NUL-padded field: byteLength bytes are decoded as ASCII, and NULs are
                     // trimmed from both ends.
-                    String text = Encoding.ASCII.GetString(m_data, nIndex, (int)a_command.byteLength);
+                    String text = Encoding.ASCII.GetString(m_data, nIndex, a_command.byteLength);
                     // remove trailing null caracter
                     text = text.Trim('\0');
                     a_command.rwParameter.data = text;
@@ -473,7 +473,7 @@ namespace IXRIRIO.SdcMemoryModuleKT
                 case DataType.ByteArray:
                     // Each byte becomes two uppercase hex digits in memory order. For example,
                     // {0x0A, 0xF3} gives "0AF3".
-                    StringBuilder strBuilder = new StringBuilder((int)a_command.byteLength * 2);
+                    StringBuilder strBuilder = new StringBuilder(a_command.byteLength * 2);
                     for (int i = 0; i < a_command.byteLength; i++)
                     {
                         byte b = m_data[i + nIndex];
