@@ -37,7 +37,7 @@ namespace IXRIRIO.View4
             m_ctrlNameTextBox.Text = m_parameter.name;
 
             string sRange = m_parameter.getProcessedRangeString();
-            string sValue = (string)m_parameter.getProcessed();
+            string sValue = m_parameter.getProcessed();
 
             double fValue = 0;
             
