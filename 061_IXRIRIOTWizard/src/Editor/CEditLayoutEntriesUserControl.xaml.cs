@@ -544,7 +544,7 @@ namespace IXRIRIO.TWizard.Editor
                 // Assumes every entry has a generated container; an entry scrolled out of a
                 // virtualized panel would have none here.
                 ListViewItem itemAbove = m_ctrlLayoutEntriesListView.ItemContainerGenerator.ContainerFromItem(tableEntry) as ListViewItem;
-                Point lowerPos = itemAbove.TransformToVisual(m_ctrlLayoutEntriesListView).Transform(new Point(0, ((FrameworkElement)itemAbove).ActualHeight));
+                Point lowerPos = itemAbove.TransformToVisual(m_ctrlLayoutEntriesListView).Transform(new Point(0, itemAbove.ActualHeight));
                 if (lowerPos.Y > pos.Y)
                     break;
                 index++;
