@@ -52,7 +52,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         public static Dictionary<int, byte> m_dKonvertierungen = null;
         public static Dictionary<Int32, String> m_dDefaults = null;
 
-        // Fix defaults for these parameterIds - bug 23761
+        // Fix defaults for these parameterIds
         public static Dictionary<Int32, String> m_dFixDefaults = new Dictionary<int, string>{ 
             { 10018, "10" },
             { 10020, "50" },
