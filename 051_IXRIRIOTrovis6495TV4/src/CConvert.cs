@@ -29,8 +29,7 @@ public class CConvert
 
 		// The item at index 1 is used as the .NET number format string, with invariant culture so
 		// the decimal point does not depend on the machine's locale.
-		string sResult = result.ToString(suffix, CultureInfo.InvariantCulture);
-		return sResult;
+		return result.ToString(suffix, CultureInfo.InvariantCulture);
 	}
 
 	public static string ConvertOperatingAOToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
