@@ -97,8 +97,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             // The panel is measured without limits, so its desired size reflects the child
             // borders built above.
             panel.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-            Size size = panel.DesiredSize;
-            return size;
+            return panel.DesiredSize;
         }
 
         /// <summary>
