@@ -3045,8 +3045,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // ungültige Parameterwerte löschen
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult result = (CSimpleActionResult)true;
-            return result;
+            return (CSimpleActionResult)true;
         }
 
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data,
