@@ -2423,8 +2423,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 }
             }
 
-            CSimpleActionResult retVal = true;
-            return retVal;
+            return true;
         }
 
         /// <summary>
@@ -2663,9 +2662,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             ReglerdatenImportieren(a_data, regler_klein, m_dbSPPTabelle);
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult retVal = true;
-
-            return retVal;
+            return true;
         }
 
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
