@@ -2687,8 +2687,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				}
 			}
 
-			CSimpleActionResult result = true;
-			return result;
+			return true;
 		}
 
 		#endregion
@@ -2948,8 +2947,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			RENVOTIXAnbindung.ReglerdatenImportieren(a_data, reglerabbild, m_dbSPPTabelle);
 			SanityCheckGeraetAusgelesen(a_data);
 
-			CSimpleActionResult result = true;
-			return result;
+			return true;
 		}
 
 		//*********************************************************************************************
