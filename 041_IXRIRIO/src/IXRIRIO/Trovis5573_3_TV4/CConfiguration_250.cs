@@ -2767,9 +2767,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 }
             }
 
-            CSimpleActionResult ar = true;
-
-            return ar;
+            return true;
         }
 
         #endregion
@@ -3046,9 +3044,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             CConfiguration_250.SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult ar = true;
-
-            return ar;
+            return true;
         }
         #endregion
 
@@ -3066,9 +3062,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     a_data[0].Value = a_data[0].defaultValue;
             }
 
-            CSimpleActionResult ar = true;
-            
-            return ar;
+            return true;
         }
         #endregion
 
