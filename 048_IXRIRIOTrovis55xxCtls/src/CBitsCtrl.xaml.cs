@@ -175,10 +175,10 @@ namespace IXRIRIO.Trovis55xxCtls {
         Grid.SetColumnSpan(rect, 1);
         Grid.SetRowSpan(rect, 1);
         rect.IsHitTestVisible = true;
-        int n1 = i / 8;
-        int n2 = i % 8;
+        int nByteIndex = i / 8;
+        int nBitIndex = i % 8;
 
-        bool bOn = (m_pTableData[n1] & (0x80 >> n2)) != 0;
+        bool bOn = (m_pTableData[nByteIndex] & (0x80 >> nBitIndex)) != 0;
         rect.Fill = bOn ? System.Windows.Media.Brushes.Blue : System.Windows.Media.Brushes.White;
         // The RectData in Tag carries the cell index and state. The handlers change this same
         // object in place.
@@ -275,14 +275,14 @@ namespace IXRIRIO.Trovis55xxCtls {
       if (bMake) {
 
         int nIx = id.id;
-        int n1 = nIx / 8;
-        int n2 = nIx % 8;
-        int n3 = (0x80 >> n2);
+        int nByteIndex = nIx / 8;
+        int nBitIndex = nIx % 8;
+        int nBitMask = (0x80 >> nBitIndex);
 
         if (id.bOn) {
-          m_pTableData[n1] |= (byte)n3;
+          m_pTableData[nByteIndex] |= (byte)nBitMask;
         } else {
-          m_pTableData[n1] &= (byte)~n3;
+          m_pTableData[nByteIndex] &= (byte)~nBitMask;
         }
         rect.SetValue(Rectangle.TagProperty, id);
 
@@ -301,14 +301,14 @@ namespace IXRIRIO.Trovis55xxCtls {
       id.bOn = false;
 
       int nIx = id.id;
-      int n1 = nIx / 8;
-      int n2 = nIx % 8;
-      int n3 = (0x80 >> n2);
+      int nByteIndex = nIx / 8;
+      int nBitIndex = nIx % 8;
+      int nBitMask = (0x80 >> nBitIndex);
 
       if (id.bOn ) {
-        m_pTableData[n1] |= (byte)n3;
+        m_pTableData[nByteIndex] |= (byte)nBitMask;
       } else {
-        m_pTableData[n1] &= (byte)~n3;
+        m_pTableData[nByteIndex] &= (byte)~nBitMask;
       }
 
       sen.SetValue(Rectangle.TagProperty, id);
@@ -324,14 +324,14 @@ namespace IXRIRIO.Trovis55xxCtls {
       id.bOn = true;
 
       int nIx = id.id;
-      int n1 = nIx / 8;
-      int n2 = nIx % 8;
-      int n3 = (0x80 >> n2);
+      int nByteIndex = nIx / 8;
+      int nBitIndex = nIx % 8;
+      int nBitMask = (0x80 >> nBitIndex);
 
       if(id.bOn) {
-        m_pTableData[n1] |= (byte)n3;
+        m_pTableData[nByteIndex] |= (byte)nBitMask;
       } else {
-        m_pTableData[n1] &= (byte)~n3;
+        m_pTableData[nByteIndex] &= (byte)~nBitMask;
       }
       sen.SetValue(Rectangle.TagProperty, id);
       SetValue(PositionProperty, id.id);
