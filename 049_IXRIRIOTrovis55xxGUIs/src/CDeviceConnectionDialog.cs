@@ -171,7 +171,7 @@ namespace IXRIRIO.Trovis55xxGUIs
 		public CDeviceConnectionDialog(CWPFLanguageResourceManager a_rm)
 		{
 			Icon = Application.Current.MainWindow.Icon;
-			Owner = (Window)Application.Current.MainWindow;
+			Owner = Application.Current.MainWindow;
 			m_rm = a_rm;
 			InitializeComponent();
 			DataContext = this;
@@ -401,7 +401,7 @@ namespace IXRIRIO.Trovis55xxGUIs
 		{
 			foreach(Control ctrl in rs232Ctrls)
 			{
-				Control ctr = (Control)ctrl;
+				Control ctr = ctrl;
 				ctr.IsEnabled = enable;
 			}
 		}
