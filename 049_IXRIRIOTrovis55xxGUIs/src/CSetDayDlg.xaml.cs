@@ -45,7 +45,7 @@ namespace IXRIRIO.Trovis55xxGUIs
             m_day = 0;
             m_strName = string.Empty;
             InitializeComponent();
-            this.DataContext = (object)this;
+            this.DataContext = this;
         }
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
