@@ -401,8 +401,7 @@ namespace IXRIRIO.Trovis55xxGUIs
 		{
 			foreach(Control ctrl in rs232Ctrls)
 			{
-				Control ctr = ctrl;
-				ctr.IsEnabled = enable;
+				ctrl.IsEnabled = enable;
 			}
 		}
 		private void enableUsbCtrls(bool enable = true)
