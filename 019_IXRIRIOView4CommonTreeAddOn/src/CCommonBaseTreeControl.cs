@@ -279,7 +279,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
     {
       foreach (TreeViewItem item in a_itemCollection)
       {
-        string strFullName = ((ITV4TreeNode)(ITV4DirectoryTreeNode)item.Tag).fullName;
+        string strFullName = ((ITV4DirectoryTreeNode)item.Tag).fullName;
         if (a_openTreeItemsFullNameHashSet.Contains(strFullName))
         {
           item.IsExpanded = true;
@@ -300,7 +300,7 @@ namespace IXRIRIO.View4.CommonTreeAddOn
       {
         if (item.IsExpanded)
         {
-          string strFullName = ((ITV4TreeNode)(ITV4DirectoryTreeNode)item.Tag).fullName;
+          string strFullName = ((ITV4DirectoryTreeNode)item.Tag).fullName;
           if (!a_openTreeItemsFullNameHashSet.Contains(strFullName))
           {
             a_openTreeItemsFullNameHashSet.Add(strFullName);
