@@ -382,7 +382,7 @@ namespace IXRIRIO.Trovis3730_SIF {
         graphInfo.applyDefaults();
       }
       m_XCoordinateDictionary.Clear();
-      ((CXMarkMainGraphPanel)m_ctrlIGfWPFControl.foregroundMainGraphPanel).clearXMarkers();
+      m_ctrlIGfWPFControl.foregroundMainGraphPanel.clearXMarkers();
 
       update();
       updateValueTable();
@@ -733,7 +733,7 @@ namespace IXRIRIO.Trovis3730_SIF {
     private string getComment() {
       // Fractions of a second are dropped: m_fT = 93784.7 shows as "1.02:03:04".
       long nTicks = (long)m_fT;
-      TimeSpan timeSpanTime = new TimeSpan(nTicks * (long)TimeSpan.TicksPerSecond);
+      TimeSpan timeSpanTime = new TimeSpan(nTicks * TimeSpan.TicksPerSecond);
       return ("t= " + timeSpanTime.ToString() + " [d.h:min:sec]");
     }
 
@@ -969,7 +969,7 @@ namespace IXRIRIO.Trovis3730_SIF {
           graphPointLine.InvalidateVisual();
         }
 
-        ((CXMarkMainGraphPanel)m_ctrlIGfWPFControl.foregroundMainGraphPanel).updatedGraphData();
+        m_ctrlIGfWPFControl.foregroundMainGraphPanel.updatedGraphData();
       }
     }
 
