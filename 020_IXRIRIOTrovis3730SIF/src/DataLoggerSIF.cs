@@ -803,7 +803,7 @@ namespace IXRIRIO.Trovis3730_SIF
                     // The same 0.1 s key as the dictionary. An entry whose time is already present
                     // overwrites that point in all four curves instead of adding one.
                     uint nXIndex = (uint)Math.Round( fInc * 10 );
-                    if( m_XCoordinateDictionary.ContainsKey( (uint)nXIndex ) )
+                    if( m_XCoordinateDictionary.ContainsKey( nXIndex ) )
                     {
                         // Vorhandenen Punkt überschreiben.
                         // Üblicher Weise der letzte..... wird aber über das Dictionary gelöst.
