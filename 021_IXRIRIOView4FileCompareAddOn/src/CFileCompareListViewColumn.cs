@@ -316,10 +316,10 @@ namespace IXRIRIO.View4.FileCompareAddOn
                     compareResult == CompareResult.NOT_EQUAL_RISING ||
                     compareResult == CompareResult.NOT_EQUAL_FALLING)
                 {
-                    a_differentNodes.Add((IBaseTreeNode)node);
+                    a_differentNodes.Add(node);
 
                     // Walks to the root so every ancestor directory is highlighted as well.
-                    for (IBaseTreeNode dirNode = ((IBaseTreeNode)node).parentDirectoryTreeNode; dirNode != null; dirNode = dirNode.parentDirectoryTreeNode)
+                    for (IBaseTreeNode dirNode = node.parentDirectoryTreeNode; dirNode != null; dirNode = dirNode.parentDirectoryTreeNode)
                     {
                         if (!a_differentDirectoryTreeNodes.Contains(dirNode))
                         {
