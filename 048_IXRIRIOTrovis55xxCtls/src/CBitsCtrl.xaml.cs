@@ -350,7 +350,7 @@ namespace IXRIRIO.Trovis55xxCtls {
         var rect = iie as Rectangle;
 
         if (rect != null) {
-          Rectangle sen = (Rectangle)rect;
+          Rectangle sen = rect;
           RectData id = (RectData)sen.GetValue(Rectangle.TagProperty);
           string ss = string.Format("mainGrid_MouseMove source is ={0} -- {1} ", e.OriginalSource, id.id);
           System.Diagnostics.Trace.WriteLine(ss);
