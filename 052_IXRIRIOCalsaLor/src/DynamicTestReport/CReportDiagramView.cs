@@ -167,7 +167,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
             grid = new CGrid()
             {
                 xAxeCore = xAxe.axeCore,
-                yAxeCore = ((CYAxe)m_ctrlIGfWPF.YAxes[0]).axeCore
+                yAxeCore = m_ctrlIGfWPF.YAxes[0].axeCore
             };
             grid.showXGrid = (TGraphPresentationFlags.ShowGridX & presentationFlags) == TGraphPresentationFlags.ShowGridX;
             grid.showYGrid = (TGraphPresentationFlags.ShowGridY & presentationFlags) == TGraphPresentationFlags.ShowGridY;
@@ -205,7 +205,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                             CPointLineGraph graph = new CPointLineGraph()
                             {
                                 xAxeCore = xAxe.axeCore,
-                                yAxeCore = ((CYAxe)m_ctrlIGfWPF.YAxes[axeIndex]).axeCore,
+                                yAxeCore = m_ctrlIGfWPF.YAxes[axeIndex].axeCore,
                                 legendItemType = typeof(CPointLineGraphLegendItem),
                                 drawPointStyle = TDrawPointStyles.DRAW_STANDARD,
                                 graphShortName = "---",
@@ -308,7 +308,7 @@ namespace IXRIRIO.CalsaLor.DynamicTestReport
                 m_ctrlIGfWPF.YAxes[nYAxeIndex].Visibility = Visibility.Visible;
 
                 // set the corresponding y axis to this diagram
-                graph.yAxeCore = ((CYAxe)m_ctrlIGfWPF.YAxes[nYAxeIndex]).axeCore;
+                graph.yAxeCore = m_ctrlIGfWPF.YAxes[nYAxeIndex].axeCore;
 
                 // graph name
                 graph.graphShortName = getParameter(activeDiagramParameter.descriptor.parameterStartID).shortName;
