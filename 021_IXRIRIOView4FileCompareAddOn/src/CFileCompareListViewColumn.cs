@@ -69,8 +69,8 @@ namespace IXRIRIO.View4.FileCompareAddOn
                 stringBuilder.AppendLine("</commonControls:CRemoveParentListViewMargin>");
                 stringBuilder.AppendLine("</DataTemplate>");
 
-                DataTemplate tempalte = System.Windows.Markup.XamlReader.Parse(stringBuilder.ToString()) as DataTemplate;
-                m_gridViewColumn.CellTemplate = tempalte;
+                DataTemplate template = System.Windows.Markup.XamlReader.Parse(stringBuilder.ToString()) as DataTemplate;
+                m_gridViewColumn.CellTemplate = template;
 
                 header.Visibility = Visibility.Hidden;
 
