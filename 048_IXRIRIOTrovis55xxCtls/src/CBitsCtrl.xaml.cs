@@ -246,7 +246,7 @@ namespace IXRIRIO.Trovis55xxCtls {
     private void rect_IsMouseDirectlyOverChanged(object sender, DependencyPropertyChangedEventArgs e) {
       Rectangle rect = (Rectangle)sender;
       RectData id = (RectData)rect.GetValue(Rectangle.TagProperty);
-      var asd = string.Format("rect_IsMouseDirectlyOverChanged = {0} ", id.id);
+      var strDebugText = string.Format("rect_IsMouseDirectlyOverChanged = {0} ", id.id);
     }
 
     private void rectangle_MouseLeave(object sender, MouseEventArgs e) {
@@ -259,7 +259,7 @@ namespace IXRIRIO.Trovis55xxCtls {
       Rectangle rect = (Rectangle)sender;
       RectData id = (RectData)rect.GetValue(Rectangle.TagProperty);
 
-      var asd = string.Format("rect_MouseEnter source rectangle is ={0} ", id.id);
+      var strDebugText = string.Format("rect_MouseEnter source rectangle is ={0} ", id.id);
       bool bMake = true;
       // Left wins if both buttons are held. With no button pressed, only Position is updated.
       if (e.LeftButton == MouseButtonState.Pressed) {
