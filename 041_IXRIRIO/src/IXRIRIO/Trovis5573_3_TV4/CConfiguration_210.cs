@@ -416,7 +416,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // The modified state is captured before any change. If it was clean here and is dirty
             // at the end, it is cleared, so the plug-in's own adjustments do not mark the document
             // as changed.
-            bool IsModifiedOldS = ((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
+            bool IsModifiedOldS = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (!Directory.Exists(LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -440,7 +440,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                 #region Status Online-Indikator setzen
                 IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-                bool bOnlineMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
+                bool bOnlineMode = remoteControl2.isOnlineMode;
 
                 // Prüfen, ob  ONLINEINDIKATOR 
                 int i = 0;
@@ -784,7 +784,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 throw e;
             }
 
-            if (!(IsModifiedOldS) && ((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
+            if (!(IsModifiedOldS) && ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
 
             return (CSimpleActionResult)true;
@@ -1111,7 +1111,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
             // The mode flag read from the data is replaced by the current online state.
-            paraMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
+            paraMode = remoteControl2.isOnlineMode;
 
             int count = 0;
             int iDataLength = 0;
@@ -2149,7 +2149,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             paraMode = dm.ExtractInt() != 0;
 
             IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            paraMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
+            paraMode = remoteControl2.isOnlineMode;
             OfflineMode = dm.ExtractInt() != 0;
             // The values are processed when online or when the offline flag is zero.
             paraMode = paraMode || !OfflineMode;
@@ -2284,7 +2284,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             checkBloqueoReglerkreis13 = plugInObject.WWmitMischer();
 
             IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            OfflineMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
+            OfflineMode = remoteControl2.isOnlineMode;
 
             paraMode = dm.ExtractInt() != 0;
 
@@ -2831,7 +2831,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         {
             #region OperatingModus und Aktion auslesen
             IApplicationRemoteControl remoteControl = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            bool bOnlineMode = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            bool bOnlineMode = remoteControl.isOnlineMode;
             #endregion
 
             #region Online-Read von EEADR-Parametern
@@ -3053,7 +3053,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                                        IList<IDelayedOperation> a_delayedOperation)
         {
             IApplicationRemoteControl remoteControl = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            bool bOnlineMode = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            bool bOnlineMode = remoteControl.isOnlineMode;
 
             if (bOnlineMode)
             {
@@ -3085,7 +3085,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             #region Status Online-Indikator setzen
             IApplicationRemoteControl remoteControl2 = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            paraMode = ((IApplicationRemoteControl)remoteControl2).isOnlineMode;
+            paraMode = remoteControl2.isOnlineMode;
             #endregion
 
             int iOffLinePump = dm.ExtractInt();
@@ -3358,7 +3358,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             TTV4Action action = opMode.getAction();
             bool readOperation = (action & TTV4Action.ImportExport) == TTV4Action.ImportExport; // Kann auch im Script aufgerufen werden
             IApplicationRemoteControl remoteControl = a_applicationInfo.getAdditionalValue("ApplicationRemoteControl") as IApplicationRemoteControl;
-            bool bOnlineMode = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            bool bOnlineMode = remoteControl.isOnlineMode;
 
             int iProtocolIndex = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
             // A protocol named "Speichermodul" expects 5579; any other protocol expects 5578.
