@@ -366,7 +366,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         /// </summary>
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool bWasModified = ((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
+            bool bWasModified = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (false == Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -388,7 +388,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 action = o.getAction();
 
                 IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-                isOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+                isOnline = remoteControl.isOnlineMode;
 
                 Int32 IDFoundInTable = 0;
                 // Searches for the ONLINEINDIKATOR entry without a bounds check. If it is absent,
@@ -697,7 +697,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 throw e;
             }
             if (false == bWasModified)
-                if (((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
+                if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
                     ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
 
             return true;
@@ -989,7 +989,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            bOnline = remoteControl.isOnlineMode;
 
             // String in Byte wandeln (Puffer löschen, dann Werte umwandeln)
             int iSize = Ber.Length * Ber[0].Length;
@@ -1895,7 +1895,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean Valid = dataMgr.ExtractInt() != 0;
 
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            onLine = remoteControl.isOnlineMode;
             // The values are used online, or offline when the stored flag is 0.
             Valid = (Boolean)(onLine || !Valid);
 
@@ -2011,7 +2011,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean a_wve = conf.GetInfo(CGlobals.CO9, CGlobals.F08);
             bOK = conf.WWmitMischer();
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            bOnLine = remoteControl.isOnlineMode;
             OnlineValid = (Boolean)((dataMgr.ExtractInt() != 0) ? true : false);
 
             Byte = 0;
@@ -2488,7 +2488,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            Boolean onLine = remoteControl.isOnlineMode;
 
             if (onLine)
             {
@@ -2668,7 +2668,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            Boolean onLine = remoteControl.isOnlineMode;
 
             if (onLine)
             {
@@ -2697,7 +2697,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean bOnline = dataMgr.ExtractInt() != 0 ? true : false;
 
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            bOnline = remoteControl.isOnlineMode;
 
             Int32 nUseless = dataMgr.ExtractInt();
             String strName = dataMgr.ExtractString();
@@ -2960,7 +2960,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                 Boolean bEvent = (action & TTV4Action.ImportExport) != 0;
                 IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-                Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+                Boolean onLine = remoteControl.isOnlineMode;
 
                 Int32 szTableNrActConfig = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
                 Boolean bLinePortIsActive = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[szTableNrActConfig].protocolName != "Speichermodul";
