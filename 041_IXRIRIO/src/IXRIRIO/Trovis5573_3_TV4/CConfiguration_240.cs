@@ -503,7 +503,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 	// The actual online state of the application overrides the flag read from the list.
 	bOnlineMode
-            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            = remoteControl.isOnlineMode;
 	int nBytes = (ar_date.Length) * (ar_date[0].Length);
 
 	    Utility.FillArray2<byte>( ar_date,  0, 5, 3 );
@@ -1507,7 +1507,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 	    IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 	    tt 
-            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            = remoteControl.isOnlineMode;
 		
 	    ff2 = (dm.ExtractInt() != 0);
 
@@ -1628,7 +1628,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 	    IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 	    bool bOnline
-            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            = remoteControl.isOnlineMode;
 	    bool bOnlineEdit = (dm.ExtractInt() != 0);
 
         float [] ar_wmz1rw = new float[9];
@@ -2145,7 +2145,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
         bool bOnlineMode
-            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            = remoteControl.isOnlineMode;
 
         if (bOnlineMode)
         {
@@ -2339,7 +2339,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
         bool bOnlineMode
-            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            = remoteControl.isOnlineMode;
 
         if (bOnlineMode)
         {
@@ -2371,7 +2371,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 		IApplicationRemoteControl remoteControl = 
             (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 		bOnlineMode
-            = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            = remoteControl.isOnlineMode;
 		
 		int offlineVersion =  dm.ExtractInt();
 
@@ -2670,7 +2670,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             IApplicationRemoteControl remoteControl =
                 (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool onlineRead
-                = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+                = remoteControl.isOnlineMode;
 
             int iDataPort = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
 			var db_protocolm_main_table = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[iDataPort];
@@ -2900,7 +2900,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // The modified state is captured before anything is changed. Changes made by this
             // method alone are then cleared at the end, and an already modified document stays
             // modified.
-            bool bOldTouchedStatus = ((IApplicationRemoteControl)(IApplicationRemoteControl)
+            bool bOldTouchedStatus = ((IApplicationRemoteControl)
                 a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
         
             if (!Directory.Exists(LoadFile.m_sPathLoadedFileBinaryDirectory))
@@ -2922,7 +2922,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 IApplicationRemoteControl remoteControl =
                     (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
                 bool bOnlineMode
-                    = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+                    = remoteControl.isOnlineMode;
 
                 int idex = 0;
                 // An item named ONLINEINDIKATOR must be in the list; otherwise the index runs past
@@ -3233,7 +3233,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             }
             // Clears the modified flag only if the document was clean before this method ran and
             // is modified now.
-            if (!bOldTouchedStatus && ((IApplicationRemoteControl)(IApplicationRemoteControl)
+            if (!bOldTouchedStatus && ((IApplicationRemoteControl)
                 a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
                 ((IApplicationRemoteControl)
                     a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
