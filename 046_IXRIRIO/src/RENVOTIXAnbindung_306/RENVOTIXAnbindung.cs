@@ -1212,7 +1212,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                 {
                     if (a_data[i] is IBaseParameter)
                     {
-                        int id = ((IBaseParameter)a_data[i] as IBaseParameter).id;
+                        int id = ((IBaseParameter)a_data[i]).id;
                         if (!useCsd)
                         {
                             if (skipItems != null && skipItems.ContainsKey(id) && skipItems[id] != null)
@@ -1289,11 +1289,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                 //48399 enum und vnumber eingefügt
                                 case DataType.Byte:
                                 case DataType.ByteNoOffset:
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = Regler.aDatentraegerabbild[stParameterData.nPos].ToString();
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = Regler.aDatentraegerabbild[stParameterData.nPos].ToString();
                                     break;
                                 case DataType.BitsInByte:
                                     nByteEntry = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameterData.nPos) & nMaskMultiUse) >> nByteOffsetMultiUse;
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nByteEntry.ToString();
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = nByteEntry.ToString();
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     nByteEntry = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameterData.nPos) & nMaskMultiUse) >> nByteOffsetMultiUse;
@@ -1302,24 +1302,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     {
                                         nByteEntry = 2;
                                     }
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nByteEntry.ToString();
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = nByteEntry.ToString();
                                     break;
 
                                 case DataType.ByteWMZ1ModeOrTariff:
                                     switch (nMaskMultiUse)
                                     {
                                         case 1:
-                                            dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stParameterData.nPos] & 0x7F).ToString(); // nur die ersten 7 Bit interessieren
+                                            dcDefaults[((IBaseParameter)a_data[i]).id] = (Regler.aDatentraegerabbild[stParameterData.nPos] & 0x7F).ToString(); // nur die ersten 7 Bit interessieren
                                             break;
                                         default:
-                                            dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stParameterData.nPos] & 0x80).ToString(); // nur das oberste Bit interessiert
+                                            dcDefaults[((IBaseParameter)a_data[i]).id] = (Regler.aDatentraegerabbild[stParameterData.nPos] & 0x80).ToString(); // nur das oberste Bit interessiert
                                             break;
                                     }
                                     break;
                                 case DataType.Int16Intel:
                                 case DataType.Int16IntelMDBReg: //48399 ondata_ushort hinzugefügt
                                     nByteEntry = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stParameterData.nPos);
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nByteEntry.ToString();
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = nByteEntry.ToString();
                                     break;
                                 case DataType.ByteTemp:
                                     int nAngepassterTempwert = Regler.aDatentraegerabbild[stParameterData.nPos];
@@ -1328,24 +1328,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                     nByteEntry = 0 <= nAngepassterTempwert && nAngepassterTempwert <= 234
                                         ? nAngepassterTempwert - 30
                                         : nAngepassterTempwert - 285;
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nByteEntry.ToString();
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = nByteEntry.ToString();
                                     break;
                                 case DataType.ByteRoomRef:
                                     double nPercentWert;
                                     // Half percent steps. For example 75 gives 37.5.
                                     nPercentWert = Regler.aDatentraegerabbild[stParameterData.nPos] / 2.0;
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = nPercentWert.ToString();
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = nPercentWert.ToString();
                                     break;
                                 case DataType.DayOfYear:
                                     nByteEntry = BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameterData.nPos);
                                     string strDatum = "";
                                     // The high byte is the month and the low byte the day.
                                     SetDayOfYear(nByteEntry >> 8 & 0xFF, nByteEntry & 0xFF, ref strDatum);
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = strDatum;
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = strDatum;
                                     break;
                                 case DataType.Text:
                                     // Fixed-length ASCII with NUL characters trimmed.
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stParameterData.nPos, nLength).Trim(new char[] { '\0' });
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, stParameterData.nPos, nLength).Trim(new char[] { '\0' });
                                     break;
                                 // HEX-String ohne delimiter zusammsetzen
                                 case DataType.ByteArray:
@@ -1356,7 +1356,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                                         sb.Append(HEX_TABLE[b >> 4]);
                                         sb.Append(HEX_TABLE[b & 0xF]);
                                     }
-                                    dcDefaults[((IBaseParameter)a_data[i] as IBaseParameter).id] = sb.ToString();
+                                    dcDefaults[((IBaseParameter)a_data[i]).id] = sb.ToString();
                                     break;
                             }
                         }
