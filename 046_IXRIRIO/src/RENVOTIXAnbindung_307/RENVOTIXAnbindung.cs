@@ -1490,17 +1490,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                         }
                     }
 
-                    int wert1 = (int)a_data[nActiveData + 1].intValue;
+                    int wert1 = a_data[nActiveData + 1].intValue;
                     bool Kuehler1 = ((wert1 == 0)? false : true);
-                    int wert2 = (int)a_data[nActiveData + 2].intValue;
+                    int wert2 = a_data[nActiveData + 2].intValue;
                     bool Kuehler2 = ((wert2 == 0) ? false : true);
-                    int wert3 = (int)a_data[nActiveData + 3].intValue;
+                    int wert3 = a_data[nActiveData + 3].intValue;
                     bool Kuehler3 = ((wert3 == 0) ? false : true);
-                    int wert4 = (int)a_data[nActiveData + 4].intValue;
+                    int wert4 = a_data[nActiveData + 4].intValue;
                     bool Kuehler4 = ((wert4 == 0) ? false : true);
-                    int umschaltungManuell = (int)a_data[nActiveData + 5].intValue;
-                    int umschaltungfextern = (int)a_data[nActiveData + 6].intValue;
-                    int umschaltungTabelle = (int)a_data[nActiveData + 7].intValue;
+                    int umschaltungManuell = a_data[nActiveData + 5].intValue;
+                    int umschaltungfextern = a_data[nActiveData + 6].intValue;
+                    int umschaltungTabelle = a_data[nActiveData + 7].intValue;
 
                     // Both target sets are locked first. Each of the conditions below can then
                     // copy the flags of the source set into one target and lock the source. When
