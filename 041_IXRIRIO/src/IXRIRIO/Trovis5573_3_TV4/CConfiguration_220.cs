@@ -383,7 +383,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             try
             {
-                IOperatingMode o = (IOperatingMode)(object)a_applicationInfo.getAdditionalValue("OperatingMode");
+                IOperatingMode o = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
                 Int32 OperatingMode = o.getUserLevel();
                 action = o.getAction();
 
@@ -1335,7 +1335,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         CGlobals.g_intSonderFlags2_200 |= 1;
 
                         String temput;
-                        temput = string.Format("{0}", (((nCount & (1 << (Int32)nIdx)) == 0) ? 0 : 1));
+                        temput = string.Format("{0}", (((nCount & (1 << nIdx)) == 0) ? 0 : 1));
 
                         String strDebug = String.Format("{0}  {1:X4}", temput, nCount);
 
@@ -1381,9 +1381,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             // Sets or clears bit nIdx. For example, nCount 0x05 with nIdx 1 and
                             // choice 1 gives 0x07.
                             if (Int32.Parse(temput) == 0)
-                                defaultSetting = (Int32)(nCount & ~((0x0001) << (Int32)nIdx));
+                                defaultSetting = (nCount & ~((0x0001) << nIdx));
                             else
-                                defaultSetting = (Int32)(nCount | (0x0001 << (Int32)nIdx));
+                                defaultSetting = (nCount | (0x0001 << nIdx));
                             nCount = defaultSetting;
 
                             // write back for use in next offline edit
@@ -1617,11 +1617,11 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (w == 0)
             {
-                Flagge = (Int32)(Flagge & ~((0x0001) << Bit));
+                Flagge = (Flagge & ~((0x0001) << Bit));
             }
             else
             {
-                Flagge = (Int32)(Flagge | (0x0001 << Bit));
+                Flagge = (Flagge | (0x0001 << Bit));
             }
 
             dataMgr.InitIterator();
@@ -1719,7 +1719,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             CGlobals.g_intStartZeit_200 = dataMgr.ExtractInt();
             CGlobals.g_intStopZeit_200 = dataMgr.ExtractInt();
 
-            dataMgr.EnableLock((Boolean)(CGlobals.g_intStartZeit_200 != CGlobals.g_intStopZeit_200));
+            dataMgr.EnableLock((CGlobals.g_intStartZeit_200 != CGlobals.g_intStopZeit_200));
             return true;
         }
 
@@ -1779,11 +1779,11 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (w == 0)
             {
-                Flagge = (Int32)(Flagge & ~((0x0001) << Bit));
+                Flagge = (Flagge & ~((0x0001) << Bit));
             }
             else
             {
-                Flagge = (Int32)(Flagge | (0x0001 << Bit));
+                Flagge = (Flagge | (0x0001 << Bit));
             }
 
             dataMgr.InitIterator();
@@ -1897,7 +1897,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             onLine = remoteControl.isOnlineMode;
             // The values are used online, or offline when the stored flag is 0.
-            Valid = (Boolean)(onLine || !Valid);
+            Valid = (onLine || !Valid);
 
             if (Valid)
             {
@@ -2012,7 +2012,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             bOK = conf.WWmitMischer();
             IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bOnLine = remoteControl.isOnlineMode;
-            OnlineValid = (Boolean)((dataMgr.ExtractInt() != 0) ? true : false);
+            OnlineValid = ((dataMgr.ExtractInt() != 0) ? true : false);
 
             Byte = 0;
             if (OnlineValid)
@@ -2243,7 +2243,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             for (iAnlagenindex = ixAuswahl; iAnlagenindex < a_data.Count; iAnlagenindex++)
             {
-                if (!((((object)a_data[iAnlagenindex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
+                if (!((a_data[iAnlagenindex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
                 {
                     try
                     {
@@ -2269,7 +2269,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             do
             {
                 iAnlagenindex--;
-                if (((((object)a_data[iAnlagenindex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
+                if (((a_data[iAnlagenindex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
                 {
                     break;
                 }
@@ -2333,7 +2333,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             for (iAnlagenindex = ixAnfang; iAnlagenindex < a_data.Count; iAnlagenindex++)
             {
-                if (!((((object)a_data[iAnlagenindex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
+                if (!((a_data[iAnlagenindex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
                 {
                     try
                     {
@@ -2358,7 +2358,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             do
             {
                 iAnlagenindex--;
-                if (((((object)a_data[iAnlagenindex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
+                if (((a_data[iAnlagenindex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
                 {
                     break;
                 }
@@ -2495,7 +2495,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 // Parameter nur vorab lesen, wenn die letzte Auslesung länger als 60 Sekunden zurückliegt
                 if ((DateTime.Now - m_dtLetztesAuslesen).TotalSeconds > 60)
                 {
-                    IEasyCommunicationAdapter adapter = (IEasyCommunicationAdapter)(object)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
+                    IEasyCommunicationAdapter adapter = (IEasyCommunicationAdapter)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
                     IClientDeviceCommunication communication = adapter.getClientDeviceCommunication();
                     List<CReadWriteParameter> lSollIstwerte = new List<CReadWriteParameter>();
                     List<ITreeItem> lDoppelteEintraege = new List<ITreeItem>();
@@ -2955,7 +2955,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     szCurID = Int32.Parse(hexString) + 5500;
                 }
 
-                IOperatingMode oM = (IOperatingMode)(object)a_applicationInfo.getAdditionalValue("OperatingMode");
+                IOperatingMode oM = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
                 TTV4Action action = oM.getAction();
 
                 Boolean bEvent = (action & TTV4Action.ImportExport) != 0;
