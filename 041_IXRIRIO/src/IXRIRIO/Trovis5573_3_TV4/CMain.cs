@@ -392,7 +392,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			// Write the bitarray to the device
 			if (bOnline)
 			{
-				IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)(object)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
+				IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
 				IClientDeviceCommunication commDevice = commAd.getClientDeviceCommunication();
 
 				// The parameterlist
@@ -509,7 +509,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			// Write the bitarray to the device
 			if (bOnline)
 			{
-				IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)(object)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
+				IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
 				IClientDeviceCommunication commDevice = commAd.getClientDeviceCommunication();
 
 				// The parameterlist
@@ -722,7 +722,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 		{
 
 			// Get the value of current time and program it in TVIEW using SdcCom commands
-			IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)(object)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
+			IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
 			IClientDeviceCommunication commDevice = commAd.getClientDeviceCommunication();
 
 			List<CReadWriteParameter> rwp = new List<CReadWriteParameter>();
@@ -1132,7 +1132,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			// Start the Reading of the Fields
 			if (a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[nProtocol].protocolName != "Speichermodul")
 			{
-				IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)(object)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
+				IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
 				IClientDeviceCommunication commDevice = commAd.getClientDeviceCommunication();
 
 				List<CReadWriteParameter> rwp = new List<CReadWriteParameter>();
@@ -1168,7 +1168,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			else
 			{
 				// Get the Reading of the Size of Pen from the memory check sdccom if its 1, then show the msg
-				IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)(object)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
+				IEasyCommunicationAdapter commAd = (IEasyCommunicationAdapter)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
 				IClientDeviceCommunication commDevice = commAd.getClientDeviceCommunication();
 
 				string strParr = "isLargeMempen";
