@@ -1127,7 +1127,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             for (i = 0; i < iDataLength; i++)
             {
                 string hex = strHexCode.Substring(i * 2, 2);
-                data[i / 3][i % 3] = (Byte)Convert.ToByte(hex, 16);
+                data[i / 3][i % 3] = Convert.ToByte(hex, 16);
             }
 
             // erste 3 Byte werden in CO9 übernommen
@@ -1248,7 +1248,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             for (i = 0; i < iDataLength; i++)
             {
                 string hex = strHexCode.Substring(i * 2, 2);
-                data[i / 3][i % 3] = (Byte)Convert.ToByte(hex, 16);
+                data[i / 3][i % 3] = Convert.ToByte(hex, 16);
             }
 
             // The CO order must match the encoding in CheckBeforeDownload_190.
@@ -3319,7 +3319,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             for (i = 0; i < iDataLength; i++)
             {
                 string hex = strHexCode.Substring(i * 2, 2);
-                data[i] = (Byte)Convert.ToByte(hex, 16);
+                data[i] = Convert.ToByte(hex, 16);
             }
 
 
