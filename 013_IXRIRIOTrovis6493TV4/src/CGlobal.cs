@@ -189,7 +189,7 @@ namespace IXRIRIO.Trovis6493_TV4
 
                                 // Operation modes above 4-20 mA fall back to 4-20 mA when
                                 // converting to the older versions.
-                                if ((TOutputSignal)new_operationMode2 <= TOutputSignal.OUTPUT_SIGNAL_4_20mA)
+                                if (new_operationMode2 <= TOutputSignal.OUTPUT_SIGNAL_4_20mA)
                                 {
                                     old_operationMode = new_operationMode2;
                                 }
@@ -245,7 +245,7 @@ namespace IXRIRIO.Trovis6493_TV4
                                     new_sensorSignal = new CSignalVmA(); // reset;
                                 }
 
-                                if ((TOutputSignal)new_operationMode2 <= TOutputSignal.OUTPUT_SIGNAL_4_20mA)
+                                if (new_operationMode2 <= TOutputSignal.OUTPUT_SIGNAL_4_20mA)
                                 {
                                     new_operationMode = new_operationMode2;
                                 }
