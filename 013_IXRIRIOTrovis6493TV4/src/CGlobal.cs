@@ -293,12 +293,12 @@ namespace IXRIRIO.Trovis6493_TV4
             }
             catch (Exception e)
             {
-                string x = e.Message;
-                x = x.Replace("%FROMVERSION%", fromVersion.ToString());
-                x = x.Replace("%TOVERSION%", toVersion.ToString());
+                string message = e.Message;
+                message = message.Replace("%FROMVERSION%", fromVersion.ToString());
+                message = message.Replace("%TOVERSION%", toVersion.ToString());
                 IMessageBoxProvider msgProvider = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
 
-                msgProvider.Show(x, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning);
+                msgProvider.Show(message, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning);
             }
 
 
