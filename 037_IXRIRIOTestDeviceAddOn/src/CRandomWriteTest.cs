@@ -232,7 +232,7 @@ namespace IXRIRIO.TestDeviceAddOn
             double min = double.Parse(rawMinValue, CultureInfo.InvariantCulture);
             double range = double.Parse(rawMaxValue, CultureInfo.InvariantCulture) - min;
 
-            double rndNum = (double)(min + m_rand.NextDouble() * range);
+            double rndNum = min + m_rand.NextDouble() * range;
             a_ValueParameter.setProcessed(rndNum.ToString(CultureInfo.InvariantCulture));
 
             // Writing the processed value back through setProcessed again lets the parameter round
