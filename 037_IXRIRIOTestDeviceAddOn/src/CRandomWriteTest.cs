@@ -226,11 +226,11 @@ namespace IXRIRIO.TestDeviceAddOn
             // Minimum and maximum are converted to processed units so the random number is drawn
             // in the same scale as setProcessed expects. Example: min 0, max 100 and NextDouble
             // 0.25 give 25.
-            string rawMinValue = (string)a_ValueParameter.getProcessedFromRaw(a_ValueParameter.minValue.ToString(CultureInfo.InvariantCulture));
-            string rawMaxValue = (string)a_ValueParameter.getProcessedFromRaw(a_ValueParameter.maxValue.ToString(CultureInfo.InvariantCulture));
+            string processedMinValue = (string)a_ValueParameter.getProcessedFromRaw(a_ValueParameter.minValue.ToString(CultureInfo.InvariantCulture));
+            string processedMaxValue = (string)a_ValueParameter.getProcessedFromRaw(a_ValueParameter.maxValue.ToString(CultureInfo.InvariantCulture));
 
-            double min = double.Parse(rawMinValue, CultureInfo.InvariantCulture);
-            double range = double.Parse(rawMaxValue, CultureInfo.InvariantCulture) - min;
+            double min = double.Parse(processedMinValue, CultureInfo.InvariantCulture);
+            double range = double.Parse(processedMaxValue, CultureInfo.InvariantCulture) - min;
 
             double rndNum = min + m_rand.NextDouble() * range;
             a_ValueParameter.setProcessed(rndNum.ToString(CultureInfo.InvariantCulture));
