@@ -384,7 +384,7 @@ namespace IXRIRIO.TestDeviceAddOn
         private string getInvalidMinValue(IBaseTreeNode a_node)
         {
             double dVal = double.Parse((string)a_node.treeItemParameter.getProcessedFromRaw(a_node.treeItemParameter.minValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
-            dVal-=((IBaseValueParameter)(object)a_node.treeItemParameter).stepWidth;
+            dVal-=((IBaseValueParameter)a_node.treeItemParameter).stepWidth;
             return a_node.treeItemParameter.getRawFromProcessed(dVal.ToString(CultureInfo.InvariantCulture));
         }
 
@@ -395,7 +395,7 @@ namespace IXRIRIO.TestDeviceAddOn
         private string getInvalidMaxValue(IBaseTreeNode a_node)
         {
             double dVal = double.Parse((string)a_node.treeItemParameter.getProcessedFromRaw(a_node.treeItemParameter.maxValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
-            dVal += ((IBaseValueParameter)(object)a_node.treeItemParameter).stepWidth;
+            dVal += ((IBaseValueParameter)a_node.treeItemParameter).stepWidth;
             return a_node.treeItemParameter.getRawFromProcessed(dVal.ToString(CultureInfo.InvariantCulture));
         }
     }
