@@ -233,10 +233,10 @@ namespace IXRIRIO.StandardTrovisCommonTools3
             // The bytes are reversed into little-endian order because BinaryReader.ReadSingle
             // always reads little-endian. Example: "3F800000" becomes 00 00 80 3F and reads as
             // 1.0.
-            byte[] l_arrayValue = new byte[] { (Byte)Convert.ToByte(l_strInputValue.Substring(6,2), 16), 
-                                               (Byte)Convert.ToByte(l_strInputValue.Substring(4,2), 16),
-                                               (Byte)Convert.ToByte(l_strInputValue.Substring(2,2), 16),
-                                               (Byte)Convert.ToByte(l_strInputValue.Substring(0,2), 16) };
+            byte[] l_arrayValue = new byte[] { Convert.ToByte(l_strInputValue.Substring(6,2), 16), 
+                                               Convert.ToByte(l_strInputValue.Substring(4,2), 16),
+                                               Convert.ToByte(l_strInputValue.Substring(2,2), 16),
+                                               Convert.ToByte(l_strInputValue.Substring(0,2), 16) };
 
             int l_nIcon = Convert.ToByte(l_strInputValue.Substring(8,2),16);
 
