@@ -1700,8 +1700,7 @@ namespace IXRIRIO.StandardTrovisCommonTools3
 //#NOTRANSLATE#
       static public String convertWithLeadingSignToRaw(IList<ITreeItem> a_data , IApplicationInfo a_applicationInfo)
       {
-         String l_sFinalString = a_data[0].Value;
-         return l_sFinalString;
+         return a_data[0].Value;
       }
       //**************************************************************************************
 
