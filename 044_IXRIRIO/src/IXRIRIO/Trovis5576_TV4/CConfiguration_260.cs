@@ -2632,8 +2632,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 {
                 }
             }
-            CSimpleActionResult dummy = (CSimpleActionResult)true;
-            return dummy;
+            return true;
         }
 
         /// <summary>
