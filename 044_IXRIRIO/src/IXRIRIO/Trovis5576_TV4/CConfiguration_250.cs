@@ -2787,8 +2787,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 }
             }
 
-            CSimpleActionResult simpleActionResult = true;
-            return simpleActionResult;
+            return true;
         }
 
         /// <summary>
@@ -3045,8 +3044,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult simpleActionResult = true;
-            return simpleActionResult;
+            return true;
         }
 
         // as a last chance check: if this config parameter is Online parameter (80 or 0 on flag bit 4)
