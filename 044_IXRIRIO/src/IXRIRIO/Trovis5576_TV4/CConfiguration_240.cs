@@ -3142,8 +3142,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             }
 
-            CSimpleActionResult actionResult = true;
-            return actionResult;
+            return true;
         }
 
         #endregion PA_Parameter_Aendern
@@ -3418,8 +3417,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult actionResult = true;
-            return actionResult;
+            return true;
         }
 
         /// <summary>
