@@ -2664,8 +2664,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
 
 
-            IXRIRIO.CoreObjects.CSimpleActionResult retvalue = (CSimpleActionResult)true;
-            return retvalue;
+            return true;
         }
 
         public static String GetDefaultValue(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
