@@ -585,7 +585,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                 {
                                     case (int)DataType.Byte:
                                     case (int)DataType.ByteNoOffset:
-                                        btTmp = (byte)System.Convert.ToByte(a_data[i].intValue);
+                                        btTmp = System.Convert.ToByte(a_data[i].intValue);
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = btTmp;
                                         break;
                                     case (int)DataType.BitsInByte:
@@ -597,7 +597,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         {
                                             {
                                                 int nTmp = 0;
-                                                btTmp = (byte)System.Convert.ToByte(a_data[i].intValue);
+                                                btTmp = System.Convert.ToByte(a_data[i].intValue);
                                                 nTmp = Regler.aDatentraegerabbild[dbEntry.nPos];
                                                 nTmp += (Regler.aDatentraegerabbild[dbEntry.nPos + 1] << 8);
 
@@ -613,7 +613,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         else
                                         {
                                             Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & (~nBitMask));
-                                            btTmp = (byte)System.Convert.ToByte(a_data[i].intValue);
+                                            btTmp = System.Convert.ToByte(a_data[i].intValue);
                                             Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (btTmp << nBit_H));
                                         }
                                         break;
@@ -772,7 +772,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                                 sStringEingabeWert += "0";
                                             // Bytearray von String an erforderlicher Stelle
                                             for (int j = 0; j < nMaxLength; j++)
-                                                Regler.aDatentraegerabbild[dbEntry.nPos + j] = (byte)Convert.ToByte(sStringEingabeWert.Substring(j * 2, 2), 16);
+                                                Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(sStringEingabeWert.Substring(j * 2, 2), 16);
                                         }
                                         break;
 
@@ -1149,7 +1149,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         for (int i = nStringLengthOfWertEingabe; i < nMaxLength * 2; i++)
                             sStringEingabeWert += "0";
                         for (int i = 0; i < nMaxLength; i++)
-                            Regler.aDatentraegerabbild[dbEntry.nPos + i] = (byte)Convert.ToByte(sStringEingabeWert.Substring(i * 2, 2), 16);
+                            Regler.aDatentraegerabbild[dbEntry.nPos + i] = Convert.ToByte(sStringEingabeWert.Substring(i * 2, 2), 16);
                     }
                     break;
 
@@ -1218,7 +1218,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                             {
                                 case (int)DataType.Byte:
                                 case (int)DataType.ByteNoOffset:
-                                    btTmp = (byte)System.Convert.ToByte(a_data.intValue);
+                                    btTmp = System.Convert.ToByte(a_data.intValue);
                                     Regler.aDatentraegerabbild[dbEntry.nPos] = btTmp;
                                     break;
 
@@ -1227,7 +1227,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     {
                                         {
                                             int nTmp = 0;
-                                            btTmp = (byte)System.Convert.ToByte(a_data.intValue);
+                                            btTmp = System.Convert.ToByte(a_data.intValue);
                                             nTmp = Regler.aDatentraegerabbild[dbEntry.nPos];
                                             nTmp += (Regler.aDatentraegerabbild[dbEntry.nPos + 1] << 8);
 
@@ -1240,7 +1240,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                     else
                                     {
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & (~nBitMask));
-                                        btTmp = (byte)System.Convert.ToByte(a_data.intValue);
+                                        btTmp = System.Convert.ToByte(a_data.intValue);
                                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (btTmp << nBit_H));
                                     }
                                     break;
@@ -1359,7 +1359,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                         for (int i = nStringLengthOfWertEingabe; i < nMaxLength * 2; i++)
                                             sStringEingabeWert += "0";
                                         for (int i = 0; i < nMaxLength; i++)
-                                            Regler.aDatentraegerabbild[dbEntry.nPos + i] = (byte)Convert.ToByte(sStringEingabeWert.Substring(i * 2, 2), 16);
+                                            Regler.aDatentraegerabbild[dbEntry.nPos + i] = Convert.ToByte(sStringEingabeWert.Substring(i * 2, 2), 16);
                                         break;
                                     }
                             }
