@@ -488,7 +488,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     a_data[nRow].Value = dblValue.ToString();
                                     break;
                                 case DataType.DayOfYear: // nur im Projekt ueberprueft
-                                    sValue = (short)BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
+                                    sValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                     stValue = "";
                                     // High byte = month, low byte = day, converted into a
                                     // day-of-year count. For example, 0x020E (Feb 14) gives "45".
@@ -667,7 +667,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             // would set bit 4.
                                             idata |= (int)cData << nPos2;
                                             Regler.aDatentraegerabbild[stTreeItem.nPos] = (byte)idata;
-                                            Regler.aDatentraegerabbild[(stTreeItem.nPos + 1)] = (byte)((int)idata >> 8);
+                                            Regler.aDatentraegerabbild[(stTreeItem.nPos + 1)] = (byte)(idata >> 8);
                                         }
                                         else
                                         {
@@ -718,9 +718,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                             idata2 |= nTemp1 << nPos2;
 
                                             Regler.aDatentraegerabbild[stTreeItem.nPos] = (byte)idata;
-                                            Regler.aDatentraegerabbild[(stTreeItem.nPos + 1)] = (byte)((int)idata >> 8);
+                                            Regler.aDatentraegerabbild[(stTreeItem.nPos + 1)] = (byte)(idata >> 8);
                                             Regler.aDatentraegerabbild[nNr] = (byte)idata2;
-                                            Regler.aDatentraegerabbild[(nNr + 1)] = (byte)((int)idata2 >> 8);
+                                            Regler.aDatentraegerabbild[(nNr + 1)] = (byte)(idata2 >> 8);
                                         }
                                         else
                                         {
@@ -1082,7 +1082,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                         idata &= ~nRange;
                         idata |= (int)cData << nPos2;
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)idata;
-                        Regler.aDatentraegerabbild[(dbEntry.nPos + 1)] = (byte)((int)idata >> 8);
+                        Regler.aDatentraegerabbild[(dbEntry.nPos + 1)] = (byte)(idata >> 8);
                     }
                     else
                     {
@@ -1122,7 +1122,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     {
                         nValue = (nTemp + 285);
                     }
-                    Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)(Convert.ToByte(nValue));
+                    Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nValue);
                     break;
                 case DataType.ByteRoomRef: // nur im Projekt ueberprueft
                     dblVal = Convert.ToDouble(sValue, System.Globalization.CultureInfo.InvariantCulture);
@@ -1251,7 +1251,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     idata &= ~nRange;
                                     idata |= (int)cData << nPos2;
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] = (byte)idata;
-                                    Regler.aDatentraegerabbild[(stTreeItem.nPos + 1)] = (byte)((int)idata >> 8);
+                                    Regler.aDatentraegerabbild[(stTreeItem.nPos + 1)] = (byte)(idata >> 8);
                                 }
                                 else
                                 {
@@ -1296,9 +1296,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                     idata2 |= nTemp1 << nPos2;
 
                                     Regler.aDatentraegerabbild[stTreeItem.nPos] = (byte)idata;
-                                    Regler.aDatentraegerabbild[(stTreeItem.nPos + 1)] = (byte)((int)idata >> 8);
+                                    Regler.aDatentraegerabbild[(stTreeItem.nPos + 1)] = (byte)(idata >> 8);
                                     Regler.aDatentraegerabbild[nNr] = (byte)idata2;
-                                    Regler.aDatentraegerabbild[(nNr + 1)] = (byte)((int)idata2 >> 8);
+                                    Regler.aDatentraegerabbild[(nNr + 1)] = (byte)(idata2 >> 8);
                                 }
                                 else
                                 {
@@ -1337,7 +1337,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                                 {
                                     nValue = (nTemp + 285);
                                 }
-                                Regler.aDatentraegerabbild[stTreeItem.nPos] = (byte)(Convert.ToByte(nValue));
+                                Regler.aDatentraegerabbild[stTreeItem.nPos] = Convert.ToByte(nValue);
                                 break;
                             case DataType.ByteRoomRef: // nur im Projekt ueberprueft
                                 dblValue = a_data.doubleValue;
@@ -1476,7 +1476,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 				    }
 				    else
 				    {
-					    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.FlagVisible);
+					    a_data[nDataRow].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 				    }
 				    nDataRow++;
 				    // The row after the CO directory must have a numeric name, or ToInt32 throws.
@@ -1490,13 +1490,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 					    }
 					    else
 					    {
-						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+						    a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagVisible;
 					    }
 					    FBStruct stFB = stCO.astFBs[nJ];
 					    // A flag of 1 clears ENABLED, and any other value sets it.
 					    if(stFB.bSichtbar == 1)
 					    {
-						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagHide);
+						    a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagHide;
 					    }
 					    else
 					    {
@@ -1515,7 +1515,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 						        }
 						        else
 						        {
-							        a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+							        a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagVisible;
 						        }
 						                a_data[nDataRow++].parameterFlags |= TParameterFlags.FlagHide;
 					        }
@@ -1531,11 +1531,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 							    }
 							    else
 							    {
-								    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+								    a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagVisible;
 							    }
 							    if(stFB.aFBParameterSichtbar[nK] == 1)
 							    {
-							        a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagHide);
+							        a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagHide;
 							    }
 							    else
 							    {
@@ -1564,7 +1564,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 				    }
 				    else
 				    {
-					    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.FlagVisible);
+					    a_data[nDataRow].directoryFlags &= ~TDirectoryFlags.FlagVisible;
 				    }
 				    nDataRow++;
 				    nPARange = Convert.ToInt32(a_data[nDataRow].name);
@@ -1580,13 +1580,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 					    // 1. Otherwise it is disabled and made inactive.
 					    if((stPA.bSichtbar == 1) && (stPA.aPAParameterSichtbar[nJ] == 1))
 					    {
-						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagHide);
+						    a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagHide;
 						    a_data[nDataRow].parameterFlags |= TParameterFlags.FlagVisible;
 					    }
 					    else
 					    {
 						    a_data[nDataRow].parameterFlags |= TParameterFlags.FlagHide;
-						    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+						    a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagVisible;
 						    TParameterFlags neededFlags = TParameterFlags.FlagVisible | TParameterFlags.FlagHide;
 						    if(a_data[nDataRow].name != "PAPARAMETERDUMMY")
 						    {
@@ -1599,11 +1599,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 						            // minValue..maxValue.
 						            if (nNr == aDoppelteSDCEintraegeMitAndererRange[i])
 						            {
-						                a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+						                a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagVisible;
 						                if ((a_data[nDataRow].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
 						                {
-						                    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~neededFlags);
-						                    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagInvalid);
+						                    a_data[nDataRow].parameterFlags &= ~neededFlags;
+						                    a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagInvalid;
 						                    a_data[nDataRow].Value = a_data[nDataRow].defaultValue;
 						                    if (double.Parse(a_data[nDataRow].Value) < a_data[nDataRow].minValue) a_data[nDataRow].doubleValue = a_data[nDataRow].minValue;
 						                    else if (double.Parse(a_data[nDataRow].Value) > a_data[nDataRow].maxValue) a_data[nDataRow].doubleValue = a_data[nDataRow].maxValue;
@@ -1641,7 +1641,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 }
                 else
                 {
-                    a_data[nDataRow].directoryFlags &= (TDirectoryFlags)(~TDirectoryFlags.FlagVisible);
+                    a_data[nDataRow].directoryFlags &= ~TDirectoryFlags.FlagVisible;
                 }
                 nDataRow++;
             }
@@ -1662,7 +1662,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 }
                 else
                 {
-                    a_data[nDataRow].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                    a_data[nDataRow].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
                 nDataRow++;
             }
@@ -1697,20 +1697,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             for (nI = 0; nI < 4; nI++)
             {
                 a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.FlagHide;
-                a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                a_data[nDataRow + 12 + nI].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                 a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.FlagHide;
-                a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                a_data[nDataRow + 12 + 4 + nI].parameterFlags &= ~TParameterFlags.FlagVisible;
             }
             if (status1 && wmpikur && ninpkur == 0)
             {
                 for (nI = 0; nI < 4; nI++)
                 {
                     a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.FlagHide;
-                    a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                    a_data[nDataRow + 12 + nI].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                     a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.FlagHide;
-                    a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                    a_data[nDataRow + 12 + 4 + nI].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             if (status1 && wmvolflow && ninpvolw == 0)
@@ -1723,10 +1723,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     a_data[nDataRow + 12 + nI].parameterFlags = a_data[nDataRow + 8 + nI].parameterFlags;
 
                     a_data[nDataRow + 8 + nI].parameterFlags |= TParameterFlags.FlagHide;
-                    a_data[nDataRow + 8 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                    a_data[nDataRow + 8 + nI].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                     a_data[nDataRow + 12 + 4 + nI].parameterFlags |= TParameterFlags.FlagHide;
-                    a_data[nDataRow + 12 + 4 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                    a_data[nDataRow + 12 + 4 + nI].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
             if (status1 && wmpikru && ninpwork == 0)
@@ -1736,10 +1736,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     a_data[nDataRow + 12 + 4 + nI].parameterFlags = a_data[nDataRow + 8 + nI].parameterFlags;
 
                     a_data[nDataRow + 8 + nI].parameterFlags |= TParameterFlags.FlagHide;
-                    a_data[nDataRow + 8 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                    a_data[nDataRow + 8 + nI].parameterFlags &= ~TParameterFlags.FlagVisible;
 
                     a_data[nDataRow + 12 + nI].parameterFlags |= TParameterFlags.FlagHide;
-                    a_data[nDataRow + 12 + nI].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagVisible);
+                    a_data[nDataRow + 12 + nI].parameterFlags &= ~TParameterFlags.FlagVisible;
                 }
             }
 
@@ -1762,8 +1762,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     {
                         if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
-                            a_data[ni].parameterFlags &= (TParameterFlags)(~neededFlags);
-                            a_data[ni].parameterFlags &= (TParameterFlags)(~TParameterFlags.FlagInvalid);
+                            a_data[ni].parameterFlags &= ~neededFlags;
+                            a_data[ni].parameterFlags &= ~TParameterFlags.FlagInvalid;
                         }
                     }
 
