@@ -492,11 +492,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         // Selector 1 gives the low seven bits (0..127); any other
                                         // selector gives only bit 7, so the result is 0 or 128,
                                         // not 0 or 1.
-                                        a_data[SppIndex].Value = ((int)(Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x7F)).ToString();
+                                        a_data[SppIndex].Value = (Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x7F).ToString();
                                     }
                                     else
                                     {
-                                        a_data[SppIndex].Value = ((int)(Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x80)).ToString();
+                                        a_data[SppIndex].Value = (Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x80).ToString();
                                     }
                                     break;
                                 case DataType.Int16Intel: //ok
