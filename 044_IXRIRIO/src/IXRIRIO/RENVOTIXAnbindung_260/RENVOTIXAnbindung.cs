@@ -441,9 +441,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // nPos and bit 3 again at offset 250. Without a comma IndexOf
                                     // gives -1, so the whole text is parsed as the offset and
                                     // Substring(0, -1) throws.
-                                    Pre1 = (int)db_data.strSubType.IndexOf(',');
+                                    Pre1 = db_data.strSubType.IndexOf(',');
                                     Index = int.Parse(db_data.strSubType.Substring(Pre1 + 1));
-                                    bitPos = (int)int.Parse(db_data.strSubType.Substring(0, Pre1));
+                                    bitPos = int.Parse(db_data.strSubType.Substring(0, Pre1));
                                     bitMask = 1 << bitPos;
                                 }
                                 else { bitPos = int.Parse(db_data.strSubType); bitMask = 1 << bitPos; }    //Bitdefinition
@@ -467,12 +467,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 case DataType.BitsInByte:
                                     // Always reads two bytes, so even a bit field in the last byte
                                     // of the image needs nPos + 1 to exist.
-                                    i_wert = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)db_data.nPos) & bitMask) >> bitPos;
+                                    i_wert = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, db_data.nPos) & bitMask) >> bitPos;
                                     a_data[i].Value = i_wert.ToString();
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     i_wert = 0;
-                                    int i_wert1 = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)db_data.nPos) & bitMask) >> bitPos;
+                                    int i_wert1 = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, db_data.nPos) & bitMask) >> bitPos;
                                     // The second bit lives at the subtype's offset. Together the
                                     // two bits form a three-state value.
                                     int i_wert2 = (System.BitConverter.ToInt16(Regler.aDatentraegerabbild, Index) & bitMask) >> bitPos;
@@ -498,7 +498,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 case DataType.Int16Intel:
                                 case DataType.Int16IntelMDBReg:
                                     int sWerteUINT16;
-                                    sWerteUINT16 = System.BitConverter.ToUInt16(Regler.aDatentraegerabbild, (int)db_data.nPos);
+                                    sWerteUINT16 = System.BitConverter.ToUInt16(Regler.aDatentraegerabbild, db_data.nPos);
                                     a_data[i].Value = sWerteUINT16.ToString();
                                     break;
                                 case DataType.ByteTemp:
@@ -530,7 +530,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     string strString;
                                     // Fixed-length field padded with NUL bytes, which are trimmed
                                     // off for display. Bytes above 127 decode to '?' with ASCII.
-                                    strString = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (Int32)db_data.nPos, nStrLen).Trim(new char[] { (char)0x0 });
+                                    strString = Encoding.ASCII.GetString(Regler.aDatentraegerabbild, db_data.nPos, nStrLen).Trim(new char[] { (char)0x0 });
                                     a_data[i].Value = strString;
                                     break;
                                 case DataType.ByteArray:
@@ -608,9 +608,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 }
                                 else if ((DataType)Int32.Parse(db_data.strType) == DataType.ErrMsgCodeFrom2Reg)
                                 {
-                                    Pre1 = (int)db_data.strSubType.IndexOf(',');
+                                    Pre1 = db_data.strSubType.IndexOf(',');
                                     Index = int.Parse(db_data.strSubType.Substring(Pre1 + 1));
-                                    bitPos = (int)int.Parse(db_data.strSubType.Substring(0, Pre1));
+                                    bitPos = int.Parse(db_data.strSubType.Substring(0, Pre1));
                                     bitMask = 1 << bitPos;
                                 }
                                 else
@@ -791,7 +791,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         // low bytes of the int's four are copied.
                                         int sWert1 = System.Convert.ToUInt16(a_data[i].intValue);
                                         byte[] bWerte1 = BitConverter.GetBytes(sWert1);
-                                        System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, (Int32)db_data.nPos, 2);
+                                        System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, db_data.nPos, 2);
                                         break;
                                     case (DataType.ByteTemp):
                                         // Inverse of the INT read: 20 gives 50, -40 gives 245.
@@ -1128,7 +1128,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                 case DataType.Int16IntelMDBReg:
                     int sWert1 = System.Convert.ToUInt16(sValue);
                     byte[] bWerte1 = BitConverter.GetBytes(sWert1);
-                    System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, (Int32)dbEntry.nPos, 2);
+                    System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
                 case (DataType.ByteTemp):
                     int sWert3 = System.Convert.ToInt16(sValue);
@@ -1214,9 +1214,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                         }
                         else if ((DataType)Int32.Parse(db_data.strType) == DataType.ErrMsgCodeFrom2Reg)
                         {
-                            Pre1 = (int)db_data.strSubType.IndexOf(',');
+                            Pre1 = db_data.strSubType.IndexOf(',');
                             Index = int.Parse(db_data.strSubType.Substring(Pre1 + 1));
-                            bitPos = (int)int.Parse(db_data.strSubType.Substring(0, Pre1));
+                            bitPos = int.Parse(db_data.strSubType.Substring(0, Pre1));
                             bitMask = 1 << bitPos;
                         }
                         else
@@ -1313,7 +1313,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             case DataType.Int16IntelMDBReg:
                                 int sWert1 = System.Convert.ToUInt16(a_data.intValue);
                                 byte[] bWerte1 = BitConverter.GetBytes(sWert1);
-                                System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, (Int32)db_data.nPos, 2);
+                                System.Array.Copy(bWerte1, 0, Regler.aDatentraegerabbild, db_data.nPos, 2);
                                 break;
                             case (DataType.ByteTemp):
                                 int sWert3 = System.Convert.ToInt16(a_data.intValue);
@@ -1428,7 +1428,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
             DayCount -= DateTime.DaysInMonth(DateTime.Now.Year, i);
             DayData = nDate - DayCount;
-            nDateT = (((int)i) << 8) + DayData;
+            nDateT = (i << 8) + DayData;
 
             return nDateT;
         }
