@@ -574,7 +574,7 @@ namespace IXRIRIO.Trovis5576_TV4
         public static void languageChangedEventHandler( object sender, System.EventArgs e )
         {
             IBaseDatabase database = (IBaseDatabase)sender;
-            string strModulePath = ((object)database.getAdditionalValue( "ModuleDirectory" )).ToString();
+            string strModulePath = (database.getAdditionalValue( "ModuleDirectory" )).ToString();
 
             CMain.setLanguageFile( strModulePath, database.language );
         }
@@ -597,9 +597,9 @@ namespace IXRIRIO.Trovis5576_TV4
             stHeader.type = (ushort)5576;
             stHeader.fwVersion = (ushort)a_data[0].database.currentParameterTable.parameters[2].intValue;
             stHeader.hwVersion = 0;
-            stHeader.serialLo = (ushort)((IBaseParameter)a_data[0].database.currentParameterTable.parameters[3]).intValue;
+            stHeader.serialLo = (ushort)(a_data[0].database.currentParameterTable.parameters[3]).intValue;
             stHeader.serialHi = 0;
-            ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[9999]).Value = AppDatenaustausch.GetCompressedStringForAbbild(
+            (a_data[0].database.currentParameterTable.parameters[9999]).Value = AppDatenaustausch.GetCompressedStringForAbbild(
                                                                                                     rdReglerabbild.aDatentraegerabbild, stHeader);
 		}
 
@@ -614,7 +614,7 @@ namespace IXRIRIO.Trovis5576_TV4
         {
 			// The modified state is captured here so that changes made only by this method can be
 			// cleared again at the end.
-			bool bIsModified = ((IApplicationRemoteControl)((object)a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).isModified();
+			bool bIsModified = ((IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).isModified();
 
 			if (!Directory.Exists(LoadFile.m_sPathLoadedFileBinaryDirectory))
 			{
@@ -626,16 +626,16 @@ namespace IXRIRIO.Trovis5576_TV4
 
             // The SPP table is loaded lazily. Every image call below depends on it.
             if (m_dbSPPTabelle == null)
-                SPPDictionaryErzeugen( ((object)( a_applicationInfo.getAdditionalValue( "ModuleDirectory" ) )).ToString() );
+                SPPDictionaryErzeugen( (a_applicationInfo.getAdditionalValue( "ModuleDirectory" )).ToString() );
 
             try
             {
-                IOperatingMode aIOperatingMode = (IOperatingMode)((object)( a_applicationInfo.getAdditionalValue( "OperatingMode" ) ));
+                IOperatingMode aIOperatingMode = (IOperatingMode)(a_applicationInfo.getAdditionalValue( "OperatingMode" ));
                 int nUserLevel = aIOperatingMode.getUserLevel();
 
                 enAktuelleAktion = aIOperatingMode.getAction();
 
-                IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)( a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) ));
+                IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ));
                 bool bOnline = aIApplicationRemoteControl.isOnlineMode;
 
                 if ( enAktuelleAktion == TTV4Action.TV4_ACTION_NEW )
@@ -650,9 +650,9 @@ namespace IXRIRIO.Trovis5576_TV4
                 // Neue Anlage laden, also Nach Datei laden die Reglerparameter konsistent machen
                 if ( enAktuelleAktion == TTV4Action.Start )
                 {
-	                ((IApplicationRemoteControl)((object)a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(LoadFile.StartLoadFileEvent);
-	                ((IApplicationRemoteControl)((object)a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
-                    ((IApplicationRemoteControl)((object)a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).writeParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnWriteParams);
+	                ((IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(LoadFile.StartLoadFileEvent);
+	                ((IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
+                    ((IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).writeParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnWriteParams);
 
 	                // An exception on a_data[0] is taken to mean the tree is empty, and the method
 	                // returns early with true.
@@ -907,7 +907,7 @@ namespace IXRIRIO.Trovis5576_TV4
 						{
 							if (a_data[0].database.currentParameterTable.parameters.ContainsKey(9999))
 							{
-								String sAbbildDescompressedCompressed = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[9999]).Value;
+								String sAbbildDescompressedCompressed = (a_data[0].database.currentParameterTable.parameters[9999]).Value;
 								byte[] bytKompletterAbbildInhalt = AppDatenaustausch.GetAbbildFromCompressedString(sAbbildDescompressedCompressed);
 
 								Reglerabbild sSpeicherabbild = new Reglerabbild(1);
@@ -952,12 +952,12 @@ namespace IXRIRIO.Trovis5576_TV4
 							    // database and version.
 							    if (Int32.Parse(sLoadedFile.version) >= 200)
 							    {
-								    dbSPPTabelleOld = AltesSPPDictionaryErzeugen(((object)(a_applicationInfo.getAdditionalValue("ModuleDirectory"))).ToString() + @"\OldKTSPP422.xml");
-								    lParameterEntries = GetTreeListeParameterEntries(((object)(a_applicationInfo.getAdditionalValue("ModuleDirectory"))).ToString() + @"\Old422.xml");
+								    dbSPPTabelleOld = AltesSPPDictionaryErzeugen((a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString() + @"\OldKTSPP422.xml");
+								    lParameterEntries = GetTreeListeParameterEntries((a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString() + @"\Old422.xml");
 							    }
 							    else
 							    {
-								    dbSPPTabelleOld = CommonFunctions.AltesSPPDictionaryErzeugen(((object)(a_applicationInfo.getAdditionalValue("ModuleDirectory"))).ToString(), sLoadedFile.database, sLoadedFile.version);
+								    dbSPPTabelleOld = CommonFunctions.AltesSPPDictionaryErzeugen((a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString(), sLoadedFile.database, sLoadedFile.version);
 								    lParameterEntries = LoadFile.GetParameterListFromLoadedFile(a_applicationInfo, sLoadedFile);
 							    }
 
@@ -1019,11 +1019,11 @@ namespace IXRIRIO.Trovis5576_TV4
 										    //check if values differ in reference id
 										    if (sameListValues)
 										    {
-											    if(((IBaseParameter)a_data[0].database.currentParameterTable.parameters[Int32.Parse(referenceAttributeDescription.Key)]).Value !=
-                                                        ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[Int32.Parse(lParameterEntries[referenceAttributeDescription.Value[0]].Id)]).Value)
+											    if((a_data[0].database.currentParameterTable.parameters[Int32.Parse(referenceAttributeDescription.Key)]).Value !=
+                                                        (a_data[0].database.currentParameterTable.parameters[Int32.Parse(lParameterEntries[referenceAttributeDescription.Value[0]].Id)]).Value)
 											    {
-												    ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[Int32.Parse(referenceAttributeDescription.Key)]).Value = 
-                                                        ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[Int32.Parse(lParameterEntries[referenceAttributeDescription.Value[0]].Id)]).Value;
+												    (a_data[0].database.currentParameterTable.parameters[Int32.Parse(referenceAttributeDescription.Key)]).Value = 
+                                                        (a_data[0].database.currentParameterTable.parameters[Int32.Parse(lParameterEntries[referenceAttributeDescription.Value[0]].Id)]).Value;
 											    }
 										    }
 									    }
@@ -1107,8 +1107,8 @@ namespace IXRIRIO.Trovis5576_TV4
 
 			// Changes made by this method alone should not mark the document as modified. Changes
 			// the user already had are kept.
-			if (!bIsModified && ((IApplicationRemoteControl)((object)a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).isModified() )
-				((IApplicationRemoteControl)((object)a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).clearModified();
+			if (!bIsModified && ((IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).isModified() )
+				((IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue( "ApplicationRemoteControl" ) )).clearModified();
             return ( CSimpleActionResult ) true;
         }
 
@@ -1402,7 +1402,7 @@ namespace IXRIRIO.Trovis5576_TV4
             bool bOnline;
             bOnline = dm.ExtractInt() != 0;
 
-            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")));
+            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             // The online flag read from the tree is ignored. The application's online mode decides
             // whether the configuration bytes are updated.
             bOnline = aIApplicationRemoteControl.isOnlineMode;
@@ -1596,7 +1596,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 if ((nWert2 & 0x20) == 0)
                 {
-		            nWert2 |= (int)nWert1;
+		            nWert2 |= nWert1;
                 }
                 else
                 {
@@ -2329,7 +2329,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             bool bWMZ1_0er_Parameter = dm.ExtractInt() != 0;
 
-            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")));
+            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             bWMZ1_0er_Parameter = aIApplicationRemoteControl.isOnlineMode;
 
             bool bCalcFlag = dm.ExtractInt() != 0;
@@ -2461,7 +2461,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             bTeilenFlag1_8_RK = obj.WWmitMischer();
 
-            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")));
+            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             bCalcFlag = aIApplicationRemoteControl.isOnlineMode;
 
             bool bWMZ1M2_0er_Parameter = dm.ExtractInt() != 0;
@@ -2940,7 +2940,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
                 if (m_dbSPPTabelle == null)
                 {
-                    SPPDictionaryErzeugen(((object)(a_applicationInfo.getAdditionalValue("ModuleDirectory"))).ToString());
+                    SPPDictionaryErzeugen((a_applicationInfo.getAdditionalValue("ModuleDirectory")).ToString());
                 }
 
                 Reglerabbild rdReglerabbildKomplett = new Reglerabbild(1);
@@ -2983,14 +2983,14 @@ namespace IXRIRIO.Trovis5576_TV4
                                                                     IApplicationInfo a_applicationInfo,
                                                                     IList<IDelayedOperation> a_delayedOperation )
 		{
-            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")));
+            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             bool bOnline = aIApplicationRemoteControl.isOnlineMode;
             if (bOnline)
             {
 	            // The online pre-read runs at most once every 60 seconds.
 	            if ((DateTime.Now - m_dtLetztesAuslesen).TotalSeconds > 60)
 	            {
-		            IEasyCommunicationAdapter aIEasyCommunicationAdapter = (IEasyCommunicationAdapter)((object)(a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter")));
+		            IEasyCommunicationAdapter aIEasyCommunicationAdapter = (IEasyCommunicationAdapter)(a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter"));
 		            IClientDeviceCommunication aIClientDeviceCommunication = aIEasyCommunicationAdapter.getClientDeviceCommunication();
 
 		            List<CReadWriteParameter> lReadParameters = new List<CReadWriteParameter>();
@@ -3173,7 +3173,7 @@ namespace IXRIRIO.Trovis5576_TV4
                                                                            IApplicationInfo a_applicationInfo,
                                                                            IList<IDelayedOperation> a_delayedOperation )
 		{
-            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")));
+            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             bool bOnline = aIApplicationRemoteControl.isOnlineMode;
 			if(bOnline)
 			{
@@ -3203,7 +3203,7 @@ namespace IXRIRIO.Trovis5576_TV4
 		    String sVersionNr = dm.ExtractString();
             bool b_Is200 = ( dm.ExtractInt() == 0 ? false : true );
 
-            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")));
+            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             b_Is200 = aIApplicationRemoteControl.isOnlineMode;
 
 		    int iBitOrder = dm.ExtractInt();
@@ -3476,11 +3476,11 @@ namespace IXRIRIO.Trovis5576_TV4
                 Type = Int32.Parse( TypeHex ) + 5500;
             }
 
-            IOperatingMode aIOperatingMode = (IOperatingMode)((object)(a_applicationInfo.getAdditionalValue("OperatingMode")));
+            IOperatingMode aIOperatingMode = (IOperatingMode)(a_applicationInfo.getAdditionalValue("OperatingMode"));
             TTV4Action enAktuelleAktion = aIOperatingMode.getAction();
 
             bool bActionLoadFile = ((int)enAktuelleAktion & (int)TTV4Action.ImportExport) != 0;
-            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)((object)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")));
+            IApplicationRemoteControl aIApplicationRemoteControl = (IApplicationRemoteControl)(a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
             bool bOnline = aIApplicationRemoteControl.isOnlineMode;
 
             int iSDCProtocolIndex = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
