@@ -690,7 +690,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     // file, not from the tree.
                     aSpeicherabbild = DatenabbildVonDateiAuslesen();
 
-                    int nEeAdrAnlagenversion = (int)a_data[0].database.currentParameterTable.parameters[2].intValue;
+                    int nEeAdrAnlagenversion = a_data[0].database.currentParameterTable.parameters[2].intValue;
                     // Versions below 132, and 255 (which looks like unwritten memory), are forced
                     // to 131 in the low byte of the version field at 1578 before conversion, so
                     // conversion starts from a known baseline. A failed read skips this.
@@ -1492,43 +1492,43 @@ namespace IXRIRIO.Trovis5576_TV4
             data.InitIterator();
 
             // update the locks
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F20; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F20; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO1, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO1, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F17; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F17; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO2, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO2, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F21; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F21; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO4, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO4, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F00; iIndex <= (int)CGlobals.F23; iIndex++)
+            for (iIndex = CGlobals.F00; iIndex <= CGlobals.F23; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO5, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO5, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F12; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F12; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO6, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO6, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F22; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F22; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO7, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO7, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F22; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F22; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO9, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO9, iIndex), 2, 0);
@@ -1598,43 +1598,43 @@ namespace IXRIRIO.Trovis5576_TV4
             data.InitIterator();
 
             // update the locks
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F20; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F20; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO1, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO1, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F17; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F17; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO2, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO2, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F21; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F21; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO4, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO4, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F00; iIndex <= (int)CGlobals.F23; iIndex++)
+            for (iIndex = CGlobals.F00; iIndex <= CGlobals.F23; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO5, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO5, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F12; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F12; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO6, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO6, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F22; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F22; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO7, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO7, iIndex), 2, 0);
             }
 
-            for (iIndex = (int)CGlobals.F01; iIndex <= (int)CGlobals.F22; iIndex++)
+            for (iIndex = CGlobals.F01; iIndex <= CGlobals.F22; iIndex++)
             {
                 data.EnableLock(oTemp.GetState(CGlobals.CO9, iIndex) == false);
                 data.AddString(oTemp.GetInfoInt(CGlobals.CO9, iIndex), 2, 0);
@@ -2876,7 +2876,7 @@ namespace IXRIRIO.Trovis5576_TV4
             while (true)
             {
                 // If the marker is missing, j runs past the end and the access throws.
-                if (((ITreeItem)a_data[j++]).name == "STARTREGLERABBILD")
+                if (a_data[j++].name == "STARTREGLERABBILD")
                 {
                     break;
                 }
@@ -2886,7 +2886,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             for (; i < a_data.Count; i++)
             {
-                if (!((ITreeItem)a_data[i]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
+                if (!a_data[i].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
                 {
                     try
                     {
@@ -2917,7 +2917,7 @@ namespace IXRIRIO.Trovis5576_TV4
             for (; ; ) // durch eine For-Schleife wird die Parameteranzahl von dem gesuchten FB bestimmt  
             {
                 --i;
-                if (((ITreeItem)a_data[i]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))  // wenn DIRECTORYTABLE gefunden wird
+                if (a_data[i].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))  // wenn DIRECTORYTABLE gefunden wird
                 {
                     break;
                 }
@@ -3014,7 +3014,7 @@ namespace IXRIRIO.Trovis5576_TV4
             Int32 j = 0;
             while (true)
             {
-                if (((ITreeItem)a_data[j++]).name == "STARTREGLERABBILD")
+                if (a_data[j++].name == "STARTREGLERABBILD")
                 {
                     break;
                 }
@@ -3024,7 +3024,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             for (; i < a_data.Count; i++)
             {
-                if (!((ITreeItem)a_data[i]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
+                if (!a_data[i].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
                 {
                     try
                     {
@@ -3058,7 +3058,7 @@ namespace IXRIRIO.Trovis5576_TV4
             for (; ; ) // durch eine For-Schleife wird die Parameteranzahl von dem gesuchten FB bestimmt  
             {
                 --i;
-                if (((ITreeItem)a_data[i]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))  // wenn DIRECTORYTABLE gefunden wird
+                if (a_data[i].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))  // wenn DIRECTORYTABLE gefunden wird
                 {
                     break;
                 }
