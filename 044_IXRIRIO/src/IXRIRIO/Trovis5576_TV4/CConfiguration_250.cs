@@ -2591,7 +2591,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 return true;
             }
-            iFBNr = (int)(i);
+            iFBNr = i;
             while (true) // iteriere in die Subdirectorytable zurück
             {
                 i--;
@@ -2694,7 +2694,7 @@ namespace IXRIRIO.Trovis5576_TV4
                     // erstellt werden
                     try
                     {
-                        if (bParameter.id == ((IBaseParameter)(a_data[i] as IBaseParameter)).id)
+                        if (bParameter.id == (a_data[i] as IBaseParameter).id)
                             break;
                     }
                     catch (Exception)
@@ -2710,7 +2710,7 @@ namespace IXRIRIO.Trovis5576_TV4
             }
             i = i - iStarts - 2;
 
-            iFBNr = (int)(i);
+            iFBNr = i;
             while (true) // iteriere in die Subdirectorytable zurück
             {
                 i--;
