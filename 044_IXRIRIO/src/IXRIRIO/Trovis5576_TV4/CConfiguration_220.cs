@@ -1463,15 +1463,15 @@ namespace IXRIRIO.Trovis5576_TV4
             temp = String.Format("{0:X2}", iWahl);
 
             // Uses mapped bits 9, 16 and 10 (bits 8, 14, 9), e.g. 0x0100 writes 1, 0, 0.
-            dataManager.AddString((int)((iWahl & (1 << iNeuBA[9])) == 0 ? 0 : 1), 2, 0);
-            dataManager.AddString((int)((iWahl & (1 << iNeuBA[16])) == 0 ? 0 : 1), 2, 0);
-            dataManager.AddString((int)((iWahl & (1 << iNeuBA[10])) == 0 ? 0 : 1), 2, 0);
+            dataManager.AddString(((iWahl & (1 << iNeuBA[9])) == 0 ? 0 : 1), 2, 0);
+            dataManager.AddString(((iWahl & (1 << iNeuBA[16])) == 0 ? 0 : 1), 2, 0);
+            dataManager.AddString(((iWahl & (1 << iNeuBA[10])) == 0 ? 0 : 1), 2, 0);
 
             dataManager.MoveIterator(1);
-            dataManager.AddString((int)((iWahl & (1 << iNeuBA[9])) == 0 ? 0 : 1), 2, 0);
+            dataManager.AddString(((iWahl & (1 << iNeuBA[9])) == 0 ? 0 : 1), 2, 0);
             // 4096 and 8192 are bits 12 and 13 and are tested directly.
-            dataManager.AddString((int)((iWahl & 4096) == 0 ? 0 : 1), 2, 0);
-            dataManager.AddString((int)((iWahl & 8192) == 0 ? 0 : 1), 2, 0);
+            dataManager.AddString(((iWahl & 4096) == 0 ? 0 : 1), 2, 0);
+            dataManager.AddString(((iWahl & 8192) == 0 ? 0 : 1), 2, 0);
 
             return ( IXRIRIO.CoreObjects.CSimpleActionResult )true;
         }
@@ -3136,7 +3136,7 @@ namespace IXRIRIO.Trovis5576_TV4
             for (i = 0; i < iLang / 2; i++)
             {
                 // Each pair of bytes is one little-endian value, e.g. 34 12 gives 0x1234.
-                dataManager.AddString((int)(ucArray[i * 2] | (ucArray[(i * 2) + 1]) << 8), 2, 0);
+                dataManager.AddString((ucArray[i * 2] | (ucArray[(i * 2) + 1]) << 8), 2, 0);
             }
 
             dataManager.InitIterator();
