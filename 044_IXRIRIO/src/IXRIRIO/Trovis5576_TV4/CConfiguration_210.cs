@@ -1951,7 +1951,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 if (ts == true)
                 {
                     // With switching active, the flow code is OR-ed into the tariff byte.
-                    c = ((byte)flow | (byte)CGlobals.g_intTarifUmSchaltung_200);
+                    c = (flow | (byte)CGlobals.g_intTarifUmSchaltung_200);
                     man.MoveIterator(-1);
                     man.AddString(c, 2, 0);
                 }
@@ -2246,7 +2246,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 string strValue = man.ExtractString();
                 string OversionsNr = man.ExtractString();
                 string strBuffer = strValue + ", " + OversionsNr;
-                int count = (int)man.GetCount();
+                int count = man.GetCount();
                 strBuffer += count.ToString() + ", ";
 
                 string sChoice, sItem;
@@ -2856,7 +2856,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 ITreeItem child = man.GetItem();
 
                 string strBuffer = strValue + ", ";
-                int count = (int)man.GetCount();
+                int count = man.GetCount();
                 strBuffer += count.ToString() + ", ";
 
                 string sChoice, sItem;
