@@ -60,8 +60,8 @@ namespace IXRIRIO.Trovis5576_TV4
                 CRange_170 testRange = l_totalRange.IntersectRange(timeObject.m_range[i]);
 
                 if (testRange.IsRangeEmpty())
-                    timeObject.m_range[i] = new CRange_170((int)CGlobals.VALUE_EMPTY,
-                                                        (int)CGlobals.VALUE_EMPTY);
+                    timeObject.m_range[i] = new CRange_170(CGlobals.VALUE_EMPTY,
+                                                        CGlobals.VALUE_EMPTY);
             }
 
             // The item after the last range holds the membership flags as hex, two characters per
@@ -158,7 +158,7 @@ namespace IXRIRIO.Trovis5576_TV4
             {
                 timeObject.m_daysOff[i] = l_updatedManager.ExtractInt();
                 if ((timeObject.m_daysOff[i] < 1) || (timeObject.m_daysOff[i] > 366))
-                    timeObject.m_daysOff[i] = (int)CGlobals.VALUE_EMPTY;
+                    timeObject.m_daysOff[i] = CGlobals.VALUE_EMPTY;
             }
 
             timeObject.PurgeDayOff();
@@ -658,7 +658,7 @@ namespace IXRIRIO.Trovis5576_TV4
                 // as the day. An all-zero entry gives 0 and becomes empty.
                 timeObject.m_daysOff[i] = GetDayOfYear(dayArray[i][1], dayArray[i][0]);
                 if ((timeObject.m_daysOff[i] < 1) || (timeObject.m_daysOff[i] > 366))
-                    timeObject.m_daysOff[i] = (int)CGlobals.VALUE_EMPTY;
+                    timeObject.m_daysOff[i] = CGlobals.VALUE_EMPTY;
             }
 
             timeObject.PurgeDayOff();
