@@ -608,7 +608,7 @@ namespace IXRIRIO.Trovis5576_TV4
             int nSepIndex = urlDlg.m_strTime.IndexOf(':');
             // This is the inverse of the display formatting above. Minutes divided by DEL are
             // truncated to whole steps.
-            nValue = (int)Convert.ToInt32(urlDlg.m_strTime.Substring(0, nSepIndex)) * (int)((1 / CGlobals.FRAC)) +
+            nValue = Convert.ToInt32(urlDlg.m_strTime.Substring(0, nSepIndex)) * (int)((1 / CGlobals.FRAC)) +
                 (int)(Convert.ToInt32(urlDlg.m_strTime.Substring(nSepIndex + 1)) / CGlobals.DEL);
 
             strValue = string.Format("{0}", nValue);
