@@ -284,19 +284,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             if (stXmlEntry.strSubType != "")
                             {
-                                if ((DataType)eDataType == DataType.ByteArray || (DataType)eDataType == DataType.Text) //alphanumerisch
+                                if (eDataType == DataType.ByteArray || eDataType == DataType.Text) //alphanumerisch
                                 {
                                     nBytes = Int32.Parse(stXmlEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if ((DataType)eDataType == DataType.ByteWMZ1ModeOrTariff)
+                                    if (eDataType == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nSubTypeLength = Int32.Parse(stXmlEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if ((DataType)eDataType == DataType.ErrMsgCodeFrom2Reg) //Bit
+                                        if (eDataType == DataType.ErrMsgCodeFrom2Reg) //Bit
                                         {
                                             // The BIT subtype format is "bit,offset". A subtype
                                             // without a comma gives IndexOf -1, so Substring(0,-1)
@@ -316,7 +316,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             }
 
                             int nTempValue = 0;
-                            switch ((DataType)eDataType)
+                            switch (eDataType)
                             {
                                 case DataType.Byte:
                                 case DataType.ByteNoOffset:
@@ -484,19 +484,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             if (stXmlEntry.strSubType != "")
                             {
-                                if ((DataType)eDataType == DataType.ByteArray || (DataType)eDataType == DataType.Text) //alphanumerisch
+                                if (eDataType == DataType.ByteArray || eDataType == DataType.Text) //alphanumerisch
                                 {
                                     nBytes = Int32.Parse(stXmlEntry.strSubType);
                                 }
                                 else
                                 {
-                                    if ((DataType)eDataType == DataType.ByteWMZ1ModeOrTariff)
+                                    if (eDataType == DataType.ByteWMZ1ModeOrTariff)
                                     {
                                         nSubTypeLength = Int32.Parse(stXmlEntry.strSubType);
                                     }
                                     else
                                     {
-                                        if ((DataType)eDataType == DataType.ErrMsgCodeFrom2Reg)
+                                        if (eDataType == DataType.ErrMsgCodeFrom2Reg)
                                         {
                                             nBitPos2 = stXmlEntry.strSubType.IndexOf(',');
                                             nBit2 = Int32.Parse(stXmlEntry.strSubType.Substring(nBitPos2 + 1));
@@ -575,12 +575,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             if (paramBel)
                             {
-                                switch ((DataType)eDataType)
+                                switch (eDataType)
                                 {
                                     case DataType.Byte:
                                     case DataType.ByteNoOffset:
 
-                                        nRet = Convert.ToByte((a_data[ni] as ITreeItem).intValue);
+                                        nRet = Convert.ToByte(a_data[ni].intValue);
                                         Regler.aDatentraegerabbild[stXmlEntry.nPos] = Convert.ToByte(nRet);
                                         break;
 
@@ -593,7 +593,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         if (nBit > 7)
                                         {
                                             int nSubValue = 0;
-                                            nRet = Convert.ToByte((a_data[ni] as ITreeItem).intValue);
+                                            nRet = Convert.ToByte(a_data[ni].intValue);
 
                                             nSubValue = Regler.aDatentraegerabbild[stXmlEntry.nPos];
                                             nSubValue += (Regler.aDatentraegerabbild[stXmlEntry.nPos + 1] << 8);
@@ -606,7 +606,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         else
                                         {
                                             Regler.aDatentraegerabbild[stXmlEntry.nPos] &= (byte)~nBitMaske;
-                                            nRet = Convert.ToByte((a_data[ni] as ITreeItem).intValue);
+                                            nRet = Convert.ToByte(a_data[ni].intValue);
 
                                             Regler.aDatentraegerabbild[stXmlEntry.nPos] |= (byte)(nRet << nBit);
                                         }
@@ -621,17 +621,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                                 // normally closed). Any other value also writes 0/0.
                                                 int Ret1 = 0x0;
                                                 int Ret2 = 0x0;
-                                                if (Convert.ToByte((a_data[ni] as ITreeItem).intValue) == 0x02)
+                                                if (Convert.ToByte(a_data[ni].intValue) == 0x02)
                                                 {
                                                     Ret1 = 0x0; //ignorieren  determinieren
                                                     Ret2 = 0x0; //also OPEN
                                                 }
-                                                if (Convert.ToByte((a_data[ni] as ITreeItem).intValue) == 0x01)
+                                                if (Convert.ToByte(a_data[ni].intValue) == 0x01)
                                                 {
                                                     Ret1 = 0x1; //schliessend
                                                     Ret2 = 0x1; //also schliesser
                                                 }
-                                                if (Convert.ToByte((a_data[ni] as ITreeItem).intValue) == 0x00)
+                                                if (Convert.ToByte(a_data[ni].intValue) == 0x00)
                                                 {
                                                     Ret1 = 0x00; //öffnend
                                                     Ret2 = 0x1;  //also Öffner
@@ -678,7 +678,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                             // low bits. The value is not masked to 7 bits, so a
                                             // value of 128 or more also sets the top bit.
                                             Regler.aDatentraegerabbild[stXmlEntry.nPos] &= 0x80;
-                                            Regler.aDatentraegerabbild[stXmlEntry.nPos] |= Convert.ToByte((a_data[ni] as ITreeItem).intValue);
+                                            Regler.aDatentraegerabbild[stXmlEntry.nPos] |= Convert.ToByte(a_data[ni].intValue);
                                         }
                                         else
                                         {
@@ -686,7 +686,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                             // in unmasked. This branch expects 0 or 128, matching
                                             // what the read side reports.
                                             Regler.aDatentraegerabbild[stXmlEntry.nPos] &= 0x7F;
-                                            Regler.aDatentraegerabbild[stXmlEntry.nPos] |= Convert.ToByte((a_data[ni] as ITreeItem).intValue);
+                                            Regler.aDatentraegerabbild[stXmlEntry.nPos] |= Convert.ToByte(a_data[ni].intValue);
 
                                         }
                                         break;
@@ -694,7 +694,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     case DataType.Int16Intel:
                                     case DataType.Int16IntelMDBReg:
                                         //in short
-                                        nRet = Convert.ToUInt16((a_data[ni] as ITreeItem).intValue);
+                                        nRet = Convert.ToUInt16(a_data[ni].intValue);
 
                                         Byte[] bytes = BitConverter.GetBytes(nRet);
                                         Array.Copy(bytes, 0, Regler.aDatentraegerabbild, stXmlEntry.nPos, 2);
@@ -704,7 +704,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     case DataType.ByteTemp:
                                         //in byte   
 
-                                        nSubPos = Convert.ToInt16((a_data[ni] as ITreeItem).intValue);
+                                        nSubPos = Convert.ToInt16(a_data[ni].intValue);
                                         // Values -30..204 are stored as value+30 (e.g. 20 -> 50).
                                         // Other values are stored as value+285, so -50 -> 235.
                                         // Anything outside -50..204 gives a byte overflow in
@@ -717,7 +717,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     case DataType.ByteRoomRef:
                                         //short entspricht einem Byte in der DB
-                                        dTemp = (a_data[ni] as ITreeItem).doubleValue;
+                                        dTemp = a_data[ni].doubleValue;
                                         // Half-degree encoding: 22.5 is stored as 45. The cast
                                         // truncates, so 22.7 also becomes 45. A result above 255
                                         // overflows in Convert.ToByte, is caught, and the write is
@@ -731,7 +731,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     case DataType.DayOfYear:
                                         //in Word
 
-                                        nRet = GetDate((a_data[ni] as ITreeItem).Value);
+                                        nRet = GetDate(a_data[ni].Value);
                                         Byte[] datearr = BitConverter.GetBytes(nRet);
                                         Array.Copy(datearr, 0, Regler.aDatentraegerabbild, stXmlEntry.nPos, 2);
 
@@ -741,7 +741,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                                     case DataType.Text:
                                         //Text
-                                        byte[] textarr = Encoding.ASCII.GetBytes((a_data[ni] as ITreeItem).Value);
+                                        byte[] textarr = Encoding.ASCII.GetBytes(a_data[ni].Value);
                                         // The field is always filled to nBytes. Extra text is cut
                                         // off and unused bytes are set to 0, which the reader
                                         // trims back off.
@@ -752,8 +752,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         break;
 
                                     case DataType.ByteArray:
-                                        int Length = (a_data[ni] as ITreeItem).Value.Length; //Text in Zahlenform
-                                        string hexinhalt = (a_data[ni] as ITreeItem).Value;
+                                        int Length = a_data[ni].Value.Length; //Text in Zahlenform
+                                        string hexinhalt = a_data[ni].Value;
                                         // Short input is right-padded with '0' to 2*nBytes
                                         // characters. "AB" with nBytes 2 becomes "AB00" and is
                                         // stored as AB 00. Longer input is cut off after nBytes
@@ -813,19 +813,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                     if (stXmlEntry.strSubType != "")
                     {
-                        if ((DataType)eDataType == DataType.ByteArray || (DataType)eDataType == DataType.Text) //alphanumerisch
+                        if (eDataType == DataType.ByteArray || eDataType == DataType.Text) //alphanumerisch
                         {
                             nBytes = Int32.Parse(stXmlEntry.strSubType);
                         }
                         else
                         {
-                            if ((DataType)eDataType == DataType.ByteWMZ1ModeOrTariff)
+                            if (eDataType == DataType.ByteWMZ1ModeOrTariff)
                             {
                                 nSubTypeLength = Int32.Parse(stXmlEntry.strSubType);
                             }
                             else
                             {
-                                if ((DataType)eDataType == DataType.ErrMsgCodeFrom2Reg)
+                                if (eDataType == DataType.ErrMsgCodeFrom2Reg)
                                 {
                                     nBitPos2 = stXmlEntry.strSubType.IndexOf(',');
                                     nBit2 = Int32.Parse(stXmlEntry.strSubType.Substring(nBitPos2 + 1));
@@ -844,12 +844,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     if (paramBel)
                     {
                         byte bInhalt = 0;
-                        switch ((DataType)eDataType)
+                        switch (eDataType)
                         {
                             case DataType.Byte:
                             case DataType.ByteNoOffset:
 
-                                bInhalt = Convert.ToByte(((ITreeItem)a_data).intValue);
+                                bInhalt = Convert.ToByte(a_data.intValue);
                                 Regler.aDatentraegerabbild[stXmlEntry.nPos] = bInhalt;
                                 break;
 
@@ -858,7 +858,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 if (nBit > 7)
                                 {
                                     int nSubValue = 0;
-                                    bInhalt = Convert.ToByte(((ITreeItem)a_data).intValue);
+                                    bInhalt = Convert.ToByte(a_data.intValue);
 
                                     nSubValue = Regler.aDatentraegerabbild[stXmlEntry.nPos];
                                     nSubValue += (Regler.aDatentraegerabbild[stXmlEntry.nPos + 1] << 8);
@@ -871,7 +871,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 else
                                 {
                                     Regler.aDatentraegerabbild[stXmlEntry.nPos] &= (byte)~nBitMaske;
-                                    bInhalt = Convert.ToByte(((ITreeItem)a_data).intValue);
+                                    bInhalt = Convert.ToByte(a_data.intValue);
 
                                     Regler.aDatentraegerabbild[stXmlEntry.nPos] |= (byte)(bInhalt << nBit);
                                 }
@@ -881,17 +881,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 {
                                     int Ret1 = 0x0;
                                     int Ret2 = 0x0;
-                                    if (Convert.ToByte(((ITreeItem)a_data).intValue) == 0x02)
+                                    if (Convert.ToByte(a_data.intValue) == 0x02)
                                     {
                                         Ret1 = 0x0; //ignorieren  determinieren
                                         Ret2 = 0x0; //also OPEN
                                     }
-                                    if (Convert.ToByte(((ITreeItem)a_data).intValue) == 0x01)
+                                    if (Convert.ToByte(a_data.intValue) == 0x01)
                                     {
                                         Ret1 = 0x1; //schliessend
                                         Ret2 = 0x1; //also schliesser
                                     }
-                                    if (Convert.ToByte(((ITreeItem)a_data).intValue) == 0x00)
+                                    if (Convert.ToByte(a_data.intValue) == 0x00)
                                     {
                                         Ret1 = 0x00; //öffnend
                                         Ret2 = 0x1;  //also Öffner
@@ -933,12 +933,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 if (nSubTypeLength == 1)
                                 {
                                     Regler.aDatentraegerabbild[stXmlEntry.nPos] &= 0x80;
-                                    Regler.aDatentraegerabbild[stXmlEntry.nPos] |= Convert.ToByte((a_data as ITreeItem).intValue);
+                                    Regler.aDatentraegerabbild[stXmlEntry.nPos] |= Convert.ToByte(a_data.intValue);
                                 }
                                 else
                                 {
                                     Regler.aDatentraegerabbild[stXmlEntry.nPos] &= 0x7F;
-                                    Regler.aDatentraegerabbild[stXmlEntry.nPos] |= Convert.ToByte((a_data as ITreeItem).intValue);
+                                    Regler.aDatentraegerabbild[stXmlEntry.nPos] |= Convert.ToByte(a_data.intValue);
 
                                 }
                                 break;
@@ -946,7 +946,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             case DataType.Int16Intel:
                             case DataType.Int16IntelMDBReg:
                                 //in short
-                                nRet = Convert.ToUInt16((a_data as ITreeItem).intValue);
+                                nRet = Convert.ToUInt16(a_data.intValue);
 
                                 Byte[] bytes = BitConverter.GetBytes(nRet);
                                 Array.Copy(bytes, 0, Regler.aDatentraegerabbild, stXmlEntry.nPos, 2);
@@ -956,7 +956,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             case DataType.ByteTemp:
                                 //in byte   
 
-                                nSubPos = Convert.ToInt16((a_data as ITreeItem).intValue);
+                                nSubPos = Convert.ToInt16(a_data.intValue);
                                 // Same encoding as in ParameterWerteInReglerabbildKopieren:
                                 // -30..204 is stored as value+30, and -50..-31 is stored as
                                 // value+285.
@@ -967,7 +967,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             case DataType.ByteRoomRef:
                                 //short entspricht einem Byte in der DB
-                                dTemp = (a_data as ITreeItem).doubleValue;
+                                dTemp = a_data.doubleValue;
                                 // Half-degree encoding, truncating. 22.5 becomes 45.
                                 nRet = (int)(dTemp * 2.0);
                                 Regler.aDatentraegerabbild[stXmlEntry.nPos] = Convert.ToByte(nRet);
@@ -978,7 +978,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             case DataType.DayOfYear:
                                 //in Word
 
-                                nRet = GetDate((a_data as ITreeItem).Value);
+                                nRet = GetDate(a_data.Value);
                                 Byte[] datearr = BitConverter.GetBytes(nRet);
                                 Array.Copy(datearr, 0, Regler.aDatentraegerabbild, stXmlEntry.nPos, 2);
 
@@ -988,7 +988,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                             case DataType.Text:
                                 //Text
-                                byte[] textarr = Encoding.ASCII.GetBytes((a_data as ITreeItem).Value);
+                                byte[] textarr = Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < nBytes; i++) Regler.aDatentraegerabbild[stXmlEntry.nPos + i] = (i < textarr.Length) ? textarr[i] : (byte)0;
 
 
@@ -996,8 +996,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 break;
 
                             case DataType.ByteArray:
-                                int Length = (a_data as ITreeItem).Value.Length; //Text in Zahlenform
-                                string hexinhalt = (a_data as ITreeItem).Value;
+                                int Length = a_data.Value.Length; //Text in Zahlenform
+                                string hexinhalt = a_data.Value;
                                 for (int i = Length; i < nBytes * 2; i++) hexinhalt += "0";//das Array muss immer voll initialisiert weitergereicht werden
                                 for (int i = 0; i < nBytes; i++) Regler.aDatentraegerabbild[stXmlEntry.nPos + i] = Convert.ToByte(hexinhalt.Substring(i * 2, 2), 16);
 
