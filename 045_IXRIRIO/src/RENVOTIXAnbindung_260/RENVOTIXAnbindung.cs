@@ -689,13 +689,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             {
                                 // One raw byte, 0 to 255.
                                 case DataType.Byte:
-                                    ((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDbZeile.nPos].ToString();
+                                    a_data[i].Value = Regler.aDatentraegerabbild[stDbZeile.nPos].ToString();
                                     // Unsigned bytes are read without conversion.
                                     break;
                                 // The byte is read unsigned as well, so a stored 200 shows as 200,
                                 // not as a negative value.
                                 case DataType.ByteNoOffset:
-                                    ((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDbZeile.nPos].ToString();
+                                    a_data[i].Value = Regler.aDatentraegerabbild[stDbZeile.nPos].ToString();
                                     // Same one-byte read as UnsignedInteger.
                                     break;
                                 // Takes a bit field from the 16-bit little-endian word at nPos.
@@ -1793,7 +1793,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // Group 4, FB 12: these parameter ids also lose
                                     // EditorElementsVisibility when hidden. A non-parameter item
                                     // here gives null and throws.
-                                    if (((nSdcTableEntry == 4) && (y == 12) && ((new List<int>() { 635, 636, 637, 638, 639, 640, 641, 670, 671, 672, 673 }.Contains(((ITreeItem)a_data[i] as IBaseParameter).id)))))
+                                    if (((nSdcTableEntry == 4) && (y == 12) && ((new List<int>() { 635, 636, 637, 638, 639, 640, 641, 670, 671, 672, 673 }.Contains((a_data[i] as IBaseParameter).id)))))
                                     {
                                         // Clear the group mark for these ids.
                                         a_data[i].parameterFlags &= (~TParameterFlags.FlagVisible);
