@@ -384,7 +384,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
                     loadTrendViewer(ds);
                 }
                 catch (Exception ex) {
-                    (database.getAdditionalValue("MessageBoxProvider") as IMessageBoxProvider).Show((Exception)ex);
+                    (database.getAdditionalValue("MessageBoxProvider") as IMessageBoxProvider).Show(ex);
                 }
             }
 
@@ -1206,7 +1206,7 @@ namespace IXRIRIO.View4.TrendViewerAddOn {
 		/// F2 puts the selected tab's header into edit mode.
 		/// </summary>
 		private void RenameCommandBinding_Executed(object sender, ExecutedRoutedEventArgs e) {
-			((((TabControl)m_ctrlMainTabControl).SelectedItem as TabItem).Header as CTabHeaderItem).isInEditMode = true;
+			((m_ctrlMainTabControl.SelectedItem as TabItem).Header as CTabHeaderItem).isInEditMode = true;
 		}
 
 		/// <summary>
