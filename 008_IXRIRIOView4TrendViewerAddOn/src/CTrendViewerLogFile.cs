@@ -244,19 +244,19 @@ namespace IXRIRIO.View4.TrendViewerAddOn
         logFile.xAxeCore = readAxe(axesTable, 0);
       }
 
-      for (int row2 = 0; row2 < mainTable.rowCount; row2++)
+      for (int mainRow = 0; mainRow < mainTable.rowCount; mainRow++)
       {
         CTrendViewerLogGraph graph = new CTrendViewerLogGraph();
-        graph.name = mainTable.getItem("Name", row2);
-        graph.unit = mainTable.getItem("Unit", row2);
-        uint colorInt = uint.Parse(mainTable.getItem("Color", row2));
+        graph.name = mainTable.getItem("Name", mainRow);
+        graph.unit = mainTable.getItem("Unit", mainRow);
+        uint colorInt = uint.Parse(mainTable.getItem("Color", mainRow));
         // The lowest byte is red, the next green and the third blue. For example, 255
         // gives pure red and 65280 gives pure green.
         graph.lineColor = 0xFF000000 | ((colorInt & 255) << 16) | (colorInt & 0xFF00) | ((colorInt >> 16) & 255);
 
         // DrawState is read back as save writes it. Unknown DrawState codes
         // leave the standard style. A DrawPointStyle column, when present, overrides the code.
-        switch (mainTable.getItem("DrawState", row2))
+        switch (mainTable.getItem("DrawState", mainRow))
         {
           case "1":
             graph.drawPointStyle = TDrawPointStyles.DRAW_WITH_DRAW_POINTS;
@@ -272,29 +272,29 @@ namespace IXRIRIO.View4.TrendViewerAddOn
         }
         if (mainTable.containsColumn("DrawPointStyle"))
         {
-          graph.drawPointStyle = (TDrawPointStyles)Enum.Parse(typeof(TDrawPointStyles), mainTable.getItem("DrawPointStyle", row2));
+          graph.drawPointStyle = (TDrawPointStyles)Enum.Parse(typeof(TDrawPointStyles), mainTable.getItem("DrawPointStyle", mainRow));
         }
 
         if (mainTable.containsColumn("DashStyle"))
         {
-          graph.dashStyle = (DashStyle)Enum.Parse(typeof(DashStyle), mainTable.getItem("DashStyle", row2));
+          graph.dashStyle = (DashStyle)Enum.Parse(typeof(DashStyle), mainTable.getItem("DashStyle", mainRow));
         }
 
         // A LineColor column overrides the integer colour. The point colour defaults
         // to the line colour.
         if (mainTable.containsColumn("LineColor"))
         {
-          graph.lineColor = colorFromString(mainTable.getItem("LineColor", row2));
+          graph.lineColor = colorFromString(mainTable.getItem("LineColor", mainRow));
         }
         graph.pointColor = graph.lineColor;
         if (mainTable.containsColumn("PointColor"))
         {
-          graph.pointColor = colorFromString(mainTable.getItem("PointColor", row2));
+          graph.pointColor = colorFromString(mainTable.getItem("PointColor", mainRow));
         }
 
         if (mainTable.containsColumn("ComboboxTable"))
         {
-          string comboBoxTableName = mainTable.getItem("ComboboxTable", row2);
+          string comboBoxTableName = mainTable.getItem("ComboboxTable", mainRow);
           if (!String.IsNullOrEmpty(comboBoxTableName))
           {
             CTurboDataTable comboBoxTable = a_ds.getTable(comboBoxTableName);
@@ -310,23 +310,23 @@ namespace IXRIRIO.View4.TrendViewerAddOn
         {
           // Each graph's Y limits come from the axes row whose ID matches its
           // YAxeID.
-          graph.yAxeCore = readAxe(axesTable, axesTable.findRowIndex("ID", mainTable.getItem("YAxeID", row2)));
+          graph.yAxeCore = readAxe(axesTable, axesTable.findRowIndex("ID", mainTable.getItem("YAxeID", mainRow)));
         }
         if (mainTable.containsColumn("FixedYFormatString"))
         {
-          graph.fixedYFormatString = mainTable.getItem("FixedYFormatString", row2);
+          graph.fixedYFormatString = mainTable.getItem("FixedYFormatString", mainRow);
         }
 
         CLoggingDataCore loggingData = new CLoggingDataCore();
         List<TGraphPoint> graphPoints = (List<TGraphPoint>)loggingData.graphPoints;
-        CTurboDataTable dataTable = a_ds.getTable(mainTable.getItem("ID", row2));
+        CTurboDataTable dataTable = a_ds.getTable(mainTable.getItem("ID", mainRow));
 
         if ((dataTable != null) && (dataTable.rowCount > 0))
         {
           if (!dataTable.containsColumn("X"))
-            throw new InvalidDataException("Missing Column X in '" + mainTable.getItem("ID", row2) + "' Table");
+            throw new InvalidDataException("Missing Column X in '" + mainTable.getItem("ID", mainRow) + "' Table");
           if (!dataTable.containsColumn("Y"))
-            throw new InvalidDataException("Missing Column Y in '" + mainTable.getItem("ID", row2) + "' Table");
+            throw new InvalidDataException("Missing Column Y in '" + mainTable.getItem("ID", mainRow) + "' Table");
 
           graphPoints.Capacity = dataTable.rowCount;
 
