@@ -150,13 +150,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
         public struct Reglerabbild
         {
             // ehemalige Datenträgerabildstruktur
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             // Sichtbarkeitsstruktur
             public Verriegelungen stSichtbarkeit;
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[4096];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
             }
 
@@ -196,7 +196,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             // The whole image is first filled with 0xFF as the erased state. After that, the byte
             // ranges 4 to 24 and 323 to 328 are cleared to 0, because the lock bits are later ORed
             // into them and need a zero start.
-            for (i = 0; i < 4096; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 255;
             }
@@ -270,7 +270,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
         public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<CommonFunctions.ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             int i = 0;
-            for (i = 0; i < 4096; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 255;
             }
