@@ -46,7 +46,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
         {
             int nPos = 0;
 
-            for(nPos = 0; nPos < 4096; nPos++)
+            for(nPos = 0; nPos < Konstanten.cnGroesseDTAbbild; nPos++)
             {
                 // Every byte starts at 0xFF, so any position no parameter writes keeps 0xFF in the
                 // exported image.
@@ -132,7 +132,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
         {
             int nPos = 0;
 
-            for (nPos = 0; nPos < 4096; nPos++)
+            for (nPos = 0; nPos < Konstanten.cnGroesseDTAbbild; nPos++)
             {
                 // This uses the same initial fill and zeroed bit areas as ReglerAbbildGenerieren.
                 // Both must stay in step with the bit-packing in
@@ -333,7 +333,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
         [StructLayout(LayoutKind.Sequential, Pack=1)]
 		public struct Reglerabbild
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
 
@@ -343,7 +343,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[4096];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0,0);
             }
         }
