@@ -160,7 +160,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
         public struct Reglerabbild
         {
 
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
 
             public Verriegelungen stSichtbarkeit;
@@ -170,7 +170,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[4096];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
             }
         };
@@ -221,7 +221,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             int i = 0;
 
             // 255 is the blank state for every byte that no parameter writes.
-            for (i = 0; i < 4096; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 255;
             }
@@ -304,7 +304,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
             int i = 0;
 
             // 255 marks every byte the legacy list does not cover.
-            for (i = 0; i < 4096; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 255;
             }
