@@ -159,7 +159,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             /// The whole module image: 16 blocks of 256 bytes, with no header. Every nPos from the
             /// table indexes it directly.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;   //ReglerAbbild (16*256 byte)
 
             public Verriegelungen stSichtbarkeit;       //Sichtbarkeitstruktur
@@ -170,7 +170,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[4096];           //array size muss sein wie [MarshalAs()]
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];           //array size muss sein wie [MarshalAs()]
                 stSichtbarkeit = new Verriegelungen(0, 0);
             }
         }
@@ -219,7 +219,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             Int32 i = 0;
 
             // Unused bytes of the module image start as 0xFF before any values are placed.
-            for (i = 0; i < 4096; i++)            //initialisierungen in Speicherabbild der HEX-Datei            
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)            //initialisierungen in Speicherabbild der HEX-Datei            
             {
                 Regler.aDatentraegerabbild[i] = 0xFF;
             }
@@ -302,7 +302,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
         {
             Int32 i = 0;
 
-            for (i = 0; i < 4096; i++)            //initialisierungen in Speicherabbild der HEX-Datei            
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)            //initialisierungen in Speicherabbild der HEX-Datei            
             {
                 Regler.aDatentraegerabbild[i] = 0xFF;
             }
