@@ -220,7 +220,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             /// stay below 4096. Otherwise the write throws, and the per-parameter catch blocks
             /// silently skip that parameter.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
@@ -231,7 +231,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[4096];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
