@@ -292,7 +292,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             /// Together with 22826 lock bytes and 270 global bytes, the whole struct is 8192 +
             /// 22826 + 270 = 31288 bytes.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)] //8192 = MEMORY_MAX_GROESSE
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)] //8192 = MEMORY_MAX_GROESSE
             public byte[] aDatentraegerabbild;
 
             /// <summary>
@@ -311,7 +311,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             {
                 // The dummy argument only exists to allow a constructor; it fills all three fields
                 // with correctly sized arrays.
-                this.aDatentraegerabbild = new byte[8192];
+                this.aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 // Built with its constructor so that all nested lock arrays are allocated.
                 this.stSichtbarkeit = new Verriegelungen(0, 0);
                 // The argument is not used by the GlobalsStruct constructor.
@@ -359,7 +359,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             int i = 0;
             // Every byte starts as 255, so any address that is neither zeroed below nor written by
             // a parameter keeps 0xFF.
-            for (i = 0; i < 8192; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 // Reglerabbild is passed by value, but the array is a reference, so writes to its
                 // elements reach the caller's image. Reassigning a field of Regler would not.
