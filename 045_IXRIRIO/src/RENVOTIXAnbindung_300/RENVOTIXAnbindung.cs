@@ -165,7 +165,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi, Pack = 1)]
         public struct Reglerabbild
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
 
             public Verriegelungen stSichtbarkeit;
@@ -173,7 +173,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[8192];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
@@ -274,7 +274,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             int index = 0;
 
             //Reglerabbild vorbereiten
-            for (index = 0; index < 8192; index++)
+            for (index = 0; index < Konstanten.cnGroesseDTAbbild; index++)
                 Regler.aDatentraegerabbild[index] = 0xFF;
 
             //Defaultwert für Globale Eingänge in Feldbus ist 0xFF das wird hier geändert
