@@ -486,11 +486,11 @@ namespace IXRIRIO.Trovis5576_TV4
             parameters.Add(c2);
             deviceCom.readGroupAsync("readStatusGroup", parameters);
 
-            byte statex = 0;
-            RWParameterErrorEnum errorx = RWParameterErrorEnum.OK;
-            while (statex < 100)
+            byte statusGroupState = 0;
+            RWParameterErrorEnum statusGroupError = RWParameterErrorEnum.OK;
+            while (statusGroupState < 100)
             {
-               deviceCom.getAsyncGroupState("readStatusGroup", out errorx, out statex);
+               deviceCom.getAsyncGroupState("readStatusGroup", out statusGroupError, out statusGroupState);
                Thread.Sleep(100);
             }
             deviceCom.clearGroup("readStatusGroup");
@@ -499,11 +499,11 @@ namespace IXRIRIO.Trovis5576_TV4
             // Physikalischen Wert an Gerät senden
             deviceCom.writeGroupAsync("writeStatusGroup", parameters);
 
-            statex = 0;
-            errorx = RWParameterErrorEnum.OK;
-            while (statex < 100)
+            statusGroupState = 0;
+            statusGroupError = RWParameterErrorEnum.OK;
+            while (statusGroupState < 100)
             {
-               deviceCom.getAsyncGroupState("writeStatusGroup", out errorx, out statex);
+               deviceCom.getAsyncGroupState("writeStatusGroup", out statusGroupError, out statusGroupState);
                Thread.Sleep(100);
             }
             deviceCom.clearGroup("writeStatusGroup");
@@ -598,11 +598,11 @@ namespace IXRIRIO.Trovis5576_TV4
             parameters.Add(c1);
             deviceCom.readGroupAsync("readStatusGroupx", parameters);
 
-            byte statex = 0;
-            RWParameterErrorEnum errorx = RWParameterErrorEnum.OK;
-            while (statex < 100)
+            byte statusGroupState = 0;
+            RWParameterErrorEnum statusGroupError = RWParameterErrorEnum.OK;
+            while (statusGroupState < 100)
             {
-               deviceCom.getAsyncGroupState("readStatusGroupx", out errorx, out statex);
+               deviceCom.getAsyncGroupState("readStatusGroupx", out statusGroupError, out statusGroupState);
                Thread.Sleep(100);
             }
             deviceCom.clearGroup("readStatusGroupx");
@@ -611,11 +611,11 @@ namespace IXRIRIO.Trovis5576_TV4
             // Physikalischen Wert an Gerät senden
             deviceCom.writeGroupAsync("writeStatusGroupx", parameters);
 
-            statex = 0;
-            errorx = RWParameterErrorEnum.OK;
-            while (statex < 100)
+            statusGroupState = 0;
+            statusGroupError = RWParameterErrorEnum.OK;
+            while (statusGroupState < 100)
             {
-               deviceCom.getAsyncGroupState("writeStatusGroupx", out errorx, out statex);
+               deviceCom.getAsyncGroupState("writeStatusGroupx", out statusGroupError, out statusGroupState);
                Thread.Sleep(100);
             }
             deviceCom.clearGroup("writeStatusGroupx");
