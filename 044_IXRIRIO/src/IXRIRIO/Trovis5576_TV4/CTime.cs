@@ -768,32 +768,32 @@ namespace IXRIRIO.Trovis5576_TV4
         {
             CDataManager l_updatedManager = new CDataManager(a_data);
             int item;
-            ushort[] temppval = new ushort[5];
+            ushort[] registerValues = new ushort[5];
             l_updatedManager.InitIterator();
             // The stored flag is read only to step the iterator past it. The value actually used
             // comes from the remote-control interface two lines below.
             bool onlineMode = l_updatedManager.ExtractInt() != 0 ? true : false;
             var remoteControl = (TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             onlineMode = remoteControl.isOnlineMode;
-            for (item = 0; item < temppval.Length; ++item)
+            for (item = 0; item < registerValues.Length; ++item)
             {
-                temppval[item] = (ushort)l_updatedManager.ExtractInt();
+                registerValues[item] = (ushort)l_updatedManager.ExtractInt();
             }
             // Offline, the five values are stored in ascending order; online they keep the order
             // they were read in.
-            if(!onlineMode) Array.Sort(temppval);
+            if(!onlineMode) Array.Sort(registerValues);
             // This steps back to the first of the five values so the write-back overwrites them in
             // place. The item after them then receives the hex string.
             l_updatedManager.MoveIterator(-5);
             string str1 = String.Empty;
             string str2 = String.Empty;
-            for (item = 0; item < temppval.Length; ++item)
+            for (item = 0; item < registerValues.Length; ++item)
             {
-                l_updatedManager.AddString(temppval[item], 2, 0);
+                l_updatedManager.AddString(registerValues[item], 2, 0);
                 // The two bytes of each value are swapped before hex formatting, so 258 (0x0102)
                 // is written as "0201". Five values give 20 uppercase hex characters.
-                ushort temppval2 = (ushort)(((temppval[item] & 0x00ff) << 8) | ((temppval[item] & 0xff00) >> 8));
-                str2 = String.Format("{0:X4}", temppval2);
+                ushort swappedValue = (ushort)(((registerValues[item] & 0x00ff) << 8) | ((registerValues[item] & 0xff00) >> 8));
+                str2 = String.Format("{0:X4}", swappedValue);
                 str1 += str2;
             }
             l_updatedManager.AddString(str1, 2, 0);
@@ -807,25 +807,25 @@ namespace IXRIRIO.Trovis5576_TV4
         {
             CDataManager l_updatedManager = new CDataManager(a_data);
             int item;
-            ushort[] temppval = new ushort[5];
+            ushort[] registerValues = new ushort[5];
             l_updatedManager.InitIterator();
             bool onlineMode = l_updatedManager.ExtractInt() != 0 ? true : false;
             var remoteControl = (TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             onlineMode = remoteControl.isOnlineMode;
-            for (item = 0; item < temppval.Length; ++item)
+            for (item = 0; item < registerValues.Length; ++item)
             {
-                temppval[item] = (ushort)l_updatedManager.ExtractInt();
+                registerValues[item] = (ushort)l_updatedManager.ExtractInt();
             }
-            if (!onlineMode) Array.Sort(temppval);
+            if (!onlineMode) Array.Sort(registerValues);
             l_updatedManager.MoveIterator(-5);
             string str1 = String.Empty;
             string str2 = String.Empty;
-            for (item = 0; item < temppval.Length; ++item)
+            for (item = 0; item < registerValues.Length; ++item)
             {
-                l_updatedManager.AddString(temppval[item], 2, 0);
-                ushort temppval2 = (ushort)(((temppval[item] & 0x00ff) << 8) | ((temppval[item] & 0xff00) >> 8));
+                l_updatedManager.AddString(registerValues[item], 2, 0);
+                ushort swappedValue = (ushort)(((registerValues[item] & 0x00ff) << 8) | ((registerValues[item] & 0xff00) >> 8));
                 // This is the same as PostEditTempRegister1, except that the hex is lowercase.
-                str2 = String.Format("{0:x4}", temppval2);
+                str2 = String.Format("{0:x4}", swappedValue);
                 str1 += str2;
             }
             l_updatedManager.AddString(str1, 2, 0);
@@ -839,33 +839,33 @@ namespace IXRIRIO.Trovis5576_TV4
             CDataManager l_updatedManager = new CDataManager(a_data);
 
             int item;
-            ushort[] temppval = new ushort[5];
+            ushort[] registerValues = new ushort[5];
 
             l_updatedManager.InitIterator();
             string str = l_updatedManager.ExtractString();
             bool onlineMode = l_updatedManager.ExtractInt() != 0 ? true : false;
             var remoteControl = (TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             onlineMode = remoteControl.isOnlineMode;
-            int length = temppval.Length;
+            int length = registerValues.Length;
             int iNew = (str.Length / 4);
 
             for (item = 0; item < iNew; ++item)
             {
                 string substr = str.Substring(item * 4, 4);
-                temppval[item] = Convert.ToUInt16(substr, 16);
+                registerValues[item] = Convert.ToUInt16(substr, 16);
                 // The two bytes from GetBytes are swapped and read back in the same machine order,
                 // which reverses the byte order on any platform. "0201" becomes 258 again, undoing
                 // PostEditTempRegister1.
-                byte[] valBytes = BitConverter.GetBytes(temppval[item]);
+                byte[] valBytes = BitConverter.GetBytes(registerValues[item]);
                 byte tmp = valBytes[0];
                 valBytes[0] = valBytes[1];
                 valBytes[1] = tmp;
-                temppval[item] = BitConverter.ToUInt16(valBytes, 0);
+                registerValues[item] = BitConverter.ToUInt16(valBytes, 0);
             }
 
             for (item = 0; item < iNew; ++item)
             {
-                l_updatedManager.AddString(temppval[item].ToString(), 2, 0);
+                l_updatedManager.AddString(registerValues[item].ToString(), 2, 0);
 
             }
             return true;
@@ -878,30 +878,30 @@ namespace IXRIRIO.Trovis5576_TV4
             CDataManager l_updatedManager = new CDataManager(a_data);
 
             int item;
-            ushort[] temppval = new ushort[5];
+            ushort[] registerValues = new ushort[5];
 
             l_updatedManager.InitIterator();
             string str = l_updatedManager.ExtractString();
             bool onlineMode = l_updatedManager.ExtractInt() != 0 ? true : false;
             var remoteControl = (TV4Interfaces.IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             onlineMode = remoteControl.isOnlineMode;
-            int length = temppval.Length;
+            int length = registerValues.Length;
             int iNew = (str.Length / 4);
 
             for (item = 0; item < iNew; ++item)
             {
                 string substr = str.Substring(item * 4, 4);
-                temppval[item] = Convert.ToUInt16(substr, 16);
-                byte[] valBytes = BitConverter.GetBytes(temppval[item]);
+                registerValues[item] = Convert.ToUInt16(substr, 16);
+                byte[] valBytes = BitConverter.GetBytes(registerValues[item]);
                 byte tmp = valBytes[0];
                 valBytes[0] = valBytes[1];
                 valBytes[1] = tmp;
-                temppval[item] = BitConverter.ToUInt16(valBytes, 0);
+                registerValues[item] = BitConverter.ToUInt16(valBytes, 0);
             }
 
             for (item = 0; item < iNew; ++item)
             {
-                l_updatedManager.AddString(temppval[item].ToString(), 2, 0);
+                l_updatedManager.AddString(registerValues[item].ToString(), 2, 0);
 
             }
             return true;
