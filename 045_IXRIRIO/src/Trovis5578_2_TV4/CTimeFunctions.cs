@@ -251,8 +251,8 @@ namespace IXRIRIO.Trovis5578_2_TV4
             int strLength = rawValue.Length / 2;
             for (j = 0; j < strLength; ++j)
             {
-                string x = rawValue.Substring(j * 2, 2);
-                strElement[(j / 2) % 20][j % 2] = Convert.ToByte(x, 16);
+                string hexByte = rawValue.Substring(j * 2, 2);
+                strElement[(j / 2) % 20][j % 2] = Convert.ToByte(hexByte, 16);
             }
 
             for (j = 0; j < CGlobals.MAX_DAYSOFF; j++)
@@ -307,10 +307,10 @@ namespace IXRIRIO.Trovis5578_2_TV4
 
             for (int j = 0; j < strLength; ++j)
             {
-                string x = rawValue.Substring(j * 2, 2);
+                string hexByte = rawValue.Substring(j * 2, 2);
                 // Byte j goes to range j/4, side (j/2) mod 2 (0 begin, 1 end), field j mod 2 (0
                 // day, 1 month).
-                strElement[(j / 4) % 10][(j / 2) % 2][j % 2] = Convert.ToByte(x, 16);
+                strElement[(j / 4) % 10][(j / 2) % 2][j % 2] = Convert.ToByte(hexByte, 16);
             }
             CRange_170 calenderRange = new CRange_170(1, 366);
 
@@ -494,8 +494,8 @@ namespace IXRIRIO.Trovis5578_2_TV4
             char[] cCandidate = new char[3];
             for (int j = 0; j < strLength; ++j)
             {
-                string x = strMember.Substring(j * 2, 2);
-                nCurMember[j] = Convert.ToByte(x, 16);
+                string hexByte = strMember.Substring(j * 2, 2);
+                nCurMember[j] = Convert.ToByte(hexByte, 16);
             }
             int nPosition;
             nPosition = strData.IndexOf(":");
