@@ -272,8 +272,7 @@ namespace TrovisDllGemeinsameKlassen
             // Selects every _PARAMETER element one level below the document root, whatever the
             // root's name.
             XPathNodeIterator xpiNodes = xpnNavigator.Select("/*/_PARAMETER");
-            List<CommonFunctions.ParameterEntry> liPARAMETERItems = GenerateListOfNecessaryPARAMETERItemsWithCommunicationItem(xpiNodes, sSDCColumnIdentifier, IdListOfLoadedFile);
-            return liPARAMETERItems;
+            return GenerateListOfNecessaryPARAMETERItemsWithCommunicationItem(xpiNodes, sSDCColumnIdentifier, IdListOfLoadedFile);
         }
 
         /// <summary>
