@@ -1071,19 +1071,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         private static int GetDate(string strDatum)
         {
             int temp = 0;
-            int temp1 = 1;
+            int month = 1;
             int temp2 = 0;
             int hs = 0;
             int otemp = Convert.ToInt32(strDatum);
             while (true)
             {
-                hs += DateTime.DaysInMonth(DateTime.Now.Year, temp1);
+                hs += DateTime.DaysInMonth(DateTime.Now.Year, month);
                 if (hs >= otemp) break;
-                temp1++;
+                month++;
             }
-            hs -= DateTime.DaysInMonth(DateTime.Now.Year, temp1);
+            hs -= DateTime.DaysInMonth(DateTime.Now.Year, month);
             temp2 = otemp - hs;
-            temp = (temp1 << 8) + temp2;
+            temp = (month << 8) + temp2;
             return temp;
         }
 
