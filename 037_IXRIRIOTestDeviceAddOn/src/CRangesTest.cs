@@ -84,13 +84,13 @@ namespace IXRIRIO.TestDeviceAddOn
                 return;
             }
 
-            MethodInvoker code2 = delegate()
+            MethodInvoker nextStepCode = delegate()
                 {
                     nextStep();
                 };
             // Continuing is posted asynchronously rather than run inline, so the next step starts
             // on the invoke object's thread after this callback returns.
-            m_invokeObject.beginInvoke(code2);
+            m_invokeObject.beginInvoke(nextStepCode);
         }
 
 
