@@ -1695,9 +1695,9 @@ namespace IXRIRIO.Trovis5576_TV4
             string strTxt1;
             if (oversion >= 200)
             {
-                bool temp1;
-                temp1 = (iFlags & (1 << iIndex)) != 0;
-                c = temp1 ? 1 : 0;
+                bool bFlagSet;
+                bFlagSet = (iFlags & (1 << iIndex)) != 0;
+                c = bFlagSet ? 1 : 0;
             }
             if (code != 0)
             {
@@ -1868,9 +1868,9 @@ namespace IXRIRIO.Trovis5576_TV4
             string strTxt1;
             if (oversion >= 200)
             {
-                bool temp1;
-                temp1 = (iFlags & (1 << iIndex)) != 0;
-                c = temp1 ? 1 : 0;
+                bool bFlagSet;
+                bFlagSet = (iFlags & (1 << iIndex)) != 0;
+                c = bFlagSet ? 1 : 0;
             }
             if (code != 0)
             {
