@@ -1211,8 +1211,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 break;
                             case DataType.Int16Intel:
                             case DataType.Int16IntelMDBReg:
-                                int tempint5 = Convert.ToUInt16(a_data.intValue);
-                                byte[] Temparr = BitConverter.GetBytes(tempint5);
+                                int nUInt16Value = Convert.ToUInt16(a_data.intValue);
+                                byte[] Temparr = BitConverter.GetBytes(nUInt16Value);
                                 Array.Copy(Temparr, 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                 break;
                             case DataType.ByteTemp:
@@ -1322,8 +1322,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     break;
                 case DataType.Int16Intel:
                 case DataType.Int16IntelMDBReg:
-                    int tempint5 = Convert.ToUInt16(sValue);
-                    byte[] Temparr = BitConverter.GetBytes(tempint5);
+                    int nUInt16Value = Convert.ToUInt16(sValue);
+                    byte[] Temparr = BitConverter.GetBytes(nUInt16Value);
                     Array.Copy(Temparr, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
                 case DataType.ByteTemp:
