@@ -1460,7 +1460,7 @@ namespace IXRIRIO.Trovis5576_TV4
             si2 = string.Format("{0:X2}", CGlobals.g_intSonderFlags2_200);
             
             int count = 0;
-            string s1, s2, s3;
+            string strText, strRawValue, strFoundText;
             bool bFound = false;
 
             // Note the version number is from the database, not the data item read just before.
@@ -1471,17 +1471,17 @@ namespace IXRIRIO.Trovis5576_TV4
                 count = 4;
                 while(count != 0)
                 {
-                    s1 = data.ExtractString();
-                    s2 = data.ExtractString();
+                    strText = data.ExtractString();
+                    strRawValue = data.ExtractString();
 
                     try
                     {
-                        SMB.m_dataMap.Add(s1,s2);  // first Value displayed, second on the stack
+                        SMB.m_dataMap.Add(strText,strRawValue);  // first Value displayed, second on the stack
 
-                        if (string.Compare(s2, wahl) == 0)
+                        if (string.Compare(strRawValue, wahl) == 0)
                         {
                             bFound = true;
-                            s3 = s1;
+                            strFoundText = strText;
                         }
 
                     }
@@ -1509,12 +1509,12 @@ namespace IXRIRIO.Trovis5576_TV4
                 count = 4;
                 while(count != 0)
                 {
-                    s1 = data.ExtractString();
-                    s2 = data.ExtractString();
+                    strText = data.ExtractString();
+                    strRawValue = data.ExtractString();
                     try
                     {
-                        SMB.m_dataMap.Add(s1,s2);
-                        if (string.Compare(s2, wahl) == 0)
+                        SMB.m_dataMap.Add(strText,strRawValue);
+                        if (string.Compare(strRawValue, wahl) == 0)
                         {
                             bFound = true;
                         }
@@ -1551,12 +1551,12 @@ namespace IXRIRIO.Trovis5576_TV4
                         SMB.m_dataMap.Clear();
                         while (count != 0)
                         {
-                            s1 = data.ExtractString();
-                            s2 = data.ExtractString();
+                            strText = data.ExtractString();
+                            strRawValue = data.ExtractString();
                             try
                             {
-                                SMB.m_dataMap.Add(s1, s2);
-                                if (string.Compare(s2, swsw) == 0)
+                                SMB.m_dataMap.Add(strText, strRawValue);
+                                if (string.Compare(strRawValue, swsw) == 0)
                                 {
                                     bFound = true;
                                 }
@@ -1645,13 +1645,13 @@ namespace IXRIRIO.Trovis5576_TV4
                 count = 4;
             }
 
-            string s1 = string.Empty , s2 = string.Empty,  s1s = string.Empty;
+            string strText = string.Empty , strRawValue = string.Empty,  s1s = string.Empty;
             bool bFound = false;
             while(count != 0)
             {
-                s1 = data.ExtractString();
-                s2 = data.ExtractString();
-                s1s = s2;
+                strText = data.ExtractString();
+                strRawValue = data.ExtractString();
+                s1s = strRawValue;
                 if( s1s.CompareTo(sVtoC) == 0)
                 {
                     bFound = true;
@@ -1662,8 +1662,8 @@ namespace IXRIRIO.Trovis5576_TV4
 
             if (bFound)
             {
-                si1 = string.Format("Value({0})   {1} --> {2}",sVtoC, s1, s2);
-                sVtoC = s1;
+                si1 = string.Format("Value({0})   {1} --> {2}",sVtoC, strText, strRawValue);
+                sVtoC = strText;
             }
 
             TConvertInResult convertIn = new TConvertInResult();
@@ -1703,13 +1703,13 @@ namespace IXRIRIO.Trovis5576_TV4
                 count = 4;
             }
 
-            string s1 = string.Empty , s2 = string.Empty,  s1s = string.Empty;
+            string strText = string.Empty , strRawValue = string.Empty,  s1s = string.Empty;
             bool bFound = false;
             while(count != 0)
             {
-                s1 = data.ExtractString();
-                s2 = data.ExtractString();
-                s1s = s1;
+                strText = data.ExtractString();
+                strRawValue = data.ExtractString();
+                s1s = strText;
                 if( s1s.CompareTo(sVtoC) == 0)
                 {
                     bFound = true;
@@ -1718,11 +1718,11 @@ namespace IXRIRIO.Trovis5576_TV4
                 count -= 2;
             }
 
-            si1 = string.Format(" Reverse Value({0})  {1} --> {2}",sVtoC, s1, s2);
+            si1 = string.Format(" Reverse Value({0})  {1} --> {2}",sVtoC, strText, strRawValue);
 
             if (bFound)
             {
-                sVtoC = s2;
+                sVtoC = strRawValue;
             }
 
             return sVtoC;
@@ -2442,18 +2442,18 @@ namespace IXRIRIO.Trovis5576_TV4
                 int count = data.GetCount();
                 osz = osz + count.ToString() + ", ";
                 count = count - 2;
-                string s1 = string.Empty;
-                string s2 = string.Empty;
-                string s3 = string.Empty;
+                string strRawValue = string.Empty;
+                string strText = string.Empty;
+                string strComparedValue = string.Empty;
               
                 bool bFound = false;
                 while(count >= 2)
                 {
-                    s2 = data.ExtractString();
-                    s1 = data.ExtractString();
-                    osz = osz + "(" + s2 + ", " + s1 + "), ";
-                    s3 = s1;
-                    if (string.Compare(s3, value) == 0)
+                    strText = data.ExtractString();
+                    strRawValue = data.ExtractString();
+                    osz = osz + "(" + strText + ", " + strRawValue + "), ";
+                    strComparedValue = strRawValue;
+                    if (string.Compare(strComparedValue, value) == 0)
                     {
                         bFound = true;
                         break;
@@ -2463,7 +2463,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
                 if (bFound)
                 {
-                    convertIn.Value = s2;
+                    convertIn.Value = strText;
                 }
                 else
                 {
@@ -2489,19 +2489,19 @@ namespace IXRIRIO.Trovis5576_TV4
 
             int count = data.GetCount();
             count--;
-            string s1 = string.Empty;
-            string s2 = string.Empty;
-            string s3 = string.Empty;
-            string s4 = string.Empty;
+            string strTextCopy = string.Empty;
+            string strRawValue = string.Empty;
+            string strComparedText = string.Empty;
+            string strText = string.Empty;
   
             bool bFound = false;
             while(count != 0)
             {
-                s4 = data.ExtractString();
-                s2 = data.ExtractString();
-                s1 = s4;
-                s3 = s1;
-                if (string.Compare(s3, value) == 0)
+                strText = data.ExtractString();
+                strRawValue = data.ExtractString();
+                strTextCopy = strText;
+                strComparedText = strTextCopy;
+                if (string.Compare(strComparedText, value) == 0)
                 {
                     bFound = true;
                     break;
@@ -2511,7 +2511,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             if (bFound)
             {
-                value = s2;
+                value = strRawValue;
             }
   
             return value;
@@ -3104,20 +3104,20 @@ namespace IXRIRIO.Trovis5576_TV4
 
             int count = data.GetCount();
             count -= 5;
-            string s1, s2;
+            string strText, strRawValue;
             bool bFound = false;
             while(count != 0)
             {
-                s1 = data.ExtractString();
-                s2 = data.ExtractString();
+                strText = data.ExtractString();
+                strRawValue = data.ExtractString();
 
                 try
                 {
-                    if (SMB.m_dataMap.ContainsKey(s1))
-                        SMB.m_dataMap.Remove(s1);
-                    SMB.m_dataMap.Add(s1,s2);  // first Value displayed, second on the stack
+                    if (SMB.m_dataMap.ContainsKey(strText))
+                        SMB.m_dataMap.Remove(strText);
+                    SMB.m_dataMap.Add(strText,strRawValue);  // first Value displayed, second on the stack
 
-                    if (string.Compare(s2, wahl) == 0)
+                    if (string.Compare(strRawValue, wahl) == 0)
                     {
                         bFound = true;
                     }
@@ -3174,18 +3174,18 @@ namespace IXRIRIO.Trovis5576_TV4
                 int count = data.GetCount();
                 osz = osz + count.ToString() + ", ";
                 count = count - 2;
-                string s1 = string.Empty;
-                string s2 = string.Empty;
-                string s3 = string.Empty;
+                string strRawValue = string.Empty;
+                string strText = string.Empty;
+                string strComparedValue = string.Empty;
 
                 bool bFound = false;
                 while(count >= 2)
                 {
-                    s2 = data.ExtractString();
-                    s1 = data.ExtractString();
-                    osz = osz + "(" + s2 + ", " + s1 + "), ";
-                    s3 = s1;
-                    if (string.Compare(s3, value) == 0)
+                    strText = data.ExtractString();
+                    strRawValue = data.ExtractString();
+                    osz = osz + "(" + strText + ", " + strRawValue + "), ";
+                    strComparedValue = strRawValue;
+                    if (string.Compare(strComparedValue, value) == 0)
                     {
                         bFound = true;
                         break;
@@ -3195,7 +3195,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
                 if (bFound)
                 {
-                    convertIn.Value = s2;
+                    convertIn.Value = strText;
                 }
                 else
                 {
@@ -3229,19 +3229,19 @@ namespace IXRIRIO.Trovis5576_TV4
 
             int count = data.GetCount();
             count--;
-            string s1 = string.Empty;
-            string s2 = string.Empty;
-            string s3 = string.Empty;
-            string s4 = string.Empty;
+            string strTextCopy = string.Empty;
+            string strRawValue = string.Empty;
+            string strComparedText = string.Empty;
+            string strText = string.Empty;
   
             bool bFound = false;
             while(count != 0)
             {
-                s4 = data.ExtractString();
-                s2 = data.ExtractString();
-                s1 = s4;
-                s3 = s1;
-                if (string.Compare(s3, value) == 0)
+                strText = data.ExtractString();
+                strRawValue = data.ExtractString();
+                strTextCopy = strText;
+                strComparedText = strTextCopy;
+                if (string.Compare(strComparedText, value) == 0)
                 {
                     bFound = true;
                     break;
@@ -3251,7 +3251,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             if (bFound)
             {
-                value = s2;
+                value = strRawValue;
             }
   
             return value;
