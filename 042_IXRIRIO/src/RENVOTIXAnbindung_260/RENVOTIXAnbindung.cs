@@ -50,7 +50,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 			                                      Dictionary<int, DB_ENTRY> dbSPPTabelle)
 		{
             // Erstmal alles löschen
-            for (int i = 0; i < 4096; i++)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
 			{
 				// Every byte starts at 0xFF. This must run before the zeroing below, which leaves
 				// only the format and list bytes at 0.
@@ -131,7 +131,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                        Dictionary<string,DB_ENTRY> dbSPPTabelle)
 		{
             // Erstmal alles löschen
-            for (int i = 0; i < 4096; i++)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 0xff;
             }
@@ -2156,7 +2156,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             /// The image is exactly 4096 bytes. Every offset taken from the XML, plus the field
             /// length, must stay inside it.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
@@ -2167,7 +2167,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                this.aDatentraegerabbild = new byte[4096];
+                this.aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 this.stSichtbarkeit = new Verriegelungen(0, 0);
                 this.stGlobals = new GlobalsStruct(0);
             }
