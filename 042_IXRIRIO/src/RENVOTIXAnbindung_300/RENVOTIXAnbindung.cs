@@ -154,13 +154,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct Reglerabbild
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[4096];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
@@ -185,7 +185,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             // The whole 4096-byte image starts at 0xFF. Only the info-bit areas at bytes 4..24 and
             // 323..328 are cleared, because the legacy writer later ORs bits into them and would
             // otherwise keep stale 1-bits.
-            for (int c = 0; c < 4096; c++)
+            for (int c = 0; c < Konstanten.cnGroesseDTAbbild; c++)
             {
                 Regler.aDatentraegerabbild[c] = 255;
             }
@@ -256,7 +256,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             // Same preset as ReglerAbbildGenerieren: everything is 0xFF except the OR-built
             // info-bit areas, which start at zero.
-            for (int c = 0; c < 4096; c++)
+            for (int c = 0; c < Konstanten.cnGroesseDTAbbild; c++)
             {
                 Regler.aDatentraegerabbild[c] = 255;
             }
