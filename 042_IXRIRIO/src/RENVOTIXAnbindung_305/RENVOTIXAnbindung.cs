@@ -46,7 +46,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 				//0xFF sind ungenutzte Bereiche im Datenträger
 				int i=0;
 				// The image is 4096 bytes, as sized in Reglerabbild.
-				for (i=0;i<4096;i++)
+				for (i=0;i<Konstanten.cnGroesseDTAbbild;i++)
 				{
 					Regler.aDatentraegerabbild[i] = 0xFF;
 				}
@@ -123,7 +123,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 				//0xFF sind ungenutzte Bereiche im Datenträger
 				int i=0;
 				// The whole image is set to 0xFF, the same as for new images.
-				for (i=0;i<4096;i++)
+				for (i=0;i<Konstanten.cnGroesseDTAbbild;i++)
 				{
 					Regler.aDatentraegerabbild[i] = 0xFF;
 				}
@@ -2085,14 +2085,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
             [StructLayout(LayoutKind.Sequential, Pack = 1)]
             public struct Reglerabbild
             {
-                [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+                [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
                 public byte[] aDatentraegerabbild;
                 public Verriegelungen stSichtbarkeit;
                 public GlobalsStruct stGlobals;
 
                 public Reglerabbild(byte dummy)
                 {
-                    aDatentraegerabbild = new byte[4096];
+                    aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                     stSichtbarkeit = new Verriegelungen(0, 0);
                     stGlobals = new GlobalsStruct(0);
                 }
