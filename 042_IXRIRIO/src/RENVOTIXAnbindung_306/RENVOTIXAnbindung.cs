@@ -39,7 +39,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
         {
             /* bevor das Reglerabbild mit den Daten gefüllt wird, muss es erst gelöscht werden */
             /* sonst würden auch Werte darin verbleiben, die bei selektieren Readback nicht überschrieben werden */
-            for (int i = 0; i < 4096; ++i)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; ++i)
             {
                 // 255 marks a byte that the tree does not supply. A selective readback leaves
                 // unlisted positions untouched, so without this wipe they would keep stale data
@@ -126,7 +126,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
         public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<ParameterEntry> Olda_data, List<String> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             /* bevor das Reglerabbild mit den Daten gefüllt wird, muss es erst gelöscht werden */
-            for (int i = 0; i < 4096; ++i)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; ++i)
             {
                 // Unlike the generator above, this method writes no controller ident. Only the
                 // values carried over from the old image are filled in.
@@ -2242,7 +2242,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct Reglerabbild
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
@@ -2253,7 +2253,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[4096];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
