@@ -163,7 +163,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct Reglerabbild
     {
-      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
       public byte[] aDatentraegerabbild;
 
       public Verriegelungen stSichtbarkeit;
@@ -175,7 +175,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       /// </summary>
       public Reglerabbild(byte dummy)
       {
-        aDatentraegerabbild = new byte[4096];
+        aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
         stSichtbarkeit = new Verriegelungen(0, 0);
         stGlobals = new GlobalsStruct(0);
       }
@@ -254,7 +254,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
       // The image starts with every byte at 0xFF. The ranges below are then set to zero because
       // the older file import ORs bits into them, and OR cannot clear bits that are already set.
-      for (i = 0; i < 4096; i++)  // loeschen
+      for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)  // loeschen
       {
         Regler.aDatentraegerabbild[i] = 0xFF;
       }
@@ -329,7 +329,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
       // Same fill and zeroing as ReglerAbbildGenerieren. The bit-field branches of the older
       // import rely on these bytes starting at zero.
-      for (i = 0; i < 4096; i++)  // loeschen
+      for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)  // loeschen
       {
         Regler.aDatentraegerabbild[i] = 0xFF;
       }
