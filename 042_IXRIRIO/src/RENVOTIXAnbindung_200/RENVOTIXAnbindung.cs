@@ -259,7 +259,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								else
 								{
 									nBitNummer = int.Parse(item.strSubType);
-									nBit32Multiplikator = (int) ( 1 << nBitNummer );
+									nBit32Multiplikator = ( 1 << nBitNummer );
 								}
 							}
 
@@ -431,12 +431,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 										nKommaTrenner = item.strSubType.IndexOf(',');
 										nUeberlaufDigitale = int.Parse(item.strSubType.Substring(nKommaTrenner + 1));
 										nBitNummer = int.Parse(item.strSubType.Substring(0, nKommaTrenner));
-										nBit32Multiplikator = (int) (1 << nBitNummer);
+										nBit32Multiplikator = (1 << nBitNummer);
 									}
 									else
 									{
 										nBitNummer = int.Parse(item.strSubType);
-										nBit32Multiplikator = (int)(1 << nBitNummer);
+										nBit32Multiplikator = (1 << nBitNummer);
 									}
 								}
 
@@ -733,7 +733,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 			{
 				try
 				{
-					string strValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
+					string strValue = a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)].Value;
 					string strValueOriginal = strValue;
 					if (strValue.Contains("."))
 					{
@@ -867,7 +867,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				// wenn die bearbeitet wurden, wurden sie schon abgearbeitet...
 				if (!communicationItems.Contains(lisChangedEntries[i].communicationItem))
 				{
-					string strValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(lisChangedEntries[i].Id)]).Value;
+					string strValue = a_data[0].database.currentParameterTable.parameters[int.Parse(lisChangedEntries[i].Id)].Value;
 					string strValueOriginal = strValue;
 					if (strValue.Contains("."))
 					{
@@ -1104,12 +1104,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 							nKommaTrenner = item.strSubType.IndexOf(',');
 							nUeberlaufDigitale = int.Parse(item.strSubType.Substring(nKommaTrenner + 1));
 							nBitNummer = int.Parse(item.strSubType.Substring(0, nKommaTrenner));
-							nBit32Multiplikator = (int) (1 << nBitNummer);
+							nBit32Multiplikator = (1 << nBitNummer);
 						}
 						else
 						{
 							nBitNummer = int.Parse(item.strSubType);
-							nBit32Multiplikator = (int) ( 1 << nBitNummer);
+							nBit32Multiplikator = ( 1 << nBitNummer);
 						}
 					}
 
@@ -1596,18 +1596,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 				bool comu4, comu5, comu2, comu3;
 				int u4, u5, u2, u3;
 
-				u4				= ((ITreeItem)(a_data[dataIn + 1])).intValue;
+				u4				= a_data[dataIn + 1].intValue;
 				comu4			= true; if (u4 == 0) comu4 = false;
-				u5				= ((ITreeItem)(a_data[dataIn + 2])).intValue;
+				u5				= a_data[dataIn + 2].intValue;
 				comu5			= true; if (u5 == 0) comu5 = false;
-				u2				= ((ITreeItem)(a_data[dataIn + 3])).intValue;
+				u2				= a_data[dataIn + 3].intValue;
 				comu2			= true; if (u2 == 0) comu2 = false;
-				u3				= ((ITreeItem)(a_data[dataIn + 4])).intValue;
+				u3				= a_data[dataIn + 4].intValue;
 				comu3			= true; if (u3 == 0) comu3 = false;
 
-				int nrw1		= ((ITreeItem)(a_data[dataIn + 5])).intValue;
-				int nrw2		= ((ITreeItem)(a_data[dataIn + 6])).intValue;
-				int nrw3		= ((ITreeItem)(a_data[dataIn + 7])).intValue;
+				int nrw1		= a_data[dataIn + 5].intValue;
+				int nrw2		= a_data[dataIn + 6].intValue;
+				int nrw3		= a_data[dataIn + 7].intValue;
 
 				// The default case first makes the +12 and +16 groups read-only and visible; the
 				// conditions below may then copy the flags of the +8 group onto one of them.
@@ -1801,7 +1801,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 								else
 								{	//Bitnummer
 									nBitNummer = int.Parse(item.strSubType);
-									nBit32Multiplikator		= (int) (1 << nBitNummer);
+									nBit32Multiplikator		= (1 << nBitNummer);
 								}
 							}
 
@@ -1814,7 +1814,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = Regler.aDatentraegerabbild[item.nPos].ToString();
 									break;
 								case DataType.BitsInByte:
-									int check_16 = (int)(BitConverter.ToInt16(Regler.aDatentraegerabbild, item.nPos) &
+									int check_16 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, item.nPos) &
 										nBit32Multiplikator) >> nBitNummer;
 									dcDefaults[((IBaseParameter)(a_data[i])).id] = check_16.ToString();
 									break;
@@ -1823,8 +1823,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
 									// This uses the same two-bit rule as ParameterWerteAuslesen:
 									// if the second bit is 0 the result is 2, otherwise it is the
 									// first bit.
-									int LowBit = (int)((BitConverter.ToInt16(Regler.aDatentraegerabbild, item.nPos) & nBit32Multiplikator) >> nBitNummer);
-									int HighBit = (int)((BitConverter.ToInt16(Regler.aDatentraegerabbild, nUeberlaufDigitale) & nBit32Multiplikator) >> nBitNummer);
+									int LowBit = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, item.nPos) & nBit32Multiplikator) >> nBitNummer);
+									int HighBit = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, nUeberlaufDigitale) & nBit32Multiplikator) >> nBitNummer);
 									if (HighBit == 0)
 									{
 										check_16x = 2;
