@@ -654,7 +654,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             paramToBeCopied = (a_data[nIndex] as IBaseParameter);
 
                             // Check for ID, take the unoccupied one
-                            if ((((ITreeItem)a_data[nIndex]).parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible || (((ITreeItem)a_data[nIndex]).parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
+                            if ((a_data[nIndex].parameterFlags & TParameterFlags.FlagVisible) == TParameterFlags.FlagVisible || (a_data[nIndex].parameterFlags & TParameterFlags.FlagHide) == TParameterFlags.FlagHide)
                             {
                                 for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                 {
@@ -701,7 +701,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 {
                                     var valsWithRange = 
                                         from c in a_data
-                                        where (c is IBaseParameter && ((ITreeItem)c).communicationItem == ((ITreeItem)paramToBeCopied).communicationItem)
+                                        where (c is IBaseParameter && c.communicationItem == ((ITreeItem)paramToBeCopied).communicationItem)
                                         select c;
                                     // Only applies when at least two tree items share this
                                     // communication item.
@@ -712,7 +712,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         // and "5.0" count as different.
                                         var uniqueValRanges =
                                         from x in valsWithRange
-                                        where ((ITreeItem)x).Value != ((ITreeItem)paramToBeCopied).Value
+                                        where x.Value != ((ITreeItem)paramToBeCopied).Value
                                         select x;
                                         var n = uniqueValRanges.Count();
                                         if (n > 0)
@@ -1666,7 +1666,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     a_data[nIndex].parameterFlags |= TParameterFlags.FlagVisible;
                                 else
                                     a_data[nIndex].parameterFlags &= ~TParameterFlags.FlagVisible;
-                                ((ITreeItem)a_data[nIndex++]).parameterFlags |= TParameterFlags.FlagHide;
+                                a_data[nIndex++].parameterFlags |= TParameterFlags.FlagHide;
                             }
 
                             nIndex++;
@@ -1744,7 +1744,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                             
                             // Dummy placeholders have no numeric communication item and are
                             // skipped. Any other non-numeric item throws and aborts the method.
-                            if ((string)a_data[nIndex].name != "PAPARAMETERDUMMY")
+                            if (a_data[nIndex].name != "PAPARAMETERDUMMY")
                             {
                                 nID = int.Parse(a_data[nIndex].communicationItem);
 
