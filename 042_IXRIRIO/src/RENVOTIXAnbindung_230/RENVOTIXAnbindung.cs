@@ -401,7 +401,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 								// The communication item is used as the address. If there is none,
 								// the upgrade map from the AppDomain can supply one by parameter
 								// id.
-								nModbusID = ((IBaseParameter)(a_data[i] as IBaseParameter)).communicationItem == null ? -1 : Convert.ToInt32(((IBaseParameter)(a_data[i] as IBaseParameter)).communicationItem);
+								nModbusID = (a_data[i] as IBaseParameter).communicationItem == null ? -1 : Convert.ToInt32((a_data[i] as IBaseParameter).communicationItem);
 							}
 
 							if (nModbusID == -1 && dicConvertParameters != null && dicConvertParameters.ContainsKey(id) &&
@@ -2190,7 +2190,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
 						}
 						else
 						{
-							nModbusID = ((IBaseParameter)(a_data[i] as IBaseParameter)).communicationItem == null ? -1 : Convert.ToInt32(((IBaseParameter)(a_data[i] as IBaseParameter)).communicationItem);
+							nModbusID = (a_data[i] as IBaseParameter).communicationItem == null ? -1 : Convert.ToInt32((a_data[i] as IBaseParameter).communicationItem);
 						}
 						
 
