@@ -416,7 +416,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
             // first occurrence was seen, and column 1 holds its tree index.
             pDLoppieltAdr = new int[aDoppelteSDCEintraegeMitAndererRange.Length, 2];
             IOperatingMode om = (IOperatingMode)a_data[0].database.getAdditionalValue("OperatingMode");
-            TTV4Action Action = (TTV4Action)om.getAction();
+            TTV4Action Action = om.getAction();
             // With no active SDC protocol nothing is written, so the image keeps its previous
             // bytes.
             if (a_data[0].database.currentMainTable.sdcCurrentProtocolIndex == -1) {
@@ -739,7 +739,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
 
             for (int i = 0; i < Olda_data.Count; i++) {
                 try {
-                    IBaseParameter pParameter = (IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)];
+                    IBaseParameter pParameter = a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)];
                     string strValue = pParameter.Value;
                     // Fractional text is cut to an integer. A fraction of ".999" rounds up, so
                     // "4.999" becomes "5", while "4.5" becomes "4".
@@ -1634,58 +1634,58 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                     switch (nDatentyp) {
                         case DataType.Byte:
                         case DataType.ByteNoOffset: {
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = (Regler.aDatentraegerabbild[dbEntry.nPos]).ToString();
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[dbEntry.nPos]).ToString();
                                 break;
                             }
                         case DataType.BitsInByte: {
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = (((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos)) & nBitMask) >> nBit).ToString();
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = (((BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos)) & nBitMask) >> nBit).ToString();
                                 break;
                             }
                         case DataType.ErrMsgCodeFrom2Reg: {
                                 int iValue1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitMask) >> nBit;
                                 int iValue2 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nPosL) & nBitMask) >> nBit;
                                 if (iValue2 == 0) {
-                                dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = 2.ToString();
+                                dcDefaults[(a_data[i] as IBaseParameter).id] = 2.ToString();
                             } else {
-                                dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = iValue1.ToString();
+                                dcDefaults[(a_data[i] as IBaseParameter).id] = iValue1.ToString();
                             }
                                 break;
                             }
                         case DataType.ByteWMZ1ModeOrTariff: {
                                 if (nBitLenL == 1) {
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x7F).ToString();
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x7F).ToString();
                                 } else {
-                                dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x80).ToString();
+                                dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & 0x80).ToString();
                             }
                                 break;
                             }
                         case DataType.Int16Intel:
                         case DataType.Int16IntelMDBReg: {
                                 iValue = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = iValue.ToString();
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = iValue.ToString();
                             break;
                             }
                         case DataType.ByteTemp: {
                                 int nTmpData = Regler.aDatentraegerabbild[dbEntry.nPos];
                                 iValue = (0 <= nTmpData && nTmpData <= 234) ? nTmpData - 30 : nTmpData - 285;
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = iValue.ToString();
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = iValue.ToString();
                             break;
                             }
                         case DataType.ByteRoomRef: {
                                 dValue = Regler.aDatentraegerabbild[dbEntry.nPos] / 2.0;
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = dValue.ToString();
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = dValue.ToString();
                             break;
                             }
                         case DataType.DayOfYear: {
                                 iValue = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                 string strDatex = "";
                                 SetDayOfYear((iValue >> 8) & 0xFF, iValue & 0xFF, ref strDatex);
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = strDatex;
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = strDatex;
                                 break;
                             }
                         case DataType.Text: {
                                 string sTmpData = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nBitLen).Trim((char)0x00);
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = sTmpData;
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = sTmpData;
                                 break;
                             }
                         case DataType.ByteArray: {
@@ -1695,7 +1695,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240 {
                                     sb.Append(HEX_TABLE[b >> 4]);
                                     sb.Append(HEX_TABLE[b & 15]);
                                 }
-                            dcDefaults[((IBaseParameter)(a_data[i] as IBaseParameter)).id] = sb.ToString();
+                            dcDefaults[(a_data[i] as IBaseParameter).id] = sb.ToString();
                                 break;
                             }
                     }
