@@ -237,7 +237,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             int i = 0;
 
             //im Reglerabbild alle Felder standardmäßig mit ffh füllen
-            for (i = 0; i < (int)4096; i++)
+            for (i = 0; i < 4096; i++)
             {
                 Regler.aDatentraegerabbild[i] = 0xff;
             }
@@ -318,7 +318,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             // Parameter 130 is written as a 2-byte little-endian word at that position, before the
             // general copy. The general copy can overwrite it if parameter 130 also has an SDC
             // entry.
-            UInt16 nEnergySavingMode = System.Convert.ToUInt16(((IBaseParameter)a_data[0].database.currentParameterTable.parameters[130]).intValue);
+            UInt16 nEnergySavingMode = System.Convert.ToUInt16(a_data[0].database.currentParameterTable.parameters[130].intValue);
 
             Byte[] abTempArray = BitConverter.GetBytes(nEnergySavingMode);
 
@@ -335,7 +335,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         {
             int i = 0;
             //im Reglerabbild alle Felder standardmäßig mit ffh füllen
-            for (i = 0; i < (int)4096; i++)
+            for (i = 0; i < 4096; i++)
             {
                 Regler.aDatentraegerabbild[i] = 0xff;
             }
@@ -1135,7 +1135,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                     // The value edited in the current tree is written, not the value stored in the
                     // old file. Only the id comes from the old file.
-                    string strEditValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
+                    string strEditValue = a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)].Value;
                     string strEditValueOriginal = strEditValue;
                     if (strEditValue.Contains("."))
                     {
@@ -1278,7 +1278,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 // In the second pass only offline-writable entries are written.
                 if (!liAblaufvariablen_flagvariable_Konsistent.Contains(liKonstanteMitEditWert[j].communicationItem))//wir lassen Ablaufvariablen-Einträge und flagvariablenEinträge links liegen
                 {
-                    string strEditValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(liKonstanteMitEditWert[j].Id)]).Value;
+                    string strEditValue = a_data[0].database.currentParameterTable.parameters[int.Parse(liKonstanteMitEditWert[j].Id)].Value;
                     string strEditValueOriginal = strEditValue;
                     if (strEditValue.Contains("."))
                     {
