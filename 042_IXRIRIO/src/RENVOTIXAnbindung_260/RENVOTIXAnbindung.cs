@@ -577,12 +577,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                 if (itemToBeCopied.intValue >= 4096)
                                                 {
                                                     bVal = Convert.ToByte(itemToBeCopied.intValue & 0xFF);
-                                                    byResponseTime = (itemToBeCopied.intValue & ~(int)0x0FFF) >> 12;
+                                                    byResponseTime = (itemToBeCopied.intValue & ~0x0FFF) >> 12;
                                                 }
                                                 else
                                                 {
                                                     bVal = System.Convert.ToByte(itemToBeCopied.intValue & 0xFF);
-                                                    byResponseTime = (itemToBeCopied.intValue & ~(int)0xFF) >> 8;
+                                                    byResponseTime = (itemToBeCopied.intValue & ~0xFF) >> 8;
                                                 }
 
                                                 IEnumerable<ITreeItem> enuTrendprognose = from item in a_data
@@ -691,14 +691,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             // parameters share one byte. The value must fit in the
                                             // low 7 bits, or it overwrites bit 7.
                                             Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x80);
-                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (byte)System.Convert.ToByte(itemToBeCopied.intValue));
+                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | System.Convert.ToByte(itemToBeCopied.intValue));
                                         }
                                         else
                                         {
                                             // Bit 7 is set from the value, so only 0 or 128 keep
                                             // the low 7 bits intact.
                                             Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x7f);
-                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (byte)System.Convert.ToByte(itemToBeCopied.intValue));
+                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | System.Convert.ToByte(itemToBeCopied.intValue));
                                         }
                                         break;
 
@@ -1238,12 +1238,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 if (tmpDay == 1)
                                 {
                                     Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x80);
-                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (byte)System.Convert.ToByte(a_data.intValue));
+                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | System.Convert.ToByte(a_data.intValue));
                                 }
                                 else
                                 {
                                     Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x7f);
-                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (byte)System.Convert.ToByte(a_data.intValue));
+                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | System.Convert.ToByte(a_data.intValue));
                                 }
                                 break;
 
