@@ -276,7 +276,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
                             {
                                 case (DataType.Byte):
                                 case (DataType.ByteNoOffset):
-                                    ((ITreeItem)a_data[ni]).Value = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
+                                    a_data[ni].Value = Regler.aDatentraegerabbild[dbEntry.nPos].ToString();
 									break;
 
                                 case (DataType.BitsInByte):
