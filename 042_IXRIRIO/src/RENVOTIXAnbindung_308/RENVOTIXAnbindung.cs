@@ -447,7 +447,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               {
                 case DataType.Byte:
                 case DataType.ByteNoOffset:
-                  ((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDb.nPos].ToString();
+                  a_data[i].Value = Regler.aDatentraegerabbild[stDb.nPos].ToString();
                   break;
                 case DataType.BitsInByte:
                   // This reads a 16-bit little-endian word even for bits 0..7, so nPos + 1 must
@@ -836,7 +836,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     // 30, and anything lower is stored as value + 285. For example, -35 is stored
                     // as 250. A value whose result is outside 0..255 makes Convert.ToByte throw,
                     // and that item is skipped.
-                    int nVal = ((ofs >= -30) && (ofs <= 204)) ? (int)(ofs + 30) : (int)(ofs + 285);
+                    int nVal = ((ofs >= -30) && (ofs <= 204)) ? (ofs + 30) : (ofs + 285);
                     Regler.aDatentraegerabbild[stDb.nPos] = Convert.ToByte(nVal);
                     break;
 
@@ -1377,7 +1377,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               break;
             case DataType.ByteTemp:
               int ofs = Convert.ToInt16(a_data.intValue);
-              int nVal = ((ofs >= -30) && (ofs <= 204)) ? (int)(ofs + 30) : (int)(ofs + 285);
+              int nVal = ((ofs >= -30) && (ofs <= 204)) ? (ofs + 30) : (ofs + 285);
               Regler.aDatentraegerabbild[stDb.nPos] = Convert.ToByte(nVal);
               break;
 
@@ -2005,7 +2005,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 case DataType.DayOfYear:  //  same as uni16
                   data = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDb.nPos);
                   string strDatePar = "";
-                  SetDayOfYear((int)((data >> 8) & 0x00FF), (int)(data & 0x00FF), ref strDatePar);
+                  SetDayOfYear(((data >> 8) & 0x00FF), (data & 0x00FF), ref strDatePar);
                   dcDefaults[(a_data[i] as IBaseParameter).id] = strDatePar;
                   break;
 
