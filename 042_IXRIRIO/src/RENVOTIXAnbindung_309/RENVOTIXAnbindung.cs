@@ -462,7 +462,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             btData = db.versionTableInternal.currentParameterTable.parameters;
 
             //**V4.76 Read Actiontype from device
-            TTV4Action nAction = (TTV4Action)(db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
+            TTV4Action nAction = (db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
             // On a read action, parameters with no communication item can still be mapped. The
             // mapping comes from a dictionary that another part of the application placed in the
             // AppDomain under "convertParameters".
@@ -727,7 +727,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                             // skipped. When a later one is found, it is converted. If the values
                             // differ, it either takes the first item's value or copies its own
                             // value across.
-                            if (((TParameterFlags)a_data[j].parameterFlags).HasFlag(TParameterFlags.FlagHide) || ((TParameterFlags)a_data[j].parameterFlags).HasFlag(TParameterFlags.FlagVisible))
+                            if (a_data[j].parameterFlags.HasFlag(TParameterFlags.FlagHide) || a_data[j].parameterFlags.HasFlag(TParameterFlags.FlagVisible))
                             {
                                 for (int i = 0; i < aDoppelteSDCEintraegeMitAndererRange.Length; i++)
                                 {
@@ -761,7 +761,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                                 {
                                                     if (aDoppelteSDCEintraegeOhneAndererRange.AsEnumerable().Contains(nMainNum))
                                                     {
-                                                        if (!((((TParameterFlags)a_data[doppelteSDCEintraegeMitUnterschiedlichenWerten[i, 1]].parameterFlags).HasFlag(TParameterFlags.FlagVisible))))
+                                                        if (!((a_data[doppelteSDCEintraegeMitUnterschiedlichenWerten[i, 1]].parameterFlags.HasFlag(TParameterFlags.FlagVisible))))
                                                             a_data[doppelteSDCEintraegeMitUnterschiedlichenWerten[i, 1]].Value = a_data[j].Value;
                                                     }
                                                 }
@@ -789,7 +789,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                         int numOfAllItemsWithSameCommunicationItemAndDifferentValues = allItemsWithSameCommunicationItemAndDifferentValues.Count();
                                         if (numOfAllItemsWithSameCommunicationItemAndDifferentValues > 0)
                                         {
-                                            var allItemsWithSameCommunicationItemAndWritingPermissions = allItemsWithSameCommunicationItemAndDifferentValues.Where(s => (((TParameterFlags)(s.parameterFlags)) & (~TParameterFlags.FlagHide)) != 0);
+                                            var allItemsWithSameCommunicationItemAndWritingPermissions = allItemsWithSameCommunicationItemAndDifferentValues.Where(s => ((s.parameterFlags) & (~TParameterFlags.FlagHide)) != 0);
                                             var numOfallItemsWithSameCommunicationItemAndWritingPermissions = allItemsWithSameCommunicationItemAndWritingPermissions.Count();
                                             try
                                             {
@@ -1612,7 +1612,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                                 if (nSDCNumber == aDoppelteSDCEintraegeMitAndererRange[kk])
                                                 {
                                                     a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
-                                                    if (((TParameterFlags)a_data[iReihenfolgeNow].parameterFlags).HasFlag(TParameterFlags.FlagRangeError))
+                                                    if (a_data[iReihenfolgeNow].parameterFlags.HasFlag(TParameterFlags.FlagRangeError))
                                                     {
                                                         a_data[iReihenfolgeNow].parameterFlags &= ~(dontChangeOrSendFlag);
                                                         a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagRangeError;
@@ -1696,7 +1696,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                                     if (nSDCNumber == aDoppelteSDCEintraegeMitAndererRange[idx])
                                     {
                                         a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagVisible;
-                                        if (((TParameterFlags)a_data[iReihenfolgeNow].parameterFlags).HasFlag(TParameterFlags.FlagRangeError))
+                                        if (a_data[iReihenfolgeNow].parameterFlags.HasFlag(TParameterFlags.FlagRangeError))
                                         {
                                             a_data[iReihenfolgeNow].parameterFlags &= ~(dontChangeOrSendFlag);
                                             a_data[iReihenfolgeNow].parameterFlags &= ~TParameterFlags.FlagRangeError;
@@ -1862,7 +1862,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
                 {
                     if (communicationItem == aSDCEintraegeFBParameterOhneRangeError[idx])
                     {
-                        if ((((TParameterFlags)a_data[ni].parameterFlags) & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
+                        if ((a_data[ni].parameterFlags & TParameterFlags.FlagRangeError) == TParameterFlags.FlagRangeError)
                         {
                             a_data[ni].parameterFlags &= ~errorFlag; //dann FlagErrorCheck und FlagRangeCheck löschen
                             a_data[ni].parameterFlags &= ~TParameterFlags.FlagRangeError; // Flag FlagBitUnused löschen
@@ -1891,7 +1891,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309
             {
 
                 //**V4.82 Read Actiontype from device
-                TTV4Action nAction = (TTV4Action)(db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
+                TTV4Action nAction = (db.getAdditionalValue("OperatingMode") as IOperatingMode).getAction();
                 if (nAction == (TTV4Action.Convert))
                 {
                     myDictionaryFromDataBaseFile = AppDomain.CurrentDomain.GetData("convertParameters") as Dictionary<int, string>;
