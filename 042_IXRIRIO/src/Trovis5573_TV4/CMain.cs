@@ -2187,7 +2187,7 @@ public class CMain
 
 
 
-        int iPlant = (int)a_applicationInfo.getDatabase().currentParameterTable.parameters[4].intValue;
+        int iPlant = a_applicationInfo.getDatabase().currentParameterTable.parameters[4].intValue;
         IBaseParameter PlantParameter = (iPlant == 0) ? a_applicationInfo.getDatabase().currentParameterTable.parameters[6] : a_applicationInfo.getDatabase().currentParameterTable.parameters[5];
 
         // An equal version counts as a downgrade (-1).
