@@ -1096,7 +1096,7 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.AddString(sData, CGlobals.PRIVATE, CGlobals.READONLY);
 
             dm.MoveIterator(1);
-            dm.AddString((int)1, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(1, CGlobals.PRIVATE, CGlobals.READONLY);
 
             bool bCo4Active = cObject5579.WWmitMischer();
             System.Diagnostics.Trace.WriteLine("PostEditM2Param Called with bCo4Active ={0}", bCo4Active.ToString());
@@ -1225,7 +1225,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 sNumber = sNumber.ToUpper();
                 // A 'P' in the number is replaced by a comma, after the text is upper-cased so
                 // that 'p' is caught as well.
-                sNumber = sNumber.Replace('P', (Char)',');
+                sNumber = sNumber.Replace('P', ',');
 
                 dm.MoveIterator(-1);
                 dm.AddString(sNumber, CGlobals.PRIVATE, CGlobals.READONLY);
@@ -2028,7 +2028,7 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.InitIterator();
 
             CGlobals.g_intSonderFlags2_200 = dm.ExtractInt();
-            dm.AddString((int)(CGlobals.g_intSonderFlags2_200 & (CGlobals.SPECIALFLAGS_BIT0)), CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString((CGlobals.g_intSonderFlags2_200 & (CGlobals.SPECIALFLAGS_BIT0)), CGlobals.PRIVATE, CGlobals.READONLY);
 
             return true;
         }
@@ -3414,7 +3414,7 @@ namespace IXRIRIO.Trovis5575_TV4
             for (; iIndex < pValue.Length; ++iIndex)
             {
                 // The two bytes are swapped for the hex string, for example 0x1234 becomes "3412".
-                int iSwap = (int)((pValue[iIndex] & 0xff) << 8 | (pValue[iIndex] & 0xff00) >> 8);
+                int iSwap = ((pValue[iIndex] & 0xff) << 8 | (pValue[iIndex] & 0xff00) >> 8);
                 dm.AddString((int)pValue[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
                 sResult = string.Format("{0:X4}", iSwap);
                 s += sResult;
