@@ -1628,7 +1628,7 @@ namespace IXRIRIO.Trovis5575_TV4
             if (fVers >= 200)
             {
                 // From version 200 on, the type comes from bit nPos of the flags.
-                nType = ((nFlags & ((int)0x01 << nPos)) == 0 ? 0 : 1);
+                nType = ((nFlags & (0x01 << nPos)) == 0 ? 0 : 1);
             }
             if (nCount != 0)
             {
@@ -1761,7 +1761,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             if (fVers >= 200)
             {
-                nType = ((nFlags & ((int)0x01 << nPos)) == 0 ? 0 : 1);
+                nType = ((nFlags & (0x01 << nPos)) == 0 ? 0 : 1);
             }
             if (nCount != 0)
             {
