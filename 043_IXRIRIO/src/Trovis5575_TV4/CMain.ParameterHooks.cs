@@ -821,7 +821,7 @@ namespace IXRIRIO.Trovis5575_TV4
 				Globals.g_DefaultDBase.m_strPath = string.Format("{0}", a_strPath);
 				Globals.g_DefaultDBase.m_strLangauge = string.Format("{0}", a_strLanguageCode);
 				// The default database is always the German file, whatever the language code is.
-				Globals.g_DefaultDBase.m_strDataBase = string.Format("Trovis5575dll_{0}.xml", (string)"deu");
+				Globals.g_DefaultDBase.m_strDataBase = string.Format("Trovis5575dll_{0}.xml", "deu");
 				Globals.g_DefaultDBase.XMLOpenDB();
 			}
 
