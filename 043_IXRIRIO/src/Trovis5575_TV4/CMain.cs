@@ -264,7 +264,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
 			// First() throws if the set holds no parameter 1601, 1602, 1 or 803, so these four ids
 			// must be in every a_data passed here.
-			ITreeItem tiStation = a_data.Where(c => ((ITreeItem)c as IBaseParameter).id == 1601).First();
+			ITreeItem tiStation = a_data.Where(c => (c as IBaseParameter).id == 1601).First();
 			ITreeItem tiBaudrate = a_data.Where(c => (c as IBaseParameter).id == 1602).First();
 			ITreeItem tiDEVNum = a_data.Where(c => (c as IBaseParameter).id == 1).First();
 			ITreeItem tiBps = a_data.Where(c => (c as IBaseParameter).id == 803).First();
