@@ -108,8 +108,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 			// Parameter 130 is stored as a little-endian word at the position that the XML gives
 			// for ID 130. It must fit 0..65535.
 			ushort value = System.Convert.ToUInt16(((ITreeItem) a_data[0].database.currentParameterTable.parameters[130]).intValue);
-			byte[] temp = BitConverter.GetBytes(value);
-			Array.Copy(temp, 0, Regler.aDatentraegerabbild, nPos, 2);   // Auf das Abbild der bestückten Zeitprogramme und Verriegelungen kopieren
+			byte[] valueBytes = BitConverter.GetBytes(value);
+			Array.Copy(valueBytes, 0, Regler.aDatentraegerabbild, nPos, 2);   // Auf das Abbild der bestückten Zeitprogramme und Verriegelungen kopieren
 
             // Parameters are copied only after the image has been cleared and parameter 130 has
             // been written. Fields that overlap are set by the parameter values.
@@ -708,17 +708,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         // GetBytes(int) gives four bytes, of which only the low
                                         // two are copied, in little-endian order.
                                         int nWert = System.Convert.ToUInt16(itemToBeCopied.intValue);
-                                        byte[] temp = BitConverter.GetBytes(nWert);
-                                        Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
+                                        byte[] valueBytes = BitConverter.GetBytes(nWert);
+                                        Array.Copy(valueBytes, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                         break;
                                     case DataType.ByteTemp:
-                                        int tmp1 = System.Convert.ToInt16(itemToBeCopied.intValue);
+                                        int nTemperaturWert = System.Convert.ToInt16(itemToBeCopied.intValue);
                                         // This is the inverse of the reader. -30..204 maps to +30
                                         // and everything else maps to +285, for example -35 gives
                                         // 250. A value outside -50..204 gives a number outside
                                         // 0..255. Convert.ToByte then throws and the outer catch
                                         // skips the parameter.
-                                        int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
+                                        int nWert1 = !((-30 <= nTemperaturWert) && (nTemperaturWert <= 204)) ? nTemperaturWert + 285 : nTemperaturWert + 30;
                                         Regler.aDatentraegerabbild[dbn.nPos] = System.Convert.ToByte(nWert1);
                                         break;
                                     case DataType.ByteRoomRef:
@@ -733,8 +733,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         // GetDate returns an int. Array.Copy takes only its low
                                         // two bytes, which are the day first and then the month.
                                         nWert1 = GetDate(itemToBeCopied.Value);
-                                        byte[] temp1 = BitConverter.GetBytes(nWert1);
-                                        Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
+                                        byte[] dateBytes = BitConverter.GetBytes(nWert1);
+                                        Array.Copy(dateBytes, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                         break;
                                     case DataType.Text:
                                         byte[] res = System.Text.Encoding.ASCII.GetBytes(itemToBeCopied.Value);
@@ -1045,15 +1045,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 				case DataType.Int16Intel:
 				case DataType.Int16IntelMDBReg:
 					int nWert = Convert.ToUInt16(sValue);
-					byte[] temp = BitConverter.GetBytes(nWert);
-					Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
+					byte[] valueBytes = BitConverter.GetBytes(nWert);
+					Array.Copy(valueBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					break;
 				case DataType.ByteTemp:
-					int tmp1 = Convert.ToInt16(sValue);
+					int nTemperaturWert = Convert.ToInt16(sValue);
 					// Same mapping as in ParameterWerteInReglerabbildKopieren, for example -10
 					// gives 20 and -40 gives 245. A value outside -50..204 throws and the entry is
 					// skipped.
-					int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
+					int nWert1 = !((-30 <= nTemperaturWert) && (nTemperaturWert <= 204)) ? nTemperaturWert + 285 : nTemperaturWert + 30;
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert1);
 					break;
 				case DataType.ByteRoomRef:
@@ -1063,8 +1063,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 					break;
 				case DataType.DayOfYear:
 					nWert1 = GetDate(sValue);
-					byte[] temp1 = BitConverter.GetBytes(nWert1);
-					Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
+					byte[] dateBytes = BitConverter.GetBytes(nWert1);
+					Array.Copy(dateBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					break;
 				case DataType.Text:
 					int nLength = int.Parse(dbEntry.strSubType);
@@ -1250,12 +1250,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             case DataType.Int16Intel:
                             case DataType.Int16IntelMDBReg:
                                 int nWert = System.Convert.ToUInt16(a_data.intValue);
-                                byte[] temp = BitConverter.GetBytes(nWert);
-                                Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
+                                byte[] valueBytes = BitConverter.GetBytes(nWert);
+                                Array.Copy(valueBytes, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                 break;
                             case DataType.ByteTemp:
-                                int tmp1 = System.Convert.ToInt16(a_data.intValue);
-                                int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
+                                int nTemperaturWert = System.Convert.ToInt16(a_data.intValue);
+                                int nWert1 = !((-30 <= nTemperaturWert) && (nTemperaturWert <= 204)) ? nTemperaturWert + 285 : nTemperaturWert + 30;
                                 Regler.aDatentraegerabbild[dbn.nPos] = System.Convert.ToByte(nWert1);
                                 break;
                             case DataType.ByteRoomRef:
@@ -1265,8 +1265,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 break;
                             case DataType.DayOfYear:
                                 nWert1 = GetDate(a_data.Value);
-                                byte[] temp1 = BitConverter.GetBytes(nWert1);
-                                Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
+                                byte[] dateBytes = BitConverter.GetBytes(nWert1);
+                                Array.Copy(dateBytes, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                 break;
                             case DataType.Text:
                                 byte[] res = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
