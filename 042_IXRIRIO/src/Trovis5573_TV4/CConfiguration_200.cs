@@ -2092,18 +2092,18 @@ namespace IXRIRIO.Trovis5573_TV4
                             commServer.clearGroup("PreReadOnlineGroup");
                             foreach (CReadWriteParameter rwp_ in rwpList)
                             {
-                                ITreeItem dummy;
-                                if (dic.TryGetValue(rwp_.id, out dummy))
+                                ITreeItem readItem;
+                                if (dic.TryGetValue(rwp_.id, out readItem))
                                 {
-                                    dummy.Value = rwp_.data;
+                                    readItem.Value = rwp_.data;
 
                                     IEnumerable<ITreeItem> qTwins = from item in lTwinCheck
-                                                                    where item.communicationItem == dummy.communicationItem
+                                                                    where item.communicationItem == readItem.communicationItem
                                                                     select item;
 
                                     foreach (ITreeItem item in qTwins)
                                     {
-                                        item.Value = dummy.Value;
+                                        item.Value = readItem.Value;
                                         (item as IBaseParameter).getProcessed();
                                     }
 
