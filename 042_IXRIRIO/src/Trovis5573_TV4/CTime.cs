@@ -30,8 +30,8 @@ namespace IXRIRIO.Trovis5573_TV4
             int bLen = iLen/2;
             for (int i = 0; i < bLen; i++)
             {
-                string s1 = strData.Substring(i * 2, 2);
-                Buff[i] = Convert.ToByte(s1, 16);
+                string hexByte = strData.Substring(i * 2, 2);
+                Buff[i] = Convert.ToByte(hexByte, 16);
             }
             return true;
         }
@@ -66,8 +66,8 @@ namespace IXRIRIO.Trovis5573_TV4
             int len = strData.Length / 2;
             for (int i = 0; i < len; i++)
             {
-                string s1 = strData.Substring(i * 2, 2);
-                timeObject.m_MemberShipBuff[i] = Convert.ToByte(s1, 16);
+                string hexByte = strData.Substring(i * 2, 2);
+                timeObject.m_MemberShipBuff[i] = Convert.ToByte(hexByte, 16);
             }
             return true;
         }
@@ -189,13 +189,13 @@ namespace IXRIRIO.Trovis5573_TV4
             dataMngr.InitIterator();
             string s = dataMngr.ExtractString();
             dlgTime.m_strName = dataMngr.ExtractString();
-            int t1 = Convert.ToInt32(s);
-            // t2 is the remainder of the raw value within one hour, scaled by DEL into minutes.
-            // The hour part is t1 * FRAC truncated to an int.
-            int t2 = Convert.ToInt32((t1 % (int)(1 / CGlobals.FRAC)) * CGlobals.DEL);
+            int nValue = Convert.ToInt32(s);
+            // mins is the remainder of the raw value within one hour, scaled by DEL into minutes.
+            // The hour part is nValue * FRAC truncated to an int.
+            int mins = Convert.ToInt32((nValue % (int)(1 / CGlobals.FRAC)) * CGlobals.DEL);
             string format = string.Empty;
             Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_FORMAT_TIME", ref format);
-            dlgTime.m_strTime = string.Format(format, (int)(t1 * CGlobals.FRAC), t2);
+            dlgTime.m_strTime = string.Format(format, (int)(nValue * CGlobals.FRAC), mins);
       
             // ShowDialog returns bool?, so both cancel and null leave the item unchanged and
             // return false.
@@ -209,9 +209,9 @@ namespace IXRIRIO.Trovis5573_TV4
 
             // Inverse of the display conversion above: hours times (1 / FRAC), plus minutes
             // divided by DEL.
-            t1 = (Convert.ToInt32(dlgTime.m_strTime.Substring(0, i)) * (int)(1 / CGlobals.FRAC) + (int)(Convert.ToInt32(dlgTime.m_strTime.Substring(i + 1)) / CGlobals.DEL));
+            nValue = (Convert.ToInt32(dlgTime.m_strTime.Substring(0, i)) * (int)(1 / CGlobals.FRAC) + (int)(Convert.ToInt32(dlgTime.m_strTime.Substring(i + 1)) / CGlobals.DEL));
      
-            s = string.Format("{0}", t1);
+            s = string.Format("{0}", nValue);
             dataMngr.AddString(s, 2, 0);
 
              return true;
@@ -224,8 +224,8 @@ namespace IXRIRIO.Trovis5573_TV4
             string s = dataMngr.ExtractString();
             // Same text-to-raw conversion as in EditTime. Text without ':' throws here as well.
             int i = s.IndexOf(':');
-            int t1 = Convert.ToInt32(Convert.ToInt32(s.Substring(0, i)) * (int)(1 / CGlobals.FRAC) + Convert.ToInt32(s.Substring(i + 1)) / CGlobals.DEL);
-            s = string.Format("{0}", t1);
+            int nValue = Convert.ToInt32(Convert.ToInt32(s.Substring(0, i)) * (int)(1 / CGlobals.FRAC) + Convert.ToInt32(s.Substring(i + 1)) / CGlobals.DEL);
+            s = string.Format("{0}", nValue);
 
             return s;
         }
@@ -236,11 +236,11 @@ namespace IXRIRIO.Trovis5573_TV4
             dataMngr.InitIterator();
             string t = dataMngr.ExtractString();
 
-            int t1 = Convert.ToInt32(t);
-            int t2 = Convert.ToInt32((t1 % (int)(1 / CGlobals.FRAC)) * CGlobals.DEL);
+            int nValue = Convert.ToInt32(t);
+            int mins = Convert.ToInt32((nValue % (int)(1 / CGlobals.FRAC)) * CGlobals.DEL);
             string format = string.Empty;
             Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_FORMAT_TIME", ref format);
-            t = string.Format(format, (int)(t1 * CGlobals.FRAC), t2);
+            t = string.Format(format, (int)(nValue * CGlobals.FRAC), mins);
 
             return t;
         }
@@ -334,28 +334,28 @@ namespace IXRIRIO.Trovis5573_TV4
             int len = sStr.Length / 2;
             for (int j = 0; j < len; j++)
             {
-                string s1tmp = sStr.Substring(j * 2, 2);
-                Bval[j] = Convert.ToByte(s1tmp, 16);
+                string hexByte = sStr.Substring(j * 2, 2);
+                Bval[j] = Convert.ToByte(hexByte, 16);
             }
             char[] arr = new char[3];
 
-            int t1;
-            t1 = str.IndexOf(":");
+            int pos;
+            pos = str.IndexOf(":");
             // Begin and end come from the "begin:end" text when it has a colon; otherwise they
             // come from the separate begin and end items.
-            int i1 = (t1 >= 0) ? Convert.ToInt32(str.Substring(0, t1)) : Convert.ToInt32(s1);
-            int i2 = (t1 >= 0) ? Convert.ToInt32(str.Substring(t1 + 1)) : Convert.ToInt32(s2);
+            int begin = (pos >= 0) ? Convert.ToInt32(str.Substring(0, pos)) : Convert.ToInt32(s1);
+            int end = (pos >= 0) ? Convert.ToInt32(str.Substring(pos + 1)) : Convert.ToInt32(s2);
 
 
-            if (i1 >= 1 && i1 <= 366)
-                timeObject.SetDayOfCurrentYear(i1);
+            if (begin >= 1 && begin <= 366)
+                timeObject.SetDayOfCurrentYear(begin);
             dlgFerien.m_day1 = timeObject.GetDay();
             // The dialog uses zero-based months; the + 1 on the write path undoes this shift.
             dlgFerien.m_month1 = timeObject.GetMonth() - 1;
             // An out-of-range end does not move the helper's date, so the dialog shows the begin
             // date, or the helper's initial date, for both.
-            if (i2 >= 1 && i2 <= 366)
-                timeObject.SetDayOfCurrentYear(i2);
+            if (end >= 1 && end <= 366)
+                timeObject.SetDayOfCurrentYear(end);
             dlgFerien.m_day2 = timeObject.GetDay();
             dlgFerien.m_month2 = timeObject.GetMonth() - 1;
             dlgFerien.m_memByte = Bval[i];
