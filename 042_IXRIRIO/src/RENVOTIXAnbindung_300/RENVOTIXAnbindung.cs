@@ -348,9 +348,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             DataType nDatentyp = (DataType)int.Parse(stSdcItem.strType);
 
                             int nAnzahlBytes = 0;
-                            int n1 = 0;
+                            int nSelektor = 0;
                             int nBitWert = 0;
-                            int n2 = 0;
+                            int nBitNummer = 0;
 
                             double nFliesskomma = 0;
                             int nNegativerRic = 99999;
@@ -367,25 +367,25 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
                                 else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
-                                    n1 = int.Parse(stSdcItem.strSubType);
+                                    nSelektor = int.Parse(stSdcItem.strSubType);
                                 }
                                 else
                                 {
                                     int n = stSdcItem.strSubType.IndexOf(',');
                                     if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
-                                        // For "3,512" this gives n2 = 3, nBitWert = 8 and a second
+                                        // For "3,512" this gives nBitNummer = 3, nBitWert = 8 and a second
                                         // word at byte 512. Without a comma, IndexOf returns -1,
                                         // so Substring(0, -1) throws and the item is skipped by
                                         // the catch.
                                         nNegativerRic = int.Parse(stSdcItem.strSubType.Substring(n + 1));
-                                        n2 = int.Parse(stSdcItem.strSubType.Substring(0, n));
-                                        nBitWert = 1 << n2;
+                                        nBitNummer = int.Parse(stSdcItem.strSubType.Substring(0, n));
+                                        nBitWert = 1 << nBitNummer;
                                     }
                                     else
                                     {
-                                        n2 = int.Parse(stSdcItem.strSubType);
-                                        nBitWert = 1 << n2; 
+                                        nBitNummer = int.Parse(stSdcItem.strSubType);
+                                        nBitWert = 1 << nBitNummer; 
                                     }
                                 }
                             }
@@ -399,18 +399,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     break;
 
                                 case DataType.BitsInByte:
-                                    nVal = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> n2;
+                                    nVal = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> nBitNummer;
                                     a_data[i].Value = nVal.ToString();
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     nVal = 0;
-                                    int nValSperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> n2;
+                                    int nValSperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> nBitNummer;
                                     // Each SPPmuster_Word bit exists twice: once in the word at
                                     // nPos and once in the word at nNegativerRic, which is the
                                     // number after the comma in strSubType. If the second bit is
                                     // clear, the value is read as 2 whatever the first bit holds.
                                     // Otherwise the value is the first bit.
-                                    int nValEntsperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nNegativerRic) & nBitWert) >> n2;
+                                    int nValEntsperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nNegativerRic) & nBitWert) >> nBitNummer;
                                     if(nValEntsperr == 0)
                                     {
                                         nVal = 2;
@@ -426,7 +426,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     // Selector 1 is the low seven bits of the byte. Any other
                                     // selector returns the top bit masked but not shifted, so the
                                     // result is 0 or 128, not 0 or 1.
-                                    if (n1 == 1)
+                                    if (nSelektor == 1)
                                     {
                                         a_data[i].Value = (Regler.aDatentraegerabbild[stSdcItem.nPos] & 0x7F).ToString();
                                     }
@@ -537,9 +537,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             DataType nDatentyp = (DataType)int.Parse(stSdcItem.strType);
 
                             int nAnzahlBytes = 0;
-                            int n1 = 0;
+                            int nSelektor = 0;
                             int nBitWert = 0;
-                            int n2 = 0;
+                            int nBitNummer = 0;
 
                             int nNegativerRic = 99999;
 
@@ -551,7 +551,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
                                 else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
-                                    n1 = int.Parse(stSdcItem.strSubType);
+                                    nSelektor = int.Parse(stSdcItem.strSubType);
                                 }
                                 else
                                 {
@@ -559,13 +559,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         nNegativerRic = int.Parse(stSdcItem.strSubType.Substring(n + 1));
-                                        n2 = int.Parse(stSdcItem.strSubType.Substring(0, n));
-                                        nBitWert = 1 << n2;
+                                        nBitNummer = int.Parse(stSdcItem.strSubType.Substring(0, n));
+                                        nBitWert = 1 << nBitNummer;
                                     }
                                     else
                                     {
-                                        n2 = int.Parse(stSdcItem.strSubType);
-                                        nBitWert = 1 << n2;
+                                        nBitNummer = int.Parse(stSdcItem.strSubType);
+                                        nBitWert = 1 << nBitNummer;
                                     }
                                 }
                             }
@@ -693,14 +693,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
                                         break;
                                     case DataType.BitsInByte:
-                                        if (n2 > 7)
+                                        if (nBitNummer > 7)
                                         {
                                             int val = 0;
                                             nVal = Convert.ToByte(paramToBeCopied.intValue);
                                             val = Regler.aDatentraegerabbild[stSdcItem.nPos];
                                             val += Regler.aDatentraegerabbild[stSdcItem.nPos + 1] << 8;
                                             val &= ~nBitWert;
-                                            val |= nVal << n2;
+                                            val |= nVal << nBitNummer;
                                             Regler.aDatentraegerabbild[stSdcItem.nPos] = (Byte)(val);
                                             Regler.aDatentraegerabbild[stSdcItem.nPos + 1] = (Byte)(val >> 8);
                                         }
@@ -711,7 +711,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             // Byte cast drops anything past bit 7.
                                             Regler.aDatentraegerabbild[stSdcItem.nPos] &= (Byte)(~nBitWert);
                                             nVal = Convert.ToByte(paramToBeCopied.intValue);
-                                            Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nVal << n2);
+                                            Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nVal << nBitNummer);
                                         }
                                         break;
                                     case DataType.ErrMsgCodeFrom2Reg:
@@ -740,7 +740,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                         // For bit numbers 8..15 the two bytes are combined
                                         // little-endian into one word, so only the target bit
                                         // changes. For bits 0..7, only the low byte is touched.
-                                        if (n2 > 7)
+                                        if (nBitNummer > 7)
                                         {
                                             int val = 0;
                                             val = Regler.aDatentraegerabbild[stSdcItem.nPos];
@@ -750,8 +750,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             val2 += Regler.aDatentraegerabbild[nNegativerRic + 1] << 8;
                                             val &= ~nBitWert;
                                             val2 &= ~nBitWert;
-                                            val |= nValSperr << n2;
-                                            val2 |= nValEntsperr << n2;
+                                            val |= nValSperr << nBitNummer;
+                                            val2 |= nValEntsperr << nBitNummer;
                                             Regler.aDatentraegerabbild[stSdcItem.nPos] = (Byte)(val);
                                             Regler.aDatentraegerabbild[stSdcItem.nPos + 1] = (Byte)(val >> 8);
                                             Regler.aDatentraegerabbild[nNegativerRic] = (Byte)(val2);
@@ -762,15 +762,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                             Regler.aDatentraegerabbild[stSdcItem.nPos] &= (Byte)(~nBitWert);
                                             Regler.aDatentraegerabbild[nNegativerRic] &= (Byte)(~nBitWert);
 
-                                            Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nValSperr << n2);
-                                            Regler.aDatentraegerabbild[nNegativerRic] |= (Byte)(nValEntsperr << n2);
+                                            Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nValSperr << nBitNummer);
+                                            Regler.aDatentraegerabbild[nNegativerRic] |= (Byte)(nValEntsperr << nBitNummer);
                                         }
 
                                         break;
 
                                     case DataType.ByteWMZ1ModeOrTariff:
 
-                                        if (n1 == 1)
+                                        if (nSelektor == 1)
                                         {
                                             // Selector 1 keeps the top bit and ORs the value into
                                             // the low seven bits. Other selectors keep the low
@@ -899,9 +899,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     DataType nDatentyp = (DataType)int.Parse(stSdcItem.strType);
 
                     int nAnzahlBytes = 0;
-                    int n1 = 0;
+                    int nSelektor = 0;
                     int nBitWert = 0;
-                    int n2 = 0;
+                    int nBitNummer = 0;
 
                     int nNegativerRic = 99999;
 
@@ -913,7 +913,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         }
                         else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
-                            n1 = int.Parse(stSdcItem.strSubType);
+                            nSelektor = int.Parse(stSdcItem.strSubType);
                         }
                         else
                         {
@@ -921,13 +921,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                             {
                                 nNegativerRic = int.Parse(stSdcItem.strSubType.Substring(n + 1));
-                                n2 = int.Parse(stSdcItem.strSubType.Substring(0, n));
-                                nBitWert = 1 << n2;
+                                nBitNummer = int.Parse(stSdcItem.strSubType.Substring(0, n));
+                                nBitWert = 1 << nBitNummer;
                             }
                             else
                             {
-                                n2 = int.Parse(stSdcItem.strSubType);
-                                nBitWert = 1 << n2;
+                                nBitNummer = int.Parse(stSdcItem.strSubType);
+                                nBitWert = 1 << nBitNummer;
                             }
                         }
                     }
@@ -943,14 +943,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 Regler.aDatentraegerabbild[stSdcItem.nPos] = nVal;
                                 break;
                             case DataType.BitsInByte:
-                                if (n2 > 7)
+                                if (nBitNummer > 7)
                                 {
                                     int val = 0;
                                     nVal = Convert.ToByte(a_data.intValue);
                                     val = Regler.aDatentraegerabbild[stSdcItem.nPos];
                                     val += Regler.aDatentraegerabbild[stSdcItem.nPos + 1] << 8;
                                     val &= ~nBitWert;
-                                    val |= nVal << n2;
+                                    val |= nVal << nBitNummer;
                                     Regler.aDatentraegerabbild[stSdcItem.nPos] = (Byte)(val);
                                     Regler.aDatentraegerabbild[stSdcItem.nPos + 1] = (Byte)(val >> 8);
                                 }
@@ -958,7 +958,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 {
                                     Regler.aDatentraegerabbild[stSdcItem.nPos] &= (Byte)(~nBitWert);
                                     nVal = Convert.ToByte(a_data.intValue);
-                                    Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nVal << n2);
+                                    Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nVal << nBitNummer);
                                 }
                                 break;
                             case DataType.ErrMsgCodeFrom2Reg:
@@ -979,7 +979,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     nValSperr = 0;
                                     nValEntsperr = 1;
                                 }
-                                if (n2 > 7)
+                                if (nBitNummer > 7)
                                 {
                                     int val = 0;
                                     val = Regler.aDatentraegerabbild[stSdcItem.nPos];
@@ -989,8 +989,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     val2 += Regler.aDatentraegerabbild[nNegativerRic + 1] << 8;
                                     val &= ~nBitWert;
                                     val2 &= ~nBitWert;
-                                    val |= nValSperr << n2;
-                                    val2 |= nValEntsperr << n2;
+                                    val |= nValSperr << nBitNummer;
+                                    val2 |= nValEntsperr << nBitNummer;
                                     Regler.aDatentraegerabbild[stSdcItem.nPos] = (Byte)(val);
                                     Regler.aDatentraegerabbild[stSdcItem.nPos + 1] = (Byte)(val >> 8);
                                     Regler.aDatentraegerabbild[nNegativerRic] = (Byte)(val2);
@@ -1001,15 +1001,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     Regler.aDatentraegerabbild[stSdcItem.nPos] &= (Byte)(~nBitWert);
                                     Regler.aDatentraegerabbild[nNegativerRic] &= (Byte)(~nBitWert);
 
-                                    Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nValSperr << n2);
-                                    Regler.aDatentraegerabbild[nNegativerRic] |= (Byte)(nValEntsperr << n2);
+                                    Regler.aDatentraegerabbild[stSdcItem.nPos] |= (Byte)(nValSperr << nBitNummer);
+                                    Regler.aDatentraegerabbild[nNegativerRic] |= (Byte)(nValEntsperr << nBitNummer);
                                 }
 
                                 break;
 
                             case DataType.ByteWMZ1ModeOrTariff:
 
-                                if (n1 == 1)
+                                if (nSelektor == 1)
                                 {
                                     Regler.aDatentraegerabbild[stSdcItem.nPos] &= 0x80;
                                     Regler.aDatentraegerabbild[stSdcItem.nPos] |= Convert.ToByte(a_data.intValue);
@@ -1925,9 +1925,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             DataType nDatentyp = (DataType)int.Parse(stSdcItem.strType);
 
                             int nAnzahlBytes = 0;
-                            int n1 = 0;
+                            int nSelektor = 0;
                             int nBitWert = 0;
-                            int n2 = 0;
+                            int nBitNummer = 0;
 
                             double nFliesskomma = 0;
                             int nNegativerRic = 99999;
@@ -1940,7 +1940,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 }
                                 else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
-                                    n1 = int.Parse(stSdcItem.strSubType);
+                                    nSelektor = int.Parse(stSdcItem.strSubType);
                                 }
                                 else
                                 {
@@ -1948,13 +1948,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     if (nDatentyp == DataType.ErrMsgCodeFrom2Reg)
                                     {
                                         nNegativerRic = int.Parse(stSdcItem.strSubType.Substring(n + 1));
-                                        n2 = int.Parse(stSdcItem.strSubType.Substring(0, n));
-                                        nBitWert = 1 << n2;
+                                        nBitNummer = int.Parse(stSdcItem.strSubType.Substring(0, n));
+                                        nBitWert = 1 << nBitNummer;
                                     }
                                     else
                                     {
-                                        n2 = int.Parse(stSdcItem.strSubType);
-                                        nBitWert = 1 << n2;
+                                        nBitNummer = int.Parse(stSdcItem.strSubType);
+                                        nBitWert = 1 << nBitNummer;
                                     }
                                 }
                             }
@@ -1969,13 +1969,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 break;
 
                                 case DataType.BitsInByte:
-                                    nVal = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> n2);
+                                    nVal = ((BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> nBitNummer);
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = nVal.ToString();
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     nVal = 0;
-                                    int nValSperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> n2;
-                                    int nValEntsperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nNegativerRic) & nBitWert) >> n2;
+                                    int nValSperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stSdcItem.nPos) & nBitWert) >> nBitNummer;
+                                    int nValEntsperr = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nNegativerRic) & nBitWert) >> nBitNummer;
                                     if (nValEntsperr == 0)
                                     {
                                         nVal = 2;
@@ -1988,7 +1988,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     break;
                                 case DataType.ByteWMZ1ModeOrTariff:
 
-                                    if ((n1 == 1))
+                                    if ((nSelektor == 1))
                                     {
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stSdcItem.nPos] & 0x7F).ToString();
                                     }
