@@ -1190,8 +1190,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                         if (dbSPPTabelle.ContainsKey(Olda_data[n].communicationItem)) // checken ob Flagvariable in SPP vorkommt
                         {//Flagvariable
 
-                            DB_ENTRY lol = dbSPPTabelle[Olda_data[n].communicationItem];
-                            if ((lol.bOfflineWrite || lol.bOfflineRead))
+                            DB_ENTRY sppEntry = dbSPPTabelle[Olda_data[n].communicationItem];
+                            if ((sppEntry.bOfflineWrite || sppEntry.bOfflineRead))
                             {
 
                                 string key = Olda_data[n].communicationItem;
@@ -1242,8 +1242,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                     }
                     if (dbSPPTabelle.ContainsKey(lisEditVar[i].communicationItem)) // checken ob Flagvariable in SPP vorkommt
                     {//SPP
-                        DB_ENTRY lol = dbSPPTabelle[lisEditVar[i].communicationItem];
-                        if (lol.bOfflineWrite)
+                        DB_ENTRY sppEntry = dbSPPTabelle[lisEditVar[i].communicationItem];
+                        if (sppEntry.bOfflineWrite)
                         {
                             string key = lisEditVar[i].communicationItem;
                             DB_ENTRY val = (dbSPPTabelle)[key];
