@@ -3027,14 +3027,14 @@ namespace IXRIRIO.Trovis5575_TV4
 
                             foreach (CReadWriteParameter param in readGroupParms)
                             {
-                                ITreeItem dummy;
-                                if (readParms.TryGetValue(param.id, out dummy))
+                                ITreeItem readItem;
+                                if (readParms.TryGetValue(param.id, out readItem))
                                 {
-                                    dummy.Value = param.data;
-                                    var ret = Doppelte.Where(item => item.communicationItem == dummy.communicationItem);
+                                    readItem.Value = param.data;
+                                    var ret = Doppelte.Where(item => item.communicationItem == readItem.communicationItem);
                                     foreach (ITreeItem dop in ret)
                                     {
-                                        dop.Value = dummy.Value;
+                                        dop.Value = readItem.Value;
                                         ((IBaseParameter)dop).getProcessed();
                                     }
                                 }
