@@ -2820,16 +2820,16 @@ namespace IXRIRIO.Trovis5575_TV4
 
                             foreach (IXRIRIO.BaseInterfacesAndTypes.CReadWriteParameter item in lReadParameter)
                             {
-                                IXRIRIO.CoreObjects.ITreeItem dummy;
+                                IXRIRIO.CoreObjects.ITreeItem readItem;
 
-                                if (dItemsWithSamePPP.TryGetValue(item.id, out dummy))
+                                if (dItemsWithSamePPP.TryGetValue(item.id, out readItem))
                                 {
-                                    dummy.Value = item.data;
+                                    readItem.Value = item.data;
 
-                                    IEnumerable<IXRIRIO.CoreObjects.ITreeItem> lItemSamePPPWithCurrentItemInReadWriteParameter = lItemsWithSamePPP.Where(item2 => item2.communicationItem == dummy.communicationItem);
+                                    IEnumerable<IXRIRIO.CoreObjects.ITreeItem> lItemSamePPPWithCurrentItemInReadWriteParameter = lItemsWithSamePPP.Where(item2 => item2.communicationItem == readItem.communicationItem);
                                     foreach (IXRIRIO.CoreObjects.ITreeItem dummyPathItem in lItemSamePPPWithCurrentItemInReadWriteParameter)
                                     {
-                                        dummyPathItem.Value = dummy.Value;
+                                        dummyPathItem.Value = readItem.Value;
                                         String inner = ((IXRIRIO.CoreObjects.IBaseParameter)dummyPathItem).getProcessed();
                                     }
                                 }
