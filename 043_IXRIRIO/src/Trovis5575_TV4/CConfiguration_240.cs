@@ -991,11 +991,11 @@ namespace IXRIRIO.Trovis5575_TV4
             strTxt = String.Empty;
             for (n = 0; n < 24; n++)
             {
-                String tmp = String.Empty;
+                String hexByte = String.Empty;
                 // The 8 x 3 info bytes become 24 bytes as 48 hex characters. Byte n goes to row n
                 // / 3 and column n % 3.
-                tmp = String.Format("{0:X2}", bInfo[n / 3][n % 3]);
-                strTxt += tmp;
+                hexByte = String.Format("{0:X2}", bInfo[n / 3][n % 3]);
+                strTxt += hexByte;
             }
             cdm.MoveIterator(-3); // Back to Position after CO9 infos
             cdm.AddString(strTxt, 2, 0);
@@ -1004,9 +1004,9 @@ namespace IXRIRIO.Trovis5575_TV4
             Array.Copy(co.conf.info[CGlobals.CO9], bInfo[0], 3);
             for (n = 0; n < 3; n++)
             {
-                String tmp = String.Empty;
-                tmp = String.Format("{0:X2}", bInfo[n / 3][n % 3]);
-                strTxt += tmp;
+                String hexByte = String.Empty;
+                hexByte = String.Format("{0:X2}", bInfo[n / 3][n % 3]);
+                strTxt += hexByte;
             }
             cdm.AddString(strTxt, 2, 0);
             cdm.MoveIterator(1); // Jump over CO10-Enable Array
