@@ -2763,7 +2763,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                     List<ITreeItem> dummyItemsWithSameCommunicationName = new List<ITreeItem>();
 
-                    Dictionary<string, ITreeItem> dummy = new Dictionary<string, ITreeItem>();
+                    Dictionary<string, ITreeItem> readParms = new Dictionary<string, ITreeItem>();
 
                     // Zunaechst nur einmal uberprufen, ob es Parameter gibt, die das Problem haben, ob uebermaessig viele Parameter fehlen
                     foreach (ITreeItem item in a_data)
@@ -2773,9 +2773,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         if (item is IBaseParameter && item.communicationItem != null)
                         {
                             ITreeItem dummyItem;
-                            if (!dummy.TryGetValue(item.communicationItem, out dummyItem))
+                            if (!readParms.TryGetValue(item.communicationItem, out dummyItem))
                             {
-                                dummy.Add(item.communicationItem, item);
+                                readParms.Add(item.communicationItem, item);
                             }
                             else
                             {
@@ -2823,15 +2823,15 @@ namespace IXRIRIO.Trovis5575_TV4
                             theDeviceCommunication.clearGroup("PreReadOnlineGroup");
                             foreach (CReadWriteParameter item in pollingList)
                             {
-                                ITreeItem dummy1;
-                                if (dummy.TryGetValue(item.id, out dummy1))
+                                ITreeItem readItem;
+                                if (readParms.TryGetValue(item.id, out readItem))
                                 {
                                     // Each copy also refreshes its processed value.
-                                    dummy1.Value = item.data;
-                                    var itemlist = from item1 in dummyItemsWithSameCommunicationName where item1.communicationItem == dummy1.communicationItem select item1;
+                                    readItem.Value = item.data;
+                                    var itemlist = from item1 in dummyItemsWithSameCommunicationName where item1.communicationItem == readItem.communicationItem select item1;
                                     foreach(ITreeItem Crossreference in itemlist)
                                     {
-                                        Crossreference.Value = dummy1.Value;
+                                        Crossreference.Value = readItem.Value;
                                         ((IBaseParameter)Crossreference).getProcessed();
                                     }
                                     
