@@ -1650,10 +1650,10 @@ namespace IXRIRIO.Trovis5575_TV4
             // 3, so i = 7 is group 2, byte 1.
             for (i = 0; i < 24; i++)
             {
-                String tmp = string.Empty;
-                tmp = String.Format("{0:X2}", color[i / 3][i % 3]);
+                String hexByte = string.Empty;
+                hexByte = String.Format("{0:X2}", color[i / 3][i % 3]);
 
-                sTmp += tmp;
+                sTmp += hexByte;
             }
 
             // Moves back 3 items to the item that receives the CO string. The next AddString then
@@ -1670,9 +1670,9 @@ namespace IXRIRIO.Trovis5575_TV4
 
             for (i = 0; i < 3; i++)
             {
-                String tmp = string.Empty;
-                tmp = String.Format("{0:X2}", color[i / 3][i % 3]);
-                sTmp += tmp;
+                String hexByte = string.Empty;
+                hexByte = String.Format("{0:X2}", color[i / 3][i % 3]);
+                sTmp += hexByte;
             }
 
             m_DataManager.AddString(sTmp, 2, 0);
@@ -1909,9 +1909,9 @@ namespace IXRIRIO.Trovis5575_TV4
             // string throws IndexOutOfRangeException. An odd last digit is ignored.
             for (i = 0; i < nLength; i++)
             {
-                string tmp = bitArray.Substring(i * 2, 2);
+                string hexByte = bitArray.Substring(i * 2, 2);
                 // 16 base convert
-                color[i / 3][i % 3] = Convert.ToByte(tmp, 16);
+                color[i / 3][i % 3] = Convert.ToByte(hexByte, 16);
             }
         
 
@@ -2015,9 +2015,9 @@ namespace IXRIRIO.Trovis5575_TV4
             // At most 24 bytes, 48 hex digits, fit in 8 groups of 3; more throws.
             for (i = 0; i < nLength; i++)
             {
-                string tmp = bitArray.Substring(i * 2, 2);
+                string hexByte = bitArray.Substring(i * 2, 2);
                 // 16 base convert
-                color[i / 3][i % 3] = Convert.ToByte(tmp, 16);
+                color[i / 3][i % 3] = Convert.ToByte(hexByte, 16);
             }
 
             int[] cInfo =
@@ -4252,9 +4252,9 @@ namespace IXRIRIO.Trovis5575_TV4
 
             for (i = 0; i < nLength; i++)
             {
-                string tmp = bitArray.Substring(i * 2, 2);
+                string hexByte = bitArray.Substring(i * 2, 2);
                 // 16 base convert
-                temp[i] = Convert.ToByte(tmp, 16);
+                temp[i] = Convert.ToByte(hexByte, 16);
             }
 
             // An odd byte count drops the last byte.
