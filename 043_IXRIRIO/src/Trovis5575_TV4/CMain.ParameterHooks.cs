@@ -217,8 +217,8 @@ namespace IXRIRIO.Trovis5575_TV4
 					for (int i = 0; i < strSrc.Length; i += 2)
 					{
 						byte bVal;
-						string temp = strSrc.Substring(i, 2);
-						bVal = Convert.ToByte(temp, 16);
+						string hexByte = strSrc.Substring(i, 2);
+						bVal = Convert.ToByte(hexByte, 16);
 						for (int j = 0; j < 8; j++)
 						{
 							int nBit = 1 << j;
@@ -234,8 +234,8 @@ namespace IXRIRIO.Trovis5575_TV4
 					for (i = 0; i < strSrc.Length; i += 2)
 					{
 						byte bVal;
-						string temp = strSrc.Substring(i, 2);
-						bVal = Convert.ToByte(temp, 16);
+						string hexByte = strSrc.Substring(i, 2);
+						bVal = Convert.ToByte(hexByte, 16);
 						for (int j = 0; j < 8; j++)
 						{
 							// Bit n stands for minute n*15, for example bit 26 gives 06:30. Runs
@@ -352,7 +352,7 @@ namespace IXRIRIO.Trovis5575_TV4
 		/// </summary>
 		public static void SwapBits(bool bNormalTo5579, ref string strDest, ref string strSrc)
 		{
-			string temp = string.Empty;
+			string hexByte = string.Empty;
 			strDest = string.Empty;
 			try
 			{
@@ -367,8 +367,8 @@ namespace IXRIRIO.Trovis5575_TV4
 						int nTarget = bNormalTo5579 ? 128 >> j : 1 << j;
 						if ((bVal & nBit) > 0) bResult |= (byte)nTarget;
 					}
-					temp = string.Format("{0:X2}", bResult);
-					strDest += temp;
+					hexByte = string.Format("{0:X2}", bResult);
+					strDest += hexByte;
 				}
 			}
 			catch (Exception ex) { throw ex; }
