@@ -3815,14 +3815,14 @@ namespace IXRIRIO.Trovis5575_TV4
 
 							foreach (IXRIRIO.BaseInterfacesAndTypes.CReadWriteParameter parameter in rParList)
 							{
-								ITreeItem dummy;
-								if (SpotCheck.TryGetValue(parameter.id, out dummy))
+								ITreeItem readItem;
+								if (SpotCheck.TryGetValue(parameter.id, out readItem))
 								{
-									dummy.Value = parameter.data;
-									IEnumerable<ITreeItem> res = doubles.Where(item => item.communicationItem == dummy.communicationItem);
+									readItem.Value = parameter.data;
+									IEnumerable<ITreeItem> res = doubles.Where(item => item.communicationItem == readItem.communicationItem);
 									foreach (ITreeItem doppelterEintrag in res)
 									{
-										doppelterEintrag.Value = dummy.Value;
+										doppelterEintrag.Value = readItem.Value;
 										(doppelterEintrag as IBaseParameter).getProcessed();
 									}
 								}
