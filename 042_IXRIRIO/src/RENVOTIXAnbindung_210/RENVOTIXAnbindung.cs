@@ -1240,7 +1240,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
         private static void InsertItemToOldAbbild(DataType nDatentyp, String sValue, DB_ENTRY dbEntry, Reglerabbild Regler, TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry Olda_data)
         {
             byte value = 0;
-            int tmp, nBitmask, nWert2;
+            int nBitNummer, nBitmask, nWert2;
             byte[] baWert;
             int nAnzahl;
             double dWert;
@@ -1271,16 +1271,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                 case DataType.BitsInByte:
                     // The bit position comes directly from strSubType here. An empty subtype
                     // throws.
-                    tmp = int.Parse(dbEntry.strSubType);
-                    nBitmask = 1 << tmp;
-                    if (tmp > 7)
+                    nBitNummer = int.Parse(dbEntry.strSubType);
+                    nBitmask = 1 << nBitNummer;
+                    if (nBitNummer > 7)
                     {
                         int val = 0;
                         value = Convert.ToByte(sValue);
                         val = Regler.aDatentraegerabbild[dbEntry.nPos];
                         val += (Regler.aDatentraegerabbild[dbEntry.nPos + 1] << 8);
                         val &= ~nBitmask;
-                        val |= ((value) << tmp);
+                        val |= ((value) << nBitNummer);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (byte)val;
                         Regler.aDatentraegerabbild[dbEntry.nPos + 1] = (byte)(val >> 8);
                     }
@@ -1288,7 +1288,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
                     {
                         Regler.aDatentraegerabbild[dbEntry.nPos] &= (byte)(~nBitmask);
                         value = Convert.ToByte(sValue);
-                        Regler.aDatentraegerabbild[dbEntry.nPos] |= (byte)((value) << tmp);
+                        Regler.aDatentraegerabbild[dbEntry.nPos] |= (byte)((value) << nBitNummer);
                     }
                     break;
                 // Deliberately writes nothing. Three-point values are not taken from the old
