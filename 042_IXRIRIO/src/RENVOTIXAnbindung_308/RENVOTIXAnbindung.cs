@@ -461,15 +461,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     // BI8INVERT pairs a bit at nPos with the same bit in a second word at
                     // DayOfYearMaskPosIdx. If the second bit is clear, the value reads as 2.
                     // Otherwise it reads as the first bit, 0 or 1.
-                    short tmp = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
+                    short nValSperr = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
                     // DayOfYearMaskPosIdx comes from the part after the comma in the subtype. If
                     // the subtype is empty, it stays at 99999, the read is out of range, and the
                     // item is skipped by the catch.
-                    short tmpMask = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, DayOfYearMaskPosIdx) & BitMask) >> BitNumIdxBool);
-                    if (tmpMask == 0)
+                    short nValEntsperr = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, DayOfYearMaskPosIdx) & BitMask) >> BitNumIdxBool);
+                    if (nValEntsperr == 0)
                       myDouble = 2;
                     else
-                      myDouble = tmp;
+                      myDouble = nValSperr;
                     a_data[i].Value = myDouble.ToString();
                     break;
                   }
@@ -1967,12 +1967,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 case DataType.ErrMsgCodeFrom2Reg:
                   {
                     myDouble = 0;
-                    short tmp = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
-                    short tmpMask = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, DayOfYearMaskPosIdx) & BitMask) >> BitNumIdxBool);
-                    if (tmpMask == 0)
+                    short nValSperr = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
+                    short nValEntsperr = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, DayOfYearMaskPosIdx) & BitMask) >> BitNumIdxBool);
+                    if (nValEntsperr == 0)
                       myDouble = 2;
                     else
-                      myDouble = tmp;
+                      myDouble = nValSperr;
                     dcDefaults[(a_data[i] as IBaseParameter).id] = 
                     myDouble.ToString();
                     break;
