@@ -3543,7 +3543,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         }
 
                         // das Anlagenabbild sind die letzten 4096 Bytes
-                        data.anSpeicherabbild = new byte[4096];
+                        data.anSpeicherabbild = new byte[Konstanten.cnGroesseDTAbbild];
                         // The file holds one type byte followed by the image; this drops the type
                         // byte and copies the rest to offset 0. A payload longer than 4097 bytes
                         // makes BlockCopy throw ArgumentException, which the
