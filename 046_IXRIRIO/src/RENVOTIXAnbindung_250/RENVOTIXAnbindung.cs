@@ -43,7 +43,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 		{
 			int i;
 
-			for ( i = 0; i < 8192; i++ )
+			for ( i = 0; i < Konstanten.cnGroesseDTAbbild; i++ )
 				Regler.aDatentraegerabbild[i] = 0xff;
 
 			// Bytes 4..27, 323..337 and 370..405 are zeroed and not left at 0xFF; parameters
@@ -1891,7 +1891,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 		[StructLayout( LayoutKind.Sequential, Pack = 1 )]
 		public struct Reglerabbild
 		{
-			[MarshalAs( UnmanagedType.ByValArray, SizeConst = 8192 )]
+			[MarshalAs( UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild )]
 			public byte[] aDatentraegerabbild;
 			public Verriegelungen stSichtbarkeit;
 			public GlobalsStruct stGlobals;
@@ -1902,7 +1902,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 			/// </summary>
 			public Reglerabbild( byte dummy )			// byte dummy, wenn Konstruktor ohne Argumente definiert sind, greift der Compiler auf seinen eigenen Standardkonstruktor zurück
 			{
-				aDatentraegerabbild = new byte[8192];
+				aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
 				stSichtbarkeit = new Verriegelungen( 0, 0 );
 				stGlobals = new GlobalsStruct( 0 );
 			}
