@@ -174,14 +174,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct Reglerabbild
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
 
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[8192];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
@@ -212,7 +212,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             // The whole image starts as 0xFF. The zeroed ranges below and the copied parameters
             // then overwrite parts of it. Bit and bitfield writes keep the neighbouring bits, so
             // this fill decides what unassigned bits contain and must run before the copy.
-            for (x = 0; x < 8192; x++)
+            for (x = 0; x < Konstanten.cnGroesseDTAbbild; x++)
             {
                 Regler.aDatentraegerabbild[x] = 0xFF;
             }
