@@ -174,7 +174,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             /// Raw memory image, exactly 8192 bytes. Every nPos from the SPP table must index into
             /// it, and two-byte types need nPos + 1 inside it as well.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild; // 8 KB
             public Verriegelungen stSichtbarkeit; // Sichtbarkeit Funktionsbaugruppen, Parameter, usw.
             public GlobalsStruct stGlobals; // AA, Sensortypen, usw.
@@ -184,7 +184,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[8192];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
@@ -245,7 +245,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             int i = 0;
 
             // alle Offline-Werte
-            for (i = 0; i < 8192; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 // 0xFF is the offline value for every byte no parameter writes.
                 Regler.aDatentraegerabbild[i] = 0xff;
