@@ -138,13 +138,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct Reglerabbild
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[8192];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
@@ -184,7 +184,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             int i = 0;
 
             // Initializize values to not known
-            for (i = 0; i < 8192; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 0xff;
             }
