@@ -265,7 +265,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             /// An 8192-byte controller memory image. All positions from the SDC table and the XML
             /// file must be smaller than this, and two-byte fields must be smaller than 8191.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = (8192))]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
 
             public Verriegelungen stSichtbarkeit;
@@ -278,7 +278,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                this.aDatentraegerabbild = new byte[8192];
+                this.aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 this.stSichtbarkeit = new Verriegelungen(0, 0);
                 this.stGlobals = new GlobalsStruct(0);
             }
@@ -317,7 +317,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             // overwrite this, so unmapped bytes stay 0xFF.
             int i;
             // 0xFF als Default-Wert in Reglerabbild eintragen
-            for (i = 0; i < 8192; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 255;
             }
