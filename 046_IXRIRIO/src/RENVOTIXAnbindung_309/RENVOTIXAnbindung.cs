@@ -50,7 +50,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             // Start from all 0xFF over the full 8192-byte image so that cells no parameter writes
             // keep an erased state; the enable ranges below are then zeroed before any parameter
             // is copied in.
-            for (int i = 0; i < 8192; i++)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 0xFF;
             }
@@ -1742,7 +1742,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             /// The marshalled sizes here fix the binary layout; changing any SizeConst, Pack or
             /// field order breaks reading the image.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
@@ -1752,7 +1752,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[8192];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
