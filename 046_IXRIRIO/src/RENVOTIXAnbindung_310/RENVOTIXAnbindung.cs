@@ -102,12 +102,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 		[StructLayout(LayoutKind.Sequential, Pack = 1)]
 		public  struct Reglerabbild
 		{
-			[MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+			[MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
 			public byte[] aDatentraegerabbild;
 			public Verriegelungen stSichtbarkeit;
 			public GlobalsStruct stGlobals;
 			public Reglerabbild(byte dummy) 
-				{ aDatentraegerabbild = new byte[8192]; stSichtbarkeit = new Verriegelungen(0, 0); stGlobals = new GlobalsStruct(0); }
+				{ aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild]; stSichtbarkeit = new Verriegelungen(0, 0); stGlobals = new GlobalsStruct(0); }
 		}
 		#endregion "Typen"
 		#region Reglerdaten importieren
@@ -135,7 +135,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			// Every byte of the 8 KiB image starts as 0xFF, so any position that no parameter
 			// writes keeps 0xFF. Only the ranges below are cleared to zero before the values are
 			// copied.
-			for(nIndex = 0; nIndex < 0x2000; nIndex++) {Regler.aDatentraegerabbild[nIndex] = 0xff;}
+			for(nIndex = 0; nIndex < Konstanten.cnGroesseDTAbbild; nIndex++) {Regler.aDatentraegerabbild[nIndex] = 0xff;}
 			// Initialisierung Zeitprogramme Alarm-Pfeil
 			Regler.aDatentraegerabbild[0x4] = 0x0;
 			Regler.aDatentraegerabbild[0x5] = 0x0;
