@@ -146,7 +146,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 			doc.Load( a_data[0].database.getAdditionalValue( "ModuleDirectory" ) + @"\..\" + DatabaseFile );
 
-			XmlElement root = (XmlElement)doc.DocumentElement;
+			XmlElement root = doc.DocumentElement;
 
 			// Finds the device entry whose Topic matches, reads its table name, then looks up the
 			// record with ID 130 in that table to get the byte offset for parameter 130. A missing
@@ -609,7 +609,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 											if ( enumerable_1.Count() > 0 )
 											{
-												ITreeItem titem = (ITreeItem)enumerable_1.First();
+												ITreeItem titem = enumerable_1.First();
 												titem.intValue = tempWert;
 											}
 										}
@@ -744,7 +744,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									// Inverse of the read: -30..204 stores value+30, so 10 becomes
 									// 40. Values below -30 store value+285, so -35 becomes 250;
 									// results outside 0..255 throw.
-									int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? (int)( sbyteValue + 30 ) : (int)( sbyteValue + 285 ) );
+									int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? ( sbyteValue + 30 ) : ( sbyteValue + 285 ) );
 									Regler.aDatentraegerabbild[stDatenstruktur.nPos] = Convert.ToByte( wert7 );
 									break;
 								}
@@ -980,7 +980,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							case DataType.ByteTemp:
 							{
 								int sbyteValue = Convert.ToInt16( a_data.intValue );
-								int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? (int)( sbyteValue + 30 ) : (int)( sbyteValue + 285 ) );
+								int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? ( sbyteValue + 30 ) : ( sbyteValue + 285 ) );
 								Regler.aDatentraegerabbild[stDatenstruktur.nPos] = Convert.ToByte( wert7 );
 								break;
 							}
