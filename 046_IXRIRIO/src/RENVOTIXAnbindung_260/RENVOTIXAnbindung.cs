@@ -336,7 +336,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             int nPosTabelleAnlagenkennzeichen = int.Parse(xmlelement.SelectSingleNode(string.Format("descendant::{0}[ID='130']", xmlnodeTables.InnerXml)).SelectSingleNode("./Position").InnerXml);
             // Parameter 130 is written as two bytes in the machine's byte order. A value outside
             // 0..65535 throws an OverflowException here and aborts the whole generation.
-            Array.Copy(BitConverter.GetBytes((UInt16)System.Convert.ToUInt16(((ITreeItem)a_data[0].database.currentParameterTable.parameters[130]).intValue)), 0, Regler.aDatentraegerabbild, nPosTabelleAnlagenkennzeichen, 2);
+            Array.Copy(BitConverter.GetBytes(System.Convert.ToUInt16(((ITreeItem)a_data[0].database.currentParameterTable.parameters[130]).intValue)), 0, Regler.aDatentraegerabbild, nPosTabelleAnlagenkennzeichen, 2);
             // This runs after the fixed fill, so parameter values overwrite the 0xFF and 0
             // defaults wherever they overlap.
             ParameterWerteInReglerabbildKopieren(a_data, Regler, dbSPPTabelle);
@@ -1361,7 +1361,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         // default 5 with range 10..40 → 10.
                                         if (((int)(a_data[i].parameterFlags) & (int)TParameterFlags.FlagRangeError) == (int)TParameterFlags.FlagRangeError)
                                         {
-                                            a_data[i].parameterFlags &= (TParameterFlags)~dependBackup;
+                                            a_data[i].parameterFlags &= ~dependBackup;
                                             a_data[i].parameterFlags &= ~TParameterFlags.FlagRangeError;
                                             a_data[i].Value = a_data[i].defaultValue;
 
