@@ -375,7 +375,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 case DataType.Int16Intel:
                                 case DataType.Int16IntelMDBReg:
                                     {
-                                        nWert = (ushort)(BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos));
+                                        nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                         a_data[i].Value = nWert.ToString();
                                         break;
                                     }
@@ -682,7 +682,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                             nWordWert += Regler.aDatentraegerabbild[stTreeItem.nPos + 1] << 8;
 
                                             // Bitmaske (nBitmask) löschen
-                                            nWordWert &= ~((int) nBitmask);
+                                            nWordWert &= ~nBitmask;
                                             // Wort ergänzen
                                             nWordWert |= (btmpwert << nSubType);
                                             // Wort zurückschreiben
@@ -1726,7 +1726,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 case DataType.Int16Intel:
                                 case DataType.Int16IntelMDBReg:
                                     {
-                                        nWert = (ushort)(BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos));
+                                        nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                         break;
                                     }
