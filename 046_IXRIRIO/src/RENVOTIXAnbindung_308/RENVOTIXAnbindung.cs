@@ -462,17 +462,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     // Bit fields are always read as a 16-bit little-endian word,
                                     // so bits 8..15 use nPos+1. nPos must not be the last byte of
                                     // the image.
-                                    nBit = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos) & nBitMask) >> nIndex;
+                                    nBit = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitMask) >> nIndex;
                                     a_data[i].Value = nBit.ToString();
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     nBit = 0;
-                                    Int32 nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos) & nBitMask) >> nIndex;
+                                    Int32 nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitMask) >> nIndex;
                                     // A checkbox has three states. It uses one bit at nPos for the
                                     // value and the same bit at the word at nLimit as an enable
                                     // flag. A cleared enable bit reads as 2, whatever the value
                                     // bit holds.
-                                    if (((BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)nLimit) & nBitMask) >> nIndex) == 0)
+                                    if (((BitConverter.ToInt16(Regler.aDatentraegerabbild, nLimit) & nBitMask) >> nIndex) == 0)
                                         nBit = 2;
                                     else
                                         nBit = nValue;
@@ -490,7 +490,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
                                 case DataType.Int16Intel:
                                 case DataType.Int16IntelMDBReg:
-                                    nIndex = BitConverter.ToUInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos);
+                                    nIndex = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     a_data[i].Value = nIndex.ToString();
                                     break;
                                 case DataType.ByteTemp:
@@ -510,7 +510,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     a_data[i].Value = dDblFormat.ToString();
                                     break;
                                 case DataType.DayOfYear:
-                                    nIndex = BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos);
+                                    nIndex = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     string szBuffer = "";
                                     // The date word holds the month in the high byte and the day
                                     // in the low byte. It is turned into a day of the year for the
@@ -521,7 +521,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                 case DataType.Text:
                                     // Text is read as fixed length nLenght with trailing zero
                                     // bytes removed.
-                                    String szBuffer2 = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (int)dbEntry.nPos, nLenght).Trim('\0');
+                                    String szBuffer2 = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nLenght).Trim('\0');
                                     a_data[i].Value = szBuffer2;
                                     break;
                                 case DataType.ByteArray:
@@ -1215,7 +1215,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
             nTmpDays -= DateTime.DaysInMonth(DateTime.Now.Year, nMonth);
             nDay = nDays - nTmpDays;
 
-            return  (((Int32)nMonth << 8) + nDay);
+            return  ((nMonth << 8) + nDay);
         }
 
         //Auslesen der Sichtbarkeiten der Parameter
@@ -1671,15 +1671,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
                                 case DataType.BitsInByte:
                                     nBit = 0;
-                                    nBit = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos) & nBitMask) >> nIndex;
+                                    nBit = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitMask) >> nIndex;
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = nBit.ToString();
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     nBit = 0;
-                                    Int32 nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos) & nBitMask) >> nIndex;
+                                    Int32 nValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitMask) >> nIndex;
                                     // The three-state checkbox is decoded the same way as current
                                     // values: a cleared enable bit gives 2.
-                                    if (((BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)nLimit) & nBitMask) >> nIndex) == 0)
+                                    if (((BitConverter.ToInt16(Regler.aDatentraegerabbild, nLimit) & nBitMask) >> nIndex) == 0)
                                         nBit = 2;
                                     else
                                         nBit = nValue;
@@ -1694,7 +1694,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     break;
                                 case DataType.Int16Intel:  //uint
                                 case DataType.Int16IntelMDBReg:
-                                    nIndex = BitConverter.ToUInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos);
+                                    nIndex = BitConverter.ToUInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = nIndex.ToString();
                                     break;
                                 case DataType.ByteTemp:
@@ -1707,13 +1707,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = dDblFormat.ToString();
                                     break;
                                 case DataType.DayOfYear: //uint date
-                                    nIndex = BitConverter.ToInt16(Regler.aDatentraegerabbild, (int)dbEntry.nPos);
+                                    nIndex = BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos);
                                     string szBuffer = "";
                                     SetDayOfYear((nIndex >> 8) & 0xFF, nIndex & 0xFF, ref szBuffer);
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = szBuffer;
                                     break;
                                 case DataType.Text://text
-                                    String szBuffer2 = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, (int)dbEntry.nPos, nLenght).Trim('\0');
+                                    String szBuffer2 = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, dbEntry.nPos, nLenght).Trim('\0');
                                     dcDefaults[((IBaseParameter)a_data[i]).id] = szBuffer2;
                                     break;
                                 case DataType.ByteArray:
