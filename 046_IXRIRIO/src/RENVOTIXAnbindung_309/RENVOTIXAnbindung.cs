@@ -212,7 +212,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         if ((nConvertedID == -1) && (a_data[nIndex].communicationItem == null)) continue;
 
                         // If OutputParameterId = -1 the CalculatedParameterId needs to be used to determine the value  
-                        DB_ENTRY db_entry = (nConvertedID != -1) ? Utility.GetXMLData((int)nConvertedID, dbSPPTabelle) : GetXMLData(a_data[nIndex], dbSPPTabelle);
+                        DB_ENTRY db_entry = (nConvertedID != -1) ? Utility.GetXMLData(nConvertedID, dbSPPTabelle) : GetXMLData(a_data[nIndex], dbSPPTabelle);
 
                         // The subtype string has a different meaning per type: byte length for
                         // strings, a byte-select flag for Bit_255, "shift,secondOffset" for Bit,
@@ -1434,7 +1434,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         if ((nConvertedID != -1) || (a_data[nIndex].communicationItem != null))
                         {
                             // If OutputParameterId = -1 the CalculatedParameterId needs to be used to determine the value  
-                            DB_ENTRY db_entry = (nConvertedID != -1) ? Utility.GetXMLData((int)nConvertedID, dbSPPTabelle) : GetXMLData(a_data[nIndex], dbSPPTabelle);
+                            DB_ENTRY db_entry = (nConvertedID != -1) ? Utility.GetXMLData(nConvertedID, dbSPPTabelle) : GetXMLData(a_data[nIndex], dbSPPTabelle);
 
                             DataType Datentyp = (DataType)int.Parse(db_entry.strType);
                             int nOffset = 0;
