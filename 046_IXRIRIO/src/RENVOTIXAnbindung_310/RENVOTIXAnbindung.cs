@@ -317,7 +317,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					{
 						case DataType.Byte:
 						case DataType.ByteNoOffset:
-							((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDbEintrag.nPos].ToString();
+							a_data[i].Value = Regler.aDatentraegerabbild[stDbEintrag.nPos].ToString();
 							break;
 						case DataType.BitsInByte:
 							// Reads a 16-bit little-endian word and extracts one bit, so the
