@@ -387,7 +387,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 Int32 OperatingMode = o.getUserLevel();
                 action = o.getAction();
 
-                IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+                IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
                 isOnline = remoteControl.isOnlineMode;
 
                 Int32 IDFoundInTable = 0;
@@ -420,9 +420,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 // more than once.
                 if (action == TTV4Action.Start)
                 {
-                    ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
-                    ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
-                    ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).writeParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnWriteParams);
+                    ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
+                    ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
+                    ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).writeParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnWriteParams);
 
                     if (!isOnline)
                     {
@@ -698,7 +698,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             }
             if (false == bWasModified)
                 if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
-                    ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
+                    ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
 
             return true;
         }
@@ -988,7 +988,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean bOnline = dataMgr.ExtractInt() != 0;
 
 
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bOnline = remoteControl.isOnlineMode;
 
             // String in Byte wandeln (Puffer löschen, dann Werte umwandeln)
@@ -1894,7 +1894,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean onLine = dataMgr.ExtractInt() != 0;
             Boolean Valid = dataMgr.ExtractInt() != 0;
 
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             onLine = remoteControl.isOnlineMode;
             // The values are used online, or offline when the stored flag is 0.
             Valid = (onLine || !Valid);
@@ -2010,7 +2010,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // a_wve and bOnLine are computed but do not affect the result.
             Boolean a_wve = conf.GetInfo(CGlobals.CO9, CGlobals.F08);
             bOK = conf.WWmitMischer();
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bOnLine = remoteControl.isOnlineMode;
             OnlineValid = ((dataMgr.ExtractInt() != 0) ? true : false);
 
@@ -2487,7 +2487,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             Boolean onLine = remoteControl.isOnlineMode;
 
             if (onLine)
@@ -2667,7 +2667,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             Boolean onLine = remoteControl.isOnlineMode;
 
             if (onLine)
@@ -2696,7 +2696,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             String szSkipValue = dataMgr.ExtractString();
             Boolean bOnline = dataMgr.ExtractInt() != 0 ? true : false;
 
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bOnline = remoteControl.isOnlineMode;
 
             Int32 nUseless = dataMgr.ExtractInt();
@@ -2959,7 +2959,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 TTV4Action action = oM.getAction();
 
                 Boolean bEvent = (action & TTV4Action.ImportExport) != 0;
-                IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+                IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
                 Boolean onLine = remoteControl.isOnlineMode;
 
                 Int32 szTableNrActConfig = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
@@ -2988,7 +2988,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             dlgResult = 0;
                         else dlgResult = 1;
 
-                        Boolean rb = (int)dlgResult == 0;
+                        Boolean rb = dlgResult == 0;
                         if (rb)
                         {
                             return true;
