@@ -383,7 +383,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			string wert = cdm.ExtractString();
 			bool bold = cdm.ExtractInt() != 0 ? true : false;
 
-			IApplicationRemoteControl arc = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+			IApplicationRemoteControl arc = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 			bool bOnline = arc.isOnlineMode;
 
 			string strItems = cdm.ExtractString();
@@ -500,7 +500,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			string wert = cdm.ExtractString();
 			bool bold = cdm.ExtractInt() != 0 ? true : false;
 
-			IApplicationRemoteControl arc = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+			IApplicationRemoteControl arc = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
 			bool bOnline = arc.isOnlineMode;
 
 			string strItems = cdm.ExtractString();
