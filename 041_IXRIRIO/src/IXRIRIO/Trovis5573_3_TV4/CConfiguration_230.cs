@@ -1315,7 +1315,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			string strRet = string.Format("Wahl={0:X2}-SonderFlags={1:X2}x", wahl, flags);
 
 			doc.MoveIterator(-1);
-			doc.AddString((Int32)flags, 2, 0);
+			doc.AddString(flags, 2, 0);
 
 			CGlobals.g_intSonderFlags_200 = flags;
 
@@ -1520,7 +1520,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 							// The updated special-flag word goes back to item 4.
 							doc.InitIterator();
 							doc.MoveIterator(4);
-							doc.AddString((Int32)zero256SpecFlag, 2, 0);
+							doc.AddString(zero256SpecFlag, 2, 0);
 						}
 					}
 				}
@@ -1531,7 +1531,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			doc.InitIterator();
 			doc.AddString(strCurrentChoice, 2, 0);
 			doc.MoveIterator(5);
-			doc.AddString((Int32)CGlobals.g_intSonderFlags2_200, 2, 0);
+			doc.AddString(CGlobals.g_intSonderFlags2_200, 2, 0);
 			strHex = string.Format("{0:X2}", CGlobals.g_intSonderFlags2_200);
 
 			return true;
@@ -1706,7 +1706,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			regler.UpdateCommonData(ref doc);
 
 			doc.MoveIterator(1);
-			doc.AddString((Int32)flags, 2, 0);
+			doc.AddString(flags, 2, 0);
 
 			return true;
 		}
@@ -1770,7 +1770,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			doc.InitIterator();
 
 			doc.MoveIterator(2);
-			doc.AddString((Int32)((wFlags1 & (1 << wID)) == 0 ? 0 : 1), 2, 0);
+			doc.AddString((wFlags1 & (1 << wID)) == 0 ? 0 : 1, 2, 0);
 
 			doc.MoveIterator(1);
 			doc.AddString(wFlags1, 2, 0);
@@ -1814,7 +1814,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
 			if (CGlobals.g_intExtKurzAdap_200 != 0)
 			{
-				wValue1 |= (int)CGlobals.g_intExtKurzAdap_200;
+				wValue1 |= CGlobals.g_intExtKurzAdap_200;
 			}
 
 			doc.AddString(wIsFachmahn, 2, 0);
@@ -1845,13 +1845,13 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			{
 				CGlobals.g_intTarifUmSchaltung_200 = 128;
 				doc.MoveIterator(-1);
-				doc.AddString((Int32)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+				doc.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
 			}
 			else if (CGlobals.g_intTarifUmSchaltung_200 == 1 || CGlobals.g_intTarifUmSchaltung_200 == 2)
 			{
 				CGlobals.g_intTarifUmSchaltung_200 = 0;
 				doc.MoveIterator(-1);
-				doc.AddString((Int32)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+				doc.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
 			}
 
 			return true;
@@ -1975,7 +1975,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			doc.InitIterator();
 
 			doc.MoveIterator(2);
-			doc.AddString((Int32)((wFlags1 & (1 << wID)) == 0 ? 0 : 1), 2, 0);
+			doc.AddString((wFlags1 & (1 << wID)) == 0 ? 0 : 1, 2, 0);
 
 			doc.MoveIterator(1);
 			doc.AddString(wFlags1, 2, 0);
@@ -2057,13 +2057,13 @@ namespace IXRIRIO.Trovis5573_3_TV4
 					{
 						CGlobals.g_intTarifUmSchaltung_200 = 128;
 						doc.MoveIterator(-1);
-						doc.AddString((Int32)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+						doc.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
 					}
 					else if (CGlobals.g_intTarifUmSchaltung_200 == 1 || CGlobals.g_intTarifUmSchaltung_200 == 2)
 					{
 						CGlobals.g_intTarifUmSchaltung_200 = 0;
 						doc.MoveIterator(-1);
-						doc.AddString((Int32)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+						doc.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
 					}
 				}
 			}
@@ -3082,7 +3082,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 				CoreObjects.ITreeItem ItemTest = doc.GetItem();
 
 				string sRet = sRawData + ", ";
-				int iMyCount = (int)doc.GetCount();
+				int iMyCount = doc.GetCount();
 
 				sRet = sRet + iMyCount.ToString() + ", ";
 
