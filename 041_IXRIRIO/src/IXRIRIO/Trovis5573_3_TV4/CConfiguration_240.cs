@@ -1274,7 +1274,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         {
         CDataManager dm = new CDataManager(a_data);
 	    dm.InitIterator();
-	    CGlobals.g_intSonderFlags2_200 = (int)dm.ExtractInt();
+	    CGlobals.g_intSonderFlags2_200 = dm.ExtractInt();
 
 	    // Only bit 0 of the special flags 2 is shown.
 	    dm.AddString((CGlobals.g_intSonderFlags2_200 & 1),
