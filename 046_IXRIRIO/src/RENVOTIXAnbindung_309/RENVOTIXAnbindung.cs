@@ -564,14 +564,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         }
                                         else
                                         {
-                                            int tmp1 = 0;
+                                            int wordValue = 0;
                                             by = Convert.ToByte(paramToBeCopied.intValue);
-                                            tmp1 = Regler.aDatentraegerabbild[db_entry.nPos];
-                                            tmp1 += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
-                                            tmp1 &= ~nBitMask2;
-                                            tmp1 |= by << nShift;
-                                            Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(tmp1);
-                                            Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(tmp1 >> 8);
+                                            wordValue = Regler.aDatentraegerabbild[db_entry.nPos];
+                                            wordValue += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
+                                            wordValue &= ~nBitMask2;
+                                            wordValue |= by << nShift;
+                                            Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(wordValue);
+                                            Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(wordValue >> 8);
                                         }
 
                                         break;
@@ -603,20 +603,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         }
                                         else
                                         {
-                                            int tmp1 = 0;
-                                            tmp1 = Regler.aDatentraegerabbild[db_entry.nPos];
-                                            tmp1 += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
-                                            int tmp2 = 0;
-                                            tmp2 = Regler.aDatentraegerabbild[nRange2];
-                                            tmp2 += Regler.aDatentraegerabbild[nRange2 + 1] << 8;
-                                            tmp1 &= ~nBitMask2;
-                                            tmp2 &= ~nBitMask2;
-                                            tmp1 |= Bit1 << nShift;
-                                            tmp2 |= Bit2 << nShift;
-                                            Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(tmp1);
-                                            Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(tmp1 >> 8);
-                                            Regler.aDatentraegerabbild[nRange2] = (byte)(tmp2);
-                                            Regler.aDatentraegerabbild[nRange2 + 1] = (byte)(tmp2 >> 8);
+                                            int wordValue = 0;
+                                            wordValue = Regler.aDatentraegerabbild[db_entry.nPos];
+                                            wordValue += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
+                                            int rangeWordValue = 0;
+                                            rangeWordValue = Regler.aDatentraegerabbild[nRange2];
+                                            rangeWordValue += Regler.aDatentraegerabbild[nRange2 + 1] << 8;
+                                            wordValue &= ~nBitMask2;
+                                            rangeWordValue &= ~nBitMask2;
+                                            wordValue |= Bit1 << nShift;
+                                            rangeWordValue |= Bit2 << nShift;
+                                            Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(wordValue);
+                                            Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(wordValue >> 8);
+                                            Regler.aDatentraegerabbild[nRange2] = (byte)(rangeWordValue);
+                                            Regler.aDatentraegerabbild[nRange2 + 1] = (byte)(rangeWordValue >> 8);
                                         }
 
                                         break;
@@ -787,14 +787,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 }
                                 else
                                 {
-                                    int tmp1 = 0;
+                                    int wordValue = 0;
                                     by = Convert.ToByte(a_data.intValue);
-                                    tmp1 = Regler.aDatentraegerabbild[db_entry.nPos];
-                                    tmp1 += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
-                                    tmp1 &= ~nBitMask2;
-                                    tmp1 |= by << nShift;
-                                    Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(tmp1);
-                                    Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(tmp1 >> 8);
+                                    wordValue = Regler.aDatentraegerabbild[db_entry.nPos];
+                                    wordValue += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
+                                    wordValue &= ~nBitMask2;
+                                    wordValue |= by << nShift;
+                                    Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(wordValue);
+                                    Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(wordValue >> 8);
                                 }
 
                                 break;
@@ -823,20 +823,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 }
                                 else
                                 {
-                                    int tmp1 = 0;
-                                    tmp1 = Regler.aDatentraegerabbild[db_entry.nPos];
-                                    tmp1 += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
-                                    int tmp2 = 0;
-                                    tmp2 = Regler.aDatentraegerabbild[nRange2];
-                                    tmp2 += Regler.aDatentraegerabbild[nRange2 + 1] << 8;
-                                    tmp1 &= ~nBitMask2;
-                                    tmp2 &= ~nBitMask2;
-                                    tmp1 |= Bit1 << nShift;
-                                    tmp2 |= Bit2 << nShift;
-                                    Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(tmp1);
-                                    Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(tmp1 >> 8);
-                                    Regler.aDatentraegerabbild[nRange2] = (byte)(tmp2);
-                                    Regler.aDatentraegerabbild[nRange2 + 1] = (byte)(tmp2 >> 8);
+                                    int wordValue = 0;
+                                    wordValue = Regler.aDatentraegerabbild[db_entry.nPos];
+                                    wordValue += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
+                                    int rangeWordValue = 0;
+                                    rangeWordValue = Regler.aDatentraegerabbild[nRange2];
+                                    rangeWordValue += Regler.aDatentraegerabbild[nRange2 + 1] << 8;
+                                    wordValue &= ~nBitMask2;
+                                    rangeWordValue &= ~nBitMask2;
+                                    wordValue |= Bit1 << nShift;
+                                    rangeWordValue |= Bit2 << nShift;
+                                    Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(wordValue);
+                                    Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(wordValue >> 8);
+                                    Regler.aDatentraegerabbild[nRange2] = (byte)(rangeWordValue);
+                                    Regler.aDatentraegerabbild[nRange2 + 1] = (byte)(rangeWordValue >> 8);
                                 }
 
                                 break;
