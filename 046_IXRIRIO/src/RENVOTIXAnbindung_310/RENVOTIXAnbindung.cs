@@ -327,12 +327,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 							break;
 						case DataType.ErrMsgCodeFrom2Reg:
 							dValue = 0;
-							int b1 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
-							int b2 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
+							int firstBit = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
+							int secondBit = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
 							// The state is stored in two bits. If the second bit is 0, the state
 							// is 2. Otherwise the first bit gives 0 or 1. This matches the write
 							// mapping: 2 -> (0,0), 1 -> (1,1), 0 -> (0,1).
-							if(b2 == 0) {dValue = 2;} else {dValue = b1;}
+							if(secondBit == 0) {dValue = 2;} else {dValue = firstBit;}
 							a_data[i].Value = dValue.ToString();
 							break;
 						case DataType.ByteWMZ1ModeOrTariff:
@@ -1301,9 +1301,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 								break;
 							case DataType.ErrMsgCodeFrom2Reg:
 								dValue = 0;
-								int b1 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
-								int b2 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
-								if(b2 == 0) {dValue = 2;} else {dValue = b1;}
+								int firstBit = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
+								int secondBit = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
+								if(secondBit == 0) {dValue = 2;} else {dValue = firstBit;}
 								dcDefaults[((IBaseParameter)a_data[i]).id] = dValue.ToString();
 								break;
 							case DataType.ByteWMZ1ModeOrTariff:
