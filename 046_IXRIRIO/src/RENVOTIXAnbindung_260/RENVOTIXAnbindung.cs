@@ -438,8 +438,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // The read always takes two bytes, in the machine's byte
                                     // order. Even for a bit below 8, stParameter.nPos + 1 must
                                     // therefore lie inside the image.
-                                    int temp3 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
-                                    a_data[i].Value = temp3.ToString();
+                                    int bitValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
+                                    a_data[i].Value = bitValue.ToString();
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     int nTEMP = 0;
@@ -447,14 +447,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // holds. Otherwise the main bit is the value, 0 or 1. This is
                                     // the inverse of the write mapping (2 → 0/0, 1 → 1/1, 0 →
                                     // 0/1).
-                                    int b1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
+                                    int mainBit = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
                                     if ((BitConverter.ToInt16(Regler.aDatentraegerabbild, nPositionBackup) & nBit) >> nOffset == 0)
                                     {
                                         nTEMP = 2;
                                     }
                                     else
                                     {
-                                        nTEMP = b1;
+                                        nTEMP = mainBit;
                                     }
                                     a_data[i].Value = nTEMP.ToString();
                                     break;
@@ -731,16 +731,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // overwrite a stored 1.
                                     if (nOffset > 7)
                                     {
-                                        int intTemp = 0;
+                                        int wordValue = 0;
                                         // The value is shifted, not masked. Any value other than 0
                                         // or 1 therefore also sets neighbouring bits.
                                         nWert = System.Convert.ToByte((paramToBeCopied as ITreeItem).intValue);
-                                        intTemp = (int)Regler.aDatentraegerabbild[stParameter.nPos];
-                                        intTemp += Regler.aDatentraegerabbild[stParameter.nPos + 1] << 8;
-                                        intTemp &= ~nBit;
-                                        intTemp |= nWert << nOffset;
-                                        Regler.aDatentraegerabbild[stParameter.nPos] = (byte)intTemp;
-                                        Regler.aDatentraegerabbild[stParameter.nPos + 1] = (byte)(intTemp >> 8);
+                                        wordValue = (int)Regler.aDatentraegerabbild[stParameter.nPos];
+                                        wordValue += Regler.aDatentraegerabbild[stParameter.nPos + 1] << 8;
+                                        wordValue &= ~nBit;
+                                        wordValue |= nWert << nOffset;
+                                        Regler.aDatentraegerabbild[stParameter.nPos] = (byte)wordValue;
+                                        Regler.aDatentraegerabbild[stParameter.nPos + 1] = (byte)(wordValue >> 8);
                                     }
                                     else
                                     {
@@ -778,20 +778,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     // number.
                                     if (nOffset > 7)
                                     {
-                                        int intTemp1 = 0;
-                                        intTemp1 = (int)Regler.aDatentraegerabbild[stParameter.nPos];
-                                        intTemp1 += Regler.aDatentraegerabbild[stParameter.nPos + 1] << 8;
-                                        int intTemp2 = 0;
-                                        intTemp2 = (int)Regler.aDatentraegerabbild[nPositionBackup];
-                                        intTemp2 += Regler.aDatentraegerabbild[nPositionBackup + 1] << 8;
-                                        intTemp1 &= ~nBit;
-                                        intTemp2 &= ~nBit;
-                                        intTemp1 |= nWert1 << nOffset;
-                                        intTemp2 |= nWert2 << nOffset;
-                                        Regler.aDatentraegerabbild[stParameter.nPos] = (byte)intTemp1;
-                                        Regler.aDatentraegerabbild[stParameter.nPos + 1] = (byte)(intTemp1 >> 8);
-                                        Regler.aDatentraegerabbild[nPositionBackup] = (byte)intTemp2;
-                                        Regler.aDatentraegerabbild[nPositionBackup + 1] = (byte)(intTemp2 >> 8);
+                                        int wordValue = 0;
+                                        wordValue = (int)Regler.aDatentraegerabbild[stParameter.nPos];
+                                        wordValue += Regler.aDatentraegerabbild[stParameter.nPos + 1] << 8;
+                                        int backupWordValue = 0;
+                                        backupWordValue = (int)Regler.aDatentraegerabbild[nPositionBackup];
+                                        backupWordValue += Regler.aDatentraegerabbild[nPositionBackup + 1] << 8;
+                                        wordValue &= ~nBit;
+                                        backupWordValue &= ~nBit;
+                                        wordValue |= nWert1 << nOffset;
+                                        backupWordValue |= nWert2 << nOffset;
+                                        Regler.aDatentraegerabbild[stParameter.nPos] = (byte)wordValue;
+                                        Regler.aDatentraegerabbild[stParameter.nPos + 1] = (byte)(wordValue >> 8);
+                                        Regler.aDatentraegerabbild[nPositionBackup] = (byte)backupWordValue;
+                                        Regler.aDatentraegerabbild[nPositionBackup + 1] = (byte)(backupWordValue >> 8);
                                     }
                                     else
                                     {
@@ -955,14 +955,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             case DataType.BitsInByte:
                                 if (nOffset > 7)
                                 {
-                                    int intTemp = 0;
+                                    int wordValue = 0;
                                     nWert = System.Convert.ToByte(a_data.intValue);
-                                    intTemp = (int)Regler.aDatentraegerabbild[stParameter.nPos];
-                                    intTemp += Regler.aDatentraegerabbild[stParameter.nPos + 1] << 8;
-                                    intTemp &= ~nBit;
-                                    intTemp |= nWert << nOffset;
-                                    Regler.aDatentraegerabbild[stParameter.nPos] = (byte)intTemp;
-                                    Regler.aDatentraegerabbild[stParameter.nPos + 1] = (byte)(intTemp >> 8);
+                                    wordValue = (int)Regler.aDatentraegerabbild[stParameter.nPos];
+                                    wordValue += Regler.aDatentraegerabbild[stParameter.nPos + 1] << 8;
+                                    wordValue &= ~nBit;
+                                    wordValue |= nWert << nOffset;
+                                    Regler.aDatentraegerabbild[stParameter.nPos] = (byte)wordValue;
+                                    Regler.aDatentraegerabbild[stParameter.nPos + 1] = (byte)(wordValue >> 8);
                                 }
                                 else
                                 {
@@ -994,20 +994,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                                 if (nOffset > 7)
                                 {
-                                    int intTemp1 = 0;
-                                    intTemp1 = (int)Regler.aDatentraegerabbild[stParameter.nPos];
-                                    intTemp1 += Regler.aDatentraegerabbild[stParameter.nPos + 1] << 8;
-                                    int intTemp2 = 0;
-                                    intTemp2 = (int)Regler.aDatentraegerabbild[nPositionBackup];
-                                    intTemp2 += Regler.aDatentraegerabbild[nPositionBackup + 1] << 8;
-                                    intTemp1 &= ~nBit;
-                                    intTemp2 &= ~nBit;
-                                    intTemp1 |= nWert1 << nOffset;
-                                    intTemp2 |= nWert2 << nOffset;
-                                    Regler.aDatentraegerabbild[stParameter.nPos] = (byte)intTemp1;
-                                    Regler.aDatentraegerabbild[stParameter.nPos + 1] = (byte)(intTemp1 >> 8);
-                                    Regler.aDatentraegerabbild[nPositionBackup] = (byte)intTemp2;
-                                    Regler.aDatentraegerabbild[nPositionBackup + 1] = (byte)(intTemp2 >> 8);
+                                    int wordValue = 0;
+                                    wordValue = (int)Regler.aDatentraegerabbild[stParameter.nPos];
+                                    wordValue += Regler.aDatentraegerabbild[stParameter.nPos + 1] << 8;
+                                    int backupWordValue = 0;
+                                    backupWordValue = (int)Regler.aDatentraegerabbild[nPositionBackup];
+                                    backupWordValue += Regler.aDatentraegerabbild[nPositionBackup + 1] << 8;
+                                    wordValue &= ~nBit;
+                                    backupWordValue &= ~nBit;
+                                    wordValue |= nWert1 << nOffset;
+                                    backupWordValue |= nWert2 << nOffset;
+                                    Regler.aDatentraegerabbild[stParameter.nPos] = (byte)wordValue;
+                                    Regler.aDatentraegerabbild[stParameter.nPos + 1] = (byte)(wordValue >> 8);
+                                    Regler.aDatentraegerabbild[nPositionBackup] = (byte)backupWordValue;
+                                    Regler.aDatentraegerabbild[nPositionBackup + 1] = (byte)(backupWordValue >> 8);
                                 }
                                 else
                                 {
@@ -1133,23 +1133,23 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
         private static int GetDate(string strDatum)
         {
             int i = 1;
-            int temp = 0;
+            int summedDays = 0;
             int nDaysOfYear = 0;
             int nWert = System.Convert.ToInt32(strDatum);
 
 
             do
             {
-                temp += DateTime.DaysInMonth(DateTime.Now.Year, i);
-                if ((temp >= nWert) == true)
+                summedDays += DateTime.DaysInMonth(DateTime.Now.Year, i);
+                if ((summedDays >= nWert) == true)
                     break;
                 i++;
             }
             while (true);
 
-            // Subtracts the current month again so that temp holds the days before this month.
-            temp -= DateTime.DaysInMonth(DateTime.Now.Year, i);
-            nDaysOfYear = nWert - temp;
+            // Subtracts the current month again so that summedDays holds the days before this month.
+            summedDays -= DateTime.DaysInMonth(DateTime.Now.Year, i);
+            nDaysOfYear = nWert - summedDays;
             return (i << 8) + nDaysOfYear;
         }
 
@@ -1717,19 +1717,19 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[stParameter.nPos].ToString());
                                     break;
                                 case DataType.BitsInByte:
-                                    int temp3 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
-                                    dcDefaults[(a_data[i] as IBaseParameter).id] = (temp3.ToString());
+                                    int bitValue = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
+                                    dcDefaults[(a_data[i] as IBaseParameter).id] = (bitValue.ToString());
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     int nTEMP = 0;
-                                    int b1 = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
+                                    int mainBit = (BitConverter.ToInt16(Regler.aDatentraegerabbild, stParameter.nPos) & nBit) >> nOffset;
                                     if ((BitConverter.ToInt16(Regler.aDatentraegerabbild, nPositionBackup) & nBit) >> nOffset == 0)
                                     {
                                         nTEMP = 2;
                                     }
                                     else
                                     {
-                                        nTEMP = b1;
+                                        nTEMP = mainBit;
                                     }
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (nTEMP.ToString());
                                     break;
