@@ -430,12 +430,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     break;
 
                                 case DataType.ByteTemp:
-                                    int tmp = Regler.aDatentraegerabbild[db.nPos];
+                                    int rawByte = Regler.aDatentraegerabbild[db.nPos];
                                     // Byte 0..234 holds the temperature plus 30, so it covers
                                     // -30..204; bytes 235..255 wrap to -50..-30. For example, byte
                                     // 50 reads as 20 and byte 250 reads as -35. The write path in
                                     // the copy methods must stay the exact inverse.
-                                    Hi = ((tmp >= 0) && (tmp <= 234)) ? (tmp - 30) : (tmp - 285);
+                                    Hi = ((rawByte >= 0) && (rawByte <= 234)) ? (rawByte - 30) : (rawByte - 285);
                                     a_data[it].Value = Hi.ToString();
                                     break;
 
@@ -875,18 +875,18 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             case DataType.ByteArray:
                                 var stringLengt = paramToBeCopied.Value.Length;
 
-                                var temp3 = paramToBeCopied.Value;
+                                var hexText = paramToBeCopied.Value;
                                 // The hex text is right-padded with '0' to 2*Laenge digits, and
                                 // extra digits are ignored. For example, "AB1" with Laenge 2
                                 // becomes "AB10", which writes 0xAB 0x10. A non-hex digit throws,
                                 // and bytes already written stay.
                                 for (int i2 = stringLengt; i2 < Laenge * 2; i2++)
                                 {
-                                    temp3 += "0";
+                                    hexText += "0";
                                 }
                                 for (int i2 = 0; i2 < Laenge; i2++)
                                 {
-                                    Regler.aDatentraegerabbild[db.nPos + i2] = Convert.ToByte(temp3.Substring(i2 * 2, 2), 16);
+                                    Regler.aDatentraegerabbild[db.nPos + i2] = Convert.ToByte(hexText.Substring(i2 * 2, 2), 16);
                                 }
                                 break;
                         }
@@ -1113,14 +1113,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                             case DataType.ByteArray:
                                 var stringLengt = a_data.Value.Length;
 
-                                var temp3 = a_data.Value;
+                                var hexText = a_data.Value;
                                 for (int i2 = stringLengt; i2 < Laenge * 2; i2++)
                                 {
-                                    temp3 += "0";
+                                    hexText += "0";
                                 }
                                 for (int i2 = 0; i2 < Laenge; i2++)
                                 {
-                                    Regler.aDatentraegerabbild[db.nPos + i2] = Convert.ToByte(temp3.Substring(i2 * 2, 2), 16);
+                                    Regler.aDatentraegerabbild[db.nPos + i2] = Convert.ToByte(hexText.Substring(i2 * 2, 2), 16);
                                 }
                                 break;
                         }
@@ -1822,8 +1822,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
                                     break;
 
                                 case DataType.ByteTemp:
-                                    int tmp = Regler.aDatentraegerabbild[db.nPos];
-                                    Hi = ((tmp >= 0) && (tmp <= 234)) ? (tmp - 30) : (tmp - 285);
+                                    int rawByte = Regler.aDatentraegerabbild[db.nPos];
+                                    Hi = ((rawByte >= 0) && (rawByte <= 234)) ? (rawByte - 30) : (rawByte - 285);
                                     dcDefaults[(a_data[it] as IXRIRIO.CoreObjects.IBaseParameter).id] = Hi.ToString();
                                     break;
 
