@@ -214,26 +214,26 @@ namespace IXRIRIO.Trovis5578_3_TV4
                 bChanged = false;
                 for (int i = 0; i < CGlobals.MAX_HOL_RANGE - 1; i++)
                 {
-                    CRange_170 tmp1 = m_range[i];
-                    CRange_170 tmp2 = m_range[i + 1];
+                    CRange_170 currentRange = m_range[i];
+                    CRange_170 nextRange = m_range[i + 1];
 
                     // Slots with the 400 start sort after real ranges, since real days of year are
                     // at most 366.
-                    if (tmp1.m_begin > tmp2.m_begin)
+                    if (currentRange.m_begin > nextRange.m_begin)
                     {
-                        m_range[i] = tmp2;
-                        m_range[i + 1] = tmp1;
+                        m_range[i] = nextRange;
+                        m_range[i + 1] = currentRange;
 
                         // m_holRange and m_MemberShipBuff are swapped together with m_range so
                         // that entries with the same index stay paired.
-                        int tmp3 = m_holRange[i];
-                        int tmp4 = m_holRange[i + 1];
-                        m_holRange[i] = tmp4;
-                        m_holRange[i + 1] = tmp3;
+                        int holRange = m_holRange[i];
+                        int nextHolRange = m_holRange[i + 1];
+                        m_holRange[i] = nextHolRange;
+                        m_holRange[i + 1] = holRange;
 
-                        byte tmp5 = m_MemberShipBuff[i];
+                        byte membership = m_MemberShipBuff[i];
                         m_MemberShipBuff[i] = m_MemberShipBuff[i + 1];
-                        m_MemberShipBuff[i + 1] = tmp5;
+                        m_MemberShipBuff[i + 1] = membership;
 
                         bChanged = true;
                     }
