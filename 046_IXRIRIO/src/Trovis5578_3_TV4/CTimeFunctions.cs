@@ -67,10 +67,10 @@ public static class CTimeFunctions
         cDataManager.InitIterator();
         string value = cDataManager.ExtractString();
         cSetDayDlg.m_strName = cDataManager.ExtractString();
-        int num = Convert.ToInt32(value: value);
+        int dayOfYear = Convert.ToInt32(value: value);
         // A day outside 1 to 366 leaves the helper on its initial date, which the dialog then
         // shows.
-        if (num >= 1 && num <= 366) { timeHelper.SetDayOfCurrentYear(num); }
+        if (dayOfYear >= 1 && dayOfYear <= 366) { timeHelper.SetDayOfCurrentYear(dayOfYear); }
 
         cSetDayDlg.m_day = timeHelper.GetDay();
         // The dialog's months are zero-based, so 1 is taken off here and added back when saving.
@@ -95,13 +95,13 @@ public static class CTimeFunctions
     public static string ConvertTimeToProcessed(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo) {
         CDataManager cDataManager = new CDataManager(a_data);
         cDataManager.InitIterator();
-        int num = Convert.ToInt32(cDataManager.ExtractString());
-        // The raw time counts steps of FRAC hours. num * FRAC gives the hour. The remainder of
+        int rawTime = Convert.ToInt32(cDataManager.ExtractString());
+        // The raw time counts steps of FRAC hours. rawTime * FRAC gives the hour. The remainder of
         // steps within the hour, times DEL, gives the minutes.
-        int val = Convert.ToInt32(num % (int)(1.0 / FRAC) * DEL);
+        int val = Convert.ToInt32(rawTime % (int)(1.0 / FRAC) * DEL);
         string value = string.Empty;
         Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_FORMAT_TIME", ref value);
-        return string.Format(value, (int)((double)num * FRAC), val);
+        return string.Format(value, (int)((double)rawTime * FRAC), val);
     }
 
     public static CSimpleActionResult PostEditFerienA(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation) {
@@ -140,8 +140,8 @@ public static class CTimeFunctions
         FillArray2<byte>(array, 0, new int[2] { 20, 2 });
         cDataManager.InitIterator();
         string text = cDataManager.ExtractString();
-        int num = text.Length / 2;
-        for (int i = 0; i < num; i++) {
+        int byteCount = text.Length / 2;
+        for (int i = 0; i < byteCount; i++) {
             string value = text.Substring(i * 2, 2);
             array[i / 2 % 20][i % 2] = Convert.ToByte(value, 16);
         }
@@ -177,8 +177,8 @@ public static class CTimeFunctions
         FillArray3<byte>(array, 0, new int[3] { 10, 2, 2 });
         cDataManager.InitIterator();
         string text = cDataManager.ExtractString();
-        int num = text.Length / 2;
-        for (int i = 0; i < num; i++)
+        int byteCount = text.Length / 2;
+        for (int i = 0; i < byteCount; i++)
         {
             string value = text.Substring(i * 2, 2);
             array[i / 4 % 10][i / 2 % 2][i % 2] = Convert.ToByte(value, 16);
@@ -251,12 +251,12 @@ public static class CTimeFunctions
         {
             if (timeHelper.m_daysOff[j] < 1 || timeHelper.m_daysOff[j] > 366) { timeHelper.m_daysOff[j] = 0; }
             string value = string.Empty;
-            int num = timeHelper.m_daysOff[j];
-            if (num != 0)
+            int dayOfYear = timeHelper.m_daysOff[j];
+            if (dayOfYear != 0)
             {
                 // With true the date comes as "day.month". The part before the dot becomes byte 0
                 // and the part after it byte 1. A day of 0 leaves both bytes at 0.
-                timeHelper.FormatDateTime(ref value, num, true);
+                timeHelper.FormatDateTime(ref value, dayOfYear, true);
                 int dotIndex = value.IndexOf('.');
                 array[j][0] = Convert.ToByte(value.Substring(0, dotIndex));
                 array[j][1] = Convert.ToByte(value.Substring(dotIndex + 1, value.Length - dotIndex - 1));
@@ -285,10 +285,10 @@ public static class CTimeFunctions
         CDataManager cDataManager = new CDataManager(a_data);
         cDataManager.InitIterator();
         string value = cDataManager.ExtractString();
-        int num = value.IndexOf(':');
+        int colonIndex = value.IndexOf(':');
         // The inverse of the processed form: hours times steps per hour, plus minutes divided by
         // DEL. Integer division drops any minutes between steps.
-        int val = Convert.ToInt32(Convert.ToInt32(value.Substring(0, num)) * (int)(1.0 / FRAC) + Convert.ToInt32(value.Substring(num + 1)) / DEL);
+        int val = Convert.ToInt32(Convert.ToInt32(value.Substring(0, colonIndex)) * (int)(1.0 / FRAC) + Convert.ToInt32(value.Substring(colonIndex + 1)) / DEL);
         value = $"{val}";
         return value;
     }
@@ -378,19 +378,19 @@ public static class CTimeFunctions
         cDataManager.InitIterator();
         string value = cDataManager.ExtractString();
         cSetTimeDlg.m_strName = cDataManager.ExtractString();
-        int num = Convert.ToInt32(value);
-        int val = Convert.ToInt32(num % (int)(1.0 / FRAC) * DEL);
+        int rawTime = Convert.ToInt32(value);
+        int val = Convert.ToInt32(rawTime % (int)(1.0 / FRAC) * DEL);
         string format = string.Empty;
         Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_FORMAT_TIME", ref format);
-        cSetTimeDlg.m_strTime = string.Format(format, (int)((double)num * FRAC), val);
+        cSetTimeDlg.m_strTime = string.Format(format, (int)((double)rawTime * FRAC), val);
         if (cSetTimeDlg.ShowDialog() != true) { return false; }
 
         cDataManager.InitIterator();
         int colonIndex = cSetTimeDlg.m_strTime.IndexOf(':');
         // Same conversion as in ConvertTimeToRaw: the minutes are divided by DEL and truncated by
         // the int cast.
-        num = Convert.ToInt32(cSetTimeDlg.m_strTime.Substring(0, colonIndex)) * (int)(1.0 / FRAC) + (int)((double)Convert.ToInt32(cSetTimeDlg.m_strTime.Substring(colonIndex + 1)) / DEL);
-        value = $"{num}";
+        rawTime = Convert.ToInt32(cSetTimeDlg.m_strTime.Substring(0, colonIndex)) * (int)(1.0 / FRAC) + (int)((double)Convert.ToInt32(cSetTimeDlg.m_strTime.Substring(colonIndex + 1)) / DEL);
+        value = $"{rawTime}";
         cDataManager.AddString(value, 2, 0);
         return true;
     }
@@ -401,23 +401,23 @@ public static class CTimeFunctions
     /// alone. A month above 13 stops at the exception and keeps the 365 or 366 days summed so far.
     /// </summary>
     public static int GetDayOfYear(int nMonth, int nDay) {
-        int result = 1;
-        int num = 0;
+        int month = 1;
+        int dayOfYear = 0;
         DateTime now = DateTime.Now;
         try
         {
-            while (result < nMonth)
+            while (month < nMonth)
             {
-                num += DateTime.DaysInMonth(now.Year, result);
-                result++;
+                dayOfYear += DateTime.DaysInMonth(now.Year, month);
+                month++;
             }
         }
         catch (Exception)
         {
         }
 
-        num += nDay;
-        return num;
+        dayOfYear += nDay;
+        return dayOfYear;
     }
 
     public static string ConvertDayToRaw(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo) {
@@ -442,8 +442,8 @@ public static class CTimeFunctions
         value = rawDay;
         try
         {
-            int num = Convert.ToInt32(value);
-            if (num >= 1 && num <= 366) { timeHelper.FormatDateTime(ref value, num, false); }
+            int dayOfYear = Convert.ToInt32(value);
+            if (dayOfYear >= 1 && dayOfYear <= 366) { timeHelper.FormatDateTime(ref value, dayOfYear, false); }
             else { Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("STR_EMPTY", ref value); }
         }
         catch (Exception ex) { System.Windows.MessageBox.Show(ex.Message + " : value : " + value + " " + ex.StackTrace); }
