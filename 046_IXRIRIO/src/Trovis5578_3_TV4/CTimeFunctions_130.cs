@@ -47,22 +47,22 @@ public static class CTimeFunctions_130
         {
             string strDate = string.Empty;
             if (range.IntersectRange(timeHelper.m_range[j]).IsRangeEmpty()) { timeHelper.m_range[j] = new CRange_170(0, 0); }
-            int num = timeHelper.m_range[j].m_begin;
-            if (num != 0)
+            int dayOfYear = timeHelper.m_range[j].m_begin;
+            if (dayOfYear != 0)
             {
                 // With true the date comes as "day.month". The day goes to byte 0 and the month to
                 // byte 1.
-                timeHelper.FormatDateTime(ref strDate, num, true);
+                timeHelper.FormatDateTime(ref strDate, dayOfYear, true);
                 int dotIndex = strDate.IndexOf('.');
                 array[j][0][0] = Convert.ToByte(strDate.Substring(0, dotIndex));
                 array[j][0][1] = Convert.ToByte(strDate.Substring(dotIndex + 1, strDate.Length - (dotIndex + 1)));
             }
 
             strDate = string.Empty;
-            num = timeHelper.m_range[j].m_end;
-            if (num != 0)
+            dayOfYear = timeHelper.m_range[j].m_end;
+            if (dayOfYear != 0)
             {
-                timeHelper.FormatDateTime(ref strDate, num, true);
+                timeHelper.FormatDateTime(ref strDate, dayOfYear, true);
                 int dotIndex = strDate.IndexOf('.');
                 array[j][1][0] = Convert.ToByte(strDate.Substring(0, dotIndex));
                 array[j][1][1] = Convert.ToByte(strDate.Substring(dotIndex + 1, strDate.Length - dotIndex - 1));
