@@ -452,9 +452,9 @@ namespace IXRIRIO.Trovis5578_3_TV4
             strSelectedHolidays = string.Empty;
             for (int i = 0; i < Blen; ++i)
             {
-                string s1 = string.Empty;
-                s1 = string.Format("{0:x2}", flagBits[i]);
-                strSelectedHolidays += s1;
+                string hexByte = string.Empty;
+                hexByte = string.Format("{0:x2}", flagBits[i]);
+                strSelectedHolidays += hexByte;
             }
             // A cleared period is stored as "0" in all three fields, which
             // ConvertFerienToProcessed shows as empty because it has no ':'.
@@ -814,16 +814,16 @@ namespace IXRIRIO.Trovis5578_3_TV4
             dataMngr.MoveIterator(-5);
 
             string strTemp = string.Empty;
-            string s1 = string.Empty;
+            string hexWord = string.Empty;
 
             for (int i = 0; i < tempArray.Length; ++i)
             {
                 dataMngr.AddString(tempArray[i], 2, 0);
                 // Swaps the two bytes of each value before writing it as four hex digits, so the
                 // packed string is low byte first. For example, 0x0123 becomes "2301".
-                ushort tmp = (ushort)(((tempArray[i] & 0x00ff) << 8) | ((tempArray[i] & 0xff00) >> 8));
-                s1 = string.Format("{0:X4}", tmp);
-                strTemp += s1;
+                ushort swappedValue = (ushort)(((tempArray[i] & 0x00ff) << 8) | ((tempArray[i] & 0xff00) >> 8));
+                hexWord = string.Format("{0:X4}", swappedValue);
+                strTemp += hexWord;
             }
 
             System.Diagnostics.Trace.WriteLine("------------>PostEditTempRegister1<------------ string :" + strTemp);
@@ -864,15 +864,15 @@ namespace IXRIRIO.Trovis5578_3_TV4
             dataMngr.MoveIterator(-5);
 
             string strTemp = string.Empty;
-            string s1 = string.Empty;
+            string hexWord = string.Empty;
 
             for (int i = 0; i < tempArray.Length; ++i)
             {
                 dataMngr.AddString(tempArray[i], 2, 0);
-                ushort tmp = (ushort)(((tempArray[i] & 0x00ff) << 8) | ((tempArray[i] & 0xff00) >> 8));
+                ushort swappedValue = (ushort)(((tempArray[i] & 0x00ff) << 8) | ((tempArray[i] & 0xff00) >> 8));
                 // Lower-case hex, unlike the upper-case used by PostEditTempRegister1.
-                s1 = string.Format("{0:x4}", tmp);
-                strTemp += s1;
+                hexWord = string.Format("{0:x4}", swappedValue);
+                strTemp += hexWord;
             }
 
             dataMngr.AddString(strTemp, 2, 0);
