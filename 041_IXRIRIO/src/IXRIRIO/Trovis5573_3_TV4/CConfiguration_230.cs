@@ -1118,8 +1118,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			// do not convert the trailing .
 			int nLast = sFB.Length / 2;
 			for (i = 0; i < nLast; i++) {
-				string test = sFB.Substring(i * 2, 2);
-				aAnlage[i / 3][i % 3] = Convert.ToByte(test, 16);
+				string hexByte = sFB.Substring(i * 2, 2);
+				aAnlage[i / 3][i % 3] = Convert.ToByte(hexByte, 16);
 			}
 
 			//
@@ -1223,8 +1223,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			int nLast = sFB.Length / 2;
 			for (i = 0; i < nLast; i++)
 			{
-				string test = sFB.Substring(i * 2, 2);
-				aAnlage[i / 3][i % 3] = Convert.ToByte(test, 16);
+				string hexByte = sFB.Substring(i * 2, 2);
+				aAnlage[i / 3][i % 3] = Convert.ToByte(hexByte, 16);
 			}
 
 			//
@@ -3234,8 +3234,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			int iLast = anArray.Length / 2;
 
 			for (int i = 0; i < iLast; i++) {
-				var test = anArray.Substring(i * 2, 2);
-				aFB[i] = Convert.ToByte(test, 16);
+				var hexByte = anArray.Substring(i * 2, 2);
+				aFB[i] = Convert.ToByte(hexByte, 16);
 			}
 
 			for (int i = 0; i < (iLast) / 2; i++) {
@@ -3253,8 +3253,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
 		//*********************************************************************************************
 		public static CSimpleActionResult PostReadID(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
 		{
-			string tmp, temp;
-			tmp = temp = String.Empty;
+			string messageFormat, messageText;
+			messageFormat = messageText = String.Empty;
 
 			int regidouth, regidinth;
 			CDataManager doc = new CDataManager(a_data);
@@ -3307,9 +3307,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
 			}
 			else
 			{
-				Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("MSG_COM_DIFFERENCE", ref tmp);
-				temp = string.Format(tmp, sDevType, regidouth, 5578);
-				IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(temp, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button1);
+				Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("MSG_COM_DIFFERENCE", ref messageFormat);
+				messageText = string.Format(messageFormat, sDevType, regidouth, 5578);
+				IXRIRIO.StandardTrovisCommonTools3.CMessageBox.get(a_applicationInfo).Show(messageText, "", a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.YesNo, ProviderMessageBoxIcon.Question, ProviderMessageBoxDefaultButton.Button1);
 				return false;
 			}
 		}
