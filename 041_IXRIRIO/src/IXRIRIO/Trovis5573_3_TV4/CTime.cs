@@ -421,9 +421,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // Items are the 'begin:end' text, begin day, end day, membership hex string, then the
             // index of this block's membership byte. An index outside 0..9 falls back to byte 0.
             string _memByte = dataMngr.ExtractString();
-            int num = dataMngr.ExtractInt();
-            if (num < 0 || num > 9)
-                num = 0;
+            int memByteIndex = dataMngr.ExtractInt();
+            if (memByteIndex < 0 || memByteIndex > 9)
+                memByteIndex = 0;
 
             int counter = _fe.Length;
             Utility.FillArray1<byte>(_fe, 0);
@@ -462,7 +462,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             _dlgTime.m_day2 = _hlpTime.GetDay();
             _dlgTime.m_month2 = _hlpTime.GetMonth() - 1;
 
-            _dlgTime.m_memByte = _fe[num];
+            _dlgTime.m_memByte = _fe[memByteIndex];
 
             try
             {
@@ -478,9 +478,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // An emptied block sets its membership byte to 0x0f and later writes 0 for the text
             // and both days. The other nine bytes are kept as read.
             if (_dlgTime.m_empty)
-                _fe[num] = 0x0f;
+                _fe[memByteIndex] = 0x0f;
             else
-                _fe[num] = _dlgTime.m_memByte;
+                _fe[memByteIndex] = _dlgTime.m_memByte;
 
             _memByte = string.Empty;
             for (int count = 0; count < counter; count++)
