@@ -2589,19 +2589,19 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (speicherabbild.enStatus == StatusAbbildAuslesen.AllesOK)
             {
-                Reglerabbild test = new Reglerabbild(1);
-                test.aDatentraegerabbild = regler_klein.aDatentraegerabbild;
-                RENVOTIX_220.RENVOTIXVersionskonvertierung(ref test);
+                Reglerabbild convertedRegler = new Reglerabbild(1);
+                convertedRegler.aDatentraegerabbild = regler_klein.aDatentraegerabbild;
+                RENVOTIX_220.RENVOTIXVersionskonvertierung(ref convertedRegler);
 
-                if (!AbbilderVergleichen(regler_klein.aDatentraegerabbild, test.aDatentraegerabbild))
+                if (!AbbilderVergleichen(regler_klein.aDatentraegerabbild, convertedRegler.aDatentraegerabbild))
                 {
                     // Once the user has decided, the decision stays in effect for the session and
                     // is not asked again.
                     if (!m_bConversionOnlineEntscheidung)
                     {
-                        String tmp = a_data[0].database.currentParameterTable.parameters[2].defaultValue;
-                         tmp = string.Format(new CultureInfo("en-US"), "{0:F2}", int.Parse(tmp) / 100.0);
-                        String strKtVersion = tmp;
+                        String versionText = a_data[0].database.currentParameterTable.parameters[2].defaultValue;
+                         versionText = string.Format(new CultureInfo("en-US"), "{0:F2}", int.Parse(versionText) / 100.0);
+                        String strKtVersion = versionText;
 
                         String strCaption = "", strMessage = "", strOkButton = "", strCancelButton = "";
                         CWPFLanguageResourceManager strings = new CWPFLanguageResourceManager("TrovisView4Language.xml");
@@ -2635,7 +2635,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                     if (m_bConversionOnline)
                     {
-                        regler_klein.aDatentraegerabbild = test.aDatentraegerabbild;
+                        regler_klein.aDatentraegerabbild = convertedRegler.aDatentraegerabbild;
                         RENVOTIX_220.RENVOTIXGetVerriegelungen(ref regler_klein);
                         ReglerdatenImportieren(a_data, regler_klein, m_dbSPPTabelle);
                     }
