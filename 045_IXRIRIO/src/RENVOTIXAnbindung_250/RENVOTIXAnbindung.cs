@@ -1070,21 +1070,21 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         /// </summary>
         private static int GetDate(string strDatum)
         {
-            int temp = 0;
+            int monthAndDay = 0;
             int month = 1;
-            int temp2 = 0;
+            int day = 0;
             int hs = 0;
-            int otemp = Convert.ToInt32(strDatum);
+            int dayOfYear = Convert.ToInt32(strDatum);
             while (true)
             {
                 hs += DateTime.DaysInMonth(DateTime.Now.Year, month);
-                if (hs >= otemp) break;
+                if (hs >= dayOfYear) break;
                 month++;
             }
             hs -= DateTime.DaysInMonth(DateTime.Now.Year, month);
-            temp2 = otemp - hs;
-            temp = (month << 8) + temp2;
-            return temp;
+            day = dayOfYear - hs;
+            monthAndDay = (month << 8) + day;
+            return monthAndDay;
         }
 
         #endregion Get/SetFunktionen
