@@ -859,14 +859,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     case DataType.ByteArray:
                                         {
                                             int wertLen = par.Value.Length;
-                                            String tmp = par.Value;
+                                            String hexText = par.Value;
                                             // A value shorter than the field is padded on the
                                             // right with '0' up to usLength*2 characters. Example:
                                             // usLength 2 and value "A" give "A000", which writes
                                             // 0xA0 and 0x00. A longer value is cut to the field
                                             // length.
-                                            for (int i = wertLen; i < usLength * 2; i++) tmp += "0";
-                                            for (int j = 0; j < usLength; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(tmp.Substring(j * 2, 2), 16);
+                                            for (int i = wertLen; i < usLength * 2; i++) hexText += "0";
+                                            for (int j = 0; j < usLength; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(hexText.Substring(j * 2, 2), 16);
                                             break;
                                         }
                                     default:
@@ -1065,9 +1065,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 break;
                             case DataType.ByteArray:
                                 int wertLen = a_data.Value.Length;
-                                String tmp = a_data.Value;
-                                for (int i = wertLen; i < usLength * 2; i++) tmp += "0";
-                                for (int j = 0; j < usLength; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(tmp.Substring(j * 2, 2), 16);
+                                String hexText = a_data.Value;
+                                for (int i = wertLen; i < usLength * 2; i++) hexText += "0";
+                                for (int j = 0; j < usLength; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(hexText.Substring(j * 2, 2), 16);
                                 break;
                             default:
                                 break;
