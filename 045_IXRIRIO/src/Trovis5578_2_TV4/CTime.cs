@@ -457,8 +457,8 @@ namespace IXRIRIO.Trovis5578_2_TV4
             // memBuff holds ten bytes, so the hex string must not exceed 20 digits.
             for (int kLoop = 0; kLoop < nMemDataLen; kLoop++)
             {
-                string temp1 = strTempData.Substring(kLoop * 2, 2);
-                memBuff[kLoop] = System.Convert.ToByte(temp1, 16);
+                string hexByte = strTempData.Substring(kLoop * 2, 2);
+                memBuff[kLoop] = System.Convert.ToByte(hexByte, 16);
             }
 
             int nPos = strMemData.IndexOf(":");
@@ -744,10 +744,10 @@ namespace IXRIRIO.Trovis5578_2_TV4
 
             for (nLoop = 0; nLoop < nBulkLen; nLoop++)
             {
-                string temp1 = strBulks.Substring(nLoop * 2, 2);
+                string hexByte = strBulks.Substring(nLoop * 2, 2);
                 // Bytes pair up as day then month for each day off. Bytes past the fortieth wrap
                 // onto earlier entries through the modulo.
-                bDays[(nLoop / 2) % 20][nLoop % 2] = System.Convert.ToByte(temp1, 16);
+                bDays[(nLoop / 2) % 20][nLoop % 2] = System.Convert.ToByte(hexByte, 16);
             }
 
             // Calculate the status
@@ -811,11 +811,11 @@ namespace IXRIRIO.Trovis5578_2_TV4
 
             for (nLoop = 0; nLoop < nBulkLen; nLoop++)
             {
-                string temp1 = strBulks.Substring(nLoop * 2, 2);
+                string hexByte = strBulks.Substring(nLoop * 2, 2);
                 // This is the inverse of the layout PostEditFerien_170 writes: each four bytes
                 // form one range as begin day, begin month, end day, end month. Bytes past the
                 // fortieth wrap onto earlier ranges through the modulo.
-                bScheme[(nLoop / 4) % 10][(nLoop / 2) % 2][nLoop % 2] = System.Convert.ToByte(temp1, 16);
+                bScheme[(nLoop / 4) % 10][(nLoop / 2) % 2][nLoop % 2] = System.Convert.ToByte(hexByte, 16);
             }
 
             // Convert the table into buffer
@@ -1025,8 +1025,8 @@ namespace IXRIRIO.Trovis5578_2_TV4
             // 20 digits. A trailing partial group is ignored.
             for (nLoop = 0; nLoop < nBulkLen; nLoop++)
             {
-                string temp1 = strBulks.Substring(nLoop * 4, 4);
-                tempu[nLoop] = System.Convert.ToUInt16(temp1, 16);
+                string hexWord = strBulks.Substring(nLoop * 4, 4);
+                tempu[nLoop] = System.Convert.ToUInt16(hexWord, 16);
                 byte[] bytes = BitConverter.GetBytes(tempu[nLoop]);
 
                 // Convert back into Raw data for EE
@@ -1076,8 +1076,8 @@ namespace IXRIRIO.Trovis5578_2_TV4
             int nBulkLen = strBulks.Length / 4;
             for (nLoop = 0; nLoop < nBulkLen; nLoop++)
             {
-                string temp1 = strBulks.Substring(nLoop * 4, 4);
-                tempu[nLoop] = System.Convert.ToUInt16(temp1, 16);
+                string hexWord = strBulks.Substring(nLoop * 4, 4);
+                tempu[nLoop] = System.Convert.ToUInt16(hexWord, 16);
                 byte[] bytes = BitConverter.GetBytes(tempu[nLoop]);
 
                 // Convert back into Raw data for EE
