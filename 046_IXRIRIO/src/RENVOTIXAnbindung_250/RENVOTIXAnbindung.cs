@@ -231,7 +231,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						int bitPosition = 0;
 						int bitMask = 0;
 						int flagAktiv = 0;
-						int val = 0;
+						int selector = 0;
 						int nValue = 99999;
 
 						if ( stDatenstruktur.strSubType != "" )
@@ -241,7 +241,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
 							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
-								val = Int32.Parse( stDatenstruktur.strSubType );
+								selector = Int32.Parse( stDatenstruktur.strSubType );
 							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								// For dtBit the text before the comma is the bit number and the
@@ -299,7 +299,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							{
 								// For dtbit8_, selector 1 gives the low 7 bits; every other
 								// selector gives bit 7 as 0 or 128, not as 0 or 1.
-								if ( val == 1 )
+								if ( selector == 1 )
 								{
 									a_data[i].Value = Convert.ToString( ( Regler.aDatentraegerabbild[stDatenstruktur.nPos] ) & 0x7F );
 								}
@@ -405,7 +405,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 						DataType daType = (DataType)Int32.Parse( stDatenstruktur.strType );
 						int stringLength = 0;
-						int val = 0;
+						int selector = 0;
 						int bitposition = 0;
 						int bitMask = 0;
 						int nValue = 99999;
@@ -417,7 +417,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
 							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
-								val = Int32.Parse( stDatenstruktur.strSubType );
+								selector = Int32.Parse( stDatenstruktur.strSubType );
 							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								int len = stDatenstruktur.strSubType.IndexOf( ',' );
@@ -712,7 +712,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								}
 								case DataType.ByteWMZ1ModeOrTariff:
 								{
-									if ( val == 1 )
+									if ( selector == 1 )
 									{
 										// Keeps the other half of the byte: selector 1 keeps bit 7
 										// and ORs in the value; any other selector keeps the low 7
@@ -830,7 +830,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 					DataType daType = (DataType)Int32.Parse( stDatenstruktur.strType );
 					int stringLength = 0;
-					int val = 0;
+					int selector = 0;
 					int bitposition = 0;
 					int bitMask = 0;
 					int nValue = 99999;
@@ -842,7 +842,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							stringLength = Int32.Parse( stDatenstruktur.strSubType );
 						}
 						else if ( daType == DataType.ByteWMZ1ModeOrTariff )
-							val = Int32.Parse( stDatenstruktur.strSubType );
+							selector = Int32.Parse( stDatenstruktur.strSubType );
 						else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 						{
 							int len = stDatenstruktur.strSubType.IndexOf( ',' );
@@ -955,7 +955,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							}
 							case DataType.ByteWMZ1ModeOrTariff:
 							{
-								if ( val == 1 )
+								if ( selector == 1 )
 								{
 									Regler.aDatentraegerabbild[stDatenstruktur.nPos] = (byte)( Regler.aDatentraegerabbild[stDatenstruktur.nPos] & 0x80 );
 									Regler.aDatentraegerabbild[stDatenstruktur.nPos] =
@@ -1748,7 +1748,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						int stringLength = 0;
 						int bitPosition = 0;
 						int bitMask = 0;
-						int val = 0;
+						int selector = 0;
 						int nValue = 99999;
 
 						if ( stDatenstruktur.strSubType != "" )
@@ -1758,7 +1758,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
 							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
-								val = Int32.Parse( stDatenstruktur.strSubType );
+								selector = Int32.Parse( stDatenstruktur.strSubType );
 							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								int len = stDatenstruktur.strSubType.IndexOf( ',' );
@@ -1808,7 +1808,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							}
 							case DataType.ByteWMZ1ModeOrTariff:
 							{
-								if ( val == 1 )
+								if ( selector == 1 )
 								{
 									dcDefaults[( a_data[i] as IBaseParameter ).id] =
 										Convert.ToString( ( Regler.aDatentraegerabbild[stDatenstruktur.nPos] ) & 0x7F );
