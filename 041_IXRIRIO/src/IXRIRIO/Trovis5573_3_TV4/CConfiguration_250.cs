@@ -1734,7 +1734,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             int i = dm.ExtractInt();    // wird auf 0 gesetzt 
 
             // From version 200 on, a zero value ends the edit immediately; otherwise the value is
-            // taken from bit i1 of the flag word.
+            // taken from bit bitIndex of the flag word.
             if (i == 0 && strVal >= 200)
             {
                 return true;
@@ -1742,14 +1742,14 @@ namespace IXRIRIO.Trovis5573_3_TV4
          
             dm.MoveIterator(1);
 
-            int i1 = dm.ExtractInt();
-            int i2 = dm.ExtractInt();
+            int bitIndex = dm.ExtractInt();
+            int flagWord = dm.ExtractInt();
             int anz = dm.ExtractInt();
             int flg = dm.ExtractInt();
 
             if (strVal >=200)
             { 
-                i = (i2 & (1 << i1)) == 0 ? 0 : 1;
+                i = (flagWord & (1 << bitIndex)) == 0 ? 0 : 1;
             }
 
             // tracen
@@ -1767,24 +1767,24 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (i == 0)
             {
-                i2 = i2 & (~(1 << i1));
+                flagWord = flagWord & (~(1 << bitIndex));
             }
             else
             {
-                i2 = i2 | (1 << i1);
+                flagWord = flagWord | (1 << bitIndex);
             }
             dm.InitIterator();
             dm.MoveIterator(2);
             
             // Synonymes NG-Bit schreiben!
-            dm.AddString((i2 & (1 << i1))==0 ? 0 : 1, 2, 0);
+            dm.AddString((flagWord & (1 << bitIndex))==0 ? 0 : 1, 2, 0);
 
 
             dm.MoveIterator(1);
-            dm.AddString(i2, 2, 0);
+            dm.AddString(flagWord, 2, 0);
             dm.MoveIterator(2);
             
-            string DebugNG = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", i2, i);
+            string DebugNG = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", flagWord, i);
 
             return true;
         }
@@ -1948,13 +1948,13 @@ namespace IXRIRIO.Trovis5573_3_TV4
             dm.MoveIterator(1);
 
             int bitIndex = dm.ExtractInt();
-            int i2 = dm.ExtractInt();
+            int flagWord = dm.ExtractInt();
             int anz = dm.ExtractInt();
             int flg = dm.ExtractInt();
 
             if (strVal >= 200)
             {
-                i = (i2 & (1 << bitIndex)) == 0 ? 0 : 1;
+                i = (flagWord & (1 << bitIndex)) == 0 ? 0 : 1;
             }
 
             // tracen
@@ -1971,23 +1971,23 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (i == 0)
             {
-                i2 = i2 & (~(1 << bitIndex));
+                flagWord = flagWord & (~(1 << bitIndex));
             }
             else
             {
-                i2 = i2 | (1 << bitIndex);
+                flagWord = flagWord | (1 << bitIndex);
             }
             dm.InitIterator();
             dm.MoveIterator(2);
 
             // Synonymes NG-Bit schreiben!
-            dm.AddString((i2 & (1 << bitIndex)) == 0 ? 0 : 1, 2, 0);
+            dm.AddString((flagWord & (1 << bitIndex)) == 0 ? 0 : 1, 2, 0);
 
             dm.MoveIterator(1);
-            dm.AddString(i2, 2, 0);
+            dm.AddString(flagWord, 2, 0);
             dm.AddString(anz, 2, 0);
 
-            string DebugNG = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", i2, i);
+            string DebugNG = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", flagWord, i);
 
             return true;
         }
