@@ -194,7 +194,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
         public struct Reglerabbild
         {
             //Datenabbild
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
 
             // Verriegelungen,...
@@ -209,7 +209,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[4096];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             } //Ende Konstruktor
@@ -261,7 +261,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
         public static void ReglerAbbildGenerieren(IList<ITreeItem> a_data, Reglerabbild Regler, Dictionary<int, DB_ENTRY> dbSPPTabelle)
         {
             //Alles auf 0xff setzen
-            for (int i = 0; i < 4096; ++i)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; ++i)
             {
                 // 0xff marks every byte that no parameter writes.
                 Regler.aDatentraegerabbild[i] = 0xff;
@@ -344,7 +344,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_302
         public static void AltesReglerAbbildGenerieren(IList<ITreeItem> a_data, List<ParameterEntry> Olda_data, List<string> liEditierteWerteLautDatei, Reglerabbild Regler, Dictionary<string, DB_ENTRY> dbSPPTabelle)
         {
             //Alles auf 0xff setzen
-            for (int i = 0; i < 4096; ++i)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; ++i)
             {
                 Regler.aDatentraegerabbild[i] = 0xff;
             }
