@@ -969,7 +969,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                    // Keeps bit 7 and ORs in the value. Values at or above 128 also
                                    // affect bit 7.
                                    Regler.aDatentraegerabbild[db_entry.nPos] &= 0x80;
-                                   Regler.aDatentraegerabbild[db_entry.nPos] |= (byte)(Convert.ToByte(paramToBeCopied.intValue));
+                                   Regler.aDatentraegerabbild[db_entry.nPos] |= Convert.ToByte(paramToBeCopied.intValue);
                                }
                                // Bit 7 unveränderbar
                                else
@@ -977,7 +977,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                                    // Keeps bits 0..6. The value is expected to be 0 or 128, the
                                    // way ParameterWerteAuslesen reads it.
                                    Regler.aDatentraegerabbild[db_entry.nPos] &= 0x7F;
-                                   Regler.aDatentraegerabbild[db_entry.nPos] |= (byte)(Convert.ToByte(paramToBeCopied.intValue));
+                                   Regler.aDatentraegerabbild[db_entry.nPos] |= Convert.ToByte(paramToBeCopied.intValue);
                                }
                                break;
                            case DataType.Int16Intel:
@@ -1082,7 +1082,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
              { 
                 // The value comes from the current parameter table, looked up by the old entry's
                 // Id.
-                string strEingabe = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[Int32.Parse(Olda_data[i].Id)]).Value;
+                string strEingabe = a_data[0].database.currentParameterTable.parameters[Int32.Parse(Olda_data[i].Id)].Value;
                 string strRoh = strEingabe;
                 // Decimal text is reduced to an integer. Text with ".999" is rounded up, e.g.
                 // "4.999" gives "5"; otherwise it is cut, e.g. "4.5" gives "4". Any text after the
@@ -1231,7 +1231,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
             // Consistent flag variables are skipped in the second pass.
             if (!(lEditedFlags.Contains(lNotEditedData[i].communicationItem)))
             {
-               string strValue = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[Int32.Parse(lNotEditedData[i].Id)]).Value;
+               string strValue = a_data[0].database.currentParameterTable.parameters[Int32.Parse(lNotEditedData[i].Id)].Value;
                string strRoh = strValue;
                if (strValue.Contains("."))
                {
@@ -1360,14 +1360,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                if (Olda_data.Id == "832")  //Freigabe Wirtschaftsgebäude
                {
                   Regler.aDatentraegerabbild[dbEntry.nPos] &= 0x80;
-                  Regler.aDatentraegerabbild[dbEntry.nPos] |= (byte)(Convert.ToByte(sValue));
+                  Regler.aDatentraegerabbild[dbEntry.nPos] |= Convert.ToByte(sValue);
                }
 
                // Bit 7 unveränderbar
                if (Olda_data.Id == "856")    //Freigabe WRG
                {
                   Regler.aDatentraegerabbild[dbEntry.nPos] &= 0x7F;
-                  Regler.aDatentraegerabbild[dbEntry.nPos] |= (byte)(Convert.ToByte(sValue));
+                  Regler.aDatentraegerabbild[dbEntry.nPos] |= Convert.ToByte(sValue);
                }
 
                break;
@@ -1585,13 +1585,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_200
                         if (nWord == 1)
                         {
                            Regler.aDatentraegerabbild[db_entry.nPos] &= 0x80;
-                           Regler.aDatentraegerabbild[db_entry.nPos] |= (byte)(Convert.ToByte(a_data.intValue));
+                           Regler.aDatentraegerabbild[db_entry.nPos] |= Convert.ToByte(a_data.intValue);
                         }
                         else
                         {
                            // Bit 7 unveränderbar
                            Regler.aDatentraegerabbild[db_entry.nPos] &= 0x7F;
-                           Regler.aDatentraegerabbild[db_entry.nPos] |= (byte)(Convert.ToByte(a_data.intValue));
+                           Regler.aDatentraegerabbild[db_entry.nPos] |= Convert.ToByte(a_data.intValue);
                         }
 
                         break;
