@@ -411,12 +411,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     iModusControl = 0;
-                                    int coded = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & (int)nBitValue) >> nSubtypeBit;
+                                    int coded = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitValue) >> nSubtypeBit;
                                     // The mode is split over two words at two addresses: the coded
                                     // bit at nPos and the config bit at the address after the
                                     // comma in the subtype. For example, subtype "9,120" means bit
                                     // 9 at nPos and bit 9 at address 120.
-                                    int starred = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nBitValueConfig) & (int)nBitValue) >> nSubtypeBit;
+                                    int starred = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nBitValueConfig) & nBitValue) >> nSubtypeBit;
                                     // When the config bit is 0 the mode is CONFIG (2) whatever the
                                     // coded bit says. Otherwise the coded bit gives CONTROL (0) or
                                     // STOP (1).
@@ -1883,8 +1883,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_210
 
                                 case DataType.ErrMsgCodeFrom2Reg:
                                     iModusControl = 0;
-                                    int coded = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & (int)nBitValue) >> nSubtypeBit;
-                                    int starred = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nBitValueConfig) & (int)nBitValue) >> nSubtypeBit;
+                                    int coded = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nBitValue) >> nSubtypeBit;
+                                    int starred = (BitConverter.ToInt16(Regler.aDatentraegerabbild, nBitValueConfig) & nBitValue) >> nSubtypeBit;
                                     if (starred == 0)
                                     {
                                         iModusControl = 2;
