@@ -424,7 +424,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                    }
                                    else
                                    {
-                                       nValue = (int)nFBparameterZeroFlagVarNr;
+                                       nValue = nFBparameterZeroFlagVarNr;
                                    }
 
                                    a_data[i].Value = nValue.ToString();
@@ -498,7 +498,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                    StringBuilder res = new StringBuilder(nLenth * 2);
                                    for (int nIndex = 0; nIndex < nLenth; nIndex++)
                                    {
-                                       byte b = (byte)Regler.aDatentraegerabbild[nIndex + stBestWert.nPos];
+                                       byte b = Regler.aDatentraegerabbild[nIndex + stBestWert.nPos];
                                        res.Append(HEX_TABLE[b >> 4]);
                                        res.Append(HEX_TABLE[b & 0x0F]);
                                    }
@@ -651,7 +651,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     try
 
                                     {
-                                        nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue);
+                                        nValue = Convert.ToByte(paramToBeCopied.intValue);
                                         Regler.aDatentraegerabbild[stBestWert.nPos] = Convert.ToByte(nValue);
                                     }
                                     catch (OverflowException)
@@ -660,7 +660,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                         // configuration, and only when parameter id 6 does not fit
                                         // into a byte. The value is split into a low part written
                                         // here and a high part moved to parameter id 8.
-                                        if (curAction == TTV4Action.LoadFile && paramToBeCopied.id == 6 && ((IBaseParameter)paramToBeCopied).intValue > 255)
+                                        if (curAction == TTV4Action.LoadFile && paramToBeCopied.id == 6 && paramToBeCopied.intValue > 255)
                                         {
                                             int nHmin = 0;
 
@@ -669,15 +669,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                             // 8200 gives 8 here and 2 for id 8. Smaller values
                                             // split at 256. For example, 2620 (0x0A3C) gives 60
                                             // here and 10 for id 8.
-                                            if (((IBaseParameter)paramToBeCopied).intValue >= 1 << 12)
+                                            if (paramToBeCopied.intValue >= 1 << 12)
                                             {
-                                                nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue % (1 << 8));
-                                                nHmin = ((IBaseParameter)paramToBeCopied).intValue / (1 << 12);
+                                                nValue = Convert.ToByte(paramToBeCopied.intValue % (1 << 8));
+                                                nHmin = paramToBeCopied.intValue / (1 << 12);
                                             }
                                             else
                                             {
-                                                nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue % (1 << 8));
-                                                nHmin = (((IBaseParameter)paramToBeCopied).intValue - ((IBaseParameter)paramToBeCopied).intValue % (1 << 8)) / (1 << 8);
+                                                nValue = Convert.ToByte(paramToBeCopied.intValue % (1 << 8));
+                                                nHmin = (paramToBeCopied.intValue - paramToBeCopied.intValue % (1 << 8)) / (1 << 8);
                                             }
                                             IEnumerable<ITreeItem> cListToLookForH =
                                             a_data.Where(c => c is IBaseParameter && (c as IBaseParameter).id == 8);
@@ -698,7 +698,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     if (nBitNo > 7)
                                     {
                                         int nBackUpVar = 0;
-                                        nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue);
+                                        nValue = Convert.ToByte(paramToBeCopied.intValue);
                                         nBackUpVar = Regler.aDatentraegerabbild[stBestWert.nPos];
                                         nBackUpVar += Regler.aDatentraegerabbild[stBestWert.nPos + 1] << 8;
                                         nBackUpVar &= ~nBitMask; //Bitfeldmaske verunden, ersetzt das Bit durch null
@@ -709,7 +709,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     else
                                     {
                                         Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] & ~nBitMask); //Bitfeldmaske verunden, ersetzt das Bit durch null
-                                        nValue = Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue);
+                                        nValue = Convert.ToByte(paramToBeCopied.intValue);
                                         Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] | nValue << nBitNo);
                                     }      
                                     break;
@@ -721,17 +721,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     //2 -> beide Bits löschen, 1 -> beide Bits setzen, 0 -> nur Restart-Bit setzen
                                     int nBitWert = 0;
                                     int nRestartBitWert = 0;
-                                    if (Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue) == 2)
+                                    if (Convert.ToByte(paramToBeCopied.intValue) == 2)
                                     {
                                         nBitWert = 0;
                                         nRestartBitWert = 0;
                                     }
-                                    if (Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue) == 1)
+                                    if (Convert.ToByte(paramToBeCopied.intValue) == 1)
                                     {
                                         nBitWert = 1;
                                         nRestartBitWert = 1;
                                     }
-                                    if (Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue) == 0)
+                                    if (Convert.ToByte(paramToBeCopied.intValue) == 0)
                                     {
                                         nBitWert = 0;
                                         nRestartBitWert = 1;
@@ -777,17 +777,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     if (nBitNoLeft == 1)
                                     {
                                         Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] & 0x80); //Bits sechs bis null löschen
-                                        Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] | Convert.ToByte(((IBaseParameter)(paramToBeCopied)).intValue));
+                                        Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] | Convert.ToByte(paramToBeCopied.intValue));
                                     }
                                     else
                                     {
                                         Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] & 0x7F); //Bit sieben löschen, die unteren Bits so lassen wie sind
-                                        Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] | Convert.ToByte(((IBaseParameter)paramToBeCopied).intValue));
+                                        Regler.aDatentraegerabbild[stBestWert.nPos] = (byte)(Regler.aDatentraegerabbild[stBestWert.nPos] | Convert.ToByte(paramToBeCopied.intValue));
                                     }
                                     break;
                                 case DataType.Int16Intel:
                                 case DataType.Int16IntelMDBReg:
-                                    nValue = Convert.ToUInt16(((IBaseParameter)paramToBeCopied).intValue);
+                                    nValue = Convert.ToUInt16(paramToBeCopied.intValue);
                                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, stBestWert.nPos, 2);
                                     break;
 
@@ -797,7 +797,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // outside 0..255, so Convert.ToByte throws and this item is
                                 // skipped.
                                 case DataType.ByteTemp:
-                                    int nValue2 = Convert.ToInt16(((IBaseParameter)paramToBeCopied).intValue);
+                                    int nValue2 = Convert.ToInt16(paramToBeCopied.intValue);
                                     if ((nValue2 >= -30) && (nValue2 <= 204))
                                     {
                                         nValue = nValue2 + 30;
@@ -813,12 +813,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // 45 (read back as 22.5). Values above 127.5 or below 0 overflow
                                 // the byte, so this item is skipped.
                                 case DataType.ByteRoomRef:
-                                    nValue = (int)(((IBaseParameter)paramToBeCopied).doubleValue * 2.0);
+                                    nValue = (int)(paramToBeCopied.doubleValue * 2.0);
                                     Regler.aDatentraegerabbild[stBestWert.nPos] = Convert.ToByte(nValue);
                                     break;
 
                                 case DataType.DayOfYear:
-                                    nValue = GetDate((((IBaseParameter)paramToBeCopied).Value));
+                                    nValue = GetDate((paramToBeCopied.Value));
                                     Array.Copy(BitConverter.GetBytes(nValue), 0, Regler.aDatentraegerabbild, stBestWert.nPos, 2);
                                     break;
 
@@ -826,7 +826,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // filled with 0. Longer text is cut, and non-ASCII characters
                                 // become '?' under Encoding.ASCII.
                                 case DataType.Text:
-                                    byte[] bValue = Encoding.ASCII.GetBytes((((IBaseParameter)paramToBeCopied).Value));
+                                    byte[] bValue = Encoding.ASCII.GetBytes((paramToBeCopied.Value));
                                     for (int n = 0; n < nLenth; n++)
                                     {
                                         Regler.aDatentraegerabbild[stBestWert.nPos + n] = (n < bValue.Length) ? bValue[n] : (byte)0;
@@ -837,8 +837,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 // characters per byte. For example, "AB" with length 2 is stored
                                 // as 0xAB 0x00. A longer string is cut after nLenth bytes.
                                 case DataType.ByteArray:
-                                    int nLen2 = (((IBaseParameter)paramToBeCopied).Value).Length;
-                                    string strhValue = (((IBaseParameter)paramToBeCopied).Value);
+                                    int nLen2 = (paramToBeCopied.Value).Length;
+                                    string strhValue = (paramToBeCopied.Value);
                                     for (int n = nLen2; n < nLenth * 2; n++)
                                     {
                                         strhValue = strhValue + "0";
@@ -1910,7 +1910,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                     }
                                     else
                                     {
-                                        nValue = (int)nFBparameterZeroFlagValueaDatentraegerabbild;
+                                        nValue = nFBparameterZeroFlagValueaDatentraegerabbild;
                                     }
 
                                     dcDefaults[(a_data[i] as IBaseParameter).id] = (nValue).ToString();
@@ -1971,7 +1971,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_220
                                 StringBuilder res = new StringBuilder(nLenth * 2);
                                 for (int nIndex = 0; nIndex < nLenth; nIndex++)
                                 {
-                                    byte b = (byte)Regler.aDatentraegerabbild[nIndex + stBestWert.nPos];
+                                    byte b = Regler.aDatentraegerabbild[nIndex + stBestWert.nPos];
                                     res.Append(HEX_TABLE[b >> 4]);
                                     res.Append(HEX_TABLE[b & 0x0F]);
                                 }
