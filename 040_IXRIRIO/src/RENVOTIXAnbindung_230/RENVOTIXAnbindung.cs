@@ -771,7 +771,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                         // Only the target bit is cleared, so the other bits in the
                                         // word stay unchanged.
                                         nShort &= ~nMaskByte; // löschen
-                                        nShort |= (Int32)(nParameterWert << nBytePosition);
+                                        nShort |= (nParameterWert << nBytePosition);
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos] = ((Byte)(nShort));
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos + 1] = (Byte)(nShort >> 8);
                                     }
@@ -779,7 +779,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     {
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] & ~nMaskByte);
                                         nParameterWert = Convert.ToByte(paramToBeCopied.intValue);
-                                        Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (Int32)(nParameterWert << nBytePosition));
+                                        Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (nParameterWert << nBytePosition));
                                     }
                                     break;
                                 case DataType.ErrMsgCodeFrom2Reg:
@@ -812,9 +812,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                         nShortNachtSel = Regler.aDatentraegerabbild[nNachtSelArrNum];
                                         nShortNachtSel += (Regler.aDatentraegerabbild[nNachtSelArrNum + 1] << 8);
                                         nShort &= ~nMaskByte; // löschen
-                                        nShortNachtSel &= ~(int)nMaskByte;
-                                        nShort |= (Int32)(nBitNormClosTagWert2 << nBytePosition);
-                                        nShortNachtSel |= (Int32)(nBitNormClosNachtWert2 << nBytePosition);
+                                        nShortNachtSel &= ~nMaskByte;
+                                        nShort |= (nBitNormClosTagWert2 << nBytePosition);
+                                        nShortNachtSel |= (nBitNormClosNachtWert2 << nBytePosition);
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos] = ((Byte)(nShort));
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos + 1] = (Byte)(nShort >> 8);
                                         Regler.aDatentraegerabbild[nNachtSelArrNum] = ((Byte)(nShortNachtSel));
@@ -824,8 +824,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     {
                                         Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] & ~nMaskByte);
                                         Regler.aDatentraegerabbild[nNachtSelArrNum] = (Byte)(Regler.aDatentraegerabbild[nNachtSelArrNum] & ~nMaskByte);
-                                        Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (Int32)(nBitNormClosTagWert2 << nBytePosition));
-                                        Regler.aDatentraegerabbild[nNachtSelArrNum] = (Byte)(Regler.aDatentraegerabbild[nNachtSelArrNum] | (Int32)(nBitNormClosNachtWert2 << nBytePosition));
+                                        Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (nBitNormClosTagWert2 << nBytePosition));
+                                        Regler.aDatentraegerabbild[nNachtSelArrNum] = (Byte)(Regler.aDatentraegerabbild[nNachtSelArrNum] | (nBitNormClosNachtWert2 << nBytePosition));
                                     }
                                     break;
                                 case DataType.ByteWMZ1ModeOrTariff:
@@ -1112,13 +1112,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     {
                         nParameterWert = Convert.ToByte(sValue);
                     }
-                    Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(nParameterWert);
+                    Regler.aDatentraegerabbild[dbEntry.nPos] = nParameterWert;
                     break;
                 case DataType.BitsInByte:
                     // strSubType is the bit number here. A value above 7 means the bit lies in the
                     // second byte of the little-endian word.
                     int nBitNr = Int32.Parse(dbEntry.strSubType);
-                    int nMask = (int)((Int32)1 << nBitNr);
+                    int nMask = 1 << nBitNr;
                     if (nBitNr > 7)
                     {
                         int nShort = 0;
@@ -1126,7 +1126,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                         nShort = Regler.aDatentraegerabbild[dbEntry.nPos];
                         nShort += (Regler.aDatentraegerabbild[dbEntry.nPos + 1] << 8);
                         nShort &= ~nMask; // löschen
-                        nShort |= (Int32)(nParameterWert << nBitNr);
+                        nShort |= (nParameterWert << nBitNr);
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(nShort);
                         Regler.aDatentraegerabbild[dbEntry.nPos + 1] = (Byte)(nShort >> 8);
                     }
@@ -1134,7 +1134,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                     {
                         Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] & ~nMask);
                         nParameterWert = Convert.ToByte(sValue);
-                        Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (Int32)(nParameterWert << nBitNr));
+                        Regler.aDatentraegerabbild[dbEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbEntry.nPos] | (nParameterWert << nBitNr));
                     }
                     break;
                 case DataType.ByteWMZ1ModeOrTariff:
@@ -1267,7 +1267,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     nShort = Regler.aDatentraegerabbild[dbDBEntry.nPos];
                                     nShort += (Regler.aDatentraegerabbild[dbDBEntry.nPos + 1] << 8);
                                     nShort &= ~nMaskByte; // löschen
-                                    nShort |= (Int32)(nBitValue << nBytePosition);
+                                    nShort |= (nBitValue << nBytePosition);
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = ((Byte)(nShort));
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos + 1] = (Byte)(nShort >> 8);
                                 }
@@ -1275,7 +1275,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                 {
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] & ~nMaskByte);
                                     nBitValue = Convert.ToByte(a_data.intValue);
-                                    Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (Int32)(nBitValue << nBytePosition));
+                                    Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (nBitValue << nBytePosition));
                                 }
                                 break;
                             case DataType.ErrMsgCodeFrom2Reg:
@@ -1309,8 +1309,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                     nShort &= ~nMaskByte; // löschen
                                     nShortNachtSel &= ~nMaskByte;
 
-                                    nShort |= (Int32)(nBitNormClosWert << nBytePosition);
-                                    nShortNachtSel |= (Int32)(nBitNormClosNachtWert << nBytePosition);
+                                    nShort |= (nBitNormClosWert << nBytePosition);
+                                    nShortNachtSel |= (nBitNormClosNachtWert << nBytePosition);
 
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = ((Byte)(nShort));
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos + 1] = (Byte)(nShort >> 8);
@@ -1321,8 +1321,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                 {
                                     Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] & ~nMaskByte);
                                     Regler.aDatentraegerabbild[nNachtSelArrNum] = (Byte)(Regler.aDatentraegerabbild[nNachtSelArrNum] & ~nMaskByte);
-                                    Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (Int32)(nBitNormClosWert << nBytePosition));
-                                    Regler.aDatentraegerabbild[nNachtSelArrNum] = (Byte)(Regler.aDatentraegerabbild[nNachtSelArrNum] | (Int32)(nBitNormClosNachtWert << nBytePosition));
+                                    Regler.aDatentraegerabbild[dbDBEntry.nPos] = (Byte)(Regler.aDatentraegerabbild[dbDBEntry.nPos] | (nBitNormClosWert << nBytePosition));
+                                    Regler.aDatentraegerabbild[nNachtSelArrNum] = (Byte)(Regler.aDatentraegerabbild[nNachtSelArrNum] | (nBitNormClosNachtWert << nBytePosition));
                                 }
                                 break;
                             case DataType.ByteWMZ1ModeOrTariff:
