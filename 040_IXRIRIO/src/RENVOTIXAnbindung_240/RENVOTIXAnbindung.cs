@@ -493,7 +493,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 // other sub type selects bit 7, which reads as 0 or 128, not 0 or
                                 // 1.
                                 if (nBitAdress == 1)
-                                    a_data[i].Value = ((int)(Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127)).ToString();
+                                    a_data[i].Value = (Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127).ToString();
                                 else
                                     a_data[i].Value = ((int)((uint)Regler.aDatentraegerabbild[dbEntry.nPos] & 128U)).ToString();
                                 break;
@@ -1995,7 +1995,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 case (int)SdcMemoryModuleKT.DataType.BitsInByte:
                                     schalt = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nMinutenBit) >> nBit;
 
-                                    dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)schalt).ToString();
+                                    dcDefaults[(a_data[i] as IBaseParameter).id] = schalt.ToString();
                                     break;
                                 case (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg:
                                     {
@@ -2010,13 +2010,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                             // Auswertung Auto vs. Ein/Aus
                                             schalt = wert;
                                         }
-                                        dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)schalt).ToString();
+                                        dcDefaults[(a_data[i] as IBaseParameter).id] = schalt.ToString();
                                         break;
                                     }
                                 case (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitAdress == 1)
                                     {
-                                        dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)(Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127)).ToString();
+                                        dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127).ToString();
                                     }
                                     else
                                     {
