@@ -135,7 +135,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             string strTopic = xmlProtocolTable.getCommunicationParameterValue("Topic");
 
             XmlDocument doc = new XmlDocument();
-            ((XmlDocument)doc).Load(((a_data[0].database.getAdditionalValue("ModuleDirectory"))).ToString() + "/../" + stxmlDatabaseFilename);
+            doc.Load(((a_data[0].database.getAdditionalValue("ModuleDirectory"))).ToString() + "/../" + stxmlDatabaseFilename);
 
             XmlElement root = doc.DocumentElement;
             XmlNode xmlNodeReglerTypTable = root.SelectSingleNode(string.Format("descendant::Geraeteliste[Topic='{0}']", strTopic)).SelectSingleNode("./Tabelle");
@@ -1335,15 +1335,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 Array.Copy(BitConverter.GetBytes(nBa_bits), 0, Regler.aDatentraegerabbild, nEntry.nPos, 2);
                                 break;
                             case DataType.Text:
-                                byte[] aString = System.Text.Encoding.ASCII.GetBytes(((ITreeItem)a_data).Value);
+                                byte[] aString = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
                                 for (int i = 0; i < nStrLen; i++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + i] = (i < aString.Length) ? aString[i] : (byte)0;
                                 }
                                 break;
                             case DataType.ByteArray:
-                                int nCurrValueLen = ((ITreeItem)a_data).Value.Length;
-                                string strValue = ((ITreeItem)a_data).Value;
+                                int nCurrValueLen = a_data.Value.Length;
+                                string strValue = a_data.Value;
                                 for (int i = nCurrValueLen; i < nStrLen * 2; i++)
                                 {
                                     strValue += "0";
