@@ -1257,7 +1257,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                     if (strBereinigterParamWert.IndexOfAny(new char[] { 'a', 'b', 'c', 'd', 'e', 'f', 'A', 'B', 'C', 'D', 'E', 'F' }) != -1)
                     {
                         nTempWert = Convert.ToByte(strBereinigterParamWert, 16);
-                        Regler.aDatentraegerabbild[stEntry.nPos] = (byte)(nTempWert);
+                        Regler.aDatentraegerabbild[stEntry.nPos] = nTempWert;
                     }
                     else
                     {
