@@ -729,7 +729,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             {
                     try
                     {
-                        string sWert = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)]).Value;
+                        string sWert = a_data[0].database.currentParameterTable.parameters[int.Parse(Olda_data[i].Id)].Value;
                         string sWertOriginal = sWert;
                         // Decimal values are cut to their integer part. A fraction beginning with
                         // .999 rounds up, so "4.999" becomes "5" and "4.5" becomes "4". Negative
@@ -878,7 +878,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                 {
                 if (ConsitentList.Contains(liEintraegeZuSchreiben[i].communicationItem))
                     continue;
-                string sWert = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(liEintraegeZuSchreiben[i].Id)]).Value;
+                string sWert = a_data[0].database.currentParameterTable.parameters[int.Parse(liEintraegeZuSchreiben[i].Id)].Value;
                 string sWertOriginal = sWert;
                 if (sWert.Contains("."))
                 {
