@@ -812,7 +812,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
                                         {
                                             // The text is cut or filled with NUL bytes to exactly
                                             // nNumOfDatabyte bytes.
-                                            Regler.aDatentraegerabbild[Datensatz.nPos + ii] = (ii < abEingabe.Length) ? (byte)(abEingabe[ii]) : (byte)(0x0);
+                                            Regler.aDatentraegerabbild[Datensatz.nPos + ii] = (ii < abEingabe.Length) ? abEingabe[ii] : (byte)(0x0);
                                         }
 
                                         break;
@@ -832,7 +832,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                         for (int ii = 0; ii < nNumOfDatabyte; ii++)
                                         {
-                                            Regler.aDatentraegerabbild[Datensatz.nPos + ii] = (byte)(Convert.ToByte(value.Substring(ii * 2, 2), 16));
+                                            Regler.aDatentraegerabbild[Datensatz.nPos + ii] = Convert.ToByte(value.Substring(ii * 2, 2), 16);
                                         }
                                         break;
                                     }
@@ -1243,7 +1243,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                         for (int i = 0; i < nNumOfBytes; i++)
                         {
-                            Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < abEingabe.Length) ? (byte)(abEingabe[i]) : (byte)(0x0);
+                            Regler.aDatentraegerabbild[dbEntry.nPos + i] = (i < abEingabe.Length) ? abEingabe[i] : (byte)(0x0);
                         }
                         break;
                     }
@@ -1476,15 +1476,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                     for (int i = 0; i < nNumOfDatabyte; i++)
                                     {
-                                        Regler.aDatentraegerabbild[Datensatz.nPos + i] = (i < abEingabe.Length) ? (byte)(abEingabe[i]) : (byte)(0x0);
+                                        Regler.aDatentraegerabbild[Datensatz.nPos + i] = (i < abEingabe.Length) ? abEingabe[i] : (byte)(0x0);
                                     }
 
                                     break;
                                 }
                             case DataType.ByteArray:
                                 {
-                                    int anz = ((ITreeItem)a_data).Value.Length;
-                                    string value = ((ITreeItem)a_data).Value;
+                                    int anz = a_data.Value.Length;
+                                    string value = a_data.Value;
                                     for (int ii = anz; ii < nNumOfDatabyte * 2; ii++)
                                     {
                                         value += "0";
@@ -1492,7 +1492,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
 
                                     for (int ii = 0; ii < nNumOfDatabyte; ii++)
                                     {
-                                        Regler.aDatentraegerabbild[Datensatz.nPos + ii] = (byte)(Convert.ToByte(value.Substring(ii * 2, 2), 16));
+                                        Regler.aDatentraegerabbild[Datensatz.nPos + ii] = Convert.ToByte(value.Substring(ii * 2, 2), 16);
                                     }
                                     break;
                                 }
