@@ -358,7 +358,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
             string nTopic = baseTable.getCommunicationParameterValue("Topic");
             System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
             // The XML database is expected one directory above the module directory.
-            xmlDoc.Load(((object)a_data[0].database.getAdditionalValue("ModuleDirectory")).ToString() + "/../" + sFilename);
+            xmlDoc.Load(a_data[0].database.getAdditionalValue("ModuleDirectory").ToString() + "/../" + sFilename);
             System.Xml.XmlElement root = xmlDoc.DocumentElement;
             // The device list entry whose Topic matches names the table element that holds the
             // position definitions.
@@ -1081,7 +1081,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                                 // in this first pass.
                                 if (dbEntry.bOfflineWrite == true || dbEntry.bOfflineRead == true)
                                 {
-                                    string ItemKey = (string)Olda_data[anzahl].communicationItem;
+                                    string ItemKey = Olda_data[anzahl].communicationItem;
                                     DB_ENTRY dbEntry2 = dbSPPTabelle[ItemKey];
                                     InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), ((DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(dbEntry2.strType)) == DataType.Text) ? strValueOriginal : strValue, dbEntry2, Regler, Olda_data[anzahl]);
                                 }
@@ -1128,7 +1128,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                     {
                         if (dbSPPTabelle[relevanteEintraegenochNichtErledigt[i].communicationItem].bOfflineWrite == true)
                         {
-                            string ItemKey = (string)relevanteEintraegenochNichtErledigt[i].communicationItem;
+                            string ItemKey = relevanteEintraegenochNichtErledigt[i].communicationItem;
                             DB_ENTRY dbEntry2 = dbSPPTabelle[ItemKey];
                             InsertItemToOldAbbild((DataType)(int.Parse(dbEntry2.strType)), ((DataType)(int.Parse(dbEntry2.strType)) == DataType.ByteRoomRef || (DataType)(int.Parse(dbEntry2.strType)) == DataType.Text) ? strValueOriginal : strValue, dbEntry2, Regler, relevanteEintraegenochNichtErledigt[i]);
                         }
@@ -1143,7 +1143,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
                         {
                             if (Olda_data[j].Id == sConvertedName)
                             {
-                                string ItemKey = (string)Olda_data[j].communicationItem;
+                                string ItemKey = Olda_data[j].communicationItem;
                                 if (!dbSPPTabelle.ContainsKey(ItemKey))
                                 {
                                     break;
