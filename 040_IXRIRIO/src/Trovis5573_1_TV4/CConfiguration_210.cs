@@ -617,7 +617,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             // komplettes Abbild liegt vor
                             if (a_data[0].database.currentParameterTable.parameters.ContainsKey(9999))
                             {
-                                byte[] baRegler = (byte[])GalvaVio.AppDatenaustausch.GetAbbildFromCompressedString((a_data[0].database.currentParameterTable.parameters[9999]).Value);
+                                byte[] baRegler = GalvaVio.AppDatenaustausch.GetAbbildFromCompressedString((a_data[0].database.currentParameterTable.parameters[9999]).Value);
                                 RENVOTIXAnbindung.Reglerabbild aktReglerabbild = new RENVOTIXAnbindung.Reglerabbild(1);
                                 Buffer.BlockCopy(baRegler, 0, aktReglerabbild.aDatentraegerabbild, 0, baRegler.Length);
 
@@ -1901,7 +1901,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 readingMode &= 0xF;
 
                 iter.MoveIterator(-1);
-                iter.AddString((int)readingMode, 0, 16388);
+                iter.AddString(readingMode, 0, 16388);
 
                 iter.EnableLock((isWMZEnabled != 2) || (readingMode != 1) || !sys.GetInfo(CGlobals.CO6, CGlobals.F10));
             }
