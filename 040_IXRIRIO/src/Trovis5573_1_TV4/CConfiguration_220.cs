@@ -620,16 +620,16 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                             bool bKonsistent = true;
                                             for (int i = 0; i < kvpInkonsistentVar.Value.Count - 1; i++)
                                             {
-                                                if ((((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(lAltenAbbild_TreeList[kvpInkonsistentVar.Value[i]].Id)]).Value != ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(lAltenAbbild_TreeList[kvpInkonsistentVar.Value[i + 1]].Id)]).Value))
+                                                if ((a_data[0].database.currentParameterTable.parameters[int.Parse(lAltenAbbild_TreeList[kvpInkonsistentVar.Value[i]].Id)].Value != a_data[0].database.currentParameterTable.parameters[int.Parse(lAltenAbbild_TreeList[kvpInkonsistentVar.Value[i + 1]].Id)].Value))
                                                 {
                                                     bKonsistent = false;
                                                     break;
                                                 }
                                             }
                                         
-                                            if (bKonsistent && ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(kvpInkonsistentVar.Key)]).Value != ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(lAltenAbbild_TreeList[kvpInkonsistentVar.Value[0]].Id)]).Value)
+                                            if (bKonsistent && a_data[0].database.currentParameterTable.parameters[int.Parse(kvpInkonsistentVar.Key)].Value != a_data[0].database.currentParameterTable.parameters[int.Parse(lAltenAbbild_TreeList[kvpInkonsistentVar.Value[0]].Id)].Value)
                                             {
-                                                ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(kvpInkonsistentVar.Key)]).Value = ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(lAltenAbbild_TreeList[kvpInkonsistentVar.Value[0]].Id)]).Value;
+                                                a_data[0].database.currentParameterTable.parameters[int.Parse(kvpInkonsistentVar.Key)].Value = a_data[0].database.currentParameterTable.parameters[int.Parse(lAltenAbbild_TreeList[kvpInkonsistentVar.Value[0]].Id)].Value;
                                             }
                                         }
                                     }
@@ -1930,7 +1930,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             while (a_data[i++].name != "STARTREGLERABBILD") ;
             for (; i < a_data.Count; i++) // bis zum letzten Parameter suchen
             {
-                if (((ITreeItem)(a_data[i])).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE") == false)
+                if (a_data[i].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE") == false)
                 {
                     try
                     {
@@ -1945,7 +1945,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             nParameterNummer = 0;
             for (i = i - 1; i >= 0; i--)
             {
-                if (((ITreeItem)(a_data[i])).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
+                if (a_data[i].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
                     break;
                 else if (a_data[i].name == "FBPARAMETERANFANG")
                     nParameterNummer++;
@@ -1994,7 +1994,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             while (a_data[i++].name != "STARTREGLERABBILD") ;
             for (; i < a_data.Count; i++) // bis zum letzten Parameter suchen
             {
-                if (((ITreeItem)(a_data[i])).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE") == false)
+                if (a_data[i].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE") == false)
                 {
                     try
                     {
@@ -2012,7 +2012,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             i = i - nParameterNummer - 2;
             for (i = i - 1; i >= 0; i--)
             {
-                if (((ITreeItem)(a_data[i])).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
+                if (a_data[i].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))
                     break;
                 else if (a_data[i].name == "FBPARAMETERANFANG")
                     nOldParNummer++;
