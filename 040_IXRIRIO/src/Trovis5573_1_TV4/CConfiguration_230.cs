@@ -1010,7 +1010,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 pDataManager.MoveIterator(20);
                 for (i = 0; i < 4; i++)
                 {
-                    pDataManager.AddString((float)tempfloat[i], 2, 0);
+                    pDataManager.AddString(tempfloat[i], 2, 0);
                     Trace.WriteLine(string.Format("PostEditFlowRate CGlobals.CO5FB10 || CGlobals.CO6FB12 Pa{0}={1}", i, tempfloat[i]));
                 }
                 pDataManager.MoveIterator(-24);
@@ -1021,7 +1021,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 pDataManager.MoveIterator(24);
                 for (i = 0; i < 4; i++)
                 {
-                    pDataManager.AddString((float)tempfloat[i + 4], 2, 0);
+                    pDataManager.AddString(tempfloat[i + 4], 2, 0);
                     Trace.WriteLine(string.Format("PostEditFlowRate CGlobals.CO5FB11 || CGlobals.CO6FB11 Pa{0}={1}", i, tempfloat[i + 4]));
                 }
                 pDataManager.MoveIterator(-28);
