@@ -342,7 +342,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                                                )
 		{
 			// Es darf ausgelesene .tro nicht "verfälscht" werden. isModified wird vom TV4 genutzt, um zu verhindern, dass versehentlich Dateien überschrieben werden
-            IApplicationRemoteControl controlManager = (IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"));
+            IApplicationRemoteControl controlManager = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
             bool bIstModifiziert = controlManager.isModified();
 
             if (!Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
