@@ -557,7 +557,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         CMain.m_readWholeDeviceCommand = false;
                         IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild objRegler = new IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild(1);
                         SpeicherabbildRegler stSpeicherabbild = DatenabbildVonDateiAuslesen();
-                        if (stSpeicherabbild.anSpeicherabbild != null && (int)a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                        if (stSpeicherabbild.anSpeicherabbild != null && a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                         {
                             stSpeicherabbild.anSpeicherabbild[1578] = 131;
                         }
@@ -1065,7 +1065,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 
             pointerData.MoveIterator(-3);
-            pointerData.AddString((string)strTemp, 2, 0);
+            pointerData.AddString(strTemp, 2, 0);
 
             strTemp = string.Empty;
             Array.Copy(pointerCommon.conf.info[CGlobals.CO9], strText[0], 3);
@@ -1080,7 +1080,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 strTemp += strAsciiTemp;
             }
 
-            pointerData.AddString((string)strTemp, 2, 0);
+            pointerData.AddString(strTemp, 2, 0);
             pointerData.MoveIterator(1);
             pointerData.AddString(1, 2, 0);
 
@@ -1201,7 +1201,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 strTemp = strTemp.ToUpper();
                 strTemp = strTemp.Replace('P', ',');
                 pointerData.MoveIterator(-1);
-                pointerData.AddString((string)strTemp, 2, 0);
+                pointerData.AddString(strTemp, 2, 0);
                 System.Diagnostics.Trace.WriteLine(string.Format("PostEditNumber  {0}", strTemp));
             }
 
@@ -1211,7 +1211,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             int iMergeComb = (byte)iMergeQmmax;
 
             pointerData.MoveIterator(-2);
-            pointerData.AddString((int)iMergeComb, 2, 0);
+            pointerData.AddString(iMergeComb, 2, 0);
            
 
             return (IXRIRIO.CoreObjects.CSimpleActionResult)true;
@@ -1874,7 +1874,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 for (int i = 0; i < iSecondChoice; i++)
                 {
-                    clDataManager.AddString((int)iValue, 2, 0);
+                    clDataManager.AddString(iValue, 2, 0);
                 }
             }
 
@@ -1891,7 +1891,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             clDataManager.MoveIterator(2);
             clDataManager.AddString((((iSonderflagPara & (1 << iSonderflagBitNr)) != 0) ? 1 : 0), 2, 0);
             clDataManager.MoveIterator(1);
-            clDataManager.AddString((int)iSonderflagPara, 2, 0);
+            clDataManager.AddString(iSonderflagPara, 2, 0);
             clDataManager.MoveIterator(2);
 
             string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", iSonderflagPara, iValue);
@@ -1927,7 +1927,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             if (CGlobals.g_intExtKurzAdap_200 != 0)
             {
-                iStatus = (int)(iStatus | CGlobals.g_intExtKurzAdap_200);
+                iStatus = iStatus | CGlobals.g_intExtKurzAdap_200;
             }
 
             clDataManager.AddString(iExtKurzOrPaOrAppPossible, 2, 0);
@@ -2067,7 +2067,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                 for (int i = 0; i < iSecondChoice; i++)
                 {
-                    clDataManager.AddString((int)iValue, 2, 0);
+                    clDataManager.AddString(iValue, 2, 0);
                 }
             }
             if (iValue == 0)
@@ -2084,8 +2084,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
             clDataManager.MoveIterator(2);
             clDataManager.AddString((((iSonderflagPara & (1 << iSonderflagBitNr)) != 0) ? 1 : 0), 2, 0);
             clDataManager.MoveIterator(1);
-            clDataManager.AddString((int)iSonderflagPara, 2, 0);
-            clDataManager.AddString((int)iTarifWMZ, 2, 0);
+            clDataManager.AddString(iSonderflagPara, 2, 0);
+            clDataManager.AddString(iTarifWMZ, 2, 0);
 
             string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", iSonderflagPara, iValue);
 
@@ -2118,7 +2118,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 iWmz &= 0x000F;
 
                 clDataManager.MoveIterator(-1);
-                clDataManager.AddString((int)iWmz, 0, 0x4004);
+                clDataManager.AddString(iWmz, 0, 0x4004);
 
 
                 clDataManager.EnableLock(!(iModell == 2
@@ -2158,7 +2158,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 {
                     iTarifWMZ = (byte)iModell | (byte)CGlobals.g_intTarifUmSchaltung_200;
                     clDataManager.MoveIterator(-1);
-                    clDataManager.AddString((int)iTarifWMZ, 2, 0);
+                    clDataManager.AddString(iTarifWMZ, 2, 0);
 
                 }
                 else if (CGlobals.g_intTarifUmSchaltung_200 == 129 || CGlobals.g_intTarifUmSchaltung_200 == 130)
@@ -2310,7 +2310,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                     clDataManager.InitIterator();
                     clDataManager.MoveIterator(142);
-                    clDataManager.AddString((int)iScriptWmz, 2, 1);
+                    clDataManager.AddString(iScriptWmz, 2, 1);
 
                     iModell = iScriptWmz;
 
@@ -3198,7 +3198,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             Trace.WriteLine("PostEditLogValue_200 : " + a_data[a_data.Count-1].name + ">>: " + strValue);
 
-            clDataManager.AddString((string)strValue, 2, 0);
+            clDataManager.AddString(strValue, 2, 0);
 
             return (IXRIRIO.CoreObjects.CSimpleActionResult)true;
         }
@@ -3373,7 +3373,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                         System.Buffer.BlockCopy(y, 1, stSpeicherabbild.anSpeicherabbild, 0, y.Length - 1);
 
                         Int16 wert = BitConverter.ToInt16(stSpeicherabbild.anSpeicherabbild, 1578);
-                        if (wert > 300 && (int)(wert / 10000) == 0)
+                        if (wert > 300 && (wert / 10000) == 0)
                         {
                             System.Buffer.BlockCopy(BitConverter.GetBytes(wert * 100), 0, stSpeicherabbild.anSpeicherabbild, 1578, sizeof(Int16));
                         }
