@@ -705,18 +705,18 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                             bool allTheSame = true;
                                             for (int i = 0; i < keyVal.Value.Count - 1; i++)
                                             {
-                                                if (((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[i]].Id)]).Value !=
-                                                    ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[i + 1]].Id)]).Value)
+                                                if (a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[i]].Id)].Value !=
+                                                    a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[i + 1]].Id)].Value)
                                                 {
                                                     allTheSame = false;
                                                     break;
                                                 }
                                             }
-                                            if (allTheSame && (((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(keyVal.Key)]).Value !=
-                                                ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[0]].Id)]).Value))
+                                            if (allTheSame && (a_data[0].database.currentParameterTable.parameters[int.Parse(keyVal.Key)].Value !=
+                                                a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[0]].Id)].Value))
                                             {
-                                                ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(keyVal.Key)]).Value =
-                                                    ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[0]].Id)]).Value;
+                                                a_data[0].database.currentParameterTable.parameters[int.Parse(keyVal.Key)].Value =
+                                                    a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[0]].Id)].Value;
                                             }
                                         }
                                     }
