@@ -2376,7 +2376,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             for (i = 0; i < readEntries.Length; i++)
             {
-                val = (ushort)readEntries[i];  // little / big endian conversions 
+                val = readEntries[i];  // little / big endian conversions 
                 // Swaps the two bytes for the hex text; 0x1234 gives "3412".
                 ushort val2 = ((ushort)(((val & 0xFF) << 8) | ((val & 0xFF00) >> 8)));
                 dm.AddString((int)readEntries[i], 2, 0);
