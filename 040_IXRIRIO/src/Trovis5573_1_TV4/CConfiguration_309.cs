@@ -2657,7 +2657,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 				int tmp = ints[i];
 				tmp = ((tmp & 0xFF) << 8) | ((tmp & 0xFF00) >> 8);
 				dm.AddString(ints[i]);
-				tstr = string.Format("{0:X4}", (int)tmp);
+				tstr = string.Format("{0:X4}", tmp);
 				temp += tstr;
 			}
 			Trace.WriteLine("PostEditLogValue_200 : " + a_data[a_data.Count-1].name + ">>: " + temp);
