@@ -1721,7 +1721,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CBaseUserTable table;
             ((CBaseDatabase)a_applicationInfo.getDatabase()).userTables.TryGetValue(strParameter, out table); // function table from database
 
-            string[] arrAValues = table.getCurrentNameColumn(0, "Value", "Name", ((IBaseParameter)origAnlage)?.rangeString);
+            string[] arrAValues = table.getCurrentNameColumn(0, "Value", "Name", origAnlage?.rangeString);
             for (int i = 0; i < arrAValues.Length; i++)
             {
                 if (!string.IsNullOrEmpty(arrAValues[i]))
