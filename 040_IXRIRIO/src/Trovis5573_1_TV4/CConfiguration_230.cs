@@ -771,13 +771,13 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[9].postRead(a_delayedOperation);
                             }
 
-                            IBaseParameter temp1 = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[9];
+                            IBaseParameter shadowAnlage = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[9];
                             int segmentMonitor = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[2].intValue;
                             int feldMonitor = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[8].intValue;
                             int kaskadenMonitor = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[6].intValue;
                             int antriebMonitor = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[5].intValue;
                             (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[4].intValue = segmentMonitor >= 304 ? 1 : 0;
-                            Utility.SetShadowAnlage(temp1, segmentMonitor, feldMonitor, kaskadenMonitor, antriebMonitor);
+                            Utility.SetShadowAnlage(shadowAnlage, segmentMonitor, feldMonitor, kaskadenMonitor, antriebMonitor);
 
                             IBaseParameter CcuKommSchnittstelle = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[5];
                             IBaseParameter MmKommSchnittstelle = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[6];
@@ -2347,7 +2347,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             ITreeItem temp = a_data[0];
 
             // Wert des letzten Item wird gemerkt
-            string temp1 = a_data[0].Value;
+            string strLastItemValue = a_data[0].Value;
 
             // Item wird nicht mehr benötigt
             a_data.RemoveAt(0);
@@ -2357,7 +2357,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, tempAbbild, m_dbSPPTabelle);
 
             // Wert wieder zuweisen
-            temp.Value = temp1;
+            temp.Value = strLastItemValue;
 
             RENVOTIXAnbindung.EinzelnenParameterWertInReglerabbildKopieren(temp, tempAbbild, m_dbSPPTabelle);
 
