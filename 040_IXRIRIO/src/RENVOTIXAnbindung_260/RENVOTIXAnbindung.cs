@@ -2030,14 +2030,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 
                 // Fixed offsets after the marker: +1..+4 are four flags, +5..+7 three quantities,
                 // +8..+11 a source group, +12..+15 and +16..+19 two target groups of 4.
-                int dummy = a_data[ni + 1].intValue;
-                bool wmz1 = true; if (dummy == 0) { wmz1 = false; }
-                dummy = a_data[ni + 2].intValue;
-                bool wmz2 = true; if (dummy == 0) { wmz2 = false; }
-                dummy = a_data[ni + 3].intValue;
-                bool wmz3 = true; if (dummy == 0) { wmz3 = false; }
-                dummy = a_data[ni + 4].intValue;
-                bool wmz4 = true; if (dummy == 0) { wmz4 = false; }
+                int nFlagWert = a_data[ni + 1].intValue;
+                bool wmz1 = true; if (nFlagWert == 0) { wmz1 = false; }
+                nFlagWert = a_data[ni + 2].intValue;
+                bool wmz2 = true; if (nFlagWert == 0) { wmz2 = false; }
+                nFlagWert = a_data[ni + 3].intValue;
+                bool wmz3 = true; if (nFlagWert == 0) { wmz3 = false; }
+                nFlagWert = a_data[ni + 4].intValue;
+                bool wmz4 = true; if (nFlagWert == 0) { wmz4 = false; }
                 int nKopieMenge1 = a_data[ni + 5].intValue;
                 int nKopieMenge2 = a_data[ni + 6].intValue;
                 int nKopieMenge3 = a_data[ni + 7].intValue;
