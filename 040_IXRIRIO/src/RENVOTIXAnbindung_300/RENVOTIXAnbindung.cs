@@ -329,14 +329,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                             // Example: bytes 0x1A, 0x20 read as "1A20".
                             case DataType.ByteArray: 
                                 {
-                                    StringBuilder sb1 = new StringBuilder(nStrLen * 2);
+                                    StringBuilder sbHex = new StringBuilder(nStrLen * 2);
                                     for (int j = 0; j < nStrLen; j++)
                                     {
-                                        byte b1 = Regler.aDatentraegerabbild[j+stLocalData.nPos];
-                                        sb1.Append(HEX_TABLE[b1 >> 4]);
-                                        sb1.Append(HEX_TABLE[b1 & 0x0F]);
+                                        byte imageByte = Regler.aDatentraegerabbild[j+stLocalData.nPos];
+                                        sbHex.Append(HEX_TABLE[imageByte >> 4]);
+                                        sbHex.Append(HEX_TABLE[imageByte & 0x0F]);
                                     }
-                                    a_data[i].Value = sb1.ToString();
+                                    a_data[i].Value = sbHex.ToString();
                                 }
                                 break;
                             // These types have no image encoding. Their list value stays
@@ -1453,14 +1453,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 break;
                             case DataType.ByteArray:
                                 {
-                                    StringBuilder sb1 = new StringBuilder(nStrLen * 2);
+                                    StringBuilder sbHex = new StringBuilder(nStrLen * 2);
                                     for (int j = 0; j < nStrLen; j++)
                                     {
-                                        byte b1 = Regler.aDatentraegerabbild[j + stLocalData.nPos];
-                                        sb1.Append(HEX_TABLE[b1 >> 4]);
-                                        sb1.Append(HEX_TABLE[b1 & 0x0F]);
+                                        byte imageByte = Regler.aDatentraegerabbild[j + stLocalData.nPos];
+                                        sbHex.Append(HEX_TABLE[imageByte >> 4]);
+                                        sbHex.Append(HEX_TABLE[imageByte & 0x0F]);
                                     }
-                                    dcDefaults[ID] = sb1.ToString();
+                                    dcDefaults[ID] = sbHex.ToString();
                                 }
                                 break;
                         }
