@@ -2650,18 +2650,18 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
 			Array.Sort(ints);
 			dm.MoveIterator(-(ints.Length));
-			string temp = string.Empty;
+			string strLogHex = string.Empty;
 			string tstr = string.Empty;
             for (i = 0; i < ints.Length; ++i)
 			{
-				int tmp = ints[i];
-				tmp = ((tmp & 0xFF) << 8) | ((tmp & 0xFF00) >> 8);
+				int swappedValue = ints[i];
+				swappedValue = ((swappedValue & 0xFF) << 8) | ((swappedValue & 0xFF00) >> 8);
 				dm.AddString(ints[i]);
-				tstr = string.Format("{0:X4}", tmp);
-				temp += tstr;
+				tstr = string.Format("{0:X4}", swappedValue);
+				strLogHex += tstr;
 			}
-			Trace.WriteLine("PostEditLogValue_200 : " + a_data[a_data.Count-1].name + ">>: " + temp);
-			dm.AddString(temp, 2, 0);
+			Trace.WriteLine("PostEditLogValue_200 : " + a_data[a_data.Count-1].name + ">>: " + strLogHex);
+			dm.AddString(strLogHex, 2, 0);
 			return true;
 		}
 
