@@ -766,11 +766,11 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 // Werte werden anhand des geladenen Parameters 6 berechnet
                                 ushort min_max_value = Convert.ToUInt16((System.AppDomain.CurrentDomain.GetData("TroFile") as CTroFile)
                                     .parameterData.getByTroItem("6").Value);
-                                ushort temp2 = (ushort)(min_max_value & 0xFF);
-                                ushort temp = (ushort)((min_max_value & 0xFF00) >> 8);
-                                a_applicationInfo.getDatabase().currentParameterTable.parameters[6].intValue = temp2;
+                                ushort low = (ushort)(min_max_value & 0xFF);
+                                ushort high = (ushort)((min_max_value & 0xFF00) >> 8);
+                                a_applicationInfo.getDatabase().currentParameterTable.parameters[6].intValue = low;
 
-                                a_applicationInfo.getDatabase().currentParameterTable.parameters[8].intValue = temp;
+                                a_applicationInfo.getDatabase().currentParameterTable.parameters[8].intValue = high;
                                 a_applicationInfo.getDatabase().currentParameterTable.parameters[9].postRead(a_delayedOperation);
                             }
 
