@@ -189,7 +189,7 @@ namespace IXRIRIO.Trovis6493_TV4
 
                                 // Operation modes above 4-20 mA fall back to 4-20 mA when
                                 // converting to the older versions.
-                                if ((TOutputSignal)new_operationMode2 <= TOutputSignal.OUTPUT_SIGNAL_4_20mA)
+                                if (new_operationMode2 <= TOutputSignal.OUTPUT_SIGNAL_4_20mA)
                                 {
                                     old_operationMode = new_operationMode2;
                                 }
@@ -245,7 +245,7 @@ namespace IXRIRIO.Trovis6493_TV4
                                     new_sensorSignal = new CSignalVmA(); // reset;
                                 }
 
-                                if ((TOutputSignal)new_operationMode2 <= TOutputSignal.OUTPUT_SIGNAL_4_20mA)
+                                if (new_operationMode2 <= TOutputSignal.OUTPUT_SIGNAL_4_20mA)
                                 {
                                     new_operationMode = new_operationMode2;
                                 }
@@ -293,12 +293,12 @@ namespace IXRIRIO.Trovis6493_TV4
             }
             catch (Exception e)
             {
-                string x = e.Message;
-                x = x.Replace("%FROMVERSION%", fromVersion.ToString());
-                x = x.Replace("%TOVERSION%", toVersion.ToString());
+                string message = e.Message;
+                message = message.Replace("%FROMVERSION%", fromVersion.ToString());
+                message = message.Replace("%TOVERSION%", toVersion.ToString());
                 IMessageBoxProvider msgProvider = (IMessageBoxProvider)a_applicationInfo.getAdditionalValue("MessageBoxProvider");
 
-                msgProvider.Show(x, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning);
+                msgProvider.Show(message, a_applicationInfo.applicationTitle, ProviderMessageBoxButtons.OK, ProviderMessageBoxIcon.Warning);
             }
 
 

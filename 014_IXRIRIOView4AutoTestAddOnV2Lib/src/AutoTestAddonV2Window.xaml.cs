@@ -362,28 +362,28 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
             {
                 if (objLayout is LayoutDocumentPaneGroup _LayoutDocumentPaneGroup)
                 {
-                    var temp = new List<ILayoutDocumentPane>();
+                    var panes = new List<ILayoutDocumentPane>();
                     // The ToList snapshots let children be removed while the loop is running.
                     foreach (var _LayoutDocumentPane in _LayoutDocumentPaneGroup.Children.OfType<ILayoutDocumentPane>().ToList())
                     {
                         DeleteLayout(_LayoutDocumentPane);
-                        temp.Add(_LayoutDocumentPane);
+                        panes.Add(_LayoutDocumentPane);
                     }
                 }
 
                 if (objLayout is LayoutDocumentPane objLayoutArgs)
                 {
-                    var temp = objLayoutArgs.Children.OfType<LayoutDocument>().ToList();
+                    var documents = objLayoutArgs.Children.OfType<LayoutDocument>().ToList();
 
-                    foreach (var objLayout1 in temp)
+                    foreach (var document in documents)
                     {
-                        DeleteLayout(objLayout1);
+                        DeleteLayout(document);
                     }
 
                     // The recursive call already detaches each CLayoutTestDocument through its
                     // parent. This pass removes the remaining documents from the pane, except one
                     // whose ContentId is "testConversionLogWindow".
-                    foreach (var _LayoutDocument in temp)
+                    foreach (var _LayoutDocument in documents)
                     {
                         if (_LayoutDocument.ContentId != "testConversionLogWindow")
                         {
@@ -405,17 +405,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib
         {
             // The search covers the whole layout, and the first match by ContentId is returned. It
             // returns null when no match is found, and callers use ?. for that case.
-            CLayoutTestDocument ret = dockManager.Layout.Descendents().OfType<CLayoutTestDocument>()
+            return dockManager.Layout.Descendents().OfType<CLayoutTestDocument>()
                 .FirstOrDefault(x => x.ContentId == strContentId);
-
-            return ret;
         }
 
         private List<CLayoutTestDocument> FindAllDocument()
         {
-            List<CLayoutTestDocument> ret = dockManager.Layout.Descendents().OfType<CLayoutTestDocument>().ToList(); ;
-
-            return ret;
+            return dockManager.Layout.Descendents().OfType<CLayoutTestDocument>().ToList();
         }
 
         /// <summary>

@@ -84,13 +84,13 @@ namespace IXRIRIO.TestDeviceAddOn
                 return;
             }
 
-            MethodInvoker code2 = delegate()
+            MethodInvoker nextStepCode = delegate()
                 {
                     nextStep();
                 };
             // Continuing is posted asynchronously rather than run inline, so the next step starts
             // on the invoke object's thread after this callback returns.
-            m_invokeObject.beginInvoke(code2);
+            m_invokeObject.beginInvoke(nextStepCode);
         }
 
 
@@ -384,7 +384,7 @@ namespace IXRIRIO.TestDeviceAddOn
         private string getInvalidMinValue(IBaseTreeNode a_node)
         {
             double dVal = double.Parse((string)a_node.treeItemParameter.getProcessedFromRaw(a_node.treeItemParameter.minValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
-            dVal-=((IBaseValueParameter)(object)a_node.treeItemParameter).stepWidth;
+            dVal-=((IBaseValueParameter)a_node.treeItemParameter).stepWidth;
             return a_node.treeItemParameter.getRawFromProcessed(dVal.ToString(CultureInfo.InvariantCulture));
         }
 
@@ -395,7 +395,7 @@ namespace IXRIRIO.TestDeviceAddOn
         private string getInvalidMaxValue(IBaseTreeNode a_node)
         {
             double dVal = double.Parse((string)a_node.treeItemParameter.getProcessedFromRaw(a_node.treeItemParameter.maxValue.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
-            dVal += ((IBaseValueParameter)(object)a_node.treeItemParameter).stepWidth;
+            dVal += ((IBaseValueParameter)a_node.treeItemParameter).stepWidth;
             return a_node.treeItemParameter.getRawFromProcessed(dVal.ToString(CultureInfo.InvariantCulture));
         }
     }

@@ -66,8 +66,7 @@ namespace IXRIRIO.Trovis5006_TV4
 			CMedium medium = getMedium(a_nMediumID);
 			// Capacity scales with the S factor cubed; with S 2 and V 1.5 the volume factor is 12
 			// before GetMF.
-			double result = container.V * medium.getSFactor() * medium.getSFactor() * medium.getSFactor() * GetMF(a_nMediumID);
-			return result;
+			return container.V * medium.getSFactor() * medium.getSFactor() * medium.getSFactor() * GetMF(a_nMediumID);
 		}
 
 		protected virtual double GetSCN(int a_nMediumID)
@@ -84,22 +83,20 @@ namespace IXRIRIO.Trovis5006_TV4
 			double a_vRef = container.get_vRef(medium.getSFactor());
 			// UCW applies the medium's own operating limit to the reference volume, not the
 			// container limit.
-			double result = a_vRef * GetMF(a_nMediumID) * (double)medium.limitOperatingInPercent / 100.0;
-			return result;
+			return a_vRef * GetMF(a_nMediumID) * (double)medium.limitOperatingInPercent / 100.0;
 		}
 
 		protected virtual double GetDP(int a_nMediumID, double a_h)
 		{
 			CMedium medium = getMedium(a_nMediumID);
-			double result = medium.GetDP(a_h, container.GetH());
-			return result;
+			return medium.GetDP(a_h, container.GetH());
 		}
 
 		internal void ExtractMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
 		{
 			// The first entry selects the medium, 1 to 4; other values make getMedium throw
 			// ArgumentOutOfRangeException.
-			int intValue = (int)a_params[a_nOffset].intValue;
+			int intValue = a_params[a_nOffset].intValue;
 			a_nOffset++;
 			CMedium medium = getMedium(intValue);
 			medium.ExtractData(a_params, ref a_nOffset);
@@ -107,8 +104,8 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		internal virtual void UpdateTreeItems(int a_nUserLevel, TOperatingMode a_nOperatingMode, IList<ITreeItem> a_params, ref int a_nOffset)
 		{
-			bool flag = a_nUserLevel != 2;
-			if (flag)
+			bool isUnrestrictedUser = a_nUserLevel != 2;
+			if (isUnrestrictedUser)
 			{
 				int num = a_nOffset;
 				// Mask 0x48 sets two flag bits at once; the matching clear uses 0xFFFFFFB7, which
@@ -123,7 +120,7 @@ namespace IXRIRIO.Trovis5006_TV4
 			// Each step consumes exactly one tree entry, so the number and order of blocks must
 			// match the parameter layout the caller passes in.
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 8u);
@@ -136,7 +133,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFF7u);
 			}
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 8u);
@@ -147,7 +144,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFF7u);
 			}
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_FILLING_LEVEL)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -158,7 +155,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFB7u);
 			}
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -174,13 +171,12 @@ namespace IXRIRIO.Trovis5006_TV4
 		public virtual double getReferenceHeight(int a_nMedium)
 		{
 			// With MCN the full height is the reference; otherwise Hmark is used.
-			double result = container.IsMCN() ? container.GetH() : container.Hmark;
-			return result;
+			return container.IsMCN() ? container.GetH() : container.Hmark;
 		}
 
 		internal virtual void updateMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
 		{
-			int intValue = (int)a_params[a_nOffset].intValue;
+			int intValue = a_params[a_nOffset].intValue;
 			a_nOffset++;
 			CMedium medium = getMedium(intValue);
 			if (container.IsMCN())
@@ -351,8 +347,8 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		internal override void UpdateTreeItems(int a_nUserLevel, TOperatingMode a_nOperatingMode, IList<ITreeItem> a_params, ref int a_nOffset)
 		{
-			bool flag = a_nUserLevel != 2;
-			if (flag)
+			bool isUnrestrictedUser = a_nUserLevel != 2;
+			if (isUnrestrictedUser)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -363,7 +359,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFB7u);
 			}
 			a_nOffset++;
-			if (flag && CMain.isOperatingModeFillingLevel(a_nOperatingMode))
+			if (isUnrestrictedUser && CMain.isOperatingModeFillingLevel(a_nOperatingMode))
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 8u);
@@ -374,8 +370,8 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFF7u);
 			}
 			a_nOffset++;
-			bool flag2 = CMain.isOperatingModeFillingLevel(a_nOperatingMode);
-			if (flag & flag2)
+			bool isFillingLevelMode = CMain.isOperatingModeFillingLevel(a_nOperatingMode);
+			if (isUnrestrictedUser & isFillingLevelMode)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 8u);
@@ -386,7 +382,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFF7u);
 			}
 			a_nOffset++;
-			if (flag & flag2)
+			if (isUnrestrictedUser & isFillingLevelMode)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -399,8 +395,8 @@ namespace IXRIRIO.Trovis5006_TV4
 			a_nOffset++;
 			// Both flow modes enable this entry, unlike the base class where only MODE_FLOW_RATE
 			// does.
-			bool flag3 = a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE || a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE_COUNTER;
-			if (flag & flag3)
+			bool isFlowMode = a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE || a_nOperatingMode == TOperatingMode.MODE_FLOW_RATE_COUNTER;
+			if (isUnrestrictedUser & isFlowMode)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -411,7 +407,7 @@ namespace IXRIRIO.Trovis5006_TV4
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags & 0xFFFFFFB7u);
 			}
 			a_nOffset++;
-			if (flag && a_nOperatingMode == TOperatingMode.MODE_PRESSURE_DIFF)
+			if (isUnrestrictedUser && a_nOperatingMode == TOperatingMode.MODE_PRESSURE_DIFF)
 			{
 				int num = a_nOffset;
 				a_params[num].treeItemFlags = (TTreeItemFlags)((uint)a_params[num].treeItemFlags | 0x48u);
@@ -427,8 +423,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		protected override double GetDP(int a_nMediumID, double a_h)
 		{
 			CMedium300 medium = getMedium300(a_nMediumID);
-			double result = medium.GetDP(a_h, m_container.GetH(), m_container.Hs);
-			return result;
+			return medium.GetDP(a_h, m_container.GetH(), m_container.Hs);
 		}
 
 		internal override void updateMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
@@ -468,20 +463,20 @@ namespace IXRIRIO.Trovis5006_TV4
 				double mCN = GetMCN(1);
 				// A zero counter value makes this division yield infinity or NaN; infinity then
 				// fails the limit check below.
-				double num = mCN / doubleValue;
+				double rate = mCN / doubleValue;
 				// Units ordered before UNIT_NLMIN are treated as per-hour and converted to seconds
 				// by 3600; the rest are per-minute and use 60.
 				if (getMedium(1).NUnit < TMediumUnit.MEDIUMUNIT_LITRE_MINUTE)
 				{
-					num /= 3600.0;
+					rate /= 3600.0;
 				}
 				else
 				{
-					num /= 60.0;
+					rate /= 60.0;
 				}
 				// The check passes only when the result is at most 2.0 per second; NaN also fails
 				// it.
-				result = (num <= 2.0);
+				result = (rate <= 2.0);
 				// Bits 0x60 are set whenever this mode is active; bit 1 alone carries the pass or
 				// fail result.
 				a_params[a_nOffset].parameterFlags |= (TParameterFlags)0x60;
@@ -578,38 +573,38 @@ namespace IXRIRIO.Trovis5006_TV4
 		{
 			CMedium310 medium = getMedium310(a_nMediumID);
 			double result = 0.0;
-			double num = container.limitVolumeInPercent;
+			double limitInPercent = container.limitVolumeInPercent;
 			if (medium.limitInPercent < (double)container.limitVolumeInPercent)
 			{
 				// The cast truncates the medium limit to whole percent before it is used as the
 				// cap.
-				num = (int)medium.limitInPercent;
+				limitInPercent = (int)medium.limitInPercent;
 			}
 			if (container.IsMCN())
 			{
 				// Same rounding as in updateMediumData: +0.01 guards truncation against
 				// floating-point error.
-				int num2 = (int)((double)container.limitVolumeInPercent * medium.RRho_FL_mix / medium.RRho_FL + 0.01);
-				double num3 = num;
-				if ((double)num2 < num)
+				int limitOperatingInPercent = (int)((double)container.limitVolumeInPercent * medium.RRho_FL_mix / medium.RRho_FL + 0.01);
+				double cappedLimitInPercent = limitInPercent;
+				if ((double)limitOperatingInPercent < limitInPercent)
 				{
-					num3 = num2;
+					cappedLimitInPercent = limitOperatingInPercent;
 				}
-				result = GetMCN(a_nMediumID) * num3 / 100.0;
+				result = GetMCN(a_nMediumID) * cappedLimitInPercent / 100.0;
 			}
 			else
 			{
-				// num divides here; it is a medium limit or limitVolumeInPercent, so a zero value
+				// limitInPercent divides here; it is a medium limit or limitVolumeInPercent, so a zero value
 				// gives infinity, which the cap at 100 then replaces.
-				int num4 = (int)(100.0 * (double)container.limitVolumeInPercent * medium.RRho_FL_mix / num / medium.RRho_FL + 0.01);
-				double num5 = 100.0;
-				if ((double)num4 < 100.0)
+				int limitOperatingInPercent = (int)(100.0 * (double)container.limitVolumeInPercent * medium.RRho_FL_mix / limitInPercent / medium.RRho_FL + 0.01);
+				double cappedLimitInPercent = 100.0;
+				if ((double)limitOperatingInPercent < 100.0)
 				{
-					num5 = num4;
+					cappedLimitInPercent = limitOperatingInPercent;
 				}
-				// The result scales SCN by the capped percentage; e.g. SCN 800 and num5 50 gives
+				// The result scales SCN by the capped percentage; e.g. SCN 800 and cappedLimitInPercent 50 gives
 				// 400.
-				result = GetSCN(a_nMediumID) * num5 / 100.0;
+				result = GetSCN(a_nMediumID) * cappedLimitInPercent / 100.0;
 			}
 			return result;
 		}
@@ -617,8 +612,7 @@ namespace IXRIRIO.Trovis5006_TV4
 		protected override double GetDP(int a_nMediumID, double a_h)
 		{
 			CMedium310 medium = getMedium310(a_nMediumID);
-			double result = medium.GetDP(a_h, container.GetH(), container300.Hs);
-			return result;
+			return medium.GetDP(a_h, container.GetH(), container300.Hs);
 		}
 
 		public override double getReferenceHeight(int a_nMedium)
@@ -630,8 +624,8 @@ namespace IXRIRIO.Trovis5006_TV4
 			if (!container300.IsMCN() && (double)medium.limitInPercent < (double)container300.limitVolumeInPercent)
 			{
 				// The volume scales with the cube of the S factor, as in GetMCN.
-				double num = container.V * medium.getSFactor() * medium.getSFactor() * medium.getSFactor();
-				result = container.GetFillingHeight((double)medium.limitInPercent * num / 100.0);
+				double volume = container.V * medium.getSFactor() * medium.getSFactor() * medium.getSFactor();
+				result = container.GetFillingHeight((double)medium.limitInPercent * volume / 100.0);
 			}
 			return result;
 		}
@@ -639,19 +633,19 @@ namespace IXRIRIO.Trovis5006_TV4
 		protected override double GetSCN(int a_nMediumID)
 		{
 			double result = 0.0;
-			double num = container.limitVolumeInPercent;
+			double limitInPercent = container.limitVolumeInPercent;
 			CMedium310 medium = getMedium310(a_nMediumID);
-			if (num > medium.limitInPercent)
+			if (limitInPercent > medium.limitInPercent)
 			{
-				num = (int)medium.limitInPercent;
+				limitInPercent = (int)medium.limitInPercent;
 			}
-			result = GetMCN(a_nMediumID) * num / 100.0;
+			result = GetMCN(a_nMediumID) * limitInPercent / 100.0;
 			return result;
 		}
 
 		internal override void updateMediumData(IList<ITreeItem> a_params, ref int a_nOffset)
 		{
-			int intValue = (int)a_params[a_nOffset].intValue;
+			int intValue = a_params[a_nOffset].intValue;
 			a_nOffset++;
 			CMedium310 medium = getMedium310(intValue);
 			double limitInPercent = medium.limitInPercent;
@@ -687,14 +681,14 @@ namespace IXRIRIO.Trovis5006_TV4
 
 		internal double getRate(int a_nMedium)
 		{
-			double num = container300.limitVolumeInPercent;
+			double limitVolumeInPercent = container300.limitVolumeInPercent;
 			if (container300.IsMCN())
 			{
-				return num;
+				return limitVolumeInPercent;
 			}
 			CMedium310 medium = getMedium310(a_nMedium);
 			// A zero medium limit makes this return infinity.
-			return 100.0 * num / medium.limitInPercent;
+			return 100.0 * limitVolumeInPercent / medium.limitInPercent;
 		}
 	}
 }

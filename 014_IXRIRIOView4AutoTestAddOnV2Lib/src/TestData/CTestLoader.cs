@@ -496,12 +496,12 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
                 //create test files
                 var l_strNameTest = System.IO.Path.GetFileNameWithoutExtension(a_RootTestfile);
                 this.m_rootFilePath = System.IO.Path.GetDirectoryName(a_RootTestfile)!;
-                DateTime l_timeLf0 = System.DateTime.Now; 
+                DateTime l_timeLoadStart = System.DateTime.Now; 
                 var l_TestRef = CItemTestHierarchie.CreateFromFile(a_RootTestfile, this);
                 SetInfo(new ItemTestFileInfo
                 {
                     FullFileName = a_RootTestfile,
-                    TimeToLoad = (System.DateTime.Now - l_timeLf0).TotalMilliseconds,
+                    TimeToLoad = (System.DateTime.Now - l_timeLoadStart).TotalMilliseconds,
                     Info = l_TestRef != null ? l_TestRef.ToString() : "ERROR"
 
                 });
@@ -633,8 +633,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             var l_origindir = Path.GetDirectoryName(a_strFileName)!;
             var l_filename = Path.GetFileName(a_strFileName)!;
             var l_relpath = Path.GetRelativePath(l_parentdir, l_origindir)!;
-            var l_relativePath = Path.Combine(l_relpath, l_filename)!;
-            return l_relativePath;
+            return Path.Combine(l_relpath, l_filename)!;
         }
         public static string ConvertToAbsolutePathToParent(string a_strParentDir, string a_strFileName)
         {
@@ -643,8 +642,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestData
             var l_filename = Path.GetFileName(a_strFileName)!;
             // A relative directory is resolved against the parent directory; an absolute one is
             // kept as is.
-            var l_fullCtrFilePath = Path.Combine(Path.GetFullPath(l_origindir, l_parentdir), l_filename);
-            return l_fullCtrFilePath;
+            return Path.Combine(Path.GetFullPath(l_origindir, l_parentdir), l_filename);
         }
         public static bool IsAbsolutePathsEqual( string a_strFullPathDir1, string a_strFullPathDir2 )
         {

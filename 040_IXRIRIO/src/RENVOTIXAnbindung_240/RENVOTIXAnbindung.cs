@@ -287,7 +287,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             // Parameter 130 is written as a little-endian 16-bit word at the position the XML
             // gives for ID 130. A value outside 0..65535 throws here, before any parameter has
             // been copied.
-            Array.Copy(BitConverter.GetBytes((ushort)Convert.ToUInt16(((ITreeItem)a_data[0].database.currentParameterTable.parameters[130]).intValue)), 0, Regler.aDatentraegerabbild, adrInt, 2);
+            Array.Copy(BitConverter.GetBytes(Convert.ToUInt16(((ITreeItem)a_data[0].database.currentParameterTable.parameters[130]).intValue)), 0, Regler.aDatentraegerabbild, adrInt, 2);
             #endregion //Adresse vorbelegen
 
             // Must run after the 0xFF/0 initialisation, because the bit fields are
@@ -493,7 +493,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 // other sub type selects bit 7, which reads as 0 or 128, not 0 or
                                 // 1.
                                 if (nBitAdress == 1)
-                                    a_data[i].Value = ((int)(Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127)).ToString();
+                                    a_data[i].Value = (Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127).ToString();
                                 else
                                     a_data[i].Value = ((int)((uint)Regler.aDatentraegerabbild[dbEntry.nPos] & 128U)).ToString();
                                 break;
@@ -1513,9 +1513,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
             // non-leap year gives month 2, day 14, so (2 << 8) + 14 = 526. Month lengths come from
             // the current calendar year, so the same day number can pack differently in leap and
             // non-leap years.
-            int nDaten = (nMonth << 8) + nDay;
-
-            return nDaten;
+            return (nMonth << 8) + nDay;
         }
         #endregion
 
@@ -1997,7 +1995,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                 case (int)SdcMemoryModuleKT.DataType.BitsInByte:
                                     schalt = (BitConverter.ToInt16(Regler.aDatentraegerabbild, dbEntry.nPos) & nMinutenBit) >> nBit;
 
-                                    dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)schalt).ToString();
+                                    dcDefaults[(a_data[i] as IBaseParameter).id] = schalt.ToString();
                                     break;
                                 case (int)SdcMemoryModuleKT.DataType.ErrMsgCodeFrom2Reg:
                                     {
@@ -2012,13 +2010,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_240
                                             // Auswertung Auto vs. Ein/Aus
                                             schalt = wert;
                                         }
-                                        dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)schalt).ToString();
+                                        dcDefaults[(a_data[i] as IBaseParameter).id] = schalt.ToString();
                                         break;
                                     }
                                 case (int)SdcMemoryModuleKT.DataType.ByteWMZ1ModeOrTariff:
                                     if (nBitAdress == 1)
                                     {
-                                        dcDefaults[(a_data[i] as IBaseParameter).id] = ((int)(Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127)).ToString();
+                                        dcDefaults[(a_data[i] as IBaseParameter).id] = (Regler.aDatentraegerabbild[dbEntry.nPos] & (byte)127).ToString();
                                     }
                                     else
                                     {

@@ -36,7 +36,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         {
             "9",   // pa_09_Folgeregler_Art_IOMZ
             "13",  // pa_13_GetouchtsicherheitBinaereutputs
-            "15",  // pa_15_Modus_aktiv,  es muss von offline nach online gewechselt werden (Siehe Bug 41)
+            "15",  // pa_15_Modus_aktiv,  es muss von offline nach online gewechselt werden
             "16",  // pa_16_Gesperrte_Handbedienung
             "17"   // pa_17_Zwangsstellung
         };
@@ -135,7 +135,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
             string strTopic = xmlProtocolTable.getCommunicationParameterValue("Topic");
 
             XmlDocument doc = new XmlDocument();
-            ((XmlDocument)doc).Load(((a_data[0].database.getAdditionalValue("ModuleDirectory"))).ToString() + "/../" + stxmlDatabaseFilename);
+            doc.Load(((a_data[0].database.getAdditionalValue("ModuleDirectory"))).ToString() + "/../" + stxmlDatabaseFilename);
 
             XmlElement root = doc.DocumentElement;
             XmlNode xmlNodeReglerTypTable = root.SelectSingleNode(string.Format("descendant::Geraeteliste[Topic='{0}']", strTopic)).SelectSingleNode("./Tabelle");
@@ -390,7 +390,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 nEntry = GetXMLData(a_data[i], dbSPPTabelle);
                             }
                             DataType nDatentyp = (DataType)int.Parse(nEntry.strType);
-                            int nBobbleLen = 0;
+                            int nStrLen = 0;
                             int nBit = 0;
                             int nMask = 0;
                             int n2BitAdress = 0;
@@ -407,7 +407,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
-                                    nBobbleLen = int.Parse(nEntry.strSubType);
+                                    nStrLen = int.Parse(nEntry.strSubType);
                                 }
                                 else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
@@ -503,12 +503,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     a_data[i].Value = strDatex;
                                     break;
                                 case DataType.Text:
-                                    string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nBobbleLen).Trim('\0');
+                                    string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nStrLen).Trim('\0');
                                     a_data[i].Value = strPar;
                                     break;
                                 case DataType.ByteArray:  //VISIBLE_MEMORY
-                                    char[] aString = new char[nBobbleLen * 2];
-                                    for (int j = 0; j < nBobbleLen; j++)
+                                    char[] aString = new char[nStrLen * 2];
+                                    for (int j = 0; j < nStrLen; j++)
                                     {
                                         byte bytVal = Regler.aDatentraegerabbild[j + nEntry.nPos];
                                         aString[2 * j] = HEX_TABLE[bytVal >> 4];
@@ -560,7 +560,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
                         int nCommunicationItem = int.Parse(a_data[i].communicationItem);
                         DataType nDatentyp = (DataType)int.Parse(nEntry.strType);
-                        int nBobbleLen = 0;
+                        int nStrLen = 0;
                         int nBit = 0;
                         int nMask = 0;
                         int n2BitAdress = 0;
@@ -574,7 +574,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                         {
                             if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                             {
-                                nBobbleLen = int.Parse(nEntry.strSubType);
+                                nStrLen = int.Parse(nEntry.strSubType);
                             }
                             else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                             {
@@ -852,7 +852,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 byte[] aString = System.Text.Encoding.ASCII.GetBytes(paramToBeCopied.Value);
                                 // Stored ASCII is padded with zero bytes to the fixed length;
                                 // longer text is cut off. The reader removes the zero bytes again.
-                                for (int j = 0; j < nBobbleLen; j++)
+                                for (int j = 0; j < nStrLen; j++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + j] = (j < aString.Length) ? aString[j] : (byte)0;
                                 }
@@ -863,11 +863,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 // Hex strings that are too short are padded on the right with '0'
                                 // up to two digits per byte. Example: length 2 and "AB" gives
                                 // "AB00", stored as 0xAB, 0x00. Longer input is cut off.
-                                for (int j = nCurrValueLen; j < nBobbleLen * 2; j++)
+                                for (int j = nCurrValueLen; j < nStrLen * 2; j++)
                                 {
                                     strValue += "0";
                                 }
-                                for (int j = 0; j < nBobbleLen; j++)
+                                for (int j = 0; j < nStrLen; j++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + j] = Convert.ToByte(strValue.Substring(j * 2, 2), 16);
                                 }
@@ -1054,7 +1054,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             string communicationItem = liEditierteWerte[i].communicationItem;
                             DB_ENTRY nEntry = dbSPPTabelle[communicationItem];
 
-                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), ((DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                            InsertItemToOldAbbild((DataType)int.Parse(nEntry.strType), ((DataType)int.Parse(nEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nEntry, Regler, liEditierteWerte[i]); // wg Invisible Problem
                         }
                     }
                     else
@@ -1071,7 +1071,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 DB_ENTRY nOrgEntry = dbSPPTabelle[strOrgSdc];
                                 if (!nOrgEntry.bOfflineWrite)
                                     break;
-                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), ((DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nOrgEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // Siehe Bug 20 wg Invisible Problem
+                                InsertItemToOldAbbild((DataType)int.Parse(nOrgEntry.strType), ((DataType)int.Parse(nOrgEntry.strType) == DataType.ByteRoomRef || (DataType)int.Parse(nOrgEntry.strType) == DataType.Text) ? sValueOriginal : sValue, nOrgEntry, Regler, liEditierteWerte[i]); // wg Invisible Problem
                                 break;
                             }
                         }
@@ -1166,14 +1166,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     }
                     break;
                 case DataType.ByteArray:
-                    int nBobbleLen = int.Parse(dbEntry.strSubType);
+                    int nStrLen = int.Parse(dbEntry.strSubType);
                     int nCurrValueLen = sValue.Length;
                     string strValue = sValue;
-                    for (int i = nCurrValueLen; i < nBobbleLen * 2; i++)
+                    for (int i = nCurrValueLen; i < nStrLen * 2; i++)
                     {
                         strValue += "0";
                     }
-                    for (int i = 0; i < nBobbleLen; i++)
+                    for (int i = 0; i < nStrLen; i++)
                     {
                         Regler.aDatentraegerabbild[dbEntry.nPos + i] = Convert.ToByte(strValue.Substring(i * 2, 2), 16);
                     }
@@ -1196,7 +1196,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     // communication item.
                     int nEditable = 1;
                     DataType nDatentyp = (DataType)int.Parse(nEntry.strType);
-                    int nBobbleLen = 0;
+                    int nStrLen = 0;
                     int nBit = 0;
                     int nMask = 0;
                     int n2BitAdress = 0;
@@ -1211,7 +1211,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     {
                         if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                         {
-                            nBobbleLen = int.Parse(nEntry.strSubType);
+                            nStrLen = int.Parse(nEntry.strSubType);
                         }
                         else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                         {
@@ -1335,20 +1335,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 Array.Copy(BitConverter.GetBytes(nBa_bits), 0, Regler.aDatentraegerabbild, nEntry.nPos, 2);
                                 break;
                             case DataType.Text:
-                                byte[] aString = System.Text.Encoding.ASCII.GetBytes(((ITreeItem)a_data).Value);
-                                for (int i = 0; i < nBobbleLen; i++)
+                                byte[] aString = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
+                                for (int i = 0; i < nStrLen; i++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + i] = (i < aString.Length) ? aString[i] : (byte)0;
                                 }
                                 break;
                             case DataType.ByteArray:
-                                int nCurrValueLen = ((ITreeItem)a_data).Value.Length;
-                                string strValue = ((ITreeItem)a_data).Value;
-                                for (int i = nCurrValueLen; i < nBobbleLen * 2; i++)
+                                int nCurrValueLen = a_data.Value.Length;
+                                string strValue = a_data.Value;
+                                for (int i = nCurrValueLen; i < nStrLen * 2; i++)
                                 {
                                     strValue += "0";
                                 }
-                                for (int i = 0; i < nBobbleLen; i++)
+                                for (int i = 0; i < nStrLen; i++)
                                 {
                                     Regler.aDatentraegerabbild[nEntry.nPos + i] = Convert.ToByte(strValue.Substring(i * 2, 2), 16);
                                 }
@@ -1396,16 +1396,16 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         {
             int i = 1;
             int nTage = 0;
-            int surroundAbove = 0;
+            int nTageSumme = 0;
             int nDay = Convert.ToInt32(strDatum);
             for (; ; i++)
             {
-                surroundAbove += DateTime.DaysInMonth(DateTime.Now.Year, i);
-                if (surroundAbove >= nDay)
+                nTageSumme += DateTime.DaysInMonth(DateTime.Now.Year, i);
+                if (nTageSumme >= nDay)
                     break;
             }
-            surroundAbove -= DateTime.DaysInMonth(DateTime.Now.Year, i);
-            nTage = nDay - surroundAbove;
+            nTageSumme -= DateTime.DaysInMonth(DateTime.Now.Year, i);
+            nTage = nDay - nTageSumme;
             // Encodes a day-of-year as month in the high byte and day in the low byte, using the
             // current year's month lengths. Example: 45 gives February 14, stored as (2 << 8) + 14
             // = 526. A value of zero or below stops in January with a day of zero or less; a value
@@ -1634,7 +1634,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
             for (i = 0; i < Regler.stSichtbarkeit.stZPs.nAnzahlZeitprogramme; i++)
             {
-                while (!(((ITreeItem)a_data[nIndex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))) nIndex++;
+                while (!(a_data[nIndex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))) nIndex++;
 
                 if (visible[i] == 1)
                     a_data[nIndex].directoryFlags |= IXRIRIO.CoreObjects.TDirectoryFlags.FlagVisible;
@@ -1679,30 +1679,30 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                 nIndex++;
             }
 
-            int nUnitID = ((ITreeItem)a_data[nIndex + 1]).intValue;
+            int nUnitID = a_data[nIndex + 1].intValue;
             bool boUnitID = true;
             if (nUnitID == 0)
                 boUnitID = false;
 
-            int nMFU = ((ITreeItem)a_data[nIndex + 2]).intValue;
+            int nMFU = a_data[nIndex + 2].intValue;
             bool boMFU = true;
             if (nMFU == 0)
                 boMFU = false;
 
-            int nCSU = ((ITreeItem)a_data[nIndex + 3]).intValue;
+            int nCSU = a_data[nIndex + 3].intValue;
             bool boCSU = true;
             if (nCSU == 0)
                 boCSU = false;
 
-            int nTDU = ((ITreeItem)a_data[nIndex + 4]).intValue;
+            int nTDU = a_data[nIndex + 4].intValue;
             bool boTDU = true;
             if (nTDU == 0)
                 boTDU = false;
 
             // Parameter fuer die Freigabe der verschiedene Paramatergruppen
-            int nTateNr_PA14 = ((ITreeItem)a_data[nIndex + 5]).intValue; // Temp.anw.  S.119
-            int nComboToken = ((ITreeItem)a_data[nIndex + 6]).intValue;
-            int nComboToken2 = ((ITreeItem)a_data[nIndex + 7]).intValue;
+            int nTateNr_PA14 = a_data[nIndex + 5].intValue; // Temp.anw.  S.119
+            int nComboToken = a_data[nIndex + 6].intValue;
+            int nComboToken2 = a_data[nIndex + 7].intValue;
 
             // All items in both blocks are first marked as not shown; each condition below then
             // copies the flags of block +8 into one of them.
@@ -1848,7 +1848,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 nEntry = GetXMLData(a_data[i], dbSPPTabelle);
                             }
                             DataType nDatentyp = (DataType)int.Parse(nEntry.strType);
-                            int nBobbleLen = 0;
+                            int nStrLen = 0;
                             int nBit = 0;
                             int nMask = 0;
                             int n2BitAdress = 0;
@@ -1863,7 +1863,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                             {
                                 if (nDatentyp == DataType.ByteArray || nDatentyp == DataType.Text)
                                 {
-                                    nBobbleLen = int.Parse(nEntry.strSubType);
+                                    nStrLen = int.Parse(nEntry.strSubType);
                                 }
                                 else if (nDatentyp == DataType.ByteWMZ1ModeOrTariff)
                                 {
@@ -1943,12 +1943,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = strDatex;
                                     break;
                                 case DataType.Text:
-                                    string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nBobbleLen).Trim('\0');
+                                    string strPar = System.Text.Encoding.ASCII.GetString(Regler.aDatentraegerabbild, nEntry.nPos, nStrLen).Trim('\0');
                                     dcDefaults[((a_data[i] as IBaseParameter)).id] = strPar;
                                     break;
                                 case DataType.ByteArray:  //VISIBLE_MEMORY
-                                    char[] aString = new char[nBobbleLen * 2];
-                                    for (int j = 0; j < nBobbleLen; j++)
+                                    char[] aString = new char[nStrLen * 2];
+                                    for (int j = 0; j < nStrLen; j++)
                                     {
                                         byte bytVal = Regler.aDatentraegerabbild[j + nEntry.nPos];
                                         aString[2 * j] = HEX_TABLE[bytVal >> 4];

@@ -353,7 +353,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 Trace.WriteLine(string.Format(">>>>>> UpdateAfterUpload_200 <<<<<<\n"));
 
                 IOperatingMode temp2 = (a_applicationInfo.getAdditionalValue("OperatingMode") as IOperatingMode);
-                int ccc = temp2.getUserLevel();
+                int nUserLevel = temp2.getUserLevel();
                 TTV4Action action = temp2.getAction();
                 Trace.WriteLine(string.Format("ccccc {0}", action.ToString()));
 
@@ -771,13 +771,13 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 ((CBaseDatabase)a_applicationInfo.getDatabase()).currentParameterTable.parameters[9].postRead(a_delayedOperation);
                             }
 
-                            IBaseParameter temp1 = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[9];
+                            IBaseParameter shadowAnlage = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[9];
                             int segmentMonitor = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[2].intValue;
                             int feldMonitor = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[8].intValue;
                             int kaskadenMonitor = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[6].intValue;
                             int antriebMonitor = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[5].intValue;
                             (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[4].intValue = segmentMonitor >= 304 ? 1 : 0;
-                            Utility.SetShadowAnlage(temp1, segmentMonitor, feldMonitor, kaskadenMonitor, antriebMonitor);
+                            Utility.SetShadowAnlage(shadowAnlage, segmentMonitor, feldMonitor, kaskadenMonitor, antriebMonitor);
 
                             IBaseParameter CcuKommSchnittstelle = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[5];
                             IBaseParameter MmKommSchnittstelle = (a_applicationInfo.getDatabase() as CBaseDatabase).currentParameterTable.parameters[6];
@@ -893,10 +893,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
             pConfData.setup_co_daten();
 
             byte[][] ziCoInfo = Utility.CreateJaggedArray<byte[][]>(8, 3);
-            int[] many = new int[] { CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3 };
+            int[] coIndizes = new int[] { CGlobals.CO1, CGlobals.CO2, CGlobals.CO4, CGlobals.CO5, CGlobals.CO6, CGlobals.CO7, CGlobals.CO8, CGlobals.CO3 };
             for (i = 0; i < 8; i++)
             {
-                Array.Copy(pConfData.conf.info[many[i]], ziCoInfo[i], 3);
+                Array.Copy(pConfData.conf.info[coIndizes[i]], ziCoInfo[i], 3);
             }
 
             caption = string.Empty;
@@ -1010,7 +1010,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 pDataManager.MoveIterator(20);
                 for (i = 0; i < 4; i++)
                 {
-                    pDataManager.AddString((float)tempfloat[i], 2, 0);
+                    pDataManager.AddString(tempfloat[i], 2, 0);
                     Trace.WriteLine(string.Format("PostEditFlowRate CGlobals.CO5FB10 || CGlobals.CO6FB12 Pa{0}={1}", i, tempfloat[i]));
                 }
                 pDataManager.MoveIterator(-24);
@@ -1021,7 +1021,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 pDataManager.MoveIterator(24);
                 for (i = 0; i < 4; i++)
                 {
-                    pDataManager.AddString((float)tempfloat[i + 4], 2, 0);
+                    pDataManager.AddString(tempfloat[i + 4], 2, 0);
                     Trace.WriteLine(string.Format("PostEditFlowRate CGlobals.CO5FB11 || CGlobals.CO6FB11 Pa{0}={1}", i, tempfloat[i + 4]));
                 }
                 pDataManager.MoveIterator(-28);
@@ -2347,7 +2347,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             ITreeItem temp = a_data[0];
 
             // Wert des letzten Item wird gemerkt
-            string temp1 = a_data[0].Value;
+            string strLastItemValue = a_data[0].Value;
 
             // Item wird nicht mehr benötigt
             a_data.RemoveAt(0);
@@ -2357,7 +2357,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, tempAbbild, m_dbSPPTabelle);
 
             // Wert wieder zuweisen
-            temp.Value = temp1;
+            temp.Value = strLastItemValue;
 
             RENVOTIXAnbindung.EinzelnenParameterWertInReglerabbildKopieren(temp, tempAbbild, m_dbSPPTabelle);
 

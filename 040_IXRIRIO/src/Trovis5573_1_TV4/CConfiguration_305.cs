@@ -363,7 +363,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool origCommSnap = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified();
+            bool origCommSnap = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (!Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -384,7 +384,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 TTV4Action lApplicationAction = lOp.getAction();
 
                 Trace.WriteLine(string.Format("ccccc {0}", lApplicationAction));
-                bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+                bool isOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
                 // Create open values factory setting after deletion of database
                 if (lApplicationAction == IXRIRIO.TV4Interfaces.TTV4Action.TV4_ACTION_NEW)
@@ -705,18 +705,18 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                             bool allTheSame = true;
                                             for (int i = 0; i < keyVal.Value.Count - 1; i++)
                                             {
-                                                if (((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[i]].Id)]).Value !=
-                                                    ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[i + 1]].Id)]).Value)
+                                                if (a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[i]].Id)].Value !=
+                                                    a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[i + 1]].Id)].Value)
                                                 {
                                                     allTheSame = false;
                                                     break;
                                                 }
                                             }
-                                            if (allTheSame && (((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(keyVal.Key)]).Value !=
-                                                ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[0]].Id)]).Value))
+                                            if (allTheSame && (a_data[0].database.currentParameterTable.parameters[int.Parse(keyVal.Key)].Value !=
+                                                a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[0]].Id)].Value))
                                             {
-                                                ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(keyVal.Key)]).Value =
-                                                    ((IBaseParameter)a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[0]].Id)]).Value;
+                                                a_data[0].database.currentParameterTable.parameters[int.Parse(keyVal.Key)].Value =
+                                                    a_data[0].database.currentParameterTable.parameters[int.Parse(sppParaTable[keyVal.Value[0]].Id)].Value;
                                             }
                                         }
                                     }
@@ -827,7 +827,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             {
                 throw ex5;
             }
-            if ((!origCommSnap && ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isModified()))
+            if ((!origCommSnap && ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified()))
             {
                 ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
             }
@@ -1070,7 +1070,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             bool downLoad;
             string sFlag = a_CDataList.ExtractString();
             downLoad = a_CDataList.ExtractInt() != 0;
-            downLoad = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            downLoad = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
             Trace.WriteLine(string.Format(">>>> PostEditFBArray BitArry={0} >>", sFlag));
             int dim1 = dwBuffer.Length;
@@ -1323,7 +1323,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             string lVersion = (a_applicationInfo.getDatabase() as CBaseDatabase).versionTable.currentVersionNr.ToString();
             string szText = a_CDataList.ExtractString();
 
-            int lMin = a_CDataList.ExtractInt();
+            int lBitNum = a_CDataList.ExtractInt();
 
             int lEnableMask = a_CDataList.ExtractInt();
 
@@ -1410,7 +1410,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     {
                         CGlobals.g_intSonderFlags2_200 = CGlobals.g_intSonderFlags2_200 | (1 << 0);  // Heizung - Flag muss gesetzt werden
 
-                        string sEnable = string.Format("{0}", ((lEnableMask & (1 << lMin)) != 0) ? 1 : 0);
+                        string sEnable = string.Format("{0}", ((lEnableMask & (1 << lBitNum)) != 0) ? 1 : 0);
 
                         string sLogging;
                         sLogging = string.Format("{0}  {1:X4}", sEnable, lEnableMask);
@@ -1452,11 +1452,11 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                             if (int.Parse(sEnable) != 0)
                             {
-                                lEnableMask = lEnableMask | (1 << lMin);
+                                lEnableMask = lEnableMask | (1 << lBitNum);
                             }
                             else
                             {
-                                lEnableMask = lEnableMask & ~(1 << lMin);
+                                lEnableMask = lEnableMask & ~(1 << lBitNum);
                             }
 
                             a_CDataList.InitIterator();
@@ -1580,10 +1580,10 @@ namespace IXRIRIO.Trovis5573_1_TV4
             lObj5573_1.m_iUserLevel = a_applicationInfo.getDatabase().userLevel;
             lObj5573_1.ExtractCommonData(ref  a_CDataList);
 
-            int lin = a_CDataList.ExtractInt();
+            int lChoice = a_CDataList.ExtractInt();
             int lSpecFlags = a_CDataList.ExtractInt();
 
-            if (lin != 0)
+            if (lChoice != 0)
             {
                 if ((lSpecFlags & 2) == 0)
                 {
@@ -1616,52 +1616,52 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager a_CDataList = new CDataManager(a_data);
             a_CDataList.InitIterator();
 
-            float lschdVersion2 = (float)a_CDataList.ExtractFloat();
-            lschdVersion2 = (a_applicationInfo.getDatabase() as CBaseDatabase).versionTable.currentVersionNr;
+            float lVersionNr = (float)a_CDataList.ExtractFloat();
+            lVersionNr = (a_applicationInfo.getDatabase() as CBaseDatabase).versionTable.currentVersionNr;
 
-            int lin = a_CDataList.ExtractInt();
-            if (lin == 0 && lschdVersion2 >= 200)
+            int lChoice = a_CDataList.ExtractInt();
+            if (lChoice == 0 && lVersionNr >= 200)
             {
                 return true;
             }
 
             a_CDataList.MoveIterator(1);
-            int lMin = a_CDataList.ExtractInt();
+            int lBitNum = a_CDataList.ExtractInt();
             int lEnableMask = a_CDataList.ExtractInt();
-            int lAn03 = a_CDataList.ExtractInt();
-            int lVar = a_CDataList.ExtractInt();
+            int lBegrenzung = a_CDataList.ExtractInt();
+            int lItemCount = a_CDataList.ExtractInt();
 
-            if (lschdVersion2 >= 200)
+            if (lVersionNr >= 200)
             {
-                lin = (lEnableMask & (1 << lMin)) != 0 ? 1 : 0;
+                lChoice = (lEnableMask & (1 << lBitNum)) != 0 ? 1 : 0;
             }
 
-            if (lVar != 0)
+            if (lItemCount != 0)
             {
-                string formatter2 = string.Format("PostEditSchleichMengBegr {0} value {1}", a_data.Count, lin);
+                string formatter2 = string.Format("PostEditSchleichMengBegr {0} value {1}", a_data.Count, lChoice);
             }
 
-            for (int x = 0; x < lVar; x++)
+            for (int x = 0; x < lItemCount; x++)
             {
-                a_CDataList.AddString(lin, 2);
+                a_CDataList.AddString(lChoice, 2);
             }
 
-            if (lin == 0)
+            if (lChoice == 0)
             {
-                lEnableMask = lEnableMask & ~(1 << lMin); // das Bit rücksetzen
+                lEnableMask = lEnableMask & ~(1 << lBitNum); // das Bit rücksetzen
             }
             else
             {
-                lEnableMask = lEnableMask | (1 << lMin);
+                lEnableMask = lEnableMask | (1 << lBitNum);
             }
 
             a_CDataList.InitIterator();
             a_CDataList.MoveIterator(2);
-            a_CDataList.AddString(((lEnableMask & (1 << lMin)) != 0) ? 1 : 0, 2);
+            a_CDataList.AddString(((lEnableMask & (1 << lBitNum)) != 0) ? 1 : 0, 2);
             a_CDataList.MoveIterator(1);
             a_CDataList.AddString(lEnableMask, 2);
             a_CDataList.MoveIterator(2);
-            string formatter3 = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", lEnableMask, lin);
+            string formatter3 = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", lEnableMask, lChoice);
 
             return true;
         }
@@ -1672,11 +1672,11 @@ namespace IXRIRIO.Trovis5573_1_TV4
             CDataManager a_CDataList = new CDataManager(a_data);
             a_CDataList.InitIterator();
             int lSFKT = a_CDataList.ExtractInt();
-            int ex02 = a_CDataList.ExtractInt();
-            ex02 = a_applicationInfo.getDatabase().userLevel;
+            int lUserLevel = a_CDataList.ExtractInt();
+            lUserLevel = a_applicationInfo.getDatabase().userLevel;
             int nLast = (lSFKT & 32) != 0 ? 32 : 0;
 
-            switch (ex02)
+            switch (lUserLevel)
             {
                 case 1:
                 case 3:
@@ -1784,43 +1784,43 @@ namespace IXRIRIO.Trovis5573_1_TV4
             }
             a_CDataList.MoveIterator(1);
 
-            int lMin = a_CDataList.ExtractInt();
+            int lBitNum = a_CDataList.ExtractInt();
             int lEnableMask = a_CDataList.ExtractInt();
-            int lAn03 = a_CDataList.ExtractInt();
-            int lVar = a_CDataList.ExtractInt();
+            int lBegrenzung = a_CDataList.ExtractInt();
+            int lItemCount = a_CDataList.ExtractInt();
             if (lDisplay >= 200)
             {
-                nReadOnly = ((lEnableMask & (1 << lMin)) != 0) ? 1 : 0;
+                nReadOnly = ((lEnableMask & (1 << lBitNum)) != 0) ? 1 : 0;
             }
 
-            if (lVar != 0)
+            if (lItemCount != 0)
             {
                 string formatter2 = string.Format("PostEditSchleichMengBegr {0} value {1}", 
                     Enumerable.Count<ITreeItem>(a_data), nReadOnly);
             }
 
-            for (int x = 0; x < lVar; x++)
+            for (int x = 0; x < lItemCount; x++)
             {
                 a_CDataList.AddString(nReadOnly, 2);
             }
 
             if (nReadOnly == 0)
             {
-                lEnableMask = lEnableMask & ~(1 << lMin); //das Bit rücksetzen
+                lEnableMask = lEnableMask & ~(1 << lBitNum); //das Bit rücksetzen
             }
             else
             {
-                lEnableMask = lEnableMask | (1 << lMin);
+                lEnableMask = lEnableMask | (1 << lBitNum);
             }
 
             a_CDataList.InitIterator();
 
             a_CDataList.MoveIterator(2);
 
-            a_CDataList.AddString(((lEnableMask & (1 << lMin)) != 0) ? 1 : 0, 2);
+            a_CDataList.AddString(((lEnableMask & (1 << lBitNum)) != 0) ? 1 : 0, 2);
             a_CDataList.MoveIterator(1);
             a_CDataList.AddString(lEnableMask, 2);
-            a_CDataList.AddString(lAn03, 2);
+            a_CDataList.AddString(lBegrenzung, 2);
 
 
             string formatter3 = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", lEnableMask, nReadOnly);
@@ -1865,12 +1865,12 @@ namespace IXRIRIO.Trovis5573_1_TV4
                 CDataManager a_CDataList = new CDataManager(a_data);
                 a_CDataList.InitIterator();
 
-                bool ex00 = a_CDataList.ExtractInt() != 0;
+                bool isImport = a_CDataList.ExtractInt() != 0;
                 int nTarif = a_CDataList.ExtractInt();
                 int nTarXChange = a_CDataList.ExtractInt();
                 CGlobals.g_intTarifUmSchaltung_200 = nTarXChange;
 
-                if (ex00)
+                if (isImport)
                 {
                     nTarXChange = (byte)nTarif | (byte)CGlobals.g_intTarifUmSchaltung_200;
 
@@ -1930,7 +1930,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             a_CDataList.ExtractInt();
 
-            bool lOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool lOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             lDownload = a_CDataList.ExtractInt() != 0;
             // Prüfen ob Datei geladen oder online ausgelesen wird
 
@@ -2051,7 +2051,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             lObj5573_1.GetInfo(CGlobals.CO9, CGlobals.F08);  // Mischer-Heizung CO9 in Anlage 40
             co4_aktiv = lObj5573_1.WWmitMischer();
 
-            bool lOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool lOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             bool lDownload = a_CDataList.ExtractInt() != 0;
 
             Trace.WriteLine("PostEditM2Param_190 Called with bCo4Active ={0} -(Onlin)", co4_aktiv.ToString());
@@ -2496,7 +2496,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         //Called for PreReadOnline
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            if (((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode)
+            if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode)
             {
                 if ((DateTime.Now - m_dtLetztesAuslesen).TotalSeconds > 60)
                 {
@@ -2654,7 +2654,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
         //Stope doing something at online auslesen
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool isOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             if (isOnlineMode && (a_data[0].parameterFlags & TParameterFlags.FlagDisabled) == 0)
             {
                 a_data[0].Value = a_data[0].defaultValue;
@@ -2676,7 +2676,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
             a_CDataList.ExtractString();
             a_CDataList.ExtractInt();
-            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool isOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
 
 
             a_CDataList.ExtractInt();
@@ -2906,7 +2906,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
             Trace.WriteLine(string.Format("PostReadID action {0}", 
                 lApplicationAction));
             bool bSingleRWMode = (((int)lApplicationAction & (int)TTV4Action.ImportExport) != 0);
-            bool isOnlineMode = ((IApplicationRemoteControl)((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl"))).isOnlineMode;
+            bool isOnlineMode = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isOnlineMode;
             bool a_lft = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex].protocolName != "Speichermodul";
 
             if(nSPP_Count == 5573)

@@ -50,7 +50,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 			                                      Dictionary<int, DB_ENTRY> dbSPPTabelle)
 		{
             // Erstmal alles löschen
-            for (int i = 0; i < 4096; i++)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
 			{
 				// Every byte starts at 0xFF. This must run before the zeroing below, which leaves
 				// only the format and list bytes at 0.
@@ -108,8 +108,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 			// Parameter 130 is stored as a little-endian word at the position that the XML gives
 			// for ID 130. It must fit 0..65535.
 			ushort value = System.Convert.ToUInt16(((ITreeItem) a_data[0].database.currentParameterTable.parameters[130]).intValue);
-			byte[] temp = BitConverter.GetBytes(value);
-			Array.Copy(temp, 0, Regler.aDatentraegerabbild, nPos, 2);   // Auf das Abbild der bestückten Zeitprogramme und Verriegelungen kopieren
+			byte[] valueBytes = BitConverter.GetBytes(value);
+			Array.Copy(valueBytes, 0, Regler.aDatentraegerabbild, nPos, 2);   // Auf das Abbild der bestückten Zeitprogramme und Verriegelungen kopieren
 
             // Parameters are copied only after the image has been cleared and parameter 130 has
             // been written. Fields that overlap are set by the parameter values.
@@ -131,7 +131,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                        Dictionary<string,DB_ENTRY> dbSPPTabelle)
 		{
             // Erstmal alles löschen
-            for (int i = 0; i < 4096; i++)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 0xff;
             }
@@ -577,12 +577,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                                 if (itemToBeCopied.intValue >= 4096)
                                                 {
                                                     bVal = Convert.ToByte(itemToBeCopied.intValue & 0xFF);
-                                                    byResponseTime = (itemToBeCopied.intValue & ~(int)0x0FFF) >> 12;
+                                                    byResponseTime = (itemToBeCopied.intValue & ~0x0FFF) >> 12;
                                                 }
                                                 else
                                                 {
                                                     bVal = System.Convert.ToByte(itemToBeCopied.intValue & 0xFF);
-                                                    byResponseTime = (itemToBeCopied.intValue & ~(int)0xFF) >> 8;
+                                                    byResponseTime = (itemToBeCopied.intValue & ~0xFF) >> 8;
                                                 }
 
                                                 IEnumerable<ITreeItem> enuTrendprognose = from item in a_data
@@ -678,8 +678,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & (~stelleMasked));
                                             Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] & (~stelleMasked));
 
-                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | ((int)nHelp1 << nStelle));
-                                            Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] | ((int)nHelp2 << nStelle));
+                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (nHelp1 << nStelle));
+                                            Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] | (nHelp2 << nStelle));
                                         }
 
                                         break;
@@ -691,14 +691,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                             // parameters share one byte. The value must fit in the
                                             // low 7 bits, or it overwrites bit 7.
                                             Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x80);
-                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (byte)System.Convert.ToByte(itemToBeCopied.intValue));
+                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | System.Convert.ToByte(itemToBeCopied.intValue));
                                         }
                                         else
                                         {
                                             // Bit 7 is set from the value, so only 0 or 128 keep
                                             // the low 7 bits intact.
                                             Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x7f);
-                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (byte)System.Convert.ToByte(itemToBeCopied.intValue));
+                                            Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | System.Convert.ToByte(itemToBeCopied.intValue));
                                         }
                                         break;
 
@@ -708,17 +708,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         // GetBytes(int) gives four bytes, of which only the low
                                         // two are copied, in little-endian order.
                                         int nWert = System.Convert.ToUInt16(itemToBeCopied.intValue);
-                                        byte[] temp = BitConverter.GetBytes(nWert);
-                                        Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
+                                        byte[] valueBytes = BitConverter.GetBytes(nWert);
+                                        Array.Copy(valueBytes, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                         break;
                                     case DataType.ByteTemp:
-                                        int tmp1 = System.Convert.ToInt16(itemToBeCopied.intValue);
+                                        int nTemperaturWert = System.Convert.ToInt16(itemToBeCopied.intValue);
                                         // This is the inverse of the reader. -30..204 maps to +30
                                         // and everything else maps to +285, for example -35 gives
                                         // 250. A value outside -50..204 gives a number outside
                                         // 0..255. Convert.ToByte then throws and the outer catch
                                         // skips the parameter.
-                                        int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
+                                        int nWert1 = !((-30 <= nTemperaturWert) && (nTemperaturWert <= 204)) ? nTemperaturWert + 285 : nTemperaturWert + 30;
                                         Regler.aDatentraegerabbild[dbn.nPos] = System.Convert.ToByte(nWert1);
                                         break;
                                     case DataType.ByteRoomRef:
@@ -733,8 +733,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                         // GetDate returns an int. Array.Copy takes only its low
                                         // two bytes, which are the day first and then the month.
                                         nWert1 = GetDate(itemToBeCopied.Value);
-                                        byte[] temp1 = BitConverter.GetBytes(nWert1);
-                                        Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
+                                        byte[] dateBytes = BitConverter.GetBytes(nWert1);
+                                        Array.Copy(dateBytes, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                         break;
                                     case DataType.Text:
                                         byte[] res = System.Text.Encoding.ASCII.GetBytes(itemToBeCopied.Value);
@@ -1045,15 +1045,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 				case DataType.Int16Intel:
 				case DataType.Int16IntelMDBReg:
 					int nWert = Convert.ToUInt16(sValue);
-					byte[] temp = BitConverter.GetBytes(nWert);
-					Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
+					byte[] valueBytes = BitConverter.GetBytes(nWert);
+					Array.Copy(valueBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					break;
 				case DataType.ByteTemp:
-					int tmp1 = Convert.ToInt16(sValue);
+					int nTemperaturWert = Convert.ToInt16(sValue);
 					// Same mapping as in ParameterWerteInReglerabbildKopieren, for example -10
 					// gives 20 and -40 gives 245. A value outside -50..204 throws and the entry is
 					// skipped.
-					int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
+					int nWert1 = !((-30 <= nTemperaturWert) && (nTemperaturWert <= 204)) ? nTemperaturWert + 285 : nTemperaturWert + 30;
 					Regler.aDatentraegerabbild[dbEntry.nPos] = Convert.ToByte(nWert1);
 					break;
 				case DataType.ByteRoomRef:
@@ -1063,8 +1063,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
 					break;
 				case DataType.DayOfYear:
 					nWert1 = GetDate(sValue);
-					byte[] temp1 = BitConverter.GetBytes(nWert1);
-					Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
+					byte[] dateBytes = BitConverter.GetBytes(nWert1);
+					Array.Copy(dateBytes, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
 					break;
 				case DataType.Text:
 					int nLength = int.Parse(dbEntry.strSubType);
@@ -1228,8 +1228,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                     Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & (~stelleMasked));
                                     Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] & (~stelleMasked));
 
-                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | ((int)nHelp1 << nStelle));
-                                    Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] | ((int)nHelp2 << nStelle));
+                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (nHelp1 << nStelle));
+                                    Regler.aDatentraegerabbild[nDateLow] = (byte)(Regler.aDatentraegerabbild[nDateLow] | (nHelp2 << nStelle));
                                 }
 
                                 break;
@@ -1238,24 +1238,24 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 if (tmpDay == 1)
                                 {
                                     Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x80);
-                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (byte)System.Convert.ToByte(a_data.intValue));
+                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | System.Convert.ToByte(a_data.intValue));
                                 }
                                 else
                                 {
                                     Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] & 0x7f);
-                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | (byte)System.Convert.ToByte(a_data.intValue));
+                                    Regler.aDatentraegerabbild[dbn.nPos] = (byte)(Regler.aDatentraegerabbild[dbn.nPos] | System.Convert.ToByte(a_data.intValue));
                                 }
                                 break;
 
                             case DataType.Int16Intel:
                             case DataType.Int16IntelMDBReg:
                                 int nWert = System.Convert.ToUInt16(a_data.intValue);
-                                byte[] temp = BitConverter.GetBytes(nWert);
-                                Array.Copy(temp, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
+                                byte[] valueBytes = BitConverter.GetBytes(nWert);
+                                Array.Copy(valueBytes, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                 break;
                             case DataType.ByteTemp:
-                                int tmp1 = System.Convert.ToInt16(a_data.intValue);
-                                int nWert1 = !((-30 <= tmp1) && (tmp1 <= 204)) ? tmp1 + 285 : tmp1 + 30;
+                                int nTemperaturWert = System.Convert.ToInt16(a_data.intValue);
+                                int nWert1 = !((-30 <= nTemperaturWert) && (nTemperaturWert <= 204)) ? nTemperaturWert + 285 : nTemperaturWert + 30;
                                 Regler.aDatentraegerabbild[dbn.nPos] = System.Convert.ToByte(nWert1);
                                 break;
                             case DataType.ByteRoomRef:
@@ -1265,8 +1265,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                                 break;
                             case DataType.DayOfYear:
                                 nWert1 = GetDate(a_data.Value);
-                                byte[] temp1 = BitConverter.GetBytes(nWert1);
-                                Array.Copy(temp1, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
+                                byte[] dateBytes = BitConverter.GetBytes(nWert1);
+                                Array.Copy(dateBytes, 0, Regler.aDatentraegerabbild, dbn.nPos, 2);
                                 break;
                             case DataType.Text:
                                 byte[] res = System.Text.Encoding.ASCII.GetBytes(a_data.Value);
@@ -2156,7 +2156,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             /// The image is exactly 4096 bytes. Every offset taken from the XML, plus the field
             /// length, must stay inside it.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
@@ -2167,7 +2167,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                this.aDatentraegerabbild = new byte[4096];
+                this.aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 this.stSichtbarkeit = new Verriegelungen(0, 0);
                 this.stGlobals = new GlobalsStruct(0);
             }

@@ -163,7 +163,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
     [StructLayout(LayoutKind.Sequential, Pack = 1)]
     public struct Reglerabbild
     {
-      [MarshalAs(UnmanagedType.ByValArray, SizeConst = 4096)]
+      [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
       public byte[] aDatentraegerabbild;
 
       public Verriegelungen stSichtbarkeit;
@@ -175,7 +175,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
       /// </summary>
       public Reglerabbild(byte dummy)
       {
-        aDatentraegerabbild = new byte[4096];
+        aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
         stSichtbarkeit = new Verriegelungen(0, 0);
         stGlobals = new GlobalsStruct(0);
       }
@@ -254,7 +254,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
       // The image starts with every byte at 0xFF. The ranges below are then set to zero because
       // the older file import ORs bits into them, and OR cannot clear bits that are already set.
-      for (i = 0; i < 4096; i++)  // loeschen
+      for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)  // loeschen
       {
         Regler.aDatentraegerabbild[i] = 0xFF;
       }
@@ -329,7 +329,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
 
       // Same fill and zeroing as ReglerAbbildGenerieren. The bit-field branches of the older
       // import rely on these bytes starting at zero.
-      for (i = 0; i < 4096; i++)  // loeschen
+      for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)  // loeschen
       {
         Regler.aDatentraegerabbild[i] = 0xFF;
       }
@@ -447,7 +447,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               {
                 case DataType.Byte:
                 case DataType.ByteNoOffset:
-                  ((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDb.nPos].ToString();
+                  a_data[i].Value = Regler.aDatentraegerabbild[stDb.nPos].ToString();
                   break;
                 case DataType.BitsInByte:
                   // This reads a 16-bit little-endian word even for bits 0..7, so nPos + 1 must
@@ -461,15 +461,15 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     // BI8INVERT pairs a bit at nPos with the same bit in a second word at
                     // DayOfYearMaskPosIdx. If the second bit is clear, the value reads as 2.
                     // Otherwise it reads as the first bit, 0 or 1.
-                    short tmp = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
+                    short nValSperr = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
                     // DayOfYearMaskPosIdx comes from the part after the comma in the subtype. If
                     // the subtype is empty, it stays at 99999, the read is out of range, and the
                     // item is skipped by the catch.
-                    short tmpMask = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, DayOfYearMaskPosIdx) & BitMask) >> BitNumIdxBool);
-                    if (tmpMask == 0)
+                    short nValEntsperr = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, DayOfYearMaskPosIdx) & BitMask) >> BitNumIdxBool);
+                    if (nValEntsperr == 0)
                       myDouble = 2;
                     else
-                      myDouble = tmp;
+                      myDouble = nValSperr;
                     a_data[i].Value = myDouble.ToString();
                     break;
                   }
@@ -836,7 +836,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                     // 30, and anything lower is stored as value + 285. For example, -35 is stored
                     // as 250. A value whose result is outside 0..255 makes Convert.ToByte throw,
                     // and that item is skipped.
-                    int nVal = ((ofs >= -30) && (ofs <= 204)) ? (int)(ofs + 30) : (int)(ofs + 285);
+                    int nVal = ((ofs >= -30) && (ofs <= 204)) ? (ofs + 30) : (ofs + 285);
                     Regler.aDatentraegerabbild[stDb.nPos] = Convert.ToByte(nVal);
                     break;
 
@@ -1377,7 +1377,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
               break;
             case DataType.ByteTemp:
               int ofs = Convert.ToInt16(a_data.intValue);
-              int nVal = ((ofs >= -30) && (ofs <= 204)) ? (int)(ofs + 30) : (int)(ofs + 285);
+              int nVal = ((ofs >= -30) && (ofs <= 204)) ? (ofs + 30) : (ofs + 285);
               Regler.aDatentraegerabbild[stDb.nPos] = Convert.ToByte(nVal);
               break;
 
@@ -1967,12 +1967,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 case DataType.ErrMsgCodeFrom2Reg:
                   {
                     myDouble = 0;
-                    short tmp = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
-                    short tmpMask = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, DayOfYearMaskPosIdx) & BitMask) >> BitNumIdxBool);
-                    if (tmpMask == 0)
+                    short nValSperr = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, stDb.nPos) & BitMask) >> BitNumIdxBool);
+                    short nValEntsperr = (short)((BitConverter.ToInt16(Regler.aDatentraegerabbild, DayOfYearMaskPosIdx) & BitMask) >> BitNumIdxBool);
+                    if (nValEntsperr == 0)
                       myDouble = 2;
                     else
-                      myDouble = tmp;
+                      myDouble = nValSperr;
                     dcDefaults[(a_data[i] as IBaseParameter).id] = 
                     myDouble.ToString();
                     break;
@@ -2005,7 +2005,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_308
                 case DataType.DayOfYear:  //  same as uni16
                   data = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stDb.nPos);
                   string strDatePar = "";
-                  SetDayOfYear((int)((data >> 8) & 0x00FF), (int)(data & 0x00FF), ref strDatePar);
+                  SetDayOfYear(((data >> 8) & 0x00FF), (data & 0x00FF), ref strDatePar);
                   dcDefaults[(a_data[i] as IBaseParameter).id] = strDatePar;
                   break;
 

@@ -443,9 +443,9 @@ namespace IXRIRIO.Trovis5573_TV4
                         reglerAbbild = new RENVOTIXAnbindung_200.RENVOTIXAnbindung.Reglerabbild(1);
                         CWPFLanguageResourceManager languageMgr = new CWPFLanguageResourceManager("TrovisView4Language.xml");
                         string version = "";
-                        string label2 = languageMgr.getString("strVersionConvertButton");
+                        string caption = languageMgr.getString("strVersionConvertButton");
                         Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref version);
-                        CMessageBox.Show(version, label2, MessageBoxButtons.OK);
+                        CMessageBox.Show(version, caption, MessageBoxButtons.OK);
                         m_bConversionOnline = false;
                     }
 
@@ -1043,7 +1043,7 @@ namespace IXRIRIO.Trovis5573_TV4
                         string strV = "{0}";
                         string choice = string.Format(strV, ((flagAddress & (1 << OperationsLiteralId)) == 0x0000) ? 0 : 1);
 
-                        string nnn = string.Format("{0}  {1:X4}", choice, flagAddress);
+                        string traceText = string.Format("{0}  {1:X4}", choice, flagAddress);
 
 
                         i = 4;
@@ -1077,7 +1077,7 @@ namespace IXRIRIO.Trovis5573_TV4
                         if (ceDlg.DialogResult == true)
                         {
                             choice = string.Format("{0}", ceDlg.m_strChoice);
-                            nnn = string.Format("user choice={0}", choice);
+                            traceText = string.Format("user choice={0}", choice);
 
                             int nVal = System.Int32.Parse(choice);
 
@@ -1958,8 +1958,7 @@ namespace IXRIRIO.Trovis5573_TV4
                 }
             }
 
-            CSimpleActionResult cSAI = true;
-            return cSAI;
+            return true;
         }
 
         /// <summary>
@@ -2093,18 +2092,18 @@ namespace IXRIRIO.Trovis5573_TV4
                             commServer.clearGroup("PreReadOnlineGroup");
                             foreach (CReadWriteParameter rwp_ in rwpList)
                             {
-                                ITreeItem dummy;
-                                if (dic.TryGetValue(rwp_.id, out dummy))
+                                ITreeItem readItem;
+                                if (dic.TryGetValue(rwp_.id, out readItem))
                                 {
-                                    dummy.Value = rwp_.data;
+                                    readItem.Value = rwp_.data;
 
                                     IEnumerable<ITreeItem> qTwins = from item in lTwinCheck
-                                                                    where item.communicationItem == dummy.communicationItem
+                                                                    where item.communicationItem == readItem.communicationItem
                                                                     select item;
 
                                     foreach (ITreeItem item in qTwins)
                                     {
-                                        item.Value = dummy.Value;
+                                        item.Value = readItem.Value;
                                         (item as IBaseParameter).getProcessed();
                                     }
 
@@ -2198,9 +2197,9 @@ namespace IXRIRIO.Trovis5573_TV4
                 reglerAbbild = new Reglerabbild(1);
                 CWPFLanguageResourceManager languageMgr = new CWPFLanguageResourceManager("TrovisView4Language.xml");
                 string version = "";
-                string label2 = languageMgr.getString("strVersionConvertButton");
+                string caption = languageMgr.getString("strVersionConvertButton");
                 Trovis55xx.Globals.g_DBase.XMLGetTranslatedString("DLG_CONSISTENCY_CHECK_IMPOSSIBLE", ref version);
-                CMessageBox.Show(version, label2, MessageBoxButtons.OK);
+                CMessageBox.Show(version, caption, MessageBoxButtons.OK);
                 m_bConversionOnline = false;
             }
 
@@ -2212,8 +2211,7 @@ namespace IXRIRIO.Trovis5573_TV4
 
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult cSAI = true;
-            return cSAI;
+            return true;
         }
 
         /// <summary>
@@ -2234,8 +2232,7 @@ namespace IXRIRIO.Trovis5573_TV4
                 }
             }
 
-            CSimpleActionResult cSAI = true;
-            return cSAI;
+            return true;
         }
 
 

@@ -578,7 +578,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).writeParametersEvent += CMain.OnWriteParams;
 
                     //Uebertragung aus der Datei
-                    bool bbb = false;
+                    bool bTransferFromTreeView = false;
                     // Reading communicationItem throwing is taken as a transfer from the tree
                     // view, which ends the hook at once.
                     try
@@ -586,13 +586,13 @@ namespace IXRIRIO.Trovis5575_TV4
                         if (a_data[0].communicationItem != null)
                         {
                             // Uebertragung aus Datei
-                            bbb = false;
+                            bTransferFromTreeView = false;
                         }
                     }
                     catch (Exception)
                     {
                         // Uebertragung aus TreeView
-                        bbb = true;
+                        bTransferFromTreeView = true;
                         return new CSimpleActionResult(true);
                     }
 
@@ -676,15 +676,15 @@ namespace IXRIRIO.Trovis5575_TV4
                             modulversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", int.Parse(modulversionstring) / 100.0);
 
                             var title = "";
-                            var button1 = "";
-                            var button2 = "";
+                            var convertButton = "";
+                            var cancelButton = "";
                             var text = "";
 
                             CWPFLanguageResourceManager manager = new CWPFLanguageResourceManager("TrovisView4Language.xml");
                             title = manager.getString("strVersionConversionCompatible");
                             text = manager.getString("strVersionConversionCompatibleDesc");
-                            button1 = manager.getString("strVersionConvertButton");
-                            button2 = manager.getString("strCancelButton");
+                            convertButton = manager.getString("strVersionConvertButton");
+                            cancelButton = manager.getString("strCancelButton");
 
                             var fileversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578) / 100.0);
 
@@ -695,7 +695,7 @@ namespace IXRIRIO.Trovis5575_TV4
                             {
                                 // RENVOTIX-Konvertierung ist nötig
                                 convert = true;
-                                if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { button1, button2 }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
+                                if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { convertButton, cancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
                                 {
                                     convert = false;
                                 }
@@ -2763,7 +2763,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                     List<ITreeItem> dummyItemsWithSameCommunicationName = new List<ITreeItem>();
 
-                    Dictionary<string, ITreeItem> dummy = new Dictionary<string, ITreeItem>();
+                    Dictionary<string, ITreeItem> readParms = new Dictionary<string, ITreeItem>();
 
                     // Zunaechst nur einmal uberprufen, ob es Parameter gibt, die das Problem haben, ob uebermaessig viele Parameter fehlen
                     foreach (ITreeItem item in a_data)
@@ -2773,9 +2773,9 @@ namespace IXRIRIO.Trovis5575_TV4
                         if (item is IBaseParameter && item.communicationItem != null)
                         {
                             ITreeItem dummyItem;
-                            if (!dummy.TryGetValue(item.communicationItem, out dummyItem))
+                            if (!readParms.TryGetValue(item.communicationItem, out dummyItem))
                             {
-                                dummy.Add(item.communicationItem, item);
+                                readParms.Add(item.communicationItem, item);
                             }
                             else
                             {
@@ -2823,15 +2823,15 @@ namespace IXRIRIO.Trovis5575_TV4
                             theDeviceCommunication.clearGroup("PreReadOnlineGroup");
                             foreach (CReadWriteParameter item in pollingList)
                             {
-                                ITreeItem dummy1;
-                                if (dummy.TryGetValue(item.id, out dummy1))
+                                ITreeItem readItem;
+                                if (readParms.TryGetValue(item.id, out readItem))
                                 {
                                     // Each copy also refreshes its processed value.
-                                    dummy1.Value = item.data;
-                                    var itemlist = from item1 in dummyItemsWithSameCommunicationName where item1.communicationItem == dummy1.communicationItem select item1;
+                                    readItem.Value = item.data;
+                                    var itemlist = from item1 in dummyItemsWithSameCommunicationName where item1.communicationItem == readItem.communicationItem select item1;
                                     foreach(ITreeItem Crossreference in itemlist)
                                     {
-                                        Crossreference.Value = dummy1.Value;
+                                        Crossreference.Value = readItem.Value;
                                         ((IBaseParameter)Crossreference).getProcessed();
                                     }
                                     
@@ -2871,22 +2871,22 @@ namespace IXRIRIO.Trovis5575_TV4
                         modulversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", int.Parse(modulversionstring) / 100.0);
 
                         var title = "";
-                        var button1 = "";
-                        var button2 = "";
+                        var convertButton = "";
+                        var cancelButton = "";
                         var text = "";
 
                         CWPFLanguageResourceManager manager = new CWPFLanguageResourceManager("TrovisView4Language.xml");
                         title = manager.getString("strVersionConversionCompatible");
                         text = manager.getString("strVersionConversionCompatibleDesc");
-                        button1 = manager.getString("strVersionConvertButton");
-                        button2 = manager.getString("strCancelButton");
+                        convertButton = manager.getString("strVersionConvertButton");
+                        cancelButton = manager.getString("strCancelButton");
 
                         var fileversionstring = string.Format(new CultureInfo("en-US"), "{0:F2}", System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578) / 100.0);
 
                         if (!CMain.SameDecade((System.BitConverter.ToUInt16(reg.aDatentraegerabbild, 1578)), int.Parse(version.defaultValue)))
                         {
                             // RENVOTIX-Konvertierung ist nötig
-                            if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { button1, button2 }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
+                            if (CMessageBox.Show(title, text.Replace("$DEVICEVERSION$", fileversionstring).Replace("$MODULVERSION$", modulversionstring), a_applicationInfo.applicationTitle, new string[] { convertButton, cancelButton }, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1) != MessageBoxResultEx.OK)
                             {
                                 m_bConversionOnline = false;
                             }

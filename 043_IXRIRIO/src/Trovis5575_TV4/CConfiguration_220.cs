@@ -1096,7 +1096,7 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.AddString(sData, CGlobals.PRIVATE, CGlobals.READONLY);
 
             dm.MoveIterator(1);
-            dm.AddString((int)1, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(1, CGlobals.PRIVATE, CGlobals.READONLY);
 
             bool bCo4Active = cObject5579.WWmitMischer();
             System.Diagnostics.Trace.WriteLine("PostEditM2Param Called with bCo4Active ={0}", bCo4Active.ToString());
@@ -1225,7 +1225,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 sNumber = sNumber.ToUpper();
                 // A 'P' in the number is replaced by a comma, after the text is upper-cased so
                 // that 'p' is caught as well.
-                sNumber = sNumber.Replace('P', (Char)',');
+                sNumber = sNumber.Replace('P', ',');
 
                 dm.MoveIterator(-1);
                 dm.AddString(sNumber, CGlobals.PRIVATE, CGlobals.READONLY);
@@ -1523,7 +1523,7 @@ namespace IXRIRIO.Trovis5575_TV4
             string sMonitor = string.Format("Wahl={0:X2}-SonderFlags={1:X2}x", nSelected, nSpecialFlags);
             dm.MoveIterator(-1);
 
-            dm.AddString((int)nSpecialFlags, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(nSpecialFlags, CGlobals.PRIVATE, CGlobals.READONLY);
             CGlobals.g_intSonderFlags_200 = nSpecialFlags;
 
             return true;
@@ -1745,7 +1745,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             dm.MoveIterator(5);
 
-            dm.AddString((int)CGlobals.g_intSonderFlags2_200, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(CGlobals.g_intSonderFlags2_200, CGlobals.PRIVATE, CGlobals.READONLY);
             monitor = string.Format("{0:X2}", CGlobals.g_intSonderFlags2_200);
             return true;
         }
@@ -1758,7 +1758,7 @@ namespace IXRIRIO.Trovis5575_TV4
             string value = dm.ExtractString();
             string name = dm.ExtractString();
             name = a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
-            string cTo5E420 = string.Format("Value To Convert({0}", value);
+            string traceText = string.Format("Value To Convert({0}", value);
 
             int count = dm.GetCount();
             dm.MoveIterator(1);
@@ -1794,7 +1794,7 @@ namespace IXRIRIO.Trovis5575_TV4
             // Without a match the raw value is returned unchanged.
             if (bFound)
             {
-                cTo5E420 = string.Format("Value({0})   {1} --> {2}", value, val, key);
+                traceText = string.Format("Value({0})   {1} --> {2}", value, val, key);
                 value = val;
             }
             return new TConvertInResult()
@@ -1817,7 +1817,7 @@ namespace IXRIRIO.Trovis5575_TV4
             string value = dm.ExtractString();
             string name = dm.ExtractString();
             name = a_applicationInfo.getDatabase().versionTable.currentVersionNr.ToString();
-            string cFrom5E420 = string.Format("Value To Convert({0}", value);
+            string traceText = string.Format("Value To Convert({0}", value);
 
             int count = dm.GetCount();
             dm.MoveIterator(1);
@@ -1849,7 +1849,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 count -= 2;
             }
 
-            cFrom5E420 = string.Format(" Reverse Value({0})  {1} --> {2}", value, key, val);
+            traceText = string.Format(" Reverse Value({0})  {1} --> {2}", value, key, val);
 
             if (bFound)
             {
@@ -1890,7 +1890,7 @@ namespace IXRIRIO.Trovis5575_TV4
             cObject5579.UpdateCommonData(ref dm);
 
             dm.MoveIterator(1);
-            dm.AddString((int)nSpecialFlags, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(nSpecialFlags, CGlobals.PRIVATE, CGlobals.READONLY);
             return true;
         }
 
@@ -1899,12 +1899,12 @@ namespace IXRIRIO.Trovis5575_TV4
             CDataManager dm = new CDataManager(a_data);
             dm.InitIterator();
 
-            float cFrom5E420 = (float)dm.ExtractFloat();
-            cFrom5E420 = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
+            float fVersion = (float)dm.ExtractFloat();
+            fVersion = a_applicationInfo.getDatabase().versionTable.currentVersionNr;
 
             int nSelection = dm.ExtractInt();
             // From version 200 on, a zero selection ends the handler here.
-            if (nSelection == 0 && cFrom5E420 >= 200)
+            if (nSelection == 0 && fVersion >= 200)
             {
                 return true;                        // Die folgenden Flags nur bis V1.8d verwenden.
             }
@@ -1915,7 +1915,7 @@ namespace IXRIRIO.Trovis5575_TV4
             int preFlag = dm.ExtractInt();
             int listSize = dm.ExtractInt();
 
-            if (cFrom5E420 >= 200)
+            if (fVersion >= 200)
             {
                 // From version 200 the selection comes from bit nActive of flag, not from the
                 // tree.
@@ -1943,7 +1943,7 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.AddString(((flag & (1 << nActive)) == 0) ? 0 : 1, CGlobals.PRIVATE, CGlobals.READONLY);
 
             dm.MoveIterator(1);
-            dm.AddString((int)flag, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(flag, CGlobals.PRIVATE, CGlobals.READONLY);
 
             dm.MoveIterator(2);
             monitor = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", flag, nSelection);
@@ -1962,7 +1962,7 @@ namespace IXRIRIO.Trovis5575_TV4
             int iUserLevel = a_applicationInfo.getDatabase().userLevel;
 
             // iCalc keeps only BIT5 of the selection, as 0 or the BIT5 value.
-            int iCalc = (nSelected & CGlobals.SPECIALFLAGS_BIT5) == 0 ? 0 : (int)CGlobals.SPECIALFLAGS_BIT5;
+            int iCalc = (nSelected & CGlobals.SPECIALFLAGS_BIT5) == 0 ? 0 : CGlobals.SPECIALFLAGS_BIT5;
             // User levels 1 and 3 force bit 0 into the selection.
             switch (iUserLevel)
             {
@@ -1982,7 +1982,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             dm.AddString(iCalc, CGlobals.PRIVATE, CGlobals.READONLY);
             dm.InitIterator();
-            dm.AddString((int)nSelected, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(nSelected, CGlobals.PRIVATE, CGlobals.READONLY);
 
             return true;
         }
@@ -2002,13 +2002,13 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 CGlobals.g_intTarifUmSchaltung_200 = 128;
                 dm.MoveIterator(-1);
-                dm.AddString((int)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+                dm.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
             }
             else if (CGlobals.g_intTarifUmSchaltung_200 == 1 || CGlobals.g_intTarifUmSchaltung_200 == 2)
             {
                 CGlobals.g_intTarifUmSchaltung_200 = 0;
                 dm.MoveIterator(-1);
-                dm.AddString((int)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+                dm.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
             }
             return true;
         }
@@ -2028,7 +2028,7 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.InitIterator();
 
             CGlobals.g_intSonderFlags2_200 = dm.ExtractInt();
-            dm.AddString((int)(CGlobals.g_intSonderFlags2_200 & (CGlobals.SPECIALFLAGS_BIT0)), CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString((CGlobals.g_intSonderFlags2_200 & (CGlobals.SPECIALFLAGS_BIT0)), CGlobals.PRIVATE, CGlobals.READONLY);
 
             return true;
         }
@@ -2069,10 +2069,10 @@ namespace IXRIRIO.Trovis5575_TV4
             CDataManager dm = new CDataManager(a_data);
             dm.InitIterator();
 
-            float cFrom5E420 = (float)dm.ExtractFloat();
+            float fVersion = (float)dm.ExtractFloat();
             int nSelection = dm.ExtractInt();
             
-            if (nSelection != 0 && cFrom5E420 >= 200)
+            if (nSelection != 0 && fVersion >= 200)
             {
                 return true;                        // Die folgenden Flags nur bis V1.8d verwenden.
             }
@@ -2083,7 +2083,7 @@ namespace IXRIRIO.Trovis5575_TV4
             int preFlag = dm.ExtractInt();
             int listSize = dm.ExtractInt();
 
-            if (cFrom5E420 >= 200)
+            if (fVersion >= 200)
             {
                 nSelection = (flag & (1 << nActive)) == 0 ? 0 : 1;
             }
@@ -2104,8 +2104,8 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.MoveIterator(2);
             dm.AddString(((flag & (1 << nActive)) == 0) ? 0 : 1, CGlobals.PRIVATE, CGlobals.READONLY);
             dm.MoveIterator(1);
-            dm.AddString((int)flag, CGlobals.PRIVATE, CGlobals.READONLY);
-            dm.AddString((int)preFlag, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(flag, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(preFlag, CGlobals.PRIVATE, CGlobals.READONLY);
             monitor = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", flag, nSelection);
 
             return true;
@@ -2175,14 +2175,14 @@ namespace IXRIRIO.Trovis5575_TV4
                     {
                         CGlobals.g_intTarifUmSchaltung_200 = 128;
                         dm.MoveIterator(-1);
-                        dm.AddString((int)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+                        dm.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
                     }
 
                     else if (CGlobals.g_intTarifUmSchaltung_200 == 1 || CGlobals.g_intTarifUmSchaltung_200 == 2)
                     {
                         CGlobals.g_intTarifUmSchaltung_200 = 0;
                         dm.MoveIterator(-1);
-                        dm.AddString((int)CGlobals.g_intTarifUmSchaltung_200, 0, 1);
+                        dm.AddString(CGlobals.g_intTarifUmSchaltung_200, 0, 1);
                     }
                 }
 
@@ -2251,7 +2251,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 {
                     iIndex = 0;
                     for (; iIndex < 4; ++iIndex)
-                        dm.AddString((double)fltCO[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
+                        dm.AddString(fltCO[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
 
                     dm.MoveIterator(-4);
                 }
@@ -2261,7 +2261,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     dm.MoveIterator(4);
                     iIndex = 0;
                     for (; iIndex < 4; ++iIndex)
-                        dm.AddString((double)fltCO[iIndex + 4], CGlobals.PRIVATE, CGlobals.READONLY);
+                        dm.AddString(fltCO[iIndex + 4], CGlobals.PRIVATE, CGlobals.READONLY);
 
                     dm.MoveIterator(-8);
 
@@ -2271,7 +2271,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         dm.MoveIterator(8);
                         iIndex = 0;
                         for (; iIndex < 4; ++iIndex)
-                            dm.AddString((double)fltCO[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
+                            dm.AddString(fltCO[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
 
                         dm.MoveIterator(-12);
                     }
@@ -2281,7 +2281,7 @@ namespace IXRIRIO.Trovis5575_TV4
                     dm.MoveIterator(12);
                     iIndex = 0;
                     for (; iIndex < 4; ++iIndex)
-                        dm.AddString((double)fltCO[iIndex + 4], CGlobals.PRIVATE, CGlobals.READONLY);
+                        dm.AddString(fltCO[iIndex + 4], CGlobals.PRIVATE, CGlobals.READONLY);
 
                     dm.MoveIterator(-16);
                 }
@@ -2599,7 +2599,7 @@ namespace IXRIRIO.Trovis5575_TV4
             dm.InitIterator();
             int value = dm.ExtractInt();
 
-            dm.AddString((int)value, CGlobals.PRIVATE, CGlobals.READONLY);
+            dm.AddString(value, CGlobals.PRIVATE, CGlobals.READONLY);
 
             return true;
         }
@@ -2879,8 +2879,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
             }
 
-            CSimpleActionResult csar = true;
-            return csar;
+            return true;
         }
 
         static public string GetDefaultValue(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo)
@@ -3028,14 +3027,14 @@ namespace IXRIRIO.Trovis5575_TV4
 
                             foreach (CReadWriteParameter param in readGroupParms)
                             {
-                                ITreeItem dummy;
-                                if (readParms.TryGetValue(param.id, out dummy))
+                                ITreeItem readItem;
+                                if (readParms.TryGetValue(param.id, out readItem))
                                 {
-                                    dummy.Value = param.data;
-                                    var ret = Doppelte.Where(item => item.communicationItem == dummy.communicationItem);
+                                    readItem.Value = param.data;
+                                    var ret = Doppelte.Where(item => item.communicationItem == readItem.communicationItem);
                                     foreach (ITreeItem dop in ret)
                                     {
-                                        dop.Value = dummy.Value;
+                                        dop.Value = readItem.Value;
                                         ((IBaseParameter)dop).getProcessed();
                                     }
                                 }
@@ -3160,8 +3159,7 @@ namespace IXRIRIO.Trovis5575_TV4
             // Sanitycheck ausgelesene Geraete-Parameter herstellen
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult csar = true;
-            return csar;
+            return true;
         }
 
 
@@ -3188,8 +3186,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
             }
 
-            CSimpleActionResult csar = true;
-            return csar;
+            return true;
         }
 
         #region LogTable
@@ -3417,7 +3414,7 @@ namespace IXRIRIO.Trovis5575_TV4
             for (; iIndex < pValue.Length; ++iIndex)
             {
                 // The two bytes are swapped for the hex string, for example 0x1234 becomes "3412".
-                int iSwap = (int)((pValue[iIndex] & 0xff) << 8 | (pValue[iIndex] & 0xff00) >> 8);
+                int iSwap = ((pValue[iIndex] & 0xff) << 8 | (pValue[iIndex] & 0xff00) >> 8);
                 dm.AddString((int)pValue[iIndex], CGlobals.PRIVATE, CGlobals.READONLY);
                 sResult = string.Format("{0:X4}", iSwap);
                 s += sResult;
@@ -3438,17 +3435,17 @@ namespace IXRIRIO.Trovis5575_TV4
             CDataManager dm = new CDataManager(a_data);
 
             dm.InitIterator();
-            string cFrom5E420 = dm.ExtractString();
+            string strHex = dm.ExtractString();
 
             int iLength = pValue.Length;
             // Unused bytes stay 255, so only nLength bytes come from the string.
             Utility.FillArray1<byte>(pValue, 255);
 
-            int nLength = cFrom5E420.Length / 2;
+            int nLength = strHex.Length / 2;
             iIndex = 0;
             for (; iIndex < nLength; ++iIndex)
             {
-                string str = cFrom5E420.Substring(iIndex * 2, 2);
+                string str = strHex.Substring(iIndex * 2, 2);
                 pValue[iIndex] = Convert.ToByte(str, 16);
             }
 
@@ -3460,7 +3457,7 @@ namespace IXRIRIO.Trovis5575_TV4
             }
 
             dm.InitIterator();
-            dm.AddString(cFrom5E420, 0, 1);
+            dm.AddString(strHex, 0, 1);
 
             return true;
         }
@@ -3481,8 +3478,8 @@ namespace IXRIRIO.Trovis5575_TV4
             {
                 // An ID below 200 is read as its hex digits in decimal, for example 0x75 becomes
                 // "75", which gives 5575.
-                string cFrom5E420 = iId.ToString("X");
-                iId = (int)(int.Parse(cFrom5E420) + 5500);
+                string strHexDigits = iId.ToString("X");
+                iId = int.Parse(strHexDigits) + 5500;
             }
 
             IOperatingMode operatingMode = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");

@@ -1650,10 +1650,10 @@ namespace IXRIRIO.Trovis5575_TV4
             // 3, so i = 7 is group 2, byte 1.
             for (i = 0; i < 24; i++)
             {
-                String tmp = string.Empty;
-                tmp = String.Format("{0:X2}", color[i / 3][i % 3]);
+                String hexByte = string.Empty;
+                hexByte = String.Format("{0:X2}", color[i / 3][i % 3]);
 
-                sTmp += tmp;
+                sTmp += hexByte;
             }
 
             // Moves back 3 items to the item that receives the CO string. The next AddString then
@@ -1670,9 +1670,9 @@ namespace IXRIRIO.Trovis5575_TV4
 
             for (i = 0; i < 3; i++)
             {
-                String tmp = string.Empty;
-                tmp = String.Format("{0:X2}", color[i / 3][i % 3]);
-                sTmp += tmp;
+                String hexByte = string.Empty;
+                hexByte = String.Format("{0:X2}", color[i / 3][i % 3]);
+                sTmp += hexByte;
             }
 
             m_DataManager.AddString(sTmp, 2, 0);
@@ -1909,9 +1909,9 @@ namespace IXRIRIO.Trovis5575_TV4
             // string throws IndexOutOfRangeException. An odd last digit is ignored.
             for (i = 0; i < nLength; i++)
             {
-                string tmp = bitArray.Substring(i * 2, 2);
+                string hexByte = bitArray.Substring(i * 2, 2);
                 // 16 base convert
-                color[i / 3][i % 3] = Convert.ToByte(tmp, 16);
+                color[i / 3][i % 3] = Convert.ToByte(hexByte, 16);
             }
         
 
@@ -2015,9 +2015,9 @@ namespace IXRIRIO.Trovis5575_TV4
             // At most 24 bytes, 48 hex digits, fit in 8 groups of 3; more throws.
             for (i = 0; i < nLength; i++)
             {
-                string tmp = bitArray.Substring(i * 2, 2);
+                string hexByte = bitArray.Substring(i * 2, 2);
                 // 16 base convert
-                color[i / 3][i % 3] = Convert.ToByte(tmp, 16);
+                color[i / 3][i % 3] = Convert.ToByte(hexByte, 16);
             }
 
             int[] cInfo =
@@ -3661,8 +3661,7 @@ namespace IXRIRIO.Trovis5575_TV4
                 }
             }
 
-            CSimpleActionResult retval = true;
-            return retval;
+            return true;
 
         }
 
@@ -3793,7 +3792,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
 					try
 					{
-						bool aput = false;
+						bool bPolled = false;
 						myCDC.readGroupAsync("PreReadOnlineGroup", rParList);
 
 						byte cPer = 0;
@@ -3805,10 +3804,10 @@ namespace IXRIRIO.Trovis5575_TV4
 							myCDC.getAsyncGroupState("PreReadOnlineGroup", out rVplo, out cPer);
 							System.Threading.Thread.Sleep(100);
 							Trace.WriteLine("PreReadOnlineGroup " + cPer);
-							aput = true;
+							bPolled = true;
 						}
 
-						if (aput)
+						if (bPolled)
 						{
 							// The group is cleared only after the loop has run at least once,
 							// which is always the case here, because the progress starts at 0.
@@ -3816,14 +3815,14 @@ namespace IXRIRIO.Trovis5575_TV4
 
 							foreach (IXRIRIO.BaseInterfacesAndTypes.CReadWriteParameter parameter in rParList)
 							{
-								ITreeItem dummy;
-								if (SpotCheck.TryGetValue(parameter.id, out dummy))
+								ITreeItem readItem;
+								if (SpotCheck.TryGetValue(parameter.id, out readItem))
 								{
-									dummy.Value = parameter.data;
-									IEnumerable<ITreeItem> res = doubles.Where(item => item.communicationItem == dummy.communicationItem);
+									readItem.Value = parameter.data;
+									IEnumerable<ITreeItem> res = doubles.Where(item => item.communicationItem == readItem.communicationItem);
 									foreach (ITreeItem doppelterEintrag in res)
 									{
-										doppelterEintrag.Value = dummy.Value;
+										doppelterEintrag.Value = readItem.Value;
 										(doppelterEintrag as IBaseParameter).getProcessed();
 									}
 								}
@@ -4253,9 +4252,9 @@ namespace IXRIRIO.Trovis5575_TV4
 
             for (i = 0; i < nLength; i++)
             {
-                string tmp = bitArray.Substring(i * 2, 2);
+                string hexByte = bitArray.Substring(i * 2, 2);
                 // 16 base convert
-                temp[i] = Convert.ToByte(tmp, 16);
+                temp[i] = Convert.ToByte(hexByte, 16);
             }
 
             // An odd byte count drops the last byte.

@@ -165,7 +165,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Ansi, Pack = 1)]
         public struct Reglerabbild
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
 
             public Verriegelungen stSichtbarkeit;
@@ -173,7 +173,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
 
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[8192];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
@@ -274,7 +274,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
             int index = 0;
 
             //Reglerabbild vorbereiten
-            for (index = 0; index < 8192; index++)
+            for (index = 0; index < Konstanten.cnGroesseDTAbbild; index++)
                 Regler.aDatentraegerabbild[index] = 0xFF;
 
             //Defaultwert für Globale Eingänge in Feldbus ist 0xFF das wird hier geändert
@@ -859,14 +859,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                     case DataType.ByteArray:
                                         {
                                             int wertLen = par.Value.Length;
-                                            String tmp = par.Value;
+                                            String hexText = par.Value;
                                             // A value shorter than the field is padded on the
                                             // right with '0' up to usLength*2 characters. Example:
                                             // usLength 2 and value "A" give "A000", which writes
                                             // 0xA0 and 0x00. A longer value is cut to the field
                                             // length.
-                                            for (int i = wertLen; i < usLength * 2; i++) tmp += "0";
-                                            for (int j = 0; j < usLength; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(tmp.Substring(j * 2, 2), 16);
+                                            for (int i = wertLen; i < usLength * 2; i++) hexText += "0";
+                                            for (int j = 0; j < usLength; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(hexText.Substring(j * 2, 2), 16);
                                             break;
                                         }
                                     default:
@@ -1065,9 +1065,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
                                 break;
                             case DataType.ByteArray:
                                 int wertLen = a_data.Value.Length;
-                                String tmp = a_data.Value;
-                                for (int i = wertLen; i < usLength * 2; i++) tmp += "0";
-                                for (int j = 0; j < usLength; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(tmp.Substring(j * 2, 2), 16);
+                                String hexText = a_data.Value;
+                                for (int i = wertLen; i < usLength * 2; i++) hexText += "0";
+                                for (int j = 0; j < usLength; j++) Regler.aDatentraegerabbild[dbEntry.nPos + j] = Convert.ToByte(hexText.Substring(j * 2, 2), 16);
                                 break;
                             default:
                                 break;

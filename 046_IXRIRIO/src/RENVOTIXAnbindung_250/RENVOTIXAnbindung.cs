@@ -43,7 +43,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 		{
 			int i;
 
-			for ( i = 0; i < 8192; i++ )
+			for ( i = 0; i < Konstanten.cnGroesseDTAbbild; i++ )
 				Regler.aDatentraegerabbild[i] = 0xff;
 
 			// Bytes 4..27, 323..337 and 370..405 are zeroed and not left at 0xFF; parameters
@@ -146,7 +146,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 			doc.Load( a_data[0].database.getAdditionalValue( "ModuleDirectory" ) + @"\..\" + DatabaseFile );
 
-			XmlElement root = (XmlElement)doc.DocumentElement;
+			XmlElement root = doc.DocumentElement;
 
 			// Finds the device entry whose Topic matches, reads its table name, then looks up the
 			// record with ID 130 in that table to get the byte offset for parameter 130. A missing
@@ -231,7 +231,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						int bitPosition = 0;
 						int bitMask = 0;
 						int flagAktiv = 0;
-						int val = 0;
+						int selector = 0;
 						int nValue = 99999;
 
 						if ( stDatenstruktur.strSubType != "" )
@@ -241,7 +241,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
 							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
-								val = Int32.Parse( stDatenstruktur.strSubType );
+								selector = Int32.Parse( stDatenstruktur.strSubType );
 							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								// For dtBit the text before the comma is the bit number and the
@@ -299,7 +299,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							{
 								// For dtbit8_, selector 1 gives the low 7 bits; every other
 								// selector gives bit 7 as 0 or 128, not as 0 or 1.
-								if ( val == 1 )
+								if ( selector == 1 )
 								{
 									a_data[i].Value = Convert.ToString( ( Regler.aDatentraegerabbild[stDatenstruktur.nPos] ) & 0x7F );
 								}
@@ -405,7 +405,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 						DataType daType = (DataType)Int32.Parse( stDatenstruktur.strType );
 						int stringLength = 0;
-						int val = 0;
+						int selector = 0;
 						int bitposition = 0;
 						int bitMask = 0;
 						int nValue = 99999;
@@ -417,7 +417,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
 							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
-								val = Int32.Parse( stDatenstruktur.strSubType );
+								selector = Int32.Parse( stDatenstruktur.strSubType );
 							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								int len = stDatenstruktur.strSubType.IndexOf( ',' );
@@ -609,7 +609,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 											if ( enumerable_1.Count() > 0 )
 											{
-												ITreeItem titem = (ITreeItem)enumerable_1.First();
+												ITreeItem titem = enumerable_1.First();
 												titem.intValue = tempWert;
 											}
 										}
@@ -712,7 +712,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								}
 								case DataType.ByteWMZ1ModeOrTariff:
 								{
-									if ( val == 1 )
+									if ( selector == 1 )
 									{
 										// Keeps the other half of the byte: selector 1 keeps bit 7
 										// and ORs in the value; any other selector keeps the low 7
@@ -744,7 +744,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 									// Inverse of the read: -30..204 stores value+30, so 10 becomes
 									// 40. Values below -30 store value+285, so -35 becomes 250;
 									// results outside 0..255 throw.
-									int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? (int)( sbyteValue + 30 ) : (int)( sbyteValue + 285 ) );
+									int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? ( sbyteValue + 30 ) : ( sbyteValue + 285 ) );
 									Regler.aDatentraegerabbild[stDatenstruktur.nPos] = Convert.ToByte( wert7 );
 									break;
 								}
@@ -830,7 +830,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 
 					DataType daType = (DataType)Int32.Parse( stDatenstruktur.strType );
 					int stringLength = 0;
-					int val = 0;
+					int selector = 0;
 					int bitposition = 0;
 					int bitMask = 0;
 					int nValue = 99999;
@@ -842,7 +842,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							stringLength = Int32.Parse( stDatenstruktur.strSubType );
 						}
 						else if ( daType == DataType.ByteWMZ1ModeOrTariff )
-							val = Int32.Parse( stDatenstruktur.strSubType );
+							selector = Int32.Parse( stDatenstruktur.strSubType );
 						else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 						{
 							int len = stDatenstruktur.strSubType.IndexOf( ',' );
@@ -955,7 +955,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							}
 							case DataType.ByteWMZ1ModeOrTariff:
 							{
-								if ( val == 1 )
+								if ( selector == 1 )
 								{
 									Regler.aDatentraegerabbild[stDatenstruktur.nPos] = (byte)( Regler.aDatentraegerabbild[stDatenstruktur.nPos] & 0x80 );
 									Regler.aDatentraegerabbild[stDatenstruktur.nPos] =
@@ -980,7 +980,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							case DataType.ByteTemp:
 							{
 								int sbyteValue = Convert.ToInt16( a_data.intValue );
-								int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? (int)( sbyteValue + 30 ) : (int)( sbyteValue + 285 ) );
+								int wert7 = ( ( ( -30 <= sbyteValue ) && ( sbyteValue <= 0xCC ) ) ? ( sbyteValue + 30 ) : ( sbyteValue + 285 ) );
 								Regler.aDatentraegerabbild[stDatenstruktur.nPos] = Convert.ToByte( wert7 );
 								break;
 							}
@@ -1748,7 +1748,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 						int stringLength = 0;
 						int bitPosition = 0;
 						int bitMask = 0;
-						int val = 0;
+						int selector = 0;
 						int nValue = 99999;
 
 						if ( stDatenstruktur.strSubType != "" )
@@ -1758,7 +1758,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 								stringLength = Int32.Parse( stDatenstruktur.strSubType );
 							}
 							else if ( daType == DataType.ByteWMZ1ModeOrTariff )
-								val = Int32.Parse( stDatenstruktur.strSubType );
+								selector = Int32.Parse( stDatenstruktur.strSubType );
 							else if ( daType == DataType.ErrMsgCodeFrom2Reg )
 							{
 								int len = stDatenstruktur.strSubType.IndexOf( ',' );
@@ -1808,7 +1808,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 							}
 							case DataType.ByteWMZ1ModeOrTariff:
 							{
-								if ( val == 1 )
+								if ( selector == 1 )
 								{
 									dcDefaults[( a_data[i] as IBaseParameter ).id] =
 										Convert.ToString( ( Regler.aDatentraegerabbild[stDatenstruktur.nPos] ) & 0x7F );
@@ -1891,7 +1891,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 		[StructLayout( LayoutKind.Sequential, Pack = 1 )]
 		public struct Reglerabbild
 		{
-			[MarshalAs( UnmanagedType.ByValArray, SizeConst = 8192 )]
+			[MarshalAs( UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild )]
 			public byte[] aDatentraegerabbild;
 			public Verriegelungen stSichtbarkeit;
 			public GlobalsStruct stGlobals;
@@ -1902,7 +1902,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
 			/// </summary>
 			public Reglerabbild( byte dummy )			// byte dummy, wenn Konstruktor ohne Argumente definiert sind, greift der Compiler auf seinen eigenen Standardkonstruktor zurück
 			{
-				aDatentraegerabbild = new byte[8192];
+				aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
 				stSichtbarkeit = new Verriegelungen( 0, 0 );
 				stGlobals = new GlobalsStruct( 0 );
 			}

@@ -138,13 +138,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
         [StructLayout(LayoutKind.Sequential, Pack = 1)]
         public struct Reglerabbild
         {
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[8192];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }
@@ -184,7 +184,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
             int i = 0;
 
             // Initializize values to not known
-            for (i = 0; i < 8192; i++)
+            for (i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 0xff;
             }
@@ -375,7 +375,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 case DataType.Int16Intel:
                                 case DataType.Int16IntelMDBReg:
                                     {
-                                        nWert = (ushort)(BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos));
+                                        nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                         a_data[i].Value = nWert.ToString();
                                         break;
                                     }
@@ -682,7 +682,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                             nWordWert += Regler.aDatentraegerabbild[stTreeItem.nPos + 1] << 8;
 
                                             // Bitmaske (nBitmask) löschen
-                                            nWordWert &= ~((int) nBitmask);
+                                            nWordWert &= ~nBitmask;
                                             // Wort ergänzen
                                             nWordWert |= (btmpwert << nSubType);
                                             // Wort zurückschreiben
@@ -1490,17 +1490,17 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                         }
                     }
 
-                    int wert1 = (int)a_data[nActiveData + 1].intValue;
+                    int wert1 = a_data[nActiveData + 1].intValue;
                     bool Kuehler1 = ((wert1 == 0)? false : true);
-                    int wert2 = (int)a_data[nActiveData + 2].intValue;
+                    int wert2 = a_data[nActiveData + 2].intValue;
                     bool Kuehler2 = ((wert2 == 0) ? false : true);
-                    int wert3 = (int)a_data[nActiveData + 3].intValue;
+                    int wert3 = a_data[nActiveData + 3].intValue;
                     bool Kuehler3 = ((wert3 == 0) ? false : true);
-                    int wert4 = (int)a_data[nActiveData + 4].intValue;
+                    int wert4 = a_data[nActiveData + 4].intValue;
                     bool Kuehler4 = ((wert4 == 0) ? false : true);
-                    int umschaltungManuell = (int)a_data[nActiveData + 5].intValue;
-                    int umschaltungfextern = (int)a_data[nActiveData + 6].intValue;
-                    int umschaltungTabelle = (int)a_data[nActiveData + 7].intValue;
+                    int umschaltungManuell = a_data[nActiveData + 5].intValue;
+                    int umschaltungfextern = a_data[nActiveData + 6].intValue;
+                    int umschaltungTabelle = a_data[nActiveData + 7].intValue;
 
                     // Both target sets are locked first. Each of the conditions below can then
                     // copy the flags of the source set into one target and lock the source. When
@@ -1726,7 +1726,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_307
                                 case DataType.Int16Intel:
                                 case DataType.Int16IntelMDBReg:
                                     {
-                                        nWert = (ushort)(BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos));
+                                        nWert = BitConverter.ToUInt16(Regler.aDatentraegerabbild, stTreeItem.nPos);
                                         dcDefaults[(a_data[i] as IBaseParameter).id] = nWert.ToString();
                                         break;
                                     }

@@ -50,7 +50,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             // Start from all 0xFF over the full 8192-byte image so that cells no parameter writes
             // keep an erased state; the enable ranges below are then zeroed before any parameter
             // is copied in.
-            for (int i = 0; i < 8192; i++)
+            for (int i = 0; i < Konstanten.cnGroesseDTAbbild; i++)
             {
                 Regler.aDatentraegerabbild[i] = 0xFF;
             }
@@ -212,7 +212,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         if ((nConvertedID == -1) && (a_data[nIndex].communicationItem == null)) continue;
 
                         // If OutputParameterId = -1 the CalculatedParameterId needs to be used to determine the value  
-                        DB_ENTRY db_entry = (nConvertedID != -1) ? Utility.GetXMLData((int)nConvertedID, dbSPPTabelle) : GetXMLData(a_data[nIndex], dbSPPTabelle);
+                        DB_ENTRY db_entry = (nConvertedID != -1) ? Utility.GetXMLData(nConvertedID, dbSPPTabelle) : GetXMLData(a_data[nIndex], dbSPPTabelle);
 
                         // The subtype string has a different meaning per type: byte length for
                         // strings, a byte-select flag for Bit_255, "shift,secondOffset" for Bit,
@@ -564,14 +564,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         }
                                         else
                                         {
-                                            int tmp1 = 0;
+                                            int wordValue = 0;
                                             by = Convert.ToByte(paramToBeCopied.intValue);
-                                            tmp1 = Regler.aDatentraegerabbild[db_entry.nPos];
-                                            tmp1 += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
-                                            tmp1 &= ~nBitMask2;
-                                            tmp1 |= by << nShift;
-                                            Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(tmp1);
-                                            Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(tmp1 >> 8);
+                                            wordValue = Regler.aDatentraegerabbild[db_entry.nPos];
+                                            wordValue += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
+                                            wordValue &= ~nBitMask2;
+                                            wordValue |= by << nShift;
+                                            Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(wordValue);
+                                            Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(wordValue >> 8);
                                         }
 
                                         break;
@@ -603,20 +603,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                         }
                                         else
                                         {
-                                            int tmp1 = 0;
-                                            tmp1 = Regler.aDatentraegerabbild[db_entry.nPos];
-                                            tmp1 += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
-                                            int tmp2 = 0;
-                                            tmp2 = Regler.aDatentraegerabbild[nRange2];
-                                            tmp2 += Regler.aDatentraegerabbild[nRange2 + 1] << 8;
-                                            tmp1 &= ~nBitMask2;
-                                            tmp2 &= ~nBitMask2;
-                                            tmp1 |= Bit1 << nShift;
-                                            tmp2 |= Bit2 << nShift;
-                                            Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(tmp1);
-                                            Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(tmp1 >> 8);
-                                            Regler.aDatentraegerabbild[nRange2] = (byte)(tmp2);
-                                            Regler.aDatentraegerabbild[nRange2 + 1] = (byte)(tmp2 >> 8);
+                                            int wordValue = 0;
+                                            wordValue = Regler.aDatentraegerabbild[db_entry.nPos];
+                                            wordValue += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
+                                            int rangeWordValue = 0;
+                                            rangeWordValue = Regler.aDatentraegerabbild[nRange2];
+                                            rangeWordValue += Regler.aDatentraegerabbild[nRange2 + 1] << 8;
+                                            wordValue &= ~nBitMask2;
+                                            rangeWordValue &= ~nBitMask2;
+                                            wordValue |= Bit1 << nShift;
+                                            rangeWordValue |= Bit2 << nShift;
+                                            Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(wordValue);
+                                            Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(wordValue >> 8);
+                                            Regler.aDatentraegerabbild[nRange2] = (byte)(rangeWordValue);
+                                            Regler.aDatentraegerabbild[nRange2 + 1] = (byte)(rangeWordValue >> 8);
                                         }
 
                                         break;
@@ -787,14 +787,14 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 }
                                 else
                                 {
-                                    int tmp1 = 0;
+                                    int wordValue = 0;
                                     by = Convert.ToByte(a_data.intValue);
-                                    tmp1 = Regler.aDatentraegerabbild[db_entry.nPos];
-                                    tmp1 += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
-                                    tmp1 &= ~nBitMask2;
-                                    tmp1 |= by << nShift;
-                                    Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(tmp1);
-                                    Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(tmp1 >> 8);
+                                    wordValue = Regler.aDatentraegerabbild[db_entry.nPos];
+                                    wordValue += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
+                                    wordValue &= ~nBitMask2;
+                                    wordValue |= by << nShift;
+                                    Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(wordValue);
+                                    Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(wordValue >> 8);
                                 }
 
                                 break;
@@ -823,20 +823,20 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                                 }
                                 else
                                 {
-                                    int tmp1 = 0;
-                                    tmp1 = Regler.aDatentraegerabbild[db_entry.nPos];
-                                    tmp1 += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
-                                    int tmp2 = 0;
-                                    tmp2 = Regler.aDatentraegerabbild[nRange2];
-                                    tmp2 += Regler.aDatentraegerabbild[nRange2 + 1] << 8;
-                                    tmp1 &= ~nBitMask2;
-                                    tmp2 &= ~nBitMask2;
-                                    tmp1 |= Bit1 << nShift;
-                                    tmp2 |= Bit2 << nShift;
-                                    Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(tmp1);
-                                    Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(tmp1 >> 8);
-                                    Regler.aDatentraegerabbild[nRange2] = (byte)(tmp2);
-                                    Regler.aDatentraegerabbild[nRange2 + 1] = (byte)(tmp2 >> 8);
+                                    int wordValue = 0;
+                                    wordValue = Regler.aDatentraegerabbild[db_entry.nPos];
+                                    wordValue += Regler.aDatentraegerabbild[db_entry.nPos + 1] << 8;
+                                    int rangeWordValue = 0;
+                                    rangeWordValue = Regler.aDatentraegerabbild[nRange2];
+                                    rangeWordValue += Regler.aDatentraegerabbild[nRange2 + 1] << 8;
+                                    wordValue &= ~nBitMask2;
+                                    rangeWordValue &= ~nBitMask2;
+                                    wordValue |= Bit1 << nShift;
+                                    rangeWordValue |= Bit2 << nShift;
+                                    Regler.aDatentraegerabbild[db_entry.nPos] = (byte)(wordValue);
+                                    Regler.aDatentraegerabbild[db_entry.nPos + 1] = (byte)(wordValue >> 8);
+                                    Regler.aDatentraegerabbild[nRange2] = (byte)(rangeWordValue);
+                                    Regler.aDatentraegerabbild[nRange2 + 1] = (byte)(rangeWordValue >> 8);
                                 }
 
                                 break;
@@ -1434,7 +1434,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
                         if ((nConvertedID != -1) || (a_data[nIndex].communicationItem != null))
                         {
                             // If OutputParameterId = -1 the CalculatedParameterId needs to be used to determine the value  
-                            DB_ENTRY db_entry = (nConvertedID != -1) ? Utility.GetXMLData((int)nConvertedID, dbSPPTabelle) : GetXMLData(a_data[nIndex], dbSPPTabelle);
+                            DB_ENTRY db_entry = (nConvertedID != -1) ? Utility.GetXMLData(nConvertedID, dbSPPTabelle) : GetXMLData(a_data[nIndex], dbSPPTabelle);
 
                             DataType Datentyp = (DataType)int.Parse(db_entry.strType);
                             int nOffset = 0;
@@ -1742,7 +1742,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             /// The marshalled sizes here fix the binary layout; changing any SizeConst, Pack or
             /// field order breaks reading the image.
             /// </summary>
-            [MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+            [MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
             public byte[] aDatentraegerabbild;
             public Verriegelungen stSichtbarkeit;
             public GlobalsStruct stGlobals;
@@ -1752,7 +1752,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_309 {
             /// </summary>
             public Reglerabbild(byte dummy)
             {
-                aDatentraegerabbild = new byte[8192];
+                aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild];
                 stSichtbarkeit = new Verriegelungen(0, 0);
                 stGlobals = new GlobalsStruct(0);
             }

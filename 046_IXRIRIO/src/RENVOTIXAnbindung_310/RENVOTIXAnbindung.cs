@@ -102,12 +102,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 		[StructLayout(LayoutKind.Sequential, Pack = 1)]
 		public  struct Reglerabbild
 		{
-			[MarshalAs(UnmanagedType.ByValArray, SizeConst = 8192)]
+			[MarshalAs(UnmanagedType.ByValArray, SizeConst = Konstanten.cnGroesseDTAbbild)]
 			public byte[] aDatentraegerabbild;
 			public Verriegelungen stSichtbarkeit;
 			public GlobalsStruct stGlobals;
 			public Reglerabbild(byte dummy) 
-				{ aDatentraegerabbild = new byte[8192]; stSichtbarkeit = new Verriegelungen(0, 0); stGlobals = new GlobalsStruct(0); }
+				{ aDatentraegerabbild = new byte[Konstanten.cnGroesseDTAbbild]; stSichtbarkeit = new Verriegelungen(0, 0); stGlobals = new GlobalsStruct(0); }
 		}
 		#endregion "Typen"
 		#region Reglerdaten importieren
@@ -135,7 +135,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 			// Every byte of the 8 KiB image starts as 0xFF, so any position that no parameter
 			// writes keeps 0xFF. Only the ranges below are cleared to zero before the values are
 			// copied.
-			for(nIndex = 0; nIndex < 0x2000; nIndex++) {Regler.aDatentraegerabbild[nIndex] = 0xff;}
+			for(nIndex = 0; nIndex < Konstanten.cnGroesseDTAbbild; nIndex++) {Regler.aDatentraegerabbild[nIndex] = 0xff;}
 			// Initialisierung Zeitprogramme Alarm-Pfeil
 			Regler.aDatentraegerabbild[0x4] = 0x0;
 			Regler.aDatentraegerabbild[0x5] = 0x0;
@@ -317,7 +317,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 					{
 						case DataType.Byte:
 						case DataType.ByteNoOffset:
-							((ITreeItem)a_data[i]).Value = Regler.aDatentraegerabbild[stDbEintrag.nPos].ToString();
+							a_data[i].Value = Regler.aDatentraegerabbild[stDbEintrag.nPos].ToString();
 							break;
 						case DataType.BitsInByte:
 							// Reads a 16-bit little-endian word and extracts one bit, so the
@@ -327,12 +327,12 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 							break;
 						case DataType.ErrMsgCodeFrom2Reg:
 							dValue = 0;
-							int b1 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
-							int b2 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
+							int firstBit = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
+							int secondBit = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
 							// The state is stored in two bits. If the second bit is 0, the state
 							// is 2. Otherwise the first bit gives 0 or 1. This matches the write
 							// mapping: 2 -> (0,0), 1 -> (1,1), 0 -> (0,1).
-							if(b2 == 0) {dValue = 2;} else {dValue = b1;}
+							if(secondBit == 0) {dValue = 2;} else {dValue = firstBit;}
 							a_data[i].Value = dValue.ToString();
 							break;
 						case DataType.ByteWMZ1ModeOrTariff:
@@ -1301,9 +1301,9 @@ namespace IXRIRIO.RENVOTIXAnbindung_310
 								break;
 							case DataType.ErrMsgCodeFrom2Reg:
 								dValue = 0;
-								int b1 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
-								int b2 = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
-								if(b2 == 0) {dValue = 2;} else {dValue = b1;}
+								int firstBit = (BitConverter.ToInt16( Regler.aDatentraegerabbild, stDbEintrag.nPos ) & realNPos) >> shiftValue;
+								int secondBit = (BitConverter.ToInt16( Regler.aDatentraegerabbild, unknownLength ) & realNPos) >> shiftValue;
+								if(secondBit == 0) {dValue = 2;} else {dValue = firstBit;}
 								dcDefaults[((IBaseParameter)a_data[i]).id] = dValue.ToString();
 								break;
 							case DataType.ByteWMZ1ModeOrTariff:

@@ -52,7 +52,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         public static Dictionary<int, byte> m_dKonvertierungen = null;
         public static Dictionary<Int32, String> m_dDefaults = null;
 
-        // Fix defaults for these parameterIds - bug 23761
+        // Fix defaults for these parameterIds
         public static Dictionary<Int32, String> m_dFixDefaults = new Dictionary<int, string>{ 
             { 10018, "10" },
             { 10020, "50" },
@@ -366,7 +366,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
         /// </summary>
         public static CSimpleActionResult UpdateAfterUpload_200(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            bool bWasModified = ((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
+            bool bWasModified = ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified();
 
             if (false == Directory.Exists(TrovisDllGemeinsameKlassen.LoadFile.m_sPathLoadedFileBinaryDirectory))
             {
@@ -383,12 +383,12 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             try
             {
-                IOperatingMode o = (IOperatingMode)(object)a_applicationInfo.getAdditionalValue("OperatingMode");
+                IOperatingMode o = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
                 Int32 OperatingMode = o.getUserLevel();
                 action = o.getAction();
 
-                IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-                isOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+                IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+                isOnline = remoteControl.isOnlineMode;
 
                 Int32 IDFoundInTable = 0;
                 // Searches for the ONLINEINDIKATOR entry without a bounds check. If it is absent,
@@ -420,9 +420,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 // more than once.
                 if (action == TTV4Action.Start)
                 {
-                    ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
-                    ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
-                    ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).writeParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnWriteParams);
+                    ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).startLoadingFileEvent += new EventHandler<CFileOperationEventArgs>(TrovisDllGemeinsameKlassen.LoadFile.StartLoadFileEvent);
+                    ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).readParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnReadParams);
+                    ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).writeParametersEvent += new EventHandler<CParameterCommunicationEventArgs>(CMain.OnWriteParams);
 
                     if (!isOnline)
                     {
@@ -697,8 +697,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 throw e;
             }
             if (false == bWasModified)
-                if (((IApplicationRemoteControl)(IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
-                    ((IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
+                if (((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).isModified())
+                    ((IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl")).clearModified();
 
             return true;
         }
@@ -988,8 +988,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean bOnline = dataMgr.ExtractInt() != 0;
 
 
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            bOnline = remoteControl.isOnlineMode;
 
             // String in Byte wandeln (Puffer löschen, dann Werte umwandeln)
             int iSize = Ber.Length * Ber[0].Length;
@@ -1335,7 +1335,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         CGlobals.g_intSonderFlags2_200 |= 1;
 
                         String temput;
-                        temput = string.Format("{0}", (((nCount & (1 << (Int32)nIdx)) == 0) ? 0 : 1));
+                        temput = string.Format("{0}", (((nCount & (1 << nIdx)) == 0) ? 0 : 1));
 
                         String strDebug = String.Format("{0}  {1:X4}", temput, nCount);
 
@@ -1381,9 +1381,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             // Sets or clears bit nIdx. For example, nCount 0x05 with nIdx 1 and
                             // choice 1 gives 0x07.
                             if (Int32.Parse(temput) == 0)
-                                defaultSetting = (Int32)(nCount & ~((0x0001) << (Int32)nIdx));
+                                defaultSetting = (nCount & ~((0x0001) << nIdx));
                             else
-                                defaultSetting = (Int32)(nCount | (0x0001 << (Int32)nIdx));
+                                defaultSetting = (nCount | (0x0001 << nIdx));
                             nCount = defaultSetting;
 
                             // write back for use in next offline edit
@@ -1617,11 +1617,11 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (w == 0)
             {
-                Flagge = (Int32)(Flagge & ~((0x0001) << Bit));
+                Flagge = (Flagge & ~((0x0001) << Bit));
             }
             else
             {
-                Flagge = (Int32)(Flagge | (0x0001 << Bit));
+                Flagge = (Flagge | (0x0001 << Bit));
             }
 
             dataMgr.InitIterator();
@@ -1719,7 +1719,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             CGlobals.g_intStartZeit_200 = dataMgr.ExtractInt();
             CGlobals.g_intStopZeit_200 = dataMgr.ExtractInt();
 
-            dataMgr.EnableLock((Boolean)(CGlobals.g_intStartZeit_200 != CGlobals.g_intStopZeit_200));
+            dataMgr.EnableLock((CGlobals.g_intStartZeit_200 != CGlobals.g_intStopZeit_200));
             return true;
         }
 
@@ -1779,11 +1779,11 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (w == 0)
             {
-                Flagge = (Int32)(Flagge & ~((0x0001) << Bit));
+                Flagge = (Flagge & ~((0x0001) << Bit));
             }
             else
             {
-                Flagge = (Int32)(Flagge | (0x0001 << Bit));
+                Flagge = (Flagge | (0x0001 << Bit));
             }
 
             dataMgr.InitIterator();
@@ -1894,10 +1894,10 @@ namespace IXRIRIO.Trovis5573_3_TV4
             Boolean onLine = dataMgr.ExtractInt() != 0;
             Boolean Valid = dataMgr.ExtractInt() != 0;
 
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            onLine = remoteControl.isOnlineMode;
             // The values are used online, or offline when the stored flag is 0.
-            Valid = (Boolean)(onLine || !Valid);
+            Valid = (onLine || !Valid);
 
             if (Valid)
             {
@@ -2010,9 +2010,9 @@ namespace IXRIRIO.Trovis5573_3_TV4
             // a_wve and bOnLine are computed but do not affect the result.
             Boolean a_wve = conf.GetInfo(CGlobals.CO9, CGlobals.F08);
             bOK = conf.WWmitMischer();
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
-            OnlineValid = (Boolean)((dataMgr.ExtractInt() != 0) ? true : false);
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            bOnLine = remoteControl.isOnlineMode;
+            OnlineValid = ((dataMgr.ExtractInt() != 0) ? true : false);
 
             Byte = 0;
             if (OnlineValid)
@@ -2243,7 +2243,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             for (iAnlagenindex = ixAuswahl; iAnlagenindex < a_data.Count; iAnlagenindex++)
             {
-                if (!((((object)a_data[iAnlagenindex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
+                if (!((a_data[iAnlagenindex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
                 {
                     try
                     {
@@ -2269,7 +2269,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             do
             {
                 iAnlagenindex--;
-                if (((((object)a_data[iAnlagenindex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
+                if (((a_data[iAnlagenindex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
                 {
                     break;
                 }
@@ -2333,7 +2333,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             for (iAnlagenindex = ixAnfang; iAnlagenindex < a_data.Count; iAnlagenindex++)
             {
-                if (!((((object)a_data[iAnlagenindex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
+                if (!((a_data[iAnlagenindex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
                 {
                     try
                     {
@@ -2358,7 +2358,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             do
             {
                 iAnlagenindex--;
-                if (((((object)a_data[iAnlagenindex]).GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
+                if (((a_data[iAnlagenindex].GetType().ToString().ToUpper().Contains("DIRECTORYTABLE"))))
                 {
                     break;
                 }
@@ -2423,8 +2423,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 }
             }
 
-            CSimpleActionResult retVal = true;
-            return retVal;
+            return true;
         }
 
         /// <summary>
@@ -2488,15 +2487,15 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
         public static CSimpleActionResult PreReadDirectoryOnline(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            Boolean onLine = remoteControl.isOnlineMode;
 
             if (onLine)
             {
                 // Parameter nur vorab lesen, wenn die letzte Auslesung länger als 60 Sekunden zurückliegt
                 if ((DateTime.Now - m_dtLetztesAuslesen).TotalSeconds > 60)
                 {
-                    IEasyCommunicationAdapter adapter = (IEasyCommunicationAdapter)(object)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
+                    IEasyCommunicationAdapter adapter = (IEasyCommunicationAdapter)a_applicationInfo.getAdditionalValue("EasyCommunicationAdapter");
                     IClientDeviceCommunication communication = adapter.getClientDeviceCommunication();
                     List<CReadWriteParameter> lSollIstwerte = new List<CReadWriteParameter>();
                     List<ITreeItem> lDoppelteEintraege = new List<ITreeItem>();
@@ -2590,19 +2589,19 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (speicherabbild.enStatus == StatusAbbildAuslesen.AllesOK)
             {
-                Reglerabbild test = new Reglerabbild(1);
-                test.aDatentraegerabbild = regler_klein.aDatentraegerabbild;
-                RENVOTIX_220.RENVOTIXVersionskonvertierung(ref test);
+                Reglerabbild convertedRegler = new Reglerabbild(1);
+                convertedRegler.aDatentraegerabbild = regler_klein.aDatentraegerabbild;
+                RENVOTIX_220.RENVOTIXVersionskonvertierung(ref convertedRegler);
 
-                if (!AbbilderVergleichen(regler_klein.aDatentraegerabbild, test.aDatentraegerabbild))
+                if (!AbbilderVergleichen(regler_klein.aDatentraegerabbild, convertedRegler.aDatentraegerabbild))
                 {
                     // Once the user has decided, the decision stays in effect for the session and
                     // is not asked again.
                     if (!m_bConversionOnlineEntscheidung)
                     {
-                        String tmp = a_data[0].database.currentParameterTable.parameters[2].defaultValue;
-                         tmp = string.Format(new CultureInfo("en-US"), "{0:F2}", int.Parse(tmp) / 100.0);
-                        String strKtVersion = tmp;
+                        String versionText = a_data[0].database.currentParameterTable.parameters[2].defaultValue;
+                         versionText = string.Format(new CultureInfo("en-US"), "{0:F2}", int.Parse(versionText) / 100.0);
+                        String strKtVersion = versionText;
 
                         String strCaption = "", strMessage = "", strOkButton = "", strCancelButton = "";
                         CWPFLanguageResourceManager strings = new CWPFLanguageResourceManager("TrovisView4Language.xml");
@@ -2636,7 +2635,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
                     if (m_bConversionOnline)
                     {
-                        regler_klein.aDatentraegerabbild = test.aDatentraegerabbild;
+                        regler_klein.aDatentraegerabbild = convertedRegler.aDatentraegerabbild;
                         RENVOTIX_220.RENVOTIXGetVerriegelungen(ref regler_klein);
                         ReglerdatenImportieren(a_data, regler_klein, m_dbSPPTabelle);
                     }
@@ -2663,15 +2662,13 @@ namespace IXRIRIO.Trovis5573_3_TV4
             ReglerdatenImportieren(a_data, regler_klein, m_dbSPPTabelle);
             SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult retVal = true;
-
-            return retVal;
+            return true;
         }
 
         public static CSimpleActionResult OnlineKorrekturDoppelteEintraege(IList<ITreeItem> a_data, IApplicationInfo a_applicationInfo, IList<IDelayedOperation> a_delayedOperation)
         {
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            Boolean onLine = remoteControl.isOnlineMode;
 
             if (onLine)
             {
@@ -2699,8 +2696,8 @@ namespace IXRIRIO.Trovis5573_3_TV4
             String szSkipValue = dataMgr.ExtractString();
             Boolean bOnline = dataMgr.ExtractInt() != 0 ? true : false;
 
-            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-            bOnline = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+            IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+            bOnline = remoteControl.isOnlineMode;
 
             Int32 nUseless = dataMgr.ExtractInt();
             String strName = dataMgr.ExtractString();
@@ -2958,12 +2955,12 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     szCurID = Int32.Parse(hexString) + 5500;
                 }
 
-                IOperatingMode oM = (IOperatingMode)(object)a_applicationInfo.getAdditionalValue("OperatingMode");
+                IOperatingMode oM = (IOperatingMode)a_applicationInfo.getAdditionalValue("OperatingMode");
                 TTV4Action action = oM.getAction();
 
                 Boolean bEvent = (action & TTV4Action.ImportExport) != 0;
-                IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)(object)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
-                Boolean onLine = ((IApplicationRemoteControl)remoteControl).isOnlineMode;
+                IApplicationRemoteControl remoteControl = (IApplicationRemoteControl)a_applicationInfo.getAdditionalValue("ApplicationRemoteControl");
+                Boolean onLine = remoteControl.isOnlineMode;
 
                 Int32 szTableNrActConfig = a_applicationInfo.getDatabase().currentMainTable.sdcCurrentProtocolIndex;
                 Boolean bLinePortIsActive = a_applicationInfo.getDatabase().currentMainTable.sdcProtcolTables[szTableNrActConfig].protocolName != "Speichermodul";
@@ -2991,7 +2988,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                             dlgResult = 0;
                         else dlgResult = 1;
 
-                        Boolean rb = (int)dlgResult == 0;
+                        Boolean rb = dlgResult == 0;
                         if (rb)
                         {
                             return true;

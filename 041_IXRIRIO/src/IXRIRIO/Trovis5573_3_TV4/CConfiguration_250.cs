@@ -1734,7 +1734,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
             int i = dm.ExtractInt();    // wird auf 0 gesetzt 
 
             // From version 200 on, a zero value ends the edit immediately; otherwise the value is
-            // taken from bit i1 of the flag word.
+            // taken from bit bitIndex of the flag word.
             if (i == 0 && strVal >= 200)
             {
                 return true;
@@ -1742,14 +1742,14 @@ namespace IXRIRIO.Trovis5573_3_TV4
          
             dm.MoveIterator(1);
 
-            int i1 = dm.ExtractInt();
-            int i2 = dm.ExtractInt();
+            int bitIndex = dm.ExtractInt();
+            int flagWord = dm.ExtractInt();
             int anz = dm.ExtractInt();
             int flg = dm.ExtractInt();
 
             if (strVal >=200)
             { 
-                i = (i2 & (1 << i1)) == 0 ? 0 : 1;
+                i = (flagWord & (1 << bitIndex)) == 0 ? 0 : 1;
             }
 
             // tracen
@@ -1767,24 +1767,24 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (i == 0)
             {
-                i2 = i2 & (~(1 << i1));
+                flagWord = flagWord & (~(1 << bitIndex));
             }
             else
             {
-                i2 = i2 | (1 << i1);
+                flagWord = flagWord | (1 << bitIndex);
             }
             dm.InitIterator();
             dm.MoveIterator(2);
             
             // Synonymes NG-Bit schreiben!
-            dm.AddString((i2 & (1 << i1))==0 ? 0 : 1, 2, 0);
+            dm.AddString((flagWord & (1 << bitIndex))==0 ? 0 : 1, 2, 0);
 
 
             dm.MoveIterator(1);
-            dm.AddString(i2, 2, 0);
+            dm.AddString(flagWord, 2, 0);
             dm.MoveIterator(2);
             
-            string DebugNG = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", i2, i);
+            string DebugNG = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", flagWord, i);
 
             return true;
         }
@@ -1948,13 +1948,13 @@ namespace IXRIRIO.Trovis5573_3_TV4
             dm.MoveIterator(1);
 
             int bitIndex = dm.ExtractInt();
-            int i2 = dm.ExtractInt();
+            int flagWord = dm.ExtractInt();
             int anz = dm.ExtractInt();
             int flg = dm.ExtractInt();
 
             if (strVal >= 200)
             {
-                i = (i2 & (1 << bitIndex)) == 0 ? 0 : 1;
+                i = (flagWord & (1 << bitIndex)) == 0 ? 0 : 1;
             }
 
             // tracen
@@ -1971,23 +1971,23 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             if (i == 0)
             {
-                i2 = i2 & (~(1 << bitIndex));
+                flagWord = flagWord & (~(1 << bitIndex));
             }
             else
             {
-                i2 = i2 | (1 << bitIndex);
+                flagWord = flagWord | (1 << bitIndex);
             }
             dm.InitIterator();
             dm.MoveIterator(2);
 
             // Synonymes NG-Bit schreiben!
-            dm.AddString((i2 & (1 << bitIndex)) == 0 ? 0 : 1, 2, 0);
+            dm.AddString((flagWord & (1 << bitIndex)) == 0 ? 0 : 1, 2, 0);
 
             dm.MoveIterator(1);
-            dm.AddString(i2, 2, 0);
+            dm.AddString(flagWord, 2, 0);
             dm.AddString(anz, 2, 0);
 
-            string DebugNG = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", i2, i);
+            string DebugNG = string.Format("1 PostEditSchleichMengBegr {0:X4} -- value {1}", flagWord, i);
 
             return true;
         }
@@ -2767,9 +2767,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                 }
             }
 
-            CSimpleActionResult ar = true;
-
-            return ar;
+            return true;
         }
 
         #endregion
@@ -3046,9 +3044,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
 
             CConfiguration_250.SanityCheckGeraetAusgelesen(a_data);
 
-            CSimpleActionResult ar = true;
-
-            return ar;
+            return true;
         }
         #endregion
 
@@ -3066,9 +3062,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                     a_data[0].Value = a_data[0].defaultValue;
             }
 
-            CSimpleActionResult ar = true;
-            
-            return ar;
+            return true;
         }
         #endregion
 
@@ -3549,7 +3543,7 @@ namespace IXRIRIO.Trovis5573_3_TV4
                         }
 
                         // das Anlagenabbild sind die letzten 4096 Bytes
-                        data.anSpeicherabbild = new byte[4096];
+                        data.anSpeicherabbild = new byte[Konstanten.cnGroesseDTAbbild];
                         // The file holds one type byte followed by the image; this drops the type
                         // byte and copies the rest to offset 0. A payload longer than 4097 bytes
                         // makes BlockCopy throw ArgumentException, which the

@@ -492,11 +492,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                         // Selector 1 gives the low seven bits (0..127); any other
                                         // selector gives only bit 7, so the result is 0 or 128,
                                         // not 0 or 1.
-                                        a_data[SppIndex].Value = ((int)(Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x7F)).ToString();
+                                        a_data[SppIndex].Value = (Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x7F).ToString();
                                     }
                                     else
                                     {
-                                        a_data[SppIndex].Value = ((int)(Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x80)).ToString();
+                                        a_data[SppIndex].Value = (Regler.aDatentraegerabbild[stDBEntry.nPos] & 0x80).ToString();
                                     }
                                     break;
                                 case DataType.Int16Intel: //ok
@@ -1211,8 +1211,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                                 break;
                             case DataType.Int16Intel:
                             case DataType.Int16IntelMDBReg:
-                                int tempint5 = Convert.ToUInt16(a_data.intValue);
-                                byte[] Temparr = BitConverter.GetBytes(tempint5);
+                                int nUInt16Value = Convert.ToUInt16(a_data.intValue);
+                                byte[] Temparr = BitConverter.GetBytes(nUInt16Value);
                                 Array.Copy(Temparr, 0, Regler.aDatentraegerabbild, stDBEntry.nPos, 2);
                                 break;
                             case DataType.ByteTemp:
@@ -1322,8 +1322,8 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
                     break;
                 case DataType.Int16Intel:
                 case DataType.Int16IntelMDBReg:
-                    int tempint5 = Convert.ToUInt16(sValue);
-                    byte[] Temparr = BitConverter.GetBytes(tempint5);
+                    int nUInt16Value = Convert.ToUInt16(sValue);
+                    byte[] Temparr = BitConverter.GetBytes(nUInt16Value);
                     Array.Copy(Temparr, 0, Regler.aDatentraegerabbild, dbEntry.nPos, 2);
                     break;
                 case DataType.ByteTemp:
