@@ -2642,14 +2642,14 @@ namespace IXRIRIO.Trovis5576_TV4
                             bcObj.clearGroup("PreReadOnlineGroup");
                             foreach (CReadWriteParameter rwParam in todolist)
                             {
-                                ITreeItem dummy;
-                                if (dictionary.TryGetValue(rwParam.id, out dummy))
+                                ITreeItem readItem;
+                                if (dictionary.TryGetValue(rwParam.id, out readItem))
                                 {
-                                    dummy.Value = rwParam.data;
-                                    IEnumerable<ITreeItem> result = vwlist.Where(item => item.communicationItem == dummy.communicationItem);
+                                    readItem.Value = rwParam.data;
+                                    IEnumerable<ITreeItem> result = vwlist.Where(item => item.communicationItem == readItem.communicationItem);
                                     foreach (ITreeItem item in result)
                                     {
-                                        item.Value = dummy.Value;
+                                        item.Value = readItem.Value;
                                         (item as IBaseParameter).getProcessed();
                                     }
 
