@@ -2774,17 +2774,17 @@ namespace IXRIRIO.Trovis5576_TV4
                             clientDeviceCommunication.clearGroup("PreReadOnlineGroup");
                             foreach (CReadWriteParameter item in lisReadAll)
                             {
-                                ITreeItem dummy;
-                                if (dicUsedIds.TryGetValue(item.id, out dummy))
+                                ITreeItem readItem;
+                                if (dicUsedIds.TryGetValue(item.id, out readItem))
                                 {
-                                    dummy.Value = item.data;
+                                    readItem.Value = item.data;
                                     // Falls ID doppelt auftaucht zurückschreiben
                                     IEnumerable<ITreeItem> sameIds = from ITreeItem item1 in lisReservedIds
-                                                                     where item1.communicationItem == dummy.communicationItem
+                                                                     where item1.communicationItem == readItem.communicationItem
                                                                      select item1;
                                     foreach (ITreeItem item1 in sameIds)
                                     {
-                                        item1.Value = dummy.Value;
+                                        item1.Value = readItem.Value;
                                         ((IBaseParameter)item1).getProcessed();
                                     }
                                 }
