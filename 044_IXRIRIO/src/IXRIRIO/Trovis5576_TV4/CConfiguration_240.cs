@@ -3275,14 +3275,14 @@ namespace IXRIRIO.Trovis5576_TV4
                             cdCom.clearGroup("PreReadOnlineGroup");
                             foreach (CReadWriteParameter elem in lstParms)
                             {
-                                if(vorhandeneIDs.TryGetValue(elem.id, out ITreeItem dummy))
+                                if(vorhandeneIDs.TryGetValue(elem.id, out ITreeItem readItem))
                                 {
-                                    dummy.Value = elem.data;
+                                    readItem.Value = elem.data;
                                     
-                                    var additonalItems = doppelteParameter.Where( item => item.communicationItem == dummy.communicationItem);
+                                    var additonalItems = doppelteParameter.Where( item => item.communicationItem == readItem.communicationItem);
                                     foreach(ITreeItem addItem in additonalItems)
                                     {
-                                        addItem.Value = dummy.Value;
+                                        addItem.Value = readItem.Value;
                                         ((IBaseParameter)addItem).getProcessed();
                                     }
                                 }
