@@ -2671,14 +2671,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                             foreach (var item in lisReadParameter)
                             {
-                                ITreeItem dummy;
-                                if (dIddOnlineParameter.TryGetValue(item.id, out dummy))
+                                ITreeItem readItem;
+                                if (dIddOnlineParameter.TryGetValue(item.id, out readItem))
                                 {
-                                    dummy.Value = item.data;
+                                    readItem.Value = item.data;
 
-                                    foreach (var processedItem in lisDoppeltesEintraege.Where(i => i.communicationItem == dummy.communicationItem))
+                                    foreach (var processedItem in lisDoppeltesEintraege.Where(i => i.communicationItem == readItem.communicationItem))
                                     {
-                                        processedItem.Value = dummy.Value;
+                                        processedItem.Value = readItem.Value;
                                         (processedItem as IBaseParameter).getProcessed();
                                     }
                                 }

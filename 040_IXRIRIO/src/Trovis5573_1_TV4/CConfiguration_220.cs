@@ -2171,16 +2171,16 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             clientDeviceComm.clearGroup("PreReadOnlineGroup");
                             foreach (var item in lrwParameters)
                             {
-                                ITreeItem dummy;
+                                ITreeItem readItem;
 
-                                if (dictIContainerData.TryGetValue(item.id, out dummy)) //Container für Item-Id
+                                if (dictIContainerData.TryGetValue(item.id, out readItem)) //Container für Item-Id
                                 {
-                                    dummy.Value = item.data;
+                                    readItem.Value = item.data;
                                 
                                 
-                                    foreach (var ti in liTreeItemBackup.Where(dditem => dditem.communicationItem == dummy.communicationItem)) //Items mit identischer Item-Id
+                                    foreach (var ti in liTreeItemBackup.Where(dditem => dditem.communicationItem == readItem.communicationItem)) //Items mit identischer Item-Id
                                     {
-                                        ti.Value = dummy.Value;
+                                        ti.Value = readItem.Value;
                                         ((IBaseParameter)ti).getProcessed();
                                     }
 

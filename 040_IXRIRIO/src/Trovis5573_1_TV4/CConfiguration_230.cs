@@ -2521,17 +2521,17 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                             foreach (CReadWriteParameter rwPara in lis)
                             {
-                                ITreeItem dummy;
-                                if (dicHelper.TryGetValue(rwPara.id, out dummy))
+                                ITreeItem readItem;
+                                if (dicHelper.TryGetValue(rwPara.id, out readItem))
                                 {
-                                    dummy.Value = rwPara.data;
+                                    readItem.Value = rwPara.data;
                                     // Items that share a communication item with one already
                                     // queued are not read again; they take the value that was read
                                     // for it.
-                                    foreach (ITreeItem item in lisDoubleElements.Where(item => item.communicationItem == dummy.communicationItem))
+                                    foreach (ITreeItem item in lisDoubleElements.Where(item => item.communicationItem == readItem.communicationItem))
                                     {
                                         // alle doppelt gelesenen aktualisieren
-                                        item.Value = dummy.Value;
+                                        item.Value = readItem.Value;
                                         (item as IBaseParameter).getProcessed();
                                     }
                                 }

@@ -2646,13 +2646,13 @@ namespace IXRIRIO.Trovis5573_1_TV4
                                 lp5ClientDeviceCommunication.clearGroup("PreReadOnlineGroup");
 								foreach (CReadWriteParameter x in liReadWriteParameterList)
 								{
-									ITreeItem dummy;
-                                    if (itemsMitID.TryGetValue(x.id, out dummy))
+									ITreeItem readItem;
+                                    if (itemsMitID.TryGetValue(x.id, out readItem))
 									{
-                                        dummy.Value = x.data;
-                                        foreach (ITreeItem doppelt in lidoppelteIDs.Where(item => item.communicationItem == dummy.communicationItem))
+                                        readItem.Value = x.data;
+                                        foreach (ITreeItem doppelt in lidoppelteIDs.Where(item => item.communicationItem == readItem.communicationItem))
                                         {
-                                            doppelt.Value = dummy.Value;
+                                            doppelt.Value = readItem.Value;
                                             ((IBaseParameter)doppelt).getProcessed();
                                         }
                                     }

@@ -2895,13 +2895,13 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                             foreach (IXRIRIO.BaseInterfacesAndTypes.CReadWriteParameter item in lItems)
                             {
-                                ITreeItem dummy;
-                                if (lCommunicationItems.TryGetValue(item.id, out dummy))
+                                ITreeItem readItem;
+                                if (lCommunicationItems.TryGetValue(item.id, out readItem))
                                 {
-                                    dummy.Value = item.data;
-                                    foreach (ITreeItem kTsppItem in lKTSppItems.Where(item2 => item2.communicationItem == dummy.communicationItem))
+                                    readItem.Value = item.data;
+                                    foreach (ITreeItem kTsppItem in lKTSppItems.Where(item2 => item2.communicationItem == readItem.communicationItem))
                                     {
-                                        kTsppItem.Value = dummy.Value;
+                                        kTsppItem.Value = readItem.Value;
                                         (kTsppItem as IBaseParameter).getProcessed();
                                     }
                                 }

@@ -2969,14 +2969,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
 							
 							foreach (BaseInterfacesAndTypes.CReadWriteParameter readWriteParam in liToRead)
 							{
-								ITreeItem dummy;
+								ITreeItem readItem;
 								
-								if (dStringAndITreeItem.TryGetValue(readWriteParam.id, out dummy))
+								if (dStringAndITreeItem.TryGetValue(readWriteParam.id, out readItem))
 								{
-									dummy.Value = readWriteParam.data;
-									foreach (ITreeItem item in lDeleteTreeItems.Where(item => item.communicationItem == dummy.communicationItem))
+									readItem.Value = readWriteParam.data;
+									foreach (ITreeItem item in lDeleteTreeItems.Where(item => item.communicationItem == readItem.communicationItem))
 									{
-										item.Value = dummy.Value;
+										item.Value = readItem.Value;
 										(item as IBaseParameter).getProcessed();
 									}
 									

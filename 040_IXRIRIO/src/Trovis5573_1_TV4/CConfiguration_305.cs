@@ -2555,14 +2555,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
 
                             foreach (CReadWriteParameter fEntry in lCommParams)
                             {
-                                ITreeItem dummy;
-                                if (lUsedIds.TryGetValue(fEntry.id, out dummy)) 
+                                ITreeItem readItem;
+                                if (lUsedIds.TryGetValue(fEntry.id, out readItem)) 
                                 {
-                                    dummy.Value = fEntry.data;
+                                    readItem.Value = fEntry.data;
 
-                                    foreach (ITreeItem item in lTreeItems.Where(item => item.communicationItem == dummy.communicationItem))
+                                    foreach (ITreeItem item in lTreeItems.Where(item => item.communicationItem == readItem.communicationItem))
                                     {
-                                        item.Value = dummy.Value;
+                                        item.Value = readItem.Value;
                                         ((IBaseParameter)item).getProcessed();
                                     }
                                 }

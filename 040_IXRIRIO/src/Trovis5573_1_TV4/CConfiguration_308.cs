@@ -2772,14 +2772,14 @@ namespace IXRIRIO.Trovis5573_1_TV4
                             clientCommunication.clearGroup("PreReadOnlineGroup");
                             foreach (CReadWriteParameter item in onlineReadParameters)
                             {
-                                ITreeItem dummy;
+                                ITreeItem readItem;
 
-                                if (liProtocolOnlineReadItems.TryGetValue(item.id, out dummy) == true)
+                                if (liProtocolOnlineReadItems.TryGetValue(item.id, out readItem) == true)
                                 {
-                                    dummy.Value = item.data;
-                                    foreach (ITreeItem whose in onlineReadItems.Where(c => (c.communicationItem == dummy.communicationItem)))
+                                    readItem.Value = item.data;
+                                    foreach (ITreeItem whose in onlineReadItems.Where(c => (c.communicationItem == readItem.communicationItem)))
                                     {
-                                        whose.Value = dummy.Value;
+                                        whose.Value = readItem.Value;
                                         ((IBaseParameter)whose).getProcessed();
                                     }
                                 }
