@@ -2138,13 +2138,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
         public struct GlobalsStruct
         {
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 14)]
-            public byte[] anAAInputLis;
+            public byte[] anAAInputList;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
             public byte[] anInUseSensors;
 
             public GlobalsStruct(int size)
             {
-                this.anAAInputLis = new byte[14];
+                this.anAAInputList = new byte[14];
                 this.anInUseSensors = new byte[256];
             }
         }

@@ -140,13 +140,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_300
         public struct GlobalsStruct
         {
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 14)]
-            public byte[] anAAInputLis;
+            public byte[] anAAInputList;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
             public byte[] anInUseSensors;
 
             public GlobalsStruct(int size)
             {
-                anAAInputLis = new byte[14];
+                anAAInputList = new byte[14];
                 anInUseSensors = new byte[256];
             }
         };

@@ -2068,13 +2068,13 @@ namespace IXRIRIO.RENVOTIXAnbindung_305
             public struct GlobalsStruct
             {
                 [MarshalAs(UnmanagedType.ByValArray, SizeConst = 17)]
-                public byte[] anAAInputLis;
+                public byte[] anAAInputList;
                 [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
                 public byte[] anInUseSensors;
 
                 public GlobalsStruct(Int32 size)
                 {
-                    anAAInputLis  = new byte[17];
+                    anAAInputList  = new byte[17];
                     anInUseSensors = new byte[256];
                 }
             }

@@ -2224,7 +2224,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
         public struct GlobalsStruct
         {
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 17)]
-            public byte[] anAAInputLis;
+            public byte[] anAAInputList;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
             public byte[] anInUseSensors;
 
@@ -2233,7 +2233,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_306
             /// </summary>
             public GlobalsStruct(int size)
             {
-                anAAInputLis = new byte[17];
+                anAAInputList = new byte[17];
                 anInUseSensors = new byte[256];
             }
         }

@@ -1069,7 +1069,7 @@ namespace IXRIRIO.Trovis5575_TV4
                         RENVOTIX_250.RENVOTIXReglerKaltstart(ref stReglerAbbild, CMain.Ist5575_8(a_applicationInfo));                              
                         RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbild, m_dbSPPTabelle);
 
-                        stReglerAbbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+                        stReglerAbbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
                     }
                 }
                 else if ((myAction == TTV4Action.Read || myAction == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
@@ -1498,7 +1498,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
                             RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbild, m_dbSPPTabelle);
 
-                            stReglerAbbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+                            stReglerAbbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
                         }
 
                         SanityCheckGeraetAusgelesen(a_data);
@@ -3469,7 +3469,7 @@ namespace IXRIRIO.Trovis5575_TV4
             // recomputation.
             m_bVerriegelungenBerechnen = false;
 
-            stReglerAbbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            stReglerAbbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
 
             return true;
         }
@@ -3494,7 +3494,7 @@ namespace IXRIRIO.Trovis5575_TV4
             RENVOTIXAnbindung.ReglerdatenImportieren(a_data, stReglerAbbild, m_dbSPPTabelle);
             m_bVerriegelungenBerechnen = false;
 
-            stReglerAbbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            stReglerAbbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
 
             return true;
         }
@@ -3605,7 +3605,7 @@ namespace IXRIRIO.Trovis5575_TV4
 
             m_bVerriegelungenBerechnen = false;
 
-            stReglerAbbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            stReglerAbbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
             return true;
         }
 

@@ -574,7 +574,7 @@ namespace IXRIRIO.Trovis5575_TV4
           RENVOTIXAnbindung.Reglerabbild startAbbild = new RENVOTIXAnbindung.Reglerabbild(1);
           RENVOTIX_260.RENVOTIXReglerKaltstart(ref startAbbild, CMain.Ist5575_8(a_applicationInfo));
           RENVOTIXAnbindung.ReglerdatenImportieren(a_data, startAbbild, CConfiguration_260.m_dbSPPTabelle);
-          startAbbild.stGlobals.anAAInputLis.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
+          startAbbild.stGlobals.anAAInputList.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
         }
       }
       else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
@@ -842,7 +842,7 @@ namespace IXRIRIO.Trovis5575_TV4
             RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, abbild, CConfiguration_260.m_dbSPPTabelle);
             RENVOTIX_260.RENVOTIXGetVerriegelungen(ref abbild, CMain.Ist5575_8(a_applicationInfo));
             RENVOTIXAnbindung.ReglerdatenImportieren(a_data, abbild, CConfiguration_260.m_dbSPPTabelle);
-            abbild.stGlobals.anAAInputLis.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
+            abbild.stGlobals.anAAInputList.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
           }
           CConfiguration_260.SanityCheckGeraetAusgelesen(a_data);
         }
@@ -2143,7 +2143,7 @@ namespace IXRIRIO.Trovis5575_TV4
       RENVOTIX_260.QCAFBAendern(ref controller, iNr_FB, f8_Offset, CMain.Ist5575_8(a_applicationInfo));
       RENVOTIXAnbindung.ReglerdatenImportieren(a_data, controller, CConfiguration_260.m_dbSPPTabelle);
       CConfiguration_260.m_bVerriegelungenBerechnen = false;
-      controller.stGlobals.anAAInputLis.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
+      controller.stGlobals.anAAInputList.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
       return (CSimpleActionResult) true;
     }
 
@@ -2158,7 +2158,7 @@ namespace IXRIRIO.Trovis5575_TV4
       RENVOTIX_260.RENVOTIXAnlageAendern(ref a_Regler, CMain.Ist5575_8(a_applicationInfo));
       RENVOTIXAnbindung.ReglerdatenImportieren(a_data, a_Regler, CConfiguration_260.m_dbSPPTabelle);
       CConfiguration_260.m_bVerriegelungenBerechnen = false;
-      a_Regler.stGlobals.anAAInputLis.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
+      a_Regler.stGlobals.anAAInputList.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
       return (CSimpleActionResult) true;
     }
 
@@ -2222,7 +2222,7 @@ namespace IXRIRIO.Trovis5575_TV4
       RENVOTIX_260.QCAFBParameterAendern(ref a_Regler, iNr_FB, f8_Offset, FBParameterOffset, CMain.Ist5575_8(a_applicationInfo));
       RENVOTIXAnbindung.ReglerdatenImportieren(a_data, a_Regler, CConfiguration_260.m_dbSPPTabelle);
       CConfiguration_260.m_bVerriegelungenBerechnen = false;
-      a_Regler.stGlobals.anAAInputLis.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
+      a_Regler.stGlobals.anAAInputList.CopyTo((Array) CConfiguration_260.m_anAAInputList, 0);
       return (CSimpleActionResult) true;
     }
 

@@ -153,11 +153,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         public struct GlobalsStruct
         {
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 14)]
-            public byte[] anAAInputLis;
+            public byte[] anAAInputList;
 
             public GlobalsStruct(int size)
             {
-                anAAInputLis = new byte[14];
+                anAAInputList = new byte[14];
             }
         }
 

@@ -177,11 +177,11 @@ namespace IXRIRIO.RENVOTIXAnbindung_250
         public struct GlobalsStruct
         {
             [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.ByValArray, SizeConst = 14)]
-            public byte[] anAAInputLis;
+            public byte[] anAAInputList;
 
             public GlobalsStruct(int size)
             {
-                this.anAAInputLis = new byte[14];
+                this.anAAInputList = new byte[14];
             }
         }
 

@@ -194,7 +194,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
         public struct GlobalsStruct
         {
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 14)]
-            public byte[] anAAInputLis;
+            public byte[] anAAInputList;
             [MarshalAs(UnmanagedType.ByValArray, SizeConst = 256)]
             public byte[] anInUseSensors;
 
@@ -203,7 +203,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
             /// </summary>
             public GlobalsStruct(int size)
             {
-                anAAInputLis = new byte[14];
+                anAAInputList = new byte[14];
                 anInUseSensors = new byte[256];
             }
         }

@@ -519,7 +519,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         RENVOTIXAnbindung_250.RENVOTIXAnbindung.Reglerabbild Abbild = new RENVOTIXAnbindung_250.RENVOTIXAnbindung.Reglerabbild(1);
                         RENVOTIX_250.RENVOTIXReglerKaltstart(ref Abbild);
                         RENVOTIXAnbindung_250.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, Abbild, m_dbSPPTabelle);
-                        Abbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+                        Abbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
                     }
                 }
                 else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
@@ -864,7 +864,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             RENVOTIXAnbindung_250.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, Abbild, m_dbSPPTabelle);
                             RENVOTIX_250.RENVOTIXGetVerriegelungen(ref Abbild); // wegen sondereinstellungen auch berechnen
                             RENVOTIXAnbindung_250.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, Abbild, m_dbSPPTabelle);
-                            Abbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+                            Abbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
                         }
                         SanityCheckGeraetAusgelesen(a_data);
                     }
@@ -2613,7 +2613,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             m_bVerriegelungenBerechnen = false;
 
-            Abbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            Abbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
             return true;
         }
 
@@ -2635,7 +2635,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             m_bVerriegelungenBerechnen = false;
 
-            Abbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            Abbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
             return true;
         }
 
@@ -2735,7 +2735,7 @@ namespace IXRIRIO.Trovis5576_TV4
 
             m_bVerriegelungenBerechnen = false;
 
-            Abbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            Abbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
             return true;
         }
 

@@ -578,7 +578,7 @@ namespace IXRIRIO.Trovis5576_TV4
                         RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild abbild = new RENVOTIXAnbindung_260.RENVOTIXAnbindung.Reglerabbild(1);
                         RENVOTIX_260.RENVOTIXReglerKaltstart(ref abbild);
                         RENVOTIXAnbindung_260.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, abbild, m_dbSPPTabelle);
-                        abbild.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+                        abbild.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
                     }
                 }
                 else if ((action == TTV4Action.Read || action == TTV4Action.All) && CMain.m_readWholeDeviceCommand)
@@ -932,7 +932,7 @@ namespace IXRIRIO.Trovis5576_TV4
                             RENVOTIXAnbindung_260.RENVOTIXAnbindung.ReglerAbbildGenerieren(a_data, abbildReglerNeu, m_dbSPPTabelle);
                             RENVOTIX_260.RENVOTIXGetVerriegelungen(ref abbildReglerNeu);
                             RENVOTIXAnbindung_260.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, abbildReglerNeu, m_dbSPPTabelle);
-                            abbildReglerNeu.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+                            abbildReglerNeu.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
                         }
                         SanityCheckGeraetAusgelesen(a_data);
                     }
@@ -2484,7 +2484,7 @@ namespace IXRIRIO.Trovis5576_TV4
             m_bVerriegelungenBerechnen = false;
 
             // Nachbereitung nach dem Berechnen des Abbildes
-            abbildRegler.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            abbildRegler.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
 
             return (CSimpleActionResult)true;
         }
@@ -2497,7 +2497,7 @@ namespace IXRIRIO.Trovis5576_TV4
             RENVOTIX_260.RENVOTIXAnlageAendern(ref abbildRegler);
             RENVOTIXAnbindung_260.RENVOTIXAnbindung.ReglerdatenImportieren(a_data, abbildRegler, m_dbSPPTabelle);
             m_bVerriegelungenBerechnen = false;
-            abbildRegler.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            abbildRegler.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
             return (CSimpleActionResult)true;
         }
 
@@ -2584,7 +2584,7 @@ namespace IXRIRIO.Trovis5576_TV4
             m_bVerriegelungenBerechnen = false;
 
             // Nachbereitung nach dem Berechnen des Abbildes
-            abbildRegler.stGlobals.anAAInputLis.CopyTo(m_anAAInputList, 0);
+            abbildRegler.stGlobals.anAAInputList.CopyTo(m_anAAInputList, 0);
 
             return (CSimpleActionResult)true;
         }
