@@ -43,12 +43,12 @@ namespace IXRIRIO.Trovis5006_TV4
         public static DependencyProperty gasDataListProperty = DependencyProperty.Register("gasDataList", typeof(IList<CGasDataRow>), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
         public static DependencyProperty tankProperty = DependencyProperty.Register("tank", typeof(Drawing), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
         public static DependencyProperty infoBackgroundBrushProperty = DependencyProperty.Register("infoBackgroundBrush", typeof(Brush), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
-        public static DependencyProperty isMeasuringRangeValidProperty = DependencyProperty.Register("isMeasuringRangeValid", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
-        public static DependencyProperty isMeasuringRangeUnknownProperty = DependencyProperty.Register("isMeasuringRangeUnknown", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
-        public static DependencyProperty isModeStandardProperty = DependencyProperty.Register("isModeStandard", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
-        public static DependencyProperty isModeFlowProperty = DependencyProperty.Register("isModeFlow", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
-        public static DependencyProperty isModeFlowCountProperty = DependencyProperty.Register("isModeFlowCount", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
-        public static DependencyProperty isModeBasicProperty = DependencyProperty.Register("isModeBasic", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
+        public static DependencyProperty isMeasuringRangeValidProperty = DependencyProperty.Register("isMeasuringRangeValid", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
+        public static DependencyProperty isMeasuringRangeUnknownProperty = DependencyProperty.Register("isMeasuringRangeUnknown", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
+        public static DependencyProperty isModeStandardProperty = DependencyProperty.Register("isModeStandard", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
+        public static DependencyProperty isModeFlowProperty = DependencyProperty.Register("isModeFlow", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
+        public static DependencyProperty isModeFlowCountProperty = DependencyProperty.Register("isModeFlowCount", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
+        public static DependencyProperty isModeBasicProperty = DependencyProperty.Register("isModeBasic", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
         public static DependencyProperty optionBargraphTextProperty = DependencyProperty.Register("optionBargraphText", typeof(string), typeof(COverviewWindow), new FrameworkPropertyMetadata("MYNAME"));
         public static DependencyProperty optionBargraphValueProperty = DependencyProperty.Register("optionBargraphValue", typeof(string), typeof(COverviewWindow), new FrameworkPropertyMetadata("MYNAME"));
         public static DependencyProperty optionRecognitionTextProperty = DependencyProperty.Register("optionRecognitionText", typeof(string), typeof(COverviewWindow), new FrameworkPropertyMetadata("MYNAME"));
@@ -57,9 +57,9 @@ namespace IXRIRIO.Trovis5006_TV4
         public static DependencyProperty optionLCDValueProperty = DependencyProperty.Register("optionLCDValue", typeof(string), typeof(COverviewWindow), new FrameworkPropertyMetadata("MYNAME"));
         public static DependencyProperty optionBatterieTextProperty = DependencyProperty.Register("optionBatterieText", typeof(string), typeof(COverviewWindow), new FrameworkPropertyMetadata("MYNAME"));
         public static DependencyProperty optionBatterieValueProperty = DependencyProperty.Register("optionBatterieValue", typeof(string), typeof(COverviewWindow), new FrameworkPropertyMetadata("MYNAME"));
-        public static DependencyProperty isModeBatterieProperty = DependencyProperty.Register("isModeBatterie", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
-        public static DependencyProperty isModeLCDProperty = DependencyProperty.Register("isModeLCD", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
-        public static DependencyProperty isRow2TextBoxProperty = DependencyProperty.Register("isRow2TextBox", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(null));
+        public static DependencyProperty isModeBatterieProperty = DependencyProperty.Register("isModeBatterie", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
+        public static DependencyProperty isModeLCDProperty = DependencyProperty.Register("isModeLCD", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
+        public static DependencyProperty isRow2TextBoxProperty = DependencyProperty.Register("isRow2TextBox", typeof(bool), typeof(COverviewWindow), new FrameworkPropertyMetadata(false));
 
         #endregion
 
