@@ -100,7 +100,7 @@ namespace IXRIRIO.Trovis5006_TV4
             set { SetValue(labelItemsProperty, value); }
         }
 
-        public static DependencyProperty isLoadingDataProperty = DependencyProperty.Register("isLoadingData", typeof(bool), typeof(CTankDataWindow), new FrameworkPropertyMetadata(null));
+        public static DependencyProperty isLoadingDataProperty = DependencyProperty.Register("isLoadingData", typeof(bool), typeof(CTankDataWindow), new FrameworkPropertyMetadata(false));
         public bool isLoadingData
         {
             get { return (bool)GetValue(isLoadingDataProperty); }
