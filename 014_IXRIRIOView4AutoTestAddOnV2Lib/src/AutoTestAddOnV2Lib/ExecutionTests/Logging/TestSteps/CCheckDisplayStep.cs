@@ -39,7 +39,7 @@ public class CCheckDisplayStep : CTestStepBase {
     if ( isDisplayActivatedBool && howToCheckDisplay == "SPI" ) {
       // Open Display Port
       try {
-        m_myDisplayData = new CDisplayData( a_ExecutionContainerBase.TestExecutionControlUnit, String.Join( ";", sspAdresses ) );
+        m_myDisplayData = new CDisplayData( a_ExecutionContainerBase.TestExecutionControlUnit, comPort );
       }
       catch ( Exception e ) {
         addLogMessageErrorOpenDisplayPort( CurrentExecutionParameter, comPort );
@@ -47,7 +47,7 @@ public class CCheckDisplayStep : CTestStepBase {
     }
     else if ( isDisplayActivatedBool && howToCheckDisplay == "SSP" ) {
       try {
-        m_myDisplayData = new CDisplayData( a_ExecutionContainerBase.TestExecutionControlUnit, comPort );
+        m_myDisplayData = new CDisplayData( a_ExecutionContainerBase.TestExecutionControlUnit, String.Join( ";", sspAdresses ) );
       }
       catch ( Exception e ) {
         addLogMessageErrorOpenDisplaySsp( CurrentExecutionParameter );
@@ -165,8 +165,8 @@ public class CCheckDisplayStep : CTestStepBase {
               helperFunctionExecutionStatus: EExecutionStatus.Success );
         }
       }
-      return ( isSuccess: true,
-          helperFunctionExecutionStatus: EExecutionStatus.Error );
+      return ( isSuccess: false,
+          helperFunctionExecutionStatus: EExecutionStatus.Success );
     }
     checker1 = 0;
     checker2 = 0;
@@ -186,8 +186,8 @@ public class CCheckDisplayStep : CTestStepBase {
               }
             }
           }
-          return ( isSuccess: true,
-              helperFunctionExecutionStatus: EExecutionStatus.Error );
+          return ( isSuccess: false,
+              helperFunctionExecutionStatus: EExecutionStatus.Success );
         }
         else {
           // Only a second bound parsed past the end counts as out of bounds, and ignoring
@@ -197,23 +197,23 @@ public class CCheckDisplayStep : CTestStepBase {
             if ( CurrentExecutionParameter.ParameterItem.IgnoreDisplayErrors
               .FirstOrDefault( e => e.IgnoreErrorType == CIgnoreError.EIgnoreErrorType.Display_ReadError ) != null ) {
               addLogMessageDisplayOutOfBounds( CurrentExecutionParameter, logLevel: ELogLevel.WARNING );
-              return ( isSuccess: true,
+              return ( isSuccess: false,
                   helperFunctionExecutionStatus: EExecutionStatus.Warning );
             }
             else {
               addLogMessageDisplayOutOfBounds( CurrentExecutionParameter, logLevel: ELogLevel.ERROR );
-              return ( isSuccess: true,
+              return ( isSuccess: false,
                   helperFunctionExecutionStatus: EExecutionStatus.Error );
             }
           }
           addLogMessageDisplayUserInputError( CurrentExecutionParameter, logLevel: ELogLevel.ERROR );
-          return ( isSuccess: true,
+          return ( isSuccess: false,
               helperFunctionExecutionStatus: EExecutionStatus.Error );
 
         }
       }
     }
-    return ( isSuccess: true,
+    return ( isSuccess: false,
         helperFunctionExecutionStatus: EExecutionStatus.NotRun );
   }
 
