@@ -26,10 +26,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData
             return Clone<CReadParameterModel>();
         }
 
-        public static List<CMessageBoxModelData> Load(IXRIRIO.TurboDataSet.CTurboDataSet ds)
+        public static List<CReadParameterModel> Load(IXRIRIO.TurboDataSet.CTurboDataSet ds)
         {
 
-            return CMessageBoxModelData.LoadAsList<CMessageBoxModelData>(ds).ToList();
+            return CReadParameterModel.LoadAsList<CReadParameterModel>(ds).ToList();
         }
 
         public override string ToString()
