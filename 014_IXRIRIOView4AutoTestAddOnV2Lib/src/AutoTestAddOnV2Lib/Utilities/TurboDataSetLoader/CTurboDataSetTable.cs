@@ -536,7 +536,7 @@ public abstract class CTurboDataSetTable : ICloneable
     {
         int IndexIndex = -1;
         CTurboDataTable Table = a_SaveData.CreateOrGetTable(a_Ds, a_TableName);
-        // The row holds only index values, so it can be shorter than the table's column list.
+        // The row holds one value per column, in the order CreateDataSetTable added the columns.
         List<string> Row = new(a_SaveData.GetType().GetProperties().Count());
 
         foreach (PropertyInfo PI in a_SaveData.GetType().GetProperties())
@@ -552,6 +552,10 @@ public abstract class CTurboDataSetTable : ICloneable
                         var CurrentRowCount = Table.rowCount;
                         IndexIndex = Row.Count;
                         Row.Add(CurrentRowCount.ToString());
+                    }
+                    else
+                    {
+                        Row.Add(DBFieldAttribute.SerializeFunction(PI.GetValue(a_SaveData)));
                     }
                 }
             }
