@@ -1544,7 +1544,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                             foreach (var path in mail.Attachmentpaths)
                             {
 
-                                if (path.Contains(temp[temp.Length - 2] + ".txt"))
+                                if (path.Contains(temp[Math.Max(temp.Length - 2, 0)] + ".txt"))
                                 {
                                     checkCond = true;
                                     break;
@@ -1554,7 +1554,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                             if (!checkCond)
                             {
                                 //is not contained in list -> add
-                                string filepath = Path.Combine(DirectoryPath, temp[temp.Length - 2] + ".txt");
+                                string filepath = Path.Combine(DirectoryPath, temp[Math.Max(temp.Length - 2, 0)] + ".txt");
                                 mail.Attachmentpaths.Add(filepath);
                             }
                         }
@@ -1596,7 +1596,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest
                 else
                 {
                     string[] temp = m_currentTestControl.Split(new String[] { ".", "\\" }, StringSplitOptions.None);
-                    var savePath = Path.Combine(DirectoryPath, temp[temp.Length - 2] + ".txt");
+                    var savePath = Path.Combine(DirectoryPath, temp[Math.Max(temp.Length - 2, 0)] + ".txt");
                     emailinfo.Attachmentpaths.Add(savePath);
                 }
 
