@@ -67,14 +67,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
             set
             {
                 // unregister from the 'old' parameter
-                if (this.m_MostSevereLogEntry != null)
+                if (this.m_MostSevereLogEntry != null && value != m_MostSevereLogEntry)
                 {
                     m_MostSevereLogEntry.PropertyChanged -= FirstWarningOrHigherLogEntry_PropertyChanged;
                 }
 
-                // A null value or the same entry leaves the field unchanged, but the handler was
-                // already removed above, so assigning the current entry again silently stops
-                // change tracking on it.
+                // A null value or the same entry leaves the field unchanged; null only removes the
+                // handler above, the same entry keeps it.
                 if ((value != null) && (value != m_MostSevereLogEntry))
                 {
                     m_MostSevereLogEntry = value;
