@@ -23,10 +23,11 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.Contr
         private void buttonClick_Click(object sender, RoutedEventArgs e)
         {
 
-            // Empty or non-numeric text makes Convert.ToInt32 throw, so Close is not reached; if
-            // only the second box fails, ProtocolID1 already holds the new value.
-            ProtocolID1 = Convert.ToInt32(this.textBoxID1.Text);
-            ProtocolID2 = Convert.ToInt32(this.textBoxID2.Text);
+            // Empty or non-numeric text keeps the dialog open and both IDs unchanged.
+            if (!int.TryParse(this.textBoxID1.Text, out int id1) || !int.TryParse(this.textBoxID2.Text, out int id2))
+                return;
+            ProtocolID1 = id1;
+            ProtocolID2 = id2;
 
             // Both flags are reset first so they reflect only the checkbox state at this click,
             // not an earlier one.
