@@ -10,10 +10,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
     public class CRefResolver : CLinkResolver, IRefResolver
     {
         /// <summary>
-        /// An optional "!", then "&amp;", then letters or hex digits, then an optional ".name"
-        /// suffix, e.g. "&amp;abc.value".
+        /// "&amp;", then letters or hex digits, then an optional ".name" suffix, e.g.
+        /// "&amp;abc.value". A "!" before it stays a negation of its own.
         /// </summary>
-        public static readonly string RxReference = @"[\!]?\&(([a-zA-Z]+)|(0x)?[0-9a-fA-F])+([\.]?[a-zA-Z]+)?";
+        public static readonly string RxReference = @"\&(([a-zA-Z]+)|(0x)?[0-9a-fA-F])+([\.]?[a-zA-Z]+)?";
 
         public CRefResolver(IBaseDatabase a_database, CLinksTable a_linksTable, bool a_bOnlineReadParameters = true) : base(a_database, a_linksTable, a_bOnlineReadParameters)
         { }
