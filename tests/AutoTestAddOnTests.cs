@@ -155,6 +155,16 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void TheReadParametersOfATestAreLoadedFromTheirTable()
+        {
+            CTurboDataSet dataSet = new CTurboDataSet();
+            CReadParameterModel.WriteToDataSet(new CReadParameterModel { Id = 10, Name = "Travel" }, dataSet);
+
+            CReadParameterModel loaded = Assert.IsType<CReadParameterModel>(Assert.Single(CReadParameterModel.Load(dataSet)));
+            Assert.Equal("10: Travel (Attributes)", loaded.ToString());
+        }
+
+        [Fact]
         public void AnOlderTestFileIsLoadedAndSavedInTheCurrentFormat()
         {
             string strFile = writeOldTestFile();
