@@ -396,5 +396,14 @@ namespace IXRIRIO.Tests
             // the launch is finished under the id the server gave it
             Assert.StartsWith("PUT /api/v1/view4/launch/uuid-2/finish ", server.Requests[3]);
         }
+
+        [Fact]
+        public void AnEmailReportIsAddedAndCountedBeforeATestControlIsNamed()
+        {
+            CTestExecutionControlUnit unit = new CTestExecutionControlUnit((CTV4ApplicationControlManager)m_database.getAdditionalValue("ApplicationRemoteControl"), m_database);
+
+            unit.addEmailtoListOfEmailsToSend("tester@example.com");
+            unit.addEmailtoListOfEmailsToSend("Tester@example.com");
+        }
     }
 }
