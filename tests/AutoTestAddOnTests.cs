@@ -110,6 +110,9 @@ namespace IXRIRIO.Tests
             Assert.True(evaluate("travels[1] == 3", variables, resolver));
             Assert.True(evaluate("unit == 'mm'", variables, resolver));
             Assert.True(evaluate("nullPoint > 1", variables, resolver));
+            // A "!" before a reference negates like "not"; the reference is resolved without it.
+            Assert.False(evaluate("!&10 == 15", variables, resolver));
+            Assert.Equal(15.0, resolver.ExtractAndResolve("!&10 == 15")["&10"]);
             // Text after the last token is an error too.
             Assert.Throws<CBoolParser.BoolParseException>(() => evaluate("&10 > 1 §", variables, resolver));
         }
