@@ -242,6 +242,15 @@ namespace IXRIRIO.Tests
             Assert.True(postRead());
             Assert.Equal(255, parameter.intValue);
 
+            // little endian as the other little-endian tags: int16 -2, uint16 65535
+            parameter.Value = "01FEFF";
+            Assert.True(postRead());
+            Assert.Equal(-2, parameter.intValue);
+
+            parameter.Value = "02FFFF";
+            Assert.True(postRead());
+            Assert.Equal(65535, parameter.intValue);
+
             parameter.Value = "0300";
             Assert.False(postRead());
             Assert.Equal("Illegal Answer from device.", parameter.errorMessage);

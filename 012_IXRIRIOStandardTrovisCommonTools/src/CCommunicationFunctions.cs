@@ -173,13 +173,13 @@ namespace IXRIRIO.StandardTrovisCommonTools3
                 switch (byte_type_def)
                 {
                     case 1: //int16
-                        // Reads only the second data byte and not a 16-bit value. With fewer than
-                        // two data bytes the index throws and is reported as an illegal answer.
-                        a_data[0].intValue = (int)(data[1]);
+                        // With fewer than two data bytes the read throws and is reported as an
+                        // illegal answer.
+                        a_data[0].intValue = (int)(BitConverter.ToInt16(data, 0));
                         break;
                     case 2: //uInt16
                     case 6: //uInt16_big_endian
-                        a_data[0].intValue = (int)(BitConverter.ToInt16(data, 0));
+                        a_data[0].intValue = (int)(BitConverter.ToUInt16(data, 0));
                         break;
                     case 3: //int32
                     case 7: //int32_big_endian
