@@ -23,6 +23,7 @@ namespace IXRIRIO.Tests
             "<Online-Read>True</Online-Read><Online-Write>False</Online-Write></T5578_150>" +
             "<T5578_150><SPP_ID>13</SPP_ID><Position>6</Position><Typ_SPP>1</Typ_SPP></T5578_150>" +
             "<T5578_150><SPP_ID>14</SPP_ID><Position>7</Position><Typ_SPP>2:2</Typ_SPP></T5578_150>" +
+            "<T5578_150><SPP_ID>15</SPP_ID><Position>8</Position><Typ_SPP>15:4</Typ_SPP></T5578_150>" +
             "<T5578_250><SPP_ID>12</SPP_ID><Position>99</Position><Typ_SPP>2</Typ_SPP></T5578_250>" +
             "</KTDatabase>";
 
@@ -176,6 +177,31 @@ namespace IXRIRIO.Tests
                 runJob(progress => scm.readParametersFromDeviceAsync("read", new List<CReadWriteParameter> { read }, progress));
                 Assert.Equal(RWParameterErrorEnum.OK, read.errorEnum);
                 Assert.Equal("4660", read.data);
+            }
+            finally
+            {
+                scm.disconnectFromDevice();
+            }
+        }
+
+        [Fact]
+        public void textOfErasedRegistersIsReadAsEmpty()
+        {
+            CFENTELOR scm = new CFENTELOR();
+            scm.setCommunicationParameter("DatabaseFilename", Path.Combine(m_strFolder, "KT.xml"));
+            scm.setCommunicationParameter("Topic", "5578_1_150");
+            scm.setCommunicationParameter("Port", "COM2");
+            scm.connectToDevice();
+            try
+            {
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 1, new ushort[] { 250 });
+                // positions 8 to 11: registers 4004 and 4005, all bytes 0xFF
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4004, 2, new ushort[] { 0xFFFF, 0xFFFF });
+
+                CReadWriteParameter read = new CReadWriteParameter { id = "15" };
+                runJob(progress => scm.readParametersFromDeviceAsync("read", new List<CReadWriteParameter> { read }, progress));
+                Assert.Equal(RWParameterErrorEnum.OK, read.errorEnum);
+                Assert.Equal("", read.data);
             }
             finally
             {

@@ -1834,12 +1834,12 @@ namespace IXRIRIO.FENTELOR
 
                         // The text ends at the first zero byte or after nSub bytes. A buffer that
                         // is entirely 0xFF, as filled by a failed read, becomes an empty string.
-                        int nEnd = Array.IndexOf(resultArray, (byte)0x00);
                         if (resultArray.Where(b => b == 0xFF).ToArray().Length == intN * 2)
                         {
                             Trace.WriteLine("Item : " + m_strID + " consists of 0xff bytes");
                             Array.Clear(resultArray, 0, resultArray.Length);
                         }
+                        int nEnd = Array.IndexOf(resultArray, (byte)0x00);
                         if (nEnd < 0)
                             nEnd = nSub + 1;
 
