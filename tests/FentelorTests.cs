@@ -210,6 +210,35 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void cyclicPassCutShortByALostControllerReportsNoOldValue()
+        {
+            CFENTELOR scm = new CFENTELOR();
+            scm.m_xmlDBase = openDatabase("5578_1_150");
+            scm.m_bConnected = true;
+            // the memory image was saved by an earlier start of the cyclic read
+            scm.m_bOnlineMode = true;
+            CKTCommPInvoke.EvteRiaSetCommParameter("Port", "COM2");
+            CKTCommPInvoke.EvteRiaPIConnectToDevice();
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 1, new ushort[] { 250 });
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4003, 1, new ushort[] { 0x1234 });
+            CCyclicThread thread = new CCyclicThread(scm);
+            CReadWriteParameter first = new CReadWriteParameter { id = "12" };
+            CReadWriteParameter second = new CReadWriteParameter { id = "13" };
+            thread.readParametersCyclic(new List<CReadWriteParameter> { first, second });
+            // stopped ahead: each run makes one pass
+            thread.m_StopEvent.Set();
+
+            thread.threadMain();
+            Assert.Equal(new[] { "18", "52" }, new[] { first.data, second.data });
+
+            // the first read fails and ends the pass before the second item
+            CKTCommPInvoke.EvteRiaPIDisconnectFromDevice();
+            thread.threadMain();
+            Assert.Equal(RWParameterErrorEnum.ERROR_COMMUNICATION, first.errorEnum);
+            Assert.Equal(RWParameterErrorEnum.ERROR_COMMUNICATION, second.errorEnum);
+        }
+
+        [Fact]
         public void imageOfEvenBytesIsPacked()
         {
             CFENTELOR scm = new CFENTELOR();

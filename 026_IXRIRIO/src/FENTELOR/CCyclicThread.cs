@@ -105,8 +105,6 @@ namespace IXRIRIO.FENTELOR
                             // Linear search per item, so this step costs items times parameters.
                             if (parameter.id == pair.Value.m_strID)
                             {
-                                // Items not read this pass keep their old m_bValueOK, so a stale
-                                // value is stamped with a new time.
                                 if ( pair.Value.m_bValueOK == true )
                                 {
                                     parameter.data = pair.Value.m_strValue;
@@ -122,6 +120,9 @@ namespace IXRIRIO.FENTELOR
                                 }
                             }
                         }
+                        // Cleared once reported, so an item that the next pass does not read
+                        // is reported as a read error and not with its old value.
+                        pair.Value.m_bValueOK = false;
                     }
                     // Zero timeout: checks the stop event without blocking, so the loop repeats
                     // immediately with no pause between passes.
