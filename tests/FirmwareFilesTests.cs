@@ -208,5 +208,17 @@ namespace IXRIRIO.Tests
             Assert.All(blocks, b => Assert.Equal(256, b.data.Length));
             Assert.All(blocks[3].data, b => Assert.Equal(0xFF, b));
         }
+
+        [Fact]
+        public void RemovingAKeyLetsAChangeHandlerWaitForAnotherThreadThatReadsTheStorage()
+        {
+            CBootloaderDataStorage storage = new CBootloaderDataStorage();
+            storage.init(new Dictionary<string, object> { { "Key", 1 } });
+            bool bReadByOtherThread = false;
+            storage.DataChanged += (sender, e) => bReadByOtherThread = System.Threading.Tasks.Task.Run(() => storage.getData(new[] { "Key" })).Wait(TimeSpan.FromSeconds(2));
+
+            Assert.True(storage.removeData(storage.guid, "Key"));
+            Assert.True(bReadByOtherThread);
+        }
     }
 }

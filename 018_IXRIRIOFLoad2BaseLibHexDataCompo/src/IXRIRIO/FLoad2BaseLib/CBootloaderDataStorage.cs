@@ -130,6 +130,7 @@ namespace IXRIRIO.FLoad2BaseLib
 		/// <summary>Removes an item from the internal database</summary>
 		public Boolean removeData(Guid a_guid, IList<String> a_strKeysList)
 		{
+			Boolean isChanged = false;
 			lock (this.m_bootloaderDataLock)
 			{
 				if (this.m_bootloaderData == null) 
@@ -143,7 +144,6 @@ namespace IXRIRIO.FLoad2BaseLib
 					return false;
 				}
 
-				Boolean isChanged = false;
 				foreach (String strKey in a_strKeysList)
 				{
 					if (this.m_bootloaderData.ContainsKey(strKey))
@@ -152,12 +152,12 @@ namespace IXRIRIO.FLoad2BaseLib
 						isChanged = true;
 					}
 				}
-
-				// Unlike addData, the event is raised only when at least one key was really
-				// removed, and it is raised while the lock is still held.
-				if (isChanged)
-					this.onDataChanged();
 			}
+
+			// Unlike addData, the event is raised only when at least one key was really
+			// removed; as in addData, it is raised outside the lock.
+			if (isChanged)
+				this.onDataChanged();
 
 			// True means the guid was accepted, not that any key existed.
 			return true;
