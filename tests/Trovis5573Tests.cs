@@ -13,6 +13,7 @@ using _55xx;
 using Xunit;
 using CConfiguration_200 = Trovis5573::IXRIRIO.Trovis5573_TV4.CConfiguration_200;
 using RENVOTIXAnbindung = Trovis5573::IXRIRIO.RENVOTIXAnbindung_200.RENVOTIXAnbindung;
+using RENVOTIXAnbindung260 = Trovis5573::IXRIRIO.RENVOTIXAnbindung_260.RENVOTIXAnbindung;
 
 namespace IXRIRIO.Tests
 {
@@ -194,6 +195,36 @@ namespace IXRIRIO.Tests
             controller.stSichtbarkeit.astCOs[0].astFBs[0].aFBParameterSichtbar[0] = 1;
             RENVOTIXAnbindung.ReglerdatenImportieren(levels, controller, CConfiguration_200.m_dbSPPTabelle);
             Assert.False(p(101).isHiddenByFlags);
+        }
+
+        /// <summary>
+        /// The twentieth block of level 9 has three locks in the image (version 2.60) and five
+        /// more parameters in the tree: the three are locked, the five after them are shown.
+        /// </summary>
+        [Fact]
+        public void theFiveParametersAfterTheThreeLocksOfTheTwentiethBlockOfLevel9AreShown()
+        {
+            RENVOTIXAnbindung260.Reglerabbild controller = new RENVOTIXAnbindung260.Reglerabbild(1);
+            RENVOTIXAnbindung260.COStruct level = controller.stSichtbarkeit.astCOs[0];
+            level.bSichtbar = 1;
+            level.nFBAnzahl = 20;
+            level.astFBs[19].bSichtbar = 1;
+            level.astFBs[19].nFBParameterAnzahl = 3;
+            controller.stSichtbarkeit.astCOs[0] = level;
+            controller.stSichtbarkeit.nCOAnzahl = 1;
+            List<ITreeItem> levels = new List<ITreeItem> { p(9001), new CConstantTreeItem("level 9"), new CConstantTreeItem("9") };
+            for (int i = 0; i < 19; i++)
+            {
+                levels.AddRange(new ITreeItem[] { new CConstantTreeItem("function block"), new CConstantTreeItem(""), new CConstantTreeItem("FBPARAMETERENDE") });
+            }
+            levels.AddRange(new ITreeItem[] { new CConstantTreeItem("function block 20"), new CConstantTreeItem(""), p(100), p(101), p(102),
+                p(103), p(106), p(3), p(6), p(8), new CConstantTreeItem("FBPARAMETERENDE"), p(9002) });
+            p(8).parameterFlags |= TParameterFlags.FlagHide;
+
+            RENVOTIXAnbindung260.ReglerdatenImportieren(levels, controller, CConfiguration_200.m_dbSPPTabelle);
+
+            Assert.True(p(102).isHiddenByFlags);
+            Assert.False(p(8).isHiddenByFlags);
         }
 
         [Fact]

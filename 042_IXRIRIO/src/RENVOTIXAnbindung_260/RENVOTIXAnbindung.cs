@@ -1502,7 +1502,7 @@ namespace IXRIRIO.RENVOTIXAnbindung_260
                             // WRITE_ONLINE und WRITE_OFFLINE funktionieren korrekt, weil offset-Werte von diesen FBs eindeutig sind.
                             // Nur bei WRITE_OFFLINE_HEATING und WRITE_ONLINE_HEATING wird dieser Patch nötig, weil hier die FB-Anzahl = 5 ist und die 5. FB wieder von der 4. FB überschreiben wird und
                             // die richtige Werte für die 5. FB-Parameter dargestellt werden.
-                            if (((i == 19) && (stFB.nFBParameterAnzahl == 3) && (nSperreBlockAdr == 9)) && a_data[ni].name != "FBPARAMETERENDE")
+                            if (((j2 == 19) && (stFB.nFBParameterAnzahl == 3) && (nSperreBlockAdr == 9)) && a_data[ni].name != "FBPARAMETERENDE")
                             {
                                 // This consumes exactly five tree entries. The walk index ni must
                                 // end up on the block end marker, or every later block is shifted
