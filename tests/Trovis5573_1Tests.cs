@@ -14,6 +14,7 @@ using Xunit;
 using CConfiguration_310 = Trovis5573_1::IXRIRIO.Trovis5573_1_TV4.CConfiguration_310;
 using CGlobals = Trovis5573_1::IXRIRIO.Trovis5575_TV4.CGlobals;
 using RENVOTIXAnbindung = Trovis5573_1::IXRIRIO.RENVOTIXAnbindung_310.RENVOTIXAnbindung;
+using RENVOTIXAnbindung230 = Trovis5573_1::IXRIRIO.RENVOTIXAnbindung_230.RENVOTIXAnbindung;
 using RENVOTIXAnbindung_300 = Trovis5573_1::IXRIRIO.RENVOTIXAnbindung_300.RENVOTIXAnbindung;
 using DB_ENTRY = IXRIRIO.SdcMemoryModuleKT.DB_ENTRY;
 using ParameterEntry = TrovisDllGemeinsameKlassen.CommonFunctions.ParameterEntry;
@@ -124,6 +125,37 @@ namespace IXRIRIO.Tests
 
             Assert.Equal(0x34, controller.aDatentraegerabbild[600]);
             Assert.Equal("1", p(8).Value);
+        }
+
+        /// <summary>
+        /// The twentieth block of a level with two locks in the image (version 2.30) has five more
+        /// parameters in the tree: the two follow their locks, the five after them are hidden.
+        /// </summary>
+        [Fact]
+        public void theFiveParametersAfterTheTwoLocksOfTheTwentiethBlockOfALevelAreHidden()
+        {
+            RENVOTIXAnbindung230.Reglerabbild controller = new RENVOTIXAnbindung230.Reglerabbild(1);
+            RENVOTIXAnbindung230.COStruct level = controller.stSichtbarkeit.astCOs[0];
+            level.bSichtbar = 1;
+            level.nFBAnzahl = 20;
+            level.astFBs[19].bSichtbar = 1;
+            level.astFBs[19].nFBParameterAnzahl = 2;
+            level.astFBs[19].aFBParameterSichtbar[0] = 1;
+            level.astFBs[19].aFBParameterSichtbar[1] = 1;
+            controller.stSichtbarkeit.astCOs[0] = level;
+            controller.stSichtbarkeit.nCOAnzahl = 1;
+            List<ITreeItem> levels = new List<ITreeItem> { p(9001), new CConstantTreeItem("level 1"), new CConstantTreeItem("1") };
+            for (int i = 0; i < 19; i++)
+            {
+                levels.AddRange(new ITreeItem[] { new CConstantTreeItem("function block"), new CConstantTreeItem(""), new CConstantTreeItem("FBPARAMETERENDE") });
+            }
+            levels.AddRange(new ITreeItem[] { new CConstantTreeItem("function block 20"), new CConstantTreeItem(""), p(100), p(101),
+                p(103), p(106), p(3), p(6), p(8), new CConstantTreeItem("FBPARAMETERENDE"), p(9002) });
+
+            RENVOTIXAnbindung230.ReglerdatenImportieren(levels, controller, CConfiguration_310.m_dbSPPTabelle);
+
+            Assert.False(p(101).isHiddenByFlags);
+            Assert.True(p(8).isHiddenByFlags);
         }
 
         [Fact]

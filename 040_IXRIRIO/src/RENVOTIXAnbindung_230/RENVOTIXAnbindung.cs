@@ -1554,10 +1554,10 @@ namespace IXRIRIO.RENVOTIXAnbindung_230
                                 }
                                 idx++;
                             }
-                            // CO index 19 with exactly 2 FB parameters is followed by 5 more
+                            // FB index 19 with exactly 2 FB parameters is followed by 5 more
                             // items. These are hidden, and any read-only ones among them are reset
                             // to their defaults.
-                            if ((i == 19) && (stFB.nFBParameterAnzahl == 2)) //Leiwertanzeige
+                            if ((j == 19) && (stFB.nFBParameterAnzahl == 2)) //Leiwertanzeige
                             {
                                 for (int nNachtSel = 0; nNachtSel < 5; nNachtSel++)
                                 {
