@@ -379,8 +379,8 @@ namespace IXRIRIO.Trovis5575_TV4
 					}
 
 					// Over TCP the baud is set to the value read from the device, otherwise to the
-					// PC setting; over TCP with nVersion -1 this writes "-1".
-					if (bMismatch2 && (bTCPonPC ? tiBaudrate.intValue != nVersion : tiBaudrate.intValue != nBps))
+					// PC setting; over TCP with nVersion -1 it is left as it is.
+					if (bMismatch2 && (bTCPonPC ? nVersion != -1 && tiBaudrate.intValue != nVersion : tiBaudrate.intValue != nBps))
 					{
 						tiBaudrate.Value = bTCPonPC ? nVersion.ToString() : nBps.ToString();
 						((IBaseParameter)tiBaudrate).postEdit(a_delayedOperation);
