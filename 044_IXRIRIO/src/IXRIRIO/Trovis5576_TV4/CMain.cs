@@ -1382,8 +1382,8 @@ namespace IXRIRIO.Trovis5576_TV4
                }
 
                // For TCP the device-reported baud rate is written back, otherwise the saved RS232
-               // setting. With nStatus at -1, TCP writes "-1".
-               bool b = bDialerSet && (bTCP ? (tBaud.intValue != nStatus) : (tBaud.intValue != n07));
+               // setting. With nStatus at -1, TCP leaves the baud rate as it is.
+               bool b = bDialerSet && (bTCP ? (nStatus != -1 && tBaud.intValue != nStatus) : (tBaud.intValue != n07));
 
                if (b)
                {
