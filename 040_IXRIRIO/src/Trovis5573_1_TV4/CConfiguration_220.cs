@@ -382,7 +382,7 @@ namespace IXRIRIO.Trovis5573_1_TV4
                     SpeicherabbildRegler speicherAbbild = DatenabbildVonDateiAuslesen();
                     
                     // Datenbank auf Version 131 nachrücken, wenn sie dieses Device-Abbild auslesen
-                    if (a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                    if (speicherAbbild.anSpeicherabbild != null && a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                         speicherAbbild.anSpeicherabbild[1578] = 131;
                     
                     reglerAbbild.aDatentraegerabbild = speicherAbbild.anSpeicherabbild;
