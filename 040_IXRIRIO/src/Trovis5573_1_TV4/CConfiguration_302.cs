@@ -527,8 +527,8 @@ namespace IXRIRIO.Trovis5573_1_TV4
 						datenabbildVonDatei = DatenabbildVonDateiAuslesen();
 
                         // Device firmware below 132 is stamped as 131 into the version byte at
-                        // 1578. Only the low byte is written.
-                        if (a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
+                        // 1578, when the image was read. Only the low byte is written.
+                        if (datenabbildVonDatei.anSpeicherabbild != null && a_data[0].database.currentParameterTable.parameters[2].intValue < 132)
                         {
                             datenabbildVonDatei.anSpeicherabbild[1578] = 131;
                         }
