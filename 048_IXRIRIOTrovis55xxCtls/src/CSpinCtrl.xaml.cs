@@ -24,9 +24,7 @@ namespace IXRIRIO.Trovis55xxCtls
 
                 Trace.WriteLine("SpinCtrl:  {0}", "constructor 2");
                 myData = new SpinData(0, 1);
-                // The setter copies into the object already held, so this raises no DeltaPosition
-                // and, while the shared defValue is held, changes the default seen by every
-                // control.
+                // Gives the control its own instance, so the shared defValue stays the default.
                 Value = new SpinData(0, 1);
             }
             catch (Exception ex)
@@ -74,10 +72,7 @@ namespace IXRIRIO.Trovis55xxCtls
             }
             set
             {
-                // Mutates the held instance in place; the property system sees the same reference
-                // and raises no change.
-                Value.pos = value.pos;
-                Value.delta = value.delta;
+                SetValue(ValueProperty, value);
             }
         }
 
