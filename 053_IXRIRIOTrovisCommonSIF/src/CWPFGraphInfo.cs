@@ -29,12 +29,9 @@ namespace IXRIRIO.TrovisCommonSIF
             this.saveDefaults();
 
         }
-        /// <summary>
-        /// This constructor leaves m_graph unset, so saveDefaults reads the graph property while it
-        /// is still null.
-        /// </summary>
-        public CWPFGraphInfo(CValueTableGraphInfo a_valueTableGraphInfo)
+        public CWPFGraphInfo(CGraph a_graph, CValueTableGraphInfo a_valueTableGraphInfo)
         {
+            m_graph = a_graph;
             this.m_valueTableGraphInfo = a_valueTableGraphInfo;
             this.saveDefaults();
         }
