@@ -110,6 +110,9 @@ namespace IXRIRIO.Tests
             Assert.True(evaluate("travels[1] == 3", variables, resolver));
             Assert.True(evaluate("unit == 'mm'", variables, resolver));
             Assert.True(evaluate("nullPoint > 1", variables, resolver));
+            // A "!" before a reference negates like "not"; the reference is resolved without it.
+            Assert.False(evaluate("!&10 == 15", variables, resolver));
+            Assert.Equal(15.0, resolver.ExtractAndResolve("!&10 == 15")["&10"]);
             // Text after the last token is an error too.
             Assert.Throws<CBoolParser.BoolParseException>(() => evaluate("&10 > 1 §", variables, resolver));
         }
@@ -152,6 +155,16 @@ namespace IXRIRIO.Tests
             Assert.Null(data.buttons);
             Assert.Null(data.dialogResult);
             Assert.Equal("Save?", data.MainQuestionText);
+        }
+
+        [Fact]
+        public void TheReadParametersOfATestAreLoadedFromTheirTable()
+        {
+            CTurboDataSet dataSet = new CTurboDataSet();
+            CReadParameterModel.WriteToDataSet(new CReadParameterModel { Id = 10, Name = "Travel" }, dataSet);
+
+            CReadParameterModel loaded = Assert.IsType<CReadParameterModel>(Assert.Single(CReadParameterModel.Load(dataSet)));
+            Assert.Equal("10: Travel (Attributes)", loaded.ToString());
         }
 
         [Fact]
@@ -385,6 +398,15 @@ namespace IXRIRIO.Tests
             Assert.Contains("Rated travel", server.Requests[2]);
             // the launch is finished under the id the server gave it
             Assert.StartsWith("PUT /api/v1/view4/launch/uuid-2/finish ", server.Requests[3]);
+        }
+
+        [Fact]
+        public void AnEmailReportIsAddedAndCountedBeforeATestControlIsNamed()
+        {
+            CTestExecutionControlUnit unit = new CTestExecutionControlUnit((CTV4ApplicationControlManager)m_database.getAdditionalValue("ApplicationRemoteControl"), m_database);
+
+            unit.addEmailtoListOfEmailsToSend("tester@example.com");
+            unit.addEmailtoListOfEmailsToSend("Tester@example.com");
         }
     }
 }

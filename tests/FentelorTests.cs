@@ -23,6 +23,7 @@ namespace IXRIRIO.Tests
             "<Online-Read>True</Online-Read><Online-Write>False</Online-Write></T5578_150>" +
             "<T5578_150><SPP_ID>13</SPP_ID><Position>6</Position><Typ_SPP>1</Typ_SPP></T5578_150>" +
             "<T5578_150><SPP_ID>14</SPP_ID><Position>7</Position><Typ_SPP>2:2</Typ_SPP></T5578_150>" +
+            "<T5578_150><SPP_ID>15</SPP_ID><Position>8</Position><Typ_SPP>15:4</Typ_SPP></T5578_150>" +
             "<T5578_250><SPP_ID>12</SPP_ID><Position>99</Position><Typ_SPP>2</Typ_SPP></T5578_250>" +
             "</KTDatabase>";
 
@@ -181,6 +182,60 @@ namespace IXRIRIO.Tests
             {
                 scm.disconnectFromDevice();
             }
+        }
+
+        [Fact]
+        public void textOfErasedRegistersIsReadAsEmpty()
+        {
+            CFENTELOR scm = new CFENTELOR();
+            scm.setCommunicationParameter("DatabaseFilename", Path.Combine(m_strFolder, "KT.xml"));
+            scm.setCommunicationParameter("Topic", "5578_1_150");
+            scm.setCommunicationParameter("Port", "COM2");
+            scm.connectToDevice();
+            try
+            {
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 1, new ushort[] { 250 });
+                // positions 8 to 11: registers 4004 and 4005, all bytes 0xFF
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4004, 2, new ushort[] { 0xFFFF, 0xFFFF });
+
+                CReadWriteParameter read = new CReadWriteParameter { id = "15" };
+                runJob(progress => scm.readParametersFromDeviceAsync("read", new List<CReadWriteParameter> { read }, progress));
+                Assert.Equal(RWParameterErrorEnum.OK, read.errorEnum);
+                Assert.Equal("", read.data);
+            }
+            finally
+            {
+                scm.disconnectFromDevice();
+            }
+        }
+
+        [Fact]
+        public void cyclicPassCutShortByALostControllerReportsNoOldValue()
+        {
+            CFENTELOR scm = new CFENTELOR();
+            scm.m_xmlDBase = openDatabase("5578_1_150");
+            scm.m_bConnected = true;
+            // the memory image was saved by an earlier start of the cyclic read
+            scm.m_bOnlineMode = true;
+            CKTCommPInvoke.EvteRiaSetCommParameter("Port", "COM2");
+            CKTCommPInvoke.EvteRiaPIConnectToDevice();
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 1, new ushort[] { 250 });
+            CKTCommPInvoke.EvteRiaPIWriteHRBlock(4003, 1, new ushort[] { 0x1234 });
+            CCyclicThread thread = new CCyclicThread(scm);
+            CReadWriteParameter first = new CReadWriteParameter { id = "12" };
+            CReadWriteParameter second = new CReadWriteParameter { id = "13" };
+            thread.readParametersCyclic(new List<CReadWriteParameter> { first, second });
+            // stopped ahead: each run makes one pass
+            thread.m_StopEvent.Set();
+
+            thread.threadMain();
+            Assert.Equal(new[] { "18", "52" }, new[] { first.data, second.data });
+
+            // the first read fails and ends the pass before the second item
+            CKTCommPInvoke.EvteRiaPIDisconnectFromDevice();
+            thread.threadMain();
+            Assert.Equal(RWParameterErrorEnum.ERROR_COMMUNICATION, first.errorEnum);
+            Assert.Equal(RWParameterErrorEnum.ERROR_COMMUNICATION, second.errorEnum);
         }
 
         [Fact]
