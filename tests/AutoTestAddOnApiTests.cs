@@ -26,7 +26,7 @@ namespace IXRIRIO.Tests
         /// The web service played on 127.0.0.1 (port chosen by the system): it holds requirement
         /// items whose status and project are links, and tags; it answers the items a request asks
         /// for by id (null for an unknown id), with the links the request names resolved, and the
-        /// tags with their children nested; any other route is not found.
+        /// tags with their children nested, a patched tag alike; any other route is not found.
         /// </summary>
         private sealed class CWebService : IDisposable
         {
@@ -61,6 +61,11 @@ namespace IXRIRIO.Tests
                 if (a_strPath == "/tags/get_all")
                 {
                     return m_tags.ToString();
+                }
+                if (a_strPath.StartsWith("/tags/patch_"))
+                {
+                    // the patched tag, moved under tag 1
+                    return "{\"id\":3,\"name\":\"Stroke\",\"color\":\"#333333\",\"parent_id\":1,\"position\":1,\"children\":[{\"id\":4,\"name\":\"Limit\"}]}";
                 }
                 if (a_strPath != "/jama_entries/jama_api/items")
                 {
@@ -132,6 +137,19 @@ namespace IXRIRIO.Tests
 
             // a route the service does not have: a non-success status gives an empty list
             Assert.Empty(api.GetKeyValuesAllAsync().Result);
+        }
+
+        [Fact]
+        public void APatchedTagComesBackWithItsParentPositionAndChildren()
+        {
+            using CWebService service = new CWebService();
+            AppHelper.SETTINGS.DATA.Option.ApiEndpoint = service.Url;
+            CApi api = CApi.CustomInstance(10000);
+
+            CApiTag moved = api.PatchTagParentAsync(3, 1, 1).Result;
+            Assert.Equal((1, 1), (moved.ParentId, moved.Position));
+            Assert.Equal(new[] { 4 }, moved.Children);
+            Assert.Equal(new[] { 4 }, api.PatchTagPositionAsync(3, 1).Result.Children);
         }
     }
 }

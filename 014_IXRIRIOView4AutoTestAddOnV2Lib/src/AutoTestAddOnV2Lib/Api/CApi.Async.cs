@@ -528,10 +528,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             {
                 var response = await client.PatchAsync(uriBuilder.Uri, null);
                 response.EnsureSuccessStatusCode();
-                // Deserialised without the key conversion or convertTagRespChildren used by the
-                // other tag calls, so only keys that match the property names case-insensitively
-                // get filled.
-                return JsonConvert.DeserializeObject<CApiTag>(await response.Content.ReadAsStringAsync());
+                return await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
             }
             catch (Exception)
             {
@@ -548,7 +545,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Api
             {
                 var response = await client.PatchAsync(uriBuilder.Uri, null);
                 response.EnsureSuccessStatusCode();
-                return JsonConvert.DeserializeObject<CApiTag>(await response.Content.ReadAsStringAsync());
+                return await CreateObjectFromResponse<CApiTag>(response, convertTagRespChildren);
             }
             catch (Exception)
             {
