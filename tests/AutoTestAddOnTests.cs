@@ -133,6 +133,23 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void AWatchConditionFindsAListInALongerListThatHoldsIt()
+        {
+            CVariableDict<object> variables = new CVariableDict<object>(null);
+            variables.Add("flags", new List<bool> { true, false });
+            variables.Add("states", new List<bool> { false, true, false, true });
+            variables.Add("travels", new List<double> { 1, 3 });
+            variables.Add("points", new List<double> { 0, 1, 3, 5 });
+            variables.Add("units", new List<string> { "mm" });
+            variables.Add("names", new List<string> { "%", "mm" });
+
+            Assert.True(evaluate("flags in states", variables, null));
+            Assert.False(evaluate("states in flags", variables, null));
+            Assert.True(evaluate("travels in points", variables, null));
+            Assert.True(evaluate("units in names", variables, null));
+        }
+
+        [Fact]
         public void EachDeviceJobOfACommunicationHelperWaitsForItsOwnAnswer()
         {
             using CEmulatedDevice device = new CEmulatedDevice("Positioner", "Trovis3730");

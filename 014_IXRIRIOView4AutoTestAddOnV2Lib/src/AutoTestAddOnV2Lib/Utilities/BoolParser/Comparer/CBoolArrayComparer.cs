@@ -202,7 +202,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
 
         public bool In<X, U>(List<bool> x, List<object> y)
         {
-            return SequenceContainsAnother(x, y);
+            return SequenceContainsAnother(y, x);
         }
 
         public bool In<X, U>(List<bool> x, string y)
@@ -212,7 +212,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
 
         public bool In<X, U>(List<bool> x, List<string> y)
         {
-            return SequenceContainsAnother(x, y);
+            return SequenceContainsAnother(y, x);
         }
 
         public bool In<X, U>(List<bool> x, double y)
@@ -222,7 +222,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
 
         public bool In<X, U>(List<bool> x, List<double> y)
         {
-            return SequenceContainsAnother(x, y);
+            return SequenceContainsAnother(y, x);
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
 
         public bool In<X, U>(List<bool> x, List<bool> y)
         {
-            return SequenceContainsAnother(x, y);
+            return SequenceContainsAnother(y, x);
         }
     }
 }

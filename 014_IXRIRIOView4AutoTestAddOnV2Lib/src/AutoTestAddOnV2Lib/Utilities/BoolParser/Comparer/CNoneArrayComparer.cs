@@ -209,7 +209,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         /// </summary>
         public bool In<X, Y>(List<object> x, List<object> y)
         {
-            return SequenceContainsAnother(x, y);
+            return SequenceContainsAnother(y, x);
         }
 
         public bool In<X, Y>(List<object> x, string y)

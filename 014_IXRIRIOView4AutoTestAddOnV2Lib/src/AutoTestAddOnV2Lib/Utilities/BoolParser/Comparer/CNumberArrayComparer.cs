@@ -132,7 +132,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         /// rule comes from the base class.
         /// </summary>
         public bool In<X, Y>(List<double> x, List<object> y)
-        { return SequenceContainsAnother(x, y); }
+        { return SequenceContainsAnother(y, x); }
 
         public bool In<X, Y>(List<double> x, string y)
         { return false; }
@@ -144,7 +144,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         { throw new TypeException(CBaseComparer<List<double>>.NotSupportedOperationError("in", "NumberArray", "Number")); }
 
         public bool In<X, Y>(List<double> x, List<double> y)
-        { return SequenceContainsAnother(x, y); }
+        { return SequenceContainsAnother(y, x); }
 
         /// <summary>
         /// The lambda parameter is x_ because x is already the list; this is the same inclusive
@@ -157,6 +157,6 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         { throw new TypeException(CBaseComparer<List<double>>.NotSupportedOperationError("in", "NumberArray", "Boolean")); }
 
         public bool In<X, Y>(List<double> x, List<bool> y)
-        { return SequenceContainsAnother(x, y); }
+        { return SequenceContainsAnother(y, x); }
     }
 }

@@ -64,13 +64,13 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolPars
         { throw new TypeException(CBaseComparer<List<string>>.NotSupportedOperationError("in", "StringArray", "NoneType")); }
 
         public bool In<X, Y>(List<string> x, List<object> y)
-        { return SequenceContainsAnother(x, y); }
+        { return SequenceContainsAnother(y, x); }
 
         public bool In<X, Y>(List<string> x, string y)
         { return false; }
 
         public bool In<X, Y>(List<string> x, List<string> y)
-        { return SequenceContainsAnother(x, y); }
+        { return SequenceContainsAnother(y, x); }
 
         public bool In<X, Y>(List<string> x, double y)
         { throw new TypeException(CBaseComparer<List<string>>.NotSupportedOperationError("in", "StringArray", "Number")); }
