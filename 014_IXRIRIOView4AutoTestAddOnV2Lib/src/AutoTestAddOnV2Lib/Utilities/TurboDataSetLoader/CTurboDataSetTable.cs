@@ -163,9 +163,6 @@ public abstract class CTurboDataSetTable : ICloneable
         if (a_CompareLoadingErrors)
         {
             if (LoadingError != a_OtherTurboDataSetTable.LoadingError) return false;
-            // The count and element checks do not depend on the loop item, so an empty list on
-            // this side skips them entirely.
-            foreach (RLoadingError LoadingError in LoadingErrors)
             {
                 List<RLoadingError> A = LoadingErrors;
                 List<RLoadingError> B = a_OtherTurboDataSetTable.LoadingErrors;
@@ -283,7 +280,6 @@ public abstract class CTurboDataSetTable : ICloneable
         {
             if (LoadingError != a_OtherTable.LoadingError)
                 ReturnValue.Add(new SaveDataDiff("LoadingError", a_OtherTable.LoadingError ?? "null", LoadingError ?? "null"));
-            foreach (RLoadingError LoadingError in LoadingErrors)
             {
                 List<RLoadingError> A = LoadingErrors;
                 List<RLoadingError> B = a_OtherTable.LoadingErrors;
