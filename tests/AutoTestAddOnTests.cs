@@ -12,8 +12,10 @@ using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ReportPortal;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser.Context;
@@ -424,6 +426,18 @@ namespace IXRIRIO.Tests
 
             unit.addEmailtoListOfEmailsToSend("tester@example.com");
             unit.addEmailtoListOfEmailsToSend("Tester@example.com");
+        }
+
+        [Fact]
+        public void TheCollapsedPreviewWidensAgainOnceAValueIsSet()
+        {
+            CWatchParameterInfoViewModel infos = new CWatchParameterInfoViewModel(new CWatchParameterItem(null, 1, 10, 10, "Travel"), new CWatchParameterInfo());
+            Assert.Equal(20, infos.Width);
+
+            infos.Name = "Travel";
+
+            Assert.Equal("Name: Travel", infos.PreviewText);
+            Assert.Equal(150, infos.Width);
         }
     }
 }

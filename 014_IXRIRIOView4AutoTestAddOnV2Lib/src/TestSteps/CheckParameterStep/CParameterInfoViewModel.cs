@@ -24,7 +24,7 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.CheckParameterStep
         #region Attributes
         private CCheckParameterModel m_CheckParameterModel;
         /// <summary>
-        /// Default display width; makePreviewText sets it to 20 when nothing is checked.
+        /// Default display width; makePreviewText sets it to 20 while nothing is checked.
         /// </summary>
         private double m_Width = 150;
         #endregion Attributes
@@ -569,10 +569,14 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.TestSteps.CheckParameterStep
 
             PreviewText = stringBuilder.ToString();
 
-            // An empty preview shrinks the view to 20. This method never sets any other width.
+            // An empty preview shrinks the view to 20; a preview with text restores the default.
             if (PreviewText == "")
             {
                 Width = 20;
+            }
+            else
+            {
+                Width = 150;
             }
         }
 

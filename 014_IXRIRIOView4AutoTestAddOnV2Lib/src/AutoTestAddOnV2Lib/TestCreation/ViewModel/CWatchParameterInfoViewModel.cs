@@ -729,8 +729,8 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
             }
         }
         /// <summary>
-        /// Default width of the collapsed preview. makePreviewText lowers it to 20 when the preview
-        /// is empty.
+        /// Default width of the collapsed preview. makePreviewText lowers it to 20 while the preview
+        /// is empty and restores it once the preview has text.
         /// </summary>
         private double m_Width = 150;
 
@@ -868,6 +868,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewM
             {
                 // Narrows the collapsed view when nothing is set. The default width is 150.
                 Width = 20;
+            }
+            else
+            {
+                Width = 150;
             }
         }
 
