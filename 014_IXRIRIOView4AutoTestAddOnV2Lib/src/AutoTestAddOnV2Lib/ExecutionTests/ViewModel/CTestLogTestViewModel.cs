@@ -304,10 +304,10 @@ namespace IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.Vie
 
         public void logConnectionProblemMessage()
         {
-            // The cast throws if the most severe entry is not a CLogEntryParameter; a null result
-            // makes the next line throw.
+            // The cast throws if the most severe entry is not a CLogEntryParameter; without any log
+            // entry there is none, and the connection text becomes empty.
             this.MostSevereLogEntry = (CLogEntryParameter)CLogEntryBase.MostSevereLogEntry(ExecutionContainerTest.AllExecutionParameters.SelectMany(s => s.LogEntries));
-            this.ConnectionProblemMessageStr = MostSevereLogEntry.ConnectionProblemMessage;
+            this.ConnectionProblemMessageStr = MostSevereLogEntry?.ConnectionProblemMessage ?? "";
         }
         public void initTestLog()
         {
