@@ -62,11 +62,23 @@ public class CCheckDisplayStep : CTestStepBase {
   /// <summary>
   /// Compares the display read from the device with the saved display data and, 
   /// unless started by command line, shows the actual screen on the screen.
+  /// A display that cannot be read is logged like one that cannot be opened and gives Error.
   /// </summary>
   public override EExecutionStatus Run( object? a_runConfig = null ) {
 
     if ( m_myDisplayData == null )
       return EExecutionStatus.Error;
+    string howToCheckDisplay = CurrentExecutionParameter.ExecutionContainerTest.Test.ConfigHeader.HowToCheckDisplay;
+    try {
+      readDisplayData( null, howToCheckDisplay );
+    }
+    catch ( Exception e ) {
+      if ( howToCheckDisplay == "SPI" )
+        addLogMessageErrorOpenDisplayPort( CurrentExecutionParameter, m_myDisplayData.Source );
+      else
+        addLogMessageErrorOpenDisplaySsp( CurrentExecutionParameter );
+      return EExecutionStatus.Error;
+    }
     // The stored chunks are joined without a separator before decoding, so how the string was
     // split on ';' when saving does not change the decoded bytes.
     var strDisplayData = string.Join( "", CurrentExecutionParameter.ParameterItem.displayData );
