@@ -24,6 +24,7 @@ namespace IXRIRIO.Tests
             "<T5578_150><SPP_ID>13</SPP_ID><Position>6</Position><Typ_SPP>1</Typ_SPP></T5578_150>" +
             "<T5578_150><SPP_ID>14</SPP_ID><Position>7</Position><Typ_SPP>2:2</Typ_SPP></T5578_150>" +
             "<T5578_150><SPP_ID>15</SPP_ID><Position>8</Position><Typ_SPP>15:4</Typ_SPP></T5578_150>" +
+            "<T5578_150><SPP_ID>16</SPP_ID><Position>7</Position><Typ_SPP>5:3,8</Typ_SPP></T5578_150>" +
             "<T5578_250><SPP_ID>12</SPP_ID><Position>99</Position><Typ_SPP>2</Typ_SPP></T5578_250>" +
             "</KTDatabase>";
 
@@ -76,6 +77,20 @@ namespace IXRIRIO.Tests
             Assert.Equal("1", entry.strType);
             Assert.True(entry.bOnlineRead);
             Assert.False(entry.bOnlineWrite);
+        }
+
+        [Fact]
+        public void itemMadeWithoutALoggerIsInitialized()
+        {
+            DB_ENTRY entry = new DB_ENTRY();
+            entry.nPos = 7;
+            entry.strType = "1";
+            CKTCommItem item = new CKTCommItem("5578_1_150");
+            item.m_version = 150;
+
+            item.initialize(entry, "12");
+
+            Assert.True(item.InEEPROM());
         }
 
         [Fact]
@@ -202,6 +217,38 @@ namespace IXRIRIO.Tests
                 runJob(progress => scm.readParametersFromDeviceAsync("read", new List<CReadWriteParameter> { read }, progress));
                 Assert.Equal(RWParameterErrorEnum.OK, read.errorEnum);
                 Assert.Equal("", read.data);
+            }
+            finally
+            {
+                scm.disconnectFromDevice();
+            }
+        }
+
+        [Fact]
+        public void flagOfTwoPositionsIsReadAndWrittenInTheRegisterOfEach()
+        {
+            CFENTELOR scm = new CFENTELOR();
+            scm.setCommunicationParameter("DatabaseFilename", Path.Combine(m_strFolder, "KT.xml"));
+            scm.setCommunicationParameter("Topic", "5578_1_150");
+            scm.setCommunicationParameter("Port", "COM2");
+            scm.connectToDevice();
+            try
+            {
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(3, 1, new ushort[] { 250 });
+                // bit 3 at position 7 (register 4003) clear, at position 8 (register 4004) set
+                CKTCommPInvoke.EvteRiaPIWriteHRBlock(4003, 2, new ushort[] { 0x0000, 0x0008 });
+
+                CReadWriteParameter read = new CReadWriteParameter { id = "16" };
+                runJob(progress => scm.readParametersFromDeviceAsync("read", new List<CReadWriteParameter> { read }, progress));
+                Assert.Equal(RWParameterErrorEnum.OK, read.errorEnum);
+                Assert.Equal("0", read.data);
+
+                CReadWriteParameter written = new CReadWriteParameter { id = "16", data = "1" };
+                runJob(progress => scm.writeParametersToDeviceAsync("write", new List<CReadWriteParameter> { written }, progress));
+                Assert.Equal(RWParameterErrorEnum.OK, written.errorEnum);
+                ushort[] registers = new ushort[2];
+                CKTCommPInvoke.EvteRiaPIReadHRBlock(4003, 2, registers);
+                Assert.Equal(new ushort[] { 0x0008, 0x0008 }, registers);
             }
             finally
             {

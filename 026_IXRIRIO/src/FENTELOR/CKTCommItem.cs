@@ -68,7 +68,7 @@ namespace IXRIRIO.FENTELOR
 			this.m_strTopic = topic;
 			this.m_version = 0;
 			this.m_hwversion = 0;
-			this.m_Logger = logger;
+			this.m_Logger = logger ?? new CLogger(string.Empty);
 			this.m_bOnline = bOnline;
 		}
 
@@ -229,9 +229,7 @@ namespace IXRIRIO.FENTELOR
 					{
 						m_type = DataType.ErrMsgCodeFrom2Reg;
 						UInt32 n = (UInt32)((nRegister + nstrSubLen - nOffset) / SPM_FACTOR + SPM_OFFSET);
-						// The second register is computed with nOffset taken from the first
-						// position, not from nRegister1.
-						UInt32 n1 = (UInt32)((nRegister1 + nstrSubLen - nOffset) / SPM_FACTOR + SPM_OFFSET);
+						UInt32 n1 = (UInt32)((nRegister1 + nstrSubLen - nRegister1 % SPM_FACTOR) / SPM_FACTOR + SPM_OFFSET);
 						this.m_registers.Add(n);
 						this.m_registers.Add(n1);
 						this.m_masks.Add((UInt16)~(1 << nSub));
