@@ -217,6 +217,23 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void aDataLoggerThatReportsNoParametersIsReadAsAnError()
+        {
+            CTV4BaseDatabase database = startModule("Positioner", "Trovis3730").database;
+            ((IXRIRIO.CoreDatabaseLogic.CBaseSdcTable)database.currentMainTable.currentSdcProtocolTable).communicationParameters["MaxCELReadStructSize"] = "160";
+            CCELDataLoggerSIF dataLogger = new CCELDataLoggerSIF();
+            // title and table, then what the device reports: sampling every 100 ms, no sample, 4
+            // words, no parameter, no pre-trigger, off; 10 parameter and 10 group slots; the items
+            // of the telegram and the first of the 4 words (id 69632)
+            List<ITreeItem> items = new[] { "Logger", "DataLogger", "100", "0", "4", "0", "0", "0" }
+                .Concat(Enumerable.Repeat("0", 20)).Concat(new[] { "First", "Last", "Data", "69632" })
+                .Select(v => (ITreeItem)new IXRIRIO.CoreDatabaseLogic.CConstantTreeItem(v)).ToList();
+            dataLogger.create(items, database);
+
+            Assert.True(dataLogger.read(items.Skip(2).ToList(), database, (n, e, s) => { }).hasError);
+        }
+
+        [Fact]
         public void theEventLogShowsTheEventsReadFromTheDevice()
         {
             loadModule("Positioner", "Trovis3730");

@@ -578,6 +578,14 @@ namespace IXRIRIO.StandardTrovisCommonSIF
             isModified = true;
             int nCalcItem = 0;
 
+            // A logger that reports no parameters has no samples to read; the read fails as a
+            // failed telegram does.
+            if (parameterCount <= 0)
+            {
+                clearData();
+                return new TParameterErrorInfo { errorEnum = RWParameterErrorEnum.ERROR_UNKNOWN };
+            }
+
             // Calculation according SW-SBSV CCU3-Manual
             var nMaxItems = capacity / parameterCount;
             var nFirstItem = nMaxItems - m_nSampleCount;
