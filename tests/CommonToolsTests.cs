@@ -228,6 +228,21 @@ namespace IXRIRIO.Tests
         }
 
         [Fact]
+        public void theFillSequencePadsAShorterTextAndLeavesALongerOneWhole()
+        {
+            CHookCall hook = new CHookCall("StandardTrovisCommonTools3:IXRIRIO.StandardTrovisCommonTools3.CConvert.ConvertFilterSequence($;0;8;0x20)");
+            CBaseParameter parameter = p(103);
+
+            parameter.Value = "CT3";
+            Assert.True(((CSimpleActionResult)m_database.callHook(hook, parameter, none())).success);
+            Assert.Equal("CT3     ", parameter.Value);
+
+            parameter.Value = "CT3-0123456";
+            Assert.True(((CSimpleActionResult)m_database.callHook(hook, parameter, none())).success);
+            Assert.Equal("CT3-0123456", parameter.Value);
+        }
+
+        [Fact]
         public void theSSPPostReadDecodesTheTypedReplyOrRejectsIt()
         {
             CHookCall hook = new CHookCall("StandardTrovisCommonTools3:IXRIRIO.StandardTrovisCommonTools3.CCommunicationFunctions.PostReadSSPTypeA($;2)");

@@ -439,10 +439,9 @@ namespace IXRIRIO.StandardTrovisCommonTools3
             {
                l_chFilterChar = Convert.ToChar(Convert.ToInt16(a_data[3].Value, 16));
             }
-            // The pad count is length minus input length; an input longer than the expected length
-            // gives a negative count, which makes the String constructor throw.
-            // ConvertFilterSequenceToRaw checks for this case.
-            a_data[0].Value = l_input + new String(l_chFilterChar,l_nLength - l_input.Length);
+            // The pad count is length minus input length; an input of the expected length or more
+            // is left unchanged and never cut, as in ConvertFilterSequenceToRaw.
+            a_data[0].Value = l_input + new String(l_chFilterChar,Math.Max(0, l_nLength - l_input.Length));
          }
          return true;
       }
