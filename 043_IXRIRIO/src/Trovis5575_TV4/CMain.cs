@@ -421,11 +421,11 @@ namespace IXRIRIO.Trovis5575_TV4
 						((IBaseParameter)tiStation).postEdit(a_delayedOperation);
 					}
 
-					// This branch has no mismatch, so the baud is always synced to the PC setting
-					// nBps, TCP included.
-					if (bMismatch2 && tiBaudrate.intValue != nBps)
+					// As in the mismatch branch: over TCP the baud read from the device, otherwise
+					// the PC setting; over TCP with nVersion -1 it is left as it is.
+					if (bMismatch2 && (bTCPonPC ? nVersion != -1 && tiBaudrate.intValue != nVersion : tiBaudrate.intValue != nBps))
 					{
-						tiBaudrate.Value = nBps.ToString();
+						tiBaudrate.Value = bTCPonPC ? nVersion.ToString() : nBps.ToString();
 						((IBaseParameter)tiBaudrate).postEdit(a_delayedOperation);
 					}
 
