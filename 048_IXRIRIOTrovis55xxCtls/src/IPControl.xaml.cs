@@ -29,11 +29,12 @@ namespace IXRIRIO.Trovis55xxCtls {
     public static void SetIPAddress(UIElement element, string value) {
       element.SetValue(IPAddressProperty, value);
       string[] parts = value.Split('.');
-      if(parts.Length==4) {
-        Part1 = part1 = parts[0].Trim();
-        Part2 = _part2 = parts[1].Trim();
-        Part3 = _part3 = parts[2].Trim();
-        Part4 = _part4 = parts[3].Trim();
+      IPControl ctrl = element as IPControl;
+      if(parts.Length==4 && ctrl != null) {
+        ctrl.Part1 = ctrl.part1 = parts[0].Trim();
+        ctrl.Part2 = ctrl._part2 = parts[1].Trim();
+        ctrl.Part3 = ctrl._part3 = parts[2].Trim();
+        ctrl.Part4 = ctrl._part4 = parts[3].Trim();
       }
     }
 
@@ -42,17 +43,17 @@ namespace IXRIRIO.Trovis55xxCtls {
     }
 
     /// <summary>
-    /// The four parts are static, so every IPControl in the process shares them.
+    /// Each IPControl keeps its own four parts.
     /// </summary>
-    private static string part1;
-    public static string Part1 { get { return part1; } set { part1 = value; } }
+    private string part1;
+    public string Part1 { get { return part1; } set { part1 = value; } }
 
-    private static string _part2;
-    public static string Part2 { get { return _part2; } set { _part2 = value; } }
-    private static string _part3;
-    public static string Part3 { get { return _part3; } set { _part3 = value; } }
-    private static string _part4;
-    public static string Part4 { get { return _part4; } set { _part4 = value; } }
+    private string _part2;
+    public string Part2 { get { return _part2; } set { _part2 = value; } }
+    private string _part3;
+    public string Part3 { get { return _part3; } set { _part3 = value; } }
+    private string _part4;
+    public string Part4 { get { return _part4; } set { _part4 = value; } }
 
     private string _ipAddress;
 
@@ -86,9 +87,6 @@ namespace IXRIRIO.Trovis55xxCtls {
       InitializeComponent();
     }
     private void UserControl_Loaded(object sender, RoutedEventArgs e) {
-      // The boxes' bindings resolve against DataContext, so the content's DataContext is set to this control.
-      FrameworkElement root = Content as FrameworkElement;
-      if(root != null) root.DataContext = this;
       string s = this.GetValue(IPAddressProperty).ToString();
       string[] parts = s.Split('.');
       if(parts.Length==4) {
@@ -97,6 +95,10 @@ namespace IXRIRIO.Trovis55xxCtls {
         Part3 = _part3 = parts[2].Trim();
         Part4 = _part4 = parts[3].Trim();
       }
+      // The boxes' bindings resolve against DataContext, so the content's DataContext is set to this control.
+      // The parts raise no change notification, so they are set first and the boxes read them when it is set.
+      FrameworkElement root = Content as FrameworkElement;
+      if(root != null) root.DataContext = this;
     }
     private bool IsValid(DependencyObject node) {
       // Check if dependency object was passed
@@ -130,23 +132,23 @@ namespace IXRIRIO.Trovis55xxCtls {
     private void textBox1_TextChanged(object sender, TextChangedEventArgs e) {
       Binding b = BindingOperations.GetBinding(textBox1, TextBox.TextProperty);
 
-      _ipAddress = IPControl.Part1 + "." + IPControl.Part2 + "." + IPControl.Part3 + "." + IPControl.Part4;
+      _ipAddress = Part1 + "." + Part2 + "." + Part3 + "." + Part4;
       SetValue(IPAddressProperty, _ipAddress);
     }
 
     private void textBox2_TextChanged(object sender, TextChangedEventArgs e) {
-      _ipAddress = IPControl.Part1 + "." + IPControl.Part2 + "." + IPControl.Part3 + "." + IPControl.Part4;
+      _ipAddress = Part1 + "." + Part2 + "." + Part3 + "." + Part4;
       SetValue(IPAddressProperty, _ipAddress);
 
     }
 
     private void textBox3_TextChanged(object sender, TextChangedEventArgs e) {
-      _ipAddress = IPControl.Part1 + "." + IPControl.Part2 + "." + IPControl.Part3 + "." + IPControl.Part4;
+      _ipAddress = Part1 + "." + Part2 + "." + Part3 + "." + Part4;
       SetValue(IPAddressProperty, _ipAddress);
     }
 
     private void textBox4_TextChanged(object sender, TextChangedEventArgs e) {
-      _ipAddress = IPControl.Part1 + "." + IPControl.Part2 + "." + IPControl.Part3 + "." + IPControl.Part4;
+      _ipAddress = Part1 + "." + Part2 + "." + Part3 + "." + Part4;
       SetValue(IPAddressProperty, _ipAddress);
     }
   }
