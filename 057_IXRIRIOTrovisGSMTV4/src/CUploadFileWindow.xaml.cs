@@ -272,11 +272,19 @@ namespace IXRIRIO.TrovisGSM_TV4
 
     private void m_ctrlUploadFileStartButton_Click(object sender, System.Windows.RoutedEventArgs e)
     {
-      using (FileStream fs = File.OpenRead(fileName))
+      try
       {
-        // Reads exactly 8192 bytes; a shorter file makes ReadExactly throw, a longer one is
-        // truncated.
-        fs.ReadExactly(m_byteArray, 0, m_byteArray.Length);
+        using (FileStream fs = File.OpenRead(fileName))
+        {
+          // Reads exactly 8192 bytes; a shorter file makes ReadExactly throw, which sends nothing
+          // and leaves the Start button disabled; a longer one is truncated.
+          fs.ReadExactly(m_byteArray, 0, m_byteArray.Length);
+        }
+      }
+      catch (System.Exception)
+      {
+        isFileNameValid = false;
+        return;
       }
 
       progressState = 0;
