@@ -12,8 +12,10 @@ using IXRIRIO.TurboDataSet;
 using IXRIRIO.TV4Interfaces;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.ExecutionTests.ReportPortal;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestCreation.ViewModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.Funktionstest;
+using IXRIRIO.View4.AutoTestAddOnV2Lib.TestCreation.DataModel;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.TestData;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities;
 using IXRIRIO.View4.AutoTestAddOnV2Lib.AutoTestAddOnV2Lib.Utilities.BoolParser.Context;
@@ -130,6 +132,23 @@ namespace IXRIRIO.Tests
             Assert.True(evaluate("flags > offsets", variables, null));
             Assert.True(evaluate("offsets < flags", variables, null));
             Assert.False(evaluate("offsets > travels", variables, null));
+        }
+
+        [Fact]
+        public void AWatchConditionFindsAListInALongerListThatHoldsIt()
+        {
+            CVariableDict<object> variables = new CVariableDict<object>(null);
+            variables.Add("flags", new List<bool> { true, false });
+            variables.Add("states", new List<bool> { false, true, false, true });
+            variables.Add("travels", new List<double> { 1, 3 });
+            variables.Add("points", new List<double> { 0, 1, 3, 5 });
+            variables.Add("units", new List<string> { "mm" });
+            variables.Add("names", new List<string> { "%", "mm" });
+
+            Assert.True(evaluate("flags in states", variables, null));
+            Assert.False(evaluate("states in flags", variables, null));
+            Assert.True(evaluate("travels in points", variables, null));
+            Assert.True(evaluate("units in names", variables, null));
         }
 
         [Fact]
@@ -407,6 +426,18 @@ namespace IXRIRIO.Tests
 
             unit.addEmailtoListOfEmailsToSend("tester@example.com");
             unit.addEmailtoListOfEmailsToSend("Tester@example.com");
+        }
+
+        [Fact]
+        public void TheCollapsedPreviewWidensAgainOnceAValueIsSet()
+        {
+            CWatchParameterInfoViewModel infos = new CWatchParameterInfoViewModel(new CWatchParameterItem(null, 1, 10, 10, "Travel"), new CWatchParameterInfo());
+            Assert.Equal(20, infos.Width);
+
+            infos.Name = "Travel";
+
+            Assert.Equal("Name: Travel", infos.PreviewText);
+            Assert.Equal(150, infos.Width);
         }
     }
 }
